@@ -1,0 +1,19 @@
+using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using Evvovik.Data.DatabaseAdministration.SqlDbBackup;
+
+namespace Evvovik.Data.DatabaseAdministration.Extensions
+{
+    internal static class SqlServerDbBackupDescriptorExtensions
+    {
+        /// <summary>
+        /// Builds a SQL login connection string against Master as "server\instance,port". With a
+        /// null port this yields a trailing comma, as in "srv\inst,".
+        /// </summary>
+        internal static DatabaseDescriptor ToDatabaseDescriptor(this SqlServerDbBackupDescriptor descr)
+        {
+            // from: https://stackoverflow.com/questions/11374837/sql-server-connection-with-user-name-and-password#11374892
+            return new DatabaseDescriptor(DatabaseSystemName.SqlServer,
+                                          $"Data Source={descr.DbServer}\\{descr.DbSqlServerInstance},{descr.DbPort};Initial Catalog=Master;Integrated Security=false;User Id={descr.DbSqlServerAdminUser};Password={descr.DbSqlServerAdminPassword}");
+        }
+    }
+}

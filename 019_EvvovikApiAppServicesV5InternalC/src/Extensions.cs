@@ -1,0 +1,26 @@
+using System;
+using System.Xaml;
+using Evvovik.Api.AppServices.V5.Types.Device;
+
+namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
+{
+    internal static class Extensions
+    {
+        /// <summary>
+        /// Only Take and Import can be mapped. Any other API scan mode throws, and there is no
+        /// fallback.
+        /// </summary>
+        public static VelnoLin.Tools.Order.ScanMode ToFenterix(this ScanMode scanMode)
+        {
+            switch (scanMode)
+            {
+                case ScanMode.Take:
+                    return VelnoLin.Tools.Order.ScanMode.Take;
+                case ScanMode.Import:
+                    return VelnoLin.Tools.Order.ScanMode.Import;
+                default:
+                    throw new System.Exception("Invalid scanMode");
+            }
+        }
+    }
+}

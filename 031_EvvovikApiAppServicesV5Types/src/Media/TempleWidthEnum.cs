@@ -1,0 +1,9 @@
+namespace Evvovik.Api.AppServices.V5.Types.Media
+{
+    public enum TempleWidthEnum
+    {
+        Small,
+        Medium,
+        Large
+    }
+}

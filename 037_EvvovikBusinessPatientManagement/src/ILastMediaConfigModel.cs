@@ -1,0 +1,12 @@
+using System.Threading.Tasks;
+
+namespace Evvovik.Business.PatientManagement.Contracts
+{
+    public interface ILastMediaConfigModel
+    {
+        /// <summary>
+        /// Returns the threshold settings used to colour the age of a patient's last image.
+        /// </summary>
+        Task<LastMediaConfiguration> LoadLastMediaConfigOptionsAsync();
+    }
+}

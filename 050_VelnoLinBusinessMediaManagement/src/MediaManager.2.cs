@@ -1,0 +1,239 @@
+using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Business.MediaManagement.Contracts.Viewset;
+using VelnoLin.Business.Model.Contracts;
+using VelnoLin.Business.Model.Contracts.Locking;
+using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Data.Dto;
+#pragma warning disable IDE0005 //Remove unnecessary usings directive, false it's not used in the CI)
+using VelnoLin.Data.MediaManagement.Contracts;
+#pragma warning restore IDE0005
+using VelnoLin.Data.Notifications.Dto.V1.Media;
+using VelnoLin.Data.Notifications.Dto.V1.NotificationEnums;
+using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Infrastructure.Core.Assertions;
+using VelnoLin.Resources;
+using VelnoLin.Services.Notifications.Contract;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Domain;
+using VelnoLin.Tools.Extensions.Events.Contracts;
+using VelnoLin.Tools.Extensions.Media;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using VelnoLin.Tools.Extensions.Progress;
+
+namespace VelnoLin.Business.MediaManagement
+{
+	public sealed partial class MediaManager : IMediaManager, IMediaManagerInternal, IDisposable
+	{
+		public bool MoveMedia(
+			IMediaBaseModelRoot mediaToMove,
+			IPatientModel newPatient,
+			IList<IMediaBaseModelRoot> mediaBaseModelRoots = null
+		)
+		{
+			// A viewset's scans and images move as one unit, so when no roots are passed, every
+			// root referenced by the viewset is gathered; otherwise only the given media moves.
+			var mediaIsPartOfViewset = _viewsetQueryService().IsMediaPartOfViewset(mediaToMove);
+			// Roots passed by the caller take precedence over the viewset lookup, even when the
+			// media belongs to a viewset.
+			var mediaBaseModelRootsList = mediaBaseModelRoots
+				?? (mediaIsPartOfViewset
+					? GetAllRelevantViewsetRoots(mediaToMove)
+					: new List<IMediaBaseModelRoot>() { mediaToMove });
+
+			var moveResult = DoMoveMedia(
+				mediaBaseModelRootsList,
+				mediaToMove,
+				newPatient,
+				mediaIsPartOfViewset,
+				out var affectedMedia);
+
+			if (moveResult)
+			{
+				var movedMediaGuids = mediaBaseModelRootsList.Select(ii => ii.Guid).ToList();
+				// Read before the notification is built, so the event names the patient the media
+				// came from.
+				var oldPatientGuid = mediaToMove.Patient.Guid;
+
+				var notification = new MediaMovedNotification(oldPatientGuid, newPatient.Guid, movedMediaGuids);
+				// Sending is disabled while the notification is queued, so it is not sent from
+				// within this scope.
+				using (new NotificationScope(NotificationScopeSelection.DisableSending))
+				{
+					_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, newPatient.Guid));
+				}
+
+				_eventAggregator.GetEvent<MediaMovedEvent>().Publish(new MediaMovedArgument(movedMediaGuids, oldPatientGuid, newPatient.Guid));
+
+				// The cache is invalidated only after a successful move, using the media that
+				// DoMoveMedia reports as affected.
+				InvalidateCache(affectedMedia);
+			}
+
+			return moveResult;
+		}
+
+		public IList<IMediaBaseModelRoot> GetAllRelevantViewsetRoots(IMediaBaseModelRoot media)
+		{
+			var scanModelAndImageGuids = _viewsetQueryService().GetAllScanModelAndImageGuidsFromViewset(media);
+			var scanModelAndImageGuidsList = scanModelAndImageGuids as IList<Guid> ?? scanModelAndImageGuids.ToList();
+
+			// When the viewset yields no guids, the media itself is the only root. Distinct drops
+			// duplicate instances, e.g. two image guids that resolve to the same root.
+			return scanModelAndImageGuidsList.Any()
+				? scanModelAndImageGuidsList.Select(ii => GetInstance(ii) as IMediaBaseModelRoot).Distinct().ToList()
+				: new List<IMediaBaseModelRoot>() { media };
+		}
+
+		public TMediaModelType CreateMediaModel<TMediaModelType>(string descriptorLogicalName) where TMediaModelType : class, IMediaBaseModel
+		{
+			Assertion.NotNull(descriptorLogicalName, () => descriptorLogicalName);
+
+			var mediaBaseData =
+				new MediaBaseDto(_mediaBaseDescriptorDataService.GetByLogicalName(descriptorLogicalName));
+
+			var viewerModel = _container.Resolve<TMediaModelType>();
+			((IMediaBaseModelInternal)viewerModel).AttachMediaBase(mediaBaseData);
+			// The caching strategy is shared, so additions happen under _lock.
+			lock (_lock)
+			{
+				_cachingStrategy.Add(viewerModel);
+			}
+
+			return viewerModel;
+		}
+
+		public void HideMedia(IMediaBaseModel model, out IReadOnlyCollection<Guid> modifiedMediaGuids)
+		{
+			Assertion.NotNull(model, () => model);
+
+			var modelMediaId = GetRoot(model).Guid;
+			// Hiding starts at the specialized subtree root, so for some media kinds only the
+			// model's own subtree is hidden, not the whole record.
+			var allItemsBelow = GetSubtree(model, GetSpecializedSubtreeRoot);
+			modifiedMediaGuids = ExecuteOperationWithLock(
+				allItemsBelow,
+				ii => ii.HideMedia(),
+				LockLevel.Patient,
+				false);
+
+			var notification = new MediaHideNotification(modifiedMediaGuids.ToList(), modelMediaId);
+			using (new NotificationScope(NotificationScopeSelection.DisableSending))
+			{
+				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, "Hide", modelMediaId));
+			}
+
+			_eventAggregator.GetEvent<MediaHideEvent>()
+				.Publish(new MediaHideEventArgument(modifiedMediaGuids.ToList(), modelMediaId));
+		}
+
+		public void UnHideMedia(IMediaBaseModel model, out IReadOnlyCollection<Guid> modifiedMediaGuids)
+		{
+			Assertion.NotNull(model, () => model);
+
+			// Showing also unhides every ancestor up to the root; otherwise a visible child could
+			// remain under a hidden parent.
+			var allItemsPathToRoot = GetAllItemsOfPathToRoot(model);
+			var allItemsBelow = GetSubtree(model, GetSpecializedSubtreeRoot);
+
+			var allItemsList = new List<IMediaBaseModel>(allItemsPathToRoot.Count + allItemsBelow.Count);
+			allItemsList.AddRange(allItemsPathToRoot);
+			allItemsList.AddRange(allItemsBelow);
+
+			modifiedMediaGuids = ExecuteOperationWithLock(
+				allItemsList,
+				ii => ii.UnHideMedia(),
+				LockLevel.Patient,
+				false);
+
+			var identifyable = model.RootNode as IIdentifyable;
+			var notification = new MediaHideNotification(modifiedMediaGuids.ToList(), identifyable.Guid);
+			using (new NotificationScope(NotificationScopeSelection.DisableSending))
+			{
+				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, "Show", ((IIdentifyable)model.RootNode).Guid));
+			}
+
+			_eventAggregator.GetEvent<MediaHideEvent>()
+				.Publish(new MediaHideEventArgument(modifiedMediaGuids.ToList(), ((IIdentifyable)model.RootNode).Guid));
+		}
+
+		public void DeleteMedia(IMediaBaseModel model, out IReadOnlyCollection<Guid> modifiedMediaGuids)
+		{
+			Assertion.NotNull(model, () => model);
+
+			// Deletion always covers the whole tree from the root, whichever node was passed in.
+			var allItemsBelow = GetSubtree(model, GetRoot);
+
+			// Only delete passes true as the final flag; hide, show and restore pass false.
+			modifiedMediaGuids = ExecuteOperationWithLock(
+				allItemsBelow,
+				ii => ii.SetIsDeleted(true),
+				LockLevel.Patient,
+				true);
+
+			var modelRootGuid = GetRoot(model).Guid;
+
+			var notification = new MediaDeleteNotification(modifiedMediaGuids.ToList(), modelRootGuid, MediaDeleteAction.Delete);
+			using (new NotificationScope(NotificationScopeSelection.DisableSending))
+			{
+				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, modelRootGuid));
+			}
+
+			_eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeletionType.Soft));
+		}
+
+		public void RestoreMedia(IMediaBaseModel model, out IReadOnlyCollection<Guid> modifiedMediaGuids)
+		{
+			Assertion.NotNull(model, () => model);
+
+			var allItemsBelow = GetSubtree(model, GetRoot);
+
+			modifiedMediaGuids = ExecuteOperationWithLock(
+				allItemsBelow,
+				ii => ii.SetIsDeleted(false),
+				LockLevel.Patient,
+				false);
+
+			var notification = new MediaDeleteNotification(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeleteAction.Restore);
+			using (new NotificationScope(NotificationScopeSelection.DisableSending))
+			{
+				// Unlike delete, which keys the request on the root guid, restore keys it on the
+				// owning patient's guid.
+				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, ((IIdentifyable)((IMediaBaseModelRoot)GetRoot(model)).Patient).Guid));
+			}
+
+			_eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeletionType.Restore));
+		}
+
+		/// <summary>
+		/// Returns the node itself for "Projection", for media in the CologneOds category, and for
+		/// "Panorama" media that is not an IOdt model. Every other model maps to its root, e.g. a
+		/// "Panorama" IOdt model returns its root.
+		/// </summary>
+		public IMediaBaseModel GetSpecializedSubtreeRoot(IMediaBaseModel model)
+		{
+			if (!string.Equals(model.MediaDescriptor.LogicalName, "Projection"))
+			{
+				if (model.MediaDescriptor.MediaCategory != MediaCategory.CologneOds)
+				{
+					if (!string.Equals(model.MediaDescriptor.LogicalName, "Panorama"))
+					{
+						return (IMediaBaseModel)GetRoot(model);
+					}
+					else if (IsIOdtModel(model))
+					{
+						return (IMediaBaseModel)GetRoot(model);
+					}
+				}
+			}
+			return model;
+		}
+
+		public IMediaBaseModel GetRoot(IMediaBaseModel model) => model.RootNode;
+	}
+}

@@ -1,0 +1,27 @@
+using VelnoLin.Tools.Extensions.Media;
+using VelnoLin.Business.MediaManagement.Contracts.MediaAspects;
+using System;
+
+namespace VelnoLin.Business.MediaManagement.Contracts.Annotations
+{
+    /// <summary>
+    /// Rectangle on one slice of a media frame.
+    /// </summary>
+    public interface IRectangleAnnotationModel : IColoredLineAnnotationModel
+    {
+        // Represents an identification of the slice. Does not have to be a "real" slice, but could be any object implementing IMediaFrame.
+        Guid MediaFrameSliceGuid { get; }
+
+        // An arbitrary perpendicular rectangle on the respective media frame slice.
+        OrientedRectangle Rectangle { get; set; }
+
+        // Small or full rectangle with border and dragging-corners
+        RectangleAnnotationAppearance Appearance { get; set; }
+    }
+
+    public enum RectangleAnnotationAppearance
+    {
+        Small, // Only rectangle border and axes will be rendered
+        Full // Border, axes, corners will be rendered
+    }
+}

@@ -1,0 +1,29 @@
+namespace VelnoLin.Business.MediaManagement.Contracts.Annotations
+{
+    /// <summary>
+    /// Reference length used to calibrate other measurements.
+    /// </summary>
+    public interface IReferenceMeasurementModel : ILengthMeasurementModelBase
+    {
+        LogicalUnit OriginalUnit { get; }
+        /// <summary>
+        /// Null when no automatic calibration is known.
+        /// </summary>
+        double? AutoCal { get; }
+
+        /// <summary>
+        /// Sets the measured length to the value the user enters.
+        /// </summary>
+        void Adjust(double adjustedValue);
+    }
+
+    /// <summary>
+    /// Numbers are stored values; keep them unchanged.
+    /// </summary>
+    public enum LogicalUnit
+    {
+        Pixel = 0,
+        MillimeterRef = 1, ///< 1 mm have actually been measured
+        MillimeterStar = 2 ///< 1 displayed mm should correspond to 1 mm in reality, should actually never happen
+    };
+}

@@ -1,0 +1,131 @@
+using System;
+using System.Collections.Generic;
+using VelnoLin.Business.MediaManagement.Contracts.MediaDescriptorExtensions;
+using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
+
+namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types
+{
+    /// <summary>
+    /// Container field information. 
+    /// </summary>
+    public class ContainerInfo
+    {
+        /// <summary>
+        /// Can be null when the container has no patient attached.
+        /// </summary>
+        private readonly IPatientInfo _patient;
+
+        /// <summary>
+        /// Keeps the anatomic regions sequence as given and does not copy it.
+        /// </summary>
+        public ContainerInfo(
+            Guid guid,
+            int id,
+            long hash,
+            string name,   
+            DateTime creationTimeStamp,
+            IEnumerable<string> anatomicRegions,
+            bool isDeleted,
+            bool isHidden,
+            bool isOutsourced,
+            IMediaBaseDescriptorModel mediaDescriptor,
+            string previewImagePath,   
+            string importHash,
+            bool isXRay, 
+            bool? wasCreatedOnSite,
+            DateTime? mediaModified,
+            bool? isReimport,
+            IPatientInfo patient = null)
+        {
+            _patient = patient;
+            Guid = guid;
+            Id = id;
+            Hash = hash;
+            Name = name;
+            CreationTimeStamp = creationTimeStamp;
+            AnatomicRegions = anatomicRegions;
+            IsDeleted = isDeleted;
+            IsHidden = isHidden;
+            IsOutsourced = isOutsourced;
+            MediaDescriptor = mediaDescriptor;
+            PreviewImagePath = previewImagePath;
+            ImportHash = importHash;
+            IsXRay = isXRay;
+            WasCreatedOnSite = wasCreatedOnSite;
+            MediaModified = mediaModified;
+            IsReimport = isReimport;
+        }
+
+        public int Id { get; private set; }
+
+        public Guid Guid { get; private set; }
+
+        public long Hash { get; private set; }
+
+        public string Name { get; private set; }
+
+        public DateTime CreationTimeStamp { get; private set; }
+
+        public IEnumerable<string> AnatomicRegions { get; private set; }
+
+        public bool IsDeleted { get; private set; }
+
+        public bool IsHidden { get; private set; }
+
+        public bool? WasCreatedOnSite { get; private set; }
+
+        public bool IsOutsourced { get; private set; }
+
+        public string PreviewImagePath { get; private set; }
+
+
+        /// <summary>
+        /// The only fields without a private setter are ImportHash, MediaModified and IsReimport,
+        /// so they can be set only in the constructor.
+        /// </summary>
+        public string ImportHash { get; }
+
+        public bool IsXRay { get; private set; }
+
+        /// <summary>
+        /// The media descriptor.
+        /// </summary>
+        public IMediaBaseDescriptorModel MediaDescriptor { get; private set; }
+
+        /// <summary>
+        /// Null when no patient was supplied, and never Guid.Empty in that case.
+        /// </summary>
+        public Guid? PatientGuid
+        {
+            get
+            {
+                if (_patient != null)
+                {
+                    return _patient.Guid;
+                }
+
+                return null;
+            }
+        }
+        
+
+        public DateTime? MediaModified { get; }
+
+        public bool? IsReimport { get; }
+
+        /// <summary>
+        /// Returns null when the container was built without a patient.
+        /// </summary>
+        public IPatientInfo TryGetPatientInfo()
+        {
+            return _patient;
+        }
+    }
+
+    internal class PatientNameContainer
+    {
+        public string FirstName { get; set; }
+
+        public string LastName { get; set; }
+    }
+}

@@ -1,0 +1,17 @@
+using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
+
+namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame
+{
+    /// <summary>
+    /// Panorama frame whose region of interest follows a spline focus point.
+    /// </summary>
+    public interface IMediaFrameVolPanoramaModel : IMediaFrameSplineRoiFocusPoint
+    {
+        /// <summary>
+        /// Gets or sets a flag for fitting extent to volume.
+        /// </summary>
+        bool FitExtentToVolume { get; set; }
+    }
+}

@@ -1,0 +1,30 @@
+using VelnoLin.Business.Model.Contracts.Person;
+using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces;
+using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage;
+using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage.Device.CompositeArchive;
+using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage.Device.CompositeArchive.CompositeArchives;
+using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage.Device.Source.MasterToCompositeArchives;
+using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage.Device.Source.MasterToCompositeArchives.MasterArchive;
+using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage.Device.Source.MasterToCompositeArchives.MasterArchive.MasterArchives;
+using VelnoLin.Business.UserManagement.Contracts;
+using VelnoLin.Data.Dto.Fenterix;
+using VelnoLin.Data.Services.Contracts;
+using VelnoLin.Infrastructure.Core.Cache;
+using System.ServiceModel;
+
+
+namespace VelnoLin.Business.Model.Contracts.Configuration
+{
+    /// <summary>
+    /// Versioned configuration item that extends IVersionableConfiguration with a flag deciding
+    /// whether a change to it should be announced to listeners.
+    /// </summary>
+    public interface IVersionableSidexisConfiguration : IVersionableConfiguration
+    {
+        /// <summary>
+        /// Read-only here; each implementation decides per instance, so notification code must
+        /// check this flag rather than assume every versioned item triggers a change notification.
+        /// </summary>
+        bool IsRelevantForNotification { get; }
+    }
+}

@@ -1,0 +1,11 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace VelnoLin.Business.Model.Contracts.Events
+{
+    /// <summary>
+    /// Is sent when the connection state has changed.
+    /// </summary>
+    public class ConnectionStateChangedEvent : ValraRix<ConnectionStateChangedEventArgument>
+    {
+    }
+}

@@ -1,0 +1,11 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace VelnoLin.Business.PatientManagement.Contracts.Events
+{
+    /// <summary>
+    /// Raised after a patient is created.
+    /// </summary>
+    public class PatientCreatedEvent : EvsaLix<PatientCreatedEventArgs>
+    {
+    }
+}

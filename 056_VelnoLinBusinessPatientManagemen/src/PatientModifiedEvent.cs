@@ -1,0 +1,11 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace VelnoLin.Business.PatientManagement.Contracts
+{
+  /// <summary>
+  /// Event class for the publication of a modified patient demography
+  /// </summary>
+  public class PatientModifiedEvent : ValraRix<IPatientModel>
+  {
+  }
+}

@@ -1,0 +1,11 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace VelnoLin.Business.PatientManagement.Contracts
+{
+  /// <summary>
+  /// Event class for the publication of a saved patient
+  /// </summary>
+  public class PatientSavedEvent : ValraRix<IPatientModel>
+  {
+  }
+}

@@ -1,0 +1,23 @@
+namespace VelnoLin.Business.Provisioning.ProvisioningSteps
+{
+    using VelnoLin.Business.Provisioning.TransitionSteps;
+    using VelnoLin.Infrastructure.Core.Exceptions;
+
+    /// <summary>
+    /// Carries only a message; callers can catch it as a ProvisioningException.
+    /// </summary>
+    internal class DatabaseServerValidationException: ProvisioningException
+    {
+        private readonly DatabaseServerValidationResponseData _responseData;
+
+        public DatabaseServerValidationException(string message): base(message)
+        {
+        }
+
+
+        /// <summary>
+        /// Exposes the stored response data.
+        /// </summary>
+        internal DatabaseServerValidationResponseData ResponseData { get { return _responseData; } }
+    }
+}

@@ -1,0 +1,26 @@
+namespace VelnoLin.Business.Provisioning.Requests
+{
+    using System.Windows.Markup;
+
+    using VelnoLin.Business.Provisioning.Actions;
+    using VelnoLin.Business.Provisioning.Contracts;
+    using VelnoLin.Business.Provisioning.Extensions;
+    using VelnoLin.Services.Core;
+    using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
+
+    /// <summary>
+    /// ExePath and ServerName are get-only with no constructor, so they always stay null here.
+    /// </summary>
+    public class RabbitMQClientConfigurationRequest : IActionRequest, IRabbitMQClientConfiguration
+    {
+        public string ExePath { get; }
+
+        public string ServerName { get; }
+
+        public string ToLogMessageInternal()
+        {
+            // The cast selects the IRabbitMQClientConfiguration overload for the log text.
+            return LogMessageExtensions.ToLogMessageInternal((IRabbitMQClientConfiguration)this);
+        }
+    }
+}

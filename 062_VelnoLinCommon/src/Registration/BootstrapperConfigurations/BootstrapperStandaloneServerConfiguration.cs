@@ -1,0 +1,130 @@
+using System;
+using VelnoLin.Common.PackageDeployment;
+using VelnoLin.Common.Registration.Extensions;
+using VelnoLin.Data.Management.Contracts;
+using VelnoLin.Data.Management.ActiveClients;
+using VelnoLin.Data.Management.File;
+using VelnoLin.Data.Management.NHibernate;
+using VelnoLin.Data.Management.NHibernate.Contracts;
+using VelnoLin.Data.FindingManagement;
+using VelnoLin.Data.FindingManagement.Contracts;
+using VelnoLin.Data.MediaManagement;
+using VelnoLin.Data.MediaManagement.Contracts;
+using VelnoLin.Data.OrderManagement;
+using VelnoLin.Data.OrderManagement.Contracts;
+using VelnoLin.Data.PatientManagement;
+using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Data.Services;
+using VelnoLin.Data.Services.Contracts.Viewsets;
+using VelnoLin.Data.Services.Viewsets;
+using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Data.DeviceManagement.V3;
+using VelnoLin.Services.ReadWriteLockService;
+using VelnoLin.Services.NotificationService.Legacy;
+using VelnoLin.Services.NotificationService.Standalone;
+using VelnoLin.Services.ReadWriteLockService.Contracts;
+using VelnoLin.Services.Notifications.Contract;
+using VelnoLin.Services.NotificationService.Contracts;
+using VelnoLin.Services.MaintenanceService.Contracts.Service;
+using VelnoLin.Services.ProvisioningService.Contracts;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using static VelnoLin.Infrastructure.DatabaseManagement.Contracts.IHibernateConfigurationLocatorExtensions;
+using VelnoLin.Tools.Extensions.IO;
+using Evvovik.MediaStorage.MediaService;
+using VelnoLin.Business.MediaManagement;
+using VelnoLin.Services.MaintenanceService.Service;
+
+namespace VelnoLin.Common.Registration.BootstrapperConfigurations
+{
+    /// <summary>
+    /// Wires the data, media, device, locking and notification services a standalone server needs
+    /// into the container.
+    /// </summary>
+    public class BootstrapperStandaloneServerConfiguration : FenterixBootstrapperConfigurationBase
+    {
+        public override void ConfigureContainer(QuaraRix container)
+        {
+            container.RegisterSingletonInstance<IMediaFactory, StandaloneMediaFactory>();
+
+            container.RegisterDataServicesTypes();
+            container.RegisterDataServices();
+
+            container.RegisterSingletonInstance<IVirtualStorageLocationProvider, VirtualStorageLocationProvider>();
+
+            container.RegisterSingletonInstance<ILegacyPatientDataService, LegacyPatientDataService>();
+            container.RegisterSingletonInstance<IFindingDataService, FindingDataService>();
+            container.RegisterSingletonInstance<IOrderHelperDataService, OrderHelperDataService>();
+            container.RegisterSingletonInstance<IOrderDataService, OrderDataService>();
+            container.RegisterSingletonInstance<IMediaSessionDataService, MediaSessionDataService>();
+            container.RegisterSingletonInstance<IMediaBaseDescriptorDataService, MediaBaseDescriptorDataService>();
+            container.RegisterSingletonInstance<IMediaQueryDataService, MediaQueryDataService>();
+
+            container.RegisterSingletonInstance<IProvisioningService, ProvisioningService>();
+            container.RegisterSingletonInstance<IMaintenanceService, MaintenanceServiceFacade>();
+
+            container.RegisterSingletonInstance<VelnoLin.Business.Model.Contracts.ExternalMetadata.IExternalMetadataRepository,
+                VelnoLin.Business.Model.ExternalMetaData.ExternalMetadataRepository>();
+
+            container.RegisterSingletonInstance<IMoveMediaDataService, MoveMediaDataService>();
+
+            container.RegisterSingletonInstance<IViewsetDataService, ViewsetDataService>();
+
+            // The V2 internal and V3 device services are registered side by side under separate
+            // interfaces, so consumers of either API version resolve their own implementation.
+            container.Register<VelnoLin.Api.DeviceService.V2.Types.IDeviceServiceInternal, VelnoLin.Data.DeviceManagement.DeviceService>();
+
+            container.Register<VelnoLin.Api.DeviceService.V3.Types.IDeviceService, V3DeviceService>();
+
+            // Must stay before the session factory registration, which resolves
+            // IHibernateConfigurationLocator and IConfigurationUnprotector from the container.
+            container.RegisterDatabaseManagementTypes();
+
+            // The lambda resolves the locator and unprotector only when ITorreTix is
+            // first requested. Because of Singleton, only one TorreTix is ever built from
+            // them.
+            container.Fluent(c => c.Register(() => new TorreTix(container.Resolve<IHibernateConfigurationLocator>().GetDefaultConfigFilePath(null), container.Resolve<IConfigurationUnprotector>()))
+                .SetRole<ITorreTix>()
+                .Singleton());
+
+            // One registration carries both roles, so IDirectoryWatcher and VirtualStorage belong
+            // to the same singleton registration.
+            container.Fluent(c => c.RegisterType<VirtualStorage>()
+                .SetRole<IDirectoryWatcher>()
+                .SetRole<VirtualStorage>().Singleton());
+
+            container.Register<IChunkRepository, ChunkFileRepository>();
+
+            container.Register<IDataRepository, NHibernateDataRepository>();
+
+            container.Register<IActiveClientsStorageService, ActiveClientsStorageService>();
+
+            // The logger and both notification managers are resolved when ILockService is first
+            // requested, so all three must be registered by then. Singleton keeps one lock service
+            // for the whole server.
+            container.Fluent(c => c.Register(() => LockServerParticipantsFactory.CreateLockService(
+                container.Resolve<ILoggerService>(),
+                container.Resolve<INotificationManager>(),
+                container.Resolve<INotificationSendingManager>()))
+                .SetRole<ILockService>()
+                .Singleton());
+
+            container.Register<IVolumeService, VolumeServiceFacade>();
+
+            container.Register<IPackageService, PackageServiceFacade>();
+
+            // The standalone forwarder is the INotificationForwarder for this configuration.
+            container.RegisterSingletonInstance<INotificationForwarder, StandaloneNotificationForwarder>();
+
+            container.Fluent(c => c.RegisterType<NotificationServiceFacade>().SetRole<VelnoLin.Api.NotificationService.V1.INotificationService>().Singleton());
+
+            // The 30-second interval is fixed here and is not read from configuration.
+            container.Fluent(c => c.Register(() => new LegacyNotificationManager(
+                container.Resolve<ILoggerService>(),
+                TimeSpan.FromSeconds(30)
+            )).SetRole<ILegacyNotificationManager>().Singleton());
+        }
+    }
+}

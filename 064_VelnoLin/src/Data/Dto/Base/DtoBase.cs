@@ -1,0 +1,19 @@
+using System;
+using System.Runtime.Serialization;
+
+namespace VelnoLin.Data.Dto.Base
+{
+    /// <summary>
+    /// Lets these subtypes deserialize wherever DtoBase is the declared type.
+    /// </summary>
+    [KnownType(typeof (PatientDto))]
+    [KnownType(typeof (FindingDto))]
+    [KnownType(typeof (MediaBaseDto))]
+    [Serializable]
+    [DataContract(IsReference = true)]
+    public abstract class DtoBase
+    {
+        [DataMember]
+        public virtual int Key { get; set; }
+    }
+}

@@ -1,0 +1,60 @@
+using System;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+
+namespace VelnoLin.Tools.Extensions.Media
+{
+    /// <summary>
+    /// Media classification related to the media category
+    /// </summary>
+    [Serializable]
+    [JsonConverter(typeof(StringEnumConverter))]
+    public enum MediaClassification
+    {
+        /// <summary>
+        /// Void is 0, the default value of an unset field.
+        /// </summary>
+        Void,
+
+        /// <summary>
+        /// JSON carries the names, but members have implicit values, so inserting one renumbers
+        /// everything after it for any numeric storage.
+        /// </summary>
+        ExtraoralXRay, 
+        ExtraoralXRayOPG, 
+        ExtraoralXRayCeph, 
+        ExtraoralXRayCephLateral, 
+        ExtraoralXRayCephAP, 
+        ExtraoralXRayCephPA,
+        ExtraoralXRayTransversal, 
+        ExtraoralXRayLongitudinal, 
+        ExtraoralXRayAxial, 
+        ExtraoralXRayCoronal, 
+        ExtraoralXRaySagittal, 
+        ExtraoralXRayBitewing, 
+        ExtraoralXRayTMJ, 
+        ExtraoralXRaySinus,
+        ExtraoralXRayVolume,
+        ExtraoralMRVolume,
+
+        ExtraoralPhoto, ExtraoralPhotoStatus, ExtraoralVideo, 
+        
+        IntraoralXRay, IntraoralXRayStatus, IntraoralXRayBitewing, IntraoralXRayEndoSequence,  
+        
+        IntraoralPhoto, IntraoralPhotoStatus, IntraoralVideo, IntraoralVolume,
+
+        Photo, 
+        
+        AcceptanceTest, ConstancyTest, Service,
+        
+        Planning,
+
+        XRay,
+        /// <summary>
+        /// Shares the name CADCAM with MediaCategory, but the two enums are separate types with
+        /// different values.
+        /// </summary>
+        CADCAM
+    }
+}

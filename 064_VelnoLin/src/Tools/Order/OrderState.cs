@@ -1,0 +1,88 @@
+using System.Runtime.Serialization;
+using Newtonsoft.Json;
+using Newtonsoft.Json.Converters;
+
+namespace VelnoLin.Tools.Order
+{
+    /// <summary>
+    /// OrderState ...
+    /// </summary>
+    [JsonConverter(typeof(StringEnumConverter))]
+    [DataContract]
+    public enum OrderState
+    {
+        /// <summary>
+        /// Scheduled
+        /// </summary>
+        [EnumMember]
+        Scheduled = 4,
+
+        /// <summary>
+        /// Accepted
+        /// </summary>
+        [EnumMember]
+        Accepted = 8,
+
+        /// <summary>
+        /// InProgress
+        /// </summary>
+        [EnumMember]
+        InProgress = 16,
+
+        /// <summary>
+        /// Completed
+        /// </summary>
+        [EnumMember]
+        Completed = 128,
+
+        /// <summary>
+        /// RetakeResume
+        /// </summary>
+        [EnumMember]
+        RetakeResume = 256
+    }
+    
+    /// <summary>
+    /// ScanMode ...
+    /// </summary>
+    [JsonConverter(typeof(StringEnumConverter))]
+    [DataContract]
+    public enum ScanMode
+    {
+        /// <summary>
+        /// dostandard
+        /// </summary>
+        [EnumMember]
+        dostandard,
+
+        /// <summary>
+        /// dooem
+        /// </summary>
+        [EnumMember]
+        dooem,
+
+        /// <summary>
+        /// doservice
+        /// </summary>
+        [EnumMember]
+        doservice,
+
+        /// <summary>
+        /// doaccept
+        /// </summary>
+        [EnumMember]
+        doaccept,
+
+        /// <summary>
+        /// doconst
+        /// </summary>
+        [EnumMember]
+        doconst,
+        
+        /// <summary>
+        /// dotemplate
+        /// </summary>
+        [EnumMember]
+        dotemplate
+    }
+}

@@ -1,0 +1,64 @@
+using NHibernate.Linq;
+using VelnoLin.Data.Dto.Base;
+using VelnoLin.Data.Management.Contracts;
+using VelnoLin.Data.Management.NHibernate.Contracts;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace VelnoLin.Data.Management.NHibernate
+{
+    /// <summary>
+    /// Query Provider for NHibernate.
+    /// </summary>
+    public partial class NHibernateDbQueryProvider : IDbQueryProvider
+    {
+        private readonly ITorreTix _torreTix;
+
+        /// <summary>
+        /// Creator of NHibernateDbQueryProvider implementation of IDbQueryProvider.
+        /// </summary>
+        /// <param name="torreTix"><see cref="ITorreTix"/></param>
+        public NHibernateDbQueryProvider(ITorreTix torreTix)
+        {
+            // A null factory fails here rather than on the first query.
+            _torreTix = torreTix ?? throw new ArgumentNullException(nameof(torreTix));
+        }
+
+        /// <inheritdoc />
+        public TResult Query<TEntity, TResult>(Func<IQueryable<TEntity>, TResult> queryFunc) where TEntity : DtoBase
+        {
+            // Each call opens its own stateless session, so entities returned are not tracked and
+            // no state is shared between calls.
+            using (var session = _torreTix.GetNewStatelessSession())
+            {
+                // The query is executed inside the using block, so queryFunc must materialize its
+                // result; an IQueryable returned unevaluated would be enumerated after the session
+                // is disposed.
+                return queryFunc(session.Query<TEntity>());
+            }
+        }
+
+        /// <inheritdoc />
+        public async Task<TResult> QueryAsync<TEntity, TResult>(Func<IQueryable<TEntity>, Task<TResult>> queryableTransformation, bool continueOnCapturedContext) where TEntity : DtoBase
+        {
+            using (var session = _torreTix.GetNewStatelessSession())
+            {
+                // The await must stay inside the using block: the session is disposed only after
+                // the returned task completes, so the query runs while the session is still open.
+                var result = await queryableTransformation(session.Query<TEntity>()).ConfigureAwait(continueOnCapturedContext);
+                return result;
+            }
+        }
+
+        /// <inheritdoc />
+        public async Task<TEntity> QueryAsync<TEntity>(Func<IQueryable<TEntity>, Task<TEntity>> queryableTransformation, bool continueOnCapturedContext) where TEntity : DtoBase
+        {
+            using (var session = _torreTix.GetNewStatelessSession())
+            {
+                var result = await queryableTransformation(session.Query<TEntity>()).ConfigureAwait(continueOnCapturedContext);
+                return result;
+            }
+        }
+    }
+}

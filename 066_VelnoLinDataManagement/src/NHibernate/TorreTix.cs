@@ -1,0 +1,162 @@
+using FluentNHibernate.Cfg;
+using FluentNHibernate.Cfg.Db;
+using NHibernate;
+using NHibernate.Cfg;
+using VelnoLin.Data.Management.NHibernate.Contracts;
+using System;
+using System.Data.Common;
+using System.Data.SQLite;
+using System.IO;
+using System.Reflection;
+
+namespace VelnoLin.Data.Management.NHibernate
+{
+    public class TorreTix : ITorreTix
+    {
+        private static readonly object _poolLock = new object();
+        private static SQLiteConnection _pooledConnection;
+        
+        private readonly string _configFilePath;
+        private readonly IConfigurationUnprotector _configurationUnprotector;
+        private readonly Lazy<ISessionFactory> _sessionFactory;
+        
+        public TorreTix(string configFilePath, IConfigurationUnprotector configurationUnprotector = null)
+        {
+            if (string.IsNullOrWhiteSpace(configFilePath))
+                throw new ArgumentException("Value cannot be null or whitespace.", nameof(configFilePath));
+            
+            _configFilePath = configFilePath;
+            _configurationUnprotector = configurationUnprotector;
+
+            // Building is deferred to first use, so a bad settings file surfaces on the first
+            // session or metadata call, not in the constructor.
+            _sessionFactory = new Lazy<ISessionFactory>(ConfigureSessionFactory);
+        }
+        
+        public ISession GetNewSession()
+        {
+            return _sessionFactory.Value.OpenSession();
+        }
+
+        public IStatelessSession GetNewStatelessSession()
+        {
+            return _sessionFactory.Value.OpenStatelessSession();
+        }
+
+        public string GetTableName(string dtoName)
+        {
+            var classMetadata = _sessionFactory.Value.GetClassMetadata(dtoName) as global::NHibernate.Persister.Entity.AbstractEntityPersister;
+            return classMetadata == null ? string.Empty : classMetadata.TableName;
+        }
+
+        public bool HasChildCollection(string dtoName)
+        {
+            // An unknown name gives null metadata and throws on the loop below, unlike
+            // GetTableName, which returns an empty string.
+            var metadata = _sessionFactory.Value.GetClassMetadata(dtoName) as global::NHibernate.Metadata.IClassMetadata;
+            foreach (var propertyName in metadata.PropertyNames)
+            {
+                if (metadata.GetPropertyType(propertyName).IsCollectionType)
+                {
+                    // Collection roles are looked up as "Entity.property", e.g. "Patient.Visits".
+                    var collectionMetaData = _sessionFactory.Value.GetCollectionMetadata($"{dtoName}.{propertyName}") as global::NHibernate.Persister.Collection.BasicCollectionPersister;
+                    if (collectionMetaData != null && (collectionMetaData.IsOneToMany || collectionMetaData.IsManyToMany))
+                        return true;
+                }
+            }
+            
+            return false;
+        }
+        
+        private ISessionFactory ConfigureSessionFactory()
+        {
+            var configuration = new Configuration().Configure(_configFilePath);
+            
+            // Decryption runs before the driver and connection string are read, so those values
+            // must be readable after unprotecting.
+            if (_configurationUnprotector != null)
+                configuration = _configurationUnprotector.Unprotect(configuration);
+
+            var isSQLite = configuration.GetProperty("connection.driver_class") == "NHibernate.Driver.SQLite20Driver";
+            if (isSQLite)
+            {
+                var dbConnectionString = configuration.GetProperty("connection.connection_string");
+                // Takes only the text after the first '='. A connection string with more keys than
+                // the data source, or an '=' inside the path, yields a value running past the
+                // path.
+                var uri = dbConnectionString.Split('=')[1];
+                uri = TrimPath(uri);
+                
+                if (Path.IsPathRooted(uri) == false)
+                {
+                    string fileName;
+                    try
+                    {
+                        // Only the file name is kept, so any relative folder in the setting is
+                        // dropped and the file always resolves beside this assembly.
+                        fileName = Path.GetFileName(uri);
+                    }
+                    catch (Exception)
+                    {
+                        // A path Path.GetFileName rejects makes this method return null, so the
+                        // Lazy caches null and every session call then fails on a null factory.
+                        return null;
+                    }
+
+                    var fullPath = Assembly.GetExecutingAssembly().Location;
+                    var path = Path.GetDirectoryName(fullPath);
+                
+                    uri = Path.Combine(path, fileName);
+                    var sqlConnStringBuilder = new SQLiteConnectionStringBuilder();
+                    sqlConnStringBuilder.DataSource = uri;
+                    dbConnectionString = sqlConnStringBuilder.ConnectionString;
+                }
+
+                configuration.SetProperty("connection.connection_string", dbConnectionString);
+
+                // The connection is static, so the first embedded factory built in the process
+                // opens it and later instances keep it even if their path differs.
+                lock (_poolLock)
+                {
+                    if (_pooledConnection == null)
+                    {
+                        // Held open for the process lifetime and never closed here, so the
+                        // embedded database is not released between sessions.
+                        _pooledConnection = new SQLiteConnection(dbConnectionString);
+                        _pooledConnection.Open();
+                    }
+                }
+            }
+
+            FluentConfiguration exposed;
+            
+            if (isSQLite)
+            {
+                exposed = Fluently.Configure(configuration).Mappings(m =>
+                    m.FluentMappings.AddFromAssemblyOf<Management.Mapping.SQLite.PatientMapping>()
+                        .Conventions.Add(FluentNHibernate.Conventions.Helpers.DefaultLazy.Never(),
+                            new Management.Mapping.SQLite.TimestampTypeConvention())).Mappings(m => m.HbmMappings.AddFromAssemblyOf<Management.Mapping.SQLite.PatientMapping>());
+            }
+            else
+            {
+                exposed = Fluently.Configure(configuration).Mappings(m =>
+                    m.FluentMappings.AddFromAssemblyOf<Management.Mapping.SqlServer.PatientMapping>()
+                        .Conventions.Add(FluentNHibernate.Conventions.Helpers.DefaultLazy.Never(),
+                            new Management.Mapping.SQLite.TimestampTypeConvention())).Mappings(m => m.HbmMappings.AddFromAssemblyOf<Management.Mapping.SqlServer.PatientMapping>());
+            }
+
+            return exposed.ExposeConfiguration(nhConfiguration =>
+            {
+                nhConfiguration.AppendListeners(global::NHibernate.Event.ListenerType.PostInsert, new [] { new NHibernatePostInsertListener() });
+                nhConfiguration.AppendListeners(global::NHibernate.Event.ListenerType.PostUpdate, new[] { new NHibernatePostUpdateListener() });
+                nhConfiguration.AppendListeners(global::NHibernate.Event.ListenerType.PostDelete, new[] { new NHibernatePostDeleteListener() });
+            }).BuildConfiguration().BuildSessionFactory();
+        }
+
+        private static string TrimPath(string untrimmedPath)
+        {
+            // Strips single and double quotes from both ends, e.g. "'data.db'" becomes "data.db".
+            return untrimmedPath.Trim('\'', '"');
+        }
+    }
+}

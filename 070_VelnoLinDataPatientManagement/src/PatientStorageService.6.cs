@@ -1,0 +1,77 @@
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.Dto.Extensions;
+using VelnoLin.Data.Management;
+using VelnoLin.Data.Management.Contracts;
+using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Data.Services.Contracts;
+using VelnoLin.Tools.Exceptions;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading.Tasks;
+
+namespace VelnoLin.Data.PatientManagement
+{
+    public partial class PatientStorageService : IPatientStorageService
+    {
+        /// <summary>
+        /// Holds the state of a soft delete or soft undelete operation for a specific patient, its mediabases and mediasessions.
+        /// </summary>
+        private sealed partial class PatientGuidLookup
+        {
+            /// <summary>
+            /// Loads the patient together with its mediabases and mediasessions.
+            /// </summary>
+            /// <param name="queryProvider">Provider used to query the database.</param>
+            /// <returns>An unmodified copy of the patient, the patient to be modified, its mediabases and its mediasessions.</returns>
+            internal async Task<(PatientCompactDto, PatientCompactDto, IEnumerable<MediaBaseDto>, IEnumerable<MediaSessionDto>)> LoadModificationContextAsync(IDbQueryProvider queryProvider)
+            {
+                var affectedMedia = new AffectedMediaQuery();
+                // Scope gives the query access to this lookup's state.
+                affectedMedia.Scope = this;
+
+                // The patient is stored on the query object before the mediabases are loaded,
+                // because LoadAffectedMedia runs on that object and is handed its state.
+                affectedMedia.affectedPatient = await queryProvider.QueryAsync<PatientCompactDto>(FindByGuidAsync, true).ConfigureAwait(true);
+                // A missing patient stops the operation here, before any mediabase or mediasession
+                // is queried.
+                if (affectedMedia.affectedPatient is null) throw new DrateTo($"The patient with Guid='{patientGuid}' was not found.");
+
+                var mediaBases = await queryProvider.QueryAsync<MediaBaseDto, List<MediaBaseDto>>(affectedMedia.LoadAffectedMedia, true).ConfigureAwait(true);
+                var mediaSessions = await queryProvider.QueryAsync<MediaSessionDto, List<MediaSessionDto>>(QueryMediaSessions, true).ConfigureAwait(true);
+
+                // The clone is taken before any deletion mark is applied, so the first element
+                // stays an untouched copy of the patient while the second is the one that gets
+                // modified.
+                return ((PatientCompactDto)affectedMedia.affectedPatient.DeepClone(), affectedMedia.affectedPatient, mediaBases, mediaSessions);
+            }
+
+            internal Task<List<MediaSessionDto>> QueryMediaSessions(IQueryable<MediaSessionDto> queryable)
+            {
+                // Sessions are matched only by patient Guid, and the lookup's cancellation token
+                // is passed through.
+                return queryable.Where(session => session.PatientGuid == patientGuid).ToListAsync(cancellationToken);
+            }
+
+            internal (PatientCompactDto, PatientCompactDto, IEnumerable<MediaBaseDto>, IEnumerable<MediaSessionDto>) ApplyDeletionMarks((PatientCompactDto, PatientCompactDto, IEnumerable<MediaBaseDto>, IEnumerable<MediaSessionDto>) modificationCtx)
+            {
+                (PatientCompactDto affectedPatient,
+                    PatientCompactDto modifiedPatient,
+                         IEnumerable<MediaBaseDto> mediaBases,
+                         IEnumerable<MediaSessionDto> mediaSession) = modificationCtx;
+
+                // One timestamp is taken up front so the patient, its mediabases and its
+                // mediasessions all carry the same deletion time. It is local time, not UTC.
+                var deleteTime = DateTime.Now;
+
+                // The patient goes through the same delete or undelete branch as its media, so the
+                // whole set is always marked together.
+                var modifiedDevices = softDelete ? modifiedPatient.MarkAsDeleted(deleteTime) : modifiedPatient.MarkAsUnDeleted();
+                var modifiedMediaBases = softDelete ? mediaBases.MarkAsDeleted(deleteTime) : mediaBases.MarkAsUnDeleted();
+                var modifiedMediaSessions = softDelete ? mediaSession.MarkAsDeleted(deleteTime) : mediaSession.MarkAsUnDeleted();
+
+                return (affectedPatient, modifiedDevices, modifiedMediaBases, modifiedMediaSessions);
+            }
+        }
+    }
+}

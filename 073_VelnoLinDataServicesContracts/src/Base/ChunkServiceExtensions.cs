@@ -1,0 +1,54 @@
+using System;
+using System.IO;
+using System.Linq;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Exceptions;
+using VelnoLin.Tools.Extensions;
+using VelnoLin.Tools.Extensions.Services;
+
+namespace VelnoLin.Data.Services.Contracts.Base
+{
+    public static class ChunkServiceExtensions
+    {
+        public static void CopyDirectory(this IChunkService chunkService, string absoluteSourcePath, string relativeDestinationPath)
+        {
+            // Not async because this is mostly used during initialization (i.e. on OpenWorkstation).
+            absoluteSourcePath = Path.GetFullPath(absoluteSourcePath);
+            var sourceDir = new DirectoryInfo(absoluteSourcePath);
+            if (!sourceDir.Exists) throw new FenterixMissingFolderException("Could not copy the directory to the server because source directory was not found.", absoluteSourcePath);
+
+            // Separators are trimmed so the cut below works whether or not the root ends in one,
+            // e.g. "C:\src\" gives 6.
+            var sourceDirNameLength = sourceDir.FullName.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar).Length;
+
+            sourceDir.GetFiles("*.*", SearchOption.AllDirectories)
+                .Select(fileInfo =>
+                {
+                    var sourceFile = fileInfo.FullName;
+                    // Skips the root plus one separator: "C:\src\a\b.txt" with length 6 gives
+                    // "a\b.txt", joined under the destination path.
+                    var destinationFile = Path.Combine(relativeDestinationPath, fileInfo.FullName?.Substring(sourceDirNameLength + 1, fileInfo.FullName.Length - sourceDirNameLength - 1) ?? string.Empty);
+
+                    return new FileCopyParameters(sourceFile, destinationFile);
+                })
+                .ForEach(fileCopyParameters =>
+                {
+                    // Uploads run one after another; each opened file stream goes to SaveChunk and
+                    // is not disposed here.
+                    chunkService.SaveChunk(new StorageInfo(fileCopyParameters.DestinationFile, File.OpenRead(fileCopyParameters.SourceFile)));
+                });
+        }
+
+        public static byte[] LoadStreamAndConvertToArray(this IChunkService chunkService, string virtualPath)
+        {
+            // The size is asked for first so the array can be sized; sizes above int.MaxValue
+            // overflow the cast below.
+            var chunkSizeInBytes = chunkService.GetChunkSizeInBytes(virtualPath);
+
+            using (var stream = chunkService.LoadChunk(virtualPath))
+            {
+                return stream.ToArray((int)chunkSizeInBytes);
+            }
+        }
+    }
+}

@@ -1,0 +1,14 @@
+using System.Management;
+using System.Reflection;
+
+namespace VelnoLin.Infrastructure.Core
+{
+    /// <summary>Enumeration ProcessorArchitecture.</summary>
+    public enum ProcessorArchitecture
+    {
+        /// <summary>The x86</summary>
+        x86 = 0,
+        /// <summary>The x64</summary>
+        x64 = 1
+    }
+}

@@ -1,0 +1,110 @@
+using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using System;
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SqlClient;
+
+namespace VelnoLin.Infrastructure.DatabaseManagement
+{
+    /// <summary>
+    /// Reads job records for schema version 53 only. Writing is not supported, so every write
+    /// member throws NotSupportedException and callers must not route inserts or updates here.
+    /// </summary>
+    internal class SqlServerQueryHelper53 : BaseQueryHelper, IQueryHelper<SqlParameter>
+    {
+        /// <summary>
+        /// Columns without a null check (Id, PackageId, VersionId, StartedAt, IsContinuation,
+        /// JobType, TargetType, Target, JobStatus and the three migration statuses) must be
+        /// non-null and of the exact cast type, or the cast throws InvalidCastException. Other
+        /// nullable columns map DBNull to null. Every named column must exist in the result set, or
+        /// the indexer throws.
+        /// </summary>
+        public ProvisioningJobItem GetProvisioningJobItemFrom(IDataRecord r)
+        {
+            // DbSqlServerIsIntegratedSecurityAvailable is always false and AppServiceUriSslPort
+            // always takes the base default because neither is read from this row. Any added
+            // column needs its own DBNull check if it can be empty.
+            var it = new ProvisioningJobItem
+            {
+                Id = (Guid)r["Id"],
+                PackageId = (Guid)r["PackageId"],
+                Package = (r["Package"] == DBNull.Value ? null : (String)r["Package"]),
+                VersionId = (Guid)r["VersionId"],
+                Version = (r["Version"] == DBNull.Value ? null : (String)r["Version"]),
+                Tenant = (r["Tenant"] == DBNull.Value ? null : (String)r["Tenant"]),
+                StartedAt = (DateTime)r["StartedAt"],
+                IsContinuation = (Boolean)r["IsContinuation"],
+                JobType = (int)r["JobType"],
+                TargetType = (int)r["TargetType"],
+                Target = (String)r["Target"],
+                JobStatus = (int)r["JobStatus"],
+                DbServer = (r["DbServer"] == DBNull.Value ? null : (String)r["DbServer"]),
+                DbSqlServerInstance = (r["DbSqlServerInstance"] == DBNull.Value ? null : (String)r["DbSqlServerInstance"]),
+                DbPort = (r["DbPort"] == DBNull.Value ? (int?)null : (int)r["DbPort"]),
+                DbSqlServerAuthenticationMode = (r["DbSqlServerAuthenticationMode"] == DBNull.Value ? (int?)null : (int)r["DbSqlServerAuthenticationMode"]),
+                DbSqlServerNetworkProtocol = (r["DbSqlServerNetworkProtocol"] == DBNull.Value ? (int?)null : (int)r["DbSqlServerNetworkProtocol"]),
+                DbSqlServerBrowserIsActive = (r["DbSqlServerBrowserIsActive"] == DBNull.Value ? (bool?)null : (Boolean)r["DbSqlServerBrowserIsActive"]),
+                DbSqlServerAdminUser = (r["DbSqlServerAdminUser"] == DBNull.Value ? null : (String)r["DbSqlServerAdminUser"]),
+                DbSqlServerAdminPassword = (r["DbSqlServerAdminPassword"] == DBNull.Value ? null : (String)r["DbSqlServerAdminPassword"]),
+                DbSqlServerStandardUser = (r["DbSqlServerStandardUser"] == DBNull.Value ? null : (String)r["DbSqlServerStandardUser"]),
+                DbSqlServerStandardPassword = (r["DbSqlServerStandardPassword"] == DBNull.Value ? null : (String)r["DbSqlServerStandardPassword"]),
+                DbSqlServerIsIntegratedSecurityAvailable = false,
+                DbSqlServerSeedUser = (r["DbSqlServerSeedUser"] == DBNull.Value ? null : (String)r["DbSqlServerSeedUser"]),
+                DbSqlServerSeedPassword = (r["DbSqlServerSeedPassword"] == DBNull.Value ? null : (String)r["DbSqlServerSeedPassword"]),
+                DbSqlServerWindowsAdmins = (r["DbSqlServerWindowsAdmins"] == DBNull.Value ? null : (String)r["DbSqlServerWindowsAdmins"]),
+                DbSqlServerWindowsStandardUsers = (r["DbSqlServerWindowsStandardUsers"] == DBNull.Value ? null : (String)r["DbSqlServerWindowsStandardUsers"]),
+                DbBackupShare = (r["DbBackupShare"] == DBNull.Value ? null : (String)r["DbBackupShare"]),
+                DbBackupTime = (r["DbBackupTime"] == DBNull.Value ? (TimeSpan?)null : (TimeSpan)r["DbBackupTime"]),
+                DbBackupIntervallHours = (r["DbBackupIntervallHours"] == DBNull.Value ? (int?)null : (int)r["DbBackupIntervallHours"]),
+                DbBackupRetentionDays = (r["DbBackupRetentionDays"] == DBNull.Value ? (int?)null : (int)r["DbBackupRetentionDays"]),
+                ServiceHostType = (r["ServiceHostType"] == DBNull.Value ? (int?)null : (int)r["ServiceHostType"]),
+                ServiceUriHostName = (r["ServiceUriHostName"] == DBNull.Value ? null : (String)r["ServiceUriHostName"]),
+                ServiceUriScheme = (r["ServiceUriScheme"] == DBNull.Value ? null : (String)r["ServiceUriScheme"]),
+                ServiceUriPort = (r["ServiceUriPort"] == DBNull.Value ? (int?)null : (int)r["ServiceUriPort"]),
+                ServiceUriSslPort = (r["ServiceUriSslPort"] == DBNull.Value ? (int?)null : (int)r["ServiceUriSslPort"]),
+                AppServiceUriSslPort = DefaultAppServiceUriSslPort,
+                ServiceUriHostHeader = (r["ServiceUriHostHeader"] == DBNull.Value ? null : (String)r["ServiceUriHostHeader"]),
+                ServiceUriRootPath = (r["ServiceUriRootPath"] == DBNull.Value ? null : (String)r["ServiceUriRootPath"]),
+                WindowsServiceUserType = (r["WindowsServiceUserType"] == DBNull.Value ? (int?)null : (int)r["WindowsServiceUserType"]),
+                WindowsServiceUserName = (r["WindowsServiceUserName"] == DBNull.Value ? null : (String)r["WindowsServiceUserName"]),
+                WindowsServicePassword = (r["WindowsServicePassword"] == DBNull.Value ? null : (String)r["WindowsServicePassword"]),
+                PdataPath = (r["PdataPath"] == DBNull.Value ? null : (String)r["PdataPath"]),
+                PdataShareIsOnNas = (r["PdataShareIsOnNas"] == DBNull.Value ? (bool?)null : (Boolean)r["PdataShareIsOnNas"]),
+                PdataShareUsers = (r["PdataShareUsers"] == DBNull.Value ? null : (String)r["PdataShareUsers"]),
+                DeploymentPath = (r["DeploymentPath"] == DBNull.Value ? null : (String)r["DeploymentPath"]),
+                DeploymentShareIsOnNas = (r["DeploymentShareIsOnNas"] == DBNull.Value ? (bool?)null : (Boolean)r["DeploymentShareIsOnNas"]),
+                DeploymentShareUsers = (r["DeploymentShareUsers"] == DBNull.Value ? null : (String)r["DeploymentShareUsers"]),
+                GlobalConfigurationMigrationStatus = (int)r["GlobalConfigurationMigrationStatus"],
+                PluginConfigurationMigrationStatus = (int)r["PluginConfigurationMigrationStatus"],
+                StationConfigurationMigrationStatus = (int)r["StationConfigurationMigrationStatus"]
+            };
+            // A fresh item is built per call, so no state is shared between rows.
+            return it;
+        }
+
+        /// <summary>
+        /// Unsupported for this schema version. Callers get NotSupportedException instead of a
+        /// partial descriptor list.
+        /// </summary>
+        public List<SqlParameterDescriptor> GetParameterDescriptorsFrom(ProvisioningJobItem item)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Updates are not supported for this schema version and always throw.
+        /// </summary>
+        public void BuildUpdateJobItemQuery(IList<SqlParameterDescriptor> parameterDescriptors, out String statement, out List<SqlParameter> dbParameters)
+        {
+            throw new NotSupportedException();
+        }
+
+        /// <summary>
+        /// Inserts are not supported for this schema version and always throw.
+        /// </summary>
+        public void BuildInsertJobItemQuery(IList<SqlParameterDescriptor> parameterDescriptors, out String statement, out List<SqlParameter> dbParameters)
+        {
+            throw new NotSupportedException();
+        }
+    }
+}

@@ -1,0 +1,33 @@
+namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
+{
+    /// <summary>
+    /// Defines the state of a backup file content check.
+    /// </summary>
+    public enum BackupFileValidationState
+    {
+        /// <summary>
+        /// If the backup file is valid.
+        /// </summary>
+        IsValid,
+        /// <summary>
+        /// The file could not be read or its content is invalid.
+        /// </summary>
+        InvalidFilename,
+        /// <summary>
+        /// If the file does not exist at the path lookup.
+        /// </summary>
+        FileNotFound,
+        /// <summary>
+        /// The database content could not be evaluated.
+        /// </summary>
+        DatabaseNotFound,
+        /// <summary>
+        /// The database name could not be evaluated.
+        /// </summary>
+        DatabaseNameNotFound,
+        /// <summary>
+        /// The version of the database is not compatible to the sql server version of the target system.
+        /// </summary>
+        IllegalSqlServerVersion,
+    }
+}

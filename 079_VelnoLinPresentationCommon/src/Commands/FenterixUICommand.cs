@@ -1,0 +1,47 @@
+using System;
+
+namespace VelnoLin.Presentation.Common.Commands
+{
+    public class FenterixUICommand : FenterixUICommandBase<object>
+    {
+        public FenterixUICommand(Action<object> executeMethod) : base(executeMethod, null)
+        {
+        }
+
+        public FenterixUICommand(Action<object> executeMethod, Func<object, bool> canExecuteMethod) : base(executeMethod, canExecuteMethod)
+        {
+        }
+
+        /// <summary>
+        /// Parameterless actions are wrapped so the command parameter is ignored.
+        /// </summary>
+        public FenterixUICommand(Action executeMethod) : base(o => executeMethod(), null)
+        {
+        }
+
+        /// <summary>
+        /// The parameterless canExecute is likewise wrapped and ignores the parameter.
+        /// </summary>
+        public FenterixUICommand(Action executeMethod, Func<bool> canExecute) : base(o => executeMethod(), o=>canExecute())
+        {
+        }
+    }
+
+    public class FenterixUICommand<TParameter> : FenterixUICommandBase<TParameter>
+    {
+        /// <summary>
+        /// With no condition given, this command can always execute.
+        /// </summary>
+        public FenterixUICommand(Action<TParameter> executeMethod) : base(executeMethod, o => true)
+        {
+        }
+
+        /// <summary>
+        /// Both delegates are wrapped in lambdas, which call them only when the command executes or
+        /// is queried.
+        /// </summary>
+        public FenterixUICommand(Action<TParameter> executeMethod, Func<TParameter, bool> canExecuteMethod) : base(o => executeMethod(o), o => canExecuteMethod(o))
+        {
+        }
+    }
+}

@@ -1,0 +1,11 @@
+using System.Windows.Controls;
+
+namespace VelnoLin.Presentation.Controls
+{
+    /// <summary>
+    /// Interaction logic for ContextPopupContainer.xaml
+    /// </summary>
+    public partial class ContextPopupContainer : UserControl
+    {
+    }
+}

@@ -1,0 +1,38 @@
+using VelnoLin.Presentation.Common.InputEvents;
+using VelnoLin.Presentation.Model.Interaction;
+using System;
+
+namespace VelnoLin.Presentation.Scenes3D.StateMachine;
+
+public class StateMachineBase
+{
+    protected State m_CurrentState;
+
+    internal State CurrentState => m_CurrentState;
+
+    /// <summary>
+    /// The current state changes before the handler runs, so the handler already sees the target
+    /// state.
+    /// </summary>
+    public virtual void ProcessEvent(InputEvent e)
+    {
+        // Get the next transition
+        TransitionBase nextTransition = m_CurrentState?.GetTransition(e);
+        if (nextTransition == null)
+        {
+            return;
+        }
+        // A transition back to the current state is ignored, and its handler never runs.
+        if (m_CurrentState == nextTransition.NextState)
+        {
+            return;
+        }
+        // Transition to the next state
+        m_CurrentState = nextTransition.NextState;
+        
+        // Execute the handler
+        nextTransition.ExecuteHandler(e);
+
+        Console.WriteLine("Transition to: " + ((InteractionState)m_CurrentState).Description);
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using VelnoLin.Presentation.PatientManagement.PatientList.Contracts;
+
+namespace VelnoLin.Presentation.PatientManagement.PatientList.View.Automation.Contracts;
+
+/// <summary>
+/// Dentist record as seen by automation; a null Guid leaves the dentist unidentified.
+/// </summary>
+internal sealed class DentistDto
+{
+    public System.Nullable<Guid> Guid { get; set; }
+    public string FullName { get; set; }
+}

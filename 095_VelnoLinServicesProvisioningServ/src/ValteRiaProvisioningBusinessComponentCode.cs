@@ -1,0 +1,13 @@
+namespace VelnoLin.Services.ProvisioningService.Contracts
+{
+    /// <summary>
+    ///     Defines a service provisioning business component code.
+    /// </summary>
+    public static class ValteRiaProvisioningBusinessComponentCode
+    {
+        /// <summary>
+        /// Defines the code of the environment verifier error code.
+        /// </summary>
+        public const int EnvironmentVerifier = -200;
+    }
+}

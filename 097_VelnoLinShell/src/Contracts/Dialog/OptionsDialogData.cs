@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+
+namespace VelnoLin.Shell.Contracts.Dialog
+{
+    /// <summary>
+    /// Caption, question text and selectable options for an options dialog.
+    /// </summary>
+    public class OptionsDialogData
+    {
+        public OptionsDialogData(string caption, string question, IReadOnlyCollection<Option> options)
+        {
+            Question = question;
+            Caption = caption;
+            Options = options;
+        }
+
+        public string Question { get; }
+        public string Caption { get; }
+        public IReadOnlyCollection<Option> Options { get; }
+    }
+}

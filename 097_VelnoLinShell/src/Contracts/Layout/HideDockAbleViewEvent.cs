@@ -1,0 +1,6 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace VelnoLin.Shell.Contracts.Layout
+{
+    public class HideDockAbleViewEvent: ValraRix<IDockAbleViewCharacteristics> {}
+}

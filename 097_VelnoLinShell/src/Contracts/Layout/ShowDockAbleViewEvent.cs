@@ -1,0 +1,8 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace VelnoLin.Shell.Contracts.Layout
+{
+    public class ShowDockAbleViewEvent : ValraRix<IDockAbleViewCharacteristics>
+    {
+    }
+}

@@ -1,0 +1,37 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace VelnoLin.Presentation.Shell.Contracts.Events
+{
+    /// <summary>
+    /// Container for shell-wide event types published through the event aggregator.
+    /// </summary>
+    public class ShellEvents
+    {
+        #region Nested Classes 
+
+        /// <summary>
+        /// Published to ask for the application to close; AppClosingEvent signals that closing is
+        /// under way.
+        /// </summary>
+        public class AppCloseRequest : ValraRix<AppCloseEventPayload>
+        {
+        }
+
+        public class AppClosingEvent : ValraRix<AppCloseEventPayload>
+        {
+        }
+
+        public class Void
+        {
+        }
+
+        /// <summary>
+        /// The bool payload carries the new window mode.
+        /// </summary>
+        public class WindowModeChangeEvent : ValraRix<bool>
+        {
+        }
+
+        #endregion Nested Classes
+    }
+}

@@ -1,0 +1,14 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace VelnoLin.Shell.Widgets.Contracts.Events
+{
+    public class CollectWidgetEvents
+    {
+        /// <summary>
+        /// Carries an untyped payload; published when collected widgets should be refreshed.
+        /// </summary>
+        public class RefreshCollectWidgets : ValraRix<object>
+        {
+        }
+    }
+}

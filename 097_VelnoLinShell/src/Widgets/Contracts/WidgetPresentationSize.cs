@@ -1,0 +1,21 @@
+namespace VelnoLin.Shell.Widgets.Contracts
+{
+    /// <summary>
+    /// Describes the widget size depending on the view.
+    /// </summary>
+    public enum WidgetPresentationSize
+    {
+        /// <summary>
+        /// Smallest presentation, without title.
+        /// </summary>
+        Compact,
+        /// <summary>
+        /// Compact with title; used by CreateWithTitle.
+        /// </summary>
+        CompactWithTitle,
+        /// <summary>
+        /// Full-size presentation.
+        /// </summary>
+        Fullsize
+    }
+}

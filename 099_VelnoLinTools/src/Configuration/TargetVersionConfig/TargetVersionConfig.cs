@@ -1,0 +1,15 @@
+namespace VelnoLin.Tools.Configuration.TargetVersionConfig
+{
+    /// <summary>
+    /// Holds the six values read from the targetVersion element's attributes.
+    /// </summary>
+    public class TargetVersionConfig
+    {
+        public string PackageId { get; }
+        public string Package { get; }
+        public string VersionId { get; }
+        public string Version { get; }
+        public string Tenant { get; }
+        public string DbVersion { get; }
+    }
+}

@@ -1,0 +1,56 @@
+namespace VelnoLin.Tools.Context
+{
+    /// <summary>
+    /// A hierarchical list of possible contexts for the FENTERIX User interface
+    /// </summary>
+    public enum ContextCategory
+    {
+        /// <summary>
+        /// Numbering starts at 1000, so every later member is 1000 or more, MediaCreation being
+        /// 1001.
+        /// </summary>
+        Void = 1000,
+
+        //Global Context
+        MediaCreation, Filter, MouseSink,
+
+        //GlobalCategories
+        Program,
+
+        //Exam Contexts
+        ExamImportSingleFile, ExamExportSingleFile, ExamPrint, ExamInteractionMode,
+
+        //Media Contexts
+        MediaImport, MediaExport, MediaPrint, MediaInteractionMode,
+
+        //UI Contexts
+
+        UiCommandWorkspace, UiExamImport, UiExamExport,
+        /// <summary>
+        /// New members should be added at the end, because inserting one shifts every value after
+        /// it.
+        /// </summary>
+        UiExamPrintPreview, UiMediaImport, UiMediaExport, UiMediaPrintPreview,
+        UiPatientDisplay, UiWorkspaceMenu, UiWorkspaceNavigation, UiWorkspace,
+        UiProductLogo, UiCompanyLogo, UiStatusBar, UiTitle,
+        UiConfiguration, UiControlExam, UiControlWorkspace,
+        UiControlMedia, UiControlFrame,
+
+        UiWorkspacePopup,
+        UiWorkspaceTop,
+        UiPatientDisplayFS,
+
+        /// <summary>
+        /// Overlay layers above the main workspace, for topmost, modal and docked content.
+        /// </summary>
+        UiTopMostLayer,
+        UiModalLayer,
+        UiTransparentModalLayer,
+        UiLeftDockLayer,
+        UiRightDockLayer,
+        UiBottomDockLayer,
+
+        UiStaticMessage,
+        UiStatusIndicator
+    };
+}

@@ -1,0 +1,15 @@
+using VelnoLin.Infrastructure.Core;
+
+namespace VelnoLin.Tools
+{
+    public class SecureMediaShare : ISecureMediaShare
+    {
+        internal SecureMediaShare(RepositoryRootSection section)
+        {
+            // Falls back to the configured path when no local path is resolved.
+            UncPath = (string)LocalPathInfoProvider.TryGetLocalPath(section.SecUncPath) ?? section.SecUncPath;
+        }
+
+        public string UncPath { get; private set; }
+    }
+}

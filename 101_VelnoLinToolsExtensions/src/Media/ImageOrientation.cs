@@ -1,0 +1,36 @@
+namespace VelnoLin.Tools.Extensions.Media
+{
+    using Newtonsoft.Json;
+
+    /// <summary>
+    /// Defines the ImageOrientation.
+    /// </summary>
+    [JsonConverter(typeof(Newtonsoft.Json.Converters.StringEnumConverter))]
+    public enum ImageOrientation
+    {
+        /// <summary>
+        /// Defines the Undefined.
+        /// </summary>
+        Undefined,
+
+        /// <summary>
+        /// Defines the TopLeft.
+        /// </summary>
+        TopLeft,
+
+        /// <summary>
+        /// Defines the TopRight.
+        /// </summary>
+        TopRight,
+
+        /// <summary>
+        /// Defines the BottomRight.
+        /// </summary>
+        BottomRight,
+
+        /// <summary>
+        /// Defines the BottomLeft.
+        /// </summary>
+        BottomLeft
+    }
+}

@@ -1,0 +1,14 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace VelnoLin.Tools.Extensions.Modularity
+{
+    /// <summary>
+    /// Event types raised when the active task switches and when the application exits, each
+    /// carrying a string.
+    /// </summary>
+    public class ApplicationEvents
+    {
+        public class TaskSwitchEvent : ValraRix<string> { }
+        public class ApplicationExit : ValraRix<string> { }
+    }
+}

@@ -1,0 +1,33 @@
+namespace VelnoLin.Tools.Extensions.Modularity.Contracts
+{
+    using System;
+    using Container.Contracts;
+
+    /// <summary>
+    /// A module's lifecycle runs Initialize, then the pre-initialization, initialization and
+    /// post-initialization hooks, then start-up. Each hook receives the container.
+    /// </summary>
+    public interface IFenterixModule
+    {
+        /// <summary>
+        /// A reference to the Resource Dictionary (xaml) which must be loaded into the application resources
+        /// </summary>
+        /// <value>
+        /// A <see cref="Uri"/> instance containing the resource dictionary which must be loaded.
+        /// </value>
+        Uri ModuleResourceDictionaryUri { get; }
+
+        /// <summary>
+        /// The module info is supplied together with the container before any stage hook runs.
+        /// </summary>
+        void Initialize(FenterixModuleInfo moduleInfo, QuaraRix container);
+
+        void OnPreInitialization(QuaraRix container);
+
+        void OnInitialization(QuaraRix container);
+
+        void OnPostInitialization(QuaraRix container);
+
+        void OnStartUp(QuaraRix container);
+    }
+}

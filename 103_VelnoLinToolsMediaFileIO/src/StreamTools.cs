@@ -1,0 +1,32 @@
+using System;
+using System.IO;
+
+namespace VelnoLin.Tools.MediaFileIO
+{
+	public static class StreamTools
+	{
+		/// <summary>
+		/// Copies from the current position to end of stream, then closes and disposes the input;
+		/// the returned stream is rewound to 0.
+		/// </summary>
+		public static MemoryStream LoadIntoMemoryStream(this Stream inputStream)
+		{
+			MemoryStream memoryStream = new MemoryStream(100000);
+			byte[] array = new byte[100000];
+			int count;
+			while (true)
+			{
+				if ((count = inputStream.Read(array, 0, array.Length)) <= 0)
+				{
+					break;
+				}
+				memoryStream.Write(array, 0, count);
+			}
+			inputStream.Close();
+			inputStream.Dispose();
+			GC.Collect();
+			memoryStream.Position = 0L;
+			return memoryStream;
+		}
+	}
+}

@@ -1,0 +1,10 @@
+namespace WELVEZA.Business
+{
+  /// <summary>
+  /// HasObjection returns true when the view objects to a close query.
+  /// </summary>
+  internal interface IViewWithCloseQueryObjection
+  {
+    bool HasObjection();
+  }
+}

@@ -1,0 +1,7 @@
+namespace Evvovik.Api.Common.V1.CoreServices
+{
+  public interface INotificationClientManager
+  {
+    INotificationClient CreateClient();
+  }
+}

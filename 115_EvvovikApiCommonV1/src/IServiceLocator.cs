@@ -1,0 +1,7 @@
+namespace Evvovik.Api.Common.V1
+{
+  public interface IServiceLocator
+  {
+    T Resolve<T>();
+  }
+}

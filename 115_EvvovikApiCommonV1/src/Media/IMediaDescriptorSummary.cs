@@ -1,0 +1,7 @@
+namespace Evvovik.Api.Common.V1.Media
+{
+  public interface IMediaDescriptorSummary
+  {
+    string LogicalName { get; }
+  }
+}

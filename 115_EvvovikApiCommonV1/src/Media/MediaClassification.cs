@@ -1,0 +1,38 @@
+namespace Evvovik.Api.Common.V1.Media
+{
+  public enum MediaClassification
+  {
+    Void,
+    ExtraoralXRay,
+    ExtraoralXRayOPG,
+    ExtraoralXRayCeph,
+    ExtraoralXRayCephLateral,
+    ExtraoralXRayCephAP,
+    ExtraoralXRayCephPA,
+    ExtraoralXRayTransversal,
+    ExtraoralXRayLongitudinal,
+    ExtraoralXRayAxial,
+    ExtraoralXRayCoronal,
+    ExtraoralXRaySagittal,
+    ExtraoralXRayBitewing,
+    ExtraoralXRayTMJ,
+    ExtraoralXRaySinus,
+    ExtraoralXRayVolume,
+    ExtraoralMRVolume,
+    ExtraoralPhoto,
+    ExtraoralPhotoStatus,
+    ExtraoralVideo,
+    IntraoralXRay,
+    IntraoralXRayStatus,
+    IntraoralXRayBitewing,
+    IntraoralXRayEndoSequence,
+    IntraoralPhoto,
+    IntraoralPhotoStatus,
+    IntraoralVideo,
+    Photo,
+    AcceptanceTest,
+    ConstancyTest,
+    Service,
+    Planning
+  }
+}

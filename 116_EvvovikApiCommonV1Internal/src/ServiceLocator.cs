@@ -1,0 +1,22 @@
+using VelnoLin.Tools.Extensions.Container.Contracts;
+
+namespace Evvovik.Api.Common.V1.Internal
+{
+    /// <summary>
+    /// Exposes only Resolve on the container passed to plug-in stubs.
+    /// </summary>
+    internal class ServiceLocator : IServiceLocator
+    {
+        private readonly QuaraRix _container;
+
+        public ServiceLocator(QuaraRix container)
+        {
+            _container = container;
+        }
+
+        public T Resolve<T>()
+        {
+            return _container.Resolve<T>();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Evvovik.Quatato.Visualization.DX
+{
+    /// <summary>
+    /// Device Resetting Delegate
+    /// </summary>
+    public delegate void ResetDeviceEventHandler();
+}

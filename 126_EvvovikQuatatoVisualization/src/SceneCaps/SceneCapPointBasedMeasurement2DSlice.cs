@@ -1,0 +1,19 @@
+using Evvovik.Quatato.Domain.Measurement;
+
+namespace Evvovik.Quatato.Visualization.SceneCaps
+{
+    public sealed class SceneCapPointBasedMeasurement2DSlice
+        : SceneCap<Scene2DSlice, PointBasedMeasurement, SceneModelPointBasedMeasurement2DSlice>
+    {
+        /// <summary>
+        /// The measurement model is created with the default Point3D, which is the origin, as its
+        /// extra point argument.
+        /// </summary>
+        protected override SceneModelPointBasedMeasurement2DSlice OnCreateSceneModel(Scene2DSlice scene,
+            PointBasedMeasurement data)
+        {
+            return new SceneModelPointBasedMeasurement2DSlice(new SceneModelConfig<Scene2DSlice>(scene), data,
+                default(System.Windows.Media.Media3D.Point3D));
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using VelnoLin.Business.MediaManagement.Contracts.Filters;
+using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
+using VelnoLin.Shell.Widgets.CommandWidgets;
+using VelnoLin.Shell.Widgets.Contracts;
+using Evvovik.Sidexis.Business.Common.Contracts.Widgets;
+
+namespace Evvovik.Business.Filters
+{
+    /// <summary>
+    /// Offers a median filter for noise reduction. It is shown only for frames that have a filter
+    /// collection.
+    /// </summary>
+    public class NoiseReductionCommandWidget : CommandWidgetModelBase<IMediaFrameModel>
+    {
+        public NoiseReductionCommandWidget(WidgetCategoryModel category) : base(
+            SidexisWidgetIds.ViewFilter_AddNoiseReduction,
+            category)
+        {
+        }
+
+        public override bool IsReadyForContext(IMediaFrameModel context)
+        {
+            return base.IsReadyForContext(context) && Context.Filters != null;
+        }
+
+        /// <summary>
+        /// Asks the frame with a one-item list that matches what ExecuteCommand passes, so enabling
+        /// and executing agree.
+        /// </summary>
+        protected override bool CanExecuteCommand()
+        {
+            var list = new List<IFenterixViewFilter> { CreateFilter() };
+
+            return Context.CanAdd(list);
+        }
+
+        protected override void ExecuteCommand()
+        {
+            Context.Add(
+                new List<IFenterixViewFilter>
+                {
+                    CreateFilter()
+                }
+            );
+        }
+
+        /// <summary>
+        /// Each call returns a new instance, so the probe filter and the added filter are separate
+        /// objects.
+        /// </summary>
+        private static IFenterixViewFilter CreateFilter() => new MedianFilter();
+    }
+}

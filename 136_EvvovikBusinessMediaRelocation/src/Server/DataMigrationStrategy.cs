@@ -1,0 +1,28 @@
+using VelnoLin.Data.Management.NHibernate;
+using VelnoLin.Data.Management.NHibernate.Contracts;
+using VelnoLin.Tools.Extensions;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
+
+namespace Evvovik.Business.MediaRelocation.Server
+{
+    public class DataMigrationStrategy
+    {
+        private readonly NHibernateDataRepository _sidexisRepository;
+
+        internal DataMigrationStrategy(ITorreTix torreTix, ILoggerService loggerService)
+        {
+            // A null session factory leaves the repository null, so callers must check
+            // SidexisRepository before use.
+            if (torreTix != null)
+                _sidexisRepository = new NHibernateDataRepository(torreTix);
+
+            // The logger is named after the runtime type, so subclasses log under their own name.
+            Logger = loggerService.GetLogger(GetType());
+        }
+
+        public NHibernateDataRepository SidexisRepository => _sidexisRepository;
+
+        public ILogger Logger { get; private set; }
+    }
+}

@@ -1,0 +1,29 @@
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Modularity.Contracts;
+using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
+using Evvovik.Exposure.Common;
+using Evvovik.Exposure.Common.Viewsets;
+using VelnoLin.Tools.Extensions.Modularity;
+using Evvovik.Exposure.Server.Viewsets;
+
+namespace Evvovik.Exposure.Server
+{
+    [FenterixModule(ModuleName = "Evvovik.Exposure.Server", IncludeInRoles = "Server")]
+    public class ServerExposureModule : FenterixModuleBase
+    {
+        public override void OnPreInitialization(QuaraRix container)
+        {
+            CommonModuleHelper.OnPreInitialize(container);
+            // Registered here so it can be resolved during post-initialization below.
+            container.Register<DefaultTemplateSynchronizer>();
+            container.Register<IViewboxRenderStrategy, ServerViewboxRenderStrategy>();
+        }
+
+        public override void OnPostInitialization(QuaraRix container)
+        {
+            CommonModuleHelper.OnPostInitialize(container);
+            // Runs once at module startup, after the common post-initialization has completed.
+            container.Resolve<DefaultTemplateSynchronizer>().SynchronizeDefaultTemplates();
+        }
+    }
+}

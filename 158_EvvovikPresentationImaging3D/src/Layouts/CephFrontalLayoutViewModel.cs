@@ -1,0 +1,19 @@
+using VelnoLin.Tools.Extensions.Logging.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+
+using Evvovik.Business.Imaging3D.Contracts;
+using Evvovik.Presentation.Imaging3D.Contracts;
+
+
+namespace Evvovik.Presentation.Imaging3D.Layouts
+{
+    /// <summary>
+    /// The frontal ceph layout adds nothing to CephLayoutViewModel. It exists as a separate type.
+    /// </summary>
+    internal class CephFrontalLayoutViewModel : CephLayoutViewModel
+    {
+        public CephFrontalLayoutViewModel(ICephLayout imaging3DLayout, ILoggerService loggerService, INotifyPropertyChangedListener notifyPropertyChangedListener) : base(imaging3DLayout, loggerService, notifyPropertyChangedListener)
+        {
+        }
+    }
+}

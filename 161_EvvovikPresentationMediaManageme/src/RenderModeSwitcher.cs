@@ -1,0 +1,53 @@
+using System.Windows.Interop;
+using System.Windows.Media;
+using Evvovik.Presentation.MediaManagement.Configuration;
+
+namespace Evvovik.Presentation.MediaManagement
+{
+    /// <summary>
+    /// Counts rendering tokens for the whole process and sets the WPF process render mode from that
+    /// count.
+    /// </summary>
+    internal static class RenderModeSwitcher
+    {
+        private static readonly object _switchLock = new object();
+        private static int _switchCounter;
+
+        /// <summary>
+        /// Each call must be matched by a remove, because the count alone decides the render mode.
+        /// </summary>
+        public static void AddEnableHardwareRenderingTocken()
+        {
+            lock (_switchLock)
+            {
+                _switchCounter++;
+                UpdateState();
+            }
+        }
+
+        public static void RemoveEnableHardwareRenderingTocken()
+        {
+            lock (_switchLock)
+            {
+                _switchCounter--;
+                UpdateState();
+            }
+        }
+
+        private static void UpdateState()
+        {
+            // When hardware acceleration is enabled in the configuration, the process mode is
+            // never changed here.
+            if (MediaManagementConfiguration.IsHardwareAccelerationEnabled)
+            {
+                return;
+            }
+
+            // Only a negative count selects software rendering. For example, from 0 one remove
+            // gives -1, which means SoftwareOnly, and a later add gives 0, which means Default.
+            RenderOptions.ProcessRenderMode = _switchCounter < 0
+                ? RenderMode.SoftwareOnly
+                : RenderMode.Default;
+        }
+    }
+}

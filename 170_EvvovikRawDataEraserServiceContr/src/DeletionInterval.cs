@@ -1,0 +1,14 @@
+namespace Evvovik.RawDataEraser.ServiceContracts
+{
+    /// <summary>
+    /// Sent over the wire by member name, so renaming a member breaks clients built against the old
+    /// name.
+    /// </summary>
+    public enum DeletionInterval
+    {
+        Never,
+        EveryDay,
+        EveryWeek,
+        EveryMonth
+    }
+}

@@ -1,0 +1,19 @@
+using VelnoLin.Api.NotificationService.V1.Constants;
+using VelnoLin.Tools.Extensions.Events;
+
+namespace Evvovik.Sidexis.Business.Common.Reporting
+{
+    public class PrintEvents
+    {
+        #region PrintPreviewEvent
+
+        /// <summary>
+        /// Carries the preview result to subscribers through the event aggregator.
+        /// </summary>
+        public class PrintPreviewEvent : ValraRix<PreviewPrintWorkflowResult>
+        {
+        }
+
+        #endregion
+    }
+}

@@ -1,0 +1,16 @@
+using Evvovik.Sidexis.Business.Common.Contracts.Traybar;
+
+namespace Evvovik.Sidexis.Business.Common.Traybar
+{
+    /// <summary>
+    /// Placeholder window indicator with no state, used where a model is required but nothing is
+    /// shown.
+    /// </summary>
+    public class EmptyWindowIndicatorModel : IWindowIndicatorModel
+    {
+        public EmptyWindowIndicatorModel()
+        {
+
+        }
+    }
+}

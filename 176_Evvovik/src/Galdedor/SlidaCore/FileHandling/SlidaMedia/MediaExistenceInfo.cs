@@ -1,0 +1,9 @@
+namespace Evvovik.Galdedor.SlidaCore.FileHandling.SlidaMedia
+{
+    public enum MediaExistenceInfo
+    {
+        MediaDoesNotExist,
+        MediaIsFile,
+        MediaIsDirectory
+    }
+}
