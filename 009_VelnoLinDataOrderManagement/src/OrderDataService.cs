@@ -11,7 +11,7 @@ using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1.Order;
 using VelnoLin.Data.OrderManagement.Contracts;
 using VelnoLin.Data.Services.Base;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools;

@@ -1,7 +1,7 @@
 using VelnoLin.Data.OrderManagement.Contracts;
 using VelnoLin.Data.OrderManagement.Contracts.Dto.Request;
 using VelnoLin.Data.OrderManagement.Contracts.Dto.Response;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Expressions;

@@ -1,7 +1,7 @@
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1.Order;
 using VelnoLin.Data.Notifications.Dto.V1.Reminder;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.Notifications.Contract.EventBridge;
 using VelnoLin.Services.Notifications.EventBridge;

@@ -6,7 +6,7 @@ using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.OrderManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Assertions;

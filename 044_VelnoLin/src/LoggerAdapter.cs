@@ -1,6 +1,6 @@
 using System;
 using Microsoft.Practices.Prism.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Exceptions;
 
 namespace VelnoLin

@@ -7,7 +7,7 @@ using Microsoft.Practices.Unity.Configuration;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.UnityExtensions;
 using Microsoft.Practices.ServiceLocation;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Shell.Contracts;
 using VelnoLin.Shell.Layout;
 using VelnoLin.Tools.Extensions;

@@ -1,7 +1,7 @@
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.PatientManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 
 namespace VelnoLin.Business.MediaManagement

@@ -8,7 +8,7 @@ using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.PatientManagement.Contracts.Events;
 using VelnoLin.Data.ChunkManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.IO;

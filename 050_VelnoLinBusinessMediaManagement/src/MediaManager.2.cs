@@ -11,7 +11,7 @@ using VelnoLin.Data.MediaManagement.Contracts;
 #pragma warning restore IDE0005
 using VelnoLin.Data.Notifications.Dto.V1.Media;
 using VelnoLin.Data.Notifications.Dto.V1.NotificationEnums;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Resources;
 using VelnoLin.Services.Notifications.Contract;

@@ -10,7 +10,7 @@ using VelnoLin.Data.Dto;
 using VelnoLin.Data.FindingManagement.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1.Finding;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Events.Contracts;

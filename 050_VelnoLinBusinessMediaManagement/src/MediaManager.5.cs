@@ -21,7 +21,7 @@ using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1;
 using VelnoLin.Data.Services.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.Contracts;
 using VelnoLin.Tools;

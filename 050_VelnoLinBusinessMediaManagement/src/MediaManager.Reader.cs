@@ -12,8 +12,8 @@ using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1;
 using VelnoLin.Data.Services.Contracts;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Resources;
@@ -35,7 +35,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Business.MediaManagement.MediaBase;
 
-using ArgumentAssert = VelnoLin.Infrastructure.Core.ArgumentAssert;
+using ArgumentAssert = VelnoLin.Tools.Assertions.ArgumentAssert;
 
 namespace VelnoLin.Business.MediaManagement
 

@@ -12,7 +12,7 @@ using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.Services.Contracts.Base;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Assertions;
@@ -119,7 +119,7 @@ namespace VelnoLin.Business.MediaManagement
             Func<IViewsetQueryService> viewsetQueryService,
             Func<IMediaLoadedProcessor> mediaLoadedProcessorFactory,
             Tools.Extensions.Events.Contracts.IFenterixEventAggregator eventAggregator,
-            VelnoLin.Fundamentals.Logging.Contracts.ILoggerService loggerService,
+            VelnoLin.Tools.Extensions.Logging.Contracts.ILoggerService loggerService,
             VelnoLin.Services.Notifications.Contract.INotificationSendingManager notificationSendingManager,
             VelnoLin.Data.MediaManagement.Contracts.IMediaBaseDescriptorDataService mediaBaseDescriptorDataService)
         {

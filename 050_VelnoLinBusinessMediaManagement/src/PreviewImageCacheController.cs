@@ -5,7 +5,7 @@ using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.EventBridge;
 using VelnoLin.Business.MediaManagement.Contracts.Events.Images;
 using VelnoLin.Data.Notifications.Dto.V1.Images;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.Notifications.Contract.EventBridge;
 using VelnoLin.Services.Notifications.EventBridge;

@@ -10,7 +10,7 @@ using VelnoLin.Data.Dto.Operation;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Fundamentals.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Patient;
 using VelnoLin.Tools.Extensions.Query;

@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.Dto;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Services.Notifications;

@@ -4,7 +4,7 @@ using VelnoLin.Business.PatientManagement.Contracts.Events;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.PatientManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Events;

@@ -6,7 +6,7 @@ using VelnoLin.Data.Dto;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Fundamentals.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Data;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Services.Notifications.Contract;

@@ -1,7 +1,7 @@
 namespace VelnoLin.Business.PatientManagement
 {
     using Fundamentals.Contracts;
-    using Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using Model.Contracts;
     using PatientManagement.Contracts;
     using System;

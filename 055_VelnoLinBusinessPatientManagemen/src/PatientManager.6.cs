@@ -4,7 +4,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using VelnoLin.Business.Model.Contracts;
 using VelnoLin.Fundamentals.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts.Events;
 using VelnoLin.Business.UserManagement.Contracts;

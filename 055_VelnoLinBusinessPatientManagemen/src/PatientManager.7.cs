@@ -7,7 +7,7 @@ using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Operation;
 using VelnoLin.Data.Notifications.Dto.V1;
 using VelnoLin.Fundamentals.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions;

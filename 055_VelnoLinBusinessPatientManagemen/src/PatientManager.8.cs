@@ -11,7 +11,7 @@ using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Operation;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Fundamentals.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Helpers;

@@ -1,5 +1,5 @@
 using VelnoLin.Data.Dto;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Data.MediaManagement;
 

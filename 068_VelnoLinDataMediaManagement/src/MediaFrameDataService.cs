@@ -6,7 +6,7 @@ using VelnoLin.Data.Dto;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Services.Base;
 using VelnoLin.Data.Services.Contracts.Base;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools.Extensions.Query;

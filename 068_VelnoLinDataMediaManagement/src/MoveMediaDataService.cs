@@ -9,7 +9,7 @@ using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.Services.Base;
 using VelnoLin.Data.Services.Contracts;
 using VelnoLin.Data.Services.Contracts.Events;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Query;

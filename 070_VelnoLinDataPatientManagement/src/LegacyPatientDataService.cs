@@ -7,7 +7,7 @@ using VelnoLin.Data.Services.Base;
 using VelnoLin.Data.Dto;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Assertions;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System.ServiceModel;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.Exceptions;

@@ -13,7 +13,7 @@ using VelnoLin.Data.Notifications.Dto.V1;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Contracts;
 using VelnoLin.Fundamentals.Contracts.Abstraction;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools;

@@ -8,7 +8,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
     using System.Threading;
     using System.Threading.Tasks;
 
-    using VelnoLin.Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Infrastructure.Advanced.ShareManagement;
     using VelnoLin.Infrastructure.Core.Assertions;
     using VelnoLin.Infrastructure.Core.Credentials;

@@ -2,7 +2,7 @@ using System;
 
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Services.ProvisioningService.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement;
 

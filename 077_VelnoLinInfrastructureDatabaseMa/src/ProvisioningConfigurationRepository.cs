@@ -4,7 +4,7 @@ using System.Globalization;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.DatabaseManagement.Configuration;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.ProvisioningService.Contracts;
 
 namespace VelnoLin.Infrastructure.DatabaseManagement

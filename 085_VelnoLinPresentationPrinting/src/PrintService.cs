@@ -7,7 +7,7 @@ using System.Windows.Documents;
 using System.Windows.Xps;
 using System.Windows.Xps.Packaging;
 using VelnoLin.Business.Model.Contracts.Configuration;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Presentation.Printing.Contracts;
 

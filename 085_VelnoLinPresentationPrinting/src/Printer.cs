@@ -1,9 +1,9 @@
 using System.Collections.Generic;
 using System.Windows;
 using System.Printing;
-using VelnoLin.Fundamentals.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Infrastructure.Core.Exceptions;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Printing.Contracts;
 using PageOrientation = VelnoLin.Presentation.Printing.Contracts.PageOrientation;
 

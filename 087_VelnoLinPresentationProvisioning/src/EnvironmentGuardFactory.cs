@@ -1,6 +1,6 @@
 using VelnoLin.Data.Services;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.ProvisioningService.Contracts;
 using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.Configuration;

@@ -1,4 +1,4 @@
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Scenes3D.Contracts;
 using Evvovik.Quatato.Visualization.DX;
 using System;

@@ -1,8 +1,8 @@
 using System;
 using VelnoLin.Tools.Exceptions;
 using Evvovik.Quatato.Visualization;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Presentation.Scenes3D
 {

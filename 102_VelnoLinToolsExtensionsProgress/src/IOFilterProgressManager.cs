@@ -2,7 +2,7 @@ using System;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Tools.Extensions.Progress
 {

@@ -2,7 +2,7 @@ namespace VelnoLin.Tools.Extensions.Progress;
 
 using System;
 using System.Globalization;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Events.Contracts;

@@ -1,5 +1,5 @@
 using Newtonsoft.Json.Linq;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions;
 using Evvovik.Server.Api;
 using Evvovik.Server.Api.Dto;

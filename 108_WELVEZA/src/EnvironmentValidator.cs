@@ -2,7 +2,7 @@ using System;
 using System.Configuration;
 using System.Collections.Specialized;
 using System.Threading;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using WELVEZA.Business;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Configuration;

@@ -1,4 +1,4 @@
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
 using System.Security.AccessControl;
 using System.Threading;
@@ -8,7 +8,7 @@ public class EventWaitHandleHelper
 {
     public const string WELVEZA_PROXY_EVENT = "WelvezaProxyEvent";
     public const string SIDEXIS_EVENT = "SidexisEvent";
-    private static readonly ILogger _logger = VelnoLin.Fundamentals.Logging.LoggerService.GetInstance().GetLogger(typeof(EventWaitHandleHelper));
+    private static readonly ILogger _logger = VelnoLin.Tools.Extensions.Logging.LoggerService.GetInstance().GetLogger(typeof(EventWaitHandleHelper));
 
     public static EventWaitHandle GetEventWaitHandle(string ewhName)
     {

@@ -20,7 +20,7 @@ namespace Evvovik.Business.MediaDisplay
     using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
     using VelnoLin.Tools.Extensions.Progress;
     using VelnoLin.Tools.Extensions.Progress.Contracts;
-    using VelnoLin.Tools.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Tools.Types;
     using Evvovik.Business.MediaDisplay.Contracts;
     using Evvovik.Business.MediaDisplay.Viewsets.TransactionContextObjects;

@@ -19,7 +19,7 @@ using VelnoLin.Tools.Extensions.NotifyPropertyCanged;
 using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
 using VelnoLin.Tools.FactoryMethod;
-using VelnoLin.Tools.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Threading;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.MediaDisplay.Contracts;

@@ -20,7 +20,7 @@ namespace Evvovik.Business.MediaDisplay
     using VelnoLin.Data.Dto.Viewsets;
     using VelnoLin.Infrastructure.Core.Extensions;
     using VelnoLin.Infrastructure.Core.Generic;
-    using VelnoLin.Infrastructure.Core.Logging;
+    using VelnoLin.Tools.Extensions.Logging;
     using VelnoLin.Infrastructure.Core.Types;
     using VelnoLin.Tools.Exceptions;
     using VelnoLin.Tools.Extensions.Events.Contracts;

@@ -12,7 +12,7 @@ namespace Evvovik.Business.MediaDisplay
     using VelnoLin.Tools.Types;
     using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
     using VelnoLin.Shell.Infrastructure;
-    using VelnoLin.Tools.Logging;
+    using VelnoLin.Tools.Extensions.Logging;
     using Evvovik.Business.Imaging3D.Contracts;
     using Evvovik.Business.MediaDisplay.Configuration;
     using Evvovik.Business.MediaDisplay.Contracts;

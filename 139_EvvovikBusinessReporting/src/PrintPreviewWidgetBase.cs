@@ -6,7 +6,7 @@ using VelnoLin.Shell.Widgets;
 using VelnoLin.Shell.Widgets.CommandWidgets;
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Shell.Widgets.Contracts.CommandWidgets;
-using VelnoLin.Tools.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using Evvovik.Business.Reporting.Contracts;
 
 namespace Evvovik.Business.Reporting

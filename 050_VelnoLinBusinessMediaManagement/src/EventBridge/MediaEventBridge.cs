@@ -11,7 +11,7 @@ using VelnoLin.Business.MediaManagement.Contracts.EventBridge;
 using VelnoLin.Data.Notifications.Dto.V1.Finding;
 using VelnoLin.Data.Notifications.Dto.V1.Media;
 using VelnoLin.Data.Notifications.Dto.V1.NotificationEnums;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.Notifications.Contract.EventBridge;
 using VelnoLin.Services.Notifications.EventBridge;

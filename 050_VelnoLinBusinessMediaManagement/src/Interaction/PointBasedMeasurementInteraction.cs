@@ -32,7 +32,7 @@ namespace VelnoLin.Business.MediaManagement.Interaction
     using Tools.Extensions;
     using Tools.Extensions.Dispatcher.Contracts;
     using Tools.Extensions.Presentation.Contracts;
-    using Tools.Logging;
+    using Tools.Extensions.Logging;
 
     public abstract class PointBasedMeasurementInteraction : InteractionBase
     {

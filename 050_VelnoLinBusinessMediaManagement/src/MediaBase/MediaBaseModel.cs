@@ -14,7 +14,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
     using VelnoLin.Business.PatientManagement.Contracts;
     using VelnoLin.Data.Dto.Media;
     using VelnoLin.Data.MediaManagement.Contracts;
-    using VelnoLin.Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Tools;
     using VelnoLin.Tools.Exceptions;
     using VelnoLin.Tools.Extensions;

@@ -9,7 +9,7 @@ using VelnoLin.Business.ChunkManagement;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Rendering;
 using VelnoLin.Data.FindingManagement.Contracts;

@@ -19,7 +19,7 @@ using VelnoLin.Business.MediaManagement.Interaction;
 using VelnoLin.Business.MediaManagement.MediaBase.Memory;
 using VelnoLin.Business.MediaManagement.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.TransferFunction;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools;
 using VelnoLin.Tools.CppCliLib;

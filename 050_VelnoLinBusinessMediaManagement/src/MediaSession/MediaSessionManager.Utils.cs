@@ -12,7 +12,7 @@ using VelnoLin.Business.MediaManagement.MediaFrame.Base;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.MediaManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.TypeMapping;

@@ -13,7 +13,7 @@ using VelnoLin.Business.MediaManagement.Contracts.Viewset;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.MediaManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Tools.Types;

@@ -21,7 +21,7 @@ using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.ChunkManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.MediaManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Services.Notifications.Contract;

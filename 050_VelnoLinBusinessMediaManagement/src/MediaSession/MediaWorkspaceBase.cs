@@ -24,7 +24,7 @@ using VelnoLin.Business.MediaManagement.MediaBase.Memory;
 using VelnoLin.Business.MediaManagement.MediaFrame;
 using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Data.Dto;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure;
 using VelnoLin.Tools;
 using VelnoLin.Tools.ActionQuery;

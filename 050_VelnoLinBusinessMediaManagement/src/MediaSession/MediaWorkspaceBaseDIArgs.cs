@@ -5,7 +5,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Rendering;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Business.Model.Contracts.Locking;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Commands.Contracts;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Memory.Contracts;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Exceptions;
 
 namespace VelnoLin.Business.MediaManagement.MediaSession

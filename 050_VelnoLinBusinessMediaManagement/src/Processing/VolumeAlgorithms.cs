@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.Processing;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Tools.Extensions.Progress.Contracts;

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Media.Imaging;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Rendering.Contracts;
 
 namespace VelnoLin.Business.MediaManagement.Rendering

@@ -9,7 +9,7 @@ namespace VelnoLin.Business.MediaManagement.Viewset
     using Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
     using Contracts.Viewset;
     using Data.Dto.Viewsets;
-    using Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using MediaBase;
     using Model.Contracts;
     using Model.Contracts.Locking;

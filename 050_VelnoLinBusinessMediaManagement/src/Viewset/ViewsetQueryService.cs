@@ -8,7 +8,7 @@ using VelnoLin.Business.MediaManagement.MediaBase;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto.Viewsets;
 using VelnoLin.Data.Services.Contracts.Viewsets;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Exceptions;
 
 namespace VelnoLin.Business.MediaManagement.Viewset

@@ -1,7 +1,7 @@
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryTypes.Types;
-using VelnoLin.Fundamentals.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.TypeMapping;

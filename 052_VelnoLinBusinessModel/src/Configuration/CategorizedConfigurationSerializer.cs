@@ -6,8 +6,8 @@ using System.Xml;
 using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Fundamentals.Cryptography.CertificateStore;
 using VelnoLin.Fundamentals.Cryptography.Signature;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Business.Model.Configuration;
 

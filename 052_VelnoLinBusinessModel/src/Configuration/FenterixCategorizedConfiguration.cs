@@ -18,7 +18,7 @@ using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.IO;
 using VelnoLin.Fundamentals.CachingBehavior;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using ConfigurationStorageType = VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType;
 
 namespace VelnoLin.Business.Model.Configuration

@@ -1,6 +1,6 @@
 using System;
 using System.Diagnostics;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Business.UserManagement.Contracts;
 

@@ -1,7 +1,7 @@
 using System;
 using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Business.Model.Contracts.LegacyInterfaces;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Business.Model.LegacyInterfaces
 {

@@ -6,7 +6,7 @@ using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 using VelnoLin.Tools.Weak;
 

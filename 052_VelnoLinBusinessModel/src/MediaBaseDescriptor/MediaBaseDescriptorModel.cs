@@ -1,7 +1,7 @@
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Base;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Media;
 using System;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using Microsoft.Win32;
 using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Business.Model.Contracts.UserIdleStateDetector;
 using VelnoLin.Tools.Extensions.Events.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
 using System.Runtime.InteropServices;
 using System.Threading;

@@ -6,7 +6,7 @@ using VelnoLin.Business.PatientManagement.Contracts.PatientList;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.PatientManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Exceptions;

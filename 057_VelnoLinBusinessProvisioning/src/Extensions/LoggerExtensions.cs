@@ -1,6 +1,6 @@
 namespace VelnoLin.Business.Provisioning.Extensions;
 
-using Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 using Services.Core;
 

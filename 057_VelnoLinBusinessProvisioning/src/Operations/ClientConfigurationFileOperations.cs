@@ -9,7 +9,7 @@ using VelnoLin.Business.Provisioning.VersionedConfiguration.Migration;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.Proxies;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.Serialization;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.Substitutions;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
 using System.IO;
 using System.Threading;

@@ -6,7 +6,7 @@ using System.Text;
 using Microsoft.Win32;
 using VelnoLin.Business.Provisioning.Model;
 using VelnoLin.Business.Provisioning.ProvisioningSteps;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Advanced.ShareManagement;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.Exceptions;

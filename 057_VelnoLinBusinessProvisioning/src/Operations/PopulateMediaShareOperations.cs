@@ -4,7 +4,7 @@ using System.Linq;
 using System.Threading;
 using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.Validators;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Business.Provisioning.Operations
 {

@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.RabbitMq;
 using VelnoLin.Business.Provisioning.Validators;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Advanced.WindowsServiceManagement;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.Core.Processes;

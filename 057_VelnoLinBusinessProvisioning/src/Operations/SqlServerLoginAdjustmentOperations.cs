@@ -8,8 +8,8 @@ namespace VelnoLin.Business.Provisioning.Operations
 
     using VelnoLin.Business.Provisioning.Contracts;
     using VelnoLin.Business.Provisioning.Validators;
-    using VelnoLin.Fundamentals.Logging;
-    using VelnoLin.Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Infrastructure.Core.Exceptions;
     using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
     using VelnoLin.Infrastructure.DatabaseManagement.SqlServer;

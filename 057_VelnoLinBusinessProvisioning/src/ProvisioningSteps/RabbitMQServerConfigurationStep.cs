@@ -3,7 +3,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
     using VelnoLin.Business.Provisioning.Operations;
     using VelnoLin.Business.Provisioning.Requests;
-    using VelnoLin.Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Services.Core;
     using System;
     using System.Threading;

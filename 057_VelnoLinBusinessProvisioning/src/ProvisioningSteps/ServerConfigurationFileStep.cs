@@ -1,4 +1,4 @@
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Business.Provisioning.JobEngine;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Business.Provisioning.Operations;

@@ -6,7 +6,7 @@ using VelnoLin.Business.Provisioning.Extensions;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement.Extensions;
-using VelnoLin.Tools.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 
 #endregion
 

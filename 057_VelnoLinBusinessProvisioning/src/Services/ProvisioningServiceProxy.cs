@@ -9,7 +9,7 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.WcfProxy;
 using VelnoLin.Tools.Extensions.Communication.WcfProxy;
-using VelnoLin.Fundamentals.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 
 namespace VelnoLin.Business.Provisioning.Services
 {

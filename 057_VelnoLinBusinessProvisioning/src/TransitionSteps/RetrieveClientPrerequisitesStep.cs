@@ -7,7 +7,7 @@ using VelnoLin.Business.Provisioning.JobEngine.TransitionSteps;
 using VelnoLin.Business.Provisioning.Operations;
 using VelnoLin.Business.Provisioning.Services;
 using VelnoLin.Business.Provisioning.WizardEngine;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Advanced.WindowsInstallerManagement;
 using VelnoLin.Infrastructure.Core.WindowsRegistry;
 using VelnoLin.Services.ProvisioningService.Contracts;

@@ -5,7 +5,7 @@ using VelnoLin.Business.Provisioning.Helper;
 using VelnoLin.Business.Provisioning.JobEngine;
 using VelnoLin.Business.Provisioning.JobEngine.TransitionSteps;
 using VelnoLin.Business.Provisioning.Operations;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Advanced.OdbcManagement;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.Core.WindowsRegistry;

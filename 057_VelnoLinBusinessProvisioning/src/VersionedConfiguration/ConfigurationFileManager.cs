@@ -9,7 +9,7 @@ using VelnoLin.Business.Provisioning.VersionedConfiguration.ConfigFilePool;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.DefaultConfiguration;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.Migration;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.Proxies;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Business.Provisioning.VersionedConfiguration
 {

@@ -2,7 +2,7 @@ using VelnoLin.Business.Provisioning.JobEngine.TransitionSteps;
 using VelnoLin.Business.Provisioning.Services;
 using VelnoLin.Business.Provisioning.WizardEngine.Controller;
 using VelnoLin.Business.Provisioning.WizardEngine.InfoProviders;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Business.Provisioning.WizardEngine
 {

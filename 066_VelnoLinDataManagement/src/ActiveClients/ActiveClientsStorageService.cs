@@ -1,7 +1,7 @@
 using NHibernate;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Management.NHibernate.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
 using System.Collections.Generic;
 

@@ -6,7 +6,7 @@ using VelnoLin.Tools.Extensions.Query.Contracts;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Management.Contracts.Exceptions;
 using VelnoLin.Data.Management.NHibernate.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
 using System.Collections;
 using System.Collections.Generic;

@@ -2,7 +2,7 @@ using NHibernate;
 using VelnoLin.Data.Dto.Base;
 using System.Collections.Generic;
 using System.Linq;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System.Threading;
 using VelnoLin.Data.Management.NHibernate.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;

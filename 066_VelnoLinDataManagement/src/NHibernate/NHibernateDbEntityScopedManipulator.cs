@@ -9,7 +9,7 @@ using NHibernate.Linq;
 using VelnoLin.Data.Dto.Base;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Management.NHibernate.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 
 namespace VelnoLin.Data.Management.NHibernate

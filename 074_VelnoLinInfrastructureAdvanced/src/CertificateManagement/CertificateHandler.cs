@@ -6,7 +6,7 @@ using System.Security.AccessControl;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Principal;
 using VelnoLin.Infrastructure.Core.Exceptions;
-using VelnoLin.Infrastructure.Core.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Infrastructure.Core.Processes;
 
 namespace VelnoLin.Infrastructure.Advanced.CertificateManagement

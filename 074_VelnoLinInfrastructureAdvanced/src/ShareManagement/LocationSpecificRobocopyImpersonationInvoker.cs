@@ -1,4 +1,4 @@
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Advanced.ProcessManagement;
 using VelnoLin.Infrastructure.Advanced.ProcessManagement.OperationVerbosity;
 using VelnoLin.Infrastructure.Core.Credentials;

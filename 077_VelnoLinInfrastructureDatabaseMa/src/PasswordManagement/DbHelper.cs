@@ -5,7 +5,7 @@ using System.Data.SqlClient;
 using System.Security.Principal;
 using Microsoft.SqlServer.Management.Common;
 using Microsoft.SqlServer.Management.Smo;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Advanced.WindowsUserManagement;
 
 /// <summary>

@@ -5,7 +5,7 @@ using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using VelnoLin.ExtensionMethods;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.AppConfiguration;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;

@@ -1,7 +1,7 @@
 #nullable enable
 
 using VelnoLin.Exceptions.InfrastructureLayer.DatabaseManagement;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
 using System.Linq;
 using System.Threading;

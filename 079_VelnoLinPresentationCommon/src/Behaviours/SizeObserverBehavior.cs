@@ -1,7 +1,7 @@
 namespace VelnoLin.Presentation.Common.Behaviours
 {
-    using VelnoLin.Fundamentals.Logging;
-    using VelnoLin.Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using System;
     using System.Threading;
     using System.Windows;

@@ -2,10 +2,10 @@ using System.Windows.Input;
 using NotAllowedCursors = System.Windows.Input.Cursors;
 using System;
 using System.Windows;
-using VelnoLin.Fundamentals.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using System.IO;
 using System.Windows.Resources;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Presentation.Common.Cursors
 {

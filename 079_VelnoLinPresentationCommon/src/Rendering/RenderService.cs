@@ -1,4 +1,4 @@
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Rendering;
 using VelnoLin.Tools.Extensions.Rendering.Contracts;

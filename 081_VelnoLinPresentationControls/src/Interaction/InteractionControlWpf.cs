@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Model.Contracts.Input;
 using VelnoLin.Presentation.Common.InputEvents;
 

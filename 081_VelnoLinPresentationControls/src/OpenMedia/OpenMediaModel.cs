@@ -6,7 +6,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession.WorkspaceSelection;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Weak;
 using VelnoLin.Presentation.Controls.Contracts;
 using VelnoLin.Presentation.Controls.Contracts.OpenMedia;

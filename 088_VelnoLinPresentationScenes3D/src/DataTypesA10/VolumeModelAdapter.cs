@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Presentation.Model.Contracts.IDataTypes;
 using VelnoLin.Presentation.Scenes3D.DataTypes;

@@ -20,7 +20,7 @@ using Evvovik.Quatato.Domain;
 using VelnoLin.Presentation.Scenes3D.ViewportScenes.Base;
 using VelnoLin.Presentation.Scenes3D.Contracts.IViewportScenes;
 using VelnoLin.Business.MediaManagement;
-using VelnoLin.Fundamentals.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using VelnoLin.Services.NotificationService.Contracts;
 using VelnoLin.Services.NotificationService.Types;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Services.NotificationService.Legacy;
 

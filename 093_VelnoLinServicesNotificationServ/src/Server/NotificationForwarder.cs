@@ -1,7 +1,7 @@
 using System;
 using System.ServiceModel;
 using Newtonsoft.Json;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.NotificationService.Common;
 using VelnoLin.Services.NotificationService.Contracts;
 using VelnoLin.Services.NotificationService.Types;

@@ -1,6 +1,6 @@
 using NETWORKLIST;
 using VelnoLin.Business.Model.Contracts.Configuration;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Fundamentals.UI.Controls;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Shell.Contracts;

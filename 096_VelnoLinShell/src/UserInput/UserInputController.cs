@@ -12,7 +12,7 @@ using VelnoLin.Tools.Context;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 using VelnoLin.Tools.Types;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Shell.UserInput
 {

@@ -61,6 +61,29 @@ namespace VelnoLin.Tools.Assertions
         }
 
         /// <summary>
+        /// Checks that the given value is not null.
+        /// </summary>
+        /// <param name="value">The value being checked.</param>
+        /// <param name="name">The name of the value being checked.</param>
+        public static void NotNull(object value, string name)
+        {
+            if (value == null)
+                throw new FenterixInvalidArgumentException($"{name} must not be null.", name);
+        }
+
+        /// <summary>
+        /// Checks that a collection holds the expected number of elements.
+        /// </summary>
+        /// <param name="expectedCount">The number of elements expected.</param>
+        /// <param name="count">The number of elements the collection holds.</param>
+        /// <param name="name">The name of the collection being checked.</param>
+        public static void HasCount(int expectedCount, int count, string name)
+        {
+            if (count != expectedCount)
+                throw new FenterixInvalidArgumentException($"{name} holds {count} elements, {expectedCount} expected.", name, count);
+        }
+
+        /// <summary>
         /// Checks that the given Guid is not empty.
         /// </summary>
         /// <param name="value">Guid value to check.</param>

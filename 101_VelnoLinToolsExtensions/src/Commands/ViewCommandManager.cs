@@ -1,4 +1,4 @@
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.Commands.Contracts;
 using VelnoLin.Tools.Exceptions;

@@ -18,6 +18,8 @@ namespace VelnoLin.Tools.Extensions.Logging
 
     using Contracts;
 
+    using ILogger = Contracts.ILogger;
+
     /// <summary>
     /// logger service singelton to get the log4net logger
     /// </summary>

@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using VelnoLin.Tools.Extensions.Memory.Contracts;
 using VelnoLin.Tools.Extensions.Memory.Native;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Tools.Extensions.Memory
 {

@@ -7,7 +7,7 @@ using System.Linq;
 using System.Reflection;
 using System.Security.Permissions;
 using Microsoft.Practices.Prism.Modularity;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Modularity.Contracts;
 using VelnoLin.Tools.Properties;

@@ -4,8 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Xml;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Tools.Extensions.Runtime
 {
@@ -67,7 +67,7 @@ namespace VelnoLin.Tools.Extensions.Runtime
 
 			var entryAssembly = Assembly.GetExecutingAssembly();
 
-			_logger = LoggerService.Instance.GetLogger(GetType());
+			_logger = LoggerService.GetInstance().GetLogger(GetType());
 
 			// The executing, and thus the executable are different in the case where PRISM is installed as a service on the machine.
 			var executingPath = Path.GetDirectoryName(entryAssembly.Location);

@@ -1,6 +1,6 @@
 using System;
 using System.Reflection;
-using VelnoLin.Fundamentals.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 
 namespace VelnoLin.Tools.Extensions.Runtime
 {

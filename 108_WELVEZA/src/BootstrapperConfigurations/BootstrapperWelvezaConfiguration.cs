@@ -17,7 +17,7 @@ using VelnoLin.Business.PatientManagement.Contracts.Configuration;
 using VelnoLin.Common.PackageDeployment;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Data.Dto;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Fundamentals.Security.Common;
 using VelnoLin.Presentation.Shell.Contracts;
 using VelnoLin.Services.Notifications;

@@ -7,7 +7,7 @@ namespace WELVEZA.Business
 	using System.Windows;
 	using System.Windows.Threading;
 
-	using VelnoLin.Fundamentals.Logging.Contracts;
+	using VelnoLin.Tools.Extensions.Logging.Contracts;
 	using VelnoLin.Tools.Extensions.Events;
 	using VelnoLin.Tools.Extensions.Events.Contracts;
 

@@ -8,7 +8,7 @@ using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Sidexis.MediaManagement.Contracts.DeviceModelWithView;
 using VelnoLin.Sidexis.Navigation.Contracts;
 using VelnoLin.Sidexis.Ui.Common.Contracts.Attributes;

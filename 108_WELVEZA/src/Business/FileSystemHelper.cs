@@ -1,6 +1,6 @@
 namespace WELVEZA.Business ;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,5 +1,5 @@
 namespace WELVEZA.Business ;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.ReadWriteLockService.Contracts;
 using System.Threading;
 public class LockServerConnectionHelper {

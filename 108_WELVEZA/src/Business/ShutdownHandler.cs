@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace WELVEZA.Business
 {

@@ -1,5 +1,5 @@
 using System.IO.Pipes;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using WELVEZA.Helper;
 using Evvovik.Sidexis.Business.Common.Contracts.Annotations;
 

@@ -14,7 +14,7 @@ using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.Dto.ModelService;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.ReadWriteLockService.Contracts;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Exceptions;

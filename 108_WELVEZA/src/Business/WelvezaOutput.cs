@@ -7,10 +7,10 @@ using WELVEZA.Properties;
 using System.Resources;
 using VelnoLin.Business.MediaManagement.Contracts.Acquisition;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Types;
-using ILoggerService = VelnoLin.Fundamentals.Logging.Contracts.ILoggerService;
+using ILoggerService = VelnoLin.Tools.Extensions.Logging.Contracts.ILoggerService;
 
 namespace WELVEZA.Business
 {

@@ -3,8 +3,8 @@ using System.IO;
 using System.IO.Pipes;
 using System.Threading;
 using WELVEZA.Helper;
-using VelnoLin.Fundamentals.Logging.Contracts;
-using VelnoLin.Fundamentals.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
 
 namespace WELVEZA.Business
 {

@@ -1,5 +1,5 @@
 using System;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using WELVEZA.Presentation;

@@ -9,7 +9,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Filters;
 using VelnoLin.Business.MediaManagement.Rendering;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;

@@ -1,7 +1,7 @@
 using System;
 using System.Globalization;
 using Evvovik.Sidexis.Business.Common.Contracts.Annotations;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools;
 
 namespace WELVEZA.Extensions

@@ -4,7 +4,7 @@ namespace WELVEZA.Helper
     using System.Collections.Generic;
     using System.Linq;
 
-    using VelnoLin.Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Tools.Extensions;
 
     /// <summary>

@@ -3,7 +3,7 @@ namespace WELVEZA.Presentation
     using System.Collections.Generic;
     using System.Linq;
 
-    using VelnoLin.Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Tools.Types;
 
     using WELVEZA.Business;

@@ -5,7 +5,7 @@ using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Shell.Notification;
 using VelnoLin.Shell.Resources.Contracts.Styling;
-using VelnoLin.Tools.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 
 namespace Evvovik.Business.Reporting.Widgets
 {

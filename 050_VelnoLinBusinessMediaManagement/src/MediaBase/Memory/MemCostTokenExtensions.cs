@@ -1,8 +1,8 @@
 using System;
 using System.Collections.Generic;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Memory;
 
 namespace VelnoLin.Business.MediaManagement.MediaBase.Memory

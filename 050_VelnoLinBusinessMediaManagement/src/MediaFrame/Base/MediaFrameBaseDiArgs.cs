@@ -5,7 +5,7 @@ using System;
 using VelnoLin.Business.MediaManagement.Contracts.Filters;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
 {

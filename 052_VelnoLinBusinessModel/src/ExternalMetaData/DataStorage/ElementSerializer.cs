@@ -1,6 +1,6 @@
 namespace VelnoLin.Business.Model.ExternalMetaData.DataStorage
 {
-    using VelnoLin.Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Tools.Exceptions;
     using System;
     using System.IO;

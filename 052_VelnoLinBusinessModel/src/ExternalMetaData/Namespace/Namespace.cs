@@ -4,7 +4,7 @@ using VelnoLin.Business.Model.ExternalMetaData.Metaprogramming;
 using VelnoLin.Business.Model.ExternalMetaData.SchemaDefinition;
 using VelnoLin.Business.Model.ExternalMetaData.StreamHandling;
 using VelnoLin.Data.ChunkManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
 using System.Collections.Generic;
 using System.IO;

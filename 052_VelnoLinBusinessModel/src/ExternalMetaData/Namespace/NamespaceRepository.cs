@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Data.ChunkManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.Exceptions;
 

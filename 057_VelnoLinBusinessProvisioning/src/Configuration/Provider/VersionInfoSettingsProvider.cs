@@ -2,8 +2,8 @@ using System.Collections.Generic;
 using System.Text;
 using VelnoLin.Business.Provisioning.Configuration.Settings;
 using VelnoLin.Business.Provisioning.Configuration.Sections;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Business.Provisioning.Configuration.Provider
 {

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Advanced.Impersonation;
 using VelnoLin.Infrastructure.Advanced.ShareManagement;
 using VelnoLin.Infrastructure.Core.Credentials;

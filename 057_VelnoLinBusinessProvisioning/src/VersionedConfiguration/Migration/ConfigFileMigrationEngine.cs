@@ -8,7 +8,7 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Migration
 	public class ConfigFileMigrationEngine
 	{
 		private readonly System.Version _currentS4Version;
-		private readonly VelnoLin.Fundamentals.Logging.Contracts.ILogger _logger;
+		private readonly VelnoLin.Tools.Extensions.Logging.Contracts.ILogger _logger;
 
 		/// <summary>
 		/// This maps a config file name to its rule chain. Lookup uses the default string comparer,
@@ -19,9 +19,9 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Migration
 		/// <summary>
 		/// Creates a new <see cref="ConfigFileMigrationEngine"/>.
 		/// </summary>
-		/// <param name="logger">An instance of <see cref="VelnoLin.Fundamentals.Logging.Contracts"/>.</param>
+		/// <param name="logger">An instance of <see cref="VelnoLin.Tools.Extensions.Logging.Contracts"/>.</param>
 		/// <param name="currentS4Version">The version of S4 that the configuration files should be migrated to.</param>
-		public ConfigFileMigrationEngine(VelnoLin.Fundamentals.Logging.Contracts.ILogger logger, System.Version currentS4Version)
+		public ConfigFileMigrationEngine(VelnoLin.Tools.Extensions.Logging.Contracts.ILogger logger, System.Version currentS4Version)
 		{
 			_logger = logger ?? throw new System.ArgumentNullException(nameof(logger));
 			// This value is not null-checked. It is used only in log messages, and it does not

@@ -7,8 +7,8 @@ using System.Threading.Tasks;
 using System.Xml.XPath;
 using System.Xml.Xsl;
 using VelnoLin.Business.Provisioning.Extensions;
-using VelnoLin.Fundamentals.Logging;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Migration;
 

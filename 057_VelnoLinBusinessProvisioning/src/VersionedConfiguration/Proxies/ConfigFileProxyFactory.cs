@@ -1,6 +1,6 @@
 using VelnoLin.Business.Provisioning.VersionedConfiguration.ConfigFilePool;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.Proxies.Metadata;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Proxies
 {

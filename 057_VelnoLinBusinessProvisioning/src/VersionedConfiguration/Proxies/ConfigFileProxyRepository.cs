@@ -1,5 +1,5 @@
 using VelnoLin.Business.Provisioning.VersionedConfiguration.ConfigFilePool;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.Core.IO;
 using System;

@@ -2,7 +2,7 @@ using VelnoLin.Infrastructure.Advanced.Impersonation;
 using VelnoLin.Infrastructure.Advanced.ShareManagement;
 using VelnoLin.Infrastructure.Core.Credentials;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.ConfigFilePool;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
 using System.Collections.Generic;
 

@@ -2,7 +2,7 @@ using VelnoLin.Business.Provisioning.Extensions;
 using VelnoLin.Business.Provisioning.JobEngine;
 using VelnoLin.Business.Provisioning.JobEngine.TransitionSteps;
 using System;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Core;
 
 namespace VelnoLin.Business.Provisioning.WizardEngine.InfoProviders

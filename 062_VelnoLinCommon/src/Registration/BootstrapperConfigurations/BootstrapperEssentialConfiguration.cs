@@ -74,7 +74,7 @@ using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Fundamentals.CachingBehavior;
 using VelnoLin.Fundamentals.Cryptography.CertificateStore;
 using VelnoLin.Fundamentals.Cryptography.Encryption;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Fundamentals.Security.Common.DebugFeatures;
 using VelnoLin.Presentation.Common.Rendering;
 using VelnoLin.Presentation.Controls.Contracts.OpenMedia;

@@ -11,7 +11,7 @@ using Owin;
 using VelnoLin.Services.NotificationService.Legacy;
 using VelnoLin.Services.NotificationService.Contracts;
 using VelnoLin.Services.NotificationService.Contracts.Dtos;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.ReadWriteLockService;
 using VelnoLin.Services.ReadWriteLockService.Contracts;
 using VelnoLin.Services.Notifications.Contract;

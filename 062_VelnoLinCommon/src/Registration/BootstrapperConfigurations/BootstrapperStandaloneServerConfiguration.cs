@@ -17,7 +17,7 @@ using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services;
 using VelnoLin.Data.Services.Contracts.Viewsets;
 using VelnoLin.Data.Services.Viewsets;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Data.DeviceManagement.V3;

@@ -1,8 +1,8 @@
 namespace VelnoLin.Presentation.Model.Interaction
 {
     #region using
-    using VelnoLin.Fundamentals.Logging;
-    using VelnoLin.Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Presentation.Common.InputEvents;
     using VelnoLin.Presentation.Model.Contracts.PrioritizedItems;
     using System.Windows;

@@ -1,7 +1,7 @@
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using System;
 using System.Collections.Generic;

@@ -6,7 +6,7 @@ using VelnoLin.Presentation.PatientManagement.PatientList.ViewModel;
 using VelnoLin.Presentation.PatientManagement.PatientList.ViewModel.Modal;
 using VelnoLin.Tools.Hooks;
 using VelnoLin.Tools.Lifecycle;
-using VelnoLin.Tools.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Tasks;
 using System;
 using System.Linq;

@@ -20,7 +20,7 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.Base;
 using VelnoLin.Tools.Data;
 using VelnoLin.Tools.Globalisation;
-using VelnoLin.Tools.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Reflection;
 using VelnoLin.Tools.Synchronization;
 

@@ -2,7 +2,7 @@ using System;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.SiteManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Shell.Contracts.Dialog;
 using VelnoLin.Shell.Widgets.Contracts;

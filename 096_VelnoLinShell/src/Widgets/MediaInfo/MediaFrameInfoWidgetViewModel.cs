@@ -13,7 +13,7 @@ using VelnoLin.Business.SiteManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1;
 using VelnoLin.Data.Notifications.Dto.V1.NotificationEnums;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Services.Notifications.Contract;

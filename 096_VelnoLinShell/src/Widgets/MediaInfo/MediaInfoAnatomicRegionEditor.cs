@@ -4,7 +4,7 @@ using VelnoLin.Business.Model.AnatomicRegion;
 using VelnoLin.Business.Model.Contracts;
 using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Business.SiteManagement.Contracts;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Fundamentals.UI.Controls.Odontogram.Model;
 using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Presentation.Common.Contracts;

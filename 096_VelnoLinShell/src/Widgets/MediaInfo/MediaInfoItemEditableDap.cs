@@ -4,7 +4,7 @@ using System.Runtime.CompilerServices;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.Model.Contracts.Locking;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Shell.Contracts.Dialog;
 using VelnoLin.Data.Notifications.Dto.V1.Media;

@@ -2,7 +2,7 @@ using System;
 using System.Runtime.CompilerServices;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.Model.Contracts.Locking;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Shell.Contracts.Dialog;
 using VelnoLin.Tools.Types;

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using System.ServiceModel.Description;
 using ImpromptuInterface;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Communication;
 
 namespace VelnoLin.Tools.Extensions.Communication.WcfProxy

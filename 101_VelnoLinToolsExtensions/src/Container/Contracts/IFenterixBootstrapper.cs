@@ -1,6 +1,6 @@
 namespace VelnoLin.Tools.Extensions.Container.Contracts
 {
-    using Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using Owin;
 
     /// <summary>

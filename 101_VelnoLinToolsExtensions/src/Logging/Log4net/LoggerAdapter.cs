@@ -211,6 +211,29 @@ namespace VelnoLin.Tools.Extensions.Logging.Log4net
 			_log.Warn(message);
 		}
 
+		/// <summary>
+		/// Implemented explicitly, as the Log property already takes the name.
+		/// </summary>
+		void VelnoLin.Tools.Extensions.Logging.Contracts.ILogger.Log(string message)
+		{
+			_log.Info(message);
+		}
+
+		void VelnoLin.Tools.Extensions.Logging.Contracts.ILogger.Log(Exception exception)
+		{
+			_log.Error(exception.Message, exception);
+		}
+
+		public void LogError(string message)
+		{
+			_log.Error(message);
+		}
+
+		public void ErrorMultiline(string[] lines, Exception exception)
+		{
+			_log.Error(string.Join(Environment.NewLine, lines), exception);
+		}
+
 		[Conditional("DEBUG")]
 		private static void DisplayErrorToUser(string message)
 		{

@@ -1,7 +1,7 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Tools.Extensions.Modularity.ModuleLogging
 {
@@ -79,7 +79,7 @@ namespace VelnoLin.Tools.Extensions.Modularity.ModuleLogging
                             repo.MaxSizeRollBackups,
                             repo.MaximumFileSizeInMb * 1024 * 1024,
                             repo.WriteTrace,
-                            (VelnoLin.Fundamentals.Logging.Contracts.LogLevel)Enum.Parse(typeof(VelnoLin.Fundamentals.Logging.Contracts.LogLevel), repo.MinLevel.ToString()));
+                            (VelnoLin.Tools.Extensions.Logging.Contracts.LogLevel)Enum.Parse(typeof(VelnoLin.Tools.Extensions.Logging.Contracts.LogLevel), repo.MinLevel.ToString()));
                     }
                 }
             }

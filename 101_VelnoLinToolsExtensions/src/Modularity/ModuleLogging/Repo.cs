@@ -1,5 +1,5 @@
 using System.Xml.Serialization;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 
 namespace VelnoLin.Tools.Extensions.Modularity.ModuleLogging
 {

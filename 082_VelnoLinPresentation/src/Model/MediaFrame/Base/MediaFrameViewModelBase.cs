@@ -15,7 +15,7 @@ namespace VelnoLin.Presentation.Model.MediaFrame.Base
     using VelnoLin.Business.MediaManagement.Contracts.Interaction;
     using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
     using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-    using VelnoLin.Fundamentals.Logging.Contracts;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Infrastructure;
     using VelnoLin.Infrastructure.Mvvm;
     using VelnoLin.Presentation.Common;

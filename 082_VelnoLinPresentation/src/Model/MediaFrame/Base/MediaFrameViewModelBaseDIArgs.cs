@@ -1,4 +1,4 @@
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Common.Arguments;
 using VelnoLin.Business.SiteManagement.Contracts;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Fundamentals.UI.Controls.Dialog;
 using VelnoLin.Fundamentals.UI.Controls.OptionsControl;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;

@@ -1,6 +1,6 @@
 using System;
 using Microsoft.SqlServer.Management.Common;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Fundamentals.UI.Controls.Dialog;
 using VelnoLin.Infrastructure.Advanced.WindowsUserManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;

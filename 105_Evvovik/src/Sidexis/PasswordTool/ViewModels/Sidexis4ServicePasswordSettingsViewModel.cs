@@ -1,6 +1,6 @@
 using Microsoft.SqlServer.Management.Common;
 using VelnoLin.Fundamentals.Cryptography;
-using VelnoLin.Fundamentals.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Fundamentals.UI.Controls.Dialog;
 using VelnoLin.Fundamentals.UI.Controls.OptionsControl;
 using VelnoLin.Infrastructure.Advanced.TaskSchedulerManagement;

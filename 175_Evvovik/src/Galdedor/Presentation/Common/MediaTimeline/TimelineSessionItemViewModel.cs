@@ -8,7 +8,7 @@ using VelnoLin.Business.FindingManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.SiteManagement.Contracts;
-using VelnoLin.Infrastructure.Core.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Base;

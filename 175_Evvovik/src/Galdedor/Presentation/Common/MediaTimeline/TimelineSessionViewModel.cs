@@ -11,7 +11,7 @@ using VelnoLin.Business.MediaManagement.Locking;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Business.SiteManagement.Contracts;
-using VelnoLin.Infrastructure.Core.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Base;
 using VelnoLin.Tools.EventArguments;
