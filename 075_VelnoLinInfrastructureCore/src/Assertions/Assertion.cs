@@ -16,76 +16,78 @@ namespace VelnoLin.Infrastructure.Core.Assertions
         private const string EmptyHint = "String must not be empty.";
         private const string WhiteSpaceHint = "String must not be whitespace.";
 
-        public static void NotNull(object value, string name)
+        public static void NotNull(object variable, string paramName)
         {
-            if (value == null)
+            if (variable == null)
             {
-                throw new FenterixInvalidValueException(name, null, NullHint);
+                throw new FenterixInvalidValueException(paramName, null, NullHint);
             }
         }
 
-        public static void NotNull(object value, Expression<Func<object>> nameExpression)
+        /// <summary>
+        /// The name is read from the lambda, e.g. <c>() => request</c>, only when the check fails.
+        /// </summary>
+        public static void NotNull(object variable, Expression<Func<object>> expression)
         {
-            if (value == null)
+            if (variable == null)
             {
-                throw new FenterixInvalidValueException(nameExpression, null, NullHint);
+                throw new FenterixInvalidValueException(expression, null, NullHint);
             }
         }
 
         /// <summary>
         /// The lambda gives both the value and its name.
         /// </summary>
-        public static void NotNull(Expression<Func<object>> valueExpression)
+        public static void NotNull(Expression<Func<object>> expression)
         {
-            NotNull(valueExpression.Compile().Invoke(), valueExpression);
+            NotNull(expression.Compile().Invoke(), expression);
         }
 
-        public static void NotNullOrEmpty(string value, string name)
+        public static void NotNullOrEmpty(string variable, string paramName)
         {
-            NotNull(value, name);
-            if (value.Length == 0)
+            NotNull(variable, paramName);
+            if (variable.Length == 0)
             {
-                throw new FenterixInvalidValueException(name, value, EmptyHint);
+                throw new FenterixInvalidValueException(paramName, variable, EmptyHint);
             }
         }
 
-        public static void NotNullOrEmpty(string value, Expression<Func<object>> nameExpression)
+        public static void NotNullOrEmpty(string variable, Expression<Func<object>> expression)
         {
-            // The name is read from the lambda only when the check fails.
-            if (string.IsNullOrEmpty(value))
+            if (string.IsNullOrEmpty(variable))
             {
-                NotNullOrEmpty(value, ExpressionHelper.GetName(nameExpression));
+                NotNullOrEmpty(variable, ExpressionHelper.GetName(expression));
             }
         }
 
-        public static void NotNullOrEmpty(Expression<Func<object>> valueExpression)
+        public static void NotNullOrEmpty(Expression<Func<object>> expression)
         {
-            NotNullOrEmpty((string)valueExpression.Compile().Invoke(), valueExpression);
+            NotNullOrEmpty((string)expression.Compile().Invoke(), expression);
         }
 
         /// <summary>
         /// Rejects null, empty and a string made only of whitespace, each with its own hint.
         /// </summary>
-        public static void NotNullOrWhiteSpace(string value, string name)
+        public static void NotNullOrWhiteSpace(string variable, string paramName)
         {
-            NotNullOrEmpty(value, name);
-            if (string.IsNullOrWhiteSpace(value))
+            NotNullOrEmpty(variable, paramName);
+            if (string.IsNullOrWhiteSpace(variable))
             {
-                throw new FenterixInvalidValueException(name, value, WhiteSpaceHint);
+                throw new FenterixInvalidValueException(paramName, variable, WhiteSpaceHint);
             }
         }
 
-        public static void NotNullOrWhiteSpace(string value, Expression<Func<object>> nameExpression)
+        public static void NotNullOrWhiteSpace(string variable, Expression<Func<object>> expression)
         {
-            if (string.IsNullOrWhiteSpace(value))
+            if (string.IsNullOrWhiteSpace(variable))
             {
-                NotNullOrWhiteSpace(value, ExpressionHelper.GetName(nameExpression));
+                NotNullOrWhiteSpace(variable, ExpressionHelper.GetName(expression));
             }
         }
 
-        public static void NotNullOrWhiteSpace(Expression<Func<object>> valueExpression)
+        public static void NotNullOrWhiteSpace(Expression<Func<object>> expression)
         {
-            NotNullOrWhiteSpace((string)valueExpression.Compile().Invoke(), valueExpression);
+            NotNullOrWhiteSpace((string)expression.Compile().Invoke(), expression);
         }
 
         public static void IsTrue(bool condition)
@@ -107,11 +109,11 @@ namespace VelnoLin.Infrastructure.Core.Assertions
             }
         }
 
-        public static void TypeIs<T>(object value)
+        public static void TypeIs<T>(object variable)
         {
-            if (!(value is T))
+            if (!(variable is T))
             {
-                throw new FenterixInvalidTypeException(typeof(T), value?.GetType(), value, $"Value is expected to be of type '{typeof(T).FullName}'.");
+                throw new FenterixInvalidTypeException(typeof(T), variable?.GetType(), variable, $"Value is expected to be of type '{typeof(T).FullName}'.");
             }
         }
 
