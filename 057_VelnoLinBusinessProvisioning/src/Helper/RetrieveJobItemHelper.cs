@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using VelnoLin.Business.Provisioning.Services;
 using VelnoLin.Business.Provisioning.TransitionSteps;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
-using VelnoLin.Infrastructure.Logging.Extensions;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Services.Core;
 using VelnoLin.Services.ProvisioningService.Business;
 using VelnoLin.Services.ProvisioningService.Contracts;

@@ -4,7 +4,7 @@ using System.Security.AccessControl;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.Executing;
 using VelnoLin.Infrastructure.Core.Nam;
-using VelnoLin.Infrastructure.Core.Assertions.AssertionLevels;
+using VelnoLin.Infrastructure.Core.Assertions;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
 using VelnoLin.Tools.Json;

@@ -6,7 +6,7 @@ using VelnoLin.Business.Provisioning.JobEngine.TransitionSteps;
 using VelnoLin.Infrastructure.Advanced.WindowsInstallerManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Services.Core;
-using VelnoLin.Services.ProvisioningService.Business.Logging;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Services.ProvisioningService.Business;
 
 

@@ -20,7 +20,7 @@ using VelnoLin.Presentation.Controls.Custom.DataGrid;
 using VelnoLin.Presentation.PatientManagement.Contracts.PatientDetail.ViewModel;
 using VelnoLin.Presentation.PatientManagement.Contracts.PatientList.ViewModel;
 using VelnoLin.Tools;
-using VelnoLin.Tools.Logging.File;
+using VelnoLin.Tools.Extensions.Logging;
 
 namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel;
 

@@ -8,14 +8,8 @@ namespace VelnoLin.Tools.Extensions.Logging.Contracts
     /// </summary>
     public interface ILogger
     {
-        bool IsDebugEnabled { get; }
-        bool IsErrorEnabled { get; }
-        bool IsInfoEnabled { get; }
-        bool IsWarnEnabled { get; }
-
         void Debug(object message);
         void Debug(object message, Exception exception);
-        void DebugFormat(IFormatProvider provider, string format, params object[] args);
         void DebugFormat(string format, object arg0);
         void DebugFormat(string format, object arg0, object arg1);
         void DebugFormat(string format, object arg0, object arg1, object arg2);
@@ -23,7 +17,6 @@ namespace VelnoLin.Tools.Extensions.Logging.Contracts
 
         void Info(object message);
         void Info(object message, Exception exception);
-        void InfoFormat(IFormatProvider provider, string format, params object[] args);
         void InfoFormat(string format, object arg0);
         void InfoFormat(string format, object arg0, object arg1);
         void InfoFormat(string format, object arg0, object arg1, object arg2);
@@ -31,7 +24,6 @@ namespace VelnoLin.Tools.Extensions.Logging.Contracts
 
         void Warn(object message);
         void Warn(object message, Exception exception);
-        void WarnFormat(IFormatProvider provider, string format, params object[] args);
         void WarnFormat(string format, object arg0);
         void WarnFormat(string format, object arg0, object arg1);
         void WarnFormat(string format, object arg0, object arg1, object arg2);
@@ -39,7 +31,6 @@ namespace VelnoLin.Tools.Extensions.Logging.Contracts
 
         void Error(object message);
         void Error(object message, Exception exception);
-        void ErrorFormat(IFormatProvider provider, string format, params object[] args);
         void ErrorFormat(string format, object arg0);
         void ErrorFormat(string format, object arg0, object arg1);
         void ErrorFormat(string format, object arg0, object arg1, object arg2);
