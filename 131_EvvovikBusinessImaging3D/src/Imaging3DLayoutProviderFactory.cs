@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Media;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 
 namespace Evvovik.Business.Imaging3D
 {

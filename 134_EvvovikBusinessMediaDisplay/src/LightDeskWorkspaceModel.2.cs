@@ -17,7 +17,7 @@ namespace Evvovik.Business.MediaDisplay
     using VelnoLin.Tools.Exceptions;
     using VelnoLin.Tools.Extensions;
     using VelnoLin.Tools.Extensions.Events.Contracts;
-    using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+    using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
     using VelnoLin.Tools.Extensions.Progress;
     using VelnoLin.Tools.Extensions.Progress.Contracts;
     using VelnoLin.Tools.Logging.Contracts;

@@ -15,7 +15,7 @@ using Evvovik.Sidexis.Business.Common.MediaWorkspace;
 using Evvovik.Presentation.MediaDisplay.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.LightDesk;
 using VelnoLin.Business.MediaManagement.Contracts.Interaction;
 

@@ -8,7 +8,7 @@ using VelnoLin.Shell.Resources.Contracts.Styling;
 using VelnoLin.Shell.Widgets;
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Tools.Extensions;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Business.Reporting.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.ByTag;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;

@@ -4,7 +4,7 @@ using VelnoLin.Business.MediaManagement.Contracts.Export;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Presentation.Common;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Presentation.Export.Util;
 using Evvovik.Sidexis.Business.Common.Contracts.Export;
 

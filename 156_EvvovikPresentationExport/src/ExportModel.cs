@@ -8,7 +8,7 @@ using VelnoLin.Shell.Contracts.Export;
 using VelnoLin.Shell.Contracts.Help;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Tools.Context;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
 using VelnoLin.Tools.Extensions.Progress;
 using Evvovik.Presentation.Export.Configuration;
 using Evvovik.Sidexis.Business.Common.Contracts.Export;

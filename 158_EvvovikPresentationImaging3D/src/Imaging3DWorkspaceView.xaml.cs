@@ -10,7 +10,7 @@ using VelnoLin.Presentation.Common.ViewModelHelpers;
 using VelnoLin.Presentation.Controls;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Tools.Extensions;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
 using Evvovik.Business.Imaging3D.Contracts;
 using Evvovik.Presentation.Imaging3D.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;

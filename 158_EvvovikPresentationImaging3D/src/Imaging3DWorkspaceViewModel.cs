@@ -14,7 +14,7 @@ namespace Evvovik.Presentation.Imaging3D
     using VelnoLin.Presentation.Model.Interaction;
     using VelnoLin.Presentation.Scenes3D.Contracts;
     using VelnoLin.Tools;
-    using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+    using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
     using VelnoLin.Tools.Types;
     using Evvovik.Business.Imaging3D.Contracts;
     using Evvovik.Imaging3D.Resources.Properties;

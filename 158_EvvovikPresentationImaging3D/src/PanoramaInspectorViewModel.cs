@@ -3,7 +3,7 @@ using System.Windows;
 using VelnoLin.Presentation.Model.Contracts.IDataTypes;
 using VelnoLin.Presentation.Model.MediaFrame;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Presentation.Imaging3D.Contracts;
 
 namespace Evvovik.Presentation.Imaging3D

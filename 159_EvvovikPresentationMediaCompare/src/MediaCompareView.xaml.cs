@@ -22,7 +22,7 @@ using Evvovik.Sidexis.Presentation.Common.MediaWorkspace;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Mixins;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
 
 namespace Evvovik.Presentation.MediaCompare
 {

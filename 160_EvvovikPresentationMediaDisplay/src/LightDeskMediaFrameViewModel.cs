@@ -76,7 +76,7 @@ namespace Evvovik.Presentation.MediaDisplay
                 // Swapping the frame re-announces the maximize state and Visibility so bindings
                 // re-read them for the new content.
                 CompareSetRaiseProperty(ref _innerViewModel, value, () => InnerViewModel,
-                    additionalCode: () =>
+                    onValueChanged: () =>
                     {
                         RaisePropertyChanged(() => IsMaximized);                        
                         RaisePropertyChanged(() => IsParentInMaximizedMode);
@@ -99,7 +99,7 @@ namespace Evvovik.Presentation.MediaDisplay
                 // Visibility is derived from this flag, so it must be raised too or the bound view
                 // keeps its old state.
                 CompareSetRaiseProperty(ref _isMaximized, value, () => IsMaximized,
-                    additionalCode: () => { RaisePropertyChanged(() => Visibility); });
+                    onValueChanged: () => { RaisePropertyChanged(() => Visibility); });
             }
         }
 
@@ -110,7 +110,7 @@ namespace Evvovik.Presentation.MediaDisplay
             {
                 // Visibility also depends on the parent's mode, so it is raised here as well.
                 CompareSetRaiseProperty(ref _isParentInMaximizedMode, value, () => IsParentInMaximizedMode,
-                    additionalCode: () => { RaisePropertyChanged(() => Visibility); });
+                    onValueChanged: () => { RaisePropertyChanged(() => Visibility); });
             }
         }
 

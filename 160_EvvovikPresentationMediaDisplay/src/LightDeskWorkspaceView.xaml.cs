@@ -15,7 +15,7 @@ using VelnoLin.Presentation.Scenes3D.ViewportScenes.Base;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Mixins;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
 using Evvovik.Business.MediaDisplay.Contracts;
 using Evvovik.Presentation.MediaDisplay.Base;
 using Evvovik.Presentation.MediaDisplay.Contracts;

@@ -8,7 +8,7 @@ using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Tools.Exceptions;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Order;
 using Evvovik.Business.MediaDisplay;
 using Evvovik.Presentation.MediaDisplay.Contracts;

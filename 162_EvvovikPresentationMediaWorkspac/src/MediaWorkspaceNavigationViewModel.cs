@@ -17,7 +17,7 @@ using VelnoLin.Tools.ActionQuery;
 using VelnoLin.Tools.EventArguments;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Events.Contracts;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Evvovik.Business.MediaWorkspaceNavigation.Contracts;
 using Evvovik.MediaWorkspaceNavigation.Resources.Properties;

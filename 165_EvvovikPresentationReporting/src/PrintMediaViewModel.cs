@@ -5,8 +5,8 @@ using VelnoLin.Presentation.Common;
 using System.Windows.Input;
 using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Tools.Extensions;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 
 namespace Evvovik.Presentation.Reporting
 {

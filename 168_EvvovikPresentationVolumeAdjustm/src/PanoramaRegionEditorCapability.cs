@@ -10,7 +10,7 @@ using VelnoLin.Tools.Context;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.VolumeAdjustment.Contracts;
 using Evvovik.Presentation.VolumeAdjustment.Contracts;

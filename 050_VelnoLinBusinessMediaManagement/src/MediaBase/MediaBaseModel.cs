@@ -241,7 +241,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
 
         private void ClassicRegionsOnCollectionChanged(object sender, EventArgs eventArgs)
         {
-            OnPropertyChanged(nameof(ClassicRegions));
+            RaisePropertyChanged(nameof(ClassicRegions));
         }
 
         private void ApplyFmxFixIfNecessary()

@@ -3,7 +3,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
     using VelnoLin.Business.MediaManagement.Contracts.Annotations;
     using VelnoLin.Presentation.Scenes3D.Contracts.Annotation;
     using VelnoLin.Tools.Extensions;
-    using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+    using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
     using VelnoLin.Tools.Types;
     using Evvovik.Quatato.Domain;
     using Evvovik.Quatato.Visualization;

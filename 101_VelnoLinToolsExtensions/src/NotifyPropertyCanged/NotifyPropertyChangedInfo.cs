@@ -3,7 +3,7 @@ using System.ComponentModel;
 using System.Runtime.InteropServices;
 using VelnoLin.Infrastructure.Core.Weak;
 
-namespace VelnoLin.Tools.Extensions.NotifyPropertyCanged
+namespace VelnoLin.Tools.Extensions.NotifyPropertyChanged
 {
   /// <summary>
   /// One subscription: a weakly held source, the property name to match and the handler to run when

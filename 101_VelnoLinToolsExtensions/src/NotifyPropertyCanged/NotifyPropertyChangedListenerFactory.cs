@@ -1,6 +1,6 @@
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 
-namespace VelnoLin.Tools.Extensions.NotifyPropertyCanged
+namespace VelnoLin.Tools.Extensions.NotifyPropertyChanged
 {
   public class NotifyPropertyChangedListenerFactory : INotifyPropertyChangedListenerFactory
   {

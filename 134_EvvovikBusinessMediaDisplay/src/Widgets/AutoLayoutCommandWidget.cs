@@ -6,7 +6,7 @@ using VelnoLin.Shell.Widgets.CommandWidgets;
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Shell.Widgets.Contracts.CommandWidgets;
 using VelnoLin.Tools.Extensions;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Model;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.MediaDisplay.Contracts;

@@ -8,7 +8,7 @@ using VelnoLin.Shell.Contracts;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Context;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Types;
 using VelnoLin.Tools.Messaging.Email.Contracts;
 using Evvovik.Export.Resources.Properties;

@@ -1,6 +1,6 @@
 using Evvovik.Presentation.Export.EMailExport.Contracts;
 using VelnoLin.Presentation.Common;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 
 namespace Evvovik.Presentation.Export.EMailExport
 {

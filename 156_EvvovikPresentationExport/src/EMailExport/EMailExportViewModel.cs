@@ -5,7 +5,7 @@ using Evvovik.Presentation.Export.EMailExport.Contracts;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Business.MediaManagement.Contracts.Export;
 using VelnoLin.Presentation.Common.Contracts;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
 using Evvovik.Presentation.Export.Util;
 using VelnoLin.Presentation.Common.Commands;

@@ -8,7 +8,7 @@ using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Tools.Context;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Types;
 using VelnoLin.Tools.Weak;
 using Evvovik.Presentation.Export.Configuration;

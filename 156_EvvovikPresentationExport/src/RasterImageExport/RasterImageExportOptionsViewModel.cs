@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Presentation.Common.Contracts;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Presentation.Export.RasterImageExport.Contracts;
 using RI = Evvovik.Export.Resources.Properties;
 

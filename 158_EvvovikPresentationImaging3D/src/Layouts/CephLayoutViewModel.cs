@@ -5,7 +5,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Presentation.Common.Annotations;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 
 using Evvovik.Business.Imaging3D.Contracts;
 using Evvovik.Presentation.Imaging3D.Contracts;

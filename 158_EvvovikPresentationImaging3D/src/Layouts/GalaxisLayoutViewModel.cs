@@ -16,7 +16,7 @@ using VelnoLin.Presentation.Scenes3D.Navigation;
 using VelnoLin.Tools.Domain.Core;
 using VelnoLin.Tools.Extensions.Extensions;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.Imaging3D.Contracts;

@@ -11,7 +11,7 @@ using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Evvovik.Business.Imaging3D.Contracts;
 using Evvovik.Presentation.Imaging3D.Contracts;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 
 namespace Evvovik.Presentation.Imaging3D.Layouts
 {

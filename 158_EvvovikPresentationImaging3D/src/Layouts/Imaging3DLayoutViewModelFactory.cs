@@ -7,7 +7,7 @@ using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Extensions.Strings;
 using VelnoLin.Tools.IntegrationTesting;
 using VelnoLin.Tools.Media;

@@ -4,7 +4,7 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets
     using VelnoLin.Infrastructure.Core.Assertions;
     using VelnoLin.Shell.Widgets.Contracts;
     using VelnoLin.Shell.Widgets.Contracts.ButtonWidget;
-    using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+    using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
     using Evvovik.Business.MediaDisplay.Contracts.Widgets;
     using Evvovik.Business.MediaDisplay.Widgets;
     using Evvovik.Sidexis.Presentation.Common.MediaWorkspace;

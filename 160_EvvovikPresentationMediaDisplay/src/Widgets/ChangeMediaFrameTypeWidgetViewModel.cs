@@ -8,7 +8,7 @@ using VelnoLin.Presentation.Common.Contracts.ContextMenu;
 using VelnoLin.Shell.Widgets.ButtonWidget;
 using VelnoLin.Shell.Widgets.Contracts.ButtonWidget;
 using VelnoLin.Tools.Extensions;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Business.MediaDisplay.Contracts.Widgets;
 using Evvovik.Presentation.MediaDisplay.Contracts.Widgets;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;

@@ -2,7 +2,7 @@ using System;
 using System.ComponentModel;
 using VelnoLin.Business.MediaManagement.Contracts.Interaction;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Shell.Widgets.Contracts;
 
 namespace VelnoLin.Shell.Widgets.CommandWidgets

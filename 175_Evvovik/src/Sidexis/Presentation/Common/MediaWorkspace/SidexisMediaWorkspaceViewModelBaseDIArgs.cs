@@ -4,7 +4,7 @@ using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Tools.Extensions.NotifyPropertyCanged.Contracts;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Capabilities;
 using Evvovik.Sidexis.Business.Common.Contracts.ConfirmMessage;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
