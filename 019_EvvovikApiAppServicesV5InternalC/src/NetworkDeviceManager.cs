@@ -213,7 +213,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
             };
             client.ClearHandlers();
 
-            var serializer = new RestSharp.Deserializers.JsonDeserializer();
+            var serializer = new RestSharp.Serialization.Json.JsonDeserializer();
 
             client.AddHandler("application/json", serializer);
 

@@ -1,8 +1,9 @@
+extern alias aspnetcore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
-using System.Web.Http;
+using aspnetcore::System.Web.Http;
 using System.Web.Http.Results;
 using Microsoft.AspNetCore.Mvc;
 using VelnoLin.Api.DeviceService.V2.Types;

@@ -1,3 +1,4 @@
+extern alias aspnetcore;
 using VelnoLin.Api.DeviceService.V2.Types;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Tools.Extensions.Attributes;
@@ -9,7 +10,7 @@ using VelnoLin.Data.Management;
 using System;
 using System.Linq;
 using System.Net;
-using System.Web.Http;
+using aspnetcore::System.Web.Http;
 using VelnoLin.Api.DeviceService.V2.Types.Interfaces;
 using Newtonsoft.Json;
 

@@ -1,3 +1,4 @@
+extern alias aspnetcore;
 using System;
 using System.Linq;
 using System.Net.Http;
@@ -7,7 +8,7 @@ using Microsoft.AspNetCore.Mvc;
 using VelnoLin.Api.DeviceService.V2.Types;
 using VelnoLin.Data.Dto;
 using VelnoLin.Tools.Extensions;
-using System.Web.Http;
+using aspnetcore::System.Web.Http;
 
 namespace VelnoLin.Data.DeviceManagement
 {

@@ -1,3 +1,4 @@
+extern alias aspnetcore;
 using VelnoLin.Api.DeviceService.V2.Types;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Base;
@@ -6,7 +7,7 @@ using VelnoLin.Tools.Extensions.Query.Contracts;
 using System;
 using System.Linq;
 using System.Net;
-using System.Web.Http;
+using aspnetcore::System.Web.Http;
 using VelnoLin.Tools.Extensions.Query;
 namespace VelnoLin.Data.DeviceManagement
 {

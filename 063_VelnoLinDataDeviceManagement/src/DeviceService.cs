@@ -1,9 +1,10 @@
+extern alias aspnetcore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Threading;
-using System.Web.Http;
+using aspnetcore::System.Web.Http;
 using Microsoft.AspNetCore.Mvc;
 using Newtonsoft.Json;
 using VelnoLin.Api.DeviceService.V2.Types;

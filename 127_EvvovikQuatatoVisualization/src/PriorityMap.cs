@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
-using QuickGraph;
-using QuickGraph.Algorithms;
+using QuikGraph;
+using QuikGraph.Algorithms;
 
 namespace Evvovik.Quatato.Visualization
 {

@@ -5,7 +5,7 @@ using VelnoLin.Presentation.Model.Contracts.Proxy;
 using System;
 using System.Windows;
 using System.Windows.Controls;
-using QuickGraph;
+using QuikGraph;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.Common.KeyValueConfig;
 using VelnoLin.Presentation.Model.Action;

@@ -1,6 +1,6 @@
 using VelnoLin.Presentation.Model.Contracts.PrioritizedItems;
-using QuickGraph;
-using QuickGraph.Algorithms;
+using QuikGraph;
+using QuikGraph.Algorithms;
 using System;
 using System.Collections.Generic;
 

@@ -141,4 +141,37 @@ namespace Microsoft.Office.Interop.Outlook
             [In][Optional][MarshalAs(UnmanagedType.Struct)] object Position,
             [In][Optional][MarshalAs(UnmanagedType.Struct)] object DisplayName);
     }
+
+    /// <summary>
+    /// Lists only the members that MapiEmailService calls; Outlook's class id 0006F03A creates it.
+    /// </summary>
+    [TypeIdentifier]
+    [ComImport]
+    [Guid("00063001-0000-0000-C000-000000000046")]
+    public interface Application
+    {
+        [DispId(278)]
+        string Version
+        {
+            [DispId(278)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.BStr)]
+            get;
+        }
+
+        [DispId(266)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.IDispatch)]
+        object CreateItem([In] OlItemType ItemType);
+    }
+
+    /// <summary>
+    /// The result of Attachments.Add; the code uses none of its members.
+    /// </summary>
+    [TypeIdentifier]
+    [ComImport]
+    [Guid("00063007-0000-0000-C000-000000000046")]
+    public interface Attachment
+    {
+    }
 }
