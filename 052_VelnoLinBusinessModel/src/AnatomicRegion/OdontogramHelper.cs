@@ -101,7 +101,7 @@ namespace VelnoLin.Business.Model.AnatomicRegion
                                     // other IAnatomicRegion implementations are skipped.
                                     if (e.NewItems[addedItem] is AnatomicRegion item)
                                     {
-                                        odontogramModels.Insert(e.NewStartingIndex, new OdontogramModel(item, item.LogicalName, item.LocalizedToothNumber));
+                                        odontogramModels.Insert(e.NewStartingIndex, new OdontogramModel(item, (OdontogramAnatomicRegionName)item.LogicalName, item.LocalizedToothNumber));
                                     }
 
                                     addedItem++;
@@ -137,7 +137,7 @@ namespace VelnoLin.Business.Model.AnatomicRegion
                                 // entry.
                                 foreach (var item in anatomicRegions.OfType<AnatomicRegion>())
                                 {
-                                    odontogramModels.Add(new OdontogramModel(item, item.LogicalName, item.LocalizedToothNumber));
+                                    odontogramModels.Add(new OdontogramModel(item, (OdontogramAnatomicRegionName)item.LogicalName, item.LocalizedToothNumber));
                                 }
                                 break;
                         }

@@ -4,7 +4,7 @@ using System.Net.Mime;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using VelnoLin.Fundamentals.UI.Controls.Converter;
+using VelnoLin.Presentation.Controls.Converter;
 using VelnoLin.Tools.Types;
 using VelnoLin.Tools.Weak;
 

@@ -1,7 +1,7 @@
 namespace VelnoLin.Shell.Docking
 {
     using System.Windows;
-    using VelnoLin.Fundamentals.UI.Controls;
+    using VelnoLin.Presentation.Controls;
 
     /// <summary>
     /// An icon button that is bound to an item.

@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
-using VelnoLin.Fundamentals.UI.Controls.Docking;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Shell.Contracts;

@@ -3,10 +3,10 @@ namespace VelnoLin.Shell.Widgets
     using System;
     using System.Windows;
     using VelnoLin.Business.Model.Contracts.Configuration;
-    using VelnoLin.Fundamentals.UI.Controls;
+    using VelnoLin.Presentation.Controls;
     using VelnoLin.Tools.Extensions.Events;
     using VelnoLin.Shell.Contracts.Layout;
-    using VelnoLin.Shell.Contracts.Layout.LayoutEvents;
+    using static VelnoLin.Shell.Contracts.Layout.LayoutEvents;
     using VelnoLin.Shell.Layout;
     using VelnoLin.Shell.Widgets.Contracts;
     using VelnoLin.Business.UserManagement.Contracts;

@@ -5,7 +5,7 @@ namespace VelnoLin.Shell.Widgets
 	using System.ComponentModel;
 	using System.Runtime.CompilerServices;
 	using System.Windows.Data;
-	using VelnoLin.Fundamentals.UI.Controls;
+	using VelnoLin.Presentation.Controls.Contracts;
 	using Contracts;
 
 	/// <summary/>

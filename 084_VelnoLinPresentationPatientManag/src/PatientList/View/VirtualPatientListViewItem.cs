@@ -3,7 +3,7 @@ using VelnoLin.Tools.Virtualization;
 using System;
 using System.Linq;
 using System.Reflection;
-using static VelnoLin.Fundamentals.UI.Controls.Extensions.IEnumerableExtensions;
+using static IEnumerableExtensions;
 
 namespace VelnoLin.Presentation.PatientManagement.PatientList.View
 {

@@ -1,7 +1,7 @@
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using VelnoLin.Fundamentals.UI.Controls.Converter;
+using VelnoLin.Presentation.Controls.Converter;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Shell.Widgets.Contracts;

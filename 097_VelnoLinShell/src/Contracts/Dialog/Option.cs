@@ -23,7 +23,17 @@ namespace VelnoLin.Shell.Contracts.Dialog
             _description = description;
         }
 
+        /// <summary>
+        /// A cancellation option closes the dialog like its close button does.
+        /// </summary>
+        public Option(string description, bool isCancellation)
+            : this(description)
+        {
+            IsCancellation = isCancellation;
+        }
+
         public string Description => _description;
+        public bool IsCancellation { get; }
         public ImageSource Icon { get; private set; }
     }
 }

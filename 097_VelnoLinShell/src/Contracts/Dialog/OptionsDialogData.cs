@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using VelnoLin.Fundamentals.UI.Controls.OptionsControl;
 
 namespace VelnoLin.Shell.Contracts.Dialog
 {
@@ -14,8 +15,15 @@ namespace VelnoLin.Shell.Contracts.Dialog
             Options = options;
         }
 
+        public OptionsDialogData(string caption, string question, IReadOnlyCollection<Option> options, OptionsIcon icon)
+            : this(caption, question, options)
+        {
+            Icon = icon;
+        }
+
         public string Question { get; }
         public string Caption { get; }
         public IReadOnlyCollection<Option> Options { get; }
+        public OptionsIcon Icon { get; }
     }
 }

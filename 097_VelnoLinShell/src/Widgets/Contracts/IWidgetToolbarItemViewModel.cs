@@ -1,6 +1,6 @@
 using System.Collections.ObjectModel;
 using System.ComponentModel;
-using VelnoLin.Fundamentals.UI.Controls;
+using VelnoLin.Presentation.Controls.Contracts;
 
 namespace VelnoLin.Shell.Widgets.Contracts
 {

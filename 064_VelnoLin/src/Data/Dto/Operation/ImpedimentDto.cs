@@ -3,6 +3,7 @@ using System;
 namespace VelnoLin.Data.Dto.Operation
 {
     using System.Runtime.Serialization;
+    using VelnoLin.Fundamentals.Contracts;
 
     /// <summary>
     /// Indicates a command recepient can't complete the request.
@@ -45,5 +46,12 @@ namespace VelnoLin.Data.Dto.Operation
         }
 
         #endregion
+
+        /// <summary>
+        /// The business layer reports what the storage service refused as impediments with the
+        /// same key.
+        /// </summary>
+        public static implicit operator Impediment(ImpedimentDto impedimentDto) =>
+            impedimentDto == null ? null : new Impediment(impedimentDto.Key);
     }
 }

@@ -1,7 +1,8 @@
 using System;
 using Microsoft.SqlServer.Management.Common;
 using VelnoLin.Fundamentals.Logging.Contracts;
-using VelnoLin.Fundamentals.UI.Controls.Dialog;
+using VelnoLin.Shell.Contracts.Dialog;
+using Evvovik.Galdedor.PasswordTool.ViewModels;
 using VelnoLin.Infrastructure.Advanced.WindowsUserManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement.PasswordManagement;

@@ -2,7 +2,8 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
 {
     using Microsoft.SqlServer.Management.Common;
     using VelnoLin.Fundamentals.Cryptography;
-    using VelnoLin.Fundamentals.UI.Controls.Dialog;
+    using VelnoLin.Shell.Contracts.Dialog;
+    using Evvovik.Galdedor.PasswordTool.ViewModels;
     using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
     using VelnoLin.Infrastructure.DatabaseManagement.PasswordManagement;
     using VelnoLin.Infrastructure.Advanced.WindowsUserManagement;

@@ -1,7 +1,7 @@
 using Microsoft.SqlServer.Management.Common;
 using VelnoLin.Fundamentals.Cryptography;
 using VelnoLin.Fundamentals.Logging.Contracts;
-using VelnoLin.Fundamentals.UI.Controls.Dialog;
+using Evvovik.Galdedor.PasswordTool.ViewModels;
 using VelnoLin.Fundamentals.UI.Controls.OptionsControl;
 using VelnoLin.Infrastructure.Advanced.TaskSchedulerManagement;
 using VelnoLin.Infrastructure.Advanced.WindowsServiceManagement;
@@ -59,7 +59,7 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
         {
             // The dialog result is compared with this exact Option instance, so only choosing it
             // confirms.
-            var yes = new VelnoLin.Fundamentals.UI.Controls.Dialog.Option(Resources.OptionYes);
+            var yes = new VelnoLin.Shell.Contracts.Dialog.Option(Resources.OptionYes);
 
             var question = $"{Resources.DialogQuestion_Service}{Environment.NewLine}{Environment.NewLine}{Resources.DialogSubheader_Service}";
 
@@ -80,10 +80,10 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
                 checkedOptions.Add(new CheckedOptionItem(false, true, Resources.SqlServerRemote_WarningText));
             }
 
-            var dialogData = new CheckedOptionsDialogData(Resources.DialogTitle, question, new List<VelnoLin.Fundamentals.UI.Controls.Dialog.Option>
+            var dialogData = new CheckedOptionsDialogData(Resources.DialogTitle, question, new List<VelnoLin.Shell.Contracts.Dialog.Option>
             {
                 yes,
-                new VelnoLin.Fundamentals.UI.Controls.Dialog.Option(Resources.OptionCancel, isCancellation: true),
+                new VelnoLin.Shell.Contracts.Dialog.Option(Resources.OptionCancel, isCancellation: true),
             }, checkedOptions, OptionsIcon.Warning);
 
             return DialogService.ShowOptionsDialog(dialogData) == yes;

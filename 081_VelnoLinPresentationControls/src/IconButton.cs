@@ -1,0 +1,12 @@
+using System.Windows.Controls;
+
+namespace VelnoLin.Presentation.Controls
+{
+    /// <summary>
+    /// The button of the product's dialogs and tool bars; its content is the icon or text that its
+    /// style lays out.
+    /// </summary>
+    public class IconButton : Button
+    {
+    }
+}
