@@ -3,14 +3,19 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
+<<<<<<< HEAD
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Fundamentals.UI.Controls.Dialog;
+=======
+using VelnoLin.Fundamentals.Logging.Contracts;
+>>>>>>> i5c-fundamentals
 using VelnoLin.Fundamentals.UI.Controls.OptionsControl;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Presentation.Provisioning.Printing;
 using VelnoLin.Shell.Contracts.Dialog;
 using VelnoLin.Tools.Commands;
 using VelnoLin.Tools.Types;
+using Evvovik.Galdedor.PasswordTool.ViewModels;
 using Evvovik.Sidexis.PasswordTool.Extensions;
 using Evvovik.Sidexis.PasswordTool.Models;
 using Evvovik.Sidexis.PasswordTool.Properties;
