@@ -10,6 +10,19 @@ namespace DicomWrapper {
         /// </summary>
         protected unsafe UnmanagedDcmtk.Dcmtk* _dcmtk = null;
 
+        public unsafe DCMAccess() {
+            _dcmtk = UnmanagedDcmtk.DCM_Create();
+        }
+
+        ~DCMAccess() {
+            Dispose(false);
+        }
+
+        /// <summary>
+        /// The native object's data set, for the reading and writing that the subclasses do beyond these calls.
+        /// </summary>
+        protected unsafe DcmDataset Dataset => UnmanagedDcmtk.DCM_Dataset(_dcmtk);
+
         // Allow interoperability testing
         public static string echo(String returnString) {
             return returnString;
@@ -52,6 +65,24 @@ namespace DicomWrapper {
 
         public virtual unsafe int SetDcmTagDoubleValue(ushort group, ushort element, double value) {
             return UnmanagedDcmtk.DCM_SetDcmTagValue(_dcmtk, group, element, value);
+        }
+
+        public virtual int SetDcmTagStringValue(ushort group, ushort element, string value) {
+            Dataset.PutString(DcmDictionary.Tag(group, element), value);
+            return 0;
+        }
+
+        // Read functions
+        public virtual string GetDcmTagAsString(ushort group, ushort element) {
+            return Dataset.GetString(DcmDictionary.Tag(group, element));
+        }
+
+        /// <summary>
+        /// 0 where the tag is absent or holds no number.
+        /// </summary>
+        public virtual short GetDcmTagAsInt16(ushort group, ushort element) {
+            short value;
+            return short.TryParse(GetDcmTagAsString(group, element), out value) ? value : (short)0;
         }
 
         // Save Data to Buffer
@@ -97,6 +128,12 @@ namespace DicomWrapper {
             // and prevent finalization code for this object
             // from executing a second time.
             GC.SuppressFinalize(this);
+        }
+
+        protected virtual unsafe void Dispose(bool disposing) {
+            if (_dcmtk == null) return;
+            UnmanagedDcmtk.DCM_Delete(_dcmtk);
+            _dcmtk = null;
         }
 
         #endregion IDisposable Pattern

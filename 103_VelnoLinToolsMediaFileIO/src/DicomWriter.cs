@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using VelnoLin.Tools.MediaFileIO.DicomTagGroups;
 using DicomFileWrapper;
+using DicomWrapper;
 
 namespace VelnoLin.Tools.MediaFileIO
 {
@@ -22,9 +23,20 @@ namespace VelnoLin.Tools.MediaFileIO
         public DicomEvvovikGroupWrite DicomEvvovik { get; private set; }
 
       
-        public DicomWriter()
+        public DicomWriter() : this(new DicomFileWriter())
         {
-            _dcmAccess = new DicomFileWriter();
+        }
+
+        /// <summary>
+        /// Starts from the tags of a DICOM buffer, e.g. a stored header or its private tags.
+        /// </summary>
+        public DicomWriter(byte[] dicomBuffer) : this(new DicomFileWriter(dicomBuffer))
+        {
+        }
+
+        private DicomWriter(DicomFileWriter dcmAccess)
+        {
+            _dcmAccess = dcmAccess;
             DicomImaging = new DicomImagingGroupWrite(_dcmAccess);
             DicomDxImage = new DicomDxImageGroupWrite(_dcmAccess);
             DicomMediaInfo = new DicomMediaInfoGroupWrite(_dcmAccess);
@@ -81,6 +93,11 @@ namespace VelnoLin.Tools.MediaFileIO
         public void InsertEmptyTag(ushort group, ushort element)
         {
             _dcmAccess.SetTagEmpty(group, element);
+        }
+
+        public void SetUInt16Value(ushort group, ushort element, ushort value)
+        {
+            _dcmAccess.SetTag(group, element, value);
         }
 
         public void SetStringValue(ushort group, ushort element, string value )

@@ -10,6 +10,11 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
     {
         private readonly DicomFileWriter _dcmAccess;
 
+        public DicomRadiationGroupWrite(DicomFileWriter dcmAccess)
+        {
+            _dcmAccess = dcmAccess;
+        }
+
         public string DeviceSerialNumber
         {
             set

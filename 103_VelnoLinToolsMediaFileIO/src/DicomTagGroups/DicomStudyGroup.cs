@@ -15,6 +15,16 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         /// </summary>
         private readonly DicomFileReader _dcmAccess;
 
+        public DicomStudyGroup(DicomFileReader dcmAccess)
+        {
+            _dcmAccess = dcmAccess;
+        }
+
+        /// <summary>
+        /// Identifies the series that the image belongs to.
+        /// </summary>
+        public string SeriesInstanceUID => _dcmAccess.GetTag(0x0020, 0x000E);
+
         /// <summary>
         /// Indicates the patient orientation.
         /// </summary>
