@@ -25,6 +25,11 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
 
         private readonly DicomFileWriter _dcmAccess;
 
+        public DicomImagingGroupWrite(DicomFileWriter dcmAccess)
+        {
+            _dcmAccess = dcmAccess;
+        }
+
         public ushort? SamplesPerPixel
         {
             set

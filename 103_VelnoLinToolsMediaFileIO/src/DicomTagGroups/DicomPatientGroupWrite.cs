@@ -11,6 +11,11 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
     {
         private readonly DicomFileWriter _dcmAccess;
 
+        public DicomPatientGroupWrite(DicomFileWriter dcmAccess)
+        {
+            _dcmAccess = dcmAccess;
+        }
+
         public string PatientsName
         {
             set

@@ -19,6 +19,14 @@ namespace VelnoLin.Tools.MediaFileIO.Tiff
 			FreeImage_ASCII
 		}
 
+		public FreeImageTiffTag(ushort tagID, string tagKey, FI_TagType tagType, string tagValue)
+		{
+			this.tagID = tagID;
+			this.tagKey = tagKey;
+			this.tagType = tagType;
+			this.tagValue = tagValue;
+		}
+
 		private ushort tagID;
 
 		private string tagKey;

@@ -209,13 +209,13 @@ namespace Evvovik.Api.Common.V2.Internal.Acquisition
         {
             return new List<FreeImageTiffTag>
             {
-                new FreeImageTiffTag(305, "Software", FreeImageTiffTag.FI_TagType.String, string.Empty),
-                new FreeImageTiffTag(272, "Model", FreeImageTiffTag.FI_TagType.String, captureDevice),
-                new FreeImageTiffTag(271, "Make", FreeImageTiffTag.FI_TagType.String, "Evvovik"),
-                new FreeImageTiffTag(270, "ImageDescription", FreeImageTiffTag.FI_TagType.String, "    "),
-                new FreeImageTiffTag(285, "PageName", FreeImageTiffTag.FI_TagType.String, string.Empty),
-                new FreeImageTiffTag(296, "ResolutionUnit", FreeImageTiffTag.FI_TagType.Uint16, "3"),
-                new FreeImageTiffTag(306, "DateTime", FreeImageTiffTag.FI_TagType.String, DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss"))
+                new FreeImageTiffTag(305, "Software", FreeImageTiffTag.FI_TagType.FreeImage_ASCII, string.Empty),
+                new FreeImageTiffTag(272, "Model", FreeImageTiffTag.FI_TagType.FreeImage_ASCII, captureDevice),
+                new FreeImageTiffTag(271, "Make", FreeImageTiffTag.FI_TagType.FreeImage_ASCII, "Evvovik"),
+                new FreeImageTiffTag(270, "ImageDescription", FreeImageTiffTag.FI_TagType.FreeImage_ASCII, "    "),
+                new FreeImageTiffTag(285, "PageName", FreeImageTiffTag.FI_TagType.FreeImage_ASCII, string.Empty),
+                new FreeImageTiffTag(296, "ResolutionUnit", FreeImageTiffTag.FI_TagType.FreeImage_Short, "3"),
+                new FreeImageTiffTag(306, "DateTime", FreeImageTiffTag.FI_TagType.FreeImage_ASCII, DateTime.Now.ToString("yyyy:MM:dd HH:mm:ss"))
             };
         }
 

@@ -109,7 +109,7 @@ namespace Evvovik.MediaImExport.FileImport
                 // Any existing DateTime tag is removed first so the list never holds two; 0x132 is
                 // the standard TIFF DateTime tag in its "yyyy:MM:dd HH:mm:ss" form.
                 evvovikInfo.TiffTags.RemoveAll(t => t.TagKey == "DateTime");
-                evvovikInfo.TiffTags.Add(new FreeImageTiffTag(0x132, "DateTime", FreeImageTiffTag.FI_TagType.Ascii, timestampDateTime));
+                evvovikInfo.TiffTags.Add(new FreeImageTiffTag(0x132, "DateTime", FreeImageTiffTag.FI_TagType.FreeImage_ASCII, timestampDateTime));
             }
 
             // With a null or empty take type this is just "\0" (one byte) and the length check

@@ -110,7 +110,7 @@ namespace Evvovik.MediaImExport.FileExport.EvvovikTiff {
 
             // TIFF DateTime form: 19 characters, 20 bytes with the terminator.
             var dateTimeString = mediaBaseModel.CreationTimeStamp.ToString("yyyy:MM:dd HH:mm:ss");
-            result.Add(new FreeImageTiffTag((ushort) 306, "DateTime", FreeImageTiffTag.FI_TagType.FIDT_ASCII, dateTimeString)); // 20 Byte
+            result.Add(new FreeImageTiffTag((ushort) 306, "DateTime", FreeImageTiffTag.FI_TagType.FreeImage_ASCII, dateTimeString)); // 20 Byte
 
             var order = mediaBaseModel.TryGetOrderFromTree();
             // Patient name, birth date and referring doctor are written only when not anonymizing;
@@ -155,7 +155,7 @@ namespace Evvovik.MediaImExport.FileExport.EvvovikTiff {
         }
 
         private static void AddTag(ICollection<FreeImageTiffTag> tiffTags, ushort tagId, string tagName, string tagValue) {
-            tiffTags.Add(new FreeImageTiffTag(tagId, tagName, FreeImageTiffTag.FI_TagType.FIDT_ASCII, tagValue));
+            tiffTags.Add(new FreeImageTiffTag(tagId, tagName, FreeImageTiffTag.FI_TagType.FreeImage_ASCII, tagValue));
         }
 
     }
