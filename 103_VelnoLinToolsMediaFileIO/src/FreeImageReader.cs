@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Media;
 using FreeImageAPI;
 using FreeImageAPI.Metadata;
+using ImageMetadata = FreeImageAPI.Metadata.ImageMetadata;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;

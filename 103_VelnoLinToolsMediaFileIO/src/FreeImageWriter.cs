@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Media;
 using FreeImageAPI;
 using FreeImageAPI.Metadata;
+using ImageMetadata = FreeImageAPI.Metadata.ImageMetadata;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.MediaFileIO.Tiff;
