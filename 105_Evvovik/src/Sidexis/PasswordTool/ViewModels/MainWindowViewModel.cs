@@ -3,12 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Input;
-<<<<<<< HEAD
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Fundamentals.UI.Controls.Dialog;
-=======
-using VelnoLin.Fundamentals.Logging.Contracts;
->>>>>>> i5c-fundamentals
 using VelnoLin.Fundamentals.UI.Controls.OptionsControl;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Presentation.Provisioning.Printing;

@@ -1,13 +1,8 @@
 using System;
 using Microsoft.SqlServer.Management.Common;
-<<<<<<< HEAD
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Fundamentals.UI.Controls.Dialog;
-=======
-using VelnoLin.Fundamentals.Logging.Contracts;
 using VelnoLin.Shell.Contracts.Dialog;
 using Evvovik.Galdedor.PasswordTool.ViewModels;
->>>>>>> i5c-fundamentals
 using VelnoLin.Infrastructure.Advanced.WindowsUserManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement.PasswordManagement;

@@ -1,12 +1,7 @@
 using Microsoft.SqlServer.Management.Common;
 using VelnoLin.Fundamentals.Cryptography;
-<<<<<<< HEAD
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Fundamentals.UI.Controls.Dialog;
-=======
-using VelnoLin.Fundamentals.Logging.Contracts;
 using Evvovik.Galdedor.PasswordTool.ViewModels;
->>>>>>> i5c-fundamentals
 using VelnoLin.Fundamentals.UI.Controls.OptionsControl;
 using VelnoLin.Infrastructure.Advanced.TaskSchedulerManagement;
 using VelnoLin.Infrastructure.Advanced.WindowsServiceManagement;
