@@ -2,19 +2,6 @@ using System;
 using System.Diagnostics.CodeAnalysis;
 
 namespace Evvovik.Quatato.Utilities {
-	[Flags]
-	public enum ExceptionLoggingFlags {
-		None = 0,
-		StackTrace = 0x1,
-		Verbose = 0x2,
-		/// <summary>
-		/// The union of StackTrace and Verbose.
-		/// </summary>
-		All = 0x3
-	}
-}
-
-namespace Evvovik.Quatato.Utilities {
 	
 	/// <summary>
 	/// Members are exclusive filter modes, not combinable bits.

@@ -1,6 +1,7 @@
 using System;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
+using Evvovik.Quatato.Visualization.DX;
 
 
 // ReSharper disable once CheckNamespace

@@ -1,4 +1,3 @@
-using VelnoLin.Tools.Domain.Unit.SI;
 using Evvovik.Quatato.Utilities;
 using System.Windows;
 using System.Windows.Media.Media3D;

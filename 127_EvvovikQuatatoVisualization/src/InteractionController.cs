@@ -84,7 +84,7 @@ namespace Evvovik.Quatato.Visualization
 
 	#region Cursor
 
-	private Cursor m_Cursor = Cursors.Arrow;
+	private Cursor m_Cursor = System.Windows.Input.Cursors.Arrow;
 
 	#endregion
 
@@ -314,7 +314,7 @@ namespace Evvovik.Quatato.Visualization
 	private void SetInteractionContext(InteractionContext context)
 	{
 	  m_Response = InteractorResponse.NoInterest;
-	  m_Cursor = Cursors.Arrow;
+	  m_Cursor = System.Windows.Input.Cursors.Arrow;
 
 	  foreach (var obj in this.GetFlatListOfLeaves())
 	  {

@@ -8,7 +8,7 @@ namespace Evvovik.Quatato.Visualization
   /// </summary>
   public class InteractionState : State
   {
-	private Cursor _cursor = Cursors.Arrow;
+	private Cursor _cursor = System.Windows.Input.Cursors.Arrow;
 	private InteractorResponse m_Response;
 
 	public InteractionState()

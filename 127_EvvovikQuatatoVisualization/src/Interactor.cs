@@ -42,7 +42,7 @@ namespace Evvovik.Quatato.Visualization
 				// Without a current state the interactor shows the arrow and shows no interest.
 				if (StateMachine.CurrentState == null)
 				{
-					return Cursors.Arrow;
+					return System.Windows.Input.Cursors.Arrow;
 				}
 				return StateMachine.CurrentState.Cursor;
 			}

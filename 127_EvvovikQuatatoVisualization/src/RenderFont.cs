@@ -8,7 +8,7 @@ namespace Evvovik.Quatato.Visualization
   /// Renders text usig the internal application font. The text will not be scaled to fit the current frustum.
   /// For more flexibility, HighLevelFont3D class can be used.
   /// </summary>
-  public abstract class RenderFont
+  public abstract class RenderFont : RenderEngineResource
   {
 	/// <summary>
 	/// Together with Size, identifies the font in RenderFontCache.

@@ -10,14 +10,10 @@ using VelnoLin.Tools;
 using log4net;
 using VelnoLin.Tools.CppCliLib;
 
-using VelnoLin.Tools.Domain.Range;
-using VelnoLin.Tools.Domain.RoundRobin;
 
 using VelnoLin.Tools.Domain.Core;
 
 using Evvovik.Quatato.Domain;
-using Evvovik.Quatato.Domain.RenderData.Projection;
-using Evvovik.Quatato.Domain.RenderData.VolumeData;
 using Evvovik.Quatato.Utilities;
 
 using Range = Evvovik.Quatato.Utilities.Range;

@@ -46,7 +46,7 @@ namespace Evvovik.Quatato.Visualization
                 // Switching to SINGLE keeps only the first selected object. SelectObject raises
                 // SelectionChanged for that object before the mode is changed and
                 // SelectionModeChanged is raised.
-                if (value == SelectionMode.SINGLE)
+                if (value == SelectionMode.Single)
                 {
                     while (m_SelectedObjects.Count > 1)
                     {
@@ -119,7 +119,7 @@ namespace Evvovik.Quatato.Visualization
             if (m_SelectedObjects.Contains(domainObject))
                 return;
 
-            if (m_SelectionMode == SelectionMode.SINGLE)
+            if (m_SelectionMode == SelectionMode.Single)
                 m_SelectedObjects.Clear();
 
             m_SelectedObjects.Add(domainObject);

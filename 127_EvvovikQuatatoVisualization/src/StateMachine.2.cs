@@ -1,5 +1,4 @@
 using VelnoLin.Tools.CppCliLib.Ext.Dom.Events;
-using Evvovik.Domain.Core;
 using System;
 using System.Collections.Generic;
 

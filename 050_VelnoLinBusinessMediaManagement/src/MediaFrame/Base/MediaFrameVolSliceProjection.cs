@@ -216,7 +216,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
 
 			var normal = Vector3D.CrossProduct(slice.U, slice.V);
 
-			Vector3D projectionDirection;
+			Point3D projectionDirection;
 			double t;
 			// Intersects the display ray with the plane through the current focus that is parallel
 			// to the slice. The focus is then moved along the normal by the returned distance, so
