@@ -6,7 +6,7 @@ using Microsoft.Practices.Unity;
 using Microsoft.Practices.Unity.Configuration;
 using Microsoft.Practices.Prism.Regions;
 using Microsoft.Practices.Prism.UnityExtensions;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using VelnoLin.Fundamentals.Logging.Contracts;
 using VelnoLin.Presentation.Shell.Contracts;
 using VelnoLin.Shell.Layout;

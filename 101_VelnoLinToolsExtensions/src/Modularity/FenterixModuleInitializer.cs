@@ -8,7 +8,7 @@ using System.Linq.Expressions;
 using System.Reflection;
 using Microsoft.Practices.Prism.Logging;
 using Microsoft.Practices.Prism.Modularity;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Exceptions;

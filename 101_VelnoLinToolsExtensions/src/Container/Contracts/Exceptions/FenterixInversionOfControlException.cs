@@ -32,6 +32,42 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts.Exceptions
 
     }
 
+    /// <summary>
+    ///     Creates a new instance of a <see cref="FenterixInversionOfControlException" /> type for a mapping that failed.
+    /// </summary>
+    /// <param name="fromType">The type being mapped from.</param>
+    /// <param name="toType">The type being mapped to.</param>
+    /// <param name="name">The name/key for the mapping.</param>
+    public FenterixInversionOfControlException(string fromType, string toType, string name) : this(fromType, toType, name, null)
+    {
+
+    }
+
+    /// <summary>
+    ///     Creates a new instance of a <see cref="FenterixInversionOfControlException" /> type for a mapping that failed.
+    /// </summary>
+    /// <param name="fromType">The type being mapped from.</param>
+    /// <param name="toType">The type being mapped to.</param>
+    /// <param name="name">The name/key for the mapping.</param>
+    /// <param name="innerException">The inner exception to chain off of.</param>
+    public FenterixInversionOfControlException(string fromType, string toType, string name, Exception innerException)
+      : base("The container could not resolve the type mapping.", innerException)
+    {
+      FromType = fromType;
+      ToType = toType;
+      Name = name;
+    }
+
+    /// <summary>
+    ///     Restores the exception with the values that <see cref="GetObjectData" /> stored.
+    /// </summary>
+    [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
+    protected FenterixInversionOfControlException(SerializationInfo info, StreamingContext context) : base(info, context)
+    {
+      FromType = info.GetString(nameof(FromType));
+      ToType = info.GetString(nameof(ToType));
+    }
+
     #endregion
 
     #region Public - properties

@@ -1,0 +1,272 @@
+// Stand-in for the container of Unity 2/3 (Microsoft.Practices.Unity): IUnityContainer, UnityContainer, container
+// extensions and their context, registrations and the resolution error, with the members that the code calls. The
+// work is handed on to the served Unity 5 container (namespace Unity): registrations, lifetimes, injection members,
+// child containers and resolution all run there. Teardown, which Unity 5 dropped, runs the extensions' strategies
+// here. Empty names count as no name, as in Unity 2.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using Microsoft.Practices.ObjectBuilder2;
+using Microsoft.Practices.Unity.ObjectBuilder;
+
+namespace Microsoft.Practices.Unity
+{
+    public interface IUnityContainer : IDisposable
+    {
+        IUnityContainer Parent { get; }
+
+        IEnumerable<ContainerRegistration> Registrations { get; }
+
+        IUnityContainer RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers);
+
+        IUnityContainer RegisterInstance(Type t, string name, object instance, LifetimeManager lifetime);
+
+        object Resolve(Type t, string name, params ResolverOverride[] resolverOverrides);
+
+        IEnumerable<object> ResolveAll(Type t, params ResolverOverride[] resolverOverrides);
+
+        object BuildUp(Type t, object existing, string name, params ResolverOverride[] resolverOverrides);
+
+        void Teardown(object o);
+
+        IUnityContainer AddExtension(UnityContainerExtension extension);
+
+        IUnityContainer CreateChildContainer();
+    }
+
+    public class UnityContainer : IUnityContainer
+    {
+        private static readonly ConditionalWeakTable<global::Unity.IUnityContainer, UnityContainer> Wrappers = new ConditionalWeakTable<global::Unity.IUnityContainer, UnityContainer>();
+
+        private readonly global::Unity.IUnityContainer _inner;
+        private readonly UnityContainer _parent;
+        private readonly Bridge _bridge = new Bridge();
+        private readonly List<IBuilderStrategy> _strategies = new List<IBuilderStrategy>();
+
+        public UnityContainer() : this(new global::Unity.UnityContainer(), null)
+        {
+        }
+
+        private UnityContainer(global::Unity.IUnityContainer inner, UnityContainer parent)
+        {
+            _inner = inner;
+            _parent = parent;
+            Wrappers.Add(inner, this);
+            ((global::Unity.UnityContainer)inner).AddExtension(_bridge);
+            // Each container answers for IUnityContainer with itself, children included.
+            inner.RegisterInstance(typeof(IUnityContainer), null, this, new global::Unity.Lifetime.ExternallyControlledLifetimeManager());
+        }
+
+        /// <summary>The wrapper of a Unity 5 container, e.g. the one that a factory is called with.</summary>
+        internal static UnityContainer Wrap(global::Unity.IUnityContainer inner)
+        {
+            lock (Wrappers)
+            {
+                return Wrappers.TryGetValue(inner, out var wrapper) ? wrapper : new UnityContainer(inner, inner.Parent == null ? null : Wrap(inner.Parent));
+            }
+        }
+
+        public IUnityContainer Parent => _parent;
+
+        public IEnumerable<ContainerRegistration> Registrations =>
+            _inner.Registrations.Select(r => new ContainerRegistration(r.RegisteredType, r.MappedToType, r.Name)).ToList();
+
+        internal bool IsRegistered(Type t, string name) => _inner.IsRegistered(t, NoEmpty(name));
+
+        public IUnityContainer RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers)
+        {
+            var members = (injectionMembers ?? new InjectionMember[0]).Select(m => m.ToUnity()).ToArray();
+            _inner.RegisterType(from ?? to, to, NoEmpty(name), (global::Unity.Lifetime.ITypeLifetimeManager)LifetimeBridge.ForType(lifetimeManager), members);
+            return this;
+        }
+
+        public IUnityContainer RegisterInstance(Type t, string name, object instance, LifetimeManager lifetime)
+        {
+            _inner.RegisterInstance(t, NoEmpty(name), instance, LifetimeBridge.ForInstance(lifetime));
+            return this;
+        }
+
+        public object Resolve(Type t, string name, params ResolverOverride[] resolverOverrides)
+        {
+            try
+            {
+                return _inner.Resolve(t, NoEmpty(name), ToUnity(resolverOverrides));
+            }
+            catch (global::Unity.ResolutionFailedException e)
+            {
+                throw new ResolutionFailedException(t, name, e.Message, e);
+            }
+        }
+
+        public IEnumerable<object> ResolveAll(Type t, params ResolverOverride[] resolverOverrides)
+        {
+            try
+            {
+                return global::Unity.UnityContainerExtensions.ResolveAll(_inner, t, ToUnity(resolverOverrides)).ToList();
+            }
+            catch (global::Unity.ResolutionFailedException e)
+            {
+                throw new ResolutionFailedException(t, null, e.Message, e);
+            }
+        }
+
+        public object BuildUp(Type t, object existing, string name, params ResolverOverride[] resolverOverrides)
+        {
+            try
+            {
+                return _inner.BuildUp(t, existing, NoEmpty(name), ToUnity(resolverOverrides));
+            }
+            catch (global::Unity.ResolutionFailedException e)
+            {
+                throw new ResolutionFailedException(t, name, e.Message, e);
+            }
+        }
+
+        /// <summary>Runs PreTearDown of every strategy in the chain (the parents' first), then PostTearDown in reverse.</summary>
+        public void Teardown(object o)
+        {
+            if (o == null)
+            {
+                throw new ArgumentNullException(nameof(o));
+            }
+
+            var chain = Chain().ToList();
+            var context = new BuilderContext(o.GetType(), null, o);
+            chain.ForEach(s => s.PreTearDown(context));
+            Enumerable.Reverse(chain).ToList().ForEach(s => s.PostTearDown(context));
+        }
+
+        public IUnityContainer AddExtension(UnityContainerExtension extension)
+        {
+            extension.InitializeExtension(new ExtensionContext(this, new StagedStrategyChain<UnityBuildStage>(AddStrategy)));
+            return this;
+        }
+
+        public IUnityContainer CreateChildContainer() => new UnityContainer(_inner.CreateChildContainer(), this);
+
+        public void Dispose() => _inner.Dispose();
+
+        private IEnumerable<IBuilderStrategy> Chain()
+        {
+            lock (_strategies)
+            {
+                return (_parent == null ? Enumerable.Empty<IBuilderStrategy>() : _parent.Chain()).Concat(_strategies.ToList()).ToList();
+            }
+        }
+
+        private void AddStrategy(IBuilderStrategy strategy, UnityBuildStage stage)
+        {
+            lock (_strategies)
+            {
+                _strategies.Add(strategy);
+            }
+
+            _bridge.Add(new StrategyBridge(strategy), (global::Unity.Builder.UnityBuildStage)Enum.Parse(typeof(global::Unity.Builder.UnityBuildStage), stage.ToString()));
+        }
+
+        private static string NoEmpty(string name) => string.IsNullOrEmpty(name) ? null : name;
+
+        private static global::Unity.Resolution.ResolverOverride[] ToUnity(ResolverOverride[] overrides) =>
+            (overrides ?? new ResolverOverride[0]).Select(o => o.ToUnity()).ToArray();
+
+        /// <summary>Gives access to Unity 5's strategy chain of the wrapped container.</summary>
+        private sealed class Bridge : global::Unity.Extension.UnityContainerExtension
+        {
+            protected override void Initialize()
+            {
+            }
+
+            internal void Add(global::Unity.Strategies.BuilderStrategy strategy, global::Unity.Builder.UnityBuildStage stage) => Context.Strategies.Add(strategy, stage);
+        }
+
+        /// <summary>Runs a strategy of the old kind inside Unity 5's build, with the object built so far.</summary>
+        private sealed class StrategyBridge : global::Unity.Strategies.BuilderStrategy
+        {
+            private readonly IBuilderStrategy _strategy;
+
+            internal StrategyBridge(IBuilderStrategy strategy)
+            {
+                _strategy = strategy;
+            }
+
+            public override void PreBuildUp(ref global::Unity.Builder.BuilderContext context)
+            {
+                var view = new BuilderContext(context.Type, context.Name, context.Existing);
+                _strategy.PreBuildUp(view);
+                context.Existing = view.Existing;
+            }
+
+            public override void PostBuildUp(ref global::Unity.Builder.BuilderContext context)
+            {
+                var view = new BuilderContext(context.Type, context.Name, context.Existing);
+                _strategy.PostBuildUp(view);
+                context.Existing = view.Existing;
+            }
+        }
+    }
+
+    /// <summary>What an extension gets from the container it is added to.</summary>
+    public class ExtensionContext
+    {
+        internal ExtensionContext(IUnityContainer container, StagedStrategyChain<UnityBuildStage> strategies)
+        {
+            Container = container;
+            Strategies = strategies;
+        }
+
+        public IUnityContainer Container { get; private set; }
+
+        public StagedStrategyChain<UnityBuildStage> Strategies { get; private set; }
+    }
+
+    /// <summary>Base of a container extension: Initialize runs once when the extension is added.</summary>
+    public abstract class UnityContainerExtension
+    {
+        public IUnityContainer Container { get; private set; }
+
+        protected ExtensionContext Context { get; private set; }
+
+        public void InitializeExtension(ExtensionContext context)
+        {
+            Context = context ?? throw new ArgumentNullException(nameof(context));
+            Container = context.Container;
+            Initialize();
+        }
+
+        protected abstract void Initialize();
+    }
+
+    /// <summary>One registration: the type asked for, the type built and the name.</summary>
+    public class ContainerRegistration
+    {
+        internal ContainerRegistration(Type registeredType, Type mappedToType, string name)
+        {
+            RegisteredType = registeredType;
+            MappedToType = mappedToType;
+            Name = name;
+        }
+
+        public Type RegisteredType { get; private set; }
+
+        public Type MappedToType { get; private set; }
+
+        public string Name { get; private set; }
+    }
+
+    /// <summary>Thrown when the container cannot build what was asked for.</summary>
+    [Serializable]
+    public class ResolutionFailedException : Exception
+    {
+        public ResolutionFailedException(Type typeRequested, string nameRequested, string message, Exception innerException)
+            : base(message, innerException)
+        {
+            TypeRequested = typeRequested?.FullName;
+            NameRequested = nameRequested;
+        }
+
+        public string TypeRequested { get; private set; }
+
+        public string NameRequested { get; private set; }
+    }
+}
