@@ -6,12 +6,21 @@ namespace VelnoLin.Shell.Layout
     using System.Windows.Controls;
     using System.Windows.Data;
     using Microsoft.Practices.Prism.Regions;
+    using VelnoLin.Shell.Contracts.Layout;
 
     /// <summary>
     /// FenterixItemsControlRegionAdapter Class
     /// </summary>
     public partial class FenterixItemsControlRegionAdapter : RegionAdapterBase<ItemsControl>
     {
+        private readonly IRegionMappingManager _regionMappingManager;
+
+        public FenterixItemsControlRegionAdapter(IRegionBehaviorFactory regionBehaviorFactory, IRegionMappingManager regionMappingManager)
+            : base(regionBehaviorFactory)
+        {
+            _regionMappingManager = regionMappingManager;
+        }
+
         /// <summary>
         /// Adapt - rewires the prism RegionAdapterBase to allow for modifying
         /// the ItemsControl Control adapter rules, to collectivly adapt agnostically to any items

@@ -341,6 +341,15 @@ namespace VelnoLin.Tools.Extensions.Events
         }
 
         /// <summary>
+        /// Awaitable form of <see cref="OnSubscribing"/> for the asynchronous subscribe paths; runs the same hook.
+        /// </summary>
+        private protected virtual Task OnSubscribingAsync(Guid selectionGuid, CancellationToken cancellationToken = default)
+        {
+            OnSubscribing(selectionGuid);
+            return Task.CompletedTask;
+        }
+
+        /// <summary>
         /// Fires after successful subscription to the event.
         /// </summary>
         /// <param name="selectionGuid">The selection control associated with this event.</param>

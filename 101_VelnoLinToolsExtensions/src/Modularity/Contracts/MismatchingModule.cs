@@ -9,6 +9,12 @@ namespace VelnoLin.Tools.Extensions.Modularity.Contracts
         private readonly string _moduleName;
         private readonly string _versionBuiltAgainst;
 
+        public MismatchingModule(string moduleName, string versionBuiltAgainst)
+        {
+            _moduleName = moduleName;
+            _versionBuiltAgainst = versionBuiltAgainst;
+        }
+
         #region Properties
         public string ModuleName
         {

@@ -1,0 +1,50 @@
+// Kept out of the build (see Fenterix.Tests.csproj) until ValraRix (101 Events) compiles: it waits for FenterixEventBase
+// (ElbeRo and VelnoLin.Tools.Properties.ExceptionResources), WeakMonitor (099 Weak: the ForEach extension of
+// IEnumerableExtensions, which waits for Assertions) and FenterixEventSubscriptionTracker (the missing
+// WeakDelegateCollection.Entry of 099 Weak). Take the Compile Remove out once ValraRix.cs leaves NotYetBuilt.props.
+using System;
+using System.Collections.Generic;
+using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Events.Contracts;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    public class EventBackboneTests
+    {
+        public class TextPublishedEvent : ValraRix<string>
+        {
+        }
+
+        [Fact]
+        public void APublishedEventReachesItsSubscriber()
+        {
+            var received = new List<string>();
+            Action<string> subscriber = received.Add;
+            var textPublished = new FenterixEventAggregator().GetEvent<TextPublishedEvent>();
+            textPublished.Subscribe(subscriber, FenterixThreadOption.PublisherThread);
+
+            FenterixEventAggregator.StaticGetEvent<TextPublishedEvent>().Publish("first");
+            textPublished.Unsubscribe(subscriber);
+            textPublished.Publish("second");
+
+            Assert.Equal(new[] { "first" }, received);
+            GC.KeepAlive(subscriber);
+        }
+
+        [Fact]
+        public void AFilteredSubscriberGetsOnlyThePayloadsItsFilterPasses()
+        {
+            var received = new List<string>();
+            Action<string> subscriber = received.Add;
+            var textPublished = new FenterixEventAggregator().GetEvent<TextPublishedEvent>();
+            var token = textPublished.Subscribe(subscriber, FenterixThreadOption.PublisherThread, true, text => text.StartsWith("a"));
+
+            textPublished.Publish("apple");
+            textPublished.Publish("pear");
+            textPublished.Unsubscribe(token);
+
+            Assert.Equal(new[] { "apple" }, received);
+        }
+    }
+}
