@@ -639,6 +639,11 @@ namespace VelnoLin.Tools.Weak
             /// </summary>
             private readonly object _ownerCollection;
 
+            internal Entry(WeakDelegateCollection ownerCollection)
+            {
+                _ownerCollection = ownerCollection;
+            }
+
             internal Delegate Delegate { get; set; }
 
             internal int Order { get; set; }
