@@ -20,6 +20,17 @@ private readonly string description;
 private readonly string url;
 
 private readonly string apiVersion;
+
+        public EndpointInfo(bool isHttpsEnabled, Guid staticServiceGuid, string serviceName, string productVersion, string description, string url, string apiVersion)
+        {
+            this.isHttpsEnabled = isHttpsEnabled;
+            this.staticServiceGuid = staticServiceGuid;
+            this.serviceName = serviceName;
+            this.productVersion = productVersion;
+            this.description = description;
+            this.url = url;
+            this.apiVersion = apiVersion;
+        }
 		
 
 		/// <summary>

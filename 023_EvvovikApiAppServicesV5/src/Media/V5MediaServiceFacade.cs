@@ -16,7 +16,6 @@ using Evvovik.Api.AppServices.Common.Internal.ActionResult;
 using Evvovik.Api.AppServices.V5.Helper;
 using Evvovik.Api.AppServices.V5.Patients;
 using Evvovik.Api.AppServices.V5.Types.Descriptor;
-using Evvovik.Api.AppServices.V5.Types.Error;
 using Evvovik.Api.AppServices.V5.Types.Media;
 using Evvovik.Api.AppServicesTools;
 using Evvovik.Api.AppServicesTools.Framework;

@@ -234,6 +234,45 @@ namespace Evvovik.Api.AppServices.V2.Types.Media
     }
 
 
+    /// <summary>
+    /// Where the orientation marker stands in the image; an Extend member stretches along that edge.
+    /// </summary>
+    public enum Alignment2D
+    {
+        TopLeft, TopCenter, TopRight, TopExtend,
+        CenterLeft, Center, CenterRight, CenterExtend,
+        BottomLeft, BottomCenter, BottomRight, BottomExtend
+    }
+
+    public class Vector3D
+    {
+        public Vector3D(double x, double y, double z)
+        {
+            X = x;
+            Y = y;
+            Z = z;
+        }
+
+        public double X { get; set; }
+        public double Y { get; set; }
+        public double Z { get; set; }
+    }
+
+    /// <summary>
+    /// Voxel counts and sizes of a volume, and its bits per voxel (stored and used).
+    /// </summary>
+    public class VolumeHeader
+    {
+        public int VoxelCountX { get; set; }
+        public int VoxelCountY { get; set; }
+        public int VoxelCountZ { get; set; }
+        public double VoxelSizeX { get; set; }
+        public double VoxelSizeY { get; set; }
+        public double VoxelSizeZ { get; set; }
+        public int BitsPerVoxel { get; set; }
+        public int DataBitsPerVoxel { get; set; }
+    }
+
     public class SimpleMaterialInformation
     {
         public int StructureOffset { get; set; }

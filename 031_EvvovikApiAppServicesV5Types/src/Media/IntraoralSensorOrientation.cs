@@ -2,9 +2,11 @@ namespace Evvovik.Api.AppServices.V5.Types.Media
 {
     public enum IntraoralSensorOrientation
     {
-        Rad0,
-        Rad90,
-        Rad180,
-        Rad270
+        Landscape,
+        Portrait,
+        LandscapeRotated,
+        PortraitRotated,
+        Unknown,
+        Rotated
     }
 }

@@ -12,7 +12,7 @@ namespace Evvovik.Api.AppServices.V3.Device
         public static void AssertIsValid(this DeviceRegistrationInfo that)
         {
             var validator = new Validator<DeviceRegistrationInfo>();
-            validator.StringProp(i => i.Uid).NotNullOrWhitespace().IsUriCompatible();
+            validator.StringProp(i => i.Uid).NotNullOrWhitespace().IsCompatibleUriPart();
             validator.StringProp(i => i.DisplayName).NotNullOrWhitespace();
             validator.StringProp(i => i.AcquisitionViewUrl).NotNullOrWhitespace();
             validator.StringProp(i => i.DeviceStatusUrl).NotNullOrWhitespace();
