@@ -11,7 +11,6 @@ using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Services;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Services.Notifications.Contract;
-using VelnoLin.Services.Notifications.Contract.Dto.V1;
 using VelnoLin.Tools.Comparer;
 using VelnoLin.Tools.Extensions.Clone;
 using VelnoLin.Tools.Extensions.Enum;
@@ -20,8 +19,6 @@ using System.Collections.Generic;
 using System.Linq;
 using VelnoLin.Data.OrderManagement.Contracts.Dto;
 using VelnoLin.Tools.Converters;
-using VelnoLin.Services.Notifications.Contract.Dto.V1.Request;
-using VelnoLin.Services.Notifications.Contract.Dto.V1.FabOut;
 using VelnoLin.Data.OrderManagement.Contracts.Dto.V2.Batch;
 
 namespace VelnoLin.Data.OrderManagement;

@@ -13,6 +13,14 @@ namespace VelnoLin.Business.FindingManagement
     /// </summary>
     public class FindingEventBridge : EventBridgeBase, IFindingEventBridge
     {
+        private readonly VelnoLin.Tools.Extensions.Events.Contracts.IFenterixEventAggregator _eventAggregator;
+
+        public FindingEventBridge(INotificationReceivingManager receivingManager, VelnoLin.Tools.Extensions.Events.Contracts.IFenterixEventAggregator eventAggregator)
+            : base(receivingManager)
+        {
+            _eventAggregator = eventAggregator;
+        }
+
         /// <summary>
         /// Each event gets its own mediation, keyed by the event and argument types; the order of
         /// the three calls only matters if the base class depends on it, and a cancellation between

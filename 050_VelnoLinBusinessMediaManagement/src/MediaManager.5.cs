@@ -52,7 +52,6 @@ using VelnoLin.Data.Services.Contracts.MediaBase;
 using VelnoLin.Enumerations;
 using VelnoLin.Operation.Progress;
 using VelnoLin.Resources;
-using VelnoLin.Services.Notifications.Contract.ItemAging;
 using VelnoLin.Tools.Collections;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.ValidAccess;

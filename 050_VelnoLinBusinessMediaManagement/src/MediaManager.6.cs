@@ -15,7 +15,6 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Business;
 using VelnoLin.Infrastructure.Core.Extensions;
 using VelnoLin.Resources;
-using VelnoLin.Services.Notifications.Contract.Contracts;
 using VelnoLin.Tools.Assertions;
 using VelnoLin.Tools.Comparer;
 using VelnoLin.Tools.Extensions;

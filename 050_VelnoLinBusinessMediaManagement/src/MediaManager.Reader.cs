@@ -17,7 +17,6 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Resources;
-using VelnoLin.Services.Notifications.Contract.Contracts;
 using VelnoLin.Tools.Assertions;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Infrastructure.Exceptions;

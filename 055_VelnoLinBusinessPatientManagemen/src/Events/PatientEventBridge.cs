@@ -13,6 +13,16 @@ using VelnoLin.Tools.Extensions.Events;
 
 public sealed partial class PatientEventBridge : EventBridgeBase, IPatientEventBridge
 {
+    private readonly VelnoLin.Tools.Extensions.Events.Contracts.IFenterixEventAggregator _eventAggregator;
+    private readonly IPatientModelFactory _patientModelFactory;
+
+    public PatientEventBridge(INotificationReceivingManager receivingManager, VelnoLin.Tools.Extensions.Events.Contracts.IFenterixEventAggregator eventAggregator, IPatientModelFactory patientModelFactory)
+        : base(receivingManager)
+    {
+        _eventAggregator = eventAggregator;
+        _patientModelFactory = patientModelFactory;
+    }
+
     #region EventBridgeBase
 
     public override async Task StartAsync(CancellationToken cancellationToken = default(CancellationToken))

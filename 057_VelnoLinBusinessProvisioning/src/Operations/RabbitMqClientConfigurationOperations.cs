@@ -22,7 +22,7 @@ namespace VelnoLin.Business.Provisioning.Operations
         {
             cancellationToken.ThrowIfCancellationRequested();
 
-            Configuration config = ConfigurationManager.OpenExeConfiguration(request.ExePath);
+            System.Configuration.Configuration config = ConfigurationManager.OpenExeConfiguration(request.ExePath);
 
             var notificationConfig = config.GetSection("notificationConfiguration") as NotificationConfigurationSection;
             // An executable without the section is left unchanged and nothing is saved.

@@ -44,12 +44,12 @@ namespace VelnoLin.Services.NotificationService.Client
 
 				_logger.Debug($"[NEW] Sending notification of type {notification.GetType()}");
 									   
-				Task.Run(() => Hub.Invoke("PushNotification", JsonConvert.SerializeObject(notification, _jsonSettings)))
+				Task.Run(() => Hub.Invoke("PushNotification", JsonConvert.SerializeObject(notification, typeof(object), _jsonSettings)))
 					.ContinueWith(task =>
 					{
 						_logger.Error(task.Exception);
 						Reconnect();
-						Hub.Invoke("PushNotification", JsonConvert.SerializeObject(notification, _jsonSettings));
+						Hub.Invoke("PushNotification", JsonConvert.SerializeObject(notification, typeof(object), _jsonSettings));
 					}, TaskContinuationOptions.OnlyOnFaulted)
 					.ObserveExceptions();
 				_logger.Debug("Sent...");

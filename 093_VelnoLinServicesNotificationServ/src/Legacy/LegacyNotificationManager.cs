@@ -17,6 +17,12 @@ public class LegacyNotificationManager : ILegacyNotificationManager
     private readonly TimeSpan _sessionTimeout;
     private ILogger _logger;
 
+    public LegacyNotificationManager(ILoggerService loggerService, TimeSpan sessionTimeout)
+    {
+        _logger = loggerService?.GetLogger(GetType());
+        _sessionTimeout = sessionTimeout;
+        _sessions = new List<Session>();
+    }
 
     public IEnumerable<string> CollectNotificationsForClient(Guid clientId)
     {

@@ -1,5 +1,6 @@
 using System;
 using VelnoLin.Services.NotificationService.Contracts;
+using VelnoLin.Services.NotificationService.Types;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Tasks;
 

@@ -11,6 +11,12 @@ internal class NotificationItem
     private readonly DateTime _timeStamp;
     private readonly string _notification;
 
+    internal NotificationItem(string notification, DateTime timeStamp)
+    {
+        _notification = notification;
+        _timeStamp = timeStamp;
+    }
+
     public DateTime TimeStamp
     {
         get { return _timeStamp; }

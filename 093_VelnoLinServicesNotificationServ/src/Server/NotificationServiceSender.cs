@@ -33,7 +33,7 @@ namespace VelnoLin.Services.NotificationService.Server
 			if (NotificationConfig.IsEnabled == false) return;
 
 			_logger.Debug($"[NEW] {nameof(NotificationServiceSender)}.{nameof(Inform)}(object): Sending notification of type {notification.GetType()} to all clients...");
-			var serializedObject = JsonConvert.SerializeObject(notification, _jsonSettings);
+			var serializedObject = JsonConvert.SerializeObject(notification, typeof(object), _jsonSettings);
 			_hubContext.Clients.All.NotifyClient(serializedObject);
 			_logger.Debug("Sent...");
 		}

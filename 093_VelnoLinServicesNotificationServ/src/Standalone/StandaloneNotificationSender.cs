@@ -30,7 +30,7 @@ namespace VelnoLin.Services.NotificationService.Standalone
         {
             if (NotificationConfig.IsEnabled == false) return;
 
-            _standaloneNotificationReceiver.NotifyClient(JsonConvert.SerializeObject(notification, _jsonSettings));
+            _standaloneNotificationReceiver.NotifyClient(JsonConvert.SerializeObject(notification, typeof(object), _jsonSettings));
         }
     }
 }

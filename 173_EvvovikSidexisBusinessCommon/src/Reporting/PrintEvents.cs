@@ -1,4 +1,3 @@
-using VelnoLin.Api.NotificationService.V1.Constants;
 using VelnoLin.Tools.Extensions.Events;
 
 namespace Evvovik.Sidexis.Business.Common.Reporting

@@ -10,7 +10,6 @@ using VelnoLin.Tools.ServiceDiscovery;
 using Owin;
 using VelnoLin.Services.NotificationService.Legacy;
 using VelnoLin.Services.NotificationService.Contracts;
-using VelnoLin.Services.NotificationService.Contracts.Dtos;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.ReadWriteLockService;
 using VelnoLin.Services.ReadWriteLockService.Contracts;

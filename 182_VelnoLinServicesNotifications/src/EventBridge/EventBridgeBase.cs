@@ -1,0 +1,70 @@
+using System;
+using System.Collections.Generic;
+using System.Threading;
+using System.Threading.Tasks;
+using VelnoLin.Services.Notifications.Contract;
+using VelnoLin.Services.Notifications.Contract.EventBridge;
+using VelnoLin.Tools.Tasks;
+
+namespace VelnoLin.Services.Notifications.EventBridge
+{
+    /// <summary>
+    /// Base of the bridges that publish received notifications as events of the event aggregator.
+    /// A mediation joins one event (with its argument type) to one notification type and category
+    /// type: while it runs, the subscription that its factory makes for all patients (the factory
+    /// gets null) hands the notifications to the bridge's handler.
+    /// </summary>
+    public abstract class EventBridgeBase : IEventBridge
+    {
+        private readonly INotificationReceivingManager _receivingManager;
+        private readonly Dictionary<Type, IDisposable> _mediations = new Dictionary<Type, IDisposable>();
+
+        protected EventBridgeBase(INotificationReceivingManager receivingManager)
+        {
+            _receivingManager = receivingManager ?? throw new ArgumentNullException(nameof(receivingManager));
+        }
+
+        public void Start() => StartAsync(CancellationToken.None).ObserveExceptions();
+
+        public abstract Task StartAsync(CancellationToken cancellationToken = default);
+
+        public abstract Task StopAsync(CancellationToken cancellationToken = default);
+
+        /// <summary>
+        /// Starts the mediation; one that runs already is left as it is.
+        /// </summary>
+        protected async Task StartMediationAsync<TEvent, TEventArgs, TNotification, TCategory>(
+            Func<Guid?, NotificationSubscriptionRequest<TNotification, TCategory>> createSubscriptionRequest, CancellationToken cancellationToken)
+        {
+            var key = typeof(Tuple<TEvent, TEventArgs, TNotification, TCategory>);
+            lock (_mediations)
+            {
+                if (_mediations.ContainsKey(key)) return;
+            }
+
+            var subscription = await _receivingManager.SubscribeAsync(createSubscriptionRequest(null), cancellationToken).ConfigureAwait(false);
+            lock (_mediations)
+            {
+                if (!_mediations.ContainsKey(key))
+                {
+                    _mediations.Add(key, subscription);
+                    return;
+                }
+            }
+            subscription.Dispose();
+        }
+
+        protected Task StopMediationAsync<TEvent, TEventArgs, TNotification, TCategory>(CancellationToken cancellationToken)
+        {
+            var key = typeof(Tuple<TEvent, TEventArgs, TNotification, TCategory>);
+            IDisposable subscription;
+            lock (_mediations)
+            {
+                if (_mediations.TryGetValue(key, out subscription))
+                    _mediations.Remove(key);
+            }
+            subscription?.Dispose();
+            return Task.CompletedTask;
+        }
+    }
+}

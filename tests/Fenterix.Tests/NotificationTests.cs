@@ -1,0 +1,186 @@
+using System;
+using System.Collections.Concurrent;
+using System.Threading;
+using Microsoft.AspNet.SignalR;
+using Newtonsoft.Json;
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.Notifications.Dto.V1.Finding;
+using VelnoLin.Data.Notifications.Dto.V1.Patients;
+using VelnoLin.Services.NotificationService.Legacy;
+using VelnoLin.Services.NotificationService.Server;
+using VelnoLin.Services.NotificationService.Standalone;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Services.Notifications.Contract;
+using VelnoLin.Services.Notifications.EventBridge;
+using VelnoLin.Tools.Extensions.Logging;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    public class NotificationTests
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+        /// <summary>
+        /// The chain that the data services start: publish through the sending manager, over the
+        /// notification service's sender and receiver, to the subscription of the receiving manager.
+        /// </summary>
+        [Fact]
+        public void PublishedNotificationReachesTheSubscriberWithCategoryPatientAndSender()
+        {
+            var receiver = new StandaloneNotificationReceiver();
+            var sendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
+            var receivingManager = new NotificationReceivingManager(receiver);
+            var received = new BlockingCollection<NotificationEventArgs<PatientNotification, CrudCategory>>();
+            var patientGuid = Guid.NewGuid();
+
+            receivingManager.SubscribeAsync(new CrudNotificationSubscriptionRequest<PatientNotification>((sender, args) => received.Add(args), new[] { CrudCategory.Create })).Wait();
+            var patient = new PatientCompactDto { Guid = patientGuid, LastName = "Doe" };
+            sendingManager.PublishNotificationAsync(new PublishCrudNotificationRequest(new PatientNotification(null, patient), CrudCategory.Create, patientGuid)).Wait();
+
+            Assert.True(received.TryTake(out var notification, Wait));
+            Assert.Equal(patientGuid, notification.NotificationDto.NewPatient.Guid);
+            Assert.Equal("Doe", notification.NotificationDto.NewPatient.LastName);
+            Assert.Null(notification.NotificationDto.OldPatient);
+            Assert.Equal(CrudCategory.Create, notification.Category);
+            Assert.Equal(NotificationScope.GlobalInstanceGuid, notification.TrackingId);
+            Assert.Null(notification.SubscribedPatientGuid);
+        }
+
+        [Fact]
+        public void SubscriptionTakesOnlyItsNotificationTypeCategoriesAndPatient()
+        {
+            var receiver = new StandaloneNotificationReceiver();
+            var sendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
+            var receivingManager = new NotificationReceivingManager(receiver);
+            var patientGuid = Guid.NewGuid();
+            var received = new BlockingCollection<string>();
+            var all = new BlockingCollection<string>();
+
+            receivingManager.SubscribeAsync(new CrudNotificationSubscriptionRequest<FindingNotification>(
+                (sender, args) => received.Add(args.Category + " " + args.NotificationDto.Dto.Key), new[] { CrudCategory.Delete }, patientGuid)).Wait();
+            var subscription = receivingManager.SubscribeAsync(new CategoryNotificationSubscriptionRequest<AnatomicRegionsChangedNotification>(
+                NotificationContext.Media, (sender, args) => all.Add(args.Category + " " + args.NotificationDto.AnatomicRegions))).Result;
+
+            Publish(sendingManager, new PublishCrudNotificationRequest(new FindingNotification(new FindingDto { Key = 1 }, patientGuid), CrudCategory.Create, patientGuid));
+            Publish(sendingManager, new PublishCrudNotificationRequest(new FindingNotification(new FindingDto { Key = 2 }, null), CrudCategory.Delete, Guid.NewGuid()));
+            Publish(sendingManager, new PublishUseCaseNotificationRequest(new AnatomicRegionsChangedNotification(Guid.NewGuid(), "11,12"), "Hide", patientGuid));
+            Publish(sendingManager, new PublishCrudNotificationRequest(new FindingNotification(new FindingDto { Key = 3 }, patientGuid), CrudCategory.Delete, patientGuid));
+
+            Assert.True(all.TryTake(out var regions, Wait));
+            Assert.Equal("Hide 11,12", regions);
+            Assert.True(received.TryTake(out var deleted, Wait));
+            Assert.Equal("Delete 3", deleted);
+            Assert.False(received.TryTake(out _, TimeSpan.FromMilliseconds(300)));
+
+            subscription.Dispose();
+            Publish(sendingManager, new PublishUseCaseNotificationRequest(new AnatomicRegionsChangedNotification(Guid.NewGuid(), "21")));
+            Assert.False(all.TryTake(out _, TimeSpan.FromMilliseconds(300)));
+        }
+
+        [Fact]
+        public void NotificationScopeHoldsBackWhatItDoesNotSelect()
+        {
+            var sender = new RecordingSender();
+            var sendingManager = new NotificationSendingManager(sender);
+            var finding = new FindingNotification(new FindingDto(), null);
+            var regions = new AnatomicRegionsChangedNotification(Guid.NewGuid(), "11");
+
+            using (new NotificationScope(NotificationScopeSelection.Include, typeof(AnatomicRegionsChangedNotification)))
+            {
+                Publish(sendingManager, new PublishUseCaseNotificationRequest(finding));
+                Publish(sendingManager, new PublishUseCaseNotificationRequest(regions));
+                using (new NotificationScope(NotificationScopeSelection.Suppress))
+                    Publish(sendingManager, new PublishUseCaseNotificationRequest(regions));
+                Publish(sendingManager, new PublishUseCaseNotificationRequest(regions));
+            }
+            using (new NotificationScope(NotificationScopeSelection.RootOnly, typeof(FindingNotification)))
+            {
+                Publish(sendingManager, new PublishUseCaseNotificationRequest(finding));
+                using (new NotificationScope(NotificationScopeSelection.RootOnly, typeof(FindingNotification)))
+                    Publish(sendingManager, new PublishUseCaseNotificationRequest(finding));
+            }
+            Publish(sendingManager, new PublishUseCaseNotificationRequest(finding));
+
+            Assert.Equal(new object[] { regions, regions, finding, finding }, sender.Sent.ToArray());
+            Assert.Null(NotificationScope.Current);
+        }
+
+        [Fact]
+        public void ScopeTransferOpensTheSameScopeInAnotherContext()
+        {
+            var handler = new NotificationScopeTransferHandler();
+            byte[] data;
+            using (new NotificationScope(NotificationScopeSelection.Include, typeof(FindingNotification)))
+                Assert.True(handler.TryGet(out data));
+            Assert.False(handler.TryGet(out _));
+
+            var thread = new Thread(() =>
+            {
+                handler.Set(data);
+                Assert.False(NotificationScope.IsSendingAllowed(typeof(PatientNotification)));
+                Assert.True(NotificationScope.IsSendingAllowed(typeof(FindingNotification)));
+                handler.Clear();
+                Assert.True(NotificationScope.IsSendingAllowed(typeof(PatientNotification)));
+            });
+            thread.Start();
+            thread.Join();
+        }
+
+        /// <summary>
+        /// The server's sender goes through the SignalR hub to every connected client, as JSON
+        /// that names the notification's type.
+        /// </summary>
+        [Fact]
+        public void ServerSenderReachesTheHubsClientsWithTheTypedNotification()
+        {
+            var clients = GlobalHost.ConnectionManager.GetHubContext<NotificationServiceHub>().Clients;
+            var received = new BlockingCollection<(string Method, string Json)>();
+            var connection = clients.Connect((method, args) => received.Add((method, (string)args[0])));
+            try
+            {
+                var mediaGuid = Guid.NewGuid();
+                new NotificationServiceSender(LoggerService.GetInstance()).Inform(new AnatomicRegionsChangedNotification(mediaGuid, "11"));
+
+                Assert.True(received.TryTake(out var call, Wait));
+                Assert.Equal("NotifyClient", call.Method);
+                var notification = JsonConvert.DeserializeObject(call.Json, new JsonSerializerSettings { TypeNameHandling = TypeNameHandling.Auto });
+                Assert.Equal(mediaGuid, Assert.IsType<AnatomicRegionsChangedNotification>(notification).MediaGuid);
+            }
+            finally
+            {
+                clients.Disconnect(connection);
+            }
+        }
+
+        [Fact]
+        public void LegacyManagerKeepsNotificationsForEachPollingClientUntilCollected()
+        {
+            var manager = new LegacyNotificationManager(LoggerService.GetInstance(), TimeSpan.FromMinutes(1));
+            var first = Guid.NewGuid();
+            var second = Guid.NewGuid();
+
+            manager.Inform("before");
+            Assert.Empty(manager.CollectNotificationsForClient(first));
+            manager.Inform("one");
+            Assert.Empty(manager.CollectNotificationsForClient(second));
+            manager.Inform("two");
+
+            Assert.Equal(new[] { "one", "two" }, manager.CollectNotificationsForClient(first));
+            Assert.Equal(new[] { "two" }, manager.CollectNotificationsForClient(second));
+            Assert.Empty(manager.CollectNotificationsForClient(first));
+        }
+
+        private static void Publish(INotificationSendingManager sendingManager, PublishNotificationRequest request) =>
+            sendingManager.PublishNotificationAsync(request).Wait();
+
+        private sealed class RecordingSender : VelnoLin.Services.NotificationService.Contracts.INotificationSender
+        {
+            public ConcurrentQueue<object> Sent { get; } = new ConcurrentQueue<object>();
+
+            public Guid ClientGuid { get; } = Guid.NewGuid();
+
+            public void Inform(object notification) => Sent.Enqueue(((NotificationMessage)notification).Notification);
+        }
+    }
+}
