@@ -17,6 +17,10 @@ using VelnoLin.Services.Notifications.Contract.EventBridge;
 using VelnoLin.Services.Notifications.EventBridge;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Events.Contracts;
+using MediaDeleteAction = VelnoLin.Data.Notifications.Dto.V1.Media.MediaDeleteAction;
+using MediaDeleteNotification = VelnoLin.Data.Notifications.Dto.V1.Media.MediaDeleteNotification;
+using MediaInsourcedNotification = VelnoLin.Data.Notifications.Dto.V1.Media.MediaInsourcedNotification;
+using MediaMovedNotification = VelnoLin.Data.Notifications.Dto.V1.Media.MediaMovedNotification;
 
 namespace VelnoLin.Business.MediaManagement.EventBridge
 {
