@@ -368,6 +368,14 @@ namespace Evvovik.Sidexis.SlidaCore.Contracts.Serializer
 
 namespace Evvovik.Sidexis.SlidaCore.Contracts.Serializer
 {
+    public interface ISlidaDeSerializationContext<T>
+    {
+        Evvovik.Sidexis.SlidaCore.Contracts.SerializationProtocols.ISlidaProtocolUnWrapper<T> ProptocolUnWrapper { get; }
+    }
+}
+
+namespace Evvovik.Sidexis.SlidaCore.Contracts.Serializer
+{
     public interface ISlidaTokenSerializer<T>
     {
         T Serialize(Evvovik.Sidexis.SlidaCore.Contracts.Tokens.ISlidaToken token);
@@ -417,7 +425,7 @@ namespace Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessingContracts
         bool ShowOrderInHomeScreenIfAlreadyProcessed(long externalOrderNumber);
         System.Guid FindOrCreateOrderByXtoken(System.Guid patientGuid, Evvovik.Sidexis.SlidaCore.Contracts.Tokens.IXToken token);
         void ProcessXRayOrder(System.Guid orderGuid, Evvovik.Sidexis.SlidaCore.Contracts.Tokens.IXToken token);
-        System.Collections.Generic.IList<long> GetAlreadyExistingExternalOrders(System.Collections.Generic.IList<long> orderIds);
+        System.Collections.Generic.IList<long> GetAlreadyExistingExternalOrders();
     }
 }
 
@@ -430,7 +438,7 @@ namespace Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessingContracts
         VelnoLin.Business.PatientManagement.Contracts.IPatientLegacyModel TryGetPatientModel(Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
         VelnoLin.Business.PatientManagement.Contracts.IPatientLegacyModel GetPatientModel(Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
         bool FindOrCreatePatientAndImportImage(Evvovik.Sidexis.SlidaCore.Contracts.Tokens.IMToken mToken, string slidaMediaFilePath);
-        bool PersistPatientIfChanged(VelnoLin.Business.PatientManagement.Contracts.IPatientLegacyModel patientModel, Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
+        bool PersistPatientIfChanged(System.Guid patientGuid, Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
         bool UpdateExistingPatientByNToken(System.Guid patientGuid, Evvovik.Sidexis.SlidaCore.Contracts.Tokens.INToken token);
         System.Guid UpdatePatient(Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
         bool UpdateExistingPatientByUToken(Evvovik.Sidexis.SlidaCore.Contracts.Tokens.IUToken token);
@@ -600,6 +608,13 @@ namespace Evvovik.Sidexis.SlidaCore.Contracts.Tokens
     public interface IStationRelevantToken
     {
         string StationName { get; }
+    }
+}
+
+namespace Evvovik.Sidexis.SlidaCore.Contracts.Tokens
+{
+    public interface ISToken : Evvovik.Sidexis.SlidaCore.Contracts.Tokens.ISlidaToken, Evvovik.Sidexis.SlidaCore.Contracts.Tokens.IExpiringToken, Evvovik.Sidexis.SlidaCore.Contracts.Tokens.IStationRelevantToken
+    {
     }
 }
 

@@ -1,6 +1,6 @@
 using VelnoLin.Tools.Extensions.Patient;
-using Evvovik.Galdedor.SlidaCore.Contracts.TokenCommon;
-using Evvovik.Galdedor.SlidaCore.TokenCommon;
+using Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon;
+using Evvovik.Sidexis.SlidaCore.TokenCommon;
 
 namespace Evvovik.Galdedor.SlidaCore.Extensions
 {

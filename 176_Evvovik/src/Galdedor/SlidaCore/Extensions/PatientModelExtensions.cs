@@ -2,6 +2,7 @@ using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Patient;
 using Evvovik.Galdedor.SlidaCore.TokenCommon;
+using Evvovik.Sidexis.SlidaCore.TokenCommon;
 
 namespace Evvovik.Galdedor.SlidaCore.Extensions
 {

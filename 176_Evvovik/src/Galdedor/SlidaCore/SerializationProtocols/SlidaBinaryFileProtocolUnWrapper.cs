@@ -1,9 +1,9 @@
 using System;
 using System.Linq;
 using System.Text;
-using Evvovik.Galdedor.SlidaCore.Contracts.Exceptions;
-using Evvovik.Galdedor.SlidaCore.Contracts.SerializationProtocols;
-using Evvovik.Galdedor.SlidaCore.Contracts.Tokens;
+using Evvovik.Sidexis.SlidaCore.Contracts.Exceptions;
+using Evvovik.Sidexis.SlidaCore.Contracts.SerializationProtocols;
+using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
 using Evvovik.Galdedor.SlidaCore.Extensions;
 
 namespace Evvovik.Galdedor.SlidaCore.SerializationProtocols

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using Evvovik.Galdedor.SlidaCore.Contracts.SerializationProtocols;
-using Evvovik.Galdedor.SlidaCore.Contracts.Tokens;
+using Evvovik.Sidexis.SlidaCore.Contracts.SerializationProtocols;
+using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
 using Evvovik.Galdedor.SlidaCore.Extensions;
 
 namespace Evvovik.Galdedor.SlidaCore.SerializationProtocols
@@ -69,7 +69,8 @@ namespace Evvovik.Galdedor.SlidaCore.SerializationProtocols
             var amountToCutOff = calculatedLength - UInt16.MaxValue;
             var lessImportantOrderedByteFields = contentBytes
                 .Select((v, i) => new { Index = i, Value = v, Length = (v == null ? 0 : v.Length) })
-                .Where(x => x.Length > 0 && token.LessImportantFieldIndexes.Contains(x.Index));
+                .Where(x => x.Length > 0 && token.LessImportantFieldIndexes.Contains(x.Index))
+                .OrderBy(x => token.LessImportantFieldIndexes.IndexOf(x.Index));
 
             foreach(var field in lessImportantOrderedByteFields)
             {
@@ -88,7 +89,7 @@ namespace Evvovik.Galdedor.SlidaCore.SerializationProtocols
 
             if (amountToCutOff != 0)
             {
-                throw new SlidaCore.Contracts.Exceptions.SlidaInvalidDataException(String.Format("The passed token '{0}' exceeds the max protocol size: '{1}'. Token is '{2}' byte(s) too long.", token, UInt16.MaxValue, amountToCutOff));
+                throw new Sidexis.SlidaCore.Contracts.Exceptions.SlidaInvalidDataException(String.Format("The passed token '{0}' exceeds the max protocol size: '{1}'. Token is '{2}' byte(s) too long.", token, UInt16.MaxValue, amountToCutOff));
             }
             
             // try again, as reentrance is only allowed once.

@@ -3,7 +3,7 @@ using System.Text;
 using Evvovik.Sidexis.SlidaCore.Contracts.Serializer;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon;
 using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
-using Evvovik.Sidexis.SlidaCore.SerializationProtocols;
+using Evvovik.Galdedor.SlidaCore.SerializationProtocols;
 
 namespace Evvovik.Sidexis.SlidaCore.Serializer
 {

@@ -1,5 +1,5 @@
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon;
-using Evvovik.Sidexis.SlidaCore.Extensions;
+using Evvovik.Galdedor.SlidaCore.Extensions;
 
 namespace Evvovik.Sidexis.SlidaCore.TokenCommon
 {

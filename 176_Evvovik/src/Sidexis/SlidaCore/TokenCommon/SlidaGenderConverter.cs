@@ -1,3 +1,5 @@
+using Evvovik.Galdedor.SlidaCore.TokenCommon;
+
 namespace Evvovik.Sidexis.SlidaCore.TokenCommon
 {
     public class SlidaGenderConverter

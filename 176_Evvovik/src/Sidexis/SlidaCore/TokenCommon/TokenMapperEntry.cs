@@ -9,26 +9,26 @@ namespace Evvovik.Sidexis.SlidaCore.TokenCommon
     /// </summary>
     public class TokenMapperEntry
     {
-        public TokenMapperEntry(GetPropertyNameFunction getPropertyNameFunc, SetPropertyValueFunction setAction,
-            GetPropertyValueFunction getFunc)
+        public TokenMapperEntry(GetPropertyNameFunction tokenProperty, SetPropertyValueFunction setPropertyValueFunction,
+            GetPropertyValueFunction getPropertyValueFunction)
         {
-            if (getPropertyNameFunc == null)
+            if (tokenProperty == null)
             {
-                throw new ArgumentNullException("getPropertyNameFunc");
+                throw new ArgumentNullException("tokenProperty");
             }
 
-            if (setAction == null)
+            if (setPropertyValueFunction == null)
             {
-                throw new ArgumentNullException("setAction");
+                throw new ArgumentNullException("setPropertyValueFunction");
             }
 
-            if (getFunc == null)
+            if (getPropertyValueFunction == null)
             {
-                throw new ArgumentNullException("getFunc");
+                throw new ArgumentNullException("getPropertyValueFunction");
             }
-            GetPropertyNameFunc = getPropertyNameFunc;
-            SetAction = setAction;
-            GetFunc = getFunc;
+            GetPropertyNameFunc = tokenProperty;
+            SetAction = setPropertyValueFunction;
+            GetFunc = getPropertyValueFunction;
         }
 
         public delegate string GetPropertyNameFunction(SlidaTokenBase tokenInstance);

@@ -1,4 +1,3 @@
-using Evvovik.Sidexis.SlidaCore.Contracts.Patient;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessingContracts;
 using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
 
@@ -44,7 +43,7 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
 
                 if (_context.Workflow.PerformWorkflowStepPatientRegistration(pGuid))
                 {
-                    Guid mGuid = _context.Media.GetMediaGuid(token.ImageNumber);
+                    Guid mGuid = _context.Media.TryGetMediaGuid(token.ImageNumber);
                     // An empty guid means that no image matched the number, so the selection step
                     // is shown instead of displaying an image.
                     if (mGuid == Guid.Empty)

@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Evvovik.Sidexis.SlidaCore.Contracts.Logging;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessingContracts;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessors;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenProducers;
 using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
-using Evvovik.Sidexis.SlidaCore.Extensions;
+using Evvovik.Galdedor.SlidaCore.Extensions;
 using Evvovik.Sidexis.SlidaCore.Tokens;
 using Evvovik.Sidexis.SlidaCore.TokenValidation;
 using VelnoLin.Business.PatientManagement.Contracts;

@@ -19,7 +19,7 @@ using VelnoLin.Tools.Types;
 using Evvovik.Business.Slida.SidexisExecutionLogic;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessors;
 using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
-using Evvovik.Sidexis.SlidaCore.Extensions;
+using Evvovik.Galdedor.SlidaCore.Extensions;
 using Evvovik.Sidexis.SlidaCore.TokenCommon;
 using Evvovik.Sidexis.SlidaCore.TokenValidation;
 using Evvovik.Sidexis.SlidaCore.Tokens;

@@ -7,7 +7,7 @@ using Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessingContracts;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenProducers;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessors;
 using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
-using Evvovik.Sidexis.SlidaCore.FileHandling;
+using Evvovik.Galdedor.SlidaCore.FileHandling;
 using Evvovik.Sidexis.SlidaCore.TokenProducers;
 using Evvovik.Sidexis.SlidaCore.Tokens;
 using Evvovik.Sidexis.SlidaCore.TokenValidation;

@@ -4,7 +4,7 @@ using System.Text;
 using Evvovik.Sidexis.SlidaCore.Contracts.Exceptions;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenProducers;
 using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
-using Evvovik.Sidexis.SlidaCore.Extensions;
+using Evvovik.Galdedor.SlidaCore.Extensions;
 using Evvovik.Sidexis.SlidaCore.Tokens;
 
 namespace Evvovik.Sidexis.SlidaCore.TokenProducers

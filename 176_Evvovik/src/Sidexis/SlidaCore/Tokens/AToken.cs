@@ -4,7 +4,7 @@ namespace Evvovik.Sidexis.SlidaCore.Tokens
 
     using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
     using Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon;
-    using Evvovik.Sidexis.SlidaCore.Extensions;
+    using Evvovik.Galdedor.SlidaCore.Extensions;
     using Evvovik.Sidexis.SlidaCore.TokenCommon;
 
     public class AToken

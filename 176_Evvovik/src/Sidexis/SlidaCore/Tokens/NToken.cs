@@ -1,7 +1,7 @@
 using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon;
 using Evvovik.Sidexis.SlidaCore.Tokens;
-using Evvovik.Sidexis.SlidaCore.Extensions;
+using Evvovik.Galdedor.SlidaCore.Extensions;
 using Evvovik.Sidexis.SlidaCore.TokenCommon;
 using System.Collections.Generic;
 

@@ -2,7 +2,7 @@ using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon;
 using Evvovik.Sidexis.SlidaCore.Tokens;
 using System.Collections.Generic;
-using Evvovik.Sidexis.SlidaCore.Extensions;
+using Evvovik.Galdedor.SlidaCore.Extensions;
 using Evvovik.Sidexis.SlidaCore.TokenCommon;
 
 namespace Evvovik.Sidexis.SlidaCore.Tokens

@@ -4,7 +4,7 @@ using Evvovik.Sidexis.SlidaCore.TokenCommon;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Evvovik.Sidexis.SlidaCore.Extensions;
+using Evvovik.Galdedor.SlidaCore.Extensions;
 
 namespace Evvovik.Sidexis.SlidaCore.Tokens
 {

@@ -3,7 +3,7 @@ using System.Linq.Expressions;
 using VelnoLin.Data.Dto;
 using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon;
-using Evvovik.Sidexis.SlidaCore.Extensions;
+using Evvovik.Galdedor.SlidaCore.Extensions;
 using Evvovik.Sidexis.SlidaCore.TokenCommon;
 
 namespace Evvovik.Sidexis.SlidaCore.Tokens
@@ -89,7 +89,7 @@ namespace Evvovik.Sidexis.SlidaCore.Tokens
         /// which fields these indexes point to.
         /// </summary>
         public TToken()
-            : base(type: TTokenType, lessImportantFieldIndexes: new List<int> { 13, 12 })
+            : base(tokenType: TTokenType, lessImportantFieldIndexes: new List<int> { 13, 12 })
         {
             // The derived constructor below swaps in a different map, so the instance field is set
             // here rather than read from the static list.
@@ -100,7 +100,7 @@ namespace Evvovik.Sidexis.SlidaCore.Tokens
         /// token type.
         /// </summary>
         protected TToken(List<TokenMapperEntry> tokenMapperEntries, List<int> lessImportantFieldIndexes)
-            : base(type: TTokenType, lessImportantFieldIndexes: lessImportantFieldIndexes)
+            : base(tokenType: TTokenType, lessImportantFieldIndexes: lessImportantFieldIndexes)
         {
             tokenPropertyMap = tokenMapperEntries;
         }
@@ -158,7 +158,7 @@ namespace Evvovik.Sidexis.SlidaCore.Tokens
         /// </summary>
         public static TokenType TTokenType
         {
-            get { return new TokenType(name: "T"); }
+            get { return new TokenType(tokenType: "T"); }
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace Evvovik.Sidexis.SlidaCore.Tokens
     public class UnknownToken : SlidaTokenBase, IUnknownToken
     {
 		public UnknownToken(byte[] content, string parsingError)
-			: base(type: UnknownTokenType)
+			: base(tokenType: UnknownTokenType)
 		{
 			Content = content;
 			ParsingError = parsingError;
@@ -21,7 +21,7 @@ namespace Evvovik.Sidexis.SlidaCore.Tokens
 		public string ParsingError { get; private set; }
 		public static TokenType UnknownTokenType
 		{
-			get { return new TokenType(name: "Unknown"); }
+			get { return new TokenType(tokenType: "Unknown"); }
 		}
 
 		public override string ToString()

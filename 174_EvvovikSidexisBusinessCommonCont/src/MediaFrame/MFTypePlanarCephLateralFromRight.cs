@@ -1,0 +1,14 @@
+namespace Evvovik.Sidexis.Business.Common.Contracts.MediaFrame
+{
+    /// <summary>
+    /// A lateral cephalometric projection seen from the right. Derives from MFTypePlanarCephLateral, so a request for MFTypePlanarCephLateral also matches it.
+    /// </summary>
+    public class MFTypePlanarCephLateralFromRight : MFTypePlanarCephLateral
+    {
+        /// <summary>
+        /// Not public, so outside code uses the shared instance in MFTypes.
+        /// </summary>
+        protected internal MFTypePlanarCephLateralFromRight()
+        { }
+    }
+}

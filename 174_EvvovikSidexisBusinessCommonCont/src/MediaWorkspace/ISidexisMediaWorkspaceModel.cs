@@ -1,0 +1,13 @@
+using VelnoLin.Business.MediaManagement.Contracts.Interaction;
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+
+namespace Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace
+{
+    /// <summary>
+    /// A Sidexis media workspace: it hosts the current interaction and pans and scrolls its current
+    /// media frame, as SidexisMediaWorkspaceBase does.
+    /// </summary>
+    public interface ISidexisMediaWorkspaceModel : IMediaWorkspaceModel, IInteractionHost, IPanableFrameHost, IScrollableFrameHost
+    {
+    }
+}
