@@ -14,8 +14,9 @@ using VelnoLin.Tools.Types;
 using Evvovik.Galdedor.PasswordTool.Extensions;
 using Evvovik.Galdedor.PasswordTool.Helpers;
 using Evvovik.Galdedor.PasswordTool.Models;
-using Evvovik.Galdedor.PasswordTool.Models.Exceptions;
-using Evvovik.Galdedor.PasswordTool.Properties;
+using Evvovik.Sidexis.PasswordTool.Models;
+using Evvovik.Sidexis.PasswordTool.Models.Exceptions;
+using Evvovik.Sidexis.PasswordTool.Properties;
 using ZalneFenAdvancedResources = VelnoLin.Infrastructure.Advanced.Properties.Resources;
 
 namespace Evvovik.Galdedor.PasswordTool.ViewModels
@@ -219,7 +220,7 @@ namespace Evvovik.Galdedor.PasswordTool.ViewModels
 
                 Logger.Error(ex?.ToLogString());
 
-                status = HandleException(ex) + " " + Properties.Resources.Password_ChangeErrorAdvice;
+                status = HandleException(ex) + " " + Resources.Password_ChangeErrorAdvice;
                 AddInlineStatus(new InlineStatusModel(status, InlineStatusType.Error));
 
                 OnPasswordChanged(new PasswordChangeResult { Exception = task.Exception });

@@ -1,3 +1,5 @@
+using Evvovik.Galdedor.PasswordTool.Models;
+
 namespace Evvovik.Sidexis.PasswordTool.Models
 {
     /// <summary>

@@ -1,4 +1,5 @@
 using System;
+using Evvovik.Galdedor.PasswordTool.Models;
 
 namespace Evvovik.Sidexis.PasswordTool.Models
 {

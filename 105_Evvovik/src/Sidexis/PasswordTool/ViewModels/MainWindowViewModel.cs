@@ -11,7 +11,7 @@ using VelnoLin.Shell.Contracts.Dialog;
 using VelnoLin.Tools.Commands;
 using VelnoLin.Tools.Types;
 using Evvovik.Galdedor.PasswordTool.ViewModels;
-using Evvovik.Sidexis.PasswordTool.Extensions;
+using Evvovik.Galdedor.PasswordTool.Extensions;
 using Evvovik.Sidexis.PasswordTool.Models;
 using Evvovik.Sidexis.PasswordTool.Properties;
 

@@ -6,11 +6,10 @@ using Evvovik.Galdedor.PasswordTool.ViewModels;
 using VelnoLin.Infrastructure.Advanced.WindowsUserManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement.PasswordManagement;
-using Evvovik.Sidexis.PasswordTool.Configurations;
-using Evvovik.Sidexis.PasswordTool.Extensions;
+using Evvovik.Galdedor.PasswordTool.Extensions;
 using Evvovik.Sidexis.PasswordTool.Properties;
 using System.Linq;
-using ExceptionExtensions = Evvovik.Sidexis.PasswordTool.Extensions.ExceptionExtensions;
+using ExceptionExtensions = Evvovik.Galdedor.PasswordTool.Extensions.ExceptionExtensions;
 using System.Threading;
 
 namespace Evvovik.Sidexis.PasswordTool.ViewModels
@@ -19,13 +18,13 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
     {
         #region Constructors
 
-        public SaPasswordSettingsViewModel(IDatabaseDescriptorManager databaseDescriptorManager, ILogger logger) : base(
-            databaseDescriptorManager,
-            logger,
-            Resources.PasswordTitle_Sa,
-            Resources.PasswordDescription_Sa)
+        public SaPasswordSettingsViewModel(IDialogService dialogService, ILoggerService loggerService, IDatabaseDescriptorManager databaseDescriptorManager) : base(
+            dialogService,
+            loggerService,
+            Resources.PasswordTitle_Sa)
         {
             _databaseDescriptorManager = databaseDescriptorManager;
+            Description = Resources.PasswordDescription_Sa;
         }
         #endregion
 

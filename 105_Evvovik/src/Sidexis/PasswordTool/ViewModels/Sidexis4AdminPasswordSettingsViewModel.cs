@@ -2,6 +2,7 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
 {
     using Microsoft.SqlServer.Management.Common;
     using VelnoLin.Fundamentals.Cryptography;
+    using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Shell.Contracts.Dialog;
     using Evvovik.Galdedor.PasswordTool.ViewModels;
     using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
@@ -21,6 +22,13 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
     public class Sidexis4AdminPasswordSettingsViewModel : PasswordSettingsViewModelBase
     {
         private readonly IDatabaseDescriptorManager _databaseDescriptorManager;
+
+        public Sidexis4AdminPasswordSettingsViewModel(IDialogService dialogService, ILoggerService loggerService, IDatabaseDescriptorManager databaseDescriptorManager)
+            : base(dialogService, loggerService, Resources.PasswordTitle_Admin)
+        {
+            _databaseDescriptorManager = databaseDescriptorManager;
+            Description = Resources.PasswordDescription_Admin;
+        }
 
         /// <summary>
         /// Shows a confirmation dialog and asks if the user wants to continue.

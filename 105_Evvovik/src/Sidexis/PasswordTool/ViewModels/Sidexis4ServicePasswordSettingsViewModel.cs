@@ -11,7 +11,8 @@ using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement.PasswordManagement;
 using VelnoLin.Shell.Contracts;
 using VelnoLin.Shell.Contracts.Dialog;
-using Evvovik.Sidexis.PasswordTool.Extensions;
+using Evvovik.Galdedor.PasswordTool.Extensions;
+using Evvovik.Galdedor.PasswordTool.Helpers;
 using Evvovik.Sidexis.PasswordTool.Helpers;
 using Evvovik.Sidexis.PasswordTool.Models;
 using Evvovik.Sidexis.PasswordTool.Models.Exceptions;
@@ -43,6 +44,13 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
         private bool _isSqlServerRemote;
 
         #endregion Fields
+
+        public Sidexis4ServicePasswordSettingsViewModel(IDialogService dialogService, ILoggerService loggerService, IDatabaseDescriptorManager databaseDescriptorManager)
+            : base(dialogService, loggerService, Resources.PasswordTitle_Service)
+        {
+            _databaseDescriptorManager = databaseDescriptorManager;
+            Description = Resources.PasswordDescription_Service;
+        }
 
         #region Properties
 
