@@ -1,5 +1,5 @@
 using VelnoLin.Business.FindingManagement.Contracts;
-using VelnoLin.Business.FindingManagement.Contracts.FindingEvents;
+using static VelnoLin.Business.FindingManagement.Contracts.FindingEvents;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.Notifications.EventBridge;
 using System.Threading;

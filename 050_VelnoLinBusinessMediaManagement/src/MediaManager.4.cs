@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using VelnoLin.Business.FindingManagement.Contracts.FindingEvents;
+using static VelnoLin.Business.FindingManagement.Contracts.FindingEvents;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.MediaBase;

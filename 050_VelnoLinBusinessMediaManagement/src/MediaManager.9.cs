@@ -1,4 +1,4 @@
-using VelnoLin.Business.FindingManagement.Contracts.FindingEvents;
+using static VelnoLin.Business.FindingManagement.Contracts.FindingEvents;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
 using VelnoLin.Business.PatientManagement.Contracts;

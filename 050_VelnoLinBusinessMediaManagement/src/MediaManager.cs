@@ -58,20 +58,6 @@ namespace VelnoLin.Business.MediaManagement
         #region Construction, Initialization, Disposal
 
 
-        public async Task<bool> DoesMediumExistAsync(int mediaId, CancellationToken cancellationToken)
-        {
-            var queryResult = new AndQueryList();
-            queryResult.AddQueryEntry("key", mediaId);
-            return await _mediaBaseDataService.DoesMediumExist(queryResult, cancellationToken);
-        }
-
-        public async Task<bool> DoesMediumExistAsync(Guid mediaGuid, CancellationToken cancellationToken)
-        {
-            var queryResult = new AndQueryList();
-            queryResult.AddQueryEntry("Guid", mediaGuid);
-            return await _mediaBaseDataService.DoesMediumExist(queryResult, cancellationToken);
-        }
-
         public async Task<bool> PatientHasMediaAsync(IPatientModel patientModel, string importHash, CancellationToken cancellationToken)
         {
             ArgumentAssert.NotNull(patientModel, nameof(patientModel));
@@ -83,7 +69,7 @@ namespace VelnoLin.Business.MediaManagement
             query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Equals);
             query.AddQueryEntry(nameof(MediaBaseDto.ImportHash), importHash, QueryOperator.Equals);
 
-            return await _mediaBaseDataService.DoesMediumExist(query, cancellationToken);
+            return await _mediaBaseDataService.DoesMediumExistAsync(query, cancellationToken);
         }
 
         public async Task<bool> PatientHasMediaOfTypeAsync(IPatientModel patientModel, string descriptorLogicalName, CancellationToken cancellationToken)
@@ -97,7 +83,7 @@ namespace VelnoLin.Business.MediaManagement
             // key.
             query.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.LogicalName)}", descriptorLogicalName, QueryOperator.Equals);
 
-            return await _mediaBaseDataService.DoesMediumExist(query, cancellationToken);
+            return await _mediaBaseDataService.DoesMediumExistAsync(query, cancellationToken);
         }
 
         public async Task<IScanModel> TryGetMediaByOrderIdAsync(int orderId, CancellationToken cancellationToken)
@@ -176,7 +162,7 @@ namespace VelnoLin.Business.MediaManagement
         {
             // A child may be attached only while it is free, unsaved and aimed at a target that is
             // already stored. The three checks enforce that order of preconditions.
-            if (child.Parent != null)
+            if (child.ParentNode != null)
                 throw new FenterixInvalidOperationException("Cannot attach MBM because the child already has a parent.");
 
             if (child.IsSaved())
@@ -388,7 +374,7 @@ namespace VelnoLin.Business.MediaManagement
             // The whole tree is flattened so the root and every descendant are evicted together.
             // No stale node is left in the cache.
             lock (_lock)
-                _cachingStrategy.RemoveModels(rootNode.Flatten().Select(x => x.NodeContent.Guid).ToList());
+                _cachingStrategy.RemoveModels(rootNode.Flatten().Select(x => x.MediaSummary.Guid).ToList());
         }
 
         public void InvalidateCache(IEnumerable<Guid> guids)

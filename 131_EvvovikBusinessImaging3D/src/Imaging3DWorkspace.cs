@@ -7,7 +7,7 @@ using VelnoLin.Business.MediaManagement;
 using VelnoLin.Business.MediaManagement.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
-using VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents;
+using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents;
 using VelnoLin.Business.MediaManagement.Contracts.Exceptions;
 using VelnoLin.Business.MediaManagement.Contracts.Export;
 using VelnoLin.Business.MediaManagement.Contracts.Interaction;

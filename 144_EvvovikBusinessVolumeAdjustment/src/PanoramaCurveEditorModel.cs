@@ -120,7 +120,7 @@ namespace Evvovik.Business.VolumeAdjustment
                     oldPanoramaRegion.SplineRoiOffset);
 
             var splinenFocusPoint = MediaFramePanoramaModel.FocusPoint.RoiPosition;
-            ((IMediaFrameModelSplineRoiFocusPoint)MediaFramePanoramaModel).SetSplineRoiPosition(new System.Windows.Media.Media3D.Point3D(splinenFocusPoint.X,
+            ((IMediaFrameSplineRoiFocusPoint)MediaFramePanoramaModel).SetRoiPosition(new System.Windows.Media.Media3D.Point3D(splinenFocusPoint.X,
                 splinenFocusPoint.Y,
                 z));
         }

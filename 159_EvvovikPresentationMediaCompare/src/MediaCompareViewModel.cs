@@ -1,5 +1,5 @@
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
-using VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents;
+using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents;
 using VelnoLin.Business.MediaManagement.Contracts.Exceptions;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents;
+using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Shell.Widgets.Contracts;

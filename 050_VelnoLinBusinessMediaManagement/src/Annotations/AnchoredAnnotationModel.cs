@@ -105,6 +105,14 @@ namespace VelnoLin.Business.MediaManagement.Annotations
             Rotation = new Rotation(0d, 0d, 0d);
         }
 
+        /// <summary>
+        /// Starts with no anchors; the user or the mapper adds them.
+        /// </summary>
+        protected AnchoredAnnotationModel()
+            : this(Enumerable.Empty<MediaAnchor>())
+        {
+        }
+
         private void MediaAnchor_ListChanged()
         {
             RaisePropertyChanged(nameof(MediaAnchors));

@@ -1,11 +1,8 @@
 using System.Linq.Expressions;
 using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
-using VelnoLin.Business.MediaManagement.Texts;
 using VelnoLin.Resources;
-using VelnoLin.Tools.So;
 using VelnoLin.Tools.TypeMapping;
-using static VelnoLin.Business.MediaManagement.Texts.MangedTexts;
 
 namespace VelnoLin.Business.MediaManagement.Annotations
 {

@@ -14,6 +14,7 @@ using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.Types;
 using Evvovik.Quatato.Utilities;
+using RasterImageHeader = VelnoLin.Tools.Extensions.Media.Contracts.RasterImageHeader;
 
 public sealed class RasterImageModel : MediaBaseModel, IRasterImageModel, IRasterImageModelInternal
 {

@@ -20,7 +20,7 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Rendering;
-using VelnoLin.Data.Dto.Extensions;
+using static VelnoLin.Data.Dto.Extensions;
 using VelnoLin.Business.MediaManagement.Helper;
 using VelnoLin.Data.FindingManagement.Contracts;
 using System.Windows;

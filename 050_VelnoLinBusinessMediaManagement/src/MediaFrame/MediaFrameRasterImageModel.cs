@@ -10,7 +10,7 @@ using VelnoLin.Business.MediaManagement.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
-using VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameEvents;
+using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameEvents;
 using VelnoLin.Business.MediaManagement.Contracts.Filters;
 using VelnoLin.Business.MediaManagement.Contracts.Interaction;
 using VelnoLin.Business.MediaManagement.Contracts.MediaAspects;

@@ -7,7 +7,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.Contracts.Viewset;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
-using VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameEvents;
+using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameEvents;
 using MediaSessionTitleChangedEvent = VelnoLin.Business.MediaManagement.Contracts.Events.SessionEvents.SessionEvents.MediaSessionTitleChangedEvent;
 
 namespace VelnoLin.Business.MediaManagement.MediaSession

@@ -6,7 +6,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
 using VelnoLin.Business.MediaManagement.Contracts.Viewset;
-using VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameEvents;
+using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameEvents;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.MediaFrame.Base;
 using VelnoLin.Business.PatientManagement.Contracts;
@@ -17,7 +17,7 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Business.MediaManagement.Contracts.Events.SessionEvents;
-using CurrentMediaSessionChangedEvent = VelnoLin.Business.MediaManagement.Contracts.Events.SessionEvents.SessionEvents.CurrentMediaSessionChangedEvent;
+using CurrentMediaSessionChangedEvent = VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents.CurrentMediaSessionChangedEvent;
 
 namespace VelnoLin.Business.MediaManagement.MediaSession
 {

@@ -20,7 +20,7 @@ using VelnoLin.Tools.Types;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Events.SessionEvents;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
-using VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameEvents;
+using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameEvents;
 using VelnoLin.Business.MediaManagement.Contracts.Events;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Tools.Extensions.Modularity.Contracts.ApplicationEvents;

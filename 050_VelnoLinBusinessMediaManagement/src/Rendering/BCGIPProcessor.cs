@@ -8,6 +8,7 @@ using VelnoLin.Tools.Extensions.Color;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 using Evvovik.Quatato.Utilities;
+using RasterImageHeader = VelnoLin.Tools.Extensions.Media.Contracts.RasterImageHeader;
 using PixelFormat = System.Windows.Media.PixelFormat;
 
 #pragma warning disable IDE0063,IDE0034

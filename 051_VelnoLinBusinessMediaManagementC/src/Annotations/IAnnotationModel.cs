@@ -1,6 +1,5 @@
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-using VelnoLin.Tools.Annotations;
 using VelnoLin.Tools.Extensions;
 using System.ComponentModel;
 

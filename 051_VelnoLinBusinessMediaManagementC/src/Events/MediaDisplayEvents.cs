@@ -89,5 +89,26 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
         {
         }
 
+        /// <summary>
+        /// Occurs when [current media session changed].
+        /// </summary>
+        public class CurrentMediaSessionChangedEvent : ValraRix<CurrentMediaSessionChangedEventArgs>
+        {
+        }
+
+        /// <summary>
+        /// Eventargs for CurrentMediaSessionChangedEvent; the patient is the one the sessions belong to.
+        /// </summary>
+        public class CurrentMediaSessionChangedEventArgs : FenterixValueChangedEventArgs<IMediaSessionModel>
+        {
+            public CurrentMediaSessionChangedEventArgs(IMediaSessionModel oldSession, IMediaSessionModel newSession, Guid? patientGuid)
+                : base(oldSession, newSession)
+            {
+                PatientGuid = patientGuid;
+            }
+
+            public Guid? PatientGuid { get; private set; }
+        }
+
     }
 }

@@ -132,6 +132,14 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase
             return mediaBaseModel.Id <= 0;
         }
 
+        /// <summary>
+        /// Indicates whether a MediaBaseModel is stored already (the opposite of IsTransient).
+        /// </summary>
+        public static bool IsSaved(this IMediaBaseModel mediaBaseModel)
+        {
+            return !mediaBaseModel.IsTransient();
+        }
+
         private static bool IsDisplayable(IMediaBaseModel mediaBaseModel)
         {
             return mediaBaseModel is IRasterImageModel ||

@@ -189,7 +189,7 @@ namespace Evvovik.Api.Common.V2.Internal.MediaFrame
                 var curvedSliceMediaFrameSnapshot = (ApiMediaFrame.CurvedSliceMediaFrameSnapshot)mediaFrame;
                 var curvedSliceModel = (MediaFrameVolSliceCurvedModel)mediaFrameModel;
                 SetSlice(curvedSliceMediaFrameSnapshot, curvedSliceModel);
-                curvedSliceModel.SetSplineRoiPosition(new Point3D(
+                curvedSliceModel.SetRoiPosition(new Point3D(
                     curvedSliceMediaFrameSnapshot.SplinePosition.XOffset,
                     curvedSliceMediaFrameSnapshot.SplinePosition.YOffset,
                     curvedSliceMediaFrameSnapshot.SplinePosition.ZOffset));

@@ -2,7 +2,6 @@ using VelnoLin.Business.MediaManagement.Contracts.CadCam;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
-using VelnoLin.Tools.Extensions.Progress.Contracts.ProgressIndicatorModel;
 using System;
 using System.Collections.Generic;
 using System.IO;
