@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using VelnoLin.Tools.Communication;
 using System.IO;
 using System.ServiceModel;

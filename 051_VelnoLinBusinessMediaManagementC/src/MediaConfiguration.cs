@@ -1,3 +1,4 @@
+using System.IO.Compression;
 using VelnoLin.Business.Model.Contracts.Configuration;
 
 namespace VelnoLin.Business.MediaManagement.Contracts

@@ -5,7 +5,6 @@ using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Business.Model.Metadata;
 using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
-using VelnoLin.Business.MediaManagement.Exceptions;
 using VelnoLin.Business.ChunkManagement;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.OrderManagement.Contracts;

@@ -56,13 +56,13 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         {
             switch (cfg.PerformanceMode)
             {
-                case VelnoLin.Business.MediaManagement.Contracts.Configuration.SidexisPresentationConfiguration.VisualizationPerformanceMode.Low:
+                case VelnoLin.Business.MediaManagement.Contracts.Configuration.SidexisPresentationConfiguration.VisualizationPerformanceMode.LOW:
                     Evvovik.Quatato.Visualization.PresentationConfiguration.SetToLowPerformance();
                     break;
-                case VelnoLin.Business.MediaManagement.Contracts.Configuration.SidexisPresentationConfiguration.VisualizationPerformanceMode.High:
+                case VelnoLin.Business.MediaManagement.Contracts.Configuration.SidexisPresentationConfiguration.VisualizationPerformanceMode.HIGH:
                     Evvovik.Quatato.Visualization.PresentationConfiguration.SetToHighPerformance();
                     break;
-                case VelnoLin.Business.MediaManagement.Contracts.Configuration.SidexisPresentationConfiguration.VisualizationPerformanceMode.Mid:
+                case VelnoLin.Business.MediaManagement.Contracts.Configuration.SidexisPresentationConfiguration.VisualizationPerformanceMode.MID:
                     Evvovik.Quatato.Visualization.PresentationConfiguration.SetToMidPerformance();
                     break;
             }

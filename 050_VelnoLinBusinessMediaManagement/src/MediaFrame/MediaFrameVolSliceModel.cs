@@ -2,7 +2,6 @@ using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Business.MediaManagement.Contracts.Interaction;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Exceptions;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Interaction;
 using VelnoLin.Business.MediaManagement.MediaFrame.Base;

@@ -12,7 +12,6 @@ using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameProper
 using VelnoLin.Business.MediaManagement.Contracts.Exceptions;
 using VelnoLin.Business.MediaManagement.Contracts.Export;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
-using VelnoLin.Business.MediaManagement.Contracts.MediaBase.Memory;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;

@@ -5,7 +5,6 @@ using VelnoLin.Business.MediaManagement.Contracts.Filters;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.Contracts.Rendering;
-using VelnoLin.Business.MediaManagement.Contracts.Rendering.PseudoColors;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 

@@ -1,4 +1,3 @@
-using VelnoLin.Business.MediaManagement.Contracts.ProvidedContracts;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using System;
 using System.Security.Permissions;

@@ -9,6 +9,6 @@ namespace VelnoLin.Business.MediaManagement.Contracts.ImportExport
     public interface IRasterImageFileExporter: IMediaFileExporter
     {
         Stream Export(byte[] pixelData, RasterImageHeader rasterImageHeader, string formatKey,
-            Contracts.MediaBase.IMediaBaseModel mediaBaseModel, bool anonymize);
+            global::VelnoLin.Business.MediaManagement.Contracts.MediaBase.IMediaBaseModel mediaBaseModel, bool anonymize);
     }
 }

@@ -17,6 +17,7 @@ using Evvovik.Quatato.Utilities;
 using Evvovik.Quatato.Visualization;
 using Evvovik.Quatato.Visualization.SceneModelInterfaces;
 using Pen = Evvovik.Quatato.Utilities.Pen;
+using Rotation = VelnoLin.Tools.Extensions.Rotation;
 
 namespace VelnoLin.Presentation.Scenes3D.Annotations
 {

@@ -73,7 +73,7 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
             {
                 // Only U and V come from the view's rotation; the context's Z component is kept as
                 // it is.
-                _context.Rotation = new Tools.Extensions.Rotation(value.U, value.V, _context.Rotation.Z);
+                _context.Rotation = new VelnoLin.Tools.Extensions.Rotation(value.U, value.V, _context.Rotation.Z);
             }
         }
 

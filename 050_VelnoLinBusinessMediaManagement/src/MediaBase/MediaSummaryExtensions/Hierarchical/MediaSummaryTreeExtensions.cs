@@ -63,7 +63,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hie
             // on each enumeration.
             return rootMediaSummaries
                 .Select(mediaSummary => CreateNode(children, null, mediaSummary))
-                .Cast<IRootTreeNode<IMediaSummary>>()
+                .Select(node => (IRootTreeNode<IMediaSummary>)node)
                 .ToList();
         }
 

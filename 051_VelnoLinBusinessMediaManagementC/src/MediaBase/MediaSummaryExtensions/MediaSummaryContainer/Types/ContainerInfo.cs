@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VelnoLin.Business.MediaManagement.Contracts.MediaDescriptorExtensions;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 
 namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types

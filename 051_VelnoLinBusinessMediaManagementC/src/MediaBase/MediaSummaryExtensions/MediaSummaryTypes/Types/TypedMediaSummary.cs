@@ -1,6 +1,5 @@
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryTypes.Types;
-using VelnoLin.Business.MediaManagement.Contracts.Patients;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Data.Dto.Media;
 using VelnoLin.Tools.Types;

@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.Hierarchical;
+using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hierarchical;
+using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
+using VelnoLin.Data.Dto.Media;
+using VelnoLin.Tools.Types;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    public class MediaManagementTests
+    {
+        /// <summary>
+        /// The stored summary of one media node, as the media manager reads it before it loads models.
+        /// </summary>
+        private sealed class Summary : IMediaSummary
+        {
+            public Summary(Guid guid, Guid rootGuid, Guid? parentGuid)
+            {
+                Guid = guid;
+                RootGuid = rootGuid;
+                ParentGuid = parentGuid;
+            }
+
+            public int Id => 0;
+            public Guid Guid { get; }
+            public Guid RootGuid { get; }
+            public Guid? ParentGuid { get; }
+            public Guid? PatientGuid => null;
+            public Guid? OrderGuid => null;
+            public string Name => Guid.ToString();
+            public bool IsInitial => false;
+            public bool? WasCreatedOnSite => null;
+            public DateTime CreationTimeStamp => DateTime.MinValue;
+            public DateTime InsertionTimeStamp => DateTime.MinValue;
+            public DateTime? LatestUseDateTime => null;
+            public string PreviewImagePath => null;
+            public string ImportHash => null;
+            public bool IsOutsourced => false;
+            public bool IsDeleted => false;
+            public bool IsHidden => false;
+            public bool IsMediaTypeRegistered => true;
+            public ClassicRegionCollection AnatomicRegionLight => null;
+            public IMediaBaseDescriptorModel MediaDescriptor => null;
+            public DateTime? MediaModified => null;
+            public MediaState State => default;
+            public bool? IsReimport => null;
+            public OutsourcingInfo GetOutsourcingInfo() => null;
+            public IPatientInfo TryGetPatient() => null;
+        }
+
+        [Fact]
+        public void SummariesBecomeOneTreePerRootWithParentsBeforeChildren()
+        {
+            var root = Guid.NewGuid();
+            var volume = new Summary(root, root, null);
+            var panorama = new Summary(Guid.NewGuid(), root, root);
+            var scan = new Summary(Guid.NewGuid(), root, panorama.Guid);
+            var otherRoot = Guid.NewGuid();
+            var image = new Summary(otherRoot, otherRoot, null);
+
+            // Listed children first and one twice: the tree neither depends on the order nor repeats a node.
+            var trees = new IMediaSummary[] { scan, panorama, image, volume, scan }.BuildTree().ToList();
+
+            Assert.Equal(2, trees.Count);
+            var volumeTree = trees.Single(tree => tree.MediaSummary == volume);
+            Assert.Same(volumeTree, volumeTree.Root);
+            Assert.Equal(new IMediaSummary[] { volume, panorama, scan }, volumeTree.Flatten().Unbox());
+
+            var scanNode = volumeTree.Flatten().Single(node => node.MediaSummary == scan);
+            Assert.Same(volumeTree, scanNode.Root);
+            Assert.Same(panorama, scanNode.Parent.MediaSummary);
+            Assert.True(volumeTree.IsDescendantOrSelf(scan));
+            Assert.False(volumeTree.IsDescendantOrSelf(image));
+        }
+
+        [Fact]
+        public void ATreeWithAMissingParentOrRootIsLeftOutWhole()
+        {
+            var root = Guid.NewGuid();
+            var volume = new Summary(root, root, null);
+            var panorama = new Summary(Guid.NewGuid(), root, root);
+            // Its parent was never stored: the summaries of its root are broken, the volume included.
+            var orphan = new Summary(Guid.NewGuid(), root, Guid.NewGuid());
+            var otherRoot = Guid.NewGuid();
+            var image = new Summary(otherRoot, otherRoot, null);
+            // Its root is not among the summaries.
+            var stray = new Summary(Guid.NewGuid(), Guid.NewGuid(), null);
+
+            var trees = new IMediaSummary[] { volume, panorama, orphan, image, stray }.BuildTree().ToList();
+
+            Assert.Equal(new IMediaSummary[] { image }, trees.Select(tree => tree.MediaSummary));
+            Assert.Empty(trees.Single().Children);
+        }
+    }
+}
