@@ -37,7 +37,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 																									, CancellationToken cancellationToken = default )
 		{
 			Assertion.NotNull( databaseDescriptor, nameof( databaseDescriptor ) );
-			databaseDescriptor.Assert( DatabaseSystemName.MsSqlServer );
+			databaseDescriptor.Assert( DatabaseSystemName.SqlServer );
 			Assertion.IsTrue( maxAmount > 0, "Unexpected maxAmount value. A value > 0 was expected." );
 			Assertion.NotNull( cancellationToken, nameof( cancellationToken ) );
 

@@ -48,7 +48,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                masterDatabaseDescriptor.Assert(DatabaseSystemName.Server);
+                masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(masterDatabaseDescriptor.IsMaster(),
                     "Backup expects a master database descriptor.");
                 backupControlSet.AssertBackup();
@@ -105,7 +105,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(databaseDescriptor.IsMaster(),
                     "Restore expects a master database descriptor.");
 
@@ -259,7 +259,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 
                 Assertion.NotNullOrWhiteSpace(databaseToVerify, () => databaseToVerify);
 
@@ -301,7 +301,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 
                 Assertion.NotNullOrWhiteSpace(table, () => table);
 
@@ -344,7 +344,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(databaseDescriptor.IsMaster(),
                     "ExecuteScript expects a master database descriptor.");
 
@@ -380,7 +380,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
         {
             try
             {
-                masterDatabaseDescriptor.Assert(DatabaseSystemName.Server);
+                masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(masterDatabaseDescriptor.IsMaster(),
                     "ExecuteSqlScript expects a master database descriptor.");
 
@@ -456,7 +456,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(databaseDescriptor.IsMaster(),
                     "CreateDatabase expects a master database descriptor.");
 
@@ -502,7 +502,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(databaseDescriptor.IsMaster(),
                     "DeleteDatabase expects a master database descriptor.");
 
@@ -547,7 +547,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(databaseDescriptor.IsMaster(),
                     "CreateStandardLogin expects a master database descriptor.");
 
@@ -589,7 +589,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                masterDatabaseDescriptor.Assert(DatabaseSystemName.Server);
+                masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(masterDatabaseDescriptor.IsMaster(),
                     "CreateAdminLogin expects a master database descriptor.");
 
@@ -624,7 +624,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(databaseDescriptor.IsMaster(),
                     "SetDefaultDatabaseForLogin expects a master database descriptor.");
 
@@ -653,7 +653,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
         public void SetUserPassword(DatabaseDescriptor databaseDescriptor, string userName, string password)
         {
             // This method throws instead of returning an error message, unlike the other members.
-            databaseDescriptor.Assert(DatabaseSystemName.Server);
+            databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
             Assertion.IsTrue(databaseDescriptor.IsMaster(),
                 "SetUserPassword expects a master database descriptor.");
 
@@ -716,7 +716,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(databaseDescriptor.IsMaster(),
                     "DeleteLogin expects a master database descriptor.");
 
@@ -745,7 +745,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(databaseDescriptor.IsMaster(),
                     "CreateDatabaseUser expects a master database descriptor.");
 
@@ -798,7 +798,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                masterDatabaseDescriptor.Assert(DatabaseSystemName.Server);
+                masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 
                 // Any empty or missing result falls back to an empty string, as does an exception.
                 // Callers must check errorMessage to tell the two apart.
@@ -1026,7 +1026,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(databaseDescriptor.IsMaster(),
                     "CreateAdminLogin expects a master database descriptor.");
 
@@ -1056,7 +1056,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                databaseDescriptor.Assert(DatabaseSystemName.Server);
+                databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(databaseDescriptor.IsMaster(),
                     "GetDatabaseFileDescriptor expects a master database descriptor.");
                 Assertion.NotNullOrWhiteSpace(databaseName, () => databaseName);
@@ -1109,7 +1109,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                masterDatabaseDescriptor.Assert(DatabaseSystemName.Server);
+                masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.NotNullOrEmpty(userName, () => userName);
                 Assertion.IsTrue(masterDatabaseDescriptor.IsMaster(),
                     "CheckServerRolesOfUser expects a master database descriptor.");
@@ -1150,7 +1150,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                masterDatabaseDescriptor.Assert(DatabaseSystemName.Server);
+                masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 Assertion.IsTrue(masterDatabaseDescriptor.IsMaster(), "CheckServerRolesOfUser expects a master database descriptor.");
 
                 string roleName = expectedServerRoleDescriptor.ToSqlServerRoleName();
@@ -1193,7 +1193,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                masterDatabaseDescriptor.Assert(DatabaseSystemName.Server);
+                masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
                 // The backup file path must be readable by the SQL Server service itself, because
                 // RESTORE FILELISTONLY opens it on the server side.
                 backupLocationDescriptor.Assert();
@@ -1246,7 +1246,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             
             try
             {
-                masterDatabaseDescriptor.Assert(DatabaseSystemName.Server);
+                masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 
                 Assertion.IsTrue(masterDatabaseDescriptor.IsMaster(), "SetToSingleUserMode expects a master database descriptor.");
                 Assertion.NotNullOrWhiteSpace(databaseName, () => databaseName);
@@ -1280,7 +1280,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             try
             {
-                masterDatabaseDescriptor.Assert(DatabaseSystemName.Server);
+                masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 
                 Assertion.IsTrue(masterDatabaseDescriptor.IsMaster(), "SetToMultiUserMode expects a master database descriptor.");
                 Assertion.NotNullOrWhiteSpace(databaseName, () => databaseName);

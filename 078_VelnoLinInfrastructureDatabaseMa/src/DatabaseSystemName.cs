@@ -12,6 +12,10 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
         /// <summary>
         /// Specifies the database as SQLite.
         /// </summary>
-        SQLite
+        SQLite,
+        /// <summary>
+        /// Specifies the database as SQL Server Compact.
+        /// </summary>
+        SqlServerCe
     }
 }

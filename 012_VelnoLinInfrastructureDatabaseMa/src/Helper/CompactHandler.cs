@@ -41,7 +41,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.Helper
 
             var databaseDescriptor = new DatabaseDescriptor(
 
-                DatabaseSystemName.SqlServerCompact,
+                DatabaseSystemName.SqlServerCe,
 
                 $"Data Source={databaseName}");
 

@@ -41,7 +41,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.TestArtefac
 
             // The data source is the bare file name, so it resolves relative to the working
             // location, which Cleanup assumes is the application base directory.
-            DefaultDatabaseDescriptor = new DatabaseDescriptor(DatabaseSystemName.SqlServerCompact, $"Data Source={DefaultDatabaseName}");
+            DefaultDatabaseDescriptor = new DatabaseDescriptor(DatabaseSystemName.SqlServerCe, $"Data Source={DefaultDatabaseName}");
 
         }
 

@@ -35,7 +35,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.TestPackage
             PackageName = nameof(CompactDataProviderTestPackage);
             // Prepare and every delete and save call rely on this descriptor, so it must be set
             // before Prepare runs.
-            DatabaseDescriptor = new DatabaseDescriptor(DatabaseSystemName.Compact, $"Data Source={DATABASE_CRUD_OPERATIONS}");
+            DatabaseDescriptor = new DatabaseDescriptor(DatabaseSystemName.SqlServerCe, $"Data Source={DATABASE_CRUD_OPERATIONS}");
 
             // Set up provisioning jobs
             CompactClientJobItemToAdd = new ProvisioningJobItem()

@@ -16,7 +16,7 @@ namespace VelnoLin.Business.Provisioning.Model
 
         public DatabaseServer()
         {
-            DatabaseSystemName = DatabaseSystemName.MSSQL;
+            DatabaseSystemName = DatabaseSystemName.SqlServer;
             Databases = new ConfigurableCollection<Database, DatabaseSettings>();
             DatabaseLogins = new ConfigurableCollection<DatabaseLogin, DatabaseLoginSettings>();
             SeedAdminCredentials = new DatabaseCredentialDescriptor();

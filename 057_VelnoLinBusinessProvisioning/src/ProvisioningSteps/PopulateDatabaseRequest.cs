@@ -150,8 +150,8 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         {
             Assertion.NotNull(request, () => request);
             // Both descriptors must describe an MSSQL system.
-            request.MasterDatabaseDescriptor.Assert(DatabaseSystemName.Mssql);
-            request.TargetDatabaseDescriptor.Assert(DatabaseSystemName.Mssql);
+            request.MasterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
+            request.TargetDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
             request.TargetVersion.Assert();
             // Null is checked before ForEach because calling ForEach on a null list would throw
             // NullReferenceException; an empty list is allowed.

@@ -53,7 +53,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         {
             Assertion.NotNull(request, () => request);
             // A null descriptor is left to DatabaseDescriptorExtensions.Assert to reject.
-            DatabaseDescriptorExtensions.Assert(request.MasterDatabaseDescriptor, DatabaseSystemName.Master);
+            DatabaseDescriptorExtensions.Assert(request.MasterDatabaseDescriptor, DatabaseSystemName.SqlServer);
             Assertion.NotNullOrWhiteSpace(request.ScriptFilePathAndName, () => request.ScriptFilePathAndName);
             Assertion.NotNullOrWhiteSpace(request.FullyQualifiedInstanceName, () => request.FullyQualifiedInstanceName);
             Assertion.NotNullOrWhiteSpace(request.Database, () => request.Database);

@@ -11,7 +11,7 @@ namespace VelnoLin.Business.Provisioning.Validators
 			Assertion.NotNull(request, () => request);
 
 			// The master database descriptor must target SQL Server.
-			request.MasterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServerMsSql);
+			request.MasterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 
 			// Whitespace-only values fail here just like null or empty ones.
 			Assertion.NotNullOrWhiteSpace(request.ScriptFilePathAndName, () => request.ScriptFilePathAndName);

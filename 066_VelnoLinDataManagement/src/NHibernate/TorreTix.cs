@@ -133,16 +133,16 @@ namespace VelnoLin.Data.Management.NHibernate
             if (isSQLite)
             {
                 exposed = Fluently.Configure(configuration).Mappings(m =>
-                    m.FluentMappings.AddFromAssemblyOf<Management.Mapping.SQLite.PatientMapping>()
+                    m.FluentMappings.AddFromAssemblyOf<Mappings.PatientMapping>()
                         .Conventions.Add(FluentNHibernate.Conventions.Helpers.DefaultLazy.Never(),
-                            new Management.Mapping.SQLite.TimestampTypeConvention())).Mappings(m => m.HbmMappings.AddFromAssemblyOf<Management.Mapping.SQLite.PatientMapping>());
+                            new Mappings.TimestampTypeConvention())).Mappings(m => m.HbmMappings.AddFromAssemblyOf<Mappings.PatientMapping>());
             }
             else
             {
                 exposed = Fluently.Configure(configuration).Mappings(m =>
-                    m.FluentMappings.AddFromAssemblyOf<Management.Mapping.SqlServer.PatientMapping>()
+                    m.FluentMappings.AddFromAssemblyOf<Mappings.PatientMapping>()
                         .Conventions.Add(FluentNHibernate.Conventions.Helpers.DefaultLazy.Never(),
-                            new Management.Mapping.SQLite.TimestampTypeConvention())).Mappings(m => m.HbmMappings.AddFromAssemblyOf<Management.Mapping.SqlServer.PatientMapping>());
+                            new Mappings.TimestampTypeConvention())).Mappings(m => m.HbmMappings.AddFromAssemblyOf<Mappings.PatientMapping>());
             }
 
             return exposed.ExposeConfiguration(nhConfiguration =>

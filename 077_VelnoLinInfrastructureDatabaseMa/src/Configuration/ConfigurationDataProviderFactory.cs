@@ -18,7 +18,7 @@ internal abstract class ConfigurationDataProviderFactory
     {
         switch (databaseSystemName)
         {
-            case DatabaseSystemName.SqlLite:
+            case DatabaseSystemName.SQLite:
                 return new SqlLiteConfigurationDataProvider();
             case DatabaseSystemName.SqlServer:
                 return new SqlServerConfigurationDataProvider();

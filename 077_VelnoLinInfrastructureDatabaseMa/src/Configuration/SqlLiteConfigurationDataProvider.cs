@@ -30,7 +30,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Configuration
       errorMessage = string.Empty;
       try
       {
-        databaseDescriptor.Assert(DatabaseSystemName.SQLiteConfigurationDataBase);
+        databaseDescriptor.Assert(DatabaseSystemName.SQLite);
         return _database.Query(databaseDescriptor.BuildConnectionString(),
           "SELECT ConfigGroupKey, ConfigKey, ConfigValue FROM Configuration WHERE ConfigGroupKey = @GroupKey", new List<SQLiteParameter>
           {
@@ -58,7 +58,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Configuration
       ConfigurationItem item = null;
       try
       {
-        databaseDescriptor.Assert(DatabaseSystemName.SQLiteConfigurationDataBase);
+        databaseDescriptor.Assert(DatabaseSystemName.SQLite);
         Assertion.NotNullOrWhiteSpace(itemKey, () => itemKey);
         // The positional placeholders are bound in list order, so GroupKey must stay first and
         // ConfigKey second; the parameter names are not used to match them.
@@ -108,7 +108,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Configuration
     {
       try
       {
-        databaseDescriptor.Assert(DatabaseSystemName.SQLiteConfigurationDataBase);
+        databaseDescriptor.Assert(DatabaseSystemName.SQLite);
         item.Assert();
         // A non-empty error from the lookup covers both a failed query and a duplicate match, so
         // saving stops before choosing INSERT or UPDATE; the lookup's own message is replaced by
@@ -189,7 +189,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Configuration
       errorMessage = string.Empty;
       try
       {
-        databaseDescriptor.Assert(DatabaseSystemName.SQLiteConfigurationDataBase);
+        databaseDescriptor.Assert(DatabaseSystemName.SQLite);
         item.Assert();
         // Deleting an entry that is not stored affects no rows and still returns an empty
         // errorMessage.

@@ -64,7 +64,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
 					// that needs its own queries must get its own branch above this line.
 					return new SqlServerProvisioningJobDataProvider(new SqlServerQueryHelper());
 
-				case DatabaseSystemName.SqlLite:
+				case DatabaseSystemName.SQLite:
 					return new SqlLiteProvisioningJobDataProvider(new SqlLiteQueryHelper());
 
 				default:

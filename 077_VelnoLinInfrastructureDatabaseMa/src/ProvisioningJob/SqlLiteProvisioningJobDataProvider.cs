@@ -30,7 +30,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
 		{
 			try
 			{
-				databaseDescriptor.Assert(DatabaseSystemName.SqlLite);
+				databaseDescriptor.Assert(DatabaseSystemName.SQLite);
 
 				item.Assert();
 
@@ -72,7 +72,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
 		{
 			try
 			{
-				databaseDescriptor.Assert(DatabaseSystemName.SqlLite);
+				databaseDescriptor.Assert(DatabaseSystemName.SQLite);
 
 				Assertion.NotNull(itemId, () => itemId);
 
@@ -233,7 +233,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
 
 			try
 			{
-				databaseDescriptor.Assert(DatabaseSystemName.SqlLite);
+				databaseDescriptor.Assert(DatabaseSystemName.SQLite);
 
 				Assertion.NotNull(itemId, () => itemId);
 

@@ -33,7 +33,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
             string loginName,
             CancellationToken cancellationToken)
         {
-            masterDatabaseDescriptor.Assert(DatabaseSystemName.MicrosoftSqlServer);
+            masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 
             // Every statement here is written to run from a master connection. A descriptor for
             // any other database is rejected before a connection is opened.
@@ -99,7 +99,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
             string userName,
             CancellationToken cancellationToken)
         {
-            masterDatabaseDescriptor.Assert(DatabaseSystemName.MicrosoftSqlServer);
+            masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 
             Assertion.IsTrue(
                 masterDatabaseDescriptor.IsMaster(),
@@ -167,7 +167,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
             string userName,
             CancellationToken cancellationToken)
         {
-            masterDatabaseDescriptor.Assert(DatabaseSystemName.MicrosoftSqlServer);
+            masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 
             Assertion.IsTrue(
                 masterDatabaseDescriptor.IsMaster(),

@@ -24,7 +24,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
 											   int[] sessions,
 											   CancellationToken cancellationToken)
 		{
-			masterDatabaseDescriptor.Assert(DatabaseSystemName.Master);
+			masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 			Assertion.IsTrue(masterDatabaseDescriptor.IsMaster(), "Master database descriptor is expected.");
 			Assertion.NotNullOrWhiteSpace(loginName, nameof(loginName));
 			Assertion.NotNull(cancellationToken, nameof(cancellationToken));
@@ -54,7 +54,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
 											   string[] schemaNames,
 											   CancellationToken cancellationToken)
 		{
-			masterDatabaseDescriptor.Assert(DatabaseSystemName.Master);
+			masterDatabaseDescriptor.Assert(DatabaseSystemName.SqlServer);
 			Assertion.IsTrue(masterDatabaseDescriptor.IsMaster(), "Master database descriptor is expected.");
 			Assertion.NotNullOrWhiteSpace(databaseName, nameof(databaseName));
 			Assertion.NotNull(cancellationToken, nameof(cancellationToken));

@@ -23,7 +23,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
         /// </summary>
         public virtual async Task<bool> IndicateIfTableExistsAsync(string table, DatabaseDescriptor databaseDescriptor, CancellationToken cancellationToken)
         {
-            databaseDescriptor.Assert(DatabaseSystemName.MicrosoftSqlServer);
+            databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
             Assertion.NotNullOrWhiteSpace(table, () => table);
 
             var database = new Database<SqlConnection, SqlCommand>();

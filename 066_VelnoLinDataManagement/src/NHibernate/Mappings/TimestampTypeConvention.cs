@@ -9,7 +9,7 @@ namespace VelnoLin.Data.Management.NHibernate.Mappings
     /// <summary>
     /// Maps DateTime properties to the Timestamp type
     /// </summary>
-    public class TimestampTypeConvention : IPropertyConvention
+    public class TimestampTypeConvention : IPropertyConvention, IPropertyConventionAcceptance
     {
         #region IConventionAcceptance<IPropertyInspector> Members
 

@@ -1,5 +1,5 @@
 using System;
-using VelnoLin.Infrastructure.Advanced.FirewallManagement.Environment;
+using VelnoLin.Infrastructure.Advanced.FirewallManagement;
 
 namespace VelnoLin.Infrastructure.Advanced.FirewallManagement.Mapper
 {
