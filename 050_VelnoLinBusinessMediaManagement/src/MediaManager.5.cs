@@ -16,7 +16,7 @@ using VelnoLin.Business.Model.Contracts;
 using VelnoLin.Business.FindingManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.OrderManagement.Contracts;
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1;

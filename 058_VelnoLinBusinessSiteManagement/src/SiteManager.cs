@@ -7,7 +7,7 @@ using VelnoLin.Business.Model.Configuration;
 using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Business.SiteManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts;
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions;

@@ -7,7 +7,7 @@ using System.Windows.Media.Imaging;
 using VelnoLin.Business.Model.Configuration;
 using VelnoLin.Business.SiteManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts;
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Tools.Extensions.IO;
 using VelnoLin.Tools.Types;
 

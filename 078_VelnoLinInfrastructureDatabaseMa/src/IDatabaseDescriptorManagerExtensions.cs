@@ -16,7 +16,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
 
             // A null baseDirectory is handed unchanged to the locator.
             return databaseDescriptorManager.GetFromConfig(
-                configurationFilePath: databaseDescriptorManager.ConfigurationLocator.GetAdminConfigFilePath(baseDirectory));
+                filePath: databaseDescriptorManager.ConfigurationLocator.GetAdminConfigFilePath(baseDirectory));
         }
 
         public static DatabaseDescriptor GetFromDefaultConfig(this IDatabaseDescriptorManager databaseDescriptorManager, string baseDirectory = null)
@@ -27,7 +27,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
             }
 
             return databaseDescriptorManager.GetFromConfig(
-                configurationFilePath: databaseDescriptorManager.ConfigurationLocator.GetDefaultConfigFilePath(baseDirectory));
+                filePath: databaseDescriptorManager.ConfigurationLocator.GetDefaultConfigFilePath(baseDirectory));
         }
 
         /// <summary>
@@ -43,7 +43,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
             // The descriptor is passed on without any check here.
             databaseDescriptorManager.SaveToConfig(
                 databaseDescriptor: databaseDescriptor,
-                configurationFilePath: databaseDescriptorManager.ConfigurationLocator.GetAdminConfigFilePath(baseDirectory));
+                filePath: databaseDescriptorManager.ConfigurationLocator.GetAdminConfigFilePath(baseDirectory));
         }
 
         /// <summary>
@@ -58,7 +58,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
 
             databaseDescriptorManager.SaveToConfig(
                 databaseDescriptor: databaseDescriptor,
-                configurationFilePath: databaseDescriptorManager.ConfigurationLocator.GetDefaultConfigFilePath(baseDirectory));
+                filePath: databaseDescriptorManager.ConfigurationLocator.GetDefaultConfigFilePath(baseDirectory));
         }
     }
 }

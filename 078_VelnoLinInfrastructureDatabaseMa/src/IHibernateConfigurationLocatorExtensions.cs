@@ -16,7 +16,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
             }
 
             return configurationLocator.GetConfigFilePath(
-                configFileName: "hibernateS4Adm.cfg",
+                configurationFileName: "hibernateS4Adm.cfg",
                 baseDirectory: baseDirectory);
         }
 
@@ -28,7 +28,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
             }
 
             return configurationLocator.GetConfigFilePath(
-                configFileName: "hibernate.cfg",
+                configurationFileName: "hibernate.cfg",
                 baseDirectory: baseDirectory);
         }
     }

@@ -1,7 +1,7 @@
 using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.Model.Contracts;
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Tools.Extensions.IO;
 using Evvovik.Quatato.Utilities;
 using Evvovik.Quatato.Visualization.CommonCs;

@@ -2,7 +2,7 @@ using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.Model.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts;
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Data.Dto;
 using VelnoLin.Tools.Extensions.IO;
 using VelnoLin.Tools.Extensions.Mixins;

@@ -8,7 +8,7 @@ using VelnoLin.Business.MediaManagement.Filters;
 using VelnoLin.Business.MediaManagement.MediaBase;
 using VelnoLin.Business.MediaManagement.Rendering;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Data.Dto;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;

@@ -18,7 +18,7 @@ using VelnoLin.Business.MediaManagement.MediaFrame.Base;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Business.PatientManagement.Contracts;
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;

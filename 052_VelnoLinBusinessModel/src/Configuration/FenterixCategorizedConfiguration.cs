@@ -8,7 +8,7 @@ using System.Security.Cryptography;
 using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Business.Model.Contracts.Configuration.PatientManagement;
 
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Data.Notifications.Dto.V1.Configuration;
 
 using VelnoLin.Business.Model.Contracts.Events;

@@ -1,4 +1,4 @@
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 
 namespace VelnoLin.Business.Model.Contracts.ExternalMetadata
 {

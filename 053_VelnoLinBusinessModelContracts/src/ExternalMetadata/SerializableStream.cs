@@ -6,7 +6,7 @@ using System.Xml;
 using System.Xml.Schema;
 using System.Xml.Serialization;
 using VelnoLin.Business.Model.Contracts.Locking;
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.Extensions.IO;
 

@@ -14,7 +14,7 @@ namespace VelnoLin.Data.Management.NHibernate
 
             // A record without a Guid is reported as the empty Guid. Subscribers therefore cannot
             // tell such records apart, and the key is not passed on.
-            Events.OnEntityChanged?.Invoke(this, new EntityChangedNotification(entityInfo.Guid ?? Guid.Empty, entityInfo.Type, Operation.Delete));
+            Events.OnEntityChanged?.Invoke(this, new EntityChangedNotification(entityInfo.Guid ?? Guid.Empty, entityInfo.Type, Operation.Deleted));
         }
 
         /// <summary>

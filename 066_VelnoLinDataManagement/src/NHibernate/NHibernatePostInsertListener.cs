@@ -14,7 +14,7 @@ namespace VelnoLin.Data.Management.NHibernate
 
             // A record without a Guid is reported as the empty Guid. Subscribers cannot tell such
             // inserts apart, and the key is dropped.
-            Events.OnEntityChanged?.Invoke(this, new EntityChangedNotification(entityInfo.Guid ?? Guid.Empty, entityInfo.Type, Operation.Insert));
+            Events.OnEntityChanged?.Invoke(this, new EntityChangedNotification(entityInfo.Guid ?? Guid.Empty, entityInfo.Type, Operation.Created));
         }
 
         /// <summary>

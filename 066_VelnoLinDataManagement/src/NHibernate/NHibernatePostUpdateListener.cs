@@ -18,7 +18,7 @@ namespace VelnoLin.Data.Management.NHibernate
 
             // A record without a Guid is reported as the empty Guid. Subscribers cannot tell such
             // updates apart, and the key is not passed on.
-            Events.OnEntityChanged?.Invoke(this, new EntityChangedNotification(entityInfo.Guid ?? Guid.Empty, entityInfo.Type, Operation.Update));
+            Events.OnEntityChanged?.Invoke(this, new EntityChangedNotification(entityInfo.Guid ?? Guid.Empty, entityInfo.Type, Operation.Updated));
 
         }
 

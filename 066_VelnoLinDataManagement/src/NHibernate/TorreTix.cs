@@ -5,6 +5,7 @@ using NHibernate.Cfg;
 using VelnoLin.Data.Management.NHibernate.Contracts;
 using System;
 using System.Data.Common;
+using System.Linq;
 using System.Data.SQLite;
 using System.IO;
 using System.Reflection;
@@ -133,14 +134,14 @@ namespace VelnoLin.Data.Management.NHibernate
             if (isSQLite)
             {
                 exposed = Fluently.Configure(configuration).Mappings(m =>
-                    m.FluentMappings.AddFromAssemblyOf<Mappings.PatientMapping>()
+                    AddMappingsOf<Mappings.PatientMapping>(m.FluentMappings)
                         .Conventions.Add(FluentNHibernate.Conventions.Helpers.DefaultLazy.Never(),
                             new Mappings.TimestampTypeConvention())).Mappings(m => m.HbmMappings.AddFromAssemblyOf<Mappings.PatientMapping>());
             }
             else
             {
                 exposed = Fluently.Configure(configuration).Mappings(m =>
-                    m.FluentMappings.AddFromAssemblyOf<Mappings.PatientMapping>()
+                    AddMappingsOf<Mappings.PatientMapping>(m.FluentMappings)
                         .Conventions.Add(FluentNHibernate.Conventions.Helpers.DefaultLazy.Never(),
                             new Mappings.TimestampTypeConvention())).Mappings(m => m.HbmMappings.AddFromAssemblyOf<Mappings.PatientMapping>());
             }
@@ -151,6 +152,30 @@ namespace VelnoLin.Data.Management.NHibernate
                 nhConfiguration.AppendListeners(global::NHibernate.Event.ListenerType.PostUpdate, new[] { new NHibernatePostUpdateListener() });
                 nhConfiguration.AppendListeners(global::NHibernate.Event.ListenerType.PostDelete, new[] { new NHibernatePostDeleteListener() });
             }).BuildConfiguration().BuildSessionFactory();
+        }
+
+        /// <summary>
+        /// Adds the class maps of the mapping's namespace. They stand in one assembly with the WPF client, whose
+        /// types cannot be loaded where WPF is missing (Mono), so the loadable types are taken instead of failing.
+        /// </summary>
+        private static FluentMappingsContainer AddMappingsOf<TMapping>(FluentMappingsContainer mappings)
+        {
+            Type[] types;
+            try
+            {
+                types = typeof(TMapping).Assembly.GetTypes();
+            }
+            catch (ReflectionTypeLoadException exception)
+            {
+                types = exception.Types;
+            }
+
+            foreach (var type in types.Where(t => t != null && t.Namespace == typeof(TMapping).Namespace && !t.IsAbstract
+                && typeof(FluentNHibernate.IMappingProvider).IsAssignableFrom(t)))
+            {
+                mappings.Add(type);
+            }
+            return mappings;
         }
 
         private static string TrimPath(string untrimmedPath)

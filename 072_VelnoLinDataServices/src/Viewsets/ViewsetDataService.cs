@@ -1,4 +1,4 @@
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Data.Dto.Viewsets;
 using VelnoLin.Data.Services.Contracts.Viewsets;
 using System;

@@ -3,7 +3,7 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 
 namespace VelnoLin.Business.Model.ExternalMetaData.KeyValue
 {

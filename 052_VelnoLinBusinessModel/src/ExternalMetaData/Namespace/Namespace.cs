@@ -3,7 +3,7 @@ using VelnoLin.Business.Model.ExternalMetaData.DataStorage;
 using VelnoLin.Business.Model.ExternalMetaData.Metaprogramming;
 using VelnoLin.Business.Model.ExternalMetaData.SchemaDefinition;
 using VelnoLin.Business.Model.ExternalMetaData.StreamHandling;
-using VelnoLin.Data.ChunkManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
 using System.Collections.Generic;

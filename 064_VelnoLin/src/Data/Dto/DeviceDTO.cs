@@ -9,7 +9,7 @@ namespace VelnoLin.Data.Dto
 	/// Object of type 'Device'.
 	///</summary>
 	[DataContractAttribute]
-	public class DeviceDto : ActiveDtoStandardBase
+	public partial class DeviceDto : ActiveDtoStandardBase
 	{
 		#region Public Properties
 	
@@ -99,6 +99,12 @@ namespace VelnoLin.Data.Dto
 		#endregion
 		
 		#region Constructors
+		
+		/// <summary>
+		/// A hook the constructor calls before it sets its own defaults; without an implementation
+		/// the call is left out.
+		/// </summary>
+		partial void PostConstructor();
 		
 		public DeviceDto() : base()
 		{

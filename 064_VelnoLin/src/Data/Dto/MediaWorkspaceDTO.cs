@@ -9,7 +9,7 @@ namespace VelnoLin.Data.Dto
 	/// Object of type 'MediaWorkspace'.
 	///</summary>
 	[DataContractAttribute]
-	public class MediaWorkspaceDto : DtoStandardBase
+	public partial class MediaWorkspaceDto : DtoStandardBase
 	{
 		#region Public Properties
 	
@@ -160,6 +160,12 @@ namespace VelnoLin.Data.Dto
 		#endregion
 		
 		#region Constructors
+		
+		/// <summary>
+		/// A hook the constructor calls before it sets its own defaults; without an implementation
+		/// the call is left out.
+		/// </summary>
+		partial void PostConstructor();
 		
 		public MediaWorkspaceDto() : base()
 		{

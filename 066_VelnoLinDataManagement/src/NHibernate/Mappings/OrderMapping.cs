@@ -49,9 +49,9 @@ namespace VelnoLin.Data.Management.NHibernate.Mappings
             Map(x => x.IsDeleted).Not.Nullable();
             Map(x => x.DeletionDate).Nullable();
 
-            // With no column given, the parent order's foreign key column follows
-            // FluentNHibernate's naming convention.
-            References(x => x.Parent).Nullable();  
+            // The parent order is held by its Guid, a plain value (not an association); with no
+            // column given, the column is named Parent.
+            Map(x => x.Parent).Nullable();  
           
             References(x => x.IndicatingDoctor, "IndicatingDoctor");
             References(x => x.RadiologyTech, "RadiologyTech");  

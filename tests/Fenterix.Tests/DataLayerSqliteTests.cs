@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using FluentNHibernate.Cfg;
+using NHibernate.Cfg;
+using NHibernate.Linq;
+using NHibernate.Tool.hbm2ddl;
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.Management.NHibernate;
+using VelnoLin.Data.Management.NHibernate.Mappings;
+using VelnoLin.Fundamentals.Cryptography.Encryption;
+using VelnoLin.Infrastructure.DatabaseManagement;
+using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Order;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The data layer on SQLite, as the server builds it: hibernate.cfg, the schema from the 066 mappings run as a
+    /// script through the SQLite database management, and TorreTix with the configuration unprotector.
+    /// </summary>
+    public class DataLayerSqliteTests
+    {
+        // TorreTix keeps one pooled SQLite connection for the process, so all tests share one database file.
+        private static readonly Lazy<(TorreTix TorreTix, string Error)> Database = new Lazy<(TorreTix, string)>(CreateDatabase);
+
+        private static (TorreTix, string) CreateDatabase()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "fenterix-data-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            var config = DatabaseManagementTests.WriteHibernateConfig(Path.Combine(folder, "hibernate.cfg"),
+                DatabaseDescriptorReaderWriter.SQLiteDriver, "NHibernate.Dialect.SQLiteDialect",
+                "Data Source=" + Path.Combine(folder, "sidexis.db"));
+
+            // The DDL of the same mappings and conventions that TorreTix loads.
+            var statements = new List<string>();
+            Type[] types;
+            try { types = typeof(PatientMapping).Assembly.GetTypes(); }
+            catch (ReflectionTypeLoadException exception) { types = exception.Types; }
+            var mapped = Fluently.Configure(new Configuration().Configure(config)).Mappings(m =>
+                {
+                    foreach (var type in types.Where(t => t != null && t.Namespace == typeof(PatientMapping).Namespace && !t.IsAbstract
+                        && typeof(FluentNHibernate.IMappingProvider).IsAssignableFrom(t)))
+                        m.FluentMappings.Add(type);
+                    m.FluentMappings.Conventions.Add(FluentNHibernate.Conventions.Helpers.DefaultLazy.Never(), new TimestampTypeConvention());
+                })
+                .BuildConfiguration();
+            new SchemaExport(mapped).Create(statement => statements.Add(statement), false);
+
+            var descriptor = new DatabaseDescriptorReaderWriter().Read(config);
+            new CompactDatabaseManagement().ExecuteScript(descriptor, string.Join("--#NEXTSTATEMENT#", statements), out var error);
+
+            var unprotector = new ConfigurationUnprotector(new DatabaseDescriptorReaderWriter(),
+                new DatabaseDescriptorProtector(new DataEncryptor(TestCertificates.DataEncryption())));
+            return (new TorreTix(config, unprotector), error);
+        }
+
+        [Fact]
+        public void AUserWithItsRoleIsSavedAndReadBack()
+        {
+            var (torreTix, error) = Database.Value;
+            Assert.Equal(string.Empty, error);
+            var role = new RoleDto { Guid = Guid.NewGuid(), RoleName = "Dentist", IsVisible = true };
+            var user = new UserDto { Guid = Guid.NewGuid(), FirstName = "Ada", LastName = "Kern", IsActive = true, IsVisible = true, Roles = new[] { role } };
+
+            using (var session = torreTix.GetNewSession())
+            using (var transaction = session.BeginTransaction())
+            {
+                session.Save(role);
+                session.Save(user);
+                transaction.Commit();
+            }
+
+            using (var session = torreTix.GetNewSession())
+            {
+                var stored = session.Query<UserDto>().Single(u => u.Guid == user.Guid);
+                Assert.Equal(("Ada", "Kern", false), (stored.FirstName, stored.LastName, stored.IsDeleted));
+                Assert.Equal("Dentist", stored.Roles.Single().RoleName);
+                Assert.True(stored.Key > 0);
+            }
+            Assert.Equal("FenterixUser", torreTix.GetTableName(typeof(UserDto).FullName));
+            Assert.True(torreTix.HasChildCollection(typeof(UserDto).FullName));
+        }
+
+        [Fact]
+        public void AnOrderKeepsItsEnumsAsTextAndItsParentGuid()
+        {
+            var (torreTix, error) = Database.Value;
+            Assert.Equal(string.Empty, error);
+            var parent = Guid.NewGuid();
+            var order = new OrderDto
+            {
+                Guid = Guid.NewGuid(), PatientGuid = Guid.NewGuid(), PatientId = 7, PatientLastName = "Kern", PatientSex = Sex.Female,
+                PatientBirthDate = new DateTime(1980, 5, 1), State = OrderState.Accepted, ScanMode = ScanMode.dooem,
+                ExecutionMode = OrderExecutionMode.AutoAccept, CreationTimeStamp = new DateTime(2024, 1, 2, 3, 4, 5), Parent = parent
+            };
+
+            using (var session = torreTix.GetNewSession())
+            {
+                session.Save(order);
+                session.Flush();
+            }
+
+            using (var session = torreTix.GetNewSession())
+            {
+                var stored = session.Query<OrderDto>().Single(o => o.Guid == order.Guid);
+                Assert.Equal((OrderState.Accepted, ScanMode.dooem, OrderExecutionMode.AutoAccept, Sex.Female, parent),
+                    (stored.State, stored.ScanMode, stored.ExecutionMode.Value, stored.PatientSex, stored.Parent.Value));
+                Assert.Equal(new DateTime(2024, 1, 2, 3, 4, 5), stored.CreationTimeStamp);
+                var connection = session.Connection;
+                using (var command = connection.CreateCommand())
+                {
+                    command.CommandText = "SELECT OrderState FROM FenterixOrder WHERE OrderId = @key";
+                    var key = command.CreateParameter();
+                    key.ParameterName = "@key";
+                    key.Value = stored.Key;
+                    command.Parameters.Add(key);
+                    Assert.Equal("Accepted", command.ExecuteScalar());
+                }
+            }
+        }
+    }
+}
