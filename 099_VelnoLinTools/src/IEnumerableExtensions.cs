@@ -275,4 +275,15 @@ public static class IEnumerableExtensions
             sourceArray = sourceArray.Skip(chunkSize).ToArray();
         }
     }
+
+    /// <summary>
+    /// Casts the elements of a sequence, as <see cref="Enumerable.Cast{TResult}"/> does. Extension methods of the
+    /// global namespace are found before those of a file's usings, so without this one a sequence's
+    /// <c>.Cast&lt;T&gt;()</c> would bind to <see cref="ObjectExtensions.Cast{TObject}"/>, which casts the sequence itself.
+    /// </summary>
+    [DebuggerNonUserCode]
+    public static IEnumerable<TResult> Cast<TResult>(this System.Collections.IEnumerable source)
+    {
+        return Enumerable.Cast<TResult>(source);
+    }
 }

@@ -37,14 +37,25 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The catalog over the folder of the given assembly (the test runner may copy each assembly to a folder of its own).
+        /// The catalog over a modules folder that holds a copy of the given assembly, as a program's "Modules" folder
+        /// holds the module assemblies beside (not in) the program's own folder.
         /// </summary>
         private static List<string> ModuleNames(Assembly assembly, ModuleExecutionContext role, Action<ModuleFilter> filter = null)
         {
-            var moduleFilter = ModuleFilter.CreateAndConfigureBySection();
-            filter?.Invoke(moduleFilter);
-            var catalog = new FenterixDirectoryModuleCatalog(Path.GetDirectoryName(assembly.Location), Path.GetFileName(assembly.Location), role, LoggerService.GetInstance().GetLogger(typeof(ModuleCatalogTests)), new ProbingResult(), moduleFilter, null);
-            return catalog.Modules.Select(module => module.ModuleName).ToList();
+            var moduleFolder = Path.Combine(Path.GetTempPath(), "FenterixModules", Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(moduleFolder);
+            try
+            {
+                File.Copy(assembly.Location, Path.Combine(moduleFolder, Path.GetFileName(assembly.Location)));
+                var moduleFilter = ModuleFilter.CreateAndConfigureBySection();
+                filter?.Invoke(moduleFilter);
+                var catalog = new FenterixDirectoryModuleCatalog(moduleFolder, Path.GetFileName(assembly.Location), role, LoggerService.GetInstance().GetLogger(typeof(ModuleCatalogTests)), new ProbingResult(), moduleFilter, null);
+                return catalog.Modules.Select(module => module.ModuleName).ToList();
+            }
+            finally
+            {
+                Directory.Delete(moduleFolder, true);
+            }
         }
 
         [Fact]
