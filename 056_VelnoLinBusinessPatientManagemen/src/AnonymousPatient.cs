@@ -55,7 +55,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
 
     public DateTime? BirthDate { get => new DateTime(1970, 1, 1); set => throw new FenterixNotAllowedException(); }
 
-    public Sex Sex { get => Sex.Unspecified; set => throw new FenterixNotAllowedException(); }
+    public Sex Sex { get => Sex.Unknown; set => throw new FenterixNotAllowedException(); }
 
     public bool HasPatientImage => false;
 

@@ -233,4 +233,44 @@ public static class ObjectExtensions
         // A null argument gives a one-element list holding null, not an empty list.
         return new List<T> { t };
     }
+
+    /// <summary>
+    /// The object as text for a log: values of simple types as they are, collections as their
+    /// items, other objects as their type name with their public properties, down to
+    /// <paramref name="depth"/> levels.
+    /// </summary>
+    public static string Print(this object objectValue, int depth)
+    {
+        if (objectValue == null)
+            return "null";
+
+        var type = objectValue.GetType();
+        if (objectValue is string || type.IsPrimitive || type.IsEnum || objectValue is decimal || objectValue is DateTime || objectValue is Guid || objectValue is TimeSpan)
+            return objectValue.ToString();
+
+        if (depth <= 0)
+            return type.Name;
+
+        if (objectValue is System.Collections.IEnumerable items)
+            return "[" + string.Join(", ", Enumerable.Cast<object>(items).Select(item => item.Print(depth - 1))) + "]";
+
+        var properties = type.GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance)
+            .Where(property => property.CanRead && property.GetIndexParameters().Length == 0)
+            .Select(property =>
+            {
+                string value;
+                try
+                {
+                    value = property.GetValue(objectValue).Print(depth - 1);
+                }
+                catch (Exception exception)
+                {
+                    value = "<" + (exception.InnerException ?? exception).GetType().Name + ">";
+                }
+
+                return property.Name + " = " + value;
+            });
+
+        return type.Name + " { " + string.Join(", ", properties) + " }";
+    }
 }

@@ -181,4 +181,27 @@ public static class StreamExtensions
 			}
 		}
 	}
+
+	/// <summary>
+	/// Reads the next <paramref name="length"/> bytes of the stream into an array; a stream that ends
+	/// before gives only the bytes up to its end.
+	/// </summary>
+	/// <param name="stream">Stream to read</param>
+	/// <param name="length">The number of bytes to read</param>
+	public static byte[] ToArray(this Stream stream, int length)
+	{
+		var result = new byte[length];
+		var readCount = 0;
+		while (readCount < length)
+		{
+			var read = stream.Read(result, readCount, length - readCount);
+			if (read <= 0)
+			{
+				Array.Resize(ref result, readCount);
+				break;
+			}
+			readCount += read;
+		}
+		return result;
+	}
 }

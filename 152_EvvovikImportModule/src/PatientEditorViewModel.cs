@@ -505,7 +505,7 @@ namespace Evvovik.ImportModule
             LastName = string.Empty;
             InternalCardId = string.Empty;
             ExternalPatientId = string.Empty;
-            Sex = Sex.NotKnown;
+            Sex = Sex.Unknown;
             InsuranceNumber = string.Empty;
             PatientImage = null;
             // Assigned last, because setting it also pushes BirthDate to null and raises the

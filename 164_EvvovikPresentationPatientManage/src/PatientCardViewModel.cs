@@ -320,7 +320,7 @@ namespace Evvovik.Presentation.PatientManagement
                         return _maleImage;
                     case Sex.Female:
                         return _femaleImage;
-                    case Sex.Dummy:
+                    case Sex.Unknown:
                         return _dummyImage;
                 }
                 return _dummyImage;

@@ -156,4 +156,59 @@ namespace VelnoLin.Infrastructure.Core.Weak
             }
         }
     }
+
+    /// <summary>
+    /// Weak event handler of the plain <see cref="EventHandler"/> events that doesn't leak.
+    /// </summary>
+    [System.Diagnostics.DebuggerNonUserCode]
+    public sealed class WeakEventHandler
+    {
+        private readonly WeakReference _targetReference;
+        private readonly System.Reflection.MethodInfo _method;
+
+        /// <summary>
+        /// Constructor
+        /// </summary>
+        /// <param name="callback">Handler to be created.</param>
+        public WeakEventHandler(EventHandler callback)
+        {
+            _method = callback.Method;
+            _targetReference = new WeakReference(callback.Target, true);
+        }
+
+        /// <summary>
+        /// The name of the subscriber, for the reader of a debugger.
+        /// </summary>
+        public string SubscriberName { get; set; }
+
+        /// <summary>
+        /// Allows for implicit conversion of WeakEventHandler to EventHandler
+        /// </summary>
+        /// <param name="weakEventHandler">WeakEventHandler to convert to an EventHandler</param>
+        /// <returns>EventHandler that calls the actual event handler.</returns>
+        public static implicit operator EventHandler(WeakEventHandler weakEventHandler)
+        {
+            return weakEventHandler.Handler;
+        }
+
+        /// <summary>
+        /// Invokes the actual handler.
+        /// </summary>
+        /// <param name="sender">Sender of the event.</param>
+        /// <param name="e">Arguments to the event.</param>
+        [System.Diagnostics.DebuggerNonUserCode]
+        public void Handler(object sender, EventArgs e)
+        {
+            var target = _targetReference.Target;
+            if (target == null && !_method.IsStatic)
+            {
+                return;
+            }
+
+            if (System.Delegate.CreateDelegate(typeof(EventHandler), target, _method, true) is EventHandler callback)
+            {
+                callback(sender, e);
+            }
+        }
+    }
 }

@@ -17,7 +17,7 @@ namespace VelnoLin.Tools.Extensions.Media
         /// <typeparam name="TStruct">The type of the structure to be resolved from the buffer.</typeparam>
         /// <param name="buffer">The buffer to be read.</param>
         /// <param name="position">The position at which to marshal the structure from the provided byte buffer.</param>
-        public static TStruct PtrToStructure<TStruct>(byte[] buffer, int position)
+        public static TStruct PtrToStructure<TStruct>(this byte[] buffer, int position)
         {
             // The buffer must be pinned by the caller; otherwise the collector may move it and the
             // address becomes invalid before the read.
@@ -31,7 +31,7 @@ namespace VelnoLin.Tools.Extensions.Media
         /// </summary>
         /// <typeparam name="TStruct">The Type of struct to be marshaled.</typeparam>
         /// <param name="msg">The struct instance to be marshaled to a bte[] buffer.</param>
-        public static byte[] StructureToPtr<TStruct>(TStruct msg)
+        public static byte[] StructureToPtr<TStruct>(this TStruct msg)
         {
             // The size is the marshaled size of the struct, which can differ from its managed
             // size.

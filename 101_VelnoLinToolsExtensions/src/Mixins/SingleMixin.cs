@@ -6,6 +6,11 @@ namespace VelnoLin.Tools.Extensions.Mixins
     {
         private readonly IMixinHost _target;
 
+        internal SingleMixin(IMixinHost target)
+        {
+            _target = target;
+        }
+
         internal override MixinContainer GetOrCreateContainer()
         {
             var mixinContainer = _target.MixinContainer;

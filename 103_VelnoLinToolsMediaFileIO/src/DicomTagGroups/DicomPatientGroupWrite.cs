@@ -63,7 +63,7 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         }
 
         /// <summary>
-        /// MALE maps to "M" and FEMALE to "F"; any other value writes the tag as an empty string.
+        /// Male maps to "M" and Female to "F"; any other value writes the tag as an empty string.
         /// Null writes nothing.
         /// </summary>
         public Sex? PatientsSex
@@ -76,10 +76,10 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
                 if(value != null)
                     switch (value)
                     {
-                        case Sex.MALE:
+                        case Sex.Male:
                             strValue = "M";
                             break;
-                        case Sex.FEMALE:
+                        case Sex.Female:
                             strValue = "F";
                             break;
                     }

@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using VelnoLin.Tools.Extensions;
 
 namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
 {

@@ -27,6 +27,23 @@ internal partial class WcfClientProxy<T> : DynamicObject where T : class
     private readonly T _proxy;
 
     /// <summary>
+    /// A proxy whose channels are made for the given endpoint.
+    /// </summary>
+    public WcfClientProxy(ServiceMetadata<T> metadata, ServiceEndpoint serviceEndpoint, ILogger logger, bool isStreamed)
+        : this(metadata, () => new ChannelFactory<T>(serviceEndpoint), logger)
+    {
+        _isStreamed = isStreamed;
+    }
+
+    /// <summary>
+    /// A proxy whose channels are made for the client endpoint of that name in the configuration file.
+    /// </summary>
+    public WcfClientProxy(ServiceMetadata<T> metadata, string endpointConfigurationName, ILogger logger)
+        : this(metadata, () => new ChannelFactory<T>(endpointConfigurationName), logger)
+    {
+    }
+
+    /// <summary>
     /// T must be an interface; the method resolver is built before the check runs.
     /// </summary>
     private WcfClientProxy(ServiceMetadata<T> metadata, Func<ChannelFactory<T>> channelFactoryFactory, ILogger logger)

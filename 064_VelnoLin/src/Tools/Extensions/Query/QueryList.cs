@@ -190,5 +190,25 @@ namespace VelnoLin.Tools.Extensions.Query
 
             return this;
         }
+
+        /// <summary>
+        /// The query as text, for the log: the list type with its elements and sub lists, then the sort order.
+        /// </summary>
+        public string Dump()
+        {
+            var entries = _queryElements.Select(element => $"{element.Key} {element.Operator} {DumpValue(element.Value)}")
+                .Concat(_subQueryLists.Select(subQueryList => subQueryList.Dump()));
+            var dump = $"{_queryListType}({string.Join(", ", entries)})";
+
+            if (_queryOrderBy != null && _queryOrderBy.OrderByElements.Any())
+                dump += " OrderBy(" + string.Join(", ", _queryOrderBy.OrderByElements.Select(element => $"{element.PropertyName} {element.OrderDirection}")) + ")";
+
+            return dump;
+        }
+
+        private static string DumpValue(object value)
+        {
+            return value is object[] values ? "[" + string.Join(", ", values) + "]" : value?.ToString() ?? "null";
+        }
     }
 }

@@ -51,6 +51,10 @@ namespace VelnoLin.Tools.Extensions.Query.Contracts
 
         IQueryList AddOrderByEntry(OrderByElement orderByElement);
         IQueryList AddOrderByEntry(string orderByProperty, QueryOrderType orderByType);
-        
+
+        /// <summary>
+        /// The query as text, for the log.
+        /// </summary>
+        string Dump();
     }
 }
