@@ -275,4 +275,23 @@ public static class IEnumerableExtensions
             sourceArray = sourceArray.Skip(chunkSize).ToArray();
         }
     }
+
+    /// <summary>
+    /// The only item of the <paramref name="enumerable"/>; the <paramref name="givenDefault"/> when it
+    /// is null, empty or holds more than one item.
+    /// </summary>
+    public static TItem SaveSingleOrGivenDefault<TItem>(this IEnumerable<TItem> enumerable, TItem givenDefault = default(TItem))
+    {
+        if (enumerable == null)
+            return givenDefault;
+
+        using (var enumerator = enumerable.GetEnumerator())
+        {
+            if (!enumerator.MoveNext())
+                return givenDefault;
+
+            var item = enumerator.Current;
+            return enumerator.MoveNext() ? givenDefault : item;
+        }
+    }
 }

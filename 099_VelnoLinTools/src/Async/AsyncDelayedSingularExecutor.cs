@@ -1,4 +1,3 @@
-using VelnoLin.Tools.Threading.EventWaitHandle;
 using System;
 using System.Threading;
 using System.Threading.Tasks;

@@ -1,7 +1,6 @@
 using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.Extensions.Communication.WcfProxy;
-using VelnoLin.Tools.Threading;
 using VelnoLin.Tools.WcfProxy;
 
 namespace VelnoLin.Tools.Extensions.Container.Contracts.Extensions
