@@ -1,5 +1,4 @@
 using System.Runtime.CompilerServices;
-using VelnoLin.Tools.ServiceDiscovery.Extensions;
 
 namespace VelnoLin.Tools.ServiceDiscovery;
 

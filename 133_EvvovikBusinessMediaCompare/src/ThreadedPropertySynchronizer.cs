@@ -4,7 +4,6 @@ using System.Linq.Expressions;
 using Evvovik.Sidexis.Business.Common.Tools;
 using System.ComponentModel;
 using VelnoLin.Tools.Exceptions;
-using VelnoLin.Tools.Extensions.Collections;
 
 namespace Evvovik.Business.MediaCompare
 {

@@ -23,6 +23,13 @@ namespace VelnoLin.Tools.Extensions.Media
         }
 
         /// <summary>
+        /// Blend data with the default transparency: pixels of the <see cref="DefaultTransparentGray"/> are left out.
+        /// </summary>
+        public RasterImageCompositorData(byte[] blendPixels, int offsetX, int offsetY, int blendWidth, int blendHeight)
+            : this(blendPixels, offsetX, offsetY, blendWidth, blendHeight, DefaultApplyTransparency, DefaultTransparentGray) {
+        }
+
+        /// <summary>
         /// Transparency is on by default, so callers that take the defaults will treat pixels
         /// matching the default gray as see-through.
         /// </summary>

@@ -1,0 +1,42 @@
+using System;
+using System.Threading;
+using System.Threading.Tasks;
+
+namespace VelnoLin.Tools.Extensions
+{
+    /// <summary>
+    /// Runs asynchronous operations to their end for callers that are synchronous. The operations
+    /// run on the thread pool, so they do not wait for the caller's synchronization context; their
+    /// exceptions reach the caller as they were thrown.
+    /// </summary>
+    public static class AsyncExtensions
+    {
+        /// <summary>
+        /// Waits for the <paramref name="task"/> and returns its result.
+        /// </summary>
+        public static TResult CallSynchronous<TResult>(this Task<TResult> task)
+        {
+            return task.GetAwaiter().GetResult();
+        }
+
+        public static TResult CallSynchronous<T1, TResult>(Func<T1, CancellationToken, Task<TResult>> function, T1 arg1, CancellationToken cancellationToken)
+        {
+            return Task.Run(() => function(arg1, cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static void CallSynchronous<T1, T2>(Func<T1, T2, CancellationToken, Task> function, T1 arg1, T2 arg2, CancellationToken cancellationToken)
+        {
+            Task.Run(() => function(arg1, arg2, cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static TResult CallSynchronous<T1, T2, TResult>(Func<T1, T2, CancellationToken, Task<TResult>> function, T1 arg1, T2 arg2, CancellationToken cancellationToken)
+        {
+            return Task.Run(() => function(arg1, arg2, cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static TResult CallSynchronous<T1, T2, T3, TResult>(Func<T1, T2, T3, CancellationToken, Task<TResult>> function, T1 arg1, T2 arg2, T3 arg3, CancellationToken cancellationToken)
+        {
+            return Task.Run(() => function(arg1, arg2, arg3, cancellationToken)).GetAwaiter().GetResult();
+        }
+    }
+}
