@@ -1,11 +1,11 @@
 using VelnoLin.Tools.Types;
 
-namespace VelnoLin.Tools.Extensions
+namespace VelnoLin.Tools.Extensions.Media
 {
     /// <summary>
-    /// The range (and the default) of each angle of a <see cref="Rotation"/>, in degrees.
+    /// The ranges, each with its default, that the angles of a <see cref="Rotation"/> are kept in.
     /// </summary>
-    public sealed class RotationRange
+    public class RotationRange
     {
         public RotationRange(RangeWithDefault<double> uRange, RangeWithDefault<double> vRange, RangeWithDefault<double> zRange)
         {
