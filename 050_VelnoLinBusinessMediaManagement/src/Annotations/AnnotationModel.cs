@@ -14,7 +14,7 @@ namespace VelnoLin.Business.MediaManagement.Annotations
     /// Base annotation tied to at most one frame at a time, with a shared mapper for loading stored
     /// records.
     /// </summary>
-    public class AnnotationModel : NotifyPropertyChangedBase, IAnnotationModel
+    public class AnnotationModel : NotifyPropertyChangedBase, IAnnotationModel, IAnnotationModelInternal
     {
         [MapperInitialization]
         static void InitializeMapper() {
@@ -88,6 +88,14 @@ namespace VelnoLin.Business.MediaManagement.Annotations
         {
             get => _isHidden;
             set => CompareSetRaiseProperty(ref _isHidden, value, () => IsHidden);
+        }
+
+        /// <summary>
+        /// A frame restoring its annotations associates each one through this setter.
+        /// </summary>
+        IMediaFrameModel IAnnotationModelInternal.Host
+        {
+            set => AssociateWith(value);
         }
 
         public void AssociateWith(IMediaFrameModel annotatedObject)

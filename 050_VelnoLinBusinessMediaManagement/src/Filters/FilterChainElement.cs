@@ -9,7 +9,7 @@ using VelnoLin.Tools.TypeMapping.FileReferenceMapper;
 
 namespace VelnoLin.Business.MediaManagement.Filters
 {
-    public class FilterChainElement : NotifyPropertyChangedBase, IFilterChainElement
+    public class FilterChainElement : NotifyPropertyChangedBase, IFilterChainElement, IFilterChainElementInternal
     {
         private static GenericTypeMapper mapper;
 
@@ -65,6 +65,11 @@ namespace VelnoLin.Business.MediaManagement.Filters
         {
             get { return _filter; }
         }
+
+        /// <summary>
+        /// The frame whose filter chain holds this element.
+        /// </summary>
+        public IFilterHost Host { get; set; }
 
         public bool IsActive
         {

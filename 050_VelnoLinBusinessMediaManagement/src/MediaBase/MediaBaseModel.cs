@@ -59,7 +59,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
                     // Guid, so two unnamed items of the same kind still get different names.
                     if (Name.IsNullOrEmpty())
                     {
-                        var logicalName = _mediaDescriptorNameResolver.Resolve(MediaDescriptor);
+                        var logicalName = _mediaDescriptorNameResolver.ShortName(MediaDescriptor);
                         Name = logicalName + " - " + Guid;
                     }
 

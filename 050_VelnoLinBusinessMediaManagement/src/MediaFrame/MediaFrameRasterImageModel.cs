@@ -61,6 +61,13 @@ public partial class MediaFrameRasterImageModel :
 
 	#endregion
 
+	public MediaFrameRasterImageModel(MediaFrameBaseDIArgs diArgs)
+		: base(diArgs, new BoxRoiFocusPoint())
+	{
+		_eventAggregator = diArgs.EventAggregator;
+		_propertyChangedHandler = PriroNixEventHandler<MediaFrameRasterImageModel, PropertyChangedEventArgs>.Create(OnRasterImagePropertyChanged, UnregisterPropertyChangedHandler);
+	}
+
 	#region @pr Section
 
 	/// <inheritdoc cref="IMediaFrameRasterImageModel.Rotation" />
@@ -221,6 +228,12 @@ public partial class MediaFrameRasterImageModel :
 		FocusPoint = FocusPoint.ChangeRegionOfInterest(rotatedBoxRelativeFocusPointRoi, null) as IBoxRoiFocusPoint;
 		// FrameRotation is persisted by map version 2, kept normalised by FitDegrees.
 		FrameRotation = MirroringAndRotationDefinitions.FitDegrees(FrameRotation + degrees);
+	}
+
+	/// <inheritdoc cref="IRotatable.CanSetRotationAngle"/>
+	public bool CanSetRotationAngle(double degrees)
+	{
+		return CanExecuteImageOperation();
 	}
 
 	/// <inheritdoc cref="IMediaFrameRasterImageModel.CanRotateByAngle"/>

@@ -66,6 +66,33 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
         private bool _frameWasCopied = false;
 
+        /// <summary>
+        /// Opacities lie in [0;1], meshes start opaque; the bone value shift starts at 0 in the
+        /// range that UpdateBoneReferenceValue uses without a reference value.
+        /// </summary>
+        public MediaFrameVol3DModel(MediaFrameBaseDIArgs diArgs)
+            : base(diArgs, new BoxRoiFocusPoint())
+        {
+            _rotation = new Rotation(0, 0, 0);
+            _extent = Rect3D.Empty;
+            _volumeExtentInvalidated = true;
+            _faceScanExtentInvalidated = true;
+            _cadCamCaseExtentInvalidated = true;
+            MeshOpacityRange = RangeWithDefault.Of(0.0, 1.0, 1.0);
+            MeshOpacity = MeshOpacityRange.DefaultValue;
+            BoneValueShiftRange = RangeWithDefault.Of(-2400.0, 2400.0, 0.0);
+
+            // A copy keeps the source's viewing settings, and its transfer function is not built
+            // anew when the volume arrives (see OnVolumeChanged).
+            CopyMapper.DefineMap<MediaFrameVol3DModel>()
+                .Prop(frame => frame.Rotation)
+                .Prop(frame => frame.MeshOpacity)
+                .Prop(frame => frame.BoneValueShift)
+                .Prop(frame => frame.TransferFunction)
+                .Prop(frame => frame.ClippingPlane)
+                .Action((source, copy) => copy.FrameWasCopied = true);
+        }
+
         [MapperInitialization]
         private static void InitializeMapper()
         {
@@ -941,7 +968,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
             // Outside the grayscale interaction a grayscale change resets the bone value shift to
             // 0.
-            if (Interaction is GrayscaleInteraction == false)
+            if (((IInteractionHost)this).Interaction is GrayscaleInteraction == false)
             {
                 BoneValueShift = 0;
             }
@@ -964,7 +991,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         {
             // During the grayscale interaction the transfer function is rebuilt from the volume
             // before the shift is applied.
-            if (Interaction is GrayscaleInteraction)
+            if (((IInteractionHost)this).Interaction is GrayscaleInteraction)
             {
                 InitializeTransferFunction();
             }

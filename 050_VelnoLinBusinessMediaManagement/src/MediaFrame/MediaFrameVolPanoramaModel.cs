@@ -38,6 +38,12 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
         private bool _fitExtentToVolume;
 
+        public MediaFrameVolPanoramaModel(MediaFrameBaseDIArgs diArgs)
+            : base(diArgs, new SplineRoiFocusPoint())
+        {
+            _effectiveSplineCalculator = new EffectiveSplineCalculator(() => Spline, () => CurveVolumeExtent, () => RoiThickness);
+        }
+
         public new event FilterAddedOrRemovedEventHandler FilterAddedOrRemoved;
 
         public bool FitExtentToVolume
@@ -68,6 +74,32 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         }
 
         public override VolumeProjectionType ProjectionType => VolumeProjectionType.PanoramaCurve;
+
+        private PanoramaRegion _customPanoramaRegion;
+
+        /// <summary>
+        /// The volume's own panorama region.
+        /// </summary>
+        public PanoramaRegion DefaultPanoramaRegion => Volume?.PanoramaCurve;
+
+        /// <summary>
+        /// A region that replaces the volume's own one in this frame only, e.g. while the curve is
+        /// edited; null shows the volume's region.
+        /// </summary>
+        public PanoramaRegion CustomPanoramaRegion
+        {
+            get => _customPanoramaRegion;
+            set
+            {
+                if (Equals(_customPanoramaRegion, value))
+                    return;
+                _customPanoramaRegion = value;
+                RaisePropertyChanged(nameof(CustomPanoramaRegion));
+                OnPanoramaRegionChanged();
+            }
+        }
+
+        public PanoramaRegion EffectivePanoramaRegion => CustomPanoramaRegion ?? DefaultPanoramaRegion;
 
         /// <summary>
         /// Half the smaller of the X and Y sizes; for an empty extent this follows the sizes of
@@ -158,7 +190,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
             // After a restore, the region of interest is rebuilt from the volume's panorama curve
             // and patient pose so it matches the loaded volume.
-            FocusPoint = FocusPoint.ChangeRegionOfInterest(Volume.PanoramaCurve, Volume.PatientPoseRelativeToDevice);
+            FocusPoint = FocusPoint.ChangeRegionOfInterest(EffectivePanoramaRegion, Volume.PatientPoseRelativeToDevice);
         }
 
         public override void Adapt(FrameAdaptMode mode)
@@ -198,10 +230,12 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         protected override void OnPanoramaRegionChanged()
         {
             base.OnPanoramaRegionChanged();
+            RaisePropertyChanged(nameof(DefaultPanoramaRegion));
+            RaisePropertyChanged(nameof(EffectivePanoramaRegion));
 
             // The focus point is replaced before adapting, so Adapt sees the new region and a
             // freshly computed extent.
-            FocusPoint = FocusPoint.ChangeRegionOfInterest(Volume.PanoramaCurve, Volume.PatientPoseRelativeToDevice);
+            FocusPoint = FocusPoint.ChangeRegionOfInterest(EffectivePanoramaRegion, Volume.PatientPoseRelativeToDevice);
 
             if (FitExtentToVolume) Adapt(FrameAdaptMode.ToData);
         }
@@ -213,7 +247,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
             // With no new volume the focus point keeps its previous region of interest.
             if (newVolume != null)
             {
-                FocusPoint = FocusPoint.ChangeRegionOfInterest(newVolume.PanoramaCurve, newVolume.PatientPoseRelativeToDevice);
+                FocusPoint = FocusPoint.ChangeRegionOfInterest(EffectivePanoramaRegion, newVolume.PatientPoseRelativeToDevice);
 
                 if (FitExtentToVolume)
                 {

@@ -25,6 +25,11 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
     [MediaFrameDtoTypeKey("MediaFrameVolSliceCurvedModel")]
     public class MediaFrameVolSliceCurvedModel : MediaFrameVolSliceProjection, IMediaFrameVolSliceCurvedModel
     {
+        public MediaFrameVolSliceCurvedModel(MediaFrameBaseDIArgs diArgs)
+            : base(diArgs, new SplineRoiFocusPoint())
+        {
+        }
+
         #region public
         /// <summary>
         /// <see cref="IMediaFrameSplineRoiFocusPoint.FocusPoint"/>
@@ -40,6 +45,32 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         {
             get => VolumeProjectionType.CurvedModel;
         }
+
+        private Contracts.BaseTypes.PanoramaRegion _customPanoramaRegion;
+
+        /// <summary>
+        /// The volume's own panorama region.
+        /// </summary>
+        public Contracts.BaseTypes.PanoramaRegion DefaultPanoramaRegion => Volume?.PanoramaCurve;
+
+        /// <summary>
+        /// A region that replaces the volume's own one in this frame only, e.g. while the curve is
+        /// edited; null shows the volume's region.
+        /// </summary>
+        public Contracts.BaseTypes.PanoramaRegion CustomPanoramaRegion
+        {
+            get => _customPanoramaRegion;
+            set
+            {
+                if (Equals(_customPanoramaRegion, value))
+                    return;
+                _customPanoramaRegion = value;
+                RaisePropertyChanged(nameof(CustomPanoramaRegion));
+                OnPanoramaRegionChanged();
+            }
+        }
+
+        public Contracts.BaseTypes.PanoramaRegion EffectivePanoramaRegion => CustomPanoramaRegion ?? DefaultPanoramaRegion;
 
         /// <inheritdoc />
         public void SetRoiPosition(Point3D roiPosition)
@@ -121,7 +152,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         public override void OnRestoreCompleted()
         {
             var roi = FocusPoint.Roi;
-            var region = Volume.PanoramaCurve;
+            var region = EffectivePanoramaRegion;
             // The stored ROI is rebuilt when any of thickness, height, offset or control points
             // differs from the volume's current panorama curve.
             var upToDate = roi.Thickness.AlmostEqual(region.Thickness)
@@ -132,7 +163,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
             {
                 // Here the inverse of the pose is passed, unlike the pose itself in
                 // OnVolumeChanged and OnPanoramaRegionChanged.
-                FocusPoint = FocusPoint.ChangeRegionOfInterest(Volume.PanoramaCurve, Volume.PatientPoseRelativeToDevice.Inverse());
+                FocusPoint = FocusPoint.ChangeRegionOfInterest(EffectivePanoramaRegion, Volume.PatientPoseRelativeToDevice.Inverse());
             }
 
             // The ROI is refreshed before the base restore runs, so base logic sees the current
@@ -206,7 +237,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
             base.OnVolumeChanged(oldVolume, newVolume);
 
-            FocusPoint = FocusPoint.ChangeRegionOfInterest(newVolume.PanoramaCurve,
+            FocusPoint = FocusPoint.ChangeRegionOfInterest(EffectivePanoramaRegion,
                 newVolume.PatientPoseRelativeToDevice);
         }
 
@@ -214,8 +245,10 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         protected override void OnPanoramaRegionChanged()
         {
             base.OnPanoramaRegionChanged();
+            RaisePropertyChanged(nameof(DefaultPanoramaRegion));
+            RaisePropertyChanged(nameof(EffectivePanoramaRegion));
 
-            FocusPoint = FocusPoint.ChangeRegionOfInterest(Volume.PanoramaCurve, Volume.PatientPoseRelativeToDevice);
+            FocusPoint = FocusPoint.ChangeRegionOfInterest(EffectivePanoramaRegion, Volume.PatientPoseRelativeToDevice);
         }
 
         /// <inheritdoc />

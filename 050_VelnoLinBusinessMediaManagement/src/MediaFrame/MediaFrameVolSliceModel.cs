@@ -29,6 +29,11 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
     [MediaFrameDtoTypeKey("MediaFrameVolSliceModel")]
     public class MediaFrameVolSliceModel : MediaFrameVolSliceProjection, IMediaFrameVolSliceModel
     {
+        public MediaFrameVolSliceModel(MediaFrameBaseDIArgs diArgs)
+            : base(diArgs, new BoxRoiFocusPoint())
+        {
+        }
+
         #region RegionOfInterest
 
         /// <inheritdoc />

@@ -54,6 +54,16 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         private RangeWithDefault<double>     _thicknessRange;
 
         /// <summary>
+        /// The slab starts empty; its thickness, in mm, may grow to any size (a new volume sets it
+        /// to the volume's smallest extent).
+        /// </summary>
+        public MediaFrameVolThickSliceModel(MediaFrameBaseDIArgs diArgs)
+            : base(diArgs, new BoxRoiFocusPoint())
+        {
+            ThicknessRange = RangeWithDefault.Of(0.0, double.MaxValue, 0.0);
+        }
+
+        /// <summary>
         /// Occurs when slices loading is cancellation requested.
         /// </summary>
         public event AsynchronousRenderingCancellationRequestedEventHandler AsynchronousRenderingCancellationRequestedEvent;

@@ -3,13 +3,15 @@ using System.ComponentModel;
 using VelnoLin.Business.MediaManagement.Contracts.MediaAspects;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Tools.Extensions.Media.Contracts;
+using VelnoLin.Tools.ParameterTypeSystem;
 
 namespace VelnoLin.Business.MediaManagement.MediaFrame
 {
     /// <summary>
     /// Wraps the filtered image source of a raster image frame and gives its image mirrored, then
     /// rotated, as the media says. The result is computed again when the source image, the
-    /// rotation or the mirroring of the media changes; RasterImageChanged is raised then.
+    /// rotation or the mirroring of the media changes; RasterImageChanged is raised then. As a
+    /// filter it is the wrapped source: its parameters and configuration are the source's.
     /// </summary>
     public sealed class RotatedRasterImageSource : IRotatedRasterImageSource
     {
@@ -44,6 +46,24 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         }
 
         public IFilteredRasterImageSource GetOriginalImageSource() => _source;
+
+        public event PropertyChangedEventHandler PropertyChanged
+        {
+            add => _source.PropertyChanged += value;
+            remove => _source.PropertyChanged -= value;
+        }
+
+        public MetaType FilterParameters => _source.FilterParameters;
+
+        public bool CanConfigureExternally => _source.CanConfigureExternally;
+
+        public string DataFilterParameters => _source.DataFilterParameters;
+
+        public void Apply() => _source.Apply();
+
+        public void ConfigureExternally() => _source.ConfigureExternally();
+
+        public void UpdateDataFilterParameters(string dataFilterParameters) => _source.UpdateDataFilterParameters(dataFilterParameters);
 
         public void Dispose()
         {

@@ -7,7 +7,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame
     /// <summary>
     /// Panorama frame whose region of interest follows a spline focus point.
     /// </summary>
-    public interface IMediaFrameVolPanoramaModel : IMediaFrameSplineRoiFocusPoint
+    public interface IMediaFrameVolPanoramaModel : IMediaFrameSplineRoiFocusPoint, IMediaFramePanoramaRegionVolProjection
     {
         /// <summary>
         /// Gets or sets a flag for fitting extent to volume.

@@ -26,6 +26,6 @@ namespace VelnoLin.Tools.Types
 
         public double Zoom { get; }
 
-        public Vector Panning { get; }
+        public Vector Panning { get; set; }
     }
 }

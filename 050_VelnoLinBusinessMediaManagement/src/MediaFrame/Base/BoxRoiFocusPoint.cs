@@ -20,6 +20,24 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
             Initialize(position, roiPosition, roi);
         }
 
+        /// <summary>
+        /// A focus point in the middle of the default box.
+        /// </summary>
+        public BoxRoiFocusPoint()
+            : this(CreateDefaultBoxRoi())
+        {
+        }
+
+        /// <summary>
+        /// A focus point in the middle of the given box.
+        /// </summary>
+        public BoxRoiFocusPoint(BoxRoi roi)
+            : this(roi.RoiToWorld(BoxCenter(roi.Box)), BoxCenter(roi.Box), roi)
+        {
+        }
+
+        private static Point3D BoxCenter(Rect3D box) => new Point3D(box.X + box.SizeX / 2, box.Y + box.SizeY / 2, box.Z + box.SizeZ / 2);
+
         public new BoxRoi Roi => base.Roi as BoxRoi;
 
         /// <summary>

@@ -69,20 +69,8 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
                                                                       }
                                                                   },
                                                                   true, null, null)
-                  .ActionFrom((o, to) =>
-                              {
-                                  // Copies ImageFilter from the other object onto this frame, in
-                                  // addition to the mapped properties.
-                                  o.ImageFilter = to.ImageFilter;
-                              })
-                  .ActionTo((from, to) =>
-                            {
-                                // Copies the snapshot id and Node across alongside the mapped
-                                // properties, so the target keeps the same snapshot id and Node as
-                                // the source.
-                                to.MediaFrameSnapshotBaseId = from.MediaFrameSnapshotBaseId;
-                                to.Node = from.Node;
-                            });
+                  .ActionFrom(Lambdas.writeMappingV2 ?? (Lambdas.writeMappingV2 = Lambdas.Instance.WriteMappingV2))
+                  .ActionTo(Lambdas.writeReverseMappingV2 ?? (Lambdas.writeReverseMappingV2 = Lambdas.Instance.WriteReverseMappingV2));
         }
 
         #endregion
@@ -133,7 +121,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
         {
             // Looks up the filter through FilterLocator rather than keeping a reference to it in
             // this frame.
-            return FilterLocator.GetFilterByHandle(filterHandle);
+            return FilterLocator.TryGetViewFilterInstance(filterHandle);
         }
 
         /// <summary>

@@ -40,6 +40,23 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
             Initialize(position, roiPosition, roi);
         }
 
+        /// <summary>
+        /// A focus point on the middle of the default curve.
+        /// </summary>
+        public SplineRoiFocusPoint()
+            : this(CreateDefaultSplineDefinedRoi())
+        {
+        }
+
+        /// <summary>
+        /// A focus point on the middle of the region's curve: region coordinate 0 is the curve's
+        /// midpoint.
+        /// </summary>
+        internal SplineRoiFocusPoint(SplineDefinedRoi roi)
+            : this(roi.RoiToWorld(new Point3D()), new Point3D(), roi)
+        {
+        }
+
 
 
         public SplineDefinedRoi Roi => base.Roi as SplineDefinedRoi;

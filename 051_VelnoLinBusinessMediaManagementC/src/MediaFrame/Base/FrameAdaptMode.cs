@@ -59,6 +59,12 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
         /// Shrinks the ROI to fit the aspect ratio and changes zoom accordingly.
         /// Keeps the output resolution.
         /// </summary>
-        SetWidthToFitRoiARAndZoomToFitRoi
+        SetWidthToFitRoiARAndZoomToFitRoi,
+
+        /// <summary>
+        /// Fits the frame to the extent of its data; only frames that know that extent (the
+        /// panorama fitted to its volume) handle it.
+        /// </summary>
+        ToData
     }
 }
