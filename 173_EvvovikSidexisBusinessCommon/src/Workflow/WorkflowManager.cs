@@ -62,6 +62,18 @@ namespace Evvovik.Sidexis.Business.Common.Workflow
             DoPerformWorkflowStep(step, () => step.CanPerform(input), () => step.Perform(input));
         }
 
+        public bool CanPerformWorkflowStep<TStep>() where TStep : IWorkflowStep
+        {
+            var step = RetrieveWorkflowStep<TStep>();
+            return DoCanPerformWorkflowStep(step, step.CanPerform);
+        }
+
+        public void PerformWorkflowStep<TStep>() where TStep : IWorkflowStep
+        {
+            var step = RetrieveWorkflowStep<TStep>();
+            DoPerformWorkflowStep(step, step.CanPerform, step.Perform);
+        }
+
         public TWorkflowStep TryRetrieveWorkflowStep<TWorkflowStep>() where TWorkflowStep : IWorkflowStep
         {
             // SingleOrDefault throws if two registered steps match the type, so each step type, or

@@ -1,0 +1,47 @@
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+
+namespace Evvovik.Sidexis.Business.Common.Contracts.Workflow
+{
+    /// <summary>
+    /// A step that shows a workspace of the current media session; the derived step picks which.
+    /// </summary>
+    public abstract class WorkspaceAndPhaseWorkflowStepBase : IWorkflowStep
+    {
+        private readonly IMediaSessionManager _mediaSessionManager;
+
+        protected WorkspaceAndPhaseWorkflowStepBase(IMediaSessionManager mediaSessionManager)
+        {
+            _mediaSessionManager = mediaSessionManager;
+        }
+
+        public virtual bool CanTerminate()
+        {
+            return true;
+        }
+
+        public virtual bool CanPerform()
+        {
+            return TryGetWorkspaceToShow(_mediaSessionManager.CurrentMediaSession) != null;
+        }
+
+        /// <summary>
+        /// Makes the step's workspace the session's current one.
+        /// </summary>
+        public virtual void Perform()
+        {
+            var session = _mediaSessionManager.CurrentMediaSession;
+            var workspace = TryGetWorkspaceToShow(session);
+            if (workspace != null)
+                session.CurrentMediaWorkspace = workspace;
+        }
+
+        public virtual void OnTerminated()
+        {
+        }
+
+        /// <summary>
+        /// The workspace of the session that this step shows, or null when it has none.
+        /// </summary>
+        protected abstract IMediaWorkspaceModelInternal TryGetWorkspaceToShow(IMediaSessionModel currentSession);
+    }
+}
