@@ -39,6 +39,9 @@ using ArgumentAssert = VelnoLin.Tools.Assertions.ArgumentAssert;
 namespace VelnoLin.Business.MediaManagement
 
 {
+    using FenterixResources = VelnoLin.Resources;
+    using Resources = VelnoLin.Resources.Resources;
+
     public sealed partial class MediaManager
     {
         /// <summary>

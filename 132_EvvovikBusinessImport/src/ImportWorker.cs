@@ -13,7 +13,7 @@ using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Evvovik.Business.Import.Contracts;
 using Evvovik.Business.Import.Utils;
-using Evvovik.Import.Resources;
+using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Presentation.Common.Contracts;
 

@@ -15,7 +15,7 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
 using Evvovik.Business.Import;
 using Evvovik.Business.Import.Contracts;
-using Evvovik.Import.Resources.Properties;
+using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaManagement;
 

@@ -14,7 +14,7 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Resources.Properties;
 using Evvovik.Business.Import.Contracts;
-using Evvovik.Import.Resources.Properties;
+using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 

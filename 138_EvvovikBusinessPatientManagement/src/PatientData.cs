@@ -3,7 +3,7 @@ using System.ComponentModel;
 using VelnoLin.Business.PatientManagement.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.PatientManagement;
 using VelnoLin.Tools.Utilities;
-using Evvovik.PatientManagement.Resources;
+using Evvovik.ImportModule.Resources;
 using System.Runtime.CompilerServices;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Tools;

@@ -32,7 +32,7 @@ using VelnoLin.Tools.Extensions.Patient;
 using VelnoLin.Tools.Extensions.Threading;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.PatientManagement.Contracts;
-using Evvovik.PatientManagement.Resources.Properties;
+using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Presentation.PatientManagement.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.CommonEvents;

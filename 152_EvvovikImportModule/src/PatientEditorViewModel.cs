@@ -23,7 +23,7 @@ using System.Windows.Media.Imaging;
 using VelnoLin.Infrastructure.Core.Assertions;
 using Microsoft.Win32;
 using Evvovik.ImportModule.PatientAssignment;
-using PatientResources = Evvovik.PatientManagement.Resources.Properties.Resources;
+using PatientResources = Evvovik.ImportModule.Resources.Properties.Resources;
 using CommonResources = Evvovik.Sidexis.Common.Resources.Properties.Resources;
 
 namespace Evvovik.ImportModule

@@ -3,7 +3,7 @@ namespace Evvovik.Presentation.PatientManagement
     using VelnoLin.Shell.Contracts.Settings;
     using Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement;
     using Evvovik.Sidexis.Business.Common.Contracts.Help;
-    using Evvovik.PatientManagement.Resources.Properties;
+    using Evvovik.ImportModule.Resources.Properties;
     using VelnoLin.Shell.Settings;
     using VelnoLin.Shell.Contracts.Layout;
     using VelnoLin.Tools.Context;
@@ -66,7 +66,7 @@ namespace Evvovik.Presentation.PatientManagement
             var setting = settingsManager.GetSection(HippaConfigSection.UiWorkspaceSelect_Patient.ToString());
             setting.AddCategory(
                 "PatientDisplayCategory",
-                Evvovik.PatientManagement.Resources.Properties.Resources.HipaaCategoryName,
+                Evvovik.ImportModule.Resources.Properties.Resources.HipaaCategoryName,
                 10,
                 null,
                 this.data,

@@ -1,6 +1,6 @@
 using System;
 using VelnoLin.Presentation.Common;
-using Evvovik.PatientManagement.Resources.Properties;
+using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement;
 
 //ReSharper disable once CheckNamespace

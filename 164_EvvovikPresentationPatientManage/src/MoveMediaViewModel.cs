@@ -20,7 +20,7 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Types;
 using VelnoLin.Tools.Extensions;
 using Evvovik.Presentation.PatientManagement.Contracts;
-using Evvovik.PatientManagement.Resources;
+using Evvovik.ImportModule.Resources;
 
 namespace Evvovik.Presentation.PatientManagement
 {

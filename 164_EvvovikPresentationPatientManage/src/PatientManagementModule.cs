@@ -5,7 +5,7 @@ using VelnoLin.Tools.Extensions.Modularity.Contracts;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.PatientManagement;
 using Evvovik.Business.PatientManagement.Contracts;
-using Evvovik.PatientManagement.Resources.Properties;
+using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Presentation.PatientManagement.Contracts;
 using FixationControler = Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement.IHipaaConfigurationGateway;
 using FixationSaver = Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement.IHipaaConfigurationWriter;
@@ -54,7 +54,7 @@ namespace Evvovik.Presentation.PatientManagement
             // The section is created before any initialization phase, so the controller registered
             // next can find it when resolved; title is used for both name and description, and 2
             // is passed as the section's last argument.
-            container.Resolve<ISettingsManager>().CreateSection(HIPA_CONFIGURATION_SECTION_KEY, Evvovik.PatientManagement.Resources.Properties.Resources.PatientSettingsTitle, Evvovik.PatientManagement.Resources.Properties.Resources.PatientSettingsTitle, 
+            container.Resolve<ISettingsManager>().CreateSection(HIPA_CONFIGURATION_SECTION_KEY, Evvovik.ImportModule.Resources.Properties.Resources.PatientSettingsTitle, Evvovik.ImportModule.Resources.Properties.Resources.PatientSettingsTitle, 
                                                                 new Uri(ModuleResources.PatientSettingsIconUri), 2);
 
             // Registered as a singleton with an explicit constructor signature, so the settings

@@ -2,7 +2,7 @@ using System;
 using System.Windows;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using Evvovik.Api.AppServices.V5.Internal.ClientModule.Properties;
+using Evvovik.Api.AppServices.V3.Internal.ClientModule.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.KeyboardCommandManager.Contracts;
 

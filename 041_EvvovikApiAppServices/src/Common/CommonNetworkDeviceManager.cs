@@ -7,7 +7,7 @@ namespace Evvovik.Api.AppServices.Common
   using VelnoLin.Shell.Settings;
   using VelnoLin.Tools.Extensions.Events.Contracts;
   using VelnoLin.Tools.Extensions.Logging.Contracts;
-  using Evvovik.Api.AppServices.CommonClientModule.Properties;
+  using Evvovik.Api.AppServices.V3.Internal.ClientModule.Properties;
   using Evvovik.Api.AppServices.CommonClientModule.Views;
   using Evvovik.Api.AppServices.Common.Views;
   using Evvovik.Sidexis.Business.KeyboardCommandManager.Contracts;

@@ -25,11 +25,12 @@ using LockFault = VelnoLin.Services.ReadWriteLockService.Contracts.Exceptions.Lo
 using ILockInfo2 = VelnoLin.Business.Model.Contracts.Locking.ILockInfo;
 using ClientIdInvalidFault = VelnoLin.Services.ReadWriteLockService.Contracts.Exceptions.ClientIdInvalidFault;
 
-using Resources = VelnoLin.Business.Model.Properties.Resources;
 #endregion
 
 namespace VelnoLin.Business.Model.Locking
 {
+    using Resources = VelnoLin.Business.Model.Properties.Resources;
+
     /// <summary>
     /// Represents a concrete client class which is capable of storing and retrieving locks
     /// to and from the lock manager.

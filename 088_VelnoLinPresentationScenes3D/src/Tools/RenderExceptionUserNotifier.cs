@@ -3,12 +3,13 @@ using System.Collections.Specialized;
 using System.Configuration;
 using System.Threading;
 using VelnoLin.Business.Model.Contracts.Events;
-using VelnoLin.Presentation.Scenes3D.Resources.Properties;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Events;
 
 namespace VelnoLin.Presentation.Scenes3D.Tools
 {
+    using VelnoLin.Presentation.Scenes3D.Resources.Properties;
+
     public abstract class RenderExceptionUserNotifier
     {
 

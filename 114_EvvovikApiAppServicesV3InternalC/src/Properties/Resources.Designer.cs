@@ -48,6 +48,15 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to An exposure is running. Please wait until it has finished..
+        /// </summary>
+        public static string ExclusiveExposureProcessRunning {
+            get {
+                return ResourceManager.GetString("ExclusiveExposureProcessRunning", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Configuration.
         /// </summary>
         public static string Label_Configuration {

@@ -6,7 +6,7 @@ using System.Windows;
 using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using Evvovik.Import.Resources.Properties;
+using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 
 namespace Evvovik.Business.Import.Utils

@@ -19,7 +19,7 @@ using Evvovik.Business.Import;
 using Evvovik.Business.Import.Contracts;
 using Evvovik.DirectoryMonitoring.InteractiveFileImport.Contracts;
 using Evvovik.DirectoryMonitoring.InteractiveFileImport.Utils;
-using Evvovik.Import.Resources.Properties;
+using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Help;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
@@ -222,7 +222,7 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport
             // _interactionStarted, which is already true.
             _workflowManager.DisableWorkflow();
             _importView = _layoutManager.CreateLayoutableView<IImportView, IImportViewModel, IImportModel>(ContextCategory.All, this, null);
-            _importView.RegisterContextHelp(Evvovik.Sidexis.Business.Common.Contracts.Help.Help.HelpFilename, Evvovik.Import.Resources.Properties.Resources.HelpTitle, "");
+            _importView.RegisterContextHelp(Evvovik.Sidexis.Business.Common.Contracts.Help.Help.HelpFilename, Evvovik.ImportModule.Resources.Properties.Resources.HelpTitle, "");
 
             _layoutManager.RegisterView(_importView);
         }
@@ -244,7 +244,7 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport
                     sb.AppendLine(file);
                 }
 
-                var failed = $"{Evvovik.Import.Resources.Properties.Resources.ImportFailedMessage}:\n{sb}";
+                var failed = $"{Evvovik.ImportModule.Resources.Properties.Resources.ImportFailedMessage}:\n{sb}";
 
                 _eventAggregator.GetEvent<ConfirmMessageEvent>().Publish(new ConfirmMessage(failed, null));
             }

@@ -3,7 +3,7 @@ using Evvovik.DirectoryMonitoring.InteractiveFileImport.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Tools.Context;
-using Evvovik.Import.Resources.Properties;
+using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Help;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Presentation.Common.Contracts;
@@ -25,7 +25,7 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport
             _importModel = importModel;
             _importerExporterLocator = importerExporterLocator;
             _selectFilesView = _layoutManager.CreateLayoutableView<ISelectFilesView, ISelectFilesViewModel, ISelectFilesModel>(ContextCategory.Presentation, this);
-            _selectFilesView.RegisterContextHelp(Help.HelpFilename, global::Evvovik.Import.Resources.Properties.Resources.HelpTitle);
+            _selectFilesView.RegisterContextHelp(Help.HelpFilename, global::Evvovik.ImportModule.Resources.Properties.Resources.HelpTitle);
         }
 
         /// <summary>

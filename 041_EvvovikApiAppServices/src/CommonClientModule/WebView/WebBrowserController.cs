@@ -1,4 +1,4 @@
-using Evvovik.Api.AppServices.CommonClientModule.Properties;
+using Evvovik.Api.AppServices.V3.Internal.ClientModule.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.KeyboardCommandManager.Contracts;
 using VelnoLin.Tools.Extensions.Events.Contracts;

@@ -6,7 +6,7 @@ using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Evvovik.Business.Import.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
-using PropertiesResources = Evvovik.Import.Resources.Properties.Resources;
+using PropertiesResources = Evvovik.ImportModule.Resources.Properties.Resources;
 
 namespace Evvovik.DirectoryMonitoring.InteractiveFileImport.Utils
 {

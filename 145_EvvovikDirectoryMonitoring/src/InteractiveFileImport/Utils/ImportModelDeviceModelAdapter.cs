@@ -4,7 +4,7 @@ using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Business.DeviceManagement.Contracts;
 using VelnoLin.Business.OrderManagement.Contracts;
-using Evvovik.Import.Resources.Properties;
+using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Sidexis.Presentation.Common.Contracts;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Tools.Extensions.Container.Contracts;

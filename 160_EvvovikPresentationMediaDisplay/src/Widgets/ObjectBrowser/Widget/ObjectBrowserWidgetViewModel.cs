@@ -38,7 +38,7 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Widget
             _widgetCategoryViewModelFactory = widgetCategoryViewModelFactory;
             _mediaFrameViewModelFactory = new MediaFrameViewModelFactory(_mediaSessionManager, uiDispatcher);
 
-            Category = _widgetCategoryViewModelFactory.Create(WidgetCategories.Context, Business.MediaDisplay.Resources.Properties.Resources.ObjectBrowser);
+            Category = _widgetCategoryViewModelFactory.Create(WidgetCategories.Context, Evvovik.MediaDisplay.Resources.Properties.Resources.ObjectBrowser);
             PresentationSize = WidgetPresentationSize.Big;
 
             // All four events lead to the same full Refresh on the UI dispatcher, so SelectedFrame

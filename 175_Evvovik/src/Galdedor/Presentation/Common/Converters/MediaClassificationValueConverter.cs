@@ -5,7 +5,7 @@ using System.Globalization;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
 using VelnoLin.Resources.Properties;
-using Evvovik.Galdedor.Common.Resources.Properties;
+using Evvovik.Sidexis.Common.Resources.Properties;
 
 namespace Evvovik.Galdedor.Presentation.Common.Converters
 {

@@ -18,7 +18,7 @@ using VelnoLin.Tools.EventArguments;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 
 using Evvovik.Galdedor.Business.Common.MediaSession;
-using Evvovik.Galdedor.Common.Resources.Properties;
+using Evvovik.Sidexis.Common.Resources.Properties;
 
 using Evvovik.Galdedor.Presentation.Common.Contracts;
 

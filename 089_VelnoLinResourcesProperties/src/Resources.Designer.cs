@@ -1,0 +1,69 @@
+namespace VelnoLin.Resources {
+    /// <summary>
+    ///   A strongly-typed resource class, for looking up localized strings, etc.: the texts of the media loading,
+    ///   read from Resources.resx beside this file.
+    /// </summary>
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    public class Resources {
+        
+        private static global::System.Resources.ResourceManager resourceMan;
+        
+        private static global::System.Globalization.CultureInfo resourceCulture;
+        
+        internal Resources() {
+        }
+        
+        /// <summary>
+        ///   Returns the cached ResourceManager instance used by this class.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VelnoLin.Resources.Resources", typeof(Resources).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+        
+        /// <summary>
+        ///   Overrides the current thread's CurrentUICulture property for all
+        ///   resource lookups using this strongly typed resource class.
+        /// </summary>
+        [global::System.ComponentModel.EditorBrowsableAttribute(global::System.ComponentModel.EditorBrowsableState.Advanced)]
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string AnnotModel_MeshAnnotationModelDescription {
+            get {
+                return ResourceManager.GetString("AnnotModel_MeshAnnotationModelDescription", resourceCulture);
+            }
+        }
+
+        public static string Loading {
+            get {
+                return ResourceManager.GetString("Loading", resourceCulture);
+            }
+        }
+
+        public static string MediaManagerLoadingModelCount {
+            get {
+                return ResourceManager.GetString("MediaManagerLoadingModelCount", resourceCulture);
+            }
+        }
+
+        public static string MediaManagerProgressLoadingModelsFromDto {
+            get {
+                return ResourceManager.GetString("MediaManagerProgressLoadingModelsFromDto", resourceCulture);
+            }
+        }
+    }
+}
