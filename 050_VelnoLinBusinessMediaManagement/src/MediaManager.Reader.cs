@@ -35,13 +35,11 @@ using VelnoLin.Tools.Exceptions;
 using VelnoLin.Business.MediaManagement.MediaBase;
 
 using ArgumentAssert = VelnoLin.Tools.Assertions.ArgumentAssert;
+using FenterixResources = VelnoLin.Business.MediaManagement.Resources;
 
 namespace VelnoLin.Business.MediaManagement
 
 {
-    using FenterixResources = VelnoLin.Resources;
-    using Resources = VelnoLin.Resources.Resources;
-
     public sealed partial class MediaManager
     {
         /// <summary>
@@ -122,7 +120,7 @@ namespace VelnoLin.Business.MediaManagement
             {
                 // The progress maximum is reset twice: first to a plain message while the DTOs are
                 // counted, then to the real DTO count once it is known.
-                OnProgressMaximumReset(this, new TextEventArgs(Resources.MediaManagerLoadingModelCount));
+                OnProgressMaximumReset(this, new TextEventArgs(Resources.Resources.MediaManagerLoadingModelCount));
 
                 var mediaBaseDtos = await DoForeignCallAsync(
                     () => _mediaBaseDataService.GetAllMediaAsync(),
@@ -135,7 +133,7 @@ namespace VelnoLin.Business.MediaManagement
                 if (mediaBaseDtos.Count == 0)
                     return null;
                 
-                OnProgressMaximumReset(this, new ResetProgressEventArgs(FenterixResources.Resources.Loading, Resources.MediaManagerProgressLoadingModelsFromDto, mediaBaseDtos.Count));
+                OnProgressMaximumReset(this, new ResetProgressEventArgs(FenterixResources.Resources.Loading, Resources.Resources.MediaManagerProgressLoadingModelsFromDto, mediaBaseDtos.Count));
 
                 var progressStateMachine = GetNotificationProgressStateMachine(taskToken);
 

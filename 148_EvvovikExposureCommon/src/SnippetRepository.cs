@@ -2,11 +2,12 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Evvovik.Exposure.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Indication;
 
 namespace Evvovik.Exposure.Common
 {
+    using Evvovik.Exposure.Resources.Properties;
+
     /// <summary>
     /// Loads localized button texts and diagnostic texts once per culture, one collection per
     /// imaging type.

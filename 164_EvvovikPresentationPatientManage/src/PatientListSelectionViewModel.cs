@@ -6,7 +6,7 @@ using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.PatientManagement.Contracts;
 using Evvovik.Presentation.PatientManagement.Contracts;
-using Evvovik.Presentation.PatientManagement.Properties;
+using Settings = VelnoLin.Presentation.PatientManagement.Properties.Settings;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;

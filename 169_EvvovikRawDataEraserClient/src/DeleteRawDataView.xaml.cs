@@ -7,10 +7,11 @@ using System.Windows.Controls;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Presentation.Common.Contracts;
 using Evvovik.RawDataEraser.Client.ViewInterfaces;
-using Evvovik.RawDataEraser.Resources.Properties;
 
 namespace Evvovik.RawDataEraser.Client
 {
+    using Evvovik.RawDataEraser.Resources.Properties;
+
     /// <summary>
     /// Interaction logic for DeleteRawDataView.xaml
     /// </summary>

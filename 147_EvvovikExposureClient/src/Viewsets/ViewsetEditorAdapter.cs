@@ -12,13 +12,14 @@ using VelnoLin.Shell.Contracts.ToolsArea;
 using VelnoLin.Tools.Extensions.Media;
 using Evvovik.Exposure.Client.Viewsets.Editor.Views;
 using Evvovik.Exposure.Common.Viewsets.Interfaces;
-using Evvovik.Exposure.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.ToolsArea;
 using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
 
 namespace Evvovik.Exposure.Client.Viewsets
 {
+    using Evvovik.Exposure.Resources.Properties;
+
     /// <summary>
     /// Adapter for some convenient methods used by the ViewsetEditor
     /// </summary>

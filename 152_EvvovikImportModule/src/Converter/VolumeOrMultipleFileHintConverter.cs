@@ -3,10 +3,11 @@ using System.Globalization;
 using System.Windows.Controls;
 using System.Windows.Data;
 using Evvovik.ImportModule.HelperTypes;
-using Evvovik.ImportModule.Resources.Properties;
 
 namespace Evvovik.ImportModule.Converter
 {
+    using Evvovik.ImportModule.Resources.Properties;
+
   public class VolumeOrMultipleFileHintConverter : IValueConverter
   {
     public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

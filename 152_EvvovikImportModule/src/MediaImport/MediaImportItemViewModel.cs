@@ -16,11 +16,12 @@ using VelnoLin.Tools.Extensions.Progress.Contracts;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.Import.Contracts;
-using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.ImportModule.StateMachine;
 
 namespace Evvovik.ImportModule.MediaImport
 {
+    using Evvovik.ImportModule.Resources.Properties;
+
     /// <summary>
     /// View model for one import item. It wraps the original item, pages through its preview images
     /// and turns the item's state into issue flags that drive DoImport and the issue summary.

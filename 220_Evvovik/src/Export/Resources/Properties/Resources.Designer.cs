@@ -96,6 +96,12 @@ namespace Evvovik.Export.Resources.Properties {
             }
         }
 
+        public static string ExportItemErrorText {
+            get {
+                return ResourceManager.GetString("ExportItemErrorText", resourceCulture);
+            }
+        }
+
         public static string ExportPluginConfigurationCategoryName {
             get {
                 return ResourceManager.GetString("ExportPluginConfigurationCategoryName", resourceCulture);

@@ -1,4 +1,4 @@
-namespace VelnoLin.Resources {
+namespace VelnoLin.Business.MediaManagement.Resources {
     /// <summary>
     ///   A strongly-typed resource class, for looking up localized strings, etc.: the texts of the media loading,
     ///   read from Resources.resx beside this file.
@@ -21,7 +21,7 @@ namespace VelnoLin.Resources {
         public static global::System.Resources.ResourceManager ResourceManager {
             get {
                 if (object.ReferenceEquals(resourceMan, null)) {
-                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VelnoLin.Resources.Resources", typeof(Resources).Assembly);
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("VelnoLin.Business.MediaManagement.Resources.Resources", typeof(Resources).Assembly);
                     resourceMan = temp;
                 }
                 return resourceMan;

@@ -1,0 +1,42 @@
+using System;
+using System.Collections.Generic;
+using Evvovik.Sidexis.Presentation.Common.Extensions;
+using VelnoLin.Business.Model.Contracts.Locking;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    public class ResourcesTests
+    {
+        // BasicResources.Designer.cs sits at the top of 089_VelnoLinResourcesProperties/src, not in a folder
+        // named after its namespace VelnoLin.Resources.Properties: its .resx is found under the class's name.
+        [Fact]
+        public void LockFailedMessageIsBuiltFromTheBasicResources()
+        {
+            var nl = Environment.NewLine;
+            var id = Guid.NewGuid();
+            var blocking = new List<BlockingLockInfo> { new BlockingLockInfo(id, "WS-2", "Shell", "Locks", LockLevel.Write) };
+
+            Assert.Equal($"The action cannot be done because {id} is in use.{nl}{nl}Station: WS-2{nl}Please try again later.",
+                LockerDefinitions.CreateLockFailedMessage(LockerValidationState.NoError, blocking));
+            Assert.Equal("The lock is not registered.", LockerDefinitions.CreateLockFailedMessage(LockerValidationState.NotRegistered, blocking));
+            Assert.Equal("The action cannot be done because an object is in use.",
+                LockerDefinitions.CreateLockFailedMessage(LockerValidationState.NoError, (IReadOnlyList<BlockingLockInfo>)null));
+        }
+
+        [Fact]
+        public void RelativeAgeLabelsComeFromTheTimePeriodResources()
+        {
+            var today = new DateTime(2024, 6, 15, 10, 0, 0);
+
+            Assert.Equal("today", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2024, 6, 15), today));
+            Assert.Equal("yesterday", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2024, 6, 14), today));
+            Assert.Equal("5 days ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2024, 6, 10), today));
+            Assert.Equal("a month ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2024, 5, 15), today));
+            Assert.Equal("3 months ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2024, 3, 15), today));
+            // Eleven months round up to a year; whole years count down.
+            Assert.Equal("1 year ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2023, 7, 15), today));
+            Assert.Equal("2 years ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2022, 6, 15), today));
+        }
+    }
+}
