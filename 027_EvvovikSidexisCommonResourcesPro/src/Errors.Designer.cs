@@ -1,7 +1,7 @@
 namespace Evvovik.Sidexis.Common.Resources.Properties {
     /// <summary>
-    ///   A strongly-typed resource class, for looking up localized strings, etc.: the error texts of the common resources,
-    ///   read from Errors.resx beside this file.
+    ///   A strongly-typed resource class, for looking up localized strings, etc.: the error texts of the common resources.
+    ///   No caller reads one of them yet (one file names the class in a using alias), so it has no Errors.resx.
     /// </summary>
     [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
     [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]

@@ -1,4 +1,5 @@
 using System;
+using JetBrains.Annotations;
 
 /// <remarks>
 /// Put attribues in separate namespace and make them public to prevent

@@ -1,4 +1,5 @@
 using System;
+using JetBrains.Annotations;
 
 namespace Evvovik.Exposure.Client.Properties
 {
