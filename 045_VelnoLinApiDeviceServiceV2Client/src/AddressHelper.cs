@@ -11,6 +11,14 @@ namespace VelnoLin.Api.DeviceService.V2.Client
         private readonly string _serviceBaseAddress;
 
         /// <summary>
+        /// Takes the web service base address, e.g. "http://server:port/api".
+        /// </summary>
+        public AddressHelper(string serviceBaseAddress)
+        {
+            _serviceBaseAddress = serviceBaseAddress;
+        }
+
+        /// <summary>
         /// The base address must not end with a slash, or the combined URL gets a double slash;
         /// relative addresses start without one.
         /// </summary>

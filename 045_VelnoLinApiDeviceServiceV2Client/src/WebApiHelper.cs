@@ -16,9 +16,9 @@ namespace VelnoLin.Api.DeviceService.V2.Client
         }
 
         public static TRes WebInvoke<TRes>(object url, string verb = "GET",
-                           object urlEncodedParams = null, string paramName = null)
+                           object parameters = null, string paramName = null)
         {
-            var urlEncodedParamsString = GetCompleteUrl(url, urlEncodedParams, paramName);
+            var urlEncodedParamsString = GetCompleteUrl(url, parameters, paramName);
 
             var request = WebRequest.CreateHttp(urlEncodedParamsString);
             request.Method = verb;

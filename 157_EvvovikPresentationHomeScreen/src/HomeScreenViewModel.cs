@@ -84,7 +84,7 @@ namespace Evvovik.Presentation.HomeScreen
 			_eventAggregator.GetEvent<OrderStateChangedEvent>().Subscribe(order =>
 			{
 				RefreshOpenOrders();
-			}, FenterixThreadOption.Ui, true);
+			}, FenterixThreadOption.UIThread, true);
 
 			_notificationClient.RegisterFor<ReminderUpdatedNotification>(OnReminderUpdated);
 

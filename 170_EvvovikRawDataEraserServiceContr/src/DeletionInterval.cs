@@ -7,8 +7,8 @@ namespace Evvovik.RawDataEraser.ServiceContracts
     public enum DeletionInterval
     {
         Never,
-        EveryDay,
-        EveryWeek,
-        EveryMonth
+        Daily,
+        Weekly,
+        Monthly
     }
 }

@@ -10,7 +10,7 @@ using Evvovik.Api.Common.V1.Metadata;
 using Evvovik.Api.Common.V1.ServerMigration;
 using VelnoLin.Api.DeviceService.V2.Client;
 using VelnoLin.Api.DeviceService.V2.Types;
-using SetupNamespaces;
+using static Evvovik.EO2RawDataMigration.SetupNamespaces;
 using Device = Evvovik.Acquisition.Common.Defines.Device;
 using ImageMetaData = Evvovik.Acquisition.Common.Defines.Media.ImageMetaData;
 using QualityCheckListResult = Evvovik.Acquisition.Common.Defines.Sidexis.QualityCheckListResult;
@@ -22,6 +22,7 @@ using DefinesCurrent = Evvovik.Acquisition.Common.DefinesCurrent;
 using DTOsCurrent = Evvovik.Acquisition.Common.DTOsCurrent;
 using SidexisDTOsCurrent = Evvovik.Acquisition.SidexisServer.DTOsCurrent;
 using R1 = Evvovik.Acquisition.Common.Order.R1;
+using AddressHelper = VelnoLin.Api.DeviceService.V2.Client.AddressHelper;
 
 namespace Evvovik.EO2RawDataMigration
 {
@@ -372,7 +373,7 @@ namespace Evvovik.EO2RawDataMigration
                 if (StoreMetadataWrapper(
                     fenterixFacade,
                     ace,
-                    MetadataEntityType.OtherType,
+                    MetadataEntityType.QualityCheck,
                     qualityCheckInfo.Guid,
                     QualityCheckListResult.METADATA_KEY))
                 {
@@ -386,7 +387,7 @@ namespace Evvovik.EO2RawDataMigration
                 if (StoreMetadataWrapper(
                     fenterixFacade,
                     order,
-                    MetadataEntityType.OtherType,
+                    MetadataEntityType.QualityCheck,
                     qualityCheckInfo.Guid,
                     R1.QualityCheckInfo.METADATA_KEY))
                 {

@@ -1,7 +1,6 @@
 using Evvovik.Api.Common.V1.CoreServices;
 using System;
 using Evvovik.Acquisition.Common.DefinesCurrent;
-using Evvovik.Api.Common.V1.CoreServices.Serialization;
 using SirCommon = global::Evvovik.Acquisition.Common;
 using SirWeb = global::Evvovik.Acquisition.Web.Main;
 using System.Globalization;
@@ -91,7 +90,7 @@ namespace Evvovik.EO2RawDataMigration
             {
                 if (qualityCheckType.SubType == SirCommon.Defines.HARDWARE_SET_TYPE.THREEDEE)
                 {
-                    if (qualityCheckType.CheckType == SirCommon.Defines.QualityCheckType.CheckTypeEnum.BOF)
+                    if (qualityCheckType.CheckType == SirCommon.Defines.QualityCheckType.CheckTypeEnum.Evvovik)
                         result = ConvertReportAcceptanceEvvovik3D(oldReport, logger);
                     else if (qualityCheckType.CheckType == SirCommon.Defines.QualityCheckType.CheckTypeEnum.DIN161_6868)
                         result = ConvertReportAcceptanceEvvovikDIN(oldReport, logger);
@@ -106,7 +105,7 @@ namespace Evvovik.EO2RawDataMigration
             {
                 if (qualityCheckType.SubType == SirCommon.Defines.HARDWARE_SET_TYPE.THREEDEE)
                 {
-                    if (qualityCheckType.CheckType == SirCommon.Defines.QualityCheckType.CheckTypeEnum.BOF)
+                    if (qualityCheckType.CheckType == SirCommon.Defines.QualityCheckType.CheckTypeEnum.Evvovik)
                         result = ConvertReportConstancyEvvovik3D(oldReport, logger);
                     else if (qualityCheckType.CheckType == SirCommon.Defines.QualityCheckType.CheckTypeEnum.DIN161_6868)
                         result = ConvertReportConstancyEvvovikDIN(oldReport, logger);
@@ -162,7 +161,7 @@ namespace Evvovik.EO2RawDataMigration
             result.Measurements.LinePairResolutionCephResult = (TestResult)old.Measurements.LinePairResolutionCephResult;
             result.Measurements.LinePairResolutionPanResult = (TestResult)old.Measurements.LinePairResolutionPanResult;
             result.Measurements.LinePairResolutionTsaResult = (TestResult)old.Measurements.LinePairResolutionTsaResult;
-            result.Measurements.LowContrastCephResult = (TestResult)old.Measurements.LowContrastTsaResult;
+            result.Measurements.LowContrastCephResult = (TestResult)old.Measurements.LowContrastCephResult;
             result.Measurements.LowContrastPanResult = (TestResult)old.Measurements.LowContrastPanResult;
             result.Measurements.LowContrastTsaResult = (TestResult)old.Measurements.LowContrastTsaResult;
             result.Measurements.RadiationFieldCephResult = (TestResult)old.Measurements.RadiationFieldCephResult;
@@ -327,7 +326,7 @@ namespace Evvovik.EO2RawDataMigration
             result.Measurements.LinePairResolutionCephResult = (TestResult)old.Measurements.LinePairResolutionCephResult;
             result.Measurements.LinePairResolutionPanResult = (TestResult)old.Measurements.LinePairResolutionPanResult;
             result.Measurements.LinePairResolutionTsaResult = (TestResult)old.Measurements.LinePairResolutionTsaResult;
-            result.Measurements.LowContrastCephResult = (TestResult)old.Measurements.LowContrastTsaResult;
+            result.Measurements.LowContrastCephResult = (TestResult)old.Measurements.LowContrastCephResult;
             result.Measurements.LowContrastPanResult = (TestResult)old.Measurements.LowContrastPanResult;
             result.Measurements.LowContrastTsaResult = (TestResult)old.Measurements.LowContrastTsaResult;
             result.Measurements.RadiationFieldCephResult = (TestResult)old.Measurements.RadiationFieldCephResult;

@@ -2,6 +2,8 @@ using System;
 using Evvovik.Acquisition.Common.Defines;
 using Evvovik.Acquisition.Common.DefinesCurrent;
 using Evvovik.Acquisition.Common.Exceptions;
+using Device = Evvovik.Acquisition.Common.DefinesCurrent.Device;
+using HardwareSet = Evvovik.Acquisition.Common.DefinesCurrent.HardwareSet;
 
 
 namespace Evvovik.EO2RawDataMigration

@@ -1,8 +1,8 @@
 namespace Evvovik.Api.AppServices.V2.Types.Metadata
 {
     /// <summary>
-    /// Lower-case member names are the values sent when enums are serialized by name; renaming
-    /// changes the wire format.
+    /// Member names are the path segment of the metadata URLs (v2/{entityType}/...), which the
+    /// server binds back to this enum by name.
     /// </summary>
-    public enum MetadataEntityType { media, order, patient, device, qualitycheck }
+    public enum MetadataEntityType { Media, Order, Patient, Device, QualityCheck }
 }

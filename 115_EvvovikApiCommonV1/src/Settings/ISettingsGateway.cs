@@ -5,8 +5,8 @@ namespace Evvovik.Api.Common.V1.Settings
         /// <summary>
         /// TryLoad reads what Save stored under the same key and scope.
         /// </summary>
-        T TryLoad<T>(string key, SettingsScope scope);
+        T TryLoad<T>(string key, SettingsScope scope = SettingsScope.Global);
 
-        void Save<T>(string key, T value, SettingsScope scope);
+        void Save<T>(string key, T value, SettingsScope scope = SettingsScope.Global);
     }
 }

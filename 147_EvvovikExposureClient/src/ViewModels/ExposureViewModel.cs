@@ -129,9 +129,9 @@ namespace Evvovik.Exposure.Client.ViewModels
             // device models breaks grouping without a compile error.
             Devices.GroupDescriptions.Add(new PropertyGroupDescription(DevicesGroupDescriptionLocation));
 
-            EventAggregator.GetEvent<DeviceRegisteredEvent>().Subscribe(RefreshDevices, FenterixThreadOption.Ui, true);
-            EventAggregator.GetEvent<DeviceUnregisteredEvent>().Subscribe(RefreshDevices, FenterixThreadOption.Ui, true);
-            EventAggregator.GetEvent<OrderStateChangedEvent>().Subscribe(HandleOrderRepositoryChange, FenterixThreadOption.Ui, true);
+            EventAggregator.GetEvent<DeviceRegisteredEvent>().Subscribe(RefreshDevices, FenterixThreadOption.UIThread, true);
+            EventAggregator.GetEvent<DeviceUnregisteredEvent>().Subscribe(RefreshDevices, FenterixThreadOption.UIThread, true);
+            EventAggregator.GetEvent<OrderStateChangedEvent>().Subscribe(HandleOrderRepositoryChange, FenterixThreadOption.UIThread, true);
             // DispatcherTimer ticks on the dispatcher thread, so Orders can be enumerated without
             // marshalling.
             Timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(TimerDefaultInSeconds) };

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System.Xml.Serialization;
 using Evvovik.Acquisition.Common.Defines;
 using System.Drawing.Imaging;
-using Evvovik.Api.Common.V1.Types;
 using Evvovik.Api.AppServices.V2.Types;
 
 namespace Evvovik.EO2RawDataMigration.Dto

@@ -14,6 +14,8 @@ namespace Evvovik.EO2RawDataMigration.Dto
 
         AsyncCompleted,
 
-        ErrorDetected = 4
+        ErrorDetected = 4,
+
+        NotStarted
     }
 }

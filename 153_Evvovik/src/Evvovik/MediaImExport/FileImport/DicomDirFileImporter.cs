@@ -5,6 +5,7 @@ using DicomWrapper;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Tools.MediaFileIO;
 using Evvovik.MediaImExport.FileImport.Directory;
+using SeriesPathsHolder = Evvovik.MediaImExport.FileImport.Directory.SeriesPathsHolder;
 
 namespace Evvovik.MediaImExport.FileImport
 {

@@ -27,6 +27,7 @@ using Evvovik.MediaStorage.ExternalLegacyMetadata;
 using Evvovik.MediaStorage.RawInfo;
 using Evvovik.MediaStorage.Tools;
 using VelnoLin.Tools.Types;
+using SeriesPathsHolder = Evvovik.MediaImExport.FileImport.Directory.SeriesPathsHolder;
 
 namespace Evvovik.MediaImExport.FileImport
 {

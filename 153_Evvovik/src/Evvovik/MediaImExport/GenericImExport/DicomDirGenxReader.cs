@@ -10,6 +10,7 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport.Contracts;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
 using VelnoLin.Tools.MediaFileIO;
+using SeriesPathsHolder = Evvovik.MediaImExport.FileImport.Directory.SeriesPathsHolder;
 
 namespace Evvovik.MediaImExport.GenericImExport
 {

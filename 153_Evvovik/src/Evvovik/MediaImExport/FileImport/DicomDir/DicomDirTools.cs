@@ -11,6 +11,7 @@ namespace Evvovik.MediaImExport.FileImport.DicomDir
     using VelnoLin.Tools;
     using VelnoLin.Tools.MediaFileIO;
     using Evvovik.MediaStorage;
+    using SeriesPathsHolder = Evvovik.MediaImExport.FileImport.Directory.SeriesPathsHolder;
 
     public static class DicomDirTools
     {

@@ -10,6 +10,7 @@ using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.MediaFileIO.DicomTagGroups;
 using VelnoLin.Tools.MediaFileIO;
 using Evvovik.MediaImExport.FileImport.Directory;
+using SeriesPathsHolder = Evvovik.MediaImExport.FileImport.Directory.SeriesPathsHolder;
 
 namespace Evvovik.MediaImExport.FileImport.DicomDir
 {

@@ -12,6 +12,7 @@ using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.MediaFileIO;
 using Evvovik.MediaImExport.FileImport.Directory;
 using Evvovik.MediaImExport.GenericImExport;
+using SeriesPathsHolder = Evvovik.MediaImExport.FileImport.Directory.SeriesPathsHolder;
 
 namespace Evvovik.MediaImExport.FileImport.DicomDir {
     /// <summary>

@@ -1,0 +1,9 @@
+namespace Evvovik.Presentation.MediaCompare.Contracts
+{
+    /// <summary>
+    /// Contract of the view MediaCompareView, as the modules and views use it.
+    /// </summary>
+    public interface IMediaCompareView
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Evvovik.Presentation.Export.Contracts
+{
+    /// <summary>
+    /// Contract of the view model ExportProfilesConfigViewModel, as the modules and views use it.
+    /// </summary>
+    public interface IExportProfilesConfigViewModel
+    {
+    }
+}

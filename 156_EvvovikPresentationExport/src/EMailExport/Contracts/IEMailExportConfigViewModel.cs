@@ -1,0 +1,9 @@
+namespace Evvovik.Presentation.Export.EMailExport.Contracts
+{
+    /// <summary>
+    /// Contract of the view model EMailExportConfigViewModel, as the modules and views use it.
+    /// </summary>
+    public interface IEMailExportConfigViewModel
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Evvovik.Presentation.Export.EMailExport.Contracts
+{
+    /// <summary>
+    /// Contract of the view EMailExportOptionsView, as the modules and views use it.
+    /// </summary>
+    public interface IEMailExportOptionsView
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Evvovik.Presentation.Export.EMailExport.Contracts
+{
+    /// <summary>
+    /// Contract of the view EMailExportView, as the modules and views use it.
+    /// </summary>
+    public interface IEMailExportView
+    {
+    }
+}

@@ -1,0 +1,12 @@
+using VelnoLin.Presentation.Model.Contracts.MediaFrame;
+
+namespace Evvovik.Presentation.Imaging3D.Contracts
+{
+    /// <summary>
+    /// Contract of the view model InspectableMediaFrameVolPanoramaViewModel, as the modules and views use it.
+    /// </summary>
+    public interface IInspectableMediaFrameVolPanoramaViewModel : IMediaFrameVolPanoramaViewModel
+    {
+        IPanoramaInspectorViewModel PanoramaInspector { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Evvovik.Presentation.HomeScreen.Contracts
+{
+    /// <summary>
+    /// Contract of the view HomeScreenView, as the modules and views use it.
+    /// </summary>
+    public interface IHomeScreenView
+    {
+    }
+}

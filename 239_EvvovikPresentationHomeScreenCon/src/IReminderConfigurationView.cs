@@ -1,0 +1,9 @@
+namespace Evvovik.Presentation.HomeScreen.Contracts
+{
+    /// <summary>
+    /// Contract of the view ReminderConfigurationView, as the modules and views use it.
+    /// </summary>
+    public interface IReminderConfigurationView
+    {
+    }
+}

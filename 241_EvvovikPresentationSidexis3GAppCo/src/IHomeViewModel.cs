@@ -1,0 +1,9 @@
+namespace Evvovik.Presentation.Sidexis3GApp.Contracts
+{
+    /// <summary>
+    /// Contract of the view model HomeViewModel, as the modules and views use it.
+    /// </summary>
+    public interface IHomeViewModel
+    {
+    }
+}

@@ -1,0 +1,9 @@
+namespace Evvovik.Presentation.Sidexis3GApp.Contracts.Settings
+{
+    /// <summary>
+    /// Contract of the view model PresentationSettingsConfigViewModel, as the modules and views use it.
+    /// </summary>
+    public interface IPresentationSettingsConfigViewModel
+    {
+    }
+}
