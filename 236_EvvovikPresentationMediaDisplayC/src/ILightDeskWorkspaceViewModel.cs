@@ -1,3 +1,10 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
+using VelnoLin.Presentation.Common.Contracts;
+using Evvovik.Business.MediaDisplay.Contracts;
+
 namespace Evvovik.Presentation.MediaDisplay.Contracts
 {
     /// <summary>
@@ -5,5 +12,27 @@ namespace Evvovik.Presentation.MediaDisplay.Contracts
     /// </summary>
     public interface ILightDeskWorkspaceViewModel
     {
+        ILightDeskWorkspaceModel Model { get; }
+
+        ILightDeskElementViewModel CurrentElement { get; }
+
+        IFenterixUICommand<Vector> CurrentFramePanCommand { get; }
+
+        IFenterixUICommand<double> CurrentFrameZoomCommand { get; }
+
+        /// <summary>
+        /// Requests of the view model to its view, e.g. to bring an element into sight.
+        /// </summary>
+        IObservable<IRequest> ViewRequests { get; }
+
+        bool CanAdd(IEnumerable<IMediaSummaryContainer> items);
+
+        void Add(IEnumerable<IMediaSummaryContainer> media);
+
+        void Add(IEnumerable<IMediaSummaryContainer> media, Point anchor, bool centeredAnchor);
+
+        void MoveElement(ILightDeskElementViewModel element, double x, double y);
+
+        void ElementEdited();
     }
 }
