@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+using System.Windows;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
+using VelnoLin.Presentation.Common.Contracts;
+using Evvovik.Business.MediaDisplay.Contracts;
+
+namespace Evvovik.Presentation.MediaDisplay.Contracts
+{
+    /// <summary>
+    /// Contract of the view model LightDeskWorkspaceViewModel, as the modules and views use it.
+    /// </summary>
+    public interface ILightDeskWorkspaceViewModel
+    {
+        ILightDeskWorkspaceModel Model { get; }
+
+        ILightDeskElementViewModel CurrentElement { get; }
+
+        IFenterixUICommand<Vector> CurrentFramePanCommand { get; }
+
+        IFenterixUICommand<double> CurrentFrameZoomCommand { get; }
+
+        /// <summary>
+        /// Requests of the view model to its view, e.g. to bring an element into sight.
+        /// </summary>
+        IObservable<IRequest> ViewRequests { get; }
+
+        bool CanAdd(IEnumerable<IMediaSummaryContainer> items);
+
+        void Add(IEnumerable<IMediaSummaryContainer> media);
+
+        void Add(IEnumerable<IMediaSummaryContainer> media, Point anchor, bool centeredAnchor);
+
+        void MoveElement(ILightDeskElementViewModel element, double x, double y);
+
+        void ElementEdited();
+    }
+}
