@@ -87,8 +87,8 @@ namespace PreviewImageGenerator
                 }
                 var restrole =
                     RestRoleProvider.Role == FenterixRestRoles.Server
-                        ? VelnoLin.Common.Registration.RestRole.Server
-                        : VelnoLin.Common.Registration.RestRole.Client;
+                        ? VelnoLin.Common.Registration.RestRole.Standalone
+                        : VelnoLin.Common.Registration.RestRole.ClientServer;
                 // The execution context is the opposite of the role: a server install loads
                 // client-only modules and a client install loads server-only ones.
                 var executionContext =

@@ -166,11 +166,11 @@ namespace Evvovik.Api.Common.V1.Internal
             var moduleFilterConfiguration = moduleFilter.GetConfiguration();
             switch (moduleFilterConfiguration.ModuleFilterMode)
             {
-                case ModuleFilterMode.Unfiltered:
+                case ModuleFilterMode.IncludeAllProbedModules:
                     return true;
-                case ModuleFilterMode.IncludeModuleFilter:
+                case ModuleFilterMode.IncludeNamedModules:
                     return moduleFilterConfiguration.ModuleNames.Contains(Path.GetFileNameWithoutExtension(assemblyFileName));
-                case ModuleFilterMode.ExcludeModuleFilter:
+                case ModuleFilterMode.ExcludeNamedModules:
                     return !moduleFilterConfiguration.ModuleNames.Contains(Path.GetFileNameWithoutExtension(assemblyFileName));
                 default:
                     throw new ArgumentOutOfRangeException();

@@ -260,8 +260,8 @@ namespace Evvovik.Api.Common.V2.Internal
 
         /// <summary>
         /// This decides from a module assembly's file name, without its extension, whether the
-        /// module's stub is loaded. BlackList lets every module through, WhiteList lets through
-        /// only the listed names, and OmitList lets through everything except the listed names. Any
+        /// module's stub is loaded. IncludeAllProbedModules lets every module through, IncludeNamedModules lets
+        /// through only the listed names, and ExcludeNamedModules lets through everything except the listed names. Any
         /// other mode throws.
         /// </summary>
         private static bool ShallApiBeLoaded(string assemblyFileName, ModuleFilter moduleFilter)
@@ -269,19 +269,19 @@ namespace Evvovik.Api.Common.V2.Internal
             var filterCfg = moduleFilter.GetConfiguration();
             switch (filterCfg.ModuleFilterMode)
             {
-                case ModuleFilterMode.BlackList:
+                case ModuleFilterMode.IncludeAllProbedModules:
                 {
-                    // In BlackList mode nothing is filtered at this point, so every discovered
+                    // With IncludeAllProbedModules nothing is filtered at this point, so every discovered
                     // module passes.
                     return true;
                 }
-                case ModuleFilterMode.WhiteList:
+                case ModuleFilterMode.IncludeNamedModules:
                 {
                     // The comparison uses whatever equality ModuleNames.Contains provides, so the
                     // case of the configured names decides whether a match is found.
                     return filterCfg.ModuleNames.Contains(Path.GetFileNameWithoutExtension(assemblyFileName));
                 }
-                case ModuleFilterMode.OmitList:
+                case ModuleFilterMode.ExcludeNamedModules:
                 {
                     return
                         !filterCfg.ModuleNames.Contains(Path.GetFileNameWithoutExtension(assemblyFileName));

@@ -10,6 +10,14 @@ namespace VelnoLin.Common.Registration
     /// </summary>
     public abstract class LayerRequirement
     {
+        #region Constructors
+
+        protected internal LayerRequirement()
+        {
+        }
+
+        #endregion Constructors
+
         /// <summary>
         /// Gets the (bootstrapper) configuration dependencies that matches the given role.
         /// </summary>

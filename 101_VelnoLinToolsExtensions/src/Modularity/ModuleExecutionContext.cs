@@ -10,6 +10,26 @@ namespace VelnoLin.Tools.Extensions.Modularity
     {
         Client,
         Standalone,
-        Server
+        Server,
+
+        // The contexts below name a program (or the facade stubs that one program loads, see
+        // FenterixFacadeContextAttribute) rather than a role of the main client or server.
+        NonVisual,
+        ClientOnly,
+        ServerOnly,
+        ServerAction,
+        AppServer,
+        AppServices,
+        AxeosServer,
+        EvvovikUiApi,
+        EvvovikUiClient,
+        GuiApp,
+        SideSwipeLoader,
+        MainEntryPoint,
+        WorkServiceTask,
+        XrayEmbedded,
+        XrayStandalone,
+        IoCFacadeConsumer,
+        PowershellExecution
     }
 }

@@ -12,6 +12,14 @@ namespace VelnoLin.Tools.Extensions.Modularity
         private ILogger _logger;
         private int _loadPackageSize;
 
+        internal ModuleLoadGeneration(int loadPriority, ILogger logger, int loadPackageSize)
+        {
+            LoadPriority = loadPriority;
+            _logger = logger;
+            _loadPackageSize = loadPackageSize;
+            ModuleCircularDependencyHandlers = new List<ModuleCircularDependencyHandler>();
+        }
+
         internal int LoadPriority { get; }
         internal IList<ModuleCircularDependencyHandler> ModuleCircularDependencyHandlers { get; }
 

@@ -73,13 +73,13 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 
             switch (moduleFilterConfiguration.ModuleFilterMode)
             {
-                case ModuleFilterMode.NoFilter:
+                case ModuleFilterMode.IncludeAllProbedModules:
                     return true;
                     
-                case ModuleFilterMode.NoSystemsWithoutFilters:
+                case ModuleFilterMode.IncludeNamedModules:
                     return moduleFilterConfiguration.ModuleNames.Contains(Path.GetFileNameWithoutExtension(assemblyFileName));
                     
-                case ModuleFilterMode.LoadAllButNames:
+                case ModuleFilterMode.ExcludeNamedModules:
                     return !moduleFilterConfiguration.ModuleNames.Contains(Path.GetFileNameWithoutExtension(assemblyFileName));
                
                 default: 

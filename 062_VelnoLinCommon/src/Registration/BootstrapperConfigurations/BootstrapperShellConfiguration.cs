@@ -38,7 +38,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             
 
             container
-                .RegisterSingletonInstance<IShell, VelnoLin.Presentation.Shell.Shell>()
+                .RegisterSingletonInstance<IShell, VelnoLin.Presentation.Shell.Shell>();
+            container
                 .RegisterSingletonInstance<PreviewImageCacheController, PreviewImageCacheController>();
             
             

@@ -1,10 +1,7 @@
 namespace VelnoLin.Tools.Configuration.Contracts
 {
-    /// <summary>
-    /// FenterixRestRoles is nested inside this class, so code outside it must refer to it as
-    /// FenterixRestRole.FenterixRestRoles.
-    /// </summary>
-    public class FenterixRestRole
+    // FenterixRestRoles stands in the namespace FenterixRestRole, which its users import.
+    namespace FenterixRestRole
     {
         /// <summary>
         /// Available roles when using a Rest context.
@@ -19,7 +16,12 @@ namespace VelnoLin.Tools.Configuration.Contracts
             /// <summary>
             /// The endpoint is used and called by a client
             /// </summary>
-            Client = 1
+            Client = 1,
+
+            /// <summary>
+            /// The endpoint is provided to the clients by this machine
+            /// </summary>
+            Server = 2
         }
     }
 }

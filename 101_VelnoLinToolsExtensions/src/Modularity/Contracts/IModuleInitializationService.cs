@@ -38,6 +38,12 @@ namespace VelnoLin.Tools.Extensions.Modularity.Contracts
         void RegisterForStage(Type moduleType, string moduleName, int? loadOrder, bool isLegacy, IEnumerable<string> dependsOn, Action onMergeDictionaries = null, Action<QuaraRix> onPreInitialization = null, Action<QuaraRix> onInitialization = null, Action<QuaraRix> onPostInitialization = null, Action<QuaraRix> onStartUp = null, Action onShutdown = null);
 
         /// <summary>
+        /// Registers the stages of a part that is no module of the catalog (e.g. a facade stub), named after its type,
+        /// with no load order and no dependencies.
+        /// </summary>
+        void RegisterForStage(Type moduleType, Action onMergeDictionaries = null, Action<QuaraRix> onPreInitialization = null, Action<QuaraRix> onInitialization = null, Action<QuaraRix> onPostInitialization = null, Action<QuaraRix> onStartUp = null, Action onShutdown = null);
+
+        /// <summary>
         /// This drops module registrations. It does not unload modules that have already been
         /// initialized.
         /// </summary>

@@ -1,7 +1,3 @@
-// Kept out of the build (see Fenterix.Tests.csproj) until FenterixContainer compiles: it waits for
-// VelnoLin.Infrastructure.Core.Assertions (Assertion), for 099's FunctionExtensions and IEnumerableExtensions (which wait
-// for Assertions too) and for the namespace VelnoLin.Tools.Properties (ExceptionResources), which
-// FenterixInversionOfControlException names. Take the Compile Remove out once FenterixContainer.cs leaves NotYetBuilt.props.
 using System;
 using System.Collections.Generic;
 using Microsoft.Practices.Unity;
@@ -11,7 +7,7 @@ using Xunit;
 
 namespace Fenterix.Tests
 {
-    public class PendingContainerTests
+    public class ContainerTests
     {
         public interface IClock
         {

@@ -1,0 +1,31 @@
+using VelnoLin.Business.MediaManagement;
+using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Common.PackageDeployment;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Services.Notifications.Contract;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+
+namespace VelnoLin.Common.Registration.BootstrapperConfigurations
+{
+    /// <summary>
+    /// What a client needs whether its server runs in-process (standalone) or is reached over REST: the client's
+    /// way of keeping loaded media, its package updates from the server and the notification managers over the
+    /// registered notification sender and receiver.
+    /// </summary>
+    public class BootstrapperClientRoleConfiguration : FenterixBootstrapperConfigurationBase
+    {
+        public override void ConfigureContainer(QuaraRix container)
+        {
+            container.RegisterSingletonInstance<IMediaManagerCachingStrategy, MediaManagerClientCachingStrategy>();
+
+            container.RegisterSingletonInstance<IClientPackageManager, ClientPackageManager>();
+
+            // One instance each, so that the lock manager, the locker and every subscriber share the managers'
+            // state; a program may register other managers after this configuration.
+            container.RegisterSingletonInstance<INotificationRegistry, NotificationRegistry>();
+            container.RegisterSingletonInstance<INotificationManager, NotificationManager>();
+            container.RegisterSingletonInstance<INotificationSendingManager, NotificationSendingManager>();
+            container.RegisterSingletonInstance<INotificationReceivingManager, NotificationReceivingManager>();
+        }
+    }
+}

@@ -1,0 +1,32 @@
+using VelnoLin.Business.MediaManagement;
+using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Common.Registration.Extensions;
+using VelnoLin.Services.MaintenanceService.Contracts.Service;
+using VelnoLin.Services.ProvisioningService.Contracts;
+using VelnoLin.Tools.Extensions.Communication.WcfProxy;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Container.Contracts.Extensions;
+
+namespace VelnoLin.Common.Registration.BootstrapperConfigurations
+{
+    /// <summary>
+    /// The client's side of a server reached over the network: the data services through their REST clients and
+    /// the server's WCF services through client proxies, where the standalone server registers them in-process.
+    /// </summary>
+    public class BootstrapperRestClientConfiguration : FenterixBootstrapperConfigurationBase
+    {
+        public override void ConfigureContainer(QuaraRix container)
+        {
+            container.RegisterSingletonInstance<IMediaFactory, ClientServerMediaFactory>();
+
+            // The serializer of the types must be registered before the clients, which resolve it.
+            container.RegisterDataServicesTypes();
+            container.RegisterDataServicesClients();
+
+            // The proxies are created by the generator when they are first resolved.
+            container.RegisterSingletonInstance<WcfClientProxyGenerator>();
+            container.RegisterClientProxy<IProvisioningService>("provisioningService");
+            container.RegisterClientProxy<IMaintenanceService>("maintenanceService");
+        }
+    }
+}

@@ -1,0 +1,35 @@
+using VelnoLin.Business.MediaManagement;
+using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Common.Registration.Extensions;
+using VelnoLin.Services.NotificationService.Contracts;
+using VelnoLin.Services.NotificationService.Server;
+using VelnoLin.Tools.Extensions.Communication;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+
+namespace VelnoLin.Common.Registration.BootstrapperConfigurations
+{
+    /// <summary>
+    /// The server keeps the data in-process as the standalone server does, but its notifications go out to the
+    /// clients, and it collects the Web API controllers, WCF hosts and data service controllers that the facade
+    /// stubs and modules register for hosting.
+    /// </summary>
+    public class BootstrapperServerRoleConfiguration : BootstrapperStandaloneServerConfiguration
+    {
+        public override void ConfigureContainer(QuaraRix container)
+        {
+            base.ConfigureContainer(container);
+
+            container.RegisterSingletonInstance<IMediaManagerCachingStrategy, MediaManagerServerCachingStrategy>();
+
+            // Replaces the standalone forwarder: notifications are forwarded to the connected clients.
+            container.RegisterSingletonInstance<INotificationForwarder, NotificationForwarder>();
+
+            // One registrar serves the stubs that register controllers and the host that reads their metadata.
+            container.Fluent(c => c.RegisterType<WebApiRegistrar>().SetRole<IWebApiRegistrar>().SetRole<IWebApiMetadata>().Singleton());
+            container.RegisterSingletonInstance<IServiceHostRegistrar, ServiceHostRegistrar>();
+            container.RegisterSingletonInstance<IDataServicesRegistrar, DataServicesRegistrar>();
+
+            container.RegisterDataServicesControllers();
+        }
+    }
+}
