@@ -16,6 +16,21 @@ namespace VelnoLin.Business.DeviceManagement.Contracts
         Busy = 2,
         Rescue = 3,
         Unknown = 4,
-        Disabled = 5
+        Disabled = 5,
+
+        // The states that the device registrations and the network devices report.
+        Ready = 6,
+        NotReady = 7,
+        AbsolutelyNotReady = 8,
+        IDLE = 9,
+        Available = 10,
+        Connecting = 11,
+        Connected = 12,
+        Disconnected = 13,
+        NotConnected = 14,
+        NotRequired = 15,
+        Scanning = 16,
+        Active = 17,
+        InternalError = 18
     }
 }

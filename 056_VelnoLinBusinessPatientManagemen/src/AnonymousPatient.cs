@@ -4,6 +4,7 @@ using VelnoLin.Tools.Exceptions;
 using System;
 using System.ComponentModel;
 using System.IO;
+using System.Threading;
 using System.Threading.Tasks;
 
 namespace VelnoLin.Business.PatientManagement.Contracts
@@ -55,7 +56,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
 
     public DateTime? BirthDate { get => new DateTime(1970, 1, 1); set => throw new FenterixNotAllowedException(); }
 
-    public Sex Sex { get => Sex.Unspecified; set => throw new FenterixNotAllowedException(); }
+    public Sex Sex { get => Sex.Unknown; set => throw new FenterixNotAllowedException(); }
 
     public bool HasPatientImage => false;
 
@@ -101,6 +102,55 @@ namespace VelnoLin.Business.PatientManagement.Contracts
     /// </summary>
     public void SetPatientImageUnloaded()
     {
+    }
+
+    // The members of the read-only patient view, under its own names.
+
+    public Sex Gender => Sex;
+
+    public string BirthPlace => Birthplace;
+
+    public int? AttendingDoctorId => null;
+
+    public IUserModel TryGetAttendingDoctor()
+    {
+      return AttendingDoctorModel;
+    }
+
+    public Task<IUserModel> TryGetAttendingDoctorAsync(CancellationToken cancellationToken = default)
+    {
+      return Task.FromResult(TryGetAttendingDoctor());
+    }
+
+    /// <summary>
+    /// There is no image to find.
+    /// </summary>
+    public MemoryStream TryGetPatientImage()
+    {
+      return null;
+    }
+
+    public Task<MemoryStream> TryGetPatientImageAsync(CancellationToken cancellationToken = default)
+    {
+      return Task.FromResult(TryGetPatientImage());
+    }
+
+    /// <summary>
+    /// Like <see cref="HasXRayImages"/>, the media of the anonymous patient are not to be asked for.
+    /// </summary>
+    public bool GetHasDisplayableMedia(bool includeDeleted = false)
+    {
+      throw new FenterixNotAllowedException();
+    }
+
+    public Task<bool> GetHasDisplayableMediaAsync(bool includeDeleted = false, CancellationToken cancellationToken = default)
+    {
+      throw new FenterixNotAllowedException();
+    }
+
+    public bool Equals(IPatientModel other)
+    {
+      return other != null && other.Guid == Guid;
     }
 
     #endregion Properties

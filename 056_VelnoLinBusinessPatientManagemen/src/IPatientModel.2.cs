@@ -11,7 +11,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
   /// Implementations need not support every member. AnonymousPatient throws FenterixNotAllowedException
   /// from all setters and from several getters.
   /// </summary>
-  public interface IPatientModel : IFreezable, INotifyPropertyChanged
+  public partial interface IPatientModel : IFreezable, INotifyPropertyChanged
   {
     /// <summary>
     /// Patient guid

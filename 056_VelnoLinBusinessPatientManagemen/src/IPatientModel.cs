@@ -10,31 +10,11 @@ namespace VelnoLin.Business.PatientManagement.Contracts
     /// <summary>
     /// Read-only patient view; equality is defined through IEquatable.
     /// </summary>
-    public interface IPatientModel : IIdentifyable, IEquatable<IPatientModel>
+    public partial interface IPatientModel : IIdentifyable, IEquatable<IPatientModel>
     {
-        int Key { get; }
-
-        bool IsDeleted { get; }
-
-        string LastName { get; }
-
-        string FirstName { get; }
-
         Sex Gender { get; }
 
-        DateTime? BirthDate { get; }
-
-        DateTime EntryDate { get; }
-
-        string InsuranceNumber { get; }
-
-        string CardId { get; }
-
-        bool IsCardIdExternal { get; }
-
         string BirthPlace { get; }
-
-        DateTime? LatestMediaDate { get; }
 
         /// <summary>
         /// Null when no attending doctor is set.

@@ -30,6 +30,16 @@ namespace VelnoLin.Services.Core
         }
 
         /// <summary>
+        /// Constructor with the component code and the error code within that component.
+        /// </summary>
+        [DebuggerStepThrough]
+        public ErrorDescriptor(int componentCode, int errorCode)
+            : this(componentCode)
+        {
+            ErrorCode = errorCode;
+        }
+
+        /// <summary>
         /// Component code.
         /// </summary>
         [DataMember]

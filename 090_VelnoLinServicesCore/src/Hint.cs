@@ -24,6 +24,15 @@ namespace VelnoLin.Services.Core
         }
 
         /// <summary>
+        /// Constructor of an informational hint (category Info), as AppendInfo adds them.
+        /// </summary>
+        [DebuggerStepThrough]
+        public Hint(string message)
+            : this(HintCategory.Info, message)
+        {
+        }
+
+        /// <summary>
         /// Hint category.
         /// </summary>
         [DataMember]

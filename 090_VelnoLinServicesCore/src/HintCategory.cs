@@ -24,6 +24,12 @@ namespace VelnoLin.Services.Core
         /// The hint indicates non-success.
         /// </summary>
         [EnumMember]
-        Error
+        Error,
+
+        /// <summary>
+        /// The hint tells of a finding about the database server (its roles, accounts or port), as the server validation reports it.
+        /// </summary>
+        [EnumMember]
+        DatabaseServer
     }
 }

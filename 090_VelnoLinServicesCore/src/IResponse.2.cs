@@ -15,6 +15,11 @@ namespace VelnoLin.Services.Core
         /// </summary>
         TResult GetResult();
 
+        /// <summary>
+        /// Gets the typed result carried by this response, as <see cref="GetResult"/> returns it.
+        /// </summary>
+        TResult Result { get; }
+
         // Interface methods
         IResponse<TResult> AppendHint(Hint hint);
         /// <summary>

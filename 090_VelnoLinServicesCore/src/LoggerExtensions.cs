@@ -45,7 +45,7 @@ namespace VelnoLin.Services.Core
 
                 switch (hintCategory)
                 {
-                    case HintCategory.Information:
+                    case HintCategory.Info:
                         logger.Info(hint.Message);
                         break;
                     case HintCategory.Warning:
@@ -100,7 +100,7 @@ namespace VelnoLin.Services.Core
 
             switch (category)
             {
-                case HintCategory.Information:
+                case HintCategory.Info:
                     logger.Info(additionalHint.Message);
                     break;
                 case HintCategory.Warning:
@@ -276,7 +276,7 @@ namespace VelnoLin.Services.Core
 
             switch (category)
             {
-                case HintCategory.Information:
+                case HintCategory.Info:
                     logger.Info(additionalHint.Message);
                     break;
                 case HintCategory.Warning:

@@ -1,6 +1,5 @@
 #region Using Directives
 
-using VelnoLin.Infrastructure.Core.Globalization.Extensions;
 
 #endregion
 

@@ -2,7 +2,7 @@ namespace VelnoLin.Business.Provisioning.Extensions;
 
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 
-using Services.Core;
+using VelnoLin.Services.Core;
 
 /// <summary>
 /// Markers show nesting in the log: 15 '=' for wizard steps, 10 '*' for the job, 5 '=' for

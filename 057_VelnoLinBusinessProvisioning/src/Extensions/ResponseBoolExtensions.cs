@@ -2,7 +2,7 @@ namespace VelnoLin.Business.Provisioning.Extensions;
 
 using System.Linq;
 
-using Services.Core;
+using VelnoLin.Services.Core;
 
 [JetBrains.Annotations.PublicAPI]
 public static class ResponseBoolExtensions

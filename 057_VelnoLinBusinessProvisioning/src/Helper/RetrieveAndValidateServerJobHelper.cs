@@ -49,7 +49,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 // without an error descriptor, since no service call has been made yet.
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(request: request,
                     logMessages: logMessages,
-                    developerMessage: $"Unable to resolve service URL. Detail: '{ex.ToLogMessage()}'.");
+                    failureMessage: $"Unable to resolve service URL. Detail: '{ex.ToLogMessage()}'.");
             }
 
             // Logged after resolution so the log shows which endpoint the later failures refer to.
@@ -70,7 +70,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(6),
                     logMessages: logMessages,
-                    developerMessage: "Unable to retrieve environment info.");
+                    failureMessage: "Unable to retrieve environment info.");
             }
 
             // Hints are appended only after the probe succeeds, so a failed probe contributes its
@@ -94,7 +94,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(7),
                     logMessages: logMessages,
-                    developerMessage: $"Unable to retrieve server provisioning job data by calling the provisioning service.");
+                    failureMessage: $"Unable to retrieve server provisioning job data by calling the provisioning service.");
             }
 
             response.AppendHint(retrieveServerJobDataFromProvisioningServiceResponse.Hints);
@@ -139,7 +139,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(8),
                     logMessages: logMessages,
-                    developerMessage: $"Invalid server provisioning job data found: Application server is not set.");
+                    failureMessage: $"Invalid server provisioning job data found: Application server is not set.");
             }
 
             if (string.IsNullOrWhiteSpace(responseData.ServerProvisioningJobDescriptor.PdataPath))
@@ -149,7 +149,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(8),
                     logMessages: logMessages,
-                    developerMessage: $"Invalid server provisioning job data found: Media share (PDATA) is not set.");
+                    failureMessage: $"Invalid server provisioning job data found: Media share (PDATA) is not set.");
             }
 
             if (string.IsNullOrWhiteSpace(responseData.ServerProvisioningJobDescriptor.DbServer))
@@ -159,7 +159,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(8),
                     logMessages: logMessages,
-                    developerMessage: $"Invalid server provisioning job data found: Database server is not set.");
+                    failureMessage: $"Invalid server provisioning job data found: Database server is not set.");
             }
 
             if (string.IsNullOrWhiteSpace(responseData.ServerProvisioningJobDescriptor.DbSqlServerInstance))
@@ -169,7 +169,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(8),
                     logMessages: logMessages,
-                    developerMessage: $"Invalid server provisioning job data found: SQL Server instance is not set.");
+                    failureMessage: $"Invalid server provisioning job data found: SQL Server instance is not set.");
             }
 
             // DbPort is nullable and only checked for presence; its value is not range-checked
@@ -181,7 +181,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(8),
                     logMessages: logMessages,
-                    developerMessage: $"Invalid server provisioning job data found: Port of SQL Server instance is not set.");
+                    failureMessage: $"Invalid server provisioning job data found: Port of SQL Server instance is not set.");
             }
 
             if (string.IsNullOrWhiteSpace(responseData.ServerProvisioningJobDescriptor.DbSqlServerAdminUser))
@@ -191,7 +191,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(8),
                     logMessages: logMessages,
-                    developerMessage: $"Invalid server provisioning job data found: Admin login for SQL Server instance is not set.");
+                    failureMessage: $"Invalid server provisioning job data found: Admin login for SQL Server instance is not set.");
             }
 
             // Only presence of the credentials is checked here; they are not tested against the
@@ -203,7 +203,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(8),
                     logMessages: logMessages,
-                    developerMessage: $"Invalid server provisioning job data found: Password of admin login for SQL Server instance is not set.");
+                    failureMessage: $"Invalid server provisioning job data found: Password of admin login for SQL Server instance is not set.");
             }
 
             if (string.IsNullOrWhiteSpace(responseData.ServerProvisioningJobDescriptor.DbSqlServerStandardUser))
@@ -213,7 +213,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(8),
                     logMessages: logMessages,
-                    developerMessage: $"Invalid server provisioning job data found: Standard login for SQL Server instance is not set.");
+                    failureMessage: $"Invalid server provisioning job data found: Standard login for SQL Server instance is not set.");
             }
 
             if (string.IsNullOrWhiteSpace(responseData.ServerProvisioningJobDescriptor.DbSqlServerStandardPassword))
@@ -223,7 +223,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                     request,
                     _errorHelper.GetErrorDescriptor(8),
                     logMessages: logMessages,
-                    developerMessage: $"Invalid server provisioning job data found: Password of standard login for SQL Server instance is not set.");
+                    failureMessage: $"Invalid server provisioning job data found: Password of standard login for SQL Server instance is not set.");
             }
 
             // The same response instance the caller supplied, now carrying the hints gathered

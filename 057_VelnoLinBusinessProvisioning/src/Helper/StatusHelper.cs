@@ -86,7 +86,7 @@ namespace VelnoLin.Business.Provisioning.Helper
             {
                 // Any exception, including a failed service existence check, becomes an error
                 // response that still carries the log gathered so far.
-                return Response.CreateErrorResponse(ex, logMessages, errorInfo: "Error on collecting status data.");       
+                return Response.CreateErrorResponse(ex, logMessages, failureMessage: "Error on collecting status data.");       
             }
         }
 
@@ -294,7 +294,7 @@ namespace VelnoLin.Business.Provisioning.Helper
             }
             catch (Exception ex)
             {
-                return Response<MigrationStatus?>.CreateErrorResponse(ex, request as IRequest, logMessages, errorInfo: "Error on retrieving migration status from provisioning service.");
+                return Response<MigrationStatus?>.CreateErrorResponse(ex, request as IRequest, logMessages, failureMessage: "Error on retrieving migration status from provisioning service.");
             }
         }
 
@@ -344,7 +344,7 @@ namespace VelnoLin.Business.Provisioning.Helper
             }
             catch (Exception ex)
             {
-                return Response<MigrationStatus?>.CreateErrorResponse(ex, request as IRequest, logMessages, errorInfo: "Error on retrieving migration status from database.");
+                return Response<MigrationStatus?>.CreateErrorResponse(ex, request as IRequest, logMessages, failureMessage: "Error on retrieving migration status from database.");
             }
         }
     }

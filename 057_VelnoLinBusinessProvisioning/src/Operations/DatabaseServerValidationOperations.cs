@@ -119,7 +119,7 @@ namespace VelnoLin.Business.Provisioning.Operations
                 return;
 
             var sidexisDatabaseDescriptor = new SqlServerDatabaseDescriptorBuilder().PopulateByDatabaseDescriptor(masterDatabaseDescriptor).WithDatabaseName("SIDEXIS").Build();
-            var jobDescriptors = ProvisioningAdministrator.GetServerInitialJobs(sidexisDatabaseDescriptor, new Services.ProvisioningService.Contracts.GetServerProvisioningJobRequest(packageId, versionId));
+            var jobDescriptors = ProvisioningAdministrator.GetServerInitialJobs(sidexisDatabaseDescriptor, new VelnoLin.Services.ProvisioningService.Contracts.GetServerProvisioningJobRequest(packageId, versionId));
 
             // Returns quietly when the job query gives no result or when every job found belongs
             // to this server job, because only jobs from a different server job mean another

@@ -10,7 +10,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Describes a request for changing a hibernate configuration.
     /// </summary>
-    public class HibernateConfigurationRequest : IActionRequest
+    public partial class HibernateConfigurationRequest : IActionRequest
     {
         #region Constructors
 

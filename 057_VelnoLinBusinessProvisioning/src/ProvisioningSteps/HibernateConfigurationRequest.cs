@@ -4,7 +4,7 @@ using VelnoLin.Services.Core;
 
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
-    public class HibernateConfigurationRequest : IActionRequest, IRequest
+    public partial class HibernateConfigurationRequest : IActionRequest, IRequest
     {
         /// <summary>
         /// The server, database and credentials are combined into a SQL Server connection string
@@ -21,8 +21,5 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         {
             return string.Format("ConfigFile: {0}, DatabaseDescriptor: {1}", ConfigFile, DatabaseDescriptor);
         }
-
-        public string ConfigFile { get; private set; }
-        public DatabaseDescriptor DatabaseDescriptor { get; private set; }
     }
 }

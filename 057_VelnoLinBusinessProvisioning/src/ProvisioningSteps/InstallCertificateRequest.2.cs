@@ -10,7 +10,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// Carries what is needed to load a certificate from an assembly resource and bind it to an SSL
     /// port.
     /// </summary>
-    public class InstallCertificateRequest : IActionRequest, IRequest
+    public partial class InstallCertificateRequest : IActionRequest, IRequest
     {
         public InstallCertificateRequest(
             string certificateAssembly,
@@ -25,12 +25,6 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
             CertificatePassword = certificatePassword;
             SslPort = sslPort;
         }
-
-        public string CertificateAssembly { get; private set; }
-        public string CertificateResource { get; private set; }
-        public string CertificateThumbPrint { get; private set; }
-        public string CertificatePassword { get; private set; }
-        public int SslPort { get; private set; }
 
         /// <summary>
         /// The password is left out of the log message on purpose; keep it out if fields are added.

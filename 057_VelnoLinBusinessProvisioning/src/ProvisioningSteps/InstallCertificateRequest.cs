@@ -8,7 +8,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Describes a request for installing a certificate.
     /// </summary>
-    public class InstallCertificateRequest : IActionRequest
+    public partial class InstallCertificateRequest : IActionRequest
     {
         #region Constructors
 

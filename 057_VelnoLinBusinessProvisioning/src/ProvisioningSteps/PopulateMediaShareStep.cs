@@ -2,6 +2,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
     using System;
     using System.Threading;
+    using VelnoLin.Business.Provisioning.JobEngine;
     using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
     using VelnoLin.Services.Core;
     using VelnoLin.Business.Provisioning.Operations;

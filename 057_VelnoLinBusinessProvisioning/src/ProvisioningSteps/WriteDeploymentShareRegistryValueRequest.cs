@@ -9,7 +9,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Represents a request for writing deployment share registry value.
     /// </summary>
-    public class WriteDeploymentShareRegistryValueRequest : IActionRequest
+    public partial class WriteDeploymentShareRegistryValueRequest : IActionRequest
     {
         #region Constructors
 

@@ -2,6 +2,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
     using System.Collections.Generic;
     using System.Threading;
+    using VelnoLin.Business.Provisioning.JobEngine;
     using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
     using VelnoLin.Business.Provisioning.Operations;
     using VelnoLin.Business.Provisioning.Requests;

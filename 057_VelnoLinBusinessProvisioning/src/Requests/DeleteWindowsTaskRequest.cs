@@ -1,4 +1,3 @@
-using VelnoLin.Business.Provisioning.Actions;
 using VelnoLin.Business.Provisioning.Extensions;
 using VelnoLin.Services.Core;
 using VelnoLin.Business.Provisioning.Contracts;

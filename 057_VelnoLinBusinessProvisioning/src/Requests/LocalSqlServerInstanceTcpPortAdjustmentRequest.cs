@@ -1,6 +1,5 @@
 namespace VelnoLin.Business.Provisioning.Requests
 {
-    using VelnoLin.Business.Provisioning.Actions;
     using VelnoLin.Business.Provisioning.Contracts;
     using VelnoLin.Business.Provisioning.Extensions;
     using VelnoLin.Services.Core;

@@ -2,7 +2,6 @@ namespace VelnoLin.Business.Provisioning.Requests
 {
     using System.Windows.Markup;
 
-    using VelnoLin.Business.Provisioning.Actions;
     using VelnoLin.Business.Provisioning.Contracts;
     using VelnoLin.Business.Provisioning.Extensions;
     using VelnoLin.Services.Core;

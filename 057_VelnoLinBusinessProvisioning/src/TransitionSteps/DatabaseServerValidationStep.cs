@@ -6,7 +6,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
 	using JobEngine.TransitionSteps;
 	using ProvisioningSteps;
 	using Operations;
-	using Services.Core;
+	using VelnoLin.Services.Core;
 	using System.Threading;
 
 	/// <summary>

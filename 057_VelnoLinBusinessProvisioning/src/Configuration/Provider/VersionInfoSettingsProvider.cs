@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
 using VelnoLin.Business.Provisioning.Configuration.Settings;
-using VelnoLin.Business.Provisioning.Configuration.Sections;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 

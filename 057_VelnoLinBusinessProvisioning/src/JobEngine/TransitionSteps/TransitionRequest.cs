@@ -1,4 +1,3 @@
-using VelnoLin.Business.Provisioning.JobEngine.UI;
 using VelnoLin.Business.Provisioning.StateData;
 using VelnoLin.Business.Provisioning.WizardEngine;
 using VelnoLin.Services.Core;

@@ -1,5 +1,4 @@
 using System;
-using VelnoLin.Business.Provisioning.JobEngine.UI;
 using VelnoLin.Services.Core;
 
 namespace VelnoLin.Business.Provisioning.JobEngine.TransitionSteps

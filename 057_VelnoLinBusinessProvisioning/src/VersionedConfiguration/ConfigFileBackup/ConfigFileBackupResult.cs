@@ -7,6 +7,11 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.ConfigFileBackup
         private readonly bool _backupWasSuccessful;
         private readonly ConfigFileBackupInfo _configFileBackupInfo;
 
+        public ConfigFileBackupResult(bool backupWasSuccessful, ConfigFileBackupInfo configFileBackupInfo) {
+            _backupWasSuccessful = backupWasSuccessful;
+            _configFileBackupInfo = configFileBackupInfo;
+        }
+
         public bool BackupWasSuccessful {
             get { return _backupWasSuccessful; }
         }

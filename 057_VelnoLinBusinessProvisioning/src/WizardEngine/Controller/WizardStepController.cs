@@ -2,7 +2,6 @@ using System;
 using System.Threading.Tasks;
 using VelnoLin.Business.Provisioning.JobEngine;
 using VelnoLin.Business.Provisioning.Lifetime;
-using VelnoLin.Business.Provisioning.WizardEngine.Services;
 using VelnoLin.Infrastructure.Core.Processes;
 using VelnoLin.Services.Core;
 
