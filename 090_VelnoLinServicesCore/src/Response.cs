@@ -13,6 +13,14 @@ namespace VelnoLin.Services.Core
     public class Response : IResponse, IBaseResponse
     {
         /// <summary>
+        /// Creates an empty response whose hint list is ready for the Append methods.
+        /// </summary>
+        public Response()
+        {
+            Hints = new List<Hint>();
+        }
+
+        /// <summary>
         /// Initializes an error response with the specified messages.
         /// </summary>
         /// <param name="failureMessage">The description of the error.</param>

@@ -18,6 +18,11 @@ namespace VelnoLin.Business.Model.Configuration
     {
         private readonly ILogger _logger;
 
+        public PathGenerator(ILoggerService loggerService)
+        {
+            _logger = loggerService.GetLogger(GetType());
+        }
+
         public string GetGlobalPath<T>() where T : class, IVersionableConfiguration, new()
         {
             // This is the global file so the path contains the root global xml element.

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Services.Core;
 
@@ -6,7 +7,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// The port is logged and stored as given.
     /// </summary>
-    public class WriteServiceDiscoveryFileRequest : IActionRequest
+    public class WriteServiceDiscoveryFileRequest : IActionRequest, IWriteServiceDiscoveryFile
     {
         public WriteServiceDiscoveryFileRequest(string discoveryFile, string server, int port)
         {
