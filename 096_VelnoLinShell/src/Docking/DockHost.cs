@@ -293,7 +293,7 @@ namespace VelnoLin.Shell.Docking
             // show opens it as an overlay.
             if (CurrentItem.View.CurrentState == DockAbleViewState.Floating)
             {
-                CurrentItem.View.CurrentState = DockAbleViewState.AutoHide;
+                CurrentItem.View.CurrentState = DockAbleViewState.AutoHidden;
                 HandleWindowClose(CurrentItem);
             }
             CurrentItem = null;
@@ -367,7 +367,7 @@ namespace VelnoLin.Shell.Docking
             if (item == null) return;
             // Only auto-hidden views have an overlay to close. Docked and floating views are
             // ignored, as is a null item.
-            if (item.View.CurrentState != DockAbleViewState.AutoHide) return;
+            if (item.View.CurrentState != DockAbleViewState.AutoHidden) return;
             CleanUpAutoHideViewTimer();
             if (!delayClosing)
             {
@@ -402,7 +402,7 @@ namespace VelnoLin.Shell.Docking
 
             // The previous current item has already been cleared at this point, even when the
             // requested item is not auto-hidden and nothing new gets shown.
-            if (item.View.CurrentState != DockAbleViewState.AutoHide)
+            if (item.View.CurrentState != DockAbleViewState.AutoHidden)
                 return;
 
             CleanUpDockedPanel(item);
@@ -838,7 +838,7 @@ namespace VelnoLin.Shell.Docking
                             if (dockedItem != null)
                                 ShowDockedView(dockedItem);
                         }
-                        else if (model.View.CurrentState == DockAbleViewState.AutoHide)
+                        else if (model.View.CurrentState == DockAbleViewState.AutoHidden)
                         {
                             if (CurrentItem == model)
                                 HideAutoHiddenView(model, false);
@@ -928,7 +928,7 @@ namespace VelnoLin.Shell.Docking
             if (view.CurrentState == DockAbleViewState.Docked)
             {
                 if (oldItem != null && oldItem.View != null
-                    && oldItem.View.CurrentState == DockAbleViewState.AutoHide)
+                    && oldItem.View.CurrentState == DockAbleViewState.AutoHidden)
                 {
                     HideAutoHiddenView(oldItem, false);
                     // CurrentItem is reassigned with the guard set, so the change callback does
@@ -945,7 +945,7 @@ namespace VelnoLin.Shell.Docking
                 // silent.
                 isInternalChange = false;
             }
-            else if (view.CurrentState == DockAbleViewState.AutoHide)
+            else if (view.CurrentState == DockAbleViewState.AutoHidden)
             {
                 IDockModel dockedItem = Items.FirstOrDefault(currentitem => currentitem.IsDocked);
                 if (dockedItem != null)
@@ -1035,14 +1035,14 @@ namespace VelnoLin.Shell.Docking
             // Docking toggles between Docked and AutoHide. A view in any other state, such as
             // Floating, becomes Docked.
             view.CurrentState = view.CurrentState == DockAbleViewState.Docked
-                ? DockAbleViewState.AutoHide
+                ? DockAbleViewState.AutoHidden
                 : DockAbleViewState.Docked;
             if (view.CurrentState == DockAbleViewState.Docked)
             {
                 ShowDockedView(item);
                 return;
             }
-            if (view.CurrentState == DockAbleViewState.AutoHide)
+            if (view.CurrentState == DockAbleViewState.AutoHidden)
             {
                 // Another item may still be docked, so it is redisplayed in the docked slot before
                 // this item opens as an auto-hide overlay without animation.

@@ -138,11 +138,11 @@ namespace VelnoLin.Shell.Docking
       if (viewCharacteristics != null)
       {
         // Floating views ignore double clicks.
-        if (viewCharacteristics.CurrentState == DockAbleViewState.Float)
+        if (viewCharacteristics.CurrentState == DockAbleViewState.Floating)
           return;
-        if (viewCharacteristics.CurrentState == DockAbleViewState.Hide)
+        if (viewCharacteristics.CurrentState == DockAbleViewState.AutoHidden)
         {
-          viewCharacteristics.CurrentState = DockAbleViewState.Dock;
+          viewCharacteristics.CurrentState = DockAbleViewState.Docked;
           this.DockHost.DockWindow(content);
           // An auto-hidden view that was just docked is hidden immediately and the event is
           // handled; otherwise hiding passes true.
@@ -150,7 +150,7 @@ namespace VelnoLin.Shell.Docking
           eventArgs.Handled = true;
           return;
         }
-        viewCharacteristics.CurrentState = DockAbleViewState.Dock;
+        viewCharacteristics.CurrentState = DockAbleViewState.Docked;
       }
       this.DockHost.DockWindow(content);
       this.DockHost.HideAutoHiddenView(content, true);
@@ -182,9 +182,9 @@ namespace VelnoLin.Shell.Docking
       if (content == null || this.DockHost == null)
         return;
       IDockAbleViewCharacteristics view = content.View as IDockAbleViewCharacteristics;
-      if (view != null && view.CurrentState == DockAbleViewState.Hide)
+      if (view != null && view.CurrentState == DockAbleViewState.AutoHidden)
       {
-        view.CurrentState = DockAbleViewState.Dock;
+        view.CurrentState = DockAbleViewState.Docked;
         this.DockHost.DockWindow(content);
       }
       // DockedEvent is raised even when the view was not auto-hidden and nothing was docked.

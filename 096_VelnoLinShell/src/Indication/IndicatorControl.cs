@@ -584,7 +584,7 @@ namespace VelnoLin.Shell.Indication
             defaultViewConfiguration.FloatingWindowLeft = double.MaxValue;
             defaultViewConfiguration.FloatingWindowHeigth = 200;
             defaultViewConfiguration.FloatingWindowWidth = 200;
-            defaultViewConfiguration.CurrentState = DockAbleViewState.Window;
+            defaultViewConfiguration.CurrentState = DockAbleViewState.Floating;
             return defaultViewConfiguration;
         }
 

@@ -71,7 +71,7 @@ namespace Evvovik.Api.Common.V1.Internal.Shell
         {
             return new DockableViewConfiguration
             {
-                CurrentState = DockAbleViewState.Undocked,
+                CurrentState = DockAbleViewState.Floating,
                 CurrentHeight = _defaultFloatingWindowConfiguration.Height,
                 CurrentWidth = _defaultFloatingWindowConfiguration.Width,
                 IsDockAble = false,

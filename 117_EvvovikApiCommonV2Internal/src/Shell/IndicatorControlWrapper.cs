@@ -48,7 +48,7 @@ namespace Evvovik.Api.Common.V2.Internal.Shell
         {
             return new DockableViewConfiguration
             {
-                CurrentState = DockAbleViewState.Float,
+                CurrentState = DockAbleViewState.Floating,
                 CurrentHeight = _defaultFloatingWindowConfiguration.Height,
                 CurrentWidth = _defaultFloatingWindowConfiguration.Width,
                 IsDockAble = false,

@@ -32,6 +32,10 @@ namespace VelnoLin.Shell.Contracts.Widgets
         public static readonly string MediaFrameInteraction_BrightnessContrastAdjustment =
             "MediaFrameInteraction_BrightnessContrastAdjustment";
 
+        public static readonly string RotateQuarterClockwise = "RotateQuarterClockwise";
+
+        public static readonly string RotateQuarterAntiClockwise = "RotateQuarterAntiClockwise";
+
         #endregion Public Fields
     }
 }

@@ -16,6 +16,14 @@ namespace VelnoLin.Shell.Widgets.Contracts
         /// <summary>
         /// Full-size presentation.
         /// </summary>
-        Fullsize
+        Fullsize,
+        /// <summary>
+        /// The sizes below go from the smallest button to the widest panel; toolbars order by them.
+        /// </summary>
+        Small,
+        WideSmall,
+        Medium,
+        Big,
+        MaxiWidget
     }
 }
