@@ -51,6 +51,14 @@ namespace VelnoLin.Tools.Context
         UiBottomDockLayer,
 
         UiStaticMessage,
-        UiStatusIndicator
+        UiStatusIndicator,
+
+        /// <summary>
+        /// Categories of the shell: the workspace view and the forms it shows above it.
+        /// </summary>
+        Workspace,
+        ActiveForm,
+        ModalForm,
+        SystemModalForm
     };
 }

@@ -1,3 +1,4 @@
+using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Shell.Widgets.Contracts.CommandWidgets;
 
 namespace VelnoLin.Shell.Widgets.CommandWidgets

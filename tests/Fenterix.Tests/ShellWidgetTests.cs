@@ -1,0 +1,169 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using VelnoLin.Shell.Widgets;
+using VelnoLin.Shell.Widgets.CommandWidgets;
+using VelnoLin.Shell.Widgets.Contracts;
+using VelnoLin.Shell.Widgets.Contracts.CommandWidgets;
+using VelnoLin.Shell.Widgets.Contracts.Exception;
+using VelnoLin.Shell.Widgets.Toolbar;
+using VelnoLin.Tools.Extensions.Threading.Contracts;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The toolbar widgets of the shell: the catalog hands each toolbar clones of the widgets registered for it,
+    /// a collect policy reports them through the widget controller to the toolbar model, and the toolbar view
+    /// model turns the model's widgets into ordered items, one per category.
+    /// </summary>
+    public class ShellWidgetTests
+    {
+        private sealed class Toolbar : IRegistrationCategory
+        {
+            public Toolbar(string name) { Name = name; }
+            public string Name { get; }
+        }
+
+        /// <summary>A command widget that works on text contexts only.</summary>
+        private sealed class UpperCaseWidget : CommandWidgetModelBase<object>
+        {
+            public UpperCaseWidget(string id, WidgetCategories category) : base(id, new WidgetCategoryModel { Type = category }) { }
+            public List<Tuple<object, object>> ContextChanges { get; } = new List<Tuple<object, object>>();
+            public string Result { get; private set; }
+            public override IEnumerable<Type> AcceptableContextTypes => new[] { typeof(string) };
+            protected override bool CanExecuteCommand() => ((string)Context).Length > 0;
+            protected override void ExecuteCommand() => Result = ((string)Context).ToUpperInvariant();
+            protected override void ContextChanged(object oldValue, object newValue) => ContextChanges.Add(Tuple.Create(oldValue, newValue));
+        }
+
+        private sealed class SameThreadDispatcher : IUIDispatcherContext
+        {
+            public bool IsDispatchRequired => false;
+            public bool IsUIThread(Thread possibleUiThread) => true;
+            public void BeginInvoke(Action action) => action();
+            public void Invoke(Action action) => action();
+            public void ForceApplicationEvents() { }
+        }
+
+        private sealed class ToolbarCollectPolicy : IWidgetCollectPolicy
+        {
+            public Action<IEnumerable<IWidgetModel>, bool> UpdateWidgetRequiredCallback { get; set; }
+        }
+
+        private sealed class WidgetView : IWidgetView
+        {
+            public IWidgetViewModel ViewModel { get; set; }
+        }
+
+        private sealed class WidgetViewModel : IWidgetViewModel
+        {
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged { add { } remove { } }
+            public IWidgetModel Model { get; set; }
+            public bool IsEnabled => true;
+            public WidgetCategoryViewModel Category { get; set; }
+            public WidgetPresentationSize PresentationSize { get; set; }
+            public string Id => Model.Id;
+            public string Group => "DefaultGroup";
+            public bool HighLightWhenDisabled => false;
+            public bool Disposed { get; private set; }
+            public void Dispose() => Disposed = true;
+        }
+
+        /// <summary>A view factory as the modules register one: visualization info given, the view made per model.</summary>
+        private sealed class UpperCaseWidgetViewFactory : IWidgetViewFactory
+        {
+            private readonly IWidgetVisualizationInfoFactory _visualizationInfoFactory = new WidgetVisualizationInfoFactory(new WidgetCategoryViewModelFactory());
+            public Type WidgetCreationType => typeof(UpperCaseWidget);
+            public IWidgetView Create<TContext>(IWidgetModel<TContext> widgetModel)
+            {
+                var size = widgetModel.Id.StartsWith("big") ? WidgetPresentationSize.Big : WidgetPresentationSize.Small;
+                var info = _visualizationInfoFactory.Create(widgetModel.Category.Type, size);
+                return new WidgetView { ViewModel = new WidgetViewModel { Model = widgetModel, Category = info.Category, PresentationSize = info.PresentationSize } };
+            }
+        }
+
+        [Fact]
+        public void ACollectedToolbarShowsItsOwnCopiesOfTheCatalogWidgetsBoundToTheContext()
+        {
+            var lightDesk = new Toolbar("LightDesk");
+            var printPreview = new Toolbar("PrintPreview");
+            var catalog = new WidgetCatalog();
+            var shout = new UpperCaseWidget("shout", WidgetCategories.Editing);
+            var print = new UpperCaseWidget("print", WidgetCategories.Printing);
+            catalog.Register(shout, new[] { lightDesk });
+            catalog.Register(print, new[] { printPreview, lightDesk });
+
+            var policy = new ToolbarCollectPolicy();
+            var toolbarModel = new ToolbarModel();
+            new WidgetController(policy, new SameThreadDispatcher(), toolbarModel);
+
+            policy.UpdateWidgetRequiredCallback(catalog.Get<object>("text", categories => categories.Contains(lightDesk)).ToList(), true);
+
+            var widgets = toolbarModel.Widgets.OfType<UpperCaseWidget>().ToList();
+            Assert.Equal(new[] { "shout", "print" }, widgets.Select(w => w.Id));
+            Assert.DoesNotContain(shout, widgets);
+            Assert.All(widgets, w => Assert.Equal("text", w.Context));
+            Assert.Null(shout.Context);
+            Assert.True(widgets[0].CanExcecute());
+            widgets[0].Excecute();
+            Assert.Equal("TEXT", widgets[0].Result);
+
+            // The next context replaces the toolbar's widgets and drops the context of the old ones.
+            policy.UpdateWidgetRequiredCallback(catalog.Get<object>("next", categories => categories.Contains(printPreview)).ToList(), true);
+            Assert.Equal(new[] { "print" }, toolbarModel.Widgets.Select(w => w.Id));
+            Assert.All(widgets, w => Assert.Null(w.Context));
+            Assert.Equal(Tuple.Create<object, object>("text", null), widgets[1].ContextChanges.Last());
+        }
+
+        [Fact]
+        public void AWidgetThatCannotWorkOnTheContextIsOfferedWithoutItAndStaysDisabled()
+        {
+            var toolbar = new Toolbar("Imaging3D");
+            var catalog = new WidgetCatalog();
+            var widget = new UpperCaseWidget("shout", WidgetCategories.Editing);
+            catalog.Register(widget, new[] { toolbar });
+
+            var offered = (UpperCaseWidget)catalog.Get<object>(42, categories => categories.Contains(toolbar)).Single();
+            Assert.Null(offered.Context);
+            Assert.False(offered.CanExcecute());
+            offered.Excecute();
+            Assert.Null(offered.Result);
+
+            // Only widgets of the asked context type are offered.
+            Assert.Empty(catalog.Get("text", categories => true));
+
+            catalog.Unregister(widget);
+            Assert.Empty(catalog.Get<object>("text", categories => true));
+        }
+
+        [Fact]
+        public void TheToolbarViewModelGroupsTheWidgetsByCategoryAndOrdersThemBySizeThenId()
+        {
+            var toolbarModel = new ToolbarModel();
+            var arbiter = new WidgetToolbarItemOrderArbiter(new WidgetOrderRule(), new WidgetCategoryGroupRule());
+            var viewModel = new ToolbarViewModel(new IWidgetViewFactory[] { new UpperCaseWidgetViewFactory() }, arbiter) { Model = toolbarModel };
+
+            toolbarModel.Initialize(new IWidgetModel[]
+            {
+                new UpperCaseWidget("big-zoom", WidgetCategories.ViewAssist),
+                new UpperCaseWidget("rotate", WidgetCategories.ViewAssist),
+                new UpperCaseWidget("print", WidgetCategories.Printing),
+                new UpperCaseWidget("fit", WidgetCategories.ViewAssist),
+            }, false);
+
+            Assert.Equal(new[] { "ViewAssist", "Printing" }, viewModel.ToolbarItems.Select(item => item.Category.DisplayName));
+            Assert.Equal(new[] { "fit", "rotate", "big-zoom" }, viewModel.ToolbarItems[0].ToolbarItems.Select(view => view.ViewModel.Id));
+
+            // New widgets replace the items, and the view models of the old views are disposed.
+            var oldViewModels = viewModel.ToolbarItems.SelectMany(item => item.ToolbarItems).Select(view => (WidgetViewModel)view.ViewModel).ToList();
+            toolbarModel.Initialize(new IWidgetModel[] { new UpperCaseWidget("print", WidgetCategories.Printing) }, true);
+            Assert.Equal("Printing", viewModel.ToolbarItems.Single().Category.DisplayName);
+            Assert.All(oldViewModels, vm => Assert.True(vm.Disposed));
+
+            var unknown = new ToolbarViewModel(Enumerable.Empty<IWidgetViewFactory>(), arbiter);
+            Assert.Throws<WidgetViewFactoryNotFoundException>(() => unknown.Model = toolbarModel);
+        }
+    }
+}
