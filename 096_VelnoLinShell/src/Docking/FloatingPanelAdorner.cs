@@ -8,7 +8,6 @@ using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Shell.Contracts;
 using VelnoLin.Shell.Contracts.Layout;
-using VelnoLin.Shell.Contracts.Panes;
 using VelnoLin.Shell.Docking.Events;
 
 namespace VelnoLin.Shell.Docking

@@ -12,7 +12,6 @@ using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Shell.Contracts.Events.EventArgs;
 using VelnoLin.Shell.Contracts.Help;
 using VelnoLin.Shell.Contracts.Layout;
-using VelnoLin.Shell.Layout.Factories;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Context;
 using VelnoLin.Tools.Extensions;

@@ -5,6 +5,12 @@ namespace VelnoLin.Shell.UserInput
     /// </summary>
     internal class VisualStackElement
     {
+        public VisualStackElement(object visual, bool isApplicationClosable)
+        {
+            Visual = visual;
+            IsApplicationClosable = isApplicationClosable;
+        }
+
         public object Visual { get; private set; }
 
         public bool IsApplicationClosable { get; private set; }

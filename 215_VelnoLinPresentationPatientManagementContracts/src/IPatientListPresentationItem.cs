@@ -1,0 +1,24 @@
+using System;
+using System.ComponentModel;
+using VelnoLin.Business.PatientManagement.Contracts;
+
+namespace VelnoLin.Presentation.PatientManagement.Contracts
+{
+    /// <summary>
+    /// One row of the patient list: a placeholder at its index until its patient is loaded.
+    /// </summary>
+    public interface IPatientListPresentationItem : IDataListPresentationItem<IPatientModel>, INotifyPropertyChanged
+    {
+        /// <summary>
+        /// Raised when the row's patient has been loaded.
+        /// </summary>
+        event EventHandler<PatientEventArgs> PatientDataLoaded;
+
+        /// <summary>
+        /// The patient of the row; null while it is not loaded.
+        /// </summary>
+        IPatientModel PatientModel { get; }
+
+        bool IsPatientLoaded { get; }
+    }
+}
