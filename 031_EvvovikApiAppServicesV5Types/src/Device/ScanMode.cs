@@ -7,6 +7,10 @@ namespace Evvovik.Api.AppServices.V5.Types.Device
     public enum ScanMode
     {
         Standard,
-        Oem
+        Oem,
+        fast,
+        quality,
+        OpenMouthScan,
+        FullArch
     }
 }

@@ -3,34 +3,36 @@ using System;
 namespace Evvovik.Api.AppServices.V5.Types.EntitySynchronisation
 {
     /// <summary>
-    /// Order is 3, which equals Patient | MediaBase, so the values do not combine as separate
-    /// flags; test them with equality, not HasFlag.
+    /// OrderType is 3, which equals PatientType | MediaType, so the values do not combine as
+    /// separate flags; test them with equality, not HasFlag. The names are sent as the type name.
     /// </summary>
     [Flags]
     public enum AvailableTypes
     {
-        Patient       = 1,
-        MediaBase     = 2,
-        Order         = 3,
-        Finding       = 4,
+        PatientType   = 1,
+        MediaType     = 2,
+        OrderType     = 3,
+        FindingType   = 4,
+        ModelIdLandmarkMapping = 5,
 
-        Undefined     = 1 << 28
+        None          = 1 << 28
     }
 
     /// <summary>
-    /// Undefined is the zero value, so an unset field reads as Undefined rather than Created.
+    /// Undefined is the zero value, so an unset field reads as Undefined rather than Add.
     /// </summary>
     public enum ChangeOperationType
     {
         Undefined,
-        Created,
-        Updated,
-        Deleted,
+        Add,
+        Update,
+        Delete,
+        Finalize
     }
 
     public enum CallbackAuthenticationMethod
     {
         None,
-        Basic
+        BasicAuthentication
     }
 }

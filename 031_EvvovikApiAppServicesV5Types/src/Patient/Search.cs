@@ -3,12 +3,16 @@ namespace Evvovik.Api.AppServices.V5.Types.Patient
     public enum SearchMode
     {
         lax,
-        strict
+        strict,
+        OR,
+        AND
     }
 
     public enum SearchOrder
     {
         asc,
-        desc
+        desc,
+        Ascending,
+        Descending
     }
 }

@@ -1,0 +1,414 @@
+using System;
+using System.Linq;
+using System.Windows;
+using System.Windows.Media;
+using System.Windows.Media.Media3D;
+
+using VelnoLin.Business.MediaManagement.Contracts.Acquisition;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
+using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.FindingManagement.Contracts;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Media;
+using VelnoLin.Tools.Extensions.Media.Contracts;
+using VelnoLin.Tools.Types;
+using Evvovik.Api.AppServices.V3.Types.Helper;
+
+// Type aliases
+using ApiAlignment2D = Evvovik.Api.AppServices.V3.Types.Media.Alignment2D;
+
+using DomainAcquisitionInfoS42 = VelnoLin.Business.MediaManagement.Contracts.Acquisition.AcquisitionInfoS42;
+using DomainAlignment2D = VelnoLin.Tools.Types.Alignment2D;
+
+using ApiAutoCorrAcquisitionInfo = Evvovik.Api.AppServices.V3.Types.Media.AutoCorrAcquisitionInfo;
+using ApiExposureQuality = Evvovik.Api.AppServices.V3.Types.Media.ExposureQuality;
+using ApiExposureQualityS42 = VelnoLin.Business.MediaManagement.Contracts.Acquisition.ExposureQualityS42;
+
+using ApiFilterInfo = Evvovik.Api.AppServices.V3.Types.Media.FilterInfo;
+using ApiFilterInfoS42 = VelnoLin.Business.MediaManagement.Contracts.Acquisition.FilterInfoS42;
+using ApiFindingInfo = Evvovik.Api.AppServices.V3.Types.Media.FindingInfo;
+using ApiGeneralAcquisitionInfo = Evvovik.Api.AppServices.V3.Types.Media.GeneralAcquisitionInfo;
+
+using ApiImageHeader = Evvovik.Api.AppServices.V3.Types.Media.ImageHeader;
+using ApiImageProcessingHints = Evvovik.Api.AppServices.V3.Types.Media.ImageProcessingHints;
+using ApiImageProcessingHintsS42 = VelnoLin.Business.MediaManagement.Contracts.Acquisition.ImageProcessingHintsS42;
+using ApiJawFormEnum = Evvovik.Api.AppServices.V3.Types.Media.JawFormEnum;
+using ApiJawFormEnumS42 = VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum;
+
+using ApiMediaInfo = Evvovik.Api.AppServices.V3.Types.Media.MediaInfo;
+using ApiOrientationMarker = Evvovik.Api.AppServices.V3.Types.Media.OrientationMarker;
+
+using ApiOrientationMarkerS41 = VelnoLin.Business.MediaManagement.Contracts.Acquisition.OrientationMarkerS41;
+using ApiPixelFormat = Evvovik.Api.AppServices.V3.Types.Media.PixelFormat;
+using ApiSimpleMaterialInformation = Evvovik.Api.AppServices.V3.Types.Media.SimpleMaterialInformation;
+using ApiSpatialInformation = Evvovik.Api.AppServices.V3.Types.Media.SpatialInformation;
+using ApiTempleWidthEnum = Evvovik.Api.AppServices.V3.Types.Media.TempleWidthEnum;
+using DomainTempleWidthEnum = VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum;
+using ApiVector3D = Evvovik.Api.AppServices.V3.Types.Media.Vector3D;
+using ApiVolumeHeader = Evvovik.Api.AppServices.V3.Types.Media.VolumeHeader;
+
+
+namespace Evvovik.Api.AppServices.V3.Media
+{
+    internal static class Extensions
+    {
+        #region Public methods
+
+        /// <summary>
+        /// Builds the API media summary and fetches the media's findings through the given service,
+        /// so each call makes one finding lookup.
+        /// </summary>
+        public static ApiMediaInfo ToAppServiceDto(this IMediaSummaryContainer mediaSummaryContainer, string previewImageUrl, string url, string acquisitionInfoUrl, IFindingDataService findingDataService) {
+            var mediaBaseDescriptorModel = mediaSummaryContainer.Info.MediaDescriptor;
+
+            // The arguments 0, 0 and false are passed unchanged to the finding service; their
+            // effect is defined there.
+            var findingDtos = findingDataService.GetAllFindingsByMediaId(mediaSummaryContainer.Info.Id, 0, 0, false);
+
+            return new ApiMediaInfo
+            {
+                Id                 = mediaSummaryContainer.Info.Guid,
+                ImageNumber        = mediaSummaryContainer.Info.Id,
+                ContainerHash      = mediaSummaryContainer.Info.Hash,
+                Name               = mediaSummaryContainer.Info.Name,
+                CreationTimeStamp  = mediaSummaryContainer.Info.CreationTimeStamp,
+                Descriptor         = mediaBaseDescriptorModel.ToAppServiceDto(),
+                IsXRay             = mediaSummaryContainer.Info.IsXRay,
+
+                AnatomicRegions = AnatomicRegionFilter.FilterAnatomicRegions(mediaSummaryContainer.Info.AnatomicRegions).ToArray(),
+
+                Findings = findingDtos.Select(finding => finding.ToAppServiceDto()).ToArray(),
+
+                PreviewImageUrl    = previewImageUrl,
+                Url                = url,
+                AcquisitionInfoUrl = acquisitionInfoUrl
+            };
+        }
+
+        public static Evvovik.Api.AppServices.V3.Types.Media.DescriptorInfo ToAppServiceDto(
+            this IMediaBaseDescriptorModel mediaBaseDescriptorModel) {
+            return new Evvovik.Api.AppServices.V3.Types.Media.DescriptorInfo() {
+                LogicalName      = mediaBaseDescriptorModel.LogicalName,
+                ClassicTakeType  = mediaBaseDescriptorModel.ClassicTakeType,
+            };
+        }
+
+        /// <summary>
+        /// Stored finding regions are one comma-separated string; empty entries are dropped and
+        /// each entry is trimmed, so " 11, ,12 " yields ["11", "12"].
+        /// </summary>
+        private static ApiFindingInfo ToAppServiceDto(this FindingDto findingDto) {
+            return new ApiFindingInfo() {
+                Title            = findingDto.Title,
+                Description      = findingDto.Description,
+                CreationTimeStamp = findingDto.CreationTimeStamp,
+                AnatomicRegions  =
+                    findingDto.AnatomicRegions.Split(new[] {","}, StringSplitOptions.RemoveEmptyEntries)
+                        .Select(anatomicRegion => anatomicRegion.Trim()).ToArray()
+            };
+        }
+
+        /// <summary>
+        /// Copies every general acquisition field onto the existing target and overwrites values
+        /// already there, nulls included. Several fields change name: DeviceDriverSoftwareVersion
+        /// goes to AcquisitionDriver, DeviceFirmwareVersion to SoftwareVersion, SequenceId to
+        /// SequenceID.
+        /// </summary>
+        public static void MapValuesTo(this ApiGeneralAcquisitionInfo generalAcquisitionInfo,
+            DomainAcquisitionInfoS42 target) {
+            target.AcquisitionDateTime         = generalAcquisitionInfo.AcquisitionDateTime;
+            target.AcquisitionWasInterrupted   = generalAcquisitionInfo.AcquisitionWasInterrupted;
+            target.Hardware                    = generalAcquisitionInfo.Hardware;
+            target.AcquisitionDriver           = generalAcquisitionInfo.DeviceDriverSoftwareVersion;
+            target.Vendor                      = generalAcquisitionInfo.Vendor;
+            target.SoftwareVersion             = generalAcquisitionInfo.DeviceFirmwareVersion;
+            target.ImageProcessingSoftwareVersion =
+                generalAcquisitionInfo.ImageProcessingSoftwareVersion;
+            target.CameraSerial        = generalAcquisitionInfo.CameraSerial;
+            target.DeviceSerial        = generalAcquisitionInfo.DeviceSerial;
+            target.DiaphragmSerial     = generalAcquisitionInfo.DiaphragmSerial;
+            target.ExposureTime        = generalAcquisitionInfo.ExposureTime;
+            target.ForheadBrace        = generalAcquisitionInfo.ForheadBrace;
+            target.ImageAreaDoseProduct = generalAcquisitionInfo.ImageAreaDoseProduct;
+            // A null jaw form stays null; a value outside the three known members throws
+            // ArgumentOutOfRangeException.
+            target.JawForm             = generalAcquisitionInfo.JawForm.ToFenterix();
+            target.SequenceID          = generalAcquisitionInfo.SequenceId;
+            target.TempleWidth         = generalAcquisitionInfo.TempleWidth.ToFenterix();
+            target.TripodPosition      = generalAcquisitionInfo.TripodPosition;
+            target.TubeSerial          = generalAcquisitionInfo.TubeSerial;
+            target.XRayTubeCurrent     = generalAcquisitionInfo.XRayTubeCurrent;
+            target.XRayTubeVoltage     = generalAcquisitionInfo.XRayTubeVoltage;
+        }
+
+        public static void MapValuesTo(this ApiAutoCorrAcquisitionInfo autoCorrAcquisitionInfo,
+            DomainAcquisitionInfoS42 target) {
+            target.AutoCal = autoCorrAcquisitionInfo.AutoCal;
+        }
+
+        public static void MapValuesTo(this ApiSpatialInformation spatialInformation,
+            DomainAcquisitionInfoS42 target) {
+            // Each point may be null, and a null point stays null on the target.
+            target.IncisalPoint    = spatialInformation.IncisalPoint.ToFenterix();
+            target.Origin          = spatialInformation.Origin.ToFenterix();
+            target.RotationCenter  = spatialInformation.RotationCenter.ToFenterix();
+        }
+
+        public static void MapValuesTo(this ApiSimpleMaterialInformation simpleMaterialInformation,
+            DomainAcquisitionInfoS42 target) {
+            target.StructureOffset = simpleMaterialInformation.StructureOffset;
+        }
+
+        public static void MapValuesTo(this ApiOrientationMarker orientationMarker,
+            DomainAcquisitionInfoS42 target) {
+            // A null marker sets the target's marker to null and does not throw.
+            target.OrientationMarker = orientationMarker.ToFenterix();
+        }
+
+        public static void MapValuesTo(this Evvovik.Api.AppServices.V3.Types.Media.ImageProcessingHints imageProcessingHints,
+            VelnoLin.Business.MediaManagement.Contracts.Acquisition.AcquisitionInfoS42 target) {
+            target.ImageProcessingHints = imageProcessingHints.ToFenterix();
+        }
+
+        public static void MapValuesTo(this ApiExposureQuality exposureQuality, DomainAcquisitionInfoS42 target) {
+            target.ExposureQuality = exposureQuality.ToFenterix();
+        }
+
+        /// <summary>
+        /// Only the five pixel formats handled by ToWpfPixelFormat are accepted; any other value
+        /// throws before the header is built.
+        /// </summary>
+        public static RasterImageHeader ToFenterix(this ApiImageHeader imageHeader) {
+            return new RasterImageHeader(imageHeader.PixelWidth, imageHeader.PixelHeight, imageHeader.PixelFormat.ToWpfPixelFormat(), imageHeader.PhysicalPixelSizeX, imageHeader.PhysicalPixelSizeY);
+        }
+
+        /// <summary>
+        /// Voxel counts, sizes and bit depths are passed through in the same X, Y, Z order as the
+        /// constructor parameters.
+        /// </summary>
+        public static VolumeHeader ToFenterix(this ApiVolumeHeader volumeHeader) {
+            return new VolumeHeader(volumeHeader.VoxelCountX, volumeHeader.VoxelCountY, volumeHeader.VoxelCountZ, volumeHeader.VoxelSizeX, volumeHeader.VoxelSizeY, volumeHeader.VoxelSizeZ, volumeHeader.BitsPerVoxel, volumeHeader.DataBitsPerVoxel);
+        }
+
+        /// <summary>
+        /// Supports only Gray8, Gray16, Bgr24, Bgra32 and Bgr32; adding an API pixel format needs a
+        /// new case here, or that value throws.
+        /// </summary>
+        public static System.Windows.Media.PixelFormat ToWpfPixelFormat(this ApiPixelFormat pixelFormat) {
+            switch (pixelFormat) {
+                case ApiPixelFormat.Gray8:
+                    return PixelFormats.Gray8;
+                case ApiPixelFormat.Gray16:
+                    return PixelFormats.Gray16;
+                case ApiPixelFormat.Bgr24:
+                    return PixelFormats.Bgr24;
+                case ApiPixelFormat.Bgra32:
+                    return PixelFormats.Bgra32;
+                case ApiPixelFormat.Bgr32:
+                    return PixelFormats.Bgr32;
+                default:
+                    throw new ArgumentOutOfRangeException(nameof(pixelFormat));
+            }
+        }
+
+        /// <summary>
+        /// Null-tolerant so that an acquisition without an orientation marker can still be mapped.
+        /// </summary>
+        private static ApiOrientationMarkerS41 ToFenterix(this ApiOrientationMarker orientationMarker) {
+            if (orientationMarker == null) {
+                return null;
+            }
+
+            return new ApiOrientationMarkerS41 {
+                LogicalPosition = orientationMarker.LogicalPosition.ToFenterix(),
+                LRMark          = orientationMarker.LRMark
+            };
+        }
+
+        /// <summary>
+        /// Brightness and contrast are clamped to [-1, 1] on the way in, so 1.7 is stored as 1 and
+        /// -3 as -1; null stays null. FilterInfos must not be null because Select is called on it.
+        /// </summary>
+        private static ApiImageProcessingHintsS42 ToFenterix(this ApiImageProcessingHints imageProcessingHints) {
+            return new ApiImageProcessingHintsS42 {
+                Brightness  = Clamp(imageProcessingHints.Brightness, -1, 1),
+                Contrast    = Clamp(imageProcessingHints.Contrast, -1, 1),
+                FilterInfos = imageProcessingHints.FilterInfos.Select(filterInfo =>
+                    new ApiFilterInfoS42 {
+                        FilterKey       = filterInfo.FilterKey,
+                        FilterParameter = filterInfo.FilterParameter
+                    }).ToList()
+            };
+        }
+
+        /// <summary>
+        /// Clamps again on the way out, so the API never gets values outside [-1, 1], even if the
+        /// stored hints hold them.
+        /// </summary>
+        public static ApiImageProcessingHints ToAppServiceDto(
+            this VelnoLin.Business.MediaManagement.Contracts.Acquisition.ImageProcessingHintsS42
+                imageProcessingHintsS42) {
+            return new ApiImageProcessingHints() {
+                Brightness  = Clamp(imageProcessingHintsS42.Brightness, -1, 1),
+                Contrast    = Clamp(imageProcessingHintsS42.Contrast, -1, 1),
+                FilterInfos = imageProcessingHintsS42.FilterInfos.Select(filterInfoS42 =>
+                    new ApiFilterInfo() {
+                        FilterKey       = filterInfoS42.FilterKey,
+                        FilterParameter = filterInfoS42.FilterParameter
+                    }).ToArray()
+            };
+        }
+
+        private static ApiExposureQualityS42 ToFenterix(this ApiExposureQuality exposureQuality) {
+            return new ApiExposureQualityS42 {
+                Low     = exposureQuality.Low,
+                High    = exposureQuality.High,
+                Optimum = exposureQuality.Optimum,
+                Value   = exposureQuality.Value
+            };
+        }
+
+        /// <summary>
+        /// Null passes through unchanged rather than becoming a bound. Example: value 0.4 with [-1,
+        /// 1] stays 0.4, and 2.5 becomes 1.
+        /// </summary>
+        private static double? Clamp(double? value, double min, double max) {
+            if (value == null)
+                return null;
+            return Math.Min(max, Math.Max(min, value.GetValueOrDefault()));
+        }
+
+        /// <summary>
+        /// Null and None, which stands for any other jaw form, map to null; the two named forms map
+        /// to theirs, and a numeric value outside the members throws.
+        /// </summary>
+        private static ApiJawFormEnumS42? ToFenterix(this ApiJawFormEnum? jawForm) {
+            switch (jawForm) {
+                case null:
+                case ApiJawFormEnum.None:
+                    return null;
+                case ApiJawFormEnum.Segmented:
+                    return ApiJawFormEnumS42.Segmented;
+                case ApiJawFormEnum.SemiSegmented:
+                    return ApiJawFormEnumS42.SemiSegmented;
+            }
+
+            throw new ArgumentOutOfRangeException(nameof(jawForm));
+        }
+
+        /// <summary>
+        /// Same rule as the jaw form mapping: null and Standard map to null, the two named widths to
+        /// theirs.
+        /// </summary>
+        private static DomainTempleWidthEnum? ToFenterix(this ApiTempleWidthEnum? templeWidth) {
+            switch (templeWidth) {
+                case null:
+                case ApiTempleWidthEnum.Standard:
+                    return null;
+                case ApiTempleWidthEnum.Narrow:
+                    return DomainTempleWidthEnum.Narrow;
+                case ApiTempleWidthEnum.Wide:
+                    return DomainTempleWidthEnum.Wide;
+            }
+
+            throw new ArgumentOutOfRangeException(nameof(templeWidth));
+        }
+
+        /// <summary>
+        /// One case per member and no numeric cast, so the mapping does not depend on both enums
+        /// having the same underlying values. A new API member throws until a case is added here.
+        /// </summary>
+        private static DomainAlignment2D ToFenterix(this ApiAlignment2D alignment2D) {
+            switch (alignment2D) {
+                case ApiAlignment2D.Undefined:
+                    return DomainAlignment2D.Undefined;
+                case ApiAlignment2D.TopLeft:
+                    return DomainAlignment2D.TopLeft;
+                case ApiAlignment2D.TopCenter:
+                    return DomainAlignment2D.TopCenter;
+                case ApiAlignment2D.TopRight:
+                    return DomainAlignment2D.TopRight;
+                case ApiAlignment2D.CenterLeft:
+                    return DomainAlignment2D.CenterLeft;
+                case ApiAlignment2D.CenterCenter:
+                    return DomainAlignment2D.CenterCenter;
+                case ApiAlignment2D.CenterRight:
+                    return DomainAlignment2D.CenterRight;
+                case ApiAlignment2D.BottomLeft:
+                    return DomainAlignment2D.BottomLeft;
+                case ApiAlignment2D.BottomCenter:
+                    return DomainAlignment2D.BottomCenter;
+                case ApiAlignment2D.BottomRight:
+                    return DomainAlignment2D.BottomRight;
+                case ApiAlignment2D.Stretch:
+                    return DomainAlignment2D.Stretch;
+            }
+            throw new ArgumentOutOfRangeException(nameof(alignment2D));
+        }
+
+        /// <summary>
+        /// The reverse mapping of the one above; the two must keep the same member pairs, or a
+        /// round trip changes the alignment.
+        /// </summary>
+        public static ApiAlignment2D ToAppServiceDto(this DomainAlignment2D alignment2D) {
+            switch (alignment2D) {
+                case DomainAlignment2D.Undefined:
+                    return ApiAlignment2D.Undefined;
+                case DomainAlignment2D.TopLeft:
+                    return ApiAlignment2D.TopLeft;
+                case DomainAlignment2D.TopCenter:
+                    return ApiAlignment2D.TopCenter;
+                case DomainAlignment2D.TopRight:
+                    return ApiAlignment2D.TopRight;
+                case DomainAlignment2D.CenterLeft:
+                    return ApiAlignment2D.CenterLeft;
+                case DomainAlignment2D.CenterCenter:
+                    return ApiAlignment2D.CenterCenter;
+                case DomainAlignment2D.CenterRight:
+                    return ApiAlignment2D.CenterRight;
+                case DomainAlignment2D.BottomLeft:
+                    return ApiAlignment2D.BottomLeft;
+                case DomainAlignment2D.BottomCenter:
+                    return ApiAlignment2D.BottomCenter;
+                case DomainAlignment2D.BottomRight:
+                    return ApiAlignment2D.BottomRight;
+                case DomainAlignment2D.Stretch:
+                    return ApiAlignment2D.Stretch;
+            }
+            throw new ArgumentOutOfRangeException(nameof(alignment2D));
+        }
+
+        /// <summary>
+        /// Converts to the WPF Vector3D struct. A null API vector becomes a null Nullable rather
+        /// than a zero vector, so "unset" stays distinct from the origin.
+        /// </summary>
+        private static Vector3D? ToFenterix(this ApiVector3D vector3D) {
+            return vector3D == null ? (Vector3D?)null : new Vector3D(vector3D.X, vector3D.Y, vector3D.Z);
+        }
+
+        /// <summary>
+        /// Null stays null, so the API does not report an unset point as (0, 0, 0).
+        /// </summary>
+        private static ApiVector3D ToAppServiceDto(this Vector3D? vector3D) {
+            return vector3D == null ?
+                null :
+                new ApiVector3D(vector3D.GetValueOrDefault().X, vector3D.GetValueOrDefault().Y, vector3D.GetValueOrDefault().Z);
+        }
+
+        /// <summary>
+        /// A missing spatial block returns null instead of an object with all points null.
+        /// </summary>
+        public static ApiSpatialInformation ToAppServiceDto(this ISpatialInformation spatialInformation) {
+            if (spatialInformation == null) {
+                return null;
+            }
+
+            return new ApiSpatialInformation {
+                RotationCenter = spatialInformation.RotationCenter.ToAppServiceDto(),
+                IncisalPoint   = spatialInformation.IncisalPoint.ToAppServiceDto(),
+                Origin         = spatialInformation.Origin.ToAppServiceDto()
+            };
+        }
+    }
+}

@@ -1,0 +1,24 @@
+namespace Evvovik.Api.AppServices.V3.Types.Media
+{
+    /// <summary>
+    /// Every acquisition detail gathered for one media item; any part may be null.
+    /// </summary>
+    public class AccumulatedAcquisitionInfo
+    {
+        public GeneralAcquisitionInfo GeneralAcquisitionInfo { get; set; }
+
+        public AutoCorrAcquisitionInfo AutoCorrAcquisitionInfo { get; set; }
+
+        public OrientationMarker OrientationMarker { get; set; }
+
+        public SpatialInformation SpatialInformation { get; set; }
+
+        public SimpleMaterialInformation SimpleMaterialInformation { get; set; }
+
+        public double? Rotation { get; set; }
+
+        public ImageProcessingHints ImageProcessingHints { get; set; }
+
+        public ExposureQuality ExposureQuality { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Evvovik.Api.AppServices.V3.Types.Media
+{
+    /// <summary>
+    /// Replacement list of anatomic region codes.
+    /// </summary>
+    public class AnatomicRegionsUpdateInfo
+    {
+        public string[] AnatomicRegions { get; set; }
+    }
+}

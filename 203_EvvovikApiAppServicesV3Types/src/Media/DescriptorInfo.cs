@@ -1,0 +1,16 @@
+namespace Evvovik.Api.AppServices.V3.Types.Media
+{
+    /// <summary>
+    /// Media type; ClassicTakeType holds one of the Constants codes.
+    /// </summary>
+    public class DescriptorInfo
+    {
+        public string LogicalName { get; set; }
+
+        public string ClassicTakeType { get; set; }
+
+        public string ShortName { get; set; }
+
+        public string VerboseName { get; set; }
+    }
+}

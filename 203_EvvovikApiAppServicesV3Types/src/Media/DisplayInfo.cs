@@ -1,0 +1,14 @@
+namespace Evvovik.Api.AppServices.V3.Types.Media
+{
+    /// <summary>
+    /// Hints for how to show an image.
+    /// </summary>
+    public class DisplayInfo
+    {
+        public ImageProcessingHints ImageProcessingHints { get; set; }
+
+        public ExposureQuality ExposureQuality { get; set; }
+
+        public double? Rotation { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace Evvovik.Api.AppServices.V3.Types.Media
+{
+    /// <summary>
+    /// Image edits; a null member means leave it unchanged.
+    /// </summary>
+    public class RasterImageUpdateInfo
+    {
+        public double? Rotation { get; set; }
+
+        public AnatomicRegionsUpdateInfo AnatomicRegions { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace Evvovik.Api.AppServices.V3.Types.Media
+{
+    /// <summary>
+    /// Null clears the image from the box.
+    /// </summary>
+    public class ViewboxInstanceUpdateInfo
+    {
+        public Guid? AssociatedImage { get; set; }
+    }
+}

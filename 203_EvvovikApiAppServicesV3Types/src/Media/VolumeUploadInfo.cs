@@ -1,0 +1,10 @@
+namespace Evvovik.Api.AppServices.V3.Types.Media
+{
+    /// <summary>
+    /// Address to upload volume data to.
+    /// </summary>
+    public class VolumeUploadInfo
+    {
+        public string UploadUrl { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+namespace Evvovik.Api.AppServices.V3.Types.PackageDeployment
+{
+    /// <summary>
+    /// Deployable package with its name, description and integer version.
+    /// </summary>
+    public class PackageInfo
+    {
+        public string PackageName { get; set; }
+
+        public string ProductDescription { get; set; }
+
+        public int Version { get; set; }
+    }
+}

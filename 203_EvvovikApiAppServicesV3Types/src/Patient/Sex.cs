@@ -1,0 +1,12 @@
+namespace Evvovik.Api.AppServices.V3.Types.Patient
+{
+    public enum Sex
+    {
+        /// <summary>
+        /// Unknown is the default value for unset fields.
+        /// </summary>
+        Unknown,
+        Male,
+        Female
+    }
+}

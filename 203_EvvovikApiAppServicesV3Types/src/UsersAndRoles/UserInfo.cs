@@ -1,0 +1,18 @@
+using System;
+
+namespace Evvovik.Api.AppServices.V3.Types.UsersAndRoles
+{
+    /// <summary>
+    /// User identity with assigned roles; Guid is the stable key.
+    /// </summary>
+    public class UserInfo
+    {
+        public string FirstName { get; set; }
+
+        public string LastName { get; set; }
+
+        public RoleInfo[] Roles { get; set; }
+
+        public Guid Guid { get; set; }
+    }
+}
