@@ -13,6 +13,8 @@ using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 
 namespace Evvovik.Api.Common.V2.Internal.MediaFrame
 {
+    using Finding = Evvovik.Api.Common.V2.Finding;
+
     /// <summary>
     /// Factory for the creation of <see cref="MediaFrameSnapshot"/>s of <see cref="Finding"/>s.
     /// </summary>

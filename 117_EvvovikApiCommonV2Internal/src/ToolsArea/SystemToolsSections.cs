@@ -1,6 +1,6 @@
 using System;
 
-namespace Evvovik.Api.Common.V2.Internal.ToolsArea
+namespace Evvovik.Api.Common.V2.Internal.ToolsArea.ToolsSections
 {
     /// <summary>
     /// Exposes the core section key so extensions can add tools to the exposure section.

@@ -1,0 +1,10 @@
+using System;
+
+namespace Evvovik.Api.Common.V2.CoreServices
+{
+  public interface IDeprivedLocksInfo
+  {
+    Guid DeprivedMediaGuid { get; }
+    string ClientFriendlyName { get; }
+  }
+}

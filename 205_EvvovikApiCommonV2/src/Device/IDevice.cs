@@ -1,0 +1,10 @@
+namespace Evvovik.Api.Common.V2.Device
+{
+  /// <summary>
+  /// Handle returned by registration. Calling Unregister withdraws the device.
+  /// </summary>
+  public interface IDevice
+  {
+    void Unregister();
+  }
+}

@@ -1,0 +1,17 @@
+namespace Evvovik.Api.Common.V2.Device
+{
+  /// <summary>
+  /// The region or program of an acquisition; Unknown when the take type names none of them.
+  /// </summary>
+  public enum SecondaryAcquisitionType
+  {
+    Unknown,
+    LimitedFree,
+    Selection,
+    Tooth,
+    TMJFree,
+    TMJPA,
+    Trajectory,
+    Cephalostat
+  }
+}

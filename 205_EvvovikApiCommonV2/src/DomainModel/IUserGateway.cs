@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace Evvovik.Api.Common.V2.DomainModel
+{
+  public interface IUserGateway
+  {
+    IUserSummary Get(Guid userGuid);
+
+    IReadOnlyCollection<IUserSummary> FindActiveUsers(UserRole role);
+  }
+}

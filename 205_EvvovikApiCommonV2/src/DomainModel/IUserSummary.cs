@@ -1,0 +1,20 @@
+using System;
+using System.Collections.Generic;
+
+namespace Evvovik.Api.Common.V2.DomainModel
+{
+  public interface IUserSummary
+  {
+    Guid Guid { get; }
+
+    string Degree { get; }
+
+    string FirstName { get; }
+
+    string LastName { get; }
+
+    string FullName { get; }
+
+    IReadOnlyCollection<UserRole> Roles { get; }
+  }
+}

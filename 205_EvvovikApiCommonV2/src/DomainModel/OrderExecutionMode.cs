@@ -1,0 +1,8 @@
+namespace Evvovik.Api.Common.V2.DomainModel
+{
+  public enum OrderExecutionMode
+  {
+    AnyCompatibleDevice,
+    AssignedDevice
+  }
+}

@@ -1,0 +1,20 @@
+using Evvovik.Api.Common.V2.CoreServices;
+using Evvovik.Api.Common.V2.Metadata;
+using Evvovik.Api.Common.V2.ServerMigration;
+using Evvovik.Api.Common.V2.Settings;
+
+namespace Evvovik.Api.Common.V2
+{
+  /// <summary>
+  /// Migration hooks called with the suite's services and an application services endpoint. Sync
+  /// and async variants are offered.
+  /// </summary>
+  public interface IServerMigrationStub
+  {
+    void MigrateMetadataSync(ILogger logger, IDomainModelQueryService domainModelQueryService,
+      INamespaceDefiner namespaceDefiner, INamespaceLocator namespaceLocator, ISettingsGateway settingsGateway, string appServicesEndpoint);
+
+    void MigrateMetadataAsync(ILogger logger, IDomainModelQueryService domainModelQueryService,
+      INamespaceDefiner namespaceDefiner, INamespaceLocator namespaceLocator, ISettingsGateway settingsGateway, string appServicesEndpoint);
+  }
+}

@@ -1,0 +1,7 @@
+namespace Evvovik.Api.Common.V2
+{
+  public interface IServiceLocator
+  {
+    T Resolve<T>();
+  }
+}

@@ -1,0 +1,6 @@
+namespace Evvovik.Api.Common.V2.Media
+{
+  public interface IExtensionMediaSummary : IMediaSummary
+  {
+  }
+}

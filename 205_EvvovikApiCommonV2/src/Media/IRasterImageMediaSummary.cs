@@ -1,0 +1,7 @@
+namespace Evvovik.Api.Common.V2.Media
+{
+  public interface IRasterImageMediaSummary : IMediaSummary
+  {
+    RasterImage Load();
+  }
+}

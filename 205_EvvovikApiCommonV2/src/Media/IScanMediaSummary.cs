@@ -1,0 +1,10 @@
+using System;
+
+namespace Evvovik.Api.Common.V2.Media
+{
+  /// <remarks>API v4.4-FIX23</remarks>
+  public interface IScanMediaSummary : IMediaSummary
+  {
+    Guid? OrderGuid { get; }
+  }
+}

@@ -1,0 +1,15 @@
+using Evvovik.Api.Common.V2.DomainModel;
+
+namespace Evvovik.Api.Common.V2.Shell
+{
+    /// <summary>
+    /// Object responsible for providing insights into the current application state
+    /// </summary>
+    public interface IApplicationState
+    {
+        /// <summary>
+        /// Returns the currently loaded patient
+        /// </summary>
+        IPatientSummary TryGetCurrentPatient();
+    }
+}

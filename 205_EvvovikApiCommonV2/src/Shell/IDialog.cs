@@ -1,0 +1,12 @@
+namespace Evvovik.Api.Common.V2.Shell
+{
+    /// <summary>
+    /// A dialog created by IUserInputController.CreateModalDialog.
+    /// </summary>
+    public interface IDialog
+    {
+        void Show();
+
+        void Close();
+    }
+}

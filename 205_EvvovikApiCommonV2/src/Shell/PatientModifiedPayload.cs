@@ -1,0 +1,14 @@
+using Evvovik.Api.Common.V2.DomainModel;
+
+namespace Evvovik.Api.Common.V2.Shell
+{
+  public class PatientModifiedPayload
+  {
+    public PatientModifiedPayload(IPatientSummary patient)
+    {
+      this.Patient = patient;
+    }
+
+    public IPatientSummary Patient { get; private set; }
+  }
+}
