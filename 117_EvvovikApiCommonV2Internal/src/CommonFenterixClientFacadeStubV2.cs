@@ -60,6 +60,7 @@ using Evvovik.Api.Common.V2.ToolsArea;
 using Evvovik.Api.Common.V2.UiControls;
 using Evvovik.Api.Common.V2.ViewFilter;
 using Evvovik.Api.Common.V2.Widgets;
+using ApplicationEvents = Evvovik.Api.Common.V2.Internal.Shell.ApplicationEvents;
 
 namespace Evvovik.Api.Common.V2.Internal
 {

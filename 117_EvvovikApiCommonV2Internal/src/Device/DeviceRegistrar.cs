@@ -11,6 +11,8 @@ using VelnoLin.Tools.ActionQuery;
 using VelnoLin.Tools.Types;
 using Evvovik.Api.Common.V2.Device;
 using AcquisitionContext = VelnoLin.Business.DeviceManagement.Contracts.AcquisitionContext;
+using PrimaryAcquisitionType = Evvovik.Api.Common.V2.Device.PrimaryAcquisitionType;
+using SecondaryAcquisitionType = Evvovik.Api.Common.V2.Device.SecondaryAcquisitionType;
 
 namespace Evvovik.Api.Common.V2.Internal.Device
 {

@@ -10,6 +10,7 @@ using Evvovik.Sidexis.Business.Common.Contracts.Export;
 using Evvovik.Sidexis.Business.Common.Contracts.Printing;
 using Evvovik.Sidexis.Business.Common.Export;
 using PaperSize = Evvovik.Api.Common.V2.Printing.PaperSize;
+using PrinterType = Evvovik.Api.Common.V2.Printing.PrinterType;
 
 namespace Evvovik.Api.Common.V2.Internal.Printing
 {

@@ -1,7 +1,8 @@
 namespace Evvovik.Api.Common.V2.Device
 {
   /// <summary>
-  /// The region or program of an acquisition; Unknown when the take type names none of them.
+  /// The region or program of an acquisition, or Extraoral for any extraoral take when a device is
+  /// asked about extraoral X-ray in general; Unknown when the take type names none of them.
   /// </summary>
   public enum SecondaryAcquisitionType
   {
@@ -12,6 +13,7 @@ namespace Evvovik.Api.Common.V2.Device
     TMJFree,
     TMJPA,
     Trajectory,
-    Cephalostat
+    Cephalostat,
+    Extraoral
   }
 }
