@@ -33,6 +33,7 @@ using Evvovik.Api.Common.V1.Shell;
 using Evvovik.Media;
 using VelnoLin.Tools.Extensions.Container;
 using Evvovik.Api.Common.V1.Internal.Media;
+using ApplicationEvents = Evvovik.Api.Common.V1.Internal.Shell.ApplicationEvents;
 
 namespace Evvovik.Api.Common.V1.Internal
 {

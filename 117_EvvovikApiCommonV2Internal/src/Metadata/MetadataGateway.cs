@@ -86,6 +86,30 @@ namespace Evvovik.Api.Common.V2.Internal.Metadata
             _containsBinaryData = containsBinaryData;
         }
 
+        /// <summary>
+        /// A new instance stands in when nothing is stored. With binary data, the byte lists of the
+        /// metadata are filled from the streams that the stored XML names.
+        /// </summary>
+        public TMetadata TryLoadMetadataFor(TAnchor target)
+        {
+            if (!_containsBinaryData)
+            {
+                return (TMetadata) _inner.TryLoadMetadataFor(_getId(target), typeof(TAnchor), typeof(TMetadata)) ?? Activator.CreateInstance<TMetadata>();
+            }
+
+            // The stored document is kept on the way through, unchanged, so that the streams it
+            // names can be read into the loaded object.
+            XDocument storedXml = null;
+            var metadata = (TMetadata) _inner.DoLoadWithMigration(_getId(target), typeof(TAnchor), typeof(TMetadata), xml => storedXml = xml);
+            if (metadata == null)
+            {
+                return Activator.CreateInstance<TMetadata>();
+            }
+
+            SerializableStreamHelper.ProcessSerializableStreams(storedXml, metadata, streamKey => _chunkService.LoadStreamAndConvertToArray(streamKey));
+            return metadata;
+        }
+
         public bool HasMetadataFor(TAnchor target)
         {
             // The anchor and metadata types together with the id pick out the entry, so different

@@ -10,6 +10,13 @@ namespace Evvovik.Api.Common.V2.Metadata
     public interface IMetadataGateway<TAnchor, TMetadata>
     {
         /// <summary>
+        /// Loads the metadata for a specific anchor object 
+        /// </summary>
+        /// <param name="target">The anchor object for which the metadata is to be (ty to )load</param>
+        /// <returns>Retrieved metadata or the default value (=new TMetadata) if no metadata could be retrieved</returns>
+        TMetadata TryLoadMetadataFor(TAnchor target);
+
+        /// <summary>
         /// Checks if metadata is present for a specific anchor object
         /// </summary>
         /// <param name="target">Anchor object</param>

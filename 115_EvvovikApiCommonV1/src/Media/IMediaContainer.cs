@@ -1,0 +1,9 @@
+namespace Evvovik.Api.Common.V1.Media
+{
+  /// <summary>
+  /// A media together with the media it belongs to; the derived containers say which kind.
+  /// </summary>
+  public interface IMediaContainer
+  {
+  }
+}
