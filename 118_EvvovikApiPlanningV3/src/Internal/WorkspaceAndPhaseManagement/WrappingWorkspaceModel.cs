@@ -13,7 +13,7 @@ using VelnoLin.Business.MediaManagement.MediaSession;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Shell.Contracts.Help;
 using VelnoLin.Shell.Contracts.Layout;
-using VelnoLin.Shell.Contracts.Layout.LayoutEvents;
+using static VelnoLin.Shell.Contracts.Layout.LayoutEvents;
 using VelnoLin.Tools;
 using VelnoLin.Tools.ActionQuery;
 using VelnoLin.Tools.Context;
