@@ -410,5 +410,7 @@ namespace Evvovik.Api.AppServices.V3.Media
                 Origin         = spatialInformation.Origin.ToAppServiceDto()
             };
         }
+
+        #endregion
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Evvovik.Api.AppServices.V3.Client.Device;
 using Evvovik.Api.AppServices.V3.Types.Device;
 
 namespace Evvovik.Api.AppServices.V3.Device.Backend
