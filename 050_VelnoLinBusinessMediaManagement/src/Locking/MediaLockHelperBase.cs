@@ -6,7 +6,6 @@ using VelnoLin.Business.MediaManagement.Contracts.Locking;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.Hierarchical;
 using VelnoLin.Services.LockingService.Contracts.Client;
-using VelnoLin.Services.LockingService.Contracts.LockableTargets;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 
@@ -110,7 +109,7 @@ namespace VelnoLin.Business.MediaManagement.Locking
                 if (forceLock)
                 {
                     // We cannot check if we can gain the lock to override it. When returning false, we may still have an unlocked mediaId of the set to lock, so we cannot work with that either.
-                    if (_lockManager.GetLocks(LockQuery.Server).Where(it2 => mediaIds.Contains(it2.ResourceGuid)).Any(it2 => it2.AcquisitionMode == AcquisitionMode.ProcessExclusive))
+                    if (_lockManager.GetLocks(LockQuery.All).Where(it2 => mediaIds.Contains(it2.ResourceGuid)).Any(it2 => it2.AcquisitionMode == AcquisitionMode.Safe))
                     {
                         OnForceLockoutFailed();
                         return AggregatedMediaLockHelperLease.Failed();

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
 using VelnoLin.Services.LockingService.Contracts.Client;
-using VelnoLin.Services.LockingService.Contracts.LockableTargets;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Weak;
 
@@ -60,7 +59,7 @@ namespace VelnoLin.Business.MediaManagement.Locking
                 try
                 {
                     // Get a sorted list of currently locked media items.
-                    var current = _lockManager.GetLocks(LockQuery.Server)
+                    var current = _lockManager.GetLocks(LockQuery.All)
                         .Select(it => it.ResourceGuid)
                         .OrderBy(it => it)
                         .ToList();

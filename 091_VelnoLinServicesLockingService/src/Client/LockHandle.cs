@@ -30,7 +30,7 @@ namespace VelnoLin.Services.LockingService.Client
 				CleanupWeakLeases();
 				// Safe wins if any live lease is safe; with no live leases the mode falls back to
 				// UnsafeLease.
-				return _leases.Select(weakReference => weakReference.TryGetTargetEx()).Where(lockLease => lockLease != null).Any(lockLease => lockLease.IsSafeLease) ? AcquisationMode.SafeLease : AcquisationMode.UnsafeLease;
+				return _leases.Select(weakReference => weakReference.TryGetTargetEx()).Where(lockLease => lockLease != null).Any(lockLease => lockLease.IsSafeLease) ? AcquisationMode.Safe : AcquisationMode.Unsafe;
 			}
 		}
 

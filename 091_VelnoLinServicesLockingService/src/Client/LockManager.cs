@@ -139,16 +139,16 @@ namespace VelnoLin.Services.LockingService.Client
 			{
 				// A name that isn't a Guid is reported as Guid.Empty instead of throwing.
 				var resourceName = Guid.TryParse(resourceDto.Name, out var result) ? result : default(Guid);
-				return new AcquiredLock(resourceName, resourceDto.Client.HasSafeLock ? AcquisitionMode.SafeLock : AcquisitionMode.RelaxedLock);
+				return new AcquiredLock(resourceName, resourceDto.Client.HasSafeLock ? AcquisitionMode.Safe : AcquisitionMode.Unsafe);
 			};
 			var allLocks = _lockingService.GetLocks();
 			switch (query)
 			{
 				case LockQuery.All:
 					return allLocks.Select(selector).ToList();
-				case LockQuery.Other:
+				case LockQuery.AllButNotMine:
 					return allLocks.Where(resourceDto => resourceDto.Client.Id != _clientId).Select(selector).ToList();
-				case LockQuery.Client:
+				case LockQuery.OnlyMine:
 					return allLocks.Where(resourceDto => resourceDto.Client.Id == _clientId).Select(selector).ToList();
 				default:
 					throw new ArgumentOutOfRangeException(nameof(query));

@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
+using System.Threading;
+using VelnoLin.Services.LockingService.Client;
+using VelnoLin.Services.LockingService.Contracts.Client;
+using VelnoLin.Services.LockingService.Contracts.Service;
+using VelnoLin.Services.LockingService.Service;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The locking job: the client LockManager over WCF against the service facade and its logic, as a server hosts them.
+    /// </summary>
+    public class LockingServiceTests
+    {
+        [Fact]
+        public void ClientLocksRenewsAndReleasesThroughTheServiceOverWcf()
+        {
+            var address = new Uri($"http://localhost:{FreePort()}/locking");
+            var host = new ServiceHost(new LockingServiceFacade(new LockingServiceLogic(TimeSpan.FromSeconds(2))));
+            host.AddServiceEndpoint(typeof(ILockingService), new BasicHttpBinding(), address);
+            host.Open();
+            var factory = new ChannelFactory<ILockingService>(new BasicHttpBinding(), new EndpointAddress(address));
+            var lockManager = new LockManager(factory.CreateChannel());
+            var other = factory.CreateChannel();
+            try
+            {
+                var resource = Guid.NewGuid();
+                var leases = lockManager.LockResource(resource).ToList();
+                Assert.Single(leases);
+                Assert.Equal(resource, lockManager.GetLocks(LockQuery.OnlyMine).Single().ResourceGuid);
+
+                // Held past the lease timeout: the client's refresh cycle renews it.
+                Thread.Sleep(3500);
+                var refused = other.AcquireUnsafe("other", new[] { resource.ToString("D") }, "other station", false).Single();
+                Assert.False(refused.Success);
+                Assert.Equal(LockManager.ClientFriendlyName, refused.FriendlyName);
+                Assert.Empty(lockManager.GetLocks(LockQuery.AllButNotMine));
+
+                lockManager.ReleaseLocks(leases);
+                Assert.Empty(lockManager.GetLocks(LockQuery.All));
+                Assert.True(other.AcquireUnsafe("other", new[] { resource.ToString("D") }, "other station", false).Single().Success);
+            }
+            finally
+            {
+                lockManager.Dispose();
+                factory.Close();
+                host.Close();
+            }
+        }
+
+        [Fact]
+        public void AClientThatCannotLockEveryResourceGetsNoneAndKeepsNone()
+        {
+            var logic = new LockingServiceLogic(TimeSpan.FromMinutes(1));
+            var facade = new LockingServiceFacade(logic);
+            var lockManager = new LockManager(facade);
+            try
+            {
+                var free = Guid.NewGuid();
+                var taken = Guid.NewGuid();
+                facade.AcquireSafe("other", new[] { taken.ToString("D") }, "other station", false);
+
+                Assert.Empty(lockManager.LockResource(free, taken));
+                Assert.Equal(new[] { taken }, lockManager.GetLocks(LockQuery.All).Select(acquiredLock => acquiredLock.ResourceGuid));
+                Assert.Throws<LockException>(() => lockManager.InvokeInSafeLock(free, () => { }));
+            }
+            finally
+            {
+                lockManager.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AForcedLockoutTakesAnUnsafeLockAndTellsTheFormerHolder()
+        {
+            var facade = new LockingServiceFacade(new LockingServiceLogic(TimeSpan.FromMinutes(1)));
+            var lockManager = new LockManager(facade);
+            var lockedOut = new ManualResetEventSlim();
+            var deprived = new List<DeprivedLockInfo>();
+            lockManager.HandleLockedOut += infos => { deprived.AddRange(infos); lockedOut.Set(); };
+            try
+            {
+                var resource = Guid.NewGuid();
+                var leases = lockManager.LockResource(resource).ToList();
+                Assert.False(facade.AcquireUnsafe("other", new[] { resource.ToString("D") }, "other station", false).Single().Success);
+                Assert.True(facade.AcquireUnsafe("other", new[] { resource.ToString("D") }, "other station", true).Single().Success);
+
+                // The next refresh finds the lock gone to the other station.
+                Assert.True(lockedOut.Wait(TimeSpan.FromSeconds(10)));
+                Assert.Equal(resource, deprived.Single().Resource);
+                Assert.Equal("other station", deprived.Single().ClientFriendlyName);
+                Assert.Empty(lockManager.GetLocks(LockQuery.OnlyMine));
+                lockManager.ReleaseLocks(leases);
+            }
+            finally
+            {
+                lockManager.Dispose();
+            }
+        }
+
+        [Fact]
+        public void ServiceRefusesConflictsAndLetsUnrenewedLeasesExpire()
+        {
+            var logic = new LockingServiceLogic(TimeSpan.FromMilliseconds(300));
+            var facade = new LockingServiceFacade(logic);
+            var name = new[] { " Patient-1 " };
+
+            Assert.True(facade.AcquireUnsafe("a", name, "station a", false).Single().Success);
+            Assert.True(facade.AcquireSafe("a", name, "station a", false).Single().Success);
+            // A safe lock cannot be forced out, and only its holder renews it.
+            Assert.Equal("station a", facade.AcquireUnsafe("b", new[] { "patient-1" }, "station b", true).Single().FriendlyName);
+            Assert.False(facade.RenewSafe("b", name).Single().Success);
+            Assert.Equal("UNKNOWN", facade.RenewUnsafe("b", new[] { "nothing" }).Single().FriendlyName);
+            Assert.True(facade.GetLocks().Single().Client.HasSafeLock);
+
+            // Releasing another client's lock does nothing.
+            facade.Release("b", name);
+            Assert.Single(facade.GetLocks());
+
+            Thread.Sleep(500);
+            Assert.Empty(facade.GetLocks());
+            Assert.True(facade.AcquireUnsafe("b", name, "station b", false).Single().Success);
+            Assert.Equal("patient-1", facade.GetLocks().Single().Name);
+        }
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
+    }
+}
