@@ -420,8 +420,8 @@ namespace WELVEZA.Business
             try
             {
                 var lockRequest = new LockRequest(registeredPatientModel.Guid,
-                    LockLevel.Patient,
-                    LockType.Exclusive);
+                    LockLevel.Exclusive,
+                    LockType.Patient);
 
                 // The exclusive lock covers undeleting and registering so no other client edits
                 // the patient between those steps; it is released even when they fail.
