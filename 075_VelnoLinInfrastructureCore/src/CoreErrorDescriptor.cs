@@ -20,6 +20,13 @@ namespace VelnoLin.Infrastructure.Core
             ComponentCode = componentCode;
         }
 
+        public CoreErrorDescriptor(int componentCode, int errorCode)
+            : this()
+        {
+            ComponentCode = componentCode;
+            ErrorCode = errorCode;
+        }
+
         public int ComponentCode { get; private set; }
 
         public int ErrorCode { get; private set; }

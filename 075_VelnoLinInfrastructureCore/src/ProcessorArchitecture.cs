@@ -7,8 +7,8 @@ namespace VelnoLin.Infrastructure.Core
     public enum ProcessorArchitecture
     {
         /// <summary>The x86</summary>
-        x86 = 0,
+        X86 = 0,
         /// <summary>The x64</summary>
-        x64 = 1
+        X64 = 1
     }
 }

@@ -264,7 +264,7 @@ namespace VelnoLin.Presentation.Provisioning
             string result = null;
             // When the wizard cannot be started, the error text comes back through result. A null
             // or empty value means it started.
-            ProcessHandler.StartProcessAndForget(path, string.Empty, null, ProcessHandler.Options.WaitForExit, ref result);
+            ProcessHandler.StartProcessAndForget(path, string.Empty, null, ProcessHandler.Options.WaitForExit, out result);
 
             if (string.IsNullOrEmpty(result) == false)
             {

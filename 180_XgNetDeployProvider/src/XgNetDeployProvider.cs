@@ -26,7 +26,7 @@ namespace XgNetDeployProvider
             string errorMessage;
 
             var executablePath  = Path.Combine(_xgNetDeployPath, XG_NET_DEPLOY_EXE_NAME);
-            var processStartUpd = ProcessHandler.StartProcessAndForget(executablePath, param, options: ProcessHandler.Options.NoConsole, error: out errorMessage);
+            var processStartUpd = ProcessHandler.StartProcessAndForget(executablePath, param, null, options: ProcessHandler.Options.CreateNoWindow, error: out errorMessage);
 
             // A non-empty error message from the launcher is turned into an exception, so failures
             // are not silent.

@@ -126,7 +126,7 @@ namespace VelnoLin.Business.Provisioning.Operations
                 RabbitmqPlugins, 
                 "enable rabbitmq_auth_mechanism_ssl",
                 GetSBinPath(), 
-                ProcessHandler.Options.NoStandardOutput,
+                ProcessHandler.Options.ReadErrors,
                 out var result);
             
             if (!string.IsNullOrWhiteSpace(result))
@@ -145,7 +145,7 @@ namespace VelnoLin.Business.Provisioning.Operations
                 RabbitmqPlugins, 
                 "enable rabbitmq_management",
                 GetSBinPath(), 
-                ProcessHandler.Options.NoStandardOutput,
+                ProcessHandler.Options.ReadErrors,
                 out var result);
             
             if (!string.IsNullOrWhiteSpace(result))

@@ -120,7 +120,7 @@ namespace VelnoLin.Business.Provisioning.Operations
                 }
             }
 
-            int? exitCode = ProcessHandler.StartProcessAndWait("Robocopy.exe", args, null, ProcessHandler.Options.HideWindow, out errorMessage);
+            int? exitCode = ProcessHandler.StartProcessAndWait("Robocopy.exe", args, null, ProcessHandler.Options.CreateNoWindow, out errorMessage);
             if (!string.IsNullOrEmpty(errorMessage))
             {
                 return;

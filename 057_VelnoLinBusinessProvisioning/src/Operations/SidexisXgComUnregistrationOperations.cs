@@ -25,8 +25,8 @@ namespace VelnoLin.Business.Provisioning.Operations
                 comUnregistration.BatchFile,
                 FolderHandler.NormalizeFolderName(comUnregistration.InstallLocationXg),
                 comUnregistration.WorkingDirectory,
-                Options.DisableCMD | Options.HideProcessWindow,
-                ref error);
+                Options.CreateNoWindow,
+                out error);
 
             // Failure is either text reported back through the error reference or an exit code
             // above zero; a negative exit code with no error text passes as success.

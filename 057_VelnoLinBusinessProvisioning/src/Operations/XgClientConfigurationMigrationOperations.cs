@@ -64,7 +64,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 	        string message = null;
 	        // The exit code is ignored here; only a non-empty message from the process handler
 	        // counts as failure.
-	        ProcessHandler.StartProcessAndWait(((IXgClientConfigurationMigration)request).MigrationTool, arguments, null, ProcessHandler.Options.WaitForExit | ProcessHandler.Options.RedirectStandard, out message);
+	        ProcessHandler.StartProcessAndWait(((IXgClientConfigurationMigration)request).MigrationTool, arguments, null, ProcessHandler.Options.WaitForExit | ProcessHandler.Options.ReadErrors, out message);
 	        return message;
 	    }
    }

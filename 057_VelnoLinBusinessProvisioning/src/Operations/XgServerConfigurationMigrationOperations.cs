@@ -42,7 +42,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 
 	        string message = null;
 
-	        int? proccessExitcode = ProcessHandler.StartProcessAndWait(request.MigrationTool, arguments, null, ProcessHandler.Options.WaitForExit | ProcessHandler.Options.RedirectStandard, out message);
+	        int? proccessExitcode = ProcessHandler.StartProcessAndWait(request.MigrationTool, arguments, null, ProcessHandler.Options.WaitForExit | ProcessHandler.Options.ReadErrors, out message);
             // A null exit code counts as 0 and adds no warning, and a non-zero code is only a
             // warning, not a failure.
             if (proccessExitcode.GetValueOrDefault() != 0) {

@@ -19,6 +19,18 @@ namespace VelnoLin.Infrastructure.Advanced.OdbcManagement
         /// <summary>
         /// The registry configuration descriptor
         /// </summary>
+        /// <summary>
+        /// Identifies a data source by name; by default a system data source in the 32-bit ODBC
+        /// registry view, where the 32-bit programs that use it read it.
+        /// </summary>
+        public DatasourceIdentifier(string name, DatasourceType datasourceType = DatasourceType.System, ProcessorArchitecture processorArchitecture = ProcessorArchitecture.X86)
+        {
+            this.name = name;
+            this.datasourceType = datasourceType;
+            this.processorArchitecture = processorArchitecture;
+            registry = new DatasourceRegistryDescriptor(this);
+        }
+
         public DatasourceRegistryDescriptor Registry => registry;
 
         /// <summary>

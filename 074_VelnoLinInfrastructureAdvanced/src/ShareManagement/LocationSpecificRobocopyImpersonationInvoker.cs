@@ -1,11 +1,8 @@
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Infrastructure.Advanced.ProcessManagement;
-using VelnoLin.Infrastructure.Advanced.ProcessManagement.OperationVerbosity;
 using VelnoLin.Infrastructure.Core.Credentials;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.Core.IO;
 using VelnoLin.Infrastructure.Core.Processes;
-using VelnoLin.Infrastructure.Core.ReferenceTypeExtensions;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -127,7 +124,7 @@ namespace VelnoLin.Infrastructure.Advanced.ShareManagement
 
             var impersonationUserCredentials = ProvideImpersonationUserCredentials();
 
-            var robocopyExitCode = ProcessHandler.StartProcessAndWait("Robocopy.exe", parameters, ROBOCOPY_WORKING_DIRECTORY, ProcessHandler.Options.writeOutputToStringStream, impersonationUserCredentials, out string _, out string errorOutput);
+            var robocopyExitCode = ProcessHandler.StartProcessAndWait("Robocopy.exe", parameters, ROBOCOPY_WORKING_DIRECTORY, ProcessHandler.Options.ReadOutput | ProcessHandler.Options.ReadErrors, impersonationUserCredentials, out string _, out string errorOutput);
 
             // Any text on the error stream is treated as failure, regardless of the exit code.
             if (!string.IsNullOrEmpty(errorOutput))
@@ -151,7 +148,7 @@ namespace VelnoLin.Infrastructure.Advanced.ShareManagement
 
             var impersonationUserCredentials = ProvideImpersonationUserCredentials();
 
-            int? robocopyExitCode = ProcessHandler.StartProcessAndWait("Robocopy.exe", parameters, ROBOCOPY_WORKING_DIRECTORY, ProcessHandler.Options.writeOutputToStringStream, impersonationUserCredentials, out _, out string errorOutput);
+            int? robocopyExitCode = ProcessHandler.StartProcessAndWait("Robocopy.exe", parameters, ROBOCOPY_WORKING_DIRECTORY, ProcessHandler.Options.ReadOutput | ProcessHandler.Options.ReadErrors, impersonationUserCredentials, out _, out string errorOutput);
 
             if (!string.IsNullOrEmpty(errorOutput))
             {
@@ -185,7 +182,7 @@ namespace VelnoLin.Infrastructure.Advanced.ShareManagement
 
             var impersonationUserCredentials = ProvideImpersonationUserCredentials();
 
-            var robocopyExitCode = ProcessHandler.StartProcessAndWait("Robocopy.exe", parameters, ROBOCOPY_WORKING_DIRECTORY, ProcessHandler.Options.writeOutputToStringStream, impersonationUserCredentials, out string _, out string errorOutput);
+            var robocopyExitCode = ProcessHandler.StartProcessAndWait("Robocopy.exe", parameters, ROBOCOPY_WORKING_DIRECTORY, ProcessHandler.Options.ReadOutput | ProcessHandler.Options.ReadErrors, impersonationUserCredentials, out string _, out string errorOutput);
 
             if (!string.IsNullOrEmpty(errorOutput))
             {

@@ -6,7 +6,6 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.Core.Credentials;
 using VelnoLin.Infrastructure.Core.IO;
-using VelnoLin.Infrastructure.Core.Tools;
 
 // ReSharper disable once CheckNamespace
 namespace VelnoLin.Infrastructure.Advanced.ShareManagement

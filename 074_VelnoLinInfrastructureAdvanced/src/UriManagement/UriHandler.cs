@@ -28,7 +28,7 @@ namespace VelnoLin.Infrastructure.Advanced.UriManagement
 
          var command = "http show urlacl url=" + QuoteArgument(url);
 
-         var retVal = ProcessHandler.StartProcessAndWait("netsh", command, null, ProcessHandler.Options.CaptureOutputInStdOutAndOnlyWaitForExitCode, out var output,
+         var retVal = ProcessHandler.StartProcessAndWait("netsh", command, null, ProcessHandler.Options.ReadOutput | ProcessHandler.Options.ReadErrors, out var output,
                                                      out errorMessage);
 
          // A positive exit code or any captured error text counts as failure; a null exit code on
@@ -61,7 +61,7 @@ namespace VelnoLin.Infrastructure.Advanced.UriManagement
 
             // Unlike the existence check, the url is passed as given, without adding a trailing
             // slash.
-            var retVal = ProcessHandler.StartProcessAndWait("netsh", command, null, ProcessHandler.Options.CaptureOutputInStdOutAndOnlyWaitForExitCode, out errorMessage);
+            var retVal = ProcessHandler.StartProcessAndWait("netsh", command, null, ProcessHandler.Options.ReadOutput | ProcessHandler.Options.ReadErrors, out errorMessage);
 
             if (retVal != null && retVal > 0 || !string.IsNullOrEmpty(errorMessage))
                errorMessage = string.Format("Could not delete reservations of URL '{0}'. Exit code: '{1}'. {2}", url, retVal, errorMessage);
@@ -94,7 +94,7 @@ namespace VelnoLin.Infrastructure.Advanced.UriManagement
             // directly, without removing quotes it contains.
             var command = "http add urlacl url=" + QuoteArgument(url) + " user=\"" + accountName + "\" listen=yes";
 
-            var retVal = ProcessHandler.StartProcessAndWait("netsh", command, null, ProcessHandler.Options.CaptureOutputInStdOutAndOnlyWaitForExitCode, out errorMessage);
+            var retVal = ProcessHandler.StartProcessAndWait("netsh", command, null, ProcessHandler.Options.ReadOutput | ProcessHandler.Options.ReadErrors, out errorMessage);
 
             if (retVal != null && retVal > 0 || !string.IsNullOrEmpty(errorMessage))
                errorMessage = string.Format("Could not add reservation of URL '{0}' to account '{1}'. Exit code: '{2}'. {3}", url, accountName, retVal, errorMessage);

@@ -332,7 +332,7 @@ public abstract class ServiceHandler // 工作职责：处理一些常见的Wind
 			            "start= auto";
 		}
 
-		exitCode = ProcessHandler.StartProcessAndWait("sc.exe", arguments, null, ProcessHandler.Options.NoWindow | ProcessHandler.Options.BreakOnError, out errorMessage); // 启动进程并等待服务注册。
+		exitCode = ProcessHandler.StartProcessAndWait("sc.exe", arguments, null, ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.ReadErrors, out errorMessage); // 启动进程并等待服务注册。
 		expectedSuccessExitCode = 0;
 
 		// A non-empty errorMessage or a positive exit code counts as failure. A null exit code
@@ -377,7 +377,7 @@ public abstract class ServiceHandler // 工作职责：处理一些常见的Wind
 		int? exitCode = ProcessHandler.StartProcessAndWait("sc.exe",
 		                                                   queryDeleteProgram,
 		                                                   null,
-		                                                   ProcessHandler.Options.NoWindow | ProcessHandler.Options.BreakOnError,
+		                                                   ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.ReadErrors,
 		                                                   out errorMessage);
 
 		int expectedSuccessExitCode = 0;
@@ -442,7 +442,7 @@ public abstract class ServiceHandler // 工作职责：处理一些常见的Wind
 		int? exitCode = ProcessHandler.StartProcessAndWait("sc.exe",
 		                                                   configureStartDelayedAuto,
 		                                                   null,
-		                                                   ProcessHandler.Options.NoWindow | ProcessHandler.Options.BreakOnError,
+		                                                   ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.ReadErrors,
 		                                                   out errorMessage);
 
 		int expectedSuccessExitCode = 0;
@@ -508,7 +508,7 @@ public abstract class ServiceHandler // 工作职责：处理一些常见的Wind
 		// This targets descriptor.ServiceName, not the installed service name. "reset=" is the
 		// failure-free period in seconds after which the failure count starts over.
 		var arguments = string.Format("failure {0} reset= {1} actions= {2}", descriptor.ServiceName, descriptor.ErrorFreePeriodUntilResetInSeconds, actionsArgument); // 构建SC命令的参数，用于配置服务重启。
-		var exitCode = ProcessHandler.StartProcessAndWait("sc.exe", arguments, null, ProcessHandler.Options.NoWindow | ProcessHandler.Options.BreakOnError, out errorMessage);
+		var exitCode = ProcessHandler.StartProcessAndWait("sc.exe", arguments, null, ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.ReadErrors, out errorMessage);
 		const int SUCCESS_EXIT_CODE = 0;
 
 		if (!string.IsNullOrEmpty(errorMessage) || exitCode > SUCCESS_EXIT_CODE)
@@ -586,7 +586,7 @@ public abstract class ServiceHandler // 工作职责：处理一些常见的Wind
 		                "obj= " + '\"' + @".\" + EncodeParameterArgument(userName) + '\"' + " " +
 		                "password= " + '\"' + password + '\"';
 
-		var exitCode = ProcessHandler.StartProcessAndWait("sc.exe", arguments, null, ProcessHandler.Options.NoWindow | ProcessHandler.Options.BreakOnError, out errorMessage);
+		var exitCode = ProcessHandler.StartProcessAndWait("sc.exe", arguments, null, ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.ReadErrors, out errorMessage);
 		const int SUCCESS_EXIT_CODE = 0;
 
 		if (!string.IsNullOrEmpty(errorMessage) || exitCode > SUCCESS_EXIT_CODE)

@@ -1,5 +1,3 @@
-using VelnoLin.Infrastructure.Core.IO.Impl;
-
 namespace VelnoLin.Infrastructure.Core.IO
 {
     /// <summary>

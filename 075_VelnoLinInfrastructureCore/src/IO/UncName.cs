@@ -64,6 +64,26 @@ namespace VelnoLin.Infrastructure.Core.IO
     }
 
     /// <summary>
+    /// Parses a UNC name.
+    /// </summary>
+    /// <param name="name">Specification of a UNC name.</param>
+    /// <param name="isFolder">Indicator whether name describes a folder name.</param>
+    public UncName(string name, bool isFolder)
+    {
+      Parse(name, isFolder);
+    }
+
+    /// <summary>
+    /// The empty (valid) name.
+    /// </summary>
+    private UncName()
+    {
+      Clear();
+      IsValid = true;
+      ErrorMessage = string.Empty;
+    }
+
+    /// <summary>
     /// Gets an instance of invalid UncName instance.
     /// </summary>
     /// <param name="errorMessage">Error message text.</param>

@@ -12,6 +12,16 @@ namespace VelnoLin.Infrastructure.Core.WindowsRegistry
     /// </summary>
     internal partial class RegistryKeyIdentifier
     {
+        /// <summary>
+        /// An identifier of the hive itself; CreateFrom and CreateParentFrom add the key names.
+        /// </summary>
+        private RegistryKeyIdentifier(RegistryHive hive, RegistryView view)
+        {
+            Hive = hive;
+            View = view;
+            KeyNames = new List<string>();
+        }
+
         #region Properties
 
         /// <summary>

@@ -49,7 +49,7 @@ namespace VelnoLin.Infrastructure.Core.TestEnviroment.Settings
             string message = null;
             // The folder helper reports failure through the message instead of throwing;
             // ThrowOnError must follow directly so a failed creation still aborts construction.
-            FolderHandler.CreateFolder(this.LogFolder, ref message);
+            FolderHandler.CreateFolder(this.LogFolder, out message);
             message.ThrowOnError();
         }
 
