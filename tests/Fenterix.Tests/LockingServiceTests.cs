@@ -14,8 +14,18 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
+    /// The lock managers' refresh loops hold pool threads and the tests wait on lease timeouts, so they run apart from
+    /// the timing tests of the other classes.
+    /// </summary>
+    [CollectionDefinition(nameof(LockingServiceTests), DisableParallelization = true)]
+    public class LockingServiceCollection
+    {
+    }
+
+    /// <summary>
     /// The locking job: the client LockManager over WCF against the service facade and its logic, as a server hosts them.
     /// </summary>
+    [Collection(nameof(LockingServiceTests))]
     public class LockingServiceTests
     {
         [Fact]
