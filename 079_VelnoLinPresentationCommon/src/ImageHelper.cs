@@ -150,7 +150,7 @@ namespace VelnoLin.Presentation.Common
             PixelColorFormat colorFormat,
             double dpiX, double dpiY)
         {
-            if (colorFormat != PixelColorFormat.RGB24Bit)
+            if (colorFormat != PixelColorFormat.Rgb24)
             {
                 throw new ElbeRo();
             }

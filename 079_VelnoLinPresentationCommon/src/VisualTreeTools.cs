@@ -44,7 +44,7 @@ namespace VelnoLin.Presentation.Common
         /// <summary>
         /// Traverse the visual tree to find an ancestor with a given type.
         /// </summary>
-        public static TParent TryFindParent<TParent>(FrameworkElement child, FrameworkElement stopAtParent)
+        public static TParent TryFindParent<TParent>(FrameworkElement child, FrameworkElement stopAtParent = null)
             where TParent : FrameworkElement
         {
             TParent parent = null;

@@ -7,5 +7,10 @@ namespace VelnoLin.Presentation.Controls
     /// </summary>
     public partial class ContextPopupContainer : UserControl
     {
+        public ContextPopupContainer(object content)
+        {
+            InitializeComponent();
+            innerContent.Content = content;
+        }
     }
 }

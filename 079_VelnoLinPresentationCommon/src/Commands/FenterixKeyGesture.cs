@@ -15,6 +15,13 @@ namespace VelnoLin.Presentation.Common.Commands
         /// </summary>
         public FenterixKeyGesture(Key key) : this(key, ModifierKeys.None)
         { } 
+        /// <summary>
+        /// Binds a single key with its modifier keys.
+        /// </summary>
+        public FenterixKeyGesture(Key key, ModifierKeys modifiers) : this(new[] { key }, new[] { modifiers })
+        {
+        }
+
         public FenterixKeyGesture(Key[] keys, ModifierKeys[] modifiers) : this(keys,  modifiers, null)
         {
         }

@@ -17,6 +17,13 @@ namespace VelnoLin.Presentation.Controls.ObjectInspection
 	    private readonly object _instance;
 	    private readonly Type _instanceType;
 
+	    public InspectionNodeViewModel(object instance, string memberName, Type instanceType)
+	    {
+		    _instance = instance;
+		    _instanceType = instanceType;
+		    MemberName = memberName;
+	    }
+
 	    /// <summary>
         ///     The value of this member.
         /// </summary>

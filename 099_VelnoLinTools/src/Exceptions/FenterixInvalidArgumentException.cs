@@ -17,6 +17,10 @@ namespace VelnoLin.Tools.Exceptions
         private string _paramName;
         private string _actualValue;
 
+        public FenterixInvalidArgumentException() : base(null)
+        {
+        }
+
         public FenterixInvalidArgumentException(string message)
             : base(message)
         {
