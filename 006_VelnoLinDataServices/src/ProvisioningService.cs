@@ -49,7 +49,7 @@ namespace VelnoLin.Data.Services
                 // check covers the changed descriptor.
                 databaseDescriptor.Database = "PDATA_SQLEXPRESS";
                 databaseDescriptor.Assert();
-                var legacyDescriptor = new LegacyManager().GetLegacyData(databaseDescriptor);
+                var legacyDescriptor = LegacyManager.GetLegacyData(databaseDescriptor);
                 _logger.Log(legacyDescriptor, "Getting legacy data done.");
                 return legacyDescriptor;
             }
@@ -166,7 +166,7 @@ namespace VelnoLin.Data.Services
                 databaseDescriptor = HibernateManagement.RetrieveDatabaseDescriptor(GetHibernateConfigFullFileName());
                 databaseDescriptor.Assert();
 
-                var serverJobResponse = new ProvisioningAdministrator().GetServerInitialJob(
+                var serverJobResponse = ProvisioningAdministrator.GetServerInitialJob(
                     databaseDescriptor, request);
                 _logger.Log(request, serverJobResponse, "Retrieving server initial job succeeded.");
                 return serverJobResponse;
@@ -198,7 +198,7 @@ namespace VelnoLin.Data.Services
                 databaseDescriptor = HibernateManagement.RetrieveDatabaseDescriptor(GetHibernateConfigFullFileName());
                 databaseDescriptor.Assert();
 
-                var serverJobResponse = new ProvisioningAdministrator().GetClientInitialJob(
+                var serverJobResponse = ProvisioningAdministrator.GetClientInitialJob(
                     databaseDescriptor, request);
                 _logger.Log(request, serverJobResponse, "Retrieving client initial job done.");
                 return serverJobResponse;
@@ -231,7 +231,7 @@ namespace VelnoLin.Data.Services
                 databaseDescriptor = HibernateManagement.RetrieveDatabaseDescriptor(GetHibernateConfigFullFileName());
                 databaseDescriptor.Assert();
 
-                var saveResponse = new ProvisioningAdministrator().Save(databaseDescriptor, request);
+                var saveResponse = ProvisioningAdministrator.Save(databaseDescriptor, request);
                 _logger.Log(request, saveResponse, "Saving provisioning job done.");
                 return saveResponse;
             }
@@ -263,7 +263,7 @@ namespace VelnoLin.Data.Services
                 databaseDescriptor = HibernateManagement.RetrieveDatabaseDescriptor(GetHibernateConfigFullFileName());
                 databaseDescriptor.Assert();
 
-                var deleteResponse = new ProvisioningAdministrator().Delete(databaseDescriptor, request);
+                var deleteResponse = ProvisioningAdministrator.Delete(databaseDescriptor, request);
                 _logger.Log(request, deleteResponse, "Deleting provisioning job done.");
                 return deleteResponse;
             }
@@ -308,6 +308,67 @@ namespace VelnoLin.Data.Services
                     exceptionResponse.AppendInfo(databaseDescriptor.ToString());
                 }
                 _logger.Log(request, exceptionResponse, "Error on saving environment status descriptor.");
+                return exceptionResponse;
+            }
+        }
+
+        /// <summary>
+        /// Registers an old station in the legacy database, which stands beside the configured
+        /// database on the same server.
+        /// </summary>
+        public Response RegisterLegacyStation(RegisterLegacyStationRequest request)
+        {
+            DatabaseDescriptor databaseDescriptor = null;
+
+            try
+            {
+                request.Assert();
+
+                databaseDescriptor = LegacyManager.RetrieveLegacyDatabaseDescriptor(GetHibernateConfigFullFileName());
+
+                var registerResponse = LegacyManager.RegisterLegacyStation(databaseDescriptor, request);
+                _logger.Log(request, registerResponse, "Registering legacy station done.");
+                return registerResponse;
+            }
+            catch (Exception ex)
+            {
+                var exceptionResponse = Response.CreateErrorResponse(
+                    ex, request, "Error on registering legacy station.");
+                if (databaseDescriptor != null)
+                {
+                    exceptionResponse.AppendInfo(databaseDescriptor.ToString());
+                }
+                _logger.Log(request, exceptionResponse, "Error on registering legacy station.");
+                return exceptionResponse;
+            }
+        }
+
+        /// <summary>
+        /// Removes an old station from the legacy database.
+        /// </summary>
+        public Response UnregisterLegacyStation(UnregisterLegacyStationRequest request)
+        {
+            DatabaseDescriptor databaseDescriptor = null;
+
+            try
+            {
+                request.Assert();
+
+                databaseDescriptor = LegacyManager.RetrieveLegacyDatabaseDescriptor(GetHibernateConfigFullFileName());
+
+                var unregisterResponse = LegacyManager.UnregisterLegacyStation(databaseDescriptor, request);
+                _logger.Log(request, unregisterResponse, "Unregistering legacy station done.");
+                return unregisterResponse;
+            }
+            catch (Exception ex)
+            {
+                var exceptionResponse = Response.CreateErrorResponse(
+                    ex, request, "Error on unregistering legacy station.");
+                if (databaseDescriptor != null)
+                {
+                    exceptionResponse.AppendInfo(databaseDescriptor.ToString());
+                }
+                _logger.Log(request, exceptionResponse, "Error on unregistering legacy station.");
                 return exceptionResponse;
             }
         }

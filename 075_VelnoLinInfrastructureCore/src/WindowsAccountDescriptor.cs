@@ -44,6 +44,14 @@ namespace VelnoLin.Infrastructure.Core
             _AccountName = accountName;
         }
 
+        public WindowsAccountDescriptor(SecurityIdentifier securityIdentifier)
+        {
+            _AccountName = string.Empty;
+            _WellKnownSidType = WellKnownSidType.NullSid;
+            _AccountType = WindowsAccountType.SecurityIdentifier;
+            _SecurityIdentifier = securityIdentifier;
+        }
+
         #endregion
 
         /// <summary>

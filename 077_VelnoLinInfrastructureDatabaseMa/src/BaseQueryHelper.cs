@@ -14,6 +14,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
     {
         protected static readonly string defaultServiceHostName = Environment.MachineName;
 
+        protected static string DefaultServiceHostName => defaultServiceHostName;
+
         /// <summary>
         /// The service ports occupy consecutive numbers from here to the RabbitMQ port.
         /// </summary>

@@ -5,6 +5,7 @@ using System.Data.SqlServerCe;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using ProvisioningTargetType = VelnoLin.Services.ProvisioningService.Contracts.TargetType;
 
 namespace VelnoLin.Infrastructure.DatabaseManagement
 {

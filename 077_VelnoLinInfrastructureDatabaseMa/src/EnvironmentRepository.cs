@@ -27,7 +27,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 			errorMessage = string.Empty;
 			try
 			{
-				environmentItem = VelnoLin.Infrastructure.DatabaseManagement.Contracts.EnvironmentItemExtensions.ToEnvironmentItem(this._configurationRepository.LoadProvisioningConfigurationItems());
+				environmentItem = VelnoLin.Infrastructure.DatabaseManagement.EnvironmentItemExtensions.ToEnvironmentItem(this._configurationRepository.LoadProvisioningConfigurationItems());
 			}
 			catch (Exception ex)
 			{

@@ -47,6 +47,12 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
         public partial class IncrementalVersionDescriptor
         {
+            public IncrementalVersionDescriptor(Version sourceVersion, Version targetVersion)
+            {
+                SourceVersion = sourceVersion;
+                TargetVersion = targetVersion;
+            }
+
             public Version SourceVersion { get; private set; }
             public Version TargetVersion { get; private set; }
         }

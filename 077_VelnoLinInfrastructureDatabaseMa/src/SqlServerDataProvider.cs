@@ -5,6 +5,7 @@ using System.Data.SqlClient;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using ProvisioningJobTargetType = VelnoLin.Services.ProvisioningService.Contracts.TargetType;
 
 namespace VelnoLin.Infrastructure.DatabaseManagement
 {

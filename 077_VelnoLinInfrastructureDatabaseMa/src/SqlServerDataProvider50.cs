@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using ProvisioningTargetType = VelnoLin.Services.ProvisioningService.Contracts.TargetType;
 
 namespace VelnoLin.Infrastructure.DatabaseManagement
 {

@@ -113,10 +113,10 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
                 Assertion.NotNullOrWhiteSpace(databaseToRestore, () => databaseToRestore);
 
-                // Restore requires the connected login to hold the combined role. Any failure of
+                // Restore requires the connected login to hold the sysadmin role. Any failure of
                 // the check itself is reported separately from a plain "not a member" result.
                 doesUserHaveSqlServerRole = DoesUserHaveSqlServerRole(databaseDescriptor,
-                    SqlServerRoleDescriptor.DbLoginDbCreatorAndSysAdmin, out errorMessage);
+                    SqlServerRoleDescriptor.SysAdmin, out errorMessage);
 
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
@@ -892,11 +892,11 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             databaseName = null;
 
-            // A null, empty or whitespace-only path is reported as InvalidPath before any file or
+            // A null, empty or whitespace-only path is reported as InvalidFilename before any file or
             // server access.
             if (backupFilePath == null || string.Empty == backupFilePath.Trim()) 
             {
-                result = BackupFileValidationState.InvalidPath;
+                result = BackupFileValidationState.InvalidFilename;
             }
             else if (File.Exists(backupFilePath))
             {
@@ -938,7 +938,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                             }
                             else
                             {
-                                result = BackupFileValidationState.Valid;
+                                result = BackupFileValidationState.OkayFoundDatabaseName;
                             }
                         }
                     }

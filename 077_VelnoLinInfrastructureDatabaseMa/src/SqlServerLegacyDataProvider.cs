@@ -1,3 +1,5 @@
+using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+
 namespace VelnoLin.Infrastructure.DatabaseManagement
 {
 	/// <summary>

@@ -1,6 +1,5 @@
 using System;
 using VelnoLin.Fundamentals.Cryptography;
-using VelnoLin.Infrastructure.Advanced.DataAccess;
 using System.Data.SqlClient;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
@@ -27,8 +26,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
         public void RepairUsers(DatabaseDescriptor databaseDescriptor, string adminUser, string standardUser)
         {
             databaseDescriptor.Assert(DatabaseSystemName.SqlServer);
-            adminUser.NotNullOrWhiteSpace(() => adminUser);
-            standardUser.NotNullOrWhiteSpace(() => standardUser);
+            Assertion.NotNullOrWhiteSpace(adminUser, () => adminUser);
+            Assertion.NotNullOrWhiteSpace(standardUser, () => standardUser);
             var connectionString = databaseDescriptor.BuildConnectionString();
             // The name appears twice with different escaping: once inside a quoted string literal
             // and once inside a bracketed identifier, so each needs its own rule.

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 namespace VelnoLin.Infrastructure.DatabaseManagement
 {
     using System;
@@ -76,6 +77,25 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             };
             // The returned item holds stored credentials as plain strings, exactly as read.
             return item;
+        }
+
+        /// <summary>
+        /// Writing is not supported for this schema version; jobs of this version are only read,
+        /// so the write members throw NotSupportedException.
+        /// </summary>
+        public List<SqlParameterDescriptor> GetParameterDescriptorsFrom(ProvisioningJobItem item)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void BuildUpdateJobItemQuery(IList<SqlParameterDescriptor> parameterDescriptors, out string statement, out List<SqlParameter> dbParameters)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void BuildInsertJobItemQuery(IList<SqlParameterDescriptor> parameterDescriptors, out string statement, out List<SqlParameter> dbParameters)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -29,5 +29,25 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
         /// The version of the database is not compatible to the sql server version of the target system.
         /// </summary>
         IllegalSqlServerVersion,
+        /// <summary>
+        /// The backup file could not be verified or holds no single backup set.
+        /// </summary>
+        Invalid,
+        /// <summary>
+        /// The file is no SQL Server backup, or one of a newer SQL Server version than allowed.
+        /// </summary>
+        FileHasInvalidSignature,
+        /// <summary>
+        /// The file is a Sybase proxy backup, which cannot be restored.
+        /// </summary>
+        SybaseProxyBackupFile,
+        /// <summary>
+        /// The backup was verified and the name of its database was read.
+        /// </summary>
+        OkayFoundDatabaseName,
+        /// <summary>
+        /// The backup is valid but names no database, so the default name is used.
+        /// </summary>
+        OkayCouldNotFindDatabaseName,
     }
 }

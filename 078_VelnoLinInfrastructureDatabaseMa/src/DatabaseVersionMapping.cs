@@ -9,7 +9,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
         /// <summary>
         /// Throws KeyNotFoundException for an id that is not in the product version list.
         /// </summary>
-        public static Version MapToDatabaseSchemaVersion(Guid sidexis4VersionId)
+        public static Version MapToDatabaseSchemaVersion(this Guid sidexis4VersionId)
         {
             if (!_sidexisDbVersionMap.TryGetValue(sidexis4VersionId, out var sidexisDbVersion))
             {

@@ -44,6 +44,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
         /// <summary>
         /// Members of the sysadmin fixed server role can perform any activity in the server.
         /// </summary>
-        Sysadmin
+        SysAdmin
     }
 }

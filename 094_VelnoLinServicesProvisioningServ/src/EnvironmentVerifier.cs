@@ -148,8 +148,8 @@ namespace VelnoLin.Services.ProvisioningService.Business
                 }
 
                 //migration status should be "Completed" or "CompletedWithErrors"
-                if ((environmentStatusDescriptor.MigrationStatus != MigrationStatus.Completed)
-                    && (environmentStatusDescriptor.MigrationStatus != MigrationStatus.CompletedWithErrors))
+                if ((environmentStatusDescriptor.MigrationStatus != MigrationStatus.SuccessfullyDone)
+                    && (environmentStatusDescriptor.MigrationStatus != MigrationStatus.DoneWithErrors))
                 {
                     outcome.Result = false;
                     outcome.ErrorDescriptor = new ErrorDescriptor(-200, 3);
@@ -193,7 +193,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                 // throws otherwise.
                 var serverJob = response2.Result.Single();
 
-                if (serverJob.JobStatus != JobStatus.Completed)
+                if (serverJob.JobStatus != JobStatus.SuccessfullyDone)
                 {
                     outcome.Result = false;
                     outcome.ErrorDescriptor = new ErrorDescriptor(-200, 5);
@@ -220,7 +220,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
 
                 var clientJob = response3.Result;
 
-                if (clientJob.JobStatus != JobStatus.Completed)
+                if (clientJob.JobStatus != JobStatus.SuccessfullyDone)
                 {
                     outcome.Result = false;
                     outcome.ErrorDescriptor = new ErrorDescriptor(-200, 7);
@@ -281,12 +281,11 @@ namespace VelnoLin.Services.ProvisioningService.Business
                 databaseDescriptor.Assert();
                 request.Assert();
 
-                // Starts as null because it is passed by ref; Save reports failure only by setting
-                // a non-empty message.
+                // Save reports failure only by setting a non-empty message.
                 string errorMessage = null;
 
                 new EnvironmentRepository(databaseDescriptor).Save(this.MapFrom(request.EnvironmentStatusDescriptor),
-                                                                   ref errorMessage);
+                                                                   out errorMessage);
 
                 if (!String.IsNullOrEmpty(errorMessage))
                 {

@@ -183,10 +183,10 @@ namespace VelnoLin.Services.ProvisioningService.Business
                 request.Assert();
 
                 string clientName = request.ClientName;
-                // When the database system is Hbci, the client name from the request is ignored
+                // When the database system is SQLite (a local file), the client name from the request is ignored
                 // and the lookup always uses "localhost". Every other database system uses the
                 // client name as sent.
-                if( databaseDescriptor.DatabaseSystem == DatabaseSystemName.Hbci )
+                if( databaseDescriptor.DatabaseSystem == DatabaseSystemName.SQLite )
                 {
                     clientName = "localhost";
                 }

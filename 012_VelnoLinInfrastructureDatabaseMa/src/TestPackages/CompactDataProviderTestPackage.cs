@@ -269,8 +269,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.TestPackage
             var provider = new CompactDataProvider(new CompactQueryHelper());
             var configurationItem = new ConfigurationItem { GroupKey = ConfigurationGroupKey.Client, Key = "itemtoadd" };
 
-            // Delete returns errorMessage through out, while Save takes it by ref and receives
-            // whatever the previous call left. ThrowOnError has checked that value just before.
+            // Delete and Save both return errorMessage through out.
             provider.DeleteConfigurationItem(DatabaseDescriptor, configurationItem, out string errorMessage);
             TestHelper.ThrowOnError(errorMessage);
 
@@ -283,11 +282,11 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.TestPackage
             TestHelper.ThrowOnError(errorMessage);
 
             configurationItem = new ConfigurationItem { GroupKey = ConfigurationGroupKey.Client, Key = "itemtoupdate", Value = "initialvalue" };
-            provider.SaveConfigurationItem(DatabaseDescriptor, configurationItem, ref errorMessage);
+            provider.SaveConfigurationItem(DatabaseDescriptor, configurationItem, out errorMessage);
             TestHelper.ThrowOnError(errorMessage);
 
             configurationItem = new ConfigurationItem { GroupKey = ConfigurationGroupKey.Client, Key = "itemtodelete", Value = "value" };
-            provider.SaveConfigurationItem(DatabaseDescriptor, configurationItem, ref errorMessage);
+            provider.SaveConfigurationItem(DatabaseDescriptor, configurationItem, out errorMessage);
             TestHelper.ThrowOnError(errorMessage);
         }
 
@@ -316,16 +315,16 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.TestPackage
 
             // The saves run only after all deletes have succeeded, so no saved row is removed
             // again in the same run.
-            provider.SaveProvisioningJobItem(DatabaseDescriptor, CompactClientJobItemToUpdate, ref errorMessage);
+            provider.SaveProvisioningJobItem(DatabaseDescriptor, CompactClientJobItemToUpdate, out errorMessage);
             TestHelper.ThrowOnError(errorMessage);
 
-            provider.SaveProvisioningJobItem(DatabaseDescriptor, CompactClientJobItemToDelete, ref errorMessage);
+            provider.SaveProvisioningJobItem(DatabaseDescriptor, CompactClientJobItemToDelete, out errorMessage);
             TestHelper.ThrowOnError(errorMessage);
 
-            provider.SaveProvisioningJobItem(DatabaseDescriptor, CompactClientJobItemToRetrieve, ref errorMessage);
+            provider.SaveProvisioningJobItem(DatabaseDescriptor, CompactClientJobItemToRetrieve, out errorMessage);
             TestHelper.ThrowOnError(errorMessage);
 
-            provider.SaveProvisioningJobItem(DatabaseDescriptor, CompactServerJobItemToRetrieve, ref errorMessage);
+            provider.SaveProvisioningJobItem(DatabaseDescriptor, CompactServerJobItemToRetrieve, out errorMessage);
             TestHelper.ThrowOnError(errorMessage);
         }
 

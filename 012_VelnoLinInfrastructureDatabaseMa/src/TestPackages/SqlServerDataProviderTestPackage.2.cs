@@ -289,12 +289,11 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.TestPackage
             // itemtoadd is not saved again, so the add test starts without it. itemtoupdate starts
             // at "initialvalue" so an update test can see the change.
             configurationItem = new ConfigurationItem { GroupKey = ConfigurationGroupKey.Unittest, Key = "itemtoupdate", Value = "initialvalue" };
-            // Save takes feedback by ref, so whatever the previous step left in it is passed in.
-            target.SaveConfigurationItem(LocalDatabaseDescriptor, configurationItem, ref feedback);
+            target.SaveConfigurationItem(LocalDatabaseDescriptor, configurationItem, out feedback);
             TestHelper.ThrowOnError(feedback);
 
             configurationItem = new ConfigurationItem { GroupKey = ConfigurationGroupKey.Unittest, Key = "itemtodelete", Value = "value" };
-            target.SaveConfigurationItem(LocalDatabaseDescriptor, configurationItem, ref feedback);
+            target.SaveConfigurationItem(LocalDatabaseDescriptor, configurationItem, out feedback);
             TestHelper.ThrowOnError(feedback);
         }
 
@@ -323,16 +322,16 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.TestPackage
 
             // The add item is left out, so its test inserts a row that does not exist yet. The
             // other four are saved for the update, delete and retrieve tests.
-            target.SaveProvisioningJobItem(LocalDatabaseDescriptor, SqlServerClientJobItemToUpdate, ref feedback);
+            target.SaveProvisioningJobItem(LocalDatabaseDescriptor, SqlServerClientJobItemToUpdate, out feedback);
             TestHelper.ThrowOnError(feedback);
 
-            target.SaveProvisioningJobItem(LocalDatabaseDescriptor, SqlServerClientJobItemToDelete, ref feedback);
+            target.SaveProvisioningJobItem(LocalDatabaseDescriptor, SqlServerClientJobItemToDelete, out feedback);
             TestHelper.ThrowOnError(feedback);
 
-            target.SaveProvisioningJobItem(LocalDatabaseDescriptor, SqlServerClientJobItemToRetrieve, ref feedback);
+            target.SaveProvisioningJobItem(LocalDatabaseDescriptor, SqlServerClientJobItemToRetrieve, out feedback);
             TestHelper.ThrowOnError(feedback);
 
-            target.SaveProvisioningJobItem(LocalDatabaseDescriptor, SqlServerServerJobItemToRetrieve, ref feedback);
+            target.SaveProvisioningJobItem(LocalDatabaseDescriptor, SqlServerServerJobItemToRetrieve, out feedback);
             TestHelper.ThrowOnError(feedback);
         }
 

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using VelnoLin.Business.Provisioning.Requests;
-using VelnoLin.Infrastructure.Advanced.ProcessManagement;
+using VelnoLin.Infrastructure.Core.Processes;
 using VelnoLin.Infrastructure.Core.Credentials;
 
 namespace VelnoLin.Business.Provisioning.Contracts

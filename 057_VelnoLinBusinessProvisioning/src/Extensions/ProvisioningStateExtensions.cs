@@ -14,13 +14,13 @@ public static class ProvisioningStateExtensions
             case ProvisioningWizardState.ProvisioningNotDoneYet:
                 // A wizard that never finished counts as an error, but maps to a different code
                 // than a run that finished with errors, so callers can tell the two cases apart.
-                return ProcessExitCode.ExitWithError;
+                return ProcessExitCode.Error;
 
             case ProvisioningWizardState.ProvisioningDoneWithErrors:
-                return ProcessExitCode.ExitWithErrorLevel;
+                return ProcessExitCode.Warning;
 
             case ProvisioningWizardState.ProvisioningWasDoneSuccessfully:
-                return ProcessExitCode.ExitWithoutError;
+                return ProcessExitCode.Ok;
 
             default:
                 // Any new wizard state has to be mapped here explicitly, otherwise the conversion

@@ -4,6 +4,7 @@ using VelnoLin.Infrastructure.Core.IO;
 using System;
 using System.Security.Principal;
 using WindowsAccountDescriptor = VelnoLin.Infrastructure.Core.WindowsAccountDescriptor;
+using WindowsAccountType = VelnoLin.Infrastructure.Core.WindowsAccountType;
 
 namespace VelnoLin.Business.Provisioning.Extensions
 {
@@ -18,10 +19,10 @@ namespace VelnoLin.Business.Provisioning.Extensions
             var descriptor=default(WindowsAccountDescriptor);
             switch(shareCredentialDto.WindowsAccountType)
             {
-                case WindowsAccountType.WindowsAccount:
+                case WindowsAccountType.AccountName:
                     descriptor=new WindowsAccountDescriptor(shareCredentialDto.WindowsAccountInfo);
                     break;
-                case WindowsAccountType.WellKnownSid:
+                case WindowsAccountType.WellKnownSidType:
                     // Parsing ignores case, so "everyone" and "Everyone" map to the same
                     // WellKnownSidType; a numeric string is also accepted by Enum.TryParse.
                     if (Enum.TryParse(shareCredentialDto.WindowsAccountInfo, true, out WellKnownSidType wellKnownSidType))
@@ -57,12 +58,12 @@ namespace VelnoLin.Business.Provisioning.Extensions
             string windowsAccountInfo;
             switch (shareCredentialDescriptor.WindowsAccountDescriptor.AccountType)
             {
-                case WindowsAccountType.WindowsAccount:
-                    windowsAccountType = WindowsAccountType.WindowsAccount;
+                case WindowsAccountType.AccountName:
+                    windowsAccountType = WindowsAccountType.AccountName;
                     windowsAccountInfo = shareCredentialDescriptor.WindowsAccountDescriptor.AccountName;
                     break;
-                case WindowsAccountType.WellKnownSid:
-                    windowsAccountType = WindowsAccountType.WellKnownSid;
+                case WindowsAccountType.WellKnownSidType:
+                    windowsAccountType = WindowsAccountType.WellKnownSidType;
                     // Stored as the enum member name, which the parse in
                     // ToShareCredentialDescriptor reads back.
                     windowsAccountInfo = shareCredentialDescriptor.WindowsAccountDescriptor.WellKnownSidType.ToString();

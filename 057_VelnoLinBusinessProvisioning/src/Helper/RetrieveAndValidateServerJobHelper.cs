@@ -119,7 +119,7 @@ namespace VelnoLin.Business.Provisioning.Helper
 
             // Only JobStatus.Completed is accepted; any other status, including a failed job,
             // stops client provisioning here.
-            if (responseData.ServerProvisioningJobDescriptor.JobStatus    != JobStatus.Completed)
+            if (responseData.ServerProvisioningJobDescriptor.JobStatus    != JobStatus.SuccessfullyDone)
             {
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,

@@ -150,8 +150,7 @@ namespace VelnoLin.Business.Provisioning.Helper
 
         /// <summary>
         /// Returns NotExisting, Started or NotStarted. The error text of the existence check is
-        /// reused and passed by ref to the start call, which is empty only after the throw above
-        /// did not happen.
+        /// reused as the out argument of the start call.
         /// </summary>
         private static ServiceStateInfo StartWindowsServiceIfExists(object serviceName, int timeOut, System.Threading.CancellationToken cancellationToken, out string errorMessage)
         {
@@ -163,7 +162,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return ServiceStateInfo.NotExisting;
             }
 
-            ServiceHandler.StartService((string)serviceName, timeOut, cancellationToken, ref errorMessage);
+            ServiceHandler.StartService((string)serviceName, timeOut, cancellationToken, out errorMessage);
 
             if (string.IsNullOrEmpty(errorMessage))
             {

@@ -1,13 +1,9 @@
-using VelnoLin.Business.Provisioning.Acquiring;
 using System;
 using System.Security.AccessControl;
 using VelnoLin.Infrastructure.Core;
-using VelnoLin.Infrastructure.Core.Executing;
-using VelnoLin.Infrastructure.Core.Nam;
 using VelnoLin.Infrastructure.Core.Assertions;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
-using VelnoLin.Tools.Json;
 
 
 namespace VelnoLin.Business.Provisioning.Model

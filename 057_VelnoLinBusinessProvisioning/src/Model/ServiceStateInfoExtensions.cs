@@ -1,12 +1,6 @@
-using VelnoLin.Business.Provisioning.Acquiring;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.Assertions;
-using VelnoLin.Infrastructure.Core.Nam;
 using VelnoLin.Infrastructure.DatabaseManagement;
-using VelnoLin.Infrastructure.DatabaseManagement.Model;
-using VelnoLin.Services.Provisioning.Contracts;
-using VelnoLin.Tools.Json;
-using VelnoLin.Tools.Nam;
 using System;
 using System.Security.AccessControl;
 using System.Security.Principal;

@@ -2,7 +2,6 @@ using System;
 using VelnoLin.Business.Provisioning.Configuration.Settings;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
-using VelnoLin.Tools.Json;
 
 
 namespace VelnoLin.Business.Provisioning.Model

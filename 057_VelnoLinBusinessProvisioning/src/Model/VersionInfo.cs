@@ -5,7 +5,6 @@ using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.Core;
 using Newtonsoft.Json;
 using System.Xml.Serialization;
-using VelnoLin.Tools.Json;
 
 namespace VelnoLin.Business.Provisioning.Model
 {

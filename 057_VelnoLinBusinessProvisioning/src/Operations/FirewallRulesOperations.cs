@@ -41,8 +41,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 
             string ruleAddingErrors;
             // The same variable receives errors from the firewall state check and later from
-            // AddInboundRule, which takes it by ref; it must be empty before the loop or the first
-            // rule would be reported as failed.
+            // AddInboundRule, which sets it for each rule.
             var isFirewallEnabled = firewallHandler.IsAnyFirewallProfileEnabled(out ruleAddingErrors, localInfos);
 
             if (!string.IsNullOrEmpty(ruleAddingErrors))
@@ -80,8 +79,7 @@ namespace VelnoLin.Business.Provisioning.Operations
                 // rule.
                 cancellationToken.ThrowIfCancellationRequested();
 
-                // By ref, so any text left from earlier calls also counts as a failure here.
-                firewallHandler.AddInboundRule(currentPortRuleDescriptor, ref ruleAddingErrors);
+                firewallHandler.AddInboundRule(currentPortRuleDescriptor, out ruleAddingErrors);
                 if (!string.IsNullOrEmpty(ruleAddingErrors))
                 {
                     throw new ProvisioningException(string.Format("Cannot add firewall rule for current port rule descriptor: {0} {1}", currentPortRuleDescriptor, ruleAddingErrors));

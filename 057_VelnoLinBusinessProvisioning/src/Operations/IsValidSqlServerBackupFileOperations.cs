@@ -6,7 +6,6 @@ using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.Model;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.Exceptions;
-using VelnoLin.Infrastructure.Core.Reflection;
 using VelnoLin.Infrastructure.DatabaseManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement.SqlBackupFiles;
@@ -27,7 +26,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 
             if (!File.Exists(query.AbsoluteFilePath))
             {
-                return SqlServerBackupFileValidationInfo.CreateInvalidInstance(errorHelper(BackupFileValidationState.FileDoesNotExist));
+                return SqlServerBackupFileValidationInfo.CreateInvalidInstance(errorHelper(BackupFileValidationState.FileNotFound));
             }
 
             var fileInfo = await new SqlServerBackupFileAnalyzer()

@@ -5,7 +5,6 @@ using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.ProvisioningSteps;
 using VelnoLin.Business.Provisioning.Validators;
 using VelnoLin.Infrastructure.Core.Exceptions;
-using VelnoLin.Infrastructure.Core.Reflection;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 
 namespace VelnoLin.Business.Provisioning.Operations

@@ -20,7 +20,7 @@ namespace VelnoLin.Business.Provisioning.Operations
             cancellationToken.ThrowIfCancellationRequested();
 
             // before saving the job set the status to HttpStatus.OK which is the same thing as 'Succeeded'
-            request.ProvisioningJobDescriptor.JobStatus = JobStatus.OK;
+            request.ProvisioningJobDescriptor.JobStatus = JobStatus.SuccessfullyDone;
 
             // save the job to the database
             var saveJobResult = ProvisioningServiceProxy.Save(request.DataServicesRootUrl, new SaveProvisioningJobRequest(request.ProvisioningJobDescriptor, request.PackageId, request.VersionId));

@@ -107,7 +107,7 @@ namespace VelnoLin.Business.Provisioning.Operations
             string errorMessage = null;
             // The script is run against the master descriptor with the target database name passed
             // separately, so it is the script that fills the named database.
-            databaseManagement.ExecuteSqlScript(request.MasterDatabaseDescriptor, request.ScriptFilePathAndName, logFile.ToString(), request.FullyQualifiedInstanceName, request.Database, ref errorMessage);
+            databaseManagement.ExecuteSqlScript(request.MasterDatabaseDescriptor, request.ScriptFilePathAndName, logFile.ToString(), request.FullyQualifiedInstanceName, request.Database, out errorMessage);
 
             if (!string.IsNullOrEmpty(errorMessage))
             {

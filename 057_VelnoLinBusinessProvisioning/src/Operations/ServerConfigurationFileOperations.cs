@@ -1,4 +1,3 @@
-using VelnoLin.Business.Provisioning.CommandDifferentiation;
 using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.Extensions;
 using VelnoLin.Business.Provisioning.Validators;

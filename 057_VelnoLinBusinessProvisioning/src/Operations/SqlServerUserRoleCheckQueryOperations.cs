@@ -58,7 +58,7 @@ namespace VelnoLin.Business.Provisioning.Operations
         {
             // A non-empty error message takes precedence over the returned flag, which is not
             // trusted once an error is reported.
-            Boolean isSysAdmin = databaseManagement.DoesUserHaveSqlServerRole(request.MasterDatabaseDescriptor, SqlServerRoleDescriptor.sysadmin, out String errorMessage);
+            Boolean isSysAdmin = databaseManagement.DoesUserHaveSqlServerRole(request.MasterDatabaseDescriptor, SqlServerRoleDescriptor.SysAdmin, out String errorMessage);
             // The exception message names the expected role from the request, although the check
             // performed here is always for sysadmin.
             if (!String.IsNullOrEmpty(errorMessage))
@@ -81,7 +81,7 @@ namespace VelnoLin.Business.Provisioning.Operations
         {
             // The role tested is always sysadmin, whatever ExpectedSqlServerRole the request
             // holds; that property only appears in error text.
-            var result = databaseManagement.DoesUserHaveSqlServerRole(request.MasterDatabaseDescriptor, request.UserName, SqlServerRoleDescriptor.sysadmin, out String errorMessage);
+            var result = databaseManagement.DoesUserHaveSqlServerRole(request.MasterDatabaseDescriptor, request.UserName, SqlServerRoleDescriptor.SysAdmin, out String errorMessage);
 
             // check result
             if (!String.IsNullOrEmpty(errorMessage))

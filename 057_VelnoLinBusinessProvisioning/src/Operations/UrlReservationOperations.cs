@@ -31,7 +31,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 
                 // A missing reservation is skipped, unless the existence check itself reported an
                 // error.
-                if (!UriHandler.ExistUrlReservation(urlReservationInfo.Url, ref errorMessage))
+                if (!UriHandler.ExistUrlReservation(urlReservationInfo.Url, out errorMessage))
                 {
                     if (!string.IsNullOrEmpty(errorMessage))
                         throw new ProvisioningException(errorMessage);
@@ -41,7 +41,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 
                 cancellationToken.ThrowIfCancellationRequested();
 
-                UriHandler.DeleteUrlReservations(urlReservationInfo.Url, ref errorMessage);
+                UriHandler.DeleteUrlReservations(urlReservationInfo.Url, out errorMessage);
                 if (!string.IsNullOrEmpty(errorMessage))
                     throw new ProvisioningException(errorMessage);
             }
@@ -73,11 +73,11 @@ namespace VelnoLin.Business.Provisioning.Operations
 
             // errorMessage may still be null or empty here, so an existing reservation yields an
             // exception without detail.
-            if (UriHandler.ExistUrlReservation(((UrlReservationInfo) urlReservationInfo).Url, ref errorMessage))
+            if (UriHandler.ExistUrlReservation(((UrlReservationInfo) urlReservationInfo).Url, out errorMessage))
                 throw new ProvisioningException(errorMessage);
 
             UriHandler.AddUrlReservationToAccount(((UrlReservationInfo) urlReservationInfo).User,
-                ((UrlReservationInfo) urlReservationInfo).Url, ref errorMessage);
+                ((UrlReservationInfo) urlReservationInfo).Url, out errorMessage);
             if (!string.IsNullOrEmpty(errorMessage))
                 throw new ProvisioningException(errorMessage);
         }
@@ -98,13 +98,13 @@ namespace VelnoLin.Business.Provisioning.Operations
             string errorMessage = null;
 
             // Throws when the URL is not reserved, even when no error text was set.
-            if (!UriHandler.ExistUrlReservation(((UrlReservationInfo) urlReservationInfo).Url, ref errorMessage))
+            if (!UriHandler.ExistUrlReservation(((UrlReservationInfo) urlReservationInfo).Url, out errorMessage))
                 throw new ProvisioningException(errorMessage);
 
             if (!string.IsNullOrEmpty(errorMessage))
                 throw new ProvisioningException(errorMessage);
 
-            UriHandler.DeleteUrlReservations(((UrlReservationInfo) urlReservationInfo).Url, ref errorMessage);
+            UriHandler.DeleteUrlReservations(((UrlReservationInfo) urlReservationInfo).Url, out errorMessage);
             if (!string.IsNullOrEmpty(errorMessage))
                 throw new ProvisioningException(errorMessage);
         }

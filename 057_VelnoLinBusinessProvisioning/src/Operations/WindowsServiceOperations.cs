@@ -162,7 +162,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 							.ToArray(),
 						((IReInstallWindowsService)request).ServiceRestartDescriptor,
 						cancellationToken,
-						ref anErrorOccurred
+						out anErrorOccurred
 					);
 
 				if (string.IsNullOrWhiteSpace(anErrorOccurred))
@@ -202,7 +202,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 					((string)serviceName),
 					uninstallTimeOutInSec,
 					cancellationToken,
-					ref anErrorOccurred
+					out anErrorOccurred
 				);
 			}
 

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
     using System.Diagnostics;
@@ -8,7 +9,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Describes a request for executing COM batch unregistration.
     /// </summary>
-    public class ComUnregistrationRequest : IActionRequest
+    public class ComUnregistrationRequest : IActionRequest, ISidexisXgComUnregistration
     {
         #region Constructors
 

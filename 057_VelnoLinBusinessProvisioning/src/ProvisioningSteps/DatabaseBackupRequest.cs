@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
@@ -8,7 +9,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Encapsulates data required for database backup procedure
     /// </summary>
-    public class DatabaseBackupRequest : IActionRequest, IRequest
+    public class DatabaseBackupRequest : IActionRequest, IRequest, IDatabaseBackup
     {
         public DatabaseDescriptor MasterDatabaseDescriptor { get; set; }
 

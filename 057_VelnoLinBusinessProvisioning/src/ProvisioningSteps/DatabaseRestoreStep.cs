@@ -6,7 +6,6 @@ using VelnoLin.Tools;
 using VelnoLin.Services.Core;
 using VelnoLin.Business.Provisioning.JobEngine;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
-using VelnoLin.Tools.Cloning;
 
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
     using System.Collections.Generic;
@@ -9,7 +10,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Describes a request for deploying a viewer setup.
     /// </summary>
-    public class DeployViewerSetupRequest : IActionRequest
+    public class DeployViewerSetupRequest : IActionRequest, IDeployViewerSetup
     {
         #region Constructors
 

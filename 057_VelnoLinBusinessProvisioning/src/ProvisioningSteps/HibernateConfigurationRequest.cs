@@ -1,10 +1,11 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Services.Core;
 
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
-    public partial class HibernateConfigurationRequest : IActionRequest, IRequest
+    public partial class HibernateConfigurationRequest : IActionRequest, IRequest, IHibernateConfiguration
     {
         /// <summary>
         /// The server, database and credentials are combined into a SQL Server connection string

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using System.IO;
 using System.Linq.Expressions;
 
@@ -7,7 +8,7 @@ using VelnoLin.Services.Core;
 
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
-    public class ImportDemoDataRequest : IActionRequest, IRequest
+    public class ImportDemoDataRequest : IActionRequest, IRequest, IImportDemoData
     {
         public ImportDemoDataRequest(
             string installLocation,

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using System;
 using System.IO;
 using System.Linq.Expressions;
@@ -34,7 +35,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         }
     }
 
-    public class LegacyConfigurationFileRequest : IActionRequest, IRequest
+    public class LegacyConfigurationFileRequest : IActionRequest, IRequest, ILegacyConfigurationFile
     {
         public LegacyConfigurationFileRequest(string pdataPath, string installLocation, bool isProvisioningModeUpdate)
         {

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
     using JobEngine.ActionSteps;
@@ -7,7 +8,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Describes a request for creating a new odbc datasource.
     /// </summary>
-    public class OdbcDatasourceRequest : IActionRequest
+    public class OdbcDatasourceRequest : IActionRequest, IOdbcDatasource
     {
         #region Constructors
 

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
     using System;
@@ -9,7 +10,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Describes a request for persisting job data.
     /// </summary>
-    public class PersistJobDataRequest : IActionRequest
+    public class PersistJobDataRequest : IActionRequest, IPersistJobData
     {
         #region Constructors
 

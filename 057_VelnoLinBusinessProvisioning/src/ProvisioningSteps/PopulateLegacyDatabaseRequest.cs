@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using System.Linq.Expressions;
 
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
@@ -11,7 +12,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// The master descriptor is checked as the master database; the target descriptor is carried
     /// along but not validated here.
     /// </summary>
-    public class PopulateLegacyDatabaseRequest : IActionRequest, IRequest
+    public class PopulateLegacyDatabaseRequest : IActionRequest, IRequest, IPopulateLegacyDatabase
     {
         public PopulateLegacyDatabaseRequest(
             DatabaseDescriptor masterDatabaseDescriptor,

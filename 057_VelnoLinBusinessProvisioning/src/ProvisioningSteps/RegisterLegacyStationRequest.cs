@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using System.Linq.Expressions;
 
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
@@ -7,7 +8,7 @@ using VelnoLin.Services.Core;
 
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
-    public class RegisterLegacyStationRequest : IActionRequest, IRequest
+    public class RegisterLegacyStationRequest : IActionRequest, IRequest, IRegisterLegacyStation
     {
         public RegisterLegacyStationRequest(
             DatabaseDescriptor databaseDescriptor,

@@ -1,10 +1,11 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Services.Core;
 
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
-    public class RestartWindowsServiceRequest : IActionRequest, IRequest
+    public class RestartWindowsServiceRequest : IActionRequest, IRequest, IRestartWindowsService
     {
         public RestartWindowsServiceRequest(string serviceName, int waitPeriod)
         {

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using System.Linq.Expressions;
 
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
@@ -6,7 +7,7 @@ using VelnoLin.Services.Core;
 
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
-    public class RestoreLegacyFolderRequest : IActionRequest, IRequest
+    public class RestoreLegacyFolderRequest : IActionRequest, IRequest, IRestoreLegacyFolder
     {
         public RestoreLegacyFolderRequest(
             string destinationDirectory)

@@ -39,7 +39,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
                 // task instead of failing on a duplicate name.
                 if (exists)
                 {
-                    taskSchedulerHandler.DeleteTask(request.Name, ref error);
+                    taskSchedulerHandler.DeleteTask(request.Name, out error);
                     if (!string.IsNullOrEmpty(error))
                     {
                         return Response.CreateErrorResponse(request, "Cannot delete existing SQL Server backup task. {0}", error);

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
     using System.Diagnostics;
@@ -7,7 +8,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Describes a request for verifying a database connectivity with specific credentials.
     /// </summary>
-    public class VerifyDatabaseConnectivityRequest : IActionRequest
+    public class VerifyDatabaseConnectivityRequest : IActionRequest, IVerifyDatabaseConnectivity
     {
         #region Constructors
 

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 {
     using System.Diagnostics;
@@ -9,7 +10,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Represents a request for executing XG client configuration migration.
     /// </summary>
-    public class XgClientConfigurationMigrationRequest : IActionRequest
+    public class XgClientConfigurationMigrationRequest : IActionRequest, IXgClientConfigurationMigration
     {
         #region Constructors
 

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using System.Collections.Generic;
 using System.IO;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
@@ -10,7 +11,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// Lists the folders that receive copies of SidexisProxy.exe and SidexisProxy.ini from
     /// SidexisProxyFolder.
     /// </summary>
-    public class XgVirtualizationRequest : IActionRequest
+    public class XgVirtualizationRequest : IActionRequest, IXgVirtualization
     {
         public XgVirtualizationRequest(IList<string> destinationFolders, string sidexisProxyFolder)
         {

@@ -5,7 +5,6 @@ using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.Extensions;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
-using VelnoLin.Infrastructure.DatabaseManagement.Extensions;
 using VelnoLin.Tools.Extensions.Logging;
 
 #endregion

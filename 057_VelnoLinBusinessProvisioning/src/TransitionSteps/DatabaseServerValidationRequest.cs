@@ -5,7 +5,6 @@ using VelnoLin.Business.Provisioning.StateData;
 using VelnoLin.Business.Provisioning.WizardEngine;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
-using VelnoLin.Tools.Serialization.Json;
 using System;
 using System.Collections.Generic;
 

@@ -119,9 +119,9 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
 
                 logMessages.Add($"Probing: The provisioning service returned the migration status. Migration status: '{checkMigrationStatusResponse.Result.MigrationStatus}'.");
 
-                // Only Successfully and Rollback allow client provisioning; every other status
+                // Only SuccessfullyDone and DoneWithErrors (data rolled back) allow client provisioning; every other status
                 // stops the step with error 10.
-                if (checkMigrationStatusResponse.Result.MigrationStatus != MigrationStatus.Successfully && checkMigrationStatusResponse.Result.MigrationStatus != MigrationStatus.Rollback)
+                if (checkMigrationStatusResponse.Result.MigrationStatus != MigrationStatus.SuccessfullyDone && checkMigrationStatusResponse.Result.MigrationStatus != MigrationStatus.DoneWithErrors)
                 {
                     return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(request, _errorHelper.GetErrorDescriptor(10), logMessages, "Client provisioning cannot run. XG migration on server level is required but not yet successfully done. Migration status: '{0}'.", checkMigrationStatusResponse.Result.MigrationStatus);
                 }
@@ -189,9 +189,9 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                 }
                 else
                 {
-                    // error is passed by ref and is empty at this point, so any text it holds
-                    // afterwards comes from the conversion.
-                    previousVersion = GuidConverter.ConvertFrom(s4Product, ref error);
+                    // The conversion sets error, so any text it holds afterwards comes from the
+                    // conversion.
+                    previousVersion = GuidConverter.ConvertFrom(s4Product, out error);
                     if (!string.IsNullOrEmpty(error))
                     {
                         return Response.CreateErrorResponse(new ErrorDescriptor(-103, 2), logMessages, "Previous SIDEXIS 4 version found in registry is not a valid guid. {0}", error);

@@ -279,7 +279,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                 {
                     // A value that is present but not a GUID counts as an error, not as "no
                     // previous version".
-                    previousVersion = GuidConverter.ConvertFrom(productKey, ref errorMessage);
+                    previousVersion = GuidConverter.ConvertFrom(productKey, out errorMessage);
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
                         return Response.CreateErrorResponse(new ErrorDescriptor(ProvisioningStepErrorCode.ExceptionServerPrerequisites, OdbcManagementBusinessErrors.ErrorChecksSideSv4PreviousVersionRetrieveRegistry), infos,

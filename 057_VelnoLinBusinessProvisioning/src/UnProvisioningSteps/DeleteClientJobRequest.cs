@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using System;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Infrastructure.Core.Assertions;
@@ -9,7 +10,7 @@ namespace VelnoLin.Business.Provisioning.UnProvisioningSteps
     /// Request for removing a client job. All values are set once in the constructor and cannot
     /// change afterwards.
     /// </summary>
-    public class DeleteClientJobRequest : IActionRequest, IRequest
+    public class DeleteClientJobRequest : IActionRequest, IRequest, IDeleteClientJob
     {
         public DeleteClientJobRequest(string dataServicesRootUrl, Guid packageId, Guid versionId, Guid provisioningJobId)
         {

@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using System;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Infrastructure.Core.Assertions;
@@ -10,7 +11,7 @@ namespace VelnoLin.Business.Provisioning.UnProvisioningSteps
     /// Request for removing a server job. All values are set once in the constructor and cannot
     /// change afterwards.
     /// </summary>
-    public class DeleteServerJobRequest : IActionRequest, IRequest
+    public class DeleteServerJobRequest : IActionRequest, IRequest, IDeleteServerJob
     {
         public DeleteServerJobRequest(DatabaseDescriptor databaseDescriptor, Guid packageId, Guid versionId, Guid provisioningJobId)
         {

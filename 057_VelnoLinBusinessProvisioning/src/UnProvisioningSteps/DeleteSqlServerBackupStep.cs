@@ -3,7 +3,6 @@ using VelnoLin.Services.Core;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using System;
 using VelnoLin.Business.Provisioning.ProvisioningSteps;
-using VelnoLin.Tools.Cloning;
 
 namespace VelnoLin.Business.Provisioning.UnProvisioningSteps
 {

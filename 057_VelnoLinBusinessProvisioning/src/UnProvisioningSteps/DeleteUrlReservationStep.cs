@@ -4,7 +4,6 @@ using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Services.Core;
 using System;
 using VelnoLin.Business.Provisioning.ProvisioningSteps;
-using VelnoLin.Tools.Cloning;
 
 namespace VelnoLin.Business.Provisioning.UnProvisioningSteps
 {

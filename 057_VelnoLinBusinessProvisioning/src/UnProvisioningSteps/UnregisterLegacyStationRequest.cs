@@ -1,3 +1,4 @@
+using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
@@ -9,7 +10,7 @@ namespace VelnoLin.Business.Provisioning.UnProvisioningSteps
     /// Request for unregistering a legacy station. The master flag is carried along but not checked
     /// or logged.
     /// </summary>
-    public class UnregisterLegacyStationRequest : IActionRequest, IRequest
+    public class UnregisterLegacyStationRequest : IActionRequest, IRequest, IUnregisterLegacyStation
     {
         public UnregisterLegacyStationRequest(DatabaseDescriptor databaseDescriptor, string stationName, bool isMasterStation)
         {

@@ -202,7 +202,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
                 // The current schema version is stored as the "currentversion" item in the
                 // DbVersion configuration group.
                 var item = ConfigurationDataProviderFactory.Create(databaseDescriptor.DatabaseSystem)
-                    .RetrieveConfigurationItem(databaseDescriptor, ConfigurationGroupKey.DbVersion, "currentversion", out found, out errorMessage);
+                    .RetrieveConfigurationItem(databaseDescriptor, ConfigurationGroupKey.Provisioning, "currentversion", out found, out errorMessage);
 
                 if (!string.IsNullOrEmpty(errorMessage))
                 {

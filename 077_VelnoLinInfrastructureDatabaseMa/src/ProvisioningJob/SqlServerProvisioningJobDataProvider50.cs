@@ -4,6 +4,7 @@ using System.Data.SqlClient;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using VelnoLin.Services.ProvisioningService.Contracts;
 
 namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
 {
@@ -22,8 +23,22 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
 
             // The guard runs after _database is created. A null helper still fails construction
             // before the instance can be used.
-            queryHelper.NotNull(() => queryHelper);
+            Assertion.NotNull(queryHelper, () => queryHelper);
             _queryHelper = queryHelper;
+        }
+
+        /// <summary>
+        /// Jobs are written and deleted as at the later schema versions; the version 5.0 query
+        /// helper supports reading only, so a save is reported through errorMessage.
+        /// </summary>
+        public void SaveProvisioningJobItem(DatabaseDescriptor databaseDescriptor, ProvisioningJobItem item, out string errorMessage)
+        {
+            new SqlServerProvisioningJobDataProvider(_queryHelper).SaveProvisioningJobItem(databaseDescriptor, item, out errorMessage);
+        }
+
+        public void DeleteProvisioningJobItem(DatabaseDescriptor databaseDescriptor, Guid itemId, out string errorMessage)
+        {
+            new SqlServerProvisioningJobDataProvider(_queryHelper).DeleteProvisioningJobItem(databaseDescriptor, itemId, out errorMessage);
         }
 
         public ProvisioningJobItem RetrieveServerProvisioningJobItem(DatabaseDescriptor databaseDescriptor, Guid packageId, Guid versionId, int jobType,

@@ -25,83 +25,83 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
             // version, whatever the row held.
             var item = new ProvisioningJobItem
             {
-                Id = (Guid)r[columnName: "Id"],
+                Id = (Guid)r[name: "Id"],
                 PackageId = SidexisProductInformation.Sidexis4PackageId,
                 Package = SidexisProductInformation.Sidexis4PackageName,
                 VersionId = SidexisProductInformation.Sidexis400.VersionId,
                 Version = SidexisProductInformation.Sidexis400.Version.ToString(),
                 Tenant = SidexisProductInformation.TenantName,
-                StartedAt = (DateTime)r[columnName: "StartedAt"],
-                IsContinuation = (bool)r[columnName: "IsContinuation"],
-                JobType = (int)r[columnName: "JobType"],
-                TargetType = (int)r[columnName: "TargetType"],
-                Target = (string)r[columnName: "Target"],
-                JobStatus = (int)r[columnName: "JobStatus"],
-                DbServer = r[columnName: "DbServer"] == DBNull.Value
+                StartedAt = (DateTime)r[name: "StartedAt"],
+                IsContinuation = (bool)r[name: "IsContinuation"],
+                JobType = (int)r[name: "JobType"],
+                TargetType = (int)r[name: "TargetType"],
+                Target = (string)r[name: "Target"],
+                JobStatus = (int)r[name: "JobStatus"],
+                DbServer = r[name: "DbServer"] == DBNull.Value
                     ? null
-                    : (string)r[columnName: "DbServer"],
+                    : (string)r[name: "DbServer"],
                 DbSqlServerInstance =
-                    r[columnName: "DbSqlServerInstance"] == DBNull.Value
+                    r[name: "DbSqlServerInstance"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "DbSqlServerInstance"],
+                        : (string)r[name: "DbSqlServerInstance"],
                 DbPort =
-                    r[columnName: "DbPort"] != DBNull.Value
-                        ? (int?)r[columnName: "DbPort"]
+                    r[name: "DbPort"] != DBNull.Value
+                        ? (int?)r[name: "DbPort"]
                         : null,
                 DbSqlServerAuthenticationMode =
-                    r[columnName: "DbSqlServerAuthenticationMode"] != DBNull.Value
-                        ? (int?)r[columnName: "DbSqlServerAuthenticationMode"]
+                    r[name: "DbSqlServerAuthenticationMode"] != DBNull.Value
+                        ? (int?)r[name: "DbSqlServerAuthenticationMode"]
                         : null,
                 DbSqlServerNetworkProtocol =
-                    r[columnName: "DbSqlServerNetworkProtocol"] != DBNull.Value
-                        ? (int?)r[columnName: "DbSqlServerNetworkProtocol"]
+                    r[name: "DbSqlServerNetworkProtocol"] != DBNull.Value
+                        ? (int?)r[name: "DbSqlServerNetworkProtocol"]
                         : null,
                 DbSqlServerBrowserIsActive =
-                    r[columnName: "DbSqlServerBrowserIsActive"] != DBNull.Value
-                        ? (bool?)r[columnName: "DbSqlServerBrowserIsActive"]
+                    r[name: "DbSqlServerBrowserIsActive"] != DBNull.Value
+                        ? (bool?)r[name: "DbSqlServerBrowserIsActive"]
                         : null,
                 DbSqlServerAdminUser =
-                    r[columnName: "DbSqlServerAdminUser"] == DBNull.Value
+                    r[name: "DbSqlServerAdminUser"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "DbSqlServerAdminUser"],
+                        : (string)r[name: "DbSqlServerAdminUser"],
                 DbSqlServerAdminPassword =
-                    r[columnName: "DbSqlServerAdminPassword"] == DBNull.Value
+                    r[name: "DbSqlServerAdminPassword"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "DbSqlServerAdminPassword"],
+                        : (string)r[name: "DbSqlServerAdminPassword"],
                 DbSqlServerStandardUser =
-                    r[columnName: "DbSqlServerStandardUser"] == DBNull.Value
+                    r[name: "DbSqlServerStandardUser"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "DbSqlServerStandardUser"],
+                        : (string)r[name: "DbSqlServerStandardUser"],
                 DbSqlServerStandardPassword =
-                    r[columnName: "DbSqlServerStandardPassword"] == DBNull.Value
+                    r[name: "DbSqlServerStandardPassword"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "DbSqlServerStandardPassword"],
+                        : (string)r[name: "DbSqlServerStandardPassword"],
                 DbSqlServerWindowsAdmins =
-                    r[columnName: "DbSqlServerWindowsAdmins"] == DBNull.Value
+                    r[name: "DbSqlServerWindowsAdmins"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "DbSqlServerWindowsAdmins"],
+                        : (string)r[name: "DbSqlServerWindowsAdmins"],
                 DbSqlServerWindowsStandardUsers =
-                    r[columnName: "DbSqlServerWindowsStandardUsers"] == DBNull.Value
+                    r[name: "DbSqlServerWindowsStandardUsers"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "DbSqlServerWindowsStandardUsers"],
+                        : (string)r[name: "DbSqlServerWindowsStandardUsers"],
                 DbBackupTime =
-                    r[columnName: "DbBackupTime"] != DBNull.Value
-                        ? (TimeSpan?)r[columnName: "DbBackupTime"]
+                    r[name: "DbBackupTime"] != DBNull.Value
+                        ? (TimeSpan?)r[name: "DbBackupTime"]
                         : null,
                 DbBackupIntervallHours =
-                    r[columnName: "DbBackupIntervallHours"] != DBNull.Value
-                        ? (int?)r[columnName: "DbBackupIntervallHours"]
+                    r[name: "DbBackupIntervallHours"] != DBNull.Value
+                        ? (int?)r[name: "DbBackupIntervallHours"]
                         : null,
                 DbBackupRetentionDays =
-                    r[columnName: "DbBackupRetentionDays"] != DBNull.Value
-                        ? (int?)r[columnName: "DbBackupRetentionDays"]
+                    r[name: "DbBackupRetentionDays"] != DBNull.Value
+                        ? (int?)r[name: "DbBackupRetentionDays"]
                         : null,
-                ServiceHostType = r[columnName: "ServiceHostType"] != DBNull.Value ? (int?)r[columnName: "ServiceHostType"] : null,
+                ServiceHostType = r[name: "ServiceHostType"] != DBNull.Value ? (int?)r[name: "ServiceHostType"] : null,
                 ServiceUriHostName = defaultServiceHostName,
                 ServiceUriScheme =
-                    r[columnName: "ServiceUriScheme"] == DBNull.Value
+                    r[name: "ServiceUriScheme"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "ServiceUriScheme"],
+                        : (string)r[name: "ServiceUriScheme"],
                 // Some are not stored in db because they depend on the actual configuration, e.g. on DefaultServicePort
                 ServiceUriPort = DefaultServicePort,
                 ServiceUriSslPort = DefaultServiceSslPort,
@@ -111,52 +111,52 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
                 RabbitMqServicePort = DefaultRabbitMqServicePort,
                 RabbitMqServerName = null,
                 ServiceUriHostHeader =
-                    r[columnName: "ServiceUriHostHeader"] == DBNull.Value
+                    r[name: "ServiceUriHostHeader"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "ServiceUriHostHeader"],
-                ServiceUriRootPath = r[columnName: "ServiceUriRootPath"] == DBNull.Value
+                        : (string)r[name: "ServiceUriHostHeader"],
+                ServiceUriRootPath = r[name: "ServiceUriRootPath"] == DBNull.Value
                     ? null
-                    : (string)r[columnName: "ServiceUriRootPath"],
+                    : (string)r[name: "ServiceUriRootPath"],
                 WindowsServiceUserType =
-                    r[columnName: "WindowsServiceUserType"] != DBNull.Value
-                        ? (int?)r[columnName: "WindowsServiceUserType"]
+                    r[name: "WindowsServiceUserType"] != DBNull.Value
+                        ? (int?)r[name: "WindowsServiceUserType"]
                         : null,
-                WindowsServiceUserName = r[columnName: "WindowsServiceUserName"] == DBNull.Value
+                WindowsServiceUserName = r[name: "WindowsServiceUserName"] == DBNull.Value
                     ? null
-                    : (string)r[columnName: "WindowsServiceUserName"],
+                    : (string)r[name: "WindowsServiceUserName"],
                 WindowsServicePassword =
-                    r[columnName: "WindowsServicePassword"] == DBNull.Value
+                    r[name: "WindowsServicePassword"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "WindowsServicePassword"],
-                PdataPath = r[columnName: "PdataPath"] == DBNull.Value
+                        : (string)r[name: "WindowsServicePassword"],
+                PdataPath = r[name: "PdataPath"] == DBNull.Value
                     ? null
-                    : (string)r[columnName: "PdataPath"],
+                    : (string)r[name: "PdataPath"],
                 PdataShareIsOnNas =
-                    r[columnName: "PdataShareIsOnNas"] != DBNull.Value
-                        ? (bool?)r[columnName: "PdataShareIsOnNas"]
+                    r[name: "PdataShareIsOnNas"] != DBNull.Value
+                        ? (bool?)r[name: "PdataShareIsOnNas"]
                         : null,
                 PdataShareUsers =
-                    r[columnName: "PdataShareUsers"] == DBNull.Value
+                    r[name: "PdataShareUsers"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "PdataShareUsers"],
+                        : (string)r[name: "PdataShareUsers"],
                 DeploymentPath =
-                    r[columnName: "DeploymentPath"] == DBNull.Value
+                    r[name: "DeploymentPath"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "DeploymentPath"],
+                        : (string)r[name: "DeploymentPath"],
                 DeploymentShareIsOnNas =
-                    r[columnName: "DeploymentShareIsOnNas"] != DBNull.Value
-                        ? (bool?)r[columnName: "DeploymentShareIsOnNas"]
+                    r[name: "DeploymentShareIsOnNas"] != DBNull.Value
+                        ? (bool?)r[name: "DeploymentShareIsOnNas"]
                         : null,
                 DeploymentShareUsers =
-                    r[columnName: "DeploymentShareUsers"] == DBNull.Value
+                    r[name: "DeploymentShareUsers"] == DBNull.Value
                         ? null
-                        : (string)r[columnName: "DeploymentShareUsers"],
+                        : (string)r[name: "DeploymentShareUsers"],
                 GlobalConfigurationMigrationStatus =
-                    (int)r[columnName: "GlobalConfigurationMigrationStatus"],
+                    (int)r[name: "GlobalConfigurationMigrationStatus"],
                 PluginConfigurationMigrationStatus =
-                    (int)r[columnName: "PluginConfigurationMigrationStatus"],
+                    (int)r[name: "PluginConfigurationMigrationStatus"],
                 StationConfigurationMigrationStatus =
-                    (int)r[columnName: "StationConfigurationMigrationStatus"],
+                    (int)r[name: "StationConfigurationMigrationStatus"],
                 SecurePDataPath = null
             };
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.SqlClient;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
-using VelnoLin.Infrastructure.DatabaseManagement.Contracts.TargetSystem;
 
 namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
 {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System;
 using System.Data;
 using System.Data.SqlClient;
@@ -83,6 +84,25 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
             // defaults. RabbitMqServerName and SecurePDataPath are always null. Writing to those
             // columns has no effect on the item built here.
             return item;
+        }
+
+        /// <summary>
+        /// Writing is not supported for this schema version; jobs of this version are only read,
+        /// so the write members throw NotSupportedException.
+        /// </summary>
+        public List<SqlParameterDescriptor> GetParameterDescriptorsFrom(ProvisioningJobItem item)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void BuildUpdateJobItemQuery(IList<SqlParameterDescriptor> parameterDescriptors, out string statement, out List<SqlParameter> dbParameters)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void BuildInsertJobItemQuery(IList<SqlParameterDescriptor> parameterDescriptors, out string statement, out List<SqlParameter> dbParameters)
+        {
+            throw new NotSupportedException();
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Data.SqlClient;
+using System.Collections.Generic;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using System;
 
@@ -95,6 +97,25 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
             item.SecurePDataPath = null;
 
             return item;
+        }
+
+        /// <summary>
+        /// Writing is not supported for this schema version; jobs of this version are only read,
+        /// so the write members throw NotSupportedException.
+        /// </summary>
+        public List<SqlParameterDescriptor> GetParameterDescriptorsFrom(ProvisioningJobItem item)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void BuildUpdateJobItemQuery(IList<SqlParameterDescriptor> parameterDescriptors, out string statement, out List<SqlParameter> dbParameters)
+        {
+            throw new NotSupportedException();
+        }
+
+        public void BuildInsertJobItemQuery(IList<SqlParameterDescriptor> parameterDescriptors, out string statement, out List<SqlParameter> dbParameters)
+        {
+            throw new NotSupportedException();
         }
     }
 }

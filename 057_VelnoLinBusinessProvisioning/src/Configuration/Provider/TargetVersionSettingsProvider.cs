@@ -105,7 +105,7 @@ namespace VelnoLin.Business.Provisioning.Configuration.Provider
             }
 
             string error = null;
-            var guid = GuidConverter.ConvertFrom(id, ref error);
+            var guid = GuidConverter.ConvertFrom(id, out error);
 
             // Conversion failure is signalled by the error text rather than an exception, so it is
             // checked here.
