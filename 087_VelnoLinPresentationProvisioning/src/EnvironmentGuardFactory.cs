@@ -48,13 +48,13 @@ namespace VelnoLin.Presentation.Provisioning
         private static IProvisioningService CreateProvisioningService()
         {
             // The configured role decides where provisioning runs: in process for the service
-            // role, or through a WCF proxy for the master server role.
+            // (server) role, or through a WCF proxy to the master server for the client role.
             switch (RestRoleProvider.Role)
             {
-                case FenterixRestRoles.FenterixServiceRole:
+                case FenterixRestRoles.Server:
                     return new ProvisioningService();
 
-                case FenterixRestRoles.MasterServerRole:
+                case FenterixRestRoles.Client:
                     // The endpoint is looked up by the configuration name "provisioningService",
                     // so renaming that endpoint entry breaks this path.
                     return new WcfClientProxyGenerator(LoggerService.GetInstance()).Create<IProvisioningService>(new ServiceMetadata<IProvisioningService>(null), ServiceEndpointFactory.CreateServiceEndpoint<IProvisioningService>("provisioningService"));

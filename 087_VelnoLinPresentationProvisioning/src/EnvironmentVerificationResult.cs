@@ -19,7 +19,7 @@ namespace VelnoLin.Presentation.Provisioning
         /// <summary>
         /// CTOR
         /// </summary>
-        public EnvironmentVerificationResult(bool isValid, string localizedReason, bool? wasMigrationRequired)
+        public EnvironmentVerificationResult(bool isValid, string localizedReason, bool? wasMigrationRequired = null)
         {
             this.isValid = isValid;
             this.localizedReason = localizedReason;

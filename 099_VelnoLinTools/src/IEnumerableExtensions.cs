@@ -288,6 +288,14 @@ public static class IEnumerableExtensions
     }
 
     /// <summary>
+    /// The items' texts joined by <paramref name="separator"/>, for log messages. A null sequence throws.
+    /// </summary>
+    public static string ToSeparatedString<TItem>(this IEnumerable<TItem> enumerable, string separator)
+    {
+        return string.Join(separator, enumerable);
+    }
+
+    /// <summary>
     /// The only item of the <paramref name="enumerable"/>; the <paramref name="givenDefault"/> when it
     /// is null, empty or holds more than one item.
     /// </summary>
