@@ -35,7 +35,7 @@ namespace VelnoLin.Data.UserManagement
 		{
 			// An empty or null name is rejected before any query is built, so a blank name never
 			// reaches the repository.
-			roleName.NotNullOrEmpty(() => roleName);
+			Assertion.NotNullOrEmpty(roleName, () => roleName);
 
 			// The entries in this list are combined with AND.
 			var aqlRole = new AndQueryList();

@@ -21,8 +21,11 @@ using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;
 using VelnoLin.Tools.Order;
+using VelnoLin.Tools.Tasks;
 using OrderState = VelnoLin.Tools.Order.OrderState;
 using NotificationOrderState = VelnoLin.Data.Notifications.Dto.V1.Order.OrderState;
+using OrderNotification = VelnoLin.Data.Notifications.Dto.V1.Order.OrderNotification;
+using OrderNotificationAction = VelnoLin.Data.Notifications.Dto.V1.Order.OrderNotificationAction;
 
 namespace VelnoLin.Data.OrderManagement
 {
@@ -93,7 +96,7 @@ namespace VelnoLin.Data.OrderManagement
             Assertion.NotNull(orderRequestInfo, () => orderRequestInfo);
             var query = new AndQueryList();
 
-            query.AddQueryEntry("State", orderRequestInfo.OrderStates, QueryOperator.ContainsIn);
+            query.AddQueryEntry("State", orderRequestInfo.OrderStates, QueryOperator.In);
             // PatientId 0 or below and an empty RequestingStation mean no filter on that field.
             if (orderRequestInfo.PatientId > 0)
             {
@@ -108,7 +111,7 @@ namespace VelnoLin.Data.OrderManagement
                 // The cutoff is truncated to local midnight. With 7 days, a call at 15:00 keeps
                 // orders created from 00:00 seven days earlier, not from 15:00.
                 var reference = DateTime.Now.Subtract(this._outdatedTimespan).Date;
-                query.AddQueryEntry("CreationTimeStamp", reference, QueryOperator.GreaterOrEquals);
+                query.AddQueryEntry("CreationTimeStamp", reference, QueryOperator.GreaterOrEqual);
             }
 
             if (!orderRequestInfo.IncludeChildren)
@@ -117,7 +120,7 @@ namespace VelnoLin.Data.OrderManagement
                 query.AddQueryEntry("Parent", null);
             }
 
-            query.AddOrderByEntry("CreationTimeStamp", QueryOrderType.Desc);
+            query.AddOrderByEntry("CreationTimeStamp", QueryOrderType.Descending);
 
             return Search(query, pageSize, pageIndex).ToList();
         }
@@ -148,7 +151,7 @@ namespace VelnoLin.Data.OrderManagement
             // repair completes.
             if (brokenOrderKeys.Any())
             {
-                Task.Run(new Action(TryFixBrokenOrders)).RunObserved();
+                Task.Run(new Action(TryFixBrokenOrders)).ObserveExceptions();
                 scheduledOrders = scheduledOrders.Where(orderDto => !brokenOrderKeys.Contains(orderDto.Key)).ToList();
             }
 

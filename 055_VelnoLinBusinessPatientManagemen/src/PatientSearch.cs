@@ -373,7 +373,7 @@ namespace VelnoLin.Business.PatientManagement
             // An id below 1 means no doctor filter, and the query is returned unchanged.
             if (doctorId < 1) return query;
 
-            if (query.QueryType == QueryListType.OrList)
+            if (query.QueryType == QueryListType.Or)
             {
                 query.AddQueryEntry("AttendingDoctorId", doctorId);
                 return query;

@@ -76,6 +76,11 @@ namespace VelnoLin.Data.Management.Contracts
                 Dictionary<string, string> SearchStringDictionaryWithNamedQueryString<TDto>(string queryName, IDictionary<string, object> parameterList = null, bool includeDeleted = false) where TDto : DtoBase;
 
                 /// <summary>
+                /// Runs a named query that selects DTOs, paged like Search (a page size of 0 reads all).
+                /// </summary>
+                IList<TDto> SearchDtoListWithNamedQueryString<TDto>(string queryName, int pageSize, int pageIndex, IDictionary<string, object> parameterList = null, bool includeDeleted = false) where TDto : DtoBase;
+
+                /// <summary>
                 /// Unlike the other named-query methods, the result type need not be a DTO.
                 /// </summary>
                 IEnumerable<TResult> SearchListWithNamedQueryString<TResult>(string queryName, IDictionary<string, object> parameterList = null, bool includeDeleted = false);

@@ -25,6 +25,17 @@ public static class IEnumerableExtensions
     }
 
     /// <summary>
+    /// Splits the <paramref name="source"/> into lists of at most <paramref name="maxNumOfChunkEntries"/> items, in order.
+    /// </summary>
+    public static List<List<TItem>> ChunkBy<TItem>(this IEnumerable<TItem> source, int maxNumOfChunkEntries)
+    {
+        return source.Select((item, index) => (item, index))
+            .GroupBy(entry => entry.index / maxNumOfChunkEntries, entry => entry.item)
+            .Select(chunk => chunk.ToList())
+            .ToList();
+    }
+
+    /// <summary>
     /// Determines whether the <paramref name="enumerable"/> is not null or empty.
     /// </summary>
     /// <typeparam name="TItem">The item type.</typeparam>

@@ -4,7 +4,6 @@ using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;
 using VelnoLin.Data.Management.Contracts;
-using VelnoLin.Data.Management.Contracts.Exceptions;
 using VelnoLin.Data.Management.NHibernate.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using System;
@@ -215,7 +214,7 @@ namespace VelnoLin.Data.Management.NHibernate
 		/// </summary>
 		protected async Task<T> InvokeInTransactionContextAsync<T>(Func<ISession, Task<T>> action, CancellationToken cancellationToken)
 		{
-			var session = _sessionFactory.OpenSession();
+			var session = _sessionFactory.GetNewSession();
 
 			var transaction = session.BeginTransaction();
 			try
@@ -247,6 +246,26 @@ namespace VelnoLin.Data.Management.NHibernate
 					await transaction.RollbackAsync(cancellationToken).ConfigureAwait(false);
 
 				session.Close();
+			}
+		}
+
+		/// <summary>
+		/// Runs a read on a stateless session of its own (no first-level cache, no change tracking); an exception is
+		/// logged and rethrown to the caller, and the session is always closed.
+		/// </summary>
+		protected async Task<T> InvokeInStatelessSessionContextAsync<T>(Func<IStatelessSession, Task<T>> action, CancellationToken cancellationToken)
+		{
+			using (var session = _sessionFactory.GetNewStatelessSession())
+			{
+				try
+				{
+					return await action.Invoke(session).ConfigureAwait(false);
+				}
+				catch (Exception exc)
+				{
+					_logger.Log(exc);
+					throw;
+				}
 			}
 		}
 
@@ -389,6 +408,21 @@ namespace VelnoLin.Data.Management.NHibernate
 					}
 				}
 				return resultDictionary;
+			});
+		}
+
+		public IList<TDto> SearchDtoListWithNamedQueryString<TDto>(string queryName, int pageSize, int pageIndex, IDictionary<string, object> parameterList = null, bool includeDeleted = false) where TDto : DtoBase
+		{
+			return InvokeInTransactionContext(session =>
+			{
+				var query = GetNamedQuery(queryName, parameterList, includeDeleted, session);
+				if (pageSize > 0)
+				{
+					query.SetFirstResult(pageIndex * pageSize);
+					query.SetMaxResults(pageSize);
+				}
+
+				return query.List<TDto>();
 			});
 		}
 
@@ -587,13 +621,13 @@ namespace VelnoLin.Data.Management.NHibernate
 
 		internal Junction CreateJunction<TDto>(Junction junction, IQueryList propertiesToFind)
 		{
-			// An OrGroup builds a Conjunction and an AndGroup builds a Disjunction; any other
+			// An AndGroup builds a Conjunction and an OrGroup builds a Disjunction; any other
 			// query type returns null.
-			if (propertiesToFind.QueryType == QueryListType.OrGroup)
+			if (propertiesToFind.QueryType == QueryListType.AndGroup)
 			{
 				var conjunction = new Conjunction();
 
-				// Or group.
+				// And group.
 				foreach (var property in propertiesToFind.QueryElements)
 				{
 					// A dotted key such as "A.B" filters on a related type through a subquery
@@ -622,7 +656,7 @@ namespace VelnoLin.Data.Management.NHibernate
 				return conjunction;
 
 			}
-			else if (propertiesToFind.QueryType == QueryListType.AndGroup)
+			else if (propertiesToFind.QueryType == QueryListType.OrGroup)
 			{
 				var disjunction = new Disjunction();
 

@@ -3,7 +3,11 @@ using VelnoLin.Data.Dto.Base;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Management.NHibernate.Contracts;
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Linq.Expressions;
+using System.Threading;
+using VelnoLin.Data.Management.NHibernate.Query.RowNumber;
 using System.Threading.Tasks;
 
 namespace VelnoLin.Data.Management.NHibernate
@@ -58,6 +62,16 @@ namespace VelnoLin.Data.Management.NHibernate
             {
                 var result = await queryableTransformation(session.Query<TEntity>()).ConfigureAwait(continueOnCapturedContext);
                 return result;
+            }
+        }
+
+        /// <inheritdoc />
+        public async Task<IEnumerable<IRowNumberEntity<TEntity>>> QueryRowNumberAsync<TEntity>(Func<IQueryable<TEntity>, IOrderedQueryable<TEntity>> windowQuery,
+            Expression<Func<TEntity, bool>> windowFilter, bool includeEntity, CancellationToken cancellationToken = default) where TEntity : DtoBase
+        {
+            using (var session = _torreTix.GetNewStatelessSession())
+            {
+                return await RowNumberQueryProvider.QueryRowNumberAsync<TEntity, TEntity>(session, windowQuery, windowFilter, includeEntity, cancellationToken).ConfigureAwait(false);
             }
         }
     }

@@ -396,6 +396,18 @@ namespace VelnoLin.Data.Services.Base
             }
         }
 
+        protected IList<TDto> SearchDtoListWithNamedQueryString(string queryName, int pageSize, int pageIndex, IDictionary<string, object> parameterList = null, bool includeDeleted = false)
+        {
+            try
+            {
+                return DataRepository.SearchDtoListWithNamedQueryString<TDto>(queryName, pageSize, pageIndex, parameterList, includeDeleted);
+            }
+            catch (Exception ex)
+            {
+                throw new FenterixReadException("Error searching items", ex);
+            }
+        }
+
         protected Dictionary<string, string> SearchStringDictionaryWithNamedQueryString(string queryName, IDictionary<string, object> parameterList = null, bool includeDeleted = false)
         {
             try

@@ -19,6 +19,31 @@ namespace VelnoLin.Tools.Extensions
             return task.GetAwaiter().GetResult();
         }
 
+        public static void CallSynchronous(Func<CancellationToken, Task> function, CancellationToken cancellationToken)
+        {
+            Task.Run(() => function(cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static TResult CallSynchronous<TResult>(Func<CancellationToken, Task<TResult>> function, CancellationToken cancellationToken)
+        {
+            return Task.Run(() => function(cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static void CallSynchronous<T1>(Func<T1, CancellationToken, Task> function, T1 arg1, CancellationToken cancellationToken)
+        {
+            Task.Run(() => function(arg1, cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static void CallSynchronous<T1, T2, T3>(Func<T1, T2, T3, CancellationToken, Task> function, T1 arg1, T2 arg2, T3 arg3, CancellationToken cancellationToken)
+        {
+            Task.Run(() => function(arg1, arg2, arg3, cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static void CallSynchronous<T1, T2, T3, T4>(Func<T1, T2, T3, T4, CancellationToken, Task> function, T1 arg1, T2 arg2, T3 arg3, T4 arg4, CancellationToken cancellationToken)
+        {
+            Task.Run(() => function(arg1, arg2, arg3, arg4, cancellationToken)).GetAwaiter().GetResult();
+        }
+
         public static TResult CallSynchronous<T1, TResult>(Func<T1, CancellationToken, Task<TResult>> function, T1 arg1, CancellationToken cancellationToken)
         {
             return Task.Run(() => function(arg1, cancellationToken)).GetAwaiter().GetResult();

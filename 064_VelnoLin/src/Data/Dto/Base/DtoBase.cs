@@ -15,5 +15,10 @@ namespace VelnoLin.Data.Dto.Base
     {
         [DataMember]
         public virtual int Key { get; set; }
+
+        /// <summary>
+        /// Not stored yet: the database has given it no key.
+        /// </summary>
+        public virtual bool IsNew => Key == 0;
     }
 }

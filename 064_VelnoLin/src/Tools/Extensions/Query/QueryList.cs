@@ -35,6 +35,14 @@ namespace VelnoLin.Tools.Extensions.Query
         #endregion
 
         /// <summary>
+        /// An empty list of its own Guid, of no list type yet (the And and Or lists set theirs).
+        /// </summary>
+        public QueryList()
+            : this(Enumerable.Empty<QueryElement>(), Guid.NewGuid(), Enumerable.Empty<QueryList>(), QueryListType.NotSpecified, null)
+        {
+        }
+
+        /// <summary>
         /// Both sequences are copied into fresh lists, so later changes to the caller's collections
         /// do not reach this instance; a null for either throws.
         /// </summary>
