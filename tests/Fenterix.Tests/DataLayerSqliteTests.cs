@@ -23,10 +23,11 @@ namespace Fenterix.Tests
     /// The data layer on SQLite, as the server builds it: hibernate.cfg, the schema from the 066 mappings run as a
     /// script through the SQLite database management, and TorreTix with the configuration unprotector.
     /// </summary>
+    [Collection("SQLite data layer")]
     public class DataLayerSqliteTests
     {
         // TorreTix keeps one pooled SQLite connection for the process, so all tests share one database file.
-        private static readonly Lazy<(TorreTix TorreTix, string Error)> Database = new Lazy<(TorreTix, string)>(CreateDatabase);
+        internal static readonly Lazy<(TorreTix TorreTix, string Error)> Database = new Lazy<(TorreTix, string)>(CreateDatabase);
 
         private static (TorreTix, string) CreateDatabase()
         {
