@@ -8,6 +8,7 @@ using VelnoLin.Data.Dto;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1;
+using NotificationEnums = VelnoLin.Data.Notifications.Dto.V1.NotificationEnums;
 using VelnoLin.Data.Notifications.Dto.V1.Media;
 using VelnoLin.Data.Services.Base;
 using VelnoLin.Infrastructure.Core.Assertions;

@@ -1,5 +1,5 @@
 using VelnoLin.Data.Dto;
-using VelnoLin.Data.Dto.Extensions;
+using static VelnoLin.Data.Dto.Extensions;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.Services.Base;

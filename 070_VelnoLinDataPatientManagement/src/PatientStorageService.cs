@@ -5,7 +5,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Base;
-using VelnoLin.Data.Dto.Extensions;
+using static VelnoLin.Data.Dto.Extensions;
 using VelnoLin.Data.Dto.Operation;
 using VelnoLin.Data.Management;
 using VelnoLin.Data.Management.Contracts;

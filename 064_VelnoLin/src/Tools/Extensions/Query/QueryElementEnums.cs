@@ -130,6 +130,8 @@ namespace VelnoLin.Tools.Extensions.Query.Contracts
         LessOrEqual = Le,
         Greater = Gt,
         GreaterOrEqual = Ge,
-        Null = Default
+        Null = Default,
+        EqualTo = Eq,
+        ContainedInList = In
     }
 }
