@@ -435,7 +435,7 @@ namespace Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessingContracts
     {
         bool IsAPatientLoggedIn();
         System.Guid GetPatientGuid(Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
-        VelnoLin.Business.PatientManagement.Contracts.IPatientLegacyModel TryGetPatientModel(Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
+        VelnoLin.Business.PatientManagement.Contracts.IPatientModel TryGetPatientModel(Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
         VelnoLin.Business.PatientManagement.Contracts.IPatientLegacyModel GetPatientModel(Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
         bool FindOrCreatePatientAndImportImage(Evvovik.Sidexis.SlidaCore.Contracts.Tokens.IMToken mToken, string slidaMediaFilePath);
         bool PersistPatientIfChanged(System.Guid patientGuid, Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
@@ -444,7 +444,7 @@ namespace Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessingContracts
         bool UpdateExistingPatientByUToken(Evvovik.Sidexis.SlidaCore.Contracts.Tokens.IUToken token);
         System.Guid UpdateExistingPatientByXtoken(Evvovik.Sidexis.SlidaCore.Contracts.Tokens.IXToken token);
         bool IsCurrentPatientForAx(Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.IPatientIdentification patientIdentification);
-        bool DoesImageNumberBelongToPatient(VelnoLin.Business.PatientManagement.Contracts.IPatientLegacyModel patientModel, string imageNumber);
+        bool DoesImageNumberBelongToPatient(VelnoLin.Business.PatientManagement.Contracts.IPatientModel patientModel, string imageNumber);
         void UndeletePatientModel(VelnoLin.Business.PatientManagement.Contracts.IPatientLegacyModel patientModel);
     }
 }

@@ -52,7 +52,7 @@ namespace Evvovik.Business.Export
 
         public bool CanExport()
         {
-            return _mapiEmailService.IsOutlookInstalled();
+            return _mapiEmailService.IsOutlookProfileConfigured();
         }
         
         public void ExportItems(EMailExportPayload exportPayload)

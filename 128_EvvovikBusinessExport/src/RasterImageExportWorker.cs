@@ -131,7 +131,7 @@ namespace Evvovik.Business.Export
                 error.Add(filepath);
                 return false;
             }
-            if (!filepath.HasWritePermissionOnFile())
+            if (!filepath.HasCurrentUserPermissionToWriteOnFile())
             {
                 _logger.Warn($"User has no rights, to overwrite file {filepath}");
                 error.Add(filepath);

@@ -1,14 +1,14 @@
 using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Presentation.Printing.Contracts;
 using VelnoLin.Shell.Contracts.Layout;
-using VelnoLin.Shell.Contracts.Layout.LayoutEvents;
+using static VelnoLin.Shell.Contracts.Layout.LayoutEvents;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Evvovik.Business.Reporting.Contracts;
 using Evvovik.Presentation.Reporting.Contracts;
 using Evvovik.Reporting.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement;
-using Evvovik.Sidexis.Business.Common.Contracts.Events.ConfigurationSaveEvents;
+using static Evvovik.Sidexis.Business.Common.Contracts.Events.ConfigurationSaveEvents;
 using Evvovik.Sidexis.Business.Common.Contracts.Help;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;

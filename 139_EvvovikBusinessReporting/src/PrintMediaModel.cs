@@ -8,7 +8,7 @@ using VelnoLin.Tools.Types;
 using Evvovik.Business.Reporting.Contracts;
 using Evvovik.Reporting.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement;
-using Evvovik.Sidexis.Business.Common.Contracts.Events.ConfigurationSaveEvents;
+using static Evvovik.Sidexis.Business.Common.Contracts.Events.ConfigurationSaveEvents;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
 using Evvovik.Sidexis.Business.Common.Reporting;
 using System;

@@ -69,7 +69,7 @@ namespace Evvovik.Presentation.Export
         private readonly IList<string> _audioTypes = new List<string>() { "*.wav", "*.mp3" };
         private readonly IList<string> _volumeTypes = new List<string>() { "Dicom" };
         private readonly IList<string> _scanTypes = new List<string>() { "Dicom" };
-        private readonly IList<ProfileType> _profileTypes = new List<ProfileType>() { ProfileType.Raster, ProfileType.Email };
+        private readonly IList<ProfileType> _profileTypes = new List<ProfileType>() { ProfileType.TwoD, ProfileType.Email };
         private readonly ILogger _logger;
         private readonly IFenterixCategorizedConfiguration _fenterixConfiguration;
         private readonly IList<CodecFileFormat> _exportFormats;

@@ -5,7 +5,7 @@ using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEven
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Shell.Widgets.Contracts;
-using VelnoLin.Shell.Widgets.Contracts.Events.CollectWidgetEvents;
+using static VelnoLin.Shell.Widgets.Contracts.Events.CollectWidgetEvents;
 using VelnoLin.Shell.Widgets.Widget;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Events.Contracts;

@@ -7,7 +7,7 @@ using VelnoLin.Tools.EventArguments;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Shell.Layout;
-using VelnoLin.Shell.Widgets.Contracts.Events.CollectWidgetEvents;
+using static VelnoLin.Shell.Widgets.Contracts.Events.CollectWidgetEvents;
 
 namespace Evvovik.Sidexis.Business.Common
 {

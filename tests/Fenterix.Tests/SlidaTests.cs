@@ -247,7 +247,7 @@ namespace Fenterix.Tests
 
             public bool IsAPatientLoggedIn() => LoggedIn;
             public Guid GetPatientGuid(IPatientIdentification patientIdentification) => Record("GetPatientGuid", Patient);
-            public IPatientLegacyModel TryGetPatientModel(IPatientIdentification patientIdentification) => null;
+            public IPatientModel TryGetPatientModel(IPatientIdentification patientIdentification) => null;
             public IPatientLegacyModel GetPatientModel(IPatientIdentification patientIdentification) => null;
             public bool FindOrCreatePatientAndImportImage(IMToken mToken, string slidaMediaFilePath) => true;
             public bool PersistPatientIfChanged(Guid patientGuid, IPatientIdentification patientIdentification) => Record("Persist " + patientGuid, true);
@@ -257,7 +257,7 @@ namespace Fenterix.Tests
             public bool UpdateExistingPatientByUToken(IUToken token) => true;
             public Guid UpdateExistingPatientByXtoken(IXToken token) => Record("UpdateByX " + token.IdData.LastName, PatientForX);
             public bool IsCurrentPatientForAx(IPatientIdentification patientIdentification) => false;
-            public bool DoesImageNumberBelongToPatient(IPatientLegacyModel patientModel, string imageNumber) => true;
+            public bool DoesImageNumberBelongToPatient(IPatientModel patientModel, string imageNumber) => true;
             public void UndeletePatientModel(IPatientLegacyModel patientModel) { }
 
             public Guid TryGetMediaGuid(string imageNumber) => imageNumber == "17" ? Medium : Guid.Empty;

@@ -59,6 +59,10 @@ namespace VelnoLin.Tools.Context
         Workspace,
         ActiveForm,
         ModalForm,
-        SystemModalForm
+        SystemModalForm,
+
+        //Sidexis common, export and reporting contexts
+        GlobalContextCategory, Session, Important, MediaFrame, Presentation,
+        Datasheet, EmailExport, EmailExportOptions, ExportImages, ExportImagesOptions
     };
 }

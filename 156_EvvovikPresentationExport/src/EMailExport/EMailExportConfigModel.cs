@@ -89,7 +89,7 @@ namespace Evvovik.Presentation.Export.EMailExport
             {
                 if(ExportProfilesConfigOptions.OutputProfiles.Count > 0)
                 {
-                    EMailExportConfigOptions.DefaultOutputProfile = ExportProfilesConfigOptions.OutputProfiles.Single(p => p.ProfileType == ProfileType.EMAIL_EXPORT);
+                    EMailExportConfigOptions.DefaultOutputProfile = ExportProfilesConfigOptions.OutputProfiles.Single(p => p.ProfileType == ProfileType.Email);
                     SaveConfiguration();
                 }
             }

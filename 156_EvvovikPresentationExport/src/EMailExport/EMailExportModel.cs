@@ -168,7 +168,7 @@ namespace Evvovik.Presentation.Export.EMailExport
 
         public bool IsOutlookInstalled()
         {
-          return _mapiEmailService.IsOutlookInstalled();
+          return _mapiEmailService.IsOutlookProfileConfigured();
         }
 
         /// <summary>

@@ -79,7 +79,7 @@ namespace Evvovik.Presentation.Export.RasterImageExport
 
             if (_rasterImageExportConfiguration.DefaultOutputProfile == null)
             {
-                return profiles.First(p => p.ProfileType == ProfileType.File);
+                return profiles.First(p => p.ProfileType == ProfileType.TwoD);
             }
             return profiles.Single(p => p.Key == _rasterImageExportConfiguration.DefaultOutputProfile.Key);
         }

@@ -50,7 +50,7 @@ namespace Evvovik.Presentation.Export.RasterImageExport
         /// <summary>
         /// A new filtered list is built on every read, containing only raster image profiles.
         /// </summary>
-        public IReadOnlyCollection<OutputProfile> ProfileList => _profiles.Where(it => it.ProfileType == ProfileType.RasterImage).ToList();
+        public IReadOnlyCollection<OutputProfile> ProfileList => _profiles.Where(it => it.ProfileType == ProfileType.TwoD).ToList();
 
         public bool IncludeRawdataFor2D
         {

@@ -25,9 +25,14 @@ namespace VelnoLin.Shell.Contracts.Export
         bool IsEnabled { get; }
 
         /// <summary>
-        /// ShowExport and HideExport are called as a pair to open and close the export UI.
+        /// ShowExport and CancelExport are called as a pair to open and close the export UI.
         /// </summary>
         void ShowExport();
-        void HideExport();
+        void CancelExport();
+
+        /// <summary>
+        /// Raises PropertyChanged for IsEnabled, so that it is read anew.
+        /// </summary>
+        void Refresh();
     }
 }

@@ -2,7 +2,7 @@ using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Tools.Contracts;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement;
-using Evvovik.Sidexis.Business.Common.Contracts.Events.ConfigurationSaveEvents;
+using static Evvovik.Sidexis.Business.Common.Contracts.Events.ConfigurationSaveEvents;
 
 namespace Evvovik.Sidexis.Business.Common.Configuration.PatientManagement
 {

@@ -14,6 +14,7 @@ using VelnoLin.Tools.Types;
 using Evvovik.Galdedor.PasswordTool.Extensions;
 using Evvovik.Galdedor.PasswordTool.Helpers;
 using Evvovik.Galdedor.PasswordTool.Models;
+using Evvovik.Sidexis.PasswordTool.Helpers;
 using Evvovik.Sidexis.PasswordTool.Models;
 using Evvovik.Sidexis.PasswordTool.Models.Exceptions;
 using Evvovik.Sidexis.PasswordTool.Properties;

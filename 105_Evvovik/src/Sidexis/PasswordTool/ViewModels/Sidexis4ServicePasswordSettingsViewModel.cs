@@ -13,6 +13,7 @@ using VelnoLin.Shell.Contracts;
 using VelnoLin.Shell.Contracts.Dialog;
 using Evvovik.Galdedor.PasswordTool.Extensions;
 using Evvovik.Galdedor.PasswordTool.Helpers;
+using Evvovik.Galdedor.PasswordTool.Models;
 using Evvovik.Sidexis.PasswordTool.Helpers;
 using Evvovik.Sidexis.PasswordTool.Models;
 using Evvovik.Sidexis.PasswordTool.Models.Exceptions;

@@ -4,7 +4,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using Evvovik.Sidexis.Business.Common.Contracts.CommonEvents;
+using static Evvovik.Sidexis.Business.Common.Contracts.CommonEvents;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using System;
 using System.Collections.Generic;

@@ -1,0 +1,60 @@
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
+
+namespace Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace
+{
+    /// <summary>
+    /// Brings the workflow to the step that shows the current workspace of the current media session:
+    /// the examination step for a workspace of the category "Evvovik", the plan-and-treat step, where
+    /// one is registered, for any other. Callers set the current workspace first.
+    /// </summary>
+    public class ShowCurrentWorkspaceWorkflow
+    {
+        private const string EXAMINATION_WORKSPACE_CATEGORY = "Evvovik";
+        private readonly IWorkflowManager _workflowManager;
+        private readonly IMediaSessionManager _mediaSessionManager;
+
+        public ShowCurrentWorkspaceWorkflow(IWorkflowManager workflowManager, IMediaSessionManager mediaSessionManager)
+        {
+            _workflowManager = workflowManager;
+            _mediaSessionManager = mediaSessionManager;
+        }
+
+        /// <summary>
+        /// False when there is no current workspace or its step refuses; true when its step is active
+        /// afterwards.
+        /// </summary>
+        public bool TryExecute()
+        {
+            var currentSession = _mediaSessionManager.CurrentMediaSession;
+            var currentWorkspace = currentSession != null ? currentSession.CurrentMediaWorkspace : null;
+            if (currentWorkspace == null)
+            {
+                return false;
+            }
+
+            if (currentWorkspace.LogicalCategoryName == EXAMINATION_WORKSPACE_CATEGORY)
+            {
+                return TryActivate<ExaminationWorkflowStep>();
+            }
+            return _workflowManager.TryRetrieveWorkflowStep<IPlanAndTreatWorkflowStep>() != null && TryActivate<IPlanAndTreatWorkflowStep>();
+        }
+
+        /// <summary>
+        /// An active step already shows the current workspace, so it is not performed again.
+        /// </summary>
+        private bool TryActivate<TStep>() where TStep : IWorkflowStep
+        {
+            if (_workflowManager.ActiveWorkflowStep is TStep)
+            {
+                return true;
+            }
+            if (!_workflowManager.CanPerformWorkflowStep<TStep>())
+            {
+                return false;
+            }
+            _workflowManager.PerformWorkflowStep<TStep>();
+            return true;
+        }
+    }
+}
