@@ -73,7 +73,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Workflow
         {
             // Publishing only requests the close. Shell subscribers decide whether and when the
             // application actually closes.
-            _eventAggregator.GetEvent<ShellEvents.AppCloseRequest>().Publish(new ShellEvents.Void());
+            _eventAggregator.GetEvent<ShellEvents.AppCloseRequest>().Publish(new AppCloseEventPayload(false));
         }
 
         public void OnTerminated()

@@ -4,8 +4,9 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Workflow
 {
     /// <summary>
     /// A step that shows a workspace of the current media session; the derived step picks which.
+    /// It takes no input: the <see cref="Void"/> payload calls do the same as the calls without one.
     /// </summary>
-    public abstract class WorkspaceAndPhaseWorkflowStepBase : IWorkflowStep
+    public abstract class WorkspaceAndPhaseWorkflowStepBase : IWorkflowStep<Void>
     {
         private readonly IMediaSessionManager _mediaSessionManager;
 
@@ -37,6 +38,16 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Workflow
 
         public virtual void OnTerminated()
         {
+        }
+
+        public bool CanPerform(Void input)
+        {
+            return CanPerform();
+        }
+
+        public void Perform(Void input)
+        {
+            Perform();
         }
 
         /// <summary>

@@ -1,0 +1,11 @@
+using VelnoLin.Presentation.Common.Contracts;
+
+namespace Evvovik.Sidexis.Presentation.Common.Contracts.Traybar
+{
+    /// <summary>
+    /// The traybar view that shows an <see cref="IWindowIndicatorViewModel"/>.
+    /// </summary>
+    public interface IWindowIndicatorView : IView<IWindowIndicatorViewModel>
+    {
+    }
+}
