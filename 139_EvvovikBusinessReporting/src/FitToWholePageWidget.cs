@@ -16,7 +16,7 @@ namespace Evvovik.Business.Reporting
 
       public override PrintPreviewAction PrintPreviewAction
       {
-         get { return PrintPreviewAction.ZoomToWholePageLevel; }
+         get { return PrintPreviewAction.FitPage; }
       }
    }
 }

@@ -132,7 +132,7 @@ namespace Evvovik.Business.Reporting
                 _reportService.CreateReport(
                     reportItems,
                     headerFooterInfo,
-                    ReportTypes.Printing,
+                    ReportTypes.MultiImage,
                     styleID,
                     new ReportLayout(settings.LayoutFormat, settings.TargetSize, settings.DisableHeaderFooter),
                     new ProcessingToken<ReportResult>

@@ -18,6 +18,8 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Xps.Packaging;
+using PageOrientation = VelnoLin.Presentation.Printing.Contracts.PageOrientation;
+using HipaaConfigurationChangedEvent = Evvovik.Sidexis.Business.Common.Contracts.Events.ConfigurationSaveEvents.HipaaConfigurationChangedEvent;
 
 namespace Evvovik.Business.Reporting
 {

@@ -1,7 +1,5 @@
 using System.Windows;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-using VelnoLin.Infrastructure.Core.Context.Operation;
-using VelnoLin.Shell.Notification;
 using VelnoLin.Shell.Widgets;
 using VelnoLin.Shell.Widgets.CommandWidgets;
 using VelnoLin.Shell.Widgets.Contracts;

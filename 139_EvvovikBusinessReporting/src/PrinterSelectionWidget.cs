@@ -6,7 +6,6 @@ using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Tools.Extensions;
 using Evvovik.Business.Reporting.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Widgets;
-using Evvovik.Sidexis.Business.Common.Widgets.ContextDetection.Contract;
 
 namespace Evvovik.Business.Reporting
 {

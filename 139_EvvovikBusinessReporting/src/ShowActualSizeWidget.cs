@@ -1,6 +1,5 @@
 using VelnoLin.Shell.Widgets.Contracts;
 using Evvovik.Business.Reporting.Contracts;
-using Evvovik.Sidexis.Business.Common.Widgets.ContextDetection.Contract;
 using Evvovik.Sidexis.Business.Common.Contracts.Widgets;
 
 namespace Evvovik.Business.Reporting

@@ -8,8 +8,8 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Reporting
         /// <summary>
         /// Used as a report type id in CreateReport and GetTemplate.
         /// </summary>
-        SingleImageReport,
+        SingleImage,
 
-        MultiImageReport
+        MultiImage
     }
 }
