@@ -52,7 +52,7 @@ namespace Evvovik.Api.AppServices.Common.Internal
         {
             foreach (var type in types)
             {
-                webApiMetadata.AddDtoMetadata(type, DeserializationBehavior.UseGeneric, false);
+                webApiMetadata.AddDtoMetadata(type, DeserializationBehavior.InitializeNullArrays, false);
             }
         }
         

@@ -8,10 +8,8 @@ namespace Evvovik.Api.AppServices.V5 {
     using Common.Internal;
     using Device.Backend;
     using EntitySynchronisation.Backend;
-    using Fundamentals;
     using Media;
     using VelnoLin.Common;
-    using VelnoLin.Tools.Extensions.Async;
     using VelnoLin.Tools.Extensions.Communication;
     using VelnoLin.Tools.Extensions.Container.Contracts;
     using VelnoLin.Tools.ServiceDiscovery;
@@ -56,7 +54,7 @@ namespace Evvovik.Api.AppServices.V5 {
 
         private static void RegisterTypesForArrayInitialization(IWebApiMetadata webApiMetadata, IEnumerable<Type> types) {
             foreach (var t in types)
-                webApiMetadata.AddDtoMetadata(t, VelnoLin.Tools.Extensions.Communication.DeserializationBehavior.InitializeArraysAndStrings, false);
+                webApiMetadata.AddDtoMetadata(t, VelnoLin.Tools.Extensions.Communication.DeserializationBehavior.InitializeNullArrays, false);
         }
 
         /// <summary>

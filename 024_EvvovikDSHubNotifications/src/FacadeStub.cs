@@ -54,7 +54,7 @@ namespace Evvovik.DSHub.Notifications
         private static void RegisterTypesForArrayInitialization(IWebApiMetadata webApiMetadata, IEnumerable<Type> types)
         {
             foreach (var type in types)
-                webApiMetadata.AddDtoMetadata(type, DeserializationBehavior.AllowArrayInitializations, false);
+                webApiMetadata.AddDtoMetadata(type, DeserializationBehavior.InitializeNullArrays, false);
         }
 
         public override void InitializeFacadeConsumers(QuaraRix container)

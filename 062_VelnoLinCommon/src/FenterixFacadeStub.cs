@@ -1,3 +1,4 @@
+using System.Threading;
 using System.Threading.Tasks;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 
@@ -9,9 +10,9 @@ namespace VelnoLin.Common
     public abstract class FenterixFacadeStub
     {
         /// <summary>
-        /// Modules derive from this base and must implement both the synchronous and asynchronous
-        /// forms of component registration and consumer initialization. Only the asynchronous
-        /// consumer step also receives a TaskScheduler.
+        /// Modules derive from this base and implement the synchronous forms of component
+        /// registration and consumer initialization; the asynchronous forms run those unless a
+        /// module overrides them. Only the asynchronous consumer step also receives a TaskScheduler.
         /// </summary>
         protected FenterixFacadeStub()
         {
@@ -25,7 +26,8 @@ namespace VelnoLin.Common
         /// <summary>
         /// Registration part of the container on the server side.
         /// </summary>
-        public abstract Task RegisterComponentsAsync(QuaraRix container);
+        public virtual Task RegisterComponentsAsync(QuaraRix container) =>
+            Task.Run(() => RegisterComponents(container));
 
         /// <summary>
         /// Initialization part of the container on the client side.
@@ -35,6 +37,7 @@ namespace VelnoLin.Common
         /// <summary>
         /// Initialization part of the container on the client side.
         /// </summary>
-        public abstract Task InitializeFacadeConsumersAsync(QuaraRix container, TaskScheduler taskScheduler);
+        public virtual Task InitializeFacadeConsumersAsync(QuaraRix container, TaskScheduler taskScheduler) =>
+            Task.Factory.StartNew(() => InitializeFacadeConsumers(container), CancellationToken.None, TaskCreationOptions.None, taskScheduler ?? TaskScheduler.Default);
     }
 }

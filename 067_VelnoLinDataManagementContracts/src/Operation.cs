@@ -12,6 +12,7 @@ namespace VelnoLin.Data.Management.Contracts
                 Undefined = 0,
                 Created = 1,
                 Updated = 2,
-                Deleted = 4
+                Deleted = 4,
+                Finalize = 8
         }
 }

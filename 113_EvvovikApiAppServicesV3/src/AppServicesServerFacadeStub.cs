@@ -56,7 +56,7 @@ namespace Evvovik.Api.AppServices.V3
         {
             foreach (var type in types)
             {
-                webApiMetadata.AddDtoMetadata(type, DeserializationBehavior.CreateClone, false);
+                webApiMetadata.AddDtoMetadata(type, DeserializationBehavior.InitializeNullArrays, false);
             }
         }
 

@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using System.Web;
 using Evvovik.Api.AppServices.V5.Types.PrivateStorage;
+using FileInfo = Evvovik.Api.AppServices.V5.Types.PrivateStorage.FileInfo;
 
 namespace Evvovik.Api.AppServices.V5.PrivateStorage
 {

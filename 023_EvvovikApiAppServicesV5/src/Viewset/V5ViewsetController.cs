@@ -9,7 +9,6 @@ namespace Evvovik.Api.AppServices.V5.Viewset {
     using AppServicesTools.Framework;
     using AppServicesTools.Validation;
     using Common.Internal;
-    using Fundamentals;
     using Media;
     using Types.Media;
     using VelnoLin.Business.MediaManagement.Contracts;

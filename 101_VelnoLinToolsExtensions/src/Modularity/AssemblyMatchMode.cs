@@ -13,6 +13,16 @@ namespace VelnoLin.Tools.Extensions.Modularity
         /// <summary>
         /// AssemblyFullName is used for module instantiation and validation
         /// </summary>
-        AssemblyFullName
+        AssemblyFullName,
+
+        /// <summary>
+        /// The type finder keeps only the types that the scanned assemblies declare themselves
+        /// </summary>
+        DeclaredTypesOnly,
+
+        /// <summary>
+        /// The type finder scans the assemblies whose file names match the search pattern
+        /// </summary>
+        AssemblyNamePattern
     }
 }

@@ -26,6 +26,16 @@ namespace VelnoLin.Tools.Extensions.Modularity
         }
 
         /// <summary>
+        /// The form that names how the assemblies are matched. The finder always reads the assemblies whose file names
+        /// match the pattern and keeps the types they declare, which is what <see cref="AssemblyMatchMode.DeclaredTypesOnly"/>
+        /// and <see cref="AssemblyMatchMode.AssemblyNamePattern"/> ask for; types are compared by full name in every mode.
+        /// </summary>
+        public static IEnumerable<LoadedTypeDefinition> FindReflectedTypes(DirectoryInfo directory, bool recursive, string searchPattern, Type baseType, AssemblyMatchMode matchMode)
+        {
+            return FindReflectedTypes(directory, recursive, searchPattern, baseType);
+        }
+
+        /// <summary>
         /// The types of the matching assemblies that carry an attribute of the full name of <paramref name="attributeType"/>.
         /// </summary>
         public static IEnumerable<TypeWithAttributeSearchResult> FindReflectedTypesWithAttribute(DirectoryInfo directory, bool recursive, string searchPattern, Type attributeType)

@@ -1,5 +1,4 @@
 using System;
-using VelnoLin.Business.Provisioning.ServiceDiscovery.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Services.ProvisioningService.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;

@@ -20,6 +20,8 @@ using Evvovik.Api.AppServices.V5.Types.EntitySynchronisation;
 
 namespace Evvovik.Api.AppServices.V5.EntitySynchronisation.Backend
 {
+    using Environment = System.Environment;
+
     public class EntitySynchronisationManager
     {
         private readonly Dictionary<Guid, CircularBuffer<EntityChangedNotification>> _bufferedNotifications;

@@ -116,15 +116,15 @@ namespace Evvovik.Api.AppServices.V5.EntitySynchronisation.Backend
         {
             switch (operation)
             {
-                case Operation.Add:
+                case Operation.Created:
                 {
                     return ChangeOperationType.Add;
                 }
-                case Operation.Delete:
+                case Operation.Deleted:
                 {
                     return ChangeOperationType.Delete;
                 }
-                case Operation.Update:
+                case Operation.Updated:
                 {
                     return ChangeOperationType.Update;
                 }

@@ -13,6 +13,8 @@ using Evvovik.Api.AppServices.V5.Types.EntitySynchronisation;
 
 namespace Evvovik.Api.AppServices.V5.EntitySynchronisation.Backend
 {
+    using Environment = System.Environment;
+
     /// <summary>
     /// Stores each registered callback as its own XML file in the EntitySynchronisation folder of
     /// the media share.

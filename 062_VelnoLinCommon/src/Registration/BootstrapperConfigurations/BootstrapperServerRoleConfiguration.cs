@@ -1,3 +1,5 @@
+using Evvovik.Sidexis.Business.Common.Contracts.Server;
+using Evvovik.Sidexis.Business.Common.Server;
 using VelnoLin.Business.MediaManagement;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Common.Registration.Extensions;
@@ -30,6 +32,9 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterSingletonInstance<IDataServicesRegistrar, DataServicesRegistrar>();
 
             container.RegisterDataServicesControllers();
+
+            // The API facades of the server register the migrations of the modules with it.
+            container.RegisterSingletonInstance<IServerMigrationWorker, ServerMigrationWorker>();
         }
     }
 }
