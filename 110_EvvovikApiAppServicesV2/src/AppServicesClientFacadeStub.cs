@@ -3,7 +3,6 @@ using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Extensions.Configuration;
 using VelnoLin.Tools.Extensions.Container.Contracts;
-using VelnoLin.Tools.Extensions.Rest;
 using Evvovik.Api.AppServices.V2.Client;
 
 namespace Evvovik.Api.AppServices.V2

@@ -59,6 +59,10 @@ namespace VelnoLin.Tools.Context
         Workspace,
         ActiveForm,
         ModalForm,
-        SystemModalForm
+        SystemModalForm,
+
+        // A view that stands in every context, and the indicator that a floating window shows in the main window
+        All,
+        MainWindowIndicator
     };
 }

@@ -45,10 +45,10 @@ namespace Evvovik.Api.AppServices.V3.PackageDeployment
         [ActionName(nameof(Get))]
         public HttpResponseMessage Get(string packageName)
         {
-            // Item1 is passed as the download file name and Item2 as the zip bytes; a null tuple
-            // from LoadPackage would throw here.
-            Tuple<string, byte[]> tuple = _serverPackageManager.LoadPackage(packageName);
-            return this.CreateResponse(new MemoryStream(tuple.Item2), "application/zip", tuple.Item1);
+            // The file name is passed as the download file name and the content as the zip bytes; a null
+            // container from LoadPackage would throw here.
+            var package = _serverPackageManager.LoadPackage(packageName);
+            return this.CreateResponse(new MemoryStream(package.PackageContent), "application/zip", package.FileName);
         }
 
         [HttpPut]

@@ -9,6 +9,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule.WebView
     using VelnoLin.Tools.Extensions.Container.Contracts;
     using VelnoLin.Tools.Extensions.Logging.Contracts;
     using Evvovik.Sidexis.Business.Common.Contracts.Keyboard;
+    using Evvovik.Api.AppServices.CommonClientModule.WebView;
 
     /// <summary>
     /// Interaction logic for BrowserHostControl.xaml

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using VelnoLin.Services.LockingService.Contracts.Client;
 using Evvovik.Api.Common.V1.CoreServices;
+using ILockManager = Evvovik.Api.Common.V1.CoreServices.ILockManager;
 
 namespace Evvovik.Api.Common.V1.Internal.CoreServices
 {

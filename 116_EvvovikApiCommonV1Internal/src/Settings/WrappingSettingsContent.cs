@@ -138,6 +138,19 @@ namespace Evvovik.Api.Common.V1.Internal.Settings
             _settingsExplorerController.SaveIfModifiedAndClose();
         }
 
+
+        /// <summary>
+
+        /// The add-on's configuration has no step for closing; its view is kept for the next opening.
+
+        /// </summary>
+
+        public void Close()
+
+        {
+
+        }
+
         private void RaisePropertyChanged(string propertyName)
         {
             // The handler is copied first, so an unsubscribe between the check and the call cannot

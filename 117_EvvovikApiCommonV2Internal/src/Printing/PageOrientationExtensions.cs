@@ -14,7 +14,7 @@ namespace Evvovik.Api.Common.V2.Internal.Printing
         {
             switch (fenterixPageOrientation)
             {
-                case PageOrientation.Automatic:
+                case PageOrientation.Auto:
                     return ApiCommon.Printing.PageOrientation.Automatic;
                 case PageOrientation.Portrait:
                     return ApiCommon.Printing.PageOrientation.Portrait;
@@ -34,7 +34,7 @@ namespace Evvovik.Api.Common.V2.Internal.Printing
             switch (apiPageOrientation)
             {
                 case ApiCommon.Printing.PageOrientation.Automatic:
-                    return PageOrientation.Automatic;
+                    return PageOrientation.Auto;
                 case ApiCommon.Printing.PageOrientation.Portrait:
                     return PageOrientation.Portrait;
                 case ApiCommon.Printing.PageOrientation.Landscape:

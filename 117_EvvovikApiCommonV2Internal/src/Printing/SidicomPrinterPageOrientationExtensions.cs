@@ -14,9 +14,9 @@ namespace Evvovik.Api.Common.V2.Internal.Printing
         {
             switch (pageOrientation)
             {
-                case SidicomPrinterPageOrientation.PORTRAIT:
+                case SidicomPrinterPageOrientation.Portrait:
                     return ApiCommon.Printing.PageOrientation.Portrait;
-                case SidicomPrinterPageOrientation.LANDSCAPE:
+                case SidicomPrinterPageOrientation.Landscape:
                     return ApiCommon.Printing.PageOrientation.Landscape;
                 default:
                     throw new NotSupportedException(String.Format("The page orientation {0} is not supported.", pageOrientation));

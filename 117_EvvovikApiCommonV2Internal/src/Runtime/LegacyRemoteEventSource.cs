@@ -23,7 +23,7 @@ namespace Evvovik.Api.Common.V2.Internal.Runtime
             // Callbacks run dispatched to the UI thread, so subscribers must not block it.
             eventAggregator
                 .GetEvent<RemoteControlWindowEvent>()
-                .Subscribe(OnRemoteControlWindowEvent, FenterixThreadOption.UIThreadDispatched);
+                .Subscribe(OnRemoteControlWindowEvent, FenterixThreadOption.UIThread);
         }
 
         private void OnRemoteControlWindowEvent(ILegacyMessage evt)

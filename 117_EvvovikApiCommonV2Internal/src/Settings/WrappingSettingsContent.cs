@@ -1,6 +1,5 @@
 using VelnoLin.Resources.Properties;
 using VelnoLin.Shell.Contracts.Settings;
-using VelnoLin.Tools.Extensions.Object;
 using Evvovik.Api.Common.V2.Settings;
 using System;
 using System.ComponentModel;
@@ -85,6 +84,19 @@ namespace Evvovik.Api.Common.V2.Internal.Settings
         public void SaveIfModifiedAndClose()
         {
             _settingsExplorerController.SaveIfModifiedAndClose();
+        }
+
+
+        /// <summary>
+
+        /// The add-on's configuration has no step for closing; its view is kept for the next opening.
+
+        /// </summary>
+
+        public void Close()
+
+        {
+
         }
 
         private void RaisePropertyChanged(string propertyName)

@@ -68,7 +68,7 @@ namespace Evvovik.Api.Planning.V3.Internal.Metadata
             // only the file name part of each sub-path is returned. This assumes the store writes
             // each entry as a sub-path whose last segment is the key.
             return _externalMetadataRepository
-                .FindSubPathsForTargets(anchorMedia.Guid.AsArray(), MetadataSystem.InternalUse)
+                .FindSubPathsForTargets(anchorMedia.Guid.AsArray(), MetadataSystem.KeyValueStore)
                 .Select(Path.GetFileName)
                 .ToList(); // Don't return a lazy sequence. that would lead to confusion when using it.
         }

@@ -101,6 +101,13 @@ namespace Evvovik.Api.Planning.V3.Internal.Settings
             RaisePropertyChanged("IsValid");
         }
 
+        /// <summary>
+        /// The add-on's configuration has no step for closing; its view is kept for the next opening.
+        /// </summary>
+        public void Close()
+        {
+        }
+
         public ISettingsGateway SettingsGateway
         {
             get { return _settingsGateway; }
