@@ -25,9 +25,9 @@ namespace VelnoLin.Shell.Contracts.Export
         bool IsEnabled { get; }
 
         /// <summary>
-        /// ShowExport and HideExport are called as a pair to open and close the export UI.
+        /// ShowExport opens the export UI; CancelExport is called when the output overview ends.
         /// </summary>
         void ShowExport();
-        void HideExport();
+        void CancelExport();
     }
 }

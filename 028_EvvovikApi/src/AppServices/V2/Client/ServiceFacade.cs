@@ -117,8 +117,8 @@ namespace Evvovik.Api.AppServices.V2.Client
                                          DateTime? dateOfLastMedia = null,
                                          string cardId = null,
                                          string orderBy = null,
-                                         SearchOrder orderDirection = SearchOrder.None,
-                                         SearchMode searchMode = SearchMode.FullMatchCaseSensitive)
+                                         SearchOrder orderDirection = SearchOrder.asc,
+                                         SearchMode searchMode = SearchMode.strict)
         {
             var searchParams = new
                                {
