@@ -63,6 +63,10 @@ namespace VelnoLin.Tools.Context
 
         // A view that stands in every context, and the indicator that a floating window shows in the main window
         All,
-        MainWindowIndicator
+        MainWindowIndicator,
+
+        // The export view of image analysis, and the toolbox of a workspace
+        ImageAnalysis,
+        Toolbox
     };
 }
