@@ -1,5 +1,8 @@
 using System;
+<<<<<<< HEAD
 using System.Windows.Input;
+=======
+>>>>>>> w4-apiint
 using System.Windows.Media;
 using VelnoLin.Tools.Commands.Contracts;
 using VelnoLin.Tools.Context;
@@ -8,9 +11,14 @@ using VelnoLin.Tools.EventArguments;
 namespace VelnoLin.Tools.Commands
 {
     /// <summary>
+<<<<<<< HEAD
     /// <see cref="IFenterixCommand"/> that runs an action gated by an optional predicate. Without a predicate
     /// the command can always execute. After each execution <see cref="ExecutedEvent"/> is raised with the
     /// command and the parameter as data context.
+=======
+    /// A command that runs the delegates it was made with; without a can-execute delegate it can always run.
+    /// After each run it raises <see cref="ExecutedEvent"/> with itself and the parameter as data context.
+>>>>>>> w4-apiint
     /// </summary>
     public class FenterixCommand : IFenterixCommand
     {
@@ -23,6 +31,7 @@ namespace VelnoLin.Tools.Commands
             _canExecuteMethod = canExecuteMethod;
         }
 
+<<<<<<< HEAD
         public event EventHandler<FenterixValueEventArgs<IFenterixCommandContext>> ExecutedEvent;
 
         /// <summary>
@@ -45,6 +54,14 @@ namespace VelnoLin.Tools.Commands
 
         private EventHandler _canExecuteChanged;
 
+=======
+        /// <inheritdoc />
+        public event EventHandler CanExecuteChanged;
+
+        /// <inheritdoc />
+        public event EventHandler<FenterixValueEventArgs<IFenterixCommandContext>> ExecutedEvent;
+
+>>>>>>> w4-apiint
         public string Key { get; set; }
 
         public Brush ImageBrush { get; set; }
@@ -65,11 +82,16 @@ namespace VelnoLin.Tools.Commands
 
         public string OrderHint { get; set; }
 
+<<<<<<< HEAD
+=======
+        /// <inheritdoc />
+>>>>>>> w4-apiint
         public bool CanExecute(object parameter)
         {
             return _canExecuteMethod == null || _canExecuteMethod(parameter);
         }
 
+<<<<<<< HEAD
         /// <summary>
         /// Does nothing when the command can't execute now.
         /// </summary>
@@ -86,6 +108,24 @@ namespace VelnoLin.Tools.Commands
         public void RaiseCanExecuteChangedEvent()
         {
             _canExecuteChanged?.Invoke(this, EventArgs.Empty);
+=======
+        /// <inheritdoc />
+        public void Execute(object parameter)
+        {
+            _executeMethod(parameter);
+
+            ExecutedEvent?.Invoke(this, new FenterixValueEventArgs<IFenterixCommandContext>(new FenterixCommandContext
+            {
+                Command = this,
+                DataContext = parameter
+            }));
+        }
+
+        /// <inheritdoc />
+        public void RaiseCanExecuteChangedEvent()
+        {
+            CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+>>>>>>> w4-apiint
         }
     }
 }

@@ -61,8 +61,18 @@ namespace VelnoLin.Tools.Context
         ModalForm,
         SystemModalForm,
 
+<<<<<<< HEAD
         //Sidexis common, export and reporting contexts
         GlobalContextCategory, Session, Important, MediaFrame, Presentation,
         Datasheet, EmailExport, EmailExportOptions, ExportImages, ExportImagesOptions
+=======
+        // A view that stands in every context, and the indicator that a floating window shows in the main window
+        All,
+        MainWindowIndicator,
+
+        // The export view of image analysis, and the toolbox of a workspace
+        ImageAnalysis,
+        Toolbox
+>>>>>>> w4-apiint
     };
 }
