@@ -17,7 +17,6 @@ using VelnoLin.Resources;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Container.Contracts;
-using VelnoLin.Tools.Extensions.Domain;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Media;
 using System;

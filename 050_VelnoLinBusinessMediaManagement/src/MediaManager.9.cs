@@ -2,7 +2,6 @@ using static VelnoLin.Business.FindingManagement.Contracts.FindingEvents;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
 using VelnoLin.Business.PatientManagement.Contracts;
-using VelnoLin.Infrastructure.Core.Config;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using System;

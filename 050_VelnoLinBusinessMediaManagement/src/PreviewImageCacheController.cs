@@ -3,7 +3,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.EventBridge;
-using VelnoLin.Business.MediaManagement.Contracts.Events.Images;
 using VelnoLin.Data.Notifications.Dto.V1.Images;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Services.Notifications.Contract;

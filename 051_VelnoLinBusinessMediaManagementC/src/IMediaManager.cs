@@ -5,7 +5,6 @@ using VelnoLin.Tools.Types;
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using OrientationType = VelnoLin.Tools.Extensions.Media.OrientationType;
 
 namespace VelnoLin.Business.MediaManagement.Contracts
 {

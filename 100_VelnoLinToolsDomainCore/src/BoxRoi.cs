@@ -23,7 +23,7 @@ namespace VelnoLin.Tools.Domain.Core
                 // Version 1 maps only Box, so a region restored through this map gets the
                 // transform built by the base constructor.
                 MetaDataMapper
-                    .DefineMap<BoxRoi>(1, "VelnoLin.Tools.Domain.Core.BoxRoi", mapSubClasses: false)
+                    .DefineMap<BoxRoi>(1, "VelnoLin.Tools.Domain.Core.BoxRoi")
                     .Prop(Expression.Lambda<Func<BoxRoi, Rect3D>>(Expression.Property(parameter, typeof(BoxRoi).GetMethod("get_Box", new Type[] { })), new ParameterExpression[] { parameter }))
                     .Ctor(meta => new BoxRoi(meta.GetValue<Rect3D>(i => i.Box)));
             }

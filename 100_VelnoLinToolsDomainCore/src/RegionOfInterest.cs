@@ -84,10 +84,10 @@ namespace VelnoLin.Tools.Domain.Core
         [MapperInitialization]
         private static void InitializeMapper()
         {
-            MetaDataMapper.DefineMap<RegionOfInterest>(1, "VelnoLin.Tools.Domain.Core.RegionOfInterest", mapSubClasses: false);
+            MetaDataMapper.DefineMap<RegionOfInterest>(1, "VelnoLin.Tools.Domain.Core.RegionOfInterest");
             // Version 2 stores the transform as a single final matrix; restoring it builds a new
             // Transformation from that matrix.
-            MetaDataMapper.DefineMap<RegionOfInterest>(2, "VelnoLin.Tools.Domain.Core.RegionOfInterest", mapSubClasses: false)
+            MetaDataMapper.DefineMap<RegionOfInterest>(2, "VelnoLin.Tools.Domain.Core.RegionOfInterest")
                 .ActionFrom((roi, meta) => { meta.SetValue(nameof(roi.CurrentTransform), "VelnoLin.Tools.Domain.Core.RegionOfInterest", 2, roi.CurrentTransform.GetFinalMatrix().Map()); })
                 .ActionTo((meta, roi) => { var matrix = meta.GetValue<Matrix3D>(nameof(roi.CurrentTransform), null); roi.CurrentTransform = new Transformation() { Matrix = matrix }; });
         }

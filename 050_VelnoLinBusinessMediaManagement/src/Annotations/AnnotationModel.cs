@@ -5,7 +5,6 @@ namespace VelnoLin.Business.MediaManagement.Annotations
 
     using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
     using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-    using VelnoLin.Tools.Expressions;
     using VelnoLin.Tools.TypeMapping;
     using VelnoLin.Tools.Types;
     using VelnoLin.Business.MediaManagement.Contracts.Annotations;

@@ -33,7 +33,7 @@ namespace VelnoLin.Business.MediaManagement.Annotations
             // The type name is the key stored data is matched by, so it must not change even
             // though it differs from this class's namespace; properties left out of stored data
             // stay at their defaults because partial models are allowed.
-            var model = Mapper.DefineMap<RectangleAnnotationModel>(version: 1, typeName: "VelnoLin.Business.Model.Annotations.RectangleAnnotationModel", allowPartial: true)
+            var model = Mapper.DefineMap<RectangleAnnotationModel>(version: 1, mapIdentifier: "VelnoLin.Business.Model.Annotations.RectangleAnnotationModel")
                 .Prop(i => i.MediaFrameSliceGuid)
                 .Prop(i => i.Rectangle)
                 .Prop(i => i.Appearance);

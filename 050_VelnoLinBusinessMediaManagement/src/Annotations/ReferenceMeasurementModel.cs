@@ -57,7 +57,7 @@ namespace VelnoLin.Business.MediaManagement.Annotations
         {
             // No properties are listed, so only the type itself is registered under its stored
             // name.
-            var model = Mapper.DefineMap<ReferenceMeasurementModel>(version: 1, typeName: "VelnoLin.Business.Model.Annotations.ReferenceMeasurementModel", allowPartial: true);
+            var model = Mapper.DefineMap<ReferenceMeasurementModel>(version: 1, mapIdentifier: "VelnoLin.Business.Model.Annotations.ReferenceMeasurementModel");
         }
     }
 }

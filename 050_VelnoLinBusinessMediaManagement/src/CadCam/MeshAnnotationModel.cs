@@ -2,7 +2,6 @@ using System;
 using System.Windows.Media;
 using VelnoLin.Business.MediaManagement.Contracts.CadCam;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
-using VelnoLin.Business.Model.Contracts.Factories;
 using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Tools.Types;
 

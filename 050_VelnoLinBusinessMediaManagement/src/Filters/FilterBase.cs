@@ -4,7 +4,6 @@ using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.ParameterTypeSystem;
 using VelnoLin.Tools.Types;
 using VelnoLin.Tools.TypeMapping;
-using VelnoLin.Tools.TypeMapping.FileReferenceMapper;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 
 namespace VelnoLin.Business.MediaManagement.Filters

@@ -1,11 +1,8 @@
 using VelnoLin.Business.MediaManagement.Contracts.Filters;
-using VelnoLin.Tools.Extensions.DataContract;
-using VelnoLin.Tools.Extensions.DataStructure;
 using VelnoLin.Tools.Types;
 using System.Linq.Expressions;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.TypeMapping;
-using VelnoLin.Tools.TypeMapping.FileReferenceMapper;
 
 namespace VelnoLin.Business.MediaManagement.Filters
 {

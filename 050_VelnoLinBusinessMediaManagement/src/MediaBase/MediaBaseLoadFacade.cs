@@ -4,7 +4,6 @@ using VelnoLin.Business.Model.Contracts;
 using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Tools.Extensions.IO;
 using Evvovik.Quatato.Utilities;
-using Evvovik.Quatato.Visualization.CommonCs;
 using System;
 using System.IO;
 using System.IO.Compression;

@@ -1,19 +1,15 @@
 using System.Windows;
 using System.Windows.Interop;
-using VelnoLin.Business.ExtensionMetadata;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Tools.Extensions.Logging;
-using VelnoLin.Business.Model.Metadata;
 using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
-using VelnoLin.Business.ChunkManagement;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Container.Contracts;
-using VelnoLin.Data.Services.Utility.Repository;
 using VelnoLin.Tools.Extensions.Rendering;
 using VelnoLin.Data.FindingManagement.Contracts;
 

@@ -1,11 +1,8 @@
-using VelnoLin.Business.ExtensionMetadata;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Tools.Extensions.Logging;
-using VelnoLin.Business.Model.Metadata;
 using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
-using VelnoLin.Business.ChunkManagement;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto;

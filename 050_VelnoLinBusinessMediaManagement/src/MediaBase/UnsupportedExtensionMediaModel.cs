@@ -1,10 +1,7 @@
-using VelnoLin.Business.ExtensionMetadata;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
-using VelnoLin.Business.Model.Metadata;
 using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
-using VelnoLin.Business.ChunkManagement;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto;
@@ -12,7 +9,6 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Rendering;
 using VelnoLin.Data.FindingManagement.Contracts;
-using VelnoLin.Business.ChunkManagement.Exceptions;
 
 namespace VelnoLin.Business.MediaManagement.MediaBase
 {

@@ -6,7 +6,6 @@ using System.Linq.Expressions;
 using VelnoLin.Business.MediaManagement.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
-using VelnoLin.Business.MediaManagement.Contracts.Configuration.PresentationConfiguration;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;

@@ -20,8 +20,6 @@ using VelnoLin.Tools.CppCliLib;
 using VelnoLin.Tools.Domain;
 using VelnoLin.Tools.Domain.Core;
 using VelnoLin.Tools.Extensions.Mixins;
-using VelnoLin.Tools.Metrics;
-using VelnoLin.Tools.Plane;
 using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Tools.Types;
 

@@ -8,12 +8,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Interaction;
 using VelnoLin.Business.MediaManagement.MediaFrame.Base;
-using VelnoLin.Tools.Extensions.Control;
-using VelnoLin.Tools.Extensions.Help;
 using VelnoLin.Tools.Extensions.Media;
-using VelnoLin.Tools.Helpers.Caching;
-using VelnoLin.Tools.Infrastructure.Generic;
-using VelnoLin.Tools.Printing;
 using VelnoLin.Tools.Types;
 using VelnoLin.Tools.TypeMapping;
 

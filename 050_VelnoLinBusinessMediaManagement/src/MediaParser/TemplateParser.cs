@@ -10,7 +10,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaParser;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Types;
-using VelnoLin.Tools.Utilities;
 using OrientedRectangle = VelnoLin.Tools.Extensions.Media.OrientedRectangle;
 
 namespace VelnoLin.Business.MediaManagement.MediaParser

@@ -23,7 +23,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensio
 using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameEvents;
 using VelnoLin.Business.MediaManagement.Contracts.Events;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
-using VelnoLin.Tools.Extensions.Modularity.Contracts.ApplicationEvents;
 using MediaSessionPersistanceChangedEvent = VelnoLin.Business.MediaManagement.Contracts.Events.SessionEvents.SessionEvents.MediaSessionPersistanceChangedEvent;
 
 namespace VelnoLin.Business.MediaManagement.MediaSession

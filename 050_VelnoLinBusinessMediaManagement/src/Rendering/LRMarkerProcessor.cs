@@ -1,5 +1,4 @@
 using VelnoLin.Business.MediaManagement.Annotations;
-using VelnoLin.Data.Annotations;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.TextRendering;
 

@@ -1,5 +1,3 @@
-using VelnoLin.Business.Model.Contracts.Callbacks;
-using VelnoLin.Tools.Extensions.Media.Threading;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
 using VelnoLin.Tools.Extensions.Threading;
 using VelnoLin.Tools.Types;

@@ -1,4 +1,3 @@
-using VelnoLin.Business.PatientManagement.Contracts.Types;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Types;
 using System;

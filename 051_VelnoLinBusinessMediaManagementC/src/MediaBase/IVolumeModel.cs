@@ -1,7 +1,6 @@
 using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Contracts.MediaAspects;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
-using VelnoLin.Tools.Extensions.Acquisition;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 
 namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase

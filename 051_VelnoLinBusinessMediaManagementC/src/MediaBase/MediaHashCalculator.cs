@@ -15,7 +15,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase
         /// </summary>
         public static string ComputeHash(byte[] data)
         {
-            return HashingAlgorithm.ComputeHash(data, HashingAlgorithm.HashAlgorithmType.SHA1);
+            return HashingAlgorithm.ComputeHash(data, HashingAlgorithm.HashAlgorithmType.Sha1);
         }
 
         /// <summary>

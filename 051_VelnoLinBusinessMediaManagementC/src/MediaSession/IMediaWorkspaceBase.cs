@@ -1,6 +1,5 @@
 using System;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
-using VelnoLin.Tools.Domain.Contracts;
 
 namespace VelnoLin.Business.MediaManagement.Contracts.MediaSession
 {

@@ -15,6 +15,12 @@ namespace VelnoLin.Business.Model.Workflow
         private MainWorkflowPhases _activeWorkflowPhase;
         private readonly IFenterixEventAggregator _eventAggregator;
 
+        public WorkflowPhaseIndicator(IFenterixEventAggregator eventAggregator)
+        {
+            _lock = new object();
+            _eventAggregator = eventAggregator;
+        }
+
         public MainWorkflowPhases GetActiveWorkflowPhase()
         {
             lock (_lock)

@@ -1,15 +1,5 @@
-using VelnoLin.Business.Model.Contracts.Person;
-using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces;
-using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage;
-using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage.Device.CompositeArchive;
-using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage.Device.CompositeArchive.CompositeArchives;
-using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage.Device.Source.MasterToCompositeArchives;
-using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage.Device.Source.MasterToCompositeArchives.MasterArchive;
-using VelnoLin.Business.Model.Contracts.SidexisConfigurationInterfaces.Storage.Device.Source.MasterToCompositeArchives.MasterArchive.MasterArchives;
 using VelnoLin.Business.UserManagement.Contracts;
-using VelnoLin.Data.Dto.Fenterix;
 using VelnoLin.Data.Services.Contracts;
-using VelnoLin.Infrastructure.Core.Cache;
 using System.ServiceModel;
 
 

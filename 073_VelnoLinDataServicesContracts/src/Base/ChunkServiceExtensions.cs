@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions;
@@ -49,6 +51,43 @@ namespace VelnoLin.Data.Services.Contracts.Base
             {
                 return stream.ToArray((int)chunkSizeInBytes);
             }
+        }
+
+        /// <summary>Loads the chunk stored under the virtual path.</summary>
+        public static Stream Load(this IChunkService chunkService, string virtualPath)
+        {
+            return chunkService.LoadChunk(virtualPath);
+        }
+
+        public static Task<Stream> LoadAsync(this IChunkService chunkService, string virtualPath, CancellationToken cancellationToken)
+        {
+            return Task.Run(() => chunkService.LoadChunk(virtualPath), cancellationToken);
+        }
+
+        public static Task<bool> ExistsAsync(this IChunkService chunkService, string virtualPath, CancellationToken cancellationToken)
+        {
+            return Task.Run(() => chunkService.Exists(virtualPath), cancellationToken);
+        }
+
+        /// <summary>Saves the stream under the virtual path; the stream is read from its current position.</summary>
+        public static void Save(this IChunkService chunkService, string virtualPath, Stream data)
+        {
+            chunkService.SaveChunk(new StorageInfo(virtualPath, data));
+        }
+
+        public static Task SaveAsync(this IChunkService chunkService, string virtualPath, Stream data, CancellationToken cancellationToken)
+        {
+            return Task.Run(() => chunkService.SaveChunk(new StorageInfo(virtualPath, data)), cancellationToken);
+        }
+
+        public static void Delete(this IChunkService chunkService, string virtualPath)
+        {
+            chunkService.DeleteChunk(virtualPath);
+        }
+
+        public static Task DeleteAsync(this IChunkService chunkService, string virtualPath, CancellationToken cancellationToken)
+        {
+            return Task.Run(() => chunkService.DeleteChunk(virtualPath), cancellationToken);
         }
     }
 }

@@ -14,6 +14,13 @@ namespace VelnoLin.Tools.Exceptions
         #region Ctor
 
         /// <summary>
+        /// Initializes a new instance of the <see cref="ElbeRo"/> class with no message.
+        /// </summary>
+        public ElbeRo()
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="ElbeRo"/> class with a specified error message.
         /// </summary>
         /// <param name="message">The message that describes the error.</param>

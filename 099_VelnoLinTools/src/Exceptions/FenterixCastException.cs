@@ -12,6 +12,13 @@ namespace VelnoLin.Tools.Exceptions
     public class FenterixCastException : FenterixBaseException
     {
         /// <summary>
+        /// Initializes a new instance of the <see cref="FenterixCastException"/> class with no message.
+        /// </summary>
+        public FenterixCastException()
+        {
+        }
+
+        /// <summary>
         /// Create a new exception of this type.
         /// </summary>
         public FenterixCastException(string message)

@@ -17,6 +17,13 @@ namespace VelnoLin.Tools.Exceptions
         private string _paramName;
         private string _actualValue;
 
+        /// <summary>
+        /// Initializes a new instance of the <see cref="FenterixInvalidArgumentException"/> class with no message.
+        /// </summary>
+        public FenterixInvalidArgumentException()
+        {
+        }
+
         public FenterixInvalidArgumentException(string message)
             : base(message)
         {

@@ -12,6 +12,13 @@ namespace VelnoLin.Tools.Exceptions
     public class FenterixInvalidDataException : FenterixBaseException
     {
         /// <summary>
+        /// Initializes a new instance of the <see cref="FenterixInvalidDataException"/> class with no message.
+        /// </summary>
+        public FenterixInvalidDataException()
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="FenterixInvalidDataException"/> class.
         /// </summary>
         /// <param name="message">The message that describes the error.</param>

@@ -11,6 +11,13 @@ namespace VelnoLin.Tools.Exceptions
     public class FenterixInvalidOperationException : FenterixBaseException
     {
         /// <summary>
+        /// Initializes a new instance of the <see cref="FenterixInvalidOperationException"/> class with no message.
+        /// </summary>
+        public FenterixInvalidOperationException()
+        {
+        }
+
+        /// <summary>
         /// Initializes a new instance of the <see cref="FenterixInvalidOperationException"/> class.
         /// </summary>
         /// <param name="message">The message that describes the error.</param>

@@ -13,6 +13,11 @@ namespace VelnoLin.Tools.IconRendering
     /// </summary>
     public sealed class IconAnnotationItem
     {
+        public IconAnnotationItem(BitmapSource defaultIcon, BitmapSource highContrastIcon, Alignment2D alignment)
+            : this(defaultIcon, highContrastIcon, alignment, new Vector())
+        {
+        }
+
         public IconAnnotationItem(BitmapSource defaultIcon, BitmapSource highContrastIcon, Alignment2D alignment, Vector offset)
         {
             Icon = defaultIcon;

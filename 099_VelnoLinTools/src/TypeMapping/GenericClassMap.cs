@@ -17,6 +17,16 @@ namespace VelnoLin.Tools.TypeMapping
         private readonly List<Action<object, MetaObject>> _fromActions;
         private readonly List<Action<MetaObject, object>> _toActions;
 
+        public GenericClassMap(int version, string mapIdentifier, bool isDefaultMigrationMap)
+        {
+            MapIdentification = new MapIdentification(typeof(T), version, mapIdentifier);
+            IsDefaultMigrationMap = isDefaultMigrationMap;
+            _properties = new List<PropertyOrFieldMapping>();
+            _listProperties = new List<PropertyListMapping>();
+            _fromActions = new List<Action<object, MetaObject>>();
+            _toActions = new List<Action<MetaObject, object>>();
+        }
+
         // -- Ctor --
         public Func<MetaObject, object> CtorFunction { get; set; }
 
@@ -67,6 +77,16 @@ namespace VelnoLin.Tools.TypeMapping
         
             // Repeated Prop calls for the same member are not merged; each adds its own mapping.
             return this;
+        }
+
+        public IGenericClassMapBuilder<T> Prop<TPropField>(System.Linq.Expressions.Expression<Func<T, TPropField>> expression, string versionedName = null, Func<MetaObject, TPropField> getValueOverride = null)
+        {
+            return Prop<TPropField, TPropField>(expression, versionedName, getValueOverride);
+        }
+
+        public IGenericClassMapBuilder<T> List<TProp>(System.Linq.Expressions.Expression<Func<T, IEnumerable<TProp>>> propertyExpression, Func<TProp, bool> predicate = null, Action<T, TProp> addAction = null, Action<T> beforeAddAction = null, bool enableGenericAddWhenList = true, string versionedName = null)
+        {
+            return List<TProp, TProp>(propertyExpression, predicate, addAction, beforeAddAction, enableGenericAddWhenList, versionedName);
         }
 
         public IGenericClassMapBuilder<T> List<TProp, TOld>(System.Linq.Expressions.Expression<Func<T, IEnumerable<TProp>>> propertyExpression, Func<TProp, bool> predicate = null, Action<T, TProp> addAction = null, Action<T> beforeAddAction = null, bool enableGenericAddWhenList = true, string versionedName = null, Func<TOld, TProp> elementValueConverter = null)

@@ -22,6 +22,13 @@ namespace VelnoLin.Tools.TypeMapping
         // Types whose mapper initialization method has already been run
         private static readonly List<Type> _typesWithMapperStaticProperty;
 
+        static GenericTypeMapper()
+        {
+            _typesWithMapperStaticProperty = new List<Type>();
+            StaticMapper = new GenericTypeMapper();
+            DefaultMapsHelper.RegisterDefaultMaps();
+        }
+
         /// <summary>
         /// This mapper
         /// </summary>

@@ -16,6 +16,20 @@ namespace VelnoLin.Tools.TypeMapping
             Func<TOld, TPropField> valueConverter = null);
 
         /// <summary>
+        /// Maps one property whose stored value has the property's own type.
+        /// </summary>
+        IGenericClassMapBuilder<T> Prop<TPropField>(Expression<Func<T, TPropField>> expression,
+            string versionedName = null, Func<MetaObject, TPropField> getValueOverride = null);
+
+        /// <summary>
+        /// Maps a list property whose stored elements have the element type of the list.
+        /// </summary>
+        IGenericClassMapBuilder<T> List<TProp>(Expression<Func<T, IEnumerable<TProp>>> propertyExpression,
+            Func<TProp, bool> predicate = null, Action<T, TProp> addAction = null,
+            Action<T> beforeAddAction = null, bool enableGenericAddWhenList = true,
+            String versionedName = null);
+
+        /// <summary>
         /// Maps a list property; predicate filters its elements and addAction adds each one to the
         /// target.
         /// </summary>

@@ -10,6 +10,25 @@ namespace VelnoLin.Tools.TypeMapping
         private readonly Type _genericSourceType;
         private readonly Func<object, object> _valueConverter;
 
+        public PropertyOrFieldMapping(System.Reflection.PropertyInfo property, Type genericMemberType, Type genericSourceType,
+            string versionedName, Func<MetaObject, object> getValueOverride, Func<object, object> valueConverter)
+            : this(genericMemberType, genericSourceType, property.Name, versionedName, getValueOverride, valueConverter)
+        {
+            _getMethod = instance => property.GetValue(instance, null);
+            // A property without any setter is read only: CanSet tells the mapper to skip it.
+            var setter = property.GetPropertySetter();
+            if (setter != null)
+                _setMethod = (instance, value) => setter.Invoke(instance, new[] { value });
+        }
+
+        public PropertyOrFieldMapping(System.Reflection.FieldInfo field, Type genericMemberType, Type genericSourceType,
+            string versionedName, Func<MetaObject, object> getValueOverride, Func<object, object> valueConverter)
+            : this(genericMemberType, genericSourceType, field.Name, versionedName, getValueOverride, valueConverter)
+        {
+            _getMethod = field.GetValue;
+            _setMethod = field.SetValue;
+        }
+
         private PropertyOrFieldMapping(Type genericMemberType, Type genericSourceType, string name,
             string versionedName, Func<MetaObject, object> getValueOverride, Func<object, object> valueConverter)
         {

@@ -37,7 +37,7 @@ namespace VelnoLin.Tools.TypeMapping
             {
                 // Null counts as an instance of Nullable<T> and of any reference type, but not of
                 // a plain value type.
-                if (Nullable.GetUnderlyingType(type) != null)
+                if (System.Nullable.GetUnderlyingType(type) != null)
                 {
                     return true;
                 }

@@ -12,6 +12,16 @@ namespace VelnoLin.Tools.TypeMapping
         protected readonly List<Tuple<PropertyInfo, PropertyInfo>> _properties;
         protected readonly List<Action<object, object>> _actions;
 
+        protected ClassMapBase(Type type1, Type type2)
+        {
+            Type1 = type1;
+            Type2 = type2;
+            _properties = new List<Tuple<PropertyInfo, PropertyInfo>>();
+            _actions = new List<Action<object, object>>();
+            // Without a Ctor call, the target is made through its parameterless constructor.
+            CtorFunction = from => Activator.CreateInstance(type2, true);
+        }
+
         internal Type Type1 { get; private set; }
         internal Type Type2 { get; private set; }
         internal IEnumerable<Tuple<PropertyInfo, PropertyInfo>> Properties => _properties;
@@ -32,6 +42,12 @@ namespace VelnoLin.Tools.TypeMapping
     public class ClassMap<T1, T2> : ClassMapBase
     {
         private readonly TypeMapper _typeMapper;
+
+        public ClassMap(TypeMapper typeMapper)
+            : base(typeof(T1), typeof(T2))
+        {
+            _typeMapper = typeMapper;
+        }
 
         // Associe une propriété de T1 à une propriété de T2 ; sans seconde expression, la propriété de même nom est utilisée.
         public ClassMap<T1, T2> Prop<TProp>(Expression<Func<T1, TProp>> propertyExpression1, Expression<Func<T2, TProp>> propertyExpression2 = null)

@@ -1,4 +1,3 @@
-using VelnoLin.Virtualization;
 using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;

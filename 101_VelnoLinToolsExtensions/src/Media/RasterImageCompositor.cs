@@ -17,6 +17,16 @@ namespace VelnoLin.Tools.Extensions.Media
         private readonly PixelFormat _pixelFormat;
         private readonly byte[] _sourcePixels;
 
+        public RasterImageCompositor(IFenterixRasterImage fenterixRasterImage)
+        {
+            _fenterixRasterImage = fenterixRasterImage;
+            _width = fenterixRasterImage.Header.PixelWidth;
+            _height = fenterixRasterImage.Header.PixelHeight;
+            _pixelFormat = fenterixRasterImage.Header.Format;
+            // Blending works on a copy, so the given image stays as it is and CreateSnapshot returns a new one.
+            _sourcePixels = (byte[])fenterixRasterImage.PixelData.Clone();
+        }
+
         public void Blend(RasterImageCompositorData compositorData)
         {
             // Stride assumes whole bytes per pixel and no row padding. Example: width 100 in Bgr24

@@ -14,10 +14,8 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Domain.Core;
-using VelnoLin.Tools.DynamicComputation;
 using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Tools.Types;
-using VelnoLin.Tools.Types.Mixin.Generic;
 
 // ReSharper disable once CheckNamespace
 namespace VelnoLin.Business.MediaManagement.MediaFrame.Base

@@ -1,7 +1,6 @@
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Threading;
-using VelnoLin.Tools.Domain.Core.Geometric;
 using VelnoLin.Tools.Types;
 using System;
 using System.Linq;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using VelnoLin.Business.Model.ExternalMetaData.Metaprogramming;
-using VelnoLin.Fundamentals.Basis.Collections;
 
 namespace VelnoLin.Business.Model.ExternalMetaData.Collections
 {
