@@ -361,7 +361,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
             // Returns true for a lock at any level on this session; the stored guid is compared
             // with each lock's InstanceId.
-            return _locker.GetHeldLocks(LockOwnerScope.Session).Any(lockInfo => lockInfo.InstanceId.Equals(sessionGuid));
+            return _locker.GetHeldLocks(LockOwnerScope.Others).Any(lockInfo => lockInfo.InstanceId.Equals(sessionGuid));
         }
 
         public bool IsSessionExclusivelyOrWriteLockedOnAnotherStation(Guid patientGuid, string sessionName)
@@ -373,7 +373,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
                 return false;
 
             // Read locks are ignored; only Write or Exclusive locks count.
-            return _locker.GetHeldLocks(LockOwnerScope.Session)
+            return _locker.GetHeldLocks(LockOwnerScope.Others)
                           .Any(lockInfo => lockInfo.InstanceId.Equals(sessionGuidForPatient)
                                            && (lockInfo.Level is LockLevel.Write || lockInfo.Level is LockLevel.Exclusive));
         }

@@ -379,7 +379,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
             using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Regular, LockType.ExternalAsync, patientGuid)))
             {
                 var sessionModelInternal = AsInternal(session);
-                var heldLocks = _locker.GetHeldLocks(new List<Guid> { sessionGuid }, LockOwnerScope.Local);
+                var heldLocks = _locker.GetHeldLocks(new List<Guid> { sessionGuid }, LockOwnerScope.Mine);
                 // Example: an anonymous session that this station holds a lock on, or a named
                 // session "A" saved under the title "B", needs a copy. A named session saved under
                 // its own title does not. The title is compared after trimming.

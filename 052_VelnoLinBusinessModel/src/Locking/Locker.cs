@@ -121,7 +121,7 @@ namespace VelnoLin.Business.Model.Locking
         {
             // Only S4 connection changes are forwarded. Any state other than Connected, not just a
             // lost connection, is passed on as disconnected.
-            if (eventArgs.ConnectionType != ConnectionType.S4)
+            if (eventArgs.ConnectionType != ConnectionType.S4Server)
             {
                 return;
             }
@@ -241,37 +241,37 @@ namespace VelnoLin.Business.Model.Locking
             // Registration is checked last and yields ServiceUnavailable.
             if (locker == null)
             {
-                return LockerValidationState.NullReference;
+                return LockerValidationState.NoLocker;
             }
 
             if (locker.IsFaulted)
             {
-                return LockerValidationState.Faulted;
+                return LockerValidationState.FailedManager;
             }
 
             // A locker that is not running is reported the same way as a faulted one.
             if (!locker.IsRunning)
             {
-                return LockerValidationState.Faulted;
+                return LockerValidationState.FailedManager;
             }
 
             if (locker.IsServiceFaulted)
             {
-                return LockerValidationState.ServiceFaulted;
+                return LockerValidationState.FailedService;
             }
 
             // A service that is not running is reported the same way as a faulted service.
             if (!locker.IsServiceRunning)
             {
-                return LockerValidationState.ServiceFaulted;
+                return LockerValidationState.FailedService;
             }
 
             if (!locker.IsRegistered)
             {
-                return LockerValidationState.ServiceUnavailable;
+                return LockerValidationState.NotRegistered;
             }
 
-            return LockerValidationState.Valid;
+            return LockerValidationState.NoError;
         }
 
         /// <summary>
@@ -283,8 +283,8 @@ namespace VelnoLin.Business.Model.Locking
         /// </param>
         /// <param name="lockOwnerScope">
         /// Determines the scope of the lock owner indicating which held locks shall be retrieved
-        /// ( <see cref="LockOwnerScope.CurrentUser"/> or <see cref="LockOwnerScope.CurrentClient"/>);
-        /// <see cref="LockOwnerScope.AnyOwner" /> to ignore this filter parameter.
+        /// ( <see cref="LockOwnerScope.Mine"/> or <see cref="LockOwnerScope.Others"/>);
+        /// <see cref="LockOwnerScope.All" /> to ignore this filter parameter.
         /// </param>
         /// <returns>A list containing information about locks.</returns>
         public IList<ILockInfo2> GetHeldLocks(IEnumerable<Guid> guids, LockOwnerScope lockOwnerScope)
@@ -302,8 +302,8 @@ namespace VelnoLin.Business.Model.Locking
         /// </summary>
         /// <param name="lockOwnerScope">
         /// Determines the scope of the lock owner indicating which held locks shall be retrieved
-        /// ( <see cref="LockOwnerScope.CurrentUser"/> or <see cref="LockOwnerScope.CurrentClient"/>);
-        /// <see cref="LockOwnerScope.AnyOwner" /> to ignore this filter parameter.
+        /// ( <see cref="LockOwnerScope.Mine"/> or <see cref="LockOwnerScope.Others"/>);
+        /// <see cref="LockOwnerScope.All" /> to ignore this filter parameter.
         /// </param>
         /// <returns>A list containing information about locks.</returns>
         public IList<ILockInfo2> GetHeldLocks(LockOwnerScope lockOwnerScope)
@@ -322,7 +322,7 @@ namespace VelnoLin.Business.Model.Locking
         /// <returns>A list containing information about locks.</returns>
         public IList<ILockInfo2> GetHeldLocks(IEnumerable<Guid> guids)
         {
-            return GetHeldLocks(guids, LockOwnerScope.AnyOwner);
+            return GetHeldLocks(guids, LockOwnerScope.All);
         }
 
         /// <summary>
@@ -516,11 +516,11 @@ namespace VelnoLin.Business.Model.Locking
         /// </summary>
         /// <param name="mediumGuid">The guid to check.</param>
         /// <returns>A value determining whether the <paramref name="mediumGuid"/> is write locked or not</returns>
-        public (bool IsLocked, ILockInfo LockInfo) IsMediumWriteLocked(Guid mediumGuid)
+        public (bool isWriteLocked, ILockInfo lockInfo) IsMediumWriteLocked(Guid mediumGuid)
         {
-            // Only the current user's locks are searched. A write lock held by another user on
+            // Only the locks of this lock client are searched. A write lock held by another client on
             // this guid gives false here.
-            var lockInfo = GetHeldLocks(new[] { mediumGuid }, LockOwnerScope.CurrentUser)
+            var lockInfo = GetHeldLocks(new[] { mediumGuid }, LockOwnerScope.Mine)
                 .FirstOrDefault(info => info.Level == LockLevel.Write);
 
             return (lockInfo != null, lockInfo);
@@ -576,13 +576,13 @@ namespace VelnoLin.Business.Model.Locking
         /// <param name="args">The arguments.</param>
         private void OnIsRegisteredChanged(object sender, EventArgs args)
         {
-            // Registration state is republished as a connection event of the LockRegistration
+            // Registration state is republished as a connection event of the LockServer
             // type. This type is different from S4, so the handler above ignores its own published
             // events.
-            ConnectionState newState = _lockManager.IsRegistered ? ConnectionState.Connected : ConnectionState.ConnectionLost;
+            ConnectionState newState = _lockManager.IsRegistered ? ConnectionState.Connected : ConnectionState.Disconnected;
 
             _eventAggregator.GetEvent<ConnectionStateChangedEvent>().Publish(
-                new ConnectionStateChangedEventArgument(ConnectionType.LockRegistration, newState, string.Empty));
+                new ConnectionStateChangedEventArgument(ConnectionType.LockServer, newState, string.Empty));
         }
 
         #endregion
@@ -900,7 +900,7 @@ namespace VelnoLin.Business.Model.Locking
             // the per-guid check. A null argument throws here.
             var guidsAsList = guids.ToList();
 
-            var locks = GetHeldLocks(guidsAsList, LockOwnerScope.CurrentClient);
+            var locks = GetHeldLocks(guidsAsList, LockOwnerScope.Mine);
 
             // Every guid has to pass. An empty guid list yields true.
             return guidsAsList.All(guid => CheckCanAcquire(guid, level, locks));

@@ -13,6 +13,8 @@ namespace VelnoLin.Business.Model.Contracts.Events
         Disconnected = 1,
         Connecting = 2,
         Connected = 4,
-        Error = 8
+        Error = 8,
+        Closed = 16,
+        Reconnecting = 32
     }
 }
