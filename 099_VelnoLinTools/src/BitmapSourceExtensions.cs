@@ -1,4 +1,5 @@
 using VelnoLin.Infrastructure.Core;
+using Assertions = VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.Exceptions;
 using System;
 using System.IO;

@@ -11,6 +11,11 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
         // To detect redundant calls
         private bool disposedValue;
 
+        public PinableChunk(byte[] data)
+        {
+            _data = data;
+        }
+
         public void Pin()
         {
             // Pinning twice would overwrite and lose the first handle, so a second Pin must follow

@@ -20,6 +20,7 @@ using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.FindingManagement.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
+using Assertion = VelnoLin.Infrastructure.Core.Assertions.Assertion;
 using VelnoLin.Resources;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Exceptions;

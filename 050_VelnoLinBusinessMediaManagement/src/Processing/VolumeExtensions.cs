@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Infrastructure.Core.Assertions;
+using Assertion = VelnoLin.Infrastructure.Core.Assertions.Assertion;
 using VelnoLin.Tools.Assertions;
 using VelnoLin.Tools.CppCliLib;
 using VelnoLin.Tools.Exceptions;

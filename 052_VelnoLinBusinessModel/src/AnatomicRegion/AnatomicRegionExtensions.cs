@@ -45,7 +45,7 @@ namespace VelnoLin.Business.Model.AnatomicRegion
         {
             // The display name comes from localizing the raw input string under the chosen schema,
             // while the region name comes from parsing it; both read the same string, so "11"
-            // gives T11 together with its localized label.
+            // gives Tooth11 together with its localized label.
             return new AnatomicRegion(GetAnatomicRegionName(region),
                 $"{region.Localize(isDentalSchemaFdi)}");
         }
@@ -61,7 +61,7 @@ namespace VelnoLin.Business.Model.AnatomicRegion
             }
 
             // Fallback for a string that is not IsValid, matched against an AnatomicRegionName
-            // member name such as "T11". Enum.TryParse also accepts digit strings as the
+            // member name such as "Tooth11". Enum.TryParse also accepts digit strings as the
             // underlying value, so a digit string reaching here could map to whatever member has
             // that value.
             if (Enum.TryParse(region?.ToString(), out AnatomicRegionName anatomicRegionName))
@@ -86,109 +86,109 @@ namespace VelnoLin.Business.Model.AnatomicRegion
                 switch (toothNumber)
                 {
                     case 11:
-                        return AnatomicRegionName.T11;
+                        return AnatomicRegionName.Tooth11;
                     case 12:
-                        return AnatomicRegionName.T12;
+                        return AnatomicRegionName.Tooth12;
                     case 13:
-                        return AnatomicRegionName.T13;
+                        return AnatomicRegionName.Tooth13;
                     case 14:
-                        return AnatomicRegionName.T14;
+                        return AnatomicRegionName.Tooth14;
                     case 15:
-                        return AnatomicRegionName.T15;
+                        return AnatomicRegionName.Tooth15;
                     case 16:
-                        return AnatomicRegionName.T16;
+                        return AnatomicRegionName.Tooth16;
                     case 17:
-                        return AnatomicRegionName.T17;
+                        return AnatomicRegionName.Tooth17;
                     case 18:
-                        return AnatomicRegionName.T18;
+                        return AnatomicRegionName.Tooth18;
                     case 21:
-                        return AnatomicRegionName.T21;
+                        return AnatomicRegionName.Tooth21;
                     case 22:
-                        return AnatomicRegionName.T22;
+                        return AnatomicRegionName.Tooth22;
                     case 23:
-                        return AnatomicRegionName.T23;
+                        return AnatomicRegionName.Tooth23;
                     case 24:
-                        return AnatomicRegionName.T24;
+                        return AnatomicRegionName.Tooth24;
                     case 25:
-                        return AnatomicRegionName.T25;
+                        return AnatomicRegionName.Tooth25;
                     case 26:
-                        return AnatomicRegionName.T26;
+                        return AnatomicRegionName.Tooth26;
                     case 27:
-                        return AnatomicRegionName.T27;
+                        return AnatomicRegionName.Tooth27;
                     case 28:
-                        return AnatomicRegionName.T28;
+                        return AnatomicRegionName.Tooth28;
                     case 31:
-                        return AnatomicRegionName.T31;
+                        return AnatomicRegionName.Tooth31;
                     case 32:
-                        return AnatomicRegionName.T32;
+                        return AnatomicRegionName.Tooth32;
                     case 33:
-                        return AnatomicRegionName.T33;
+                        return AnatomicRegionName.Tooth33;
                     case 34:
-                        return AnatomicRegionName.T34;
+                        return AnatomicRegionName.Tooth34;
                     case 35:
-                        return AnatomicRegionName.T35;
+                        return AnatomicRegionName.Tooth35;
                     case 36:
-                        return AnatomicRegionName.T36;
+                        return AnatomicRegionName.Tooth36;
                     case 37:
-                        return AnatomicRegionName.T37;
+                        return AnatomicRegionName.Tooth37;
                     case 38:
-                        return AnatomicRegionName.T38;
+                        return AnatomicRegionName.Tooth38;
                     case 41:
-                        return AnatomicRegionName.T41;
+                        return AnatomicRegionName.Tooth41;
                     case 42:
-                        return AnatomicRegionName.T42;
+                        return AnatomicRegionName.Tooth42;
                     case 43:
-                        return AnatomicRegionName.T43;
+                        return AnatomicRegionName.Tooth43;
                     case 44:
-                        return AnatomicRegionName.T44;
+                        return AnatomicRegionName.Tooth44;
                     case 45:
-                        return AnatomicRegionName.T45;
+                        return AnatomicRegionName.Tooth45;
                     case 46:
-                        return AnatomicRegionName.T46;
+                        return AnatomicRegionName.Tooth46;
                     case 47:
-                        return AnatomicRegionName.T47;
+                        return AnatomicRegionName.Tooth47;
                     case 48:
-                        return AnatomicRegionName.T48;
+                        return AnatomicRegionName.Tooth48;
                     case 51:
-                        return AnatomicRegionName.T51;
+                        return AnatomicRegionName.Tooth51;
                     case 52:
-                        return AnatomicRegionName.T52;
+                        return AnatomicRegionName.Tooth52;
                     case 53:
-                        return AnatomicRegionName.T53;
+                        return AnatomicRegionName.Tooth53;
                     case 54:
-                        return AnatomicRegionName.T54;
+                        return AnatomicRegionName.Tooth54;
                     case 55:
-                        return AnatomicRegionName.T55;
+                        return AnatomicRegionName.Tooth55;
                     case 61:
-                        return AnatomicRegionName.T61;
+                        return AnatomicRegionName.Tooth61;
                     case 62:
-                        return AnatomicRegionName.T62;
+                        return AnatomicRegionName.Tooth62;
                     case 63:
-                        return AnatomicRegionName.T63;
+                        return AnatomicRegionName.Tooth63;
                     case 64:
-                        return AnatomicRegionName.T64;
+                        return AnatomicRegionName.Tooth64;
                     case 65:
-                        return AnatomicRegionName.T65;
+                        return AnatomicRegionName.Tooth65;
                     case 71:
-                        return AnatomicRegionName.T71;
+                        return AnatomicRegionName.Tooth71;
                     case 72:
-                        return AnatomicRegionName.T72;
+                        return AnatomicRegionName.Tooth72;
                     case 73:
-                        return AnatomicRegionName.T73;
+                        return AnatomicRegionName.Tooth73;
                     case 74:
-                        return AnatomicRegionName.T74;
+                        return AnatomicRegionName.Tooth74;
                     case 75:
-                        return AnatomicRegionName.T75;
+                        return AnatomicRegionName.Tooth75;
                     case 81:
-                        return AnatomicRegionName.T81;
+                        return AnatomicRegionName.Tooth81;
                     case 82:
-                        return AnatomicRegionName.T82;
+                        return AnatomicRegionName.Tooth82;
                     case 83:
-                        return AnatomicRegionName.T83;
+                        return AnatomicRegionName.Tooth83;
                     case 84:
-                        return AnatomicRegionName.T84;
+                        return AnatomicRegionName.Tooth84;
                     case 85:
-                        return AnatomicRegionName.T85;
+                        return AnatomicRegionName.Tooth85;
                 }
             }
             else
@@ -219,116 +219,116 @@ namespace VelnoLin.Business.Model.AnatomicRegion
 
         /// <summary>
         /// Returns string.Empty instead of throwing, so callers can test for a tooth number without
-        /// catching. Must stay the exact inverse of ClassicRegionToEnum: T11 gives "11", and "11"
-        /// gives T11 again.
+        /// catching. Must stay the exact inverse of ClassicRegionToEnum: Tooth11 gives "11", and "11"
+        /// gives Tooth11 again.
         /// </summary>
         private static string EnumToClassicRegionSafe(AnatomicRegionName regionName)
         {
             switch (regionName)
             {
-                case AnatomicRegionName.T11:
+                case AnatomicRegionName.Tooth11:
                     return "11";
-                case AnatomicRegionName.T12:
+                case AnatomicRegionName.Tooth12:
                     return "12";
-                case AnatomicRegionName.T13:
+                case AnatomicRegionName.Tooth13:
                     return "13";
-                case AnatomicRegionName.T14:
+                case AnatomicRegionName.Tooth14:
                     return "14";
-                case AnatomicRegionName.T15:
+                case AnatomicRegionName.Tooth15:
                     return "15";
-                case AnatomicRegionName.T16:
+                case AnatomicRegionName.Tooth16:
                     return "16";
-                case AnatomicRegionName.T17:
+                case AnatomicRegionName.Tooth17:
                     return "17";
-                case AnatomicRegionName.T18:
+                case AnatomicRegionName.Tooth18:
                     return "18";
-                case AnatomicRegionName.T21:
+                case AnatomicRegionName.Tooth21:
                     return "21";
-                case AnatomicRegionName.T22:
+                case AnatomicRegionName.Tooth22:
                     return "22";
-                case AnatomicRegionName.T23:
+                case AnatomicRegionName.Tooth23:
                     return "23";
-                case AnatomicRegionName.T24:
+                case AnatomicRegionName.Tooth24:
                     return "24";
-                case AnatomicRegionName.T25:
+                case AnatomicRegionName.Tooth25:
                     return "25";
-                case AnatomicRegionName.T26:
+                case AnatomicRegionName.Tooth26:
                     return "26";
-                case AnatomicRegionName.T27:
+                case AnatomicRegionName.Tooth27:
                     return "27";
-                case AnatomicRegionName.T28:
+                case AnatomicRegionName.Tooth28:
                     return "28";
-                case AnatomicRegionName.T31:
+                case AnatomicRegionName.Tooth31:
                     return "31";
-                case AnatomicRegionName.T32:
+                case AnatomicRegionName.Tooth32:
                     return "32";
-                case AnatomicRegionName.T33:
+                case AnatomicRegionName.Tooth33:
                     return "33";
-                case AnatomicRegionName.T34:
+                case AnatomicRegionName.Tooth34:
                     return "34";
-                case AnatomicRegionName.T35:
+                case AnatomicRegionName.Tooth35:
                     return "35";
-                case AnatomicRegionName.T36:
+                case AnatomicRegionName.Tooth36:
                     return "36";
-                case AnatomicRegionName.T37:
+                case AnatomicRegionName.Tooth37:
                     return "37";
-                case AnatomicRegionName.T38:
+                case AnatomicRegionName.Tooth38:
                     return "38";
-                case AnatomicRegionName.T41:
+                case AnatomicRegionName.Tooth41:
                     return "41";
-                case AnatomicRegionName.T42:
+                case AnatomicRegionName.Tooth42:
                     return "42";
-                case AnatomicRegionName.T43:
+                case AnatomicRegionName.Tooth43:
                     return "43";
-                case AnatomicRegionName.T44:
+                case AnatomicRegionName.Tooth44:
                     return "44";
-                case AnatomicRegionName.T45:
+                case AnatomicRegionName.Tooth45:
                     return "45";
-                case AnatomicRegionName.T46:
+                case AnatomicRegionName.Tooth46:
                     return "46";
-                case AnatomicRegionName.T47:
+                case AnatomicRegionName.Tooth47:
                     return "47";
-                case AnatomicRegionName.T48:
+                case AnatomicRegionName.Tooth48:
                     return "48";
-                case AnatomicRegionName.T51:
+                case AnatomicRegionName.Tooth51:
                     return "51";
-                case AnatomicRegionName.T52:
+                case AnatomicRegionName.Tooth52:
                     return "52";
-                case AnatomicRegionName.T53:
+                case AnatomicRegionName.Tooth53:
                     return "53";
-                case AnatomicRegionName.T54:
+                case AnatomicRegionName.Tooth54:
                     return "54";
-                case AnatomicRegionName.T55:
+                case AnatomicRegionName.Tooth55:
                     return "55";
-                case AnatomicRegionName.T61:
+                case AnatomicRegionName.Tooth61:
                     return "61";
-                case AnatomicRegionName.T62:
+                case AnatomicRegionName.Tooth62:
                     return "62";
-                case AnatomicRegionName.T63:
+                case AnatomicRegionName.Tooth63:
                     return "63";
-                case AnatomicRegionName.T64:
+                case AnatomicRegionName.Tooth64:
                     return "64";
-                case AnatomicRegionName.T65:
+                case AnatomicRegionName.Tooth65:
                     return "65";
-                case AnatomicRegionName.T71:
+                case AnatomicRegionName.Tooth71:
                     return "71";
-                case AnatomicRegionName.T72:
+                case AnatomicRegionName.Tooth72:
                     return "72";
-                case AnatomicRegionName.T73:
+                case AnatomicRegionName.Tooth73:
                     return "73";
-                case AnatomicRegionName.T74:
+                case AnatomicRegionName.Tooth74:
                     return "74";
-                case AnatomicRegionName.T75:
+                case AnatomicRegionName.Tooth75:
                     return "75";
-                case AnatomicRegionName.T81:
+                case AnatomicRegionName.Tooth81:
                     return "81";
-                case AnatomicRegionName.T82:
+                case AnatomicRegionName.Tooth82:
                     return "82";
-                case AnatomicRegionName.T83:
+                case AnatomicRegionName.Tooth83:
                     return "83";
-                case AnatomicRegionName.T84:
+                case AnatomicRegionName.Tooth84:
                     return "84";
-                case AnatomicRegionName.T85:
+                case AnatomicRegionName.Tooth85:
                     return "85";
                 default:
                     return string.Empty;

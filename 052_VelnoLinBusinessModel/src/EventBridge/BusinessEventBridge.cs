@@ -8,6 +8,7 @@ using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.Notifications.EventBridge;
 using VelnoLin.Services.Notifications.Contract.EventBridge;
 using ConfigurationStorageLocation = VelnoLin.Business.Model.Contracts.Events.ConfigurationStorageLocation;
+using ConfigurationChangedEvent = VelnoLin.Business.Model.Contracts.Events.ConfigurationChangedEvent;
 using System.Threading.Tasks;
 using VelnoLin.Business.Model.Contracts.EventBridge;
 using VelnoLin.Tools.Extensions.Events.Contracts;

@@ -13,7 +13,7 @@ namespace VelnoLin.Business.Model.Events
         /// <param name="connectionStateChangedEventArgs">The <see cref="ConnectionStateChangedEventArgs" /> to convert.</param>
         /// <returns>The converted specifications</returns>
         public static Contracts.Events.ConnectionStateChangedEventArgument Convert(Services.Notifications.Contract.ConnectionStateChangedEventArgs connectionStateChangedEventArgs)
-            => new Contracts.Events.ConnectionStateChangedEventArgument(Contracts.Events.ConnectionType.Notifications, Convert(connectionStateChangedEventArgs.ConnectionState), connectionStateChangedEventArgs.Error);
+            => new Contracts.Events.ConnectionStateChangedEventArgument(Contracts.Events.ConnectionType.Notifications, Convert(connectionStateChangedEventArgs.ConnectionState), connectionStateChangedEventArgs.Error?.Message);
 
         /// <summary>
         /// Converts <see cref="Services.Notifications.Contract.ConnectionState"/> to the specified <see cref="Contracts.Events.ConnectionState"/>

@@ -241,7 +241,7 @@ namespace VelnoLin.Business.Model.UserIdleStateDetector
                     // 300 s timeout, 299,999 ms is not idle and 300,000 ms is idle.
                     if (GetIdleTimeMs() < IdleTimeout.TotalMilliseconds)
                     {
-                        newDetectionState = UserIdleDetectionState.NotIdle;
+                        newDetectionState = UserIdleDetectionState.Active;
                     }
                     else
                     {

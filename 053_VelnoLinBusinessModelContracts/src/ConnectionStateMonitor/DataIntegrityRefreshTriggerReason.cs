@@ -22,6 +22,21 @@ namespace VelnoLin.Business.Model.Contracts.ConnectionStateMonitor
         /// <summary>
         /// Notifications lost (we notify all other instances -> all other running instances will do a DataIntegrity refresh)
         /// </summary>
-        NotificationsLost
+        NotificationsLost,
+
+        /// <summary>
+        /// The plugin messaging connection was (re)established
+        /// </summary>
+        PluginMessagingConnectionEstablished = 4,
+
+        /// <summary>
+        /// The connection to the server was re-established
+        /// </summary>
+        ServerReconnect = 8,
+
+        /// <summary>
+        /// Switched to another site, tenant or user
+        /// </summary>
+        Switched = 16
     }
 }

@@ -24,7 +24,7 @@ namespace VelnoLin.Business.Model.Contracts.ConnectionStateMonitor
         /// <summary>
         /// Waits until every listed pair of type and state has been reached.
         /// </summary>
-        Task WaitConnectionStatesAsync(IEnumerable<(ConnectionType, ConnectionState)> states, CancellationToken cancellationToken = default);
-        void WaitConnectionStates(IEnumerable<(ConnectionType, ConnectionState)> states, CancellationToken cancellationToken = default);
+        Task WaitConnectionStatesAsync(IEnumerable<(ConnectionType ConnectionType, ConnectionState ConnectionState)> states, CancellationToken cancellationToken = default);
+        void WaitConnectionStates(IEnumerable<(ConnectionType ConnectionType, ConnectionState ConnectionState)> states, CancellationToken cancellationToken = default);
     }
 }

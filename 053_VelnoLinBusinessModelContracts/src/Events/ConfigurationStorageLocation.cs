@@ -8,6 +8,16 @@ namespace VelnoLin.Business.Model.Contracts.Events
         Global,
         StationSpecific,
         User,
-        Unknown
+        Unknown,
+
+        /// <summary>
+        /// The further storage kinds that configuration change notifications carry.
+        /// </summary>
+        Station,
+        Site,
+        Device,
+        UserProfile,
+        WoundCall,
+        Other
     }
 }

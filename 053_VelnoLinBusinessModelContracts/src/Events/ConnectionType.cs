@@ -12,6 +12,12 @@ namespace VelnoLin.Business.Model.Contracts.Events
         None,
         Notifications = 2,
         S4Server,
-        LockServer
+        LockServer,
+
+        /// <summary>
+        /// A user is logged in (Connected) or not.
+        /// </summary>
+        LoggedIn,
+        CloudPluginMessaging
     }
 }

@@ -15,6 +15,8 @@ namespace VelnoLin.Business.Model.Contracts.ExternalMetadata
         [EnumMember]
         TypedMetadata,
         [EnumMember]
-        KeyValueStore
+        KeyValueStore,
+        [EnumMember]
+        Sql
     }
 }

@@ -5,6 +5,12 @@ namespace VelnoLin.Tools.Async
 {
     public sealed class AsyncLockHandle : IDisposable
     {
+        // The first handle of an acquisition; its count of 1 stands for this handle.
+        internal AsyncLockHandle(IAsyncLockHandleSource owner)
+        {
+            _owner = owner;
+            _referenceCounter = new ReferenceCounter { Count = 1 };
+        }
         internal AsyncLockHandle(AsyncLockHandle source)
         {
             _owner = source._owner;

@@ -59,6 +59,11 @@ namespace VelnoLin.Tools.Context
         Workspace,
         ActiveForm,
         ModalForm,
-        SystemModalForm
+        SystemModalForm,
+
+        /// <summary>
+        /// The command by which a view is reached in the workspace navigation.
+        /// </summary>
+        Navigation
     };
 }

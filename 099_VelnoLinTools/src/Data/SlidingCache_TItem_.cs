@@ -266,6 +266,53 @@ namespace VelnoLin.Tools.Data
         }
 
         /// <summary>
+        /// Loads the selected range widened by <see cref="ExpandSize"/> on both sides (within the
+        /// available count) and makes it the cached range. Raises <see cref="Updated"/> once the new
+        /// range is stored; a cancelled load leaves the cache as it was.
+        /// </summary>
+        private async Task PerformUpdateImplAsync(bool background, CancellationToken cancellationToken)
+        {
+            int selectedFrom, selectedTo;
+            lock (_dataAccessLock)
+            {
+                selectedFrom = _selectedFrom;
+                selectedTo = _selectedTo;
+            }
+
+            var totalCount = await _dataProvider.GetCountAsync(cancellationToken).ConfigureAwait(false);
+            cancellationToken.ThrowIfCancellationRequested();
+
+            var from = Math.Max(0, selectedFrom - ExpandSize);
+            var to = Math.Min(totalCount - 1, Math.Max(selectedTo, 0) + ExpandSize);
+            var items = to >= from
+                ? (await _dataProvider.GetRangeAsync(from, to - from + 1, cancellationToken).ConfigureAwait(false)).ToList()
+                : new List<TItem>();
+            cancellationToken.ThrowIfCancellationRequested();
+
+            lock (_dataAccessLock)
+            {
+                _itemsStore.Clear();
+                for (var i = 0; i < items.Count; i++)
+                    _itemsStore[from + i] = items[i];
+
+                _totalAvailableCount = totalCount;
+                _cachedFrom = from;
+                _cachedTo = from + items.Count - 1;
+                _invalidated = false;
+            }
+
+            Updated?.Invoke(this, new SlidingCacheUpdatedEventArgs(background));
+        }
+
+        public void Dispose()
+        {
+            _backgroundUpdateOperation.Cancel();
+            _updateOperation.Cancel();
+            _backgroundUpdateOperation.Dispose();
+            _updateOperation.Dispose();
+        }
+
+        /// <summary>
         /// async void: the background refresh is fire-and-forget, so cancellation is swallowed
         /// here; any other exception is not caught here.
         /// </summary>

@@ -34,6 +34,15 @@ namespace VelnoLin.Tools.Exceptions
         /// Initializes a new instance of the <see cref="FenterixMissingFileException"/> class.
         /// </summary>
         /// <param name="message">The message that describes the error.</param>
+        /// <param name="path">The path to the file that cannot be found.</param>
+        public FenterixMissingFileException(string message, string path) : this(message, null, path)
+        {
+        }
+
+        /// <summary>
+        /// Initializes a new instance of the <see cref="FenterixMissingFileException"/> class.
+        /// </summary>
+        /// <param name="message">The message that describes the error.</param>
         /// <param name="innerException">The inner exception.</param>
         /// <param name="path">The path to the resource that cannot be found.</param>
         public FenterixMissingFileException(string message, Exception innerException, string path) : base(message, innerException)

@@ -38,5 +38,34 @@ namespace VelnoLin.Tools.Extensions
         {
             return Task.Run(() => function(arg1, arg2, arg3, cancellationToken)).GetAwaiter().GetResult();
         }
+
+        /// <summary>
+        /// Waits for the <paramref name="task"/>; a fault reaches the caller as it was thrown, not
+        /// wrapped in an <see cref="AggregateException"/>. Throws <see cref="TimeoutException"/> when
+        /// the task has not ended within <paramref name="millisecondsTimeout"/>.
+        /// </summary>
+        public static void WaitAndUnwrapException(this Task task, int millisecondsTimeout = Timeout.Infinite, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                if (!task.Wait(millisecondsTimeout, cancellationToken))
+                    throw new TimeoutException();
+            }
+            catch (AggregateException)
+            {
+                // The task has ended with a fault; GetResult below throws it unwrapped.
+            }
+
+            task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Waits for the <paramref name="task"/> and returns its result, as <see cref="WaitAndUnwrapException(Task, int, CancellationToken)"/>.
+        /// </summary>
+        public static TResult WaitAndUnwrapException<TResult>(this Task<TResult> task, int millisecondsTimeout = Timeout.Infinite, CancellationToken cancellationToken = default)
+        {
+            ((Task)task).WaitAndUnwrapException(millisecondsTimeout, cancellationToken);
+            return task.Result;
+        }
     }
 }

@@ -13,6 +13,12 @@ namespace VelnoLin.Tools.Tasks
         private readonly bool _isFaulted;
         private readonly Exception _exception;
 
+        private FaultState(bool isFaulted, Exception exception)
+        {
+            _isFaulted = isFaulted;
+            _exception = exception;
+        }
+
         public bool IsFaulted => _isFaulted;
         public Exception Exception => _exception;
 

@@ -59,6 +59,16 @@ namespace VelnoLin.Tools.Types
         }
 
         /// <summary>
+        ///     Builds a collection of the given regions. Unlike <see cref="SafeBuild"/>, an invalid region throws.
+        /// </summary>
+        public static ClassicRegionCollection Build(IEnumerable<string> teeth)
+        {
+            var collection = new ClassicRegionCollection();
+            collection.AddRange(teeth);
+            return collection;
+        }
+
+        /// <summary>
         ///     This constructor should only be accessible to derived classes for loading from storage. Avoid using this
         ///     when you can. Prefer using the static <see cref="SafeDeserialize"/> method to create an instance.
         /// </summary>
@@ -145,6 +155,11 @@ namespace VelnoLin.Tools.Types
         ///     The list of regions, like "18-O", separated by commas.
         /// </returns>
         public string ToFdiCsv() => string.Join(", ", _classicRegions);
+
+        /// <summary>
+        ///     The stored form of the regions: the FDI CSV of <see cref="ToFdiCsv"/>.
+        /// </summary>
+        public string Serialize() => ToFdiCsv();
 
         /// <summary>
         ///     Stringify the classic regions as a localized CSV.

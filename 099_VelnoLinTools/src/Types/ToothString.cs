@@ -5,12 +5,12 @@ namespace VelnoLin.Tools.Types
     /// <summary>
     /// Represents a numbering schema for teeth.
     /// </summary>
-    public abstract class ToothString
+    public static class ToothString
     {
         /// <summary>
         /// Checks whether the string is a valid FDI tooth number, for permanent or primary teeth.
         /// </summary>
-        public static bool IsValid(string toothNumberString)
+        public static bool IsValid(this string toothNumberString)
         {
             int toothNumber;
             // int.TryParse also accepts surrounding whitespace, a sign and leading zeros, so "
@@ -46,7 +46,7 @@ namespace VelnoLin.Tools.Types
         /// <param name="toothNumberString">Tooth number in FDI (Federation Dentaire Internationale)</param>
         /// <param name="isDentalSchemaFdi">True for FDI and false for ADA.</param>
         /// <returns>Gets the tooth number based on the tooth numbering notation</returns>
-        public static string Localize(string toothNumberString, bool isDentalSchemaFdi)
+        public static string Localize(this string toothNumberString, bool isDentalSchemaFdi)
         {
             // With a non-FDI schema the result is either an ADA number or an empty string. The FDI
             // branch returns the input unchanged and does not check it.

@@ -59,7 +59,7 @@ public sealed class VirtualizedSlidingCacheCollection<TItem> : IList, INotifyCol
     /// <summary>
     /// Create a new instance.
     /// </summary>
-    public VirtualizedSlidingCacheCollection(IDataProvider<TItem> dataProvider)
+    public VirtualizedSlidingCacheCollection(Data.IDataProvider<TItem> dataProvider)
     {
         _itemPool = new Dictionary<int, WeakReference<IVirtualItem<TItem>>>();
         _lastItemPoolCleanup = new Stopwatch();
@@ -78,7 +78,7 @@ public sealed class VirtualizedSlidingCacheCollection<TItem> : IList, INotifyCol
     /// <summary>
     /// Create a new instance.
     /// </summary>
-    public VirtualizedSlidingCacheCollection(IDataProvider<TItem> dataProvider, VirtualItemFactoryDelegate<TItem> virtualItemFactory) : this(dataProvider)
+    public VirtualizedSlidingCacheCollection(Data.IDataProvider<TItem> dataProvider, VirtualItemFactoryDelegate<TItem> virtualItemFactory) : this(dataProvider)
     {
         _virtualItemFactory = virtualItemFactory;
     }

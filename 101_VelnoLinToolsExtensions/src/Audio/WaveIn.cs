@@ -1,5 +1,6 @@
 using NAudio.Wave;
 using VelnoLin.Tools.Extensions.Audio.Contracts;
+using IWaveIn = VelnoLin.Tools.Extensions.Audio.Contracts.IWaveIn;
 using System;
 
 namespace VelnoLin.Tools.Extensions.Audio

@@ -147,7 +147,7 @@ namespace VelnoLin.Tools.Extensions.Events
             var @event = _eventAggregator.GetEvent<TEvent>();
 
             // Subscribe...
-            var token = @event.Subscribe(handler, threadOption, keepStrongReference: false);
+            var token = @event.Subscribe(handler, threadOption, keepSubscriberReferenceAlive: false);
 
             // Get the internal key...
             var key = new SubscriptionKey() { EventType = typeof(TEvent), Handler = handler, PatientSelectionGuid = Guid.Empty };
@@ -182,7 +182,7 @@ namespace VelnoLin.Tools.Extensions.Events
             var @event = _eventAggregator.GetEvent<TEvent>();
 
             // Subscribe...
-            var token = await @event.SubscribeAsync(handler, threadOption, keepStrongReference: false, cancellationToken).ConfigureAwait(false);
+            var token = await @event.SubscribeAsync(handler, threadOption, keepSubscriberReferenceAlive: false, cancellationToken).ConfigureAwait(false);
 
             // Get the internal key...
             var key = new SubscriptionKey() { EventType = typeof(TEvent), Handler = handler, PatientSelectionGuid = Guid.Empty };
@@ -216,7 +216,7 @@ namespace VelnoLin.Tools.Extensions.Events
             var @event = _eventAggregator.GetEvent<TEvent>();
 
             // Subscribe...
-            var token = @event.Subscribe(handler, threadOption, keepStrongReference: false, patientSelectionGuid);
+            var token = @event.Subscribe(handler, threadOption, keepSubscriberReferenceAlive: false, patientSelectionGuid);
 
             // Get the internal key...
             var key = new SubscriptionKey() { EventType = typeof(TEvent), Handler = handler, PatientSelectionGuid = patientSelectionGuid };
@@ -251,7 +251,7 @@ namespace VelnoLin.Tools.Extensions.Events
             var @event = _eventAggregator.GetEvent<TEvent>();
 
             // Subscribe...
-            var token = await @event.SubscribeAsync(handler, threadOption, keepStrongReference: false, patientSelectionGuid, cancellationToken).ConfigureAwait(false);
+            var token = await @event.SubscribeAsync(handler, threadOption, keepSubscriberReferenceAlive: false, patientSelectionGuid, cancellationToken).ConfigureAwait(false);
 
             // Get the internal key...
             var key = new SubscriptionKey() { EventType = typeof(TEvent), Handler = handler, PatientSelectionGuid = patientSelectionGuid };
@@ -610,6 +610,11 @@ namespace VelnoLin.Tools.Extensions.Events
             /// Allocated mutex.
             /// </summary>
             object _mutex = null;
+
+            private MutexOwner(SemaphoreSlim mutex)
+            {
+                _mutex = mutex;
+            }
 
             /// <summary>
             /// Creates a mutex owner for synchronation lock.

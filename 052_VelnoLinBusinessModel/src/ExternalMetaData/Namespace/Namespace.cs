@@ -26,6 +26,15 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Namespace
         private readonly IChunkService _chunkService;
         private readonly PathGenerator _pathGenerator;
 
+        public Namespace(NamespaceDefinition definition, IChunkService chunkService, ILoggerService loggerService, IExternalMetadataRepository externalMetadataRepository)
+        {
+            _definition = definition;
+            _chunkService = chunkService;
+            _logger = loggerService.GetLogger(typeof(Namespace));
+            _externalMetadataRepository = externalMetadataRepository;
+            _pathGenerator = new PathGenerator();
+        }
+
         /// <inheritdoc />
         public async Task<IEnumerable<string>> DeleteMetadataForAsync(Guid targetGuid, Type targetType, Type metadataType, CancellationToken cancellationToken)
         {

@@ -35,6 +35,13 @@ namespace VelnoLin.Tools.Extensions.Query
         #endregion
 
         /// <summary>
+        /// An empty And list with a new Guid: it has no elements and so matches everything.
+        /// </summary>
+        public QueryList() : this(new List<QueryElement>(), Guid.NewGuid(), new List<QueryList>(), QueryListType.And, new OrderBy())
+        {
+        }
+
+        /// <summary>
         /// Both sequences are copied into fresh lists, so later changes to the caller's collections
         /// do not reach this instance; a null for either throws.
         /// </summary>

@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryTypes.Types;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 
 namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types
@@ -53,6 +55,40 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExte
             WasCreatedOnSite = wasCreatedOnSite;
             MediaModified = mediaModified;
             IsReimport = isReimport;
+        }
+
+        /// <summary>
+        /// The information of <paramref name="container"/>, taken from its main <paramref name="mediaSummary"/>;
+        /// the hash is computed from the summaries that the container holds.
+        /// </summary>
+        public ContainerInfo(TypedMediaSummary mediaSummary, IMediaSummaryContainer container)
+            : this(mediaSummary.Guid, mediaSummary.Id, ComputeHash(container), mediaSummary.Name, mediaSummary.CreationTimeStamp,
+                   mediaSummary.AnatomicRegionLight, mediaSummary.IsDeleted, mediaSummary.IsHidden, mediaSummary.IsOutsourced,
+                   mediaSummary.MediaDescriptor, mediaSummary.PreviewImagePath, mediaSummary.ImportHash,
+                   mediaSummary.MediaDescriptor?.IsXRay ?? false, mediaSummary.WasCreatedOnSite, mediaSummary.MediaModified,
+                   mediaSummary.IsReimport, mediaSummary.TryGetPatient())
+        {
+        }
+
+        /// <summary>
+        /// The same in every process for the same content: an FNV-1a hash over the guid and the
+        /// modification time of each contained summary, in guid order. Adding, removing or changing
+        /// a summary changes it.
+        /// </summary>
+        private static long ComputeHash(IMediaSummaryContainer container)
+        {
+            unchecked
+            {
+                var hash = (long)14695981039346656037UL;
+                foreach (var summary in container.GetContainingSummaries().Where(summary => summary != null).OrderBy(summary => summary.Guid))
+                {
+                    var bytes = summary.Guid.ToByteArray().Concat(BitConverter.GetBytes(summary.MediaModified?.Ticks ?? 0L));
+                    foreach (var b in bytes)
+                        hash = (hash ^ b) * 1099511628211L;
+                }
+
+                return hash;
+            }
         }
 
         public int Id { get; private set; }

@@ -1,0 +1,61 @@
+using System;
+using System.Windows.Media;
+using VelnoLin.Tools.Commands.Contracts;
+using VelnoLin.Tools.Context;
+using VelnoLin.Tools.EventArguments;
+
+namespace VelnoLin.Tools.Commands
+{
+    /// <summary>
+    /// A command that runs the given delegates; a missing can-execute delegate means it can always
+    /// run. After each run <see cref="ExecutedEvent"/> tells the command and its parameter.
+    /// </summary>
+    public class FenterixCommand : IFenterixCommand
+    {
+        private readonly Action<object> _executeMethod;
+        private readonly Func<object, bool> _canExecuteMethod;
+
+        public FenterixCommand(Action<object> executeMethod, Func<object, bool> canExecuteMethod)
+        {
+            _executeMethod = executeMethod;
+            _canExecuteMethod = canExecuteMethod;
+        }
+
+        /// <inheritdoc />
+        public event EventHandler CanExecuteChanged;
+
+        /// <inheritdoc />
+        public event EventHandler<FenterixValueEventArgs<IFenterixCommandContext>> ExecutedEvent;
+
+        public string Key { get; set; }
+
+        public Brush ImageBrush { get; set; }
+
+        public Uri ImageUri { get; set; }
+
+        public string Title { get; set; }
+
+        public string Tooltip { get; set; }
+
+        public ContextCategory Category { get; set; }
+
+        public IFenterixCommandShortcut[] Shortcuts { get; set; }
+
+        public ICommandHelp Help { get; set; }
+
+        public string GroupId { get; set; }
+
+        public string OrderHint { get; set; }
+
+        public bool CanExecute(object parameter) => _canExecuteMethod == null || _canExecuteMethod(parameter);
+
+        public void Execute(object parameter)
+        {
+            _executeMethod(parameter);
+            ExecutedEvent?.Invoke(this, new FenterixValueEventArgs<IFenterixCommandContext>(
+                new FenterixCommandContext { Command = this, DataContext = parameter }));
+        }
+
+        public void RaiseCanExecuteChangedEvent() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+    }
+}
