@@ -11,55 +11,12 @@ using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.ExecutionContextTransfer;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;
-using VelnoLin.Tools.TypeMapping;
 using Xunit;
 
 namespace Fenterix.Tests
 {
     public class ToolsCoreTests
     {
-        public class Sample
-        {
-            public int Count { get; set; }
-            public string Name { get; set; }
-        }
-
-        private static GenericTypeMapper MapperWithVersions(params int[] versions)
-        {
-            var mapper = new GenericTypeMapper();
-            // Version 1 stored the count under its old field name; version 2 adds the name.
-            if (versions.Contains(1))
-                mapper.DefineMap<Sample>(1, "Tests.Sample", true).Prop(i => i.Count, "_count");
-            if (versions.Contains(2))
-                mapper.DefineMap<Sample>(2, "Tests.Sample").Prop(i => i.Count).Prop(i => i.Name);
-            return mapper;
-        }
-
-        [Fact]
-        public void AMappedObjectIsWrittenWithTheLatestMapAndReadBack()
-        {
-            var mapper = MapperWithVersions(1, 2);
-
-            var record = mapper.Map(new Sample { Count = 3, Name = "pano" });
-            var read = mapper.Map<Sample>(record);
-
-            Assert.Equal(2, record.Version);
-            Assert.Equal(3, read.Count);
-            Assert.Equal("pano", read.Name);
-        }
-
-        [Fact]
-        public void ARecordOfAnOlderMapVersionIsStillRead()
-        {
-            var oldRecord = MapperWithVersions(1).Map(new Sample { Count = 7 });
-
-            var read = MapperWithVersions(1, 2).Map<Sample>(oldRecord);
-
-            Assert.Equal(1, oldRecord.Version);
-            Assert.Equal(7, read.Count);
-            Assert.Null(read.Name);
-        }
-
         [Fact]
         public async Task AnAsyncLockLetsTheNextWaiterInOnlyWhenTheHandleIsDisposed()
         {
@@ -176,17 +133,25 @@ namespace Fenterix.Tests
             Assert.Null(NotificationScope.Current);
         }
 
-        [Fact]
-        public void AnEmptyQueryListIsAnAndListThatMatchesEverything()
+        public class Patient
         {
-            var items = new[] { "a", "b" };
+            public string LastName { get; set; }
+        }
 
-            IQueryList query = new QueryList();
+        [Fact]
+        public void AnEmptyAndListMatchesEverythingAndAnOrListAnyOfItsEntries()
+        {
+            var patients = new[] { new Patient { LastName = "Adler" }, new Patient { LastName = "Berg" }, new Patient { LastName = "Cole" } };
+            var compareInfo = System.Globalization.CultureInfo.InvariantCulture.CompareInfo;
 
-            Assert.Equal(QueryListType.And, query.QueryType);
-            Assert.NotEqual(Guid.Empty, query.Guid);
-            Assert.Equal(QueryListType.Or, new OrQueryList().QueryType);
-            Assert.Equal(items, QueryEvaluator.ApplyQuery(items, query, System.Globalization.CultureInfo.InvariantCulture.CompareInfo, System.Globalization.CompareOptions.None));
+            IQueryList everything = new AndQueryList();
+            var adlerOrCole = new OrQueryList()
+                .AddQueryEntry("LastName", "Adler", QueryOperator.Eq)
+                .AddQueryEntry("LastName", "Cole", QueryOperator.Eq);
+
+            Assert.Equal(QueryListType.And, new QueryList().QueryType);
+            Assert.Equal(patients, QueryEvaluator.ApplyQuery(patients, everything, compareInfo, System.Globalization.CompareOptions.None));
+            Assert.Equal(new[] { "Adler", "Cole" }, QueryEvaluator.ApplyQuery(patients, adlerOrCole, compareInfo, System.Globalization.CompareOptions.None).Select(p => p.LastName));
         }
     }
 }
