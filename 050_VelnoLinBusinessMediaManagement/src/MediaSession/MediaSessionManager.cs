@@ -23,7 +23,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensio
 using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaFrameEvents;
 using VelnoLin.Business.MediaManagement.Contracts.Events;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
-using VelnoLin.Tools.Extensions.Modularity.Contracts.ApplicationEvents;
 using MediaSessionPersistanceChangedEvent = VelnoLin.Business.MediaManagement.Contracts.Events.SessionEvents.SessionEvents.MediaSessionPersistanceChangedEvent;
 
 namespace VelnoLin.Business.MediaManagement.MediaSession
@@ -362,7 +361,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
             // Returns true for a lock at any level on this session; the stored guid is compared
             // with each lock's InstanceId.
-            return _locker.GetHeldLocks(LockOwnerScope.Session).Any(lockInfo => lockInfo.InstanceId.Equals(sessionGuid));
+            return _locker.GetHeldLocks(LockOwnerScope.Others).Any(lockInfo => lockInfo.InstanceId.Equals(sessionGuid));
         }
 
         public bool IsSessionExclusivelyOrWriteLockedOnAnotherStation(Guid patientGuid, string sessionName)
@@ -374,7 +373,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
                 return false;
 
             // Read locks are ignored; only Write or Exclusive locks count.
-            return _locker.GetHeldLocks(LockOwnerScope.Session)
+            return _locker.GetHeldLocks(LockOwnerScope.Others)
                           .Any(lockInfo => lockInfo.InstanceId.Equals(sessionGuidForPatient)
                                            && (lockInfo.Level is LockLevel.Write || lockInfo.Level is LockLevel.Exclusive));
         }

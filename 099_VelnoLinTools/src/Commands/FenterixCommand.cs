@@ -1,8 +1,11 @@
 using System;
 <<<<<<< HEAD
+<<<<<<< HEAD
 using System.Windows.Input;
 =======
 >>>>>>> w4-apiint
+=======
+>>>>>>> w4-media3
 using System.Windows.Media;
 using VelnoLin.Tools.Commands.Contracts;
 using VelnoLin.Tools.Context;
@@ -12,6 +15,7 @@ namespace VelnoLin.Tools.Commands
 {
     /// <summary>
 <<<<<<< HEAD
+<<<<<<< HEAD
     /// <see cref="IFenterixCommand"/> that runs an action gated by an optional predicate. Without a predicate
     /// the command can always execute. After each execution <see cref="ExecutedEvent"/> is raised with the
     /// command and the parameter as data context.
@@ -19,6 +23,10 @@ namespace VelnoLin.Tools.Commands
     /// A command that runs the delegates it was made with; without a can-execute delegate it can always run.
     /// After each run it raises <see cref="ExecutedEvent"/> with itself and the parameter as data context.
 >>>>>>> w4-apiint
+=======
+    /// A command that runs the given delegates; a missing can-execute delegate means it can always
+    /// run. After each run <see cref="ExecutedEvent"/> tells the command and its parameter.
+>>>>>>> w4-media3
     /// </summary>
     public class FenterixCommand : IFenterixCommand
     {
@@ -31,6 +39,7 @@ namespace VelnoLin.Tools.Commands
             _canExecuteMethod = canExecuteMethod;
         }
 
+<<<<<<< HEAD
 <<<<<<< HEAD
         public event EventHandler<FenterixValueEventArgs<IFenterixCommandContext>> ExecutedEvent;
 
@@ -55,13 +64,18 @@ namespace VelnoLin.Tools.Commands
         private EventHandler _canExecuteChanged;
 
 =======
+=======
+>>>>>>> w4-media3
         /// <inheritdoc />
         public event EventHandler CanExecuteChanged;
 
         /// <inheritdoc />
         public event EventHandler<FenterixValueEventArgs<IFenterixCommandContext>> ExecutedEvent;
 
+<<<<<<< HEAD
 >>>>>>> w4-apiint
+=======
+>>>>>>> w4-media3
         public string Key { get; set; }
 
         public Brush ImageBrush { get; set; }
@@ -82,6 +96,7 @@ namespace VelnoLin.Tools.Commands
 
         public string OrderHint { get; set; }
 
+<<<<<<< HEAD
 <<<<<<< HEAD
 =======
         /// <inheritdoc />
@@ -127,5 +142,17 @@ namespace VelnoLin.Tools.Commands
             CanExecuteChanged?.Invoke(this, EventArgs.Empty);
 >>>>>>> w4-apiint
         }
+=======
+        public bool CanExecute(object parameter) => _canExecuteMethod == null || _canExecuteMethod(parameter);
+
+        public void Execute(object parameter)
+        {
+            _executeMethod(parameter);
+            ExecutedEvent?.Invoke(this, new FenterixValueEventArgs<IFenterixCommandContext>(
+                new FenterixCommandContext { Command = this, DataContext = parameter }));
+        }
+
+        public void RaiseCanExecuteChangedEvent() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+>>>>>>> w4-media3
     }
 }

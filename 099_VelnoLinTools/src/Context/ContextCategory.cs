@@ -62,6 +62,7 @@ namespace VelnoLin.Tools.Context
         SystemModalForm,
 
 <<<<<<< HEAD
+<<<<<<< HEAD
         //Sidexis common, export and reporting contexts
         GlobalContextCategory, Session, Important, MediaFrame, Presentation,
         Datasheet, EmailExport, EmailExportOptions, ExportImages, ExportImagesOptions
@@ -74,5 +75,11 @@ namespace VelnoLin.Tools.Context
         ImageAnalysis,
         Toolbox
 >>>>>>> w4-apiint
+=======
+        /// <summary>
+        /// The command by which a view is reached in the workspace navigation.
+        /// </summary>
+        Navigation
+>>>>>>> w4-media3
     };
 }
