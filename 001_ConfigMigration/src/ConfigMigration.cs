@@ -1440,19 +1440,19 @@ namespace ConfigMigration
 
         private static Slida3DExportFileFormatOption GetSlida3DExportFileFormatOptionFromSifileDbValue(string slida3DExportFileFormatOption)
         {
-            // Only "1" selects DICOM; every other value falls back to the Sidexis format.
+            // Only "1" selects a DICOMDIR; every other value falls back to plain DICOM files.
             return slida3DExportFileFormatOption == "1"
-                ? Slida3DExportFileFormatOption.Dicom
-                : Slida3DExportFileFormatOption.Sidexis;
+                ? Slida3DExportFileFormatOption.Dicomdir
+                : Slida3DExportFileFormatOption.Dcm;
         }
 
 
         private static SlidaExportOption GetSlidaExportOptionFromSifileDbValue(string siFileDbValue)
         {
-            // Values other than "1" and "2", including empty ones, map to Intraoral.
-            if (siFileDbValue.Equals("2")) return SlidaExportOption.SirascanCt;
-            if (siFileDbValue.Equals("1")) return SlidaExportOption.Cct;
-            return SlidaExportOption.Intraoral;
+            // Values other than "1" and "2", including empty ones, map to PartnerCanReceiveVolume (0).
+            if (siFileDbValue.Equals("2")) return SlidaExportOption.Thumbnail2D;
+            if (siFileDbValue.Equals("1")) return SlidaExportOption.Sidexis;
+            return SlidaExportOption.PartnerCanReceiveVolume;
         }
 
 
