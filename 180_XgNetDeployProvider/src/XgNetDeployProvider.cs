@@ -32,7 +32,7 @@ namespace XgNetDeployProvider
             // are not silent.
             if(!string.IsNullOrEmpty(errorMessage))
             {
-                ExceptionHelper.ThrowExceptionIfNotNullOrWhitespace(errorMessage,
+                ExceptionHelper.ThrowExceptionIfNotNullOrWhitespace<System.Exception>(errorMessage,
                     () => new System.Exception($"Cannot start the Client Update '{executablePath}'. {errorMessage}"));
             }
 

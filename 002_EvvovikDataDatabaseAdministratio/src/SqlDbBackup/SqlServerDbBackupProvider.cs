@@ -37,7 +37,7 @@ namespace Evvovik.Data.DatabaseAdministration.SqlDbBackup
             // The target folder is created before any backup. A non-blank error message aborts the
             // whole run.
             FolderHandler.CreateFolder(targetBackupFolder, out errorMessage);
-            ExceptionHelper.ThrowExceptionIfNotNullOrWhitespace(errorMessage, () => new System.Exception($"Could not create backup folder '{targetBackupFolder}'. {errorMessage}"));
+            ExceptionHelper.ThrowExceptionIfNotNullOrWhitespace<System.Exception>(errorMessage, () => new System.Exception($"Could not create backup folder '{targetBackupFolder}'. {errorMessage}"));
 
             // Each database is backed up independently. An error or a null result is logged and
             // the loop continues with the next name.
