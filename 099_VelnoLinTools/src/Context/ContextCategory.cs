@@ -61,12 +61,15 @@ namespace VelnoLin.Tools.Context
         ModalForm,
         SystemModalForm,
 
-<<<<<<< HEAD
-<<<<<<< HEAD
+        /// <summary>
+        /// The command by which a view is reached in the workspace navigation.
+        /// </summary>
+        Navigation,
+
         //Sidexis common, export and reporting contexts
         GlobalContextCategory, Session, Important, MediaFrame, Presentation,
-        Datasheet, EmailExport, EmailExportOptions, ExportImages, ExportImagesOptions
-=======
+        Datasheet, EmailExport, EmailExportOptions, ExportImages, ExportImagesOptions,
+
         // A view that stands in every context, and the indicator that a floating window shows in the main window
         All,
         MainWindowIndicator,
@@ -74,12 +77,5 @@ namespace VelnoLin.Tools.Context
         // The export view of image analysis, and the toolbox of a workspace
         ImageAnalysis,
         Toolbox
->>>>>>> w4-apiint
-=======
-        /// <summary>
-        /// The command by which a view is reached in the workspace navigation.
-        /// </summary>
-        Navigation
->>>>>>> w4-media3
     };
 }

@@ -14,11 +14,7 @@ namespace VelnoLin.Tools.Exceptions
         #region Ctor
 
         /// <summary>
-<<<<<<< HEAD
         /// Initializes a new instance of the <see cref="ElbeRo"/> class.
-=======
-        /// Initializes a new instance of the <see cref="ElbeRo"/> class with no message.
->>>>>>> w4-media3
         /// </summary>
         public ElbeRo()
         {

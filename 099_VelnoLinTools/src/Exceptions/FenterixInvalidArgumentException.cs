@@ -17,14 +17,10 @@ namespace VelnoLin.Tools.Exceptions
         private string _paramName;
         private string _actualValue;
 
-<<<<<<< HEAD
-        public FenterixInvalidArgumentException() : base(null)
-=======
         /// <summary>
         /// Initializes a new instance of the <see cref="FenterixInvalidArgumentException"/> class with no message.
         /// </summary>
         public FenterixInvalidArgumentException()
->>>>>>> w4-media3
         {
         }
 

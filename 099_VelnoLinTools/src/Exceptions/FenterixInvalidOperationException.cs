@@ -20,13 +20,6 @@ namespace VelnoLin.Tools.Exceptions
         /// <summary>
         /// Initializes a new instance of the <see cref="FenterixInvalidOperationException"/> class.
         /// </summary>
-        public FenterixInvalidOperationException()
-        {
-        }
-
-        /// <summary>
-        /// Initializes a new instance of the <see cref="FenterixInvalidOperationException"/> class.
-        /// </summary>
         /// <param name="message">The message that describes the error.</param>
         public FenterixInvalidOperationException(string message) : base(message)
         {

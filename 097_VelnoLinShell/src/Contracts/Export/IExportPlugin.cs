@@ -25,7 +25,6 @@ namespace VelnoLin.Shell.Contracts.Export
         bool IsEnabled { get; }
 
         /// <summary>
-<<<<<<< HEAD
         /// ShowExport and CancelExport are called as a pair to open and close the export UI.
         /// </summary>
         void ShowExport();
@@ -35,11 +34,5 @@ namespace VelnoLin.Shell.Contracts.Export
         /// Raises PropertyChanged for IsEnabled, so that it is read anew.
         /// </summary>
         void Refresh();
-=======
-        /// ShowExport opens the export UI; CancelExport is called when the output overview ends.
-        /// </summary>
-        void ShowExport();
-        void CancelExport();
->>>>>>> w4-apiint
     }
 }

@@ -35,16 +35,9 @@ namespace VelnoLin.Tools.Extensions.Query
         #endregion
 
         /// <summary>
-<<<<<<< HEAD
-        /// An empty list of its own Guid, of no list type yet (the And and Or lists set theirs).
-        /// </summary>
-        public QueryList()
-            : this(Enumerable.Empty<QueryElement>(), Guid.NewGuid(), Enumerable.Empty<QueryList>(), QueryListType.NotSpecified, null)
-=======
         /// An empty And list with a new Guid: it has no elements and so matches everything.
         /// </summary>
         public QueryList() : this(new List<QueryElement>(), Guid.NewGuid(), new List<QueryList>(), QueryListType.And, new OrderBy())
->>>>>>> w4-media3
         {
         }
 
