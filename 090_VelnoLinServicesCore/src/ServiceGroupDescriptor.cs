@@ -4,6 +4,7 @@ using VelnoLin.Infrastructure.Core.Extension;
 using VelnoLin.Infrastructure.Core.Assertions;
 
 namespace VelnoLin.Services.Core;
+using VelnoLin.Infrastructure.Core.Extension;
 
 /// <summary>
 /// Each base URL is resolved once, when the type is first used; a later configuration change is not
