@@ -99,7 +99,10 @@ namespace Evvovik.Quatato.Domain
         public enum ActionStackType
         {
             Undo,
-            Navigate
+            Navigate,
+            // Other names: moves of the 2D slice focus point (Rof) navigate, other edits (Crop) are undone.
+            Rof = Navigate,
+            Crop = Undo
         }
         /// <summary>
         /// Amount of undo steps

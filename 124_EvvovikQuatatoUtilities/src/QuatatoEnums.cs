@@ -24,6 +24,8 @@ namespace Evvovik.Quatato.Utilities {
 		CenterRight,
 		BottomLeft,
 		BottomCenter,
-		BottomRight
+		BottomRight,
+		LeftCenter = CenterLeft,
+		RightCenter = CenterRight
 	}
 }

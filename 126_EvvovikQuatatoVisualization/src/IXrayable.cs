@@ -45,7 +45,10 @@ namespace Evvovik.Quatato.Visualization
         /// <summary>
         /// Fokuspunkt wird gar nicht angezeigt - "Gitter" nicht sichtbar
         /// </summary>
-        None
+        None,
+
+        Invisible = Hidden,
+        No = Hidden
     }
 
     /// <summary>
@@ -55,5 +58,6 @@ namespace Evvovik.Quatato.Visualization
     {
         Horisontal,
         Vertical,
+        Horizontal = Horisontal,
     }
 }

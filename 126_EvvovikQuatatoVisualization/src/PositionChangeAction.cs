@@ -1,6 +1,6 @@
 using System.Windows.Media.Media3D;
 using Evvovik.Quatato.Domain;
-using Evvovik.Quatato.Domain.Actions;
+using static Evvovik.Quatato.Domain.Actions;
 using VelnoLin.Infrastructure.Core.Weak;
 
 namespace Evvovik.Quatato.Visualization

@@ -9,6 +9,7 @@ namespace Evvovik.Quatato.Visualization
     using System.Windows.Media.Media3D;
     using Evvovik.Quatato.Domain;
     using Evvovik.Quatato.Utilities;
+    using Pen = Evvovik.Quatato.Utilities.Pen;
 
     /// <summary>
     /// Draws the projection image of a scene model as a texture across its render rectangle.

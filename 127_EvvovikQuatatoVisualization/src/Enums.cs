@@ -17,22 +17,60 @@ namespace Evvovik.Quatato.Visualization
         /// 262144 bytes.
         /// </summary>
         Color,      // 16 bits RGB 565
-        ColorAlpha  // 32 bits RGBA8888
+        ColorAlpha,  // 32 bits RGBA8888
+        /// <summary>
+        /// 32 bits a texel, blue, green, red and an unused byte (D3DFMT_X8R8G8B8).
+        /// </summary>
+        Bgr32,
+        /// <summary>
+        /// 32 bits a texel, blue, green, red and alpha (D3DFMT_A8R8G8B8).
+        /// </summary>
+        Bgra32
     }
 
-    public enum MouseEventType { MouseDown, MouseMove, MouseUp, MouseWheel, MouseDoubleClick }
+    /// <summary>
+    /// Interactors name the same event under more than one name; those names share its value.
+    /// LostMouseCapture ends a drag whose button-up went elsewhere.
+    /// </summary>
+    public enum MouseEventType
+    {
+        MouseDown, MouseMove, MouseUp, MouseWheel, MouseDoubleClick, LostMouseCapture,
+        ButtonDown = MouseDown, Move = MouseMove, MouseMoved = MouseMove, ButtonUp = MouseUp,
+        DoubleClick = MouseDoubleClick, MouseDbClk = MouseDoubleClick
+    }
     public enum KeyEventType { KeyDown, KeyUp }
     /// <summary>
     /// NoInterest, CursorChange and Responsible express how strongly an interactor claims an event.
+    /// IgnoreInput and HandledNo are other names of NoInterest; OnlyKnownEvents and ScaleCursor (an idle
+    /// state that shows its cursor) of CursorChange; FilterInput and Greedy (a state that takes the events) of
+    /// Responsible.
     /// </summary>
-    public enum InteractorResponse { NoInterest, CursorChange, Responsible }
+    public enum InteractorResponse
+    {
+        NoInterest, CursorChange, Responsible,
+        IgnoreInput = NoInterest, HandledNo = NoInterest, OnlyKnownEvents = CursorChange, ScaleCursor = CursorChange,
+        FilterInput = Responsible, Greedy = Responsible
+    }
 
-    public enum MouseButtonType { None, Left, Right, Middle, XButton1, XButton2 }
+    /// <summary>
+    /// NoButton is None; ZoomButton is the right button (panning takes the middle one).
+    /// </summary>
+    public enum MouseButtonType { None, Left, Right, Middle, XButton1, XButton2, NoButton = None, ZoomButton = Right }
 
-    public enum ControlPointRenderModeEnum { Circle, Square }
+    /// <summary>
+    /// VisualElements draws a control point as a square, AbstractObject as a circle; NotRenderedControlPoints
+    /// is hit by nothing.
+    /// </summary>
+    public enum ControlPointRenderModeEnum { Circle, Square, NotRenderedControlPoints, VisualElements = Square, AbstractObject = Circle }
 
     /// <summary>
     /// Explicit values start at 1, so a default(LineRenderMode) of 0 is not a named mode.
+    /// Single is LineList (each pair of points a line); Devices draws in device pixels; PerpecutiveCorrectLines
+    /// is another name of PerspectiveCorrectedQuadLine.
     /// </summary>
-    public enum LineRenderMode { PointList = 1, LineList = 2, LineStrip = 3 }
+    public enum LineRenderMode
+    {
+        PointList = 1, LineList = 2, LineStrip = 3, Devices = 4, PerspectiveCorrectedQuadLine = 5,
+        Single = LineList, PerpecutiveCorrectLines = PerspectiveCorrectedQuadLine
+    }
 }

@@ -88,7 +88,9 @@ namespace Evvovik.Quatato.Visualization
     public enum SelectionMode
     {
         Single,
-        Multiple
+        Multiple,
+        Normal = Single,
+        Extended = Multiple
     }
 
     /// <summary>

@@ -89,13 +89,17 @@ namespace Evvovik.Quatato.Visualization
 			return newState;
 		}
 
-		protected InteractionState CreateState(Cursor cursor, InteractorResponse response)
+		/// <summary>
+		/// A state made with its cursor alone shows no interest (NoInterest), so it keeps no other
+		/// interactor from the events.
+		/// </summary>
+		protected InteractionState CreateState(Cursor cursor, InteractorResponse response = InteractorResponse.NoInterest)
 		{
 			string description = cursor + "_" + response;
 			return CreateState(cursor, response, description);
 		}
 
-		protected void CreateTransition<TEvent>(InteractionState start, InteractionState end, System.Func<TEvent, bool> canExecute, System.Action<TEvent> handler)
+		protected void CreateTransition<TEvent>(InteractionState start, InteractionState end, System.Func<TEvent, bool> canExecute, System.Action<TEvent> handler = null)
 		 where TEvent : InputEvent
 		{
 			StateMachine.CreateTransition<TEvent>(start, end, canExecute, handler);

@@ -40,7 +40,9 @@ namespace Evvovik.Quatato.Visualization
 	  BlendFactor = 14,
 	  InvBlendFactor = 15,
 	  SrcColor2 = 16,
-	  InvSrcColor2 = 17
+	  InvSrcColor2 = 17,
+	  SourceAlpha = SrcAlpha,
+	  InverseSourceAlpha = InvSrcAlpha
 	}
 
 	/// <summary>Type of comparison.</summary>
@@ -61,7 +63,10 @@ namespace Evvovik.Quatato.Visualization
 	{
 	  None = 1, // Do not cull back faces.
 	  Cw, // Cull back faces with clockwise vertices.
-	  Ccw // Cull back faces with counterclockwise vertices.
+	  Ccw, // Cull back faces with counterclockwise vertices.
+	  CW = Cw,
+	  CCW = Ccw,
+	  Counterclockwise = Ccw
 	}
 
 	/// <summary>Default constructor. Sets all attributes to their default values.</summary>

@@ -12,6 +12,9 @@ namespace Evvovik.Quatato.Visualization
 	  Starting,
 	  Finished,
 	  Idle,
+	  Before = Starting,
+	  After = Finished,
+	  RenderingStopped = Idle,
 	}
 
 	/// <summary>
