@@ -15,6 +15,10 @@ namespace VelnoLin.Presentation.Common.InputEvents
         Leave,
         Moved = Move,
         ButtonDown = Down,
-        ButtonUp = Up
+        ButtonUp = Up,
+        MouseMove = Move,
+        MouseDown = Down,
+        MouseUp = Up,
+        MouseLeave = Leave
     }
 }

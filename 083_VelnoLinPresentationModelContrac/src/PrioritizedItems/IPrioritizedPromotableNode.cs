@@ -10,4 +10,12 @@ namespace VelnoLin.Presentation.Model.Contracts.PrioritizedItems
         /// </summary>
         List<IPrioritizedPromotableItem> Children { get; }
     }
+
+    /// <summary>
+    /// A node whose leaves are of type TLeaf; the typed form lets GetFlatListOfLeaves collect them.
+    /// </summary>
+    public interface IPrioritizedPromotableNode<TLeaf> : IPrioritizedPromotableNode
+        where TLeaf : IPrioritizedPromotableItem
+    {
+    }
 }

@@ -38,7 +38,11 @@ namespace VelnoLin.Presentation.Model.Interaction {
         private readonly WeakEventHandler _prioritiesUpdatedHandler;
         private readonly WeakEventHandler _sharedInteractionContextChangedHandler;
 
-        public InteractionController() {
+        public InteractionController( IInteractionHost interactionHost, VelnoLin.Presentation.Model.Selection.SelectionController selectionController )
+            : base( new VelnoLin.Presentation.Model.Contracts.PrioritizedItems.PriorityInfo( 0 ), interactionHost, null ) {
+            _selectionController = selectionController;
+            // The controller's children are promoted while their promoter is selected.
+            this.SetPromotionCheckHandler( IsPromotingObjectSelected );
             // Weak handlers keep the priorities event and the shared context from holding this
             // controller alive.
             _prioritiesUpdatedHandler = new WeakEventHandler( Interactors_PrioritiesUpdatedEvent )

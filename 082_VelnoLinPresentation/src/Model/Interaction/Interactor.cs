@@ -139,15 +139,15 @@ namespace VelnoLin.Presentation.Model.Interaction
         /// </summary>
         /// <param name="start">State in which to start.</param>
         /// <param name="end">State in which to end.</param>
-        /// <param name="canExecute">Input predicate indicating validity of the input.</param>
-        /// <param name="handler">The input handler.</param>
+        /// <param name="canFireEvent">Input predicate indicating validity of the input.</param>
+        /// <param name="onEvent">The input handler.</param>
         /// <typeparam name="TEvent">The type of event to handle as part of this handler.</typeparam>
-        protected void CreateTransition<TEvent>(InteractionState start, InteractionState end, Func<TEvent, bool> canExecute,
-            Action<TEvent> handler) where TEvent : InputEvent
+        protected void CreateTransition<TEvent>(InteractionState start, InteractionState end, Func<TEvent, bool> canFireEvent,
+            Action<TEvent> onEvent) where TEvent : InputEvent
         {
             // The state machine's handling of this transition decides, on each event of type
             // TEvent while in start, whether the handler runs and the machine moves to end.
-            StateMachine.CreateTransition(start, end, canExecute, handler);
+            StateMachine.CreateTransition(start, end, canFireEvent, onEvent);
         }
 
         /// <summary>

@@ -19,6 +19,18 @@ namespace VelnoLin.Presentation.Model.Interaction
     #endregion // Fields.
 
 
+    #region Construction
+
+    /// <summary>Creates a group; a group whose parent is null is the root, and only the controller
+    /// (which is its own controller) stands there.</summary>
+    public InteractorGroup(PriorityInfo priority, IInteractionHost interactionHost, InteractorGroup parent) : base(priority, interactionHost)
+    {
+      _parent = parent;
+      _interactorList = new List<IInteractor>();
+    }
+
+    #endregion // Construction.
+
     #region Properties
 
     /// <summary>Returns a copy of the current <see cref="Interactor"/>s registered via <see cref="AddInteractor"/>.</summary>

@@ -23,17 +23,17 @@ namespace VelnoLin.Presentation.Model.Interaction
 
             // Rotierenstart-Status
             InteractionState stRotStart = CreateState(new Rotation3DInteraction(), InteractorResponse.Responsible);
-            CreateTransition(stStand, stRotStart, me => me.Button == MouseButtonType.Left && MouseEventType.Down == me.Type,  Start);
+            CreateTransition<MouseEvent>(stStand, stRotStart, me => me.Button == MouseButtonType.Left && MouseEventType.Down == me.Type,  Start);
 
             // Rotierenstatus
             InteractionState stRot = CreateState(new Rotation3DInteraction(), InteractorResponse.Responsible);
-            CreateTransition(stRotStart, stRot, DoesItSmell, Rotate);
-            CreateTransition(stRot, stRot, me => me.Button == MouseButtonType.Left && me.Type == MouseEventType.Move, Rotate);
+            CreateTransition<MouseEvent>(stRotStart, stRot, DoesItSmell, Rotate);
+            CreateTransition<MouseEvent>(stRot, stRot, me => me.Button == MouseButtonType.Left && me.Type == MouseEventType.Move, Rotate);
 
-            CreateTransition(stRot, stStand,  me => me.Button == MouseButtonType.Left && me.Type == MouseEventType.Up, Finish);
+            CreateTransition<MouseEvent>(stRot, stStand,  me => me.Button == MouseButtonType.Left && me.Type == MouseEventType.Up, Finish);
             // A release before any real movement also returns to the idle state and frees the
             // capture taken in Start.
-            CreateTransition(stRotStart, stStand, me => me.Button == MouseButtonType.Left && me.Type == MouseEventType.Up, Finish);
+            CreateTransition<MouseEvent>(stRotStart, stStand, me => me.Button == MouseButtonType.Left && me.Type == MouseEventType.Up, Finish);
 
             SetInitialState(InteractionContexts.SelectContext, stStand);
 

@@ -11,6 +11,12 @@ namespace VelnoLin.Presentation.Model.PrioritizedItems
         protected Func<object, bool> m_PromotionCheckHandler;
         private List<object> m_Promoters;
 
+        protected PrioritizedPromotableItem(PriorityInfo priority)
+        {
+            m_priority = priority;
+            m_Promoters = new List<object>();
+        }
+
         public Contracts.PrioritizedItems.PriorityInfo Priority { get { return m_priority; } }
 
         public int CompareTo(IPrioritizedItem other)

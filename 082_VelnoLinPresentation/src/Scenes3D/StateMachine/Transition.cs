@@ -17,6 +17,19 @@ public class Transition<TState, TEvent> : TransitionBase
     }
 
     /// <summary>
+    /// Events of another type are refused, so one state can hold transitions for several event types;
+    /// a null condition accepts every event of the type.
+    /// </summary>
+    internal override bool CanExecute(InputEvent e)
+    {
+        var eCast = e as TEvent;
+        if (eCast == null)
+            return false;
+
+        return m_CanExecute == null || m_CanExecute(eCast);
+    }
+
+    /// <summary>
     /// A null handler does nothing. An event that is not a TEvent throws InvalidCastException here.
     /// </summary>
     internal override void ExecuteHandler(InputEvent e)
