@@ -1,7 +1,5 @@
 using System;
 
-using VelnoLin.Presentation.Common.Observer;
-using VelnoLin.Presentation.Model.Contracts.Interaction;
 
 namespace VelnoLin.Presentation.Model.Interaction {
     public class InteractionContext : IEquatable<InteractionContext> {

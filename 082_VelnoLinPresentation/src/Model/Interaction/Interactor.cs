@@ -7,7 +7,6 @@ using VelnoLin.Infrastructure.Core.Weak;
 using VelnoLin.Presentation.Common.InputEvents;
 using VelnoLin.Presentation.Model.Contracts.Input;
 using VelnoLin.Presentation.Model.Contracts.PrioritizedItems;
-using VelnoLin.Presentation.Model.Contracts.SceneManagement;
 using VelnoLin.Presentation.Scenes3D.StateMachine;
 
 namespace VelnoLin.Presentation.Model.Interaction

@@ -1,15 +1,10 @@
 using VelnoLin.Presentation.Common.InputEvents;
-using VelnoLin.Presentation.Model.Contracts.Action;
 using VelnoLin.Presentation.Model.Contracts.PrioritizedItems;
-using VelnoLin.Presentation.Model.Contracts.Proxy;
 using System;
 using System.Windows;
 using System.Windows.Controls;
 using QuikGraph;
 using VelnoLin.Presentation.Common;
-using VelnoLin.Presentation.Common.KeyValueConfig;
-using VelnoLin.Presentation.Model.Action;
-using VelnoLin.Business.MediaManagement.Contracts.Scene;
 using VelnoLin.Business.MediaManagement.Contracts.Interaction;
 
 namespace VelnoLin.Presentation.Model.Interaction
