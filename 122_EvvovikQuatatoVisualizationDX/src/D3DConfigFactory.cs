@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Runtime.ExceptionServices;
-using Evvovik.Quatato.Domain.Core;
 using Evvovik.Quatato.Utilities;
 using Evvovik.Quatato.Visualization.Rendering;
 

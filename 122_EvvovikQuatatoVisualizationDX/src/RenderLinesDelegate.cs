@@ -1,4 +1,3 @@
-using Evvovik.Quatato.Visualization.Core.Anatomy;
 
 namespace Evvovik.Quatato.Visualization.DX
 {

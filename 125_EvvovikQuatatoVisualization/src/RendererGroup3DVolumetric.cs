@@ -1,7 +1,6 @@
 using VelnoLin.Infrastructure.Core;
 using System;
 using System.Collections.Generic;
-using Evvovik.Quatato.Domain.Core;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using log4net;

@@ -6,8 +6,6 @@ using VelnoLin.Infrastructure.Core;
 using VelnoLin.Tools.CppCliLib;
 using VelnoLin.Tools.Domain.Core;
 using Evvovik.Quatato.Domain;
-using Evvovik.Quatato.Domain.Common;
-using Evvovik.Quatato.Domain.Core;
 using Evvovik.Quatato.Visualization.DX;
 using Matrix3D = System.Windows.Media.Media3D.Matrix3D;
 using Point3D = System.Windows.Media.Media3D.Point3D;
