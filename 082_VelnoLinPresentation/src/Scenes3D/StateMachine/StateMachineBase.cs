@@ -22,9 +22,11 @@ public class StateMachineBase
         {
             return;
         }
-        // A transition back to the current state is ignored, and its handler never runs.
+        // A transition back to the current state keeps the state and runs its handler (a drag, a
+        // wheel turn).
         if (m_CurrentState == nextTransition.NextState)
         {
+            nextTransition.ExecuteHandler(e);
             return;
         }
         // Transition to the next state
