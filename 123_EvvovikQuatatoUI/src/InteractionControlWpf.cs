@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Media;
 using Evvovik.Quatato.Visualization;
+using InputEventHandler = Evvovik.Quatato.Visualization.InputEventHandler;
 
 namespace Evvovik.Quatato.UI
 {

@@ -212,6 +212,35 @@ namespace Evvovik.Quatato.Visualization
     }
 
     /// <summary>
+    /// Draws a connected line through points already in projection space, with the line model's pen
+    /// (its selection pen while selected). A null or one-point list draws nothing.
+    /// </summary>
+    public class RendererPolyLine<TScene> : Renderer<TScene> where TScene : Scene
+    {
+        readonly Func<Point3D[]> _pointSource;
+        readonly SceneModelLineBase<TScene> _sceneModel;
+
+        public RendererPolyLine(PriorityInfo priority, Func<Point3D[]> pointSource, SceneModelLineBase<TScene> sceneModel)
+            : base(priority, sceneModel.Scene)
+        {
+            if (pointSource == null)
+                throw new ArgumentNullException("pointSource");
+            _pointSource = pointSource;
+            _sceneModel = sceneModel;
+        }
+
+        public override void Render()
+        {
+            var points = _pointSource();
+            if (points == null || points.Length <= 1)
+                return;
+
+            var pen = _sceneModel.IsSelected ? _sceneModel.SelectionLinePen : _sceneModel.LinePen;
+            MyScene.RenderDevice.Engine.RenderLines(points, LineRenderMode.LineStrip, pen.ToRenderingPen(MyScene.VisualElementScaling));
+        }
+    }
+
+    /// <summary>
     /// Collects lines from a scene model, split by type, and draws 2D and 3D lines in separate
     /// calls with one shared pen.
     /// </summary>

@@ -121,6 +121,20 @@ namespace Evvovik.Quatato.Visualization
            
         }
 
+        /// <summary>
+        /// Ends the creation: the strip is complete, the creator goes and the selector comes back.
+        /// </summary>
+        private void MeasurementCreationFinishedEvent(object sender, EventArgs e)
+        {
+            IsComplete = true;
+            if (_controlPointCreator == null)
+                return;
+            RemoveInteractor(_controlPointCreator);
+            _controlPointCreator = null;
+            if (_selector != null)
+                AddInteractor(_selector);
+        }
+
         private Point3D[] GetPoints()
         {
             // Null hides the strip: it is hidden when the model is invisible, when any point lies

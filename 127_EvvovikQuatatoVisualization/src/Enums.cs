@@ -36,9 +36,9 @@ namespace Evvovik.Quatato.Visualization
     {
         MouseDown, MouseMove, MouseUp, MouseWheel, MouseDoubleClick, LostMouseCapture,
         ButtonDown = MouseDown, Move = MouseMove, MouseMoved = MouseMove, ButtonUp = MouseUp,
-        DoubleClick = MouseDoubleClick, MouseDbClk = MouseDoubleClick
+        DoubleClick = MouseDoubleClick, MouseDbClk = MouseDoubleClick, Wheel = MouseWheel, Press = MouseDown, Release = MouseUp
     }
-    public enum KeyEventType { KeyDown, KeyUp }
+    public enum KeyEventType { KeyDown, KeyUp, Press = KeyDown, Release = KeyUp }
     /// <summary>
     /// NoInterest, CursorChange and Responsible express how strongly an interactor claims an event.
     /// IgnoreInput and HandledNo are other names of NoInterest; OnlyKnownEvents and ScaleCursor (an idle
