@@ -50,8 +50,8 @@ namespace Evvovik.Presentation.Reporting
 
             _supportedStyles = new Dictionary<ReportStyles, Tuple<string, string, string>>
             {
-                {ReportStyles.Fenterix, new Tuple<string, string, string>(DEFAULT_STYLE_URI, DEFAULT_HEADER_URI, DEFAULT_FOOTER_URI)},
-                {ReportStyles.Dicom, new Tuple<string, string, string>(DICOM_STYLE_URI, DICOM_HEADER_URI, DICOM_FOOTER_URI)}
+                {ReportStyles.Default, new Tuple<string, string, string>(DEFAULT_STYLE_URI, DEFAULT_HEADER_URI, DEFAULT_FOOTER_URI)},
+                {ReportStyles.DICOM, new Tuple<string, string, string>(DICOM_STYLE_URI, DICOM_HEADER_URI, DICOM_FOOTER_URI)}
             };
         }
 

@@ -8,5 +8,7 @@ namespace Evvovik.Presentation.Reporting.Contracts
     public interface IPaperSizeViewModel
     {
         PaperSize Model { get; }
+
+        string DisplayName { get; }
     }
 }

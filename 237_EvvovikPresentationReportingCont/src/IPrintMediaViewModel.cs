@@ -1,3 +1,4 @@
+using VelnoLin.Presentation.Common.Contracts;
 using Evvovik.Business.Reporting.Contracts;
 
 namespace Evvovik.Presentation.Reporting.Contracts
@@ -5,8 +6,7 @@ namespace Evvovik.Presentation.Reporting.Contracts
     /// <summary>
     /// Contract of the view model PrintMediaViewModel, as the modules and views use it.
     /// </summary>
-    public interface IPrintMediaViewModel
+    public interface IPrintMediaViewModel : IViewModel<IPrintMediaModel>
     {
-        IPrintMediaModel Model { get; set; }
     }
 }

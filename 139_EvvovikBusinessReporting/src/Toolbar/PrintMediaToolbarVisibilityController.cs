@@ -15,7 +15,7 @@ namespace Evvovik.Business.Reporting.Toolbar
     public class PrintMediaToolbarVisibilityController : ToolbarVisibilityController<IPrintMediaView,IToolbarView>
     {
         public PrintMediaToolbarVisibilityController(IToolbarModel toolbarModel, IFenterixEventAggregator eventAggregator,ILayoutManager layoutManager) :
-            base(Sidexis.Business.Common.Contracts.ContextCategory.MediaFrame, toolbarModel, eventAggregator,layoutManager)
+            base(VelnoLin.Tools.Context.ContextCategory.MediaFrame, toolbarModel, eventAggregator,layoutManager)
         {
 
         }

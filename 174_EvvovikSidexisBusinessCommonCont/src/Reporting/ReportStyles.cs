@@ -10,6 +10,11 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Reporting
         /// </summary>
         Default,
 
-        DICOM
+        DICOM,
+
+        /// <summary>
+        /// The single image report of a dental frame takes over the frame's data filter before it is printed.
+        /// </summary>
+        Dental
     }
 }

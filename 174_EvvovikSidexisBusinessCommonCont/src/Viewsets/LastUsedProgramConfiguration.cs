@@ -1,5 +1,5 @@
 using VelnoLin.Business.Model.Contracts.Configuration;
-using Evvovik.Sidexis.Business.Common.Contracts.Viewset;
+using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
 
 namespace Evvovik.Sidexis.Business.Common.Contracts.Viewsets
 {
