@@ -172,6 +172,36 @@ namespace Evvovik.Presentation.Export.EMailExport
         }
 
         /// <summary>
+        /// Closes both views; with navigateBack the export overview is shown again.
+        /// </summary>
+        private void EndInteraction(bool navigateBack)
+        {
+            CleanUpViews();
+
+            if (navigateBack)
+            {
+                _exportModel.ShowExportView();
+            }
+        }
+
+        /// <summary>
+        /// Takes both views of the dialog out of the layout, if they are registered.
+        /// </summary>
+        private void CleanUpViews()
+        {
+            if (_emailExportView != null)
+            {
+                _layoutManager.UnregisterView(_emailExportView);
+                _emailExportView = null;
+            }
+            if (_exportOptionsView != null)
+            {
+                _layoutManager.UnregisterView(_exportOptionsView);
+                _exportOptionsView = null;
+            }
+        }
+
+        /// <summary>
         /// A missing default profile leaves the current values untouched.
         /// </summary>
         private void UpdateFromSettings()

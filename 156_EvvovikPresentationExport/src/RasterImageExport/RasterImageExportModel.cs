@@ -185,6 +185,23 @@ namespace Evvovik.Presentation.Export.RasterImageExport
         }
 
         /// <summary>
+        /// Takes both views of the dialog out of the layout, if they are registered.
+        /// </summary>
+        private void CleanUpViews()
+        {
+            if (_rasterImageExportView != null)
+            {
+                _layoutManager.UnregisterView(_rasterImageExportView);
+                _rasterImageExportView = null;
+            }
+            if (_exportOptionsView != null)
+            {
+                _layoutManager.UnregisterView(_exportOptionsView);
+                _exportOptionsView = null;
+            }
+        }
+
+        /// <summary>
         /// Runs on construction and on every profile-configuration change, and overwrites the
         /// user's current folder and anonymization choices.
         /// </summary>

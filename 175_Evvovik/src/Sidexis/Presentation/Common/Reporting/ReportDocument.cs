@@ -11,7 +11,7 @@ using Evvovik.Sidexis.Presentation.Common.Reporting.FlowDocumentElements;
 namespace Evvovik.Sidexis.Presentation.Common.Reporting
 {
     [ContentProperty("Content")]
-    public sealed class ReportDocument : FrameworkContentElement, IReportDocument
+    public sealed class ReportDocument : FrameworkContentElement, IReportDocument, IDocumentPaginatorSource
     {
         #region Dependency Properties
 
