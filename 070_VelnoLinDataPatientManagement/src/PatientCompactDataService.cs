@@ -13,6 +13,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
+using IQueryableExtensions = VelnoLin.Tools.Extensions.IQueryableExtensions;
 
 namespace VelnoLin.Data.PatientManagement
 {
@@ -47,7 +48,7 @@ namespace VelnoLin.Data.PatientManagement
             // defined order. Row numbers are computed over the whole filtered list before the Guid
             // filter is applied, so they reflect the position in that list rather than among
             // matches.
-            var indexData = await _dbQueryProvider.QueryRowNumberAsync<PatientCompactDto>(resultSetBuilder: window => window.Where(query).OrderBy(query) as IOrderedQueryable<PatientCompactDto> ?? window.Where(query).OrderBy(p => p.Key), dtoFilter: dto => dto.Guid == patientGuid, false, cancellationToken).ConfigureAwait(false);
+            var indexData = await _dbQueryProvider.QueryRowNumberAsync<PatientCompactDto>(windowQuery: window => window.Where(query).OrderBy(query) as IOrderedQueryable<PatientCompactDto> ?? window.Where(query).OrderBy(p => p.Key), windowFilter: dto => dto.Guid == patientGuid, false, cancellationToken).ConfigureAwait(false);
             // A missing patient yields no row, which maps to 0 here, so that the subtraction below
             // gives -1. SingleOrDefault throws if more than one row carries the Guid.
             var rowNum = indexData.SingleOrDefault()?.RowNumber ?? 0;
