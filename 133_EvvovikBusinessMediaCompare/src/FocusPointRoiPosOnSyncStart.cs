@@ -1,5 +1,4 @@
 using System.Windows.Media.Media3D;
-using VelnoLin.Tools.Extensions.Events.EventBase;
 
 namespace Evvovik.Business.MediaCompare
 {

@@ -5,6 +5,7 @@ namespace Evvovik.Business.MediaDisplay
     using VelnoLin.Infrastructure.Core.Assertions;
     using Evvovik.Business.MediaDisplay.Contracts;
     using VelnoLin.Data.Dto.Viewsets;
+    using Rect = System.Windows.Rect;
     using System;
     using System.Collections.Generic;
     using System.Windows;

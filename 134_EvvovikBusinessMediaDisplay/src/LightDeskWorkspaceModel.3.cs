@@ -12,6 +12,7 @@ namespace Evvovik.Business.MediaDisplay
   using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
   using VelnoLin.Data.Dto;
   using VelnoLin.Data.Dto.Viewsets;
+  using Size = System.Windows.Size;
   using VelnoLin.Infrastructure.Core.Exceptions;
   using VelnoLin.Tools;
   using VelnoLin.Tools.Exceptions;

@@ -18,6 +18,7 @@ namespace Evvovik.Business.MediaDisplay
     using VelnoLin.Business.Model.Contracts.Events;
     using VelnoLin.Data.Dto.Enums;
     using VelnoLin.Data.Dto.Viewsets;
+    using Rect = System.Windows.Rect;
     using VelnoLin.Infrastructure.Core.Extensions;
     using VelnoLin.Infrastructure.Core.Generic;
     using VelnoLin.Tools.Extensions.Logging;

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Tools;
+using VelnoLin.Tools.Assertions;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Types;
@@ -90,6 +91,20 @@ namespace Evvovik.Business.MediaDisplay
         }
 
         public void UpdateDependencies(IReadOnlyDictionary<Guid, Guid> map)
+        {
+        }
+
+        // A placeholder is saved inside its workspace's data and has no storage key of its own, so the key
+        // members change nothing.
+        public void UpdateKey(int newKey)
+        {
+        }
+
+        public void ResetKey()
+        {
+        }
+
+        public void ClearKey()
         {
         }
 

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using VelnoLin.Business.Model.Contracts.Configuration;
-using VelnoLin.Business.Model.Contracts.Contracts;
 using Evvovik.Business.TransferFunctionEditor;
 namespace Evvovik.Business.TransferfunctionEditor
 {

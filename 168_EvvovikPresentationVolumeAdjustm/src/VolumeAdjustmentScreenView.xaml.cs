@@ -1,5 +1,4 @@
 using VelnoLin.Presentation.Common.Contracts;
-using VelnoLin.Presentation.Controls.Control;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Debugging;
 using Evvovik.Presentation.VolumeAdjustment.Contracts;

@@ -179,6 +179,16 @@ namespace VelnoLin.Tools.Assertions
         }
 
         /// <summary>
+        /// Performs an assertion that the double value is a number.
+        /// </summary>
+        /// <exception cref="AssertionException"></exception>
+        public static void AssertIsNotNaN(this double value)
+        {
+            if (double.IsNaN(value))
+                throw new AssertionException("Value expected to be a number, but was NaN.");
+        }
+
+        /// <summary>
         /// Performs an assertion that the two instances are not equal.
         /// </summary>
         /// <exception cref="AssertionException"></exception>

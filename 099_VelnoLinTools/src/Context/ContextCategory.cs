@@ -59,6 +59,29 @@ namespace VelnoLin.Tools.Context
         Workspace,
         ActiveForm,
         ModalForm,
-        SystemModalForm
+        SystemModalForm,
+
+        /// <summary>
+        /// Categories of the media screens: the workspaces, the galleries, the editors shown above a workspace, and
+        /// the thumbnail dock at the bottom (Dock2, which the transfer function editor names
+        /// MenuPacsThumbnailsInstances55).
+        /// </summary>
+        Global,
+        All,
+        ActiveMediaDocument,
+        Examination3D,
+        LightDeskContext,
+        Context7,
+        MediaGallery,
+        SessionGallery,
+        MediaManagement,
+        MediaWorkspaceNavigation,
+        RelatedMediaSession,
+        TransferFunctionEditor,
+        VolumeAdjustment,
+        VolumeGeneration,
+        PanoramaExam,
+        Dock2,
+        MenuPacsThumbnailsInstances55 = Dock2
     };
 }

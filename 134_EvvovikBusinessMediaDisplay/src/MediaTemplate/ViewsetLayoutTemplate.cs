@@ -5,6 +5,7 @@ using System.Windows;
 using Evvovik.Business.MediaDisplay.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Data.Dto.Viewsets;
+using Size = System.Windows.Size;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 

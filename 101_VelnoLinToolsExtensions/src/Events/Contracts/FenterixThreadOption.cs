@@ -8,6 +8,14 @@ namespace VelnoLin.Tools.Extensions.Events.Contracts
     {
         PublisherThread,
         UIThread,
-        BackgroundThread
+        BackgroundThread,
+
+        /// <summary>
+        /// Other names of the UI thread that subscribers use.
+        /// </summary>
+        DispatcherThread = UIThread,
+        DispatcherThreadSync = UIThread,
+        UIDispatcher = UIThread,
+        Main = UIThread
     }
 }
