@@ -25,6 +25,17 @@ public static class IEnumerableExtensions
     }
 
     /// <summary>
+    /// Splits the <paramref name="source"/> into lists of at most <paramref name="maxNumOfChunkEntries"/> items, in order.
+    /// </summary>
+    public static List<List<TItem>> ChunkBy<TItem>(this IEnumerable<TItem> source, int maxNumOfChunkEntries)
+    {
+        return source.Select((item, index) => (item, index))
+            .GroupBy(entry => entry.index / maxNumOfChunkEntries, entry => entry.item)
+            .Select(chunk => chunk.ToList())
+            .ToList();
+    }
+
+    /// <summary>
     /// Determines whether the <paramref name="enumerable"/> is not null or empty.
     /// </summary>
     /// <typeparam name="TItem">The item type.</typeparam>
@@ -285,6 +296,14 @@ public static class IEnumerableExtensions
     public static IEnumerable<TResult> Cast<TResult>(this System.Collections.IEnumerable source)
     {
         return Enumerable.Cast<TResult>(source);
+    }
+
+    /// <summary>
+    /// The items' texts joined by <paramref name="separator"/>, for log messages. A null sequence throws.
+    /// </summary>
+    public static string ToSeparatedString<TItem>(this IEnumerable<TItem> enumerable, string separator)
+    {
+        return string.Join(separator, enumerable);
     }
 
     /// <summary>

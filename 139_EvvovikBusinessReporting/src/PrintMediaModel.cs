@@ -8,7 +8,7 @@ using VelnoLin.Tools.Types;
 using Evvovik.Business.Reporting.Contracts;
 using Evvovik.Reporting.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement;
-using Evvovik.Sidexis.Business.Common.Contracts.Events.ConfigurationSaveEvents;
+using static Evvovik.Sidexis.Business.Common.Contracts.Events.ConfigurationSaveEvents;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
 using Evvovik.Sidexis.Business.Common.Reporting;
 using System;
@@ -18,6 +18,8 @@ using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Xps.Packaging;
+using PageOrientation = VelnoLin.Presentation.Printing.Contracts.PageOrientation;
+using HipaaConfigurationChangedEvent = Evvovik.Sidexis.Business.Common.Contracts.Events.ConfigurationSaveEvents.HipaaConfigurationChangedEvent;
 
 namespace Evvovik.Business.Reporting
 {

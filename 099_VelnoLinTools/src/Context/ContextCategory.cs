@@ -62,12 +62,28 @@ namespace VelnoLin.Tools.Context
         SystemModalForm,
 
         /// <summary>
+        /// The command by which a view is reached in the workspace navigation.
+        /// </summary>
+        Navigation,
+
+        //Sidexis common, export and reporting contexts
+        GlobalContextCategory, Session, Important, MediaFrame, Presentation,
+        Datasheet, EmailExport, EmailExportOptions, ExportImages, ExportImagesOptions,
+
+        // A view that stands in every context, and the indicator that a floating window shows in the main window
+        All,
+        MainWindowIndicator,
+
+        // The export view of image analysis, and the toolbox of a workspace
+        ImageAnalysis,
+        Toolbox,
+
+        /// <summary>
         /// Categories of the media screens: the workspaces, the galleries, the editors shown above a workspace, and
         /// the thumbnail dock at the bottom (Dock2, which the transfer function editor names
         /// MenuPacsThumbnailsInstances55).
         /// </summary>
         Global,
-        All,
         ActiveMediaDocument,
         Examination3D,
         LightDeskContext,

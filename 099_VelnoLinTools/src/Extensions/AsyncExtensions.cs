@@ -19,6 +19,31 @@ namespace VelnoLin.Tools.Extensions
             return task.GetAwaiter().GetResult();
         }
 
+        public static void CallSynchronous(Func<CancellationToken, Task> function, CancellationToken cancellationToken)
+        {
+            Task.Run(() => function(cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static TResult CallSynchronous<TResult>(Func<CancellationToken, Task<TResult>> function, CancellationToken cancellationToken)
+        {
+            return Task.Run(() => function(cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static void CallSynchronous<T1>(Func<T1, CancellationToken, Task> function, T1 arg1, CancellationToken cancellationToken)
+        {
+            Task.Run(() => function(arg1, cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static void CallSynchronous<T1, T2, T3>(Func<T1, T2, T3, CancellationToken, Task> function, T1 arg1, T2 arg2, T3 arg3, CancellationToken cancellationToken)
+        {
+            Task.Run(() => function(arg1, arg2, arg3, cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        public static void CallSynchronous<T1, T2, T3, T4>(Func<T1, T2, T3, T4, CancellationToken, Task> function, T1 arg1, T2 arg2, T3 arg3, T4 arg4, CancellationToken cancellationToken)
+        {
+            Task.Run(() => function(arg1, arg2, arg3, arg4, cancellationToken)).GetAwaiter().GetResult();
+        }
+
         public static TResult CallSynchronous<T1, TResult>(Func<T1, CancellationToken, Task<TResult>> function, T1 arg1, CancellationToken cancellationToken)
         {
             return Task.Run(() => function(arg1, cancellationToken)).GetAwaiter().GetResult();
@@ -37,6 +62,35 @@ namespace VelnoLin.Tools.Extensions
         public static TResult CallSynchronous<T1, T2, T3, TResult>(Func<T1, T2, T3, CancellationToken, Task<TResult>> function, T1 arg1, T2 arg2, T3 arg3, CancellationToken cancellationToken)
         {
             return Task.Run(() => function(arg1, arg2, arg3, cancellationToken)).GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Waits for the <paramref name="task"/>; a fault reaches the caller as it was thrown, not
+        /// wrapped in an <see cref="AggregateException"/>. Throws <see cref="TimeoutException"/> when
+        /// the task has not ended within <paramref name="millisecondsTimeout"/>.
+        /// </summary>
+        public static void WaitAndUnwrapException(this Task task, int millisecondsTimeout = Timeout.Infinite, CancellationToken cancellationToken = default)
+        {
+            try
+            {
+                if (!task.Wait(millisecondsTimeout, cancellationToken))
+                    throw new TimeoutException();
+            }
+            catch (AggregateException)
+            {
+                // The task has ended with a fault; GetResult below throws it unwrapped.
+            }
+
+            task.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// Waits for the <paramref name="task"/> and returns its result, as <see cref="WaitAndUnwrapException(Task, int, CancellationToken)"/>.
+        /// </summary>
+        public static TResult WaitAndUnwrapException<TResult>(this Task<TResult> task, int millisecondsTimeout = Timeout.Infinite, CancellationToken cancellationToken = default)
+        {
+            ((Task)task).WaitAndUnwrapException(millisecondsTimeout, cancellationToken);
+            return task.Result;
         }
     }
 }

@@ -1,0 +1,157 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using VelnoLin.Services.Notifications.Contract;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Tools.Async;
+using VelnoLin.Tools.Data;
+using VelnoLin.Tools.Extensions;
+using VelnoLin.Tools.Extensions.ExecutionContextTransfer;
+using VelnoLin.Tools.Extensions.Query;
+using VelnoLin.Tools.Extensions.Query.Contracts;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    public class ToolsCoreTests
+    {
+        [Fact]
+        public async Task AnAsyncLockLetsTheNextWaiterInOnlyWhenTheHandleIsDisposed()
+        {
+            using (var asyncLock = new AsyncLock())
+            {
+                var first = await asyncLock.WaitAsync();
+                var second = asyncLock.WaitAsync();
+
+                await Task.Delay(50);
+                Assert.False(second.IsCompleted);
+
+                first.Dispose();
+                first.Dispose(); // a second disposal releases nothing more
+                using (await second.ConfigureAwait(false))
+                    Assert.True(asyncLock.IsLocked);
+                Assert.False(asyncLock.IsLocked);
+            }
+        }
+
+        [Fact]
+        public async Task ASpawnedHandleKeepsTheKeyLockedUntilBothAreDisposed()
+        {
+            using (var keyLock = new AsyncKeyLock<string>())
+            {
+                var handle = await keyLock.WaitAsync("patient");
+                var spawned = handle.Spawn();
+
+                handle.Dispose();
+                var next = keyLock.WaitAsync("patient");
+                Assert.False(next.Wait(50));
+                Assert.NotNull(keyLock.TryEnter("image"));
+
+                spawned.Dispose();
+                Assert.Throws<InvalidOperationException>(() => spawned.Spawn());
+                (await next).Dispose();
+            }
+        }
+
+        [Fact]
+        public void WaitAndUnwrapExceptionThrowsTheTasksOwnException()
+        {
+            var faulted = Task.Run(new Action(() => throw new InvalidOperationException("lost")));
+            var running = new TaskCompletionSource<int>().Task;
+
+            Assert.Equal("lost", Assert.Throws<InvalidOperationException>(() => faulted.WaitAndUnwrapException()).Message);
+            Assert.Equal(5, Task.FromResult(5).WaitAndUnwrapException());
+            Assert.Throws<TimeoutException>(() => running.WaitAndUnwrapException(10));
+        }
+
+        private class NumberProvider : IDataProvider<int>
+        {
+            public int Total { get; set; }
+            public List<(int Offset, int Count)> Requests { get; } = new List<(int, int)>();
+
+            public Task<IEnumerable<int>> GetRangeAsync(int offset, int count, CancellationToken cancellationToken = default)
+            {
+                Requests.Add((offset, count));
+                return Task.FromResult(Enumerable.Range(offset, count).Select(i => i * 10));
+            }
+
+            public Task<int> GetCountAsync(CancellationToken cancellationToken = default) => Task.FromResult(Total);
+            public Task<int> GetIndexOfItemAsync(int item, CancellationToken cancellationToken = default) => Task.FromResult(item / 10);
+            public Task<int> GetItemByIndexAsync(int index, CancellationToken cancellationToken = default) => Task.FromResult(index * 10);
+            public Task<int> GetItemByGuidAsync(Guid guid, CancellationToken cancellationToken = default) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public async Task ASlidingCacheLoadsTheSelectedWindowWidenedWithinTheAvailableItems()
+        {
+            var provider = new NumberProvider { Total = 250 };
+            using (var cache = new SlidingCache<int>(provider) { ExpandSize = 20 })
+            {
+                var updates = 0;
+                cache.Updated += (sender, args) => updates++;
+
+                await cache.SelectWindowAsync(100, 10);
+
+                Assert.Equal((80, 50), provider.Requests.Single());
+                Assert.Equal(80, cache.CachedFrom);
+                Assert.Equal(129, cache.CachedTo);
+                Assert.Equal(250, cache.TotalAvailableCount);
+                Assert.True(cache.TryGet(105, out var value));
+                Assert.Equal(1050, value);
+                Assert.False(cache.TryGet(130, out _));
+                Assert.Equal(1, updates);
+
+                // Near the end only the items that exist are asked for.
+                await cache.SelectWindowAsync(245, 10);
+                Assert.Equal((225, 25), provider.Requests.Last());
+
+                cache.Invalidate();
+                Assert.False(cache.TryGet(230, out _));
+            }
+        }
+
+        [Fact]
+        public void TheNotificationScopeIsCarriedToAnotherExecutionContextAndRestored()
+        {
+            var manager = ExecutionContextTransferManager.Instance;
+            manager.RegisterHandler(new NotificationScopeTransferHandler());
+
+            byte[] captured;
+            using (new NotificationScope(NotificationScopeSelection.Operation, typeof(string)))
+                captured = manager.CaptureValues();
+
+            manager.ClearValues();
+            Assert.Null(NotificationScope.Current);
+
+            manager.AssignValues(captured);
+            Assert.Equal(NotificationScopeSelection.Operation, NotificationScope.Current.Selection);
+            Assert.Equal(new[] { typeof(string) }, NotificationScope.Current.NotificationTypes);
+
+            manager.ClearValues();
+            Assert.Null(NotificationScope.Current);
+        }
+
+        public class Patient
+        {
+            public string LastName { get; set; }
+        }
+
+        [Fact]
+        public void AnEmptyAndListMatchesEverythingAndAnOrListAnyOfItsEntries()
+        {
+            var patients = new[] { new Patient { LastName = "Adler" }, new Patient { LastName = "Berg" }, new Patient { LastName = "Cole" } };
+            var compareInfo = System.Globalization.CultureInfo.InvariantCulture.CompareInfo;
+
+            IQueryList everything = new AndQueryList();
+            var adlerOrCole = new OrQueryList()
+                .AddQueryEntry("LastName", "Adler", QueryOperator.Eq)
+                .AddQueryEntry("LastName", "Cole", QueryOperator.Eq);
+
+            Assert.Equal(QueryListType.And, new QueryList().QueryType);
+            Assert.Equal(patients, QueryEvaluator.ApplyQuery(patients, everything, compareInfo, System.Globalization.CompareOptions.None));
+            Assert.Equal(new[] { "Adler", "Cole" }, QueryEvaluator.ApplyQuery(patients, adlerOrCole, compareInfo, System.Globalization.CompareOptions.None).Select(p => p.LastName));
+        }
+    }
+}
