@@ -76,6 +76,28 @@ namespace VelnoLin.Tools.Context
 
         // The export view of image analysis, and the toolbox of a workspace
         ImageAnalysis,
-        Toolbox
+        Toolbox,
+
+        /// <summary>
+        /// Categories of the media screens: the workspaces, the galleries, the editors shown above a workspace, and
+        /// the thumbnail dock at the bottom (Dock2, which the transfer function editor names
+        /// MenuPacsThumbnailsInstances55).
+        /// </summary>
+        Global,
+        ActiveMediaDocument,
+        Examination3D,
+        LightDeskContext,
+        Context7,
+        MediaGallery,
+        SessionGallery,
+        MediaManagement,
+        MediaWorkspaceNavigation,
+        RelatedMediaSession,
+        TransferFunctionEditor,
+        VolumeAdjustment,
+        VolumeGeneration,
+        PanoramaExam,
+        Dock2,
+        MenuPacsThumbnailsInstances55 = Dock2
     };
 }
