@@ -178,4 +178,20 @@ public static class FloatingPointExtensions
 		// double.
 		return AlmostEqual((double)value, (double)toCompare);
 	}
+
+	/// <summary>
+	/// Converts an angle in radians to degrees, e.g. π/2 to 90.
+	/// </summary>
+	public static double ToDegrees(this double radians)
+	{
+		return radians * 180.0 / Math.PI;
+	}
+
+	/// <summary>
+	/// Converts an angle in degrees to radians, e.g. 90 to π/2.
+	/// </summary>
+	public static double ToRadians(this double degrees)
+	{
+		return degrees * Math.PI / 180.0;
+	}
 }

@@ -11,6 +11,8 @@ using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.ExecutionContextTransfer;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;
+using VelnoLin.Tools.Types;
+using VelnoLin.Business.Model.AnatomicRegion;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -152,6 +154,19 @@ namespace Fenterix.Tests
             Assert.Equal(QueryListType.And, new QueryList().QueryType);
             Assert.Equal(patients, QueryEvaluator.ApplyQuery(patients, everything, compareInfo, System.Globalization.CompareOptions.None));
             Assert.Equal(new[] { "Adler", "Cole" }, QueryEvaluator.ApplyQuery(patients, adlerOrCole, compareInfo, System.Globalization.CompareOptions.None).Select(p => p.LastName));
+        }
+    
+        [Fact]
+        public void ToothNumbersBecomeAnatomicRegionsAndBackIntoAClassicRegionCollection()
+        {
+            var regions = new[] { "48", "11" }.ToAnatomicRegions(true);
+
+            Assert.Equal(new[] { "Tooth48", "Tooth11" }, regions.Select(region => region.LogicalName.ToString()));
+            Assert.Equal("11, 48", regions.ToClassicRegionCollection().Serialize());
+
+            // Build refuses a number that is no tooth; SafeBuild drops it.
+            Assert.Throws<System.IO.InvalidDataException>(() => ClassicRegionCollection.Build(new[] { "11", "19" }));
+            Assert.Equal("11", ClassicRegionCollection.SafeBuild(new[] { "11", "19" }).ToFdiCsv());
         }
     }
 }

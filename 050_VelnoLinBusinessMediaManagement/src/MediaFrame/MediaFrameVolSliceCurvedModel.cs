@@ -14,6 +14,7 @@ using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Tools.Types;
 using Evvovik.Quatato.Utilities;
+using OrientedRectangle = VelnoLin.Tools.Extensions.Media.OrientedRectangle;
 
 namespace VelnoLin.Business.MediaManagement.MediaFrame
 {

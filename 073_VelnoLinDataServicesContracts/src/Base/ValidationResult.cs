@@ -1,4 +1,3 @@
-using VelnoLin.Data.Dto.Attributes;
 using VelnoLin.Data.Dto.Base;
 
 using System.Collections.Generic;

@@ -9,6 +9,22 @@ namespace VelnoLin.Tools.TypeMapping
     /// </summary>
     public class MetaObject<T> : MetaObject
     {
+        /// <summary>
+        /// Reads a property by its stored name, e.g. the name of an earlier map version.
+        /// </summary>
+        public new TProp GetValue<TProp>(string propertyName, object defaultValue = null)
+        {
+            return base.GetValue<TProp>(propertyName, defaultValue);
+        }
+
+        /// <summary>
+        /// Reads a property by its stored name; the default also gives the value's type.
+        /// </summary>
+        public TProp GetValue<TProp>(string propertyName, TProp defaultValue)
+        {
+            return base.GetValue<TProp>(propertyName, defaultValue);
+        }
+
         public TProp GetValue<TProp>(Expression<Func<T, TProp>> propertyExpression)
         {
             var propertyName = propertyExpression.GetPropertyName();
