@@ -993,7 +993,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
         {
             try
             {
-                return Convert.ToInt32(header.AsEnumerable().Max(row => row["Position"]));
+                return Convert.ToInt32(DataTableExtensions.AsEnumerable(header).Max(row => row["Position"]));
             }
             catch { }
 

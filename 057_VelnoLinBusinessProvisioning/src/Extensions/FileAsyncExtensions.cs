@@ -8,7 +8,7 @@ namespace VelnoLin.Business.Provisioning.Extensions
 {
 	internal static class FileAsyncExtensions
 	{
-		public static async Task<string> ReadAllTextAsync(string filePath, Encoding encoding, CancellationToken cancellationToken)
+		public static async Task<string> ReadAllTextAsync(this string filePath, Encoding encoding, CancellationToken cancellationToken)
 		{
 			var sb = new StringBuilder();
 

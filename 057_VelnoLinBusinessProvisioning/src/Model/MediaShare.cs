@@ -179,11 +179,11 @@ namespace VelnoLin.Business.Provisioning.Model
             {
                 case MediaShareOption.Local:
                     return FromLocalPath(accordingPath, shareNameIfLocal);
-                case MediaShareOption.UncPath:
+                case MediaShareOption.Remote:
                     return FromUncPath(accordingPath);
             }
 
-            // Any option other than Local or UncPath is parsed as a UNC path.
+            // Any option other than Local or Remote is parsed as a UNC path.
             return FromUncPath(accordingPath);
         }
 

@@ -14,6 +14,11 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         {
         }
 
+        public DatabaseServerValidationException(string message, DatabaseServerValidationResponseData responseData): base(message)
+        {
+            _responseData = responseData;
+        }
+
 
         /// <summary>
         /// Exposes the stored response data.

@@ -78,6 +78,11 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
         /// </summary>
         private SqlServerDatasourceDescriptor xgOdbcDescriptor;
 
+        public RetrieveServerPrerequisitesResponseData(TransitionRequest request)
+            : base(request)
+        {
+        }
+
         /// <summary>
         /// Gets or sets the server setup source
         /// </summary>

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using VelnoLin.Business.Provisioning.VersionedConfiguration.ConfigFileProcessing.TextOperations.Substitutions;
 
 namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Substitutions
 {
@@ -29,7 +28,7 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Substitutions
             return this;
         }
 
-        public TextSubstitutionRule.SubstitutionContentGenerator GetSubstitutionGeneratorFor(string generatorIdentitfier)
+        public TextSubstitutionRule.SubstitutionContentGenerator GetSubstitutionRuleFor(string generatorIdentitfier)
         {
             TextSubstitutionRule.SubstitutionContentGenerator substitutionFunc;
             if (_substitutionRules.TryGetValue(generatorIdentitfier, out substitutionFunc))
