@@ -193,16 +193,16 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
         private static Version InternalTryGetCurrentDbSchemaVersion(DatabaseDescriptor databaseDescriptor, out string errorMessage)
         {
             Version currentVersion = null;
-            bool found;
+            bool itemNotFound;
 
             try
             {
                 databaseDescriptor.Assert();
 
                 // The current schema version is stored as the "currentversion" item in the
-                // DbVersion configuration group.
+                // Provisioning configuration group, where ProvisioningConfigurationRepository saves it.
                 var item = ConfigurationDataProviderFactory.Create(databaseDescriptor.DatabaseSystem)
-                    .RetrieveConfigurationItem(databaseDescriptor, ConfigurationGroupKey.Provisioning, "currentversion", out found, out errorMessage);
+                    .RetrieveConfigurationItem(databaseDescriptor, ConfigurationGroupKey.Provisioning, "currentversion", out itemNotFound, out errorMessage);
 
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
@@ -212,7 +212,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
 
                 // A lookup can succeed with no error and still find nothing. That case must be
                 // caught here, before item.Value is read.
-                if (!found)
+                if (itemNotFound)
                 {
                     errorMessage = "Configuration information cannot be loaded. The CurrentDatabaseVersion item was not found.";
                     return null;
