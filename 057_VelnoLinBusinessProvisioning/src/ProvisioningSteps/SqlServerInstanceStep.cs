@@ -283,10 +283,10 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
             foreach (var tuple in keySet)
             {
                 bool keyMissing;
-                bool valueMissing;
+                string valueMissing;
                 RegistryHandler.WriteStringValue(RegistryHive.LocalMachine, registryView, tuple.Item1, tuple.Item2, out keyMissing, out valueMissing);
 
-                if (keyMissing || valueMissing)
+                if (keyMissing || !string.IsNullOrEmpty(valueMissing))
                 {
                     errorMessage = string.Format("Writing registry key {0} failed. Parent key not found.", tuple.Item1);
                     return;
