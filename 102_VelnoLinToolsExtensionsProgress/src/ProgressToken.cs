@@ -11,6 +11,14 @@ namespace VelnoLin.Tools.Extensions.Progress
 	[Serializable]
 	internal class ProgressToken : IProgressToken
 	{
+		public ProgressToken(Guid id, string description, string longDescription, float progressValue)
+		{
+			Id = id;
+			Description = description;
+			LongDescription = longDescription;
+			ProgressValue = progressValue;
+		}
+
 		/// <summary>
 		/// short description of the starting activity; if empty, suggests that we should use the previous description to the user
 		/// </summary>
