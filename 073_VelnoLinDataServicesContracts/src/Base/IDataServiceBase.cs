@@ -58,7 +58,7 @@ namespace VelnoLin.Data.Services.Contracts.Base
 		// Only used for the WCF definitions.
 
 		[OperationContract]
-		List<TDto> GetAll(int pageIndex, int pageSize);
+		List<TDto> GetAll(int pageIndex = 0, int pageSize = 0);
 
 		/// <summary>
 		/// Synchronous operations carry the WCF contract; the async methods above are not operation
