@@ -38,7 +38,7 @@ namespace VelnoLin.Data.Management.File
             var path = GetPatientPath(dto.PatientKey.Value);
             // Media files sit directly in the patient folder, while finding images get their own
             // "Findings" subfolder.
-            var fileName = dto.GetMediaFileName();
+            var fileName = DtoExtensions.GetMediaFileName(dto);
             return Path.Combine(path, fileName);
         }
 

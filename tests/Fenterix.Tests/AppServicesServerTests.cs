@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using VelnoLin.Data.Dto;
+using VelnoLin.Data.Management.File;
 using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Data.UserManagement;
 using VelnoLin.Tools.Extensions.Logging;
@@ -9,11 +10,11 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The user lists of the V3 and V5 app services over the user and role data services on the SQLite database of
+    /// The patient folder rule that the hidden PDATA path of the app services joins to the provisioned root, and the user lists of the V3 and V5 app services over the user and role data services on the SQLite database of
     /// <see cref="DataLayerSqliteTests"/>, as the server facades host them.
     /// </summary>
     [Collection("SQLite data layer")]
-    public class AppServicesUsersTests
+    public class AppServicesServerTests
     {
         [Theory]
         [InlineData("Evvovik.Api.AppServices.V3.UsersAndRoles.V3UsersAndRolesController")]
@@ -39,6 +40,14 @@ namespace Fenterix.Tests
             var mapped = ((Array) mine.GetType().GetProperty("Roles").GetValue(mine)).Cast<object>().Select(it => it.ToString());
             Assert.Equal(new[] { "Doctor", "Unknown" }, mapped.OrderBy(it => it));
             Assert.Contains("Unknown", ((Array) type.GetMethod("GetRoles").Invoke(controller, null)).Cast<object>().Select(it => it.ToString()));
+        }
+
+        [Fact]
+        public void APatientFolderGroupsAHundredPatientsAndAStoredMediaPathStays()
+        {
+            Assert.Equal(@"P_0123\P_012345", new PatientDto { Key = 12345 }.GetPatientPath());
+            Assert.Equal(@"P_0000\P_000007", new PatientDto { Key = 7 }.GetPatientPath());
+            Assert.Equal(@"x:\kept.tif", new MediaBaseDto { FilePath = @"x:\kept.tif" }.GetFilePath());
         }
     }
 }
