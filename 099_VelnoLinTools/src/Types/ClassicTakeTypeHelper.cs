@@ -66,5 +66,48 @@ namespace VelnoLin.Tools.Types
         {
             return IsToothType(type) && ToothString.IsValid(regio) ? regio : null;
         }
+
+        /// <summary>
+        /// The kind of image that the type's first character names: "X" an X-ray; Empty for no type.
+        /// </summary>
+        public static PrimaryAcquisitionType GetPrimaryAcquisitionType(string classicTakeType)
+        {
+            var type = GetType(classicTakeType).Trim();
+            if (type.Length == 0)
+            {
+                return PrimaryAcquisitionType.Empty;
+            }
+
+            return type[0] == 'X' ? PrimaryAcquisitionType.XRay : PrimaryAcquisitionType.Other;
+        }
+
+        /// <summary>
+        /// The X-ray subtype that the type's second character names ("XP" panorama, "XC" ceph, "XS" sagittal, "XI"
+        /// intraoral, "XV" volume); Anything for an X-ray without subtype, Empty for no type, Other for the rest.
+        /// </summary>
+        public static SecondaryAcquisitionType GetSecondaryAcquisitionType(string classicTakeType)
+        {
+            var type = GetType(classicTakeType).Trim();
+            if (type.Length == 0)
+            {
+                return SecondaryAcquisitionType.Empty;
+            }
+
+            if (GetPrimaryAcquisitionType(classicTakeType) != PrimaryAcquisitionType.XRay)
+            {
+                return SecondaryAcquisitionType.Other;
+            }
+
+            switch (type.Length == 1 ? ' ' : type[1])
+            {
+                case ' ': return SecondaryAcquisitionType.Anything;
+                case 'P': return SecondaryAcquisitionType.ExtraoralPanorama;
+                case 'C': return SecondaryAcquisitionType.ExtraoralCeph;
+                case 'S': return SecondaryAcquisitionType.ExtraoralSagital;
+                case 'I': return SecondaryAcquisitionType.Intraoral;
+                case 'V': return SecondaryAcquisitionType.Volume;
+                default: return SecondaryAcquisitionType.Other;
+            }
+        }
     }
 }
