@@ -39,20 +39,16 @@ internal class LastMediaDateUpdater
     }
 
     /// <summary>
-    /// Video, Data, Link and any unlisted category don't need a file; Unknown, PhysicalMedia,
-    /// Image, Document and Audio do.
+    /// VideoSequence and any unlisted category don't need a file; RasterImage, Documentation and
+    /// Audio do.
     /// </summary>
     public bool NeedsFilePath(Tools.Extensions.Media.MediaCategory category)
     {
         return category switch
         {
-            Tools.Extensions.Media.MediaCategory.Video => false,
-            Tools.Extensions.Media.MediaCategory.Data => false,
-            Tools.Extensions.Media.MediaCategory.Link => false,
-            Tools.Extensions.Media.MediaCategory.Unknown => true,
-            Tools.Extensions.Media.MediaCategory.PhysicalMedia => true,
-            Tools.Extensions.Media.MediaCategory.Image => true,
-            Tools.Extensions.Media.MediaCategory.Document => true,
+            Tools.Extensions.Media.MediaCategory.VideoSequence => false,
+            Tools.Extensions.Media.MediaCategory.RasterImage => true,
+            Tools.Extensions.Media.MediaCategory.Documentation => true,
             Tools.Extensions.Media.MediaCategory.Audio => true,
             _ => false
         };

@@ -300,7 +300,7 @@ namespace VelnoLin.Data.MediaManagement
             var query = new AndQueryList();
             query.AddQueryEntry("RootNode", mediaRootGuids, QueryOperator.In);
 
-            var roots = base.Search(query);
+            var roots = base.Search(query, 0, 0);
 
             return roots;
         }
@@ -363,7 +363,7 @@ namespace VelnoLin.Data.MediaManagement
         {
             // Every finding is loaded and filtered in memory, so the cost grows with the total
             // number of findings, not just those for this media.
-            foreach (var finding in base.DataRepository.GetAll<FindingDto>().Where(finding => finding.AssociatedMediaId == mediaBaseId))
+            foreach (var finding in base.DataRepository.GetAll<FindingDto>(0, 0).Where(finding => finding.AssociatedMediaId == mediaBaseId))
             {
                 finding.PatientId = targetPatientId;
                 base.DataRepository.Save(finding);
@@ -421,14 +421,14 @@ namespace VelnoLin.Data.MediaManagement
             searchRequestAll.AddQueryEntry("Parent", drOrder.Parent);
             searchRequestAll.AddQueryEntry("Guid", drOrder.Parent);
 
-            var listDr = base.DataRepository.Search<OrderDto>(searchRequestAll).Select(x => x.Key).ToList();
+            var listDr = base.DataRepository.Search<OrderDto>(searchRequestAll, 0, 0).Select(x => x.Key).ToList();
 
             foreach (var orderIdEntry in listDr)
             {
                 var searchRequest = new AndQueryList();
                 searchRequest.AddQueryEntry("OrderId", orderIdEntry);
                 
-                mediaBaseDtos.AddRange(base.DataRepository.Search<MediaBaseDto>(searchRequest));
+                mediaBaseDtos.AddRange(base.DataRepository.Search<MediaBaseDto>(searchRequest, 0, 0));
             }
 
             return mediaBaseDtos;
@@ -444,8 +444,8 @@ namespace VelnoLin.Data.MediaManagement
             if (drTargetPatient.LatestMediaDate == null || drTargetPatient.LatestMediaDate.Value.CompareTo(maximumDateInMovedMedia) < 0)
             {
                 _eventAggregator.GetEvent<UpdateLastMediaEvent>().Publish(new LastMediaUpdateArgs(
-                    patientKey: targetPatientKey,
-                    latestMediaDateTime: maximumDateInMovedMedia));
+                    patientId: targetPatientKey,
+                    latestMediaDate: maximumDateInMovedMedia));
             }
 
             // Update latest available media for patient where data was moved from
@@ -457,7 +457,7 @@ namespace VelnoLin.Data.MediaManagement
             // The source patient's latest date is worked out again from the media left to it. The
             // search runs inside the transaction, after the moved media were saved, so it sees the
             // records already moved away. It is null if no media remain.
-            var latestMedia = base.DataRepository.Search<MediaBaseDto>(searchRequest, 1).FirstOrDefault()?.CreationTimeStamp;
+            var latestMedia = base.DataRepository.Search<MediaBaseDto>(searchRequest, 1, 0).FirstOrDefault()?.CreationTimeStamp;
 
             var updateLatestMediaArgs = new LastMediaUpdateArgs(drSourcePatint.Key, latestMedia);
 

@@ -64,28 +64,28 @@ namespace VelnoLin.Tools.MediaFileIO
         }
 
         /// <summary>
-        /// Codes outside 1 to 4, including 0 for a missing tag, map to Unknown.
+        /// Codes outside 1 to 4, including 0 for a missing tag, map to Undefined.
         /// </summary>
         public static ImageOrientation OrientationCodeToEnum(int orientationValue)
         {
             switch (orientationValue)
             {
                 case 1:
-                    return ImageOrientation.Normal;
+                    return ImageOrientation.TopLeft;
                 case 2:
-                    return ImageOrientation.Center;
+                    return ImageOrientation.TopRight;
                 case 3:
-                    return ImageOrientation.Right;
+                    return ImageOrientation.BottomRight;
                 case 4:
-                    return ImageOrientation.RightTop;
+                    return ImageOrientation.BottomLeft;
                 default:
-                    return ImageOrientation.Unknown;
+                    return ImageOrientation.Undefined;
             }
         }
 
         public static ImageOrientation GetOrientation(this FreeImageBitmap bitmap)
         {
-            // Returns 0 when the tag is absent, which becomes Unknown.
+            // Returns 0 when the tag is absent, which becomes Undefined.
             var value = bitmap.GetTiffTagAsScalarType<short>("Orientation");
             return OrientationCodeToEnum(value);
         }

@@ -63,5 +63,15 @@ namespace VelnoLin.Tools.MediaFileIO
             SetFinished();
             return aggregatedCopiedLength;
         }
+
+        /// <summary>
+        /// True once a refill found the source and its GZip trailer read to the end.
+        /// </summary>
+        public bool IsFinished { get; private set; }
+
+        private void SetFinished()
+        {
+            IsFinished = true;
+        }
     }
 }

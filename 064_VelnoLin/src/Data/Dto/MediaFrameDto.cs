@@ -57,6 +57,12 @@ namespace VelnoLin.Data.Dto
 		}
 
 		/// <summary>
+		/// Key of the workspace that holds the frame; the workspace's frame list writes this column.
+		/// </summary>
+		[DataMember]
+		public virtual int? MediaWorkspaceId { get; set; }
+
+		/// <summary>
 		/// Creates a new instance of MediaFrameDto
 		/// </summary>
 		public MediaFrameDto()

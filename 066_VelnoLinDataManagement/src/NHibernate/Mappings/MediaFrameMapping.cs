@@ -29,6 +29,8 @@ namespace VelnoLin.Data.Management.NHibernate.Mappings
             Map(x => x.MediaBaseGuid).Nullable();  
             Map(x => x.IsDeleted)      .Not.Nullable();  
             Map(x => x.DeletionDate).Nullable(); 
+            // Read only here: MediaWorkspaceMapping's HasMany writes this key column.
+            Map(x => x.MediaWorkspaceId).Nullable().Not.Insert().Not.Update();
         }    
     }
 }
