@@ -13,12 +13,15 @@ namespace Evvovik.MediaStorage
         private readonly IEnumerable<IMediaBaseModelSaver> _savers;
         private readonly IEnumerable<IMediaBaseModelLoader> _loaders;
         private readonly IEnumerable<IVolumeLoader> _volumeLoaders;
+        private readonly IEnumerable<IVolumeSaver> _volumeSavers;
 
         public LoaderSaverLocator(
             IEnumerable<IMediaBaseModelSaver> savers,
             IEnumerable<IMediaBaseModelLoader> loaders,
-            IEnumerable<IVolumeLoader> volumeLoaders)
+            IEnumerable<IVolumeLoader> volumeLoaders,
+            IEnumerable<IVolumeSaver> volumeSavers)
         {
+            _volumeSavers = volumeSavers;
             _loaders = loaders;
             _volumeLoaders = volumeLoaders;
             _savers = savers;
@@ -29,6 +32,11 @@ namespace Evvovik.MediaStorage
             // Comparison is exact and case sensitive; if several match, the first in the injected
             // order wins, and null is returned when none match.
             return _volumeLoaders.FirstOrDefault(i => i.SupportedFileType == fileType);
+        }
+
+        public IVolumeSaver GetVolumeSaver(string fileType)
+        {
+            return _volumeSavers.FirstOrDefault(i => i.SupportedFileType == fileType);
         }
 
         public IMediaBaseModelLoader GetLoader(string fileType)
