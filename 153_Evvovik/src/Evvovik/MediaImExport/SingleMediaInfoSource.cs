@@ -1,3 +1,4 @@
+using System.Threading;
 using System.Collections.Generic;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
@@ -17,7 +18,7 @@ namespace Evvovik.MediaImExport
             _mediaInfos = new List<MediaInfo> {mediaInfo};
         }
 
-        public List<MediaInfo> GetMediaInfos()
+        public List<MediaInfo> GetMediaInfos(CancellationToken token)
         {
             return _mediaInfos;
         }
