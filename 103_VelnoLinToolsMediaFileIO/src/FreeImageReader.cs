@@ -13,7 +13,7 @@ namespace VelnoLin.Tools.MediaFileIO
 {
     public static class FreeImageReader
     {
-        public static IFenterixRasterImage LoadRasterImageDataAndHeader(this FreeImageBitmap bitmap)
+        public static System.Tuple<byte[], RasterImageHeader> LoadRasterImageDataAndHeader(this FreeImageBitmap bitmap)
         {
             double? horizontalResolutionMM = null;
             double? verticalResolutionMM = null;
@@ -58,9 +58,7 @@ namespace VelnoLin.Tools.MediaFileIO
             System.Runtime.InteropServices.Marshal.Copy(bitmap.Bits, data, 0, size);
 
             var loadingHeader = new RasterImageHeader(bitmap.Width, bitmap.Height, dstFormat, horizontalResolutionMM, verticalResolutionMM, bitmap.Pitch);
-            var imageData = new FenterixRasterImage(loadingHeader, data);
-
-            return imageData;
+            return System.Tuple.Create(data, loadingHeader);
         }
 
         /// <summary>
@@ -94,7 +92,7 @@ namespace VelnoLin.Tools.MediaFileIO
         /// tiffTags and bitmap are not used; the image is decoded again from the stream through
         /// LibTiff instead of FreeImage.
         /// </summary>
-        public static IFenterixRasterImage LoadRasterImageDataAndHeaderWithJpgFix(this FreeImageBitmap bitmap, List<FreeImageTiffTag> tiffTags, System.IO.MemoryStream memoryStream)
+        public static System.Tuple<byte[], RasterImageHeader> LoadRasterImageDataAndHeaderWithJpgFix(this FreeImageBitmap bitmap, List<FreeImageTiffTag> tiffTags, System.IO.MemoryStream memoryStream)
         {
             // The stream has usually been read already, so it is rewound before LibTiff parses it
             // from the start.

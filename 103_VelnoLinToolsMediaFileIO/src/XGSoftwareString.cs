@@ -1,3 +1,4 @@
+using System.Linq;
 namespace VelnoLin.Tools.MediaFileIO
 {
 	public class XGSoftwareString
@@ -225,6 +226,16 @@ namespace VelnoLin.Tools.MediaFileIO
 				return Origin == "I";
 			}
 			return false;
+		}
+
+		/// <summary>
+		/// The product and version of the acquiring software, e.g. "SIDEXIS 4.3.2"; null when the
+		/// string held neither.
+		/// </summary>
+		public string ComputedSoftwareVersion()
+		{
+			var parts = new[] { Logo, Version }.Where(it => !string.IsNullOrWhiteSpace(it)).ToArray();
+			return parts.Length == 0 ? null : string.Join(" ", parts);
 		}
 
 		private static string EnsureDot(string str)

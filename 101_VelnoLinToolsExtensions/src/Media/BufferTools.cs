@@ -48,7 +48,7 @@ namespace VelnoLin.Tools.Extensions.Media
             return arr;
         }
 
-        public static void SetImageOrientationToTopLeft(byte[] pixels, RasterImageHeader header, ImageOrientation currentOrientation) {
+        public static void SetImageOrientationToTopLeft(this byte[] pixels, RasterImageHeader header, ImageOrientation currentOrientation) {
             byte[] temp = null;
 
             if (currentOrientation != ImageOrientation.TopLeft) {

@@ -20,7 +20,7 @@ namespace Evvovik.MediaStorage.Load
         /// Decodes any format FreeImage understands into a single texture. Any failure, including
         /// the wrong model type, is wrapped in FenterixDecodeException.
         /// </summary>
-        public void Load(Stream inputStream, IMediaBaseModel outputModel)
+        public void Load(Stream inputStream, IMediaBaseModel outputModel, bool preferRawForImports = true)
         {
             Assertion.NotNull(inputStream, () => inputStream);
             Assertion.NotNull(outputModel, () => outputModel);

@@ -36,7 +36,7 @@ namespace Evvovik.MediaStorage.Load
         /// <summary>
         /// Loads a Dicom file.
         /// </summary>
-        public void Load(Stream inputStream, IMediaBaseModel outputModel)
+        public void Load(Stream inputStream, IMediaBaseModel outputModel, bool preferRawForImports = true)
         {
             Assertion.NotNull(inputStream, () => inputStream);
             Assertion.NotNull(outputModel, () => outputModel);

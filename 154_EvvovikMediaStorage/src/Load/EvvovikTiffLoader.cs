@@ -18,7 +18,7 @@ namespace Evvovik.MediaStorage.Load
     {
         public string SupportedFileType => "XG.RasterImage";
 
-        public void Load(Stream inputStream, IMediaBaseModel outputModel)
+        public void Load(Stream inputStream, IMediaBaseModel outputModel, bool preferRawForImports = true)
         {
             Assertion.NotNull(inputStream, () => inputStream);
             Assertion.NotNull(outputModel, () => outputModel);

@@ -43,7 +43,7 @@ namespace Evvovik.MediaStorage.Load
         /// <summary>
         /// Loads a mesh.
         /// </summary>
-        public void Load(Stream inputStream, IMediaBaseModel outputModel)
+        public void Load(Stream inputStream, IMediaBaseModel outputModel, bool preferRawForImports = true)
         {
             Assertion.NotNull(inputStream, () => inputStream);
             Assertion.NotNull(outputModel, () => outputModel);
