@@ -13,7 +13,7 @@ namespace VelnoLin.Tools.MediaFileIO
 {
     public static class FreeImageReader
     {
-        public static IFenterixRasterImage LoadRasterImageDataAndHeader(this FreeImageBitmap bitmap)
+        public static System.Tuple<byte[], RasterImageHeader> LoadRasterImageDataAndHeader(this FreeImageBitmap bitmap)
         {
             double? horizontalResolutionMM = null;
             double? verticalResolutionMM = null;
@@ -58,34 +58,32 @@ namespace VelnoLin.Tools.MediaFileIO
             System.Runtime.InteropServices.Marshal.Copy(bitmap.Bits, data, 0, size);
 
             var loadingHeader = new RasterImageHeader(bitmap.Width, bitmap.Height, dstFormat, horizontalResolutionMM, verticalResolutionMM, bitmap.Pitch);
-            var imageData = new FenterixRasterImage(loadingHeader, data);
-
-            return imageData;
+            return System.Tuple.Create(data, loadingHeader);
         }
 
         /// <summary>
-        /// Codes outside 1 to 4, including 0 for a missing tag, map to Unknown.
+        /// Codes outside 1 to 4, including 0 for a missing tag, map to Undefined.
         /// </summary>
         public static ImageOrientation OrientationCodeToEnum(int orientationValue)
         {
             switch (orientationValue)
             {
                 case 1:
-                    return ImageOrientation.Normal;
+                    return ImageOrientation.TopLeft;
                 case 2:
-                    return ImageOrientation.Center;
+                    return ImageOrientation.TopRight;
                 case 3:
-                    return ImageOrientation.Right;
+                    return ImageOrientation.BottomRight;
                 case 4:
-                    return ImageOrientation.RightTop;
+                    return ImageOrientation.BottomLeft;
                 default:
-                    return ImageOrientation.Unknown;
+                    return ImageOrientation.Undefined;
             }
         }
 
         public static ImageOrientation GetOrientation(this FreeImageBitmap bitmap)
         {
-            // Returns 0 when the tag is absent, which becomes Unknown.
+            // Returns 0 when the tag is absent, which becomes Undefined.
             var value = bitmap.GetTiffTagAsScalarType<short>("Orientation");
             return OrientationCodeToEnum(value);
         }
@@ -94,7 +92,7 @@ namespace VelnoLin.Tools.MediaFileIO
         /// tiffTags and bitmap are not used; the image is decoded again from the stream through
         /// LibTiff instead of FreeImage.
         /// </summary>
-        public static IFenterixRasterImage LoadRasterImageDataAndHeaderWithJpgFix(this FreeImageBitmap bitmap, List<FreeImageTiffTag> tiffTags, System.IO.MemoryStream memoryStream)
+        public static System.Tuple<byte[], RasterImageHeader> LoadRasterImageDataAndHeaderWithJpgFix(this FreeImageBitmap bitmap, List<FreeImageTiffTag> tiffTags, System.IO.MemoryStream memoryStream)
         {
             // The stream has usually been read already, so it is rewound before LibTiff parses it
             // from the start.
