@@ -14,7 +14,7 @@ using Point = System.Windows.Point;
 
 namespace Evvovik.Quatato.Visualization
 {
-	public class SceneModelVolume2DParallelProjection : SceneModelVolume2DProjection<Scene2DProjectionParallel>
+	public partial class SceneModelVolume2DParallelProjection : SceneModelVolume2DProjection<Scene2DProjectionParallel>
 	{
 		public double CurrentAdaptiveGammaFactor { get; private set; }
 
