@@ -12,5 +12,10 @@ namespace Evvovik.Quatato.Domain
         }
 
         public VolumeScan SourceVolume { get; }
+
+        /// <summary>Releases the derived volumes; the source scan is not theirs to release.</summary>
+        public virtual void Dispose()
+        {
+        }
     }
 }

@@ -93,6 +93,14 @@ namespace Evvovik.Quatato.Visualization
             InvalidateTransferFunction();
         }
 
+        /// <summary>
+        /// These settings hold no gradient LUT for contours, so the contour mode shows bone as SetBoneRendering does.
+        /// </summary>
+        protected override void OnSetBoneRenderingWithContours()
+        {
+            SetBoneRendering();
+        }
+
         private void LutUpdated(object sender, EventArgs e)
         {
             InvalidateTransferFunction();
