@@ -27,6 +27,7 @@ namespace VelnoLin.Presentation.Shell
     public partial class Shell : IShell
     {
         #region Attributes
+        private System.Windows.Media.Animation.Storyboard FormFadeOut => (System.Windows.Media.Animation.Storyboard)Resources["FormFadeOut"];
         private readonly IFenterixEventAggregator _eventAggregator;
         private readonly ILayoutManager _layoutManager;
         private readonly IFenterixCommandManager _commandManager;
@@ -103,6 +104,19 @@ namespace VelnoLin.Presentation.Shell
             Assertion.NotNull(args, () => args);
 
             return new FenterixCommandShortcut(Keyboard.Modifiers, args.Key);
+        }
+
+        /// <summary>
+        /// Runs the global command registered for the pressed shortcut, if it can run now.
+        /// </summary>
+        private void OnPreviewKeyDown(object sender, KeyEventArgs e)
+        {
+            IFenterixCommand command = _commandManager.GetCommandByShortcut(GetShortcutFromKeyEventArgs(e), Guid.Empty);
+            if (command != null && command.CanExecute(null))
+            {
+                command.Execute(null);
+                e.Handled = true;
+            }
         }
 
         private void HandleSizeChanged(object sender, SizeChangedEventArgs sizeChangedEventArgs)
@@ -281,7 +295,7 @@ namespace VelnoLin.Presentation.Shell
 
             // The client area of the main window limits the layout root.
             Size size = default(Size);
-            if (WindowTools.GetClientSize((Window)Application.Current.MainWindow, ref size))
+            if (WindowTools.GetClientSize((Window)Application.Current.MainWindow, out size))
             {
                 LayoutRoot.MaxWidth = size.Width;
                 LayoutRoot.MaxHeight = size.Height;
