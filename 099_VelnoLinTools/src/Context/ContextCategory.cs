@@ -98,6 +98,30 @@ namespace VelnoLin.Tools.Context
         VolumeGeneration,
         PanoramaExam,
         Dock2,
-        MenuPacsThumbnailsInstances55 = Dock2
+        MenuPacsThumbnailsInstances55 = Dock2,
+
+        // The application's own areas: its main view, content, overlays, tool and menu bars, progress messages,
+        // settings, patient and diagnosis views
+        Main,
+        Content,
+        ContentActive,
+        ChildWorkspace,
+        Overlay,
+        Overlay2,
+        ToolBar,
+        Controls,
+        ProgressMessages,
+        FrontEnd,
+        Settings,
+        SettingsConfig,
+        UserSettingsConfig,
+        Patient,
+        PatientView,
+        PatientManagement,
+        Diagnosis,
+
+        // The workflow phase bar above the work area, and the menu bar
+        WorkflowTopAreaView,
+        MenuBar
     };
 }
