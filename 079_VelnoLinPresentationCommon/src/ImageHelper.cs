@@ -82,7 +82,7 @@ namespace VelnoLin.Presentation.Common
         /// same to the caller.
         /// </summary>
         public static ImageSource LoadFromUri(
-            Uri uri,
+            this Uri uri,
             ICredentials credentials = null)
         {
             Assertion.NotNull(uri, () => uri);

@@ -1,5 +1,6 @@
 #region using
 
+using VelnoLin.Presentation.Common;
 using VelnoLin.Shell.Contracts.Settings;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
