@@ -2,6 +2,7 @@ using System;
 using System.Linq.Expressions;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
+using VelnoLin.Shell.Contracts.Widgets;
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Shell.Widgets.Contracts.MediaInfoWidgets;
 using VelnoLin.Tools.Extensions;
@@ -19,6 +20,17 @@ namespace VelnoLin.Shell.Widgets.Widget
 
         private readonly INotifyPropertyChangedListener _notifyPropertyChangedListener;
         private readonly Func<MediaFrameInfoWidget> _cloneAction;
+
+        #endregion
+
+        #region [ CTor ]
+
+        public MediaFrameInfoWidget(WidgetCategoryModel category, INotifyPropertyChangedListener notifyPropertyChangedListener, Func<MediaFrameInfoWidget> cloneAction)
+            : base(FenterixWidgetIds.MediaFrameInfo, category)
+        {
+            _notifyPropertyChangedListener = notifyPropertyChangedListener;
+            _cloneAction = cloneAction;
+        }
 
         #endregion
 

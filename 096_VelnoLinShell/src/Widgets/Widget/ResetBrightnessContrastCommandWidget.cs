@@ -6,6 +6,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.Interaction;
 using VelnoLin.Business.MediaManagement.Interaction.Extensions;
+using VelnoLin.Shell.Contracts.Widgets;
 using VelnoLin.Shell.Widgets.CommandWidgets;
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Tools;
@@ -25,6 +26,13 @@ namespace VelnoLin.Shell.Widgets.Widget
     {
         private readonly Func<INotifyPropertyChangedListener> _notifyPropertyChangedListenerFactory;
         private INotifyPropertyChangedListener _notifyPropertyChangedListener;
+
+        public ResetBrightnessContrastCommandWidget(WidgetCategoryModel category, Func<INotifyPropertyChangedListener> notifyPropertyChangedListenerFactory)
+            : base(FenterixWidgetIds.ResetBrightnessContrast, category)
+        {
+            _notifyPropertyChangedListenerFactory = notifyPropertyChangedListenerFactory;
+            _notifyPropertyChangedListener = notifyPropertyChangedListenerFactory();
+        }
 
         /// <inheritdoc />
         public override IWidgetModel<IMediaWorkspaceModel> Clone()
