@@ -26,5 +26,12 @@ namespace Evvovik.Exposure.Common.Viewsets
 			// Only the width of the limit is passed on; the height is ignored.
 			return _viewsetRenderer.Render(_viewsetDto, limitSize.Width);
 		}
+
+		/// <summary>
+		/// Holds nothing of its own to release.
+		/// </summary>
+		public void Dispose()
+		{
+		}
 	}
 }

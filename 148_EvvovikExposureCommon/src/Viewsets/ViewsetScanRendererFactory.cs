@@ -56,7 +56,7 @@ namespace Evvovik.Exposure.Common.Viewsets
         {
             // Only scan models that report themselves as viewset scans are claimed. Any other
             // object, including null, yields false, so another factory can take the context.
-            return context is IScanModel && ((IScanModel)context).IsViewsetScan();
+            return context is IScanModel && QueryExtensions.IsViewsetScan((IScanModel)context);
         }
 
         /// <summary>
