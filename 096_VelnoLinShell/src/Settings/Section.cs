@@ -44,6 +44,7 @@ namespace VelnoLin.Shell.Settings
 			Key = key;
 			DisplayName = displayName;
 			Title = title;
+			IconUri = iconUri;
 
 			// The icon is loaded through the UI dispatcher because an ImageSource belongs to the
 			// thread that created it; this overload can therefore be called off the UI thread.
@@ -166,6 +167,8 @@ namespace VelnoLin.Shell.Settings
 				_iconSource = value;
 			}
 		}
+		public Uri IconUri { get; }
+
 		public int OrderHint 
 		{ 
 			get

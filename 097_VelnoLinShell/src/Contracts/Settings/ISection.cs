@@ -21,6 +21,10 @@ namespace VelnoLin.Shell.Contracts.Settings
         string DisplayName { get; }
         string Title { get; }
         ImageSource Icon { get; }
+        /// <summary>
+        /// The address that the icon was loaded from; null when the section was given its icon directly.
+        /// </summary>
+        Uri IconUri { get; }
         ReadOnlyCollection<ICategory> Categories { get; }
         /// <summary>
         /// Lower values come first when sections are ordered.

@@ -22,6 +22,10 @@ namespace Evvovik.SettingsExplorer.Client
 
         }
 
+        public void Close()
+        {
+        }
+
         public object View
         {
             get { return new Control(); }
