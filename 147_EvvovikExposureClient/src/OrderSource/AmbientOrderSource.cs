@@ -109,7 +109,7 @@ namespace Evvovik.Exposure.Client.OrderSource
             // the stored order names its station when the state change arrives.
             OrderModel.RequestingStation = Environment.MachineName;
             _orderManager.SaveOrder(OrderModel);
-            _orderManager.SetOrderState(OrderModel, OrderState.Selected);
+            _orderManager.SetOrderState(OrderModel, OrderState.Accepted);
             return this;
         }
 

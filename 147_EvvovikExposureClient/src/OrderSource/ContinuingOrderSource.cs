@@ -59,7 +59,7 @@ namespace Evvovik.Exposure.Client.OrderSource
             OrderModel = pan;
             OrderModel.RequestingStation = Environment.MachineName;
             _orderManager.SaveOrder(OrderModel);
-            _orderManager.SetOrderState(OrderModel, OrderState.Selected);
+            _orderManager.SetOrderState(OrderModel, OrderState.Accepted);
         }
         
 
@@ -123,7 +123,7 @@ namespace Evvovik.Exposure.Client.OrderSource
             var currentOrder = _orderManager.GetOrderModel(OrderModel.Guid);
             switch (currentOrder.State)
             {
-                case OrderState.Selected:
+                case OrderState.Accepted:
                     // The order is set back to Scheduled before the delete is attempted, so if
                     // deletion fails it is not left held as Selected by this station.
                     _orderManager.SetOrderState(OrderModel, OrderState.Scheduled);

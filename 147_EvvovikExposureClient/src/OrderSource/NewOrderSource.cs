@@ -65,7 +65,7 @@ namespace Evvovik.Exposure.Client.OrderSource
             OrderModel = _orderManager.CreateOrderModel(currentPatientModel, descriptor);
             OrderModel.RequestingStation = System.Environment.MachineName;
             _orderManager.SaveOrder(OrderModel);
-            _orderManager.SetOrderState(OrderModel, OrderState.Selected);
+            _orderManager.SetOrderState(OrderModel, OrderState.Accepted);
             return this;
         }
     }

@@ -56,7 +56,7 @@ namespace Evvovik.Exposure.Client.OrderSource
         {
             // An abort returns the order to Selected, so the same order can be exposed again
             // without accepting it anew.
-            _orderManager.SetOrderState(OrderModel, OrderState.Selected);
+            _orderManager.SetOrderState(OrderModel, OrderState.Accepted);
             return this;
         }
 
