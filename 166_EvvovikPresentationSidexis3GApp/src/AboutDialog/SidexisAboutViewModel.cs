@@ -71,7 +71,7 @@ namespace Evvovik.Presentation.Sidexis3GApp.AboutDialog
                     return Resources.ProductTypeUpdate;
                 case ProductType.Upgrade:
                     return Resources.ProductTypeUpgrade;
-                case ProductType.Full:
+                case ProductType.FullVersion:
                     return Resources.ProductTypeFull;
             }
             return string.Empty;
