@@ -1,5 +1,6 @@
 #region using
 
+using VelnoLin.Presentation.Common;
 using VelnoLin.Shell.Contracts.Settings;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
@@ -43,6 +44,7 @@ namespace VelnoLin.Shell.Settings
 			Key = key;
 			DisplayName = displayName;
 			Title = title;
+			IconUri = iconUri;
 
 			// The icon is loaded through the UI dispatcher because an ImageSource belongs to the
 			// thread that created it; this overload can therefore be called off the UI thread.
@@ -165,6 +167,8 @@ namespace VelnoLin.Shell.Settings
 				_iconSource = value;
 			}
 		}
+		public Uri IconUri { get; }
+
 		public int OrderHint 
 		{ 
 			get
