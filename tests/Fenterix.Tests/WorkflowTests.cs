@@ -132,6 +132,26 @@ namespace Fenterix.Tests
         }
 
         [Fact]
+        public void AnExclusiveWorkflowKeepsOthersOutUntilItIsDisposed()
+        {
+            var browser = new ExclusiveWorkflow(null);
+            var second = new ExclusiveWorkflow(null);
+            Assert.True(browser.TryEnter("exposure running", 0));
+            try
+            {
+                Assert.False(second.TryEnter("other", 50));
+                Assert.Equal("exposure running", ExclusiveWorkflow.RunningWorkflowMessageText);
+            }
+            finally
+            {
+                browser.Dispose();
+            }
+            Assert.True(second.TryEnter("other", 0));
+            second.Dispose();
+            Assert.Null(ExclusiveWorkflow.RunningWorkflowMessageText);
+        }
+
+        [Fact]
         public void TheEmigrationSectionSurvivesTheXmlRoundTripOfItsConfiguration()
         {
             var configuration = new EmigrationConfiguration();

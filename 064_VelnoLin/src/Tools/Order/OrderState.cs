@@ -95,6 +95,12 @@ namespace VelnoLin.Tools.Order
         /// dotemplate
         /// </summary>
         [EnumMember]
-        dotemplate
+        dotemplate,
+
+        /// <summary>
+        /// An order of the worklist server (WLS)
+        /// </summary>
+        [EnumMember]
+        Wls
     }
 }
