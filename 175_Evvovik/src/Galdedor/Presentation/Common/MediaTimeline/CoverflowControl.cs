@@ -11,7 +11,7 @@ using System.Windows.Threading;
 using VelnoLin.Tools;
 using VelnoLin.Tools.EventArguments;
 using Evvovik.Galdedor.Business.Common;
-using Evvovik.Galdedor.Presentation.Common.Contracts;
+using Evvovik.Sidexis.Presentation.Common.Contracts;
 using TimelineLabel = Evvovik.Galdedor.Presentation.Common.MediaTimeline.TimelineView.TimelineLabel;
 
 namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Media;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Types;
-using Evvovik.Galdedor.Presentation.Common.Contracts;
+using Evvovik.Sidexis.Presentation.Common.Contracts;
 
 namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline
 {

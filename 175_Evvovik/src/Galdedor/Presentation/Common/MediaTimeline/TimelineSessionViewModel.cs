@@ -20,7 +20,7 @@ using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Evvovik.Galdedor.Business.Common.MediaSession;
 using Evvovik.Sidexis.Common.Resources.Properties;
 
-using Evvovik.Galdedor.Presentation.Common.Contracts;
+using Evvovik.Sidexis.Presentation.Common.Contracts;
 
 namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline
 {

@@ -1,0 +1,24 @@
+using System;
+using System.Collections.Generic;
+using System.Windows.Media;
+
+namespace Evvovik.Sidexis.Presentation.Common.Contracts
+{
+    /// <summary>
+    /// A stack of timeline items of one date at one position of the timeline.
+    /// </summary>
+    public interface ICoverflowViewModel
+    {
+        IEnumerable<ITimelineItemViewModelBase> Items { get; }
+
+        DateTime Date { get; }
+
+        string DateDeltaLocalizedText { get; }
+
+        int TimelinePosition { get; }
+
+        Color LineColor { get; set; }
+
+        double Opacity { get; set; }
+    }
+}

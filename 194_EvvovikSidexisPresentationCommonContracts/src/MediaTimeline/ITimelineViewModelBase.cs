@@ -1,0 +1,6 @@
+namespace Evvovik.Sidexis.Presentation.Common.Contracts
+{
+    public interface ITimelineViewModelBase
+    {
+    }
+}
