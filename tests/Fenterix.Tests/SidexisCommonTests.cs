@@ -1,30 +1,12 @@
 using System.Diagnostics;
 using System.Threading;
 using Evvovik.Sidexis.Business.Common.Contracts.Tools;
-using Evvovik.Sidexis.Presentation.Common.MediaWorkspceNavigation;
-using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
-using VelnoLin.Tools.Extensions.Media;
 using Xunit;
 
 namespace Fenterix.Tests
 {
     public class SidexisCommonTests
     {
-        [Fact]
-        public void AWorkspaceRegisteredForNavigationGivesBackItsNameAndIconAndItsCategory()
-        {
-            var resources = new UiResourceRegistrar();
-            var registrar = new MediaWorkspaceNavigationRegistrar(resources);
-            var exam = new WorkspaceCategoryInfo("Exam", "IconExam", null, "Phase");
-
-            registrar.RegisterWorkspaceForMediaWorkspaceNavigation("Lightdesk", exam, "Light desk", "IconLightDesk");
-
-            var set = registrar.GetUiDescriptionSet("Lightdesk");
-            Assert.Equal(("Light desk", "IconLightDesk"), (set.DisplayName, set.IconResourceKey));
-            Assert.Same(exam, resources.GetUiDescriptionSet<WorkspaceCategoryInfo>("Lightdesk"));
-            Assert.Null(registrar.GetUiDescriptionSet("Examination3D"));
-        }
-
         [Fact]
         public void TimeoutRunnerCoalescesABurstButKeepsToItsMaximumDelay()
         {

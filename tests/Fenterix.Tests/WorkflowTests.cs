@@ -6,6 +6,9 @@ using System.Xml.Serialization;
 using Evvovik.Sidexis.Business.Common.Contracts.Configuration.Emigration;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.Common.Workflow;
+using Evvovik.Sidexis.Presentation.Common.MediaWorkspceNavigation;
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Xunit;
@@ -149,6 +152,21 @@ namespace Fenterix.Tests
             Assert.True(second.TryEnter("other", 0));
             second.Dispose();
             Assert.Null(ExclusiveWorkflow.RunningWorkflowMessageText);
+        }
+
+        [Fact]
+        public void AWorkspaceRegisteredForNavigationGivesBackItsNameAndIconAndItsCategory()
+        {
+            var resources = new UiResourceRegistrar();
+            var registrar = new MediaWorkspaceNavigationRegistrar(resources);
+            var exam = new WorkspaceCategoryInfo("Exam", "IconExam", null, "Phase");
+
+            registrar.RegisterWorkspaceForMediaWorkspaceNavigation("Lightdesk", exam, "Light desk", "IconLightDesk");
+
+            var set = registrar.GetUiDescriptionSet("Lightdesk");
+            Assert.Equal(("Light desk", "IconLightDesk"), (set.DisplayName, set.IconResourceKey));
+            Assert.Same(exam, resources.GetUiDescriptionSet<WorkspaceCategoryInfo>("Lightdesk"));
+            Assert.Null(registrar.GetUiDescriptionSet("Examination3D"));
         }
 
         [Fact]

@@ -11,7 +11,22 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.ConfirmMessage
         /// Chooses whether the dialog offers Cancel or Discard next to Save.
         /// </summary>
         SaveCancel,
-        SaveDiscard
+        SaveDiscard,
+
+        /// <summary>
+        /// Saving the session under a new name: the dialog offers Cancel.
+        /// </summary>
+        SaveAsNew,
+
+        /// <summary>
+        /// The session has unsaved changes: the dialog offers Discard.
+        /// </summary>
+        UnsavedChanges,
+
+        /// <summary>
+        /// The workspace is being closed: the dialog offers Cancel.
+        /// </summary>
+        WorkspaceClose
     }
 
     /// <summary>
