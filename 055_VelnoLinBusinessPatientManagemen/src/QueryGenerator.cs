@@ -82,7 +82,7 @@ namespace VelnoLin.Business.PatientManagement
             }
 
             // Since the direction is always set here, ApplySortOrder never keeps
-            // QueryOrderType.Undefined for calls from this method.
+            // QueryOrderType.None for calls from this method.
             if (!sortDirection.HasValue)
             {
                 sortDirection = ListSortDirection.Ascending;
@@ -208,7 +208,7 @@ namespace VelnoLin.Business.PatientManagement
 
         /// <summary>
         /// Converts the list direction into a QueryOrderType. A null direction, or a value other
-        /// than the two handled below, leaves QueryOrderType.Undefined on every order entry.
+        /// than the two handled below, leaves QueryOrderType.None on every order entry.
         /// </summary>
         private static QueryList ApplySortOrder(QueryList query, string sortDefinitionIdentifier,
             ListSortDirection? sortDirection)
@@ -218,7 +218,7 @@ namespace VelnoLin.Business.PatientManagement
                 sortDefinitionIdentifier = PatientListDefinitions.LastNamePropertyName;
             }
 
-            var orderType = QueryOrderType.Undefined;
+            var orderType = QueryOrderType.None;
             if (sortDirection != null)
             {
                 switch (sortDirection.Value)

@@ -1,0 +1,50 @@
+using System;
+using System.Linq;
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.Management.NHibernate;
+using VelnoLin.Data.PatientManagement;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Query;
+using VelnoLin.Tools.Extensions.Query.Contracts;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The patient list's data service over the NHibernate query provider on the SQLite database of
+    /// <see cref="DataLayerSqliteTests"/>: patients stored in the Patient table, read back as PatientCompactDto.
+    /// </summary>
+    [Collection("SQLite data layer")]
+    public class PatientManagementTests
+    {
+        [Fact]
+        public async System.Threading.Tasks.Task ThePatientListPagesCountsAndFindsTheIndexOfPatientsOfAQueryInItsOrder()
+        {
+            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            Assert.Equal(string.Empty, error);
+            var lastName = "Lorenz-" + Guid.NewGuid().ToString("N");
+            var patients = new[] { "Clara", "Anna", "Bert" }.Select(firstName => new PatientDto
+            {
+                Guid = Guid.NewGuid(), FirstName = firstName, LastName = lastName, Sex = Sex.Female,
+                BirthDate = new DateTime(1975, 3, 4), EntryDate = new DateTime(2024, 1, 2), CardId = "K-" + firstName
+            }).ToList();
+            using (var session = torreTix.GetNewSession())
+            {
+                patients.ForEach(p => session.Save(p));
+                session.Flush();
+            }
+            var service = new PatientCompactDataService(new NHibernateDbQueryProvider(torreTix));
+            var query = new QueryList();
+            query.AddQueryEntry(nameof(PatientCompactDto.LastName), lastName, QueryOperator.Equal);
+            query.AddOrderByEntry(nameof(PatientCompactDto.FirstName), QueryOrderType.Ascending);
+
+            var page = (await service.GetPatientsAsync(1, 2, query)).ToList();
+
+            Assert.Equal(new[] { "Bert", "Clara" }, page.Select(p => p.FirstName));
+            Assert.Equal(("K-Bert", Sex.Female), (page[0].CardId, page[0].Gender));
+            Assert.Equal(3, await service.GetPatientCountAsync(query));
+            Assert.Equal(0, await service.GetIndexOfPatientAsync(patients[1].Guid, query));
+            Assert.Equal(-1, await service.GetIndexOfPatientAsync(Guid.NewGuid(), query));
+        }
+    }
+}
