@@ -18,7 +18,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
         {
             // The objection is built lazily on each query, so the same reason is reported every
             // time closing is asked.
-            var closeProhibitionHandle = new ClosableHandle(() => GetObjectionReason(localizedReason));
+            var closeProhibitionHandle = new ClosableHandle(null, null, () => GetObjectionReason(localizedReason));
             patientClosable.AttachPatientClosingStakeholder(closeProhibitionHandle);
             return new DisposableHandle(() => patientClosable.DetachPatientClosingStakeholder(closeProhibitionHandle));
         }

@@ -1,5 +1,7 @@
 using System;
 using System.Linq;
+using VelnoLin;
+using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Data.PatientManagement;
@@ -11,7 +13,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The patient list's data service over the NHibernate query provider on the SQLite database of
+    /// Closing a patient while work protects it, and the patient list's data service over the NHibernate query provider on the SQLite database of
     /// <see cref="DataLayerSqliteTests"/>: patients stored in the Patient table, read back as PatientCompactDto.
     /// </summary>
     [Collection("SQLite data layer")]
@@ -45,6 +47,18 @@ namespace Fenterix.Tests
             Assert.Equal(3, await service.GetPatientCountAsync(query));
             Assert.Equal(0, await service.GetIndexOfPatientAsync(patients[1].Guid, query));
             Assert.Equal(-1, await service.GetIndexOfPatientAsync(Guid.NewGuid(), query));
+        }
+
+        [Fact]
+        public void APatientCloseProtectionVetoesClosingThePatientUntilItIsDisposed()
+        {
+            var patientClosable = new StandardPatientClosable();
+
+            var protection = patientClosable.EnterPatientCloseProtection("Export running");
+
+            Assert.False(patientClosable.IsPatientClosable());
+            protection.Dispose();
+            Assert.True(patientClosable.IsPatientClosable());
         }
     }
 }
