@@ -1,3 +1,4 @@
+using JetBrains.Annotations;
 using VelnoLin.Data.Dto;
 using VelnoLin.Tools.Dependency.Attributes;
 using System;
@@ -31,7 +32,7 @@ public sealed class UserModel : IUserModel
     /// for internal use only
     /// </summary>
     public bool IsTransient => UserDto.Key == 0;
-    public string FullName => UserDto.FullName();
+    public string FullName => DtoExtensions.FullName(UserDto);
     public string Degree
     {
         get => UserDto.Degree;

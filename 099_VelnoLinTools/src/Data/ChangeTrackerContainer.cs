@@ -20,7 +20,7 @@ namespace VelnoLin.Tools.Data
         /// Creates a new instance of the <see cref="ChangeTrackerContainer{T}"/> container.
         /// </summary>
         /// <param name="default">The default state value of the container.</param>
-        public ChangeTrackerContainer(T @default)
+        public ChangeTrackerContainer(T @default = default)
         {
             _default = @default;
             _hasDefault = true;
