@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Evvovik.Business.PatientManagement.Contracts;
 using VelnoLin;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.Dto;
@@ -59,6 +60,17 @@ namespace Fenterix.Tests
             Assert.False(patientClosable.IsPatientClosable());
             protection.Dispose();
             Assert.True(patientClosable.IsPatientClosable());
+        }
+
+        [Fact]
+        public void TheDefaultLastMediaThresholdsCoverAHalfYearOldRecordingOnlyByTheYearLongPeriod()
+        {
+            var now = new DateTime(2024, 6, 15);
+            var thresholds = new LastMediaConfiguration().ThresholdList;
+
+            Assert.Equal(new[] { false, false, true }, thresholds.Select(t => t.TimePeriod.IsBetween(now.AddMonths(-6), now)));
+            Assert.Equal(new[] { false, true, true }, thresholds.Select(t => t.TimePeriod.IsBetween(now.AddMonths(-3), now)));
+            Assert.Equal(new[] { false, false, false }, thresholds.Select(t => t.TimePeriod.IsBetween(now.AddYears(-2), now)));
         }
     }
 }
