@@ -36,7 +36,7 @@ namespace Evvovik.Exposure.Client.OrderSource
         {
             // The order is refreshed before its media type is read, so the short name comes from
             // the order's current data rather than from the caller's copy.
-            orderManager.RefreshOrderInternal(orderModel);
+            orderManager.TryRefreshOrderInternal(orderModel);
             OrderModel = orderModel;
             MediaTypeName = mediaDescriptorNameResolver.ShortName(OrderModel.OrderMediaType);
             ContinueWithRetake = continueWithRetake;
@@ -90,7 +90,7 @@ namespace Evvovik.Exposure.Client.OrderSource
             // again; the order is kept and returned to Scheduled, never deleted, because it
             // existed before this source.
             OrderModel.RequestingStation = null;
-            _orderManager.RefreshOrderInternal(OrderModel);
+            _orderManager.TryRefreshOrderInternal(OrderModel);
             _orderManager.SetOrderState(OrderModel, OrderState.Scheduled);
             return this;
         }

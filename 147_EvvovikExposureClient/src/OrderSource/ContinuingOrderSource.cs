@@ -36,7 +36,7 @@ namespace Evvovik.Exposure.Client.OrderSource
 
         public ContinuingOrderSource(IOrderManager orderManager, IOrderModel continuingSourceOrder) : base(orderManager)
         {
-            orderManager.RefreshOrderInternal(continuingSourceOrder);
+            orderManager.TryRefreshOrderInternal(continuingSourceOrder);
             _continuingSourceOrder = continuingSourceOrder;
             _originalDescriptor = continuingSourceOrder.OrderMediaType;
             _originalReason = continuingSourceOrder.Reason;
@@ -69,7 +69,7 @@ namespace Evvovik.Exposure.Client.OrderSource
         /// </summary>
         public override IScheduledOrderSource ReleaseOrder()
         {
-            _orderManager.RefreshOrderInternal(OrderModel);
+            _orderManager.TryRefreshOrderInternal(OrderModel);
             return this;
         }
 
