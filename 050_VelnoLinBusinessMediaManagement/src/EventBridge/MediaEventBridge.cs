@@ -162,7 +162,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
             // Hide notifications are always published for validated handlers only, whether or not
             // a patient subscription exists.
             _eventAggregator.GetEvent<MediaHideEvent>().Publish(new MediaHideEventArgument(notificationArgs.NotificationDto.MediaList,
-                notificationArgs.NotificationDto.PatientGuid, WasSentFromAnotherClient(notificationArgs.TrackingId), SelectiveEventTrigger.HandleValidatedOnly));
+                notificationArgs.NotificationDto.PatientGuid, WasSentFromAnotherClient(notificationArgs.TrackingId), SelectiveEventTrigger.PatientRelatedNotificationSubscription));
         }
 
         /// <summary>
@@ -174,11 +174,13 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
             switch (deleteAction)
             {
                 case MediaDeleteAction.SoftDelete:
-                    return MediaDeletionType.SoftDelete;
+                    return MediaDeletionType.Deleted;
                 case MediaDeleteAction.ReversibleDelete:
-                    return MediaDeletionType.ReversibleDelete;
+                    return MediaDeletionType.Deleted;
                 case MediaDeleteAction.IrreversibleDelete:
-                    return MediaDeletionType.IrreversibleDelete;
+                    return MediaDeletionType.DeletedPermanent;
+                case MediaDeleteAction.Restore:
+                    return MediaDeletionType.Restored;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(deleteAction), deleteAction, null);
             }
@@ -193,7 +195,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
                 notificationArgs.NotificationDto.MediaList, notificationArgs.NotificationDto.PatientGuid,
                 ConvertDeletionTypes(notificationArgs.NotificationDto.Action), WasSentFromAnotherClient(notificationArgs.TrackingId),
                 notificationArgs.SubscribedPatientGuid != null && notificationArgs.SubscribedPatientGuid.HasValue ?
-                    SelectiveEventTrigger.HandleValidatedOnly : SelectiveEventTrigger.HandleAll));
+                    SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription));
         }
 
         private void OnMediaMovedNotificationReceived(object sender, NotificationEventArgs<MediaMovedNotification, string> notificationArgs)
@@ -216,7 +218,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
                 new MediaChangedEventArgument(mediaChangedNotificationDto.MediaGuid, mediaChangedNotificationDto.PatientGuid,
                     WasSentFromAnotherClient(notificationArgs.TrackingId),
                     mediaChangedNotificationDto.PatientGuid != null && mediaChangedNotificationDto.PatientGuid.HasValue ?
-                        SelectiveEventTrigger.HandleValidatedOnly : SelectiveEventTrigger.HandleAll, mediaChangedNotificationDto.NewInfoDto));
+                        SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription, mediaChangedNotificationDto.NewInfoDto));
         }
 
         private void OnMediaInfoChangedNotificationReceived(object sender, NotificationEventArgs<MediaInfoChangedNotification, string> notificationEventArgs)
@@ -224,11 +226,11 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
             // Only LocalOnly maps to Local. Every other notification value, including any added
             // later, is treated as Global.
             var infoChangeType = notificationEventArgs.NotificationDto.TypeOfChange == MediaInfoChangeType.LocalOnly ?
-                    MediaBase.MediaInfoChangeType.Local : MediaBase.MediaInfoChangeType.Global;
+                    MediaBase.MediaInfoChangeType.ChangeDap : MediaBase.MediaInfoChangeType.ChangeTitle;
 
             // A Global change is only logged, not dropped. The event is still published below with
             // the Global type.
-            if (infoChangeType == MediaBase.MediaInfoChangeType.Global)
+            if (infoChangeType == MediaBase.MediaInfoChangeType.ChangeTitle)
                 _logger.Error("MediaInfoNotification should only be received for Density Area Product changes, as everything elee is handled by MediaChanged!");
 
             _eventAggregator.GetEvent<MediaInfoChangedEvent>().Publish(
@@ -259,7 +261,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
             // Added media is always restricted to validated handlers.
             var tmpEventArgs = new MediaAddedEventArgument(
                 notificationEventArgs.NotificationDto.MediaList, notificationEventArgs.NotificationDto.PatientGuid,
-                WasSentFromAnotherClient(notificationEventArgs.TrackingId), SelectiveEventTrigger.HandleValidatedOnly);
+                WasSentFromAnotherClient(notificationEventArgs.TrackingId), SelectiveEventTrigger.PatientRelatedNotificationSubscription);
 
             _eventAggregator.GetEvent<MediaAddedEvent>().Publish(tmpEventArgs);
         }
@@ -271,7 +273,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
                 notificationArgs.NotificationDto.RootMedia,
                 notificationArgs.NotificationDto.PatientGuid,
                 WasSentFromAnotherClient(notificationArgs.TrackingId),
-                SelectiveEventTrigger.HandleValidatedOnly));
+                SelectiveEventTrigger.PatientRelatedNotificationSubscription));
         }
 
         /// <summary>
@@ -283,7 +285,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
             _eventAggregator.GetEvent<SessionEvents.MediaSessionPersistanceChangedEvent>().Publish(new SessionPersistanceChangedArgs(
                 notificationArgs.NotificationDto.PatientGuid, notificationArgs.NotificationDto.SessionGuid,
                 notificationArgs.NotificationDto.SendingStationName, notificationArgs.NotificationDto.AffectsAvailableFunctionality,
-                SelectiveEventTrigger.HandleAll));
+                SelectiveEventTrigger.UniversalNotificationSubscription));
         }
 
         private void OnMediaSessionTitleChanged(object sender, NotificationEventArgs<MediaSessionTitleChangedNotification, string> notificationArgs)
@@ -291,7 +293,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
             _eventAggregator.GetEvent<SessionEvents.MediaSessionTitleChangedEvent>().Publish(new SessionTitleChangedArgs(
                 notificationArgs.NotificationDto.PatientGuid, notificationArgs.NotificationDto.SessionGuid,
                 notificationArgs.NotificationDto.SendingStationName,
-                notificationArgs.NotificationDto.NewSessionTitle, SelectiveEventTrigger.HandleValidatedOnly));
+                notificationArgs.NotificationDto.NewSessionTitle, SelectiveEventTrigger.PatientRelatedNotificationSubscription));
         }
 
         private void OnDoseAreaProductChanged(object sender, NotificationEventArgs<DoseAreaProductChangedNotification, string> notificationArgs)
@@ -320,12 +322,12 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
         /// Maps the notification's tracking id to the flag passed to every published argument. A
         /// null or empty tracking id gives null rather than false, so receivers can tell an unknown
         /// origin apart from a known one. With a tracking id, the result is true exactly when it
-        /// equals this client's ClientGuid. Example: a tracking id equal to ClientGuid gives true,
-        /// any other id gives false, no id gives null.
+        /// differs from this client's ClientGuid. Example: a tracking id equal to ClientGuid gives false,
+        /// any other id gives true, no id gives null.
         /// </summary>
         private bool? WasSentFromAnotherClient(Guid? trackingGuid)
         {
-            return trackingGuid != null && trackingGuid.HasValue ? trackingGuid.Value == _notificationManager.ClientGuid : (bool?)null;
+            return trackingGuid != null && trackingGuid.HasValue ? trackingGuid.Value != _notificationManager.ClientGuid : (bool?)null;
         }
         #endregion Private methods
 

@@ -1,0 +1,54 @@
+using System;
+using System.Collections.Concurrent;
+using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
+using VelnoLin.Business.MediaManagement.EventBridge;
+using VelnoLin.Data.Notifications.Dto.V1.Media;
+using VelnoLin.Services.NotificationService.Standalone;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Events.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    public class MediaEventTests
+    {
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+
+        /// <summary>
+        /// The media event bridge turns the hide notification of another station into the media
+        /// manager's hide event for the subscribers of that patient; its own notification is marked
+        /// as not sent from another client, so the media manager skips it.
+        /// </summary>
+        [Fact]
+        public void HideNotificationOfAnotherStationReachesThePatientSubscriberAsForeign()
+        {
+            var receiver = new StandaloneNotificationReceiver();
+            var sender = new StandaloneNotificationSender(receiver);
+            var notificationManager = new NotificationManager(new NotificationRegistry(), receiver);
+            var aggregator = new FenterixEventAggregator();
+            var bridge = new MediaEventBridge(notificationManager, new NotificationReceivingManager(receiver),
+                LoggerService.GetInstance(), aggregator, null);
+            var patientGuid = Guid.NewGuid();
+            var mediumGuid = Guid.NewGuid();
+            var received = new BlockingCollection<MediaHideEventArgument>();
+            Action<MediaHideEventArgument> subscriber = received.Add;
+            aggregator.GetEvent<MediaHideEvent>().Subscribe(subscriber, FenterixThreadOption.PublisherThread, true, patientGuid);
+            bridge.StartAsync().Wait();
+
+            sender.Inform(new NotificationMessage { Notification = new MediaHideNotification(new[] { mediumGuid }, patientGuid), Category = "Hide", PatientGuid = patientGuid, TrackingId = Guid.NewGuid() });
+            Assert.True(received.TryTake(out var foreign, Wait));
+            Assert.Equal(new[] { mediumGuid }, foreign.MediaGuids);
+            Assert.Equal(patientGuid, foreign.PatientGuid);
+            Assert.True(foreign.WasSentFromAnotherClient);
+
+            sender.Inform(new NotificationMessage { Notification = new MediaHideNotification(new[] { mediumGuid }, patientGuid), Category = "Hide", PatientGuid = patientGuid, TrackingId = notificationManager.ClientGuid });
+            Assert.True(received.TryTake(out var own, Wait));
+            Assert.False(own.WasSentFromAnotherClient);
+
+            bridge.StopAsync().Wait();
+            GC.KeepAlive(subscriber);
+        }
+    }
+}
