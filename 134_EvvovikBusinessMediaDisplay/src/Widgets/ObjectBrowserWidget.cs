@@ -2,7 +2,6 @@ using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Shell.Widgets;
 using VelnoLin.Shell.Widgets.Contracts;
-using VelnoLin.Shell.Widgets.DataBag;
 using Evvovik.Sidexis.Business.Common.Contracts.Widgets;
 
 namespace Evvovik.Business.MediaDisplay.Widgets

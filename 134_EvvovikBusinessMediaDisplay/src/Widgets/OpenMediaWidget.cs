@@ -3,7 +3,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Shell.Widgets;
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Shell.Widgets.Contracts.CommandWidgets;
-using VelnoLin.Shell.Widgets.DataBag;
 using VelnoLin.Tools.Extensions;
 using Evvovik.Sidexis.Business.Common.Contracts.Widgets;
 

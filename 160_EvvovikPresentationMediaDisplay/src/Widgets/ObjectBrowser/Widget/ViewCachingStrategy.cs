@@ -38,7 +38,7 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Widget
 
             // A patient registration change drops all cached views so none from the previous
             // patient are reused; this runs on the publisher's thread.
-            _eventAggregator.GetEvent<PatientRegistrationChangedEvent>().Subscribe(i => _views.Clear(), VelnoLin.Tools.Extensions.Events.Contracts.FenterixThreadOption.Publisher); 
+            _eventAggregator.GetEvent<PatientRegistrationChangedEvent>().Subscribe(i => _views.Clear(), VelnoLin.Tools.Extensions.Events.Contracts.FenterixThreadOption.PublisherThread); 
         } 
 
         #endregion
