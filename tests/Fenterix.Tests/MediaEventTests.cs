@@ -2,7 +2,9 @@ using System;
 using System.Collections.Concurrent;
 using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
 using VelnoLin.Business.MediaManagement.EventBridge;
+using VelnoLin.Data.Notifications.Dto.V1.Import;
 using VelnoLin.Data.Notifications.Dto.V1.Media;
+using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Tools.Extensions.Events;
@@ -47,6 +49,36 @@ namespace Fenterix.Tests
             Assert.True(received.TryTake(out var own, Wait));
             Assert.False(own.WasSentFromAnotherClient);
 
+            bridge.StopAsync().Wait();
+            GC.KeepAlive(subscriber);
+        }
+        /// <summary>
+        /// The import event bridge tells the media imported on another station, for another
+        /// station's order, to the general subscribers (the bridge's subscription names no patient),
+        /// with the imported media.
+        /// </summary>
+        [Fact]
+        public void MediaImportedOnAnotherStationReachesTheGeneralSubscriber()
+        {
+            var receiver = new StandaloneNotificationReceiver();
+            var sender = new StandaloneNotificationSender(receiver);
+            var aggregator = new FenterixEventAggregator();
+            var bridge = new ImportEventBridge(new NotificationManager(new NotificationRegistry(), receiver), new NotificationReceivingManager(receiver),
+                LoggerService.GetInstance(), aggregator, null);
+            var patientGuid = Guid.NewGuid();
+            var mediumGuid = Guid.NewGuid();
+            var received = new BlockingCollection<MediaImportInfo>();
+            Action<MediaImportInfo> subscriber = received.Add;
+            aggregator.GetEvent<MediaImportedEvent>().Subscribe(subscriber, FenterixThreadOption.PublisherThread);
+            bridge.StartAsync().Wait();
+
+            var notification = new MediaImportedNotification { ClientGuid = Guid.NewGuid(), RequestingStation = "OtherStation", PatientGuid = patientGuid, MediaInfos = new[] { mediumGuid } };
+            sender.Inform(new NotificationMessage { Notification = notification, Category = "Import", PatientGuid = patientGuid, TrackingId = Guid.NewGuid() });
+
+            Assert.True(received.TryTake(out var import, Wait));
+            Assert.Equal(new[] { mediumGuid }, import.MediaInfos);
+            Assert.True(import.NotificationWasSentFromOtherStation);
+            Assert.True(import.OrderWasSentFromOtherStation);
             bridge.StopAsync().Wait();
             GC.KeepAlive(subscriber);
         }

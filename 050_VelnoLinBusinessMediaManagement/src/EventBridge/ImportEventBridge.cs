@@ -75,7 +75,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
             // When the subscription was made for a specific patient, the event is marked as
             // explicitly triggered. Otherwise subscribers must filter on the payload's patient
             // themselves.
-            var eventTrigger = notificationEventArgs.SubscribedPatientGuid.HasValue ? SelectiveEventTrigger.ExplicitlyTriggered : SelectiveEventTrigger.OnlyTriggeredOnFittingSelectivePayload;
+            var eventTrigger = notificationEventArgs.SubscribedPatientGuid.HasValue ? SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription;
             // string.Join calls ToString on each media info, so the log shows whatever those types
             // render.
             _logger.Info($"Received MediaImportedNotification for patient {addressedNotificationDto.PatientGuid}; order was sent from other station: {requestWasSentFromOtherStation}; notification was sent from other station: {notificationMessageWasSentFromOtherStation}, MediaInfos: {string.Join(", ", addressedNotificationDto.MediaInfos)}, eventTrigger: {eventTrigger}");
@@ -91,7 +91,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
             var addressedNotificationDto = notificationEventArgs.NotificationDto;
             var notificationMessageWasSentFromOtherStation = addressedNotificationDto.ClientGuid != NotificationScope.GlobalInstanceGuid;
             var requestWasSentFromOtherStation = !Environment.MachineName.Equals(addressedNotificationDto.RequestingStation);
-            var eventTrigger = notificationEventArgs.SubscribedPatientGuid.HasValue ? SelectiveEventTrigger.ExplicitlyTriggered : SelectiveEventTrigger.OnlyTriggeredOnFittingSelectivePayload;
+            var eventTrigger = notificationEventArgs.SubscribedPatientGuid.HasValue ? SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription;
             _logger.Info($"Received AcquisitionCompletedNotification for patient {addressedNotificationDto.PatientGuid}; order was sent from other station: {requestWasSentFromOtherStation}; notification was sent from other station: {notificationMessageWasSentFromOtherStation}, MediaInfos: {string.Join(", ", addressedNotificationDto.MediaInfos)}, isExplicitlyTriggered: {eventTrigger}");
             // The acquisition handler uses the same snapshot call and the same flag as media
             // import.
@@ -104,7 +104,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
             var addressedNotificationDto = notificationEventArgs.NotificationDto;
             var requestWasSentFromOtherStation = !Environment.MachineName.Equals(addressedNotificationDto.RequestingStation);
             var notificationMessageWasSentFromOtherStation = addressedNotificationDto.ClientGuid != NotificationScope.GlobalInstanceGuid;
-            var eventTrigger = notificationEventArgs.SubscribedPatientGuid.HasValue ? SelectiveEventTrigger.ExplicitlyTriggered : SelectiveEventTrigger.OnlyTriggeredOnFittingSelectivePayload;
+            var eventTrigger = notificationEventArgs.SubscribedPatientGuid.HasValue ? SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription;
             _logger.Info($"Received ExposureCreatedNotification for patient {addressedNotificationDto.PatientGuid}; order was sent from other station: {requestWasSentFromOtherStation}; notification was sent from other station: {notificationMessageWasSentFromOtherStation}; MediaInfos: {string.Join(", ", addressedNotificationDto.MediaInfos)}, trackingID = {notificationEventArgs.TrackingId}, eventTrigger: {eventTrigger}");
             // A snapshot failure here is logged and swallowed, so ExposureCreatedEvent is still
             // published. In the import and acquisition handlers the same call is not wrapped, so
