@@ -66,7 +66,7 @@ namespace VelnoLin.Business.MediaManagement
                                             previewNotificationArgs.NotificationDto.MediaGuid,
                                             previewNotificationArgs.NotificationDto.PreviewFilePath,
                                             previewNotificationArgs.Category == "Created",
-                                            previewNotificationArgs.SubscribedPatientGuid.HasValue ? SelectiveEventTrigger.SubscribedPatient : SelectiveEventTrigger.AnyPatient);
+                                            previewNotificationArgs.SubscribedPatientGuid.HasValue ? SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription);
 
             _eventAggregator.GetEvent<PreviewImageChangedEvent>().Publish(previewImageChangedArgs);
         }

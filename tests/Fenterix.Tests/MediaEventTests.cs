@@ -1,5 +1,10 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
+using VelnoLin.Business.MediaManagement;
+using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
+using VelnoLin.Data.Notifications.Dto.V1.Images;
 using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
 using VelnoLin.Business.MediaManagement.EventBridge;
 using VelnoLin.Data.Notifications.Dto.V1.Import;
@@ -80,6 +85,43 @@ namespace Fenterix.Tests
             Assert.True(import.NotificationWasSentFromOtherStation);
             Assert.True(import.OrderWasSentFromOtherStation);
             bridge.StopAsync().Wait();
+            GC.KeepAlive(subscriber);
+        }
+        private sealed class PreviewCache : IImageRepoCacheController
+        {
+            public readonly List<string> Invalidated = new List<string>();
+            public void InvalidatePreviewImage(string previewPath) => Invalidated.Add(previewPath);
+            public void InvalidateDescriptorIcon(IMediaBaseDescriptorModel descriptor) { }
+            public void InvalidateBigDescriptorIcon(IMediaBaseDescriptorModel descriptor) { }
+            public void InvalidateDescriptorIcon(string descriptorLogicalName) { }
+            public void InvalidateBigDescriptorIcon(string descriptorLogicalName) { }
+        }
+
+        /// <summary>
+        /// A preview created on the server drops the cached preview of that path before the change
+        /// is published, so a view that reloads on the event reads the new file.
+        /// </summary>
+        [Fact]
+        public void CreatedPreviewIsDroppedFromTheCacheAndPublished()
+        {
+            var receiver = new StandaloneNotificationReceiver();
+            var sender = new StandaloneNotificationSender(receiver);
+            var aggregator = new FenterixEventAggregator();
+            var cache = new PreviewCache();
+            var controller = new PreviewImageCacheController(aggregator, cache, new NotificationManager(new NotificationRegistry(), receiver),
+                new NotificationReceivingManager(receiver), LoggerService.GetInstance());
+            var mediumGuid = Guid.NewGuid();
+            var received = new BlockingCollection<PreviewImageChangedArgs>();
+            Action<PreviewImageChangedArgs> subscriber = args => { if (args.MediaGuid == mediumGuid) received.Add(args); };
+            aggregator.GetEvent<PreviewImageChangedEvent>().Subscribe(subscriber, FenterixThreadOption.PublisherThread);
+            controller.StartAsync().Wait();
+
+            sender.Inform(new NotificationMessage { Notification = new PreviewImageChangedNotification(null, mediumGuid, @"previews\m.png"), Category = "Created" });
+
+            Assert.True(received.TryTake(out var changed, Wait));
+            Assert.True(changed.IsCreated);
+            Assert.Equal(new[] { @"previews\m.png" }, cache.Invalidated);
+            controller.StopAsync().Wait();
             GC.KeepAlive(subscriber);
         }
     }
