@@ -6,7 +6,6 @@ using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Tools.Order;
-using VelnoLin.Tools.Orientation;
 using Evvovik.Presentation.MediaDisplay.Contracts;
 using Evvovik.MediaDisplay.Resources.Properties;
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-using VelnoLin.Presentation.Common.Annotations;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;

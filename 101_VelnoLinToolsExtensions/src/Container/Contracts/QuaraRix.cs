@@ -50,7 +50,7 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts
         /// The implementation type is registered under each type in typesToRegister and resolved
         /// once, so all of those types share one instance.
         /// </summary>
-        void RegisterAndResolveSingletonInstance(Type instance, Type[] typesToRegister);
+        void RegisterAndResolveSingletonInstance(Type instance, params Type[] typesToRegister);
 
         /// <summary>
         /// These overloads register by type and leave construction to the container, unlike the
