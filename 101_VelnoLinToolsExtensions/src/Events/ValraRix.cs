@@ -52,6 +52,11 @@ namespace VelnoLin.Tools.Extensions.Events
             });
         }
 
+        /// <summary>
+        /// Subscribes on the publisher's thread.
+        /// </summary>
+        public IFenterixSubscriptionToken Subscribe(Action<TPayload> action) => Subscribe(action, FenterixThreadOption.PublisherThread);
+
         /// <inheritdoc />        
         public virtual IFenterixSubscriptionToken Subscribe(Action<TPayload> action, FenterixThreadOption threadOption)
         {
