@@ -183,7 +183,7 @@ namespace VelnoLin.Business.MediaManagement
 				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, modelRootGuid));
 			}
 
-			_eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeletionType.Soft));
+			_eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeletionType.Deleted));
 		}
 
 		public void RestoreMedia(IMediaBaseModel model, out IReadOnlyCollection<Guid> modifiedMediaGuids)
@@ -206,7 +206,7 @@ namespace VelnoLin.Business.MediaManagement
 				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, ((IIdentifyable)((IMediaBaseModelRoot)GetRoot(model)).Patient).Guid));
 			}
 
-			_eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeletionType.Restore));
+			_eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeletionType.Restored));
 		}
 
 		/// <summary>

@@ -92,13 +92,13 @@ public sealed class MediaSummaryGateway : IMediaSummaryGateway
     {
         // Zero for both paging arguments and true for the last flag are passed identically in the
         // async path; keep them in step.
-        var mediaBaseDtos = _mediaQueryDataService.GetAllFromPatientByKey(patientKey, 0U, 0U, true);
+        var mediaBaseDtos = _mediaQueryDataService.GetAllFromPatientByKey(patientKey, 0, 0, true);
         return GetSummarySet(mediaBaseDtos);
     }
 
     private async Task<IMediaSummarySet> GetSummarySetByPatientKeyAsync(Guid patientGuid, int patientKey, CancellationToken cancellationToken)
     {
-        var mediaBaseDtos = await Task.Run(() => _mediaQueryDataService.GetAllFromPatientByKey(patientKey, 0U, 0U, true), cancellationToken)
+        var mediaBaseDtos = await Task.Run(() => _mediaQueryDataService.GetAllFromPatientByKey(patientKey, 0, 0, true), cancellationToken)
             .WaitAsync(-1, cancellationToken).ConfigureAwait(false);
         return GetSummarySet(mediaBaseDtos);
     }
