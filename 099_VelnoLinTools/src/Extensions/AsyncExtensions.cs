@@ -92,5 +92,22 @@ namespace VelnoLin.Tools.Extensions
             ((Task)task).WaitAndUnwrapException(millisecondsTimeout, cancellationToken);
             return task.Result;
         }
+
+        /// <summary>
+        /// Awaits the <paramref name="task"/>'s result, but gives up when it has not ended within
+        /// <paramref name="millisecondsTimeout"/> (<see cref="TimeoutException"/>) or when the token is cancelled
+        /// (<see cref="OperationCanceledException"/>); the task itself runs on.
+        /// </summary>
+        public static async Task<TResult> WaitAsync<TResult>(this Task<TResult> task, int millisecondsTimeout = Timeout.Infinite, CancellationToken cancellationToken = default)
+        {
+            var ended = await Task.WhenAny(task, Task.Delay(millisecondsTimeout, cancellationToken)).ConfigureAwait(false);
+            if (ended != task)
+            {
+                cancellationToken.ThrowIfCancellationRequested();
+                throw new TimeoutException();
+            }
+
+            return await task.ConfigureAwait(false);
+        }
     }
 }
