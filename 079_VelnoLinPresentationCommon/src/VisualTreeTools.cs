@@ -5,7 +5,7 @@ using System.Windows.Media;
 
 namespace VelnoLin.Presentation.Common
 {
-    public class VisualTreeTools
+    public static class VisualTreeTools
     {
         /// <summary>
         /// Finds the first descendant <see cref="Panel"/> that has the property
@@ -93,7 +93,7 @@ namespace VelnoLin.Presentation.Common
             return parent;
         }
 
-        public static T FindChildByDataContext<T>(DependencyObject obj, object dataContext) where T : FrameworkElement
+        public static T FindChildByDataContext<T>(this DependencyObject obj, object dataContext) where T : FrameworkElement
         {
             if (obj == null)
                 return null;

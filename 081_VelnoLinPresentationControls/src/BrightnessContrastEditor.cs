@@ -1,5 +1,4 @@
-using VelnoLin.Presentation.Common.Helpers;
-using VelnoLin.Presentation.Scenes3D.Contracts;
+using IViewportScenes = VelnoLin.Presentation.Scenes3D.Contracts.IViewportScenes;
 using System;
 using System.Diagnostics;
 using System.Windows;

@@ -19,6 +19,7 @@ namespace VelnoLin.Presentation.PatientManagement
    {
       private const string PATIENT_DTO_PROPERTY_NAME = "Patient";
       private readonly IUIDispatcherContext _dispatcher;
+      private readonly ILoggerService _loggerService;
       private readonly ILogger _logger;
       private IPatientModel _patientModel;
       private string _lastName;
@@ -45,6 +46,7 @@ namespace VelnoLin.Presentation.PatientManagement
          this._lock = new object();
          this.Index = index;
          this._dispatcher = dispatcher;
+         this._loggerService = loggerService;
          this._logger = loggerService?.GetLogger(this.GetType());
          this._patientModel = patientModel;
          lock (this._lock)
@@ -175,6 +177,11 @@ namespace VelnoLin.Presentation.PatientManagement
          // The continuation runs on a pool thread, so attaching, and the PatientDataLoaded event,
          // do not happen on the UI thread.
          task.ContinueWith(ExecuteAttachOperation);
+      }
+
+      public object Clone()
+      {
+         return new PatientListPresentationItem(_dispatcher, _loggerService, PatientModel, Index);
       }
 
       public override bool Equals(object obj)

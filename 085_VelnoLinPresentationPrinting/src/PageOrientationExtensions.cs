@@ -9,13 +9,13 @@ namespace VelnoLin.Presentation.Printing
         /// </summary>
         public static PageOrientation ToPageOrientation(this Contracts.PageOrientation pageOrientation)
         {
-            if (pageOrientation == Contracts.PageOrientation.Unknown)
+            if (pageOrientation == Contracts.PageOrientation.Auto)
                 return PageOrientation.Unknown;
 
             if (pageOrientation == Contracts.PageOrientation.Portrait)
                 return PageOrientation.Portrait;
 
-            // Every value other than Unknown and Portrait falls through to Landscape, including
+            // Every value other than Auto and Portrait falls through to Landscape, including
             // any member added to the contracts enum later.
             return PageOrientation.Landscape;
         }

@@ -81,14 +81,14 @@ namespace VelnoLin.Presentation.Printing
         return PrinterType.Unknown;
       }
 
-      // A port name starting with "TS", ignoring case, is classed as Network; every other
-      // non-empty port name is Physical.
+      // A port name starting with "TS", ignoring case, is classed as Remote; every other
+      // non-empty port name is Local.
       if (!name.ToLowerInvariant().StartsWith("TS".ToLowerInvariant()))
       {
-        return PrinterType.Physical;
+        return PrinterType.Local;
       }
 
-      return PrinterType.Network;
+      return PrinterType.Remote;
     }
 
     /// <summary>
@@ -371,7 +371,7 @@ namespace VelnoLin.Presentation.Printing
           return PageOrientation.Portrait;
       }
 
-      return PageOrientation.Unknown;
+      return PageOrientation.Auto;
     }
 
     /// <summary>

@@ -20,6 +20,15 @@ namespace VelnoLin.Presentation.Printing
         /// </summary>
         private bool _isPageOrientationSetOnce;
 
+        /// <summary>
+        /// A printer of the queue; its settings start from the queue's user print ticket (or the default one).
+        /// </summary>
+        internal Printer(PrintQueue printQueue)
+        {
+            PrintQueue = printQueue;
+            PrintTicket = printQueue.TryToGetUserPrintTicket();
+        }
+
         public string Name => PrintQueue.Name;
 
         public Point PageResolution
@@ -133,7 +142,7 @@ namespace VelnoLin.Presentation.Printing
         /// <summary>
         /// Any one of these makes the printer unusable; a missing default ticket also counts.
         /// </summary>
-        public bool HasError => PrintQueue.IsInError || PrintQueue.IsServerUnknown || PrintQueue.DefaultPrintTicket is null || Type == PrinterType.Undefined;
+        public bool HasError => PrintQueue.IsInError || PrintQueue.IsServerUnknown || PrintQueue.DefaultPrintTicket is null || Type == PrinterType.Unknown;
         
         internal PrintQueue PrintQueue { get; }
 
@@ -163,7 +172,7 @@ namespace VelnoLin.Presentation.Printing
             FinalPrintTicket = PrintQueue.GetAndValidatePrintTicket(printTicket);
 
             // Only physical printers commit queue changes.
-            if (Type == PrinterType.Physical)
+            if (Type == PrinterType.Local)
             {
                 PrintQueue.Commit();
             }

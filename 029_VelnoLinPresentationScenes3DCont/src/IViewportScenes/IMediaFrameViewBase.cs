@@ -11,6 +11,8 @@ namespace VelnoLin.Presentation.Scenes3D.Contracts.IViewportScenes
         event System.EventHandler FinishedRendering;
 
         double Zoom { get; set; }
+
+        VelnoLin.Presentation.Model.Contracts.MediaFrame.IMediaFrameViewModel ViewModel { get; }
         
     }
 }

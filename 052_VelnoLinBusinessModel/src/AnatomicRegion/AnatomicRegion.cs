@@ -39,6 +39,14 @@ namespace VelnoLin.Business.Model.AnatomicRegion
             return LogicalName.GetHashCode();
         }
 
+        /// <summary>
+        /// The region of a tooth number or region name (see <see cref="AnatomicRegionExtensions.CreateFromString"/>).
+        /// </summary>
+        public static AnatomicRegion CreateFromString(string region, bool isDentalSchemaFdi)
+        {
+            return AnatomicRegionExtensions.CreateFromString(region, isDentalSchemaFdi);
+        }
+
         public IAnatomicRegion CloneAnatomicRegion()
         {
             // A null tooth number throws here.

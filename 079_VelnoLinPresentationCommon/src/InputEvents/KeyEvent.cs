@@ -5,6 +5,21 @@ namespace VelnoLin.Presentation.Common.InputEvents
     /// <summary>Event that happens when a Key is pressed.</summary>
     public class KeyEvent : InputEvent
     {
+        #region Constructors
+
+        /// <summary>Constructor.</summary>
+        /// <param name="type">The type.</param>
+        /// <param name="key"> The key.</param>
+        /// <param name="args">The WPF event arguments.</param>
+        public KeyEvent(KeyEventType type, Key key, KeyEventArgs args)
+        {
+            Type = type;
+            Key = key;
+            EventArgs = args;
+        }
+
+        #endregion
+
         #region Members
 
         /// <summary>
@@ -16,8 +31,6 @@ namespace VelnoLin.Presentation.Common.InputEvents
         /// </value>
         public KeyEventArgs EventArgs
         {
-            // Setters are private and no constructor is declared, so outside code never sets these
-            // values.
             get;
             private set;
         }

@@ -70,6 +70,35 @@ namespace VelnoLin.Presentation.Common.Contracts.ContextMenu
             _isEnabled = true;
         }
 
+        public ContextMenuItem(string name, string text, ICommand command, string toolTip = null, string iconResourceKey = null, string categoryKey = null, Func<bool> isChecked = null)
+            : this(name, command, null, ToPredicate(isChecked))
+        {
+            SetDescription(text, toolTip, iconResourceKey, categoryKey, null);
+        }
+
+        public ContextMenuItem(string name, string text, Action execute, Func<bool> canExecute = null, string toolTip = null, string iconResourceKey = null, string categoryKey = null, Func<bool> isChecked = null, string disabledStateToolTip = null)
+            : this(name, execute == null ? null : (Action<object>)(_ => execute()), canExecute == null ? null : (Predicate<object>)(_ => canExecute()), null, ToPredicate(isChecked))
+        {
+            SetDescription(text, toolTip, iconResourceKey, categoryKey, disabledStateToolTip);
+        }
+
+        public ContextMenuItem(string name, string text, IEnumerable<ContextMenuItem> items, string toolTip = null, string iconResourceKey = null, string categoryKey = null, Func<bool> isChecked = null)
+            : this(name, items, ToPredicate(isChecked))
+        {
+            SetDescription(text, toolTip, iconResourceKey, categoryKey, null);
+        }
+
+        static Predicate<object> ToPredicate(Func<bool> isChecked) => isChecked == null ? null : (Predicate<object>)(_ => isChecked());
+
+        void SetDescription(string text, string toolTip, string iconResourceKey, string categoryKey, string disabledStateToolTip)
+        {
+            Text = text;
+            Tooltip = toolTip;
+            IconResourceKey = iconResourceKey;
+            CategoryKey = categoryKey;
+            DisabledStateTooltip = disabledStateToolTip;
+        }
+
         /// <summary>
         /// Used only to build the Separator instance.
         /// </summary>

@@ -7,6 +7,7 @@ using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Model.Contracts.Input;
 using VelnoLin.Presentation.Common.InputEvents;
+using InputEventHandler = VelnoLin.Presentation.Model.Contracts.Input.InputEventHandler;
 
 namespace VelnoLin.Presentation.Controls.Interaction
 {
@@ -146,7 +147,7 @@ namespace VelnoLin.Presentation.Controls.Interaction
 
          if (inputEventHandler == null) return;
 
-         inputEventHandler(CreateTouchEvent(TouchEvent.TouchAction.TouchDown, e));
+         inputEventHandler(CreateTouchEvent(TouchEvent.TouchAction.Down, e));
       }
 
       protected override void OnTouchMove(TouchEventArgs e)
@@ -157,7 +158,7 @@ namespace VelnoLin.Presentation.Controls.Interaction
 
          if (inputEventHandler == null) return;
 
-         inputEventHandler(CreateTouchEvent(TouchEvent.TouchAction.TouchMove, e));
+         inputEventHandler(CreateTouchEvent(TouchEvent.TouchAction.Move, e));
       }
 
       protected override void OnTouchUp(TouchEventArgs e)
@@ -171,7 +172,7 @@ namespace VelnoLin.Presentation.Controls.Interaction
 
          if (inputEventHandler == null) return;
 
-         inputEventHandler(CreateTouchEvent(TouchEvent.TouchAction.TouchUp, e));
+         inputEventHandler(CreateTouchEvent(TouchEvent.TouchAction.Up, e));
       }
 
       private TouchEvent CreateTouchEvent(TouchEvent.TouchAction action, TouchEventArgs args)

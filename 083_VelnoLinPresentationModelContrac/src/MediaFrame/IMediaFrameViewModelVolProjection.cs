@@ -28,4 +28,11 @@ namespace VelnoLin.Presentation.Model.Contracts.MediaFrame
         Tools.Extensions.Media.OrientedRectangle EffectiveSlice { get; set; }
         Tools.Extensions.Rotation Rotation { get; set; }
     }
+
+    /// <summary>
+    /// The view model of a projection along a spline through the volume, as the panorama.
+    /// </summary>
+    public interface IMediaFrameViewModelVolSplineProjection : IMediaFrameViewModelVolProjection
+    {
+    }
 }

@@ -1,5 +1,4 @@
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
-using VelnoLin.Presentation.Model.Contracts.MediaFrame.Base;
 
 namespace VelnoLin.Presentation.Model.Contracts.MediaFrame
 {

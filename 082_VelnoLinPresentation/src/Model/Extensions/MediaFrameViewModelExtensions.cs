@@ -1,5 +1,4 @@
 using VelnoLin.Presentation.Common;
-using VelnoLin.Presentation.Model.Contracts.Base;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using System.Windows;
 using System.Windows.Controls;

@@ -43,7 +43,7 @@ namespace VelnoLin.Presentation.Model.MediaFrame
             // Listens on the volume rather than the model, so a new PanoramaCurve on the same
             // volume still updates BoundingThickness. The null-forgiving access assumes the model
             // is a curved slice model whenever a listener is attached.
-            listener.Attach(MediaFrameVolSliceCurvedModel!.Volume,
+            listener.Attach(((IMediaFrameVolProjection)MediaFrameVolSliceCurvedModel!).Volume,
                 volume => volume.PanoramaCurve,
                 UpdatePanoramaRegionProperties);
         }
@@ -53,7 +53,7 @@ namespace VelnoLin.Presentation.Model.MediaFrame
             // The thickness is copied from the volume's panoramic curve so the display can draw
             // the slab's bounds; it is refreshed both on model change and when the volume's
             // PanoramaCurve property changes.
-            BoundingThickness = MediaFrameVolSliceCurvedModel!.Volume.PanoramaCurve.Thickness;
+            BoundingThickness = ((IMediaFrameVolProjection)MediaFrameVolSliceCurvedModel!).Volume.PanoramaCurve.Thickness;
         }
     }
 }

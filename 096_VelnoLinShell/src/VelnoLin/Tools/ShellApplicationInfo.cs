@@ -4,7 +4,6 @@ namespace VelnoLin.Tools
     using System.Windows.Media;
 
     using VelnoLin.Business.MediaManagement.Contracts;
-    using VelnoLin.Business.MediaManagement.Contracts.MediaFeedService.V3;
     using VelnoLin.Infrastructure.Core;
 
     /// <summary>

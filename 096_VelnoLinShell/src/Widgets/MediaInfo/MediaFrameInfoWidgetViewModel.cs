@@ -5,27 +5,23 @@ using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-using VelnoLin.Business.MediaManagement.Contracts.SingleController;
 using VelnoLin.Business.Model.Contracts;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Business.SiteManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1;
+using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Data.Notifications.Dto.V1.NotificationEnums;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Services.Notifications.Contract;
-using VelnoLin.Shell.Api.Extensions;
 using VelnoLin.Shell.Contracts.Dialog;
 using VelnoLin.Shell.Resources.Properties;
-using VelnoLin.Shell.Widgets.Base;
 using VelnoLin.Shell.Widgets.Contracts;
-using VelnoLin.Shell.Widgets.Contracts.CrossModul;
 using VelnoLin.Shell.Widgets.Contracts.MediaInfoWidgets;
 using VelnoLin.Tools.Extensions;
-using VelnoLin.Tools.Extensions.Collections;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
@@ -57,27 +53,28 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
         private readonly INotificationSendingManager _notificationSendingManager;
         private readonly List<IDisposable> _disposables = new List<IDisposable>();
         private readonly IMediaManager _mediaManager;
-        private readonly PriroNixEventSubscriptionManager _eventSubscriptions = new PriroNixEventSubscriptionManager();
+        private readonly PriroNixEventSubscriptionManager _eventSubscriptions;
         private IExposureMeterInfo _exposureMeterInfo;
 
         #region Ctor
 
         public MediaFrameInfoWidgetViewModel(
-            WidgetVisualizationInfo visualizationInfo,
             IUIDispatcherContext dispatcherContext,
+            INotifyPropertyChangedTalkThroughListener notifyPropertyChangedTalkThroughListener,
+            WidgetVisualizationInfo visualizationInfo,
             IMediaDescriptorNameResolver mediaDescriptorNameResolver,
             ISiteManager siteManager,
-            IMediaManager mediaManager,
-            INotifyPropertyChangedTalkThroughListener notifyPropertyChangedTalkThroughListener,
             IMediaFrameInfoWidget frameModel,
             ILoggerService loggerService,
             IDialogService dialogService,
+            IFenterixEventAggregator eventAggregator,
             INotificationManager notificationManager,
-            INotificationSendingManager notificationSendingManager)
+            INotificationSendingManager notificationSendingManager,
+            IMediaManager mediaManager)
         {
-            ArgumentExceptionHelper.ThrowIfNull(siteManager, nameof(siteManager));
-            ArgumentExceptionHelper.ThrowIfNull(mediaDescriptorNameResolver, nameof(mediaDescriptorNameResolver));
-            ArgumentExceptionHelper.ThrowIfNull(notifyPropertyChangedTalkThroughListener, nameof(notifyPropertyChangedTalkThroughListener));
+            Assertion.NotNull(siteManager, nameof(siteManager));
+            Assertion.NotNull(mediaDescriptorNameResolver, nameof(mediaDescriptorNameResolver));
+            Assertion.NotNull(notifyPropertyChangedTalkThroughListener, nameof(notifyPropertyChangedTalkThroughListener));
 
             _visualizationInfo = visualizationInfo ?? throw new ArgumentNullException(nameof(visualizationInfo));
             _dispatcherContext = dispatcherContext;
@@ -91,6 +88,7 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
             _dialogService = dialogService;
             _notificationManager = notificationManager;
             _notificationSendingManager = notificationSendingManager;
+            _eventSubscriptions = new PriroNixEventSubscriptionManager(this, eventAggregator);
 
             StaticAdditionalInfo = new ObservableCollection<object>();
             OptionalAdditionalInfo = new ObservableCollection<object>();
@@ -270,6 +268,15 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
                     return age.ToString(CultureInfo.InvariantCulture);
             }
             return string.Empty;
+        }
+
+        /// <summary>
+        /// The name of the radiology technician assigned to the order that the media belongs to; empty when
+        /// there is none, which hides the value.
+        /// </summary>
+        private string GetRadiologyTech()
+        {
+            return (_frameModel.MediaRoot.TryGetOrderFromTree() as IAccessRadiologyTech)?.RadiologyTech?.FullName ?? string.Empty;
         }
 
         /// <summary>

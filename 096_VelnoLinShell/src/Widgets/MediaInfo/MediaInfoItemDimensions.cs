@@ -14,6 +14,17 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
 
         string _name;
 
+        public MediaInfoItemDimensions(string key, IMediaFrameRasterImageModel mediaFrameRasterImageModel)
+        {
+            _key = key;
+            _mediaFrameRasterImageModel = mediaFrameRasterImageModel;
+
+            if (_mediaFrameRasterImageModel?.ImageSource != null)
+            {
+                _mediaFrameRasterImageModel.ImageSource.RasterImageChanged += ImageSourceOnRasterImageChanged;
+            }
+        }
+
         public string Key => _key;
 
         public string Name

@@ -16,6 +16,11 @@ namespace VelnoLin.Tools.Extensions.Events.Contracts
         DispatcherThread = UIThread,
         DispatcherThreadSync = UIThread,
         UIDispatcher = UIThread,
-        Main = UIThread
+        Main = UIThread,
+
+        /// <summary>
+        /// Another name of the background thread that subscribers use.
+        /// </summary>
+        Background = BackgroundThread
     }
 }

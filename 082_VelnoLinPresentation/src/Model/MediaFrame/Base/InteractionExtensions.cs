@@ -1,4 +1,4 @@
-using VelnoLin.Business.MediaManagement.Base;
+using VelnoLin.Business.MediaManagement.Contracts.Interaction;
 using VelnoLin.Business.MediaManagement.Interaction;
 using VelnoLin.Presentation.Common.Cursors;
 using System;
@@ -95,13 +95,12 @@ namespace VelnoLin.Presentation.Model.MediaFrame.Base
         /// Falls back to the not-allowed cursor when the type has no entry or its entry yields
         /// null, so callers always receive a cursor from this method.
         /// </summary>
-        public static Cursor CustomCursor(this CustomInteraction customInteraction)
+        public static Cursor ToCursor(this IInteraction interaction, bool isActive)
         {
-            return _cursorConfiguration
-                ?.GetValueOrDefault(
-                    customInteraction.GetType(),
-                    isActive => CustomCursors.NotAllowedInteraction)
-                .Invoke(customInteraction.Active)
+            return (_cursorConfiguration.TryGetValue(interaction.GetType(), out var cursor)
+                    ? cursor
+                    : active => CustomCursors.NotAllowedInteraction)
+                .Invoke(isActive)
                 ?? CustomCursors.NotAllowedInteraction;
         }
     }

@@ -17,13 +17,10 @@ namespace VelnoLin.Presentation.Model.MediaFrame.Base
     using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
     using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Infrastructure;
-    using VelnoLin.Infrastructure.Mvvm;
     using VelnoLin.Presentation.Common;
     using VelnoLin.Presentation.Common.Contracts.ContextMenu;
     using VelnoLin.Presentation.Common.Cursors;
     using VelnoLin.Presentation.Common.InputEvents;
-    using VelnoLin.Presentation.Common.MessageBoxes;
-    using VelnoLin.Presentation.Common.Tools;
     using VelnoLin.Presentation.Model.Contracts;
     using VelnoLin.Presentation.Model.Contracts.Input;
     using VelnoLin.Presentation.Model.Contracts.MediaFrame;

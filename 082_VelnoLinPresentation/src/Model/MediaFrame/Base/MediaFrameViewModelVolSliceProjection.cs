@@ -2,7 +2,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions;
-using VelnoLin.Tools.Extensions.DependencyInjection;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Types;
