@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -32,7 +33,9 @@ namespace Fenterix.Tests
         public void ClientLocksRenewsAndReleasesThroughTheServiceOverWcf()
         {
             var address = new Uri($"http://localhost:{FreePort()}/locking");
-            var host = new ServiceHost(new LockingServiceFacade(new LockingServiceLogic(TimeSpan.FromSeconds(2))));
+            // A lease of four of the client's 1.5 s refresh cycles: a renewal has seconds to spare on a loaded machine.
+            var leaseTimeout = TimeSpan.FromSeconds(6);
+            var host = new ServiceHost(new LockingServiceFacade(new LockingServiceLogic(leaseTimeout)));
             host.AddServiceEndpoint(typeof(ILockingService), new BasicHttpBinding(), address);
             host.Open();
             var factory = new ChannelFactory<ILockingService>(new BasicHttpBinding(), new EndpointAddress(address));
@@ -46,7 +49,7 @@ namespace Fenterix.Tests
                 Assert.Equal(resource, lockManager.GetLocks(LockQuery.OnlyMine).Single().ResourceGuid);
 
                 // Held past the lease timeout: the client's refresh cycle renews it.
-                Thread.Sleep(3500);
+                Thread.Sleep(leaseTimeout + TimeSpan.FromSeconds(1));
                 var refused = other.AcquireUnsafe("other", new[] { resource.ToString("D") }, "other station", false).Single();
                 Assert.False(refused.Success);
                 Assert.Equal(LockManager.ClientFriendlyName, refused.FriendlyName);
@@ -117,8 +120,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ServiceRefusesConflictsAndLetsUnrenewedLeasesExpire()
         {
-            var logic = new LockingServiceLogic(TimeSpan.FromMilliseconds(300));
-            var facade = new LockingServiceFacade(logic);
+            var facade = new LockingServiceFacade(new LockingServiceLogic(TimeSpan.FromMinutes(1)));
             var name = new[] { " Patient-1 " };
 
             Assert.True(facade.AcquireUnsafe("a", name, "station a", false).Single().Success);
@@ -133,10 +135,15 @@ namespace Fenterix.Tests
             facade.Release("b", name);
             Assert.Single(facade.GetLocks());
 
-            Thread.Sleep(500);
-            Assert.Empty(facade.GetLocks());
-            Assert.True(facade.AcquireUnsafe("b", name, "station b", false).Single().Success);
-            Assert.Equal("patient-1", facade.GetLocks().Single().Name);
+            // A lease that nobody renews lapses, and the resource is free for another client.
+            var expiring = new LockingServiceFacade(new LockingServiceLogic(TimeSpan.FromMilliseconds(200)));
+            Assert.True(expiring.AcquireSafe("a", name, "station a", false).Single().Success);
+            var clock = Stopwatch.StartNew();
+            while (expiring.GetLocks().Any() && clock.Elapsed < TimeSpan.FromSeconds(30))
+                Thread.Sleep(50);
+            Assert.Empty(expiring.GetLocks());
+            Assert.True(expiring.AcquireUnsafe("b", name, "station b", false).Single().Success);
+            Assert.Equal("patient-1", expiring.GetLocks().Single().Name);
         }
 
         private static int FreePort()

@@ -54,28 +54,32 @@ namespace Fenterix.Tests
             var sendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
             var receivingManager = new NotificationReceivingManager(receiver);
             var patientGuid = Guid.NewGuid();
-            var received = new BlockingCollection<string>();
-            var all = new BlockingCollection<string>();
+            var received = new ConcurrentQueue<string>();
+            var all = new ConcurrentQueue<string>();
+            // The manager runs its subscriptions in order for each message: once the last one, which takes
+            // everything, has seen a message, the ones before it have had it too.
+            var seen = new BlockingCollection<string>();
 
             receivingManager.SubscribeAsync(new CrudNotificationSubscriptionRequest<FindingNotification>(
-                (sender, args) => received.Add(args.Category + " " + args.NotificationDto.Dto.Key), new[] { CrudCategory.Delete }, patientGuid)).Wait();
+                (sender, args) => received.Enqueue(args.Category + " " + args.NotificationDto.Dto.Key), new[] { CrudCategory.Delete }, patientGuid)).Wait();
             var subscription = receivingManager.SubscribeAsync(new CategoryNotificationSubscriptionRequest<AnatomicRegionsChangedNotification>(
-                NotificationContext.Media, (sender, args) => all.Add(args.Category + " " + args.NotificationDto.AnatomicRegions))).Result;
+                NotificationContext.Media, (sender, args) => all.Enqueue(args.Category + " " + args.NotificationDto.AnatomicRegions))).Result;
+            receivingManager.SubscribeAsync(new CategoryNotificationSubscriptionRequest<object>(
+                NotificationContext.Global, (sender, args) => seen.Add(args.Category))).Wait();
 
             Publish(sendingManager, new PublishCrudNotificationRequest(new FindingNotification(new FindingDto { Key = 1 }, patientGuid), CrudCategory.Create, patientGuid));
             Publish(sendingManager, new PublishCrudNotificationRequest(new FindingNotification(new FindingDto { Key = 2 }, null), CrudCategory.Delete, Guid.NewGuid()));
             Publish(sendingManager, new PublishUseCaseNotificationRequest(new AnatomicRegionsChangedNotification(Guid.NewGuid(), "11,12"), "Hide", patientGuid));
             Publish(sendingManager, new PublishCrudNotificationRequest(new FindingNotification(new FindingDto { Key = 3 }, patientGuid), CrudCategory.Delete, patientGuid));
+            WaitUntilSeen(seen, 4);
 
-            Assert.True(all.TryTake(out var regions, Wait));
-            Assert.Equal("Hide 11,12", regions);
-            Assert.True(received.TryTake(out var deleted, Wait));
-            Assert.Equal("Delete 3", deleted);
-            Assert.False(received.TryTake(out _, TimeSpan.FromMilliseconds(300)));
+            Assert.Equal(new[] { "Hide 11,12" }, all);
+            Assert.Equal(new[] { "Delete 3" }, received);
 
             subscription.Dispose();
             Publish(sendingManager, new PublishUseCaseNotificationRequest(new AnatomicRegionsChangedNotification(Guid.NewGuid(), "21")));
-            Assert.False(all.TryTake(out _, TimeSpan.FromMilliseconds(300)));
+            WaitUntilSeen(seen, 1);
+            Assert.Equal(new[] { "Hide 11,12" }, all);
         }
 
         [Fact]
@@ -104,27 +108,6 @@ namespace Fenterix.Tests
 
             Assert.Equal(new object[] { regions, regions, finding, finding }, sender.Sent.ToArray());
             Assert.Null(NotificationScope.Current);
-        }
-
-        [Fact]
-        public void ScopeTransferOpensTheSameScopeInAnotherContext()
-        {
-            var handler = new NotificationScopeTransferHandler();
-            byte[] data;
-            using (new NotificationScope(NotificationScopeSelection.Include, typeof(FindingNotification)))
-                Assert.True(handler.TryGet(out data));
-            Assert.False(handler.TryGet(out _));
-
-            var thread = new Thread(() =>
-            {
-                handler.Set(data);
-                Assert.False(NotificationScope.IsSendingAllowed(typeof(PatientNotification)));
-                Assert.True(NotificationScope.IsSendingAllowed(typeof(FindingNotification)));
-                handler.Clear();
-                Assert.True(NotificationScope.IsSendingAllowed(typeof(PatientNotification)));
-            });
-            thread.Start();
-            thread.Join();
         }
 
         /// <summary>
@@ -169,6 +152,12 @@ namespace Fenterix.Tests
             Assert.Equal(new[] { "one", "two" }, manager.CollectNotificationsForClient(first));
             Assert.Equal(new[] { "two" }, manager.CollectNotificationsForClient(second));
             Assert.Empty(manager.CollectNotificationsForClient(first));
+        }
+
+        private static void WaitUntilSeen(BlockingCollection<string> seen, int count)
+        {
+            for (var i = 0; i < count; i++)
+                Assert.True(seen.TryTake(out _, Wait));
         }
 
         private static void Publish(INotificationSendingManager sendingManager, PublishNotificationRequest request) =>

@@ -121,18 +121,32 @@ namespace Fenterix.Tests
             manager.RegisterHandler(new NotificationScopeTransferHandler());
 
             byte[] captured;
-            using (new NotificationScope(NotificationScopeSelection.Operation, typeof(string)))
+            using (new NotificationScope(NotificationScopeSelection.Include, typeof(string)))
                 captured = manager.CaptureValues();
-
-            manager.ClearValues();
             Assert.Null(NotificationScope.Current);
 
-            manager.AssignValues(captured);
-            Assert.Equal(NotificationScopeSelection.Operation, NotificationScope.Current.Selection);
-            Assert.Equal(new[] { typeof(string) }, NotificationScope.Current.NotificationTypes);
+            // Another thread takes the scope over, and gives it up again; what it saw is checked here.
+            NotificationScopeSelection? selection = null;
+            Type[] types = null;
+            bool? stringAllowed = null, otherAllowed = null, otherAllowedAfterClear = null;
+            var thread = new Thread(() =>
+            {
+                manager.AssignValues(captured);
+                selection = NotificationScope.Current?.Selection;
+                types = NotificationScope.Current?.NotificationTypes.ToArray();
+                stringAllowed = NotificationScope.IsSendingAllowed(typeof(string));
+                otherAllowed = NotificationScope.IsSendingAllowed(typeof(int));
+                manager.ClearValues();
+                otherAllowedAfterClear = NotificationScope.IsSendingAllowed(typeof(int)) && NotificationScope.Current == null;
+            });
+            thread.Start();
+            thread.Join();
 
-            manager.ClearValues();
-            Assert.Null(NotificationScope.Current);
+            Assert.Equal(NotificationScopeSelection.Include, selection);
+            Assert.Equal(new[] { typeof(string) }, types);
+            Assert.True(stringAllowed);
+            Assert.False(otherAllowed);
+            Assert.True(otherAllowedAfterClear);
         }
 
         public class Patient
