@@ -111,7 +111,7 @@ namespace VelnoLin.Data.OrderManagement
                 // The cutoff is truncated to local midnight. With 7 days, a call at 15:00 keeps
                 // orders created from 00:00 seven days earlier, not from 15:00.
                 var reference = DateTime.Now.Subtract(this._outdatedTimespan).Date;
-                query.AddQueryEntry("CreationTimeStamp", reference, QueryOperator.GreaterOrEqual);
+                query.AddQueryEntry("CreationTimeStamp", reference, QueryOperator.Ge);
             }
 
             if (!orderRequestInfo.IncludeChildren)
@@ -250,16 +250,16 @@ namespace VelnoLin.Data.OrderManagement
                 {
                     return CanChangeOrderStateResult.Warning;
                 }
-                if (targetState == OrderState.Paused)
+                if (targetState == OrderState.Accepted)
                 {
                     return CanChangeOrderStateResult.Ok;
                 }
                 return CanChangeOrderStateResult.NoOk;
             }
 
-            if (originState == OrderState.Paused)
+            if (originState == OrderState.Accepted)
             {
-                if (targetState == OrderState.Paused)
+                if (targetState == OrderState.Accepted)
                 {
                     return CanChangeOrderStateResult.Warning;
                 }
@@ -276,7 +276,7 @@ namespace VelnoLin.Data.OrderManagement
                 {
                     return CanChangeOrderStateResult.Warning;
                 }
-                if (targetState == OrderState.Paused || targetState == OrderState.Completed)
+                if (targetState == OrderState.Accepted || targetState == OrderState.Completed)
                 {
                     return CanChangeOrderStateResult.Ok;
                 }
@@ -289,7 +289,7 @@ namespace VelnoLin.Data.OrderManagement
                 {
                     return CanChangeOrderStateResult.Warning;
                 }
-                if (targetState == OrderState.Approved || targetState == OrderState.Paused)
+                if (targetState == OrderState.Approved || targetState == OrderState.Accepted)
                 {
                     return CanChangeOrderStateResult.Ok;
                 }
@@ -302,7 +302,7 @@ namespace VelnoLin.Data.OrderManagement
                 {
                     return CanChangeOrderStateResult.Warning;
                 }
-                if (targetState == OrderState.Paused)
+                if (targetState == OrderState.Accepted)
                 {
                     return CanChangeOrderStateResult.Ok;
                 }
@@ -495,15 +495,15 @@ namespace VelnoLin.Data.OrderManagement
             // CanChangeOrderState rejects a direct jump (Scheduled to Completed is NoOk). Each
             // step runs in its own transaction and sends no notification, so a failure part way
             // leaves the order in an intermediate state.
-            if (orderState <= OrderState.Paused)
+            if (orderState <= OrderState.Accepted)
             {
                 if (orderState == OrderState.Scheduled)
                 {
-                    this.SetOrderState(orderDto.Guid, OrderState.Paused, true);
+                    this.SetOrderState(orderDto.Guid, OrderState.Accepted, true);
                     this.SetOrderState(orderDto.Guid, OrderState.InProgress, true);
                     this.SetOrderState(orderDto.Guid, OrderState.Completed, true);
                 }
-                else if (orderState == OrderState.Paused)
+                else if (orderState == OrderState.Accepted)
                 {
                     this.SetOrderState(orderDto.Guid, OrderState.InProgress, true);
                     this.SetOrderState(orderDto.Guid, OrderState.Completed, true);
@@ -521,7 +521,7 @@ namespace VelnoLin.Data.OrderManagement
             // enums sharing numeric values. An input with several flags set maps to the combined
             // notification flags.
             NotificationOrderState state = 0;
-            if ((orderState & OrderState.Paused) == OrderState.Paused)
+            if ((orderState & OrderState.Accepted) == OrderState.Accepted)
             {
                 state |= NotificationOrderState.Paused;
             }

@@ -72,7 +72,7 @@ namespace VelnoLin.Business.MediaManagement
             // The fallback asks only whether the root guid exists, not every descriptor in the
             // tree.
             var existsInDb = await DoForeignCallAsync(
-                () => _mediaBaseDataService.DoesMediumExistAsync(new AndQueryList { { "Guid", mediaBaseDto.RootNode, QueryOperator.Equal } }),
+                () => _mediaBaseDataService.DoesMediumExistAsync(new AndQueryList { { "Guid", mediaBaseDto.RootNode, QueryOperator.Eq } }),
                 nameof(_mediaBaseDataService.DoesMediumExistAsync));
 
             return existsInDb;

@@ -378,8 +378,8 @@ namespace VelnoLin.Business.MediaManagement
             var findOptions = new AndQueryList();
             // The import hash is scoped to the patient, so the same hash under another patient
             // does not count.
-            findOptions.AddQueryEntry("PatientKey", patientModel.Key, QueryOperator.Equal);
-            findOptions.AddQueryEntry("ImportHash", importHash, QueryOperator.Equal);
+            findOptions.AddQueryEntry("PatientKey", patientModel.Key, QueryOperator.Eq);
+            findOptions.AddQueryEntry("ImportHash", importHash, QueryOperator.Eq);
 
             var result = await _mediaBaseDataService.DoesMediumExistAsync(findOptions, cancellationToken).ConfigureAwait(false);
             return result;
@@ -392,8 +392,8 @@ namespace VelnoLin.Business.MediaManagement
 
             var findOptions = new AndQueryList();
 
-            findOptions.AddQueryEntry("PatientKey", patientModel.Key, QueryOperator.Equal);
-            findOptions.AddQueryEntry("LogicalName", descriptorLogicalName, QueryOperator.Equal);
+            findOptions.AddQueryEntry("PatientKey", patientModel.Key, QueryOperator.Eq);
+            findOptions.AddQueryEntry("LogicalName", descriptorLogicalName, QueryOperator.Eq);
 
             var result = await _mediaBaseDataService.DoesMediumExistAsync(findOptions, cancellationToken).ConfigureAwait(false);
             return result;

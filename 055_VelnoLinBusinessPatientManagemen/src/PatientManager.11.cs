@@ -60,7 +60,7 @@ namespace VelnoLin.Business.PatientManagement
             // or false keeps only that state.
             if (deletedFlag != null)
             {
-                query.AddQueryEntry("IsDeleted", deletedFlag, QueryOperator.Equal);
+                query.AddQueryEntry("IsDeleted", deletedFlag, QueryOperator.Eq);
             }
 
             // Skip 0 and take int.MaxValue fetch every matching patient in one page.
@@ -77,7 +77,7 @@ namespace VelnoLin.Business.PatientManagement
 
             if (deletedFlag != null)
             {
-                query.AddQueryEntry("IsDeleted", deletedFlag, QueryOperator.Equal);
+                query.AddQueryEntry("IsDeleted", deletedFlag, QueryOperator.Eq);
             }
 
             var patients = await _patientCompactDataService.GetPatientsAsync(0, int.MaxValue, query, cancellationToken).ConfigureAwait(false);

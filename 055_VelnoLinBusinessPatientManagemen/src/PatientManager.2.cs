@@ -261,28 +261,28 @@ namespace VelnoLin.Business.PatientManagement
             // the match is on CardId alone.
             if (!string.IsNullOrEmpty(patientInfo.CardId))
             {
-                query.AddQueryEntry("CardId", patientInfo.CardId, QueryOperator.Equal);
+                query.AddQueryEntry("CardId", patientInfo.CardId, QueryOperator.Eq);
                 return query;
             }
 
             // Blank or whitespace-only names add no condition; if every field is missing the
             // AndQueryList stays empty.
             if (!string.IsNullOrWhiteSpace(patientInfo.LastName))
-                query.AddQueryEntry("LastName", patientInfo.LastName, QueryOperator.Equal);
+                query.AddQueryEntry("LastName", patientInfo.LastName, QueryOperator.Eq);
 
             if (!string.IsNullOrWhiteSpace(patientInfo.FirstName))
-                query.AddQueryEntry("FirstName", patientInfo.FirstName, QueryOperator.Equal);
+                query.AddQueryEntry("FirstName", patientInfo.FirstName, QueryOperator.Eq);
 
             if (patientInfo.BirthDate.HasValue)
-                query.AddQueryEntry("BirthDate", patientInfo.BirthDate.Value, QueryOperator.Equal);
+                query.AddQueryEntry("BirthDate", patientInfo.BirthDate.Value, QueryOperator.Eq);
 
             // When no card id is given and matching is enforced, only records whose CardId is null
             // or empty qualify, so a name match already carrying some card is never returned.
             if (enforceMatchingCardId)
             {
                 var cardIdQuery = new OrQueryList();
-                cardIdQuery.AddQueryEntry("CardId", null, QueryOperator.Equal);
-                cardIdQuery.AddQueryEntry("CardId", string.Empty, QueryOperator.Equal);
+                cardIdQuery.AddQueryEntry("CardId", null, QueryOperator.Eq);
+                cardIdQuery.AddQueryEntry("CardId", string.Empty, QueryOperator.Eq);
                 query.AddSubQueryList(cardIdQuery);
             }
 

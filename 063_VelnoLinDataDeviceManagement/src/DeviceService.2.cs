@@ -206,7 +206,7 @@ namespace VelnoLin.Data.DeviceManagement
         {
             // Filters on an exact GUID match, with the deleted filter added. Any() stops at the
             // first hit.
-            var filter = AddIncludeDeletedFilter(new AndQueryList().Add(nameof(DeviceSlimDto.Guid), deviceGuid, QueryOperator.Equal), includeDeleted);
+            var filter = AddIncludeDeletedFilter(new AndQueryList().Add(nameof(DeviceSlimDto.Guid), deviceGuid, QueryOperator.Eq), includeDeleted);
 
             return _lock.Read(() => _dataRepository.Search<DeviceSlimDto>(filter).Any());
         }

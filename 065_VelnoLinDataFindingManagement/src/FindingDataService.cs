@@ -82,7 +82,7 @@ namespace VelnoLin.Data.FindingManagement
             var queryList = new AndQueryList();
             // An exact match on the media id, passed straight to Any, so it only answers whether
             // at least one finding exists.
-            queryList.AddQueryEntry(nameof(MediaFinding.AssociatedMediaId), mediaId, QueryOperator.EqualTo);
+            queryList.AddQueryEntry(nameof(MediaFinding.AssociatedMediaId), mediaId, QueryOperator.Eq);
             return Any(queryList, includeDeleted);
         }
 
@@ -92,7 +92,7 @@ namespace VelnoLin.Data.FindingManagement
             ArgumentAssert.InRangeOfAKey(mediaId, nameof(mediaId));
 
             var queryList = new AndQueryList();
-            queryList.AddQueryEntry(nameof(MediaFinding.AssociatedMediaId), mediaId, QueryOperator.EqualTo);
+            queryList.AddQueryEntry(nameof(MediaFinding.AssociatedMediaId), mediaId, QueryOperator.Eq);
             // Uses the same filter as HasAnyFindingsForMedia but returns the full count.
             return SearchCount(queryList, includeDeleted);
         }

@@ -135,7 +135,7 @@ public sealed class MediaBaseDataService : DataServiceBase<MediaBaseDto>, IMedia
 
         // Despite the summary, this filter holds only the patient key. Any exclusion of deleted
         // media depends on SearchCountAsync and the false flag it is given.
-        query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientId, QueryOperator.EqualTo);
+        query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientId, QueryOperator.Eq);
 
         return SearchCountAsync(query, false, cancellationToken);
     }
@@ -207,7 +207,7 @@ public sealed class MediaBaseDataService : DataServiceBase<MediaBaseDto>, IMedia
     {
         var query = new AndQueryList();
         // Media are matched whose OrderId is in the given list.
-        query.AddQueryEntry(nameof(MediaBaseDto.OrderId), orderKeys, QueryOperator.ContainedInList);
+        query.AddQueryEntry(nameof(MediaBaseDto.OrderId), orderKeys, QueryOperator.In);
 
         var result = await SearchAsync(query, 0, 0, true, cancellationToken).ConfigureAwait(false);
         return result.ToList();
@@ -350,7 +350,7 @@ public sealed class MediaBaseDataService : DataServiceBase<MediaBaseDto>, IMedia
     private async Task UpdateDeletionTagAsync(int mediumId, bool markForDeletion, CancellationToken cancellationToken)
     {
         AndQueryList query = new();
-        query.AddQueryEntry(nameof(MediaBaseDto.Key), mediumId, QueryOperator.EqualTo);
+        query.AddQueryEntry(nameof(MediaBaseDto.Key), mediumId, QueryOperator.Eq);
 
         // The search passes true in the same flag position that GetPatientMediaCountAsync sets to
         // false, with page size and index 0. SearchMediaBaseDtosAsync, SearchMediaByOrderIdsAsync
@@ -388,7 +388,7 @@ public sealed class MediaBaseDataService : DataServiceBase<MediaBaseDto>, IMedia
     private async Task UpdateDeletionTagForPatientMediaAsync(int patientId, bool markForDeletion, CancellationToken cancellationToken)
     {
         AndQueryList query = new();
-        query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientId, QueryOperator.EqualTo);
+        query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientId, QueryOperator.Eq);
 
         var results = await SearchAsync(query, 0, 0, true, cancellationToken).ConfigureAwait(false);
 

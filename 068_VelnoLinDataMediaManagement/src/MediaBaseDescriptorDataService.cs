@@ -55,7 +55,7 @@ public sealed class MediaBaseDescriptorDataService : DataServiceBase<MediaBaseDe
         // SingleOrDefault yields that descriptor or null when nothing matches.
         var searchList = new AndQueryList();
         // An exact match on the logical name, combined by AND with nothing else.
-        searchList.AddQueryEntry(nameof(MediaBaseDescriptorDto.LogicalName), logicalName, QueryOperator.EqualTo);
+        searchList.AddQueryEntry(nameof(MediaBaseDescriptorDto.LogicalName), logicalName, QueryOperator.Eq);
 
         // logical name should be unique
         return SearchMediaBaseDescriptorDtos(searchList, 1, 0).SingleOrDefault();

@@ -53,7 +53,7 @@ namespace VelnoLin.Data.MediaManagement
             var qo = new AndQueryList();
             // "PatientGuid" is a property name given as a string, so renaming the DTO property
             // will not update it at compile time.
-            qo.AddQueryEntry("PatientGuid", patient, QueryOperator.EqualTo);
+            qo.AddQueryEntry("PatientGuid", patient, QueryOperator.Eq);
 
             // Search takes pageSize before pageIndex, the reverse of this method's parameter
             // order, so keep that order if the call is changed.
@@ -155,7 +155,7 @@ namespace VelnoLin.Data.MediaManagement
         public bool IsSessionPersisted(Guid sessionGuid)
         {
             var qos = new AndQueryList();
-            qos.AddQueryEntry("Guid", sessionGuid, QueryOperator.EqualTo);
+            qos.AddQueryEntry("Guid", sessionGuid, QueryOperator.Eq);
 
             // The false argument leaves deleted sessions out, so a session that exists only in
             // deleted form reports false.

@@ -24,7 +24,7 @@ namespace VelnoLin.Data.MediaManagement.Contracts
             var orQuery = new OrQueryList();
             foreach(var guid in mediaGuids)
             {
-                orQuery.AddQueryEntry("Guid", guid, QueryOperator.Equal);
+                orQuery.AddQueryEntry("Guid", guid, QueryOperator.Eq);
             }
             // The query is handed straight to the service; it does not go through
             // SearchMediaBaseAsync, so no page range checks run here.
@@ -40,7 +40,7 @@ namespace VelnoLin.Data.MediaManagement.Contracts
             var orQuery = new OrQueryList();
             foreach (var key in mediaKeys)
             {
-                orQuery.AddQueryEntry("Key", key, QueryOperator.Equal);
+                orQuery.AddQueryEntry("Key", key, QueryOperator.Eq);
             }
             return await mediaBaseDataService.SearchMediaBaseDtosAsync(orQuery, 0, 0, cancellationToken).ConfigureAwait(false);
         }
@@ -106,7 +106,7 @@ namespace VelnoLin.Data.MediaManagement.Contracts
             var orQuery = new OrQueryList();
             foreach (var guid in mediaGuids)
             {
-                orQuery.AddQueryEntry("Guid", guid, QueryOperator.Equal);
+                orQuery.AddQueryEntry("Guid", guid, QueryOperator.Eq);
             }
             return mediaBaseDataService.SearchMediaBaseDtos(orQuery, 0, 0);
         }
@@ -116,7 +116,7 @@ namespace VelnoLin.Data.MediaManagement.Contracts
             var orQuery = new OrQueryList();
             foreach (var key in mediaKeys)
             {
-                orQuery.AddQueryEntry("Key", key, QueryOperator.Equal);
+                orQuery.AddQueryEntry("Key", key, QueryOperator.Eq);
             }
             return mediaBaseDataService.SearchMediaBaseDtos(orQuery, 0, 0);
         }

@@ -38,7 +38,7 @@ namespace Fenterix.Tests
             }
             var service = new PatientCompactDataService(new NHibernateDbQueryProvider(torreTix));
             var query = new QueryList();
-            query.AddQueryEntry(nameof(PatientCompactDto.LastName), lastName, QueryOperator.Equal);
+            query.AddQueryEntry(nameof(PatientCompactDto.LastName), lastName, QueryOperator.Eq);
             query.AddOrderByEntry(nameof(PatientCompactDto.FirstName), QueryOrderType.Ascending);
 
             var page = (await service.GetPatientsAsync(1, 2, query)).ToList();

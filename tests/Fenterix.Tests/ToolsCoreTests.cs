@@ -171,6 +171,22 @@ namespace Fenterix.Tests
         }
     
         [Fact]
+        public void AQueryListOnTheWireCarriesTheOperatorsAndListTypesByTheirOwnNames()
+        {
+            var query = new OrQueryList()
+                .AddQueryEntry("Age", 40, QueryOperator.Gt)
+                .AddQueryEntry("LastName", "Cole", QueryOperator.Eq)
+                .AddQueryEntry("Key", new[] { 1, 2 }, QueryOperator.In);
+
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(query);
+
+            Assert.Contains("\"Or\"", json);
+            Assert.Contains("\"Gt\"", json);
+            Assert.Contains("\"Eq\"", json);
+            Assert.Contains("\"In\"", json);
+        }
+
+        [Fact]
         public void ToothNumbersBecomeAnatomicRegionsAndBackIntoAClassicRegionCollection()
         {
             var regions = new[] { "48", "11" }.ToAnatomicRegions(true);

@@ -83,7 +83,7 @@ namespace Evvovik.Api.AppServices.V5.Patients
             else
             {
                 searchFilter = new VelnoLin.Tools.Extensions.Query.AndQueryList();
-                queryOperator = VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Equal;
+                queryOperator = VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Eq;
                 like = string.Empty;
             }
 
@@ -100,12 +100,12 @@ namespace Evvovik.Api.AppServices.V5.Patients
             // Dates always use Equal, even in OR mode, so they never become substring matches.
             if (result.Value.dateOfBirthValue.HasValue)
             {
-                searchFilter.AddQueryEntry("BirthDate", result.Value.dateOfBirthValue.Value, VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Equal);
+                searchFilter.AddQueryEntry("BirthDate", result.Value.dateOfBirthValue.Value, VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Eq);
             }
 
             if (result.Value.dateOfLastMediaValue.HasValue)
             {
-                searchFilter.AddQueryEntry("LatestMediaDate", result.Value.dateOfLastMediaValue.Value, VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Equal);
+                searchFilter.AddQueryEntry("LatestMediaDate", result.Value.dateOfLastMediaValue.Value, VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Eq);
             }
 
             // With no name or date criteria, an empty OR list is swapped for an empty AND list. An

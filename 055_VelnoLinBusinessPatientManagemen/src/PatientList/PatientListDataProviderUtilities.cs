@@ -234,7 +234,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 
             // Check whether the AttendingDoctor id is used in the query or not
             if (attendingDoctorQuery != null)
-                andQueryList.AddQueryEntry("AttendingDoctorId", attendingDoctorQuery, QueryOperator.Equal);
+                andQueryList.AddQueryEntry("AttendingDoctorId", attendingDoctorQuery, QueryOperator.Eq);
 
             // Check whether to query the deleted patient or not
             if (filterInfo != null)
@@ -243,7 +243,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
                 
                 if (deletedFlag != null)
                 {
-                    andQueryList.AddQueryEntry("IsDeleted", filterInfo.DeletedFlag, QueryOperator.Equal);
+                    andQueryList.AddQueryEntry("IsDeleted", filterInfo.DeletedFlag, QueryOperator.Eq);
                 }
             }
 
@@ -255,7 +255,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
                     // BirthDate is compared for equality with the parsed date, but LatestMediaDate
                     // is compared as a whole-day range. Either one matching is enough, since both
                     // go to the OR list.
-                    orQueryList.AddQueryEntry("BirthDate", dateFilterInfo.Date, QueryOperator.Equal);
+                    orQueryList.AddQueryEntry("BirthDate", dateFilterInfo.Date, QueryOperator.Eq);
                     orQueryList.AddQueryEntry("LatestMediaDate", BuildDayRange(dateFilterInfo.Date), QueryOperator.Between);
                 }
                 else if (fullNameFilterInfo != null)

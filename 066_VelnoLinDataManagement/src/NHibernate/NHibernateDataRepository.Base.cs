@@ -623,7 +623,7 @@ namespace VelnoLin.Data.Management.NHibernate
 		{
 			// An AndGroup builds a Conjunction and an OrGroup builds a Disjunction; any other
 			// query type returns null.
-			if (propertiesToFind.QueryType == QueryListType.AndGroup)
+			if (propertiesToFind.QueryType == QueryListType.And)
 			{
 				var conjunction = new Conjunction();
 
@@ -656,7 +656,7 @@ namespace VelnoLin.Data.Management.NHibernate
 				return conjunction;
 
 			}
-			else if (propertiesToFind.QueryType == QueryListType.OrGroup)
+			else if (propertiesToFind.QueryType == QueryListType.Or)
 			{
 				var disjunction = new Disjunction();
 
@@ -729,7 +729,7 @@ namespace VelnoLin.Data.Management.NHibernate
 			Assertion.NotNull(queryElement, () => queryElement);
 
 			// A date without a time of day compared for equality is turned into a range covering the whole day.
-			if (queryElement.Value is DateTime && (queryElement.Operator == QueryOperator.Null || queryElement.Operator == QueryOperator.Equal))
+			if (queryElement.Value is DateTime && (queryElement.Operator == QueryOperator.Default || queryElement.Operator == QueryOperator.Eq))
 			{
 				var originalDateTime = (DateTime)queryElement.Value;
 				if (originalDateTime.TimeOfDay == TimeSpan.Zero)
@@ -747,28 +747,28 @@ namespace VelnoLin.Data.Management.NHibernate
 			// A null value turns into an IS NULL test, or IS NOT NULL for the NotEqual operator,
 			// whatever the requested operator.
 			if (queryElementValue == null)
-				return (queryOperator == QueryOperator.NotEqual) ? Restrictions.IsNotNull(queryElementKey) : Restrictions.IsNull(queryElementKey);
+				return (queryOperator == QueryOperator.NotEq) ? Restrictions.IsNotNull(queryElementKey) : Restrictions.IsNull(queryElementKey);
 
 			switch (queryOperator)
 			{
-				case QueryOperator.Equal:
+				case QueryOperator.Eq:
 					return Restrictions.Eq(queryElementKey, queryElementValue);
 				case QueryOperator.Like:
 					return Restrictions.Like(queryElementKey, queryElementValue);
 				case QueryOperator.In:
 					return Restrictions.In(queryElementKey, queryElementValue as ICollection);
-				case QueryOperator.NotEqual:
+				case QueryOperator.NotEq:
 					return Restrictions.Not(Restrictions.Eq(queryElementKey, queryElementValue));
-				case QueryOperator.Less:
+				case QueryOperator.Lt:
 					return Restrictions.Lt(queryElementKey, queryElementValue);
-				case QueryOperator.LessOrEqual:
+				case QueryOperator.Le:
 					return Restrictions.Le(queryElementKey, queryElementValue);
-				case QueryOperator.Greater:
+				case QueryOperator.Gt:
 					return Restrictions.Gt(queryElementKey, queryElementValue);
-				case QueryOperator.GreaterOrEqual:
+				case QueryOperator.Ge:
 					return Restrictions.Ge(queryElementKey, queryElementValue);
 				// Null with a non-null value adds no restriction; callers skip the null result.
-				case QueryOperator.Null:
+				case QueryOperator.Default:
 					return null;
 			}
 			return null;

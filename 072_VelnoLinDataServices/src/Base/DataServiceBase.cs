@@ -336,7 +336,7 @@ namespace VelnoLin.Data.Services.Base
                 // Adding the IsDeleted entry straight to an OR list would make it just one more
                 // alternative. Wrapping the OR list as a sub query of a new AND list makes the
                 // filter apply to every match, e.g. (A or B) and IsDeleted = false.
-                if (queryType == QueryListType.OrQuery)
+                if (queryType == QueryListType.Or)
                 {
                     propertiesToSearch = new AndQueryList();
                     propertiesToSearch.AddSubQueryList(propertiesToFind);
@@ -364,7 +364,7 @@ namespace VelnoLin.Data.Services.Base
                 {
                     // Same wrapping as in SearchAsync, so an OR query still applies the IsDeleted
                     // filter as a whole.
-                    if (propertiesToFind.QueryType == QueryListType.OrQuery)
+                    if (propertiesToFind.QueryType == QueryListType.Or)
                     {
                         queryList = new AndQueryList();
 
@@ -436,7 +436,7 @@ namespace VelnoLin.Data.Services.Base
                 {
                     // Same wrapping as in SearchAsync, so an OR query still applies the IsDeleted
                     // filter as a whole.
-                    if (propertiesToFind.QueryType == QueryListType.OrQuery)
+                    if (propertiesToFind.QueryType == QueryListType.Or)
                     {
                         queryList = new AndQueryList();
 
@@ -471,7 +471,7 @@ namespace VelnoLin.Data.Services.Base
                     {
                         queryList = new AndQueryList();
                     }
-                    else if (queryList.QueryType == QueryListType.OrQuery)
+                    else if (queryList.QueryType == QueryListType.Or)
                     {
                         queryList = new AndQueryList();
                         queryList.AddSubQueryList(conditions);
@@ -504,7 +504,7 @@ namespace VelnoLin.Data.Services.Base
             {
                 // Same wrapping as in SearchAsync, so an OR query still applies the IsDeleted
                 // filter as a whole.
-                if (propertiesToFind.QueryType == QueryListType.OrQuery)
+                if (propertiesToFind.QueryType == QueryListType.Or)
                 {
                     propertiesToSearch = new AndQueryList();
                     propertiesToSearch.AddSubQueryList(propertiesToFind);

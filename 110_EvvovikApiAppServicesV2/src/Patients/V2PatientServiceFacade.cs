@@ -103,7 +103,7 @@ namespace Evvovik.Api.AppServices.V2.Patients
             else
             {
                 queryList = new AndQueryList();
-                queryOperator = QueryOperator.Equal;
+                queryOperator = QueryOperator.Eq;
                 wildcard = "";
             }
 
@@ -120,12 +120,12 @@ namespace Evvovik.Api.AppServices.V2.Patients
             // Dates are always matched exactly, even in the substring mode.
             if (parameters.Value.dateOfBirthValue.HasValue)
             {
-                queryList.AddQueryEntry("BirthDate", parameters.Value.dateOfBirthValue.Value, QueryOperator.Equal);
+                queryList.AddQueryEntry("BirthDate", parameters.Value.dateOfBirthValue.Value, QueryOperator.Eq);
             }
 
             if (parameters.Value.dateOfLastMediaValue.HasValue)
             {
-                queryList.AddQueryEntry("LatestMediaDate", parameters.Value.dateOfLastMediaValue.Value, QueryOperator.Equal);
+                queryList.AddQueryEntry("LatestMediaDate", parameters.Value.dateOfLastMediaValue.Value, QueryOperator.Eq);
             }
 
             // With no filters an empty OR list is replaced by an empty AND list so the card filter

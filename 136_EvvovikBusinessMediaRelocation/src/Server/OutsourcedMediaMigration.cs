@@ -1287,7 +1287,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
         #region private methods used in EmendVolumeScanTreeGuids
         private IList<FindingDto> GetFindings(MediaBaseDto mediaBaseDto) {
             var findingsQueryList = new AndQueryList();
-            findingsQueryList.AddQueryEntry("AssociatedMediaId", mediaBaseDto.Key, QueryOperator.Equal);
+            findingsQueryList.AddQueryEntry("AssociatedMediaId", mediaBaseDto.Key, QueryOperator.Eq);
             return _sidexisRepository.Search<FindingDto>(findingsQueryList);
         }
         #endregion

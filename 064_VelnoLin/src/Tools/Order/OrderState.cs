@@ -42,12 +42,6 @@ namespace VelnoLin.Tools.Order
         RetakeResume = 256,
 
         /// <summary>
-        /// Paused: the order data service's name for an accepted order that does not run (yet or
-        /// any more); it sits between Scheduled and InProgress.
-        /// </summary>
-        Paused = Accepted,
-
-        /// <summary>
         /// Approved: a completed order that has been approved.
         /// </summary>
         [EnumMember]

@@ -24,14 +24,7 @@ namespace VelnoLin.Tools.Extensions.Query
         /// NotSpecified is not 0, so a default QueryListType matches no named member.
         /// </summary>
         [EnumMember()]
-        NotSpecified = 93,
-
-        /// <summary>
-        /// The names under which the data services and the repository read the two list types.
-        /// </summary>
-        OrQuery = Or,
-        OrGroup = Or,
-        AndGroup = And
+        NotSpecified = 93
     }
     
     /// <summary>
@@ -118,20 +111,6 @@ namespace VelnoLin.Tools.Extensions.Query.Contracts
         /// <summary>
         /// Between
         /// </summary>
-        Between = 9,
-
-        /// <summary>
-        /// The names under which the data repository reads the operators above; Null is the
-        /// operator given when none is named (Default).
-        /// </summary>
-        Equal = Eq,
-        NotEqual = NotEq,
-        Less = Lt,
-        LessOrEqual = Le,
-        Greater = Gt,
-        GreaterOrEqual = Ge,
-        Null = Default,
-        EqualTo = Eq,
-        ContainedInList = In
+        Between = 9
     }
 }
