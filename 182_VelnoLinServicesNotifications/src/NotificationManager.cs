@@ -1,5 +1,6 @@
 using System;
 using System.Threading.Tasks;
+using VelnoLin.Services.NotificationService.Client;
 using VelnoLin.Services.NotificationService.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.Notifications.EventBridge;
@@ -13,11 +14,13 @@ namespace VelnoLin.Services.Notifications
     public class NotificationManager : INotificationManager
     {
         private readonly INotificationRegistry _notificationRegistry;
+        private readonly INotificationReceiver _notificationReceiver;
         private ConnectionState _connectionState = ConnectionState.NotReady;
 
         public NotificationManager(INotificationRegistry notificationRegistry, INotificationReceiver notificationReceiver)
         {
             _notificationRegistry = notificationRegistry;
+            _notificationReceiver = notificationReceiver;
             notificationReceiver.CommunicationEstablished += () => SetConnectionState(ConnectionState.Connected);
             notificationReceiver.CommunicationLost += () => SetConnectionState(ConnectionState.Reconnecting);
         }
@@ -34,13 +37,14 @@ namespace VelnoLin.Services.Notifications
             _notificationRegistry.Register(registrationRequest.NotificationType, registrationRequest.Context);
 
         /// <summary>
-        /// The receiver is connected once it exists (a SignalR receiver connects in its
-        /// constructor), so a manager that has not seen the connection fail counts as connected.
+        /// Takes the state that holds: a SignalR receiver connects in its constructor, before this
+        /// manager hears its events, so its hub connection tells whether it is connected; an
+        /// in-process receiver always is.
         /// </summary>
         public Task InitializeAsync()
         {
             if (_connectionState == ConnectionState.NotReady)
-                SetConnectionState(ConnectionState.Connected);
+                SetConnectionState(!(_notificationReceiver is SignalrProxy proxy) || proxy.IsConnected ? ConnectionState.Connected : ConnectionState.Reconnecting);
             return Task.CompletedTask;
         }
 

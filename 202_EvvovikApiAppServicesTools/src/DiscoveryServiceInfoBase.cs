@@ -1,5 +1,6 @@
 using System;
 using System.Reflection;
+using VelnoLin.Business.Provisioning.Configuration.Provider;
 using VelnoLin.Services.ProvisioningService.Contracts;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
@@ -15,6 +16,7 @@ namespace Evvovik.Api.AppServicesTools
     public abstract class DiscoveryServiceInfoBase : IEndpointInfoProvider
     {
         private readonly ILogger _logger;
+        private readonly IProvisioningService _provisioningService;
 
         protected DiscoveryServiceInfoBase(ILoggerService loggerService)
         {
@@ -24,6 +26,7 @@ namespace Evvovik.Api.AppServicesTools
         protected DiscoveryServiceInfoBase(IProvisioningService provisioningService, ILoggerService loggerService)
             : this(loggerService)
         {
+            _provisioningService = provisioningService;
         }
 
         protected abstract Guid ServiceGuid { get; }
@@ -32,7 +35,21 @@ namespace Evvovik.Api.AppServicesTools
 
         protected abstract int Version { get; }
 
-        protected virtual bool IsHttpsEnabled => false;
+        /// <summary>
+        /// Whether the server's provisioning job serves the service URIs over HTTPS; false without a
+        /// provisioning service or a server job.
+        /// </summary>
+        protected virtual bool IsHttpsEnabled
+        {
+            get
+            {
+                if (_provisioningService == null)
+                    return false;
+                var settings = new TargetVersionSettingsProvider().GetSettings();
+                var serverJob = _provisioningService.GetServerInitialJob(new GetServerProvisioningJobRequest(settings.PackageId, settings.VersionId)).GetResult();
+                return string.Equals(serverJob?.ServiceUriScheme, Uri.UriSchemeHttps, StringComparison.OrdinalIgnoreCase);
+            }
+        }
 
         /// <summary>
         /// Null when the configuration cannot be read; the discovery registrar then skips this service.

@@ -30,6 +30,8 @@ namespace VelnoLin.Services.NotificationService.Client
             _reconnectRetries = 0;
         }
 
+        public bool IsConnected => HubConnection.State == ConnectionState.Connected;
+
         private void Connect(HubConnection hubConnection, bool isReconnect, int retryCounter = 0)
         {
             // Serializes connects, so concurrent callers never run Start on the same connection at
