@@ -3,8 +3,7 @@ using VelnoLin.Business.MediaManagement.Contracts.Acquisition;
 namespace VelnoLin.Business.MediaManagement.Acquisition
 {
     /// <summary>
-    /// Every field is readonly with no constructor setting it, so all four readings always stay
-    /// 0.0.
+    /// The exposure meter reading with its bounds, fixed at construction.
     /// </summary>
     public class ExposureMeterInfo : IExposureMeterInfo
     {
@@ -12,6 +11,14 @@ namespace VelnoLin.Business.MediaManagement.Acquisition
         private readonly double _high;
         private readonly double _optimum;
         private readonly double _value;
+
+        public ExposureMeterInfo(double low, double high, double optimum, double value)
+        {
+            _low = low;
+            _high = high;
+            _optimum = optimum;
+            _value = value;
+        }
 
         /// <inheritdoc/>
         public double Low => _low;

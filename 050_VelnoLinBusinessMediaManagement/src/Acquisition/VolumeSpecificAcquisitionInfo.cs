@@ -22,7 +22,7 @@ namespace VelnoLin.Business.MediaManagement.Acquisition
         /// Pose3D.Neutral, so those properties never return null. The spatial and simple material
         /// information are kept as given and may be null.
         /// </summary>
-        public VolumeSpecificAcquisitionInfo(ISpatialInformation spatialInformation, ISimpleMaterialInformation simpleMaterialInformation, List<IMaterialInformation> materialInformation, Pose3D headPose, Dictionary<string, PanoramaRegion> namedPanoramaRegions)
+        public VolumeSpecificAcquisitionInfo(ISpatialInformation spatialInformation, ISimpleMaterialInformation simpleMaterialInformation = null, List<IMaterialInformation> materialInformation = null, Pose3D headPose = null, Dictionary<string, PanoramaRegion> namedPanoramaRegions = null)
         {
             this.spatialInformation = spatialInformation;
             this.simpleMaterialInformation = simpleMaterialInformation;
