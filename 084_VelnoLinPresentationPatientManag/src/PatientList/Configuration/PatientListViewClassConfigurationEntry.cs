@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions;
 

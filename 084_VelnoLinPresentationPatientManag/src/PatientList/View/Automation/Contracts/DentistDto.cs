@@ -1,5 +1,4 @@
 using System;
-using VelnoLin.Presentation.PatientManagement.PatientList.Contracts;
 
 namespace VelnoLin.Presentation.PatientManagement.PatientList.View.Automation.Contracts;
 

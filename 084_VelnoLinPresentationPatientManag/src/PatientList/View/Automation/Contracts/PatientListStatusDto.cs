@@ -1,4 +1,3 @@
-using VelnoLin.Presentation.PatientManagement.PatientList.Contracts;
 
 namespace VelnoLin.Presentation.PatientManagement.PatientList.View.Automation.Contracts;
 

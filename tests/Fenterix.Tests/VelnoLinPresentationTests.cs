@@ -1,0 +1,115 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Linq;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+using VelnoLin.Presentation.Controls.Contracts;
+using VelnoLin.Presentation.Controls.Contracts.OpenMedia;
+using VelnoLin.Presentation.Controls.OpenMedia;
+using VelnoLin.Tools.Extensions.Media;
+using VelnoLin.Tools.Extensions.Memory;
+using VelnoLin.Tools.Extensions.Mixins;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    public class VelnoLinPresentationTests
+    {
+        private sealed class Workspace : IMediaWorkspaceBase
+        {
+            public Workspace(string logicalTypeName) { LogicalTypeName = logicalTypeName; }
+
+            public event PropertyChangedEventHandler PropertyChanged;
+            public string LogicalTypeName { get; }
+            public string LogicalCategoryName => "Evvovik";
+            public MixinContainer MixinContainer { get; } = new MixinContainer();
+            public bool CanAdd(AddFramesContext addFramesContext) => true;
+            public bool CanAdd(IEnumerable<IMediaSummaryContainer> items) => true;
+            public IEnumerable<MemCostToken> CalcAddMemCost(IEnumerable<IMediaSummaryContainer> media) => Enumerable.Empty<MemCostToken>();
+        }
+
+        private sealed class Suitable : ISuitableWorkspaceInfo
+        {
+            public Suitable(string logicalTypeName, WorkspaceCategoryInfo category, bool isSuitable, bool isPrefered = false)
+            {
+                TargetWorkspace = new Workspace(logicalTypeName);
+                WorkspaceCategoryInfo = category;
+                IsSuitable = () => isSuitable;
+                IsPrefered = isPrefered;
+            }
+
+            public IMediaWorkspaceBase TargetWorkspace { get; }
+            public WorkspaceCategoryInfo WorkspaceCategoryInfo { get; }
+            public Func<bool> IsSuitable { get; }
+            public bool IsPrefered { get; }
+        }
+
+        private sealed class OpenMediaModel : IOpenMediaModel
+        {
+            private IEnumerable<ISuitableWorkspaceInfo> _suitableNewWorkspaces = Enumerable.Empty<ISuitableWorkspaceInfo>();
+
+            public event PropertyChangedEventHandler PropertyChanged;
+            public List<IWorkspaceInfo> Opened { get; } = new List<IWorkspaceInfo>();
+
+            public IEnumerable<ISuitableWorkspaceInfo> SuitableNewWorkspaces
+            {
+                get => _suitableNewWorkspaces;
+                set
+                {
+                    _suitableNewWorkspaces = value;
+                    PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(SuitableNewWorkspaces)));
+                }
+            }
+
+            public IEnumerable<ISuitableWorkspaceInfo> SuitableOpenWorkspaces => Enumerable.Empty<ISuitableWorkspaceInfo>();
+            public void Open(IWorkspaceInfo workspace) => Opened.Add(workspace);
+        }
+
+        [Fact]
+        public void TheOpenMediaTabsListTheRegisteredWorkspacesByPhaseAndOpenTheSuitableOnes()
+        {
+            var uiResources = new UiResourceRegistrar();
+            var registrar = new OpenMediaRegistrar(uiResources);
+            var exam = new WorkspaceCategoryInfo("Examination", "IconExam", null, "Exam");
+            var plan = new WorkspaceCategoryInfo("Planning", "IconPlan", null, "Plan");
+            registrar.RegisterWorkspaceInOpenMediaControl("Lightdesk", exam, "Light desk", "IconLightdesk", null);
+            registrar.RegisterWorkspaceInOpenMediaControl("Compare", exam, "Compare", "IconCompare", null, "Compares media", "Select two media", "Com-pare");
+            registrar.RegisterWorkspaceInOpenMediaControl("Implant", plan, "Implant planning", "IconImplant", null);
+            // The category alone is what OpenMediaModel reads; without the name and icon the workspace is not offered.
+            uiResources.Register("Unnamed", exam);
+
+            Assert.Same(exam, uiResources.GetUiDescriptionSet<WorkspaceCategoryInfo>("Compare"));
+
+            var lightdesk = new Suitable("Lightdesk", exam, true, isPrefered: true);
+            var implant = new Suitable("Implant", plan, false);
+            var compare = new Suitable("Compare", exam, true);
+            var model = new OpenMediaModel { SuitableNewWorkspaces = new ISuitableWorkspaceInfo[] { lightdesk, implant, compare, new Suitable("Unnamed", exam, true) } };
+            var viewModel = new OpenMediaViewModel(model, uiResources);
+
+            Assert.Equal(new[] { "Exam", "Plan" }, viewModel.Phases.Select(phase => phase.Key));
+            Assert.Equal("Examination", viewModel.Phases[0].Name);
+            Assert.Equal(new[] { "Light desk", "Compare" }, viewModel.Phases[0].NewWorkspaces.Select(workspace => workspace.Name));
+            Assert.Equal("Lightdesk", viewModel.Phases.SelectMany(phase => phase.NewWorkspaces).Single(workspace => workspace.IsDefault).WorkspaceInfo.TargetWorkspace.LogicalTypeName);
+
+            var compareButton = viewModel.Phases[0].NewWorkspaces[1];
+            Assert.Equal("Com-pare", compareButton.NameWithHyphen);
+            Assert.Equal("Select two media", compareButton.DisabledToolTip);
+            var implantButton = viewModel.Phases[1].NewWorkspaces.Single();
+            Assert.False(implantButton.IsEnabled);
+            implantButton.Open();
+            compareButton.Open();
+            Assert.Equal(new IWorkspaceInfo[] { compare }, model.Opened);
+
+            var raised = new List<string>();
+            // The view model holds its handlers weakly: this one is kept alive to the end.
+            PropertyChangedEventHandler handler = (sender, args) => raised.Add(args.PropertyName);
+            viewModel.PropertyChanged += handler;
+            model.SuitableNewWorkspaces = new ISuitableWorkspaceInfo[] { implant };
+            Assert.Equal(new[] { nameof(OpenMediaViewModel.Phases) }, raised);
+            Assert.Equal("Plan", viewModel.Phases.Single().Key);
+            Assert.DoesNotContain(viewModel.Phases.Single().NewWorkspaces, workspace => workspace.IsDefault);
+            GC.KeepAlive(handler);
+        }
+    }
+}
