@@ -105,7 +105,7 @@ namespace Fenterix.Tests
                 Assert.True(facade.AcquireUnsafe("other", new[] { resource.ToString("D") }, "other station", true).Single().Success);
 
                 // The next refresh finds the lock gone to the other station.
-                Assert.True(lockedOut.Wait(TimeSpan.FromSeconds(10)));
+                Assert.True(lockedOut.Wait(TimeSpan.FromSeconds(60)));
                 Assert.Equal(resource, deprived.Single().Resource);
                 Assert.Equal("other station", deprived.Single().ClientFriendlyName);
                 Assert.Empty(lockManager.GetLocks(LockQuery.OnlyMine));

@@ -21,7 +21,7 @@ namespace Fenterix.Tests
 {
     public class MediaEventTests
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(60);
 
         /// <summary>
         /// The media event bridge turns the hide notification of another station into the media

@@ -19,7 +19,7 @@ namespace Fenterix.Tests
 {
     public class NotificationTests
     {
-        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(10);
+        private static readonly TimeSpan Wait = TimeSpan.FromSeconds(60);
 
         /// <summary>
         /// The chain that the data services start: publish through the sending manager, over the

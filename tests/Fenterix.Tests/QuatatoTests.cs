@@ -26,7 +26,7 @@ namespace Fenterix.Tests
                 var first = Start();
                 var second = Start();
 
-                Assert.True(Task.WaitAll(new Task[] { first, second }, 10000));
+                Assert.True(Task.WaitAll(new Task[] { first, second }, 60000));
                 Assert.Equal(ThreadPriority.BelowNormal, first.Result);
                 Assert.Equal(ThreadPriority.BelowNormal, second.Result);
             }

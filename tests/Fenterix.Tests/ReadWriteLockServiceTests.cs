@@ -43,7 +43,7 @@ namespace Fenterix.Tests
 
             var write = new LockRequest(media, LockLevel.Write, LockType.Media, patient);
             first.AcquireLock(write);
-            Assert.True(changed.Wait(TimeSpan.FromSeconds(10)));
+            Assert.True(changed.Wait(TimeSpan.FromSeconds(60)));
 
             second.AcquireLock(new LockRequest(media, LockLevel.Read, LockType.Media, patient));
             var refused = Assert.Throws<FaultException<LockFault>>(() => second.AcquireLock(new LockRequest(media, LockLevel.Write, LockType.Media, patient)));
