@@ -55,10 +55,10 @@ namespace VelnoLin.Business.OrderManagement
         private void OnOrderNotificationReceived(object sender, NotificationEventArgs<OrderNotification, string> notificationEventArgs)
         {
             _logger.Debug($"OnOrderNotificationReceived: {notificationEventArgs.NotificationDto.OrderGuid}, {notificationEventArgs.NotificationDto.PatientGuid}, {notificationEventArgs.NotificationDto.OrderNotificationAction}");
-            // The trigger is Subscription when the notification came with a subscribed patient
-            // Guid, and Always when it did not.
+            // The trigger is the patient-related subscription when the notification came with a
+            // subscribed patient Guid, and the universal one when it did not.
             _eventAggregator.GetEvent<OrderEvent>().Publish(new OrderEventData(ConvertOrderAction(notificationEventArgs.NotificationDto), notificationEventArgs.NotificationDto.OrderGuid, notificationEventArgs.NotificationDto.PatientGuid,
-                notificationEventArgs.SubscribedPatientGuid.HasValue ? VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.Subscription : VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.Always));
+                notificationEventArgs.SubscribedPatientGuid.HasValue ? VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.PatientRelatedNotificationSubscription : VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.UniversalNotificationSubscription));
         }
 
         private void OnOrderStateChangedNotificationReceived(object sender, NotificationEventArgs<OrderStateChangedNotification, string> notificationEventArgs)
@@ -69,7 +69,7 @@ namespace VelnoLin.Business.OrderManagement
                 notificationEventArgs.NotificationDto.PatientGuid,
                 ConvertOrderState(notificationEventArgs.NotificationDto.OldOrderState),
                 ConvertOrderState(notificationEventArgs.NotificationDto.NewOrderState),
-             notificationEventArgs.SubscribedPatientGuid.HasValue ? VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.Subscription : VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.Always));
+             notificationEventArgs.SubscribedPatientGuid.HasValue ? VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.PatientRelatedNotificationSubscription : VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.UniversalNotificationSubscription));
         }
 
         private OrderEventAction ConvertOrderAction(OrderNotification notification)
@@ -77,11 +77,11 @@ namespace VelnoLin.Business.OrderManagement
             switch (notification.OrderNotificationAction)
             {
                 case OrderNotificationAction.OrderRaised:
-                    return OrderEventAction.OrderRaised;
+                    return OrderEventAction.Created;
                 case OrderNotificationAction.OrderUpdated:
-                    return OrderEventAction.OrderUpdated;
+                    return OrderEventAction.Modified;
                 case OrderNotificationAction.OrderCancelled:
-                    return OrderEventAction.OrderCancelled;
+                    return OrderEventAction.Deleted;
                 default:
                     // An unknown action throws inside the receive handler, so no OrderEvent is
                     // published for that notification.

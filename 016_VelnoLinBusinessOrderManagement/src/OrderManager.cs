@@ -14,6 +14,7 @@ using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;
 using VelnoLin.Tools.Order;
+using OrderExecutionMode = VelnoLin.Tools.Order.OrderExecutionMode;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -60,7 +61,7 @@ public sealed class OrderManager : IOrderManager
     public IOrderModel CreateOrderModel(
         IPatientModel patientModel,
         IMediaBaseDescriptorModel descriptorModel,
-        OrderExecutionMode orderExecutionMode = OrderExecutionMode.Unknown)
+        OrderExecutionMode orderExecutionMode = default)
     {
         Assertion.NotNull(patientModel, () => patientModel);
         var patientSnapshot = ToSnapshot(patientModel);
@@ -70,7 +71,7 @@ public sealed class OrderManager : IOrderManager
     public IOrderModel CreateOrderModel(
     PatientSnapshot patientSnapshot,
     IMediaBaseDescriptorModel descriptorModel,
-    OrderExecutionMode orderExecutionMode = OrderExecutionMode.Unknown)
+    OrderExecutionMode orderExecutionMode = default)
         => CreateOrderModelInternal(patientSnapshot, descriptorModel, orderExecutionMode);
 
 
@@ -212,7 +213,7 @@ public sealed class OrderManager : IOrderManager
         {
             // The result is materialized inside the lock so the query runs while access is
             // serialized.
-            var orderDbList = _orderDataService.GetScheduledOrderList(includeOutdated).ToList();
+            var orderDbList = _orderDataService.GetScheduledOrderList(includeOutdated, 0, 0).ToList();
             return BuildOrdersFromDatabase(orderDbList);
         }
     }
@@ -225,7 +226,7 @@ public sealed class OrderManager : IOrderManager
             var query = new AndQueryList();
             query.AddQueryEntry(nameof(IOrderModel.Parent), orderModel.Guid);
 
-            var ordersDb = _orderDataService.SearchOrders(query);
+            var ordersDb = _orderDataService.SearchOrders(query, 0, 0);
             return BuildOrdersFromDatabase(ordersDb);
         }
     }
@@ -265,10 +266,10 @@ public sealed class OrderManager : IOrderManager
     {
         switch (orderModel.State)
         {
-            // A completed order may always be reopened to Created; any other change from Completed
+            // A completed order may always be reopened to Scheduled; any other change from Completed
             // is allowed only while no media references the order, and orders in any other state
             // may change freely.
-            case OrderState.Completed when orderState == OrderState.Created: return true;
+            case OrderState.Completed when orderState == OrderState.Scheduled: return true;
             case OrderState.Completed: break;
             default: return true;
         }
@@ -282,8 +283,8 @@ public sealed class OrderManager : IOrderManager
         // The model must also implement IAccessOrderModelKey, or this cast throws
         // InvalidCastException.
         var idModelKey = (IAccessOrderModelKey)orderModel;
-        queryList.AddQueryEntry("OrderId", idModelKey.Key, QueryOperator.Is);
-        return _mediaBaseDataService.SearchMediaBaseDtos(queryList).Count == 0;
+        queryList.AddQueryEntry("OrderId", idModelKey.Key, QueryOperator.Equal);
+        return _mediaBaseDataService.SearchMediaBaseDtos(queryList, 0, 0).Count == 0;
     }
 
     /// <inheritdoc />
@@ -404,8 +405,8 @@ public sealed class OrderManager : IOrderManager
         orderDto.State = OrderState.Scheduled;
         // The internal descriptor must be a MediaBaseDescriptorDto, or this cast throws.
         orderDto.OrderMediaType = (MediaBaseDescriptorDto)descriptorModel;
-        // A null mode, as passed by the import paths, becomes Unknown.
-        orderDto.ExecutionMode = executionMode.HasValue ? executionMode : OrderExecutionMode.Unknown;
+        // A null mode, as passed by the import paths, becomes the default mode.
+        orderDto.ExecutionMode = executionMode.HasValue ? executionMode : default(OrderExecutionMode);
         return orderDto;
     }
 

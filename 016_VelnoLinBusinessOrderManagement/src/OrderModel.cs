@@ -10,6 +10,7 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Mixins;
 using VelnoLin.Tools.Order;
+using OrderExecutionMode = VelnoLin.Tools.Order.OrderExecutionMode;
 using VelnoLin.Tools.Types;
 using UserManagement.Contracts;
 
@@ -21,6 +22,12 @@ public sealed class OrderModel : IOrderModel, IIdentifyable, IAccessRadiologyTec
     IUserModel? _indicatingDoctor;
     IUserModel? _radiologyTech;
     OrderDto? _order;
+
+    public OrderModel(IMediaBaseDescriptorFactoryInternal mediaBaseDescriptorFactoryInternal, IUserManager userManager)
+    {
+        _mediaBaseDescriptorFactoryInternal = mediaBaseDescriptorFactoryInternal;
+        _userManager = userManager;
+    }
 
     /// <inheritdoc />
     public OrderDto Order
@@ -55,7 +62,7 @@ public sealed class OrderModel : IOrderModel, IIdentifyable, IAccessRadiologyTec
     }
 
     /// <inheritdoc />
-    public PatientSnapshot Patient { get; set; } = null!;
+    public PatientSnapshot Patient { get; set; }
 
     /// <inheritdoc />
     public IMediaBaseDescriptorModel OrderMediaType { get; set; } = null!;

@@ -21,7 +21,7 @@ namespace VelnoLin.Business.OrderManagement.Contracts
     /// <param name="patientModel">The patient belonging to this order</param>
     /// <param name="descriptorModel">The desired descriptor</param>
     /// <param name="orderExecutionMode">The <see cref="OrderExecutionMode"/> of this order</param>
-    IOrderModel CreateOrderModel(IPatientModel patientModel, IMediaBaseDescriptorModel descriptorModel, OrderExecutionMode orderExecutionMode = default);
+    IOrderModel CreateOrderModel(IPatientModel patientModel, IMediaBaseDescriptorModel descriptorModel, VelnoLin.Tools.Order.OrderExecutionMode orderExecutionMode = default);
 
     /// <summary>
     /// Creates a order model
@@ -29,7 +29,7 @@ namespace VelnoLin.Business.OrderManagement.Contracts
     /// <param name="patientSnapshot">The patient belonging to this order</param>
     /// <param name="descriptorModel">The desired descriptor</param>
     /// <param name="orderExecutionMode">The <see cref="OrderExecutionMode"/> of this order</param>
-    IOrderModel CreateOrderModel(PatientSnapshot patientSnapshot, IMediaBaseDescriptorModel descriptorModel, OrderExecutionMode orderExecutionMode = default);
+    IOrderModel CreateOrderModel(PatientSnapshot patientSnapshot, IMediaBaseDescriptorModel descriptorModel, VelnoLin.Tools.Order.OrderExecutionMode orderExecutionMode = default);
 
     /// <summary>
     /// Creates a child order model.

@@ -44,7 +44,7 @@ namespace VelnoLin.Business.OrderManagement.Contracts
     /// <summary>
     /// The execution mode of this order model.
     /// </summary>
-    OrderExecutionMode? ExecutionMode { get; set; }
+    VelnoLin.Tools.Order.OrderExecutionMode? ExecutionMode { get; set; }
 
     /// <summary>
     /// The external order id of this order model.

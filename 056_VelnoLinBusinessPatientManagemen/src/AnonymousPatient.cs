@@ -76,6 +76,10 @@ namespace VelnoLin.Business.PatientManagement.Contracts
 
     public bool IsCardIdExternal { get => false; set => throw new FenterixNotAllowedException(); }
 
+    public string ExternalPatientId { get => null; set => throw new FenterixNotAllowedException(); }
+
+    public string InternalCardId { get => null; set => throw new FenterixNotAllowedException(); }
+
     public IUserModel AttendingDoctorModel { get => null; set => throw new FenterixNotAllowedException(); }
 
     public DateTime EntryDate { get => throw new FenterixNotAllowedException(); set => throw new FenterixNotAllowedException(); }

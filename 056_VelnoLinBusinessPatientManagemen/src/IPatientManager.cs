@@ -15,6 +15,12 @@ namespace VelnoLin.Business.PatientManagement.Contracts
     public interface IPatientManager
     {
         /// <summary>
+        /// The patient that is registered (opened) at this station, or null; it follows the registration manager's
+        /// <see cref="Events.PatientRegistrationChangedEvent"/>.
+        /// </summary>
+        IPatientModel CurrentPatientModel { get; }
+
+        /// <summary>
         /// Paged read: from is the start offset and count is the page size.
         /// </summary>
         IEnumerable<IPatientLegacyModel> GetPatientsLegacy(int from, int count, QueryList query);

@@ -90,6 +90,16 @@ namespace VelnoLin.Business.PatientManagement.Contracts
     bool IsCardIdExternal { get; set; }
 
     /// <summary>
+    /// The patient's id in an outside system (practice software, HIS): the card id when it is an external one.
+    /// </summary>
+    string ExternalPatientId { get; set; }
+
+    /// <summary>
+    /// The card id given in this program: the card id when it is not an external one.
+    /// </summary>
+    string InternalCardId { get; set; }
+
+    /// <summary>
     /// AnonymousPatient returns null here, so callers must handle a patient with no attending
     /// doctor.
     /// </summary>

@@ -51,7 +51,30 @@ namespace VelnoLin.Tools.Order
         /// Approved: a completed order that has been approved.
         /// </summary>
         [EnumMember]
-        Approved = 512
+        Approved = 512,
+
+        /// <summary>
+        /// None: no state; the order event bridge starts from it when it maps the flags of a notified state.
+        /// </summary>
+        None = 0,
+
+        /// <summary>
+        /// Cancelled
+        /// </summary>
+        [EnumMember]
+        Cancelled = 32,
+
+        /// <summary>
+        /// Deactivated
+        /// </summary>
+        [EnumMember]
+        Deactivated = 64,
+
+        /// <summary>
+        /// Modified
+        /// </summary>
+        [EnumMember]
+        Modified = 1024
     }
     
     /// <summary>
