@@ -36,7 +36,7 @@ namespace VelnoLin.Business.PatientManagement
             {
                 // ToArray copies the impediments at once, so the set carried by the exception does
                 // not re-run the query on the result object later.
-                throw new ImpedimentException("Cannot save patient.", new ImpedimentSet(impediments.Select((ImpedimentDto i) => new Impediment(i.Message, i.Status, i.Severity)).ToArray()));
+                throw new ImpedimentException("Cannot save patient.", new ImpedimentSet(impediments.Select((ImpedimentDto i) => (Impediment)i).ToArray()));
             }
         }
 
@@ -83,7 +83,7 @@ namespace VelnoLin.Business.PatientManagement
         /// deletedFlag is passed through unchanged; its null case is handled by the overload that
         /// takes a token.
         /// </summary>
-        public async Task<IEnumerable<IPatientModel>> GetAllPatients(bool? deletedFlag)
+        public async Task<IEnumerable<IPatientModel>> GetAllPatientsAsync(bool? deletedFlag)
         {
             return await GetAllPatientsAsync(deletedFlag, CancellationToken.None);
         }

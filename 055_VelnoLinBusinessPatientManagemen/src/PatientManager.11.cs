@@ -13,7 +13,7 @@ namespace VelnoLin.Business.PatientManagement
 
     public sealed partial class PatientManager : IPatientManager
     {
-        public async Task<IPatientModel?> TryGetPatientAsync(int patientKey, bool allowDeleted = false)
+        public async Task<IPatientModel?> TryGetPatientAsync(int patientKey, bool allowDeleted, CancellationToken cancellationToken = default)
         {
             // The lookup uses CancellationToken.None, so callers of this overload cannot cancel
             // it.
@@ -34,7 +34,7 @@ namespace VelnoLin.Business.PatientManagement
             return _patientModelFactory.GetModel(patient);
         }
 
-        public async Task<IPatientModel?> TryGetPatientAsync(Guid patientGuid, bool allowDeleted = false)
+        public async Task<IPatientModel?> TryGetPatientAsync(Guid patientGuid, bool allowDeleted, CancellationToken cancellationToken = default)
         {
             var patient = await _patientCompactDataService.TryGetPatientAsync(patientGuid, CancellationToken.None).ConfigureAwait(false);
 
@@ -52,7 +52,7 @@ namespace VelnoLin.Business.PatientManagement
             return _patientModelFactory.GetModel(patient);
         }
 
-        public async Task<IEnumerable<IPatientModel>> GetPatientsAsync(bool? deletedFlag = default, CancellationToken cancellationToken = default)
+        public async Task<IEnumerable<IPatientModel>> GetAllPatientsAsync(bool? deletedFlag, CancellationToken cancellationToken = default)
         {
             var query = new AndQueryList();
 
@@ -71,7 +71,7 @@ namespace VelnoLin.Business.PatientManagement
             return patients.Select(_patientModelFactory.GetModel).ToArray();
         }
 
-        public async Task<IEnumerable<Guid>> GetPatientsGuidsAsync(bool? deletedFlag = default, CancellationToken cancellationToken = default)
+        public async Task<IEnumerable<Guid>> GetAllPatientGuidsAsync(bool? deletedFlag, CancellationToken cancellationToken = default)
         {
             var query = new AndQueryList();
 
@@ -82,9 +82,8 @@ namespace VelnoLin.Business.PatientManagement
 
             var patients = await _patientCompactDataService.GetPatientsAsync(0, int.MaxValue, query, cancellationToken).ConfigureAwait(false);
 
-            // Each patient yields its SystemIdentifier, the same Guid the Guid overload of
-            // TryGetPatientAsync looks up.
-            return patients.Select(p => p.SystemIdentifier).ToArray();
+            // Each patient yields its Guid, the one the Guid overload of TryGetPatientAsync looks up.
+            return patients.Select(p => p.Guid).ToArray();
         }
     }
 }

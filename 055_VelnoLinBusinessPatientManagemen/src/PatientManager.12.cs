@@ -23,7 +23,7 @@ public sealed partial class PatientManager : IPatientManager
     /// <param name="patientInfo">All known information about the patient being searched for.</param>
     /// <param name="enforceMatchingCardId">Pass true to ensure the returned record has a matching CardId. This is ignored if the patient info does not contain a card id.</param>
     /// <returns>All patients that contain matching information to the given <paramref name="patientInfo"/>.</returns>
-    public async Task<IEnumerable<IPatientModel>> FindPatientAsync(PatientInfo patientInfo, bool enforceMatchingCardId)
+    public async Task<IEnumerable<IPatientModel>> GetPatientsAsync(PatientInfo patientInfo, bool enforceMatchingCardId, CancellationToken cancellationToken = default)
     {
         var query = CreateQuery(patientInfo, enforceMatchingCardId);
 
@@ -41,16 +41,16 @@ public sealed partial class PatientManager : IPatientManager
     /// <param name="cardId">The CardId of the patient being requested.</param>
     /// <param name="allowDeleted">Pass true to permit searching deleted records.</param>
     /// <returns>The patient that has the matching <paramref name="cardId"/> or null.</returns>
-    public async Task<IPatientModel?> GetPatientAsync(string cardId, bool allowDeleted)
+    public async Task<IPatientModel?> TryGetPatientByCardIdAsync(string cardId, bool allowDeleted, CancellationToken cancellationToken = default)
     {
         var query = new AndQueryList();
 
-        query.AddQueryEntry(nameof(PatientCompactDto.CardId), cardId, QueryOperator.Equals);
+        query.AddQueryEntry(nameof(PatientCompactDto.CardId), cardId, QueryOperator.Equal);
 
         // Without this filter a deleted record and a live one with the same card id would both
         // match, and the lookup would then return null.
         if (allowDeleted == false)
-            query.AddQueryEntry(nameof(PatientCompactDto.IsDeleted), false, QueryOperator.Equals);
+            query.AddQueryEntry(nameof(PatientCompactDto.IsDeleted), false, QueryOperator.Equal);
 
         // The range 0 to int.MaxValue asks for every match in one page, so the length check below
         // sees all records carrying this card id.
@@ -77,7 +77,7 @@ public sealed partial class PatientManager : IPatientManager
         // A null flag adds no entry, leaving the And list empty so that deleted and live patients
         // are both returned.
         if (deletedFlag != null)
-            queryList.AddQueryEntry(nameof(PatientCompactDto.IsDeleted), deletedFlag, QueryOperator.Equals);
+            queryList.AddQueryEntry(nameof(PatientCompactDto.IsDeleted), deletedFlag, QueryOperator.Equal);
 
         // Materialised here so the returned sequence is fixed and does not query again when
         // enumerated.

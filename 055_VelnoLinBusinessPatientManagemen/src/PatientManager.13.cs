@@ -27,7 +27,7 @@ namespace VelnoLin.Business.PatientManagement
         /// </summary>
         /// <param name="query">The query used to filter patients</param>
         /// <returns>IEnumerable of <see cref="IPatientModel"/></returns>
-        public async Task<IEnumerable<IPatientModel>> ListPatientModelsAsync(QueryList query)
+        public async Task<IEnumerable<IPatientModel>> GetPatientsAsync(QueryList query, CancellationToken cancellationToken = default)
         {
             // Offset 0 with Int32.MaxValue as the page size returns every matching patient in one
             // call, so the result size is bounded only by the query.
@@ -42,13 +42,13 @@ namespace VelnoLin.Business.PatientManagement
         /// </summary>
         /// <param name="patientImportInfo"><see cref="PatientImportInfo"/></param>
         /// <returns>IEnumerable of <see cref="IPatientModel"/></returns>
-        public async Task<IEnumerable<IPatientModel>> ListPatients(PatientImportInfo patientImportInfo)
+        public async Task<IEnumerable<IPatientModel>> GetPatientsAsync(PatientImportInfo patientImportInfo, CancellationToken cancellationToken = default)
         {
             // The import details are turned into the same QueryList form used by
-            // ListPatientModelsAsync, so both lists share the data service's filtering.
+            // GetPatientsAsync(QueryList), so both lists share the data service's filtering.
             var query = CreateQuery(patientImportInfo);
 
-            // No cancellation and no paging, as in ListPatientModelsAsync: all matches are loaded.
+            // No cancellation and no paging, as in GetPatientsAsync(QueryList): all matches are loaded.
             var patients = await _patientCompactDataService.GetPatientsAsync(0, Int32.MaxValue, query, CancellationToken.None).ConfigureAwait(false);
 
             return patients.Select(_patientModelFactory.GetModel).ToArray();
@@ -59,7 +59,7 @@ namespace VelnoLin.Business.PatientManagement
         /// </summary>
         /// <param name="query">the query filters patients</param>
         /// <returns>the patient count</returns>
-        public async Task<int> GetPatientCountAsync(QueryList query)
+        public async Task<int> GetPatientCountAsync(QueryList query, CancellationToken cancellationToken = default)
         {
             // This counts with the same query as the list methods, so for an unchanged query it
             // matches their result length.
@@ -77,8 +77,8 @@ namespace VelnoLin.Business.PatientManagement
         {
             try
             {
-                // The last argument false counts all media; GetUnsignedPatientMediaCount passes
-                // true to count only unsigned media.
+                // The last argument false counts all media; GetPatientDisplayableMediaCount passes
+                // true to count only displayable media.
                 return _mediaQueryDataService.GetMediaCountByPatientKey(patientModel.Key, includeDeleted, false);
             }
             catch(Exception e) 
@@ -93,17 +93,17 @@ namespace VelnoLin.Business.PatientManagement
         }
 
         /// <summary>
-        /// Get the number of the patient model's unsigned media 
+        /// Get the number of the patient model's displayable media
         /// </summary>
         /// <param name="patientModel">The patient model which has the media</param>
         /// <param name="includeDeleted">indicate whether deleted media should be taken into account or not.</param>
-        /// <returns>The number of unsigned media</returns>
+        /// <returns>The number of displayable media</returns>
         /// <exception cref="FenterixReadException">Thrown when <see cref="IMediaQueryDataService.GetMediaCountByPatientKey"/> throws an exception.</exception>
-        public int GetUnsignedPatientMediaCount(IPatientModel patientModel, bool includeDeleted)
+        public int GetPatientDisplayableMediaCount(IPatientModel patientModel, bool includeDeleted)
         {
             try
             {
-                // The argument true limits the count to unsigned media; includeDeleted still
+                // The argument true limits the count to displayable media; includeDeleted still
                 // decides whether deleted items are counted.
                 return _mediaQueryDataService.GetMediaCountByPatientKey(patientModel.Key, includeDeleted, true);
             }

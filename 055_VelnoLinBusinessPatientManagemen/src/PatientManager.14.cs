@@ -49,7 +49,7 @@ namespace VelnoLin.Business.PatientManagement
             }
 
             // Publish PatientImageChangedEvent for registered objects to update
-            await _eventAggregator.GetEvent<PatientImageChangedEvent>().PublishAsync(new PatientImageChangedEventArgs(patientGuid, SelectiveEventTrigger.BusinessEvent), CancellationToken.None).ConfigureAwait(false);
+            await _eventAggregator.GetEvent<PatientImageChangedEvent>().PublishAsync(new PatientImageChangedEventArgs(patientGuid, SelectiveEventTrigger.Manual), CancellationToken.None).ConfigureAwait(false);
         }
 
         public async Task<MemoryStream> TryGetPatientImageAsync(Guid patientGuid, CancellationToken cancellationToken = default)

@@ -52,7 +52,7 @@ namespace VelnoLin.Business.PatientManagement
 			editModel.CardId.Set(patientInfo.CardId);
 			editModel.IsCardIdExternal.Set(patientInfo.IsCardIdExternal);
 			// The entry date is only a default, so it is not recorded as a user change.
-			editModel.EntryDate.SetDefault(GetCurrentTime());
+			editModel.EntryDate.SetDefault(DateTime.Now);
 
 			return editModel;
 		}
@@ -78,7 +78,7 @@ namespace VelnoLin.Business.PatientManagement
 			editModel.BirthDate.Set(patientImportInfo.BirthDate);
 			editModel.FirstName.Set(patientImportInfo.FirstName);
 			editModel.LastName.Set(patientImportInfo.LastName);
-			editModel.EntryDate.SetDefault(GetCurrentTime());
+			editModel.EntryDate.SetDefault(DateTime.Now);
 
 			// The imported bytes are wrapped in a new stream each time a model is prepared.
 			if (patientImportInfo.PatientImage != null)
@@ -87,7 +87,7 @@ namespace VelnoLin.Business.PatientManagement
 			// The doctor is looked up or created through the user manager before it is attached to
 			// the patient.
 			if (patientImportInfo.AttendingDoctor != null)
-				editModel.AttendingDoctor.Set((IUserEditModel)GetOrCreateUserFromImport(_userManager, patientImportInfo.AttendingDoctor.Value));
+				editModel.AttendingDoctor.Set(_userManager.GetOrCreateFromImportInfo(patientImportInfo.AttendingDoctor.Value));
 
 			return editModel;
 		}
@@ -99,7 +99,7 @@ namespace VelnoLin.Business.PatientManagement
 				return ToEditModel(((IDtoAccess<PatientCompactDto>)patient).Dto);
 
 			var editModel = new PatientEditModel();
-			editModel.EntryDate.SetDefault(GetCurrentTime());
+			editModel.EntryDate.SetDefault(DateTime.Now);
 			return editModel;
 		}
 
@@ -108,64 +108,29 @@ namespace VelnoLin.Business.PatientManagement
 		/// </summary>
 		public bool CanCreateOrUpdate(IPatientEditModel editModel, out ImpedimentSet impediments)
 		{
-			var context = new CanCreateOrUpdateContext();
-			context.Manager = this;
-			context.editModel = editModel;
-
-			impediments = RunSynchronously<ImpedimentSet>(context.CheckCreateOrUpdateAsync);
+			impediments = RunSynchronously(() => CanCreateOrUpdateAsync(editModel, CancellationToken.None));
 			// Success means no impediment at all was found.
-			return IsImpedimentSetEmpty(impediments);
-		}
-
-		public Task<ImpedimentSet> CanCreateOrUpdateAsync(IPatientEditModel editModel, CancellationToken cancellationToken)
-		{
-			var stateMachine = new CanCreateOrUpdateAsyncStateMachine();
-			stateMachine.Builder = AsyncTaskMethodBuilder<ImpedimentSet>.Create();
-			stateMachine.Owner = this;
-			stateMachine.editModel = editModel;
-			stateMachine.cancellationToken = cancellationToken;
-			stateMachine.State = -1;
-			stateMachine.Builder.Start(ref stateMachine);
-			return stateMachine.Builder.Task;
+			return impediments.IsEmpty();
 		}
 
 		public IPatientModel CreateOrUpdate(IPatientEditModel editModel)
 		{
-			var context = new CreateOrUpdateContext();
-			context.Owner = this;
-			context.editModel = editModel;
-
-			return RunSynchronously<IPatientModel>(context.CreateOrUpdate2);
+			return RunSynchronously(() => CreateOrUpdateAsync(editModel, CancellationToken.None));
 		}
 
 		public Task<IPatientModel> CreateOrUpdateAsync(IPatientEditModel editModel, CancellationToken cancellationToken)
 		{
-			var stateMachine = new CreateOrUpdateAsyncStateMachine();
-			stateMachine.Builder = AsyncTaskMethodBuilder<IPatientModel>.Create();
-			stateMachine.Owner = this;
-			stateMachine.editModel = editModel;
-			stateMachine.cancellationToken = cancellationToken;
-			stateMachine.State = -1;
-			stateMachine.Builder.Start(ref stateMachine);
-			return stateMachine.Builder.Task;
+			return TryCreateOrUpdateAsync(editModel, cancellationToken);
 		}
 
 		public IPatientModel UndeletePatient(IPatientModel patient)
 		{
-			var closure = new UndeleteClosure();
-			closure.manager = this;
-			closure.patient = patient;
-
-			return RunSynchronously<IPatientModel>(closure.RunUndelete);
+			return RunSynchronously(() => UndeletePatientAsync(patient, CancellationToken.None));
 		}
 
 		public IPatientModel DeletePatient(IPatientModel patient)
 		{
-			var closure = new DeleteClosure();
-			closure.manager = this;
-			closure.patient = patient;
-
-			return RunSynchronously<IPatientModel>(closure.RunDelete);
+			return RunSynchronously(() => DeletePatientAsync(patient, CancellationToken.None));
 		}
 
 		/// <summary>
@@ -188,10 +153,10 @@ namespace VelnoLin.Business.PatientManagement
 
 			// This only tests whether a soft write lock could be taken. It takes no lock, so the
 			// state can change before the delete runs.
-			if (!CanAcquireLock(_locker, GetIdentifierGuid(patient), LockLevel.WriteSoft))
+			if (!_locker.CanAcquire(patient.Guid, LockLevel.Write))
 				impediments.Add(BasicPatientManagementImpediments.PatientIsLocked);
 
-			return IsImpedimentSetEmpty(impediments);
+			return impediments.IsEmpty();
 		}
 
 		public bool CanUndelete(IPatientModel patient, out ImpedimentSet impediments)
@@ -208,60 +173,27 @@ namespace VelnoLin.Business.PatientManagement
 			if (!patient.IsDeleted)
 				impediments.Add(BasicPatientManagementImpediments.PatientIsNotDeleted);
 
-			if (!CanAcquireLock(_locker, GetIdentifierGuid(patient), LockLevel.WriteSoft))
+			if (!_locker.CanAcquire(patient.Guid, LockLevel.Write))
 				impediments.Add(BasicPatientManagementImpediments.PatientIsLocked);
 
-			return IsImpedimentSetEmpty(impediments);
+			return impediments.IsEmpty();
 		}
 
-		public Task<IPatientModel> UndeletePatientAsync(IPatientModel patient, CancellationToken cancellationToken)
-		{
-			var stateMachine = new UndeletePatientAsyncStateMachine();
-			stateMachine.builder = AsyncTaskMethodBuilder<IPatientModel>.Create();
-			stateMachine.manager = this;
-			stateMachine.patient = patient;
-			stateMachine.cancellationToken = cancellationToken;
-			stateMachine.state = -1;
-			stateMachine.builder.Start(ref stateMachine);
-			return stateMachine.builder.Task;
-		}
-
-		public Task<IPatientModel> DeletePatientAsync(IPatientModel patient, CancellationToken cancellationToken)
-		{
-			var stateMachine = new DeletePatientStateMachine();
-			stateMachine.builder = AsyncTaskMethodBuilder<IPatientModel>.Create();
-			stateMachine.manager = this;
-			stateMachine.patient = patient;
-			stateMachine.cancellationToken = cancellationToken;
-			stateMachine.state = -1;
-			stateMachine.builder.Start(ref stateMachine);
-			return stateMachine.builder.Task;
-		}
 		#endregion
 
 		#region Legacy access
 
 		public IEnumerable<IPatientLegacyModel> GetPatientsLegacy(int from, int count, QueryList query)
 		{
-			var context = new GetPatientsLegacyContext();
-			context.Manager = this;
-			context.from = from;
-			context.count = count;
-			context.query = query;
-
 			// The result is materialized so the returned sequence does not rerun the query when
 			// enumerated again.
-			return RunSynchronously<IEnumerable<PatientCompactDto>>(context.FetchPatients)
+			return RunSynchronously(() => _patientCompactDataService.GetPatientsAsync(from, count, query))
 				.Select(_patientLegacyModelFactory.GetModel).ToArray();
 		}
 
 		public void SavePatientLegacy(IPatientLegacyModel patientLegacyModel)
 		{
-			var context = new SavePatientContext();
-			context.Manager = this;
-			context.CompactDto = ((IDtoAccess<PatientCompactDto>)patientLegacyModel).Dto;
-
-			RunSynchronously(new Func<Task>(context.SavePatientAsync));
+			RunSynchronously(() => SavePatientAsync(((IDtoAccess<PatientCompactDto>)patientLegacyModel).Dto));
 		}
 		#endregion
 
@@ -273,30 +205,26 @@ namespace VelnoLin.Business.PatientManagement
 		/// </summary>
 		private PatientEditModel ToEditModel(PatientCompactDto dto)
 		{
-			var imageLoader = new PatientImageLoader();
-			imageLoader.Manager = this;
-			imageLoader.dto = dto;
-
 			var editModel = new PatientEditModel();
 
 			// A key of 0 is treated as a patient not yet stored, and the model key is left unset.
-			if (GetDtoKey(dto) != 0)
-				editModel.Key = GetDtoKey(dto);
+			if (dto.Key != 0)
+				editModel.Key = dto.Key;
 
-			SetEditModelGuid(editModel, GetDtoGuid(dto));
-			editModel.FirstName.SetDefault((string)GetFirstName(dto));
-			editModel.LastName.SetDefault((string)GetLastName(dto));
-			editModel.Gender.SetDefault(GetGender(dto));
+			editModel.Guid = dto.Guid;
+			editModel.FirstName.SetDefault(dto.FirstName);
+			editModel.LastName.SetDefault(dto.LastName);
+			editModel.Gender.SetDefault(dto.Gender);
 			editModel.BirthDate.SetDefault(dto.BirthDate);
-			editModel.BirthPlace.SetDefault((string)GetBirthPlace(dto));
-			editModel.EntryDate.SetDefault(GetEntryDate(dto));
-			editModel.InsuranceNumber.SetDefault((string)GetInsuranceNumber(dto));
+			editModel.BirthPlace.SetDefault(dto.BirthPlace);
+			editModel.EntryDate.SetDefault(dto.EntryDate);
+			editModel.InsuranceNumber.SetDefault(dto.InsuranceNumber);
 			editModel.CardId.SetDefault(dto.CardId);
 			editModel.IsCardIdExternal.SetDefault(dto.IsCardIdExternal);
 			editModel.LatestMediaDate.SetDefault(dto.LatestMediaDate);
 			// The image is not read here. The loader delegate fetches it only when the default is
 			// first needed.
-			editModel.PatientImage.SetDefault(new ChangeTrackerContainer<MemoryStream>.AcquireDefaultDelegate(imageLoader.LoadImageAsync));
+			editModel.PatientImage.SetDefault(new ChangeTrackerContainer<MemoryStream>.AcquireDefaultDelegate(token => TryGetPatientImageAsync(dto.Guid, token)));
 
 			// A doctor id that resolves to no user leaves the attending doctor without a default.
 			IUserModel attendingDoctor = dto.AttendingDoctorId.HasValue
@@ -304,25 +232,9 @@ namespace VelnoLin.Business.PatientManagement
 				: null;
 
 			if (attendingDoctor != null)
-				editModel.AttendingDoctor.SetDefault((IUserEditModel)GetUserEditModel(_userManager, attendingDoctor));
+				editModel.AttendingDoctor.SetDefault(_userManager.GetEditModel(attendingDoctor));
 
 			return editModel;
-		}
-
-		/// <summary>
-		/// Returns a disposable that holds the lock until it is disposed.
-		/// </summary>
-		private Task<IDisposable> AcquireCascadedExclusiveLockAsync(PatientCompactDto dto, LockLevel lockLevel, CancellationToken cancellationToken)
-		{
-			var stateMachine = new AcquireCascadedExclusiveLockAsyncStateMachine();
-			stateMachine.Builder = AsyncTaskMethodBuilder<IDisposable>.Create();
-			stateMachine.Owner = this;
-			stateMachine.dto = dto;
-			stateMachine.lockLevel = lockLevel;
-			stateMachine.cancellationToken = cancellationToken;
-			stateMachine.State = -1;
-			stateMachine.Builder.Start(ref stateMachine);
-			return stateMachine.Builder.Task;
 		}
 
 		/// <summary>
@@ -331,19 +243,15 @@ namespace VelnoLin.Business.PatientManagement
 		/// </summary>
 		private Task<ILockContainer> AcquireAssetLocksAsync(PatientCompactDto dto, Assets assets, LockLevel lockLevel, CancellationToken cancellationToken)
 		{
-			var context = new AcquireAssetLocksContext();
-			context.lockLevel = lockLevel;
-			context.dto = dto;
-
 			// Media requests are not deduplicated, so each media item appears once per entry in
 			// the asset list.
-			IEnumerable<LockRequest> mediaLockRequests = assets.Media.Select(context.CreateMediaLockRequest);
+			IEnumerable<LockRequest> mediaLockRequests = assets.Media.Select(media => new LockRequest(media.Guid, lockLevel, LockType.Media, dto.Guid));
 			// Several media can share one session, so session guids are deduplicated to avoid
 			// requesting the same session lock twice.
 			IEnumerable<LockRequest> sessionLockRequests = assets.Sessions
 				.Select(DelegateCache.Instance.GetSessionGuid)
 				.Distinct()
-				.Select(context.CreateDtoLockRequest);
+				.Select(sessionGuid => new LockRequest(sessionGuid, lockLevel, LockType.Session, dto.Guid));
 
 			// All requests are passed to the locker in a single call. Media requests come first,
 			// then session requests.
@@ -352,21 +260,6 @@ namespace VelnoLin.Business.PatientManagement
 			return _locker.AcquireAsync(lockRequests, cancellationToken);
 		}
 
-		/// <summary>
-		/// Loads the media and sessions tied to the patient, which the cascaded locks are built
-		/// from.
-		/// </summary>
-		private Task<Assets> GetRelatedAssetsAsync(PatientCompactDto dto, CancellationToken cancellationToken)
-		{
-			var stateMachine = new AssetLoadStateMachine();
-			stateMachine.Builder = AsyncTaskMethodBuilder<Assets>.Create();
-			stateMachine.Manager = this;
-			stateMachine.dto = dto;
-			stateMachine.cancellationToken = cancellationToken;
-			stateMachine.State = -1;
-			stateMachine.Builder.Start(ref stateMachine);
-			return stateMachine.Builder.Task;
-		}
 		#endregion
 
 		private static readonly DateTime MIN_BIRTH_DATE;

@@ -53,7 +53,7 @@ namespace VelnoLin.Business.PatientManagement
                 subQuery.AddQueryEntry("CardId", patientInfo.CardId);
             query.AddSubQueryList(subQuery);
 
-            var patientDb = RunSynchronously(() => _identityConnector.GetPatients(query)).ToArray();
+            var patientDb = RunSynchronously(() => GetCompactPatientsAsync(query)).ToArray();
 
             // No candidates returns null with isAmbiguous left false.
             if (patientDb.Any() == false)
@@ -98,7 +98,7 @@ namespace VelnoLin.Business.PatientManagement
         {
             var query = CreateQuery(patientInfo, enforceMatchingCardId);
 
-            var patientDb = RunSynchronously(() => _identityConnector.GetPatients(query)).ToArray();
+            var patientDb = RunSynchronously(() => GetCompactPatientsAsync(query)).ToArray();
             // The first row is returned even when several match; callers must check isAmbiguous to
             // tell a unique hit from an arbitrary pick.
             isAmbiguous = patientDb.Length > 1;
@@ -155,84 +155,6 @@ namespace VelnoLin.Business.PatientManagement
         public int GetPatientCount(QueryList query)
         {
             return RunSynchronously(() => GetPatientCountAsync(query));
-        }
-
-        public int GetPatientMediaCount(IPatientModel patientModel, bool includeDeleted)
-        {
-            return RunSynchronously(() => GetPatientMediaCountAsync(patientModel, includeDeleted));
-        }
-
-        public int GetPatientDisplayableMediaCount(IPatientModel patientModel, bool includeDeleted)
-        {
-            return RunSynchronously(() => GetPatientDisplayableMediaCountAsync(patientModel, includeDeleted));
-        }
-        
-        public async Task<IPatientModel> TryGetPatientAsync(Guid patientGuid, bool allowDeleted, CancellationToken cancellationToken = default)
-        {
-            // The caller's cancellationToken is not forwarded here; CancellationToken.None is
-            // passed to the connector.
-            var patients = await _identityConnector.GetPatientsAsync(patientGuid, CancellationToken.None);
-            // With allowDeleted false the first non-deleted record is taken, so a deleted record
-            // earlier in the result is skipped instead of causing null.
-            var patient = allowDeleted ? patients.FirstOrDefault() : patients.FirstOrDefault(x => !x.IsDeleted);
-
-            return patient == null ? null : _patientModelFactory.GetModel(patient);
-        }
-
-        public async Task<IPatientModel> TryGetPatientAsync(int patientKey, bool allowDeleted, CancellationToken cancellationToken = default)
-        {
-            var patients = await _identityConnector.GetPatientsAsync(patientKey, CancellationToken.None);
-            var patient = allowDeleted ? patients.FirstOrDefault() : patients.FirstOrDefault(x => !x.IsDeleted);
-
-            return patient == null ? null : _patientModelFactory.GetModel(patient);
-        }
-
-        public async Task<IEnumerable<IPatientModel>> GetAllPatientsAsync(bool? deletedFlag, CancellationToken cancellationToken = default)
-        {
-            var patients = await _identityConnector.GetAllPatientsAsync(deletedFlag, cancellationToken);
-
-            return patients.Select(x => _patientModelFactory.GetModel(x)).ToArray();
-        }
-
-        public async Task<IEnumerable<Guid>> GetAllPatientGuidsAsync(bool? deletedFlag, CancellationToken cancellationToken = default)
-        {
-            var patientGuids = await _identityConnector.GetAllPatientGuidsAsync(deletedFlag, cancellationToken);
-
-            return patientGuids.ToArray();
-        }
-
-        public async Task<IPatientModel> TryGetPatientByCardIdAsync(string cardId, bool allowDeleted, CancellationToken cancellationToken = default)
-        {
-            var patients = await _identityConnector.GetPatientsByCardIdAsync(cardId, CancellationToken.None);
-            var patient = allowDeleted ? patients.FirstOrDefault() : patients.FirstOrDefault(x => !x.IsDeleted);
-
-            return patient == null ? null : _patientModelFactory.GetModel(patient);
-        }
-
-        public async Task<IEnumerable<IPatientModel>> GetPatientsAsync(PatientInfo patientInfo, bool enforceMatchingCardId, CancellationToken cancellationToken = default)
-        {
-            var patients = await _identityConnector.GetPatientsAsync(patientInfo, enforceMatchingCardId, CancellationToken.None);
-
-            return patients.Select(x => _patientModelFactory.GetModel(x)).ToArray();
-        }
-
-        public async Task<IEnumerable<IPatientModel>> GetPatientsAsync(PatientImportInfo patientImportInfo, CancellationToken cancellationToken = default)
-        {
-            var patients = await _identityConnector.GetPatientsAsync(patientImportInfo, CancellationToken.None);
-
-            return patients.Select(x => _patientModelFactory.GetModel(x)).ToArray();
-        }
-
-        public async Task<IEnumerable<IPatientModel>> GetPatientsAsync(QueryList query, CancellationToken cancellationToken = default)
-        {
-            var patients = await _identityConnector.GetPatientsAsync(query, CancellationToken.None);
-
-            return patients.Select(x => _patientModelFactory.GetModel(x)).ToArray();
-        }
-
-        public async Task<int> GetPatientCountAsync(QueryList query, CancellationToken cancellationToken = default)
-        {
-            return await _identityConnector.GetPatientCountAsync(query, CancellationToken.None);
         }
 
         /// <summary>

@@ -16,18 +16,26 @@ namespace VelnoLin.Business.PatientManagement
     {
         private sealed partial class DuplicateCheckContext
         {
+            internal PatientManager Manager;
+            internal System.Threading.CancellationToken cancellationToken;
+            internal Guid patientGuid;
+            internal string cardId;
+            internal string firstName;
+            internal string lastName;
+            internal DateTime? birthDate;
+
             internal async Task<bool> IsCardIdFreeAsync()
             {
                 var queries = new AndQueryList();
 
-                queries.AddQueryEntry("CardId", cardId, QueryOperator.Equals);
+                queries.AddQueryEntry("CardId", cardId, QueryOperator.Equal);
 
                 // An empty Guid means the patient is new, so nothing is excluded. Otherwise the
                 // edited patient's own row is excluded so that keeping its card number does not
                 // count as a clash.
                 if (patientGuid != Guid.Empty)
                 {
-                    queries.AddQueryEntry("Guid", patientGuid, QueryOperator.NotEquals);
+                    queries.AddQueryEntry("Guid", patientGuid, QueryOperator.NotEqual);
                 }
 
                 // The card number is free only when no other stored patient matches.
@@ -43,28 +51,28 @@ namespace VelnoLin.Business.PatientManagement
                 // Blank or missing fields add no condition and so do not narrow the search.
                 if (string.IsNullOrWhiteSpace(firstName) == false)
                 {
-                    queries.AddQueryEntry("FirstName", firstName, QueryOperator.Equals);
+                    queries.AddQueryEntry("FirstName", firstName, QueryOperator.Equal);
                 }
 
                 if (string.IsNullOrWhiteSpace(lastName) == false)
                 {
-                    queries.AddQueryEntry("LastName", lastName, QueryOperator.Equals);
+                    queries.AddQueryEntry("LastName", lastName, QueryOperator.Equal);
                 }
 
                 if (string.IsNullOrWhiteSpace(cardId) == false)
                 {
-                    queries.AddQueryEntry("CardId", cardId, QueryOperator.Equals);
+                    queries.AddQueryEntry("CardId", cardId, QueryOperator.Equal);
                 }
 
                 if (birthDate.HasValue)
                 {
-                    queries.AddQueryEntry("BirthDate", birthDate.Value, QueryOperator.Equals);
+                    queries.AddQueryEntry("BirthDate", birthDate.Value, QueryOperator.Equal);
                 }
 
                 // Excludes the edited patient so it never reports itself as a duplicate.
                 if (patientGuid != Guid.Empty)
                 {
-                    queries.AddQueryEntry("Guid", patientGuid, QueryOperator.NotEquals);
+                    queries.AddQueryEntry("Guid", patientGuid, QueryOperator.NotEqual);
                 }
 
                 return await Manager.GetPatientCountAsync(queries, cancellationToken).ConfigureAwait(false) > 0;

@@ -71,9 +71,9 @@ namespace VelnoLin.Business.PatientManagement
                 bool hasCardId = !string.IsNullOrWhiteSpace(context.cardId);
                 // The legacy duplicate check runs only when this first branch does not add an
                 // impediment.
-                if (hasCardId && !await context.IsDuplicateAsync().ConfigureAwait(false))
+                if (hasCardId && !await context.IsCardIdFreeAsync().ConfigureAwait(false))
                     impediments.Add(BasicPatientManagementImpediments.PatientCardIdNotUnique);
-                else if (await context.IsLegacyDuplicateAsync().ConfigureAwait(false))
+                else if (await context.DoesPatientExistAsync().ConfigureAwait(false))
                     impediments.Add(BasicPatientManagementImpediments.PatientDuplicated);
             }
             // An empty set means the create or update may proceed.

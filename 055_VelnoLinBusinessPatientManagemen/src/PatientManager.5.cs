@@ -10,6 +10,10 @@ using VelnoLin.Tools;
 namespace VelnoLin.Business.PatientManagement {
     public sealed partial class PatientManager : IPatientManager {
         private sealed partial class PatientCompactContext {
+            internal PatientManager Owner;
+            internal PatientCompactDto dto;
+            internal System.Threading.CancellationToken cancellationToken;
+
             internal void SetFirstName(string value) {
                 // A null name stays null, because of the null-conditional operator.
                 dto.FirstName = value?.Trim();

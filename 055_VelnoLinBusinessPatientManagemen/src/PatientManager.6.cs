@@ -15,6 +15,7 @@ using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions;
+using PatientCreatedEvent = VelnoLin.Business.PatientManagement.Contracts.Events.PatientCreatedEvent;
 
 namespace VelnoLin.Business.PatientManagement
 {
@@ -56,10 +57,10 @@ namespace VelnoLin.Business.PatientManagement
 
             // An existing patient with no field changes is not saved; only a new or changed
             // attending doctor is stored, and the record is returned as loaded.
-            if (key.HasValue && !editModel.HasChanges)
+            if (key.HasValue && !editModel.IsModelChanged)
             {
                 var attendingDoctor = editModel.AttendingDoctor.Get();
-                if (attendingDoctor != null && (!attendingDoctor.Key.HasValue || attendingDoctor.HasChanges))
+                if (attendingDoctor != null && (!attendingDoctor.Key.HasValue || attendingDoctor.IsModelChanged))
                     await _userManager.CreateOrUpdateAsync(attendingDoctor, cancellationToken).ConfigureAwait(false);
 
                 return _patientModelFactory.GetModel(dto);
@@ -77,12 +78,12 @@ namespace VelnoLin.Business.PatientManagement
             editModel.BirthPlace.ApplyWhenChanged(n => dto.BirthPlace = n);
             editModel.InsuranceNumber.ApplyWhenChanged(n => dto.InsuranceNumber = n);
             editModel.IsCardIdExternal.ApplyWhenChanged(n => dto.IsCardIdExternal = n);
-            editModel.Gender.ApplyWhenChanged(n => dto.Sex = n);
+            editModel.Gender.ApplyWhenChanged(n => dto.Gender = n);
             editModel.LatestMediaDate.ApplyWhenChanged(n => dto.LatestMediaDate = n);
             await editModel.AttendingDoctor.ApplyWhenChangedAsync(async a =>
             {
                 var userModel = await _userManager.CreateOrUpdateAsync(a, cancellationToken).ConfigureAwait(false);
-                dto.AttendingDoctor = userModel.Key;
+                dto.AttendingDoctorId = userModel.Key;
             }).ConfigureAwait(false);
 
             PatientCompactOperationResultDto operationResultDto;
@@ -99,13 +100,13 @@ namespace VelnoLin.Business.PatientManagement
             if (impedimentsEnumerable != null && impedimentsEnumerable.Any())
                 throw new ImpedimentException(@"Cannot apply changes.", new ImpedimentSet(operationResultDto.Impediments.Select((Func<ImpedimentDto, Impediment>) (i => i)).ToArray()));
           
-            var newModel = _patientModelFactory.GetModel(operationResultDto.Patient!);
+            var newModel = _patientModelFactory.GetModel(operationResultDto.ResultValue);
             
             // No earlier model means the key was absent, so this was a creation.
             if (patientModel == null)
-                _eventAggregator.GetEvent<PatientCreatedEvent>().Publish(new PatientCreatedEventArgs(newModel.Guid, newModel));
+                _eventAggregator.GetEvent<PatientCreatedEvent>().Publish(new PatientCreatedEventArgs(newModel.Guid, newModel, VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.Manual));
             else
-                _eventAggregator.GetEvent<PatientUpdatedEvent>().Publish(new PatientUpdatedEventArgs(newModel.Guid, newModel, patientModel));
+                _eventAggregator.GetEvent<PatientUpdatedEvent>().Publish(new PatientUpdatedEventArgs(newModel.Guid, newModel, patientModel, VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.Manual));
 
             // The photo needs the patient's Guid, so it is stored only after the record has been
             // saved.

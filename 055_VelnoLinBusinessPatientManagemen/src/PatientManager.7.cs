@@ -29,9 +29,9 @@ public sealed partial class PatientManager : IPatientManager
         if (!CanUndelete(patient, out var impediments))
             throw new ImpedimentException("Cannot un-delete patient.", impediments);
 
-        // The patient and everything under it stay locked at Restore level until the event has
+        // The patient and everything under it stay write-locked until the event has
         // been published, so listeners never see a half-restored cascade.
-        using (await AcquireCascadedExclusiveLockAsync(((IDtoAccess<PatientCompactDto>)patient).Dto, LockLevel.Restore, cancellationToken)
+        using (await AcquireCascadedExclusiveLockAsync(((IDtoAccess<PatientCompactDto>)patient).Dto, LockLevel.Write, cancellationToken)
                    .ConfigureAwait(false))
         using (var notificationScope = new NotificationScope(NotificationScopeSelection.Operation))
         {
@@ -49,38 +49,10 @@ public sealed partial class PatientManager : IPatientManager
             // Listeners receive both the rebuilt model and the caller's original one, so they can
             // compare before and after.
             _eventAggregator.GetEvent<PatientUpdatedEvent>().Publish(new PatientUpdatedEventArgs(patient.Guid,
-                updatedPatient, patient, SelectiveEventTrigger.None));
-
-            return updatedPatient;
-        }
-    }
-
-    public async Task<IPatientModel> DeletePatientAsync(IPatientModel patient, CancellationToken cancellationToken)
-    {
-        if (!CanDelete(patient, out var impediments))
-            throw new ImpedimentException("Cannot delete patient.", impediments);
-
-        // Delete locks at SoftDelete level but calls the non-cascading storage method, unlike
-        // restore.
-        using (await AcquireCascadedExclusiveLockAsync(((IDtoAccess<PatientCompactDto>)patient).Dto, LockLevel.SoftDelete, cancellationToken)
-                   .ConfigureAwait(false))
-        using (var notificationScope = new NotificationScope(NotificationScopeSelection.Operation))
-        {
-            var operationResult = await _patientStorageService.SoftDeletePatientAsync(patient.Guid, cancellationToken)
-                .ConfigureAwait(false);
-
-            if (operationResult.Impediments?.Any() ?? false)
-                throw new ImpedimentException("Cannot delete patient.",
-                    new ImpedimentSet(operationResult.Impediments.Select(i => (Impediment)i).ToArray()));
-
-            var updatedPatient = _patientModelFactory.GetModel(operationResult.ResultValue);
-
-            // The event is published only after storage reported no impediments, inside the lock
-            // and notification scope.
-            _eventAggregator.GetEvent<PatientUpdatedEvent>().Publish(new PatientUpdatedEventArgs(patient.Guid,
-                updatedPatient, patient, SelectiveEventTrigger.None));
+                updatedPatient, patient, SelectiveEventTrigger.Manual));
 
             return updatedPatient;
         }
     }
 }
+

@@ -44,23 +44,23 @@ namespace VelnoLin.Business.PatientManagement
 
             // Blockers reported by storage are surfaced the same way as the earlier check, each
             // with an empty first Impediment argument and the storage message.
-            if (result.Impediments?.Any() == true) throw new ImpedimentException("Cannot delete patient.", new ImpedimentSet(result.Impediments.Select(i => new Impediment(string.Empty, i.Message)).ToArray()));
+            if (result.Impediments?.Any() == true) throw new ImpedimentException("Cannot delete patient.", new ImpedimentSet(result.Impediments.Select(i => (Impediment)i).ToArray()));
 
             var deletedPatient = _patientModelFactory.GetModel((PatientCompactDto)result.ResultValue);
 
             _eventAggregator.GetEvent<PatientUpdatedEvent>()
-                .Publish(new PatientUpdatedEventArgs(patient.Guid, deletedPatient, patient, SelectiveEventTrigger.OwnModel));
+                .Publish(new PatientUpdatedEventArgs(patient.Guid, deletedPatient, patient, SelectiveEventTrigger.Manual));
 
             return deletedPatient;
         }
 
         public async Task<IDisposable> AcquireCascadedExclusiveLockAsync(PatientCompactDto dto, LockLevel lockLevel, CancellationToken cancellationToken)
         {
-            var patientLock = await _lockingService.AcquireLockAsync(dto.Guid, lockLevel, cancellationToken: cancellationToken).ConfigureAwait(false);
+            var patientLock = await _locker.AcquireAsync(new LockRequest(dto.Guid, lockLevel, LockType.Patient, null), cancellationToken).ConfigureAwait(false);
 
             // The patient lock comes first and the assets follow, both at Write level whatever
             // level was requested for the patient.
-            var assets = await _lockingService.LockPatientAssetsAsync(GetAssets(dto).ToAssets(), LockLevel.Write, cancellationToken.AsNew()).ConfigureAwait(false);
+            var assets = await AcquireAssetLocksAsync(dto, await GetRelatedAssetsAsync(dto, cancellationToken).ConfigureAwait(false), LockLevel.Write, cancellationToken).ConfigureAwait(false);
 
             return new PatientLocks(patientLock, assets);
         }

@@ -18,7 +18,7 @@ namespace VelnoLin.Business.PatientManagement
 
 			// The patient lock is taken first and outside the try, so a failed or cancelled
 			// acquire leaves nothing to release.
-			locks.patientLock = await _locker.AcquireAsync(new(dto.Guid, lockLevel, LockType.Patient, null), cancellationToken)
+			locks.patientLock = await _locker.AcquireAsync(new LockRequest(dto.Guid, lockLevel, LockType.Patient, null), cancellationToken)
 				.ConfigureAwait(false);
 
 			try
@@ -53,7 +53,7 @@ namespace VelnoLin.Business.PatientManagement
 				}
 			}
 
-		public async Task<Assets> GetRelatedAssetsAsync(PatientCompactDto dto, CancellationToken cancellationToken)
+		private async Task<Assets> GetRelatedAssetsAsync(PatientCompactDto dto, CancellationToken cancellationToken)
 			{
 			return await Task.Run(() =>
 						{
@@ -73,6 +73,21 @@ namespace VelnoLin.Business.PatientManagement
 						}, cancellationToken)
 				.WaitAsync(-1, cancellationToken)
 				.ConfigureAwait(false);
+			}
+
+		/// <summary>
+		/// The patient and asset locks that <see cref="Lock"/> holds; releasing frees the assets first.
+		/// </summary>
+		private sealed class LockHolder
+			{
+			public ILockContainer patientLock;
+			public ILockContainer assetsLock;
+
+			public void ReleaseLocks()
+				{
+				assetsLock?.Dispose();
+				patientLock?.Dispose();
+				}
 			}
 		}
 	}
