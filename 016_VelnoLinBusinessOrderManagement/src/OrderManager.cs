@@ -283,7 +283,7 @@ public sealed class OrderManager : IOrderManager
         // The model must also implement IAccessOrderModelKey, or this cast throws
         // InvalidCastException.
         var idModelKey = (IAccessOrderModelKey)orderModel;
-        queryList.AddQueryEntry("OrderId", idModelKey.Key, QueryOperator.Equal);
+        queryList.AddQueryEntry("OrderId", idModelKey.Key, QueryOperator.Eq);
         return _mediaBaseDataService.SearchMediaBaseDtos(queryList, 0, 0).Count == 0;
     }
 

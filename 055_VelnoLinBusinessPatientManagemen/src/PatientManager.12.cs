@@ -45,12 +45,12 @@ public sealed partial class PatientManager : IPatientManager
     {
         var query = new AndQueryList();
 
-        query.AddQueryEntry(nameof(PatientCompactDto.CardId), cardId, QueryOperator.Equal);
+        query.AddQueryEntry(nameof(PatientCompactDto.CardId), cardId, QueryOperator.Eq);
 
         // Without this filter a deleted record and a live one with the same card id would both
         // match, and the lookup would then return null.
         if (allowDeleted == false)
-            query.AddQueryEntry(nameof(PatientCompactDto.IsDeleted), false, QueryOperator.Equal);
+            query.AddQueryEntry(nameof(PatientCompactDto.IsDeleted), false, QueryOperator.Eq);
 
         // The range 0 to int.MaxValue asks for every match in one page, so the length check below
         // sees all records carrying this card id.
@@ -77,7 +77,7 @@ public sealed partial class PatientManager : IPatientManager
         // A null flag adds no entry, leaving the And list empty so that deleted and live patients
         // are both returned.
         if (deletedFlag != null)
-            queryList.AddQueryEntry(nameof(PatientCompactDto.IsDeleted), deletedFlag, QueryOperator.Equal);
+            queryList.AddQueryEntry(nameof(PatientCompactDto.IsDeleted), deletedFlag, QueryOperator.Eq);
 
         // Materialised here so the returned sequence is fixed and does not query again when
         // enumerated.

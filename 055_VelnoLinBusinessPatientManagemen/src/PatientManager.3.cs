@@ -28,14 +28,14 @@ namespace VelnoLin.Business.PatientManagement
             {
                 var queries = new AndQueryList();
 
-                queries.AddQueryEntry("CardId", cardId, QueryOperator.Equal);
+                queries.AddQueryEntry("CardId", cardId, QueryOperator.Eq);
 
                 // An empty Guid means the patient is new, so nothing is excluded. Otherwise the
                 // edited patient's own row is excluded so that keeping its card number does not
                 // count as a clash.
                 if (patientGuid != Guid.Empty)
                 {
-                    queries.AddQueryEntry("Guid", patientGuid, QueryOperator.NotEqual);
+                    queries.AddQueryEntry("Guid", patientGuid, QueryOperator.NotEq);
                 }
 
                 // The card number is free only when no other stored patient matches.
@@ -51,28 +51,28 @@ namespace VelnoLin.Business.PatientManagement
                 // Blank or missing fields add no condition and so do not narrow the search.
                 if (string.IsNullOrWhiteSpace(firstName) == false)
                 {
-                    queries.AddQueryEntry("FirstName", firstName, QueryOperator.Equal);
+                    queries.AddQueryEntry("FirstName", firstName, QueryOperator.Eq);
                 }
 
                 if (string.IsNullOrWhiteSpace(lastName) == false)
                 {
-                    queries.AddQueryEntry("LastName", lastName, QueryOperator.Equal);
+                    queries.AddQueryEntry("LastName", lastName, QueryOperator.Eq);
                 }
 
                 if (string.IsNullOrWhiteSpace(cardId) == false)
                 {
-                    queries.AddQueryEntry("CardId", cardId, QueryOperator.Equal);
+                    queries.AddQueryEntry("CardId", cardId, QueryOperator.Eq);
                 }
 
                 if (birthDate.HasValue)
                 {
-                    queries.AddQueryEntry("BirthDate", birthDate.Value, QueryOperator.Equal);
+                    queries.AddQueryEntry("BirthDate", birthDate.Value, QueryOperator.Eq);
                 }
 
                 // Excludes the edited patient so it never reports itself as a duplicate.
                 if (patientGuid != Guid.Empty)
                 {
-                    queries.AddQueryEntry("Guid", patientGuid, QueryOperator.NotEqual);
+                    queries.AddQueryEntry("Guid", patientGuid, QueryOperator.NotEq);
                 }
 
                 return await Manager.GetPatientCountAsync(queries, cancellationToken).ConfigureAwait(false) > 0;
