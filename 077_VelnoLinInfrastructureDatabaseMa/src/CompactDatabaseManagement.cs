@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq.Expressions;
 using System.Threading;
 using System.Threading.Tasks;
@@ -19,14 +20,30 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             _database = new Database<SQLiteConnection, SQLiteCommand>();
         }
 
+        /// <summary>
+        /// The schema of a new SQLite database: Scripts/SQLiteSchema.sql, embedded in this assembly.
+        /// </summary>
+        public static string ReadSchemaScript()
+        {
+            using (var stream = typeof(CompactDatabaseManagement).Assembly.GetManifestResourceStream("VelnoLin.Infrastructure.DatabaseManagement.SQLiteSchema.sql"))
+            using (var reader = new StreamReader(stream))
+            {
+                return reader.ReadToEnd();
+            }
+        }
+
+        /// <summary>
+        /// A SQLite database is the file that the descriptor names as its data source.
+        /// </summary>
         public bool DoesDatabaseExist(DatabaseDescriptor databaseDescriptor, string databaseToVerify, out string errorMessage)
         {
-            throw new NotImplementedException();
+            errorMessage = string.Empty;
+            return File.Exists(databaseDescriptor.Server);
         }
 
         public Task<bool> DoesDatabaseExistAsync(DatabaseDescriptor databaseDescriptor, string databaseToVerify, CancellationToken cancellationToken)
         {
-            throw new NotImplementedException();
+            return Task.FromResult(File.Exists(databaseDescriptor.Server));
         }
 
         public bool DoesDatabaseTableExist(DatabaseDescriptor databaseDescriptor, string table, out string errorMessage)
@@ -92,9 +109,29 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             throw new NotImplementedException();
         }
 
+        /// <summary>
+        /// Creates the SQLite database file that the descriptor names (one database a file) and runs the schema
+        /// script in it. An existing file is left as it is and reported.
+        /// </summary>
         public void CreateDatabase(DatabaseDescriptor databaseDescriptor, string database, out string errorMessage)
         {
-            throw new NotImplementedException();
+            try
+            {
+                databaseDescriptor.Assert(DatabaseSystemName.SQLite);
+                if (File.Exists(databaseDescriptor.Server))
+                {
+                    throw new IOException($"The database file '{databaseDescriptor.Server}' exists already.");
+                }
+
+                SQLiteConnection.CreateFile(databaseDescriptor.Server);
+            }
+            catch (Exception exception)
+            {
+                errorMessage = exception.ToLogMessage($"Error on creating database. {databaseDescriptor.ToLogMessage()}");
+                return;
+            }
+
+            ExecuteScript(databaseDescriptor, ReadSchemaScript(), out errorMessage);
         }
 
         public void DeleteDatabase(DatabaseDescriptor databaseDescriptor, string database, out string errorMessage)

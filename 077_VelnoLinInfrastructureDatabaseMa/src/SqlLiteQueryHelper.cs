@@ -122,7 +122,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             // hours, minutes and seconds. For example, 1.02:30:15 is stored as 02:30:15, because
             // TimeSpan.Hours gives only the hours part (0 to 23), so whole days are dropped. A
             // negative TimeSpan gives negative parts, which makes the DateTime constructor throw.
-            // Guids and StartedAt are passed as their own types, with DbType.String. The
+            // Guids are passed as their own type, with DbType.String; the two times with DbType.DateTime, so that
+            // they are stored in the form that reading a DATETIME column parses. The
             // non-nullable members are passed without a DBNull fallback.
             var result = new List<SQLiteParameterDescriptor>
             {
@@ -132,7 +133,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 new SQLiteParameterDescriptor() {DbType = DbType.String, Name = "VersionId", Value = item.VersionId },
                 new SQLiteParameterDescriptor() {DbType = DbType.String, Name = "Version", Value = (object)item.Version ?? DBNull.Value },
                 new SQLiteParameterDescriptor() {DbType = DbType.String, Name = "Tenant", Value = (object)item.Tenant ?? DBNull.Value },
-                new SQLiteParameterDescriptor() {DbType = DbType.String, Name = "StartedAt", Value = item.StartedAt },
+                new SQLiteParameterDescriptor() {DbType = DbType.DateTime, Name = "StartedAt", Value = item.StartedAt },
                 new SQLiteParameterDescriptor() {DbType = DbType.Int64, Name = "IsContinuation", Value = item.IsContinuation },
                 new SQLiteParameterDescriptor() {DbType = DbType.Int64, Name = "JobType", Value = item.JobType },
                 new SQLiteParameterDescriptor() {DbType = DbType.Int64, Name = "TargetType", Value = item.TargetType },
@@ -154,7 +155,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 new SQLiteParameterDescriptor() {DbType = DbType.String, Name = "DbSqlServerWindowsAdmins", Value = (object)item.DbSqlServerWindowsAdmins ?? DBNull.Value },
                 new SQLiteParameterDescriptor() {DbType = DbType.String, Name = "DbSqlServerWindowsStandardUsers", Value = (object)item.DbSqlServerWindowsStandardUsers ?? DBNull.Value },
                 new SQLiteParameterDescriptor() {DbType = DbType.String, Name = "DbBackupShare", Value = (object)item.DbBackupShare ?? DBNull.Value },
-                new SQLiteParameterDescriptor() {DbType = DbType.String, Name = "DbBackupTime", Value = item.DbBackupTime == null ? DBNull.Value : (object)TimeSpan2DateTime(item.DbBackupTime.Value) },
+                new SQLiteParameterDescriptor() {DbType = DbType.DateTime, Name = "DbBackupTime", Value = item.DbBackupTime == null ? DBNull.Value : (object)TimeSpan2DateTime(item.DbBackupTime.Value) },
                 new SQLiteParameterDescriptor() {DbType = DbType.Int64, Name = "DbBackupIntervallHours", Value = item.DbBackupIntervallHours == default ? DBNull.Value : (object)item.DbBackupIntervallHours },
                 new SQLiteParameterDescriptor() {DbType = DbType.Int64, Name = "DbBackupRetentionDays", Value = item.DbBackupRetentionDays == default ? DBNull.Value : (object)item.DbBackupRetentionDays },
                 new SQLiteParameterDescriptor() {DbType = DbType.Int64, Name = "ServiceHostType",Value = item.ServiceHostType == default ? DBNull.Value : (object)item.ServiceHostType },

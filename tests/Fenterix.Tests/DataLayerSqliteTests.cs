@@ -37,23 +37,9 @@ namespace Fenterix.Tests
                 DatabaseDescriptorReaderWriter.SQLiteDriver, "NHibernate.Dialect.SQLiteDialect",
                 "Data Source=" + Path.Combine(folder, "sidexis.db"));
 
-            // The DDL of the same mappings and conventions that TorreTix loads.
-            var statements = new List<string>();
-            Type[] types;
-            try { types = typeof(PatientMapping).Assembly.GetTypes(); }
-            catch (ReflectionTypeLoadException exception) { types = exception.Types; }
-            var mapped = Fluently.Configure(new Configuration().Configure(config)).Mappings(m =>
-                {
-                    foreach (var type in types.Where(t => t != null && t.Namespace == typeof(PatientMapping).Namespace && !t.IsAbstract
-                        && typeof(FluentNHibernate.IMappingProvider).IsAssignableFrom(t)))
-                        m.FluentMappings.Add(type);
-                    m.FluentMappings.Conventions.Add(FluentNHibernate.Conventions.Helpers.DefaultLazy.Never(), new TimestampTypeConvention());
-                })
-                .BuildConfiguration();
-            new SchemaExport(mapped).Create(statement => statements.Add(statement), false);
-
+            // The schema that the SQLite database management gives a new database.
             var descriptor = new DatabaseDescriptorReaderWriter().Read(config);
-            new CompactDatabaseManagement().ExecuteScript(descriptor, string.Join("--#NEXTSTATEMENT#", statements), out var error);
+            new CompactDatabaseManagement().CreateDatabase(descriptor, "SIDEXIS", out var error);
 
             var unprotector = new ConfigurationUnprotector(new DatabaseDescriptorReaderWriter(),
                 new DatabaseDescriptorProtector(new DataEncryptor(TestCertificates.DataEncryption())));

@@ -125,9 +125,7 @@ namespace Fenterix.Tests
         public void TheProvisioningConfigurationIsKeptInTheSqliteConfigurationTable()
         {
             var descriptor = new SQLiteDatabaseDescriptorBuilder().WithDataSource(Path.Combine(_folder, "config.db")).Build();
-            new CompactDatabaseManagement().ExecuteScript(descriptor,
-                "CREATE TABLE Configuration (ConfigGroupKey INT NOT NULL, ConfigKey NVARCHAR(255) NOT NULL, ConfigValue NVARCHAR(4000), PRIMARY KEY (ConfigGroupKey, ConfigKey))",
-                out var scriptError);
+            new CompactDatabaseManagement().CreateDatabase(descriptor, "SIDEXIS", out var scriptError);
             Assert.True(scriptError == string.Empty, scriptError);
             var repository = new ProvisioningConfigurationRepository(descriptor);
 

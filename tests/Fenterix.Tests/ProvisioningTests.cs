@@ -25,9 +25,7 @@ namespace Fenterix.Tests
         private DatabaseDescriptor CreateConfigurationDatabase(string name)
         {
             var descriptor = new SQLiteDatabaseDescriptorBuilder().WithDataSource(Path.Combine(_folder, name)).Build();
-            new CompactDatabaseManagement().ExecuteScript(descriptor,
-                "CREATE TABLE Configuration (ConfigGroupKey INT NOT NULL, ConfigKey NVARCHAR(255) NOT NULL, ConfigValue NVARCHAR(4000), PRIMARY KEY (ConfigGroupKey, ConfigKey))",
-                out var scriptError);
+            new CompactDatabaseManagement().CreateDatabase(descriptor, "SIDEXIS", out var scriptError);
             Assert.True(scriptError == string.Empty, scriptError);
             return descriptor;
         }
@@ -67,12 +65,10 @@ namespace Fenterix.Tests
             Assert.Null(ProvisioningJobRepository.TryLoadServerItems(descriptor, out var errorMessage));
             Assert.Contains("CurrentDatabaseVersion item was not found", errorMessage);
 
-            // With it, the provider of that schema version is asked; the job table is missing here,
-            // so its error names the version that was read.
+            // With it, the provider of that schema version reads the job table: no jobs yet, and no error.
             new ProvisioningConfigurationRepository(descriptor).SaveCurrentDatabaseVersion(new Version(4, 3));
             Assert.Null(ProvisioningJobRepository.TryLoadServerItems(descriptor, out errorMessage));
-            Assert.Contains("DB schema version: '4.3'", errorMessage);
-            Assert.Contains("ProvisioningJob", errorMessage);
+            Assert.True(errorMessage == string.Empty, errorMessage);
         }
     }
 }

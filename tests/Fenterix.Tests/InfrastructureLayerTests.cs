@@ -1,0 +1,62 @@
+using System;
+using System.IO;
+using VelnoLin.Infrastructure.DatabaseManagement;
+using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The database management of 077/078 on SQLite and the bootstrapper configurations of 062.
+    /// </summary>
+    public class InfrastructureLayerTests : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "fenterix-infra-" + Guid.NewGuid().ToString("N"));
+
+        public InfrastructureLayerTests()
+        {
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            try { Directory.Delete(_folder, true); } catch (IOException) { }
+        }
+
+        [Fact]
+        public void TheSqliteDatabaseManagementCreatesANewDatabaseWithItsSchemaOnce()
+        {
+            var descriptor = new SQLiteDatabaseDescriptorBuilder().WithDataSource(Path.Combine(_folder, "sidexis.db")).Build();
+            var management = new CompactDatabaseManagement();
+            Assert.False(management.DoesDatabaseExist(descriptor, "SIDEXIS", out _));
+
+            management.CreateDatabase(descriptor, "SIDEXIS", out var error);
+            Assert.True(error == string.Empty, error);
+            Assert.True(management.DoesDatabaseExist(descriptor, "SIDEXIS", out _));
+
+            // The provisioning job table, which the repository reads and writes in plain SQL, keeps a server job.
+            var version = SidexisProductInformation.Sidexis431;
+            var job = new ProvisioningJobItem
+            {
+                Id = Guid.NewGuid(), PackageId = SidexisProductInformation.Sidexis4PackageId, VersionId = version.VersionId, Version = "4.3.1",
+                StartedAt = new DateTime(2024, 3, 4, 5, 6, 7), IsContinuation = true, JobType = 2, TargetType = 0, Target = "server",
+                JobStatus = 1, DbPort = 1433, DbSqlServerBrowserIsActive = true, DbBackupTime = new TimeSpan(2, 30, 15),
+                SecuredDataServicesPort = 13001, HighSecuredAppServicesPort = 13002, RabbitMqServicePort = 5672, PdataPath = "/srv/pdata"
+            };
+            ProvisioningJobRepository.Save(descriptor, job.PackageId, job.VersionId, job, out error);
+            Assert.True(error == string.Empty, error);
+
+            var loaded = ProvisioningJobRepository.LoadServerItem(descriptor, job.PackageId, job.VersionId, job.JobType, out error);
+            Assert.True(error == string.Empty, error);
+            Assert.Equal((job.Id, job.StartedAt, true, 1433, true, new TimeSpan(2, 30, 15), 13002, "/srv/pdata"),
+                (loaded.Id, loaded.StartedAt, loaded.IsContinuation, loaded.DbPort.Value, loaded.DbSqlServerBrowserIsActive.Value,
+                    loaded.DbBackupTime.Value, loaded.HighSecuredAppServicesPort, loaded.PdataPath));
+
+            // An existing database is reported and left as it is.
+            management.CreateDatabase(descriptor, "SIDEXIS", out error);
+            Assert.Contains("exists already", error);
+            Assert.NotNull(ProvisioningJobRepository.LoadServerItem(descriptor, job.PackageId, job.VersionId, job.JobType, out _));
+        }
+    }
+}
