@@ -7,17 +7,17 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
     internal static class Extensions
     {
         /// <summary>
-        /// Only Take and Import can be mapped. Any other API scan mode throws, and there is no
+        /// Only Standard and Oem can be mapped. Any other API scan mode throws, and there is no
         /// fallback.
         /// </summary>
         public static VelnoLin.Tools.Order.ScanMode ToFenterix(this ScanMode scanMode)
         {
             switch (scanMode)
             {
-                case ScanMode.Take:
-                    return VelnoLin.Tools.Order.ScanMode.Take;
-                case ScanMode.Import:
-                    return VelnoLin.Tools.Order.ScanMode.Import;
+                case ScanMode.Standard:
+                    return VelnoLin.Tools.Order.ScanMode.dostandard;
+                case ScanMode.Oem:
+                    return VelnoLin.Tools.Order.ScanMode.dooem;
                 default:
                     throw new System.Exception("Invalid scanMode");
             }

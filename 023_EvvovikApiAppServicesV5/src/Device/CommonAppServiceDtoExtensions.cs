@@ -104,12 +104,12 @@ namespace Evvovik.Api.AppServices.V5.Device
         {
             switch (scanMode)
             {
-                case V4Types.Device.ScanMode.fast:
-                    return CommonTypes.ScanMode.fast;
-                case V4Types.Device.ScanMode.quality:
-                    return CommonTypes.ScanMode.quality;
+                case V4Types.Device.ScanMode.Standard:
+                    return CommonTypes.ScanMode.Standard;
+                case V4Types.Device.ScanMode.Oem:
+                    return CommonTypes.ScanMode.Oem;
                 default:
-                    // Any scan mode other than fast or quality makes the whole device conversion
+                    // Any scan mode other than Standard or Oem makes the whole device conversion
                     // fail.
                     throw new ArgumentOutOfRangeException(nameof(scanMode), scanMode, null);
             }
@@ -124,12 +124,12 @@ namespace Evvovik.Api.AppServices.V5.Device
         {
             switch (scanMode)
             {
-                case V5Types.Device.ScanMode.fast:
-                    return CommonTypes.ScanMode.fast;
-                case V5Types.Device.ScanMode.quality:
-                    return CommonTypes.ScanMode.quality;
+                case V5Types.Device.ScanMode.Standard:
+                    return CommonTypes.ScanMode.Standard;
+                case V5Types.Device.ScanMode.Oem:
+                    return CommonTypes.ScanMode.Oem;
                 default:
-                    // Any scan mode other than fast or quality makes the whole device conversion
+                    // Any scan mode other than Standard or Oem makes the whole device conversion
                     // fail.
                     throw new ArgumentOutOfRangeException(nameof(scanMode), scanMode, null);
             }

@@ -180,16 +180,16 @@ namespace Evvovik.Api.AppServices.V5.Device
         }
 
         /// <summary>
-        /// Only OpenMouthScan and FullArch map; any other value throws.
+        /// Only Standard and Oem map; any other value throws.
         /// </summary>
         public static ScanMode ToFenterix(this Evvovik.Api.AppServices.V5.Types.Device.ScanMode scanMode)
         {
             switch (scanMode)
             {
-                case Evvovik.Api.AppServices.V5.Types.Device.ScanMode.OpenMouthScan:
-                    return ScanMode.OpenMouthScan;
-                case Evvovik.Api.AppServices.V5.Types.Device.ScanMode.FullArch:
-                    return ScanMode.FullArch;
+                case Evvovik.Api.AppServices.V5.Types.Device.ScanMode.Standard:
+                    return ScanMode.dostandard;
+                case Evvovik.Api.AppServices.V5.Types.Device.ScanMode.Oem:
+                    return ScanMode.dooem;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(scanMode), scanMode, null);
             }
@@ -209,10 +209,10 @@ namespace Evvovik.Api.AppServices.V5.Device
         {
             switch (scanMode)
             {
-                case VelnoLin.Tools.Order.ScanMode.OpenMouthScan:
-                    return Evvovik.Api.AppServices.V5.Types.Device.ScanMode.OpenMouthScan;
-                case VelnoLin.Tools.Order.ScanMode.FullArch:
-                    return Evvovik.Api.AppServices.V5.Types.Device.ScanMode.FullArch;
+                case VelnoLin.Tools.Order.ScanMode.dostandard:
+                    return Evvovik.Api.AppServices.V5.Types.Device.ScanMode.Standard;
+                case VelnoLin.Tools.Order.ScanMode.dooem:
+                    return Evvovik.Api.AppServices.V5.Types.Device.ScanMode.Oem;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(scanMode), scanMode, null);
             }
@@ -232,11 +232,11 @@ namespace Evvovik.Api.AppServices.V5.Device
         {
             switch (scanMode)
             {
-                case VelnoLin.Tools.Order.ScanMode.OpenMouthScan:
-                    return global::Evvovik.Api.AppServices.V4.Types.Device.ScanMode.OpenMouthScan;
+                case VelnoLin.Tools.Order.ScanMode.dostandard:
+                    return global::Evvovik.Api.AppServices.V4.Types.Device.ScanMode.Standard;
 
-                case VelnoLin.Tools.Order.ScanMode.FullArch:
-                    return global::Evvovik.Api.AppServices.V4.Types.Device.ScanMode.FullArch;
+                case VelnoLin.Tools.Order.ScanMode.dooem:
+                    return global::Evvovik.Api.AppServices.V4.Types.Device.ScanMode.Oem;
 
                 default:
                     throw new ArgumentOutOfRangeException(nameof(scanMode), scanMode, null);

@@ -18,6 +18,7 @@ using Evvovik.Api.AppServices.V5.Types.Environment;
 using Evvovik.Api.AppServices.V5.Device;
 using System.Windows.Media.Imaging;
 using Evvovik.Api.AppServicesTools.Framework;
+using JetBrains.Annotations;
 
 
 namespace Evvovik.Api.AppServices.V5.Environment

@@ -13,47 +13,46 @@ namespace Evvovik.Api.AppServices.V5.Order
    public static class Extensions
    {
       /// <summary>
-      /// Failed maps to FileError; OrderConverter maps FileError back to Failed, so the two
-      /// mappings must stay symmetric.
+      /// OrderConverter maps the states back, so the two mappings must stay symmetric.
       /// </summary>
       public static VelnoLin.Tools.Order.OrderState ToFenterix(this Types.Order.OrderState orderState)
       {
          switch (orderState)
          {
-            case Types.Order.OrderState.Failed:   return VelnoLin.Tools.Order.OrderState.FileError;
-            case Types.Order.OrderState.Aborted:  return VelnoLin.Tools.Order.OrderState.Aborted;
-            case Types.Order.OrderState.Done:     return VelnoLin.Tools.Order.OrderState.Done;
-            case Types.Order.OrderState.Running:  return VelnoLin.Tools.Order.OrderState.Running;
+            case Types.Order.OrderState.scheduled:  return VelnoLin.Tools.Order.OrderState.Scheduled;
+            case Types.Order.OrderState.accepted:   return VelnoLin.Tools.Order.OrderState.Accepted;
+            case Types.Order.OrderState.inProgress: return VelnoLin.Tools.Order.OrderState.InProgress;
+            case Types.Order.OrderState.completed:  return VelnoLin.Tools.Order.OrderState.Completed;
             default:                              throw new ArgumentOutOfRangeException(nameof(orderState));
          }
       }
 
 
-      public static VelnoLin.Tools.Order.OrderExecutionMode ToFenterix(this OrderExecutionMode? orderExecutionMode)
+      public static VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode ToFenterix(this OrderExecutionMode? orderExecutionMode)
       {
-         // A missing execution mode from the caller means Immediate, so clients may omit the
+         // A missing execution mode from the caller means AutoAccept, so clients may omit the
          // field.
-         if (orderExecutionMode == null) return VelnoLin.Tools.Order.OrderExecutionMode.Immediate;
+         if (orderExecutionMode == null) return VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.AutoAccept;
 
          switch (orderExecutionMode)
          {
-            case OrderExecutionMode.Immediate:  return VelnoLin.Tools.Order.OrderExecutionMode.Immediate;
-            case OrderExecutionMode.Later:      return VelnoLin.Tools.Order.OrderExecutionMode.Later;
+            case OrderExecutionMode.AutoAccept: return VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.AutoAccept;
+            case OrderExecutionMode.Manual:     return VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.Manual;
             default:                            throw new ArgumentOutOfRangeException(nameof(orderExecutionMode));
          }
       }
 
 
-      public static OrderExecutionMode ToAppServiceDto(this VelnoLin.Tools.Order.OrderExecutionMode? orderExecutionMode)
+      public static OrderExecutionMode ToAppServiceDto(this VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode? orderExecutionMode)
       {
-         // An internal null also reads as Immediate, so API clients never see a null execution
+         // An internal null also reads as AutoAccept, so API clients never see a null execution
          // mode.
-         if (orderExecutionMode == null) return OrderExecutionMode.Immediate;
+         if (orderExecutionMode == null) return OrderExecutionMode.AutoAccept;
 
          switch (orderExecutionMode)
          {
-            case VelnoLin.Tools.Order.OrderExecutionMode.Immediate: return OrderExecutionMode.Immediate;
-            case VelnoLin.Tools.Order.OrderExecutionMode.Later:     return OrderExecutionMode.Later;
+            case VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.AutoAccept: return OrderExecutionMode.AutoAccept;
+            case VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.Manual:     return OrderExecutionMode.Manual;
             default:                                               throw new ArgumentOutOfRangeException(nameof(orderExecutionMode));
          }
       }
@@ -66,12 +65,12 @@ namespace Evvovik.Api.AppServices.V5.Order
       {
          switch (scanMode)
          {
-            case VelnoLin.Tools.Order.ScanMode.Unidentified:          return ScanMode.Unidentified;
-            case VelnoLin.Tools.Order.ScanMode.ClassicIntra:          return ScanMode.ClassicIntra;
-            case VelnoLin.Tools.Order.ScanMode.OcclusaIntra:          return ScanMode.OcclusaIntra;
-            case VelnoLin.Tools.Order.ScanMode.OcclusaOrtho:          return ScanMode.OcclusaOrtho;
-            case VelnoLin.Tools.Order.ScanMode.OrthoTomographPaAna:   return ScanMode.OrthoTomographPaAna;
-            case VelnoLin.Tools.Order.ScanMode.OrthoTomographStitch:  return ScanMode.OrthoTomographStitch;
+            case VelnoLin.Tools.Order.ScanMode.dostandard:  return ScanMode.Standard;
+            case VelnoLin.Tools.Order.ScanMode.dooem:       return ScanMode.Oem;
+            case VelnoLin.Tools.Order.ScanMode.doservice:   return ScanMode.Service;
+            case VelnoLin.Tools.Order.ScanMode.doaccept:    return ScanMode.Acceptance;
+            case VelnoLin.Tools.Order.ScanMode.doconst:     return ScanMode.Constancy;
+            case VelnoLin.Tools.Order.ScanMode.dotemplate:  return ScanMode.Template;
             default:                                                 throw new ArgumentOutOfRangeException(nameof(scanMode));
          }
       }

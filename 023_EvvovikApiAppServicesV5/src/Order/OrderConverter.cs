@@ -59,17 +59,17 @@ namespace Evvovik.Api.AppServices.V5.Order
 
 
       /// <summary>
-      /// Reverse of Extensions.ToFenterix for state: FileError becomes Failed, and any other unmapped
-      /// internal state throws rather than reaching the client.
+      /// Reverse of Extensions.ToFenterix for state: any unmapped internal state throws rather than
+      /// reaching the client.
       /// </summary>
       private OrderState ToAppServiceDto(VelnoLin.Tools.Order.OrderState orderState)
       {
          switch (orderState)
          {
-            case VelnoLin.Tools.Order.OrderState.FileError: return OrderState.Failed;
-            case VelnoLin.Tools.Order.OrderState.Aborted:   return OrderState.Aborted;
-            case VelnoLin.Tools.Order.OrderState.Done:      return OrderState.Done;
-            case VelnoLin.Tools.Order.OrderState.Running:   return OrderState.Running;
+            case VelnoLin.Tools.Order.OrderState.Scheduled:  return OrderState.scheduled;
+            case VelnoLin.Tools.Order.OrderState.Accepted:   return OrderState.accepted;
+            case VelnoLin.Tools.Order.OrderState.InProgress: return OrderState.inProgress;
+            case VelnoLin.Tools.Order.OrderState.Completed:  return OrderState.completed;
             default:                                       throw new System.ArgumentOutOfRangeException(nameof(orderState));
          }
       }

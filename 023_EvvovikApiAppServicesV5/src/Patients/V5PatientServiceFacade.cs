@@ -224,9 +224,9 @@ namespace Evvovik.Api.AppServices.V5.Patients
 
             if (attendingDoctorUser != null)
             {
-                // An existing user who lacks the User role, compared ignoring case, is rejected
+                // An existing user who lacks the Doctor role, compared ignoring case, is rejected
                 // rather than given the role.
-                if (attendingDoctorUser.Roles.All(roleDto => !VelnoLin.Tools.Types.RoleNames.User.ToString().Equals(roleDto.RoleName, StringComparison.OrdinalIgnoreCase)))
+                if (attendingDoctorUser.Roles.All(roleDto => !VelnoLin.Tools.Types.RoleNames.Doctor.ToString().Equals(roleDto.RoleName, StringComparison.OrdinalIgnoreCase)))
                 {
                     throw this.BadRequestException("AttendingDoctor.RoleName");
                 }
@@ -234,9 +234,9 @@ namespace Evvovik.Api.AppServices.V5.Patients
                 return attendingDoctorUser.Key;
             }
 
-            var role = _roleDataService.GetUserRoleByName(VelnoLin.Tools.Types.RoleNames.User.ToString());
+            var role = _roleDataService.GetUserRoleByName(VelnoLin.Tools.Types.RoleNames.Doctor.ToString());
 
-            // A new doctor gets only the User role and just the names from the request.
+            // A new doctor gets only the Doctor role and just the names from the request.
             var user = new VelnoLin.Data.Dto.UserDto
             {
                 FirstName = attendingDoctor.FirstName,

@@ -150,11 +150,11 @@ namespace Evvovik.Api.AppServices.V5.Viewset {
 
         void GuardOrderTypeDoTemplate(IOrderModel orderModel) {
             // Already a template order: nothing to change and no extra save.
-            if (orderModel.ScanMode == VelnoLin.Tools.Order.ScanMode.ViewsetTemplate) {
+            if (orderModel.ScanMode == VelnoLin.Tools.Order.ScanMode.dotemplate) {
                 return;
             }
 
-            orderModel.ScanMode = VelnoLin.Tools.Order.ScanMode.ViewsetTemplate;
+            orderModel.ScanMode = VelnoLin.Tools.Order.ScanMode.dotemplate;
             // We normally call '_orderManager.SaveOrder(orderModel);' only one time at the end of the method '{CreateViewsetInstance', but as the IMediaManager.TryGetMediaByOrderId contract is buggy (No own performatInactive filter), we have to save it here. Otherwise the detection if the order is used fails.
             _orderManager.SaveOrder(orderModel);
         }

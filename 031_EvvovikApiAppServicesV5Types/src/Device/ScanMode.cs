@@ -7,10 +7,6 @@ namespace Evvovik.Api.AppServices.V5.Types.Device
     public enum ScanMode
     {
         Standard,
-        Oem,
-        fast,
-        quality,
-        OpenMouthScan,
-        FullArch
+        Oem
     }
 }

@@ -16,7 +16,7 @@ namespace Evvovik.Api.AppServices.V1.Media
         /// </summary>
         public static MediaInfo ToAppServiceDto(this IMediaSummaryContainer that, String previewImageUrl, IFindingDataService findingDataService)
         {
-            IList<FindingDto> findings = findingDataService.GetAllFindingsByMediaId(that.Info.Id);
+            IList<FindingDto> findings = findingDataService.GetAllFindingsByMediaId(that.Info.Id, 0, 0, false);
             return new MediaInfo
             {
                 Id = that.Info.Guid,

@@ -143,7 +143,7 @@ namespace Evvovik.Api.AppServices.V1.Media
                 return mediaSummaryContainer;
             }
 
-            throw this.NotFoundException(new {key, mediaSummaryContainerHash});
+            throw this.NotFoundException(new {key, mediaSummaryContainerHash}.ToString());
         }
 
         private static HttpResponseMessage CreateResponse(System.IO.Stream imageStream, string mimeType)

@@ -11,8 +11,7 @@ namespace Evvovik.Api.AppServices.V1.Patients
     internal static class Extensions
     {
         /// <summary>
-        /// CardId takes the external patient id when one is present and falls back to the internal
-        /// card id otherwise. Sex is mapped by enum name, so Enum.Parse throws if the stored value
+        /// CardId is the stored card id, whether it came from an external system or not. Sex is mapped by enum name, so Enum.Parse throws if the stored value
         /// has no member of the same name.
         /// </summary>
         public static PatientInfo ToAppServiceDto(this PatientDto that, IList<UserDto> users, string mediaListUrl)
@@ -26,7 +25,7 @@ namespace Evvovik.Api.AppServices.V1.Patients
                 BirthDate = that.BirthDate,
                 EntryDate = that.EntryDate,
                 InsuranceNumber = that.InsuranceNumber,
-                CardId = string.IsNullOrWhiteSpace(that.ExternalPatientId) ? that.InternalCardId : that.ExternalPatientId,
+                CardId = that.CardId,
                 IsReadOnly = IsReadOnly(that),
                 LastMediaDate =  that.LatestMediaDate,
                 Birthplace = that.Birthplace,
@@ -36,8 +35,8 @@ namespace Evvovik.Api.AppServices.V1.Patients
         }
 
         /// <summary>
-        /// Only fields the app can set are copied. The new record gets no Guid or external id, so
-        /// it is never read-only when it comes back.
+        /// Only fields the app can set are copied. The new record gets no Guid and its card id is not
+        /// external, so it is never read-only when it comes back.
         /// </summary>
         public static PatientDto ToDataServiceDto(this PatientInfoCreate that, int? attendingDoctorKey)
         {
@@ -49,7 +48,7 @@ namespace Evvovik.Api.AppServices.V1.Patients
                 BirthDate = that.BirthDate,
                 EntryDate = that.EntryDate,
                 InsuranceNumber = that.InsuranceNumber,
-                InternalCardId = that.CardId,
+                CardId = that.CardId,
                 Birthplace = that.Birthplace,
                 AttendingDoctorId = attendingDoctorKey
             };
@@ -57,12 +56,11 @@ namespace Evvovik.Api.AppServices.V1.Patients
 
         /// <summary>
         /// Changes the passed record in place and returns that same instance. EntryDate, Guid and
-        /// external id are left as they were, and the card id always goes to the internal card
-        /// field.
+        /// whether the card id is external are left as they were.
         /// </summary>
         public static PatientDto ToDataServiceDto(this PatientInfoUpdate that, PatientDto updatDto, int? attendingDoctorKey)
         {            
-            updatDto.InternalCardId = that.CardId;
+            updatDto.CardId = that.CardId;
             updatDto.FirstName = that.FirstName;
             updatDto.LastName = that.LastName;
             updatDto.Sex = that.Sex.ToString().ToEnum<VelnoLin.Tools.Sex>();
@@ -96,12 +94,11 @@ namespace Evvovik.Api.AppServices.V1.Patients
         }
 
         /// <summary>
-        /// A patient counts as read-only exactly when it carries a non-blank external patient id,
-        /// the same test that picks the external id as CardId.
+        /// A patient counts as read-only exactly when its card id comes from an external system.
         /// </summary>
         public static bool IsReadOnly(this PatientDto patientDto)
         {
-            return !string.IsNullOrWhiteSpace(patientDto.ExternalPatientId);
+            return patientDto.IsCardIdExternal;
         }
     }
 }

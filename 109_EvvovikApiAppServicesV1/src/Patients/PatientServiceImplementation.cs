@@ -1,6 +1,7 @@
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Data.UserManagement.Contracts;
 using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.Extensions.Query;
@@ -86,13 +87,13 @@ namespace Evvovik.Api.AppServices.V1.Patients
             if (transformed.Value.searchModeValue == SearchMode.lax)
             {
                 query = new OrQueryList();
-                queryOperator = QueryOperator.ILIKE;
+                queryOperator = QueryOperator.Like;
                 wildcard = "%";
             }
             else
             {
                 query = new AndQueryList();
-                queryOperator = QueryOperator.ILIKE_NO_WILDCARD;
+                queryOperator = QueryOperator.Equal;
                 wildcard = "";
             }
 
@@ -108,11 +109,11 @@ namespace Evvovik.Api.AppServices.V1.Patients
             {
                 // Dates always use exact matching, whatever the search mode, so no wildcard is
                 // added here.
-                query.AddQueryEntry("BirthDate", transformed.Value.dateOfBirthValue.Value, QueryOperator.ILIKE_NO_WILDCARD);
+                query.AddQueryEntry("BirthDate", transformed.Value.dateOfBirthValue.Value, QueryOperator.Equal);
             }
             if (transformed.Value.dateOfLastMediaValue.HasValue)
             {
-                query.AddQueryEntry("LatestMediaDate", transformed.Value.dateOfLastMediaValue.Value, QueryOperator.ILIKE_NO_WILDCARD);
+                query.AddQueryEntry("LatestMediaDate", transformed.Value.dateOfLastMediaValue.Value, QueryOperator.Equal);
             }
             if (query.QueryElements.Count == 0)
             {
@@ -122,28 +123,23 @@ namespace Evvovik.Api.AppServices.V1.Patients
                 query = new AndQueryList(); //do not use a OrQueryList if there are no queryentries, as that would always return all datasets if there are no entries.
             }
 
-            // The card id is matched against both internal and external ids; the subquery is
+            // The card id is matched whether it is internal or external; the subquery is
             // joined to the name and date filters by the outer list's own AND/OR, so in lax mode a
             // card match alone is enough.
             if (!String.IsNullOrWhiteSpace(cardId))
             {
                 var subQuery = new OrQueryList();
-                subQuery.AddQueryEntry("InternalCardId", wildcard + cardId + wildcard, queryOperator);
-                subQuery.AddQueryEntry("ExternalPatientId", wildcard + cardId + wildcard, queryOperator);
+                subQuery.AddQueryEntry("CardId", wildcard + cardId + wildcard, queryOperator);
                 query.AddSubQueryList(subQuery);
             }
 
             if (!String.IsNullOrWhiteSpace(transformed.Value.orderByValue))
             {
-                var direction = transformed.Value.orderDirectionValue == SearchOrder.desc ? QueryOrderType.DESC : QueryOrderType.ASC;
+                var direction = transformed.Value.orderDirectionValue == SearchOrder.desc ? QueryOrderType.Descending : QueryOrderType.Ascending;
                 if (transformed.Value.orderByValue == "CardID")
                 {
-                    //handle order by card id as a special case.. we basically combine internal and external card ids, and use the internal one as primary sort criteria, and the external one as fallback..
-                    query.AddOrderByEntry("InternalCardId", direction);
-                    query.AddOrderByEntry("ExternalPatientId", direction);
-                    // With coalesce set, rows are sorted by the internal card id, falling back to
-                    // the external one when it is missing, rather than by two separate keys.
-                    query.QueryOrderDirection.IsCoalesce = true;
+                    // Internal and external card ids are stored in the one card id column.
+                    query.AddOrderByEntry("CardId", direction);
                 }
                 else
                 {
@@ -214,7 +210,7 @@ namespace Evvovik.Api.AppServices.V1.Patients
             var patient = _patientDataService.GetByGuid(key);
             if (patient == null)
             {
-                throw this.NotFoundException(key);
+                throw this.NotFoundException(key.ToString());
             }
             return patient;
         }
@@ -241,7 +237,7 @@ namespace Evvovik.Api.AppServices.V1.Patients
             if (doctor != null)
             {
                 //even if the given name is an existing one, we still need to verify that the doctor is correct, therefore we check whether the user has the doctor role assigned:
-                if (doctor.Roles.All(it => !RoleNames.AttendingDoctor.ToString().Equals(it.RoleName, StringComparison.OrdinalIgnoreCase)))
+                if (doctor.Roles.All(it => !RoleNames.Doctor.ToString().Equals(it.RoleName, StringComparison.OrdinalIgnoreCase)))
                 {
                     throw this.BadRequestException("AttendingDoctor.RoleName");
                 }
@@ -249,7 +245,7 @@ namespace Evvovik.Api.AppServices.V1.Patients
             }
 
             //no doctor found with the given name - so let's create one:
-            var attendingDoctorRole = _roleDataService.GetUserRoleByName(RoleNames.AttendingDoctor.ToString());
+            var attendingDoctorRole = _roleDataService.GetUserRoleByName(RoleNames.Doctor.ToString());
 
             var createDoctor = new UserDto
             {

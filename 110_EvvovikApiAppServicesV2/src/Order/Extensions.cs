@@ -22,14 +22,14 @@ namespace Evvovik.Api.AppServices.V2.Order
             // ArgumentOutOfRangeException.
             switch (that)
             {
-                case Types.Order.OrderState.Aborted:
-                    return OrderState.Aborted;
-                case Types.Order.OrderState.Completed:
+                case Types.Order.OrderState.accepted:
+                    return OrderState.Accepted;
+                case Types.Order.OrderState.completed:
                     return OrderState.Completed;
-                case Types.Order.OrderState.Scheduled:
+                case Types.Order.OrderState.scheduled:
                     return OrderState.Scheduled;
-                case Types.Order.OrderState.Obsolete:
-                    return OrderState.Obsolete;
+                case Types.Order.OrderState.inProgress:
+                    return OrderState.InProgress;
                 default:
                     throw new ArgumentOutOfRangeException("that");
             }

@@ -63,14 +63,14 @@ namespace Evvovik.Api.AppServices.V2.Order
             // an unknown core state ends the conversion with ArgumentOutOfRangeException.
             switch (that)
             {
-                case VelnoLin.Tools.Order.OrderState.Aborted:
-                    return Types.Order.OrderState.Aborted;
+                case VelnoLin.Tools.Order.OrderState.Accepted:
+                    return Types.Order.OrderState.accepted;
                 case VelnoLin.Tools.Order.OrderState.Completed:
-                    return Types.Order.OrderState.Completed;
+                    return Types.Order.OrderState.completed;
                 case VelnoLin.Tools.Order.OrderState.Scheduled:
-                    return Types.Order.OrderState.Scheduled;
-                case VelnoLin.Tools.Order.OrderState.Obsolete:
-                    return Types.Order.OrderState.Obsolete;
+                    return Types.Order.OrderState.scheduled;
+                case VelnoLin.Tools.Order.OrderState.InProgress:
+                    return Types.Order.OrderState.inProgress;
                 default:
                     throw new System.ArgumentOutOfRangeException("that");
             }

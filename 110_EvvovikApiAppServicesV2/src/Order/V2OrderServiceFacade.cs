@@ -64,8 +64,8 @@ namespace Evvovik.Api.AppServices.V2.Order
             var patientModel = _patientManager.GetPatientModel(orderCreateInfo.PatientId);
             var mediaBaseDescriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(orderCreateInfo.DescriptorLogicalName);
 
-            // Orders created through this endpoint always use the Execute mode.
-            var orderModel = _orderManager.CreateOrderModel(patientModel, mediaBaseDescriptorModel, OrderExecutionMode.Execute);
+            // Orders created through this endpoint always use the AutoAccept mode.
+            var orderModel = _orderManager.CreateOrderModel(patientModel, mediaBaseDescriptorModel, OrderExecutionMode.AutoAccept);
             // Saved before conversion so the returned DTO reflects the persisted order.
             _orderManager.SaveOrder(orderModel);
 

@@ -35,7 +35,7 @@ namespace Evvovik.Api.AppServices.V2.Patients
                        BirthDate = that.BirthDate,
                        EntryDate = that.EntryDate,
                        InsuranceNumber = that.InsuranceNumber,
-                       CardId = !string.IsNullOrWhiteSpace(that.ExternalPatientId) ? that.ExternalPatientId : that.InternalCardId,
+                       CardId = that.CardId,
                        IsReadOnly = that.IsReadOnly(),
                        LastMediaDate = that.LatestMediaDate,
                        Birthplace = that.Birthplace,
@@ -55,8 +55,8 @@ namespace Evvovik.Api.AppServices.V2.Patients
         /// </returns>
         public static PatientDto ToDataServiceDto(this PatientInfoCreate that, int? attendingDoctorKey)
         {
-            // Converts a create request into a new data DTO; Guid and external id are left unset,
-            // and a missing entry date defaults to the local server time.
+            // Converts a create request into a new data DTO; Guid is left unset, the card id is not
+            // external, and a missing entry date defaults to the local server time.
             return new PatientDto
                    {
                        FirstName = that.FirstName,
@@ -65,7 +65,7 @@ namespace Evvovik.Api.AppServices.V2.Patients
                        BirthDate = that.BirthDate,
                        EntryDate = that.EntryDate ?? DateTime.Now,
                        InsuranceNumber = that.InsuranceNumber,
-                       InternalCardId = that.CardId,
+                       CardId = that.CardId,
                        Birthplace = that.Birthplace,
                        AttendingDoctorId = attendingDoctorKey
                    };
@@ -84,9 +84,9 @@ namespace Evvovik.Api.AppServices.V2.Patients
         public static PatientDto ToDataServiceDto(this PatientInfoUpdate that, PatientDto updatDto, int? attendingDoctorKey)
         {
             // Overwrites the fields of the passed DTO in place and returns that same instance;
-            // fields not listed here, such as EntryDate and ExternalPatientId, keep their stored
+            // fields not listed here, such as EntryDate and IsCardIdExternal, keep their stored
             // values.
-            updatDto.InternalCardId = that.CardId;
+            updatDto.CardId = that.CardId;
             updatDto.FirstName = that.FirstName;
             updatDto.LastName = that.LastName;
             updatDto.Sex = that.Sex.ToString().ToEnum<VelnoLin.Tools.Sex>();
@@ -135,9 +135,8 @@ namespace Evvovik.Api.AppServices.V2.Patients
         /// <returns>Readonly-Flag</returns>
         public static bool IsReadOnly(this PatientDto patientDto)
         {
-            // A patient is read-only exactly when an external patient id holds non-whitespace
-            // text.
-            return !string.IsNullOrWhiteSpace(patientDto.ExternalPatientId);
+            // A patient is read-only exactly when its card id comes from an external system.
+            return patientDto.IsCardIdExternal;
         }
     }
 }

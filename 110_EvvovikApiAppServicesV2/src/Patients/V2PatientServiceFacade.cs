@@ -135,26 +135,21 @@ namespace Evvovik.Api.AppServices.V2.Patients
                 queryList = new AndQueryList();
             }
 
-            // Card id is matched against both internal and external ids, either one sufficing, and
-            // always combined with the other criteria.
+            // Card id is matched whether it is internal or external, and always combined with the other criteria.
             if (!string.IsNullOrWhiteSpace(cardId))
             {
                 var cardIdQueryList = new OrQueryList();
-                cardIdQueryList.AddQueryEntry("InternalCardId", wildcard + cardId + wildcard, queryOperator);
-                cardIdQueryList.AddQueryEntry("ExternalPatientId", wildcard + cardId + wildcard, queryOperator);
+                cardIdQueryList.AddQueryEntry("CardId", wildcard + cardId + wildcard, queryOperator);
                 queryList.AddSubQueryList(cardIdQueryList);
             }
 
             if (!string.IsNullOrWhiteSpace(parameters.Value.orderByValue))
             {
                 var orderType = parameters.Value.orderDirectionValue == default(SearchOrder) ? QueryOrderType.Ascending : QueryOrderType.Descending;
-                // Card ids sort by internal id falling back to external id when the first is
-                // empty, matching the two-column filter above.
+                // Internal and external card ids sort together, as they share one column.
                 if (parameters.Value.orderByValue == "CardID")
                 {
-                    queryList.AddOrderByEntry("InternalCardId", orderType);
-                    queryList.AddOrderByEntry("ExternalPatientId", orderType);
-                    queryList.QueryOrderDirection.IsCoalesce = true;
+                    queryList.AddOrderByEntry("CardId", orderType);
                 }
                 else
                 {
@@ -242,14 +237,14 @@ namespace Evvovik.Api.AppServices.V2.Patients
             {
                 // A matching user without the doctor role is rejected rather than assigned or
                 // duplicated.
-                if (user.Roles.All(it => !RoleNames.DOCTOR.ToString().Equals(it.RoleName, StringComparison.OrdinalIgnoreCase)))
+                if (user.Roles.All(it => !RoleNames.Doctor.ToString().Equals(it.RoleName, StringComparison.OrdinalIgnoreCase)))
                 {
                     throw this.BadRequestException("AttendingDoctor.RoleName");
                 }
 
                 return user.Key;
             }
-            var doctorRole = _roleDataService.GetUserRoleByName(RoleNames.DOCTOR.ToString());
+            var doctorRole = _roleDataService.GetUserRoleByName(RoleNames.Doctor.ToString());
             // Only the doctor role is given to the new user.
             var newUser = new VelnoLin.Data.Dto.UserDto {FirstName = attendingDoctor.FirstName, LastName = attendingDoctor.LastName, Roles = doctorRole.AsEnumerable().ToList()};
             return _userDataService.Save(newUser).Key;

@@ -13,13 +13,13 @@ namespace Evvovik.Api.AppServices.V3.Order
             switch (orderState)
             {
                 case Types.Order.OrderState.Opened:
-                    return VelnoLin.Tools.Order.OrderState.Opened;
+                    return VelnoLin.Tools.Order.OrderState.Scheduled;
                 case Types.Order.OrderState.Pending:
-                    return VelnoLin.Tools.Order.OrderState.Pending;
+                    return VelnoLin.Tools.Order.OrderState.Accepted;
                 case Types.Order.OrderState.Committed:
-                    return VelnoLin.Tools.Order.OrderState.Committed;
+                    return VelnoLin.Tools.Order.OrderState.InProgress;
                 case Types.Order.OrderState.Closed:
-                    return VelnoLin.Tools.Order.OrderState.Closed;
+                    return VelnoLin.Tools.Order.OrderState.Completed;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(orderState));
             }

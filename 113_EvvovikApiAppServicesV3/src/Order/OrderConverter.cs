@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using System.Net.Http;
 using System.Web.Http.Routing;
 using VelnoLin.Business.OrderManagement.Contracts;
@@ -60,13 +61,13 @@ namespace Evvovik.Api.AppServices.V3.Order
         {
             switch (orderState)
             {
-                case VelnoLin.Tools.Order.OrderState.Opened:
+                case VelnoLin.Tools.Order.OrderState.Scheduled:
                     return Types.Order.OrderState.Opened;
-                case VelnoLin.Tools.Order.OrderState.Pending:
+                case VelnoLin.Tools.Order.OrderState.Accepted:
                     return Types.Order.OrderState.Pending;
-                case VelnoLin.Tools.Order.OrderState.Committed:
+                case VelnoLin.Tools.Order.OrderState.InProgress:
                     return Types.Order.OrderState.Committed;
-                case VelnoLin.Tools.Order.OrderState.Closed:
+                case VelnoLin.Tools.Order.OrderState.Completed:
                     return Types.Order.OrderState.Closed;
                 default:
                     throw new ArgumentOutOfRangeException("orderState");

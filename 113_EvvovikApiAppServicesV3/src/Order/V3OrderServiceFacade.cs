@@ -57,9 +57,9 @@ namespace Evvovik.Api.AppServices.V3.Order
         {
             var patient = _patientManager.GetPatientModel(orderCreateInfo.PatientId);
 
-            // New orders always start in Open execution mode. The descriptor is resolved by
+            // New orders always start in Manual execution mode. The descriptor is resolved by
             // logical name before the order is saved.
-            var orderModel = _orderManager.CreateOrderModel(patient, _mediaBaseDescriptorManager.GetByLogicalName(orderCreateInfo.DescriptorLogicalName), OrderExecutionMode.Open);
+            var orderModel = _orderManager.CreateOrderModel(patient, _mediaBaseDescriptorManager.GetByLogicalName(orderCreateInfo.DescriptorLogicalName), OrderExecutionMode.Manual);
             _orderManager.SaveOrder(orderModel);
             return _orderConverter.ToAppServiceDto(orderModel, Request);
         }

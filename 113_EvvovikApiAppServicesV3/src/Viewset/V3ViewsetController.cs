@@ -156,14 +156,14 @@ namespace Evvovik.Api.AppServices.V3.Viewset
         }
         private void AssertOrderNotUsed(IOrderModel orderModel)
         {
-            if (_mediaManager.TryGetMediaByOrderId(orderModel.Key) != null)
+            if (_mediaManager.TryGetMediaByOrderId(((IAccessOrderModelKey)orderModel).Key) != null)
             {
                 throw this.ForbiddenException(string.Format("The order with id {0} is already in use.", orderModel.Guid));
             }
         }
         private void AssertOrderStateInProgress(IOrderModel orderModel)
         {
-            if (orderModel.State != OrderState.inProgress)
+            if (orderModel.State != OrderState.InProgress)
                 throw this.HttpException(
                     HttpStatusCode.BadRequest,
                     "The viewset order must be 'inProgress'.");
@@ -174,9 +174,9 @@ namespace Evvovik.Api.AppServices.V3.Viewset
         /// </summary>
         private void GuardOrderTypeDoTemplate(IOrderModel orderModel)
         {
-            if (orderModel.ScanMode == ScanMode.doTemplate)
+            if (orderModel.ScanMode == ScanMode.dotemplate)
                 return;
-            orderModel.ScanMode = ScanMode.doTemplate;
+            orderModel.ScanMode = ScanMode.dotemplate;
             _orderManager.SaveOrder(orderModel);
         }
         [HttpPut]

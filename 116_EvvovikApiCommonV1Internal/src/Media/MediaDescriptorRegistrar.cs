@@ -24,7 +24,7 @@ namespace Evvovik.Api.Common.V1.Internal.Media
         {
             // A null configuration fails here before any manager call, so nothing is looked up or
             // saved.
-            Assertion.NotNull(mediaDescriptorConfiguration, () => mediaDescriptorConfiguration);
+            Assertion.NotNull(mediaDescriptorConfiguration, nameof(mediaDescriptorConfiguration));
             return new MediaDescriptorSummary(RegisterOrUpdateDescriptor(mediaDescriptorConfiguration));
         }
 

@@ -1,7 +1,5 @@
 using System;
 using Evvovik.Api.Common.V1.Metadata;
-using IMetadataGatewayInnerType = VelnoLin.Business.Model.Contracts.ExternalMetadata.IMetadataGateway;
-using IMetadataGatewayInnerTypeV3Ext = VelnoLin.Business.Model.Contracts.ExternalMetadata.IMetadataGatewayV3Ext;
 using INamespaceInnerType = VelnoLin.Business.Model.Contracts.ExternalMetadata.INamespace;
 using VelnoLin.Data.Services.Contracts.Base;
 

@@ -52,21 +52,21 @@ namespace Evvovik.Api.Common.V1.Internal.Shell
             _container.RegisterCommandWidget<WrappingFrameBasedCommandWidget<TWidget>>(
                 ToolbarRegistrationCategory.LightDesk,
                 ToFenterixWidgetCategory(widgetCategory),
-                iconUri, enabledToolTip, disabledToolTip, "DefaultGroup");
+                iconUri, null, enabledToolTip, disabledToolTip, "DefaultGroup");
 
-            // Takes the first existing hint for which order answers RightSideOf or LeftSideOf,
-            // places this widget one step from it, and ends. With a hint at 5, RightSideOf stores
-            // 4 and LeftSideOf stores 6. If no hint matches, nothing is added.
+            // Takes the first existing hint for which order answers InsertBefore or InsertAfter,
+            // places this widget one step from it, and ends. With a hint at 5, InsertBefore stores
+            // 4 and InsertAfter stores 6. If no hint matches, nothing is added.
             if (order != null)
             {
                 foreach (var t in _sidexisWidgetOrderRule.GetOrderHints())
                 {
                     switch (order(t.Item1))
                     {
-                        case WidgetOrderHint.RightSideOf:
+                        case WidgetOrderHint.InsertBefore:
                             _sidexisWidgetOrderRule.AddOrderHint(widgetConfiguration.Id, t.Item2 - 1);
                             return;
-                        case WidgetOrderHint.LeftSideOf:
+                        case WidgetOrderHint.InsertAfter:
                             _sidexisWidgetOrderRule.AddOrderHint(widgetConfiguration.Id, t.Item2 + 1);
                             return;
                     }
@@ -81,20 +81,20 @@ namespace Evvovik.Api.Common.V1.Internal.Shell
         {
             switch (widgetCategory)
             {
-                case WidgetCategory.BrushButton:
-                    return WidgetCategories.BrushButton;
-                case WidgetCategory.BrushButtonOutputModifier:
-                    return WidgetCategories.BrushButtonOutputModifier;
-                case WidgetCategory.BrushControllable:
-                    return WidgetCategories.BrushControllable;
-                case WidgetCategory.BrushNon:
-                    return WidgetCategories.BrushNon;
-                case WidgetCategory.BrushPresentationOutputModifier:
-                    return WidgetCategories.BrushPresentationOutputModifier;
-                case WidgetCategory.BrushPresetButton:
-                    return WidgetCategories.BrushPresetButton;
-                case WidgetCategory.BrushPresetButtonOutputModifier:
-                    return WidgetCategories.BrushPresetButtonOutputModifier;
+                case WidgetCategory.UserDefined:
+                    return WidgetCategories.UserDefined;
+                case WidgetCategory.FrameManipulation:
+                    return WidgetCategories.FrameManipulation;
+                case WidgetCategory.WorkspaceManipulation:
+                    return WidgetCategories.WorkspaceManipulation;
+                case WidgetCategory.Info:
+                    return WidgetCategories.Info;
+                case WidgetCategory.Layout:
+                    return WidgetCategories.Layout;
+                case WidgetCategory.Analysis:
+                    return WidgetCategories.Analysis;
+                case WidgetCategory.Printing:
+                    return WidgetCategories.Printing;
                 default:
                     throw new ArgumentOutOfRangeException("widgetCategory", widgetCategory, null);
             }

@@ -24,50 +24,46 @@ namespace Evvovik.Api.Common.V2.Internal.Device
             var primaryAcquisitionType = VelnoLin.Tools.Types.ClassicTakeTypeHelper.GetPrimaryAcquisitionType(classicTakeType);
             switch (primaryAcquisitionType)
             {
-                case VelnoLin.Tools.Types.PrimaryAcquisitionType.Projection:
-                    PrimaryAcquisitionType = PrimaryAcquisitionType.Projection;
+                case VelnoLin.Tools.Types.PrimaryAcquisitionType.Empty:
+                    PrimaryAcquisitionType = PrimaryAcquisitionType.Empty;
                     break;
-                case VelnoLin.Tools.Types.PrimaryAcquisitionType.Slice:
-                    PrimaryAcquisitionType = PrimaryAcquisitionType.Slice;
+                case VelnoLin.Tools.Types.PrimaryAcquisitionType.Anything:
+                    PrimaryAcquisitionType = PrimaryAcquisitionType.Anything;
                     break;
-                case VelnoLin.Tools.Types.PrimaryAcquisitionType.Panorex:
-                    PrimaryAcquisitionType = PrimaryAcquisitionType.Panorex;
+                case VelnoLin.Tools.Types.PrimaryAcquisitionType.XRay:
+                    PrimaryAcquisitionType = PrimaryAcquisitionType.XRay;
                     break;
-                // A core primary type with no API counterpart maps to Unknown instead of throwing,
-                // unlike the mappings in Extensions.
                 default:
-                    PrimaryAcquisitionType = PrimaryAcquisitionType.Unknown;
+                    PrimaryAcquisitionType = PrimaryAcquisitionType.Other;
                     break;
             }
 
             var secondaryAcquisitionType = VelnoLin.Tools.Types.ClassicTakeTypeHelper.GetSecondaryAcquisitionType(classicTakeType);
             switch (secondaryAcquisitionType)
             {
-                case VelnoLin.Tools.Types.SecondaryAcquisitionType.LimitedFree:
-                    SecondaryAcquisitionType = SecondaryAcquisitionType.LimitedFree;
+                case VelnoLin.Tools.Types.SecondaryAcquisitionType.Empty:
+                    SecondaryAcquisitionType = SecondaryAcquisitionType.Empty;
                     break;
-                case VelnoLin.Tools.Types.SecondaryAcquisitionType.Selection:
-                    SecondaryAcquisitionType = SecondaryAcquisitionType.Selection;
+                case VelnoLin.Tools.Types.SecondaryAcquisitionType.Anything:
+                    SecondaryAcquisitionType = SecondaryAcquisitionType.Anything;
                     break;
-                case VelnoLin.Tools.Types.SecondaryAcquisitionType.Tooth:
-                    SecondaryAcquisitionType = SecondaryAcquisitionType.Tooth;
+                case VelnoLin.Tools.Types.SecondaryAcquisitionType.ExtraoralPanorama:
+                    SecondaryAcquisitionType = SecondaryAcquisitionType.ExtraoralPanorama;
                     break;
-                case VelnoLin.Tools.Types.SecondaryAcquisitionType.TMJFree:
-                    SecondaryAcquisitionType = SecondaryAcquisitionType.TMJFree;
+                case VelnoLin.Tools.Types.SecondaryAcquisitionType.ExtraoralCeph:
+                    SecondaryAcquisitionType = SecondaryAcquisitionType.ExtraoralCeph;
                     break;
-                case VelnoLin.Tools.Types.SecondaryAcquisitionType.TMJPA:
-                    SecondaryAcquisitionType = SecondaryAcquisitionType.TMJPA;
+                case VelnoLin.Tools.Types.SecondaryAcquisitionType.ExtraoralSagital:
+                    SecondaryAcquisitionType = SecondaryAcquisitionType.ExtraoralSagital;
                     break;
-                case VelnoLin.Tools.Types.SecondaryAcquisitionType.Trajectory:
-                    SecondaryAcquisitionType = SecondaryAcquisitionType.Trajectory;
+                case VelnoLin.Tools.Types.SecondaryAcquisitionType.Intraoral:
+                    SecondaryAcquisitionType = SecondaryAcquisitionType.Intraoral;
                     break;
-                case VelnoLin.Tools.Types.SecondaryAcquisitionType.Cephalostat:
-                    SecondaryAcquisitionType = SecondaryAcquisitionType.Cephalostat;
+                case VelnoLin.Tools.Types.SecondaryAcquisitionType.Volume:
+                    SecondaryAcquisitionType = SecondaryAcquisitionType.Volume;
                     break;
-                // Likewise, an unmapped secondary type becomes Unknown. A type added to the core
-                // appears as Unknown until it is listed here.
                 default:
-                    SecondaryAcquisitionType = SecondaryAcquisitionType.Unknown;
+                    SecondaryAcquisitionType = SecondaryAcquisitionType.Other;
                     break;
             }
         }

@@ -98,11 +98,10 @@ namespace Evvovik.Api.Common.V2.Internal.Device
 
         public override bool IsXRayDevice
         {
-            // Only the extraoral X-ray type is probed, so a registration that supports only
-            // intraoral X-ray reports false here.
+            // X-ray with any secondary type is probed; the registration decides what that means.
             get
             {
-                var acquisitionType = new AcquisitionType(PrimaryAcquisitionType.XRay, SecondaryAcquisitionType.Extraoral);
+                var acquisitionType = new AcquisitionType(PrimaryAcquisitionType.XRay, SecondaryAcquisitionType.Anything);
                 return _deviceRegistration.CheckAvailability(acquisitionType);
             }
         }

@@ -13,14 +13,14 @@ namespace Evvovik.Api.Common.V2.Internal.DomainModel
         {
             switch (that)
             {
-                case VelnoLin.Tools.Order.OrderState.Executing:
-                    return OrderState.Executing;
-                case VelnoLin.Tools.Order.OrderState.Cancelled:
-                    return OrderState.Cancelled;
+                case VelnoLin.Tools.Order.OrderState.Scheduled:
+                    return OrderState.Scheduled;
+                case VelnoLin.Tools.Order.OrderState.Accepted:
+                    return OrderState.Accepted;
+                case VelnoLin.Tools.Order.OrderState.InProgress:
+                    return OrderState.InProgress;
                 case VelnoLin.Tools.Order.OrderState.Completed:
                     return OrderState.Completed;
-                case VelnoLin.Tools.Order.OrderState.Discontinued:
-                    return OrderState.Discontinued;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(that));
             }
@@ -34,12 +34,12 @@ namespace Evvovik.Api.Common.V2.Internal.DomainModel
         {
             switch (that)
             {
-                case VelnoLin.Tools.Sex.unknown:
-                    return Sex.unknown;
-                case VelnoLin.Tools.Sex.male:
-                    return Sex.male;
-                case VelnoLin.Tools.Sex.female:
-                    return Sex.female;
+                case VelnoLin.Tools.Sex.Unknown:
+                    return Sex.Unknown;
+                case VelnoLin.Tools.Sex.Male:
+                    return Sex.Male;
+                case VelnoLin.Tools.Sex.Female:
+                    return Sex.Female;
                 default:
                     throw new ArgumentOutOfRangeException(nameof(that));
             }
@@ -47,18 +47,17 @@ namespace Evvovik.Api.Common.V2.Internal.DomainModel
 
         public static OrderExecutionMode ToApi(this VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode? that)
         {
-            // A missing execution mode means the order is not bound to a device, so it maps to
-            // AnyCompatibleDevice.
+            // A missing execution mode means the default of the domain, AutoAccept.
             if (!that.HasValue)
             {
-                return OrderExecutionMode.AnyCompatibleDevice;
+                return OrderExecutionMode.AutoAccept;
             }
             switch (that)
             {
-                case VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.AssignedDevice:
-                    return OrderExecutionMode.AssignedDevice;
-                case VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.AnyCompatibleDevice:
-                    return OrderExecutionMode.AnyCompatibleDevice;
+                case VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.AutoAccept:
+                    return OrderExecutionMode.AutoAccept;
+                case VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.Manual:
+                    return OrderExecutionMode.Manual;
                 // A value that is present but unmapped still throws.
                 default:
                     throw new ArgumentOutOfRangeException(nameof(that), that, null);

@@ -28,7 +28,7 @@ namespace Evvovik.Api.Common.V2.Internal.DomainModel
             State = that.State.ToApi();
             Patient = new PatientSummary(patientModel, that.Patient.IsPatientPregnant);
             OrderMediaType = new MediaDescriptorSummary(that.OrderMediaType);
-            // A null execution mode becomes AnyCompatibleDevice.
+            // A null execution mode becomes AutoAccept.
             ExecutionMode = that.ExecutionMode.ToApi();
         }
 

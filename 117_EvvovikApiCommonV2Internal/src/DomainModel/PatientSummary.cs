@@ -15,9 +15,7 @@ namespace Evvovik.Api.Common.V2.Internal.DomainModel
             BirthDate = that.BirthDate;
             // A null pregnancy flag counts as not pregnant.
             IsPatientPregnant = isPatientPregnant.HasValue && isPatientPregnant.Value;
-            // Falls back to the external patient id when the internal card id is null, empty or
-            // only whitespace.
-            CardId = !string.IsNullOrWhiteSpace(that.InternalCardId) ? that.InternalCardId : that.ExternalPatientId;
+            CardId = that.CardId;
         }
 
         public Guid Guid { get; private set; }

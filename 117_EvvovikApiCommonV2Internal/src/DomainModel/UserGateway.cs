@@ -27,18 +27,18 @@ namespace Evvovik.Api.Common.V2.Internal.DomainModel
         public IReadOnlyCollection<IUserSummary> FindActiveUsers(UserRole role)
         {
             RoleNames roleNames;
-            // Only SurgeryNurse and Unknown have their own role name. Every other role, including
-            // any added later, is searched as doctor.
+            // Dental assistants and radiology techs have their own role name. Every other role,
+            // including any added later, is searched as doctor.
             switch (role)
             {
-                case UserRole.SurgeryNurse:
-                    roleNames = RoleNames.RoleSurgeryNurse;
+                case UserRole.DentalAssistant:
+                    roleNames = RoleNames.DentalAssistant;
                     break;
-                case UserRole.Unknown:
-                    roleNames = RoleNames.Unknown;
+                case UserRole.RadiologyTech:
+                    roleNames = RoleNames.RadiologyTech;
                     break;
                 default:
-                    roleNames = RoleNames.RoleDoctor;
+                    roleNames = RoleNames.Doctor;
                     break;
             }
             // Materialized, so the result is a snapshot of the active users at the time of the

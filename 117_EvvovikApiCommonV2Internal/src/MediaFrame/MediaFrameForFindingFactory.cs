@@ -6,7 +6,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Tools.Extensions.Media;
-using VelnoLin.Tools.MediaFileIO.Calculations;
 using Evvovik.Api.Common.V2.Finding;
 using Evvovik.Api.Common.V2.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;

@@ -376,9 +376,9 @@ namespace Evvovik.Api.Common.V2.Internal.RemoteControl
         private bool TryGetCurrentWorkspace(out IMediaWorkspaceModel currentMediaWorkspace)
         {
             currentMediaWorkspace = null;
-            // Remote commands act only in the patient-data workflow phase.
+            // Remote commands act only in the examination workflow phase, where the media are shown.
             if (_mainWorkflowPhaseModel.ActiveMainWorkflowPhase == null
-                || _mainWorkflowPhaseModel.ActiveMainWorkflowPhase != MainWorkflowPhases.PatientData)
+                || _mainWorkflowPhaseModel.ActiveMainWorkflowPhase != MainWorkflowPhases.EXAMINATION_PHASE)
                 return false;
             if (_mediaSessionManager.CurrentMediaSession == null)
             {

@@ -12,7 +12,6 @@ using VelnoLin.Tools.Extensions.Rendering.Contracts;
 using Evvovik.Api.Common.V2.MediaFrame;
 using Evvovik.Api.Common.V2.Rendering;
 using Evvovik.Sidexis.Business.Common.Tools;
-using Evvovik.Sidexis.Presentation.Common.Tools.Annotations;
 
 namespace Evvovik.Api.Common.V2.Internal.Rendering
 {

@@ -51,8 +51,8 @@ namespace Evvovik.Api.Common.V2.Internal.Settings
             _category = _section.AddCategory("TODO: key",
                 _categoryConfig.DisplayName,
                 _categoryConfig.OrderHint,
-                _categoryConfig.Scope == SettingsScope.UserSettings ? content : null,
-                _categoryConfig.Scope == SettingsScope.ApplicationSettings ? content : null,
+                _categoryConfig.Scope == SettingsScope.Station ? content : null,
+                _categoryConfig.Scope == SettingsScope.Global ? content : null,
                 null,
                 true);
 

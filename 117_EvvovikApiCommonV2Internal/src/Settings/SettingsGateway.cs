@@ -30,9 +30,9 @@ namespace Evvovik.Api.Common.V2.Internal.Settings
         {
             switch (scope)
             {
-                case SettingsScope.ApplicationSettings:
+                case SettingsScope.Global:
                     return Deserialize<T>(_fenterixCategorizedConfiguration.TryLoadGlobalConfigurationFor(key));
-                case SettingsScope.UserSettings:
+                case SettingsScope.Station:
                     return Deserialize<T>(_fenterixCategorizedConfiguration.TryLoadStationSpecificConfigurationFor(key));
                 default:
                     throw new ArgumentOutOfRangeException(nameof(scope));
@@ -47,10 +47,10 @@ namespace Evvovik.Api.Common.V2.Internal.Settings
         {
             switch (scope)
             {
-                case SettingsScope.ApplicationSettings:
+                case SettingsScope.Global:
                     _fenterixCategorizedConfiguration.StoreGlobalConfigurationFor(Serialize(value), key);
                     break;
-                case SettingsScope.UserSettings:
+                case SettingsScope.Station:
                     _fenterixCategorizedConfiguration.StoreStationSpecificConfigurationFor(Serialize(value), key);
                     break;
                 default:

@@ -23,7 +23,9 @@ namespace Evvovik.Api.Common.V2.Internal.ToolsArea
 
         public void RegisterTool<T>(ToolInfo<T> toolInfo) where T : UIElement
         {
+            // The API's tools have no key of their own; a tool is known by the type of its view.
             _fenterixToolsAreaRegistrar.RegisterTool(new VelnoLin.Shell.Contracts.ToolsArea.ToolInfo<T>(
+                typeof(T).FullName,
                 toolInfo.SectionKey,
                 toolInfo.DisplayName,
                 () => (T)toolInfo.ViewFactory(),

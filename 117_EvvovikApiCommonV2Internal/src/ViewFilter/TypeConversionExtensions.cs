@@ -32,53 +32,53 @@ namespace Evvovik.Api.Common.V2.Internal.ViewFilter
         {
             switch (fenterixPixelColorFormat)
             {
-                case PixelColorFormat.UnsignedBitmap1:
-                    return ApiType.PixelColorFormat.UnsignedBitmap1;
+                case PixelColorFormat.BlackWhite:
+                    return ApiType.PixelColorFormat.BlackWhite;
 
-                case PixelColorFormat.UnsignedBitmap4:
-                    return ApiType.PixelColorFormat.UnsignedBitmap4;
+                case PixelColorFormat.Gray2:
+                    return ApiType.PixelColorFormat.Gray2;
 
-                case PixelColorFormat.UnsignedBitmap8:
-                    return ApiType.PixelColorFormat.UnsignedBitmap8;
+                case PixelColorFormat.Gray4:
+                    return ApiType.PixelColorFormat.Gray4;
 
-                case PixelColorFormat.UnsignedBitmap16:
-                    return ApiType.PixelColorFormat.UnsignedBitmap16;
+                case PixelColorFormat.Gray8:
+                    return ApiType.PixelColorFormat.Gray8;
 
-                case PixelColorFormat.UnsignedBitmap24:
-                    return ApiType.PixelColorFormat.UnsignedBitmap24;
+                case PixelColorFormat.Gray16:
+                    return ApiType.PixelColorFormat.Gray16;
 
-                case PixelColorFormat.Unsigned64Bit:
-                    return ApiType.PixelColorFormat.Unsigned64Bit;
+                case PixelColorFormat.Indexed1:
+                    return ApiType.PixelColorFormat.Indexed1;
 
-                case PixelColorFormat.Unsigned96Bit:
-                    return ApiType.PixelColorFormat.Unsigned96Bit;
+                case PixelColorFormat.Indexed2:
+                    return ApiType.PixelColorFormat.Indexed2;
 
-                case PixelColorFormat.Unsigned128Bit:
-                    return ApiType.PixelColorFormat.Unsigned128Bit;
+                case PixelColorFormat.Indexed4:
+                    return ApiType.PixelColorFormat.Indexed4;
 
-                case PixelColorFormat.Unsigned768Bit:
-                    return ApiType.PixelColorFormat.Unsigned768Bit;
+                case PixelColorFormat.Indexed8:
+                    return ApiType.PixelColorFormat.Indexed8;
 
-                case PixelColorFormat.Float32Bit:
-                    return ApiType.PixelColorFormat.Float32Bit;
+                case PixelColorFormat.Rgb24:
+                    return ApiType.PixelColorFormat.Rgb24;
 
-                case PixelColorFormat.Float64Bit:
-                    return ApiType.PixelColorFormat.Float64Bit;
+                case PixelColorFormat.Bgr24:
+                    return ApiType.PixelColorFormat.Bgr24;
 
-                case PixelColorFormat.Float96Bit:
-                    return ApiType.PixelColorFormat.Float96Bit;
+                case PixelColorFormat.Bgr32:
+                    return ApiType.PixelColorFormat.Bgr32;
 
-                case PixelColorFormat.Float128Bit:
-                    return ApiType.PixelColorFormat.Float128Bit;
+                case PixelColorFormat.Bgra32:
+                    return ApiType.PixelColorFormat.Bgra32;
 
-                case PixelColorFormat.Float256Bit:
-                    return ApiType.PixelColorFormat.Float256Bit;
+                case PixelColorFormat.Rgb48:
+                    return ApiType.PixelColorFormat.Rgb48;
 
-                case PixelColorFormat.Float768Bit:
-                    return ApiType.PixelColorFormat.Float768Bit;
+                case PixelColorFormat.Rgba64:
+                    return ApiType.PixelColorFormat.Rgba64;
 
-                case PixelColorFormat.Float1024Bit:
-                    return ApiType.PixelColorFormat.Float1024Bit;
+                case PixelColorFormat.Pbgra32:
+                    return ApiType.PixelColorFormat.Pbgra32;
 
                 case PixelColorFormat.Undefined:
                 default:

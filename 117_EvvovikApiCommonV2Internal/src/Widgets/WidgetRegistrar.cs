@@ -59,9 +59,10 @@ namespace Evvovik.Api.Common.V2.Internal.Widgets
             // The registered widget type is generic over TWidget, so two registrations with the
             // same TWidget share one widget type in the container.
             _container.RegisterCommandWidget<WrappingFrameBasedCommandWidget<TWidget>>(
-                toolbarCategories: ToFenterixToolbarCategory(toolbarCategory),
+                registrationCategories: ToFenterixToolbarCategory(toolbarCategory),
                 widgetCategory: ToFenterixWidgetCategory(widgetCategory),
-                iconUri: iconUri,
+                icon: iconUri,
+                iconBrushResourceName: null,
                 enabledToolTip: enabledToolTip,
                 disabledToolTip: disabledToolTip);
 

@@ -1,4 +1,3 @@
-using Point3D = System.Windows.Media.Media3D.Point3D;
 using Vector3D = System.Windows.Media.Media3D.Vector3D;
 
 namespace Evvovik.Api.Planning.V3.MediaModelTypes
@@ -11,7 +10,7 @@ namespace Evvovik.Api.Planning.V3.MediaModelTypes
         /// <summary>
         /// Only the focus point is required; a null rotation means no view rotation is known.
         /// </summary>
-        internal VolumeViewInfo(Point3D focusPoint, Vector3D? viewRotation)
+        internal VolumeViewInfo(System.Windows.Media.Media3D.Point3D focusPoint, Vector3D? viewRotation)
         {
             ViewRotation = viewRotation;
             FocusPoint = focusPoint;
@@ -20,7 +19,7 @@ namespace Evvovik.Api.Planning.V3.MediaModelTypes
         /// <summary>
         /// Gets the focus point.
         /// </summary>
-        public Point3D FocusPoint { get; private set; }
+        public System.Windows.Media.Media3D.Point3D FocusPoint { get; private set; }
 
         /// <summary>
         /// Gets the optional view rotation.

@@ -50,7 +50,7 @@ namespace Evvovik.Api.AppServicesTools.Framework
             return controller.HttpException(HttpStatusCode.NotFound, message);
         }
 
-        public static HttpResponseException NotSupportedException(this ApiController controller, string message)
+        public static HttpResponseException NotSupportedException(this ApiController controller, string message = "The request is not supported.")
         {
             return controller.HttpException(HttpStatusCode.NotImplemented, message);
         }

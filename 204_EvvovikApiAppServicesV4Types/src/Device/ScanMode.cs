@@ -1,14 +1,11 @@
 namespace Evvovik.Api.AppServices.V4.Types.Device
 {
     /// <summary>
-    /// The scan modes a V4 device supports: the order scan modes (OpenMouthScan, FullArch) it is
-    /// told, and the common modes (fast, quality) it is listed with.
+    /// The scan modes a V4 device supports, as V5 and the common types name them.
     /// </summary>
     public enum ScanMode
     {
-        fast,
-        quality,
-        OpenMouthScan,
-        FullArch
+        Standard,
+        Oem
     }
 }

@@ -1,19 +1,17 @@
 namespace Evvovik.Api.Common.V2.Device
 {
   /// <summary>
-  /// The region or program of an acquisition, or Extraoral for any extraoral take when a device is
-  /// asked about extraoral X-ray in general; Unknown when the take type names none of them.
+  /// The X-ray subtype of an acquisition, as the classic take type names it; Empty when it names none.
   /// </summary>
   public enum SecondaryAcquisitionType
   {
-    Unknown,
-    LimitedFree,
-    Selection,
-    Tooth,
-    TMJFree,
-    TMJPA,
-    Trajectory,
-    Cephalostat,
-    Extraoral
+    Empty,
+    Anything,
+    ExtraoralPanorama,
+    ExtraoralCeph,
+    ExtraoralSagital,
+    Intraoral,
+    Volume,
+    Other
   }
 }

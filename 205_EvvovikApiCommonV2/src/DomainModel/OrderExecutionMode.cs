@@ -2,7 +2,7 @@ namespace Evvovik.Api.Common.V2.DomainModel
 {
   public enum OrderExecutionMode
   {
-    AnyCompatibleDevice,
-    AssignedDevice
+    AutoAccept,
+    Manual
   }
 }

@@ -5,9 +5,9 @@ namespace Evvovik.Api.Common.V2.DomainModel
   /// </summary>
   public enum OrderState
   {
-    Executing,
-    Cancelled,
-    Completed,
-    Discontinued
+    Scheduled = 4,
+    Accepted = 8,
+    InProgress = 16,
+    Completed = 128
   }
 }

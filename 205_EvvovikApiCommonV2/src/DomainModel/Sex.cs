@@ -1,12 +1,12 @@
 namespace Evvovik.Api.Common.V2.DomainModel
 {
   /// <summary>
-  /// unknown is 0, so an unset Sex reads as unknown.
+  /// Unknown is 0, so an unset Sex reads as Unknown.
   /// </summary>
   public enum Sex
   {
-    unknown,
-    male,
-    female
+    Unknown,
+    Male,
+    Female
   }
 }

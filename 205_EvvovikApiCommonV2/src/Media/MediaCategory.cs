@@ -5,20 +5,20 @@ namespace Evvovik.Api.Common.V2.Media
   /// </summary>
   public enum MediaCategory
   {
-    OriginalRasterImage,
-    ComputedRasterImage,
+    RasterImage,
+    VectorImage,
+    Scan,
+    Volume,
+    VolumeSequence,
     Extension,
+    Mesh,
+    TextureSequence,
+    Report,
+    VideoSequence,
     Audio,
-    Video,
-    Text,
-    Curve,
-    Anamnesis,
-    ThreeD,
-    InvisionMirroredImage,
-    InvisionScanPoints,
-    ReferencePoints,
-    UserInputStudyModel,
-    Set,
-    Scan
+    Protocol,
+    Documentation,
+    Blob,
+    Surface
   }
 }

@@ -99,21 +99,21 @@ namespace Evvovik.Api.Common.V2.ViewFilter
 
   public enum PixelColorFormat
   {
-    UnsignedBitmap1,
-    UnsignedBitmap4,
-    UnsignedBitmap8,
-    UnsignedBitmap16,
-    UnsignedBitmap24,
-    Unsigned64Bit,
-    Unsigned96Bit,
-    Unsigned128Bit,
-    Unsigned768Bit,
-    Float32Bit,
-    Float64Bit,
-    Float96Bit,
-    Float128Bit,
-    Float256Bit,
-    Float768Bit,
-    Float1024Bit
+    BlackWhite,
+    Gray2,
+    Gray4,
+    Gray8,
+    Gray16,
+    Indexed1,
+    Indexed2,
+    Indexed4,
+    Indexed8,
+    Rgb24,
+    Bgr24,
+    Bgr32,
+    Bgra32,
+    Rgb48,
+    Rgba64,
+    Pbgra32
   }
 }

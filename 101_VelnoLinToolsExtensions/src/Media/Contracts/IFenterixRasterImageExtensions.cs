@@ -35,7 +35,14 @@ namespace VelnoLin.Tools.Extensions.Media.Contracts
             // null for both axes, meaning unknown.
             var physicalPixelSizeX = (source as FenterixBitmapSource)?.PhysicalPixelSizeX;
             var physicalPixelSizeY = (source as FenterixBitmapSource)?.PhysicalPixelSizeY;
+            return source.ToFenterixRasterImage(physicalPixelSizeX, physicalPixelSizeY);
+        }
 
+        /// <summary>
+        /// Converts a Bitmap source to a new FenterixRasterImage of the given physical pixel size (null for unknown).
+        /// </summary>
+        public static IFenterixRasterImage ToFenterixRasterImage(this BitmapSource source, double? physicalPixelSizeX, double? physicalPixelSizeY)
+        {
             // This header uses the packed stride computed from width and format, so any padding in
             // the source bitmap's rows is dropped in the copy.
             var header = new RasterImageHeader(source.PixelWidth, source.PixelHeight, source.Format, physicalPixelSizeX, physicalPixelSizeY);

@@ -5,6 +5,7 @@ namespace Evvovik.Api.Planning.V3.Internal.Framework
     using System.Linq;
     using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
     using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions;
+    using MediaSummaryTypes = VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryTypes;
     using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
     using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
     using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
@@ -75,12 +76,12 @@ namespace Evvovik.Api.Planning.V3.Internal.Framework
         }
 
         public static ExtensionMediaInfo ToMediaInfo(this IExtensionMediaModel that)
-            => new ExtensionMediaInfo(parentLink: that.ParentNode.ToMediaInfo(),
+            => new ExtensionMediaInfo(parentMedia: that.ParentNode.ToMediaInfo(),
                                       guid: that.Guid,
                                       name: that.Name,
-                                      creationTimeStamp: that.CreationTimeStamp,
-                                      logicalName: that.MediaDescriptor.LogicalName,
-                                      regionOfInterests: that.ClassicRegions,
+                                      acquisitionOrImportTimeStamp: that.CreationTimeStamp,
+                                      descriptorLogicalName: that.MediaDescriptor.LogicalName,
+                                      anatomicRegions: that.ClassicRegions,
                                       patientGuid: that.RootNode.Patient.Guid);
 
         /// <summary>
@@ -88,20 +89,20 @@ namespace Evvovik.Api.Planning.V3.Internal.Framework
         /// parent node is a volume.
         /// </summary>
         private static ProjectionMediaInfo ToMediaInfo(this IRasterImageModel that)
-            => new ProjectionMediaInfo(parentLink: ((IVolumeModel) that.ParentNode).ToMediaInfo(),
+            => new ProjectionMediaInfo(parentMedia: ((IVolumeModel) that.ParentNode).ToMediaInfo(),
                                        guid: that.Guid,
                                        name: that.Name,
-                                       creationTimeStamp: that.CreationTimeStamp,
-                                       logicalName: that.MediaDescriptor.LogicalName,
-                                       regionOfInterests: that.ClassicRegions,
+                                       acquisitionOrImportTimeStamp: that.CreationTimeStamp,
+                                       descriptorLogicalName: that.MediaDescriptor.LogicalName,
+                                       anatomicRegions: that.ClassicRegions,
                                        patientGuid: that.RootNode.Patient.Guid);
 
         private static VolumeMediaInfo ToMediaInfo(this IVolumeModel that)
             => new VolumeMediaInfo(guid: that.Guid,
                                    name: that.Name,
-                                   creationTimeStamp: that.CreationTimeStamp,
-                                   logicalName: that.MediaDescriptor.LogicalName,
-                                   regionOfInterests: that.ClassicRegions,
+                                   acquisitionOrImportTimeStamp: that.CreationTimeStamp,
+                                   descriptorLogicalName: that.MediaDescriptor.LogicalName,
+                                   anatomicRegions: that.ClassicRegions,
                                    patientGuid: that.RootNode.Patient.Guid);
 
         public static IEnumerable<MediaInfo> ToMediaInfo(this IEnumerable<IMediaSummaryContainer> that)
@@ -142,7 +143,7 @@ namespace Evvovik.Api.Planning.V3.Internal.Framework
 
             // The parent volume is built from the anchor summary, so it carries the anchor's light
             // anatomic regions rather than the full ones.
-            return new ExtensionMediaInfo(parentLink: new VolumeMediaInfo(that.Anchor.Guid,
+            return new ExtensionMediaInfo(parentMedia: new VolumeMediaInfo(that.Anchor.Guid,
                                                                           that.Anchor.Name,
                                                                           that.Anchor.CreationTimeStamp,
                                                                           that.Anchor.MediaDescriptor.LogicalName,
@@ -150,27 +151,27 @@ namespace Evvovik.Api.Planning.V3.Internal.Framework
                                                                           that.Anchor.PatientGuid.Value),
                                           guid: that.Info.Guid,
                                           name: that.Info.Name,
-                                          creationTimeStamp: that.Info.CreationTimeStamp,
-                                          logicalName: that.Info.MediaDescriptor.LogicalName,
-                                          regionOfInterests: that.Info.AnatomicRegions,
+                                          acquisitionOrImportTimeStamp: that.Info.CreationTimeStamp,
+                                          descriptorLogicalName: that.Info.MediaDescriptor.LogicalName,
+                                          anatomicRegions: that.Info.AnatomicRegions,
                                           patientGuid: that.Info.PatientGuid.Value);
         }
 
         public static VolumeMediaInfo ToMediaInfo(this IVolumeContainer that)
             => new VolumeMediaInfo(guid: that.Info.Guid,
                                    name: that.Info.Name,
-                                   creationTimeStamp: that.Info.CreationTimeStamp,
-                                   logicalName: that.Info.MediaDescriptor.LogicalName,
-                                   regionOfInterests: that.Info.AnatomicRegions,
+                                   acquisitionOrImportTimeStamp: that.Info.CreationTimeStamp,
+                                   descriptorLogicalName: that.Info.MediaDescriptor.LogicalName,
+                                   anatomicRegions: that.Info.AnatomicRegions,
                                    patientGuid: that.Info.PatientGuid.Value);
 
         private static ProjectionMediaInfo ToMediaInfo(this IProjectionContainer that)
-            => new ProjectionMediaInfo(parentLink: that.ParentLink.ToMediaInfo(),
+            => new ProjectionMediaInfo(parentMedia: that.ParentLink.ToMediaInfo(),
                                        guid: that.Info.Guid,
                                        name: that.Info.Name,
-                                       creationTimeStamp: that.Info.CreationTimeStamp,
-                                       logicalName: that.Info.MediaDescriptor.LogicalName,
-                                       regionOfInterests: that.Info.AnatomicRegions,
+                                       acquisitionOrImportTimeStamp: that.Info.CreationTimeStamp,
+                                       descriptorLogicalName: that.Info.MediaDescriptor.LogicalName,
+                                       anatomicRegions: that.Info.AnatomicRegions,
                                        patientGuid: that.Info.PatientGuid.Value);
 
         /// <summary>

@@ -23,7 +23,7 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
 
         public string SupportedFileType { get; private set; }
 
-        public void Load(Stream inputStream, IMediaBaseModel outputModel)
+        public void Load(Stream inputStream, IMediaBaseModel outputModel, bool preferRawForImports = true)
         {
             // The cast throws for any model that is not a WrappingMediaBaseModel.
             var mbm = (WrappingMediaBaseModel) outputModel;

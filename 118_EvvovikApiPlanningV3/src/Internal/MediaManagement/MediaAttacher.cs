@@ -8,6 +8,7 @@ using Evvovik.Api.Planning.V3.Configuration;
 using Evvovik.Api.Planning.V3.Runtime.Media;
 using Evvovik.Api.Planning.V3.Runtime.QueryService;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
+using IMediaFactory = VelnoLin.Business.MediaManagement.Contracts.IMediaFactory;
 
 namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
 {

@@ -5,6 +5,7 @@ using Evvovik.Api.Planning.V3.MediaModelTypes;
 using Evvovik.Api.Planning.V3.Runtime.Media;
 using Evvovik.Api.Planning.V3.Runtime.QueryService;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaManagement;
+using IMediaFactory = Evvovik.Api.Planning.V3.Runtime.Media.IMediaFactory;
 
 
 namespace Evvovik.Api.Planning.V3.Internal.MediaManagement

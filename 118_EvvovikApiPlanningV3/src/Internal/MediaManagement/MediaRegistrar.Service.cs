@@ -101,8 +101,8 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
                 mediaBaseDescriptorModel = _mediaBaseDescriptorManager.CreateMediaBaseDescriptorModel
                 (
                     mediaDescriptorConfiguration.LogicalName,
-                    MediaCategory.BaseData, //Is only necessary for medias with legacy DBE. Otherwise media types ImageData, ExtensionData, ReportData and VolumeData will be used.
-                    MediaClassification.All, //Is only necessary for medias with legacy DBE. Otherwise all media types are supported.
+                    MediaCategory.Extension, //Is only necessary for medias with legacy DBE. Otherwise media types ImageData, ExtensionData, ReportData and VolumeData will be used.
+                    MediaClassification.Planning, //Is only necessary for medias with legacy DBE. Otherwise all media types are supported.
                     false,
                     true, //Since we don't support backup versions yet. (MediaBackupVersion Tag)
                     mediaDescriptorConfiguration.DescriptorLocalizations.Select(it => new MediaDescriptorLocalization(it.Culture, it.ShortName, it.VerboseName)).ToList(),

@@ -71,7 +71,7 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
             // pose are exposed.
             return new VolumeInfoSyncDataComplete
             (
-                volumeModel.PanoramaCurve.Spline.ControlPoints.Select(it => new Point3D(it.X, it.Y, it.Z)).ToList(),
+                volumeModel.PanoramaCurve.Spline.ControlPoints.Select(it => new System.Windows.Media.Media3D.Point3D(it.X, it.Y, it.Z)).ToList(),
                 volumeModel.PanoramaCurve.Thickness,
                 volumeModel.PanoramaCurve.Spline.RotationZ,
                 volumeModel.PanoramaCurve.Spline.TranslationXY,

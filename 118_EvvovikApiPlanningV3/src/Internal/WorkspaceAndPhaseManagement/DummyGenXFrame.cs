@@ -122,5 +122,14 @@ namespace Evvovik.Api.Planning.V3.Internal.WorkspaceAndPhaseManagement
         public void Crop(double left, double top, double right, double bottom) { throw new NotImplementedException(); }
         public void CopyTo(IMediaFrameModel target) { throw new NotImplementedException(); }
         public void SetPosition(Point3D position) { throw new NotImplementedException(); }
+        public CompiledCamera Camera { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        public bool ApplyInversion { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        public bool ApplyPseudoColors { get { throw new NotImplementedException(); } set { throw new NotImplementedException(); } }
+        public double Radius { get { throw new NotImplementedException(); } }
+        public bool IsRestoreApplied { get { throw new NotImplementedException(); } }
+        public event EventHandler ModelClosing;
+        public IEnumerable<VelnoLin.Tools.ActionQuery.QueryObjection> CanCloseQuery() { throw new NotImplementedException(); }
+        public void OnClosing() { throw new NotImplementedException(); }
+        public void OnClosed() { throw new NotImplementedException(); }
     }
 }

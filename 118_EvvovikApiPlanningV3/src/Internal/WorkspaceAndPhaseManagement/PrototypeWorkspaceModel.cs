@@ -6,7 +6,6 @@ using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
-using VelnoLin.Business.MediaManagement.Contracts.WorkspaceBase;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Mixins;
 using Evvovik.Api.Planning.V3.Configuration;

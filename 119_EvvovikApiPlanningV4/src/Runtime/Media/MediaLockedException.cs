@@ -1,5 +1,4 @@
 using System;
-using VelnoLin.Business.MediaManagement.Contracts.Resolver;
 
 namespace Evvovik.Api.Planning.V4.Runtime.Media
 {

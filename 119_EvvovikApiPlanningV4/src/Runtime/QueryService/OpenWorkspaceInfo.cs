@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Tools.Extensions;
-using Evvovik.Api.Planning.V4.Internal.WorkspaceAndPhaseManagement;
+using Evvovik.Api.Planning.V3.Internal.WorkspaceAndPhaseManagement;
 
 namespace Evvovik.Api.Planning.V4.Runtime.QueryService
 {

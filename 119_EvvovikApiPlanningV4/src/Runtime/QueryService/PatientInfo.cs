@@ -1,5 +1,4 @@
 using System;
-using VelnoLin.Business.PatientManagement.Contracts.Model;
 using VelnoLin.Services.LockingService.Contracts;
 
 namespace Evvovik.Api.Planning.V4.Runtime.QueryService
