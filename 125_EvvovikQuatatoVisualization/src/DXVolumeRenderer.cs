@@ -11,13 +11,13 @@ namespace Evvovik.Quatato.Visualization
      * Volume renderer object. This object makes use of the effect framework.
      */
 
-    public partial class DXVolumeRenderer : IDisposable
+    public unsafe partial class DXVolumeRenderer : IDisposable
     {
         /**
          * Constructor using the given effect file.
          */
 
-        protected DXVolumeRenderer(IDirect3DDevice9 pDevice, string fxFile)
+        protected DXVolumeRenderer(IDirect3DDevice9* pDevice, string fxFile)
         {
             m_pDevice = pDevice;
             m_pClipBox = new ClipBox();
@@ -31,7 +31,7 @@ namespace Evvovik.Quatato.Visualization
             Init(fxFile);
         }
 
-        public DXVolumeRenderer(IDirect3DDevice9 pDevice)
+        public DXVolumeRenderer(IDirect3DDevice9* pDevice)
         {
             m_pDevice = pDevice;
             m_pClipBox = new ClipBox();
@@ -82,7 +82,7 @@ namespace Evvovik.Quatato.Visualization
          * A function to get the volume rendering technique.
          */
 
-        public VolumeRenderingTechniqueBase GetTechnique()
+        public VolumeRenderingTechniqueBase* GetTechnique()
         {
             return m_pCurrentTechnique;
         }
@@ -164,21 +164,21 @@ namespace Evvovik.Quatato.Visualization
 
         #region PrivateFields
 
-        protected IDirect3DDevice9 m_pDevice;
+        protected IDirect3DDevice9* m_pDevice;
         protected Effect m_Effect;
         protected ClipBox m_pClipBox;
         protected int m_iNumSlices;
         protected bool m_useSmallTexture;
-        protected VolumeRenderingTechniqueBase m_pCurrentTechnique;
-        protected PreIntegrationTechnique m_pTechniqueVolumetric;
-        protected PreIntegrationWithDepthMapTechnique m_pTechniqueVolumetricSurfaceClipped;
+        protected VolumeRenderingTechniqueBase* m_pCurrentTechnique;
+        protected PreIntegrationTechnique* m_pTechniqueVolumetric;
+        protected PreIntegrationWithDepthMapTechnique* m_pTechniqueVolumetricSurfaceClipped;
 
         private bool _disposed;
 
 
-        public PreIntegrationTechnique TechniqueVolumetric => m_pTechniqueVolumetric;
+        public PreIntegrationTechnique* TechniqueVolumetric => m_pTechniqueVolumetric;
 
-        public PreIntegrationWithDepthMapTechnique TechniqueVolumetricSurfaceClipped => m_pTechniqueVolumetricSurfaceClipped;
+        public PreIntegrationWithDepthMapTechnique* TechniqueVolumetricSurfaceClipped => m_pTechniqueVolumetricSurfaceClipped;
 
 
         #endregion

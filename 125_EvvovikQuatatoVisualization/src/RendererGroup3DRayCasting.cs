@@ -1,6 +1,5 @@
 using System;
 using Evvovik.Quatato.Visualization.DX;
-using Evvovik.Quatato.Visualization.Interfaces;
 using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 

@@ -13,7 +13,7 @@ namespace Evvovik.Quatato.Visualization
     /// This object shows how to render a Direct3D Mesh object rendered through custom vertex buffers.
     /// This object is a player class, as it actually alters the state of the device.
     /// </summary>
-    public class RendererMesh : Renderer<Scene>, IRenderModes
+    public unsafe partial class RendererMesh : Renderer<Scene>, IRenderModes
     {
         #region Constructors
 
@@ -160,7 +160,7 @@ namespace Evvovik.Quatato.Visualization
             // out the same.
             var technique = m_Effect.GetXrayMouseTechnique();
             m_pCurrentTechnique = technique;
-            m_Effect.CurrentTechnique = technique;
+            m_Effect.CurrentTechnique = (TechniqueBase*)technique;
 
         }
 
@@ -246,7 +246,7 @@ namespace Evvovik.Quatato.Visualization
         /// <summary>
         /// The device <see cref="IDirect3DDevice9"/>.
         /// </summary>
-        protected IDirect3DDevice9 m_pDevice;
+        protected IDirect3DDevice9* m_pDevice;
 
         /// <summary>
         /// The effect <see cref="Effect"/>.
@@ -256,7 +256,7 @@ namespace Evvovik.Quatato.Visualization
         /// <summary>
         /// The current technique <see cref="XrayMouseTechnique"/>.
         /// </summary>
-        protected XrayMouseTechnique m_pCurrentTechnique;
+        protected XrayMouseTechnique* m_pCurrentTechnique;
 
         /// <summary>
         /// <see cref="ISceneModelMesh{TResource}"/>

@@ -24,6 +24,46 @@ namespace Evvovik.Quatato.Visualization
         private MeshDX m_mesh;
         #endregion
 
+        /// <summary>
+        /// Builds the tube mesh of the scene model on the scene's DX device, drawn with the x-ray mouse technique;
+        /// if a step throws, the base is disposed.
+        /// </summary>
+        public unsafe RendererSpline3D(PriorityInfo priority, Scene scene, SceneModelSpline3D sceneModel) : base(priority, scene)
+        {
+            var finalize = false;
+            try
+            {
+                m_sceneModel = sceneModel;
+
+                m_OnBeforeDeviceResetHandler = new WeakEventHandler(BeforeDeviceReset);
+                m_OnAfterDeviceResetHandler = new WeakEventHandler(AfterDeviceReset);
+                RenderEngineDX.OnBeforeDeviceReset += (System.EventHandler)m_OnBeforeDeviceResetHandler;
+                RenderEngineDX.OnAfterDeviceReset += (System.EventHandler)m_OnAfterDeviceResetHandler;
+
+                if (!(scene.RenderDevice.Engine is RenderEngineDX))
+                {
+                    throw new System.InvalidOperationException("RendererSpline3D requires a RenderEngineDX");
+                }
+
+                m_pDevice = RenderEngineDX.D3DDevice;
+                m_Effect = new Effect(m_pDevice, "X-Ray_Mouse.fx");
+                m_pCurrentTechnique = m_Effect.GetXrayMouseTechnique();
+                m_Effect.CurrentTechnique = (TechniqueBase*)m_pCurrentTechnique;
+
+                var mesh = new MeshDXPosNormal(m_pDevice);
+                mesh.SetData(m_sceneModel.SplineMesh);
+                m_mesh = mesh;
+                finalize = true;
+            }
+            finally
+            {
+                if (!finalize)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
         private void DisposeManaged()
         {
             RenderEngineDX.OnBeforeDeviceReset -= (System.EventHandler)m_OnBeforeDeviceResetHandler;

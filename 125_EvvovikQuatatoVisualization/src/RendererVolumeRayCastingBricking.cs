@@ -19,6 +19,71 @@ namespace Evvovik.Quatato.Visualization
             AfterRayCasting = 1
         }
 
+        /// <summary>
+        /// Hooks the device resets (weakly) and makes the effect on the scene's DX device; if a step throws, the
+        /// base is disposed. The bricks start empty.
+        /// </summary>
+        public unsafe RendererVolumeRayCastingBricking(PriorityInfo prio, Scene3D scene, SceneModelVolumeRayCasting sceneModel)
+            : base(prio, scene, sceneModel)
+        {
+            var finalize = false;
+            try
+            {
+                _sceneModel = sceneModel;
+                RenderModes = new RenderModes3D();
+                Bricks = new List<Brick>();
+
+                _onBeforeDeviceResetHandler = new WeakEventHandler(BeforeDeviceReset);
+                _onAfterDeviceResetHandler = new WeakEventHandler(AfterDeviceReset);
+                RenderEngineDX.OnBeforeDeviceReset += (EventHandler)_onBeforeDeviceResetHandler;
+                RenderEngineDX.OnAfterDeviceReset += (EventHandler)_onAfterDeviceResetHandler;
+
+                m_engine = scene.RenderDevice.Engine as RenderEngineDX;
+                if (m_engine == null)
+                {
+                    throw new InvalidOperationException("RendererVolumeRayCastingBricking requires a RenderEngineDX");
+                }
+
+                m_pDevice = RenderEngineDX.D3DDevice;
+                m_Effect = new Effect(m_pDevice, "VolumeRayCastingBricking.fx");
+                finalize = true;
+            }
+            finally
+            {
+                if (!finalize)
+                {
+                    base.Dispose(true);
+                }
+            }
+        }
+
+        /// <summary>Unhooks the device resets, then releases the native resources.</summary>
+        private void dispose_ManagedResources()
+        {
+            if (_onBeforeDeviceResetHandler != null)
+            {
+                RenderEngineDX.OnBeforeDeviceReset -= (EventHandler)_onBeforeDeviceResetHandler;
+                RenderEngineDX.OnAfterDeviceReset -= (EventHandler)_onAfterDeviceResetHandler;
+            }
+
+            Bricks?.ForEach(brick => brick.Dispose());
+            Bricks = null;
+            dispose_NativeResources();
+        }
+
+        /// <summary>The buffers and the technique belong to the device and the effect; they are only cleared.</summary>
+        private unsafe void dispose_NativeResources()
+        {
+            m_Effect?.Dispose();
+            m_Effect = null;
+            _currentTechnique = null;
+            m_vertexBuffer = null;
+            m_indexBuffer = null;
+            m_instanceBuffer = null;
+            m_vertexDeclaration = null;
+            m_instanceData = null;
+        }
+
         public override void OnRenderDeviceChanged()
         {
             base.OnRenderDeviceChanged();

@@ -122,19 +122,19 @@ namespace Evvovik.Quatato.Visualization
         public virtual TextureFilterType MinFilter
         {
             get { return m_ObsoleteParameter5TextureFilterType; }
-            private set { m_ObsoleteParameter5TextureFilterType = value; }
+            set { m_ObsoleteParameter5TextureFilterType = value; }
         }
 
         public virtual TextureFilterType MagFilter
         {
             get { return m_ObsoleteParameter6TextureFilterType; }
-            private set { m_ObsoleteParameter6TextureFilterType = value; }
+            set { m_ObsoleteParameter6TextureFilterType = value; }
         }
 
         public virtual TextureFilterType MipFilter
         {
             get { return m_ObsoleteParameter7TextureFilterType; }
-            private set { m_ObsoleteParameter7TextureFilterType = value; }
+            set { m_ObsoleteParameter7TextureFilterType = value; }
         }
 
         public virtual RasterImageHeader TextureInfo
@@ -217,6 +217,49 @@ namespace Evvovik.Quatato.Visualization
                         this
                         );
             AddRenderer(renderer);
+        }
+
+        /// <summary>
+        /// The texture fill action handed to the renderer: the caller's action fills the texture buffer, then a
+        /// gray texture goes through the filter function (in place) and the lookup table, when they are set.
+        /// Brightness, contrast and gamma are left to the renderer's technique.
+        /// </summary>
+        private unsafe void FillTexture(TextureHandle handle)
+        {
+            _innerTextureFillAction?.Invoke(handle);
+
+            var format = TextureInfo.Format;
+            if (format != PixelFormats.Gray8 && format != PixelFormats.Gray16)
+            {
+                return;
+            }
+
+            var width = handle.SourceBufferRect.Width;
+            var height = handle.SourceBufferRect.Height;
+            FilterFunction?.Invoke(new QuatatoFilterData(handle.DestBuffer, format == PixelFormats.Gray8 ? 0xFFu : 0xFFFFu,
+                handle.DestBufferStride, width, height, format));
+
+            var lut = _lut;
+            if (lut == null)
+            {
+                return;
+            }
+
+            for (var y = 0; y < height; y++)
+            {
+                var row = (byte*)handle.DestBuffer.ToPointer() + y * handle.DestBufferStride;
+                for (var x = 0; x < width; x++)
+                {
+                    if (format == PixelFormats.Gray8)
+                    {
+                        row[x] = (byte)lut[row[x]];
+                    }
+                    else
+                    {
+                        ((ushort*)row)[x] = lut[((ushort*)row)[x]];
+                    }
+                }
+            }
         }
 
         /// <summary>

@@ -16,6 +16,38 @@ namespace Evvovik.Quatato.Visualization
     /// </summary>
     public partial class SceneModelBoundingBox : SceneModel<Scene3DVolumetric>
     {
+        /// <summary>Length (mm) of the world axes drawn from the origin.</summary>
+        private const double WorldAxisLength = 50;
+
+        /// <summary>
+        /// The world axes from the origin (x red, y green, z blue), the scene extent, the box of the region of
+        /// interest and that box moved by the region's transformation, each with its own pen.
+        /// </summary>
+        public SceneModelBoundingBox(SceneModelConfig<Scene3DVolumetric> config)
+            : base(config)
+        {
+            _penX = new Pen(System.Windows.Media.Colors.Red);
+            _penY = new Pen(System.Windows.Media.Colors.Green);
+            _penZ = new Pen(System.Windows.Media.Colors.Blue);
+            _penSceneExtent = new Pen(System.Windows.Media.Colors.Gray);
+            _penBB = new Pen(System.Windows.Media.Colors.Yellow);
+            _penTransBB = new Pen(System.Windows.Media.Colors.Orange);
+            _worldAxisX = new List<Point3D> { new Point3D(), new Point3D(WorldAxisLength, 0, 0) };
+            _worldAxisY = new List<Point3D> { new Point3D(), new Point3D(0, WorldAxisLength, 0) };
+            _worldAxisZ = new List<Point3D> { new Point3D(), new Point3D(0, 0, WorldAxisLength) };
+        }
+
+        /// <summary>The points moved by the transformation.</summary>
+        private static IList<Point3D> TransformPoints(IList<Point3D> points, Matrix3D transform)
+        {
+            var result = new List<Point3D>(points.Count);
+            foreach (var point in points)
+            {
+                result.Add(transform.Transform(point));
+            }
+            return result;
+        }
+
         #region SceneModelBase overrides
         /// <summary>
         /// <see cref="SceneModelBase.OnActivate"/>

@@ -125,7 +125,7 @@ namespace Evvovik.Quatato.Visualization
         /// <value>
         /// The <see cref="RenderModes3D.Cull"/> state.
         /// </value>
-        public RenderModes3D.Cull DisableTextureing { get; }
+        public RenderModes3D.Cull DisableTextureing { get; set; }
 
         #endregion //ISceneModelMesh
 

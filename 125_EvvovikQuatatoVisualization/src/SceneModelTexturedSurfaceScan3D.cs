@@ -100,6 +100,19 @@ namespace Evvovik.Quatato.Visualization
         }
 		// Methods
 
+		/// <summary>
+		/// The counterpart of OnDeactivate: switches the surface flag of the settings on (when they are set) and
+		/// activates the inner mesh model that draws the surface.
+		/// </summary>
+		protected override void OnActivate()
+		{
+		    if (m_VolumeRenderingSettings != null)
+		    {
+                m_VolumeRenderingSettings.SurfaceEnabled = true;
+            }
+			m_SceneModelSurfaceMesh.Activate();
+		}
+
 		protected override void OnDeactivate() 
 		{
 		    // The settings are optional; when they are set, deactivating also switches off the

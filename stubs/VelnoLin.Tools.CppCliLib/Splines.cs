@@ -212,5 +212,12 @@ namespace VelnoLin.Tools.CppCliLib
     /// </summary>
     public class SplineDefinedProjection<TRoi>
     {
+        public SplineDefinedProjection(TRoi roi)
+        {
+            Roi = roi;
+        }
+
+        /// <summary>The region whose spline the projection follows.</summary>
+        public TRoi Roi { get; }
     }
 }
