@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.ComponentModel;
+using Evvovik.Sidexis.Business.Common.Contracts.Configuration.Reminder;
 
 namespace Evvovik.Business.HomeScreen.Contracts
 {
@@ -8,6 +10,11 @@ namespace Evvovik.Business.HomeScreen.Contracts
     /// </summary>
     public interface IReminderConfigurationModel : INotifyPropertyChanged
     {
+        /// <summary>
+        /// The reminders of the global configuration, as last loaded or changed.
+        /// </summary>
+        List<Reminder> ReminderList { get; }
+
         void SaveConfiguration();
 
         void AddNeededRemindersIfNecessary();

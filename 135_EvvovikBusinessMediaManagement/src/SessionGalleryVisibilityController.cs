@@ -50,10 +50,9 @@ namespace Evvovik.Business.MediaManagement
                 return false;
             // A null phase model leaves the flag false, which keeps the gallery hidden.
             if (_mainWorkflowPhaseModel != null)
-                isPatientExamAcquisitionActive = _mainWorkflowPhaseModel.ActiveMainWorkflowPhase == MainWorkflowPhases.PatientExamAcquisition || _mainWorkflowPhaseModel.ActiveMainWorkflowPhase == MainWorkflowPhases.PreImageProcessing
-                    || _mainWorkflowPhaseModel.ActiveMainWorkflowPhase == MainWorkflowPhases.ScanStudy || _mainWorkflowPhaseModel.ActiveMainWorkflowPhase == MainWorkflowPhases.Xray;
-            // Both conditions are required: a patient must be open and one of the four phases
-            // above must be active.
+                isPatientExamAcquisitionActive = _mainWorkflowPhaseModel.ActiveMainWorkflowPhase == MainWorkflowPhases.EXPOSURE_PHASE || _mainWorkflowPhaseModel.ActiveMainWorkflowPhase == MainWorkflowPhases.EXAMINATION_PHASE;
+            // Both conditions are required: a patient must be open and the acquisition or the
+            // examination phase must be active.
             return _patientManager.CurrentPatientModel != null && isPatientExamAcquisitionActive;
         }
 

@@ -120,7 +120,7 @@ namespace Evvovik.Business.MediaWorkspaceNavigation
         protected override bool IsVisible(LayoutableView layoutableView)
         {
 
-            var isVisible = _mainWorkflowPhaseModel.ActiveMainWorkflowPhase == MainWorkflowPhases.MediaWorkspace;
+            var isVisible = _mainWorkflowPhaseModel.ActiveMainWorkflowPhase == MainWorkflowPhases.EXAMINATION_PHASE;
             if(isVisible)
             {
                 RegisterCommonCommands(LayoutableView);

@@ -35,7 +35,7 @@ using Evvovik.Business.PatientManagement.Contracts;
 using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.Presentation.PatientManagement.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts;
-using Evvovik.Sidexis.Business.Common.Contracts.CommonEvents;
+using static Evvovik.Sidexis.Business.Common.Contracts.CommonEvents;
 using Evvovik.Sidexis.Business.Common.Contracts.Help;
 using Evvovik.Sidexis.Business.Common.Contracts.Tools;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;

@@ -9,7 +9,6 @@ using Evvovik.Business.Sidexis3GApp.Contracts.Settings;
 using Evvovik.Presentation.Sidexis3GApp.Contracts.Settings;
 using Evvovik.Sidexis.Business.Common.Configuration;
 using Evvovik.Sidexis.Common.Resources.Properties;
-using IContent = Evvovik.Business.Sidexis3GApp.Contracts.Settings.IContent;
 
 
 namespace Evvovik.Business.Sidexis3GApp

@@ -1,3 +1,4 @@
+using VelnoLin.Business.SiteManagement.Contracts;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Shell.Contracts.Settings;
 using VelnoLin.Tools.Extensions.Container;
@@ -27,7 +28,8 @@ namespace Evvovik.Business.SiteManagement
                 "UiWorkspaceSelect_General",
                 VelnoLin.Resources.Properties.BasicResources.GeneralSettings,
                 VelnoLin.Resources.Properties.BasicResources.GeneralSettings,
-                new System.Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconSettings.png"));
+                new System.Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconSettings.png"),
+                1);
             // The settings manager is only needed to create the section, so the reference resolved
             // here is torn down afterwards.
             container.Teardown(settingsManager);

@@ -1,9 +1,11 @@
+using VelnoLin.Presentation.Common.Contracts;
+
 namespace Evvovik.Presentation.HomeScreen.Contracts
 {
     /// <summary>
     /// Contract of the view ReminderConfigurationView, as the modules and views use it.
     /// </summary>
-    public interface IReminderConfigurationView
+    public interface IReminderConfigurationView : IView<IReminderConfigurationViewModel>
     {
     }
 }

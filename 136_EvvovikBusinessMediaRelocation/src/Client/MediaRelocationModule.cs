@@ -27,6 +27,7 @@ namespace Evvovik.Business.MediaRelocation.Client
         {
             // Client implementations
             container.Register<IMediaRelocatorModel, MediaRelocatorModel>();
+            container.Register<IMediaRelocator, MediaRelocator>();
             // The name must equal the host name registered by the server module so the proxy binds
             // to that endpoint.
             container.RegisterClientProxy<IOutsourcedMediaMigrationDataService>("mediaMigration");

@@ -15,7 +15,7 @@ namespace Evvovik.Business.MediaRelocation.Server
             // A null session factory leaves the repository null, so callers must check
             // SidexisRepository before use.
             if (torreTix != null)
-                _sidexisRepository = new NHibernateDataRepository(torreTix);
+                _sidexisRepository = new NHibernateDataRepository(torreTix, loggerService);
 
             // The logger is named after the runtime type, so subclasses log under their own name.
             Logger = loggerService.GetLogger(GetType());

@@ -2,6 +2,7 @@ namespace Evvovik.Business.MediaRelocation.Server
 {
     using System.ServiceModel;
     using VelnoLin.Data.Management.NHibernate;
+    using VelnoLin.Data.Management.NHibernate.Contracts;
     using VelnoLin.Tools;
     using VelnoLin.Tools.Communication;
     using VelnoLin.Tools.Extensions.Communication;
@@ -37,7 +38,7 @@ namespace Evvovik.Business.MediaRelocation.Server
             // The service is created and registered as a singleton before the host is registered,
             // because the host factory below resolves it from the container.
             container.RegisterSingletonInstance<IOutsourcedMediaMigrationDataService>(
-                new OutsourcedMediaMigrationDataService(new TorreTix(), mediaShare.UncPath, container.Resolve<ILoggerService>()));
+                new OutsourcedMediaMigrationDataService(container.Resolve<ITorreTix>(), mediaShare.UncPath, container.Resolve<ILoggerService>()));
 
             var host = container.Resolve<IServiceHostRegistrar>();
             // The endpoint name must match the name the client proxy is registered with, otherwise

@@ -45,7 +45,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
             
             _logger = migrationStrategy.Logger;
             _pdataPath = pdataPath;
-            _mediaBaseDescriptorDtos = new List<MediaBaseDescriptorDto>(_sidexisRepository.GetAll<MediaBaseDescriptorDto>());
+            _mediaBaseDescriptorDtos = new List<MediaBaseDescriptorDto>(_sidexisRepository.GetAll<MediaBaseDescriptorDto>(0, 0));
             InMigrationMode = false;
         }
 
@@ -68,7 +68,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
 
                 var queryList = new AndQueryList();
                 queryList.AddQueryEntry("Guid", mediaRootGuid);
-                var mediaBaseDto = _sidexisRepository.Search<MediaBaseDto>(queryList).FirstOrDefault();
+                var mediaBaseDto = _sidexisRepository.Search<MediaBaseDto>(queryList, 0, 0).FirstOrDefault();
 
                 if (mediaBaseDto != null) {
                     var mediaBaseDescriptorDto = mediaBaseDto.Descriptor;
@@ -85,7 +85,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
                     if (mediaBaseDescriptorDto.LogicalName == "Image2D" && DetectXvSpecialType(mediaBaseDto, 0) == 2) {
                         var descriptorQueryList = new AndQueryList();
                         descriptorQueryList.AddQueryEntry("LogicalName", "Scan");
-                        var scanMediaBaseDescriptorDto = _sidexisRepository.Search<MediaBaseDescriptorDto>(descriptorQueryList).FirstOrDefault();
+                        var scanMediaBaseDescriptorDto = _sidexisRepository.Search<MediaBaseDescriptorDto>(descriptorQueryList, 0, 0).FirstOrDefault();
                         if (scanMediaBaseDescriptorDto == null)
                         {
                             var msg = string.Format("Migrate: No media descriptor with Logicalname {0} found.", "Scan");
@@ -99,13 +99,13 @@ namespace Evvovik.Business.MediaRelocation.Server {
                         mediaBaseDescriptorDto = mediaBaseDto.Descriptor;
                     }
 
-                    if (mediaBaseDescriptorDto.Category == MediaCategory.Face) {
+                    if (mediaBaseDescriptorDto.Category == MediaCategory.Scan) {
                         MigrateScan(mediaBaseDto);
                     }
                     
                     var allMediaQueryList = new AndQueryList();
                     allMediaQueryList.AddQueryEntry("RootNode", mediaRootGuid);
-                    var allMediaForThisRootNode = _sidexisRepository.Search<MediaBaseDto>(allMediaQueryList);
+                    var allMediaForThisRootNode = _sidexisRepository.Search<MediaBaseDto>(allMediaQueryList, 0, 0);
 
                     foreach (var mediaBase in allMediaForThisRootNode) {
                         // "-" marks a field as cleared. OutsourcedDate is the only field set to
@@ -148,7 +148,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
 
 
             //Detecting and filling metadata of hidden xrayVolume and facescan dataset
-            if (rootScanDto.Descriptor.Category.Equals(MediaCategory.Face)) {
+            if (rootScanDto.Descriptor.Category.Equals(MediaCategory.Scan)) {
 
                 var volumeScanTree = GetMediaTree(rootScanDto, allMediaBaseDtos);
                 // Volumes whose TIFF macro block reports a component id or an empty descriptor are
@@ -156,7 +156,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
                 // type.
                 foreach (var mediaBaseDto in volumeScanTree) {
                     if (mediaBaseDto.Descriptor != null
-                        && mediaBaseDto.Descriptor.Category == MediaCategory.Xray3D
+                        && mediaBaseDto.Descriptor.Category == MediaCategory.Volume
                         && DetectXvSpecialType(mediaBaseDto, 0) == 0) {
                         mediaBaseDto.Descriptor = _mediaBaseDescriptorDtos.FirstOrDefault(x => x.ClassicTakeType == "XV" && x.LogicalName.Equals("XRay3D.Projection"));
                         mediaBaseDto.FileType = "XG.RasterImage";
@@ -229,7 +229,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
                 return result;
 
             var scanDto =
-                volumeScanTree.Where(mediaBaseDto => mediaBaseDto.Descriptor.Category.Equals(MediaCategory.Face)).FirstOrDefault();
+                volumeScanTree.Where(mediaBaseDto => mediaBaseDto.Descriptor.Category.Equals(MediaCategory.Scan)).FirstOrDefault();
             if (scanDto == null) {
                 if (!InMigrationMode) {
                     _logger.Warn("EmendVolumeScanTreeGuids - No scan in this media tree.");
@@ -265,7 +265,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
             _sidexisRepository.Update(scanDto);
 
             // Volumes are ordered by key, so the lowest key maps to series index 0, the overview.
-            var volumeScanOrdered = volumeScanTree.Where(mediaBaseDto => mediaBaseDto.Descriptor.Category.Equals(MediaCategory.Xray3D)).OrderBy(i => i.Key).ToList();
+            var volumeScanOrdered = volumeScanTree.Where(mediaBaseDto => mediaBaseDto.Descriptor.Category.Equals(MediaCategory.Volume)).OrderBy(i => i.Key).ToList();
 
             if (!volumeScanOrdered.Any()) {
                 if (!InMigrationMode) {
@@ -394,7 +394,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
             }
 
             //set projections  
-            var allProjectionsDtos = volumeScanTree.Where(mediaBaseDto => mediaBaseDto.Descriptor.Category.Equals(MediaCategory.Xray2D)).ToList();
+            var allProjectionsDtos = volumeScanTree.Where(mediaBaseDto => mediaBaseDto.Descriptor.Category.Equals(MediaCategory.RasterImage)).ToList();
             if (!allProjectionsDtos.Any()) {
                 if (!InMigrationMode)
                 {
@@ -427,7 +427,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
             var innerResult = new Response<bool>() { Succeeded = true, Result = true};
             var outerResult = new Response<FindHiddenDataResponseData>() { Succeeded = true, Result = new FindHiddenDataResponseData()};
 
-            if (rootMediaBaseDto == null || !rootMediaBaseDto.Descriptor.Category.Equals(MediaCategory.Face)) {
+            if (rootMediaBaseDto == null || !rootMediaBaseDto.Descriptor.Category.Equals(MediaCategory.Scan)) {
                 return outerResult;
             }
             outerResult.AppendInfo("Searching for hidden data...");
@@ -512,7 +512,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
 
                     // Hidden volumes hang under the XG root. The file path is the root path plus
                     // ".TIF". All other hidden entries become initial nodes under the root.
-                    if (mediaBaseDto.Descriptor.Category == MediaCategory.Xray3D) {
+                    if (mediaBaseDto.Descriptor.Category == MediaCategory.Volume) {
                         mediaBaseDto.IsInitial = false;
                         mediaBaseDto.FilePath = rootMediaBaseDto.FilePath + ".TIF";
                         mediaBaseDto.Parent = xgRootMediaBaseDto.Guid;
@@ -541,7 +541,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
                         mediaBaseDto.Name,
                         mediaBaseDto.Parent);
 
-                    if(mediaBaseDto.Descriptor.Category == MediaCategory.Xray3D) {
+                    if(mediaBaseDto.Descriptor.Category == MediaCategory.Volume) {
                         if (mediaBaseDto.FileType == "XG.Volume") {
                             outerResult.Result.VolumeFound = true;
                         }
@@ -550,7 +550,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
                         }
                         // This test sits inside the Xray3D branch, so it never holds there and
                         // FacescanFound is never set.
-                        if (mediaBaseDto.Descriptor.Category == MediaCategory.FaceMesh) {
+                        if (mediaBaseDto.Descriptor.Category == MediaCategory.Mesh) {
                             outerResult.Result.FacescanFound = true;
                         }
                     }
@@ -591,7 +591,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
         }
 
         public bool Contains2DRawComposite(MediaBaseDto mediaBaseDto) {
-            if (mediaBaseDto == null || !mediaBaseDto.Descriptor.Category.Equals(MediaCategory.Xray2D)) {
+            if (mediaBaseDto == null || !mediaBaseDto.Descriptor.Category.Equals(MediaCategory.RasterImage)) {
                 return false;
             }
             var scanDirectoryWithoutExtension = GetDirectoryWithoutExtension(GetAbsoluteMediaFolderPath(mediaBaseDto));
@@ -648,7 +648,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
 
             var allChildsQueryList = new AndQueryList();
             allChildsQueryList.AddQueryEntry("Parent", parent.Guid);
-            var allChildMediaBaseDtos = _sidexisRepository.Search<MediaBaseDto>(allChildsQueryList);
+            var allChildMediaBaseDtos = _sidexisRepository.Search<MediaBaseDto>(allChildsQueryList, 0, 0);
 
             if (allChildMediaBaseDtos.IsNotNullOrEmpty()) {
                 var xray3DBaseDtos = allChildMediaBaseDtos.Where(child => child.Descriptor.LogicalName.Equals("XRay3D.Scan")).ToList();
@@ -666,7 +666,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
                         var xray3DScanDto = xray3DScanDtoIt;
                         var checksubQueryList = new AndQueryList();
                         checksubQueryList.AddQueryEntry("Parent", xray3DScanDto.Guid);
-                        var subChildsResult = _sidexisRepository.Search<MediaBaseDto>(checksubQueryList);
+                        var subChildsResult = _sidexisRepository.Search<MediaBaseDto>(checksubQueryList, 0, 0);
                         if (subChildsResult.Count == 0) {
                             var msg = string.Format("Patient: {0} - Removing unused 3D-Scan node Id: {1} - ParentGuid {2}", xray3DScanDto.PatientKey, xray3DScanDto.Key,
                                                     xray3DScanDto.Parent);
@@ -683,7 +683,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
                                 if (findingDtos != null && findingDtos.Count > 0) {
                                     var allQueryList = new AndQueryList();
                                     allQueryList.AddQueryEntry("RootNode", xray3DScanDto.RootNode);
-                                    var singleOrDefaultDto = _sidexisRepository.Search<MediaBaseDto>(allQueryList).SingleOrDefault(x => x.Descriptor.LogicalName.Equals("FS.Surface"));
+                                    var singleOrDefaultDto = _sidexisRepository.Search<MediaBaseDto>(allQueryList, 0, 0).SingleOrDefault(x => x.Descriptor.LogicalName.Equals("FS.Surface"));
                                     if (singleOrDefaultDto != null) {
                                         foreach (var findingDto in findingDtos) {
                                             findingDto.AssociatedMediaId = singleOrDefaultDto.Key;
@@ -730,7 +730,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
                                 }
                             }
 
-                            foreach (var child in subChildsResult.Where(x => x.Descriptor.Category.Equals(MediaCategory.Xray2D) && x.Parent == xray3DScanDto.Guid).ToList()) {
+                            foreach (var child in subChildsResult.Where(x => x.Descriptor.Category.Equals(MediaCategory.RasterImage) && x.Parent == xray3DScanDto.Guid).ToList()) {
                                 child.Parent = hybridScanDto.Guid;
                                 _sidexisRepository.Save(child);
                             }
@@ -810,7 +810,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
             if (fileInfos != null) {
                 var mediaType = mediaBaseDto.Descriptor.Category.ToString();
                 if (mediaBaseDto.Descriptor.LogicalName.Equals("FS.Mesh")) {
-                    mediaType = MediaCategory.FaceMesh.ToString();
+                    mediaType = "FaceMesh";
                 }
                 if (mediaBaseDto.Descriptor.LogicalName.Equals("FS.Surface")) {
                     mediaType = "FS.Reco";
@@ -829,7 +829,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
                                     else if(mediaBaseDto.Descriptor.LogicalName == "XRay3D.Scan") {
                                         idValue = innerXDocument.Elements("FOLDERDESC").Where((node) => node.Attribute("PMName").Value == "Scan").Select((node) => node.Attribute("id").Value).FirstOrDefault();
                                     }
-                                    else if (mediaBaseDto.Descriptor.Category == MediaCategory.Xray3D) {
+                                    else if (mediaBaseDto.Descriptor.Category == MediaCategory.Volume) {
                                         // Volumes are matched by a zero-padded index. For example,
                                         // index 2 gives "Volume_002". A null index gives
                                         // "Volume_", which matches no name of that form.
@@ -1288,7 +1288,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
         private IList<FindingDto> GetFindings(MediaBaseDto mediaBaseDto) {
             var findingsQueryList = new AndQueryList();
             findingsQueryList.AddQueryEntry("AssociatedMediaId", mediaBaseDto.Key, QueryOperator.Equal);
-            return _sidexisRepository.Search<FindingDto>(findingsQueryList);
+            return _sidexisRepository.Search<FindingDto>(findingsQueryList, 0, 0);
         }
         #endregion
 
@@ -1317,7 +1317,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
         private IList<MediaBaseDto> GetAllMediaForPatient(int patientId) {
             var queryList = new AndQueryList();
             queryList.AddQueryEntry("PatientKey", patientId);
-            return _sidexisRepository.Search<MediaBaseDto>(queryList);
+            return _sidexisRepository.Search<MediaBaseDto>(queryList, 0, 0);
         }
 
         /// <summary>
@@ -1355,7 +1355,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
         private bool IsMediaGuidInUse(Guid guid2test) {
             var queryList = new AndQueryList();
             queryList.AddQueryEntry("Guid", guid2test);
-            return _sidexisRepository.Search<MediaBaseDto>(queryList).Any();
+            return _sidexisRepository.Search<MediaBaseDto>(queryList, 0, 0).Any();
         }
 
         /// <summary>
@@ -1564,7 +1564,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
 
             var queryList = new AndQueryList();
             queryList.AddQueryEntry("Parent", fsScan.Guid);
-            var children = _sidexisRepository.Search<MediaBaseDto>(queryList);
+            var children = _sidexisRepository.Search<MediaBaseDto>(queryList, 0, 0);
 
             if (children.Count <= 0)
                 return;
@@ -1582,7 +1582,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
             // Facescan projections are looked up by the root node equal to the FS.Scan parent,
             // meaning the whole tree under the original root.
             queryList3.AddQueryEntry("RootNode", fsScan.Parent);
-            var projectionDtos = _sidexisRepository.Search<MediaBaseDto>(queryList3).Where(x => x.Descriptor.LogicalName.Equals("FS.Projection")).ToList();
+            var projectionDtos = _sidexisRepository.Search<MediaBaseDto>(queryList3, 0, 0).Where(x => x.Descriptor.LogicalName.Equals("FS.Projection")).ToList();
 
             if (projectionDtos.Count > 0) {
                 var msg = "Rearranging facescan projections...";
@@ -1618,7 +1618,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
             // Siblings of the volume are searched, so projections that share its parent move under
             // the XRay3D.Volume.
             queryList.AddQueryEntry("Parent", volume.Parent);
-            var children = _sidexisRepository.Search<MediaBaseDto>(queryList);
+            var children = _sidexisRepository.Search<MediaBaseDto>(queryList, 0, 0);
 
             if (children.Count <= 0)
                 return;
@@ -1632,7 +1632,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
                 return;
             }
 
-            var projections = children.Where(x => x.Descriptor.Category == MediaCategory.Xray2D).ToList();
+            var projections = children.Where(x => x.Descriptor.Category == MediaCategory.RasterImage).ToList();
 
             if (projections.Count > 0) {
                 var msg = "Rearranging 3D projections...";
@@ -1793,20 +1793,20 @@ namespace Evvovik.Business.MediaRelocation.Server {
             var queryList = new AndQueryList();
             queryList.AddQueryEntry("Guid", media2test.Guid);
             queryList.AddQueryEntry("PatientKey", media2test.PatientKey);
-            if (media2test.Descriptor.Category == MediaCategory.Xray3D) {
+            if (media2test.Descriptor.Category == MediaCategory.Volume) {
                 queryList.AddQueryEntry("FileType", media2test.FileType);
             }
-            return _sidexisRepository.Search<MediaBaseDto>(queryList).Any();
+            return _sidexisRepository.Search<MediaBaseDto>(queryList, 0, 0).Any();
         }
 
         private bool HasFoundMediaDifferentRootNode(MediaBaseDto media2test, MediaBaseDto rootNodeOfMedia2test) {
             var queryList = new AndQueryList();
             queryList.AddQueryEntry("Guid", media2test.Guid);
             queryList.AddQueryEntry("PatientKey", media2test.PatientKey);
-            if (media2test.Descriptor.Category == MediaCategory.Xray3D) {
+            if (media2test.Descriptor.Category == MediaCategory.Volume) {
                 queryList.AddQueryEntry("FileType", media2test.FileType);
             }
-            var searchResult = _sidexisRepository.Search<MediaBaseDto>(queryList);
+            var searchResult = _sidexisRepository.Search<MediaBaseDto>(queryList, 0, 0);
             if (searchResult.Count == 1) {
                 var result = searchResult.First();
                 // A media is treated as foreign unless exactly one match exists with the same root

@@ -44,5 +44,6 @@ namespace Evvovik.Business.Sidexis3GApp.Contracts.License
         Update,
         Upgrade,
         FullVersion, // "the" product, final license
+        StandAlone,
     }
 }

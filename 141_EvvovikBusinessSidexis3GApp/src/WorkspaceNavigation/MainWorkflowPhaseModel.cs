@@ -26,31 +26,31 @@ namespace Evvovik.Business.Sidexis3GApp.WorkspaceNavigation
             // of these branches leaves the current phase and raises no event.
             if (activeWorkflowChangedEvent.ActiveWorkflowStep is HomeWorkflowStep)
             {
-                ActivateMainWorkflowPhase(MainWorkflowPhases.Home);
+                ActivateMainWorkflowPhase(MainWorkflowPhases.HOME_PHASE);
             }
             else if (activeWorkflowChangedEvent.ActiveWorkflowStep is PatientSelectionWorkflowStep ||
                      activeWorkflowChangedEvent.ActiveWorkflowStep is MediaSelectionWorkflowStep)
             {
-                ActivateMainWorkflowPhase(MainWorkflowPhases.PatientSelection);
+                ActivateMainWorkflowPhase(MainWorkflowPhases.PATIENTS_PHASE);
             }
             else if (activeWorkflowChangedEvent.ActiveWorkflowStep is DeviceSelectionWorkflowStep ||
                      activeWorkflowChangedEvent.ActiveWorkflowStep is IndicationWorkflowStep ||
                      activeWorkflowChangedEvent.ActiveWorkflowStep is FmxContinueOrRetakeDeviceSelectionWorkflowStep ||
                      activeWorkflowChangedEvent.ActiveWorkflowStep is FmxContinueOrRetakeAcquisitionWorkflowStep)
             {
-                ActivateMainWorkflowPhase(MainWorkflowPhases.ImageAcquisition);
+                ActivateMainWorkflowPhase(MainWorkflowPhases.EXPOSURE_PHASE);
             }
             else if (activeWorkflowChangedEvent.ActiveWorkflowStep is ExaminationWorkflowStep)
             {
-                ActivateMainWorkflowPhase(MainWorkflowPhases.ImageEvaluation);
+                ActivateMainWorkflowPhase(MainWorkflowPhases.EXAMINATION_PHASE);
             }
             else if (activeWorkflowChangedEvent.ActiveWorkflowStep is IPlanAndTreatWorkflowStep)
             {
-                ActivateMainWorkflowPhase(MainWorkflowPhases.PlanAndTreat);
+                ActivateMainWorkflowPhase(MainWorkflowPhases.PLAN_AND_TREAT_PHASE);
             }
             else if (activeWorkflowChangedEvent.ActiveWorkflowStep is OutputOverviewWorkflowStep)
             {
-                ActivateMainWorkflowPhase(MainWorkflowPhases.Output);
+                ActivateMainWorkflowPhase(MainWorkflowPhases.OUTPUT_PHASE);
             }
         }
 
