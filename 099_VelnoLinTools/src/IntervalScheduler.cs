@@ -11,6 +11,14 @@ namespace VelnoLin.Tools
         private readonly TimeBoundary _timeBoundary;
         private readonly System.Threading.Timer _timer;
 
+        /// <param name="timeBoundary">The interval, on whose full boundaries the callback runs.</param>
+        /// <param name="callback">Called on a pool thread; nothing runs before <see cref="Start"/>.</param>
+        public IntervalScheduler(TimeBoundary timeBoundary, Action callback)
+        {
+            _timeBoundary = timeBoundary;
+            _timer = new System.Threading.Timer(_ => callback(), null, Timeout.Infinite, Timeout.Infinite);
+        }
+
         /// <param name="initialWait">Delays the first callback by the time given in this parameter. Extends the first occurrence of the next full interval.</param>
         public void Start(TimeSpan initialWait)
         {

@@ -125,7 +125,7 @@ namespace Evvovik.RawDataEraser.Client
             if (rdcViewModel != null)
             {
                 ViewModel.DeleteRawDataNow(rdcViewModel.Guid);
-                ViewModel.GlobalInfoString = Resources.Config_DeleteRawDataDeleteNotification;
+                ViewModel.GlobalInfoString = Evvovik.RawDataEraser.Resources.Properties.Resources.Config_DeleteRawDataDeleteNotification;
                 // The notice is cleared on a separate thread so the four-second wait does not
                 // block the UI thread; Start() passes no argument, so the handler's parameter is
                 // null.

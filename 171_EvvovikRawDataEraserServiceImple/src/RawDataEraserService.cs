@@ -33,7 +33,7 @@ namespace Evvovik.RawDataEraser.ServiceImplementation
 
 
       // Checks the schedule every five minutes, aligned to minute boundaries.
-      _intervalScheduler = new IntervalScheduler(TimeBoundary.Minute, EvaluateCurrentConfiguration);
+      _intervalScheduler = new IntervalScheduler(TimeBoundary.EveryMinute, EvaluateCurrentConfiguration);
       _intervalScheduler.Start(new TimeSpan(0, 5, 0));
       // Settings are read once here; after that, the in-memory copy is the source and the file is
       // only written.

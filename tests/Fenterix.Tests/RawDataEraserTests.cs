@@ -2,11 +2,17 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using System.Xml.Serialization;
 using Evvovik.Acquisition.SidexisServer.DTOs;
 using Evvovik.Api.RawDataEraser.V2;
 using Evvovik.EO2RawDataEraser;
 using Evvovik.RawDataEraser.ServiceImplementation;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.ServerPlugins;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -79,6 +85,75 @@ namespace Fenterix.Tests
             Assert.True(Utils.TimeOfDayMatchesRoughly(new TimeSpan(2, 0, 58), target, window));
             Assert.False(Utils.TimeOfDayMatchesRoughly(new TimeSpan(2, 0, 59), target, window));
             Assert.False(Utils.TimeOfDayMatchesRoughly(new TimeSpan(1, 59, 59), target, window));
+        }
+
+        /// <summary>
+        /// The eraser service as its host builds it: the plug-in folder on the media share (marked by its
+        /// S4_RawDataEraser_ file) is cached and loaded, its factory gets the context, the found eraser enters the
+        /// stored settings, and RunNow queues an erase of one category that removes only what is past its retention.
+        /// </summary>
+        [Fact]
+        public void TheServiceLoadsThePluginFromTheShareAndRunNowErasesWhatIsPastTheRetention()
+        {
+            var share = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fenterix-eraser-" + Guid.NewGuid().ToString("N"));
+            var pluginFolder = System.IO.Path.Combine(share, "Plugins", "EO2");
+            Directory.CreateDirectory(pluginFolder);
+            File.WriteAllText(System.IO.Path.Combine(pluginFolder, "S4_RawDataEraser_EO2.txt"), "");
+            WritePluginAssembly(System.IO.Path.Combine(pluginFolder, "EO2EraserPlugin.dll"));
+            Directory.CreateDirectory(System.IO.Path.Combine(share, "Cache"));
+            var queue = new QueueRunner();
+            try
+            {
+                var host = new Host();
+                var old = host.AddScan(DateTime.UtcNow.AddDays(-31), new RawImageDTO(1), new byte[] { 1 });
+                var young = host.AddScan(DateTime.UtcNow.AddDays(-29), new RawImageDTO(1), new byte[] { 2 });
+                var factoryTypes = new[] { typeof(IRawDataEraserPluginFactory) };
+                var plugins = new PluginRepository(LoggerService.GetInstance(), System.IO.Path.Combine(share, "Plugins"), System.IO.Path.Combine(share, "Cache"), factoryTypes);
+                plugins.Startup();
+                var factories = new FactoryRepository(plugins, factoryTypes,
+                    new Dictionary<Type, Func<object>> { { typeof(IRawDataEraserContext), () => host } }, LoggerService.GetInstance().GetLogger("test"));
+                queue.Start("RawDataEraserWorker");
+                var service = new RawDataEraserService(new RawDataEraserConfigurationStore(share), factories, queue, LoggerService.GetInstance());
+
+                var category = service.GetCurrentSettings().EraserSettings.Single().RawDataCategories.Single(c => c.Guid == Category);
+                Assert.Equal(category.Guid, new RawDataEraserConfigurationStore(share).Read().EraserSettings.Single().RawDataCategories.Single(c => c.Guid == Category).Guid);
+                category.EffectivePeroidInDays = 30;
+                service.RunNow(category);
+
+                for (var i = 0; i < 100 && host.KeysOf(old).Any(); i++)
+                {
+                    Thread.Sleep(100);
+                }
+                Assert.Empty(host.KeysOf(old));
+                Assert.Equal(2, host.KeysOf(young).Count);
+            }
+            finally
+            {
+                queue.TriggerShutdown();
+                queue.WaitForShutdownCompletion();
+            }
+        }
+
+        /// <summary>
+        /// A plug-in assembly as the share holds it: a factory class that names the factory interface itself
+        /// (what the plug-in scan looks for) and takes its work from the EO2 eraser's factory.
+        /// </summary>
+        private static void WritePluginAssembly(string path)
+        {
+            var assembly = AssemblyDefinition.CreateAssembly(new AssemblyNameDefinition("EO2EraserPlugin", new Version(1, 0)), "EO2EraserPlugin.dll", ModuleKind.Dll);
+            var module = assembly.MainModule;
+            var factory = new TypeDefinition("EO2EraserPlugin", "Factory", Mono.Cecil.TypeAttributes.Public | Mono.Cecil.TypeAttributes.Class,
+                module.Import(typeof(Eo2RawDataEraserPluginFactory)));
+            factory.Interfaces.Add(module.Import(typeof(IRawDataEraserPluginFactory)));
+            var constructor = new MethodDefinition(".ctor", Mono.Cecil.MethodAttributes.Public | Mono.Cecil.MethodAttributes.HideBySig
+                | Mono.Cecil.MethodAttributes.SpecialName | Mono.Cecil.MethodAttributes.RTSpecialName, module.TypeSystem.Void);
+            var il = constructor.Body.GetILProcessor();
+            il.Emit(OpCodes.Ldarg_0);
+            il.Emit(OpCodes.Call, module.Import(typeof(Eo2RawDataEraserPluginFactory).GetConstructor(Type.EmptyTypes)));
+            il.Emit(OpCodes.Ret);
+            factory.Methods.Add(constructor);
+            module.Types.Add(factory);
+            assembly.Write(path);
         }
 
         private sealed class Host : IRawDataEraserContext, IPatientManagerFacade, IMediaSummaryGatewayFacade, IMetadataFacade, ILoggerFacade
