@@ -64,7 +64,7 @@ namespace Evvovik.SidexisXGStub.RenbeDex
                     var errorString = "";
 
                     var products = new MsiProductHandler().GetInstalledProductsByUpgradeCode(
-                        packageId, ref bWow6432Node, ref errorString);
+                        packageId, out bWow6432Node, out errorString);
                     if (products != null && products.Count == 1)
                     {
                         ApplicationVersion = products[0].VersionString;

@@ -40,7 +40,7 @@ namespace Evvovik.ToolsArea.Client
             toolsAreaCommand.Title = "TODO";
             toolsAreaCommand.ImageUri = new Uri("pack://application:,,,/Evvovik.ToolsAreaModule;component/Resources/Icon.png");
             toolsAreaCommand.OrderHint = "670";
-            toolsAreaCommand.Tooltip = Sidexis.ToolsArea.Resources.Properties.Resources.Tooltip;
+            toolsAreaCommand.Tooltip = global::Sidexis.ToolsArea.Resources.Properties.Resources.Tooltip;
             commandManager.RegisterCommand(toolsAreaCommand, Guid.Empty);
         }
 
