@@ -39,10 +39,34 @@ namespace VelnoLin.Business.Model.AnatomicRegion
             return LogicalName.GetHashCode();
         }
 
+        /// <summary>
+        /// The region of a tooth number or region name (see <see cref="AnatomicRegionExtensions.CreateFromString"/>).
+        /// </summary>
+        public static AnatomicRegion CreateFromString(string region, bool isDentalSchemaFdi)
+        {
+            return AnatomicRegionExtensions.CreateFromString(region, isDentalSchemaFdi);
+        }
+
         public IAnatomicRegion CloneAnatomicRegion()
         {
             // A null tooth number throws here.
             return new AnatomicRegion(LogicalName, LocalizedToothNumber.Clone() as string);
+        }
+
+        /// <summary>
+        /// The tooth number of a region name ("11" for Tooth11); throws for a name that is no tooth.
+        /// </summary>
+        public static string EnumToClassicRegion(AnatomicRegionName regionName)
+        {
+            return AnatomicRegionExtensions.EnumToClassicRegion(regionName);
+        }
+
+        /// <summary>
+        /// The regions as they are shown: the tooth numbers in the site's dental schema, separated by commas.
+        /// </summary>
+        public static string BuildAnatomicRegionString(ClassicRegionCollection classicRegions, bool isDentalSchemaFdi)
+        {
+            return classicRegions.ToLocalizedCsv(isDentalSchemaFdi);
         }
     }
 }

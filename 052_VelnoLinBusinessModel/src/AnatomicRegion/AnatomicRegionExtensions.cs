@@ -203,7 +203,7 @@ namespace VelnoLin.Business.Model.AnatomicRegion
             throw new FenterixInvalidOperationException();
         }
 
-        private static string EnumToClassicRegion(AnatomicRegionName regionEnum)
+        internal static string EnumToClassicRegion(AnatomicRegionName regionEnum)
         {
             var asString = EnumToClassicRegionSafe(regionEnum);
             // The empty string from EnumToClassicRegionSafe is the sentinel for a name without a

@@ -6,6 +6,7 @@ using Evvovik.Exposure.Common.Viewsets.Interfaces;
 using Evvovik.Sidexis.Business.Common.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
 using System;
+using VelnoLin.Tools.Types;
 using System.Linq;
 using System.Windows;
 using System.Windows.Media;
@@ -81,7 +82,7 @@ namespace Evvovik.Exposure.Common.Viewsets
                 Guid.Empty == viewBoxDto.AssociatedImageGuid
                     ? null
                     : _viewboxRenderStrategy.Render(viewBoxDto.AssociatedImageGuid),
-                ClassicRegions.SafeDeserialize(viewBoxDto.AnatomicRegion)
+                ClassicRegionCollection.SafeDeserialize(viewBoxDto.AnatomicRegion)
                     .Select(item => AnatomicRegion.CreateFromString(item, IsDentalChartFdi))
             )
             {

@@ -1,6 +1,7 @@
 using VelnoLin.Business.Model.AnatomicRegion;
 using VelnoLin.Business.Model.Contracts;
 using System;
+using VelnoLin.Tools.Types;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -61,7 +62,7 @@ namespace Evvovik.Exposure.Common.Viewsets.Converters
             // The query is lazy. Count() runs the deserialization and parsing once, and every
             // later enumeration of the returned sequence runs them again. The result order follows
             // the multibinding sources: the regions first, then their count.
-            var regions = ClassicRegions.SafeDeserialize((string)value).Select(item => AnatomicRegion.CreateFromString(item,(bool)parameter));
+            var regions = ClassicRegionCollection.SafeDeserialize((string)value).Select(item => AnatomicRegion.CreateFromString(item,(bool)parameter));
             return new object[] { regions, regions.Count()};  
         }
     }

@@ -17,5 +17,7 @@ namespace VelnoLin.Tools.Extensions.Media
         /// </summary>
         RasterImage, VectorImage, Scan, Volume, VolumeSequence, Extension, Mesh, TextureSequence,Report, VideoSequence
         , Audio, Protocol, Documentation, Blob, Surface, Order, CADCAM
+        // The descriptors of the exposure's viewset templates: the system templates' (image) and those of the editor.
+        , Image, Viewset
     };
 }

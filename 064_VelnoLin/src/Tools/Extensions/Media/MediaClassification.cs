@@ -55,6 +55,10 @@ namespace VelnoLin.Tools.Extensions.Media
         /// Shares the name CADCAM with MediaCategory, but the two enums are separate types with
         /// different values.
         /// </summary>
-        CADCAM
+        CADCAM,
+
+        // The descriptors of the exposure's viewset templates: the system templates' and those of the editor.
+        Dental,
+        ViewsetRadiographyProcessed
     }
 }
