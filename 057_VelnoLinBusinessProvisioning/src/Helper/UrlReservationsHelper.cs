@@ -1,12 +1,7 @@
 namespace VelnoLin.Business.Provisioning.Helper
 {
     using VelnoLin.Business.Provisioning.ProvisioningSteps;
-    using VelnoLin.Business.Provisioning.UrlHandling;
     using VelnoLin.Infrastructure.Advanced.UriManagement;
-    using VelnoLin.Infrastructure.Core.Network;
-    using VelnoLin.Infrastructure.DatabaseManagement.Contracts.HandlerDataModelTypes;
-    using VelnoLin.Infrastructure.DatabaseManagement.Contracts.HandlerDataModelTypes.SqlServerConnection;
-    using VelnoLin.Infrastructure.DatabaseManagement.Contracts.HandlerDataModelTypes.SqlServerQuery;
     using VelnoLin.Services.Core;
 
     public class UrlReservationsHelper
@@ -28,7 +23,7 @@ namespace VelnoLin.Business.Provisioning.Helper
 
                 // The delete writes into the same error variable, so the method returns its error,
                 // or the unchanged check result.
-                UriHandler.DeleteUrlReservations(request.Url, ref ciPlusErrorMessage);
+                UriHandler.DeleteUrlReservations(request.Url, out ciPlusErrorMessage);
             }
 
             return ciPlusErrorMessage;

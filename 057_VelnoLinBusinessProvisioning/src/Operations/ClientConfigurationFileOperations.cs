@@ -60,7 +60,7 @@ public abstract class ClientConfigurationFileOperations
         // Backups go into a folder named after the wizard start time at second precision (e.g.
         // 20240131_142507), so every file touched in one run shares one folder. A second run that
         // starts in the same second reuses that folder.
-        var backupManager = new ConfigurationFileBackupManager(logger, Path.Combine(sourceRoot, "ConfigBackups", config.WizardStartTimeStamp.ToString("yyyyMMdd_HHmmss")));
+        var backupManager = new VersionedConfiguration.ConfigFileBackup.ConfigurationFileBackupManager(logger, Path.Combine(sourceRoot, "ConfigBackups", config.WizardStartTimeStamp.ToString("yyyyMMdd_HHmmss")));
 
         cancellationToken.ThrowIfCancellationRequested();
 

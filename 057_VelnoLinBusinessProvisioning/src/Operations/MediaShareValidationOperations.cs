@@ -10,7 +10,6 @@ namespace VelnoLin.Business.Provisioning.Operations
     using System.Threading;
 
     using VelnoLin.Business.Provisioning.Contracts;
-    using VelnoLin.Business.Provisioning.Entities;
     using VelnoLin.Business.Provisioning.Model;
     using VelnoLin.Business.Provisioning.ProvisioningSteps;
     using VelnoLin.Business.Provisioning.TransitionSteps;

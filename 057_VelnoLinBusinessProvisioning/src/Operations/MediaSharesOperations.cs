@@ -9,6 +9,7 @@ using VelnoLin.Business.Provisioning.ProvisioningSteps;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Advanced.ShareManagement;
 using VelnoLin.Infrastructure.Core;
+using VelnoLin.Infrastructure.Core.Credentials;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.Core.IO;
 using VelnoLin.Infrastructure.Core.Processes;
@@ -42,6 +43,23 @@ namespace VelnoLin.Business.Provisioning.Operations
 		{
 			// The folder name of the active configuration set is actually "Configuration", not "Configurations"!
 			ConfigurationFolderName = "Configuration";
+		}
+
+		/// <summary>
+		/// Works on the shares through their fast paths (local where the share is on this machine); the copies run as
+		/// the given user where a share is elsewhere. Robocopy logs go into the given folder.
+		/// </summary>
+		public MediaSharesOperations(ILogger logger, MediaShare publicMediaShare, MediaShare secureMediaShare,
+			UserCredentials impersonationUserCredentials, string logFileOutputDirectory)
+		{
+			_logger = logger;
+			_publicMediaShare = publicMediaShare;
+			_secureMediaShare = secureMediaShare;
+			_publicMediaShareFastPath = publicMediaShare.FastPath;
+			_secureMediaShareFastPath = secureMediaShare.FastPath;
+			_logFileOutputDirectory = logFileOutputDirectory;
+			var isImpersonationRequired = !publicMediaShare.UncPath.IsOnLocalHost || !secureMediaShare.UncPath.IsOnLocalHost;
+			_netShareIoOperations = new NetworkShareIoOperations(logger, impersonationUserCredentials, isImpersonationRequired);
 		}
 
 		public void ValidateServerSetupSource(string requestServerSetupSourceDirectory)
@@ -421,7 +439,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 		{
 			switch (key)
 			{
-				case StationSpecificConfigurationDeploymentAction.CopyOrReplaceByConvention:
+				case StationSpecificConfigurationDeploymentAction.CopyOrReplace:
 					CopyOrReplaceStationSpecificConfigurations(globalConfigurationDirectoryRoot, stationConfigurationDirectoryRoot, configurationFiles, logFileFullName);
 					break;
 				default:

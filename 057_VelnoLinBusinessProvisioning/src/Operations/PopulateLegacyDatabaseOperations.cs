@@ -90,7 +90,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 
         private static LocalPathName CreateLogFile()
         {
-            LocalPathName logFile = new LocalPathName(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Evvovik", "Log", "VelnoLin.Business.Provisioning.ProvisioningSteps", "PopulateLegacyDatabaseStep.log"), forceCreation: false);
+            LocalPathName logFile = new LocalPathName(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "Evvovik", "Log", "VelnoLin.Business.Provisioning.ProvisioningSteps", "PopulateLegacyDatabaseStep.log"), isFolder: false);
 
             FileHandler.CreateFile(logFile, out string errorMessage);
 

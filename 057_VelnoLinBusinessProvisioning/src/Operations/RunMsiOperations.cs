@@ -2,6 +2,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 {
     using VelnoLin.Business.Provisioning.Contracts;
     using VelnoLin.Business.Provisioning.ProvisioningSteps;
+    using VelnoLin.Business.Provisioning.Validators;
     using VelnoLin.Infrastructure.Core.Assertions;
     using VelnoLin.Infrastructure.Core.Processes;
     using VelnoLin.Infrastructure.Core.WindowsRegistry;

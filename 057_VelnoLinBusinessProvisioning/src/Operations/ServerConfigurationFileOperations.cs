@@ -1,6 +1,7 @@
 using VelnoLin.Business.Provisioning.Contracts;
 using VelnoLin.Business.Provisioning.Extensions;
 using VelnoLin.Business.Provisioning.Validators;
+using VelnoLin.Business.Provisioning.VersionedConfiguration;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.ConfigFileBackup;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.ConfigFilePool;
 using VelnoLin.Business.Provisioning.VersionedConfiguration.DefaultConfiguration;

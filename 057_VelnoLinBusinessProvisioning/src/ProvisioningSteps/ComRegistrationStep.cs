@@ -18,11 +18,11 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
             Response response;
             // Starts as null so the catch block can still build an error response when the cast
             // itself fails.
-            ComRegistrationRequest request = null;
+            Requests.ComRegistrationRequest request = null;
 
             try
             {
-                request = inputRequest.CastTo<ComRegistrationRequest>();
+                request = inputRequest.CastTo<Requests.ComRegistrationRequest>();
 
                 // Passing CancellationToken.None means this batch cannot be cancelled once
                 // started.

@@ -3,6 +3,7 @@ using System.IO;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Infrastructure.DatabaseManagement;
 using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions;
 using VelnoLin.Services.Core;
 using VelnoLin.Business.Provisioning.JobEngine;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;

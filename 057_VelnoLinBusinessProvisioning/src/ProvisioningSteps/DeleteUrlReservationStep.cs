@@ -20,14 +20,14 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         /// <returns></returns>
         public VelnoLin.Services.Core.Response Execute(IActionRequest inputRequest)
         {
-            UrlReservationRequest request = null;
+            Requests.UrlReservationRequest request = null;
             Response response = null;
 
             try
             {
                 // A mismatched request type fails the cast and goes to the catch with request left
                 // null.
-                request = inputRequest.CastTo<UrlReservationRequest>();
+                request = inputRequest.CastTo<Requests.UrlReservationRequest>();
 
                 // CancellationToken.None means the deletion cannot be cancelled once this step
                 // starts.

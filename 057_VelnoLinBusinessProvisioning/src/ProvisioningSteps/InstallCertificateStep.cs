@@ -18,11 +18,11 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         {
             Response response;
             // Kept outside the try so the catch can include the request when the cast succeeded.
-            InstallCertificateRequest request = null;
+            Requests.InstallCertificateRequest request = null;
 
             try
             {
-                request = inputRequest.CastTo<InstallCertificateRequest>();
+                request = inputRequest.CastTo<Requests.InstallCertificateRequest>();
                 // Success is assumed here and the catch overwrites it if the installation throws.
                 response = new Response { Succeeded = true }.AppendInfo(request);
                 var cancellationToken = CancellationToken.None;

@@ -21,15 +21,15 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
             // returning any.
             ICollection<Hint> hints = new List<Hint>();
             Response response;
-            MediaShareRequest request = null;
+            Requests.MediaShareRequest request = null;
 
             try
             {
-                request = inputRequest.CastTo<MediaShareRequest>();
+                request = inputRequest.CastTo<Requests.MediaShareRequest>();
                 var mediaShareSetupOperations = new SetupMediaShareOperations(new MediaShareSetupService());
 
                 // Blocks on the asynchronous setup, and its hints become hint entries on success.
-                hints = AsyncExtensions.CallSynchronous<MediaShareRequest, ICollection<Hint>>(mediaShareSetupOperations.SetupMediaShareAsync, request, CancellationToken.None);
+                hints = AsyncExtensions.CallSynchronous<Requests.MediaShareRequest, ICollection<Hint>>(mediaShareSetupOperations.SetupMediaShareAsync, request, CancellationToken.None);
 
                 response = new Response { Succeeded = true }.AppendInfo(request).AppendHint(hints);
             }

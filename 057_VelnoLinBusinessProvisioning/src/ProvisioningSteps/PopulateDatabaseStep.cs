@@ -20,14 +20,14 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
             Response response;
             // Declared outside the try so the catch can pass whatever was cast, which stays null
             // when the cast itself throws.
-            PopulateDatabaseRequest request = null;
+            Requests.PopulateDatabaseRequest request = null;
 
             try
             {
-                request = inputRequest.CastTo<PopulateDatabaseRequest>();
+                request = inputRequest.CastTo<Requests.PopulateDatabaseRequest>();
                 // Blocks until the asynchronous population finishes, with no cancellation, and
                 // returns its warnings for the response.
-                var warnings = AsyncExtensions.CallSynchronous<PopulateDatabaseRequest, IEnumerable<string>>(PopulateDatabaseAsync, request, CancellationToken.None);
+                var warnings = AsyncExtensions.CallSynchronous<Requests.PopulateDatabaseRequest, IEnumerable<string>>(PopulateDatabaseAsync, request, CancellationToken.None);
 
                 // The returned warnings are reported as info entries, not as warnings.
                 response = new Response { Succeeded = true }.AppendInfo(request).AppendInfo(warnings);

@@ -18,11 +18,11 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         {
             Response response;
             // This stays null until the cast succeeds, so an error response may carry no request.
-            PopulateMediaShareRequest activatedRequest = null;
+            Requests.PopulateMediaShareRequest activatedRequest = null;
 
             try
             {
-                activatedRequest = inputRequest.CastTo<PopulateMediaShareRequest>();
+                activatedRequest = inputRequest.CastTo<Requests.PopulateMediaShareRequest>();
                 new PopulateMediaShareOperations(null).PopulateMediaShare(activatedRequest, CancellationToken.None);
                 response = new Response { Succeeded = true }.AppendInfo(activatedRequest);
             }

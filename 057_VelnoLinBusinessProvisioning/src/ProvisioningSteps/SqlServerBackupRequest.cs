@@ -48,7 +48,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 
                 // Only the time portion of TimeOfDay is used as the daily start; the error from a
                 // failed delete stays set, but that path has already returned.
-                taskSchedulerHandler.CreateDailyExecutionTask(request.Name, request.ExecutingProgram, request.Account, request.Password, request.TimeOfDay, request.TaskAuthor, ref error);
+                taskSchedulerHandler.CreateDailyExecutionTask(request.Name, request.ExecutingProgram, string.Empty, request.Account, request.Password, request.TimeOfDay, 1, request.TaskAuthor, out error);
                 if (!string.IsNullOrEmpty(error))
                 {
                     return Response.CreateErrorResponse(request, "Cannot create SQL Server backup task. {0}", error);

@@ -18,10 +18,10 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         {
             // Declared outside the try so the error response can include the request, or null if
             // the cast failed.
-            UrlReservationRequest urlReservationRequest = null;
+            Requests.UrlReservationRequest urlReservationRequest = null;
             try
             {
-                urlReservationRequest = inputRequest.CastTo<UrlReservationRequest>();
+                urlReservationRequest = inputRequest.CastTo<Requests.UrlReservationRequest>();
 
                 // Called with CancellationToken.None, so the recreation runs to completion or
                 // throws.

@@ -22,11 +22,11 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
             var response = default(Response);
             // Declared outside the try so the catch can pass it to the error response; it stays
             // null if the cast throws.
-            WindowsUserRequest request = null;
+            Requests.WindowsUserRequest request = null;
 
             try
             {
-                request = inputRequest.CastTo<WindowsUserRequest>();
+                request = inputRequest.CastTo<Requests.WindowsUserRequest>();
 
                 WindowsUserAccountOperations.CreateOrReplaceWindowsUser(request, default);
                 response = new Response { Succeeded = true }.AppendInfo(request);

@@ -18,10 +18,10 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         public Response Execute(IActionRequest inputRequest)
         {
             // Kept outside the try so the catch can report it; null if the cast fails.
-            WindowsServiceRequest windowsServiceRequest = null;
+            Requests.WindowsServiceRequest windowsServiceRequest = null;
             try
             {
-                windowsServiceRequest = inputRequest.CastTo<WindowsServiceRequest>();
+                windowsServiceRequest = inputRequest.CastTo<Requests.WindowsServiceRequest>();
 
                 // The service is reinstalled with no cancellation, so the step cannot be
                 // interrupted.

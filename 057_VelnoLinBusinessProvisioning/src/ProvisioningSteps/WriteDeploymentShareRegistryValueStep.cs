@@ -17,11 +17,11 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         {
             Response response;
             // Remains null if the cast throws, so the catch block may pass a null request.
-            WriteDeploymentShareRegistryValueRequest request = null;
+            Requests.WriteDeploymentShareRegistryValueRequest request = null;
 
             try
             {
-                request = inputRequest.CastTo<WriteDeploymentShareRegistryValueRequest>();
+                request = inputRequest.CastTo<Requests.WriteDeploymentShareRegistryValueRequest>();
 
                 // Runs with CancellationToken.None; an exception from any write is returned as an
                 // error response.

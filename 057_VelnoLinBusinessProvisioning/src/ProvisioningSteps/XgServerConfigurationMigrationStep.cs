@@ -22,11 +22,11 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
             // throws before setting it.
             List<string> listWarnings = new List<string>();
             // Stays null if the cast fails, so the error response is built with a null request.
-            XgServerConfigurationMigrationRequest request = null;
+            Requests.XgServerConfigurationMigrationRequest request = null;
 
             try
             {
-                request = inputRequest.CastTo<XgServerConfigurationMigrationRequest>();
+                request = inputRequest.CastTo<Requests.XgServerConfigurationMigrationRequest>();
 
                 XgServerConfigurationMigrationOperations.DoMigration(request, out listWarnings, CancellationToken.None);
                 response = new Response { Succeeded = true }.AppendInfo(request).AppendWarning(listWarnings);

@@ -14,7 +14,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
             Assertion.NotNull(request.MediaShare, () => request.MediaShare);
             // Zero is rejected as well as negative values. The actual value is put into the
             // failure message.
-            Assertion.IsTrue(request.RequiredFreeDiskSpace > 0, "Required free dispace must be greater than zero. '{0}'", request.RequiredFreeDiskSpace);
+            Assertion.IsTrue(request.MediaShare.RequiredFreeDiskSpace > 0, "Required free dispace must be greater than zero. '{0}'", request.MediaShare.RequiredFreeDiskSpace);
         }
     }
 }

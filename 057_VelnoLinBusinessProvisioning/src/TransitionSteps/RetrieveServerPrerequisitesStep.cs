@@ -265,7 +265,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                     KeyProvisioning + @"\PreviousProductId", out var keyNotFound, out var valueNotFound, out var errorMessage);
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
-                    return Response.CreateErrorResponse(new ErrorDescriptor(ProvisioningStepErrorCode.ExceptionServerPrerequisites, OdbcManagementBusinessErrors.ErrorChecksSideSv4PreviousVersionRetrieveRegistry), infos,
+                    return Response.CreateErrorResponse(new ErrorDescriptor(ProvisioningStepErrorCode.ExceptionServerPrerequisites, RetrieveServerPrerequisitesErrorCode.ReadPreviousVersionFromRegistryFailed), infos,
                         "Retrieving previous SIDEXIS 4 version from registry failed. {0}", errorMessage);
                 }
                 // A missing previous product id is normal on a first installation and leaves
@@ -282,7 +282,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                     previousVersion = GuidConverter.ConvertFrom(productKey, out errorMessage);
                     if (!string.IsNullOrEmpty(errorMessage))
                     {
-                        return Response.CreateErrorResponse(new ErrorDescriptor(ProvisioningStepErrorCode.ExceptionServerPrerequisites, OdbcManagementBusinessErrors.ErrorChecksSideSv4PreviousVersionRetrieveRegistry), infos,
+                        return Response.CreateErrorResponse(new ErrorDescriptor(ProvisioningStepErrorCode.ExceptionServerPrerequisites, RetrieveServerPrerequisitesErrorCode.ReadPreviousVersionFromRegistryFailed), infos,
                             "Previous SIDEXIS 4 version found in registry is not a valid guid. {0}", errorMessage);
                     }
 
@@ -293,14 +293,14 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                     KeyProvisioning + @"\ServerSetupSource", out keyNotFound, out valueNotFound, out errorMessage);
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
-                    return Response.CreateErrorResponse(new ErrorDescriptor(ProvisioningStepErrorCode.ExceptionServerPrerequisites, OdbcManagementBusinessErrors.ErrorChecksSideSv4SetupPathRetrieveRegistry), infos,
+                    return Response.CreateErrorResponse(new ErrorDescriptor(ProvisioningStepErrorCode.ExceptionServerPrerequisites, RetrieveServerPrerequisitesErrorCode.ReadServerSetupSourceFromRegistryFailed), infos,
                         "Retrieving server setup source from registry failed. {0}", errorMessage);
                 }
 
                 // Unlike the product id, the setup source is required; without it the step fails.
                 if (keyNotFound || valueNotFound)
                 {
-                    return Response.CreateErrorResponse(new ErrorDescriptor(ProvisioningStepErrorCode.ExceptionServerPrerequisites, OdbcManagementBusinessErrors.ErrorChecksSideSv4SetupPathNotDefined), infos,
+                    return Response.CreateErrorResponse(new ErrorDescriptor(ProvisioningStepErrorCode.ExceptionServerPrerequisites, RetrieveServerPrerequisitesErrorCode.ServerSetupSourceKeyNotFound), infos,
                         "Server setup source not found in registry.");
                 }
 

@@ -66,7 +66,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                 environmentDescriptorResponse.Hints.ForEach(hint => logMessages.Add(hint.Message));
 
                 // Get provisioning job data from local server
-                var jobResponse = RetrieveJobItemHelper.GetServerJobData(retrieveServerPrerequisitesRequest, forcedJobId: Guid.Empty, databaseDescriptor: databaseDescriptor, isLocalOnly: true, forcedFromLocalDatabase: out _);
+                var jobResponse = RetrieveJobItemHelper.GetServerJobData(retrieveServerPrerequisitesRequest, previouslyInstalledS4: null, databaseDescriptorFromNHibernate: databaseDescriptor, serviceInstalled: false, serverProvisioningStatusDetectionSucceeded: out _);
 
                 jobResponse.Hints.ForEach(hint => logMessages.Add(hint.Message));
 

@@ -95,7 +95,7 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Proxies
             string content = null;
             // A file that does not effectively exist is not read; its proxy carries null content
             // and whatever version the parser returns for null.
-            if (!configFileDescriptor.ConfigFileEffectivelyExists)
+            if (!ConfigFileExists(configFileDescriptor))
                 return _factory.CreateConfigFileProxy(configFileDescriptor, content);
 
             try

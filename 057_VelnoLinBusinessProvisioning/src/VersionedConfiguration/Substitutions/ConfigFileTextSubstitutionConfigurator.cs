@@ -14,7 +14,7 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Substitutions
         /// <param name="substitutionEngine">The substitution engine.</param>
         /// <param name="ruleSet">The rule set.</param>
         /// <returns></returns>
-        public static TextSubstitutionEngine ConfigureServerConfigFileTextSubstitution(TextSubstitutionEngine substitutionEngine, TextSubstitutionRuleSet ruleSet)
+        public static TextSubstitutionEngine ConfigureServerConfigFileTextSubstitution(this TextSubstitutionEngine substitutionEngine, TextSubstitutionRuleSet ruleSet)
         {
             Assertion.NotNull(substitutionEngine, "substitutionEngine");
             Assertion.NotNull(ruleSet, "ruleSet");
@@ -30,7 +30,7 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Substitutions
         /// <param name="substitutionEngine">The substitution engine.</param>
         /// <param name="ruleSet">The rule set.</param>
         /// <returns></returns>
-        public static TextSubstitutionEngine ConfigureClientConfigFileTextSubstitution(TextSubstitutionEngine substitutionEngine, TextSubstitutionRuleSet ruleSet)
+        public static TextSubstitutionEngine ConfigureClientConfigFileTextSubstitution(this TextSubstitutionEngine substitutionEngine, TextSubstitutionRuleSet ruleSet)
         {
             Assertion.NotNull(substitutionEngine, "substitutionEngine");
 
