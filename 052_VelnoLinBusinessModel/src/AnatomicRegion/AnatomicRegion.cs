@@ -52,5 +52,21 @@ namespace VelnoLin.Business.Model.AnatomicRegion
             // A null tooth number throws here.
             return new AnatomicRegion(LogicalName, LocalizedToothNumber.Clone() as string);
         }
+
+        /// <summary>
+        /// The tooth number of a region name ("11" for Tooth11); throws for a name that is no tooth.
+        /// </summary>
+        public static string EnumToClassicRegion(AnatomicRegionName regionName)
+        {
+            return AnatomicRegionExtensions.EnumToClassicRegion(regionName);
+        }
+
+        /// <summary>
+        /// The regions as they are shown: the tooth numbers in the site's dental schema, separated by commas.
+        /// </summary>
+        public static string BuildAnatomicRegionString(ClassicRegionCollection classicRegions, bool isDentalSchemaFdi)
+        {
+            return classicRegions.ToLocalizedCsv(isDentalSchemaFdi);
+        }
     }
 }
