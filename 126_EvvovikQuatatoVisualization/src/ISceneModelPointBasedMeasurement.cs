@@ -1,12 +1,13 @@
 using Evvovik.Quatato.Domain.Measurement;
 using Evvovik.Quatato.Utilities;
+using Evvovik.Quatato.Visualization.SceneModelInterfaces;
 
 namespace Evvovik.Quatato.Visualization
 {
     /// <summary>
     /// Scene model that displays a measurement defined by control points.
     /// </summary>
-    public interface ISceneModelPointBasedMeasurement
+    public interface ISceneModelPointBasedMeasurement : ISceneModelInteractive
     {
         /// <summary>
         /// The measurement whose points this model displays.

@@ -51,7 +51,7 @@ namespace Evvovik.Quatato.Visualization
                 // Pan
                 if (e.Delta.TranslationY != 0)
                 {
-                    MyScene.RoiPositionDeltaFunction(0, 0, e.Delta.TranslationY);
+                    MyScene.RoiPositionDeltaFunction(new System.Windows.Media.Media3D.Vector3D(0, 0, e.Delta.TranslationY), InteractionStateEnum.Moving);
                 }
             }
 

@@ -28,7 +28,7 @@ namespace Evvovik.Quatato.Visualization
 			//test if translated plane intersects with roi
 			if (Scene.SceneExtent.GetIntersectionPointsWithPlane(translatedPlane).Count != 0)
 			{
-				Scene.RoiPositionDeltaFunction(0,0,delta);
+				Scene.RoiPositionDeltaFunction(new Vector3D(0, 0, delta), InteractionStateEnum.Moving);
 			}
 		}
 

@@ -168,7 +168,7 @@ namespace Evvovik.Quatato.Visualization
         /// </summary>
         public void Move(double deltaX, double deltaY)
         {
-            Scene.RoiPositionDeltaFunction.Invoke(deltaX, deltaY, 0);
+            Scene.RoiPositionDeltaFunction(new Vector3D(deltaX, deltaY, 0), InteractionStateEnum.Moving);
         }
 
         protected override void OnActivate()

@@ -124,9 +124,16 @@ namespace Evvovik.Quatato.Visualization
         /// <summary>
         /// Ends the creation: the strip is complete, the creator goes and the selector comes back.
         /// </summary>
+        /// <summary>
+        /// Raised when the drawing of the line strip ended, with or without enough control points.
+        /// </summary>
+        public event EventHandler InteractionFinished;
+        public event EventHandler InteractionCancelled;
+
         private void MeasurementCreationFinishedEvent(object sender, EventArgs e)
         {
             IsComplete = true;
+            (_measurement.CanBeFinished ? InteractionFinished : InteractionCancelled)?.Invoke(this, EventArgs.Empty);
             if (_controlPointCreator == null)
                 return;
             RemoveInteractor(_controlPointCreator);

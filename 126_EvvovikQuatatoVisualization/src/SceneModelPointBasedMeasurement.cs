@@ -8,6 +8,8 @@ using VelnoLin.Tools.CppCliLib;
 using Evvovik.Quatato.Domain;
 using Evvovik.Quatato.Domain.Measurement;
 using Colors = System.Windows.Media.Colors;
+using Evvovik.Quatato.Visualization.SceneModelInterfaces;
+using System;
 
 namespace Evvovik.Quatato.Visualization
 {
@@ -15,7 +17,7 @@ namespace Evvovik.Quatato.Visualization
     /// Base for measurements built from control points: a line, one point model per control point
     /// and shared pens. New instances start selected.
     /// </summary>
-    public abstract class SceneModelPointBasedMeasurement<T> : SceneModel<T>, ISceneModelPointBasedMeasurement
+    public abstract class SceneModelPointBasedMeasurement<T> : SceneModel<T>, ISceneModelPointBasedMeasurement, ISelectable
        where T : Scene
     {
         protected SceneModelPointBasedMeasurement(SceneModelConfig<T> config) : base(config)
@@ -94,7 +96,7 @@ namespace Evvovik.Quatato.Visualization
 
         #region private properties
 
-        protected bool IsSelected
+        public bool IsSelected
         {
             get; set;
         }
@@ -134,6 +136,58 @@ namespace Evvovik.Quatato.Visualization
         protected void SelectionControllerSelectionChanged(SelectionController controller)
         {
             IsSelected = controller.IsObjectSelected(Measurement);
+
+            // A measurement the user picked in the scene asks its owner to select it.
+            if (IsSelected)
+            {
+                SelectionRequest?.Invoke();
+            }
+        }
+
+        public event Action SelectionRequest;
+
+        private EventHandler _interactionFinished;
+        private EventHandler _interactionCancelled;
+        private bool _isCreationFinishedObserved;
+
+        /// <summary>
+        /// Raised when the user finished drawing the measurement and it has enough control points.
+        /// </summary>
+        public event EventHandler InteractionFinished
+        {
+            add { ObserveCreationFinished(); _interactionFinished += value; }
+            remove { _interactionFinished -= value; }
+        }
+
+        /// <summary>
+        /// Raised when the drawing of the measurement ended without enough control points.
+        /// </summary>
+        public event EventHandler InteractionCancelled
+        {
+            add { ObserveCreationFinished(); _interactionCancelled += value; }
+            remove { _interactionCancelled -= value; }
+        }
+
+        private void ObserveCreationFinished()
+        {
+            if (_isCreationFinishedObserved || Measurement == null)
+                return;
+
+            _isCreationFinishedObserved = true;
+            Measurement.CreationFinishedEvent += (sender, args) =>
+                (Measurement.CanBeFinished ? _interactionFinished : _interactionCancelled)?.Invoke(this, EventArgs.Empty);
+        }
+
+        Scene ISceneModelInteractive.Scene => Scene;
+
+        void ISceneModelInteractive.Activate()
+        {
+            Activate();
+        }
+
+        void ISceneModelInteractive.Deactivate()
+        {
+            Deactivate();
         }
 
         /// <summary>

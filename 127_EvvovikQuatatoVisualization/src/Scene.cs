@@ -38,7 +38,13 @@ namespace Evvovik.Quatato.Visualization
 
         private bool _disposed;
 
-        public Action<double, double, double> RoiPositionDeltaFunction;
+        /// <summary>
+        /// Moves the region of interest by the delta (canvas x and y, depth z) in the given state of the
+        /// dragging interaction; a scene without a movable region ignores it.
+        /// </summary>
+        public virtual void RoiPositionDeltaFunction(Vector3D delta, InteractionStateEnum interactionState)
+        {
+        }
 
         protected Camera _camera;
 
@@ -552,7 +558,21 @@ namespace Evvovik.Quatato.Visualization
             CalculateProjectedRoiBoundingBox(_renderDevice.CurrentDimensions, out framebufferRect, out canvasRect);
         }
 
+        public void CalculateProjectedRoiBoundingBox(out Rect framebufferRect, out Rect canvasRect, Matrix3D worldToSliceTransform)
+        {
+            CalculateProjectedRoiBoundingBox(_renderDevice.CurrentDimensions, out framebufferRect, out canvasRect, worldToSliceTransform);
+        }
+
         public virtual void CalculateProjectedRoiBoundingBox(RenderDeviceDimensions dim, out Rect framebufferRect, out Rect canvasRect)
+        {
+            CalculateProjectedRoiBoundingBox(dim, out framebufferRect, out canvasRect, Matrix3D.Identity);
+        }
+
+        /// <summary>
+        /// The region of interest's bounding boxes in the framebuffer and on the canvas; the scenes of a slice pass
+        /// the transformation from the world into their slice.
+        /// </summary>
+        public virtual void CalculateProjectedRoiBoundingBox(RenderDeviceDimensions dim, out Rect framebufferRect, out Rect canvasRect, Matrix3D worldToSliceTransform)
         {
             framebufferRect = Rect.Empty;
             canvasRect = Rect.Empty;
@@ -589,7 +609,7 @@ namespace Evvovik.Quatato.Visualization
             }
         }
 
-        public void ChangePosition(Point3D position)
+        public virtual void ChangePosition(Point3D position)
         {
             if (PositionRequest != null)
             {
@@ -807,10 +827,44 @@ namespace Evvovik.Quatato.Visualization
             this.ZoomAtRequest(zoomFactor, zoomFocus);
         }
 
-        public void BoundedPan(Vector delta)
+        public virtual void BoundedPan(Vector delta)
         {
 
             Pan(delta);
+        }
+
+        /// <summary>
+        /// Whether the canvas position lies within the region of interest's bounding box on the canvas.
+        /// </summary>
+        public virtual bool IsPointInsideROI(Point canvasPosition)
+        {
+            CalculateProjectedRoiBoundingBox(out _, out var canvasRect);
+            return canvasRect.Contains(canvasPosition);
+        }
+
+        /// <summary>
+        /// The canvas position kept within the region of interest; the base scene does not restrict it.
+        /// </summary>
+        public virtual Point ClipCanvasPositionToROI(Point canvasPosition)
+        {
+            return canvasPosition;
+        }
+
+        /// <summary>
+        /// Where the reference point of an overlay with the given bounds ends up when it is moved by the offset
+        /// and kept within the region of interest; the base scene does not restrict it.
+        /// </summary>
+        public virtual Point ClipCanvasBoundingBoxToROI(Point ref2D, Vector offset, Rect objectBoundsAabb)
+        {
+            return ref2D + offset;
+        }
+
+        /// <summary>
+        /// Rotates the scene's view about an axis in the given state of the rotating interaction; a scene that
+        /// cannot rotate ignores it.
+        /// </summary>
+        public virtual void RotateAroundAxis(AxisRotation axisRotation)
+        {
         }
 
         public static int HashItems(params object[] items)

@@ -1,7 +1,6 @@
 using Evvovik.Quatato.Domain;
+using Evvovik.Quatato.Domain.Measurement;
 using Evvovik.Quatato.Visualization;
-using Evvovik.Quatato.Visualization.Toolbars.Item.Measurement;
-using Evvovik.Quatato.Visualization.Toolbars.Item.Measurement.MeasurementIcon;
 using System;
 using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;

@@ -1,4 +1,3 @@
-using Evvovik.Quatato.Visualization.Toolbars.Item.Annotation;
 using System;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Presentation.Common.Arguments;

@@ -1,12 +1,7 @@
-using VelnoLin.Presentation.Common.Extensions;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.MediaAspects;
-using VelnoLin.Presentation.Controls.Models.Annotations.Measurements;
-using VelnoLin.Presentation.Controls.Models.Factories.Annotations;
-using VelnoLin.Presentation.Model.Presentation;
 using VelnoLin.Presentation.Scenes3D.Contracts;
 using VelnoLin.Presentation.Scenes3D.MeasurementViewModels;
-using VelnoLin.Tools.Extensions.Model.DataManagement;
 using Evvovik.Quatato.Visualization;
 using System.Windows.Media.Media3D;
 

@@ -1,6 +1,7 @@
 using System;
 using System.Linq;
 using Evvovik.Quatato.Domain;
+using Evvovik.Quatato.Domain.Measurement;
 using VelnoLin.Tools;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Presentation.Common.Arguments;

@@ -2,20 +2,15 @@ using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Presentation.Common.Arguments;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Presentation.Common.Contracts;
-using VelnoLin.Presentation.Common.Contracts.Annotations;
-using VelnoLin.Presentation.Common.Arguments.Annotations;
 using Evvovik.Quatato.Visualization;
 using Evvovik.Quatato.Visualization.SceneModels;
 using Evvovik.Quatato.Utilities;
 using System.Linq;
 using System.Linq.Expressions;
 using System.Windows.Media.Media3D;
-using VelnoLin.Presentation.Common.Contracts.Annotations.Arguments;
 using VelnoLin.Presentation.Common;
 using System.Windows.Ink;
 using VelnoLin.Business.MediaManagement.Contracts;
-using Evvovik.Quatato.Visualization.Annotations;
-using VelnoLin.Presentation.Common.Annotations;
 
 namespace VelnoLin.Presentation.Scenes3D.Annotations
 {

@@ -1,6 +1,7 @@
 using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.MediaAspects;
+using VelnoLin.Presentation.Common.Arguments;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Quatato.Utilities;
 using Evvovik.Quatato.Visualization;
@@ -12,8 +13,8 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
         private readonly Scene3D _scene;
         private readonly SceneModelFreeHand3D _sceneModel;
 
-        public FreeHandAnnotation3DSceneAdapter(Scene3D scene, IFreeHandAnnotationModel annotation, INotifyPropertyChangedListener notifyPropertyChangedListener)
-            : base(annotation, notifyPropertyChangedListener)
+        public FreeHandAnnotation3DSceneAdapter(Scene3D scene, IFreeHandAnnotationModel annotation, AnnotationAdapterDIArgs diArgs)
+            : base(annotation, diArgs)
         {
             _scene = scene;
             Pen pen = new Pen(annotation.Color, annotation.Style, annotation.Thickness);

@@ -1,5 +1,4 @@
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
-using VelnoLin.Presentation.Model.Contracts.AnchoredGraphic;
 using Evvovik.Quatato.Visualization.SceneModels;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using System;

@@ -1,4 +1,3 @@
-using VelnoLin.Presentation.Model.Contracts.Graphics;
 using VelnoLin.Presentation.Scenes3D.Resources;
 
 namespace VelnoLin.Presentation.Scenes3D.Annotations

@@ -1,12 +1,10 @@
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Presentation.Common.Arguments;
-using VelnoLin.Presentation.Common.Localization;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Extensions.Progress;
 using VelnoLin.Tools.TextRendering;
 using VelnoLin.Tools.Types;
 using Evvovik.Quatato.Domain;
-using Evvovik.Quatato.Domain.Common;
 using Evvovik.Quatato.Utilities;
 using Evvovik.Quatato.Visualization;
 using System;
@@ -30,7 +28,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
         /// Holds one label per data item, in DataItems order. Visibility and rotation updates go
         /// through this list.
         /// </summary>
-        private readonly IList<SceneModelAnchoredTextLegacy> _sceneModels;
+        private readonly IList<SceneModelAnchoredText> _sceneModels;
 
         #endregion
 
@@ -40,14 +38,14 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
             : base(model, diArgs)
         {
             // We must set the size to the amount of items
-            _sceneModels = new List<SceneModelAnchoredTextLegacy>(model.DataItems.Count());
+            _sceneModels = new List<SceneModelAnchoredText>(model.DataItems.Count());
 
             // Render texts
             foreach (var annotationItem in model.DataItems)
             {
                 // The anchor's Z is always set to 0, so labels sit on the scene plane at the
                 // item's X/Y.
-                var sceneModel = new SceneModelAnchoredTextLegacy(
+                var sceneModel = new SceneModelAnchoredText(
                     new SceneModelConfig<Scene>(scene),
                     new ControlPoint(new Point3D(annotationItem.Anchor.X, annotationItem.Anchor.Y, 0)))
                 {

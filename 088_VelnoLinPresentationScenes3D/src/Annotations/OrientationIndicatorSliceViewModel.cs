@@ -1,7 +1,6 @@
 using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-using VelnoLin.Presentation.Common.Contracts.Annotations;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;

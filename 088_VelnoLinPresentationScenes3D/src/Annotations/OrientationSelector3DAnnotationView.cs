@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using VelnoLin.Presentation.Controls.OrientationControls;
 using VelnoLin.Presentation.Scenes3D.Annotations;
 using VelnoLin.Tools.Extensions;
 

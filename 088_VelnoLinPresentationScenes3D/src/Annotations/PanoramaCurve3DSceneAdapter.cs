@@ -8,7 +8,6 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
   using System.Windows.Media.Media3D;
 
   using VelnoLin.Business.MediaManagement.Contracts.Annotations;
-  using VelnoLin.Business.MediaManagement.Contracts.MediaManagement;
   using VelnoLin.Presentation.Common.Arguments;
   using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 

@@ -1,4 +1,3 @@
-using VelnoLin.Tools.Domain.Core.Aop.Domain.Contracts;
 using Evvovik.Quatato.Visualization;
 
 namespace VelnoLin.Presentation.Scenes3D.DataTypesA10

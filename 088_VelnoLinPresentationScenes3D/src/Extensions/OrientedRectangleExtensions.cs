@@ -2,6 +2,8 @@ using Evvovik.Quatato.Utilities;
 
 namespace VelnoLin.Presentation.Scenes3D.Extensions
 {
+  using Tools = VelnoLin.Tools;
+
   /// <summary>
   /// Converts oriented rectangles between the two libraries by copying the P, U and V members one
   /// for one.

@@ -6,7 +6,6 @@ using VelnoLin.Presentation.Scenes3D.Extensions;
 using VelnoLin.Tools.Domain.Core;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Media;
-using Evvovik.Quatato.UI.Exceptions;
 using Evvovik.Quatato.Utilities;
 using Evvovik.Quatato.Visualization;
 using System;

@@ -4,7 +4,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Presentation.Scenes3D.Extensions;
 using Evvovik.Quatato.Utilities;
 using Evvovik.Quatato.Visualization;
-using OrientedRectangleExtensions = Evvovik.Quatato.Utilities.OrientedRectangleExtensions;
 
 namespace VelnoLin.Presentation.Scenes3D.Scenes
 {

@@ -1,4 +1,3 @@
-using VelnoLin.Presentation.Scenes3D.Themes.Generated;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Common.InputEvents;
-using VelnoLin.Tools.Extensions.Reflection;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 {

@@ -3,14 +3,9 @@ using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
-using Evvovik.Quatato.Domain.Common;
 using Evvovik.Quatato.Domain.Core;
 using Evvovik.Quatato.Visualization;
-using Evvovik.Quatato.Visualization.Core;
-using Evvovik.Quatato.Visualization.Core.Tools;
 using Evvovik.Quatato.Visualization.DX;
-using Evvovik.Quatato.Visualization.DX.Picking;
-using Evvovik.Quatato.Visualization.DX.Tools;
 using VelnoLin.Tools;
 using VelnoLin.Tools.CppCliLib;
 using VelnoLin.Presentation.Model.Contracts;
@@ -21,7 +16,6 @@ using Evvovik.Quatato.Domain;
 using VelnoLin.Presentation.Scenes3D.ViewportScenes.Base;
 using System.Windows.Input;
 using Evvovik.Quatato.UI;
-using VelnoLin.Presentation.Model.Contracts.Annotation;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Common.Contracts;
@@ -32,12 +26,7 @@ using VelnoLin.Presentation.Scenes3D.Contracts.Annotation;
 using VelnoLin.Presentation.Scenes3D.Contracts.IViewportScenes;
 using VelnoLin.Tools.Extensions.Color;
 using VelnoLin.Business.MediaManagement.Interaction;
-using VelnoLin.Presentation.Scenes3D.Annotation;
-using VelnoLin.Presentation.Scenes3D.Contracts.Annotations.Atens;
-using Evvovik.Quatato.RenderEngineDX;
-using Evvovik.Quatato.UI.Core;
 using Evvovik.Quatato.Utilities;
-using Evvovik.Quatato.Visualization.CommonCs.Contracts;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 {

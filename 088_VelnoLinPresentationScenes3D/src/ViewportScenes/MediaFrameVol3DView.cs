@@ -1,8 +1,6 @@
 using Evvovik.Quatato.Domain;
 using Evvovik.Quatato.UI;
 using Evvovik.Quatato.Visualization;
-using Evvovik.Quatato.Visualization.CommonCli.DataTypes;
-using Evvovik.Quatato.Visualization.CommonCs.DataTypes;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -16,6 +14,7 @@ using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Business.MediaManagement.Contracts.CadCam;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.TransferFunction;
+using Evvovik.Quatato.Visualization.CommonCli.DataTypes;
 using VelnoLin.Business.MediaManagement.Interaction;
 using VelnoLin.Business.MediaManagement.MediaFrame.Base;
 using VelnoLin.Data.Dto;

@@ -16,6 +16,7 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.Model.Contracts.IDataTypes;
 using VelnoLin.Presentation.Scenes3D.Contracts;
+using IViewportScenes = VelnoLin.Presentation.Scenes3D.Contracts.IViewportScenes;
 using VelnoLin.Presentation.Scenes3D.Contracts.Annotation;
 using VelnoLin.Presentation.Scenes3D.DataTypesA10;
 using VelnoLin.Presentation.Scenes3D.Scenes;

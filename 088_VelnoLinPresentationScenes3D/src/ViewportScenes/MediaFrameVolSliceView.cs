@@ -2,14 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Media3D;
-using Evvovik.Quatato.Domain.Common;
 using Evvovik.Quatato.Domain.Core;
 using Evvovik.Quatato.Visualization;
-using Evvovik.Quatato.Visualization.Core;
-using Evvovik.Quatato.Visualization.Core.Tools;
 using Evvovik.Quatato.Visualization.DX;
-using Evvovik.Quatato.Visualization.DX.Picking;
-using Evvovik.Quatato.Visualization.DX.Tools;
 using VelnoLin.Tools;
 using VelnoLin.Tools.CppCliLib;
 using VelnoLin.Presentation.Model.Contracts;
@@ -28,7 +23,6 @@ using VelnoLin.Business.MediaManagement.MediaFrame.Base;
 using VelnoLin.Presentation.Scenes3D.Contracts.Annotation;
 using VelnoLin.Tools.Extensions.Color;
 using Evvovik.Quatato.UI;
-using Evvovik.Quatato.UI.Core;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 {

@@ -6,7 +6,6 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
     using System.Windows.Media.Media3D;
 
     using VelnoLin.Business.MediaManagement.Contracts.Annotations;
-    using VelnoLin.Presentation.Controls.OrientationControls;
     using VelnoLin.Presentation.Scenes3D.Annotations;
     using VelnoLin.Presentation.Scenes3D.Contracts.Annotation;
     using VelnoLin.Presentation.Scenes3D.Contracts.IViewportScenes;

@@ -3,7 +3,6 @@ using System.Linq;
 using System.Windows;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-using VelnoLin.Presentation.Controls.OrientationControls;
 using VelnoLin.Presentation.Scenes3D.Annotations;
 using VelnoLin.Presentation.Scenes3D.Contracts.Annotation;
 using VelnoLin.Presentation.Scenes3D.Contracts.IViewportScenes;

@@ -2,6 +2,7 @@
 
 using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts;
+using MediaBase = VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using Evvovik.Quatato.Domain;
 using Evvovik.Quatato.Utilities;
 using Evvovik.Quatato.Visualization;

@@ -9,9 +9,10 @@ using System.Linq;
 
 namespace VelnoLin.Presentation.Scenes3D.VisuManager
 {
-    internal abstract class VisuManagerSliceProjectionBase<TSceneModel>
+    internal abstract class VisuManagerSliceProjectionBase<TSceneModel, TScene>
         : VisuManagerVolumeProjection
-        where TSceneModel : SceneModelVolume2DImage<Scene2DSlice>
+        where TScene : Scene2D
+        where TSceneModel : SceneModelVolume2DImage<TScene>
     {
         private readonly Scene2DSlice _scene;
 
@@ -43,7 +44,7 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
                 return;
             }
 
-            var config = new SceneModelConfig<Scene2DSlice>(_scene);
+            var config = new SceneModelConfig<TScene>((TScene)(Scene2D)_scene);
             // TSceneModel must have a constructor taking the config, the volume and the lookup
             // provider, or CreateInstance throws at run time.
             var newSceneModel = (TSceneModel)Activator.CreateInstance(typeof(TSceneModel), config, volScan, TransferFunctionProvider);

@@ -3,7 +3,7 @@ using Evvovik.Quatato.Visualization;
 namespace VelnoLin.Presentation.Scenes3D.VisuManager
 {
     internal class VisuManagerThickSliceProjection
-        : VisuManagerSliceProjectionBase<SceneModelVolume2DParallelProjection>
+        : VisuManagerSliceProjectionBase<SceneModelVolume2DParallelProjection, Scene2DProjectionParallel>
     {
         public VisuManagerThickSliceProjection(Scene2DSlice scene)
             : base(scene)

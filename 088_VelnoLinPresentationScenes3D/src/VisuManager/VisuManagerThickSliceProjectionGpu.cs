@@ -3,7 +3,7 @@ using Evvovik.Quatato.Visualization;
 namespace VelnoLin.Presentation.Scenes3D.VisuManager
 {
     internal class VisuManagerThickSliceProjectionGpu
-        : VisuManagerSliceProjectionBase<SceneModelParallelProjectionOffscreen>
+        : VisuManagerSliceProjectionBase<SceneModelParallelProjectionOffscreen, Scene2DProjectionParallel>
     {
         public VisuManagerThickSliceProjectionGpu(Scene2DSlice scene)
             : base(scene)

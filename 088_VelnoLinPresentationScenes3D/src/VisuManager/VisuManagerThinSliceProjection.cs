@@ -3,7 +3,7 @@ using Evvovik.Quatato.Visualization;
 namespace VelnoLin.Presentation.Scenes3D.VisuManager
 {
     internal class VisuManagerThinSliceProjection
-        : VisuManagerSliceProjectionBase<SceneModelVolume2DSlice>
+        : VisuManagerSliceProjectionBase<SceneModelVolume2DSlice, Scene2D>
     {
         public VisuManagerThinSliceProjection(Scene2DSlice scene)
             : base(scene)

@@ -43,6 +43,8 @@ using Evvovik.Quatato.UI;
 using Evvovik.Quatato.Visualization;
 using Evvovik.Quatato.Visualization.DX;
 using Size = System.Windows.Size;
+using InputEvent = VelnoLin.Presentation.Common.InputEvents.InputEvent;
+using InteractionControlWpf = VelnoLin.Presentation.Controls.Interaction.InteractionControlWpf;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
 {

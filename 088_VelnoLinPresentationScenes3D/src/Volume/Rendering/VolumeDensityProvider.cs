@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Media;
 using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Processing;
+using VelnoLin.Presentation.Scenes3D.Annotations;
 using VelnoLin.Business.Model;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;
