@@ -71,6 +71,8 @@ namespace Evvovik.Quatato.Domain
                 : base(minValue, maxValue)
             {
                 m_Executor = executor;
+                // Transparent outside its range, so that the element whose range holds the value decides.
+                OutOfRangeValue = new ArgbColor(0, 0, 0, 0);
                 AggregatorFunc = TransferFuncAggregators.MediumRgba;
             }
 
@@ -90,6 +92,8 @@ namespace Evvovik.Quatato.Domain
                 : base(minValue, maxValue)
             {
                 m_Color = color;
+                // Transparent outside its range, so that the element whose range holds the value decides.
+                OutOfRangeValue = new ArgbColor(0, 0, 0, 0);
                 AggregatorFunc = TransferFuncAggregators.MediumRgba;
             }
 

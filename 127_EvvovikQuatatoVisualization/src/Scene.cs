@@ -851,6 +851,18 @@ namespace Evvovik.Quatato.Visualization
         }
 
         /// <summary>
+        /// The canvas position moved to the nearest point within the bounds (unchanged for empty bounds).
+        /// </summary>
+        protected Point ClampCanvasPosition(Point canvasPosition, Rect bounds)
+        {
+            if (bounds.IsEmpty)
+                return canvasPosition;
+
+            return new Point(Math.Min(Math.Max(canvasPosition.X, bounds.Left), bounds.Right),
+                             Math.Min(Math.Max(canvasPosition.Y, bounds.Top), bounds.Bottom));
+        }
+
+        /// <summary>
         /// Where the reference point of an overlay with the given bounds ends up when it is moved by the offset
         /// and kept within the region of interest; the base scene does not restrict it.
         /// </summary>

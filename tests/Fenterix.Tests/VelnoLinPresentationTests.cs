@@ -2,6 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using Evvovik.Quatato.Domain;
+using Evvovik.Quatato.Utilities;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Presentation.Controls.Contracts;
@@ -110,6 +112,34 @@ namespace Fenterix.Tests
             Assert.Equal("Plan", viewModel.Phases.Single().Key);
             Assert.DoesNotContain(viewModel.Phases.Single().NewWorkspaces, workspace => workspace.IsDefault);
             GC.KeepAlive(handler);
+        }
+
+        [Fact]
+        public void TheGreyWindowOfASliceMapsItsGreyValuesToBlackARampAndWhiteOrToTheEditingColours()
+        {
+            // As a slice's visu manager sets it up: one BGRA entry for each 16-bit grey value.
+            var window = new TFModelVolumeColorGrayScaleRamp(0, ushort.MaxValue, 0, 0, 1, false);
+            var lut = TransferFuncLutProvider<uint>.Create(window, new TransferFuncLutSampler(1 << 16), TransferFunctionMappers.ColorToUIntBGRA);
+            uint Grey(byte value) => 0xFF000000u | (uint)(value << 16 | value << 8 | value);
+
+            window.Min = 16384;
+            window.Max = 49152;
+            window.Update();
+
+            Assert.Equal(Grey(0), lut.Lut[1000]);
+            Assert.Equal(Grey(255), lut.Lut[60000]);
+            Assert.InRange(lut.Lut[32768] & 0xFF, 126u, 129u);
+
+            window.ApplyInversion = true;
+            window.Update();
+            Assert.Equal(Grey(255), lut.Lut[1000]);
+            Assert.Equal(Grey(0), lut.Lut[60000]);
+
+            // While the window is edited, the grey values outside it are marked in colour.
+            window.OutOfRangeColors = new OutOfRangeColors(new ArgbColor(127, 68, 95, 135), new ArgbColor(102, 248, 168, 0));
+            window.Update();
+            Assert.Equal(0x7F445F87u, lut.Lut[1000]);
+            Assert.Equal(0x66F8A800u, lut.Lut[60000]);
         }
     }
 }

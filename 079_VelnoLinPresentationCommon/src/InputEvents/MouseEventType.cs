@@ -19,6 +19,7 @@ namespace VelnoLin.Presentation.Common.InputEvents
         MouseMove = Move,
         MouseDown = Down,
         MouseUp = Up,
-        MouseLeave = Leave
+        MouseLeave = Leave,
+        ScrollWheel = Wheel
     }
 }

@@ -59,7 +59,7 @@ public sealed class DistanceMeasurement2DSceneAdapter : DistanceMeasurementAdapt
         /// </summary>
         private void UpdateUnit()
         {
-            ((Evvovik.Quatato.Domain.DistanceMeasurement) SceneModel.Measurement).UpdateUnit(
+            ((Evvovik.Quatato.Domain.Measurement.DistanceMeasurement) SceneModel.Measurement).UpdateUnit(
                 Annotation.LengthUnit.MappingFactor,
                 Annotation.LengthUnit.LogicalUnit.ToDisplayText());
 

@@ -16,6 +16,7 @@ using Evvovik.Quatato.Visualization;
 using Evvovik.Quatato.Visualization.SceneModels;
 using OrientedRectangle = Evvovik.Quatato.Utilities.OrientedRectangle;
 using Pen = Evvovik.Quatato.Utilities.Pen;
+using SimpleRay3D = VelnoLin.Tools.Types.SimpleRay3D;
 
 namespace VelnoLin.Presentation.Scenes3D.Annotations
 {

@@ -11,6 +11,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
     using System.Windows.Media;
     using System.Windows.Media.Media3D;
     using Color = System.Windows.Media.Color;
+    using SimpleRay3D = VelnoLin.Tools.Types.SimpleRay3D;
 
     /// <summary>
     /// Links an anchored annotation to a point-based measurement scene model. It writes control

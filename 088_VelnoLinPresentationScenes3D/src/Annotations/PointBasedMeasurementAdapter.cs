@@ -18,6 +18,7 @@ using Evvovik.Quatato.Visualization;
 using Evvovik.Quatato.Visualization.SceneModelInterfaces;
 using Pen = Evvovik.Quatato.Utilities.Pen;
 using Rotation = VelnoLin.Tools.Extensions.Rotation;
+using SimpleRay3D = VelnoLin.Tools.Types.SimpleRay3D;
 
 namespace VelnoLin.Presentation.Scenes3D.Annotations
 {

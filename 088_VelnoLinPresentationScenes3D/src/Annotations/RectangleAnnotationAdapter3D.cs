@@ -5,6 +5,7 @@ using Evvovik.Quatato.Utilities;
 using Evvovik.Quatato.Visualization;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.MediaAspects;
+using OrientedRectangle = VelnoLin.Tools.Extensions.Media.OrientedRectangle;
 
 namespace VelnoLin.Presentation.Scenes3D.Annotations
 {

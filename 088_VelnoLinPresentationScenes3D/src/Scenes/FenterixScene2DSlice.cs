@@ -12,6 +12,7 @@ using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media.Media3D;
+using RotationAxis = VelnoLin.Business.MediaManagement.Contracts.BaseTypes.RotationAxis;
 
 namespace VelnoLin.Presentation.Scenes3D.Scenes
 {

@@ -8,6 +8,7 @@ using VelnoLin.Business.MediaManagement.Interaction;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Presentation.Scenes3D.Extensions;
 using VelnoLin.Tools.Domain.Core;
+using OrientedRectangle = VelnoLin.Tools.Extensions.Media.OrientedRectangle;
 
 namespace VelnoLin.Presentation.Scenes3D.Scenes
 {

@@ -45,6 +45,8 @@ using Evvovik.Quatato.Visualization.DX;
 using Size = System.Windows.Size;
 using InputEvent = VelnoLin.Presentation.Common.InputEvents.InputEvent;
 using InteractionControlWpf = VelnoLin.Presentation.Controls.Interaction.InteractionControlWpf;
+using MouseEvent = VelnoLin.Presentation.Common.InputEvents.MouseEvent;
+using MouseEventType = VelnoLin.Presentation.Common.InputEvents.MouseEventType;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
 {
