@@ -17,6 +17,18 @@ namespace VelnoLin.Presentation.Controls
         private readonly IInputElement _inputReference;
         #endregion
 
+        /// <summary>
+        /// The editor of the frame view: dragging on the view with the left button changes its frame's
+        /// brightness (up and down) and contrast (left and right).
+        /// </summary>
+        public BrightnessContrastEditor(IViewportScenes.IMediaFrameViewBase mediaFrameViewBase)
+        {
+            _mediaFrameViewBase = mediaFrameViewBase;
+            _inputReference = (IInputElement)mediaFrameViewBase;
+            _stopWatch = new Stopwatch();
+            _inputReference.PreviewMouseLeftButtonDown += InputReference_PreviewMouseLeftButtonDown;
+        }
+
         public void Dispose()
         {
             _inputReference.PreviewMouseLeftButtonDown -= InputReference_PreviewMouseLeftButtonDown;

@@ -1,6 +1,7 @@
 using System;
 using VelnoLin.Tools.Exceptions;
 using Evvovik.Quatato.Visualization;
+using VelnoLin.Presentation.Scenes3D.Tools;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 

@@ -15,6 +15,8 @@ namespace Evvovik.Quatato.Visualization
 	  Before = Starting,
 	  After = Finished,
 	  RenderingStopped = Idle,
+	  Begin = Starting,
+	  End = Finished,
 	}
 
 	/// <summary>

@@ -43,6 +43,12 @@ namespace VelnoLin.Business.MediaManagement.Interaction
         {
             ENDO_ROTATION,
             ENDO_FOCUSPOINT_MOVEMENT,
+
+            /// <summary>
+            /// Other names of the members that callers use.
+            /// </summary>
+            Path = ENDO_FOCUSPOINT_MOVEMENT,
+            None = ENDO_ROTATION
         }
     }
 }

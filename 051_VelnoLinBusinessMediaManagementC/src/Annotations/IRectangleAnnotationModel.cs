@@ -22,6 +22,12 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Annotations
     public enum RectangleAnnotationAppearance
     {
         Small, // Only rectangle border and axes will be rendered
-        Full // Border, axes, corners will be rendered
+        Full, // Border, axes, corners will be rendered
+
+        /// <summary>
+        /// Other names of the members that callers use.
+        /// </summary>
+        Ticks = Small,
+        FullLength = Full
     }
 }

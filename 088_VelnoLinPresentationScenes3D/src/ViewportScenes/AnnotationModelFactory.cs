@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using VelnoLin.Business.MediaManagement.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.MediaAspects;
@@ -10,6 +12,27 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
     public partial class AnnotationModelFactory : IAnnotationModelFactory
     {
         private readonly IColorProvider _colorProvider;
+
+        public AnnotationModelFactory(IColorProvider colorProvider)
+        {
+            _colorProvider = colorProvider;
+        }
+
+        /// <summary>
+        /// A new measurement of the frame, coloured with a colour that none of the frame's annotations has yet.
+        /// </summary>
+        private T PrepareAnchoredMeasurement<T>(Func<T> create, IMediaFrameModel mediaFrameModel)
+        {
+            var measurement = create();
+
+            if (measurement is IContainsColor coloredMeasurement)
+            {
+                coloredMeasurement.Color = _colorProvider.GetUnusedColor(
+                    mediaFrameModel.Annotations.OfType<IContainsColor>().Select(annotation => annotation.Color));
+            }
+
+            return measurement;
+        }
 
         /// <summary>
         /// Length, angle, reference and free-line models all go through PrepareAnchoredMeasurement

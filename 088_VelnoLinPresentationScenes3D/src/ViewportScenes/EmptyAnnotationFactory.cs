@@ -2,6 +2,7 @@ using System.Windows;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Presentation.Scenes3D.Annotations;
 using VelnoLin.Presentation.Scenes3D.Contracts.Annotation;
+using VelnoLin.Presentation.Scenes3D.MeasurementViewModels;
 using VelnoLin.Tools.Exceptions;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes

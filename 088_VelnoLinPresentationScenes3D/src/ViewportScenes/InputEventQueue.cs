@@ -58,6 +58,31 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
         /// <summary>
         /// Push an event and add a time tag for later sorting
         /// </summary>
+        /// <summary>
+        /// Hands the queued events, mouse, key and touch alike, to the processor in the order in which they arrived
+        /// (their time stamps) and empties the queue.
+        /// </summary>
+        private void ProcessEventList()
+        {
+            var events = new List<InputEvent>();
+
+            lock (_inputEventsList)
+            {
+                events.AddRange(_inputEventsList);
+                _inputEventsList.Clear();
+            }
+
+            lock (_touchEventDict)
+            {
+                foreach (var touchEvents in _touchEventDict.Values)
+                    events.AddRange(touchEvents);
+                _touchEventDict.Clear();
+            }
+
+            events.Sort(InputEvent.Compare);
+            events.ForEach(_eventProcessor);
+        }
+
         public void ProcessEvent(InputEvent e)
         {
             // Stamped before the queueing check, so direct and queued events share one increasing

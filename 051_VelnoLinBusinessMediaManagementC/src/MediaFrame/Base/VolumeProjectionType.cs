@@ -38,6 +38,11 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
         VolumePanorama = Panorama,
         PanoramaCurve = Panorama,
         Volume3DSurface = Perspective3D,
-        SpatialPlanning = Perspective3D
+        SpatialPlanning = Perspective3D,
+
+        /// <summary>
+        /// Other names of the members that callers use.
+        /// </summary>
+        SAG = Slice
     }
 }

@@ -21,6 +21,8 @@ using Evvovik.Quatato.Visualization;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base;
 
+using Tools = VelnoLin.Tools;
+
 public abstract class MediaFrameViewVolSliceProjection : MediaFrameViewVolProjection
 {
     private readonly WidgetAnnotationHelper _widgetAnnotationHelper;

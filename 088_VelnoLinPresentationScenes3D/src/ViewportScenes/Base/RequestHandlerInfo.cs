@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Callbacks.Contracts;
 
