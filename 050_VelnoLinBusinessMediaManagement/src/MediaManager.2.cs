@@ -85,7 +85,7 @@ namespace VelnoLin.Business.MediaManagement
 			// When the viewset yields no guids, the media itself is the only root. Distinct drops
 			// duplicate instances, e.g. two image guids that resolve to the same root.
 			return scanModelAndImageGuidsList.Any()
-				? scanModelAndImageGuidsList.Select(ii => GetInstance(ii) as IMediaBaseModelRoot).Distinct().ToList()
+				? scanModelAndImageGuidsList.Select(ii => ((IMediaManagerInternal)this).GetModelRootMediaModel(ii)).Distinct().ToList()
 				: new List<IMediaBaseModelRoot>() { media };
 		}
 
@@ -117,7 +117,7 @@ namespace VelnoLin.Business.MediaManagement
 			var allItemsBelow = GetSubtree(model, GetSpecializedSubtreeRoot);
 			modifiedMediaGuids = ExecuteOperationWithLock(
 				allItemsBelow,
-				ii => ii.HideMedia(),
+				ii => ((IHideMediaBaseModel)ii).Hide(),
 				LockLevel.Patient,
 				false);
 
@@ -146,7 +146,7 @@ namespace VelnoLin.Business.MediaManagement
 
 			modifiedMediaGuids = ExecuteOperationWithLock(
 				allItemsList,
-				ii => ii.UnHideMedia(),
+				ii => ((IHideMediaBaseModel)ii).UnHide(),
 				LockLevel.Patient,
 				false);
 
@@ -171,7 +171,7 @@ namespace VelnoLin.Business.MediaManagement
 			// Only delete passes true as the final flag; hide, show and restore pass false.
 			modifiedMediaGuids = ExecuteOperationWithLock(
 				allItemsBelow,
-				ii => ii.SetIsDeleted(true),
+				ii => ((IDeleteMediaBaseModel)ii).Delete(),
 				LockLevel.Patient,
 				true);
 
@@ -194,7 +194,7 @@ namespace VelnoLin.Business.MediaManagement
 
 			modifiedMediaGuids = ExecuteOperationWithLock(
 				allItemsBelow,
-				ii => ii.SetIsDeleted(false),
+				ii => ((IDeleteMediaBaseModel)ii).Restore(),
 				LockLevel.Patient,
 				false);
 
@@ -218,7 +218,7 @@ namespace VelnoLin.Business.MediaManagement
 		{
 			if (!string.Equals(model.MediaDescriptor.LogicalName, "Projection"))
 			{
-				if (model.MediaDescriptor.MediaCategory != MediaCategory.CologneOds)
+				if (model.MediaDescriptor.Category != MediaCategory.CologneOds)
 				{
 					if (!string.Equals(model.MediaDescriptor.LogicalName, "Panorama"))
 					{
@@ -234,5 +234,7 @@ namespace VelnoLin.Business.MediaManagement
 		}
 
 		public IMediaBaseModel GetRoot(IMediaBaseModel model) => model.RootNode;
+
+		private static bool IsIOdtModel(IMediaBaseModel model) => model is IOdtModel;
 	}
 }

@@ -62,7 +62,7 @@ namespace VelnoLin.Business.MediaManagement
                 _notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, patientGuid));
             }
 
-            _eventAggregator.GetEvent<AnatomicRegionChangedEvent>().Publish(new AnatomicRegionChangedEventArgs(mediaGuid, anatomicRegions.ToFdiCsv()));
+            _eventAggregator.GetEvent<AnatomicRegionChangedEvent>().Publish(new AnatomicRegionChangedEventArgs(mediaGuid, anatomicRegions.ToFdiCsv(), false));
         }
 
         #region Private helpers
@@ -90,29 +90,29 @@ namespace VelnoLin.Business.MediaManagement
                     // When every node of the current tree is already held by the caching strategy,
                     // the matching cached model is returned and nothing is read from the data
                     // service; Single throws if the Guid is not in that tree.
-                    if (mediaBaseModels.All(_cachingStrategy.HasModel))
+                    if (mediaBaseModels.All(x => _cachingStrategy.TryGetCachedModel(x.Guid) != null))
                     {
                         return mediaBaseModels.Single(x => x.Guid == mediaBaseModel.Guid);
                     }
                     
                     mediaBaseDtos = GetSelfAndAllChildrenEntities(mediaBaseModel.Guid).ToList();
 
-                    mediaBaseModels = mediaBaseDtos.Select(ClassicModelFactory.CreateClassicModelWithReasonableParentandPatient).ToList();
+                    mediaBaseModels = mediaBaseDtos.Select(CreateMediaBaseModel).ToList();
 
                     // Checked again on the freshly built models, because the stored data may mark
                     // media as outsourced even when the in-memory tree did not.
                     EnsureMediaNotOutsourced(mediaBaseModels);
 
-                    mediaBaseModels.Where(x => !x.IsImage).ForEach(x => x.LoadDescriptorIfPossible());
+                    mediaBaseModels.Where(x => !(x is IRasterImageModel)).ForEach(x => x.Load());
                 }
 
                 // Runs after the non-image descriptors are loaded but before the image
                 // descriptors, so images are loaded and sharpened only once the migration step has
                 // had its chance to run.
                 ExecuteOneTimeMigrationOnFirstLoad(mediaBaseModel.RootNode, mediaBaseModels.Select(x => x.Guid).Distinct());
-                mediaBaseModels.Where(x => x.IsImage).ForEach(x => x.LoadDescriptorIfPossible());
+                mediaBaseModels.Where(x => x is IRasterImageModel).ForEach(x => x.Load());
 
-                mediaBaseModels.Where(x => x.IsImage).ForEach(x => x.SharpenDescriptorIfPossible());
+                mediaBaseModels.Where(x => x is IRasterImageModel).ForEach(x => x.SharpenDescriptorIfPossible());
 
                 // The cache is locked separately from _lock before its models are removed.
                 lock (_cachingStrategy)

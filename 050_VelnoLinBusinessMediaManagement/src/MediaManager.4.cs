@@ -36,7 +36,7 @@ namespace VelnoLin.Business.MediaManagement
                     return;
                 }
 
-                if (!CloseSupportCoordinator.Instance.AreApplicationsClosing && args.Patient != null)
+                if (!CloseSupportCoordinator.Instance.AreApplicationsClosing && args.Current != null)
                 {
                     // The deadlock flag is reset only when a patient is registered and the
                     // applications are not closing.
@@ -65,7 +65,7 @@ namespace VelnoLin.Business.MediaManagement
 
                 // All roots are locked together for the move and released when the using block
                 // ends.
-                using (_locker.Acquire(imr.Select(p => p.GetLockRequest())))
+                using (_locker.Acquire(imr.Select(p => GetMediaBaseLockRequest(LockLevel.Write, p))))
                 {
                     return _moveMediaService.MoveMediaToPatient(((IMediaBaseModelInternal)mediaToMove).MediaBase, patient.Key, isViewset);
                 }
@@ -109,10 +109,10 @@ namespace VelnoLin.Business.MediaManagement
                     if (rootDto.PatientKey != null)
                     {
                         // Set the owning patient
-                        var mediaModel = mediaBaseModelRoot.GetPatient();
+                        var mediaModel = mediaBaseModelRoot.RootNode;
                         // A media root that names a patient key whose patient cannot be resolved
                         // is an error; the tree is not cached in that case.
-                        var patient = _patientManager.GetPatient(rootDto.PatientKey.Value, true);
+                        var patient = _patientManager.TryGetPatient(rootDto.PatientKey.Value, true);
 
                         if (patient == null)
                         {
@@ -125,7 +125,7 @@ namespace VelnoLin.Business.MediaManagement
 
                     foreach (var childModel in modelsToCache)
                     {
-                        _cachingStrategy.TryCacheModel(childModel);
+                        _cachingStrategy.Add(childModel);
                     }
                 }
                 else
@@ -153,7 +153,7 @@ namespace VelnoLin.Business.MediaManagement
                     foreach (var childModel in mediaBaseModelRoot.GetSelfAndAllChildrenModels()
                         .Where(n => !n.IsDisposed))
                     {
-                        _cachingStrategy.TryCacheModel(childModel);
+                        _cachingStrategy.Add(childModel);
                     }
                 }
 
@@ -181,7 +181,7 @@ namespace VelnoLin.Business.MediaManagement
 
             // Only elements that are non-null and whose RootNode is not a new guid are attached.
             // All of them become direct children of the given node.
-            foreach (var childModel in treeElements.Where(n => n != null && !n.RootNode.IsNewGuid())
+            foreach (var childModel in treeElements.Where(n => n != null && n.RootNode != Guid.Empty)
                          .Select(CreateMediaBaseModel))
             {
                 ((INewMediaBaseModel)mbm).AddChild(childModel);
@@ -194,9 +194,9 @@ namespace VelnoLin.Business.MediaManagement
         {
             // The descriptor must hold a logical name entry; a missing key makes the dictionary
             // lookup throw before any model is resolved.
-            var logicalNameDefaultValue = (string) mediaBaseDto.Descriptor.KeyValues[MediaBaseDto.LogicalNameKey];
+            var logicalNameDefaultValue = mediaBaseDto.Descriptor.LogicalName;
 
-            var mediaLoadableInfo = _container.GetMediaLoadableInfo(mediaBaseDto.Descriptor.Category,
+            var mediaLoadableInfo = _container.IsMediaLoadable(mediaBaseDto.Descriptor.Category,
                 logicalNameDefaultValue);
 
             IMediaBaseModel mbm = default;
@@ -234,7 +234,7 @@ namespace VelnoLin.Business.MediaManagement
                     throw new ArgumentOutOfRangeException();
             }
 
-            ((IMediaBaseModelInternal)mbm).SetDto(mediaBaseDto);
+            ((IMediaBaseModelInternal)mbm).AttachMediaBase(mediaBaseDto);
             return mbm;
         }
 
@@ -254,7 +254,7 @@ namespace VelnoLin.Business.MediaManagement
                 ArgumentAssert.NotNull(findingKey, "mediaId");
 
                 // Does the internal cache contain a model matching the finding key
-                return _cachingStrategy.TryGetCachedModelById(findingKey);
+                return _cachingStrategy.TryGetCachedModel(findingKey);
             }
         }
 
@@ -269,7 +269,7 @@ namespace VelnoLin.Business.MediaManagement
             // no model.
             var model = TryGetModelForFindingId(dto?.AssociatedMediaId ?? -1);
 
-            model?.UpdateOnFindingDeleted();
+            model?.UpdateOnFindingCreatedOrModified();
             }
 
         private void OnFindingCreatedOrUpdated(FindingEventArgument eventArgs)

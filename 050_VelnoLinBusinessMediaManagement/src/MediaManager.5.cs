@@ -37,6 +37,7 @@ using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Resources;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
+using PatientRegistrationChangedEvent = VelnoLin.Business.PatientManagement.Contracts.Events.PatientRegistrationChangedEvent;
 
 namespace VelnoLin.Business.MediaManagement
 {
@@ -73,7 +74,7 @@ namespace VelnoLin.Business.MediaManagement
                     // access.
                     lock (_lock)
                     {
-                        media = this._cachingStrategy.GetMediaModel(g) as MediaBase.MediaBaseModel;
+                        media = this._cachingStrategy.TryGetCachedModel(g) as MediaBase.MediaBaseModel;
                     }
 
                     // media == null => medium was not in cache 
@@ -107,7 +108,7 @@ namespace VelnoLin.Business.MediaManagement
                 }
                 catch (Exception ex)
                 {
-                    this._logger.Warn("An unexpected error occurred, while performing an update on the IsHidden-state of the cached medium with Guid '{0}'.".FormatWith(g), ex);
+                    this._logger.Warn(string.Format("An unexpected error occurred, while performing an update on the IsHidden-state of the cached medium with Guid '{0}'.", g), ex);
                 }
             }
         }
@@ -119,7 +120,7 @@ namespace VelnoLin.Business.MediaManagement
         {
             lock (_lock)
             {
-                _cachingStrategy.ResetCache();
+                _cachingStrategy.RemoveAll();
             }
         }
 
@@ -164,7 +165,7 @@ namespace VelnoLin.Business.MediaManagement
             // after the lock is released.
             lock (_lock)
             {
-                medium = (IMediaBaseModel)_cachingStrategy.GetMediaModel(anatomicRegionChangedEventArgs.MediaGuid);
+                medium = (IMediaBaseModel)_cachingStrategy.TryGetCachedModel(anatomicRegionChangedEventArgs.MediaGuid);
             }
 
             // A medium that is not cached has nothing to update; the change from the other station
@@ -174,7 +175,7 @@ namespace VelnoLin.Business.MediaManagement
                 return;
             }
 
-            medium.AnatomicRegions = anatomicRegionChangedEventArgs.AnatomicRegions;
+            medium.UpdateAnatomicRegions(anatomicRegionChangedEventArgs.AnatomicRegions);
         }
 
         #region UserManagement Event Handlers
@@ -278,7 +279,7 @@ namespace VelnoLin.Business.MediaManagement
             // Removing only unlocked media keeps media that hold a lock in the cache.
             if (onlyUnlocked)
             {
-                _cachingStrategy.RemoveAllUnlocked();
+                _cachingStrategy.RemoveUnlocked();
                 return;
             }
 

@@ -58,6 +58,20 @@ namespace VelnoLin.Business.MediaManagement
         #region Construction, Initialization, Disposal
 
 
+        public async Task<bool> DoesMediumExistAsync(int mediaId, CancellationToken cancellationToken)
+        {
+            var queryResult = new AndQueryList();
+            queryResult.AddQueryEntry("Key", mediaId);
+            return await _mediaBaseDataService.DoesMediumExistAsync(queryResult, cancellationToken);
+        }
+
+        public async Task<bool> DoesMediumExistAsync(Guid mediaGuid, CancellationToken cancellationToken)
+        {
+            var queryResult = new AndQueryList();
+            queryResult.AddQueryEntry("Guid", mediaGuid);
+            return await _mediaBaseDataService.DoesMediumExistAsync(queryResult, cancellationToken);
+        }
+
         public async Task<bool> PatientHasMediaAsync(IPatientModel patientModel, string importHash, CancellationToken cancellationToken)
         {
             ArgumentAssert.NotNull(patientModel, nameof(patientModel));
@@ -154,7 +168,7 @@ namespace VelnoLin.Business.MediaManagement
             return _loadTreeRootLock.SerializeCallForResource(mediaBaseModel.RootNode, () =>
             {
 
-                return null;
+                return LoadTreeFunction(mediaBaseModel);
             });
         }
 
@@ -229,7 +243,7 @@ namespace VelnoLin.Business.MediaManagement
             queryList.AddQueryEntry("OrderId", orderId, QueryOperator.Equals);
             // Only media whose descriptor category is a study image count as the scan for an
             // order.
-            queryList.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.Category)}", MediaCategory.StudyImage, QueryOperator.Equals);
+            queryList.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.Category)}", MediaCategory.Scan, QueryOperator.Equals);
 
             // Distinct removes ids that the query returns more than once, so a medium that appears
             // twice is not counted as several.
@@ -258,7 +272,7 @@ namespace VelnoLin.Business.MediaManagement
             // This check uses the same filter as TryGetMediaByOrderId but loads no model. It only
             // reports whether any id exists.
             queryList.AddQueryEntry("OrderId", orderId, QueryOperator.Equals);
-            queryList.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.Category)}", MediaCategory.StudyImage, QueryOperator.Equals);
+            queryList.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.Category)}", MediaCategory.Scan, QueryOperator.Equals);
 
             var mediaIds = _mediaBaseDataService.GetIds(queryList);
             return mediaIds.Any();
@@ -358,7 +372,7 @@ namespace VelnoLin.Business.MediaManagement
                 var queryList = new AndQueryList();
                 queryList.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Equals);
                 queryList.AddQueryEntry(nameof(MediaBaseDto.ImportHash), importHash, QueryOperator.Equals);
-                var result = _mediaBaseDataService.SearchMediaBase(queryList, 0, 0);
+                var result = _mediaBaseDataService.SearchMediaBaseDtos(queryList, 0, 0);
 
                 // If several stored media match the patient and hash, only the first result is
                 // expanded into a tree.

@@ -1,6 +1,7 @@
 using System;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Tools.Extensions.Media.Contracts;
+using VelnoLin.Business.MediaManagement.MediaBase;
 
 namespace VelnoLin.Business.MediaManagement;
 

@@ -44,5 +44,11 @@ namespace VelnoLin.Business.MediaManagement.Contracts
         IList<IMediaBaseModel> GetSelfAndAllItemsOfPathToRoot(IMediaBaseModel model);
 
         IList<IMediaBaseModel> GetAllItemsOfPathToRoot(IMediaBaseModel model);
+
+        IMediaBaseModelRoot GetModelRootMediaModel(Guid mediaGuid);
+
+        IMediaBaseModel GetModelMediaModel(VelnoLin.Data.Dto.MediaBaseDto mediaBaseDto);
+
+        IEnumerable<VelnoLin.Data.Dto.MediaBaseDto> GetChildren(VelnoLin.Data.Dto.MediaBaseDto mediaBaseDto);
     }
 }

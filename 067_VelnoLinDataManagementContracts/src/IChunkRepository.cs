@@ -49,5 +49,10 @@ namespace VelnoLin.Data.Management.Contracts
                 void CopyChunk(string sourceChunkPath, string targetChunkPath, bool overwriteIfExists = false);
 
                 void CopyDirectory(string oldLocation, string newLocation, bool copySubDirs, bool overwriteIfExists = false);
+
+                /// <summary>
+                /// The virtual path under which the file of the given DTO is stored.
+                /// </summary>
+                string GetVirtualPath(VelnoLin.Data.Dto.Base.DtoBase dto);
         }
 }

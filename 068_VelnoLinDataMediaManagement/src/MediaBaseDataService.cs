@@ -217,6 +217,32 @@ public sealed class MediaBaseDataService : DataServiceBase<MediaBaseDto>, IMedia
     public IList<MediaBaseDto> SearchMediaByOrderIds(IList<int> orderKeys) =>
         AsyncExtensions.CallSynchronous<IList<int>, IList<MediaBaseDto>>(SearchMediaByOrderIdsAsync, orderKeys, CancellationToken.None);
 
+    /// <inheritdoc cref="IMediaBaseDataService.GetMediaBaseChildren"/>
+    public IList<MediaBaseDto> GetMediaBaseChildren(Guid parentGuid)
+    {
+        var query = new AndQueryList();
+        query.AddQueryEntry(nameof(MediaBaseDto.Parent), parentGuid, QueryOperator.EqualTo);
+        return SearchMediaBaseDtos(query, 0, 0);
+    }
+
+    /// <inheritdoc cref="IMediaBaseDataService.GetTreeElementsForMedia"/>
+    public IReadOnlyCollection<MediaBaseDto> GetTreeElementsForMedia(Guid rootNode)
+    {
+        var query = new AndQueryList();
+        query.AddQueryEntry(nameof(MediaBaseDto.RootNode), rootNode, QueryOperator.EqualTo);
+        query.AddQueryEntry(nameof(MediaBaseDto.Guid), rootNode, QueryOperator.NotEqual);
+        return SearchMediaBaseDtos(query, 0, 0).ToList();
+    }
+
+    /// <summary>
+    /// Set when a database access of this service ended in a deadlock; the media manager clears it when another
+    /// patient is registered.
+    /// </summary>
+    public bool IsDeadlocked { get; set; }
+
+    /// <inheritdoc cref="IMediaBaseDataService.ResetIsDeadlockedValue"/>
+    public void ResetIsDeadlockedValue() => IsDeadlocked = false;
+
     /// <inheritdoc cref="DataServiceBase{TDto}"/>
     protected override async Task<MediaBaseDto> DoSaveAsync(MediaBaseDto item, Action<SaveContext<MediaBaseDto>>? before,
                                                                      Action<SaveContext<MediaBaseDto>>? after,

@@ -22,6 +22,21 @@ namespace VelnoLin.Data.MediaManagement.Contracts
         Task<IList<MediaBaseDto>> SearchMediaByOrderIdsAsync(IList<int> orderKeys, CancellationToken cancellationToken);
         IList<MediaBaseDto> SearchMediaByOrderIds(IList<int> orderKeys);
 
+        /// <summary>
+        /// The media whose parent is the given medium.
+        /// </summary>
+        IList<MediaBaseDto> GetMediaBaseChildren(Guid parentGuid);
+
+        /// <summary>
+        /// The media below the given root medium (their root node is it), without the root itself.
+        /// </summary>
+        IReadOnlyCollection<MediaBaseDto> GetTreeElementsForMedia(Guid rootNode);
+
+        /// <summary>
+        /// Clears the mark that the last database access ended in a deadlock.
+        /// </summary>
+        void ResetIsDeadlockedValue();
+
         Task<int> GetPatientMediaCountAsync(int patientId, CancellationToken cancellationToken);
 
         int GetPatientMediaCount(int patientId);

@@ -4,6 +4,10 @@ namespace VelnoLin.Tools
 {
     public class SecureMediaShare : ISecureMediaShare
     {
+        public SecureMediaShare() : this(RepositoryRootSection.Read())
+        {
+        }
+
         internal SecureMediaShare(RepositoryRootSection section)
         {
             // Falls back to the configured path when no local path is resolved.

@@ -18,7 +18,8 @@ namespace Fenterix.Tests
         [Fact]
         public async Task PersistedCallbacksSurviveARestartAndPlainOrUnreachableCallbacksAreRefused()
         {
-            var share = new Share();
+            _ = MediaLayerTests.MediaShareFolder.Value;
+            var share = new MediaShare();
             try
             {
                 var gateway = new RegisteredCallbackPersistanceGateway(share, LoggerService.GetInstance());
@@ -44,13 +45,8 @@ namespace Fenterix.Tests
             }
             finally
             {
-                Directory.Delete(share.UncPath, true);
+                Directory.Delete(Path.Combine(share.UncPath, "EntitySynchronisation"), true);
             }
-        }
-
-        private sealed class Share : IMediaShare
-        {
-            public string UncPath { get; } = Path.Combine(Path.GetTempPath(), "fenterix-sync-" + Guid.NewGuid().ToString("N"));
         }
     }
 }

@@ -10,12 +10,6 @@ namespace Fenterix.Tests
 {
     public class MediaStorageTests
     {
-        private sealed class Share : IMediaShare
-        {
-            public Share(string uncPath) { UncPath = uncPath; }
-            public string UncPath { get; }
-        }
-
         /// <summary>
         /// The media loader service hands out an XG volume as one gzip stream of its slices, in
         /// the order of their PMNAME in desc.xml, whatever the file order.
@@ -23,7 +17,7 @@ namespace Fenterix.Tests
         [Fact]
         public void LoadXGVolumeCompressesTheSlicesInDescOrder()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "fx-xgvolume-" + Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine(MediaLayerTests.MediaShareFolder.Value, "fx-xgvolume-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             try
             {
@@ -34,7 +28,7 @@ namespace Fenterix.Tests
                 File.WriteAllText(Path.Combine(folder, "desc.xml"),
                     "<FOLDERDESC><BLOBs><BLOB PMNAME=\"2\" FILENAME=\"a.raw\"/><BLOB PMNAME=\"1\" FILENAME=\"b.raw\"/></BLOBs></FOLDERDESC>");
 
-                var facade = new MediaLoaderServiceFacade(new Share(folder));
+                var facade = new MediaLoaderServiceFacade(new MediaShare());
                 var stream = facade.LoadXGVolume(folder, true);
                 var unpacked = new MemoryStream();
                 using (var gzip = new GZipStream(stream, CompressionMode.Decompress))

@@ -440,9 +440,25 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
         public bool IsOutsourced => MediaBase.OutsourcedDate.HasValue
                                     && (!MediaBase.InsourcedDate.HasValue || MediaBase.InsourcedDate < MediaBase.OutsourcedDate);
 
-        public bool IsDeleted => MediaBase.IsDeleted;
+        public bool IsDeleted
+        {
+            get => MediaBase.IsDeleted;
+            set
+            {
+                MediaBase.IsDeleted = value;
+                RaisePropertyChanged(nameof(IsDeleted));
+            }
+        }
 
-        public bool IsHidden => MediaBase.IsHidden;
+        public bool IsHidden
+        {
+            get => MediaBase.IsHidden;
+            set
+            {
+                MediaBase.IsHidden = value;
+                RaisePropertyChanged(nameof(IsHidden));
+            }
+        }
 
         public bool? IsReimport
         {
@@ -515,7 +531,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
                 SaveMediaBaseInternal();
                 if (_previewImageModified && PreviewImage != null)
                 {
-                    SavePreviewStream(PreviewImage.ToStream());
+                    SavePreviewStream(PreviewImage.ToJpgStream());
                     _previewImageModified = false;
                 }
             }

@@ -89,7 +89,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
                         }
                         else
                         {
-                            Stream stream = _loaderSaverLocator.GetLoader(contentType).Serialize(this);
+                            Stream stream = _loaderSaverLocator.GetSaver(contentType).Save(this);
                             SaveBinaryData(filePath, stream);
                         }
 
@@ -109,7 +109,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
                     // flag is reset so a later insert or save does not write it again.
                     if (_previewImageModified)
                     {
-                        SavePreviewStream(PreviewImage.ToStream());
+                        SavePreviewStream(PreviewImage.ToJpgStream());
                         _previewImageModified = false;
                     }
 
@@ -139,7 +139,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
                 replacementImage,
                 new ScaleTransform(150d / replacementImage.PixelWidth, 150d / replacementImage.PixelHeight));
 
-            SavePreviewStream(_previewImage.ToStream());
+            SavePreviewStream(_previewImage.ToJpgStream());
         }
 
         /// <summary>

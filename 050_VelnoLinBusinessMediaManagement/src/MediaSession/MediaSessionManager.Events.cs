@@ -16,7 +16,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
     {
         private void RegisterAtEvents()
         {
-            _eventAggregator.GetEvent<VelnoLin.Tools.Extensions.Modularity.Contracts.ApplicationEvents.ApplicationExit>()
+            _eventAggregator.GetEvent<VelnoLin.Tools.Extensions.Modularity.ApplicationEvents.ApplicationExit>()
                             .Subscribe(OnApplicationExitEvent);
 
             _eventAggregator.GetEvent<PatientRegistrationChangedEvent>()
@@ -34,7 +34,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
         private void DeregisterFromEvents()
         {
-            _eventAggregator.GetEvent<VelnoLin.Tools.Extensions.Modularity.Contracts.ApplicationEvents.ApplicationExit>()
+            _eventAggregator.GetEvent<VelnoLin.Tools.Extensions.Modularity.ApplicationEvents.ApplicationExit>()
                             .Unsubscribe(OnApplicationExitEvent);
 
             _eventAggregator.GetEvent<PatientRegistrationChangedEvent>()

@@ -18,6 +18,7 @@ using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Business.MediaManagement.Contracts.Events.SessionEvents;
 using CurrentMediaSessionChangedEvent = VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents.CurrentMediaSessionChangedEvent;
+using CurrentMediaSessionChangedEventArgs = VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents.CurrentMediaSessionChangedEventArgs;
 
 namespace VelnoLin.Business.MediaManagement.MediaSession
 {

@@ -30,6 +30,7 @@ using VelnoLin.Tools.Extensions.Rendering;
 using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Data.Notifications.Dto.V1.Media;
 using VelnoLin.Tools.Exceptions;
+using MediaSessionsPersistenceChangedNotification = VelnoLin.Data.Notifications.Dto.V1.Media.MediaSessionsPersistenceChangedNotification;
 
 #endregion
 

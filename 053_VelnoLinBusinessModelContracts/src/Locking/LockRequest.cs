@@ -34,7 +34,7 @@ namespace VelnoLin.Business.Model.Contracts.Locking
         /// <param name="level">The level of the lock.</param>
         /// <param name="lockType">Defines what type of lock should be obtained.</param>
         /// <param name="patientGuid">The patient guid of the patient associated to the patient-related lock.</param>
-        public LockRequest(Guid instanceId, LockLevel level, LockType lockType, Guid? patientGuid)
+        public LockRequest(Guid instanceId, LockLevel level, LockType lockType = LockType.Media, Guid? patientGuid = null)
         {
             // Each call creates a new id, so two requests built with equal arguments are still
             // distinct.

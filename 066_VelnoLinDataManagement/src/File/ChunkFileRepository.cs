@@ -183,6 +183,12 @@ namespace VelnoLin.Data.Management.File
             _virtualStorage.CopyDirectory(oldLocation, newLocation, copySubDirs, overwriteIfExists);
         }
 
+        /// <inheritdoc/>
+        public string GetVirtualPath(VelnoLin.Data.Dto.Base.DtoBase dto)
+        {
+            return _virtualStorage.GetVirtualPath(dto);
+        }
+
 
     }
 }

@@ -70,7 +70,7 @@ public class VirtualStorageLocationProvider : IVirtualStorageLocationProvider
             // cannot be resolved and is rejected instead of defaulting to key 0.
             if (patientKey == null)
             {
-                throw new FenterixInvalidValueException(parameterName: nameof(mediaBaseDto.PatientKey));
+                throw new FenterixInvalidValueException(name: nameof(mediaBaseDto.PatientKey), faultedValue: null);
             }
 
             // GetValueOrDefault cannot yield the default here because the null case was rejected
@@ -97,7 +97,7 @@ public class VirtualStorageLocationProvider : IVirtualStorageLocationProvider
     /// <returns>Returns the generated snapshootpath based on the given media and text.</returns>
     private static string BuildSnapshotPath(MediaBaseDto mediaBaseDto)
     {
-        return VirtualStorageLocationBuilder.BuildMediaBaseSnapshotPath(fullFilePath: mediaBaseDto.FilePath);
+        return VirtualStorageLocationBuilder.BuildMediaBaseSnapshotPath(mediaFilePath: mediaBaseDto.FilePath);
     }
 
     /// <summary> Gets the filepath for the specified <see cref="PatientDto"/>. </summary>
@@ -112,7 +112,7 @@ public class VirtualStorageLocationProvider : IVirtualStorageLocationProvider
         if (string.IsNullOrEmpty(value: patientDto.PicturePath))
         {
             return VirtualStorageLocationBuilder.BuildPatientImageFilePath(patientKey: patientDto.Key,
-                                                                           filename: patientDto.LastName);
+                                                                           patientLastName: patientDto.LastName);
         }
 
         return patientDto.PicturePath;
@@ -133,7 +133,7 @@ public class VirtualStorageLocationProvider : IVirtualStorageLocationProvider
         }
 
         // The finding key is passed as the media base key, and PatientId as the patient key.
-        return VirtualStorageLocationBuilder.BuildFindingImageFilePath(mediaBaseKey: findingDto.Key,
+        return VirtualStorageLocationBuilder.BuildFindingImageFilePath(findingKey: findingDto.Key,
                                                                        patientKey: findingDto.PatientId);
     }
 }

@@ -114,6 +114,10 @@ namespace VelnoLin.Data.Management.NHibernate
                 }
 
                 configuration.SetProperty("connection.connection_string", dbConnectionString);
+                // SQLite begins a transaction at the default Serializable level with the database's write lock
+                // (BEGIN IMMEDIATE); at ReadCommitted it takes the lock at its first write (BEGIN). A repository call
+                // inside another's transaction context (its own session) would otherwise wait on the outer one.
+                configuration.SetProperty("connection.isolation", "ReadCommitted");
 
                 // The connection is static, so the first embedded factory built in the process
                 // opens it and later instances keep it even if their path differs.

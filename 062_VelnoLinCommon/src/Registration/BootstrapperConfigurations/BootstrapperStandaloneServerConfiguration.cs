@@ -53,6 +53,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterDataServices();
 
             container.RegisterSingletonInstance<IVirtualStorageLocationProvider, VirtualStorageLocationProvider>();
+            container.RegisterSingletonInstance<VelnoLin.Tools.IMediaShare, VelnoLin.Tools.MediaShare>();
+            container.RegisterSingletonInstance<VelnoLin.Tools.ISecureMediaShare, VelnoLin.Tools.SecureMediaShare>();
 
             container.RegisterSingletonInstance<ILegacyPatientDataService, LegacyPatientDataService>();
             container.RegisterSingletonInstance<IFindingDataService, FindingDataService>();

@@ -60,7 +60,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Med
          
          switch (type)
          {
-            case MediaCategory.Raster2DImage :
+            case MediaCategory.RasterImage :
             {
                // Raster images and volumes carry a second Lazy for their header, which is
                // evaluated under the same flag as the metadata.
@@ -69,7 +69,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Med
                   new Lazy<RasterImageHeader>(() => default(RasterImageHeader)).EvaluateWhen(loadMetadataImmediately));
             }
 
-            case MediaCategory.RawData :
+            case MediaCategory.Scan :
                // Names are matched exactly and case-sensitively; any other raw data name falls
                // through to the generic scan summary.
                if (name == "XRay2D.Scan")
@@ -101,7 +101,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Med
                   new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()).EvaluateWhen(loadMetadataImmediately),
                   new Lazy<VolumeHeader>(() => default(VolumeHeader)).EvaluateWhen(loadMetadataImmediately));
 
-            case MediaCategory.Mesh3D :
+            case MediaCategory.Mesh :
                return new MeshMediaSummary(mediaSummary,
                   new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()).EvaluateWhen(loadMetadataImmediately));
 
@@ -115,7 +115,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Med
 
             // An annotation set of 2D images maps to the CAD/CAM case summary, not to an image
             // summary.
-            case MediaCategory.AnnotationSet2DImages :
+            case MediaCategory.CADCAM :
             {
                var metadata = new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()).EvaluateWhen(loadMetadataImmediately);
 
@@ -126,7 +126,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Med
                );
             }
 
-            case MediaCategory.ExtensionMedia :
+            case MediaCategory.Extension :
                return new ExtensionMediaSummary(mediaSummary,
                   new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()).EvaluateWhen(loadMetadataImmediately));
          }

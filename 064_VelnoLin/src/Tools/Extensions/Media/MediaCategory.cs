@@ -17,5 +17,12 @@ namespace VelnoLin.Tools.Extensions.Media
         /// </summary>
         RasterImage, VectorImage, Scan, Volume, VolumeSequence, Extension, Mesh, TextureSequence,Report, VideoSequence
         , Audio, Protocol, Documentation, Blob, Surface, Order, CADCAM
+
+        /// <summary>
+        /// Categories that the media manager asks for and that no descriptor here carries: a Cologne ODS medium
+        /// (kept apart when media are hidden), a viewset item file (loaded as an unsupported extension) and the
+        /// source of a questionnaire order.
+        /// </summary>
+        , CologneOds, KViewsetItemFile, Source
     };
 }

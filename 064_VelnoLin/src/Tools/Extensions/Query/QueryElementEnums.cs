@@ -132,6 +132,7 @@ namespace VelnoLin.Tools.Extensions.Query.Contracts
         GreaterOrEqual = Ge,
         Null = Default,
         EqualTo = Eq,
+        Equals = Eq,
         ContainedInList = In
     }
 }
