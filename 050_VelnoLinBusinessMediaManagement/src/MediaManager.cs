@@ -80,8 +80,8 @@ namespace VelnoLin.Business.MediaManagement
             var query = new AndQueryList();
             // Field names come from nameof on the DTO properties, so a renamed property keeps the
             // query in step.
-            query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Equals);
-            query.AddQueryEntry(nameof(MediaBaseDto.ImportHash), importHash, QueryOperator.Equals);
+            query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Eq);
+            query.AddQueryEntry(nameof(MediaBaseDto.ImportHash), importHash, QueryOperator.Eq);
 
             return await _mediaBaseDataService.DoesMediumExistAsync(query, cancellationToken);
         }
@@ -92,10 +92,10 @@ namespace VelnoLin.Business.MediaManagement
             ArgumentAssert.NotNull(descriptorLogicalName, nameof(descriptorLogicalName));
 
             var query = new AndQueryList();
-            query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Equals);
+            query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Eq);
             // The descriptor is matched through a dotted path to its logical name rather than by
             // key.
-            query.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.LogicalName)}", descriptorLogicalName, QueryOperator.Equals);
+            query.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.LogicalName)}", descriptorLogicalName, QueryOperator.Eq);
 
             return await _mediaBaseDataService.DoesMediumExistAsync(query, cancellationToken);
         }
@@ -199,8 +199,8 @@ namespace VelnoLin.Business.MediaManagement
             ArgumentAssert.NotNull(importHash, nameof(importHash));
 
             var query = new AndQueryList();
-            query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Equals);
-            query.AddQueryEntry(nameof(MediaBaseDto.ImportHash), importHash, QueryOperator.Equals);
+            query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Eq);
+            query.AddQueryEntry(nameof(MediaBaseDto.ImportHash), importHash, QueryOperator.Eq);
 
             return _mediaBaseDataService.DoesMediumExist(query);
         }
@@ -211,8 +211,8 @@ namespace VelnoLin.Business.MediaManagement
             ArgumentAssert.NotNull(descriptorLogicalName, nameof(descriptorLogicalName));
 
             var query = new AndQueryList();
-            query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Equals);
-            query.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.LogicalName)}", descriptorLogicalName, QueryOperator.Equals);
+            query.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Eq);
+            query.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.LogicalName)}", descriptorLogicalName, QueryOperator.Eq);
 
             return _mediaBaseDataService.DoesMediumExist(query);
         }
@@ -240,10 +240,10 @@ namespace VelnoLin.Business.MediaManagement
         public IScanModel TryGetMediaByOrderId(int orderId)
         {
             var queryList = new AndQueryList();
-            queryList.AddQueryEntry("OrderId", orderId, QueryOperator.Equals);
+            queryList.AddQueryEntry("OrderId", orderId, QueryOperator.Eq);
             // Only media whose descriptor category is a study image count as the scan for an
             // order.
-            queryList.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.Category)}", MediaCategory.Scan, QueryOperator.Equals);
+            queryList.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.Category)}", MediaCategory.Scan, QueryOperator.Eq);
 
             // Distinct removes ids that the query returns more than once, so a medium that appears
             // twice is not counted as several.
@@ -271,8 +271,8 @@ namespace VelnoLin.Business.MediaManagement
             var queryList = new AndQueryList();
             // This check uses the same filter as TryGetMediaByOrderId but loads no model. It only
             // reports whether any id exists.
-            queryList.AddQueryEntry("OrderId", orderId, QueryOperator.Equals);
-            queryList.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.Category)}", MediaCategory.Scan, QueryOperator.Equals);
+            queryList.AddQueryEntry("OrderId", orderId, QueryOperator.Eq);
+            queryList.AddQueryEntry($"Descriptor.{nameof(MediaBaseDescriptorDto.Category)}", MediaCategory.Scan, QueryOperator.Eq);
 
             var mediaIds = _mediaBaseDataService.GetIds(queryList);
             return mediaIds.Any();
@@ -370,8 +370,8 @@ namespace VelnoLin.Business.MediaManagement
 
                 //Load complete Tree from the database
                 var queryList = new AndQueryList();
-                queryList.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Equals);
-                queryList.AddQueryEntry(nameof(MediaBaseDto.ImportHash), importHash, QueryOperator.Equals);
+                queryList.AddQueryEntry(nameof(MediaBaseDto.PatientKey), patientModel.Key, QueryOperator.Eq);
+                queryList.AddQueryEntry(nameof(MediaBaseDto.ImportHash), importHash, QueryOperator.Eq);
                 var result = _mediaBaseDataService.SearchMediaBaseDtos(queryList, 0, 0);
 
                 // If several stored media match the patient and hash, only the first result is

@@ -83,7 +83,7 @@ namespace Evvovik.Api.AppServices.V5.Patients
             else
             {
                 searchFilter = new VelnoLin.Tools.Extensions.Query.AndQueryList();
-                queryOperator = VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Equal;
+                queryOperator = VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Eq;
                 like = string.Empty;
             }
 
@@ -100,12 +100,12 @@ namespace Evvovik.Api.AppServices.V5.Patients
             // Dates always use Equal, even in OR mode, so they never become substring matches.
             if (result.Value.dateOfBirthValue.HasValue)
             {
-                searchFilter.AddQueryEntry("BirthDate", result.Value.dateOfBirthValue.Value, VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Equal);
+                searchFilter.AddQueryEntry("BirthDate", result.Value.dateOfBirthValue.Value, VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Eq);
             }
 
             if (result.Value.dateOfLastMediaValue.HasValue)
             {
-                searchFilter.AddQueryEntry("LatestMediaDate", result.Value.dateOfLastMediaValue.Value, VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Equal);
+                searchFilter.AddQueryEntry("LatestMediaDate", result.Value.dateOfLastMediaValue.Value, VelnoLin.Tools.Extensions.Query.Contracts.QueryOperator.Eq);
             }
 
             // With no name or date criteria, an empty OR list is swapped for an empty AND list. An
@@ -224,9 +224,9 @@ namespace Evvovik.Api.AppServices.V5.Patients
 
             if (attendingDoctorUser != null)
             {
-                // An existing user who lacks the User role, compared ignoring case, is rejected
+                // An existing user who lacks the Doctor role, compared ignoring case, is rejected
                 // rather than given the role.
-                if (attendingDoctorUser.Roles.All(roleDto => !VelnoLin.Tools.Types.RoleNames.User.ToString().Equals(roleDto.RoleName, StringComparison.OrdinalIgnoreCase)))
+                if (attendingDoctorUser.Roles.All(roleDto => !VelnoLin.Tools.Types.RoleNames.Doctor.ToString().Equals(roleDto.RoleName, StringComparison.OrdinalIgnoreCase)))
                 {
                     throw this.BadRequestException("AttendingDoctor.RoleName");
                 }
@@ -234,9 +234,9 @@ namespace Evvovik.Api.AppServices.V5.Patients
                 return attendingDoctorUser.Key;
             }
 
-            var role = _roleDataService.GetUserRoleByName(VelnoLin.Tools.Types.RoleNames.User.ToString());
+            var role = _roleDataService.GetUserRoleByName(VelnoLin.Tools.Types.RoleNames.Doctor.ToString());
 
-            // A new doctor gets only the User role and just the names from the request.
+            // A new doctor gets only the Doctor role and just the names from the request.
             var user = new VelnoLin.Data.Dto.UserDto
             {
                 FirstName = attendingDoctor.FirstName,
