@@ -20,6 +20,9 @@ using VelnoLin.Tools.Extensions.IO;
 using VelnoLin.Fundamentals.CachingBehavior;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using ConfigurationStorageType = VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType;
+using ConfigurationChangedNotification = VelnoLin.Data.Notifications.Dto.V1.Configuration.ConfigurationChangedNotification;
+using ConfigurationChangedEvent = VelnoLin.Business.Model.Contracts.Events.ConfigurationChangedEvent;
+using ConnectionState = VelnoLin.Business.Model.Contracts.Events.ConnectionState;
 
 namespace VelnoLin.Business.Model.Configuration
 {
@@ -319,7 +322,7 @@ namespace VelnoLin.Business.Model.Configuration
             var configPath = _pathGenerator.GetUserSpecificPath(user, typeIdentifier);
 
             CacheGetResult<T> cachedConfigGetResult = _userConfigCache.GetCacheItem<T>(configPath);
-            if (cachedConfigGetResult != null && cachedConfigGetResult.ContainsData)
+            if (cachedConfigGetResult.ContainsData)
             {
                 // A cached null means the user has no file of their own, so the lookup falls
                 // through to the station level.
@@ -600,7 +603,7 @@ namespace VelnoLin.Business.Model.Configuration
         /// <inheritdoc />
         protected Task DoStoreAsync(string filePath, byte[] bytes, CancellationToken cancellationToken)
         {
-            return _chunkService.Value.SaveAsync(filePath, bytes, cancellationToken);
+            return _chunkService.Value.Save_Async(filePath, bytes);
         }
 
         /// <summary>
@@ -611,8 +614,8 @@ namespace VelnoLin.Business.Model.Configuration
         {
             // A newly established database connection may mean storage changed while it was down,
             // so all three caches are emptied and reloaded on demand.
-            if (eventArgs.ConnectionType == ConnectionType.Database &&
-                eventArgs.ConnectionState == ConnectionState.Established)
+            if (eventArgs.ConnectionType == ConnectionType.DbPersistence &&
+                eventArgs.ConnectionState == ConnectionState.Connected)
                 ClearAllCaches();
         }
 
@@ -663,7 +666,8 @@ namespace VelnoLin.Business.Model.Configuration
             {
                 // TryLoad may return null for a missing file. That case is treated as "no config"
                 // and does not throw.
-                using (Stream fileStream = _chunkService.Value.TryLoad(file))
+                var storedBytes = _chunkService.Value.TryLoad(file);
+                using (Stream fileStream = storedBytes == null ? null : new MemoryStream(storedBytes))
                 {
                     if (fileStream == null)
                         return null;

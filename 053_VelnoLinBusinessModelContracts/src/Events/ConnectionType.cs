@@ -18,6 +18,11 @@ namespace VelnoLin.Business.Model.Contracts.Events
         /// A user is logged in (Connected) or not.
         /// </summary>
         LoggedIn,
-        CloudPluginMessaging
+        CloudPluginMessaging,
+
+        /// <summary>
+        /// The connection to the database that persists the data.
+        /// </summary>
+        DbPersistence
     }
 }

@@ -64,6 +64,16 @@ namespace VelnoLin.Data.Services.Contracts.Base
             return Task.Run(() => chunkService.LoadChunk(virtualPath), cancellationToken);
         }
 
+        /// <summary>The chunk stored under the virtual path, or null when there is none.</summary>
+        public static Task<Stream> TryLoadAsync(this IChunkService chunkService, string virtualPath, CancellationToken cancellationToken)
+        {
+            return Task.Run(() =>
+            {
+                var bytes = chunkService.TryLoad(virtualPath);
+                return bytes == null ? null : (Stream)new MemoryStream(bytes);
+            }, cancellationToken);
+        }
+
         public static Task<bool> ExistsAsync(this IChunkService chunkService, string virtualPath, CancellationToken cancellationToken)
         {
             return Task.Run(() => chunkService.Exists(virtualPath), cancellationToken);

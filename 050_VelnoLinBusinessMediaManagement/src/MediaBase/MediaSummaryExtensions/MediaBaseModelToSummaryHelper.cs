@@ -31,7 +31,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions
             var rootSummaryNodes = _containerBuilder.BuildTree(summarySet);
 
             // Only the first typed root is used; First throws if BuildTypedTree yields no roots.
-            var typedSummaryTree = _containerBuilder.BuildTypedTree(rootSummaryNodes.AsEnumerable()).First();
+            var typedSummaryTree = _containerBuilder.BuildTypedTree(Enumerable.AsEnumerable(rootSummaryNodes)).First();
             var containers = _containerBuilder.BuildContainer(typedSummaryTree).Where(mediaSummaryContainer => mediaSummaryContainer.IsSelectableByUser()).ToList();
 
             // A single selectable container is returned even when its Guid differs from mediaGuid.

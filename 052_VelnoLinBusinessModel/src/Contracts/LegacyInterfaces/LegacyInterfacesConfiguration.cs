@@ -25,6 +25,11 @@ namespace VelnoLin.Business.Model.Contracts.LegacyInterfaces
         public string TypeIdentifier => "LegacyInterfacesConfiguration";
 
         /// <summary>
+        /// The interfaces that a new installation offers: every legacy interface.
+        /// </summary>
+        public IEnumerable<LegacyInterfaces> DefaultInterfaces() => (LegacyInterfaces[])System.Enum.GetValues(typeof(LegacyInterfaces));
+
+        /// <summary>
         /// In the default record only DefaultInterfaces are enabled and nothing is blocked.
         /// </summary>
         public static LegacyInterfacesConfiguration CreateDefaultConfiguration()

@@ -48,6 +48,19 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExte
         }
 
         /// <summary>
+        /// The typed summaries of one kind in a tree of typed summaries, as the container builders look for them.
+        /// </summary>
+        public static IEnumerable<(TResult, ITreeNode<MediaSummaryTypes.Types.TypedMediaSummary>)> Find<TResult>(this ITreeNode<MediaSummaryTypes.Types.TypedMediaSummary> tree) where TResult : class
+        {
+            return tree.Find<MediaSummaryTypes.Types.TypedMediaSummary, TResult>();
+        }
+
+        public static IEnumerable<(TResult, ITreeNode<MediaSummaryTypes.Types.TypedMediaSummary>)> Find<TResult>(this IEnumerable<ITreeNode<MediaSummaryTypes.Types.TypedMediaSummary>> tree) where TResult : class
+        {
+            return tree.Find<MediaSummaryTypes.Types.TypedMediaSummary, TResult>();
+        }
+
+        /// <summary>
         /// The node is added before its children. For a root with two leaf children the order is
         /// root, child1, child2.
         /// </summary>
