@@ -38,7 +38,10 @@ namespace VelnoLin.Tools
             }
         }
 
-        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        /// <summary>
+        /// The types of the assembly that can be loaded here.
+        /// </summary>
+        public static IEnumerable<Type> GetLoadableTypes(this Assembly assembly)
         {
             try
             {

@@ -9,6 +9,7 @@ namespace VelnoLin.Business.MediaManagement.Viewset
     using VelnoLin.Business.PatientManagement.Contracts;
     using VelnoLin.Tools;
     using VelnoLin.Tools.Order;
+    using OrderExecutionMode = VelnoLin.Tools.Order.OrderExecutionMode;
 
     public class ViewsetHandlingHelper : IViewsetHandlingHelper
     {

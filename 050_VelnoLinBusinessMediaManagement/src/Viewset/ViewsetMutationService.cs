@@ -17,6 +17,7 @@ namespace VelnoLin.Business.MediaManagement.Viewset
     using Tools;
     using Tools.Order;
     using Tools.Types;
+    using OrderExecutionMode = VelnoLin.Tools.Order.OrderExecutionMode;
 
     public class ViewsetMutationService : IViewsetMutationService
     {

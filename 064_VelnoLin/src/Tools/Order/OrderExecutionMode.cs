@@ -21,6 +21,18 @@ namespace VelnoLin.Tools.Order
         /// AutoAccept
         /// </summary>
         [EnumMember]
-        AutoAccept
+        AutoAccept,
+
+        /// <summary>
+        /// Executed at once, as the order of a viewset's view box that its images fill.
+        /// </summary>
+        [EnumMember]
+        Immediate,
+
+        /// <summary>
+        /// Executed to take the final snapshot of a viewset that is removed.
+        /// </summary>
+        [EnumMember]
+        EndSnapshot
     }
 }

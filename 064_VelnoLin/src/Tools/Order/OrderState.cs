@@ -118,6 +118,12 @@ namespace VelnoLin.Tools.Order
         /// An order of the worklist server (WLS)
         /// </summary>
         [EnumMember]
-        Wls
+        Wls,
+
+        /// <summary>
+        /// An order for media that the office information system (OIS) generated, as a view box of a viewset
+        /// </summary>
+        [EnumMember]
+        ByOisGeneratedMedia
     }
 }
