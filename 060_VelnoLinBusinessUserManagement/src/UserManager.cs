@@ -71,6 +71,15 @@ namespace VelnoLin.Business.UserManagement
         }
 
         /// <inheritdoc/>
+        public RoleDto Doctor => EnumToDto(RoleNames.Doctor);
+
+        /// <inheritdoc/>
+        public RoleDto RadiologyTech => EnumToDto(RoleNames.RadiologyTech);
+
+        /// <inheritdoc/>
+        public RoleDto DentalAssistant => EnumToDto(RoleNames.DentalAssistant);
+
+        /// <inheritdoc/>
         public RoleDto EnumToDto(RoleNames roleNames)
         {
             // Relies on the enum member names matching RoleName values; an unmatched name yields
@@ -187,7 +196,7 @@ namespace VelnoLin.Business.UserManagement
             UserDto dto = default;
             // Returns the first administrator reported by the data service, or null when there is
             // none.
-            var users = await _userDataService.GetUsersByRoleNameAsync(RoleNames.Administrator.ToString(), false, false, cancellationToken).ConfigureAwait(false);
+            var users = await Task.Run(() => _userDataService.GetUsersByRoleName(RoleNames.Administrator.ToString()), cancellationToken).ConfigureAwait(false);
             dto = users?.FirstOrDefault();
 
             return dto is null ? null : ToModel(dto);
@@ -206,7 +215,7 @@ namespace VelnoLin.Business.UserManagement
             // When the cache is unusable the data service is queried, and the exact first and last
             // name filter is still applied to its result.
             IList<UserDto> cache = GetAllUsersCached(false);
-            return ToModels((cache ?? _userDataService.GetUsersByName(firstName, lastName, false, true))
+            return ToModels((cache ?? _userDataService.GetUsersByName(firstName, lastName, false))
                 .Where(userDto => userDto.FirstName == firstName && userDto.LastName == lastName));
         }
 

@@ -21,8 +21,8 @@ namespace VelnoLin.Data.PatientManagement
         /// <inheritdoc />
         public async Task<PatientImagePathInfoDto> GetPatientImagePathInfoAsync(Guid patientGuid, CancellationToken cancellationToken = default)
         {
-            var patientImagePathInfo = await _dbQueryProvider.QueryAsync(queryable =>
-                queryable.SingleOrDefaultAsync(pat => pat.Guid == patientGuid, cancellationToken), false).ConfigureAwait(false);
+            var patientImagePathInfo = await _dbQueryProvider.QueryAsync<PatientDto, PatientImagePathInfoDto>(queryable =>
+                queryable.SingleOrDefaultAsync(pat => pat.Guid == patientGuid, pat => new PatientImagePathInfoDto { Path = pat.PicturePath }, cancellationToken), false).ConfigureAwait(false);
 
             // SingleOrDefaultAsync gives null when no row matches the Guid, and that case is
             // reported as not found.

@@ -13,6 +13,7 @@ using VelnoLin.Data.Notifications.Dto.V1.Images;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Contracts;
 using VelnoLin.Services.Notifications.Contract;
+using NHibernate.Linq;
 
 namespace VelnoLin.Data.PatientManagement
 {
@@ -22,7 +23,7 @@ namespace VelnoLin.Data.PatientManagement
         /// <inheritdoc />
         public async Task SavePatientImageAsync(Guid patientGuid, System.IO.Stream patientImage, CancellationToken cancellationToken)
         {
-            var (picturePath, pictureExists) = await GetPatientImagePathOrDefaultAsync(patientGuid, cancellationToken).ConfigureAwait(false);
+            var (picturePath, pictureExists) = await GetPicturePathForPatient(patientGuid, cancellationToken).ConfigureAwait(false);
 
             // A null stream and Stream.Null are both treated as "no image", and the buffer is
             // never allocated for them.
@@ -42,15 +43,15 @@ namespace VelnoLin.Data.PatientManagement
                     if (pictureExists)
                     {
                         await _dbEntityScopedManipulator.ModifyInTransactionScopeAsync<PatientDto>(
-                            source => source.FirstAsync(person => person.PatientGuid == patientGuid, cancellationToken),
+                            source => source.FirstAsync(person => person.Guid == patientGuid, cancellationToken),
                             person =>
                             {
-                                person.PictureFilePath = picturePath;
+                                person.PicturePath = picturePath;
                                 return person;
                             },
                             async (modifiedEntity, factory) =>
                             {
-                                await factory().UpsertEntitiesAsync(new[] { modifiedEntity }, cancellationToken).ConfigureAwait(false);
+                                await factory().UpdateAsync(modifiedEntity, cancellationToken).ConfigureAwait(false);
                                 // Writing the image inside the same callback as the upsert means a
                                 // failed chunk write surfaces inside the transaction scope rather
                                 // than after the record is already committed.
@@ -70,15 +71,15 @@ namespace VelnoLin.Data.PatientManagement
                     // FirstAsync makes this path depend on the patient existing, even though there
                     // is no image to store.
                     await _dbEntityScopedManipulator.ModifyInTransactionScopeAsync<PatientDto>(
-                        source => source.FirstAsync(person => person.PatientGuid == patientGuid, cancellationToken),
+                        source => source.FirstAsync(person => person.Guid == patientGuid, cancellationToken),
                         person =>
                         {
-                            person.PictureFilePath = null;
+                            person.PicturePath = null;
                             return person;
                         },
                         async (modifiedEntity, factory) =>
                         {
-                            await factory().UpsertEntitiesAsync(new[] { modifiedEntity }, cancellationToken).ConfigureAwait(false);
+                            await factory().UpdateAsync(modifiedEntity, cancellationToken).ConfigureAwait(false);
                         },
                         cancellationToken).ConfigureAwait(false);
                 }
@@ -86,7 +87,7 @@ namespace VelnoLin.Data.PatientManagement
 
             // The notification is always published, whether the picture was stored or cleared.
             await _notificationSink.PublishNotificationAsync(
-                new PublishUseCaseNotificationRequest(new PatientImageChangedNotification(patientGuid)),
+                new PublishUseCaseNotificationRequest(new VelnoLin.Data.Notifications.Dto.V1.Images.PatientImageChangedNotification(patientGuid)),
                 cancellationToken).ConfigureAwait(false);
         }
     }

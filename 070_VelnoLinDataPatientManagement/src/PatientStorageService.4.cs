@@ -3,17 +3,15 @@ using System.Linq;
 using System.ServiceModel;
 using System.Threading;
 using System.Threading.Tasks;
-using VelnoLin.Data.Services.Contract;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Management;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Tools;
 using VelnoLin.Fundamentals.Contracts;
-using VelnoLin.Fundamentals.Contracts.Operation;
-using VelnoLin.Fundamentals.Contracts.Query;
 using VelnoLin.Data.Dto.Operation;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Data.Notifications.Dto.V1.Patients;
+using PatientNotification = VelnoLin.Data.Notifications.Dto.V1.Patients.PatientNotification;
 
 namespace VelnoLin.Data.PatientManagement
 {
@@ -42,7 +40,7 @@ namespace VelnoLin.Data.PatientManagement
             var impedimentsEnumerable = PatientCompactValidator.Validate(patientDto).ToArray();
             // Returns every impediment identifier at once rather than only the first.
             if (impedimentsEnumerable.Any())
-                return new PatientCompactOperationResultDto(impedimentsEnumerable.Select(impediment => impediment.Identifier).ToArray());
+                return new PatientCompactOperationResultDto(null, impedimentsEnumerable.Select(impediment => impediment.Identifier).ToArray());
 
             // The duplicate check runs as a separate query before the transaction starts, so it is
             // not part of the insert or update.
@@ -50,23 +48,24 @@ namespace VelnoLin.Data.PatientManagement
                 .QueryAsync<PatientCompactDto, bool>(queryable => queryable.AnyAsync(
                     PatientCompactValidator.GetDoesOtherPatientWithSameIdentityExistExpression(patientDto), cancellationToken), false).ConfigureAwait(false);
             if (doesOtherPatientWithSameNameExist)
-                return new PatientCompactOperationResultDto(new[] { BasicPatientManagementImpediments.PatientDuplicated.Identifier });
+                return new PatientCompactOperationResultDto(null, BasicPatientManagementImpediments.PatientDuplicated.Identifier);
 
             var wasExistingPatient = false;
             var persistedPatient = await _dbEntityScopedManipulator.InsertOrUpdateInTransactionScopeAsync(patientDto,
                     existingPatient =>
                     {
-                        // The existing record is null when the patient is new; this flag picks
-                        // Create or Update for the notification published after the write.
-                        wasExistingPatient = existingPatient is not null;
+                        // A new patient is handed over as the record itself, still without a key; this
+                        // flag picks Create or Update for the notification published after the write.
+                        wasExistingPatient = !existingPatient.IsNew;
                         // Runs before the write, so any change it makes to the modified state is
                         // stored with the record.
-                        PatientModifiedUpdater.UpdatePatientModifiedIfNecessary(existingPatient, patientDto);
+                        PatientModifiedUpdater.UpdatePatientModifiedIfNecessary(wasExistingPatient ? existingPatient : null, patientDto);
                         return Task.CompletedTask;
                     },
-                    (existingPatient, persistedPatient) =>
+                    // The saved record comes first.
+                    (persistedPatient, _) =>
                         _notificationSink.PublishNotificationAsync(new PublishCrudNotificationRequest(
-                                new PatientNotification(existingPatient, persistedPatient),
+                                new PatientNotification(wasExistingPatient ? persistedPatient : null, persistedPatient),
                                 wasExistingPatient ? CrudCategory.Update : CrudCategory.Create,
                                 persistedPatient.Guid), cancellationToken),
                     cancellationToken)

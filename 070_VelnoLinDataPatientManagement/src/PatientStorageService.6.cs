@@ -8,17 +8,65 @@ using VelnoLin.Tools.Exceptions;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
+using VelnoLin.Data.Dto.Operation;
 
 namespace VelnoLin.Data.PatientManagement
 {
     public partial class PatientStorageService : IPatientStorageService
     {
         /// <summary>
+        /// Marks the patient, its mediabases and its mediasessions as deleted, or takes the marks off, in one
+        /// transaction; an unknown patient gives the NoPatient impediment.
+        /// </summary>
+        private async Task<PatientCompactOperationResultDto> SoftDeleteOrRestorePatientAsync(Guid patientGuid, bool softDeleteOrRestore, CancellationToken cancellationToken)
+        {
+            var lookup = new PatientGuidLookup { patientGuid = patientGuid, softDelete = softDeleteOrRestore, cancellationToken = cancellationToken };
+            try
+            {
+                var (_, patient, _, _) = await _dbEntityScopedManipulator.ModifyMultipleInTransactionScopeAsync(
+                    lookup.LoadModificationContextAsync,
+                    lookup.ApplyDeletionMarks,
+                    async (modificationCtx, manipulator) =>
+                    {
+                        await manipulator().UpdateAsync(modificationCtx.Item2, cancellationToken).ConfigureAwait(false);
+                        await manipulator().UpdateAsync(modificationCtx.Item3, cancellationToken).ConfigureAwait(false);
+                        await manipulator().UpdateAsync(modificationCtx.Item4, cancellationToken).ConfigureAwait(false);
+                    },
+                    cancellationToken).ConfigureAwait(false);
+                return new PatientCompactOperationResultDto(patient);
+            }
+            catch (DrateTo)
+            {
+                return new PatientCompactOperationResultDto(null, BasicPatientManagementImpediments.NoPatient.Identifier);
+            }
+        }
+
+        /// <summary>
         /// Holds the state of a soft delete or soft undelete operation for a specific patient, its mediabases and mediasessions.
         /// </summary>
         private sealed partial class PatientGuidLookup
         {
+            internal Guid patientGuid;
+            internal bool softDelete;
+            internal CancellationToken cancellationToken;
+
+            internal Task<PatientCompactDto> FindByGuidAsync(IQueryable<PatientCompactDto> queryable)
+                => queryable.SingleOrDefaultAsync(patient => patient.Guid == patientGuid, cancellationToken);
+
+            /// <summary>
+            /// The mediabases of the patient that the lookup found.
+            /// </summary>
+            private sealed class AffectedMediaQuery
+            {
+                internal PatientGuidLookup Scope;
+                internal PatientCompactDto affectedPatient;
+
+                internal Task<List<MediaBaseDto>> LoadAffectedMedia(IQueryable<MediaBaseDto> queryable)
+                    => queryable.Where(media => media.PatientKey == affectedPatient.Key).ToListAsync(Scope.cancellationToken);
+            }
+
             /// <summary>
             /// Loads the patient together with its mediabases and mediasessions.
             /// </summary>
@@ -43,7 +91,7 @@ namespace VelnoLin.Data.PatientManagement
                 // The clone is taken before any deletion mark is applied, so the first element
                 // stays an untouched copy of the patient while the second is the one that gets
                 // modified.
-                return ((PatientCompactDto)affectedMedia.affectedPatient.DeepClone(), affectedMedia.affectedPatient, mediaBases, mediaSessions);
+                return ((PatientCompactDto)ObjectExtensions.DeepClone(affectedMedia.affectedPatient), affectedMedia.affectedPatient, mediaBases, mediaSessions);
             }
 
             internal Task<List<MediaSessionDto>> QueryMediaSessions(IQueryable<MediaSessionDto> queryable)

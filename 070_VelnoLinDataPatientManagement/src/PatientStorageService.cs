@@ -12,7 +12,6 @@ using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Contracts;
-using VelnoLin.Fundamentals.Contracts.Abstraction;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Services.Notifications.Contract;
@@ -31,6 +30,17 @@ public partial class PatientStorageService : IPatientStorageService
     private readonly ISecureMediaShare _mediaShare;
     private readonly INotificationSendingManager _notificationSink;
     private readonly IVirtualStorageLocationProvider _virtualStorageLocationProvider;
+
+    public PatientStorageService(IChunkRepository chunkRepository, IDbQueryProvider dbQueryProvider, IDbEntityScopedManipulator dbEntityScopedManipulator,
+        ISecureMediaShare mediaShare, INotificationSendingManager notificationSink, IVirtualStorageLocationProvider virtualStorageLocationProvider)
+    {
+        _chunkRepository = chunkRepository;
+        _dbQueryProvider = dbQueryProvider;
+        _dbEntityScopedManipulator = dbEntityScopedManipulator;
+        _mediaShare = mediaShare;
+        _notificationSink = notificationSink;
+        _virtualStorageLocationProvider = virtualStorageLocationProvider;
+    }
 
     /// <inheritdoc />
     public async Task<PatientPDataPathOperationResultDto> GetPDataPathAsync(Guid patientGuid, CancellationToken cancellationToken = default)
@@ -54,9 +64,8 @@ public partial class PatientStorageService : IPatientStorageService
         // than one patient.
         var pathInfo =
             await _dbQueryProvider
-                .PatientQueryingOperations
-                .Section(q => q
-                    .SingleOrDefaultAsync(pat => pat.Guid == patientGuid, pat => new PatientImagePathInfoDto { Path = pat.PicturePath }, cancellationToken))
+                .QueryAsync<PatientDto, PatientImagePathInfoDto>(q => q
+                    .SingleOrDefaultAsync(pat => pat.Guid == patientGuid, pat => new PatientImagePathInfoDto { Path = pat.PicturePath }, cancellationToken), false)
                 .ConfigureAwait(false);
 
         return pathInfo;
@@ -65,53 +74,8 @@ public partial class PatientStorageService : IPatientStorageService
     /// <inheritdoc />
     public async Task<Stream> TryLoadPatientImageAsync(Guid patientGuid, CancellationToken cancellationToken = default)
     {
-        var (path, noImage) = await GetPatientImagePathOrDefaultAsync(patientGuid, cancellationToken).ConfigureAwait(false);
-        // With no stored path, the image comes from the chunk under this fixed GUID with the same
-        // semantic name. Every patient without a picture therefore shares that one default chunk.
-        var (chunk, _) = !noImage
-            ? await _chunkRepository.ReadChunkAsync(patientGuid, PatientImgName, cancellationToken)
-            : await _chunkRepository.ReadChunkAsync(Guid.Parse("ABD3DB4D-44D6-493E-8C88-E0BC21C496DD"), PatientImgName, cancellationToken);
-
-        // A null result means no chunk was found under the chosen key, whether the patient's own
-        // or the default.
-        return chunk?.DataStream;
-    }
-
-    /// <inheritdoc />
-    public async Task SavePatientImageAsync(Guid patientGuid, Stream patientImage, CancellationToken cancellationToken = default)
-    {
-        // The image state is read before the chunk is stored, so noImage reflects the patient as
-        // it was before this call.
-        var (_, noImage) = await GetPatientImagePathOrDefaultAsync(patientGuid, cancellationToken).ConfigureAwait(false);
-
-        await _chunkRepository.StoreChunkAsync(
-            new ChunkDto(config =>
-            {
-                config.Guid = patientGuid;
-                config.ArbitrarySemanticIdentifier = PatientImgName;
-                // The checksum is computed from the stream before it is handed over as DataStream.
-                // The storage side therefore receives the stream at whatever position the checksum
-                // leaves it.
-                config.Checksum = Util.GetChecksum(patientImage);
-                // Length requires a seekable stream. A non-seekable stream throws here, before
-                // anything is stored.
-                config.ByteSize = patientImage.Length;
-                config.DataStream = patientImage;
-            }), cancellationToken);
-
-        // The second lookup runs only when noImage is false, because the || operator
-        // short-circuits.
-        if (noImage || string.IsNullOrWhiteSpace((await TryGetPatientImagePathAsync(patientGuid, cancellationToken).ConfigureAwait(false))?.Path))
-        {
-            await _dbEntityScopedManipulator.PatchPatientAsync(
-                patientGuid,
-                patientToModify =>
-                {
-                    patientToModify.PicturePath = null;
-                    return patientToModify;
-                },
-                cancellationToken);
-        }
+        // The chunk at the patient's stored picture path; null when the patient has none.
+        return await GetPatientImageAsync(patientGuid, cancellationToken).ConfigureAwait(false);
     }
 
     /// <inheritdoc />
@@ -164,15 +128,9 @@ public partial class PatientStorageService : IPatientStorageService
     {
         try
         {
-            // CreateOrUpdatePatientAsync is expected to record any impediment on the DTO itself,
-            // which is read back through the IVelnoLinOperation view below.
-            await _dbEntityScopedManipulator.CreateOrUpdatePatientAsync(patientDto, cancellationToken);
-
-            return new PatientCompactOperationResultDto
-            {
-                PatientWithChanges = patientDto,
-                Impediment = ((IVelnoLinOperation)patientDto).ExecutionImpediment
-            };
+            // The validation, duplicate check and write of SavePatientAsyncCascade; a refused record comes back with
+            // its impediments.
+            return await SavePatientAsyncCascade(patientDto, cancellationToken).ConfigureAwait(false);
         }
         catch (Exception ex)
         {
@@ -194,52 +152,25 @@ public partial class PatientStorageService : IPatientStorageService
     }
 
     /// <summary>
-    /// The patient row is switched first. If that reports an impediment, chunks, cases and trials
-    /// are left untouched and the impediment is returned as is.
+    /// The patient, its media and its sessions are switched together. If that reports an impediment, it is
+    /// announced and returned as is.
     /// </summary>
     private async Task<PatientCompactOperationResultDto> ModifyPatientDeletionStateCascadeAsync(Guid patientGuid, bool softDelete, CancellationToken cancellationToken = default)
     {
-        var pOperation = await _dbEntityScopedManipulator.SoftDeleteOrRestorePatientAsync(patientGuid, softDeleteOrRestore: softDelete, cancellationToken);
-        if (pOperation.Impediment is not null)
+        var pOperation = await SoftDeleteOrRestorePatientAsync(patientGuid, softDeleteOrRestore: softDelete, cancellationToken);
+        if (pOperation.Impediments.Any())
         {
             _notificationSink.EnqueueNotification(new ExceptionNotification
             {
                 Type = ExceptionNotification.ExceptionTypes.Normal,
                 Title = "Affected 0 records.",
                 Message = "Request resulted in no affected records.",
-                DetailsMessage = ((ImpedimentDto)pOperation.Impediment)?.Message
+                DetailsMessage = string.Join(", ", pOperation.Impediments.Select(impediment => impediment.Key))
             });
             // The caller receives the impediment in the result rather than an exception, so the
             // wrapping catch does not send a second notification.
             return pOperation;
         }
-
-        // A count of zero only raises a notification and does not stop the cascade. A patient with
-        // no chunks, cases or trials is still deleted or restored, and the patient result is
-        // returned.
-        if (0 == await _chunkRepository.SoftDeleteOrRestoreChunksByPatientAsync(patientGuid, softDeleteOrRestore: softDelete, cancellationToken))
-            _notificationSink.EnqueueNotification(new ExceptionNotification
-            {
-                Type = ExceptionNotification.ExceptionTypes.Normal,
-                Title = "Affected 0 records.",
-                Message = "Patient chunk requests resulted in no affected records."
-            });
-
-        if (0 == await _dbEntityScopedManipulator.SoftDeleteOrRestoreCasesByPatientAsync(patientGuid, softDeleteOrRestore: softDelete, cancellationToken))
-            _notificationSink.EnqueueNotification(new ExceptionNotification
-            {
-                Type = ExceptionNotification.ExceptionTypes.Normal,
-                Title = "Affected 0 records.",
-                Message = "Patient case requests resulted in no affected records."
-            });
-
-        if (0 == await _dbEntityScopedManipulator.SoftDeleteOrRestoreTrialsByPatientAsync(patientGuid, softDeleteOrRestore: softDelete, cancellationToken))
-            _notificationSink.EnqueueNotification(new ExceptionNotification
-            {
-                Type = ExceptionNotification.ExceptionTypes.Normal,
-                Title = "Affected 0 records.",
-                Message = "Patient trial requests resulted in no affected records."
-            });
 
         return pOperation;
     }
@@ -254,16 +185,15 @@ public partial class PatientStorageService : IPatientStorageService
     }
 
     /// <summary>
-    /// Only the first and last name are projected, which is the minimum needed to derive the
-    /// storage location.
+    /// Only the key, the names and the picture path are projected, the minimum needed to derive the
+    /// storage location and the picture's path.
     /// </summary>
     private async Task<PatientDto?> TryGetMinimalViablePatient(Guid patientGuid, CancellationToken cancellationToken)
     {
         return await _dbQueryProvider
-            .PatientQueryingOperations
-            .Section(q =>
+            .QueryAsync<PatientDto, PatientDto>(q =>
                 q.Where(pat => pat.Guid == patientGuid)
-                 .SelectDtoPopulatedWith(pat => new PatientDto { FirstName = pat.FirstName, LastName = pat.LastName })
-                 .SingleOrDefaultAsync(cancellationToken));
+                 .Select(pat => new PatientDto { Key = pat.Key, FirstName = pat.FirstName, LastName = pat.LastName, PicturePath = pat.PicturePath })
+                 .SingleOrDefaultAsync(cancellationToken), false);
     }
 }

@@ -77,7 +77,9 @@ public class NHibernateDbEntityManipulator : IDbEntityManipulator
         CancellationToken cancellationToken = default)
         where TEntity : DtoBase
     {
-        await _session.SaveAsync(entities, cancellationToken).ConfigureAwait(false);
+        // Each record is saved on its own; the session has no persister for the collection itself.
+        foreach (var entity in entities)
+            await _session.SaveAsync(entity, cancellationToken).ConfigureAwait(false);
         return entities;
     }
 
@@ -94,7 +96,11 @@ public class NHibernateDbEntityManipulator : IDbEntityManipulator
         CancellationToken cancellationToken = default)
         where TEntity : DtoBase
     {
-        return await _session.MergeAsync(entities, cancellationToken).ConfigureAwait(false); 
+        // Each record is merged on its own; the session has no persister for the collection itself.
+        var updated = new List<TEntity>();
+        foreach (var entity in entities)
+            updated.Add(await _session.MergeAsync(entity, cancellationToken).ConfigureAwait(false));
+        return updated;
     }
 
     /// <inheritdoc />

@@ -6,6 +6,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using NHibernate;
 using NHibernate.Linq;
+using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Base;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Management.NHibernate.Contracts;
@@ -201,7 +202,7 @@ namespace VelnoLin.Data.Management.NHibernate
                 session = _torreTix.GetNewSession();
                 // Looks up the stored record by Id to decide between insert and update; more than
                 // one match makes SingleOrDefaultAsync throw.
-                var entity = await session.Query<TEntity>().Where(e => e.Id == givenEntity.Id)
+                var entity = await session.Query<TEntity>().Where(e => e.Guid == givenEntity.Guid)
                     .SingleOrDefaultAsync(session.GetManipulationCancellationToken(cancellationToken))
                     .ConfigureAwait(false);
 
@@ -229,11 +230,12 @@ namespace VelnoLin.Data.Management.NHibernate
                     return givenEntity;
                 }
 
-                // For an update the stored record takes values from the given one; the given
-                // instance is not attached, and the stored one is returned.
-                entity.UpdateEntityProperties(givenEntity);
-
+                // The before-saving hook sees the stored record as it is, so that it can compare it with the given one;
+                // then the stored record takes values from the given one; the given instance is not attached, and the
+                // stored one is returned.
                 await executeInTransactionBeforeSavingAsyncFunc(entity).ConfigureAwait(false);
+
+                entity.UpdateEntityProperties(givenEntity);
 
                 await session.UpdateAsync(entity, session.GetManipulationCancellationToken(cancellationToken))
                     .ConfigureAwait(false);
@@ -294,5 +296,18 @@ namespace VelnoLin.Data.Management.NHibernate
                 session?.Dispose();
             }
         }
+    }
+
+    /// <summary>
+    /// The cancellation of the session's reads and writes within a manipulation.
+    /// </summary>
+    internal static class SessionManipulationExtensions
+    {
+        /// <summary>
+        /// The token that a read or write of the manipulation observes: the caller's, as long as the session is open;
+        /// a closed session cancels at once.
+        /// </summary>
+        internal static CancellationToken GetManipulationCancellationToken(this ISession session, CancellationToken cancellationToken)
+            => session.IsOpen ? cancellationToken : new CancellationToken(true);
     }
 }

@@ -71,5 +71,56 @@ namespace VelnoLin.Data.Dto
     }
 
     #endregion    
+
+    #region DtoStandardBase
+
+    /// <summary>
+    /// Fills what a new record lacks before it is inserted: a record without a Guid gets a new one.
+    /// </summary>
+    public static void InitializeUnknownEntityProperties(this Base.DtoStandardBase dto)
+    {
+      if (dto.Guid == Guid.Empty)
+        dto.Guid = Guid.NewGuid();
+    }
+
+    /// <summary>
+    /// Takes the values of the given record into the stored one of the same type; the stored record keeps its Key.
+    /// </summary>
+    public static void UpdateEntityProperties<TDto>(this TDto stored, TDto given) where TDto : Base.DtoBase
+    {
+      foreach (var property in typeof(TDto).GetProperties(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance))
+      {
+        if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0 && property.Name != nameof(Base.DtoBase.Key))
+          property.SetValue(stored, property.GetValue(given));
+      }
+    }
+
+    /// <summary>
+    /// Marks the record as deleted at the given time.
+    /// </summary>
+    public static TDto MarkAsDeleted<TDto>(this TDto dto, DateTime deletionDate) where TDto : Base.DtoStandardBase
+    {
+      dto.IsDeleted = true;
+      dto.DeletionDate = deletionDate;
+      return dto;
+    }
+
+    public static IEnumerable<TDto> MarkAsDeleted<TDto>(this IEnumerable<TDto> dtos, DateTime deletionDate) where TDto : Base.DtoStandardBase
+      => System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(dtos, dto => dto.MarkAsDeleted(deletionDate)));
+
+    /// <summary>
+    /// Takes the deletion mark off the record.
+    /// </summary>
+    public static TDto MarkAsUnDeleted<TDto>(this TDto dto) where TDto : Base.DtoStandardBase
+    {
+      dto.IsDeleted = false;
+      dto.DeletionDate = null;
+      return dto;
+    }
+
+    public static IEnumerable<TDto> MarkAsUnDeleted<TDto>(this IEnumerable<TDto> dtos) where TDto : Base.DtoStandardBase
+      => System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(dtos, dto => dto.MarkAsUnDeleted()));
+
+    #endregion
   }
 }

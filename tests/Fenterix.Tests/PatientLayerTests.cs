@@ -1,0 +1,101 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Microsoft.Practices.Unity;
+using VelnoLin.Business.Model.Locking;
+using VelnoLin.Business.PatientManagement;
+using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Business.UserManagement;
+using VelnoLin.Business.UserManagement.Contracts;
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.Management.NHibernate;
+using VelnoLin.Data.MediaManagement;
+using VelnoLin.Data.PatientManagement;
+using VelnoLin.Data.UserManagement;
+using VelnoLin.Fundamentals.CachingBehavior;
+using VelnoLin.Services.NotificationService.Standalone;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Services.ReadWriteLockService;
+using VelnoLin.Services.ReadWriteLockService.Client;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Logging;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The patient, order and user business layer as the essential and standalone server configurations join it, on the
+    /// SQLite database of <see cref="DataLayerSqliteTests"/>: the managers over the data services, the patient storage
+    /// service, the NHibernate query provider and manipulator, the locker over the read-write lock service.
+    /// </summary>
+    [Collection("SQLite data layer")]
+    public class PatientLayerTests
+    {
+        private readonly FenterixEventAggregator _eventAggregator = new FenterixEventAggregator();
+        private readonly UserManager _userManager;
+        private readonly IPatientManager _patientManager;
+
+        public PatientLayerTests()
+        {
+            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            Assert.Equal(string.Empty, error);
+            var logger = LoggerService.GetInstance();
+            var receiver = new StandaloneNotificationReceiver();
+            var notificationManager = new NotificationManager(new NotificationRegistry(), receiver);
+            var sendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
+            var repository = new NHibernateDataRepository(torreTix, logger);
+            var queryProvider = new NHibernateDbQueryProvider(torreTix);
+
+            var container = new FenterixContainer(new UnityContainer());
+            container.Register<IUserModel, UserModel>();
+            _userManager = new UserManager(container, new UserDataService(repository), new RoleDataService(repository), _eventAggregator,
+                new CachingHelper<Array>(), notificationManager);
+
+            var lockService = LockServerParticipantsFactory.CreateLockService(logger, notificationManager, sendingManager);
+            var locker = new Locker(LockClientParticipantsFactory.CreateLockManager(lockService, logger, notificationManager, new NotificationReceivingManager(receiver)),
+                lockService, logger, _eventAggregator);
+            locker.Initialize("PatientLayerTests");
+
+            var storageService = new PatientStorageService(null, queryProvider, new NHibernateDbEntityScopedManipulator(logger, torreTix), null, sendingManager, null);
+            PatientManager patientManager = null;
+            patientManager = new PatientManager(logger, _eventAggregator, new PatientCompactDataService(queryProvider), storageService,
+                new PatientModelFactory(() => patientManager, _userManager), new PatientLegacyModelFactory(() => patientManager, _userManager), _userManager,
+                new MediaQueryDataService(repository), new MediaBaseDataService(queryProvider, repository, sendingManager, _eventAggregator),
+                new MediaSessionDataService(repository, queryProvider), locker);
+            _patientManager = patientManager;
+        }
+
+        [Fact]
+        public async Task APatientIsCreatedFoundChangedDeletedAndRestoredThroughThePatientManagerAndTheStorageService()
+        {
+            var cardId = "K-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var editModel = _patientManager.GetEditModel(null);
+            editModel.FirstName.Set("Greta");
+            editModel.LastName.Set("Lindqvist");
+            editModel.BirthDate.Set(new DateTime(1981, 5, 17));
+            editModel.CardId.Set(cardId);
+            editModel.Gender.Set(Sex.Female);
+
+            var created = await _patientManager.CreateOrUpdateAsync(editModel);
+
+            var found = await _patientManager.TryGetPatientByCardIdAsync(cardId, false);
+            Assert.Equal((created.Guid, "Greta", "Lindqvist", Sex.Female, cardId), (found.Guid, found.FirstName, found.LastName, found.Sex, found.InternalCardId));
+            Assert.True(found.Key > 0);
+
+            var change = _patientManager.GetEditModel(found);
+            change.LastName.Set("Lindqvist-Berg");
+            await _patientManager.CreateOrUpdateAsync(change);
+            Assert.Equal("Lindqvist-Berg", (await _patientManager.TryGetPatientAsync(created.Guid, false)).LastName);
+
+            var deleted = await _patientManager.DeletePatientAsync(found);
+            Assert.True(deleted.IsDeleted);
+            Assert.Null(await _patientManager.TryGetPatientAsync(created.Guid, false));
+            Assert.True((await _patientManager.TryGetPatientAsync(created.Guid, true)).IsDeleted);
+
+            var restored = await _patientManager.UndeletePatientAsync(deleted);
+            Assert.False(restored.IsDeleted);
+        }
+    }
+}
