@@ -20,6 +20,15 @@ public sealed class UserModel : IUserModel
     private readonly IUserManagerInternal _userManagerInternal;
     private static readonly ComparerFactory.ComparerDelegate<UserDto> _dtoComparer;
     private UserDto _userDto;
+
+    /// <summary>
+    /// The container builds the model with the registered user manager, which is the internal one.
+    /// </summary>
+    public UserModel(IUserManager userManager)
+    {
+        _userManagerInternal = (IUserManagerInternal)userManager;
+    }
+
     /// <summary>
     /// Every member reads through this record, so it must be set before use.
     /// </summary>

@@ -12,6 +12,7 @@ using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Data.MediaManagement;
 using VelnoLin.Data.PatientManagement;
 using VelnoLin.Data.UserManagement;
+using VelnoLin.Data.UserManagement.Contracts;
 using VelnoLin.Fundamentals.CachingBehavior;
 using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.Notifications;
@@ -21,6 +22,7 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Types;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -35,6 +37,8 @@ namespace Fenterix.Tests
     {
         private readonly FenterixEventAggregator _eventAggregator = new FenterixEventAggregator();
         private readonly UserManager _userManager;
+        private readonly IUserDataService _userDataService;
+        private readonly IRoleDataService _roleDataService;
         private readonly IPatientManager _patientManager;
 
         public PatientLayerTests()
@@ -49,9 +53,11 @@ namespace Fenterix.Tests
             var queryProvider = new NHibernateDbQueryProvider(torreTix);
 
             var container = new FenterixContainer(new UnityContainer());
+            _userDataService = new UserDataService(repository);
+            _roleDataService = new RoleDataService(repository);
+            _userManager = new UserManager(container, _userDataService, _roleDataService, _eventAggregator, new CachingHelper<Array>(), notificationManager);
             container.Register<IUserModel, UserModel>();
-            _userManager = new UserManager(container, new UserDataService(repository), new RoleDataService(repository), _eventAggregator,
-                new CachingHelper<Array>(), notificationManager);
+            container.Fluent(configuration => configuration.RegisterSingletonInstance(_userManager).SetRole<IUserManager>());
 
             var lockService = LockServerParticipantsFactory.CreateLockService(logger, notificationManager, sendingManager);
             var locker = new Locker(LockClientParticipantsFactory.CreateLockManager(lockService, logger, notificationManager, new NotificationReceivingManager(receiver)),
@@ -96,6 +102,23 @@ namespace Fenterix.Tests
 
             var restored = await _patientManager.UndeletePatientAsync(deleted);
             Assert.False(restored.IsDeleted);
+        }
+
+        [Fact]
+        public void TheUserManagerListsTheUsersWithTheirRolesAndTheActiveUsersOfARole()
+        {
+            var roles = _roleDataService.GetAll();
+            var doctor = roles.FirstOrDefault(role => role.RoleName == "Doctor") ?? _roleDataService.Save(new RoleDto { Guid = Guid.NewGuid(), RoleName = "Doctor", IsVisible = true });
+            var lastName = "Ahlberg-" + Guid.NewGuid().ToString("N");
+            var active = _userDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Ines", LastName = lastName, IsActive = true, IsVisible = true, Roles = new[] { doctor } });
+            _userDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Olaf", LastName = lastName, IsActive = false, IsVisible = true, Roles = new[] { doctor } });
+
+            var listed = _userManager.GetAllUsers().Where(user => user.LastName == lastName).ToList();
+
+            Assert.Equal(new[] { "Ines", "Olaf" }, listed.Select(user => user.FirstName).OrderBy(name => name));
+            Assert.All(listed, user => Assert.Equal(RoleNames.Doctor, Assert.Single(user.Roles)));
+            Assert.Equal(new[] { active.Guid }, _userManager.GetActiveUserModelsByRoleName(RoleNames.Doctor).Where(user => user.LastName == lastName).Select(user => user.Guid));
+            Assert.Equal(doctor.Guid, _userManager.Doctor.Guid);
         }
     }
 }
