@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using VelnoLin.Infrastructure.Core.Assertions;
@@ -458,6 +459,28 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                     return results;
                 }
             }
+        }
+
+        /// <summary>
+        ///     The first record of the query, or null when it gives none. The record keeps its values after the
+        ///     connection is closed.
+        /// </summary>
+        public async Task<IDataRecord> RetrieveFirstRecordAsync<TParam>(string connectionString, string statement, CancellationToken cancellationToken,
+                params TParam[] parameters)
+            where TParam : DbParameter
+        {
+            return (await QueryAsync<TParam, IDataRecord>(connectionString, statement, dataRecord => dataRecord, cancellationToken, parameters)
+                .ConfigureAwait(false)).FirstOrDefault();
+        }
+
+        /// <summary>
+        ///     All records of the query; they keep their values after the connection is closed.
+        /// </summary>
+        public Task<IEnumerable<IDataRecord>> RetrieveAllRecordsAsync<TParam>(string connectionString, string statement, CancellationToken cancellationToken,
+                params TParam[] parameters)
+            where TParam : DbParameter
+        {
+            return QueryAsync<TParam, IDataRecord>(connectionString, statement, dataRecord => dataRecord, cancellationToken, parameters);
         }
     }
 }

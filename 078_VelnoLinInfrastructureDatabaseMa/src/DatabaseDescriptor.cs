@@ -71,6 +71,11 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
         public bool UseIntegratedSecurity { get; set; }
 
         /// <summary>
+        /// The connection values of this descriptor.
+        /// </summary>
+        public ConnectionString ConnectionString => new ConnectionString(this);
+
+        /// <summary>
         /// Splits Server ("name\instance[,port]") into its parts; a server without an instance gives
         /// empty parts and port 0.
         /// </summary>

@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using VelnoLin.Infrastructure.DatabaseManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
-using VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob;
+using ProvisioningJobRepository = VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob.ProvisioningJobRepository;
 using Xunit;
 
 namespace Fenterix.Tests

@@ -14,7 +14,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
     /// <summary>
     /// Provides async methods for managing database server objects in SQL Server.
     /// </summary>
-    public abstract partial class AsyncSqlServerDatabaseManagement
+    public static partial class AsyncSqlServerDatabaseManagement
     {
 
         /// <summary>
@@ -26,7 +26,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
         /// <param name="password"><inheritdoc cref="CreateLoginAsync(DatabaseDescriptor, string, string, CancellationToken)" path="/param[@name='password']"/></param>
         /// <param name="defaultDatabaseOwner">forwarded.</param>
         public static async Task<LoginModificationResult> ReCreateLoginForcedAsync(
-            DatabaseDescriptor masterDatabaseDescriptor, string loginName, string password,
+            this DatabaseDescriptor masterDatabaseDescriptor, string loginName, string password,
             string defaultDatabaseOwner, CancellationToken cancellationToken
             )
         {
@@ -167,7 +167,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
             // mapping was dropped.
             foreach (var db in databases)
             {
-                var mappedName = await TryGetUserAsync(masterDatabaseDescriptor, db, loginName, cancellationToken);
+                var mappedName = await UserExistsAsync(masterDatabaseDescriptor, db, loginName, cancellationToken);
 
                 if (mappedName is not null)
                 {
@@ -392,7 +392,7 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
         /// <param name="cancellationToken">token for cancellation.</param>
         /// <param name="roles">Roles to assign.</param>
         public static async Task AddRolesToLoginAsync(
-            DatabaseDescriptor masterDatabaseDescriptor, string loginName, CancellationToken cancellationToken,
+            this DatabaseDescriptor masterDatabaseDescriptor, string loginName, CancellationToken cancellationToken,
             params SqlServerRoleDescriptor[] roles
             )
         {
@@ -402,13 +402,13 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
                 // string literal, so single quotes are doubled. Other roles use ALTER SERVER ROLE,
                 // where the login is a bracketed identifier, so "]" is doubled. The role's
                 // LocalName is inserted as it is in both forms.
-                var command = role.IsServerDefinedRole switch
+                var command = role.IsServerDefinedRole() switch
                 {
                     true => "sp_addsrvrolemember @loginame=N'{0}', @rolename=N'{1}';",
                     false => "ALTER SERVER ROLE {1} ADD MEMBER [{0}];"
                 };
 
-                command = string.Format(command, role.IsServerDefinedRole ? loginName.Replace("'", "''") : loginName.Replace("]", "]]"), role.LocalName);
+                command = string.Format(command, role.IsServerDefinedRole() ? loginName.Replace("'", "''") : loginName.Replace("]", "]]"), role.ToSqlServerRoleName());
 
                 await ExecuteScalarAsync(masterDatabaseDescriptor, command, cancellationToken);
             }
@@ -460,7 +460,7 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
         public static Task KillSessionsSwallowingAsync(
             DatabaseDescriptor masterDatabaseDescriptor, string loginName, CancellationToken cancellationToken,
             params int[]? sessions
-            ) => DoKillSessionAsync(masterDatabaseDescriptor, loginName, cancellationToken, sessions);
+            ) => DoKillSessionsSwallowingAsync(masterDatabaseDescriptor, loginName, cancellationToken, sessions);
 
 
         /// <summary>
@@ -768,6 +768,59 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
             }
 
             return logs;
+        }
+
+        private static async Task<int> ExecuteNonQueryAsync(DatabaseDescriptor databaseDescriptor, string sql, CancellationToken cancellationToken, params SqlParameter[] parameters)
+        {
+            using (var connection = new SqlConnection(databaseDescriptor.BuildConnectionString()))
+            using (var command = CreateCommand(connection, sql, parameters))
+            {
+                await OpenDatabaseConnectionAsync(connection, cancellationToken).ConfigureAwait(false);
+                return await command.ExecuteNonQueryAsync(cancellationToken).ConfigureAwait(false);
+            }
+        }
+
+        private static async Task<object> ExecuteScalarAsync(DatabaseDescriptor databaseDescriptor, string sql, CancellationToken cancellationToken, params SqlParameter[] parameters)
+        {
+            using (var connection = new SqlConnection(databaseDescriptor.BuildConnectionString()))
+            using (var command = CreateCommand(connection, sql, parameters))
+            {
+                await OpenDatabaseConnectionAsync(connection, cancellationToken).ConfigureAwait(false);
+                return await command.ExecuteScalarAsync(cancellationToken).ConfigureAwait(false);
+            }
+        }
+
+        /// <summary>
+        /// The reader closes its connection when it is disposed.
+        /// </summary>
+        private static async Task<IDataReader> ExecuteReaderAsync(DatabaseDescriptor databaseDescriptor, string sql, CancellationToken cancellationToken, params SqlParameter[] parameters)
+        {
+            var connection = new SqlConnection(databaseDescriptor.BuildConnectionString());
+            try
+            {
+                await OpenDatabaseConnectionAsync(connection, cancellationToken).ConfigureAwait(false);
+                return await CreateCommand(connection, sql, parameters).ExecuteReaderAsync(CommandBehavior.CloseConnection, cancellationToken).ConfigureAwait(false);
+            }
+            catch
+            {
+                connection.Dispose();
+                throw;
+            }
+        }
+
+        private static Task OpenDatabaseConnectionAsync(SqlConnection connection, CancellationToken cancellationToken) => connection.OpenAsync(cancellationToken);
+
+        private static Task CloseDatabaseConnectionAsync(SqlConnection connection, CancellationToken cancellationToken)
+        {
+            connection.Close();
+            return Task.CompletedTask;
+        }
+
+        private static SqlCommand CreateCommand(SqlConnection connection, string sql, params SqlParameter[] parameters)
+        {
+            var command = new SqlCommand(sql, connection);
+            command.Parameters.AddRange(parameters ?? Array.Empty<SqlParameter>());
+            return command;
         }
     }
 }

@@ -17,7 +17,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
 
     using static VelnoLin.Infrastructure.DatabaseManagement.SqlServer.CommonDatabaseMgmtMethods;
 
-    public abstract partial class AsyncSqlServerDatabaseManagement
+    public static partial class AsyncSqlServerDatabaseManagement
     {
         /// <param name="masterDatabaseDescriptor">Database descriptor of a database connection that has the <see cref="ConnectionString.Server" /> field set</param>
         /// <param name="userName">Does support <see cref="SqlServerIntegratedSecurityUserName" />.</param>
@@ -94,7 +94,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
         /// <param name="cancellationToken">Supports cancellation.</param>
         /// <returns>Returns true, if the <see cref="masterDatabaseDescriptor"/> has the expected <see cref="SqlServerRoleDescriptor"/>, false otherwise.</returns>
         public static async Task<bool> DoesDescriptorUserHaveSqlServerRoleAsync(
-            DatabaseDescriptor masterDatabaseDescriptor,
+            this DatabaseDescriptor masterDatabaseDescriptor,
             SqlServerRoleDescriptor expectedServerRoleDescriptor,
             CancellationToken cancellationToken)
         {
@@ -303,7 +303,7 @@ GO";
             {
                 // Only the first matching row is used when both the exact name and the pattern
                 // match.
-                result = record.Extract<string>("Name");
+                result = record.GetValueAs<string>("Name");
             }
 
             return result;
@@ -360,7 +360,7 @@ GO";
 
             if (record != null)
             {
-                result = record.Extract<string>("Name");
+                result = record.GetValueAs<string>("Name");
             }
 
             return result;
@@ -617,5 +617,14 @@ IF EXISTS(Select * from sys.sysusers where name = '{escapedUserName}')
         /// stays null.
         /// </summary>
         private static string EscapeLiteral(string value) => value?.Replace("'", "''");
+
+        /// <summary>
+        /// The name between delimiters, as T-SQL's QUOTENAME gives it: [a]]b] for a]b, or 'O''Neil' with a quote.
+        /// </summary>
+        private static string QuoteName(this string name, char quote = '[')
+        {
+            var closing = quote == '[' ? ']' : quote;
+            return quote + name.Replace(closing.ToString(), new string(closing, 2)) + closing;
+        }
     }
 }
