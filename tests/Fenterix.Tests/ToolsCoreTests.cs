@@ -121,18 +121,32 @@ namespace Fenterix.Tests
             manager.RegisterHandler(new NotificationScopeTransferHandler());
 
             byte[] captured;
-            using (new NotificationScope(NotificationScopeSelection.Operation, typeof(string)))
+            using (new NotificationScope(NotificationScopeSelection.Include, typeof(string)))
                 captured = manager.CaptureValues();
-
-            manager.ClearValues();
             Assert.Null(NotificationScope.Current);
 
-            manager.AssignValues(captured);
-            Assert.Equal(NotificationScopeSelection.Operation, NotificationScope.Current.Selection);
-            Assert.Equal(new[] { typeof(string) }, NotificationScope.Current.NotificationTypes);
+            // Another thread takes the scope over, and gives it up again; what it saw is checked here.
+            NotificationScopeSelection? selection = null;
+            Type[] types = null;
+            bool? stringAllowed = null, otherAllowed = null, otherAllowedAfterClear = null;
+            var thread = new Thread(() =>
+            {
+                manager.AssignValues(captured);
+                selection = NotificationScope.Current?.Selection;
+                types = NotificationScope.Current?.NotificationTypes.ToArray();
+                stringAllowed = NotificationScope.IsSendingAllowed(typeof(string));
+                otherAllowed = NotificationScope.IsSendingAllowed(typeof(int));
+                manager.ClearValues();
+                otherAllowedAfterClear = NotificationScope.IsSendingAllowed(typeof(int)) && NotificationScope.Current == null;
+            });
+            thread.Start();
+            thread.Join();
 
-            manager.ClearValues();
-            Assert.Null(NotificationScope.Current);
+            Assert.Equal(NotificationScopeSelection.Include, selection);
+            Assert.Equal(new[] { typeof(string) }, types);
+            Assert.True(stringAllowed);
+            Assert.False(otherAllowed);
+            Assert.True(otherAllowedAfterClear);
         }
 
         public class Patient
@@ -156,6 +170,22 @@ namespace Fenterix.Tests
             Assert.Equal(new[] { "Adler", "Cole" }, QueryEvaluator.ApplyQuery(patients, adlerOrCole, compareInfo, System.Globalization.CompareOptions.None).Select(p => p.LastName));
         }
     
+        [Fact]
+        public void AQueryListOnTheWireCarriesTheOperatorsAndListTypesByTheirOwnNames()
+        {
+            var query = new OrQueryList()
+                .AddQueryEntry("Age", 40, QueryOperator.Gt)
+                .AddQueryEntry("LastName", "Cole", QueryOperator.Eq)
+                .AddQueryEntry("Key", new[] { 1, 2 }, QueryOperator.In);
+
+            var json = Newtonsoft.Json.JsonConvert.SerializeObject(query);
+
+            Assert.Contains("\"Or\"", json);
+            Assert.Contains("\"Gt\"", json);
+            Assert.Contains("\"Eq\"", json);
+            Assert.Contains("\"In\"", json);
+        }
+
         [Fact]
         public void ToothNumbersBecomeAnatomicRegionsAndBackIntoAClassicRegionCollection()
         {
