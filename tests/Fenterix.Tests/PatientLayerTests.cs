@@ -3,6 +3,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Practices.Unity;
 using VelnoLin.Business.Model.Locking;
+using VelnoLin.Business.Model.MediaBaseDescriptor;
+using VelnoLin.Business.OrderManagement;
+using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Business.PatientManagement;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Business.UserManagement;
@@ -10,6 +13,7 @@ using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Data.MediaManagement;
+using VelnoLin.Data.OrderManagement;
 using VelnoLin.Data.PatientManagement;
 using VelnoLin.Data.UserManagement;
 using VelnoLin.Data.UserManagement.Contracts;
@@ -21,7 +25,10 @@ using VelnoLin.Services.ReadWriteLockService.Client;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Media;
+using VelnoLin.Tools.Order;
 using VelnoLin.Tools.Types;
 using Xunit;
 
@@ -40,6 +47,8 @@ namespace Fenterix.Tests
         private readonly IUserDataService _userDataService;
         private readonly IRoleDataService _roleDataService;
         private readonly IPatientManager _patientManager;
+        private readonly MediaBaseDescriptorManager _descriptorManager;
+        private readonly IOrderManager _orderManager;
 
         public PatientLayerTests()
         {
@@ -71,6 +80,22 @@ namespace Fenterix.Tests
                 new MediaQueryDataService(repository), new MediaBaseDataService(queryProvider, repository, sendingManager, _eventAggregator),
                 new MediaSessionDataService(repository, queryProvider), locker);
             _patientManager = patientManager;
+
+            var mediaBaseDataService = new MediaBaseDataService(queryProvider, repository, sendingManager, _eventAggregator);
+            _descriptorManager = new MediaBaseDescriptorManager(new MediaBaseDescriptorDataService(repository, notificationManager, sendingManager),
+                null, logger);
+            _orderManager = new OrderManager(_descriptorManager, _userManager, new OrderDataService(repository, notificationManager, sendingManager,
+                new OrderHelperDataService(queryProvider), logger), mediaBaseDataService, logger);
+        }
+
+        private async Task<IPatientModel> CreatePatientAsync(string lastName)
+        {
+            var editModel = _patientManager.GetEditModel(null);
+            editModel.FirstName.Set("Greta");
+            editModel.LastName.Set(lastName);
+            editModel.BirthDate.Set(new DateTime(1981, 5, 17));
+            editModel.Gender.Set(Sex.Female);
+            return await _patientManager.CreateOrUpdateAsync(editModel);
         }
 
         [Fact]
@@ -102,6 +127,25 @@ namespace Fenterix.Tests
 
             var restored = await _patientManager.UndeletePatientAsync(deleted);
             Assert.False(restored.IsDeleted);
+        }
+
+        [Fact]
+        public async Task AnOrderIsCreatedForAPatientAndItsStateChangesThroughTheOrderManager()
+        {
+            var patient = await CreatePatientAsync("Order-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            var descriptor = _descriptorManager.CreateMediaBaseDescriptorModel("IO.Bitewing-" + Guid.NewGuid().ToString("N"), MediaCategory.RasterImage,
+                MediaClassification.IntraoralXRayBitewing, true, true, null, null, null);
+            _descriptorManager.SaveMediaBaseDescriptorModel(descriptor);
+
+            var order = _orderManager.CreateOrderModel(patient, descriptor);
+            _orderManager.SaveOrder(order);
+            _orderManager.SetOrderState(order, OrderState.Accepted);
+            _orderManager.SetOrderState(order, OrderState.InProgress);
+
+            var stored = _orderManager.GetOrderModel(order.Guid);
+            Assert.Equal((OrderState.InProgress, patient.Guid, patient.LastName, descriptor.LogicalName),
+                (stored.State, stored.Patient.Guid, stored.Patient.LastName, stored.OrderMediaType.LogicalName));
+            Assert.Throws<FenterixInvalidOperationException>(() => _orderManager.SetOrderState(stored, OrderState.Scheduled));
         }
 
         [Fact]

@@ -34,6 +34,12 @@ namespace VelnoLin.Data.Management.NHibernate
 		}
 
 		private readonly ITorreTix _sessionFactory;
+
+		/// <summary>
+		/// The transaction context of the call whose delegate is running, if any: repository calls from within the
+		/// delegate join it, so that the delegate's changes are committed or discarded together.
+		/// </summary>
+		private static readonly AsyncLocal<TransactionContext> _transactionContext = new AsyncLocal<TransactionContext>();
 		private readonly ILogger _logger;
 
 		public NHibernateDataRepository(ITorreTix sessionFactory, ILoggerService loggerService)
@@ -207,16 +213,22 @@ namespace VelnoLin.Data.Management.NHibernate
 
 
 		/// <summary>
-		/// Opens a new session and transaction per call. A successful action commits; any exception
+		/// Opens a new session and transaction per call, unless the call runs within the delegate of another one,
+		/// whose session and transaction it then uses. A successful action commits; any exception
 		/// rolls back, is logged and is rethrown to the caller as a faulted task. The finally block
 		/// rolls back a transaction that was neither committed nor rolled back, and the session is
 		/// always closed.
 		/// </summary>
 		protected async Task<T> InvokeInTransactionContextAsync<T>(Func<ISession, Task<T>> action, CancellationToken cancellationToken)
 		{
+			var outerContext = _transactionContext.Value;
+			if (outerContext != null)
+				return await action.Invoke(outerContext.Session).ConfigureAwait(false);
+
 			var session = _sessionFactory.GetNewSession();
 
 			var transaction = session.BeginTransaction();
+			_transactionContext.Value = new TransactionContext(session, transaction);
 			try
 			{
 				var t = action.Invoke(session);
@@ -242,6 +254,7 @@ namespace VelnoLin.Data.Management.NHibernate
 			}
 			finally
 			{
+				_transactionContext.Value = null;
 				if (transaction != null && !transaction.WasCommitted && !transaction.WasRolledBack)
 					await transaction.RollbackAsync(cancellationToken).ConfigureAwait(false);
 
