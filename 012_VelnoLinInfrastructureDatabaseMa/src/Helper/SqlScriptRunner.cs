@@ -108,7 +108,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.Helper
 
             // sqlcmd receives the instance full name and target database directly, and writes its
             // output to the script's log file.
-            databaseManagement.ExecuteSqlCmdScript(
+            databaseManagement.ExecuteSqlScript(
 
                 _masterDatabaseDescriptor,
 

@@ -212,7 +212,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.Helper
 
             // The database is created through the seed master descriptor, while the drop and user
             // creation use the ordinary master descriptor.
-            _databaseManagement.CreateDatabase(_sqlServerTestArtefactModel.SeedMasterDatabaseDescriptor, databaseName, message: out message);
+            _databaseManagement.CreateDatabase(_sqlServerTestArtefactModel.SeedMasterDatabaseDescriptor, databaseName, errorMessage: out message);
 
             message.ThrowOnError();
 
@@ -220,7 +220,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.Helper
 
             // Requires the default login to exist already; callers prepare logins before
             // databases.
-            _databaseManagement.CreateDatabaseUser(_sqlServerTestArtefactModel.MasterDatabaseDescriptor, databaseName, _sqlServerTestArtefactModel.DefaultUser.Login, message: out message);
+            _databaseManagement.CreateDatabaseUser(_sqlServerTestArtefactModel.MasterDatabaseDescriptor, databaseName, _sqlServerTestArtefactModel.DefaultUser.Login, errorMessage: out message);
 
             message.ThrowOnError();
 

@@ -318,7 +318,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.TestPackage
             string feedback;
             // The local path is wrapped in LocalPathName and created with ReliableCreate. The
             // remote path is passed as a plain string to CreateFolder.
-            FolderHandler.ReliableCreate(new LocalPathName(CanBackupLocalDatabaseFullPath), out feedback);
+            FolderHandler.ReliableCreate(new LocalPathName(CanBackupLocalDatabaseFullPath, true), out feedback);
             // The feedback from the folder call goes to ThrowOnError, so a failed create stops
             // Prepare instead of surfacing later in a backup test.
             TestHelper.ThrowOnError(feedback);

@@ -1,11 +1,13 @@
+using System.Collections.Generic;
 using System.Configuration;
+using System.Linq;
 
 namespace VelnoLin.Infrastructure.Core.TestEnviroment.Configuration
 {
     /// <summary>
     /// Represents a collection of <see cref="SqlServerElement"/> instances.
     /// </summary>
-    internal class DatabaseServerCollection : ConfigurationElementCollection
+    internal class DatabaseServerCollection : ConfigurationElementCollection, IEnumerable<SqlServerElement>
     {
         public SqlServerElement this[int index]
         {
@@ -21,6 +23,24 @@ namespace VelnoLin.Infrastructure.Core.TestEnviroment.Configuration
 
                 this.BaseAdd(index, value);
             }
+        }
+
+        /// <summary>
+        /// Adds a server defined elsewhere (the global configuration) to the merged section.
+        /// </summary>
+        public void Add(SqlServerElement element)
+        {
+            this.BaseAdd(element);
+        }
+
+        public new IEnumerator<SqlServerElement> GetEnumerator()
+        {
+            return this.Cast<SqlServerElement>().GetEnumerator();
+        }
+
+        public override bool IsReadOnly()
+        {
+            return false;
         }
 
         protected override ConfigurationElement CreateNewElement()

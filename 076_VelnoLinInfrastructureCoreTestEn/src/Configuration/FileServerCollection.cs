@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Configuration;
+using System.Linq;
 using VelnoLin.Infrastructure.Core.TestEnviroment.Settings;
 
 namespace VelnoLin.Infrastructure.Core.TestEnviroment.Configuration
@@ -6,7 +8,7 @@ namespace VelnoLin.Infrastructure.Core.TestEnviroment.Configuration
     /// <summary>
     /// Represents a collection of <see cref="FileServerElement"/> instances.
     /// </summary>
-    internal class FileServerCollection : ConfigurationElementCollection
+    internal class FileServerCollection : ConfigurationElementCollection, IEnumerable<FileServerElement>
     {
         /// <summary>
         /// Gets or sets the FileServerElement at the specified index.
@@ -38,6 +40,24 @@ namespace VelnoLin.Infrastructure.Core.TestEnviroment.Configuration
         /// <returns>
         /// A new <see cref="T:System.Configuration.ConfigurationElement" />.
         /// </returns>
+        /// <summary>
+        /// Adds a file server defined elsewhere (the global configuration) to the merged section.
+        /// </summary>
+        public void Add(FileServerElement element)
+        {
+            this.BaseAdd(element);
+        }
+
+        public new IEnumerator<FileServerElement> GetEnumerator()
+        {
+            return this.Cast<FileServerElement>().GetEnumerator();
+        }
+
+        public override bool IsReadOnly()
+        {
+            return false;
+        }
+
         protected override ConfigurationElement CreateNewElement()
         {
             // Called by the configuration system for every file server entry read from the

@@ -7,12 +7,12 @@ namespace VelnoLin.Infrastructure.Core.TestEnviroment.Helper
     /// Two kinds of helper: ThrowOnError is for environment setup, where a failure should abort,
     /// and the Assert methods are for tests, where a failure should fail the test.
     /// </summary>
-    public abstract class TestHelper
+    public static class TestHelper
     {
         //
         // Static members
         //
-        public static void ThrowOnError(string errorMessage)
+        public static void ThrowOnError(this string errorMessage)
         {
             // Null and empty both mean success; any other text throws with the message added to a
             // fixed prefix.

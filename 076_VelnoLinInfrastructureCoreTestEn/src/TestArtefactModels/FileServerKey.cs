@@ -1,5 +1,3 @@
-using VelnoLin.Infrastructure.Core.Configuration.Sections;
-
 namespace VelnoLin.Infrastructure.Core.TestEnviroment.TestArtefactModels
 {
     /// <summary>
@@ -7,6 +5,13 @@ namespace VelnoLin.Infrastructure.Core.TestEnviroment.TestArtefactModels
     /// </summary>
     public class FileServerKey
     {
+        public FileServerKey(bool isDefault, string name, Location location)
+        {
+            IsDefault = isDefault;
+            Name = name;
+            Location = location;
+        }
+
         #region Properties
         public bool IsDefault { get; private set; }
         public string Name { get; private set; }

@@ -19,6 +19,7 @@ namespace VelnoLin.Infrastructure.Core.TestEnviroment.TestArtefactModels
 	{
 		SqlServer10,
 		SqlServer1050,
+		Version2016,
 	}
 
 	public enum Location
