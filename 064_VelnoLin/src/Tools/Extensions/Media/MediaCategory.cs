@@ -19,5 +19,12 @@ namespace VelnoLin.Tools.Extensions.Media
         , Audio, Protocol, Documentation, Blob, Surface, Order, CADCAM
         // The descriptors of the exposure's viewset templates: the system templates' (image) and those of the editor.
         , Image, Viewset
+
+        /// <summary>
+        /// Categories that the media manager asks for and that no descriptor here carries: a Cologne ODS medium
+        /// (kept apart when media are hidden), a viewset item file (loaded as an unsupported extension) and the
+        /// source of a questionnaire order.
+        /// </summary>
+        , CologneOds, KViewsetItemFile, Source
     };
 }
