@@ -24,6 +24,7 @@ using Evvovik.Api.AppServices.V5.Types.Device;
 using Evvovik.Api.AppServicesTools.Eventing;
 using Evvovik.Sidexis.Business.KeyboardCommandManager.Contracts;
 using AuthModel = Evvovik.Sidexis.Business.Common.Contracts.Configuration.SidexisAssetConfiguration.SidexisAssetConfiguration;
+using RegisteredDeviceInfo = Evvovik.Api.AppServices.V5.Types.Device.RegisteredDeviceInfo;
 
 namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
 {
@@ -111,7 +112,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
 
         private static bool MatchesCurrentMachineName(string exclusivelyBoundMachineName)
         {
-            return string.Equals(exclusivelyBoundMachineName, Environment.MachineName, StringComparison.InvariantCultureIgnoreCase);
+            return string.Equals(exclusivelyBoundMachineName, System.Environment.MachineName, StringComparison.InvariantCultureIgnoreCase);
         }
 
         private static void UpdateDevice(NetworkDeviceModel networkDeviceModel, RegisteredDeviceInfo serverDevice)

@@ -1,7 +1,6 @@
 using CefSharp;
 using CefSharp.Wpf;
 using Newtonsoft.Json;
-using VelnoLin.Business.Device;
 using VelnoLin.Business.DeviceManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
@@ -19,20 +18,15 @@ using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Order;
+using VelnoLin.Tools.Types;
 using Evvovik.Api.AppServices.V5.Internal.ClientModule.Events;
 using Evvovik.Api.AppServices.V5.Internal.ClientModule.WebView;
-using Evvovik.Api.AppServices.V5.Utils.Helper;
-using Evvovik.Api.AppServicesTools.Resources;
 using Evvovik.Sidexis.Business.Common;
-using Evvovik.Sidexis.Business.Common.Checkers;
-using Evvovik.Sidexis.Business.Common.Contracts.Checkers;
 using Evvovik.Sidexis.Business.Common.Contracts.Device;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
-using Evvovik.Sidexis.Business.Common.Contracts.Media;
 using Evvovik.Sidexis.Business.Common.Contracts.Settings;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.KeyboardCommandManager.Contracts;
-using Evvovik.Sidexis.Data.Common.Contracts.Config;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,7 +41,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
     /// Device model for one networked imaging device whose acquisition and settings pages are web
     /// pages. At most one acquisition context exists at a time, and it owns the browser controller.
     /// </summary>
-    internal class NetworkDeviceModel : DeviceModelBase, IDeviceModelWithView
+    internal class NetworkDeviceModel : DeviceModelBase, IDeviceModelWithView, IDeviceModelWithSettings
     {
         private readonly INotificationReceiver _notificationReceiver;
         private readonly INotificationSender _notificationSender;
@@ -139,6 +133,29 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
         }
 
         public DateTime LastServerUpdateTime { get; private set; }
+
+        /// <summary>
+        /// Takes over what the server knows of the device: its name, state, pages, icon, place, scan modes and
+        /// the take types it accepts, which name the descriptors of the media it supports.
+        /// </summary>
+        public void Update(string name, Evvovik.Api.AppServices.V5.Types.Device.DeviceState currentDeviceState, Uri acquisitionViewUrl,
+            Uri settingsViewUrl, Uri deviceStatusUrl, DateTime lastUpdateTime, Uri iconUri, bool useWholeSpaceForAcquisitionView,
+            string[] acceptedTakeTypes, string location, ScanMode[] supportedScanModes, bool showInSettings)
+        {
+            _name = name;
+            _acquisitionViewUrl = acquisitionViewUrl;
+            _settingsViewUrl = settingsViewUrl;
+            _getDeviceStatusUrl = deviceStatusUrl;
+            LastServerUpdateTime = lastUpdateTime;
+            _iconUri = iconUri;
+            _useWholeSpaceForAcquisitionView = useWholeSpaceForAcquisitionView;
+            _supportedMedia = (acceptedTakeTypes ?? new string[0]).Select(_mediaBaseDescriptorManager.TryGetByLogicalName).Where(it => it != null).ToList();
+            _location = location;
+            _supportedScanModes = supportedScanModes;
+            ShowInSettings = showInSettings;
+            SetCurrentState(currentDeviceState);
+            RaisePropertyChanged(nameof(Name));
+        }
         public Uri SettingsViewUrl
         {
             get
@@ -226,16 +243,16 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
         {
             switch (resultAsDeviceState)
             {
-                case Evvovik.Api.AppServices.V5.Types.Device.DeviceState.NotRequired:
-                    return DeviceState.NotRequired;
-                case Evvovik.Api.AppServices.V5.Types.Device.DeviceState.NotConnected:
-                    return DeviceState.NotConnected;
-                case Evvovik.Api.AppServices.V5.Types.Device.DeviceState.InternalError:
-                    return DeviceState.InternalError;
-                case Evvovik.Api.AppServices.V5.Types.Device.DeviceState.Scanning:
-                    return DeviceState.Scanning;
-                case Evvovik.Api.AppServices.V5.Types.Device.DeviceState.Active:
-                    return DeviceState.Active;
+                case Evvovik.Api.AppServices.V5.Types.Device.DeviceState.available:
+                    return DeviceState.Ok;
+                case Evvovik.Api.AppServices.V5.Types.Device.DeviceState.error:
+                    return DeviceState.Error;
+                case Evvovik.Api.AppServices.V5.Types.Device.DeviceState.inProgress:
+                    return DeviceState.Busy;
+                case Evvovik.Api.AppServices.V5.Types.Device.DeviceState.rescue:
+                    return DeviceState.Rescue;
+                case Evvovik.Api.AppServices.V5.Types.Device.DeviceState.unavailable:
+                    return DeviceState.Disabled;
                 default:
                     // An API state with no FENTERIX counterpart throws here; RefreshCurrentState then
                     // turns that into NotConnected.
@@ -315,7 +332,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
                 {
                     // Only updates to this context's own order matter. Creates, deletes, and other
                     // orders are ignored.
-                    if (orderNotification.OrderNotificationAction != OrderNotificationAction.Updated)
+                    if (orderNotification.OrderNotificationAction != OrderNotificationAction.StateChanged)
                         return;
 
                     if (orderNotification.OrderGuid != orderId)
@@ -323,14 +340,14 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
 
                     var postImportGotAssignedToOrder = _orderManager.GetOrderModel(orderNotification.OrderGuid);
                     _logger.Info(string.Format("Detected an order state change for matching order '{0}'. Order state is now: '{1}'.", orderId, postImportGotAssignedToOrder.State));
-                    // Any state other than Canceled and PostImportAllocated is ignored, and the
-                    // context stays on the acquisition page.
+                    // Any state other than Scheduled (given up) and Completed (media stored) is
+                    // ignored, and the context stays on the acquisition page.
                     switch (postImportGotAssignedToOrder.State)
                     {
-                        case OrderState.Canceled:
+                        case OrderState.Scheduled:
                             TryNavigateToDeviceSelection(orderId);
                             break;
-                        case OrderState.PostImportAllocated:
+                        case OrderState.Completed:
                             TryNavigateToMediaWorkspace(orderId, postImportGotAssignedToOrder);
                             break;
                     }
@@ -400,7 +417,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
             // representative container Guid.
             if (order.ScanMode == ScanMode.ApiImport)
             {
-                _notificationSender.Inform(new ImportFinishedNotification(new[] { mediaSummaryContainer.Info.Guid }, _notificationSender.ClientGuid, Environment.MachineName, true, order.Patient.Guid));
+                _notificationSender.Inform(new ImportFinishedNotification(new[] { mediaSummaryContainer.Info.Guid }, _notificationSender.ClientGuid, System.Environment.MachineName, true, order.Patient.Guid));
             }
             _logger.Info(string.Format("Transition to workspace for order '{0}' successfully executed.", orderId));
         }
@@ -445,9 +462,9 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
         }
 
         /// <summary>
-        /// Rules: no take type, or a primary of None, means any device will do. Otherwise some
-        /// supported media must match the primary type. After that, a required secondary of None,
-        /// or supported media whose secondary is None, accepts; failing both, the secondaries must
+        /// Rules: no take type, or a primary of Empty, means any device will do. Otherwise some
+        /// supported media must match the primary type. After that, a required secondary of Empty,
+        /// or supported media whose secondary is Empty, accepts; failing both, the secondaries must
         /// match exactly.
         /// </summary>
         public override bool CheckAvailability(IOrderModel orderModel)
@@ -458,10 +475,10 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
             {
                 return true;
             }
-            var primaryType = ApiClassicTakeTypeHelper.GetPrimaryAcquisitionType(orderClassicTakeType);
-            var secondaryType = ApiClassicTakeTypeHelper.GetSecondaryAcquisitionType(orderClassicTakeType);
+            var primaryType = ClassicTakeTypeHelper.GetPrimaryAcquisitionType(orderClassicTakeType);
+            var secondaryType = ClassicTakeTypeHelper.GetSecondaryAcquisitionType(orderClassicTakeType);
 
-            if (primaryType == PrimaryAcquisitionType.None)
+            if (primaryType == PrimaryAcquisitionType.Empty)
             {
                 return true;
             }
@@ -473,8 +490,8 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
                     .Select(mediaBaseDescriptorModel => mediaBaseDescriptorModel.ClassicTakeType)
                     .Select(
                         classicTakeType => new ClassicTakeTypeContainer(
-                                                                            ApiClassicTakeTypeHelper.GetPrimaryAcquisitionType(classicTakeType),
-                                                                            ApiClassicTakeTypeHelper.GetSecondaryAcquisitionType(classicTakeType)))
+                                                                            ClassicTakeTypeHelper.GetPrimaryAcquisitionType(classicTakeType),
+                                                                            ClassicTakeTypeHelper.GetSecondaryAcquisitionType(classicTakeType)))
                     .ToList()
                     .Where(classicTakeTypeContainer => classicTakeTypeContainer.Primary == primaryType).ToList();
 
@@ -483,14 +500,14 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
                 return false;
             }
 
-            if (secondaryType == SecondaryAcquisitionType.None)
+            if (secondaryType == SecondaryAcquisitionType.Empty)
             {
                 return true;
             }
 
             var secondaryNoneFound = primaryTypesFound.Any(
                                                              classicTakeTypeContainer => classicTakeTypeContainer.Secondary ==
-                                                                                            SecondaryAcquisitionType.None);
+                                                                                            SecondaryAcquisitionType.Empty);
             if (secondaryNoneFound)
             {
                 return true;

@@ -65,6 +65,25 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
 
         public string Uid => _uid;
 
+        /// <summary>
+        /// Takes over what the server knows of the device: its name, state, pages, icon and the take types it
+        /// accepts, which name the descriptors of the media it supports.
+        /// </summary>
+        public void Update(string name, DeviceState currentDeviceState, Uri acquisitionViewUrl, Uri settingsViewUrl,
+            Uri deviceStatusUrl, DateTime lastUpdateTime, Uri iconUri, bool useWholeSpaceForAcquisitionView, string[] acceptedTakeTypes)
+        {
+            _name = name;
+            _acquisitionViewUrl = acquisitionViewUrl;
+            _settingsViewUrl = settingsViewUrl;
+            _getDeviceStatusUrl = deviceStatusUrl;
+            LastServerUpdateTime = lastUpdateTime;
+            _iconUri = iconUri;
+            _useWholeSpaceForAcquisitionView = useWholeSpaceForAcquisitionView;
+            _supportedMedia = (acceptedTakeTypes ?? new string[0]).Select(_mediaBaseDescriptorManager.TryGetByLogicalName).Where(it => it != null).ToList();
+            SetCurrentState(currentDeviceState);
+            RaisePropertyChanged(nameof(Name));
+        }
+
         public DateTime LastServerUpdateTime { get; private set; }
 
         public Uri SettingsViewUrl
@@ -213,7 +232,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
             try
             {
                 // Only do something once all clients have finished handling the order update
-                if (orderNotification.OrderNotificationAction != OrderNotificationAction.UpdatedAndClientsFinishedNotifying)
+                if (orderNotification.OrderNotificationAction != OrderNotificationAction.StateChanged)
                 {
                     return;
                 }
@@ -230,14 +249,14 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
 
                 switch (orderModel.State)
                 {
-                    case OrderState.Completed:
+                    case OrderState.Scheduled:
                     {
                         _workflowManager.PerformWorkflowStep<DeviceSelectionWorkflowStep>();
 
                         _logger.Info($"Transition to device selection page for order '{orderId}' successfully executed.");
                         break;
                     }
-                    case OrderState.MediaAvailable:
+                    case OrderState.Completed:
                     {
                         // The lookup may return null; the preview refresh tolerates that with the
                         // null-conditional call.
@@ -322,7 +341,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
             var primaryType = ClassicTakeTypeHelper.GetPrimaryAcquisitionType(mediaType);
             var secondaryType = ClassicTakeTypeHelper.GetSecondaryAcquisitionType(mediaType);
 
-            if (primaryType == PrimaryAcquisitionType.None)
+            if (primaryType == PrimaryAcquisitionType.Empty)
             {
                 return true;
             }
@@ -339,14 +358,14 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
             }
 
 
-            if (secondaryType == SecondaryAcquisitionType.None)
+            if (secondaryType == SecondaryAcquisitionType.Empty)
             {
                 return true;
             }
 
             // A supported medium with no secondary type accepts any secondary type of the same
             // primary type.
-            if (classicTakeTypeContainer.Any(container => container.Secondary == SecondaryAcquisitionType.None))
+            if (classicTakeTypeContainer.Any(container => container.Secondary == SecondaryAcquisitionType.Empty))
             {
                 return true;
             }

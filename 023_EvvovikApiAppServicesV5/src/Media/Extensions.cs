@@ -16,7 +16,6 @@ using VelnoLin.Tools.Types;
 using Evvovik.Api.AppServices.V5.Helper;
 
 // Type aliases
-using ApiAcquisitionInfoS42 = Evvovik.Api.AppServices.V5.Types.Media.AcquisitionInfoS42;
 using ApiAlignment2D = Evvovik.Api.AppServices.V5.Types.Media.Alignment2D;
 
 using DomainAcquisitionInfoS42 = VelnoLin.Business.MediaManagement.Contracts.Acquisition.AcquisitionInfoS42;

@@ -162,11 +162,11 @@ namespace Evvovik.Api.AppServices.V5.Media
 
             var orderModel = CreateChildOrderForMedia(info.OrderId, scanModel.RootNode, imageDescriptorModel, affectedAnatomicRegions);
 
-            // Sets InWork and then Acquired before the tree is saved, and Saved only after the
-            // notification. A null order (no OrderId) makes each call fail, log a warning and
+            // Sets Accepted and then InProgress before the tree is saved, and Completed only after
+            // the notification. A null order (no OrderId) makes each call fail, log a warning and
             // return false, so the upload still goes on.
-            TrySetOrderModel(orderModel, OrderState.InWork);
-            TrySetOrderModel(orderModel, OrderState.Acquired);
+            TrySetOrderModel(orderModel, OrderState.Accepted);
+            TrySetOrderModel(orderModel, OrderState.InProgress);
 
             var order = TryGetOrder(info.OrderId);
             var requestingStation = order != null ? order.RequestingStation : string.Empty;
@@ -187,7 +187,7 @@ namespace Evvovik.Api.AppServices.V5.Media
             // the saved image Guid.
             var container = mediaSummaryContainers.OfType<IRasterImageContainer>().Single(imageContainer => imageContainer.RasterImage.Guid == rasterImageModel.Guid);
 
-            TrySetOrderModel(orderModel, OrderState.Saved);
+            TrySetOrderModel(orderModel, OrderState.Completed);
             
             var acquisitionFinishedInfo = new RasterImageAcquiredInfo
             {
@@ -919,7 +919,7 @@ namespace Evvovik.Api.AppServices.V5.Media
         [HttpGet]
         [Route("media/{mediaGuid}_{containerHash}")]
         [ActionName("GetMedia")]
-        public HttpResponseMessage Get(Guid mediaGuid, long containerHash, MediaFormat format = MediaFormat.OriginalImageFile)
+        public HttpResponseMessage Get(Guid mediaGuid, long containerHash, MediaFormat format = MediaFormat.png)
         {
             var container = GetMediaContainer(false, mediaGuid, containerHash);
 
@@ -929,9 +929,9 @@ namespace Evvovik.Api.AppServices.V5.Media
         [HttpGet]
         [Route("media/qualitycheck/{mediaScanGuid}")]
         [ActionName("GetQualityCheckMedia")]
-        public HttpResponseMessage GetQualityCheckMedia(Guid mediaScanGuid, MediaFormat format = MediaFormat.OriginalImageFile)
+        public HttpResponseMessage GetQualityCheckMedia(Guid mediaScanGuid, MediaFormat format = MediaFormat.png)
         {
-            var container = format == MediaFormat.Volume
+            var container = format == MediaFormat.genericvolume
                 ? GetQualityCheckMediaContainer<IVolumeContainer>(mediaScanGuid)
                 : GetQualityCheckMediaContainer<IRasterImageContainer>(mediaScanGuid);
 
@@ -950,21 +950,21 @@ namespace Evvovik.Api.AppServices.V5.Media
 
             switch (format)
             {
-                case MediaFormat.PreviewImage:
+                case MediaFormat.preview:
                     return HandlePreviewImageRequest(mediaSummaryContainer);
 
-                case MediaFormat.OriginalImageFile:
-                // OriginalImageFile is served as an exported PNG, not as the stored original file.
-                case MediaFormat.Png:
+                case MediaFormat.png:
+                // filteredpng without a stored filtered snapshot is served as the exported PNG too.
+                case MediaFormat.filteredpng:
                     return ExportToBitmap(mediaSummaryContainer, ".png").CreateResponse("image/png");
 
-                case MediaFormat.Jpg:
+                case MediaFormat.jpg:
                     return ExportToBitmap(mediaSummaryContainer, ".jpg").CreateResponse("image/jpeg");
 
-                case MediaFormat.Tif:
+                case MediaFormat.tiff:
                     return ExportToBitmap(mediaSummaryContainer, ".tif").CreateResponse("image/tiff");
 
-                case MediaFormat.Volume:
+                case MediaFormat.genericvolume:
                     return ExportToGenericVolume(mediaSummaryContainer).CreateResponse("application/octet-stream");
 
                 default:
@@ -985,7 +985,7 @@ namespace Evvovik.Api.AppServices.V5.Media
 
         private Stream TryGetSnapshot(MediaFormat format, IMediaSummaryContainer mediaSummaryContainer)
         {
-            if (format != MediaFormat.Png)
+            if (format != MediaFormat.filteredpng)
             {
                 return null;
             }
@@ -1109,7 +1109,7 @@ namespace Evvovik.Api.AppServices.V5.Media
         private MediaInfo ToMediaInfo(Guid? patientId, IMediaSummaryContainer container)
         {
             return container.ToAppServiceDto(
-                    GetMediaUrl(patientId, container, MediaFormat.PreviewImage),
+                    GetMediaUrl(patientId, container, MediaFormat.preview),
                     GetMediaUrl(patientId, container),
                     patientId.HasValue ? string.Format("{0}/V5/patient/{1}/media/{2:D}/acquisitionInfo", _addressResolver.GetSecuredBaseAddress(Request), patientId.Value, container.Info.Guid) : string.Empty,
                     _findingDataService);
@@ -1317,7 +1317,7 @@ namespace Evvovik.Api.AppServices.V5.Media
 
         private string GetMediaUrl(Guid? patientId, IMediaSummaryContainer container, MediaFormat? mediaFormat = null)
         {
-            // The format is written using the enum name, for example "?format=PreviewImage".
+            // The format is written using the enum name, for example "?format=preview".
             var formatAsParameter = mediaFormat != null ? "?format=" + mediaFormat : string.Empty;
             if (!patientId.HasValue)
             {

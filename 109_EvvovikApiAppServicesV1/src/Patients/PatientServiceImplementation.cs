@@ -93,7 +93,7 @@ namespace Evvovik.Api.AppServices.V1.Patients
             else
             {
                 query = new AndQueryList();
-                queryOperator = QueryOperator.Equal;
+                queryOperator = QueryOperator.Eq;
                 wildcard = "";
             }
 
@@ -109,11 +109,11 @@ namespace Evvovik.Api.AppServices.V1.Patients
             {
                 // Dates always use exact matching, whatever the search mode, so no wildcard is
                 // added here.
-                query.AddQueryEntry("BirthDate", transformed.Value.dateOfBirthValue.Value, QueryOperator.Equal);
+                query.AddQueryEntry("BirthDate", transformed.Value.dateOfBirthValue.Value, QueryOperator.Eq);
             }
             if (transformed.Value.dateOfLastMediaValue.HasValue)
             {
-                query.AddQueryEntry("LatestMediaDate", transformed.Value.dateOfLastMediaValue.Value, QueryOperator.Equal);
+                query.AddQueryEntry("LatestMediaDate", transformed.Value.dateOfLastMediaValue.Value, QueryOperator.Eq);
             }
             if (query.QueryElements.Count == 0)
             {

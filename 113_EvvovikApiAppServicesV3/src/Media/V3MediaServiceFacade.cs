@@ -164,10 +164,10 @@ namespace Evvovik.Api.AppServices.V3.Media
             // (scanDescriptorModel). It is null when info.OrderId is null. Setting state on a null
             // order only logs a warning through TrySetOrderModel.
             var order = CreateChildOrderForMedia(info.OrderId, scanModel.RootNode, scanDescriptorModel,  anatomicRegions);
-            // The order moves through Progressing and then Finished before the tree is saved.
+            // The order moves through Accepted and then InProgress before the tree is saved.
             // Completed is set only after the saved media can be read back as a summary.
-            TrySetOrderModel(order, OrderState.Progressing);
-            TrySetOrderModel(order, OrderState.Finished);
+            TrySetOrderModel(order, OrderState.Accepted);
+            TrySetOrderModel(order, OrderState.InProgress);
             var realOrder = TryGetOrder(info.OrderId);
             // The requesting station falls back to an empty string when no order id was given.
             var requestingStation = realOrder != null ? realOrder.RequestingStation : string.Empty;
@@ -182,7 +182,7 @@ namespace Evvovik.Api.AppServices.V3.Media
 
             // Single() requires exactly one raster image container in the freshly saved summary
             // set that matches the new guid. Zero or several matches throw, and the order is then
-            // left at Finished.
+            // left at InProgress.
             var container =
                 _mediaSummaryContainerBuilder.BuildContainer(_mediaSummaryGateway.GetSummarySet(rasterImageModel.Guid))
                     .ToList().OfType<IRasterImageContainer>().Single(

@@ -55,7 +55,7 @@ namespace Evvovik.Api.AppServices.V3.Viewset
                 Top = viewBoxDto.Frame.Y,
                 OrderPosition = viewBoxDto.OrderPosition,
                 DesiredMediaDescriptor = ToDescriptorInfo(viewBoxDto.MediaDescriptorLogicalName, mediaBaseDescriptorManager, mediaDescriptorNameResolver, descriptorNameCulture),
-                AnatomicRegions = AnatomicRegionsHelper.GetTeethNumbers(viewBoxDto.AnatomicRegion).ToArray(),
+                AnatomicRegions = ClassicRegionCollection.SafeDeserialize(viewBoxDto.AnatomicRegion).ToArray(),
                 SensorOrientation = viewBoxDto.SensorRotation.ToAppServiceDto()
             };
         }
@@ -85,7 +85,7 @@ namespace Evvovik.Api.AppServices.V3.Viewset
                 OrderPosition = viewBoxDto.OrderPosition,
                 AssociatedImage = viewBoxDto.AssociatedImageGuid == Guid.Empty ? (Guid?) null : viewBoxDto.AssociatedImageGuid,
                 SensorOrientation = viewBoxDto.SensorRotation.ToAppServiceDto(),
-                AnatomicRegions = AnatomicRegionsHelper.GetTeethNumbers(viewBoxDto.AnatomicRegion).ToArray()
+                AnatomicRegions = ClassicRegionCollection.SafeDeserialize(viewBoxDto.AnatomicRegion).ToArray()
             };
             viewboxInstanceInfo.DesiredMediaDescriptor = ToDescriptorInfo(viewBoxDto.MediaDescriptorLogicalName, mediaBaseDescriptorManager, mediaDescriptorNameResolver, descriptorNameCulture);
             return viewboxInstanceInfo;
@@ -141,7 +141,7 @@ namespace Evvovik.Api.AppServices.V3.Viewset
                     },
                     SensorRotation = viewBoxInstanceInfo.SensorOrientation.ToFenterix(),
                     MediaDescriptorLogicalName = viewBoxInstanceInfo.DesiredMediaDescriptor?.LogicalName,
-                    AnatomicRegion = AnatomicRegion.BuildAnatomicRegionString(ClassicRegionCollection.Build(viewBoxInstanceInfo.AnatomicRegions), true),
+                    AnatomicRegion = ClassicRegionCollection.Build(viewBoxInstanceInfo.AnatomicRegions).ToFdiCsv(),
                     OrderPosition = orderedPosition + 1
                 }).ToList();
         }

@@ -8,8 +8,8 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Import
     /// </summary>
     public class AcquisitionFinishedNotification : ImportFinishedNotification
     {
-        public AcquisitionFinishedNotification(IEnumerable<Guid> mediaInfos, IEnumerable<Guid> billingRelevantMediaInfos, Guid clientGuid, string requestingStation, bool wasBackgroundImport)
-            : base(mediaInfos, clientGuid, requestingStation, wasBackgroundImport)
+        public AcquisitionFinishedNotification(IEnumerable<Guid> mediaInfos, IEnumerable<Guid> billingRelevantMediaInfos, Guid clientGuid, string requestingStation, bool wasBackgroundImport, Guid? patientGuid = null)
+            : base(mediaInfos, clientGuid, requestingStation, wasBackgroundImport, patientGuid)
         {
             // Kept as passed, unlike MediaInfos which the base class copies; a lazy sequence is
             // re-evaluated on each read.

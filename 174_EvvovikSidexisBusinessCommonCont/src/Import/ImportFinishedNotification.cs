@@ -9,7 +9,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Import
         /// <summary>
         /// Throws if mediaInfos is null.
         /// </summary>
-        public ImportFinishedNotification(IEnumerable<Guid> mediaInfos, Guid clientGuid, string requestingStation, bool wasBackgroundImport)
+        public ImportFinishedNotification(IEnumerable<Guid> mediaInfos, Guid clientGuid, string requestingStation, bool wasBackgroundImport, Guid? patientGuid = null)
         {
             // Copied into a list so later changes to the caller's sequence do not alter the
             // notification and it is enumerated once.
@@ -17,6 +17,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Import
             ClientGuid = clientGuid;
             RequestingStation = requestingStation;
             WasBackgroundImport = wasBackgroundImport;
+            PatientGuid = patientGuid;
         }
 
         /// <summary>
@@ -50,5 +51,10 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Import
         /// <c>true</c> if [was background import]; otherwise, <c>false</c>.
         /// </value>
         public bool WasBackgroundImport { get; private set; }
+
+        /// <summary>
+        /// The patient of the media, when the sender names one.
+        /// </summary>
+        public Guid? PatientGuid { get; private set; }
     }
 }

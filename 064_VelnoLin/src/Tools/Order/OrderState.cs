@@ -95,6 +95,13 @@ namespace VelnoLin.Tools.Order
         /// An order of the worklist server (WLS)
         /// </summary>
         [EnumMember]
-        Wls
+        Wls,
+
+        /// <summary>
+        /// An order whose media a client of the app services imports (the network device client tells the
+        /// other clients when they have arrived)
+        /// </summary>
+        [EnumMember]
+        ApiImport
     }
 }
