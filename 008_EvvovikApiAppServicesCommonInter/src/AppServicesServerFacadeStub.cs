@@ -21,7 +21,7 @@ namespace Evvovik.Api.AppServices.Common.Internal
 
             // Only types defined in this assembly that derive from ApiController are picked up, so
             // controllers in other modules are left to their own facade.
-            var apiControllers = this.GetType().Assembly.DefinedTypes.Where(typeInfo => typeInfo.IsSubclassOf(typeof(ApiController))).ToList();
+            var apiControllers = DefinedTypes.Where(typeInfo => typeInfo.IsSubclassOf(typeof(ApiController))).ToList();
 
             RegisterApiControllers(container, apiControllers, webApiRegistrar);
 

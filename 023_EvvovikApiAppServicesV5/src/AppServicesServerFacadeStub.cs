@@ -25,7 +25,7 @@ namespace Evvovik.Api.AppServices.V5 {
             container.Resolve<IWebApiMetadata>();
 
             // Registers all ApiControllers
-            var apiControllers = GetType().Assembly.DefinedTypes.Where(typeInfo => typeInfo.IsSubclassOf(typeof(ApiController))).ToList();
+            var apiControllers = DefinedTypes.Where(typeInfo => typeInfo.IsSubclassOf(typeof(ApiController))).ToList();
             // Controllers are found by reflection, so any new ApiController subclass in this
             // assembly is registered and hosted without further edits here.
             RegisterApiControllers(container, apiControllers, webApiRegistrar);

@@ -21,7 +21,7 @@ namespace Evvovik.DSHub.Notifications
 
             // Picks up every ApiController subclass in this assembly, so new controllers are
             // registered without touching this method.
-            var apiControllers = GetType().Assembly.DefinedTypes.Where(typeInfo => typeInfo.IsSubclassOf(typeof(ApiController))).ToList();
+            var apiControllers = DefinedTypes.Where(typeInfo => typeInfo.IsSubclassOf(typeof(ApiController))).ToList();
             RegisterApiControllers(container, apiControllers, webApiRegistrar);
         }
 

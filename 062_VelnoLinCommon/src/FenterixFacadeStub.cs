@@ -1,5 +1,9 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Threading.Tasks;
+using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 
 namespace VelnoLin.Common
@@ -17,6 +21,15 @@ namespace VelnoLin.Common
         protected FenterixFacadeStub()
         {
         }
+
+        /// <summary>
+        /// The types of this stub's part: those of its assembly in its namespace or below it. All parts stand in
+        /// one library, whose WPF types cannot be loaded where WPF is missing (Mono); those are left out.
+        /// </summary>
+        protected IEnumerable<TypeInfo> DefinedTypes =>
+            TypesLoadedHook.GetLoadableTypes(GetType().Assembly)
+                .Where(type => (type.Namespace + ".").StartsWith(GetType().Namespace + "."))
+                .Select(type => type.GetTypeInfo());
 
         /// <summary>
         /// Registration part of the container on the server side.

@@ -38,7 +38,7 @@ namespace VelnoLin.Tools
             }
         }
 
-        private static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        internal static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
         {
             try
             {

@@ -25,7 +25,7 @@ namespace Evvovik.Api.AppServices.V2
             var webApiRegistrar = container.Resolve<IWebApiRegistrar>();
             // Any new controller added to this assembly is picked up here without extra
             // registration.
-            var apiTypes = GetType().Assembly.DefinedTypes.Where(it => it.IsSubclassOf(typeof (ApiController))).ToList();
+            var apiTypes = DefinedTypes.Where(it => it.IsSubclassOf(typeof (ApiController))).ToList();
             foreach (var apiType in apiTypes)
             {
                 // Copy the loop variable so the lambda captures this iteration's type.

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Web.Http;
 using VelnoLin.Common;
+using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
@@ -25,11 +26,13 @@ namespace Evvovik.Api.AppServices.V3
 
             // Every ApiController subclass in this assembly is exposed, so adding a controller
             // class to the assembly publishes it without further registration.
-            var apiControllers = GetType().Assembly.DefinedTypes.Where(it => it.IsSubclassOf(typeof(ApiController))).ToList();
+            var apiControllers = DefinedTypes.Where(it => it.IsSubclassOf(typeof(ApiController))).ToList();
             RegisterApiControllers(container, apiControllers, webApiRegistrar);
-            // Marks every type in the configuration types assembly for clone-on-deserialize array
-            // initialization, not only types that controllers actually use.
-            RegisterTypesForArrayInitialization(webApiMetadata, typeof(SiteConfigurationInfo).Assembly.GetTypes());
+            // Marks every type of the V3 types (the namespace above the configuration types) for
+            // clone-on-deserialize array initialization, not only types that controllers actually use.
+            var typesNamespace = typeof(SiteConfigurationInfo).Namespace.Substring(0, typeof(SiteConfigurationInfo).Namespace.LastIndexOf('.'));
+            RegisterTypesForArrayInitialization(webApiMetadata, TypesLoadedHook.GetLoadableTypes(typeof(SiteConfigurationInfo).Assembly)
+                .Where(type => (type.Namespace + ".").StartsWith(typesNamespace + ".")));
 
             container.RegisterDiscoveryServiceEndpoint<AppServiceV3ServiceInfo>();
 
