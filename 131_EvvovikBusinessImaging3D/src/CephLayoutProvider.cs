@@ -94,30 +94,30 @@ namespace Evvovik.Business.Imaging3D
                 // Coronal gives the frontal ceph frame; sagittal, the only other accepted value,
                 // gives the lateral one.
                 var cephFrameType = CephOrientation.Equals(OrientedRectangle.Coronal)
-                    ? MFTypes.PlanarCephFrontal
+                    ? (MFTypePlanar)MFTypes.PlanarCephFrontal
                     : MFTypes.PlanarCephLateral;
 
                 CephVolume = _frameFactory.CreatePlanarFrame(volume, cephFrameType);
 
                 // Coronal gives a coronal slice frame, otherwise a sagittal slice frame.
                 var sliceFrameType = SliceOrientation.Equals(OrientedRectangle.Coronal)
-                    ? MFTypes.PlanarSliceCoronal
+                    ? (MFTypePlanar)MFTypes.PlanarSliceCoronal
                     : MFTypes.PlanarSliceSagittal;
 
                 SliceVolume = _frameFactory.CreatePlanarFrame(volume, sliceFrameType);
 
                 // Init CrossLines by default
-                TryAddAnnotation(AxialSliceVolume, new FocusPointAnnotationModel(isVerticalExtensionEnabled: false,
-                    isHorizontalExtensionEnabled: false,
-                    verticalLength: 10d,
-                    horizontalLength: 40d));
+                TryAddAnnotation(AxialSliceVolume, new FocusPointAnnotationModel(isHorizontalAxisInteractionEnabled: false,
+                    isVerticalAxisInteractionEnabled: false, isFocusPointDeactivated: false,
+                    focusPointLineCenterOffset: 10d,
+                    focusPointInteractionLineMaxLength: 40d));
 
                 // Same crossline setup as the axial slice, with extensions off and lengths 10 and
                 // 40.
-                TryAddAnnotation(SliceVolume, new FocusPointAnnotationModel(isVerticalExtensionEnabled: false,
-                    isHorizontalExtensionEnabled: false,
-                    verticalLength: 10d,
-                    horizontalLength: 40d));
+                TryAddAnnotation(SliceVolume, new FocusPointAnnotationModel(isHorizontalAxisInteractionEnabled: false,
+                    isVerticalAxisInteractionEnabled: false, isFocusPointDeactivated: false,
+                    focusPointLineCenterOffset: 10d,
+                    focusPointInteractionLineMaxLength: 40d));
 
                 // The 3D view outlines the axial and slice planes, so these run after those frames
                 // exist.
@@ -170,6 +170,18 @@ namespace Evvovik.Business.Imaging3D
                     .Concat(_frameFactory.CalcMemCostCreateFrame(volume, MFTypes.PlanarSliceAxial))
                         .Concat(_frameFactory.CalcMemCostCreateFrame(volume, MFTypes.PlanarCeph))
                             .Concat(_frameFactory.CalcMemCostCreateFrame(volume, MFTypes.PlanarSlice));
+        }
+
+        /// <summary>
+        /// Takes the frames in the order of the frame list: 3D, axial, ceph, slice, as the MPR layout does.
+        /// </summary>
+        public void Restore(IEnumerable<IMediaFrameModel> mediaFrameModels)
+        {
+            var frames = mediaFrameModels as IList<IMediaFrameModel> ?? mediaFrameModels.ToList();
+            Perspective3DVolume = (IMediaFrameVol3DModel)frames.ElementAt(0);
+            AxialSliceVolume = (IMediaFrameVolSliceProjection)frames.ElementAt(1);
+            CephVolume = (IMediaFrameVolSliceProjection)frames.ElementAt(2);
+            SliceVolume = (IMediaFrameVolSliceProjection)frames.ElementAt(3);
         }
 
         /// <summary>

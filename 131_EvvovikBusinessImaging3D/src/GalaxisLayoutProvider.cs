@@ -175,9 +175,9 @@ namespace Evvovik.Business.Imaging3D
                 AxialSliceVolume = _frameFactory.CreatePlanarFrame(volume, (MFTypePlanar) MFTypes.PlanarSliceAxial);
                 InitializePanoramaInspector(volume);
                 InitializeAnnotations();
-                LsaVolume.Adapt();
-                TsaVolume.Adapt();
-                AxialSliceVolume.Adapt();
+                LsaVolume.Adapt(FrameAdaptMode.FitRoi);
+                TsaVolume.Adapt(FrameAdaptMode.FitRoi);
+                AxialSliceVolume.Adapt(FrameAdaptMode.FitRoi);
             }
             catch (FenterixBaseException)
             {
@@ -318,7 +318,7 @@ namespace Evvovik.Business.Imaging3D
 
         private void UpdatePanInspector()
         {
-            PanoramaInspector.CustomPanoramaRegion = PanoramaInspector.Volume.PanoramaCurve.ChangeSplineThickness(INSPECTOR_SPLINE_THICKNESS);
+            PanoramaInspector.CustomPanoramaRegion = ((IMediaFrameVolProjection)PanoramaInspector).Volume.PanoramaCurve.ChangeSplineThickness(INSPECTOR_SPLINE_THICKNESS);
         }
 
         private IEnumerable<IMediaFrameModel> CollectMediaFrames()
@@ -389,9 +389,9 @@ namespace Evvovik.Business.Imaging3D
         {
             // This must run first, because TryAddFreeHandAnnotation uses DefaultSplineComputation.
             InitializeSplineComputation();
-            TryAddAnnotation(AxialSliceVolume, new FocusPointAnnotationModel {Appearance = FocusPointAppearance.Dented});
-            TryAddAnnotation(TsaVolume, new FocusPointAnnotationModel(true));
-            TryAddAnnotation(LsaVolume, new FocusPointAnnotationModel(true));
+            TryAddAnnotation(AxialSliceVolume, new FocusPointAnnotationModel(false, false, false) {Appearance = FocusPointAppearance.Full});
+            TryAddAnnotation(TsaVolume, new FocusPointAnnotationModel(true, true, false));
+            TryAddAnnotation(LsaVolume, new FocusPointAnnotationModel(true, true, false));
             TryAddFocusPointAnnotation();
             TryAddFreeHandAnnotation();
         }

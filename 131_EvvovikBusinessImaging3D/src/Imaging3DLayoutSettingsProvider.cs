@@ -23,7 +23,7 @@ namespace Evvovik.Business.Imaging3D
         {
             // Models with no known projection type are never stored, so GetSetting falls back to
             // the model's own value for them.
-            if (mediaFrameModel.ToProjectionType() == ProjectionType.Undefinded) return;
+            if (mediaFrameModel.ToProjectionType() == ProjectionType.Unknown) return;
 
             // The lookup keys on projection type and property name only, so two models of the same
             // projection type share one stored value.

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using VelnoLin.Business.MediaManagement.Annotations;
+using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
@@ -52,11 +53,11 @@ namespace Evvovik.Business.Imaging3D
                 SagittalSliceVolume = _frameFactory.CreatePlanarFrame(volume, (MFTypePlanar)MFTypes.PlanarSliceSagittal);
 
                 // set focus point visibility
-                TryAddAnnotation(AxialSliceVolume, new FocusPointAnnotationModel(false, false, 10, 40));
-                TryAddAnnotation(CoronalSliceVolume, new FocusPointAnnotationModel(false, false, 10, 40));
+                TryAddAnnotation(AxialSliceVolume, new FocusPointAnnotationModel(false, false, false, focusPointLineCenterOffset: 10, focusPointInteractionLineMaxLength: 40));
+                TryAddAnnotation(CoronalSliceVolume, new FocusPointAnnotationModel(false, false, false, focusPointLineCenterOffset: 10, focusPointInteractionLineMaxLength: 40));
                 // Only the sagittal focus point is built with both flags true; the axial and
                 // coronal ones use false for both.
-                TryAddAnnotation(SagittalSliceVolume, new FocusPointAnnotationModel(true, true, 10, 40));
+                TryAddAnnotation(SagittalSliceVolume, new FocusPointAnnotationModel(true, true, false, focusPointLineCenterOffset: 10, focusPointInteractionLineMaxLength: 40));
             
                 // we need to apply some annotations to the 3d volume
                 TryAddAnnotation(Perspective3DVolume, CreateRectangleAnnotationModel(AxialSliceVolume, RectangleAnnotationAppearance.RedBorder));

@@ -8,7 +8,6 @@ using System.Windows.Media;
 using System.Windows.Shapes;
 using VelnoLin.Infrastructure.Core.Weak;
 using VelnoLin.Tools.Extensions;
-using Evvovik.Presentation.TransferFunctionEditor.View.Adorner;
 
 namespace Evvovik.Presentation.Transferfunction
 {

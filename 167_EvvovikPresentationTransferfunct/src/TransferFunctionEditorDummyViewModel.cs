@@ -10,7 +10,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Shapes;
-using VelnoLin.Infrastructure.Core.Runtimes;
 
 namespace Evvovik.Presentation.Transferfunction
 {

@@ -10,7 +10,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.TransferFunction;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.Assertions;
-using VelnoLin.Infrastructure.Core.Runtimes;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Presentation.Common.Contracts;
@@ -22,7 +21,6 @@ using Evvovik.Business.TransferFunctionEditor.Contracts;
 using Evvovik.Presentation.TransferFunctionEditor;
 using Evvovik.Presentation.TransferFunctionEditor.Contracts;
 using System.Windows;
-using VelnoLin.Tools.Extensions.ArrayExtensions;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.TransferFunctionEditor.Resources.Properties;
 

@@ -22,6 +22,10 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Annotations
     public enum RectangleAnnotationAppearance
     {
         Small, // Only rectangle border and axes will be rendered
-        Full // Border, axes, corners will be rendered
+        Full, // Border, axes, corners will be rendered
+        RedBorder, // Only the border, in red (the slice planes in the 3D view of the MPR layout)
+        YellowAndDashed, // Only the border, yellow and dashed (the slice planes in the 3D view of the ceph layouts)
+        GeometryYellow, // The border in yellow, in the caller's line style (the curved slices of the panorama layout)
+        GeometryOrange // The border in orange, in the caller's line style
     }
 }

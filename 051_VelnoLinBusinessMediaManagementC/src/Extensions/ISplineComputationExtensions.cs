@@ -63,8 +63,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Extensions
 
             // The lower edge is added in reverse, so the outline goes round without crossing
             // itself.
-            freehandAnnotationPoints.AddRange(pieceOfSpline
-                .Reverse()
+            freehandAnnotationPoints.AddRange(Enumerable.Reverse(pieceOfSpline)
                 .Select(p => new Point3D(p.X, p.Y, roiPos.Z - halfHeight)));
 
             // Repeating the first point closes the polygon, so the result has 2 * (end - start) +
@@ -111,7 +110,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Extensions
 
             var hull = new List<Point3D>() { center[0] };
             hull.AddRange(upperLine);
-            hull.AddRange(center.Reverse());
+            hull.AddRange(Enumerable.Reverse(center));
             hull.AddRange(lowerLine);
             hull.Add(center.Last());
             return hull;

@@ -27,6 +27,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
         IMediaFrameVolProjection
     {
         private IVolumeModel _volumeModel;
+        private Pose3D _customVolumeViewTransformation;
 
         protected readonly INotifyPropertyChangedListener _propertyChangedListener;
   
@@ -189,6 +190,28 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
             return result;
         }
 
+        public Pose3D CustomVolumeViewTransformation
+        {
+            get => _customVolumeViewTransformation;
+            set
+            {
+                if (ReferenceEquals(_customVolumeViewTransformation, value))
+                    return;
+                _customVolumeViewTransformation = value;
+                // The focus point follows the transformation the volume is now viewed through.
+                if (null != Volume)
+                {
+                    FocusPoint = FocusPoint.ChangeViewTransformation(EffectiveVolumeViewTransformation);
+                }
+                RaisePropertyChanged(nameof(CustomVolumeViewTransformation));
+                RaisePropertyChanged(nameof(EffectiveVolumeViewTransformation));
+            }
+        }
+
+        public Pose3D DefaultVolumeViewTransformation => Volume?.PatientPoseRelativeToDevice ?? Pose3D.Neutral;
+
+        public Pose3D EffectiveVolumeViewTransformation => CustomVolumeViewTransformation ?? DefaultVolumeViewTransformation;
+
         public override bool Accepts(IMediaSummaryContainer mediaSummaryContainer)
         {
             // Only a volume container is accepted at summary level; no lock is needed since no
@@ -212,7 +235,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
             {
                 // After restore the focus point is re-expressed in the volume's current patient
                 // pose so it stays consistent with the loaded data.
-                FocusPoint = (IFenterixFocusPoint)FocusPoint.ChangeViewTransformation(Volume.PatientPoseRelativeToDevice);
+                FocusPoint = (IFenterixFocusPoint)FocusPoint.ChangeViewTransformation(EffectiveVolumeViewTransformation);
             }
         }
         
@@ -270,7 +293,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
         {
             // Assumes Volume is non-null; it is only registered as a listener while a volume is
             // attached.
-            FocusPoint = FocusPoint.ChangeViewTransformation(Volume.PatientPoseRelativeToDevice);
+            FocusPoint = FocusPoint.ChangeViewTransformation(EffectiveVolumeViewTransformation);
         }
 
         protected virtual void OnVolumeChanged(IVolumeModel oldVolume,

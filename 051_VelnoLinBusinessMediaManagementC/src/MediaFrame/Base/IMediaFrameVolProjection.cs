@@ -1,4 +1,5 @@
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Tools.Types;
 
 namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
 {
@@ -16,5 +17,21 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
         /// The volume being projected.
         /// </summary>
         IVolumeModel Volume { get; }
+
+        /// <summary>
+        /// The transformation the volume is viewed through, set by the tilt and panorama editors; null for the
+        /// default.
+        /// </summary>
+        Pose3D CustomVolumeViewTransformation { get; set; }
+
+        /// <summary>
+        /// The transformation the volume is viewed through without a custom one: the patient's pose.
+        /// </summary>
+        Pose3D DefaultVolumeViewTransformation { get; }
+
+        /// <summary>
+        /// The custom transformation while one is set, otherwise the default.
+        /// </summary>
+        Pose3D EffectiveVolumeViewTransformation { get; }
     }
 }

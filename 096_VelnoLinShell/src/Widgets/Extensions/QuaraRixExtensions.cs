@@ -80,6 +80,16 @@ namespace VelnoLin.Shell.Widgets.Extensions
         }
 
         /// <summary>
+        /// Command button without an icon brush, as the modules that name only the icon and the two tool tips
+        /// register it.
+        /// </summary>
+        public static void RegisterCommandWidget<TCommandWidget>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+            where TCommandWidget : IWidgetModel
+        {
+            RegisterCommandWidget<TCommandWidget>(container, registrationCategories, widgetCategory, icon, null, enabledToolTip, disabledToolTip, group);
+        }
+
+        /// <summary>
         /// Command button that uses ButtonWidgetViewFactory for the model type. The group defaults
         /// to "DefaultGroup" when it is omitted.
         /// </summary>
