@@ -1,15 +1,31 @@
 using System;
 using System.Collections.Generic;
-using VelnoLin.Tools.Extensions.Color;
 using Evvovik.Quatato.Utilities;
+using VelnoLin.Tools.Extensions.Color;
 
 namespace Evvovik.Quatato.Domain
 {
     /// <summary>
-    /// The grey colours of a window of 16-bit grey values: the normalized input (0..1 of the full 16-bit range)
-    /// between <see cref="Min"/> and <see cref="Max"/> rises from black to white, with brightness, contrast,
-    /// gamma and inversion applied as the frame's grey-scale settings do. Grey values outside the window are
-    /// black below it and white above it, or the <see cref="OutOfRangeColors"/> while they are set.
+    /// The colours that mark the gray values below (Below) and above (Above) the window of a gray scale ramp.
+    /// </summary>
+    public class OutOfRangeColors
+    {
+        public OutOfRangeColors(ArgbColor below, ArgbColor above)
+        {
+            Below = below;
+            Above = above;
+        }
+
+        public ArgbColor Below { get; }
+
+        public ArgbColor Above { get; }
+    }
+
+    /// <summary>
+    /// The gray scale window of the 2D volume views over 16-bit gray values (the input 0 to 1 stands for 0 to
+    /// 65536): gray values from Min to Max rise from black to white, after brightness, contrast, gamma and
+    /// inversion as BCGIExecutor applies them; those below Min are black and those above Max white, or, while
+    /// OutOfRangeColors is set, its colours. Update builds the element from these settings and tells the listeners.
     /// </summary>
     public class TFModelVolumeColorGrayScaleRamp : ITransferFuncModel<ArgbColor>
     {
@@ -26,8 +42,10 @@ namespace Evvovik.Quatato.Domain
             Update();
         }
 
+        /// <summary>The lowest gray value of the window.</summary>
         public ushort Min { get; set; }
 
+        /// <summary>The highest gray value of the window.</summary>
         public ushort Max { get; set; }
 
         public double Brightness { get; set; }
@@ -38,6 +56,7 @@ namespace Evvovik.Quatato.Domain
 
         public bool ApplyInversion { get; set; }
 
+        /// <summary>The colours of the gray values outside the window; null shows them black and white.</summary>
         public OutOfRangeColors OutOfRangeColors { get; set; }
 
         public IEnumerable<ITransferFuncElement<double, ArgbColor>> Elements
@@ -47,72 +66,44 @@ namespace Evvovik.Quatato.Domain
 
         public event EventHandler TransferFunctionModelUpdated;
 
+        /// <summary>Builds the element from the current settings and tells the listeners.</summary>
         public void Update()
         {
-            var executor = new BCGIExecutor(Brightness, Contrast, Gamma, ApplyInversion);
-            var low = Math.Min(Min, Max) / (double)ushort.MaxValue;
-            var high = Math.Max(Min, Max) / (double)ushort.MaxValue;
-            var black = new ArgbColor(255, 0, 0, 0);
-            var white = new ArgbColor(255, 255, 255, 255);
             m_Elements = new ITransferFuncElement<double, ArgbColor>[]
             {
-                new Constant(double.MinValue, low, OutOfRangeColors?.Low ?? (ApplyInversion ? white : black)),
-                new Ramp(low, high, executor),
-                new Constant(high, double.MaxValue, OutOfRangeColors?.High ?? (ApplyInversion ? black : white)),
+                new GrayRamp(Min, Max, new BCGIExecutor(Brightness, Contrast, Gamma, ApplyInversion), OutOfRangeColors)
             };
             TransferFunctionModelUpdated?.Invoke(this, EventArgs.Empty);
         }
 
-        private sealed class Ramp : TransferFuncElementColor
+        private sealed class GrayRamp : TransferFuncElementColor
         {
-            private readonly BCGIExecutor m_Executor;
+            private const double GrayValues = 65536;
+            private readonly double m_Min;
+            private readonly double m_Max;
+            private readonly BCGIExecutor m_Bcgi;
+            private readonly OutOfRangeColors m_OutOfRangeColors;
 
-            public Ramp(double minValue, double maxValue, BCGIExecutor executor)
-                : base(minValue, maxValue)
+            public GrayRamp(ushort min, ushort max, BCGIExecutor bcgi, OutOfRangeColors outOfRangeColors)
+                : base(double.MinValue, double.MaxValue)
             {
-                m_Executor = executor;
-                AggregatorFunc = TransferFuncAggregators.MediumRgba;
+                m_Min = min;
+                m_Max = max;
+                m_Bcgi = bcgi;
+                m_OutOfRangeColors = outOfRangeColors;
             }
 
             protected override ArgbColor GetValueInternal(double value)
             {
-                var width = MaxInput - MinInput;
-                var grey = (byte)Math.Round(255 * m_Executor.ApplyToNormalizedValue(width > 0 ? (value - MinInput) / width : 1));
-                return new ArgbColor(255, grey, grey, grey);
+                var gray = Math.Round(value * GrayValues);
+                if (m_OutOfRangeColors != null && gray < m_Min)
+                    return m_OutOfRangeColors.Below;
+                if (m_OutOfRangeColors != null && gray > m_Max)
+                    return m_OutOfRangeColors.Above;
+                var share = m_Max > m_Min ? (gray - m_Min) / (m_Max - m_Min) : (gray >= m_Min ? 1 : 0);
+                var level = (byte)Math.Round(255 * m_Bcgi.ApplyToNormalizedValue(Math.Max(0, Math.Min(1, share))));
+                return new ArgbColor { A = 255, R = level, G = level, B = level };
             }
         }
-
-        private sealed class Constant : TransferFuncElementColor
-        {
-            private readonly ArgbColor m_Color;
-
-            public Constant(double minValue, double maxValue, ArgbColor color)
-                : base(minValue, maxValue)
-            {
-                m_Color = color;
-                AggregatorFunc = TransferFuncAggregators.MediumRgba;
-            }
-
-            protected override ArgbColor GetValueInternal(double value)
-            {
-                return m_Color;
-            }
-        }
-    }
-
-    /// <summary>
-    /// The colours that mark the grey values below and above a window.
-    /// </summary>
-    public class OutOfRangeColors
-    {
-        public OutOfRangeColors(ArgbColor low, ArgbColor high)
-        {
-            Low = low;
-            High = high;
-        }
-
-        public ArgbColor Low { get; }
-
-        public ArgbColor High { get; }
     }
 }
