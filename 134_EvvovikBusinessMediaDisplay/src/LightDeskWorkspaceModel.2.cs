@@ -13,7 +13,6 @@ namespace Evvovik.Business.MediaDisplay
     using VelnoLin.Shell.Contracts.Layout;
     using VelnoLin.Shell.Contracts.UserInput;
     using VelnoLin.Tools;
-    using VelnoLin.Tools.ExceptionDetective.Contracts;
     using VelnoLin.Tools.Exceptions;
     using VelnoLin.Tools.Extensions;
     using VelnoLin.Tools.Extensions.Events.Contracts;
@@ -23,7 +22,6 @@ namespace Evvovik.Business.MediaDisplay
     using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Tools.Types;
     using Evvovik.Business.MediaDisplay.Contracts;
-    using Evvovik.Business.MediaDisplay.Viewsets.TransactionContextObjects;
     using Evvovik.MediaDisplay.Resources.Properties;
     using Evvovik.Sidexis.Business.Common;
     using Evvovik.Sidexis.Business.Common.Contracts;
@@ -32,7 +30,6 @@ namespace Evvovik.Business.MediaDisplay
     using Evvovik.Sidexis.Business.Common.MediaWorkspace;
     using Evvovik.Sidexis.Business.Common.Tools;
     using Evvovik.Sidexis.Business.Common.Viewsets;
-    using Evvovik.Sidexis.Business.Common.Viewsets.TransactionContextObjects;
 
     /// <inheritdoc cref="ILightDeskWorkspaceModel"/>
     public partial class LightDeskWorkspaceModel : DynamicMediaWorkspaceBase, ILightDeskWorkspaceModel

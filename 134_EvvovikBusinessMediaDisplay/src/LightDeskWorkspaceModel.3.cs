@@ -21,8 +21,6 @@ namespace Evvovik.Business.MediaDisplay
   using VelnoLin.Tools.Extensions.Progress.Contracts;
   using VelnoLin.Tools.Types;
   using Evvovik.Business.MediaDisplay.Contracts;
-  using Evvovik.Business.MediaDisplay.Contracts.Dto.DataSetContainer;
-  using Evvovik.Business.MediaDisplay.Contracts.Dto.LightDesk.Layout;
   using Evvovik.MediaDisplay.Resources.Properties;
   using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
   using Evvovik.Sidexis.Business.Common.MediaWorkspace;

@@ -14,15 +14,11 @@ namespace Evvovik.Business.MediaDisplay
     using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
     using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
     using VelnoLin.Business.MediaManagement.Contracts.Viewset;
-    using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Persisted;
     using VelnoLin.Business.Model.Contracts.Events;
-    using VelnoLin.Data.Dto.Enums;
     using VelnoLin.Data.Dto.Viewsets;
     using Rect = System.Windows.Rect;
     using VelnoLin.Infrastructure.Core.Extensions;
-    using VelnoLin.Infrastructure.Core.Generic;
     using VelnoLin.Tools.Extensions.Logging;
-    using VelnoLin.Infrastructure.Core.Types;
     using VelnoLin.Tools.Exceptions;
     using VelnoLin.Tools.Extensions.Events.Contracts;
     using VelnoLin.Tools.Types;
@@ -31,7 +27,6 @@ namespace Evvovik.Business.MediaDisplay
     using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
     using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
     using Evvovik.Sidexis.Business.Common.MediaWorkspace;
-    using Evvovik.Sidexis.Common.Resources.MediaFrame;
 
     using VelnoLin.Business.MediaManagement.Contracts.Interaction;
     using Evvovik.Sidexis.Business.Common.Contracts.LightDesk;

@@ -11,12 +11,9 @@ namespace Evvovik.Business.MediaDisplay
     using VelnoLin.Tools.Extensions.Memory;
     using VelnoLin.Tools.Types;
     using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
-    using VelnoLin.Shell.Infrastructure;
     using VelnoLin.Tools.Extensions.Logging;
     using Evvovik.Business.Imaging3D.Contracts;
-    using Evvovik.Business.MediaDisplay.Configuration;
     using Evvovik.Business.MediaDisplay.Contracts;
-    using Evvovik.Business.MediaDisplay.Contracts.Configuration;
     using Evvovik.MediaDisplay.Resources;
     using Evvovik.Presentation.MediaDisplay.Contracts;
     using Evvovik.Sidexis.Business.Common;
@@ -24,20 +21,14 @@ namespace Evvovik.Business.MediaDisplay
     using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
     using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
     using Evvovik.Sidexis.Business.Common.MediaWorkspace;
-    using Evvovik.Sidexis.Business.Common.Models.PreCTPanCeph.Configuration;
     using Evvovik.Sidexis.Business.Common.Viewsets;
     using Evvovik.Sidexis.Common.Resources;
-    using Evvovik.Sidexis.Contracts.Resources.Exceptions;
     using System;
     using System.Collections.Generic;
     using System.Linq;
     using System.Windows;
     using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
     using VelnoLin.Business.MediaManagement.Contracts.Interaction;
-    using Evvovik.Business.MediaDisplay.Contracts.Media;
-    using Evvovik.Sidexis.Business.Common.Contracts.MediaInteraction;
-    using VelnoLin.Tools.Language;
-    using Evvovik.Sidexis.Configuration;
 
     /// <summary>
     /// Represents an instance of the <see cref="ILightDeskWorkspaceModel"/> interface.

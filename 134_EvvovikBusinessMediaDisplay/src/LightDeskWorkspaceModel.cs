@@ -17,22 +17,12 @@ using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.Imaging3D.Contracts;
 using Evvovik.Business.MediaDisplay.Contracts;
-using Evvovik.Presentation.MediaDisplay.Contracts.LightDesk;
 using Evvovik.Sidexis.Business.Common.Contracts;
-using Evvovik.Sidexis.Business.Common.Contracts.Calibration;
-using Evvovik.Sidexis.Business.Common.Contracts.Layout;
-using Evvovik.Sidexis.Business.Common.Contracts.LayoutStrategy.LayoutData;
 using Evvovik.Sidexis.Business.Common.Contracts.LightDesk;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
-using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame.Base;
-using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame.Bitmap;
-using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame.Panorama;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
-using Evvovik.Sidexis.Business.Common.Contracts.SystemServices;
 using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
-using Evvovik.Sidexis.Business.Common.Contracts.Workflows.WorkflowSteps;
 using Evvovik.Sidexis.Business.Common.MediaWorkspace;
-using Evvovik.Sidexis.Common.Resources.Strings;
 
 
 namespace Evvovik.Business.MediaDisplay

@@ -1,3 +1,4 @@
+using System.Threading.Tasks;
 using Evvovik.Business.PatientManagement.Contracts;
 using VelnoLin.Business.Model.Contracts.Configuration;
 
@@ -22,6 +23,15 @@ namespace Evvovik.Business.PatientManagement
         {
             // Reads the global configuration, so every user sees the same options.
             LastMediaConfigOptions = _fenterixConfiguration.LoadGlobalConfigurationFor<LastMediaConfiguration>();
+        }
+
+        public Task<LastMediaConfiguration> LoadLastMediaConfigOptionsAsync()
+        {
+            return Task.Run(() =>
+            {
+                LoadConfiguration();
+                return LastMediaConfigOptions;
+            });
         }
     }
 }

@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel;
 using VelnoLin.Business.PatientManagement.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.PatientManagement;
-using VelnoLin.Tools.Utilities;
 using Evvovik.ImportModule.Resources;
 using System.Runtime.CompilerServices;
 using VelnoLin.Business.UserManagement.Contracts;

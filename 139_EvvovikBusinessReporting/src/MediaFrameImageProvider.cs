@@ -8,7 +8,6 @@ using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Rendering;
 using VelnoLin.Infrastructure.Core.Assertions;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
-using Evvovik.Sidexis.Business.Common.Contracts.Resources;
 
 namespace Evvovik.Business.Reporting
 {

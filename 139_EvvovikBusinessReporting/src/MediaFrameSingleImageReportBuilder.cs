@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using VelnoLin.Business.MediaManagement.Contracts.AnnotationStyle;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Rendering;

@@ -11,7 +11,6 @@ using VelnoLin.Tools.Callbacks;
 using VelnoLin.Tools.Extensions;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
-using Evvovik.Sidexis.Business.Common.HierarchyIdentifier;
 using Evvovik.Sidexis.Business.Common.Reporting;
 
 namespace Evvovik.Business.Reporting

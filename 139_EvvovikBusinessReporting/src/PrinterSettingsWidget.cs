@@ -1,20 +1,15 @@
 using System;
 using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-using VelnoLin.Presentation.Common.Contracts.Notification;
-using VelnoLin.Presentation.Converter;
 using VelnoLin.Presentation.Printing.Contracts;
-using VelnoLin.Shell.Resources.Contracts.Styling;
 using VelnoLin.Shell.Widgets;
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Business.Reporting.Contracts;
-using Evvovik.Sidexis.Business.Common.Contracts.ByTag;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.Widgets;
 using Evvovik.Sidexis.Business.Common.Reporting;
-using Evvovik.Sidexis.Business.Common.Widgets.ContextDetection;
 
 namespace Evvovik.Business.Reporting
 {

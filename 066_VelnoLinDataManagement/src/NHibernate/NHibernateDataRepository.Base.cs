@@ -36,6 +36,11 @@ namespace VelnoLin.Data.Management.NHibernate
 		private readonly ITorreTix _sessionFactory;
 		private readonly ILogger _logger;
 
+		/// <summary>
+		/// The session of the transaction context that the current call runs in, if any.
+		/// </summary>
+		private readonly AsyncLocal<ISession> _ambientSession = new AsyncLocal<ISession>();
+
 		public NHibernateDataRepository(ITorreTix sessionFactory, ILoggerService loggerService)
 		{
 			_sessionFactory = sessionFactory;
@@ -210,13 +215,22 @@ namespace VelnoLin.Data.Management.NHibernate
 		/// Opens a new session and transaction per call. A successful action commits; any exception
 		/// rolls back, is logged and is rethrown to the caller as a faulted task. The finally block
 		/// rolls back a transaction that was neither committed nor rolled back, and the session is
-		/// always closed.
+		/// always closed. A call made within the action of another call (InvokeInTransactionContext
+		/// around several repository calls) works in that call's session and transaction, so that the
+		/// outer call commits or rolls back all of it.
 		/// </summary>
 		protected async Task<T> InvokeInTransactionContextAsync<T>(Func<ISession, Task<T>> action, CancellationToken cancellationToken)
 		{
+			var ambientSession = _ambientSession.Value;
+			if (ambientSession != null && ambientSession.IsOpen)
+			{
+				return await action.Invoke(ambientSession).ConfigureAwait(false);
+			}
+
 			var session = _sessionFactory.GetNewSession();
 
 			var transaction = session.BeginTransaction();
+			_ambientSession.Value = session;
 			try
 			{
 				var t = action.Invoke(session);
@@ -242,6 +256,7 @@ namespace VelnoLin.Data.Management.NHibernate
 			}
 			finally
 			{
+				_ambientSession.Value = null;
 				if (transaction != null && !transaction.WasCommitted && !transaction.WasRolledBack)
 					await transaction.RollbackAsync(cancellationToken).ConfigureAwait(false);
 

@@ -7,7 +7,6 @@ using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Shell.Widgets.Contracts.CommandWidgets;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
-using VelnoLin.Tools.Model;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.MediaDisplay.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Widgets;

@@ -2,8 +2,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Shell.Widgets.CommandWidgets;
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Shell.Widgets.Contracts.CommandWidgets;
-using VelnoLin.Shell.Widgets.Contracts.PropertyWidgets;
-using VelnoLin.Shell.Widgets.DataBag;
 using VelnoLin.Tools.Extensions;
 using Evvovik.Business.MediaDisplay.Contracts.Widgets;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;

@@ -1,6 +1,5 @@
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Shell.Widgets.Contracts.Events;
-using VelnoLin.Shell.Widgets.WidgetManagement;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Presentation.Common.Contracts;
 using Evvovik.Business.Reporting.Contracts;

@@ -3,8 +3,6 @@ using System.Linq;
 using VelnoLin.Shell.Widgets.CommandWidgets;
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
-using VelnoLin.Shell.Notification;
-using VelnoLin.Shell.Resources.Contracts.Styling;
 using VelnoLin.Tools.Extensions.Logging;
 
 namespace Evvovik.Business.Reporting.Widgets

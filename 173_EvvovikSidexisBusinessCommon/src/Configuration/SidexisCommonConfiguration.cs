@@ -1,9 +1,5 @@
 using System.Collections.Specialized;
 using System.Configuration;
-using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Media;
-using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.MediaItems;
-using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.MediaItems.Base;
-using VelnoLin.Business.OrderManagement.Contracts.OrderItem;
 
 namespace Evvovik.Sidexis.Business.Common.Configuration
 {

@@ -4,7 +4,6 @@ using Evvovik.MediaStorage.ExternalLegacyMetadata;
 using VelnoLin.Tools;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
-using VelnoLin.Business.Model.Contracts.ExternalMetadata.LegacyMetadata;
 
 namespace Evvovik.Sidexis.Business.Common.Media
 {

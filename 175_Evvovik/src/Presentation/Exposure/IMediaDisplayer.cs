@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
-using Evvovik.Galdedor.Business.Common.Contracts.Media;
 
 namespace Evvovik.Presentation.Exposure
 {

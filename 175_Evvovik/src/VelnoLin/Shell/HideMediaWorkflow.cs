@@ -18,7 +18,6 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Types;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Shell.Resources.Properties;
-using Evvovik.Galdedor.Business.Common.Contracts.MediaManagement;
 
 namespace VelnoLin.Shell
 {

@@ -6,7 +6,6 @@ using System.Threading;
 
 using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Business.UserManagement.Contracts;
-using VelnoLin.Business.UserManagement.Contracts.UserGroup;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Contracts.Base;

@@ -10,7 +10,6 @@ using System.Windows.Media.Media3D;
 using System.Windows.Threading;
 using VelnoLin.Tools;
 using VelnoLin.Tools.EventArguments;
-using Evvovik.Galdedor.Business.Common;
 using Evvovik.Sidexis.Presentation.Common.Contracts;
 using TimelineLabel = Evvovik.Galdedor.Presentation.Common.MediaTimeline.TimelineView.TimelineLabel;
 

@@ -17,7 +17,6 @@ using VelnoLin.Tools.Base;
 using VelnoLin.Tools.EventArguments;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 
-using Evvovik.Galdedor.Business.Common.MediaSession;
 using Evvovik.Sidexis.Common.Resources.Properties;
 
 using Evvovik.Sidexis.Presentation.Common.Contracts;

@@ -5,7 +5,6 @@ using System.Windows.Media;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Tools.Base;
 using VelnoLin.Tools.EventArguments;
-using VelnoLin.Tools.Extensions.Giving.Sender;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Threading;

@@ -23,7 +23,6 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.EventArguments;
 using VelnoLin.Tools.Exceptions;
 using Evvovik.Sidexis.Presentation.Common.Contracts;
-using Evvovik.Sidexis.Presentation.Common.Events;
 using Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineAnimation;
 using Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineView;
 

@@ -13,7 +13,6 @@ using VelnoLin.Tools.EventArguments;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Types;
 using Evvovik.Sidexis.Presentation.Common.Contracts;
-using Evvovik.Sidexis.Presentation.Common.Contracts.MediaTimeline;
 using Evvovik.Sidexis.Presentation.Common.Extensions;
 using VelnoLin.Business.FindingManagement.Contracts;
 

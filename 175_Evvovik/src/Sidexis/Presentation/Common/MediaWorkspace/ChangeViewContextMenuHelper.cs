@@ -1,5 +1,4 @@
 using VelnoLin.Presentation.Common.Contracts.ContextMenu;
-using Evvovik.Sidexis.Presentation.Common.Contracts.Utilities;
 using System;
 using System.Collections.Generic;
 using VelnoLin.Business.MediaManagement;

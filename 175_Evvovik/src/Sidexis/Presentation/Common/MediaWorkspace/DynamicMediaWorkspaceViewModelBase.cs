@@ -7,7 +7,6 @@ using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 using Evvovik.Sidexis.Common.Resources.Properties;
-using Evvovik.Sidexis.Presentation.Common.Contracts.MediaWorkspace;
 
 
 namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
