@@ -70,7 +70,7 @@ namespace Evvovik.MediaStorage
             }
             // Volumes need the volume header layout; every other item type uses the acquisition
             // layout.
-            DicomHeaderType dht = ((mbm is IVolumeModel) ? DicomHeaderType.VOLUME : DicomHeaderType.ACQ);
+            DicomHeaderType dht = ((mbm is IVolumeModel) ? DicomHeaderType.DHT_VOLUME : DicomHeaderType.DHT_RASTERIMAGE);
             return new AcquisitionInfoSource(new DicomRawInfo(dicomReader.GetHeaderBuffer(), dht));
         }
 

@@ -3,6 +3,7 @@ using VelnoLin.Business.MediaManagement.Contracts.Acquisition;
 using VelnoLin.Business.MediaManagement.Acquisition;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Infrastructure.Core;
+using VelnoLin.Tools.Extensions.Media;
 using Evvovik.MediaStorage.RawConvert;
 using Evvovik.MediaStorage.RawInfo;
 
@@ -60,6 +61,16 @@ namespace Evvovik.MediaStorage
         /// acquisition info or with no arguments.
         /// </summary>
         public object RawAcquisitionInfo { get { return _rawAcquisitionInfo; } }
+
+        /// <summary>
+        /// The acquisition info converted from the raw record (see <see cref="GetAcquisitionInfo"/>).
+        /// </summary>
+        public IAcquisitionInfo AcquisitionInfo => GetAcquisitionInfo();
+
+        /// <summary>
+        /// No source here carries an unfiltered image of its own, so the model keeps the image it has.
+        /// </summary>
+        public FenterixRasterImage UnfilteredImage => null;
 
         /// <summary>
         /// Converts once and caches the result; later calls return the same instance even if the

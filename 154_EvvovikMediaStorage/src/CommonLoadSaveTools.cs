@@ -180,7 +180,7 @@ namespace Evvovik.MediaStorage
 
         private static string GetDescriptor(FreeImageBitmap bitmap, string classicTakeType)
         {
-            var descriptorName = DDMediaTypeConverter.TryGetLogicalNameForClassicTakeType(classicTakeType);
+            var descriptorName = DDMediaTypeConverter.TryGetLogicalNameForClassicTakeType(classicTakeType, string.Empty);
             if (descriptorName != null)
             {
                 if(IsVolumeCategory(descriptorName))

@@ -70,6 +70,19 @@ namespace VelnoLin.Business.MediaManagement.Acquisition
         }
 
         /// <inheritdoc/>
+        /// <summary>
+        /// The form in which the raw converters of the media storage hand over the parts: as the interfaces that they
+        /// build them as (their implementations are the classes of this namespace), the exposure meter info optional.
+        /// </summary>
+        public AcquisitionInfo(GeneralAcquisitionInfo general, IMediaFrameConfiguration mediaFrameConfiguration,
+            IEnumerable<IOrientationMarker> orientationMarkers, AutoCorrModel autoCorr,
+            IFilterHandle dataFilterParameters,
+            VolumeSpecificAcquisitionInfo volumeSpecific, IExposureMeterInfo exposureMeterInfo = null)
+            : this(general, (MediaFrameConfiguration)mediaFrameConfiguration, orientationMarkers.Cast<OrientationMarker>().ToList(),
+                autoCorr, dataFilterParameters, volumeSpecific, (ExposureMeterInfo)exposureMeterInfo)
+        {
+        }
+
         public IGeneralAcquisitionInfo General => _general;
 
         /// <inheritdoc/>

@@ -5,7 +5,6 @@ using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Types;
-using VelnoLin.Tools.Validation;
 using System.Collections.Generic;
 using System.Linq;
 

@@ -42,7 +42,7 @@ namespace Evvovik.MediaStorage.Load
                         ColorFormat = tuple.Item2.Format.ToPixelColorFormat(),
                         Width = tuple.Item2.PixelWidth,
                         Height = tuple.Item2.PixelHeight,
-                        Orientation = TextureOrientation.TopDown
+                        Orientation = TextureOrientation.AscUDescV
                     };
                     output.Import(texture);
                 }

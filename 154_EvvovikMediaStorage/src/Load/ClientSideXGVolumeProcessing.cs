@@ -6,7 +6,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.MediaFileIO;
-using VelnoLin.Tools.Transformations.DentalDB;
 using VelnoLin.Tools.Xml;
 
 namespace Evvovik.MediaStorage.Load

@@ -1,4 +1,6 @@
 using System.IO.Compression;
+using System.Threading;
+using System.Threading.Tasks;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
@@ -27,13 +29,26 @@ namespace Evvovik.MediaStorage.Load
             _acquisitionInfoGateway = acquisitionInfoGateway;
             _mediaLoaderService = mediaLoaderService;
             var stationConfig = configuration.LoadStationSpecificConfigurationFor<MediaConfiguration>();
-            _compress = stationConfig.LoadCompressedVolumes;
+            _compress = stationConfig.CompressionMode == CompressionMode.Compress;
         }
 
         /// <summary>
         /// Returns the type specifier this loader handles.
         /// </summary>
         public string SupportedFileType => "DICOM.MultiFrame";
+
+        /// <summary>
+        /// Loads the volume of the model's own stored record.
+        /// </summary>
+        public void Load(IVolumeModel volumeModel)
+        {
+            Load(((IMediaBaseModelInternal)volumeModel).MediaBase, volumeModel);
+        }
+
+        public Task LoadAsync(MediaBaseDto mediaBaseDto, IVolumeModel volumeModel, CancellationToken cancellationToken = default)
+        {
+            return Task.Run(() => Load(mediaBaseDto, volumeModel), cancellationToken);
+        }
 
         /// <summary>
         /// Loads a volume.

@@ -78,7 +78,7 @@ namespace Evvovik.MediaStorage.Load
             }
 
             var tiffCodecVersion = rawInfo.TiffCodecVersion;
-            if (tiffCodecVersion != RawInfo.TiffCodecVersion.Pre412)
+            if (tiffCodecVersion != RawInfo.TiffCodecVersion.Before4_1_2)
             {
                 return;
             }
@@ -88,7 +88,7 @@ namespace Evvovik.MediaStorage.Load
             ushort n;
             // A missing or non-numeric Orientation tag falls back to code 0, leaving the mapping
             // to OrientationCodeToEnum.
-            if (!ushort.TryParse(dscTagOrientation?.TagValue, NumberStyles.Integer,
+            if (!ushort.TryParse(dscTagOrientation.TagValue, NumberStyles.Integer,
                 CultureInfo.InvariantCulture,
                 out n))
             {

@@ -1,4 +1,6 @@
 using System.IO.Compression;
+using System.Threading;
+using System.Threading.Tasks;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
@@ -29,10 +31,23 @@ namespace Evvovik.MediaStorage.Load
             _mediaLoaderService = mediaLoaderService;
             _chunkService = chunkService;
             var stationConfig = configuration.LoadStationSpecificConfigurationFor<MediaConfiguration>();
-            _compress = stationConfig.LoadCompressedVolumes;
+            _compress = stationConfig.CompressionMode == CompressionMode.Compress;
         }
 
         public string SupportedFileType => "XG.Volume";
+
+        /// <summary>
+        /// Loads the volume of the model's own stored record.
+        /// </summary>
+        public void Load(IVolumeModel volumeModel)
+        {
+            Load(((IMediaBaseModelInternal)volumeModel).MediaBase, volumeModel);
+        }
+
+        public Task LoadAsync(MediaBaseDto mediaBaseDto, IVolumeModel volumeModel, CancellationToken cancellationToken = default)
+        {
+            return Task.Run(() => Load(mediaBaseDto, volumeModel), cancellationToken);
+        }
 
         public void Load(MediaBaseDto mediaBaseDto, IVolumeModel volumeModel)
         {

@@ -77,7 +77,7 @@ namespace Evvovik.MediaStorage.RawConvert
             var orientationMarkers = acquisitionInfoS42.OrientationMarker;
             // A marker needs both a non-blank LR mark and a known logical position; a null marker,
             // a blank mark or an Unknown position all yield an empty list.
-            if (string.IsNullOrWhiteSpace(orientationMarkers?.LRMark) || orientationMarkers.LogicalPosition == Alignment2D.Unknown)
+            if (string.IsNullOrWhiteSpace(orientationMarkers?.LRMark) || orientationMarkers.LogicalPosition == Alignment2D.Undefined)
             {
                 return new IOrientationMarker[] { };
             }

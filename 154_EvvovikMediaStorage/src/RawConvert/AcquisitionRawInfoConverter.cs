@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Xml.Linq;
 using VelnoLin.Business.MediaManagement;
 using VelnoLin.Business.MediaManagement.Acquisition;
 using VelnoLin.Business.MediaManagement.Contracts.Acquisition;

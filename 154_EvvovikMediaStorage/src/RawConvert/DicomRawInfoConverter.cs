@@ -13,7 +13,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.MediaFrame.Base;
 using VelnoLin.Tools;
 using VelnoLin.Tools.MediaFileIO;
-using VelnoLin.Tools.MediaFileIO.DicomTagGroups.DicomImagingGroup;
+using static VelnoLin.Tools.MediaFileIO.DicomTagGroups.DicomImagingGroup;
 using VelnoLin.Tools.Types;
 using VelnoLin.Tools.Xml;
 using Evvovik.MediaStorage.RawInfo;

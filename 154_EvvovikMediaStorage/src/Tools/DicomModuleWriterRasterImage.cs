@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Media;
 using DicomWrapper;
-using VelnoLin.Business.MediaManagement.Contracts.Draw;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Tools.MediaFileIO;
 using VelnoLin.Tools.Types;

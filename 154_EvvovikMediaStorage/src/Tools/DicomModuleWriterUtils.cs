@@ -5,7 +5,6 @@ using System.Text.RegularExpressions;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Media;
-using VelnoLin.Tools.Extensions.Media.RasterImage;
 using VelnoLin.Tools.MediaFileIO;
 
 namespace Evvovik.MediaStorage.Tools

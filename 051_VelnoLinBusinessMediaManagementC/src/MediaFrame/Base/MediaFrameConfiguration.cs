@@ -21,6 +21,15 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
 			AreLegacyPostProcInfoPresent = areLegacyPostProcInfoPresent;
 		}
 
+		/// <summary>
+		/// The form of the raw acquisition converters: filters, LUT, brightness and contrast, and whether legacy
+		/// post-processing info was present; neither inversion nor pseudo colors are applied.
+		/// </summary>
+		public MediaFrameConfiguration(IEnumerable<IFilterHandle> filterParameter, ushort[] lut, double? brightness, double? contrast, bool areLegacyPostProcInfoPresent)
+			: this(filterParameter, lut, brightness, contrast, false, false, areLegacyPostProcInfoPresent)
+		{
+		}
+
 		public MediaFrameConfiguration() : this(new List<IFilterHandle>(), null, null, null, false, false, false)
 		{
 		}

@@ -98,7 +98,7 @@ namespace Evvovik.MediaImExport
             if (CommonLoadSaveTools.HasEvvovikManufacturer(dicomReader)) dicomTakeType = dicomReader.DicomMediaInfo.DerivationDescription ?? TryGetTakeTypeFromImageXml(dicomReader);
             else if (dicomReader.DicomMediaInfo.Modality == "IO") dicomTakeType = "XI";
             else if (dicomReader.DicomMediaInfo.Modality == "PX") dicomTakeType = "XP";
-            return DDMediaTypeConverter.TryGetLogicalNameForClassicTakeType(dicomTakeType);
+            return DDMediaTypeConverter.TryGetLogicalNameForClassicTakeType(dicomTakeType, string.Empty);
         }
 
         internal static Tuple<long, string, Stream> GetSizeHashAndPreview(this FreeImageBitmap bitmap)

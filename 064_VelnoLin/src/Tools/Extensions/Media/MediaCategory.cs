@@ -19,5 +19,7 @@ namespace VelnoLin.Tools.Extensions.Media
         , Audio, Protocol, Documentation, Blob, Surface, Order, CADCAM
         // The descriptors of the exposure's viewset templates: the system templates' (image) and those of the editor.
         , Image, Viewset
+        // The categories by which the DICOM writer of the media storage numbers its series.
+        , XRAY, THREED, VIDEO
     };
 }

@@ -59,6 +59,41 @@ namespace VelnoLin.Tools.Extensions.Media
 
         // The descriptors of the exposure's viewset templates: the system templates' and those of the editor.
         Dental,
-        ViewsetRadiographyProcessed
+        ViewsetRadiographyProcessed,
+
+        // The classifications of the devices by which the DICOM writer of the media storage chooses modality and SOP class.
+        CBVT,
+        GENERICPLUTODEVICEMULTICHANNELRAY,
+        GENERICPLUTODEVICESINGLECHANNELRAY,
+        IO3D,
+        MESH,
+        ORTHO2D,
+        SIRONAPANORAMIC,
+        SONICONVC150,
+        THREESHAPE,
+        UNDEFINED,
+        X3D,
+        XDIAGNOCAMImpression,
+        XDIAGNOSTIX4D,
+        XDIAGNOSTIX4DMONO,
+        XGalileos,
+        XHDI,
+        XINTRAORAL,
+        XOMNILABDUAL,
+        XOPT,
+        XOmnilab,
+        XPANORAMIC,
+        XPARTIAL,
+        XPhoto,
+        XPlain,
+        XPlainPlattenImage,
+        XPromFalZS1155,
+        XSIROSCamCX,
+        XSirius,
+        XVISTA,
+        XVistaCobone,
+        XVistaHERASeries,
+        XiTeroXperienceMono,
+        XiTeroXperienceRGB
     }
 }

@@ -184,7 +184,7 @@ namespace Evvovik.MediaImExport.FileImport
                 {
                     var ai =
                         new AcquisitionInfoSource(new DicomRawInfo(dicomreader.GetHeaderBuffer(),
-                            DicomHeaderType.XRay3D));
+                            DicomHeaderType.DHT_VOLUME));
                     var volumemodel = mediaFactory.CreateMediaModel<IVolumeModel>("XRay3D.Volume");
                     // Here the whole frame data is read into memory, unlike the single slice read
                     // during gathering.

@@ -342,7 +342,7 @@ namespace Evvovik.MediaImExport.FileImport
             imageData = GetZeroRotatedImage(dicomReader.ImageXml(), imageData, out rotation);
 
             // The full header buffer is stored as XML acquisition info with the image.
-            AcquisitionInfoSource creationInfo = new AcquisitionInfoSource(new DicomRawInfo(dicomReader.GetHeaderBuffer(), DicomHeaderType.Xml));
+            AcquisitionInfoSource creationInfo = new AcquisitionInfoSource(new DicomRawInfo(dicomReader.GetHeaderBuffer(), DicomHeaderType.DHT_RASTERIMAGE));
             rasterImageModel.Import(dicomReader.PixelDataForDisplay(imageData.Item1), imageData.Item2, creationInfo);
             // IsInitial is set after Import so that Import cannot overwrite it.
             rasterImageModel.IsInitial = isInitial;

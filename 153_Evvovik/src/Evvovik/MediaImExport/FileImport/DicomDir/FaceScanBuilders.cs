@@ -92,7 +92,7 @@ namespace Evvovik.MediaImExport.FileImport.DicomDir {
                     ColorFormat = rez.Item2.Format.ToPixelColorFormat(),
                     Width = rez.Item2.PixelWidth,
                     Height = rez.Item2.PixelHeight,
-                    Orientation = TextureOrientation.ImageLeftToRightAndDown
+                    Orientation = TextureOrientation.AscUDescV
                 };
 
                 var textureImport = mediaFactory.CreateMediaModel<ITextureSequenceModel>("FS.TextureSequence");
