@@ -121,6 +121,13 @@ namespace VelnoLin.Tools.Order
         Wls,
 
         /// <summary>
+        /// An order whose media a client of the app services imports (the network device client tells the
+        /// other clients when they have arrived)
+        /// </summary>
+        [EnumMember]
+        ApiImport,
+
+        /// <summary>
         /// An order for media that the office information system (OIS) generated, as a view box of a viewset
         /// </summary>
         [EnumMember]
