@@ -54,6 +54,17 @@ namespace VelnoLin.Business.MediaManagement.CadCam
             _id = ModelIdsGenerator.Instance.GetNextNonQueuedId(typeof(IMeshAnnotationModel));
         }
 
+        /// <summary>
+        /// The annotation of a mesh of a CAD/CAM case, numbered by the frame in the order the case's meshes are found.
+        /// </summary>
+        public MeshAnnotationModel(IMeshModel meshModel, string name, int id)
+        {
+            _meshModel = meshModel;
+            _guid = meshModel.Guid;
+            _name = name;
+            _id = id;
+        }
+
 
         #region IMeshAnnotationModel Members
 

@@ -18,6 +18,12 @@ namespace VelnoLin.Business.MediaManagement.CadCam
         private Matrix3D _meshesTransformation;
 
         private MeshRotationRequest _currentMeshRotationRequest;
+
+        public MeshesCaseAnnotationModel(Matrix3D meshesTransformation)
+        {
+            _meshAnnotationModels = new List<IMeshAnnotationModel>();
+            _meshesTransformation = meshesTransformation;
+        }
         /// <inheritdoc />
         public void AddCadCamMesh(IMeshAnnotationModel meshModel)
         {

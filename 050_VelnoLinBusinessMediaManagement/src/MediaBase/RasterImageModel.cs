@@ -14,6 +14,14 @@ using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.Types;
 using Evvovik.Quatato.Utilities;
+using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
+using VelnoLin.Business.Model.Contracts.Locking;
+using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
+using VelnoLin.Business.OrderManagement.Contracts;
+using VelnoLin.Data.FindingManagement.Contracts;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Rendering;
 using RasterImageHeader = VelnoLin.Tools.Extensions.Media.Contracts.RasterImageHeader;
 
 public sealed class RasterImageModel : MediaBaseModel, IRasterImageModel, IRasterImageModelInternal
@@ -26,6 +34,28 @@ public sealed class RasterImageModel : MediaBaseModel, IRasterImageModel, IRaste
     private          AxisAligned2DMirroring         _mirroring;
     private          bool                           _disposed;
 
+
+    public RasterImageModel(
+        QuaraRix container,
+        ILocker locker,
+        IOrderManager orderManagementFacade,
+        IFindingDataService findingDataService,
+        IMediaBaseDescriptorFactoryInternal mediaBaseDescriptorFactoryInternal,
+        ILoaderSaverLocator loaderSaverLocator,
+        INamespaceRepository namespaceRepository,
+        ILoggerService loggerService,
+        IRenderService renderService,
+        IFilterLocator filterLocator)
+        : base(container, locker, loggerService,
+               loaderSaverLocator, orderManagementFacade,
+               mediaBaseDescriptorFactoryInternal, namespaceRepository, renderService, findingDataService)
+    {
+        _namespace = namespaceRepository.GetNamespaceFor(MediaBaseModelConstants.GenericMetadataNamespaceName);
+        _dataFilterLocator = filterLocator;
+        _renderer = new FenterixRasterImageSoftwareRenderer(filterLocator);
+        _filterPluginInstance = IdentityFilterPlugin.Instance;
+        DataFileExtension = ".dcm";
+    }
 
     public double Rotation
     {
@@ -128,7 +158,7 @@ public sealed class RasterImageModel : MediaBaseModel, IRasterImageModel, IRaste
             return;
         }
 
-        var fileName = this.MediaBase!.BuildSnapshotPath();
+        var fileName = VelnoLin.Data.Dto.DtoExtensions.BuildSnapshotPath(this.MediaBase!);
 
         if (fileName == string.Empty)
         {

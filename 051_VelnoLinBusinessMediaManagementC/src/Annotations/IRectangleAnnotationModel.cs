@@ -26,6 +26,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Annotations
         RedBorder, // Only the border, in red (the slice planes in the 3D view of the MPR layout)
         YellowAndDashed, // Only the border, yellow and dashed (the slice planes in the 3D view of the ceph layouts)
         GeometryYellow, // The border in yellow, in the caller's line style (the curved slices of the panorama layout)
-        GeometryOrange // The border in orange, in the caller's line style
+        GeometryOrange, // The border in orange, in the caller's line style
+        Solid // Border and axes drawn as solid lines (a rectangle with its axis, when no appearance is given)
     }
 }

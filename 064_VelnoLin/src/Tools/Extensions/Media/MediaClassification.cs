@@ -94,6 +94,9 @@ namespace VelnoLin.Tools.Extensions.Media
         XVistaCobone,
         XVistaHERASeries,
         XiTeroXperienceMono,
-        XiTeroXperienceRGB
+        XiTeroXperienceRGB,
+
+        // The high-resolution single frames of a fluoroscopy, which carry no dose of their own.
+        SingleFrameHighResolutionFluoro
     }
 }

@@ -1,0 +1,62 @@
+using System;
+using System.ComponentModel;
+using VelnoLin.Business.MediaManagement.Contracts.Filters;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Tools.Extensions.Media.Contracts;
+using VelnoLin.Tools.ParameterTypeSystem;
+
+namespace VelnoLin.Business.MediaManagement.Filters
+{
+    /// <summary>
+    /// The data filter of a raster image that has none: its source is the image as it was recorded.
+    /// </summary>
+    public sealed class IdentityFilterPlugin : IFenterixDataFilterPlugin
+    {
+        public static IdentityFilterPlugin Instance { get; } = new IdentityFilterPlugin();
+
+        private IdentityFilterPlugin()
+        {
+        }
+
+        public IFilteredRasterImageSource BuildFilterableImageSource(IRasterImageModelInternal model)
+        {
+            return new Source(model);
+        }
+
+        private sealed class Source : IFilteredRasterImageSource
+        {
+            private readonly IRasterImageModelInternal _model;
+
+            public Source(IRasterImageModelInternal model)
+            {
+                _model = model;
+            }
+
+            public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
+
+            public event Action RasterImageChanged { add { } remove { } }
+
+            public IFenterixRasterImage RasterImage => _model.DefaultRasterImage;
+
+            public IRasterImageModel ParentModel => _model;
+
+            public string DataFilterParameters => string.Empty;
+
+            public MetaType FilterParameters => null;
+
+            public bool CanConfigureExternally => false;
+
+            public void UpdateDataFilterParameters(string dataFilterParameters)
+            {
+            }
+
+            public void ConfigureExternally()
+            {
+            }
+
+            public void Apply()
+            {
+            }
+        }
+    }
+}
