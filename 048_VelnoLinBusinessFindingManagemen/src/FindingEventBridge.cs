@@ -55,7 +55,7 @@ namespace VelnoLin.Business.FindingManagement
                 var eventArgument = new FindingDeletedEventArgument(notificationEventArgs.NotificationDto.Dto, 
                     notificationEventArgs.NotificationDto.PatientGuid, 
                     notificationEventArgs.TrackingId,
-                    notificationEventArgs.SubscribedPatientGuid.HasValue ? Tools.Extensions.Events.SelectiveEventTrigger.PublisherTarget : Tools.Extensions.Events.SelectiveEventTrigger.All);
+                    notificationEventArgs.SubscribedPatientGuid.HasValue ? Tools.Extensions.Events.SelectiveEventTrigger.PatientRelatedNotificationSubscription : Tools.Extensions.Events.SelectiveEventTrigger.UniversalNotificationSubscription);
 
                 _eventAggregator.GetEvent<FindingDeletedEvent>().Publish(eventArgument);
             }
@@ -68,7 +68,7 @@ namespace VelnoLin.Business.FindingManagement
                 FindingModifiedEventArgument eventArgument = new FindingModifiedEventArgument(notificationEventArgs.NotificationDto.Dto,
                     notificationEventArgs.NotificationDto.PatientGuid,
                     notificationEventArgs.TrackingId,
-                    notificationEventArgs.SubscribedPatientGuid.HasValue ? Tools.Extensions.Events.SelectiveEventTrigger.PublisherTarget : Tools.Extensions.Events.SelectiveEventTrigger.All);
+                    notificationEventArgs.SubscribedPatientGuid.HasValue ? Tools.Extensions.Events.SelectiveEventTrigger.PatientRelatedNotificationSubscription : Tools.Extensions.Events.SelectiveEventTrigger.UniversalNotificationSubscription);
 
                 _eventAggregator.GetEvent<FindingModifiedEvent>().Publish(eventArgument);
             }
@@ -81,7 +81,7 @@ namespace VelnoLin.Business.FindingManagement
                 FindingCreatedEventArgument eventArgument = new FindingCreatedEventArgument(notificationEventArgs.NotificationDto.Dto,
                     notificationEventArgs.NotificationDto.PatientGuid,
                     notificationEventArgs.TrackingId,
-                    notificationEventArgs.SubscribedPatientGuid.HasValue ? Tools.Extensions.Events.SelectiveEventTrigger.PublisherTarget : Tools.Extensions.Events.SelectiveEventTrigger.All);
+                    notificationEventArgs.SubscribedPatientGuid.HasValue ? Tools.Extensions.Events.SelectiveEventTrigger.PatientRelatedNotificationSubscription : Tools.Extensions.Events.SelectiveEventTrigger.UniversalNotificationSubscription);
 
                 _eventAggregator.GetEvent<FindingCreatedEvent>().Publish(eventArgument);
             }

@@ -7,10 +7,10 @@ using System.Threading.Tasks;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Base;
 using VelnoLin.Data.FindingManagement.Contracts;
-using VelnoLin.Data.FindingManagement.Model;
 using VelnoLin.Data.Management;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1.Finding;
+using FindingNotification = VelnoLin.Data.Notifications.Dto.V1.Finding.FindingNotification;
 using VelnoLin.Data.Services.Base;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Services.Notifications.Contract;
@@ -55,9 +55,9 @@ namespace VelnoLin.Data.FindingManagement
             ArgumentAssert.InRangeOfAKey(patientId, nameof(patientId));
 
             var queryList = new AndQueryList();
-            // The filter is matched against the MediaFinding property name, so renaming that
+            // The filter is matched against the FindingDto property name, so renaming that
             // property changes the filter key too.
-            queryList.AddQueryEntry(nameof(MediaFinding.PatientId), patientId);
+            queryList.AddQueryEntry(nameof(FindingDto.PatientId), patientId);
             // Paging and whether deleted findings are included are left entirely to the base
             // Search.
             return Search(queryList, pageSize, pageIndex, includeDeleted);
@@ -70,7 +70,7 @@ namespace VelnoLin.Data.FindingManagement
             ArgumentAssert.InRangeOfAKey(mediaId, nameof(mediaId));
 
             var queryList = new AndQueryList();
-            queryList.AddQueryEntry(nameof(MediaFinding.AssociatedMediaId), mediaId);
+            queryList.AddQueryEntry(nameof(FindingDto.AssociatedMediaId), mediaId);
             return Search(queryList, pageSize, pageIndex, includeDeleted);
         }
 
@@ -82,7 +82,7 @@ namespace VelnoLin.Data.FindingManagement
             var queryList = new AndQueryList();
             // An exact match on the media id, passed straight to Any, so it only answers whether
             // at least one finding exists.
-            queryList.AddQueryEntry(nameof(MediaFinding.AssociatedMediaId), mediaId, QueryOperator.Eq);
+            queryList.AddQueryEntry(nameof(FindingDto.AssociatedMediaId), mediaId, QueryOperator.Eq);
             return Any(queryList, includeDeleted);
         }
 
@@ -92,7 +92,7 @@ namespace VelnoLin.Data.FindingManagement
             ArgumentAssert.InRangeOfAKey(mediaId, nameof(mediaId));
 
             var queryList = new AndQueryList();
-            queryList.AddQueryEntry(nameof(MediaFinding.AssociatedMediaId), mediaId, QueryOperator.Eq);
+            queryList.AddQueryEntry(nameof(FindingDto.AssociatedMediaId), mediaId, QueryOperator.Eq);
             // Uses the same filter as HasAnyFindingsForMedia but returns the full count.
             return SearchCount(queryList, includeDeleted);
         }

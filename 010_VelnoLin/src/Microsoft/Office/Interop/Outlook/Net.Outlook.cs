@@ -163,6 +163,46 @@ namespace Microsoft.Office.Interop.Outlook
         [MethodImpl(MethodImplOptions.InternalCall)]
         [return: MarshalAs(UnmanagedType.IDispatch)]
         object CreateItem([In] OlItemType ItemType);
+
+        [DispId(272)]
+        [MethodImpl(MethodImplOptions.InternalCall)]
+        [return: MarshalAs(UnmanagedType.Interface)]
+        NameSpace GetNamespace([In][MarshalAs(UnmanagedType.BStr)] string Type);
+    }
+
+    /// <summary>
+    /// The MAPI namespace of Application.GetNamespace; MapiEmailService reads its accounts only.
+    /// </summary>
+    [TypeIdentifier]
+    [ComImport]
+    [Guid("00063002-0000-0000-C000-000000000046")]
+    public interface NameSpace
+    {
+        [DispId(64352)]
+        Accounts Accounts
+        {
+            [DispId(64352)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            [return: MarshalAs(UnmanagedType.Interface)]
+            get;
+        }
+    }
+
+    /// <summary>
+    /// The accounts of the MAPI namespace; MapiEmailService counts them.
+    /// </summary>
+    [TypeIdentifier]
+    [ComImport]
+    [Guid("000630C4-0000-0000-C000-000000000046")]
+    public interface Accounts : IEnumerable
+    {
+        [DispId(80)]
+        int Count
+        {
+            [DispId(80)]
+            [MethodImpl(MethodImplOptions.InternalCall)]
+            get;
+        }
     }
 
     /// <summary>
