@@ -18,6 +18,7 @@ using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Types;
 using VelnoLin.Tools.Weak;
+using PatientRegistrationChangedEvent = VelnoLin.Business.PatientManagement.Contracts.Events.PatientRegistrationChangedEvent;
 
 namespace VelnoLin.Business.PatientManagement
 {
@@ -79,7 +80,7 @@ namespace VelnoLin.Business.PatientManagement
                 _locker.SubscribeToLockNotifications(patient.Guid);
                 try
                 {
-                    if (!_locker.CanAcquire(patient.Guid, LockLevel.Editor))
+                    if (!_locker.CanAcquire(patient.Guid, LockLevel.Read))
                         return false;
                 }
                 finally
@@ -120,7 +121,7 @@ namespace VelnoLin.Business.PatientManagement
                 // Explicitly place edit lock to keep patient from modifying whilst broadcasting chanages, so that all stakeholders receive data in the same state.
                 if (patient is not null)
                 {
-                    patientLock = await _locker.AcquireAsync(new LockRequest(patient.Guid, LockLevel.Editor, LockType.Explicit), cancellationToken).ConfigureAwait(false);
+                    patientLock = await _locker.AcquireAsync(new LockRequest(patient.Guid, LockLevel.Read, LockType.Patient, patient.Guid), cancellationToken).ConfigureAwait(false);
                 }
 
                 try
@@ -136,9 +137,11 @@ namespace VelnoLin.Business.PatientManagement
                     if (patient is not null)
                     {
                         await _subscriptions.SubscribeAsync<PatientUpdatedEvent, PatientUpdatedEventArgs>(OnPatientUpdated, patient.Guid, cancellationToken, FenterixThreadOption.BackgroundThreadAwait).ConfigureAwait(false);
-                        await _subscriptions.SubscribeAsync<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, cancellationToken, FenterixThreadOption.BackgroundThreadAwait).ConfigureAwait(false);
+                        // The bulk changes are subscribed once, while any patient is registered.
+                        if (current is null)
+                            await _subscriptions.SubscribeAsync<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, cancellationToken, FenterixThreadOption.BackgroundThreadAwait).ConfigureAwait(false);
                     }
-                    else
+                    else if (current is not null)
                     {
                         await _subscriptions.UnsubscribeAsync<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, cancellationToken).ConfigureAwait(false);
                     }
@@ -201,7 +204,7 @@ namespace VelnoLin.Business.PatientManagement
                 // Explicitly place edit lock to keep patient from modifying whilst broadcasting chanages, so that all stakeholders receive data in the same state.
                 if (patient is not null)
                 {
-                    patientLock = _locker.Acquire(new LockRequest(patient.Guid, LockLevel.Editor, LockType.Explicit));
+                    patientLock = _locker.Acquire(new LockRequest(patient.Guid, LockLevel.Read, LockType.Patient, patient.Guid));
                 }
 
                 try
@@ -219,9 +222,10 @@ namespace VelnoLin.Business.PatientManagement
                     if (patient is not null)
                     {
                         _subscriptions.Subscribe<PatientUpdatedEvent, PatientUpdatedEventArgs>(OnPatientUpdated, patient.Guid, FenterixThreadOption.BackgroundThreadAwait);
-                        _subscriptions.Subscribe<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, FenterixThreadOption.BackgroundThreadAwait);
+                        if (current is null)
+                            _subscriptions.Subscribe<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, FenterixThreadOption.BackgroundThreadAwait);
                     }
-                    else
+                    else if (current is not null)
                     {
                         _subscriptions.Unsubscribe<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange);
                     }
@@ -392,7 +396,7 @@ namespace VelnoLin.Business.PatientManagement
                     oldPatient = RegisteredPatient;
                     // Blocking lookup inside the mutex; if it yields null the registered patient
                     // becomes null, but the edit lock and subscriptions remain as they were.
-                    newPatient = _patientManager.TryGetPatient(RegisteredPatient.Guid, blocking: true);
+                    newPatient = _patientManager.TryGetPatient(RegisteredPatient.Guid, allowDeleted: true);
 
                     if (!Equals(RegisteredPatient, newPatient))
                     {

@@ -8,8 +8,6 @@ using System.Web.Http.Results;
 using Microsoft.AspNetCore.Mvc;
 using VelnoLin.Api.DeviceService.V2.Types;
 using VelnoLin.Data.Dto;
-using VelnoLin.Data.Dto.V3.DeviceManagementService;
-using VelnoLin.Data.Extensions;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Query;

@@ -1,7 +1,6 @@
 extern alias aspnetcore;
 using VelnoLin.Api.DeviceService.V2.Types;
 using VelnoLin.Data.Management.Contracts;
-using VelnoLin.Tools.Extensions.Attributes;
 using VelnoLin.Tools.Extensions.Query.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Base;
@@ -11,7 +10,6 @@ using System;
 using System.Linq;
 using System.Net;
 using aspnetcore::System.Web.Http;
-using VelnoLin.Api.DeviceService.V2.Types.Interfaces;
 using Newtonsoft.Json;
 
 namespace VelnoLin.Data.DeviceManagement

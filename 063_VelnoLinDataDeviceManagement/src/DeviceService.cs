@@ -11,7 +11,6 @@ using VelnoLin.Api.DeviceService.V2.Types;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Base;
 using VelnoLin.Data.Management.Contracts;
-using VelnoLin.Data.Management.Extensions;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;

@@ -22,6 +22,7 @@ using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Services.ReadWriteLockService;
 using VelnoLin.Services.ReadWriteLockService.Client;
+using VelnoLin;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Events;
@@ -49,6 +50,7 @@ namespace Fenterix.Tests
         private readonly IPatientManager _patientManager;
         private readonly MediaBaseDescriptorManager _descriptorManager;
         private readonly IOrderManager _orderManager;
+        private readonly PatientRegistrationManager _registrationManager;
 
         public PatientLayerTests()
         {
@@ -80,6 +82,7 @@ namespace Fenterix.Tests
                 new MediaQueryDataService(repository), new MediaBaseDataService(queryProvider, repository, sendingManager, _eventAggregator),
                 new MediaSessionDataService(repository, queryProvider), locker);
             _patientManager = patientManager;
+            _registrationManager = new PatientRegistrationManager(patientManager, locker, new StandardPatientClosable(), _eventAggregator);
 
             var mediaBaseDataService = new MediaBaseDataService(queryProvider, repository, sendingManager, _eventAggregator);
             _descriptorManager = new MediaBaseDescriptorManager(new MediaBaseDescriptorDataService(repository, notificationManager, sendingManager),
@@ -127,6 +130,22 @@ namespace Fenterix.Tests
 
             var restored = await _patientManager.UndeletePatientAsync(deleted);
             Assert.False(restored.IsDeleted);
+        }
+
+        [Fact]
+        public async Task ARegisteredPatientIsThePatientManagersCurrentPatientUntilAnotherIsRegistered()
+        {
+            var first = await CreatePatientAsync("Open-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            var second = await CreatePatientAsync("Open-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+
+            await _registrationManager.RegisterPatientAsync(first);
+            Assert.Equal(first.Guid, _patientManager.CurrentPatientModel.Guid);
+
+            await _registrationManager.RegisterPatientAsync(second);
+            Assert.Equal(second.Guid, _patientManager.CurrentPatientModel.Guid);
+
+            await _registrationManager.RegisterPatientAsync(null);
+            Assert.Null(_patientManager.CurrentPatientModel);
         }
 
         [Fact]

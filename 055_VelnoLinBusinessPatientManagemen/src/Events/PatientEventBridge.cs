@@ -10,6 +10,7 @@ using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.Notifications.EventBridge;
 using VelnoLin.Data.Notifications.Dto.V1.Patients;
 using VelnoLin.Tools.Extensions.Events;
+using PatientCreatedEvent = VelnoLin.Business.PatientManagement.Contracts.Events.PatientCreatedEvent;
 
 public sealed partial class PatientEventBridge : EventBridgeBase, IPatientEventBridge
 {
@@ -66,8 +67,8 @@ public sealed partial class PatientEventBridge : EventBridgeBase, IPatientEventB
         // notifications are published as patient-specific; one without a Guid is published as
         // global.
         var selectiveEventTrigger = notificationPayload.SubscribedPatientGuid.HasValue 
-            ? SelectiveEventTrigger.AnyIdSpecifiedPublisher 
-            : SelectiveEventTrigger.GlobalSubscriberMessaging;
+            ? SelectiveEventTrigger.PatientRelatedNotificationSubscription 
+            : SelectiveEventTrigger.UniversalNotificationSubscription;
 
         var patientUpdatedEventArgs = new PatientUpdatedEventArgs(affectedPatient, newPatientModel, oldPatientModel, selectiveEventTrigger);
 
@@ -81,8 +82,8 @@ public sealed partial class PatientEventBridge : EventBridgeBase, IPatientEventB
         var newPatientModel = new Lazy<IPatientModel>(() => _patientModelFactory.GetModel(notificationPayload.NotificationDto.NewPatient));
 
         var selectiveEventTrigger = notificationPayload.SubscribedPatientGuid.HasValue
-            ? SelectiveEventTrigger.AnyIdSpecifiedPublisher
-            : SelectiveEventTrigger.GlobalSubscriberMessaging;
+            ? SelectiveEventTrigger.PatientRelatedNotificationSubscription
+            : SelectiveEventTrigger.UniversalNotificationSubscription;
 
         var patientCreatedEventArgs = new PatientCreatedEventArgs(affectedPatient, newPatientModel, selectiveEventTrigger);
 
@@ -98,8 +99,8 @@ public sealed partial class PatientEventBridge : EventBridgeBase, IPatientEventB
         var removedPatient = new Lazy<IPatientModel>(() => _patientModelFactory.GetModel(notificationPayload.NotificationDto.OldPatient));
 
         var selectiveEventTrigger = notificationPayload.SubscribedPatientGuid.HasValue
-            ? SelectiveEventTrigger.AnyIdSpecifiedPublisher
-            : SelectiveEventTrigger.GlobalSubscriberMessaging;
+            ? SelectiveEventTrigger.PatientRelatedNotificationSubscription
+            : SelectiveEventTrigger.UniversalNotificationSubscription;
 
         var patientRemovedEventArgs = new PatientRemovedEventArgs(affectedPatient, removedPatient, selectiveEventTrigger);
 
@@ -138,8 +139,8 @@ public sealed partial class PatientEventBridge : EventBridgeBase, IPatientEventB
     private void RaisePatientImageChangedEvent(object sender, NotificationEventArgs<Data.Notifications.Dto.V1.Images.PatientImageChangedNotification, string> notificationPayload)
     {
         var selectiveEventTrigger = notificationPayload.SubscribedPatientGuid.HasValue
-            ? SelectiveEventTrigger.AnyIdSpecifiedPublisher
-            : SelectiveEventTrigger.GlobalSubscriberMessaging;
+            ? SelectiveEventTrigger.PatientRelatedNotificationSubscription
+            : SelectiveEventTrigger.UniversalNotificationSubscription;
 
         // Only the Guid is forwarded; subscribers reload the picture themselves.
         var patientImageChangedEventArgs = new PatientImageChangedEventArgs(notificationPayload.NotificationDto.PatientGuid, selectiveEventTrigger);

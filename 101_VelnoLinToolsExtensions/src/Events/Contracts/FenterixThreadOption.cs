@@ -19,8 +19,9 @@ namespace VelnoLin.Tools.Extensions.Events.Contracts
         Main = UIThread,
 
         /// <summary>
-        /// Another name of the background thread that subscribers use.
+        /// Other names of the background thread that subscribers use.
         /// </summary>
-        Background = BackgroundThread
+        Background = BackgroundThread,
+        BackgroundThreadAwait = BackgroundThread
     }
 }
