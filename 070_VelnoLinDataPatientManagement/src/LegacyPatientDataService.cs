@@ -20,6 +20,7 @@ using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Data.Services.Contracts.Events;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Data.Notifications.Dto.V1.Patients;
+using PatientNotification = VelnoLin.Data.Notifications.Dto.V1.Patients.PatientNotification;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;
@@ -62,12 +63,12 @@ namespace VelnoLin.Data.PatientManagement
 
                 var filter = new AndQueryList();
 
-                filter.AddQueryEntry(queryPropertyName: "Guid", value: guid);
+                filter.AddQueryEntry("Guid", guid);
 
                 // Deleted patients are included, so a guid always resolves. No match gives null.
                 // More than one match throws, and that error, like a failed empty-guid check,
                 // surfaces as FenterixReadException.
-                return Search(queryList: filter, includeDeleted: true).SingleOrDefault(); ;
+                return Search(filter, 0, 0, includeDeleted: true).SingleOrDefault(); ;
             }
             catch (Exception e)
             {
@@ -82,22 +83,22 @@ namespace VelnoLin.Data.PatientManagement
             ArgumentAssert.InRange(pageIndex >= 0, pageIndex, nameof(pageIndex), "Invalid page index");
             ArgumentAssert.InRange(pageSize >= 0, pageSize, nameof(pageSize), "Invalid page size");
 
-            return Search(queryList: queryList, pageSize: pageSize, pageIndex: pageIndex, includeDeleted: includeDeleted).ToList();
+            return Search(queryList, pageSize, pageIndex, includeDeleted).ToList();
         }
 
         public IList<PatientDto> GetAllByKey(IList<int> keys, bool includeDeleted = false)
         {
             var filter = new AndQueryList();
-            filter.AddQueryEntry(queryPropertyName: "Key", value: keys, queryOperator: QueryOperator.In);
+            filter.AddQueryEntry("Key", keys, QueryOperator.In);
 
-            return DataRepository.Search<PatientDto>(filter);
+            return DataRepository.Search<PatientDto>(filter, 0, 0);
         }
         
         public int PostPatientQueryCount(QueryList queryList, bool includeDeleted = false)
         {
             // Unlike the search methods, counting requires a query list.
             Assertion.NotNull(queryList, () => queryList);
-            return SearchCount(queryList: queryList, includeDeleted: includeDeleted); ;
+            return SearchCount(queryList, includeDeleted); ;
         }
         
         /// <summary>
@@ -194,7 +195,7 @@ namespace VelnoLin.Data.PatientManagement
             // the entry is added to the caller's own dictionary.
             if (!parameters.ContainsKey("SortDirection")) parameters.Add(key: "SortDirection", value: descendingOrder ? "DESC" : "ASC");
 
-            return SearchStringDictionaryWithNamedQueryString(queryName: "GetPatientRowId", parameters: parameters, includeDeleted: includeDeleted);
+            return SearchStringDictionaryWithNamedQueryString("GetPatientRowId", parameters, includeDeleted);
         }
         
         public PatientSaveResults SaveAll(IEnumerable<PatientDto> patients)
@@ -301,11 +302,11 @@ namespace VelnoLin.Data.PatientManagement
         {
             var queryList = new AndQueryList();
 
-            queryList.AddQueryEntry(queryPropertyName: "Key", value: patientId, QueryOperator.Equals);
+            queryList.AddQueryEntry("Key", patientId, QueryOperator.Eq);
 
             // Deleted records are searched too, so a tag can be removed from a patient that is
             // already deleted. An unknown id is ignored without error.
-            var patientDto = Search(queryList: queryList, includeDeleted: true).SingleOrDefault();
+            var patientDto = Search(queryList, 0, 0, includeDeleted: true).SingleOrDefault();
 
             if (patientDto == null)
                 return;
