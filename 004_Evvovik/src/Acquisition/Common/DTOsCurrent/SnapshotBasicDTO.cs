@@ -3,6 +3,7 @@ using Evvovik.Acquisition.Common.Defines.Media;
 using System;
 using System.Collections.Generic;
 using System.Xml.Serialization;
+using VelnoLin.Business.Model.Contracts.Configuration;
 
 namespace Evvovik.Acquisition.Common.DTOsCurrent
 {
