@@ -52,6 +52,49 @@ namespace VelnoLin.Data.Dto
         [DataMember(Name = "icie")]
         public virtual bool IsCardIdExternal { get; set; }
 
+        /// <remarks>
+        /// The card id when it is the external one, as the patient model reads it; setting a value makes the card id
+        /// external, an empty value clears only an external card id.
+        /// </remarks>
+        public virtual string ExternalPatientId
+        {
+            get => IsCardIdExternal ? CardId : null;
+            set
+            {
+                if (!string.IsNullOrEmpty(value))
+                {
+                    CardId = value;
+                    IsCardIdExternal = true;
+                }
+                else if (IsCardIdExternal)
+                {
+                    CardId = null;
+                    IsCardIdExternal = false;
+                }
+            }
+        }
+
+        /// <remarks>
+        /// The card id when it is the station's own; setting a value makes the card id internal, an empty value clears
+        /// only an internal card id.
+        /// </remarks>
+        public virtual string InternalCardId
+        {
+            get => IsCardIdExternal ? null : CardId;
+            set
+            {
+                if (!string.IsNullOrEmpty(value))
+                {
+                    CardId = value;
+                    IsCardIdExternal = false;
+                }
+                else if (!IsCardIdExternal)
+                {
+                    CardId = null;
+                }
+            }
+        }
+
 
         [DataMember(Name = "emod")]
         public DateTime? EntityModified { get; set; }

@@ -15,6 +15,19 @@ namespace VelnoLin.Tools.Extensions.Patient
             BirthDate = birthDate;
             CardId = cardId;
             IsCardIdExternal = isCardIdExternal;
+            ExternalCardId = isCardIdExternal ? cardId : null;
+            InternalCardId = isCardIdExternal ? null : cardId;
+        }
+
+        /// <summary>
+        /// The identity with the practice software's card id and the station's own card id apart (a SLIDA token, a
+        /// patient record); the card id is the external one where there is one.
+        /// </summary>
+        public PatientInfo(string firstName, string lastName, DateTime? birthDate, string externalCardId, string internalCardId)
+            : this(firstName, lastName, birthDate, string.IsNullOrEmpty(externalCardId) ? internalCardId : externalCardId, !string.IsNullOrEmpty(externalCardId))
+        {
+            ExternalCardId = externalCardId;
+            InternalCardId = internalCardId;
         }
 
         public string FirstName { get; }
@@ -26,5 +39,9 @@ namespace VelnoLin.Tools.Extensions.Patient
         public string CardId { get; }
 
         public bool IsCardIdExternal { get; }
+
+        public string ExternalCardId { get; }
+
+        public string InternalCardId { get; }
     }
 }
