@@ -10,7 +10,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
     /// </summary>
     public struct PatientImportInfo
     {
-        public PatientImportInfo(string firstName, string lastName, DateTime? birthDate, Sex sex)
+        public PatientImportInfo(string firstName, string lastName, DateTime? birthDate, Sex sex = Sex.Unknown)
             : this()
         {
             FirstName = firstName;

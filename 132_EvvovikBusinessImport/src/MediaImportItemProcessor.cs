@@ -6,7 +6,6 @@ using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.PatientManagement.Contracts;
-using VelnoLin.Data.Services.Contracts.FunctionCalls;
 using VelnoLin.Services.LockingService.Contracts.Client;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Exceptions;

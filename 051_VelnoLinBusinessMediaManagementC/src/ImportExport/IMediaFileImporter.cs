@@ -4,12 +4,11 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 namespace VelnoLin.Business.MediaManagement.Contracts.ImportExport
 {
     /// <summary>
-    /// TryGatherMedia may return null when the stream is not recognized.
+    /// GatherMedia may return null when the stream is not recognized.
     /// </summary>
     public interface IMediaFileImporter
     {
-        bool CanFilesBeDirectoryMonitored { get; }
-        IMediaInfoSource TryGatherMedia(IStreamProvider streamProvider);
+        IMediaInfoSource GatherMedia(IStreamProvider streamProvider);
         List<string> GetSupportedFileExtensions();
     }
 }

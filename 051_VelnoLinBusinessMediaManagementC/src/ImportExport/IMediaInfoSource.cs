@@ -9,6 +9,6 @@ namespace VelnoLin.Business.MediaManagement.Contracts.ImportExport
     /// </summary>
     public interface IMediaInfoSource
     {
-        List<MediaInfo> GetMediaInfos(CancellationToken token);
+        List<MediaInfo> GetMediaInfos(CancellationToken token = default);
     }
 }

@@ -35,6 +35,18 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         }
 
         /// <summary>
+        /// Other Patient IDs (0010,1000).
+        /// </summary>
+        public string OtherPatientIDs
+        {
+            set
+            {
+                if (value == null) return;
+                _dcmAccess.SetTag(0x0010, 0x1000, value);
+            }
+        }
+
+        /// <summary>
         /// Null writes the tag with an empty value instead of skipping it, so the birth date is
         /// present but blank.
         /// </summary>

@@ -8,7 +8,6 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Tools.Extensions;
 using Evvovik.MediaImExport.FileImport.DicomDir;
 using Evvovik.MediaImExport.FileImport.Directory;
-using Evvovik.MediaImExport.FileImport.Utils;
 using Evvovik.MediaImExport.GenericImExport;
 
 namespace Evvovik.MediaImExport
@@ -41,7 +40,7 @@ namespace Evvovik.MediaImExport
         /// + Has Identifier - Contains Top Level GUID - is FFP
         /// 
         /// </summary>
-        public List<MediaInfo> GetMediaInfos()
+        public List<MediaInfo> GetMediaInfos(System.Threading.CancellationToken token = default)
         {
             #region MediaInfos from loaded SeriesPaths
 

@@ -14,7 +14,6 @@ using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
 using VelnoLin.Tools.MediaFileIO.DicomTagGroups;
 using VelnoLin.Tools.MediaFileIO.Tiff;
-using VelnoLin.Tools.Service;
 using VelnoLin.Tools.Types;
 using Evvovik.MediaStorage;
 

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml.Serialization;
+using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Tools.Exceptions;

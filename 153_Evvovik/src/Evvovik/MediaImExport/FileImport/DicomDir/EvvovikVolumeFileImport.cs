@@ -4,7 +4,7 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Tools;
-using VelnoLin.Tools.Cryptography.HashingAlgorithm;
+using static VelnoLin.Tools.Cryptography.HashingAlgorithm;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.MediaFileIO;
 using Evvovik.MediaImExport.FileImport.Directory;
