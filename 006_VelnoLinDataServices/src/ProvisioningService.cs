@@ -407,7 +407,7 @@ namespace VelnoLin.Data.Services
             try
             {
                 return string.Format(
-                    "Provisioning Service is running on \'{0}\'.", Environment.MachineName);
+                    "Provisioning Service is running on \'{0}\'.", System.Environment.MachineName);
             }
             catch (Exception exception)
             {

@@ -95,7 +95,7 @@ public partial class PatientStorageService : IPatientStorageService
                 Title = "Deletion failure",
                 Message = $"Failed to soft-delete patient with guid {patientGuid} and its data.",
                 DetailsTitle = "Exception encountered as follows",
-                DetailsMessage = string.IsNullOrWhiteSpace(ex.StackTrace) ? ex.Message : $"{ex.Message}{Environment.NewLine}{ex.StackTrace}",
+                DetailsMessage = string.IsNullOrWhiteSpace(ex.StackTrace) ? ex.Message : $"{ex.Message}{System.Environment.NewLine}{ex.StackTrace}",
             });
             // Using throw; rather than throw ex; keeps the original stack trace.
             throw;
@@ -117,7 +117,7 @@ public partial class PatientStorageService : IPatientStorageService
                 Title = "Restoration failure",
                 Message = $"Failed to soft-restore patient with guid {patientGuid} and its data.",
                 DetailsTitle = "Exception encountered as follows",
-                DetailsMessage = string.IsNullOrWhiteSpace(ex.StackTrace) ? ex.Message : $"{ex.Message}{Environment.NewLine}{ex.StackTrace}",
+                DetailsMessage = string.IsNullOrWhiteSpace(ex.StackTrace) ? ex.Message : $"{ex.Message}{System.Environment.NewLine}{ex.StackTrace}",
             });
             throw;
         }
@@ -140,7 +140,7 @@ public partial class PatientStorageService : IPatientStorageService
                 Title = "Save failure",
                 Message = $"Failed to save patient with guid {patientDto.Guid}.",
                 DetailsTitle = "Exception encountered as follows",
-                DetailsMessage = string.IsNullOrWhiteSpace(ex.StackTrace) ? ex.Message : $"{ex.Message}{Environment.NewLine}{ex.StackTrace}"
+                DetailsMessage = string.IsNullOrWhiteSpace(ex.StackTrace) ? ex.Message : $"{ex.Message}{System.Environment.NewLine}{ex.StackTrace}"
             });
             throw;
         }

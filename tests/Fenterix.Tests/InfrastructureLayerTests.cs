@@ -1,7 +1,22 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Web.Http;
+using System.Web.Http.Dependencies;
+using System.Web.Http.Dispatcher;
+using ProtoBuf.Meta;
+using VelnoLin.Common.Protobuf;
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.Management.NHibernate;
+using VelnoLin.Data.UserManagement;
+using VelnoLin.Data.UserManagement.Client;
+using VelnoLin.Data.UserManagement.WebApi;
 using VelnoLin.Infrastructure.DatabaseManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf;
 using ProvisioningJobRepository = VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob.ProvisioningJobRepository;
 using Xunit;
 
@@ -57,6 +72,63 @@ namespace Fenterix.Tests
             management.CreateDatabase(descriptor, "SIDEXIS", out error);
             Assert.Contains("exists already", error);
             Assert.NotNull(ProvisioningJobRepository.LoadServerItem(descriptor, job.PackageId, job.VersionId, job.JobType, out _));
+        }
+    }
+
+    /// <summary>
+    /// The data services as a client in the ClientServer role reaches them: its REST client posts each call to the
+    /// service's controller on the server, with the protobuf serializer of the configurations.
+    /// </summary>
+    [Collection("SQLite data layer")]
+    public class DataServicesOverHttpTests
+    {
+        [Fact]
+        public void AClientSavesAndFindsARoleThroughTheServersRoleDataService()
+        {
+            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            Assert.Equal(string.Empty, error);
+            var serializer = new ProtobufSerializer(new ProtobufTypeModelProvider(RuntimeTypeModel.Create()));
+            var service = new RoleDataService(new NHibernateDataRepository(torreTix, LoggerService.GetInstance()));
+
+            var config = new HttpConfiguration();
+            config.Services.Replace(typeof(IHttpControllerTypeResolver), new OnlyRoleController());
+            config.DependencyResolver = new RoleControllerResolver(() => new RoleDataServiceController(service, new ProtobufSerializer(
+                new ProtobufTypeModelProvider(RuntimeTypeModel.Create()))));
+            config.MapHttpAttributeRoutes();
+            config.EnsureInitialized();
+
+            var client = new RoleDataServiceClient(new HttpClient(new HttpServer(config)) { BaseAddress = new Uri("http://localhost/") }, serializer);
+            var name = "Radiologist-" + Guid.NewGuid().ToString("N");
+
+            var saved = client.Save(new RoleDto { Guid = Guid.NewGuid(), RoleName = name, IsVisible = true });
+            Assert.True(saved.Key > 0);
+            Assert.Equal((saved.Guid, name), (client.GetUserRoleByName(name).Guid, service.GetByGuid(saved.Guid).RoleName));
+            Assert.Null(client.GetUserRoleByName("no such role"));
+            Assert.Contains(client.GetAll(), role => role.Guid == saved.Guid);
+            // The service's refusal reaches the client as the failed call.
+            Assert.Throws<InvalidOperationException>(() => client.GetUserRoleByName(""));
+        }
+
+        private sealed class OnlyRoleController : IHttpControllerTypeResolver
+        {
+            public ICollection<Type> GetControllerTypes(IAssembliesResolver assembliesResolver) => new[] { typeof(RoleDataServiceController) };
+        }
+
+        private sealed class RoleControllerResolver : IDependencyResolver
+        {
+            private readonly Func<object> _controller;
+
+            public RoleControllerResolver(Func<object> controller) => _controller = controller;
+
+            public object GetService(Type serviceType) => serviceType == typeof(RoleDataServiceController) ? _controller() : null;
+
+            public IEnumerable<object> GetServices(Type serviceType) => Enumerable.Empty<object>();
+
+            public IDependencyScope BeginScope() => this;
+
+            public void Dispose()
+            {
+            }
         }
     }
 }

@@ -3,10 +3,11 @@
 using System;
 using System.Net.Http;
 using System.Reflection;
+using ProtoBuf.Meta;
 using VelnoLin.Common.Protobuf;
 using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Data.ChunkManagement.Client;
-using VelnoLin.Data.Services.Contracts.Base;
+using VelnoLin.Data.Services.Base;
 using VelnoLin.Data.ChunkManagement.WebApi;
 using VelnoLin.Data.Environment;
 using VelnoLin.Data.Environment.Client;
@@ -106,6 +107,11 @@ namespace VelnoLin.Common.Registration.Extensions
             // ProtobufSerializer is the ISerializer that RegisterDataServicesClients resolves. Its
             // content type becomes the Accept header of every client.
             container.RegisterSingletonInstance<ISerializer, ProtobufSerializer>();
+            // The model of the provider: a runtime model, unless a program registered its own before.
+            if (!container.IsTypeRegistered<TypeModel>())
+            {
+                container.RegisterSingletonInstance<TypeModel>(RuntimeTypeModel.Create());
+            }
             container.RegisterSingletonInstance<IProtobufTypeModelProvider, ProtobufTypeModelProvider>();
             container.RegisterSingletonInstance<IMediaStorageInfoFactory, MediaStorageInfoFactory>();
             return container;
