@@ -194,4 +194,12 @@ public static class FloatingPointExtensions
 	{
 		return degrees * Math.PI / 180.0;
 	}
+
+	/// <summary>
+	/// True for NaN and for positive or negative infinity, the values that no size or position can take.
+	/// </summary>
+	public static bool IsNaNOrInfinity(this double value)
+	{
+		return double.IsNaN(value) || double.IsInfinity(value);
+	}
 }

@@ -57,10 +57,10 @@ namespace Evvovik.Business.MediaWorkspaceNavigation
             // same Guid, and not as anonymous, is saved under its existing title without showing
             // the dialog.
             if (askOnlyIfNotExists &&
-                _mediaSessionPersistenceGateway.GetSessionsForPatient(patient.Guid).Any(
+                _mediaSessionPersistenceGateway.GetSessionsForPatient(patient.Guid, false).Any(
                     s => !s.IsAnonymousSession && s.Guid.Equals(session.Guid)))
             {
-                _mediaSessionPersistenceGateway.SaveSessionAs(session, patient, session.Title);
+                _mediaSessionPersistenceGateway.SaveSessionAs(session, patient, session.Title, true);
                 CurrentSessionSaved();
                 locker.Exit();
                 // Makes WPF query CanExecute again, so command state follows the save.
@@ -80,7 +80,7 @@ namespace Evvovik.Business.MediaWorkspaceNavigation
 
             if (result != null && result.SaveRequest)
             {
-                _mediaSessionPersistenceGateway.SaveSessionAs(session, patient, result.Title);
+                _mediaSessionPersistenceGateway.SaveSessionAs(session, patient, result.Title, true);
                 CurrentSessionSaved();
                 CommandManager.InvalidateRequerySuggested();
             }

@@ -42,7 +42,7 @@ namespace Evvovik.Business.Reporting
 			double targetDpi,
 			bool physicalSize,
 			Func<IMediaFrameModel, Size, Point> positioningFunc,
-			Func<double> sourceResolution)
+			Func<double> sourceResolution = null)
 		{
 			Assertion.NotNull(mediaFrame, () => mediaFrame);
 			Assertion.NotNull(renderer, () => renderer);

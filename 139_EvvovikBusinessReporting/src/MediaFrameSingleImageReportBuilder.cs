@@ -11,6 +11,7 @@ using Evvovik.Business.Reporting.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
 using Evvovik.Sidexis.Business.Common.Reporting;
+using Evvovik.Sidexis.Business.Common.Services;
 
 namespace Evvovik.Business.Reporting
 {
@@ -69,11 +70,11 @@ namespace Evvovik.Business.Reporting
                 {
                     mediaFrame.Annotations.OfType<IScaleAnnotationModel>().ForEach(scale => scale.IsHidden = false);
                 }
-                if (settings.LayoutFormat == ReportLayoutFormats.NotSet)
+                if (settings.LayoutFormat == ReportLayoutFormats.Auto)
                 {
                     // Square frames get a landscape layout; the chosen format is written back into
                     // the caller's settings.
-                    settings.LayoutFormat = mediaFrame.Width < mediaFrame.Height ? ReportLayoutFormats.OnePortraitImagePerPage : ReportLayoutFormats.OneLandscapeImagePerPage;
+                    settings.LayoutFormat = mediaFrame.Width < mediaFrame.Height ? ReportLayoutFormats.Portrait : ReportLayoutFormats.Landscape;
                 }
                 var imageProvider = new MediaFrameImageProvider(mediaFrame, _renderer, settings.TargetDPI,
                     settings.ScalingMode == ScalingMode.Physical,

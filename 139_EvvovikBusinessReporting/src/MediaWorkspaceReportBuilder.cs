@@ -12,6 +12,7 @@ using VelnoLin.Tools.Extensions;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
 using Evvovik.Sidexis.Business.Common.Reporting;
+using Evvovik.Sidexis.Business.Common.Services;
 
 namespace Evvovik.Business.Reporting
 {
@@ -73,10 +74,10 @@ namespace Evvovik.Business.Reporting
 
                 // An unspecified layout is written back to settings: portrait only when the ROI is
                 // taller than wide; a square ROI gives landscape.
-                if (settings.LayoutFormat == ReportLayoutFormats.Unspecified)
+                if (settings.LayoutFormat == ReportLayoutFormats.Auto)
                     settings.LayoutFormat = roi.Width < roi.Height
                         ? ReportLayoutFormats.Portrait
-                        : ReportLayoutFormats.LandScape;
+                        : ReportLayoutFormats.Landscape;
 
                 var patientInfo = _mediaFrameInfoProvider.GetPatient(frames, settings.AnonymizePatient);
 
@@ -108,7 +109,7 @@ namespace Evvovik.Business.Reporting
                                 _renderService.TryGetRenderer(frame),
                                 settings.TargetDPI,
                                 false,
-                                custromPostionCalculation: (mediaFrame, actualSize) =>
+                                positioningFunc: (mediaFrame, actualSize) =>
                                 {
                                     // Same scale as the frame was drawn with, so offsets from the
                                     // ROI origin keep frames placed relative to each other.

@@ -288,11 +288,11 @@ namespace Evvovik.Business.Sidexis3GApp
         private void CreateKeyCommands()
         {
             var commandList = new List<IFenterixCommand>();
-            IFenterixCommand commandF1 = _commandManager.CreateCommand( "GlobalHelpF1", ContextCategory.ToolBar, OnF1HelpCommand );
+            IFenterixCommand commandF1 = _commandManager.CreateCommand( "GlobalHelpF1", ContextCategory.ToolBar, OnF1HelpCommand, o => true );
             commandF1.Shortcuts = new IFenterixCommandShortcut[] { new FenterixCommandShortcut( Key.F1 ) };
             commandList.Add( commandF1 );
 
-            _commandManager.RegisterCommands( commandList );
+            _commandManager.RegisterCommands( commandList, Guid.Empty );
         }
 
 
@@ -631,7 +631,7 @@ namespace Evvovik.Business.Sidexis3GApp
             // the same way whether compared as text or as numbers.
             helpCommand.OrderHint = "100";
             helpCommand.Tooltip = Evvovik.Sidexis3GApp.Resources.Properties.Resources.HelpTitle;
-            commandManager.RegisterCommand( helpCommand );
+            commandManager.RegisterCommand( helpCommand, Guid.Empty );
 
             // Window Mode
             _isInWindowMode = !_isInWindowMode;
@@ -644,7 +644,7 @@ namespace Evvovik.Business.Sidexis3GApp
             windowModeChoice.ImageUri = new Uri( "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconExit.png" );
             windowModeChoice.OrderHint = "999";
             windowModeChoice.Tooltip = Evvovik.Sidexis3GApp.Resources.Properties.Resources.Tooltip_WindowMode;
-            commandManager.RegisterCommand( windowModeChoice );
+            commandManager.RegisterCommand( windowModeChoice, Guid.Empty );
 
             // Close Application
             var closeApplicationChoice = commandManager.CreateCommand( "Sidexis3GCloseApp", ContextCategory.Controls, o =>
@@ -656,7 +656,7 @@ namespace Evvovik.Business.Sidexis3GApp
             closeApplicationChoice.ImageUri = new Uri( "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconExit.png" );
             closeApplicationChoice.OrderHint = "9999";
             closeApplicationChoice.Tooltip = Evvovik.Sidexis3GApp.Resources.Properties.Resources.Tooltip_AppClose;
-            commandManager.RegisterCommand( closeApplicationChoice );
+            commandManager.RegisterCommand( closeApplicationChoice, Guid.Empty );
         }
 
         #endregion

@@ -53,15 +53,15 @@ namespace Evvovik.Sidexis.Business.Common
       _widgetContextChangeMonitor = new Dictionary<Type, int>();
 
       // All handlers run on the UI thread because the callback updates toolbar widgets.
-      _eventAggregator.GetEvent<CurrentMediaWorkspaceChangedEvent>().Subscribe(it => RecollectAllWidgets(it.NewValue, null), FenterixThreadOption.UiThread);
+      _eventAggregator.GetEvent<CurrentMediaWorkspaceChangedEvent>().Subscribe(it => RecollectAllWidgets(it.NewValue, null), FenterixThreadOption.UIThread);
       _eventAggregator.GetEvent<CurrentMediaSessionChangedEvent>()
                       .Subscribe(
                         it => RecollectAllWidgets(it.NewValue.GetValueOrDefault(i => i.CurrentMediaWorkspace), null),
-                        FenterixThreadOption.UiThread);
-      _eventAggregator.GetEvent<CurrentMediaFrameChangedEvent>().Subscribe(it => RecollectAllWidgets(null, it.NewValue), FenterixThreadOption.UiThread);
-      _eventAggregator.GetEvent<SelectedMediaFramesChangedEvent>().Subscribe(it => RecollectAllWidgets(it.Value, null), FenterixThreadOption.UiThread);
+                        FenterixThreadOption.UIThread);
+      _eventAggregator.GetEvent<CurrentMediaFrameChangedEvent>().Subscribe(it => RecollectAllWidgets(null, it.NewValue), FenterixThreadOption.UIThread);
+      _eventAggregator.GetEvent<SelectedMediaFramesChangedEvent>().Subscribe(it => RecollectAllWidgets(it.Value, null), FenterixThreadOption.UIThread);
       // A refresh clears the context monitor so every widget is reported as changed and rebuilt.
-      _eventAggregator.GetEvent<RefreshCollectWidgets>().Subscribe(nothing => RecollectAllWidgets(null, null, true), FenterixThreadOption.UiThread);
+      _eventAggregator.GetEvent<RefreshCollectWidgets>().Subscribe(nothing => RecollectAllWidgets(null, null, true), FenterixThreadOption.UIThread);
     }
 
     #endregion

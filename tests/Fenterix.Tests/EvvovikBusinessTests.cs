@@ -1,10 +1,36 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Evvovik.Business.MediaRelocation.Server;
+using Evvovik.Business.Sidexis3GApp.WorkspaceNavigation;
+using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
+using Evvovik.Sidexis.Business.Common.Workflow;
+using Microsoft.Practices.Unity;
+using VelnoLin;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
+using VelnoLin.Business.Model.Locking;
+using VelnoLin.Business.PatientManagement;
+using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Business.UserManagement;
+using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
+using VelnoLin.Data.Management.NHibernate;
+using VelnoLin.Data.MediaManagement;
+using VelnoLin.Data.PatientManagement;
+using VelnoLin.Data.UserManagement;
+using VelnoLin.Fundamentals.CachingBehavior;
+using VelnoLin.Services.NotificationService.Standalone;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Services.ReadWriteLockService;
+using VelnoLin.Services.ReadWriteLockService.Client;
+using VelnoLin.Tools;
 using VelnoLin.Tools.Exceptions;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
+using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -60,6 +86,132 @@ namespace Fenterix.Tests
             }
             Assert.Throws<FenterixReadException>(() => service.Migrate(Guid.NewGuid()));
             Assert.Throws<FenterixInvalidArgumentException>(() => service.Migrate(Guid.Empty));
+        }
+
+        /// <summary>
+        /// The client's workflow as the 3G application registers its steps, moved by the Enter and Back keys: from home to
+        /// the patient selection, through the registration of the selected patient to the acquisition (a patient without
+        /// media) or to the media selection, and back; the main workflow phase follows.
+        /// </summary>
+        [Fact]
+        public void EnterAndBackMoveThroughTheWorkflowStepsAndThePhaseFollows()
+        {
+            var layer = new PatientLayer();
+            var newPatient = layer.Create("Nora", null);
+            var knownPatient = layer.Create("Karl", new DateTime(2023, 2, 1));
+            var screens = new Screens();
+            var registration = new PatientRegistrationManager(layer.PatientManager, layer.Locker, new StandardPatientClosable(), layer.Events);
+            IWorkflowStep[] steps = null;
+            var manager = new WorkflowManager(() => steps, new InlineDispatcher());
+            steps = new IWorkflowStep[]
+            {
+                new HomeWorkflowStep(() => screens), new PatientSelectionWorkflowStep(() => screens),
+                new PatientRegistrationWorkflowStep(registration, layer.PatientManager), new MediaSelectionWorkflowStep(() => screens, layer.PatientManager),
+                new DeviceSelectionWorkflowStep(() => screens), new OutputOverviewWorkflowStep(() => screens)
+            };
+            var phases = new MainWorkflowPhaseModel(manager);
+            var keys = new KeyWorkflow(manager);
+
+            manager.PerformWorkflowStep<HomeWorkflowStep>();
+            Assert.Equal(MainWorkflowPhases.HOME_PHASE, phases.ActiveMainWorkflowPhase);
+            Assert.True(keys.Next());
+            Assert.False(keys.Next());
+            screens.SelectedPatient = newPatient;
+            Assert.True(keys.Next());
+            Assert.Equal(newPatient.Guid, layer.PatientManager.CurrentPatientModel.Guid);
+            Assert.IsType<DeviceSelectionWorkflowStep>(manager.ActiveWorkflowStep);
+            Assert.Equal(MainWorkflowPhases.EXPOSURE_PHASE, phases.ActiveMainWorkflowPhase);
+            Assert.True(keys.Back());
+            screens.SelectedPatient = knownPatient;
+            Assert.True(keys.Next());
+            Assert.Equal(knownPatient.Guid, registration.RegisteredPatient.Guid);
+            Assert.Equal(MainWorkflowPhases.PATIENTS_PHASE, phases.ActiveMainWorkflowPhase);
+            Assert.True(keys.Back());
+            Assert.True(keys.Back());
+            Assert.False(keys.Back());
+            Assert.Equal(new[] { "Home", "PatientSelection", "DeviceSelection", "PatientSelection", "MediaSelection", "PatientSelection", "Home" }, screens.Shown);
+        }
+
+        /// <summary>
+        /// The screens that the workflow steps show, as the presentation modules hand them in.
+        /// </summary>
+        private sealed class Screens : IHomeWorkflowStepContext, IPatientSelectionWorkflowStepContext, IMediaSelectionWorkflowStepContext,
+            IDeviceSelectionWorkflowStepContext, IOutputOverviewWorkflowStepContext
+        {
+            public readonly List<string> Shown = new List<string>();
+            public IPatientModel SelectedPatient { get; set; }
+            public IUserModel AttendingDoctorModel { get; set; }
+            public string SearchText { get; set; }
+            public IEnumerable<IMediaSummaryContainer> SelectedMedia => null;
+            public bool CanShowHomeScreen => true;
+            public bool CanShowMediaSelection => true;
+            public bool CanShowOutputOverview => true;
+
+            public void ShowHomeScreen(Guid? orderToSelect = null) => Shown.Add("Home");
+            public void ShowPatientSelection() => Shown.Add("PatientSelection");
+            public void ShowMediaSelection() => Shown.Add("MediaSelection");
+            public bool CanShowDeviceSelection(DeviceSelectionPayload payload) => true;
+            public void ShowDeviceSelection(DeviceSelectionPayload payload) => Shown.Add("DeviceSelection");
+            public void ShowOutputOverview() => Shown.Add("OutputOverview");
+            public void EndOutput() { }
+        }
+
+        private sealed class InlineDispatcher : IUIDispatcherContext
+        {
+            public bool IsDispatchRequired => false;
+            public bool IsUIThread(Thread possibleUiThread) => true;
+            public void BeginInvoke(Action action) => action();
+            public void Invoke(Action action) => action();
+            public void ForceApplicationEvents() { }
+        }
+
+        /// <summary>
+        /// The patient and user layer on the SQLite database of <see cref="DataLayerSqliteTests"/>, joined as the
+        /// essential and standalone server configurations join it (as in <see cref="PatientLayerTests"/>).
+        /// </summary>
+        private sealed class PatientLayer
+        {
+            public readonly FenterixEventAggregator Events = new FenterixEventAggregator();
+            public readonly IPatientManager PatientManager;
+            public readonly Locker Locker;
+
+            public PatientLayer()
+            {
+                var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+                Assert.Equal(string.Empty, error);
+                var logger = LoggerService.GetInstance();
+                var receiver = new StandaloneNotificationReceiver();
+                var notificationManager = new NotificationManager(new NotificationRegistry(), receiver);
+                var sendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
+                var repository = new NHibernateDataRepository(torreTix, logger);
+                var queryProvider = new NHibernateDbQueryProvider(torreTix);
+                var container = new FenterixContainer(new UnityContainer());
+                var userManager = new UserManager(container, new UserDataService(repository), new RoleDataService(repository), Events, new CachingHelper<Array>(), notificationManager);
+                container.Register<IUserModel, UserModel>();
+                container.Fluent(configuration => configuration.RegisterSingletonInstance(userManager).SetRole<IUserManager>());
+                var lockService = LockServerParticipantsFactory.CreateLockService(logger, notificationManager, sendingManager);
+                Locker = new Locker(LockClientParticipantsFactory.CreateLockManager(lockService, logger, notificationManager, new NotificationReceivingManager(receiver)),
+                    lockService, logger, Events);
+                Locker.Initialize("EvvovikBusinessTests");
+                var storageService = new PatientStorageService(null, queryProvider, new NHibernateDbEntityScopedManipulator(logger, torreTix), null, sendingManager, null);
+                PatientManager patientManager = null;
+                patientManager = new PatientManager(logger, Events, new PatientCompactDataService(queryProvider), storageService,
+                    new PatientModelFactory(() => patientManager, userManager), new PatientLegacyModelFactory(() => patientManager, userManager), userManager,
+                    new MediaQueryDataService(repository), new MediaBaseDataService(queryProvider, repository, sendingManager, Events),
+                    new MediaSessionDataService(repository, queryProvider), Locker);
+                PatientManager = patientManager;
+            }
+
+            public IPatientModel Create(string firstName, DateTime? latestMediaDate)
+            {
+                var editModel = PatientManager.GetEditModel(null);
+                editModel.FirstName.Set(firstName);
+                editModel.LastName.Set("Wf" + Guid.NewGuid().ToString("N").Substring(0, 12));
+                editModel.BirthDate.Set(new DateTime(1979, 8, 9));
+                editModel.Gender.Set(Sex.Female);
+                editModel.LatestMediaDate.Set(latestMediaDate);
+                return PatientManager.CreateOrUpdate(editModel);
+            }
         }
     }
 }

@@ -2,6 +2,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaManagement;
 using Evvovik.MediaStorage.ExternalLegacyMetadata;
 using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Mixins;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 

@@ -36,14 +36,14 @@ namespace Evvovik.Sidexis.Business.Common.MediaSession
 
         static RestoreSessionClientWorkflow()
         {
-            // Losing the working image and losing the working surface share one message.
-            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.LossOfWorkingImage, BasicResources.ConfirmPartialRestoreDueToErrors);
-            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.LossOfWorkingSurface, BasicResources.ConfirmPartialRestoreDueToErrors);
-            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.SessionMediaDeleted, BasicResources.ConfirmPartialRestoreDueToDeletedMedia);
-            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.NoLockAcquired, BasicResources.ConfirmPartialRestoreDueToNoLockAcquired);
-            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.InsufficientMemory, BasicResources.ConfirmPartialRestoreDueToInsufficientMemory);
-            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.SessionMediaExcluded, BasicResources.ConfirmPartialRestoreDueToExcludedMedia);
-            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.SessionMediaMoved, BasicResources.ConfirmPartialRestoreDueToMovedMedia);
+            // A frame or a workspace that could not be restored share one message.
+            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.FrameRestoreException, BasicResources.ConfirmPartialRestoreDueToErrors);
+            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.WorkspaceTypeNotFound, BasicResources.ConfirmPartialRestoreDueToErrors);
+            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.MediaDeleted, BasicResources.ConfirmPartialRestoreDueToDeletedMedia);
+            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.CannotLockMedia, BasicResources.ConfirmPartialRestoreDueToNoLockAcquired);
+            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.CannotAllocateMemory, BasicResources.ConfirmPartialRestoreDueToInsufficientMemory);
+            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.MediaExcluded, BasicResources.ConfirmPartialRestoreDueToExcludedMedia);
+            _restorationNotificationDictionary.Add(WorkspaceRestorationIssue.MediaMoved, BasicResources.ConfirmPartialRestoreDueToMovedMedia);
         }
 
         /// <summary>

@@ -5,7 +5,7 @@ using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
 namespace Evvovik.Sidexis.Business.Common.Reporting
 {
     /// <summary>
-    /// Unmapped orientations fall back to None rather than throwing.
+    /// Unmapped orientations fall back to Auto rather than throwing.
     /// </summary>
     public static class PageOrientationExtensions
     {
@@ -16,9 +16,9 @@ namespace Evvovik.Sidexis.Business.Common.Reporting
         private static IDictionary<PageOrientation, ReportLayoutFormats> _configuration =
             new Dictionary<PageOrientation, ReportLayoutFormats>()
                 {
-                    {PageOrientation.None, ReportLayoutFormats.None},
-                    {PageOrientation.LandscapeBackward, ReportLayoutFormats.LandscapeBackwards},
-                    {PageOrientation.LandscapeForward, ReportLayoutFormats.LandscapeForwards},
+                    {PageOrientation.Auto, ReportLayoutFormats.Auto},
+                    {PageOrientation.Portrait, ReportLayoutFormats.Portrait},
+                    {PageOrientation.Landscape, ReportLayoutFormats.Landscape},
                 };
 
         /// <summary>
@@ -29,10 +29,10 @@ namespace Evvovik.Sidexis.Business.Common.Reporting
         public static ReportLayoutFormats ToReportLayoutFormat(this PageOrientation pageOrientation)
         {
             // Any PageOrientation value missing from the table, including cast integers, maps to
-            // None.
+            // Auto.
             if (!_configuration.ContainsKey(pageOrientation))
             {
-                return ReportLayoutFormats.None;
+                return ReportLayoutFormats.Auto;
             }
             return _configuration[pageOrientation];
         }

@@ -24,7 +24,7 @@ namespace Evvovik.Sidexis.Business.Common.Tools
         public static bool IsPositionGuideAnnotation(this IAnnotationModel annotationModel)
         {
             return (annotationModel is FocusPointAnnotationModel) ||
-                   (annotationModel is PanoramaCurveAnnotationModel) ||
+                   (annotationModel is IPanoramaCurveAnnotationModel) ||
                    (annotationModel is RectangleAnnotationModel) ||
                    (annotationModel is FreeHandAnnotationModel) ||
                    (annotationModel is ScaleAnnotationModel);

@@ -40,10 +40,7 @@ namespace VelnoLin.Tools
         /// </summary>
         public ShellApplicationInfo()
         {
-            // Locations are set up before the assembly details are read, and the order of these
-            // two calls is kept as written.
-            InitializeLocations();
-            InitializeAssemblyInfo();
+            // The assembly details are read once by ApplicationInfo's static constructor.
         }
         #endregion
     }

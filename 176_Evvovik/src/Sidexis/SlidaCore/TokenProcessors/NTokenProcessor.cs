@@ -22,6 +22,7 @@ using Evvovik.Galdedor.SlidaCore.Extensions;
 using Evvovik.Sidexis.SlidaCore.TokenCommon;
 using Evvovik.Sidexis.SlidaCore.TokenValidation;
 using Evvovik.Sidexis.SlidaCore.Tokens;
+using ValidationResult = VelnoLin.Data.Services.Contracts.Base.ValidationResult;
 
 namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
 {
@@ -34,6 +35,8 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
         private readonly IPatientDataService _patientDataService;
         private readonly INotificationSender _notificationSender;
         private readonly CachedUserManager _cachedUserManager;
+        private Guid[] _newPatientGuids = new Guid[0];
+        private Guid[] _changedPatientGuids = new Guid[0];
 
         /// <summary>
         /// Initializes a new instance of the <see cref="NTokenProcessor" /> class.
@@ -78,7 +81,7 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
             // produced lazily here.
             var successfullyProcessedTokens = ProcessValidTokens(validTokens).Concat(ProcessInvalidTokens(invalidTokens));
 
-            _notificationSender.Inform(new PatientBulkSaveNotification());
+            _notificationSender.Inform(new PatientBulkSaveNotification(_newPatientGuids, _changedPatientGuids));
 
             return successfullyProcessedTokens;
         }
@@ -113,6 +116,8 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
             var patientSaveResultsForUpdate = UpdatePatientsByNTokens(existingPatients);
 
             var patientSaveResults = patientSaveResultsForInsert.Concat(patientSaveResultsForUpdate);
+            _newPatientGuids = patientsToCreate.Select(p => p.Patient.Guid).ToArray();
+            _changedPatientGuids = existingPatients.Select(p => p.Patient.Guid).ToArray();
 
             return patientSaveResults;
         }
