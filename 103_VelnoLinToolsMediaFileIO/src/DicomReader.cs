@@ -335,9 +335,15 @@ namespace VelnoLin.Tools.MediaFileIO
         /// </returns>
         public byte[] PixelDataForDisplay(bool applyWindowing)
         {
-            byte[] buffer;
+            return PixelDataForDisplay(ByteRawData(), applyWindowing);
+        }
 
-            var rawDataBuffer = ByteRawData();
+        /// <summary>
+        ///     The given pixel data of this file (e.g. turned upright) prepared for display as above.
+        /// </summary>
+        public byte[] PixelDataForDisplay(byte[] rawDataBuffer, bool applyWindowing = false)
+        {
+            byte[] buffer;
 
             if (rawDataBuffer == null)
                 return null;
@@ -380,6 +386,16 @@ namespace VelnoLin.Tools.MediaFileIO
             }
 
             return buffer;
+        }
+
+        /// <summary>
+        ///     The given pixel data with this file's window applied, where it has one.
+        /// </summary>
+        public byte[] WindowedPixelData(byte[] pixelData)
+        {
+            return DicomReaderTools.CanApplyWindowing(DicomImaging)
+                ? DicomReaderTools.WindowedPixelData(DicomImaging, pixelData)
+                : pixelData;
         }
 
         #endregion

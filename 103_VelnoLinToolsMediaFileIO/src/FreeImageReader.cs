@@ -352,7 +352,7 @@ namespace VelnoLin.Tools.MediaFileIO
             return null;
         }
 
-        public static bool IsEvvovikTiff(List<FreeImageTiffTag> tiffTags)
+        public static bool IsEvvovikTiff(this List<FreeImageTiffTag> tiffTags)
         {
             // Make starting with EVVOVIK or DUERR, or Software starting with SIDEXIS,
             // case-insensitively, marks the image as this vendor's TIFF.

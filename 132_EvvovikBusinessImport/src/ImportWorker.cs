@@ -205,7 +205,7 @@ namespace Evvovik.Business.Import
             var importResult = _mediaImportItemProcessor.StoreMediaImportItems(new List<IMediaImportItem> { mtokenMedia }, new CancellationToken(), true);
             SendImportFinishedNotification(importResult, true);
             if (importResult.NotImportedFilesDueToImportError.Any())
-                return StoreMTokenMediaResult.Fail;
+                return StoreMTokenMediaResult.Error;
             return StoreMTokenMediaResult.Success;
         }
 

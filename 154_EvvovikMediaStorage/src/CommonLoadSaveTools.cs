@@ -111,7 +111,7 @@ namespace Evvovik.MediaStorage
         /// <param name="classicTakeType"></param>
         /// <param name="forceEvvovikTiff">Assume that received tiff is from EvvovikTiff namespace</param>
         public static void GetFixedBitmap(MemoryStream memoryStream, out List<FreeImageTiffTag> tags, out byte[] pixelData,
-            out RasterImageHeader header, out AcquisitionInfoSource rawInfo, out string descriptor, out string classicTakeType, bool forceEvvovikTiff)
+            out RasterImageHeader header, out AcquisitionInfoSource rawInfo, out string descriptor, out string classicTakeType, bool forceEvvovikTiff = false)
         {
             // FreeImage reports load problems only through its message event, so a handler sets a
             // flag during construction and is removed right after.

@@ -66,7 +66,7 @@ namespace Evvovik.MediaStorage
         /// </summary>
         /// <param name="imageXml">The image element that may contain NG-Properties</param>
         /// <returns>An NgProperties object containing the extracted properties</returns>
-        public static NgProperties GetNgProperties(XContainer imageXml)
+        public static NgProperties GetNgProperties(this XContainer imageXml)
         {
             // The PROPERTY elements are materialized once, so the eight lookups below don't
             // re-walk the element tree.

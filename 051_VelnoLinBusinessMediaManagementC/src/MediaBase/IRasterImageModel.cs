@@ -22,7 +22,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase
         /// Import takes a nullable flag that tells an import from other data; Load only restores
         /// stored data.
         /// </summary>
-        void Import(byte[] pixelData, RasterImageHeader header, IAcquisitionInfoSource acquisitionInfo, bool? isImport);
+        void Import(byte[] pixelData, RasterImageHeader header, IAcquisitionInfoSource acquisitionInfo, bool? isImport = null);
 
         void Load(byte[] pixelData, RasterImageHeader header, IAcquisitionInfoSource acquisitionInfo);
     }

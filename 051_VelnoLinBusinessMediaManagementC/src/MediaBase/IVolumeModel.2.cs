@@ -129,7 +129,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase
         /// <param name="precomputedhash">Precomputed hash of the volume data. If specified, this function does not calculate the hash itself.
         /// Values like the zero-MD5-hash (i.e. "00000000000000000000000000000000") are valid.
         /// </param>
-        void Import(VolumeHeader volumeHeader, IAcquisitionInfoSource acquisitionInfoSource, byte[] data, bool? isImport, string precomputedhash = default);
+        void Import(VolumeHeader volumeHeader, IAcquisitionInfoSource acquisitionInfoSource, byte[] data, bool? isImport = null, string precomputedhash = default);
 
         /// <summary>
         /// Loads the specified <paramref name="data"/>.

@@ -42,6 +42,14 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase
         }
 
         /// <summary>
+        /// Hangs the child below this (new) model of the tree, as the importers build their trees.
+        /// </summary>
+        public static void AddChild(this IMediaBaseModel parent, IMediaBaseModel child)
+        {
+            ((INewMediaBaseModel)parent).AddChild(child);
+        }
+
+        /// <summary>
         /// Returns the order either of the very own media or - if not set - of the root node.
         /// Returns null if neither of them has a linked order.
         /// </summary>

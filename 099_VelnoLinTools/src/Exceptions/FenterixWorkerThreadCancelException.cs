@@ -12,6 +12,14 @@ namespace VelnoLin.Tools.Exceptions
     public class FenterixWorkerThreadCancelException : FenterixBaseException
     {
         /// <summary>
+        /// Create a new exception of this type for a cancelled operation.
+        /// </summary>
+        public FenterixWorkerThreadCancelException()
+            : base("The operation of the worker thread was cancelled.")
+        {
+        }
+
+        /// <summary>
         /// Create a new exception of this type.
         /// </summary>
         public FenterixWorkerThreadCancelException(string message)

@@ -9,6 +9,14 @@ namespace VelnoLin.Tools.Xml
     public static class XDocumentUtil
     {
         /// <summary>
+        /// The attribute of that name, or an empty one when the element has none, so that its value can always be read.
+        /// </summary>
+        public static XAttribute SaveAttribute(this XElement element, XName name)
+        {
+            return element.Attribute(name) ?? new XAttribute(name, string.Empty);
+        }
+
+        /// <summary>
         /// Parses the <paramref name="xml"/>; null, empty or malformed text gives an empty document,
         /// so the caller's element queries find nothing instead of throwing.
         /// </summary>

@@ -31,6 +31,12 @@ namespace VelnoLin.Tools.Extensions.Media
         /// <summary>
         /// Defines the BottomLeft.
         /// </summary>
-        BottomLeft
+        BottomLeft,
+
+        /// <summary>
+        /// The orientation of internal and JPEG-compressed images of the legacy TIFF codec; not turned by the buffer
+        /// tools.
+        /// </summary>
+        CustomAxisOrientation1
     }
 }

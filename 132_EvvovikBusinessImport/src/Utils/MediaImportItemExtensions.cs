@@ -15,7 +15,7 @@ namespace Evvovik.Business.Import.Utils
             var patient = item.AssignedPatient;
             if (patient != null)
             {
-                return new PatientImportInfo(patient.FirstName, patient.LastName, patient.BirthDate, patient.Sex);
+                return patient.GetPatientImportInfo();
             }
 
             return item.MediaInfo.PatientInfo;

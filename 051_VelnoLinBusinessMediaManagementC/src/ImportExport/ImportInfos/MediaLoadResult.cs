@@ -21,13 +21,28 @@ namespace VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos
 			ExtensionMedia = [];
 			AcqisitionInfoPatches = [];
 			Viewsets = [];
-			RelevantChunks = new Dictionary<string, Stream>();
+			RelevantChunks = new Dictionary<string, byte[]>();
 		}
 
 		/// <summary>
 		/// Keeps the left model tree; orders are deduplicated by identity, the other lists are only
 		/// concatenated.
 		/// </summary>
+		/// <summary>
+		/// The form of the importers: also the extension media of the tree and the chunks (by virtual path) that go
+		/// with it.
+		/// </summary>
+		public MediaLoadResult(IMediaBaseModel createdMediaBaseModelTree,
+			IReadOnlyCollection<OrderImportInfo>? orders,
+			IReadOnlyCollection<FindingImportInfo>? findings,
+			IReadOnlyCollection<ExtensionMediaImportInfo>? extensionMedia,
+			IDictionary<string, byte[]>? relevantChunks)
+			: this(createdMediaBaseModelTree, orders, findings)
+		{
+			ExtensionMedia = extensionMedia ?? [];
+			RelevantChunks = relevantChunks ?? new Dictionary<string, byte[]>();
+		}
+
 		public static MediaLoadResult Merge(MediaLoadResult left, MediaLoadResult right)
 		{
 			MediaLoadResult mergedResult = new(
@@ -59,7 +74,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos
 
 		public IReadOnlyCollection<ViewsetImportInfo> Viewsets { get; private set; }
 
-		public IDictionary<string, Stream> RelevantChunks { get; private set; }
+		public IDictionary<string, byte[]> RelevantChunks { get; private set; }
 
 		/// <summary>
 		/// Replaces every collection rather than appending; null arguments become empty
@@ -70,14 +85,14 @@ namespace VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos
 			IReadOnlyCollection<ExtensionMediaImportInfo>? extensionMedia,
 			IReadOnlyCollection<AcquisitionInfoPatchImportInfo>? acqisitionInfoPatches,
 			IReadOnlyCollection<ViewsetImportInfo>? viewsets,
-			Dictionary<string, Stream> relevantChunks)
+			Dictionary<string, byte[]> relevantChunks)
 		{
 			ExtendedOrders = extendedOrders ?? [];
 			Findings = findings ?? [];
 			ExtensionMedia = extensionMedia ?? [];
 			AcqisitionInfoPatches = acqisitionInfoPatches ?? [];
 			Viewsets = viewsets ?? [];
-			RelevantChunks = relevantChunks ?? new Dictionary<string, Stream>();
+			RelevantChunks = relevantChunks ?? new Dictionary<string, byte[]>();
 		}
 	}
 }

@@ -250,6 +250,11 @@ namespace Evvovik.MediaImExport
             return nullableInput.Where(it => it.HasValue).Select(it => it.Value).ToList();
         }
 
+        public static List<T> BoilDownToExistingValues<T>(params T?[] nullableInput) where T : struct
+        {
+            return ((IEnumerable<T?>)nullableInput).BoilDownToExistingValues();
+        }
+
         public static void ImportDescriptorIfNotPresent(this IMediaBaseDescriptorManager descriptorManager, string descriptorLogicalName, MediaDescriptorImportInfo newDescriptor)
         {
             var existingDescriptor = descriptorManager.TryGetByLogicalName(descriptorLogicalName);

@@ -6,6 +6,7 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Tools.Extensions;
+using Evvovik.MediaImExport.FileImport;
 using Evvovik.MediaImExport.FileImport.DicomDir;
 using Evvovik.MediaImExport.FileImport.Directory;
 using Evvovik.MediaImExport.GenericImExport;
@@ -217,8 +218,7 @@ namespace Evvovik.MediaImExport
                                 };
 
                                 fragmentPanInfo.ContainedGuids =
-                                    VelnoLin.Business.MediaManagement.Contracts.ImportExport.
-                                        CommonImportExportTools.BoilDownToExistingValues(panInfos.Select(it => it.TopLevelGuid));
+                                    CommonImportExportTools.BoilDownToExistingValues(panInfos.Select(it => it.TopLevelGuid));
                                 fragmentPanInfo.Children.AddRange(panInfos);
 
                                 return fragmentPanInfo;

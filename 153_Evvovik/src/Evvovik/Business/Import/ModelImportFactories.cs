@@ -53,18 +53,9 @@ namespace Evvovik.Business.Import
 
         private IPatientModel CreatePatient(PatientImportInfo patientInfo)
         {
-            IPatientModel model = _patientManager.FromImport(patientInfo);
-
-            // The doctor is resolved before saving, so the saved patient already refers to a
-            // stored user.
-            if (patientInfo.AttendingDoctor.HasValue)
-            {
-                model.AttendingDoctorModel = GetOrCreateDoctor(patientInfo.AttendingDoctor.Value);
-            }
-
-            _patientManager.SavePatientModel(model);
-
-            return model;
+            // The patient's edit model carries the imported data, its attending doctor found or created through the
+            // user manager.
+            return _patientManager.CreateOrUpdate(_patientManager.GetOrCreateFromImportInfo(patientInfo));
         }
 
         public IOrderModel CreateOrderModel(OrderImportInfo currentOrder, IMediaBaseModel mediaBaseModel)
@@ -120,9 +111,7 @@ namespace Evvovik.Business.Import
 
         private IUserModel CreateDoctor(UserImportInfo userImportInfo)
         {
-            IUserModel userModel = _userManager.FromImportInfo(userImportInfo);
-            _userManager.Save(userModel);
-            return userModel;
+            return _userManager.CreateOrUpdate(_userManager.GetOrCreateFromImportInfo(userImportInfo));
         }
 
         public IMediaBaseDescriptorModel GetOrCreateDesciptor(MediaDescriptorImportInfo newDescriptor)

@@ -72,10 +72,11 @@ namespace Evvovik.MediaImExport.FileImport
                             ImportFactory(streamProvider, manager, modelName),
                         streamProvider.Filepath,
                         modelName,
-                        acquisitionDate: null,
-                        hash: sizeHashAndPreview.Item1,
-                        fileHash: sizeHashAndPreview.Item2,
-                        preview: new PreviewImageImportInfo(".png", sizeHashAndPreview.Item3));
+                        creationDate: null,
+                        calculatedMemorySize: sizeHashAndPreview.Item1,
+                        importHash: sizeHashAndPreview.Item2,
+                        previewImageInfo: new PreviewImageImportInfo(".png", sizeHashAndPreview.Item3),
+                        patientInfo: null);
                 }
             }
         }

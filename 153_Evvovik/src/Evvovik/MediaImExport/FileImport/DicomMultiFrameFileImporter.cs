@@ -55,7 +55,7 @@ namespace Evvovik.MediaImExport.FileImport
                         if (dicomreader.DicomImaging.NumberOfFrames > 1)
                         {
                             if (dicomreader.DicomImaging.PhotometricInterpretation ==
-                                DicomTagGroups.DicomImagingGroup.Photometric_Interpretation
+                                VelnoLin.Tools.MediaFileIO.DicomTagGroups.DicomImagingGroup.Photometric_Interpretation
                                     .MONOCHROME2.ToString())
                             {
                                 //get pixel pitch
@@ -83,8 +83,7 @@ namespace Evvovik.MediaImExport.FileImport
                                             (int) dicomreader.DicomImaging.BitsAllocated.Value, (int) bitsstored);
 
                                         //get middle slice for preview image
-                                        var middleSlice = dicomreader.ByteRawDataSlicesAt((uint) (volumeHeader.VoxelCountZ >> 1), 1,
-                                            volumeHeader.BitsPerVoxel);
+                                        var middleSlice = dicomreader.ByteRawDataSlicesAt();
 
                                         var acquisitiondatetime = dicomreader.AcquisitionDateTime();
 
@@ -102,7 +101,7 @@ namespace Evvovik.MediaImExport.FileImport
                                         // hash. It runs before ComputePreview, which rewrites the
                                         // buffer in place.
                                         var md5Hash = VelnoLin.Tools.Cryptography.HashingAlgorithm.ComputeHash(middleSlice,
-                                            VelnoLin.Tools.Cryptography.HashingAlgorithm.HashAlgorithmType.MD5);
+                                            VelnoLin.Tools.Cryptography.HashingAlgorithm.HashAlgorithmType.Md5);
 
                                         var previewImageImportInfo = ComputePreview(middleSlice, volumeHeader, bitsstored);
 
@@ -160,7 +159,7 @@ namespace Evvovik.MediaImExport.FileImport
 
             var rih = new RasterImageHeader(volumeHeader.VoxelCountX,
                 volumeHeader.VoxelCountY,
-                volumeHeader.BitsPerVoxel == 8 ? PixelFormats.Gray8 : PixelFormats.Gray16);
+                volumeHeader.BitsPerVoxel == 8 ? PixelFormats.Gray8 : PixelFormats.Gray16, null, null);
 
             var stream = CommonImportExportTools.CreatePreviewImage(middleSlice, rih);
             var previewImageImportInfo = new PreviewImageImportInfo(".png", stream);

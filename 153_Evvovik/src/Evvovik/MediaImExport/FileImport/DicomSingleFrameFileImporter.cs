@@ -92,7 +92,7 @@ namespace Evvovik.MediaImExport.FileImport
                     byte[] inputData = pd.Item1;
                     var header = pd.Item2;
                     Stream previewImageStream = CommonImportExportTools.CreatePreviewImage(dicomReader.WindowedPixelData(inputData), header);
-                    string fileHash = HashingAlgorithm.ComputeHash(inputData);
+                    string fileHash = HashingAlgorithm.ComputeHash(inputData, HashingAlgorithm.HashAlgorithmType.Md5);
                     // Byte count is rows times stride, so it includes any row padding.
                     Int64 imageByteCount = header.PixelHeight * header.Stride;
 
@@ -274,7 +274,7 @@ namespace Evvovik.MediaImExport.FileImport
             var takeType = ClassicTakeTypeHelper.SanitizeTakeTypePart((string)imageXml.Attribute("type"));
             takeType = takeType ?? CommonLoadSaveTools.TryGetClassicTypeFromModality(dicomReader);
             var regio = ClassicTakeTypeHelper.SanitizeTakeTypePart((string)imageXml.Attribute("regio")) ?? CommonLoadSaveTools.TryGetClassicRegionFromAnatomicStructureSequence(dicomReader);
-            string toothNumber = AnatomicRegionsHelper.TryGetToothNumberFromTakeTypeAndRegio(takeType, regio);
+            string toothNumber = ClassicTakeTypeHelper.TryGetToothNumberFromTakeTypeAndRegio(takeType, regio);
             if (!string.IsNullOrWhiteSpace(toothNumber))
             {
                 return new[] { toothNumber };

@@ -210,7 +210,7 @@ namespace Evvovik.MediaImExport.FileImport
 
             var type = ClassicTakeTypeHelper.SanitizeTakeTypePart(ClassicTakeTypeHelper.GetType(classicTakeType));
             var regio = ClassicTakeTypeHelper.SanitizeTakeTypePart(ClassicTakeTypeHelper.GetRegio(classicTakeType));
-            var tooth = AnatomicRegionsHelper.TryGetToothNumberFromTakeTypeAndRegio(type, regio);
+            var tooth = ClassicTakeTypeHelper.TryGetToothNumberFromTakeTypeAndRegio(type, regio);
             if (string.IsNullOrWhiteSpace(tooth))
                 return null;
 

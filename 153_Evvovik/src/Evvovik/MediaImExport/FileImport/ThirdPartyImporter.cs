@@ -76,7 +76,7 @@ namespace Evvovik.MediaImExport.FileImport
                 description.BitsPerVoxel == 8
                     ? System.Windows.Media.PixelFormats.Gray8
                     : System.Windows.Media.PixelFormats.Gray16
-            );
+            , null, null);
 
             AmplifyWordValues(middleSlice, description.DataBitsPerVoxel);
 

@@ -4,8 +4,10 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Tools;
+using VelnoLin.Tools.Cryptography;
 using static VelnoLin.Tools.Cryptography.HashingAlgorithm;
 using VelnoLin.Tools.Exceptions;
+using VelnoLin.Tools.Extensions.Mixins;
 using VelnoLin.Tools.MediaFileIO;
 using Evvovik.MediaImExport.FileImport.Directory;
 using Evvovik.MediaImExport.GenericImExport;
@@ -171,11 +173,11 @@ namespace Evvovik.MediaImExport.FileImport.DicomDir {
             }
             var loadResult = new MediaLoadResult(scan, null, null, extensionMediaImportInfos, chunkDictionary);
             if (volumeFactory is not null) {
-                var importInfo = volumeFactory(mediaFactory, null, scan);
+                var importInfo = volumeFactory(mediaFactory, null, (INewMediaBaseModel)scan);
                 loadResult = MediaLoadResult.Merge(loadResult, importInfo);
             }
             if (facescanFactory is not null) {
-                var importInfo = facescanFactory(mediaFactory, null, scan);
+                var importInfo = facescanFactory(mediaFactory, null, (INewMediaBaseModel)scan);
                 loadResult = MediaLoadResult.Merge(loadResult, importInfo);
             }
             return loadResult;
@@ -261,12 +263,12 @@ namespace Evvovik.MediaImExport.FileImport.DicomDir {
                 if (volumeMbm is not null && volumeMbm.AnatomicRegions != null) {
                     volumeModel.ClassicRegions.AddRange(volumeMbm.AnatomicRegions);
                 }
-                loadResult.AddGenxData(findingImportInfos, extensionMediaImportInfos, chunkDictionary);
+                loadResult.AddGenxData(null, findingImportInfos, extensionMediaImportInfos, null, null, chunkDictionary);
             }
         }
 
         private static void LoadMainVolume(IVolumeModel volumeModel, string uid, SeriesPathsHolder seriesPathsHolder, DicomReader dicomReader) {
-            AcquisitionInfoSource acquisitionInfoSource = new AcquisitionInfoSource(new DicomRawInfo(dicomReader.GetHeaderBuffer()));
+            AcquisitionInfoSource acquisitionInfoSource = new AcquisitionInfoSource(new DicomRawInfo(dicomReader.GetHeaderBuffer(), DicomHeaderType.DHT_VOLUME));
             // The imported volume is flagged as the initial one.
             volumeModel.IsInitial = true;
             var filesForId = seriesPathsHolder.GetAllPathsBySeries(uid);
