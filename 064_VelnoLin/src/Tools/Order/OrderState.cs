@@ -118,6 +118,19 @@ namespace VelnoLin.Tools.Order
         /// An order of the worklist server (WLS)
         /// </summary>
         [EnumMember]
-        Wls
+        Wls,
+
+        /// <summary>
+        /// An order whose media a client of the app services imports (the network device client tells the
+        /// other clients when they have arrived)
+        /// </summary>
+        [EnumMember]
+        ApiImport,
+
+        /// <summary>
+        /// An order for media that the office information system (OIS) generated, as a view box of a viewset
+        /// </summary>
+        [EnumMember]
+        ByOisGeneratedMedia
     }
 }
