@@ -6,9 +6,9 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Tools.Extensions;
+using Evvovik.MediaImExport.FileImport;
 using Evvovik.MediaImExport.FileImport.DicomDir;
 using Evvovik.MediaImExport.FileImport.Directory;
-using Evvovik.MediaImExport.FileImport.Utils;
 using Evvovik.MediaImExport.GenericImExport;
 
 namespace Evvovik.MediaImExport
@@ -41,7 +41,7 @@ namespace Evvovik.MediaImExport
         /// + Has Identifier - Contains Top Level GUID - is FFP
         /// 
         /// </summary>
-        public List<MediaInfo> GetMediaInfos()
+        public List<MediaInfo> GetMediaInfos(System.Threading.CancellationToken token = default)
         {
             #region MediaInfos from loaded SeriesPaths
 
@@ -218,8 +218,7 @@ namespace Evvovik.MediaImExport
                                 };
 
                                 fragmentPanInfo.ContainedGuids =
-                                    VelnoLin.Business.MediaManagement.Contracts.ImportExport.
-                                        CommonImportExportTools.BoilDownToExistingValues(panInfos.Select(it => it.TopLevelGuid));
+                                    CommonImportExportTools.BoilDownToExistingValues(panInfos.Select(it => it.TopLevelGuid));
                                 fragmentPanInfo.Children.AddRange(panInfos);
 
                                 return fragmentPanInfo;
