@@ -15,6 +15,7 @@ using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Data.MediaManagement;
 using VelnoLin.Data.OrderManagement;
 using VelnoLin.Data.PatientManagement;
+using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.UserManagement;
 using VelnoLin.Data.UserManagement.Contracts;
 using VelnoLin.Fundamentals.CachingBehavior;
@@ -130,6 +131,28 @@ namespace Fenterix.Tests
 
             var restored = await _patientManager.UndeletePatientAsync(deleted);
             Assert.False(restored.IsDeleted);
+        }
+
+        [Fact]
+        public async Task AnEditIsRefusedWithoutAFirstNameOrAnIdentifierAndWithTheCardIdOfAnotherPatient()
+        {
+            var cardId = "C-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var existing = _patientManager.GetEditModel(null);
+            existing.FirstName.Set("Jon");
+            existing.LastName.Set("Holm");
+            existing.CardId.Set(cardId);
+            await _patientManager.CreateOrUpdateAsync(existing);
+
+            var incomplete = _patientManager.GetEditModel(null);
+            incomplete.LastName.Set("Holm");
+            var duplicate = _patientManager.GetEditModel(null);
+            duplicate.FirstName.Set("Jonas");
+            duplicate.LastName.Set("Holm");
+            duplicate.CardId.Set(cardId);
+
+            Assert.Equal(new[] { BasicPatientManagementImpediments.FirstNameMissing, BasicPatientManagementImpediments.CardIdOrBirthDateRequired },
+                await _patientManager.CanCreateOrUpdateAsync(incomplete));
+            Assert.Equal(new[] { BasicPatientManagementImpediments.PatientCardIdNotUnique }, await _patientManager.CanCreateOrUpdateAsync(duplicate));
         }
 
         [Fact]
