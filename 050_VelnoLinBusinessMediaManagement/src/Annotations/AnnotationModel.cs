@@ -24,7 +24,7 @@ namespace VelnoLin.Business.MediaManagement.Annotations
         {
             // Getter-only static property, so the mapper is assigned only inside the type.
             get;
-        }
+        } = new GenericTypeMapper();
         private bool _isHidden;
         private bool _isSelected;
         private bool _isFocused;

@@ -16,7 +16,7 @@ namespace VelnoLin.Business.MediaManagement.Filters
         where TFilterData : class, IFilterData
     {
         private bool _disposed;
-        private static GenericTypeMapper mapper;
+        private static GenericTypeMapper mapper = new GenericTypeMapper();
 
         [Mapper]
         public static GenericTypeMapper Mapper { get => mapper; private set => mapper = value; }

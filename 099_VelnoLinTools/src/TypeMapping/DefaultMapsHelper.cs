@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq.Expressions;
 using System.Windows;
 using System.Windows.Media.Media3D;
@@ -40,6 +41,38 @@ namespace VelnoLin.Tools.TypeMapping
                 .Prop<double, double>(m => m.Width)
                 .Prop<double, double>(m => m.Height);
 
+            // The maps of the WPF media types (PresentationCore) stand in a class of their own: where that assembly
+            // is missing (Mono), they cannot be registered, and the others still are.
+            try
+            {
+                PresentationCoreMapsHelper.RegisterDefaultMaps();
+            }
+            catch (Exception exception) when (exception is FileNotFoundException || exception is TypeLoadException || exception is BadImageFormatException)
+            {
+            }
+
+            // The program's own types are registered after the platform types.
+            RegisterFenterixMapsV1();
+        }
+
+        private static void RegisterFenterixMapsV1()
+        {
+            // The constructor step reads Minimum, Maximum and DefaultValue through the same
+            // property expressions that the Prop entries write, which keeps the names in sync.
+            // Construction goes through RangeWithDefault.Of and not through setting the properties
+            // one by one.
+            GenericTypeMapper.DefineStaticMap<RangeWithDefault<double>>(1, "VelnoLin.Tools.Types.RangeWithDefault<double>")
+                .Ctor(meta => RangeWithDefault.Of<double>(meta.GetValue<double>(i => i.Minimum), meta.GetValue<double>(i => i.Maximum), meta.GetValue<double>(i => i.DefaultValue)))
+                .Prop<double, double>(m => m.Minimum)
+                .Prop<double, double>(m => m.Maximum)
+                .Prop<double, double>(m => m.DefaultValue);
+        }
+    }
+
+    class PresentationCoreMapsHelper
+    {
+        public static void RegisterDefaultMaps()
+        {
             GenericTypeMapper.DefineStaticMap<System.Windows.Media.Color>(1, "System.Windows.Media.Color")
                 .Prop<byte, byte>(m => m.R)
                 .Prop<byte, byte>(m => m.G)
@@ -105,22 +138,6 @@ namespace VelnoLin.Tools.TypeMapping
                     meta.SetValue("_sizeY", "System.Windows.Media.Media3D.Rect3D", 1, i.SizeY);
                     meta.SetValue("_sizeZ", "System.Windows.Media.Media3D.Rect3D", 1, i.SizeZ);
                 });
-
-            // The program's own types are registered after the platform types.
-            RegisterFenterixMapsV1();
-        }
-
-        private static void RegisterFenterixMapsV1()
-        {
-            // The constructor step reads Minimum, Maximum and DefaultValue through the same
-            // property expressions that the Prop entries write, which keeps the names in sync.
-            // Construction goes through RangeWithDefault.Of and not through setting the properties
-            // one by one.
-            GenericTypeMapper.DefineStaticMap<RangeWithDefault<double>>(1, "VelnoLin.Tools.Types.RangeWithDefault<double>")
-                .Ctor(meta => RangeWithDefault.Of<double>(meta.GetValue<double>(i => i.Minimum), meta.GetValue<double>(i => i.Maximum), meta.GetValue<double>(i => i.DefaultValue)))
-                .Prop<double, double>(m => m.Minimum)
-                .Prop<double, double>(m => m.Maximum)
-                .Prop<double, double>(m => m.DefaultValue);
         }
     }
 }

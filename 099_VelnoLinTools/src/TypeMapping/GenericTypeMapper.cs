@@ -145,7 +145,16 @@ namespace VelnoLin.Tools.TypeMapping
                 {
                     // A type is recorded only after its initializer has run. If the initializer
                     // throws, the type stays unrecorded and is retried on the next probe.
-                    initializationMethod.Invoke(null, null);
+                    try
+                    {
+                        initializationMethod.Invoke(null, null);
+                    }
+                    catch (TargetInvocationException exception) when (exception.InnerException is TypeLoadException || exception.InnerException is System.IO.FileNotFoundException)
+                    {
+                        // The type holds a type of a missing assembly (WPF under Mono): it can be neither used nor mapped there.
+                        return;
+                    }
+
                     _typesWithMapperStaticProperty.Add(type);
                 }
             }
@@ -173,14 +182,44 @@ namespace VelnoLin.Tools.TypeMapping
 
         private static MethodInfo? TryGetInitializationMethod(Type type)
         {
-            var publicMethods = type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            // An interface holds no static method (.NET Framework); listing the methods of one whose generic methods
+            // are constrained to a type of a missing assembly (WPF under Mono) crashes Mono.
+            if (type.IsInterface)
+                return null;
+
+            MethodInfo[] publicMethods;
+            try
+            {
+                publicMethods = type.GetMethods(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic);
+            }
+            catch (Exception exception) when (exception is System.IO.FileNotFoundException || exception is TypeLoadException)
+            {
+                // Its methods name a type of a missing assembly (WPF under Mono), so none of them can run there.
+                return null;
+            }
+
             // Only a static, parameterless, void method qualifies as an initializer. More than one
             // such method on a type throws.
             return publicMethods
-                .Where(methodInfo => methodInfo.GetCustomAttributes(typeof(MapperInitializationAttribute), true).Any())
+                .Where(IsMapperInitialization)
                 .Where(methodInfo => !methodInfo.GetParameters().Any())
                 .Where(methodInfo => methodInfo.ReturnType == typeof(void))
                 .SingleOrDefault();
+        }
+
+        /// <summary>
+        /// A method whose signature names a type of a missing assembly (WPF under Mono) cannot be read, so it is none.
+        /// </summary>
+        private static bool IsMapperInitialization(MethodInfo methodInfo)
+        {
+            try
+            {
+                return methodInfo.GetCustomAttributes(typeof(MapperInitializationAttribute), true).Any();
+            }
+            catch (Exception exception) when (exception is System.IO.FileNotFoundException || exception is TypeLoadException)
+            {
+                return false;
+            }
         }
 
         /// <summary>
