@@ -6,13 +6,13 @@ using VelnoLin.Presentation.Scenes3D.Extensions;
 using VelnoLin.Tools.Domain.Core;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Media;
-using Evvovik.Quatato.UI.Exceptions;
 using Evvovik.Quatato.Utilities;
 using Evvovik.Quatato.Visualization;
 using System;
 using System.ComponentModel;
 using System.Windows;
 using System.Windows.Media.Media3D;
+using RotationAxis = VelnoLin.Business.MediaManagement.Contracts.BaseTypes.RotationAxis;
 
 namespace VelnoLin.Presentation.Scenes3D.Scenes
 {

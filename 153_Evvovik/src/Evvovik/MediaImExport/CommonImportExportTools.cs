@@ -98,7 +98,7 @@ namespace Evvovik.MediaImExport
             if (CommonLoadSaveTools.HasEvvovikManufacturer(dicomReader)) dicomTakeType = dicomReader.DicomMediaInfo.DerivationDescription ?? TryGetTakeTypeFromImageXml(dicomReader);
             else if (dicomReader.DicomMediaInfo.Modality == "IO") dicomTakeType = "XI";
             else if (dicomReader.DicomMediaInfo.Modality == "PX") dicomTakeType = "XP";
-            return DDMediaTypeConverter.TryGetLogicalNameForClassicTakeType(dicomTakeType);
+            return DDMediaTypeConverter.TryGetLogicalNameForClassicTakeType(dicomTakeType, string.Empty);
         }
 
         internal static Tuple<long, string, Stream> GetSizeHashAndPreview(this FreeImageBitmap bitmap)
@@ -248,6 +248,11 @@ namespace Evvovik.MediaImExport
         public static List<T> BoilDownToExistingValues<T>(this IEnumerable<T?> nullableInput) where T : struct
         {
             return nullableInput.Where(it => it.HasValue).Select(it => it.Value).ToList();
+        }
+
+        public static List<T> BoilDownToExistingValues<T>(params T?[] nullableInput) where T : struct
+        {
+            return ((IEnumerable<T?>)nullableInput).BoilDownToExistingValues();
         }
 
         public static void ImportDescriptorIfNotPresent(this IMediaBaseDescriptorManager descriptorManager, string descriptorLogicalName, MediaDescriptorImportInfo newDescriptor)
