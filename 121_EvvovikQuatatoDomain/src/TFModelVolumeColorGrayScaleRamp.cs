@@ -6,19 +6,19 @@ using VelnoLin.Tools.Extensions.Color;
 namespace Evvovik.Quatato.Domain
 {
     /// <summary>
-    /// The colours that mark the gray values below (Below) and above (Above) the window of a gray scale ramp.
+    /// The colours that mark the gray values below (Low) and above (High) the window of a gray scale ramp.
     /// </summary>
     public class OutOfRangeColors
     {
-        public OutOfRangeColors(ArgbColor below, ArgbColor above)
+        public OutOfRangeColors(ArgbColor low, ArgbColor high)
         {
-            Below = below;
-            Above = above;
+            Low = low;
+            High = high;
         }
 
-        public ArgbColor Below { get; }
+        public ArgbColor Low { get; }
 
-        public ArgbColor Above { get; }
+        public ArgbColor High { get; }
     }
 
     /// <summary>
@@ -97,9 +97,9 @@ namespace Evvovik.Quatato.Domain
             {
                 var gray = Math.Round(value * GrayValues);
                 if (m_OutOfRangeColors != null && gray < m_Min)
-                    return m_OutOfRangeColors.Below;
+                    return m_OutOfRangeColors.Low;
                 if (m_OutOfRangeColors != null && gray > m_Max)
-                    return m_OutOfRangeColors.Above;
+                    return m_OutOfRangeColors.High;
                 var share = m_Max > m_Min ? (gray - m_Min) / (m_Max - m_Min) : (gray >= m_Min ? 1 : 0);
                 var level = (byte)Math.Round(255 * m_Bcgi.ApplyToNormalizedValue(Math.Max(0, Math.Min(1, share))));
                 return new ArgbColor { A = 255, R = level, G = level, B = level };

@@ -1,0 +1,20 @@
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Modularity;
+using VelnoLin.Tools.Extensions.Modularity.Contracts;
+using Evvovik.Sidexis.Business.Common.Contracts.Capabilities;
+
+namespace Evvovik.Presentation.VolumeAdjustment
+{
+    /// <summary>
+    /// Registers the panorama region editor, which the volume adjustment widget and the workspaces open.
+    /// </summary>
+    [FenterixModule(ModuleName = "Presentation.VolumeAdjustment")]
+    public class VolumeAdjustmentPresentationModule : FenterixModuleBase
+    {
+        public override void OnPreInitialization(QuaraRix container)
+        {
+            // One editor for all callers, as the transfer function editor: it keeps the one screen that is open.
+            container.RegisterSingletonInstance<IPanoramaRegionEditorCapability, PanoramaRegionEditorCapability>();
+        }
+    }
+}
