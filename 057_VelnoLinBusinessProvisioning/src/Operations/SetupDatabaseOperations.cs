@@ -50,8 +50,8 @@ public abstract class SetupDatabaseOperations
 
         // check if database exists, create if not
         bool databaseExists = await AsyncSqlServerDatabaseManagement.DoesDatabaseExistAsync(
-            masterDescriptor: masterDescriptor,
-            databaseName: databaseName,
+            databaseDescriptor: masterDescriptor,
+            databaseToVerify: databaseName,
             cancellationToken: cancellationToken).ConfigureAwait(false);
 
         cancellationToken.ThrowIfCancellationRequested();
@@ -59,13 +59,13 @@ public abstract class SetupDatabaseOperations
         if (!databaseExists)
         {
             await AsyncSqlServerDatabaseManagement.CreateDatabaseAsync(
-                masterDescriptor: masterDescriptor,
+                masterDatabaseDescriptor: masterDescriptor,
                 databaseName: databaseName,
                 cancellationToken: cancellationToken).ConfigureAwait(false);
             // Collation is only set on a newly created database; an existing database keeps
             // whatever collation it already has.
             await AsyncSqlServerDatabaseManagement.SetCollationOfDatabaseAsync(
-                    masterDescriptor: masterDescriptor, 
+                    masterDatabaseDescriptor: masterDescriptor, 
                     databaseName: databaseName, 
                     collation: @"Latin1_General_CI_AS",
                     cancellationToken: cancellationToken)
@@ -125,7 +125,7 @@ public abstract class SetupDatabaseOperations
         foreach (var userDropDescriptor in userDropDescriptors)
         {
             var userModificationResult = await AsyncSqlServerDatabaseManagement.DropUserForcedAsync(
-                masterDescriptor: masterDescriptor,
+                masterDatabaseDescriptor: masterDescriptor,
                 databaseName: databaseName,
                 userName: userDropDescriptor,
                 cancellationToken: cancellationToken).ConfigureAwait(false);
@@ -158,7 +158,7 @@ public abstract class SetupDatabaseOperations
             // The user is recreated on every run, so roles and the default-database setting are
             // applied to a fresh user each time rather than merged with earlier grants.
             var userModificationResult = await AsyncSqlServerDatabaseManagement.ReCreateUserForcedAsync(
-                masterDescriptor: masterDescriptor,
+                masterDatabaseDescriptor: masterDescriptor,
                 databaseName: databaseName,
                 userName: userName,
                 cancellationToken: cancellationToken).ConfigureAwait(false);
@@ -172,11 +172,11 @@ public abstract class SetupDatabaseOperations
             if (roles.Any())
             {
                 await AsyncSqlServerDatabaseManagement.AddRolesToDatabaseUserAsync(
-                    masterDescriptor: masterDescriptor,
+                    masterDatabaseDescriptor: masterDescriptor,
                     databaseName: databaseName,
                     userName: userName,
                     cancellationToken: cancellationToken,
-                    roleType: roles).ConfigureAwait(false);
+                    roleNames: roles).ConfigureAwait(false);
             }
 
             // When several descriptors set this flag, each call runs in order, so the last one for
@@ -184,9 +184,9 @@ public abstract class SetupDatabaseOperations
             if (userDescriptor.IsDefaultDatabaseForLogin)
             {
                 await AsyncSqlServerDatabaseManagement.SetDefaultDatabaseForLoginAsync(
-                    masterDescriptor: masterDescriptor,
+                    masterDatabaseDescriptor: masterDescriptor,
                     databaseName: databaseName,
-                    userName: userName,
+                    loginName: userName,
                     cancellationToken: cancellationToken).ConfigureAwait(false);
             }
         }
@@ -270,7 +270,7 @@ public abstract class SetupDatabaseOperations
             await AsyncSqlServerDatabaseManagement.SetDbOwnerAsync(
                     masterDatabaseDescriptor: masterDatabaseDescriptor,
                     databaseName: databaseName,
-                    dbOwnerLogin: databaseOwnerLoginName,
+                    loginName: databaseOwnerLoginName,
                     cancellationToken: cancellationToken)
                 .ConfigureAwait(false);
         }

@@ -47,7 +47,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
                     var logFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"Evvovik\Log\VelnoLin.Business.Provisioning.ProvisioningSteps",
                         @"RemoveLegacyTrigger.log");
 
-                    var result = sqlServerDatabaseManagement.ExecuteSqlCmdScript(
+                    sqlServerDatabaseManagement.ExecuteSqlScript(
                         request.MasterDatabaseDescriptor,
                         removeLegacyTriggerScript,
                         logFile,
