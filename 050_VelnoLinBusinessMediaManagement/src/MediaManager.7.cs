@@ -24,8 +24,8 @@ namespace VelnoLin.Business.MediaManagement
             // Both entries must match, so a medium of this patient with the logical name is
             // required; other patients' media never count.
             var queryList = new AndQueryList();
-            queryList.AddQueryEntry("PatientKey", patientModel.Key, QueryOperator.Equals);
-            queryList.AddQueryEntry("Descriptor.LogicalName", descriptorLogicalName, QueryOperator.Equals);
+            queryList.AddQueryEntry("PatientKey", patientModel.Key, QueryOperator.Eq);
+            queryList.AddQueryEntry("Descriptor.LogicalName", descriptorLogicalName, QueryOperator.Eq);
 
             // ConfigureAwait(false) resumes off the caller's context.
             return await _mediaBaseDataService.DoesMediumExistAsync(queryList, cancellationToken).ConfigureAwait(false);
@@ -37,7 +37,7 @@ namespace VelnoLin.Business.MediaManagement
             // Uses the AddQueryEntry overload without an operator, unlike the category entry
             // below.
             queryList.AddQueryEntry("OrderId", orderId);
-            queryList.AddQueryEntry("Descriptor.Category", MediaCategory.Source, QueryOperator.Equals);
+            queryList.AddQueryEntry("Descriptor.Category", MediaCategory.Source, QueryOperator.Eq);
 
             var idList = await _mediaBaseDataService.GetIdsAsync(queryList, cancellationToken).ConfigureAwait(false);
 
