@@ -1,4 +1,5 @@
 using System;
+using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Tools.Types;
 
 namespace VelnoLin.Presentation.Common
@@ -33,7 +34,7 @@ namespace VelnoLin.Presentation.Common
     /// A view model of one model: setting <see cref="Model"/> to another instance calls <see cref="ModelChanged"/>
     /// and raises PropertyChanged for Model.
     /// </summary>
-    public abstract class ViewModelBase<TModel> : ViewModelBase where TModel : class
+    public abstract class ViewModelBase<TModel> : ViewModelBase, IViewModel<TModel> where TModel : class
     {
         private TModel _model;
 

@@ -38,7 +38,7 @@ namespace VelnoLin.Tools
             }
         }
 
-        internal static IEnumerable<Type> GetLoadableTypes(Assembly assembly)
+        public static IEnumerable<Type> GetLoadableTypes(this Assembly assembly)
         {
             try
             {

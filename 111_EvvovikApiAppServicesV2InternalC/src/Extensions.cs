@@ -141,12 +141,12 @@ namespace Evvovik.Api.AppServices.V2.Internal.Client.AttachHelper
 
       switch (that.Value)
       {
-        case Evvovik.Api.AppServices.V2.Types.Media.JawFormEnum.F:
-          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.F;
-        case Evvovik.Api.AppServices.V2.Types.Media.JawFormEnum.Medium:
-          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Medium;
-        case Evvovik.Api.AppServices.V2.Types.Media.JawFormEnum.Small:
-          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Small;
+        case Evvovik.Api.AppServices.V2.Types.Media.JawFormEnum.Regular:
+          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Regular;
+        case Evvovik.Api.AppServices.V2.Types.Media.JawFormEnum.Pointed:
+          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Pointed;
+        case Evvovik.Api.AppServices.V2.Types.Media.JawFormEnum.Angular:
+          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Angular;
         default:
           throw new ArgumentOutOfRangeException(nameof(that));
       }
@@ -161,12 +161,12 @@ namespace Evvovik.Api.AppServices.V2.Internal.Client.AttachHelper
 
       switch (that.Value)
       {
-        case Evvovik.Api.AppServices.V2.Types.Media.TempleWidthEnum.Normal:
-          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Normal;
-        case Evvovik.Api.AppServices.V2.Types.Media.TempleWidthEnum.Slim:
-          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Slim;
-        case Evvovik.Api.AppServices.V2.Types.Media.TempleWidthEnum.Wide:
-          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Wide;
+        case Evvovik.Api.AppServices.V2.Types.Media.TempleWidthEnum.Small:
+          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Small;
+        case Evvovik.Api.AppServices.V2.Types.Media.TempleWidthEnum.Medium:
+          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Medium;
+        case Evvovik.Api.AppServices.V2.Types.Media.TempleWidthEnum.Large:
+          return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Large;
         default:
           throw new ArgumentOutOfRangeException(nameof(that));
       }
@@ -174,34 +174,35 @@ namespace Evvovik.Api.AppServices.V2.Internal.Client.AttachHelper
 
     /// <summary>
     /// Both Alignment2D mappings must list the same members, or round-tripping a value will throw
-    /// in one direction.
+    /// in one direction; Center is the domain's CenterCenter, and the domain stretches where the API
+    /// extends (Stretch comes back as CenterExtend).
     /// </summary>
     private static VelnoLin.Tools.Types.Alignment2D ToFenterix(this Alignment2D that)
     {
       switch (that)
       {
-        case Alignment2D.Lt:
-          return VelnoLin.Tools.Types.Alignment2D.Lt;
-        case Alignment2D.Lc:
-          return VelnoLin.Tools.Types.Alignment2D.Lc;
-        case Alignment2D.Lb:
-          return VelnoLin.Tools.Types.Alignment2D.Lb;
-        case Alignment2D.Ct:
-          return VelnoLin.Tools.Types.Alignment2D.Ct;
-        case Alignment2D.Cc:
-          return VelnoLin.Tools.Types.Alignment2D.Cc;
-        case Alignment2D.Cb:
-          return VelnoLin.Tools.Types.Alignment2D.Cb;
-        case Alignment2D.Rt:
-          return VelnoLin.Tools.Types.Alignment2D.Rt;
-        case Alignment2D.Rc:
-          return VelnoLin.Tools.Types.Alignment2D.Rc;
-        case Alignment2D.Rb:
-          return VelnoLin.Tools.Types.Alignment2D.Rb;
-        case Alignment2D.Node:
-          return VelnoLin.Tools.Types.Alignment2D.Node;
-        case Alignment2D.Co:
-          return VelnoLin.Tools.Types.Alignment2D.Co;
+        case Alignment2D.TopLeft:
+          return VelnoLin.Tools.Types.Alignment2D.TopLeft;
+        case Alignment2D.TopCenter:
+          return VelnoLin.Tools.Types.Alignment2D.TopCenter;
+        case Alignment2D.TopRight:
+          return VelnoLin.Tools.Types.Alignment2D.TopRight;
+        case Alignment2D.TopExtend:
+          return VelnoLin.Tools.Types.Alignment2D.Stretch;
+        case Alignment2D.CenterLeft:
+          return VelnoLin.Tools.Types.Alignment2D.CenterLeft;
+        case Alignment2D.Center:
+          return VelnoLin.Tools.Types.Alignment2D.CenterCenter;
+        case Alignment2D.CenterRight:
+          return VelnoLin.Tools.Types.Alignment2D.CenterRight;
+        case Alignment2D.CenterExtend:
+          return VelnoLin.Tools.Types.Alignment2D.Stretch;
+        case Alignment2D.BottomLeft:
+          return VelnoLin.Tools.Types.Alignment2D.BottomLeft;
+        case Alignment2D.BottomCenter:
+          return VelnoLin.Tools.Types.Alignment2D.BottomCenter;
+        case Alignment2D.BottomRight:
+          return VelnoLin.Tools.Types.Alignment2D.BottomRight;
         default:
           throw new ArgumentOutOfRangeException(nameof(that));
       }
@@ -211,28 +212,26 @@ namespace Evvovik.Api.AppServices.V2.Internal.Client.AttachHelper
     {
       switch (that)
       {
-        case VelnoLin.Tools.Types.Alignment2D.Lt:
-          return Alignment2D.Lt;
-        case VelnoLin.Tools.Types.Alignment2D.Lc:
-          return Alignment2D.Lc;
-        case VelnoLin.Tools.Types.Alignment2D.Lb:
-          return Alignment2D.Lb;
-        case VelnoLin.Tools.Types.Alignment2D.Ct:
-          return Alignment2D.Ct;
-        case VelnoLin.Tools.Types.Alignment2D.Cc:
-          return Alignment2D.Cc;
-        case VelnoLin.Tools.Types.Alignment2D.Cb:
-          return Alignment2D.Cb;
-        case VelnoLin.Tools.Types.Alignment2D.Rt:
-          return Alignment2D.Rt;
-        case VelnoLin.Tools.Types.Alignment2D.Rc:
-          return Alignment2D.Rc;
-        case VelnoLin.Tools.Types.Alignment2D.Rb:
-          return Alignment2D.Rb;
-        case VelnoLin.Tools.Types.Alignment2D.Node:
-          return Alignment2D.Node;
-        case VelnoLin.Tools.Types.Alignment2D.Co:
-          return Alignment2D.Co;
+        case VelnoLin.Tools.Types.Alignment2D.TopLeft:
+          return Alignment2D.TopLeft;
+        case VelnoLin.Tools.Types.Alignment2D.TopCenter:
+          return Alignment2D.TopCenter;
+        case VelnoLin.Tools.Types.Alignment2D.TopRight:
+          return Alignment2D.TopRight;
+        case VelnoLin.Tools.Types.Alignment2D.CenterLeft:
+          return Alignment2D.CenterLeft;
+        case VelnoLin.Tools.Types.Alignment2D.CenterCenter:
+          return Alignment2D.Center;
+        case VelnoLin.Tools.Types.Alignment2D.CenterRight:
+          return Alignment2D.CenterRight;
+        case VelnoLin.Tools.Types.Alignment2D.Stretch:
+          return Alignment2D.CenterExtend;
+        case VelnoLin.Tools.Types.Alignment2D.BottomLeft:
+          return Alignment2D.BottomLeft;
+        case VelnoLin.Tools.Types.Alignment2D.BottomCenter:
+            return Alignment2D.BottomCenter;
+        case VelnoLin.Tools.Types.Alignment2D.BottomRight:
+            return Alignment2D.BottomRight;
         default:
           throw new ArgumentOutOfRangeException(nameof(that));
       }

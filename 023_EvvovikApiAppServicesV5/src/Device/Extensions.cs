@@ -148,6 +148,20 @@ namespace Evvovik.Api.AppServices.V5.Device
         }
 
         /// <summary>
+        /// The bytes of an image loaded from a stream (its StreamSource), read from the start.
+        /// </summary>
+        public static byte[] ImageToByte(this System.Windows.Media.Imaging.BitmapImage image)
+        {
+            var stream = image.StreamSource;
+            stream.Position = 0;
+            using (var bytes = new System.IO.MemoryStream())
+            {
+                stream.CopyTo(bytes);
+                return bytes.ToArray();
+            }
+        }
+
+        /// <summary>
         /// Picks a MIME type from the leading bytes; data that matches no header gives
         /// application/octet-stream.
         /// </summary>

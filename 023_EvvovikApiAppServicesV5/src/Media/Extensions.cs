@@ -300,12 +300,12 @@ namespace Evvovik.Api.AppServices.V5.Media
             switch (jawForm) {
                 case null:
                     return null;
-                case ApiJawFormEnum.Closed:
-                    return ApiJawFormEnumS42.Closed;
-                case ApiJawFormEnum.Open:
-                    return ApiJawFormEnumS42.Open;
-                case ApiJawFormEnum.PH:
-                    return ApiJawFormEnumS42.PH;
+                case ApiJawFormEnum.Regular:
+                    return ApiJawFormEnumS42.Regular;
+                case ApiJawFormEnum.Pointed:
+                    return ApiJawFormEnumS42.Pointed;
+                case ApiJawFormEnum.Angular:
+                    return ApiJawFormEnumS42.Angular;
             }
 
             throw new ArgumentOutOfRangeException(nameof(jawForm));
@@ -318,12 +318,12 @@ namespace Evvovik.Api.AppServices.V5.Media
             switch (templeWidth) {
                 case null:
                     return null;
-                case ApiTempleWidthEnum.Adult:
-                    return DomainTempleWidthEnum.Adult;
-                case ApiTempleWidthEnum.Child:
-                    return DomainTempleWidthEnum.Child;
-                case ApiTempleWidthEnum.Infant:
-                    return DomainTempleWidthEnum.Infant;
+                case ApiTempleWidthEnum.Small:
+                    return DomainTempleWidthEnum.Small;
+                case ApiTempleWidthEnum.Medium:
+                    return DomainTempleWidthEnum.Medium;
+                case ApiTempleWidthEnum.Large:
+                    return DomainTempleWidthEnum.Large;
             }
 
             throw new ArgumentOutOfRangeException(nameof(templeWidth));
@@ -335,28 +335,28 @@ namespace Evvovik.Api.AppServices.V5.Media
         /// </summary>
         private static VelnoLin.Tools.Types.Alignment2D ToFenterix(this ApiAlignment2D alignment2D) {
             switch (alignment2D) {
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Unknown:
-                    return DomainAlignment2D.Unknown;
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Center:
-                    return DomainAlignment2D.Center;
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Left:
-                    return DomainAlignment2D.Left;
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Right:
-                    return DomainAlignment2D.Right;
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Middle:
-                    return DomainAlignment2D.Middle;
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.LeftTop:
-                    return DomainAlignment2D.LeftTop;
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.RightTop:
-                    return DomainAlignment2D.RightTop;
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.LeftBottom:
-                    return DomainAlignment2D.LeftBottom;
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.RightBottom:
-                    return DomainAlignment2D.RightBottom;
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.MiddleTop:
-                    return DomainAlignment2D.MiddleTop;
-                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.MiddleBottom:
-                    return DomainAlignment2D.MiddleBottom;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Undefined:
+                    return DomainAlignment2D.Undefined;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.TopLeft:
+                    return DomainAlignment2D.TopLeft;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.TopCenter:
+                    return DomainAlignment2D.TopCenter;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.TopRight:
+                    return DomainAlignment2D.TopRight;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.CenterLeft:
+                    return DomainAlignment2D.CenterLeft;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.CenterCenter:
+                    return DomainAlignment2D.CenterCenter;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.CenterRight:
+                    return DomainAlignment2D.CenterRight;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.BottomLeft:
+                    return DomainAlignment2D.BottomLeft;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.BottomCenter:
+                    return DomainAlignment2D.BottomCenter;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.BottomRight:
+                    return DomainAlignment2D.BottomRight;
+                case Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Stretch:
+                    return DomainAlignment2D.Stretch;
             }
             throw new ArgumentOutOfRangeException(nameof(alignment2D));
         }
@@ -367,28 +367,28 @@ namespace Evvovik.Api.AppServices.V5.Media
         /// </summary>
         public static ApiAlignment2D ToAppServiceDto(this DomainAlignment2D alignment2D) {
             switch (alignment2D) {
-                case DomainAlignment2D.Unknown:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Unknown;
-                case DomainAlignment2D.Center:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Center;
-                case DomainAlignment2D.Left:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Left;
-                case DomainAlignment2D.Right:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Right;
-                case DomainAlignment2D.Middle:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Middle;
-                case DomainAlignment2D.LeftTop:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.LeftTop;
-                case DomainAlignment2D.RightTop:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.RightTop;
-                case DomainAlignment2D.LeftBottom:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.LeftBottom;
-                case DomainAlignment2D.RightBottom:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.RightBottom;
-                case DomainAlignment2D.MiddleTop:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.MiddleTop;
-                case DomainAlignment2D.MiddleBottom:
-                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.MiddleBottom;
+                case DomainAlignment2D.Undefined:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Undefined;
+                case DomainAlignment2D.TopLeft:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.TopLeft;
+                case DomainAlignment2D.TopCenter:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.TopCenter;
+                case DomainAlignment2D.TopRight:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.TopRight;
+                case DomainAlignment2D.CenterLeft:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.CenterLeft;
+                case DomainAlignment2D.CenterCenter:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.CenterCenter;
+                case DomainAlignment2D.CenterRight:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.CenterRight;
+                case DomainAlignment2D.BottomLeft:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.BottomLeft;
+                case DomainAlignment2D.BottomCenter:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.BottomCenter;
+                case DomainAlignment2D.BottomRight:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.BottomRight;
+                case DomainAlignment2D.Stretch:
+                    return Evvovik.Api.AppServices.V5.Types.Media.Alignment2D.Stretch;
             }
             throw new ArgumentOutOfRangeException(nameof(alignment2D));
         }
@@ -427,53 +427,51 @@ namespace Evvovik.Api.AppServices.V5.Media
 
 
         /// <summary>
-        /// Several API names differ from the internal ones (Panoramic to Panorama, ParallelBurette
-        /// to Bitewing, Satellit to Satellites, Temporo to Temporg, TransversalCorrected to
-        /// Transversal, PageMode to Page). The pairing is by case, not by name, so renaming either
-        /// side needs this table updated.
+        /// Each API name has the internal classification of the same name. The pairing is by case,
+        /// not by numeric value, so renaming either side needs this table updated.
         /// </summary>
         internal static VelnoLin.Tools.Extensions.Media.MediaClassification ToFenterix(
             this Types.Descriptor.RegistrationMediaClassification
                 registrationMediaClassification) {
             switch (registrationMediaClassification) {
-                case Types.Descriptor.RegistrationMediaClassification.Panoramic:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Panorama;
-                case Types.Descriptor.RegistrationMediaClassification.Model:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Model;
-                case Types.Descriptor.RegistrationMediaClassification.CephXRay:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Ceph;
-                case Types.Descriptor.RegistrationMediaClassification.Forehead:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Forehead;
-                case Types.Descriptor.RegistrationMediaClassification.Intraoral:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Intraoral;
-                case Types.Descriptor.RegistrationMediaClassification.Occlusal:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Occlusal;
-                case Types.Descriptor.RegistrationMediaClassification.PageMode:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Page;
-                case Types.Descriptor.RegistrationMediaClassification.ParallelBurette:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Bitewing;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralXRay:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralXRay;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralXRayOPG:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralXRayOPG;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralXRayCeph:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralXRayCeph;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralXRayCephLateral:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralXRayCephLateral;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralXRayBitewing:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralXRayBitewing;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralXRayTMJ:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralXRayTMJ;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralXRaySinus:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralXRaySinus;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralXRayVolume:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralXRayVolume;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralPhoto:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralPhoto;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralPhotoStatus:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralPhotoStatus;
+                case Types.Descriptor.RegistrationMediaClassification.ExtraoralVideo:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ExtraoralVideo;
+                case Types.Descriptor.RegistrationMediaClassification.IntraoralXRay:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.IntraoralXRay;
+                case Types.Descriptor.RegistrationMediaClassification.IntraoralXRayStatus:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.IntraoralXRayStatus;
+                case Types.Descriptor.RegistrationMediaClassification.IntraoralXRayBitewing:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.IntraoralXRayBitewing;
+                case Types.Descriptor.RegistrationMediaClassification.IntraoralXRayEndoSequence:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.IntraoralXRayEndoSequence;
+                case Types.Descriptor.RegistrationMediaClassification.IntraoralPhoto:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.IntraoralPhoto;
+                case Types.Descriptor.RegistrationMediaClassification.IntraoralPhotoStatus:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.IntraoralPhotoStatus;
+                case Types.Descriptor.RegistrationMediaClassification.IntraoralVideo:
+                    return VelnoLin.Tools.Extensions.Media.MediaClassification.IntraoralVideo;
                 case Types.Descriptor.RegistrationMediaClassification.Photo:
                     return VelnoLin.Tools.Extensions.Media.MediaClassification.Photo;
-                case Types.Descriptor.RegistrationMediaClassification.ProfileHead:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ProfileHead;
-                case Types.Descriptor.RegistrationMediaClassification.ROI:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.ROI;
-                case Types.Descriptor.RegistrationMediaClassification.Satellit:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Satellites;
-                case Types.Descriptor.RegistrationMediaClassification.Sinusitis:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Sinusitis;
-                case Types.Descriptor.RegistrationMediaClassification.Skull:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Skull;
-                case Types.Descriptor.RegistrationMediaClassification.Snapshot:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Snapshot;
-                case Types.Descriptor.RegistrationMediaClassification.StitchedIntraoral:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.StitchedIntraoral;
-                case Types.Descriptor.RegistrationMediaClassification.Temporo:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Temporg;
-                case Types.Descriptor.RegistrationMediaClassification.Topometry:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Topometry;
-                case Types.Descriptor.RegistrationMediaClassification.TransversalCorrected:
-                    return VelnoLin.Tools.Extensions.Media.MediaClassification.Transversal;
                 default:
                     // The message includes the rejected value, which helps when the value is a
                     // number not defined in the enum.

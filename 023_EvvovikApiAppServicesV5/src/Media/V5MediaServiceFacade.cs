@@ -1190,15 +1190,15 @@ namespace Evvovik.Api.AppServices.V5.Media
                     ImageAreaDoseProduct = acquisitionInfo.General.ImageAreaDoseProduct,
                     ImageProcessingSoftwareVersion = acquisitionInfo.General.ImageProcessingSoftwareVersion,
                     JawForm = acquisitionInfo.General.JawForm.HasValue
-                        ? acquisitionInfo.General.JawForm == FenterixJawFormEnum.Standard
-                            ? AppServices.V5.Types.Media.JawFormEnum.Standard
-                            : acquisitionInfo.General.JawForm == FenterixJawFormEnum.Small ? AppServices.V5.Types.Media.JawFormEnum.Small : AppServices.V5.Types.Media.JawFormEnum.Unknown
+                        ? acquisitionInfo.General.JawForm == FenterixJawFormEnum.Regular
+                            ? AppServices.V5.Types.Media.JawFormEnum.Regular
+                            : acquisitionInfo.General.JawForm == FenterixJawFormEnum.Pointed ? AppServices.V5.Types.Media.JawFormEnum.Pointed : AppServices.V5.Types.Media.JawFormEnum.Angular
                         : (AppServices.V5.Types.Media.JawFormEnum?)null,
                     SequenceId = acquisitionInfo.General.SequenceID,
                     TempleWidth = acquisitionInfo.General.TempleWidth.HasValue
-                        ? acquisitionInfo.General.TempleWidth == FenterixTempleWidthEnum.Narrow
-                            ? AppServices.V5.Types.Media.TempleWidthEnum.Narrow
-                            : acquisitionInfo.General.TempleWidth == FenterixTempleWidthEnum.Wide ? AppServices.V5.Types.Media.TempleWidthEnum.Wide : AppServices.V5.Types.Media.TempleWidthEnum.Unknown
+                        ? acquisitionInfo.General.TempleWidth == FenterixTempleWidthEnum.Small
+                            ? AppServices.V5.Types.Media.TempleWidthEnum.Small
+                            : acquisitionInfo.General.TempleWidth == FenterixTempleWidthEnum.Medium ? AppServices.V5.Types.Media.TempleWidthEnum.Medium : AppServices.V5.Types.Media.TempleWidthEnum.Large
                         : (AppServices.V5.Types.Media.TempleWidthEnum?)null,
                     TripodPosition = acquisitionInfo.General.TripodPosition,
                     TubeSerial = acquisitionInfo.General.TubeSerial,

@@ -28,22 +28,22 @@ namespace Evvovik.Api.AppServices.V5.Order
       }
 
 
-      public static VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode ToFenterix(this OrderExecutionMode? orderExecutionMode)
+      public static VelnoLin.Tools.Order.OrderExecutionMode ToFenterix(this OrderExecutionMode? orderExecutionMode)
       {
          // A missing execution mode from the caller means AutoAccept, so clients may omit the
          // field.
-         if (orderExecutionMode == null) return VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.AutoAccept;
+         if (orderExecutionMode == null) return VelnoLin.Tools.Order.OrderExecutionMode.AutoAccept;
 
          switch (orderExecutionMode)
          {
-            case OrderExecutionMode.AutoAccept: return VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.AutoAccept;
-            case OrderExecutionMode.Manual:     return VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.Manual;
+            case OrderExecutionMode.AutoAccept: return VelnoLin.Tools.Order.OrderExecutionMode.AutoAccept;
+            case OrderExecutionMode.Manual:     return VelnoLin.Tools.Order.OrderExecutionMode.Manual;
             default:                            throw new ArgumentOutOfRangeException(nameof(orderExecutionMode));
          }
       }
 
 
-      public static OrderExecutionMode ToAppServiceDto(this VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode? orderExecutionMode)
+      public static OrderExecutionMode ToAppServiceDto(this VelnoLin.Tools.Order.OrderExecutionMode? orderExecutionMode)
       {
          // An internal null also reads as AutoAccept, so API clients never see a null execution
          // mode.
@@ -51,8 +51,8 @@ namespace Evvovik.Api.AppServices.V5.Order
 
          switch (orderExecutionMode)
          {
-            case VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.AutoAccept: return OrderExecutionMode.AutoAccept;
-            case VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.Manual:     return OrderExecutionMode.Manual;
+            case VelnoLin.Tools.Order.OrderExecutionMode.AutoAccept: return OrderExecutionMode.AutoAccept;
+            case VelnoLin.Tools.Order.OrderExecutionMode.Manual:     return OrderExecutionMode.Manual;
             default:                                               throw new ArgumentOutOfRangeException(nameof(orderExecutionMode));
          }
       }

@@ -185,10 +185,10 @@ namespace Evvovik.Api.AppServices.V5.Viewset {
             // Maps the API enum onto the exposure enum; an unmatched value falls back to the
             // default.
             var sensorOrientation =
-                orientation == IntraoralSensorOrientation.Unknown   ? SensorOrientation.Unknown :
-                orientation == IntraoralSensorOrientation.Landscape ? SensorOrientation.Landscape :
-                orientation == IntraoralSensorOrientation.Portrait  ? SensorOrientation.Portrait :
-                orientation == IntraoralSensorOrientation.Rotated   ? SensorOrientation.Rotated :
+                orientation == IntraoralSensorOrientation.Unknown   ? SensorOrientation.Undefined :
+                orientation == IntraoralSensorOrientation.Landscape ? SensorOrientation.HorizontalLeft :
+                orientation == IntraoralSensorOrientation.Portrait  ? SensorOrientation.VerticalBottom :
+                orientation == IntraoralSensorOrientation.Rotated   ? SensorOrientation.VerticalTop :
                                                                       default(SensorOrientation);
 
             var fileName = sensorOrientation.TryGetSensorGuidanceFileName(sensorHolderSystem, classicRegions);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using System.Windows;
 using System.Windows.Media.Imaging;
@@ -43,7 +44,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
     /// Represents one workspace for a single patient (media contained in a single workspace always must be
     /// bound to exactly one patient!). Therefore a patient might have multiple media workspaces.
     /// </summary>
-    public abstract class MediaWorkspaceBase : NotifyPropertyChangedBase, IMediaWorkspaceModelInternal
+    public abstract class MediaWorkspaceBase : NotifyPropertyChangedBase, IMediaWorkspaceModelInternal, IImageViewExportProvider
     {
         private static readonly IEnumerable<QueryRejection> _frameNotContained =
             new QueryRejection("MediaFrame is not contained in Workspace").AsEnumerable();
@@ -505,19 +506,19 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
             catch (FenterixMediaExcludedException exception)
             {
                 Logger.Info($"Frame restoration unsuccessful, referenced media {exception.MediaBaseModel} was excluded due to system constraints.");
-                restorationIssues.Add(WorkspaceRestorationIssue.MediaExcludedDueToCurrentSystemRestriction);
+                restorationIssues.Add(WorkspaceRestorationIssue.MediaExcluded);
                 return new FrameRestorationResult(exception);
             }
             catch (FenterixMediaMovedException exception)
             {
                 Logger.Info($"Frame restoration unsuccessful, referenced media {exception.MediaBaseModel} was moved to another patient.");
-                restorationIssues.Add(WorkspaceRestorationIssue.MediaMovedToAnotherPatient);
+                restorationIssues.Add(WorkspaceRestorationIssue.MediaMoved);
                 return new FrameRestorationResult(exception);
             }
             catch (Exception exception)
             {
                 Logger.Error($"Exception while restoring frame {mediaFramePersistenceBag}", exception);
-                restorationIssues.Add(WorkspaceRestorationIssue.ExceptionWhileRestoringFrame);
+                restorationIssues.Add(WorkspaceRestorationIssue.FrameRestoreException);
                 return new FrameRestorationResult(exception);
             }
         }
@@ -663,7 +664,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
             // below never touch the live frame. Single throws if the view id does not belong to
             // this workspace.
             var frame = _mediaFrameFactory.Copy(MediaFrames.Single(frame => frame.Guid == viewInfo.ViewId));
-            frame.Adapt(FrameAdaptMode.Export);
+            frame.Adapt(FrameAdaptMode.ToData);
 
             foreach (var annotation in frame.Annotations.Where(a => a is IMirroringAnnotationModel))
             {

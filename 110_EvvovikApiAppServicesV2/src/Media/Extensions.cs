@@ -214,14 +214,12 @@ namespace Evvovik.Api.AppServices.V2.Media
                 case null:
                     return null;
 
-                case JawFormEnum.Normal:
-                    return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Normal;
-
-                case JawFormEnum.Opened:
-                    return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Opened;
-
-                case JawFormEnum.Closed:
-                    return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Closed;
+                case JawFormEnum.Regular:
+                    return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Regular;
+                case JawFormEnum.Pointed:
+                    return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Pointed;
+                case JawFormEnum.Angular:
+                    return VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Angular;
 
                 default:
                     throw new ArgumentOutOfRangeException("that");
@@ -235,14 +233,12 @@ namespace Evvovik.Api.AppServices.V2.Media
                 case null:
                     return null;
 
-                case TempleWidthEnum.Wide:
-                    return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Wide;
-
+                case TempleWidthEnum.Small:
+                    return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Small;
                 case TempleWidthEnum.Medium:
                     return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Medium;
-
-                case TempleWidthEnum.Narrow:
-                    return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Narrow;
+                case TempleWidthEnum.Large:
+                    return VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Large;
 
                 default:
                     throw new ArgumentOutOfRangeException("that");
@@ -250,9 +246,10 @@ namespace Evvovik.Api.AppServices.V2.Media
         }
 
         /// <summary>
-        /// A one-to-one, name-for-name mapping. There is no BottomExtend case, so such a value, or
-        /// any value without a case, throws. Edit this together with the reverse mapping below so
-        /// that round trips keep working.
+        /// A name-for-name mapping; Center is the domain's CenterCenter, and the domain stretches
+        /// where the API extends (TopExtend, CenterExtend). There is no BottomExtend case, so such a
+        /// value, or any value without a case, throws. Edit this together with the reverse mapping
+        /// below so that round trips keep working.
         /// </summary>
         private static Alignment2D ToFenterix(this Types.Media.Alignment2D that)
         {
@@ -268,19 +265,19 @@ namespace Evvovik.Api.AppServices.V2.Media
                     return Alignment2D.TopRight;
 
                 case Types.Media.Alignment2D.TopExtend:
-                    return Alignment2D.TopExtend;
+                    return Alignment2D.Stretch;
 
                 case Types.Media.Alignment2D.CenterLeft:
                     return Alignment2D.CenterLeft;
 
                 case Types.Media.Alignment2D.Center:
-                    return Alignment2D.Center;
+                    return Alignment2D.CenterCenter;
 
                 case Types.Media.Alignment2D.CenterRight:
                     return Alignment2D.CenterRight;
 
                 case Types.Media.Alignment2D.CenterExtend:
-                    return Alignment2D.CenterExtend;
+                    return Alignment2D.Stretch;
 
                 case Types.Media.Alignment2D.BottomLeft:
                     return Alignment2D.BottomLeft;
@@ -297,8 +294,8 @@ namespace Evvovik.Api.AppServices.V2.Media
         }
 
         /// <summary>
-        /// The inverse of the private mapping above, with the same eleven cases. Any other value
-        /// throws.
+        /// The inverse of the private mapping above; Stretch comes back as CenterExtend. Any other
+        /// value throws.
         /// </summary>
         public static Types.Media.Alignment2D ToAppServiceDto(this Alignment2D that)
         {
@@ -313,19 +310,16 @@ namespace Evvovik.Api.AppServices.V2.Media
                 case Alignment2D.TopRight:
                     return Types.Media.Alignment2D.TopRight;
 
-                case Alignment2D.TopExtend:
-                    return Types.Media.Alignment2D.TopExtend;
-
                 case Alignment2D.CenterLeft:
                     return Types.Media.Alignment2D.CenterLeft;
 
-                case Alignment2D.Center:
+                case Alignment2D.CenterCenter:
                     return Types.Media.Alignment2D.Center;
 
                 case Alignment2D.CenterRight:
                     return Types.Media.Alignment2D.CenterRight;
 
-                case Alignment2D.CenterExtend:
+                case Alignment2D.Stretch:
                     return Types.Media.Alignment2D.CenterExtend;
 
                 case Alignment2D.BottomLeft:

@@ -65,7 +65,7 @@ namespace Evvovik.Api.AppServices.V2.Order
             var mediaBaseDescriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(orderCreateInfo.DescriptorLogicalName);
 
             // Orders created through this endpoint always use the AutoAccept mode.
-            var orderModel = _orderManager.CreateOrderModel(patientModel, mediaBaseDescriptorModel, OrderExecutionMode.AutoAccept);
+            var orderModel = _orderManager.CreateOrderModel(patientModel, mediaBaseDescriptorModel, VelnoLin.Tools.Order.OrderExecutionMode.AutoAccept);
             // Saved before conversion so the returned DTO reflects the persisted order.
             _orderManager.SaveOrder(orderModel);
 

@@ -280,36 +280,37 @@ namespace Evvovik.Api.AppServices.V3.Media
         }
 
         /// <summary>
-        /// Null and None, which stands for any other jaw form, map to null; the two named forms map
-        /// to theirs, and a numeric value outside the members throws.
+        /// Null maps to null; each named form maps to the domain's of the same name, and a numeric
+        /// value outside the members throws.
         /// </summary>
         private static ApiJawFormEnumS42? ToFenterix(this ApiJawFormEnum? jawForm) {
             switch (jawForm) {
                 case null:
-                case ApiJawFormEnum.None:
                     return null;
-                case ApiJawFormEnum.Segmented:
-                    return ApiJawFormEnumS42.Segmented;
-                case ApiJawFormEnum.SemiSegmented:
-                    return ApiJawFormEnumS42.SemiSegmented;
+                case ApiJawFormEnum.Regular:
+                    return ApiJawFormEnumS42.Regular;
+                case ApiJawFormEnum.Pointed:
+                    return ApiJawFormEnumS42.Pointed;
+                case ApiJawFormEnum.Angular:
+                    return ApiJawFormEnumS42.Angular;
             }
 
             throw new ArgumentOutOfRangeException(nameof(jawForm));
         }
 
         /// <summary>
-        /// Same rule as the jaw form mapping: null and Standard map to null, the two named widths to
-        /// theirs.
+        /// Same rule as the jaw form mapping: null maps to null, each named width to the domain's.
         /// </summary>
         private static DomainTempleWidthEnum? ToFenterix(this ApiTempleWidthEnum? templeWidth) {
             switch (templeWidth) {
                 case null:
-                case ApiTempleWidthEnum.Standard:
                     return null;
-                case ApiTempleWidthEnum.Narrow:
-                    return DomainTempleWidthEnum.Narrow;
-                case ApiTempleWidthEnum.Wide:
-                    return DomainTempleWidthEnum.Wide;
+                case ApiTempleWidthEnum.Small:
+                    return DomainTempleWidthEnum.Small;
+                case ApiTempleWidthEnum.Medium:
+                    return DomainTempleWidthEnum.Medium;
+                case ApiTempleWidthEnum.Large:
+                    return DomainTempleWidthEnum.Large;
             }
 
             throw new ArgumentOutOfRangeException(nameof(templeWidth));

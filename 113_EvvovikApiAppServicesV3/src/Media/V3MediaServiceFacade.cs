@@ -1003,19 +1003,19 @@ namespace Evvovik.Api.AppServices.V3.Media
                     ImageProcessingSoftwareVersion = acquisitionInfo.General.ImageProcessingSoftwareVersion,
                     JawForm = !acquisitionInfo.General.JawForm.HasValue
                         ? (JawFormEnum?) null
-                        : acquisitionInfo.General.JawForm == FenterixJawFormEnum.Segmented
-                            ? JawFormEnum.Segmented
-                            : acquisitionInfo.General.JawForm == FenterixJawFormEnum.SemiSegmented
-                                ? JawFormEnum.SemiSegmented
-                                : JawFormEnum.None,
+                        : acquisitionInfo.General.JawForm == FenterixJawFormEnum.Regular
+                            ? JawFormEnum.Regular
+                            : acquisitionInfo.General.JawForm == FenterixJawFormEnum.Pointed
+                                ? JawFormEnum.Pointed
+                                : JawFormEnum.Angular,
                     SequenceId = acquisitionInfo.General.SequenceID,
                     TempleWidth = !acquisitionInfo.General.TempleWidth.HasValue
                         ? (TempleWidthEnum?) null
-                        : acquisitionInfo.General.TempleWidth == FenterixTempleWidthEnum.Narrow
-                            ? TempleWidthEnum.Narrow
-                            : acquisitionInfo.General.TempleWidth == FenterixTempleWidthEnum.Wide
-                                ? TempleWidthEnum.Wide
-                                : TempleWidthEnum.Standard,
+                        : acquisitionInfo.General.TempleWidth == FenterixTempleWidthEnum.Small
+                            ? TempleWidthEnum.Small
+                            : acquisitionInfo.General.TempleWidth == FenterixTempleWidthEnum.Medium
+                                ? TempleWidthEnum.Medium
+                                : TempleWidthEnum.Large,
                     TripodPosition = acquisitionInfo.General.TripodPosition,
                     TubeSerial = acquisitionInfo.General.TubeSerial,
                     XRayTubeCurrent = acquisitionInfo.General.XRayTubeCurrent,

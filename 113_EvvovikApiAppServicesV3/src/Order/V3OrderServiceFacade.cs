@@ -59,7 +59,7 @@ namespace Evvovik.Api.AppServices.V3.Order
 
             // New orders always start in Manual execution mode. The descriptor is resolved by
             // logical name before the order is saved.
-            var orderModel = _orderManager.CreateOrderModel(patient, _mediaBaseDescriptorManager.GetByLogicalName(orderCreateInfo.DescriptorLogicalName), OrderExecutionMode.Manual);
+            var orderModel = _orderManager.CreateOrderModel(patient, _mediaBaseDescriptorManager.GetByLogicalName(orderCreateInfo.DescriptorLogicalName), VelnoLin.Tools.Order.OrderExecutionMode.Manual);
             _orderManager.SaveOrder(orderModel);
             return _orderConverter.ToAppServiceDto(orderModel, Request);
         }

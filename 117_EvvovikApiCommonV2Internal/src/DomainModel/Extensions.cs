@@ -45,7 +45,7 @@ namespace Evvovik.Api.Common.V2.Internal.DomainModel
             }
         }
 
-        public static OrderExecutionMode ToApi(this VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode? that)
+        public static OrderExecutionMode ToApi(this VelnoLin.Tools.Order.OrderExecutionMode? that)
         {
             // A missing execution mode means the default of the domain, AutoAccept.
             if (!that.HasValue)
@@ -54,9 +54,9 @@ namespace Evvovik.Api.Common.V2.Internal.DomainModel
             }
             switch (that)
             {
-                case VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.AutoAccept:
+                case VelnoLin.Tools.Order.OrderExecutionMode.AutoAccept:
                     return OrderExecutionMode.AutoAccept;
-                case VelnoLin.Business.OrderManagement.Contracts.OrderExecutionMode.Manual:
+                case VelnoLin.Tools.Order.OrderExecutionMode.Manual:
                     return OrderExecutionMode.Manual;
                 // A value that is present but unmapped still throws.
                 default:

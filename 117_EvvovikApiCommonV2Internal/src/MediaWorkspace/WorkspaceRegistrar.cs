@@ -78,9 +78,10 @@ namespace Evvovik.Api.Common.V2.Internal.MediaWorkspace
 
             _openMediaRegistrar.RegisterWorkspaceInOpenMediaControl(
                 workspaceTypeConfiguration.LogicalTypeName,
-                new VelnoLin.Business.MediaManagement.Contracts.MediaSession.WorkspaceCategoryInfo("TODO", null, "TODO"),
+                new VelnoLin.Business.MediaManagement.Contracts.MediaSession.WorkspaceCategoryInfo("TODO", null, null, "TODO"),
                 workspaceTypeConfiguration.Title,
                 workspaceTypeConfiguration.WorkspaceIconResourceKey,
+                null,
                 workspaceTypeConfiguration.Title,
                 workspaceTypeConfiguration.Title);
         }

@@ -1,12 +1,12 @@
 namespace Evvovik.Api.AppServices.V3.Types.Media
 {
     /// <summary>
-    /// The jaw form a panorama was taken with; None for any form other than the two named.
+    /// The jaw form a panorama was taken with, as V5 names it.
     /// </summary>
     public enum JawFormEnum
     {
-        None,
-        Segmented,
-        SemiSegmented
+        Regular,
+        Pointed,
+        Angular
     }
 }

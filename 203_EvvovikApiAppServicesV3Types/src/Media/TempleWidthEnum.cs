@@ -1,13 +1,12 @@
 namespace Evvovik.Api.AppServices.V3.Types.Media
 {
     /// <summary>
-    /// The temple support width a take was made with; Standard for any width other than the two
-    /// named.
+    /// The temple support width a take was made with, as V5 names it.
     /// </summary>
     public enum TempleWidthEnum
     {
-        Standard,
-        Narrow,
-        Wide
+        Small,
+        Medium,
+        Large
     }
 }

@@ -59,7 +59,7 @@ namespace Evvovik.Api.Planning.V3.Internal.Framework
         /// Order matters: a volume is tested first, and extension or projection media qualify only
         /// when their parent node is a volume.
         /// </summary>
-        private static MediaInfo ToMediaInfo(this IMediaBaseModel that)
+        internal static MediaInfo ToMediaInfo(this IMediaBaseModel that)
         {
             if (that is IVolumeModel vol) return vol.ToMediaInfo();
 

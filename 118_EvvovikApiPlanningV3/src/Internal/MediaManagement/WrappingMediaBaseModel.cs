@@ -1,6 +1,8 @@
 using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.MediaBase;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
+using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Tools.Extensions.Container.Contracts;
@@ -17,12 +19,12 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
     /// Host media model that carries an arbitrary payload object in place of host-format data. It
     /// is registered by logical name for each custom media type.
     /// </summary>
-    internal class WrappingMediaBaseModel : MediaBaseModel
+    internal class WrappingMediaBaseModel : MediaBaseModel, IExtensionMediaModel
     {
         public WrappingMediaBaseModel
         (
             QuaraRix container,
-            IMediaLoaderService mediaLoaderService,
+            ILocker locker,
             ILoggerService loggerService,
             ILoaderSaverLocator loaderSaverLocator,
             IOrderManager orderManagementFacade,
@@ -32,7 +34,7 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
             IFindingDataService findingDataService
         ) 
         : base( container,
-                mediaLoaderService,
+                locker,
                 loggerService,
                 loaderSaverLocator,
                 orderManagementFacade,
