@@ -38,6 +38,9 @@ namespace VelnoLin.Tools
             }
         }
 
+        /// <summary>
+        /// The types of the assembly that can be loaded here.
+        /// </summary>
         public static IEnumerable<Type> GetLoadableTypes(this Assembly assembly)
         {
             try

@@ -8,7 +8,6 @@ using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Rendering;
 using VelnoLin.Infrastructure.Core.Assertions;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
-using Evvovik.Sidexis.Business.Common.Contracts.Resources;
 
 namespace Evvovik.Business.Reporting
 {
@@ -43,7 +42,7 @@ namespace Evvovik.Business.Reporting
 			double targetDpi,
 			bool physicalSize,
 			Func<IMediaFrameModel, Size, Point> positioningFunc,
-			Func<double> sourceResolution)
+			Func<double> sourceResolution = null)
 		{
 			Assertion.NotNull(mediaFrame, () => mediaFrame);
 			Assertion.NotNull(renderer, () => renderer);

@@ -1,24 +1,12 @@
-using VelnoLin.Presentation.Common.Extensions;
 using VelnoLin.Presentation.Common.Contracts.Extensions;
-using VelnoLin.Presentation.Controls.Contracts.Widgets;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.MediaAspects;
-using VelnoLin.Presentation.Controls.Annotations.Measurements;
-using VelnoLin.Presentation.Controls.Annotations.Measurements.Contracts;
-using VelnoLin.Presentation.Controls.Models.Annotations.Measurements;
-using VelnoLin.Presentation.Controls.Models.Factories.Annotations;
-using VelnoLin.Presentation.Model.Presentation;
 using VelnoLin.Presentation.Scenes3D.Contracts;
 using VelnoLin.Presentation.Scenes3D.MeasurementViewModels;
 using VelnoLin.Tools.CppCliLib;
-using VelnoLin.Tools.Extensions.Model.DataManagement;
 using Evvovik.Quatato.Domain;
-using Evvovik.Quatato.Domain.Common;
-using Evvovik.Quatato.Domain.Handling;
-using Evvovik.Quatato.Domain.Handling.ObservableDomainObjects;
 using Evvovik.Quatato.Domain.Measurement;
 using Evvovik.Quatato.UI;
-using Evvovik.Quatato.UI.Wpf.ViewModel.Measurements;
 using Evvovik.Quatato.Visualization;
 using System.Windows.Media.Media3D;
 using Point3D = System.Windows.Media.Media3D.Point3D;
@@ -71,7 +59,7 @@ public sealed class DistanceMeasurement2DSceneAdapter : DistanceMeasurementAdapt
         /// </summary>
         private void UpdateUnit()
         {
-            ((Evvovik.Quatato.Domain.DistanceMeasurement) SceneModel.Measurement).UpdateUnit(
+            ((Evvovik.Quatato.Domain.Measurement.DistanceMeasurement) SceneModel.Measurement).UpdateUnit(
                 Annotation.LengthUnit.MappingFactor,
                 Annotation.LengthUnit.LogicalUnit.ToDisplayText());
 

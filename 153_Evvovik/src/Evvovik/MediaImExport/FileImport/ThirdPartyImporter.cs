@@ -14,7 +14,6 @@ using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
 using VelnoLin.Tools.MediaFileIO.DicomTagGroups;
 using VelnoLin.Tools.MediaFileIO.Tiff;
-using VelnoLin.Tools.Service;
 using VelnoLin.Tools.Types;
 using Evvovik.MediaStorage;
 
@@ -77,7 +76,7 @@ namespace Evvovik.MediaImExport.FileImport
                 description.BitsPerVoxel == 8
                     ? System.Windows.Media.PixelFormats.Gray8
                     : System.Windows.Media.PixelFormats.Gray16
-            );
+            , null, null);
 
             AmplifyWordValues(middleSlice, description.DataBitsPerVoxel);
 
