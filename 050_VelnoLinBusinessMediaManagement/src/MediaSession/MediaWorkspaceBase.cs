@@ -664,7 +664,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
             // below never touch the live frame. Single throws if the view id does not belong to
             // this workspace.
             var frame = _mediaFrameFactory.Copy(MediaFrames.Single(frame => frame.Guid == viewInfo.ViewId));
-            frame.Adapt(FrameAdaptMode.Export);
+            frame.Adapt(FrameAdaptMode.ToData);
 
             foreach (var annotation in frame.Annotations.Where(a => a is IMirroringAnnotationModel))
             {
