@@ -241,6 +241,15 @@ namespace Evvovik.Business.MediaManagement
         {
         }
 
+        /// <summary>
+        /// Empties the list and lets go of the listeners of its changes.
+        /// </summary>
+        public virtual void Dispose()
+        {
+            ClearMediaSummarySet();
+            MediaSummaryListChanged = () => { };
+        }
+
         protected void DoDisplayMedia(IEnumerable<IMediaSummaryContainer> selectedMediaContainers,
                                       IMediaWorkspaceSelectionStrategy mediaWorkspaceSelectionStrategy = null)
         {
