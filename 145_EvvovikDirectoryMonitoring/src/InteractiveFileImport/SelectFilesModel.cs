@@ -1,4 +1,5 @@
 using System.Linq;
+using Evvovik.Business.Import.Utils;
 using Evvovik.DirectoryMonitoring.InteractiveFileImport.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Shell.Contracts.Layout;
@@ -74,7 +75,7 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport
         /// </summary>
         public void StartImport(System.Collections.Generic.IEnumerable<string> selectedItems)
         {
-            _importModel.AddItems(selectedItems);
+            _importModel.AddItems(selectedItems.BuildStreamProviders());
             _importModel.CanDragDropToList = true;
         }
     }

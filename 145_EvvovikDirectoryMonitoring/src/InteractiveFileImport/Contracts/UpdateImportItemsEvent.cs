@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using VelnoLin.Tools.Extensions.Events;
+using Evvovik.Business.Import.Contracts;
+
+namespace Evvovik.DirectoryMonitoring.InteractiveFileImport.Contracts
+{
+    /// <summary>
+    /// Published with the import items gathered from the files added to the interactive import.
+    /// </summary>
+    public class UpdateImportItemsEvent : ValraRix<IList<IMediaImportItem>>
+    {
+    }
+}
