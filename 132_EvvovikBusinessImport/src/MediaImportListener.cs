@@ -65,9 +65,9 @@ namespace Evvovik.Business.Import
             // for a new listener.
             _configuration = categorizedConfiguration.LoadStationSpecificConfigurationFor<ImportLimitConfiguration>();
 
-            // Registered with RegistrationOrder.First, so TryOpenMedia runs for every finished
+            // Registered with RegistrationOrder.Immediately (the first of the orders), so TryOpenMedia runs for every finished
             // import before the registrar's other handlers.
-            importFinishedRegistrar.RegisterForImportFinished(TryOpenMedia, RegistrationOrder.First);
+            importFinishedRegistrar.RegisterForImportFinished(TryOpenMedia, RegistrationOrder.Immediately);
             // The handle is never freed, so the listener stays reachable as long as the process
             // lives, and so does its import-finished registration.
             GCHandle.Alloc(this);
