@@ -1,4 +1,5 @@
 using System;
+using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.Practices.Unity;
@@ -8,6 +9,8 @@ using VelnoLin.Business.OrderManagement;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Business.PatientManagement;
 using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Business.PatientManagement.Contracts.PatientList;
+using VelnoLin.Business.PatientManagement.PatientList;
 using VelnoLin.Business.UserManagement;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
@@ -30,6 +33,7 @@ using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
+using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Order;
 using VelnoLin.Tools.Types;
 using Xunit;
@@ -52,6 +56,7 @@ namespace Fenterix.Tests
         private readonly MediaBaseDescriptorManager _descriptorManager;
         private readonly IOrderManager _orderManager;
         private readonly PatientRegistrationManager _registrationManager;
+        private readonly IPatientListDataProvider _patientList;
 
         public PatientLayerTests()
         {
@@ -83,6 +88,7 @@ namespace Fenterix.Tests
                 new MediaQueryDataService(repository), new MediaBaseDataService(queryProvider, repository, sendingManager, _eventAggregator),
                 new MediaSessionDataService(repository, queryProvider), locker);
             _patientManager = patientManager;
+            _patientList = new PatientListDataProvider(new PatientCompactDataService(queryProvider), new PatientModelFactory(() => patientManager, _userManager), _eventAggregator);
             _registrationManager = new PatientRegistrationManager(patientManager, locker, new StandardPatientClosable(), _eventAggregator);
 
             var mediaBaseDataService = new MediaBaseDataService(queryProvider, repository, sendingManager, _eventAggregator);
@@ -131,6 +137,54 @@ namespace Fenterix.Tests
 
             var restored = await _patientManager.UndeletePatientAsync(deleted);
             Assert.False(restored.IsDeleted);
+        }
+
+        [Fact]
+        public async Task ThePatientListSearchesFiltersSortsAndPagesThePatientsThroughTheCompactDataService()
+        {
+            var tag = "Listed" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var b = await CreatePatientAsync(tag + "B");
+            var c = await CreatePatientAsync(tag + "C");
+            var a = await CreatePatientAsync(tag + "A");
+            await _patientManager.DeletePatientAsync(await CreatePatientAsync(tag + "D"));
+
+            _patientList.FilterInfo = _patientList.ParseSearchText(tag, null, false);
+            Assert.Equal(3, await _patientList.GetCountAsync());
+            Assert.Equal(new[] { tag + "B", tag + "C" }, (await _patientList.GetRangeAsync(1, 2)).Select(patient => patient.LastName));
+            Assert.Equal(("L", 3), (await _patientList.GetSliderDataAsync()).Select(group => (group.GroupKey, group.GroupCount)).Single());
+            Assert.True(_patientList.IsPartOfView(a));
+
+            _patientList.SortInfo = new SortInfo("LastName", ListSortDirection.Descending);
+            Assert.Equal(c.Guid, (await _patientList.GetItemByIndexAsync(0)).Guid);
+            Assert.Equal(2, await _patientList.GetIndexOfItemAsync(a));
+            var onlyB = new AndQueryList();
+            onlyB.AddQueryEntry("LastName", tag + "B");
+            Assert.Equal(new[] { b.Guid }, (await _patientList.FindItemsByQueryInViewAsync(onlyB)).Select(patient => patient.Guid));
+
+            _patientList.FilterInfo = _patientList.ParseSearchText(tag + "C, Gre", null, false);
+            Assert.Equal(new[] { c.Guid }, (await _patientList.GetRangeAsync(0, 10)).Select(patient => patient.Guid));
+            _patientList.FilterInfo = _patientList.ParseSearchText(tag, null, true);
+            Assert.Equal(new[] { tag + "D" }, (await _patientList.GetRangeAsync(0, 10)).Select(patient => patient.LastName));
+        }
+
+        [Fact]
+        public async Task ThePatientListTakesAPatientCreatedWhileItIsShownIntoItsCountAndPagesInItsSortOrder()
+        {
+            var tag = "Shown" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            await CreatePatientAsync(tag + "A");
+            await CreatePatientAsync(tag + "C");
+            _patientList.FilterInfo = _patientList.ParseSearchText(tag, null, false);
+            Assert.Equal(2, await _patientList.GetCountAsync());
+            Assert.Equal(2, (await _patientList.GetRangeAsync(0, 2)).Count());
+
+            var viewChanged = new TaskCompletionSource<PatientListViewChangedReason>();
+            _patientList.ViewChanged += (sender, args) => viewChanged.TrySetResult(args.Reason);
+            await CreatePatientAsync(tag + "B");
+
+            Assert.Same(viewChanged.Task, await Task.WhenAny(viewChanged.Task, Task.Delay(10000)));
+            Assert.Equal(PatientListViewChangedReason.ItemAdded, viewChanged.Task.Result);
+            Assert.Equal(3, await _patientList.GetCountAsync());
+            Assert.Equal(new[] { tag + "A", tag + "B", tag + "C" }, (await _patientList.GetRangeAsync(0, 3)).Select(patient => patient.LastName));
         }
 
         [Fact]

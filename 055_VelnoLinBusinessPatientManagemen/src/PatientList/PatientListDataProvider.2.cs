@@ -11,7 +11,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 
         #region SortInfo
         ///<inheritdoc cref="IPatientListDataProvider"/>
-        public SortInfo SortInfo { get; set; }
+        public SortInfo SortInfo { get => _sortInfo; set => ApplySortInfo(value); }
         #endregion
         #endregion
 
@@ -36,8 +36,8 @@ namespace VelnoLin.Business.PatientManagement.PatientList
                 // means the change did not move the item in the sort order.
                 var compareResult = Compare(newItemModel, oldItemModel, query.QueryOrderDirection);
 
-                var wasOldInRange = PatientListDataProviderUtilities.ItemIsInRange(oldItemModel, query, _localeInfo);
-                var isNowInRange = PatientListDataProviderUtilities.ItemIsInRange(newItemModel, query, _localeInfo);
+                var wasOldInRange = PatientListDataProviderUtilities.IsQueryMatching(oldItemModel, query, _localeInfo);
+                var isNowInRange = PatientListDataProviderUtilities.IsQueryMatching(newItemModel, query, _localeInfo);
 
                 if (wasOldInRange != isNowInRange)
                 {

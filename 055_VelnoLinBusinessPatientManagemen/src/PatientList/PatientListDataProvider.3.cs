@@ -41,7 +41,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 				// An item sorting before the first cached row lies before the window. If the
 				// window starts at row 0 it becomes the new first row; otherwise the cached rows
 				// stay and only the window's offset moves up by one.
-				if (Compare(itemModel, firstValue, query.OrderBy) == -1)
+				if (Compare(itemModel, firstValue, query.QueryOrderDirection) == -1)
 				{
 					if (_dataIndex == 0)
 					{
@@ -55,7 +55,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 					return true;
 				}
 
-				if (Compare(itemModel, lastValue, query.OrderBy) == 1)
+				if (Compare(itemModel, lastValue, query.QueryOrderDirection) == 1)
 				{
 					// Appending is only valid when the window starts at 0 and holds every row, so
 					// nothing can lie between the last cached row and the new one. Otherwise the
@@ -95,7 +95,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 
 				RemoveFromSliderData(PatientListDataProviderUtilities.GetShortLetter(itemModel, sortColumn, _localeInfo));
 
-				if (Compare(itemModel, firstValue, query.OrderBy) == -1)
+				if (Compare(itemModel, firstValue, query.QueryOrderDirection) == -1)
 				{
 					// Removing a row before the window shifts the window's offset back by one.
 					_dataIndex--;
@@ -103,7 +103,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 					return true;
 				}
 
-				if (Compare(itemModel, lastValue, query.OrderBy) == 1)
+				if (Compare(itemModel, lastValue, query.QueryOrderDirection) == 1)
 				{
 					_count--;
 					return true;
@@ -122,7 +122,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 				var sortColumn = GetSortColumn(SortInfo);
 				var query = _query;
 
-				if (IsQueryMatching(addedItemModel, query, _localeInfo))
+				if (PatientListDataProviderUtilities.IsQueryMatching(addedItemModel, query, _localeInfo))
 				{
 					return SmartInsertInCache(addedItemModel, sortColumn, query);
 				}
@@ -138,7 +138,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 				var sortColumn = GetSortColumn(SortInfo);
 				var query = _query;
 
-				if (IsQueryMatching(removedItemModel, query, _localeInfo))
+				if (PatientListDataProviderUtilities.IsQueryMatching(removedItemModel, query, _localeInfo))
 				{
 					return SmartRemoveFromCache(removedItemModel, sortColumn, query);
 				}
@@ -147,7 +147,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 			}
 		}
 
-		private IPatientModel GetModel(PatientCompactDto dto) => _modelFactory.Get(dto);
+		private IPatientModel GetModel(PatientCompactDto dto) => _modelFactory.GetModel(dto);
 
 		private void InternalClearCache(bool resetCount = true)
 		{

@@ -1,7 +1,6 @@
 namespace VelnoLin.Business.PatientManagement.PatientList
 {
     using Contracts.PatientList;
-    using Domain;
     using System;
     using System.Collections.Concurrent;
     using System.ComponentModel;

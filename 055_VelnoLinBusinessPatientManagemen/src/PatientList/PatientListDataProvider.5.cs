@@ -1,22 +1,24 @@
 using System;
 using System.Threading;
 using System.Threading.Tasks;
+using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts.Events;
 using VelnoLin.Business.PatientManagement.Contracts.PatientList;
 using VelnoLin.Data.Dto;
 using VelnoLin.Tools.Data;
 using VelnoLin.Tools.Extensions.Events.Contracts;
+using PatientCreatedEvent = VelnoLin.Business.PatientManagement.Contracts.Events.PatientCreatedEvent;
 
 namespace VelnoLin.Business.PatientManagement.PatientList
 {
     public sealed partial class PatientListDataProvider : IPatientListDataProvider, IDataProvider<IPatientModel>, IDisposable
     {
         /// <summary>
-        /// Subscribes the four patient event handlers at most once per instance; later calls return
+        /// Subscribes the four patient event handlers and the refresh advice at most once per instance; later calls return
         /// early without touching the subscriptions.
         /// </summary>
-        public async Task StartAsync(CancellationToken cancellationToken)
+        private async Task EnsureEventSubscriptions(CancellationToken cancellationToken)
         {
             // Holding the subscription mutex for the whole method keeps two concurrent starts from
             // both seeing _subscribed as false and subscribing twice.
@@ -39,15 +41,12 @@ namespace VelnoLin.Business.PatientManagement.PatientList
             if (!_subscriptions.HasSubscription<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange))
                 await _subscriptions.SubscribeAsync<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, cancellationToken, FenterixThreadOption.Background).ConfigureAwait(false);
 
-            // Set only after all four subscriptions succeed, so a cancelled or failing start
+            if (!_subscriptions.HasSubscription<DataIntegrityRefreshAdvisedEvent, RefreshAdvisedEventArgs>(OnRefreshAdvised))
+                await _subscriptions.SubscribeAsync<DataIntegrityRefreshAdvisedEvent, RefreshAdvisedEventArgs>(OnRefreshAdvised, cancellationToken, FenterixThreadOption.Background).ConfigureAwait(false);
+
+            // Set only after all five subscriptions succeed, so a cancelled or failing start
             // leaves the provider startable again.
             _subscribed = true;
-        }
-        
-        public async Task<IPatientModel> GetDataAsync(Guid guid, CancellationToken cancellationToken)
-        {
-            var slider = await _repositoryService.GetPatientSliderAndChartAsync(guid, cancellationToken).ConfigureAwait(false);
-            return _patientManagementsBusinessService.PatientFactory.Create(slider, cancellationToken);
         }
     }
 }

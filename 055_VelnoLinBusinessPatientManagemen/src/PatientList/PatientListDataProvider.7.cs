@@ -8,10 +8,7 @@ using System.Threading.Tasks;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts.PatientList;
 using VelnoLin.Tools.Data;
-using VelnoLin.Tools.Diagnostic;
 using VelnoLin.Tools.Extensions.Query.Contracts;
-using VelnoLin.Tools.Extensions.Query.Filter.Contracts.ValueSet;
-using ValueType = VelnoLin.Data.PatientManagement.Contracts.Backup.ValueType;
 
 namespace VelnoLin.Business.PatientManagement.PatientList
 {
@@ -26,7 +23,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
         /// Returns count models starting at offset, from the buffer when it fully covers the
         /// window, otherwise fetching a widened window and merging it into the buffer.
         /// </summary>
-        public async Task<IEnumerable<IPatientModel>> GetRange(int offset, int count, CancellationToken cancellationToken)
+        public async Task<IEnumerable<IPatientModel>> GetRangeAsync(int offset, int count, CancellationToken cancellationToken)
         {
             var isFinished = false;
             var pageIndex = offset;

@@ -8,7 +8,6 @@ using VelnoLin.Business.PatientManagement.Contracts.PatientList;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.PatientManagement.Contracts;
-using VelnoLin.Data.PatientManagement.Contracts.Notifications;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools.Data;
 using VelnoLin.Tools.Extensions.Query;
@@ -20,7 +19,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList;
 public sealed partial class PatientListDataProvider : IPatientListDataProvider, IDataProvider<IPatientModel>, IDisposable
 {
     /// <inheritdoc />
-    async Task<IPatientModel?> IPatientListDataProvider.TryGetPatientAtIndexAsync(int index, CancellationToken cancellationToken)
+    async Task<IPatientModel?> IDataProvider<IPatientModel>.GetItemByIndexAsync(int index, CancellationToken cancellationToken)
     {
         PatientCompactDto? patientCompactDto;
         IQueryList query;
@@ -53,7 +52,7 @@ public sealed partial class PatientListDataProvider : IPatientListDataProvider, 
     }
 
     /// <inheritdoc />
-    async Task<IEnumerable<IPatientModel>> IPatientListDataProvider.GetPatientsAsync(int count, QueryList query, CancellationToken cancellationToken)
+    async Task<IEnumerable<IPatientModel>> IPatientListDataProvider.FindItemsByQueryInViewAsync(QueryList query, int count, CancellationToken cancellationToken)
     {
         var currentQuery = _query;
 
@@ -75,7 +74,7 @@ public sealed partial class PatientListDataProvider : IPatientListDataProvider, 
     }
 
     /// <inheritdoc />
-    async Task<int> IPatientListDataProvider.GetIndexOfPatient(IPatientModel patient, CancellationToken cancellationToken)
+    async Task<int> IDataProvider<IPatientModel>.GetIndexOfItemAsync(IPatientModel patient, CancellationToken cancellationToken)
     {
         IQueryList infiniteQuery;
 

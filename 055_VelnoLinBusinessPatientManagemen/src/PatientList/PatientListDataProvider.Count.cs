@@ -1,19 +1,11 @@
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.Dto;
-using VelnoLin.DocumentStore.Data.Commands.Contracts;
-using VelnoLin.DocumentStore.Data.Dto.Extensions.Records;
-using VelnoLin.DocumentStore.Data.Dto.Records;
-using VelnoLin.DocumentStore.Data.Filtering.Record.Contracts.Models;
-using VelnoLin.Fundamentals.Filtering.Contracts.Operation.Models;
-using VelnoLin.Services.FileManagement.Contracts;
-using VelnoLin.Services.Notifications.Contract.Requests;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;
 using System;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using VelnoLin.Fundamentals.Filtering.Record.Contracts;
 
 namespace VelnoLin.Business.PatientManagement.PatientList
 {

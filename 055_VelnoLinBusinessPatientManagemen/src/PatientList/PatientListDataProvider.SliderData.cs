@@ -3,15 +3,6 @@ using VelnoLin.Business.PatientManagement.Contracts.PatientList;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.PatientManagement.Contracts;
-using VelnoLin.DocumentStore.Data.Commands.Contracts;
-using VelnoLin.DocumentStore.Data.Dto.Extensions.Records;
-using VelnoLin.DocumentStore.Data.Dto.Records;
-using VelnoLin.DocumentStore.Data.Filtering.Record.Contracts.Models;
-using VelnoLin.Fundamentals.Filtering.Contracts.Operation.Models;
-using VelnoLin.Fundamentals.Notifications.Contracts.Models;
-using VelnoLin.Services.Contract.Factories;
-using VelnoLin.Services.FileManagement.Contracts;
-using VelnoLin.Services.Notifications.Contract.Requests;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;
 using System;
@@ -20,8 +11,6 @@ using System.Linq;
 using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
-using VelnoLin.Fundamentals.Filtering.Contracts.Operation.Helper;
-using VelnoLin.Fundamentals.Filtering.Record.Contracts;
 
 namespace VelnoLin.Business.PatientManagement.PatientList
 {

@@ -14,7 +14,6 @@ using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;
-using VelnoLin.Tools.Test;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,8 +33,8 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 
         private void OnPatientRemoved(PatientRemovedEventArgs args)
         {
-            var removedModel = (IPatientModel)GetRemovedModel(args);
-            var eventArgs = new PatientListPatientChangedEventArgs(removedModel, PatientListPatientChangedReason.PatientRemoved);
+            var removedModel = args.RemovedModel;
+            var eventArgs = new PatientListPatientChangedEventArgs(removedModel, PatientListPatientChangedReason.Removed);
 
             // Patient listeners always hear about the removal. The view event only fires when the
             // removed patient affected the cached view.
@@ -46,7 +45,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
                 return;
             }
 
-            viewChanged?.Invoke(this, new PatientListViewChangedEventArgs(PatientListViewChangedReason.PatientRemoved, eventArgs));
+            viewChanged?.Invoke(this, new PatientListViewChangedEventArgs(PatientListViewChangedReason.ItemRemoved, eventArgs));
         }
 
         private void OnPatientBulkChange(PatientBulkChangeEventArgs args)
@@ -60,7 +59,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
                 if (args.Changes.Any())
                 {
                     // Add
-                    foreach (var (_, _, model) in args.Changes.Where(themodel => themodel.modelBefore == null))
+                    foreach (var (_, _, model) in args.Changes.Where(themodel => themodel.OldModel == null))
                     {
                         if (SmartApplyAdd(model.Value))
                         {
@@ -69,7 +68,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
                     }
 
                     // Update
-                    foreach (var (_, modelBefore, modelAfter) in args.Changes.Where(themodel => themodel.modelBefore != null && themodel.modelAfter != null))
+                    foreach (var (_, modelBefore, modelAfter) in args.Changes.Where(themodel => themodel.OldModel != null && themodel.NewModel != null))
                     {
                         if (SmartApplyModify(modelAfter.Value, modelBefore.Value))
                         {
@@ -78,7 +77,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
                     }
 
                     // Remove
-                    foreach (var (_, model, _) in args.Changes.Where(themodel => themodel.modelAfter == null))
+                    foreach (var (_, model, _) in args.Changes.Where(themodel => themodel.NewModel == null))
                     {
                         if (SmartApplyRemove(model.Value))
                         {
@@ -104,7 +103,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
             // A bulk change has no single subject, so a null patient with no reason is sent.
             var eventArgs = new PatientListPatientChangedEventArgs((IPatientModel?)null, PatientListPatientChangedReason.NoReason);
             patientChanged?.Invoke(this, eventArgs);
-            viewChanged?.Invoke(this, new PatientListViewChangedEventArgs(PatientListViewChangedReason.PatientChanged, eventArgs));
+            viewChanged?.Invoke(this, new PatientListViewChangedEventArgs(PatientListViewChangedReason.BulkChanges, eventArgs));
         }
 
         private void OnRefreshAdvised(RefreshAdvisedEventArgs args)
@@ -122,7 +121,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
             // after it, so they reload from an empty cache.
             InternalClearCache(true);
             viewChanged?.Invoke(this,
-                new PatientListViewChangedEventArgs(PatientListViewChangedReason.DataRefreshed,
+                new PatientListViewChangedEventArgs(PatientListViewChangedReason.Invalidated,
                     eventArgs));
         }
         #endregion
@@ -135,106 +134,11 @@ namespace VelnoLin.Business.PatientManagement.PatientList
         }
         #endregion
 
-        #region IDataProvider implementation
-        public async Task<IPatientModel?> GetItemByGuidAsync(Guid guid, CancellationToken cancellationToken)
-        {
-            return pm.service().GetByGuid(guid);
-        }
-
-        public async Task<IEnumerable<IPatientModel>> GetRangeAsync(int offset, int count, CancellationToken cancellationToken)
-        {
-            return await FindItemsByQueryInViewAsync(QueryList.Empty(), count, cancellationToken);
-        }
-
-        public async Task<int> GetCountAsync(CancellationToken cancellationToken)
-        {
-            var query = GetSliderQueryList();
-            return pm.service().CountByQuery(query, PatientDataPermissions.None);
-        }
-        public async Task<PatientSliderData[]?> GetSliderDataAsync(CancellationToken cancellationToken)
-        {
-            var query = GetSliderQueryList();
-            var table = _mediaManagementFeatureChecker.IsMediaManagementEnabled ?
-                pm.service().GetSliderDataWithImageFlagByQuery(query) :
-                FullConvert(pm.service().GetSliderDataByQuery(query));
-
-            return table;
-        }
-        public async Task<int> GetIndexOfItemAsync(IPatientModel patient, CancellationToken cancellationToken)
-        {
-            var offset = _pmSettings.PatientListProviderOffset;
-            // Clamp the total to the configured cut-off, so the search never walks beyond that
-            // many patients even when the count is larger.
-            var fullCount = FenterixDataProviderUtilities.Clamp(await GetCountAsync(cancellationToken), _pmSettings.PatientListProviderCutOff);
-            var pageCount = _pmSettings.PatientListProviderItemsPerPage;
-            var attempts = 0;
-            // The search starts at the offset where the previous hit was found, so a repeated
-            // lookup near the same place takes only one page. Patients before that offset are
-            // never scanned, so an earlier match returns -1.
-            while (offset < fullCount)
-            {
-                var index = 0;
-                foreach (var model in await GetRangeAsync(offset, pageCount, cancellationToken))
-                {
-                    // Reference equality: only the same model instance counts as a match, not an
-                    // equal copy.
-                    if (model == patient)
-                    {
-                        // Remember where this hit was found, so the next search starts from that
-                        // page.
-                        _pmSettings.PatientListProviderOffset = offset;
-                        return offset + index;
-                    }
-                    index++;
-                }
-
-                offset += pageCount;
-
-                // After eleven pages the search stops, whatever the remaining count.
-                if (++attempts > 10)
-                {
-                    break; // avoiding infinity loop!
-                }
-            }
-
-            // On a miss the remembered offset goes back to zero, so the next search starts from
-            // the top of the list.
-            _pmSettings.PatientListProviderOffset = 0;
-            return -1;
-        }
-
-        public async Task<IPatientModel?> GetItemByIndexAsync(int index, CancellationToken cancellationToken)
-        {
-            // Fetches a one-item page at the given position under the current filter. It returns
-            // null when the index is past the end.
-            var pagedQuery = GetPagedListQueryList(index, 1).Add(_query.ToArray());
-            var item = (await pm.service().FindByQueryAsync(pagedQuery, PatientDataPermissions.None, (PatientDataIncludes?)null, cancellationToken: cancellationToken)).FirstOrDefault();
-            return item;
-        }
-
-        public async Task<IEnumerable<IPatientModel>> FindItemsByQueryInViewAsync(QueryList query, int count, CancellationToken cancellationToken)
-        {
-            // The caller's query is added to the view's filter only for this one fetch. The copy
-            // taken here puts the filter back afterwards.
-            var originalQuery = _query.Clone();
-            if (query != null)
-            {
-                _query += query;
-            }
-
-            // The page starts at index zero, so only the first count matches are returned.
-            var pagedQuery = GetPagedListQueryList(0, count).Add(_query.ToArray());
-            var patients = FullConvert(await pm.service().FindByQueryAsync(pagedQuery, PatientDataPermissions.None, (PatientDataIncludes?)null, cancellationToken: cancellationToken));
-            _query = originalQuery;
-            return patients;
-        }
-        #endregion
-
         #region Helpers
 
         public bool IsPartOfView(IPatientModel patient)
         {
-            return PatientViewUtilities.IsPatientMatchingLightQueryConditions(patient, _query, _localeInfo);
+            return PatientListDataProviderUtilities.IsQueryMatching(patient, _query, _localeInfo);
         }
         #endregion
 
@@ -264,13 +168,13 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 
             // The flag is cleared before the subscriptions are removed.
             _subscribed = false;
-            _subscriptions.RemoveAll();
+            _subscriptions.UnsubscribeAll();
         }
         #endregion
 
         private int Compare(IPatientModel patientA, IPatientModel patientB, OrderBy order)
         {
-            return PatientViewUtilities.Compare(patientA, patientB, order, _localeInfo);
+            return PatientListDataProviderUtilities.Compare(patientA, patientB, order, _localeInfo);
         }
 
         #endregion

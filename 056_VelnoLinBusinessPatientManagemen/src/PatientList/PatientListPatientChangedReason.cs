@@ -8,5 +8,6 @@ namespace VelnoLin.Business.PatientManagement.Contracts.PatientList
         Modified,
         Added,
         Removed,
+        NoReason,
     }
 }

@@ -138,13 +138,14 @@ namespace VelnoLin.Tools.Extensions.Query
             /// <summary>
             /// For an interface, properties of all inherited interfaces are gathered as well,
             /// because GetProperties on an interface type does not return inherited members.
-            /// ToDictionary throws if two properties share a name.
+            /// A property that an interface declares again over a base interface (IPatientModel's Guid over
+            /// IIdentifyable's) is taken once, in the interface's own declaration.
             /// </summary>
             private static IDictionary<string, TableEntry> BuildPropertyTable(Type type)
             {
                 return type
                     .IsInterface 
-                    ? type.GetInterfaces().Append(type).SelectMany(i => i.GetProperties()).ToDictionary(prop => prop.Name, prop =>
+                    ? type.GetInterfaces().Append(type).SelectMany(i => i.GetProperties()).GroupBy(prop => prop.Name).Select(props => props.Last()).ToDictionary(prop => prop.Name, prop =>
                         new TableEntry
                         {
                             Getter = CompileGetter(type, prop),
