@@ -2,6 +2,7 @@ extern alias aspnetcore;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Net;
 using aspnetcore::System.Web.Http;
 using System.Web.Http.Results;
@@ -26,7 +27,7 @@ namespace VelnoLin.Data.DeviceManagement
         /// </summary>
         private void DeleteCascaded(QualityCheckSlimDto parentQualityCheckDto)
         {
-            MarkAsDeleted(parentQualityCheckDto);
+            parentQualityCheckDto.MarkAsDeleted(DateTime.Now);
             _dataRepository.Save(parentQualityCheckDto);
 
             foreach (var childQualityCheckDto in _specializedRepository.LoadChildren(parentQualityCheckDto))
@@ -96,11 +97,11 @@ namespace VelnoLin.Data.DeviceManagement
             var filter = new AndQueryList();
 
             if (!string.IsNullOrWhiteSpace(deviceTypeFilter))
-                filter.Add(nameof(DeviceSlimDto.DeviceType), deviceTypeFilter);
+                filter.AddQueryEntry(nameof(DeviceSlimDto.DeviceType), deviceTypeFilter);
 
             // includeDeleted is also passed to Map below, so the filter and the mapping agree on
             // deleted devices.
-            AddIncludeDeletedFilter(filter, includeDeleted);
+            filter.AddIncludeDeletedFilterCriteria(includeDeleted);
 
             return _lock.Read(() => _dataRepository.Search<DeviceSlimDto>(filter)
                 .Select(x => x.Map(MapContext.Start(_specializedRepository), includeDeleted))
@@ -123,8 +124,8 @@ namespace VelnoLin.Data.DeviceManagement
             if (string.IsNullOrWhiteSpace(device.DeviceType))
                 throw this.HttpException(HttpStatusCode.BadRequest, "DeviceType must not be empty.");
 
-            return _lock.Write(() => device.Map(MapContext.Start(_specializedRepository))
-                .Save(_dataRepository));
+            return _lock.Write(() => _dataRepository.Insert(device.Map())
+                .Map(MapContext.Start(_specializedRepository)));
         }
 
         /// <summary>
@@ -167,7 +168,7 @@ namespace VelnoLin.Data.DeviceManagement
         public void DeleteDevice(Guid device)
             => _lock.Write(() =>
             {
-                var deviceDto = _specializedRepository.TryGetByGuid<DeviceSlimDto>(device);
+                var deviceDto = TryGetByGuid<DeviceSlimDto>(device);
 
                 // An unknown GUID is ignored rather than reported, so repeating the same delete is
                 // harmless.
@@ -187,14 +188,14 @@ namespace VelnoLin.Data.DeviceManagement
         [Route("device/undelete")]
         public void UndeleteDevice([FromBody] Guid deviceId) => _lock.Write(() =>
         {
-            var deviceDto = _specializedRepository.TryGetByGuid<DeviceSlimDto>(deviceId);
+            var deviceDto = TryGetByGuid<DeviceSlimDto>(deviceId);
 
             if (deviceDto is null)
                 return null;
 
             // Undelete runs inside the write lock, so it cannot overlap a cascade delete of the
             // same device.
-            _dataRepository.Undelete(deviceDto);
+            Undelete(deviceDto);
 
             return deviceDto;
         });
@@ -204,7 +205,7 @@ namespace VelnoLin.Data.DeviceManagement
         {
             // Filters on an exact GUID match, with the deleted filter added. Any() stops at the
             // first hit.
-            var filter = AddIncludeDeletedFilter(new AndQueryList().Add(nameof(DeviceSlimDto.Guid), deviceGuid, QueryOperator.Eq), includeDeleted);
+            var filter = new AndQueryList().AddQueryEntry(nameof(DeviceSlimDto.Guid), deviceGuid, QueryOperator.Eq).AddIncludeDeletedFilterCriteria(includeDeleted);
 
             return _lock.Read(() => _dataRepository.Search<DeviceSlimDto>(filter).Any());
         }
@@ -216,7 +217,7 @@ namespace VelnoLin.Data.DeviceManagement
         /// </summary>
         private void DeleteCascaded(DeviceSlimDto deviceDto)
         {
-            MarkAsDeleted(deviceDto);
+            deviceDto.MarkAsDeleted(DateTime.Now);
             _dataRepository.Save(deviceDto);
 
             foreach (var hardwareSetDto in _specializedRepository.LoadHardwareSets(deviceDto))
@@ -245,12 +246,12 @@ namespace VelnoLin.Data.DeviceManagement
         /// </summary>
         private HardwareComponentSlimDto LoadAndModifyHardwareComponentActiveState(int hardwareSetId, Guid hardwareComponentGuid, bool isActive)
         {
-            var modifiedHardwareComponentDto = _specializedRepository.TryGetByGuid<HardwareComponentSlimDto>(hardwareComponentGuid);
+            var modifiedHardwareComponentDto = TryGetByGuid<HardwareComponentSlimDto>(hardwareComponentGuid);
 
             if (modifiedHardwareComponentDto is null)
                 throw this.HttpException(HttpStatusCode.ExpectationFailed, $"A hardware component with GUID {hardwareComponentGuid} does not exist.");
 
-            if(!DoesHardwareSetBelongToHardwareComponent(hardwareSetId, modifiedHardwareComponentDto.Id))
+            if(!DoesHardwareSetBelongToHardwareComponent(hardwareSetId, modifiedHardwareComponentDto.Key))
                 throw this.HttpException(HttpStatusCode.ExpectationFailed, $"The hardware component with Guid {hardwareComponentGuid} does not belong to the specified hardware set.");
 
             modifiedHardwareComponentDto.IsActive = isActive;
@@ -266,8 +267,8 @@ namespace VelnoLin.Data.DeviceManagement
         {
             var filter = new AndQueryList();
 
-            filter.Add(nameof(HardwareSetHardwareComponentRelationshipDto.HardwareSetId), hardwareSetId);
-            filter.Add(nameof(HardwareSetHardwareComponentRelationshipDto.HardwareComponentId), hardwareComponentId);
+            filter.AddQueryEntry(nameof(HardwareSetHardwareComponentRelationshipDto.HardwareSetId), hardwareSetId);
+            filter.AddQueryEntry(nameof(HardwareSetHardwareComponentRelationshipDto.HardwareComponentId), hardwareComponentId);
 
             return _dataRepository.Search<HardwareSetHardwareComponentRelationshipDto>(filter)
                 .Any();

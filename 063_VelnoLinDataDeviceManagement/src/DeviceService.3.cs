@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Mvc;
 using VelnoLin.Data.Management;
 using System;
 using System.Linq;
+using System.Threading;
 using System.Net;
 using aspnetcore::System.Web.Http;
 using Newtonsoft.Json;
@@ -62,16 +63,9 @@ namespace VelnoLin.Data.DeviceManagement
 				// anything is inserted and leaves the repository unchanged.
 				AssertHwComponentBaseValues(hardwareComponent.Name, hardwareComponent.SerialNumber);
 
-				// Only the listed fields are copied from the request; the stored component gets
+				// Only the request's fields are copied into the new record; the stored component gets
 				// its id from Insert, and Map turns the result back into the returned info.
-				return new HardwareComponentDto
-				{
-					IsActive = hardwareComponent.IsActive,
-					Name = hardwareComponent.Name,
-					SerialNumber = hardwareComponent.SerialNumber,
-					Properties = hardwareComponent.Properties,
-					Zone = hardwareComponent.Zone
-				}.Insert(_dataRepository).Map();
+				return _dataRepository.Insert(hardwareComponent.Map()).Map(MapContext.Start(_specializedRepository));
 			});
 		}
 
@@ -87,19 +81,17 @@ namespace VelnoLin.Data.DeviceManagement
 		{
 			_lock.Write(() =>
 			{
-				var hardwareComponentDto = _dataRepository.TryGetStandardDtoById<HardwareComponentDto>(hardwareComponent);
+				var hardwareComponentDto = TryGetByGuid<HardwareComponentSlimDto>(hardwareComponent);
 
 				if (hardwareComponentDto == null)
 					throw this.HttpException(HttpStatusCode.NotFound, $"A hardware component with id '{hardwareComponent}' could not be found.");
 
-                // Every field is overwritten from the request, so a null value in the request
-                // clears the stored value. Properties are not part of this update.
-                hardwareComponentDto.IsActive = hardwareComponentInfo.IsActive;
+                // Every field of the request overwrites the stored one, so a null value in the
+                // request clears the stored value.
                 hardwareComponentDto.Name = hardwareComponentInfo.Name;
-                hardwareComponentDto.Zone = hardwareComponentInfo.Zone;
                 hardwareComponentDto.SerialNumber = hardwareComponentInfo.SerialNumber;
 
-				hardwareComponentDto.Update(_dataRepository);
+				_dataRepository.Update(hardwareComponentDto);
 			});
 		}
 
@@ -135,7 +127,7 @@ namespace VelnoLin.Data.DeviceManagement
 			{
 				// Soft delete only: the record stays in the repository, which is what lets the
 				// undelete endpoint restore it.
-				return _specializedRepository.MarkAsDeletedSlim<HardwareComponentSlimDto>(hardwareComponent);
+				return Delete<HardwareComponentSlimDto>(hardwareComponent);
 			});
 		}
 
@@ -146,7 +138,7 @@ namespace VelnoLin.Data.DeviceManagement
 		{
 			_lock.Write(() =>
 			{
-				var hardwareComponentDto = _dataRepository.TryGetStandardDtoById<HardwareComponentDto>(hardwareComponent);
+				var hardwareComponentDto = TryGetByGuid<HardwareComponentSlimDto>(hardwareComponent);
 
 				if (hardwareComponentDto == null)
 					throw this.HttpException(HttpStatusCode.NotFound, $"A hardware component with id '{hardwareComponent}' could not be found.");
@@ -155,7 +147,7 @@ namespace VelnoLin.Data.DeviceManagement
 				// the component was deleted.
 				hardwareComponentDto.IsDeleted = false;
 
-				hardwareComponentDto.Update(_dataRepository);
+				_dataRepository.Update(hardwareComponentDto);
 				return hardwareComponentDto;
 			});
 		}
@@ -175,9 +167,9 @@ namespace VelnoLin.Data.DeviceManagement
 			{
 				using (var mapContext = MapContext.Start(_specializedRepository))
 				{
-					// Every set returned by EnumerateHardwareSets is mapped; includeDeleted is
-					// passed to Map, which decides whether deleted entries are included.
-					return _specializedRepository.EnumerateHardwareSets().Select(hwSet => hwSet.Map(mapContext, includeDeleted)).ToArray();
+					// Every set that GetAll returns is mapped; includeDeleted is passed to Map, which
+					// decides whether deleted entries of the set are included.
+					return _specializedRepository.GetAll<HardwareSetSlimDto>(includeDeleted).Select(hwSet => hwSet.Map(mapContext, includeDeleted)).ToArray();
 				}
 			});
 		}
@@ -218,14 +210,8 @@ namespace VelnoLin.Data.DeviceManagement
 			return _lock.Write(() =>
 			{
 				// All Components will be ignored and need to be added manually using their respective endpoints.
-				return new HardwareSetDto
-				{
-					IsActive = hardwareSet.IsActive,
-					Type = hardwareSet.Type,
-                    Name = hardwareSet.Name,
-					Properties = hardwareSet.Properties,
-					Zone = hardwareSet.Zone,
-				}.Insert(_dataRepository).MapEmpty();
+				var deviceId = hardwareSet.Device == Guid.Empty ? (int?)null : GetByGuid<DeviceSlimDto>(hardwareSet.Device).Key;
+				return _dataRepository.Insert(hardwareSet.Map(deviceId)).Map(MapContext.Start(_specializedRepository));
 			});
 		}
 
@@ -241,19 +227,16 @@ namespace VelnoLin.Data.DeviceManagement
 		{
 			_lock.Write(() =>
 			{
-				var hardwareSetResult = _dataRepository.TryGetStandardDtoById<HardwareSetDto>(hardwareSet);
+				var hardwareSetResult = TryGetByGuid<HardwareSetSlimDto>(hardwareSet);
 
 				if (hardwareSetResult == null)
 					throw this.HttpException(HttpStatusCode.NotFound, $"A hardware set with id '{hardwareSet}' could not be found.");
 
-				// As with components, all four fields are replaced by the request values;
-				// Properties and components are left untouched.
-				hardwareSetResult.IsActive = hardwareSetInfo.IsActive;
+				// As with components, the request's field replaces the stored one; the device and
+				// the components are left untouched.
 				hardwareSetResult.Name = hardwareSetInfo.Name;
-				hardwareSetResult.Type = hardwareSetInfo.Type;
-				hardwareSetResult.Zone = hardwareSetInfo.Zone;
 
-				hardwareSetResult.Update(_dataRepository);
+				_dataRepository.Update(hardwareSetResult);
 			});
 		}
 
@@ -269,7 +252,7 @@ namespace VelnoLin.Data.DeviceManagement
             _lock.Write(() =>
             {
                 // A soft delete, reversible through UndeleteHardwareSet.
-                _specializedRepository.MarkAsDeletedSlim<HardwareSetSlimDto>(hardwareSet);
+                Delete<HardwareSetSlimDto>(hardwareSet);
             });
         }
 
@@ -281,7 +264,7 @@ namespace VelnoLin.Data.DeviceManagement
 		{
 			_lock.Write(() =>
 			{
-				var hardwareSetDto = _dataRepository.TryGetStandardDtoById<HardwareSetDto>(hardwareSet);
+				var hardwareSetDto = TryGetByGuid<HardwareSetSlimDto>(hardwareSet);
 
 				if (hardwareSetDto == null)
 					throw this.HttpException(HttpStatusCode.NotFound, $"A hardware set with id '{hardwareSet}' could not be found.");
@@ -289,7 +272,7 @@ namespace VelnoLin.Data.DeviceManagement
 				// Clearing the flag restores only the set itself.
 				hardwareSetDto.IsDeleted = false;
 
-				hardwareSetDto.Update(_dataRepository);
+				_dataRepository.Update(hardwareSetDto);
 			});
 		}
 
@@ -300,7 +283,7 @@ namespace VelnoLin.Data.DeviceManagement
 		private void DeleteCascaded(HardwareSetSlimDto hardwareSetDto)
 		{
 			// Mark the hardware set itself as deleted to make the sync-mechanism recognize devices marked as deleted.
-			hardwareSetDto.MarkAsDeleted();
+			hardwareSetDto.MarkAsDeleted(DateTime.Now);
 			_dataRepository.Save(hardwareSetDto);
 
 			// Quality checks are loaded only after the set itself has been saved as deleted.

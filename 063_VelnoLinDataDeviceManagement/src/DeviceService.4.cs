@@ -106,48 +106,16 @@ namespace VelnoLin.Data.DeviceManagement
 
         public QualityCheckInfo[] GetQualityChecks(bool includeDeleted)
         {
-            return _dataRepository.Search<QualityCheckSlimDto>(includeDeleted).Select(qualityCheckDto =>
+            return _specializedRepository.GetAll<QualityCheckSlimDto>(includeDeleted).Select(qualityCheckDto =>
             {
                 return (QualityCheckInfo) qualityCheckDto.Map(MapContext.Start(_specializedRepository), includeDeleted);
             }).ToArray();
-        }
-
-        public AcceptanceQualityCheckInfo[] GetAcceptanceQualityChecks(bool includeDeleted)
-        {
-            return _specializedRepository.LoadAllAcceptanceQualityChecks(includeDeleted).Select(qualityCheckDto =>
-                {
-                    // Each item is cast to the base type first and then narrowed by Cast, which
-                    // throws if the mapper returns anything other than an acceptance check.
-                    return (QualityCheckInfo) qualityCheckDto.Map(
-                        MapContext.Start(_specializedRepository), includeDeleted);
-                }).Cast<AcceptanceQualityCheckInfo>()
-                .ToArray();
-        }
-
-        public ConstancyQualityCheckInfo[] GetConstancyQualityChecks(bool includeDeleted)
-        {
-            return _specializedRepository.LoadAllConstancyQualityChecks(includeDeleted).Select(qualityCheckDto =>
-                {
-                    return (QualityCheckInfo) qualityCheckDto.Map(MapContext.Start(_specializedRepository),
-                        includeDeleted);
-                })
-                .ToList()
-                .Cast<ConstancyQualityCheckInfo>()
-                .ToArray();
         }
 
         public IEnumerable<QualityCheckSlimDto> GetAcceptanceQualityChecks(HardwareSetSlimDto hardwareSetDto,
             bool includeDeleted)
         {
             return _specializedRepository.LoadAcceptanceQualityChecks(hardwareSetDto, includeDeleted);
-        }
-
-        public QualityCheckInfo SaveQualityCheck(NewConstancyQualityCheckInfo constancyQualityCheck)
-        {
-            var qualityCheckDto = CreateQualityCheckDto(constancyQualityCheck, MapContext.Start(_specializedRepository));
-            // The result is mapped using the repository's own IncludedDeleted setting, not a value
-            // passed in by the caller.
-            return qualityCheckDto.Map(MapContext.Start(_specializedRepository), _specializedRepository.IncludedDeleted);
         }
 
         #endregion

@@ -17,7 +17,7 @@ namespace VelnoLin.Data.DeviceManagement
     public partial class DeviceService : ApiController, IDeviceService, IDeviceServiceInternal
     {
         /// <inheritdoc />
-        public QualityCheckInfo AddConstancyQualityCheck(NewConstancyQualityCheckInfo constancyQualityCheck)
+        public ConstancyQualityCheckInfo AddConstancyQualityCheck(NewConstancyQualityCheckInfo constancyQualityCheck)
         {
             if (string.IsNullOrWhiteSpace(constancyQualityCheck.Description))
                 throw this.HttpException(HttpStatusCode.BadRequest, "Name must not be empty.");
@@ -30,14 +30,14 @@ namespace VelnoLin.Data.DeviceManagement
                 throw this.HttpException(HttpStatusCode.ExpectationFailed, "The given quality check must be an acceptance check.");
 
             // The parent is stored by its key, not by the GUID the caller sent.
-            var dto = InfoToDtoExtensions.Map(constancyQualityCheck, acceptanceCheck.Key);
+            var dto = InfoToDtoExtensions.Map(constancyQualityCheck, acceptanceCheck.Key, null);
             var insertedInfo = _dataRepository.Insert(dto);
 
-            return insertedInfo.Map(MapContext.Start(_specializedRepository));
+            return (ConstancyQualityCheckInfo)insertedInfo.Map(MapContext.Start(_specializedRepository));
         }
 
         /// <inheritdoc />
-        public QualityCheckInfo AddAcceptanceQualityCheck(NewAcceptanceQualityCheckInfo acceptanceQualityCheck)
+        public AcceptanceQualityCheckInfo AddAcceptanceQualityCheck(NewAcceptanceQualityCheckInfo acceptanceQualityCheck)
         {
             if (string.IsNullOrWhiteSpace(acceptanceQualityCheck.Description))
                 throw this.HttpException(HttpStatusCode.BadRequest, "Name must not be empty.");
@@ -51,11 +51,11 @@ namespace VelnoLin.Data.DeviceManagement
             if (!loadedComponents.Any())
                 throw this.HttpException(HttpStatusCode.ExpectationFailed, "Cannot add an acceptance test because the hardware set has no components associated.");
 
-            var dto = InfoToDtoExtensions.Map(acceptanceQualityCheck, hardwareSetKey: hardwareSet.Key);
+            var dto = InfoToDtoExtensions.Map(acceptanceQualityCheck, hardwareSet.Key, null);
 
             var result = _dataRepository.Insert(dto);
 
-            return result.Map(MapContext.Start(_specializedRepository));
+            return (AcceptanceQualityCheckInfo)result.Map(MapContext.Start(_specializedRepository));
         }
 
         /// <inheritdoc />
@@ -121,13 +121,6 @@ namespace VelnoLin.Data.DeviceManagement
         }
 
         /// <inheritdoc />
-        public DeviceSlimDto? TryGetDeviceByUid(string deviceUid)
-        {
-            // SingleOrDefault throws if more than one device shares the UID.
-            return TryFind<DeviceSlimDto>(false, new QueryToken(nameof(DeviceSlimDto.DeviceUid), deviceUid)).SingleOrDefault();
-        }
-
-        /// <inheritdoc />
         public DeviceInfo AddMobileDevice(NewDeviceInfo device)
         {
             // Device UIDs must be unique; a duplicate is rejected before insert.
@@ -138,32 +131,6 @@ namespace VelnoLin.Data.DeviceManagement
 
             var insertedInfo = _dataRepository.Insert(device.Map());
             return insertedInfo.Map(MapContext.Start(_specializedRepository));
-        }
-
-        /// <inheritdoc />
-        public void ChangeDeviceUid(string oldDeviceUid, string newDeviceUid)
-        {
-            // The old device is looked up outside the transaction; if no device has this UID, the
-            // result is null.
-            var oldDeviceDto = TryGetDeviceByUid(oldDeviceUid);
-
-            // The uniqueness check and the save share one transaction, so another request cannot
-            // take the new UID between them.
-            _dataRepository.InvokeInTransactionContext(() =>
-            {
-                // Renaming a device to its own UID finds that device here and is rejected as a
-                // duplicate.
-                var existing = TryGetDeviceByUid(newDeviceUid);
-
-                if (existing != null)
-                {
-                    throw this.HttpException(HttpStatusCode.ExpectationFailed, $"A device with UID {newDeviceUid} already exists.");
-                }
-
-                oldDeviceDto.DeviceUid = newDeviceUid;
-
-                _dataRepository.Save(oldDeviceDto);
-            });
         }
     }
 }

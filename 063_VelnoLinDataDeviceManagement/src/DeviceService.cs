@@ -30,6 +30,18 @@ namespace VelnoLin.Data.DeviceManagement
         private readonly JsonSerializerSettings _qualityCheckJsonSerializerSettings;
 
         /// <summary>
+        /// The device records are read and written through the repository that the factory hands out; readers share
+        /// the lock, writers hold it alone (a writer may read within its write lock).
+        /// </summary>
+        public DeviceService(DeviceServiceRepositoryFactory repositoryFactory)
+        {
+            _dataRepository = repositoryFactory.GetRepository();
+            _lock = new ReaderWriterLockSlim(LockRecursionPolicy.SupportsRecursion);
+            _specializedRepository = new SlimDtoRepository(_dataRepository);
+            _qualityCheckJsonSerializerSettings = new JsonSerializerSettings();
+        }
+
+        /// <summary>
         /// Throws NotFound for an unknown guid before the deleted-state check runs.
         /// </summary>
         private T Delete<T>(Guid guid) where T : DtoStandardBase
@@ -42,7 +54,7 @@ namespace VelnoLin.Data.DeviceManagement
             // Deleting an already deleted entity is rejected with ExpectationFailed rather than
             // silently saved again.
             AssertNotDeleted(dto);
-            dto.MarkAsDeleted();
+            dto.MarkAsDeleted(DateTime.Now);
             _dataRepository.Save(dto);
             return dto;
         }
@@ -57,7 +69,7 @@ namespace VelnoLin.Data.DeviceManagement
             // Restoring requires the entity to be currently deleted, which mirrors the check in
             // Delete.
             AssertIsDeleted(dto);
-            dto.Undelete();
+            dto.MarkAsUnDeleted();
             _dataRepository.Save(dto);
             return dto;
         }
@@ -128,20 +140,10 @@ namespace VelnoLin.Data.DeviceManagement
         [Route("hardwareSet/{hardwareSet}/associate")]
         public void AssociateHardwareSetToComponent(Guid hardwareSet, [FromBody] Guid hardwareComponent)
         {
-            // Both lookups and the save share one write lock, so the parent assignment is not
+            // Both lookups and the save share one write lock, so the association is not
             // interleaved with other writers. An unknown guid on either side throws NotFound and
             // nothing is saved.
-            _lock.Write(() =>
-            {
-                var hardwareSetDto = GetByGuid<HardwareSetSlimDto>(hardwareSet);
-                var hardwareComponentDto = GetByGuid<HardwareComponentSlimDto>(hardwareComponent);
-
-                // The component's DirectParent is overwritten, which moves it from any previous
-                // set to this one.
-                hardwareComponentDto.DirectParent = hardwareSetDto;
-
-                _dataRepository.Save(hardwareComponentDto);
-            });
+            _lock.Write(() => AssociateWith(hardwareSet, hardwareComponent));
         }
 
         [ActionName("RemoveHardwareSetToComponentAssociation")]
@@ -149,20 +151,7 @@ namespace VelnoLin.Data.DeviceManagement
         [Route("hardwareSet/{hardwareSet}/disassociate")]
         public void RemoveHardwareSetToComponentAssociation(Guid hardwareSet, [FromBody] Guid hardwareComponent)
         {
-            _lock.Write(() =>
-            {
-                var hsDto = GetByGuid<HardwareSetSlimDto>(hardwareSet);
-
-                var hwcDto = GetByGuid<HardwareComponentSlimDto>(hardwareComponent);
-
-                // Only the current parent may be detached. Equals relies on the DTO's equality
-                // implementation.
-                if (!Equals(hwcDto.DirectParent, hsDto))
-                    throw this.HttpException(HttpStatusCode.ExpectationFailed, "The hardware component does not belong to the hardware set.");
-
-                hwcDto.DirectParent = null;
-                _dataRepository.Save(hwcDto);
-            });
+            _lock.Write(() => RemoveAssociationBetween(hardwareSet, hardwareComponent));
         }
 
         /// <summary>
@@ -173,29 +162,7 @@ namespace VelnoLin.Data.DeviceManagement
         [HttpPost]
         public void AssociateMediaToQualityCheck([FromBody] Guid rootMedia, Guid qualityCheck)
         {
-            _lock.Write(() =>
-            {
-                var media = GetByGuid<MediaDto>(rootMedia);
-                var qualityCheckDto = GetByGuid<QualityCheckSlimDto>(qualityCheck);
-
-                // Any previous root medium of the check is replaced.
-                qualityCheckDto.RootMedium = media;
-
-                _dataRepository.Save(qualityCheckDto);
-            });
-        }
-
-        /// <inheritdoc />
-        public QualityCheckInfo[] GetQualityChecks(bool includeDeleted = false)
-        {
-            return _lock.Read(() =>
-            {
-                // Filters on IsDeleted == includeDeleted, so with includeDeleted true the
-                // repository query itself may return only deleted checks. The in-memory Where
-                // drops deleted entries when includeDeleted is false.
-                return TryFind<QualityCheckSlimDto>(false, new QueryToken("IsDeleted", includeDeleted))
-                    .Map((MapContext)_specializedRepository).Where(x => includeDeleted || !x.IsDeleted).ToArray();
-            });
+            _lock.Write(() => AssociateQualityCheckWith(qualityCheck, rootMedia));
         }
 
         /// <summary>
@@ -220,7 +187,7 @@ namespace VelnoLin.Data.DeviceManagement
             if (dto == null)
                 return null;
 
-            return dto.Map((MapContext)_specializedRepository);
+            return dto.Map(MapContext.Start(_specializedRepository));
         }
 
         /// <summary>
@@ -246,12 +213,8 @@ namespace VelnoLin.Data.DeviceManagement
         {
             return _lock.Read(() =>
             {
-                // The query matches IsDeleted against includeDeleted exactly. The Where then only
-                // matters when includeDeleted is false.
-                return TryFind<AcceptanceQualityCheckDto>(false,
-                    new QueryToken("IsDeleted", includeDeleted))
-                    .Where(x => includeDeleted || !x.IsDeleted)
-                    .Select(x => (AcceptanceQualityCheckInfo)x.Map((MapContext)_specializedRepository)).ToArray();
+                return _specializedRepository.LoadAllAcceptanceQualityChecks(includeDeleted)
+                    .Select(x => (AcceptanceQualityCheckInfo)x.Map(MapContext.Start(_specializedRepository), includeDeleted)).ToArray();
             });
         }
 
@@ -284,10 +247,8 @@ namespace VelnoLin.Data.DeviceManagement
         {
             return _lock.Read(() =>
             {
-                return TryFind<ConstancyQualityCheckDto>(false,
-                        new QueryToken("IsDeleted", includeDeleted))
-                    .Where(x => includeDeleted || !x.IsDeleted)
-                    .Select(x => (ConstancyQualityCheckInfo)x.Map((MapContext)_specializedRepository)).ToArray();
+                return _specializedRepository.LoadAllConstancyQualityChecks(includeDeleted)
+                    .Select(x => (ConstancyQualityCheckInfo)x.Map(MapContext.Start(_specializedRepository), includeDeleted)).ToArray();
             });
         }
 
@@ -323,7 +284,7 @@ namespace VelnoLin.Data.DeviceManagement
             // the mapper returns a non-acceptance type for any entry.
             return _specializedRepository.LoadHardwareSets(deviceDto, includeDeleted)
                 .SelectMany(x => _specializedRepository.LoadAcceptanceQualityChecks(x, includeDeleted))
-                .Select(x => (AcceptanceQualityCheckInfo)x.Map((MapContext) _specializedRepository)).ToArray();
+                .Select(x => (AcceptanceQualityCheckInfo)x.Map(MapContext.Start(_specializedRepository), includeDeleted)).ToArray();
         }
 
         /// <summary>
@@ -339,113 +300,7 @@ namespace VelnoLin.Data.DeviceManagement
             // Cast throws InvalidCastException if any mapped entry is not an
             // AcceptanceQualityCheckInfo.
             return _specializedRepository.LoadAcceptanceQualityChecks(hardwareSetDto, includeDeleted)
-                .Select(x => x.Map((MapContext)_specializedRepository)).Cast<AcceptanceQualityCheckInfo>().ToArray();
-        }
-
-        /// <inheritdoc />
-        /// <summary>
-        /// Adds a constancy quality check, associated (via chain of media) to the acceptance quality check.
-        /// </summary>
-        [ActionName("AddConstancyQualityCheck")]
-        [Route("qualityCheck/constancy")]
-        [HttpPost]
-        public ConstancyQualityCheckInfo AddConstancyQualityCheck(NewConstancyQualityCheckInfo constancyQualityCheck)
-        {
-            // The whole read, validate and save sequence runs under one write lock, so the
-            // approval check and the insert cannot interleave with another writer.
-            return (ConstancyQualityCheckInfo) _lock.Write<QualityCheckInfo>(() =>
-            {
-                MediaDto media = GetByGuid<MediaDto>(constancyQualityCheck.RootMedium);
-
-                // A constancy check must hang off media that already belongs to an acceptance
-                // check. The request's RootMedium guid is used only to find that owner.
-                if (media.OwningAcceptanceQualityCheck == null)
-                    throw this.HttpException(HttpStatusCode.ExpectationFailed,
-                        "The constancy quality check has to be hooked up to a acceptance quality check.");
-
-                // Once the owning acceptance check is approved, it accepts no further constancy
-                // checks.
-                if (media.OwningAcceptanceQualityCheck.Approved)
-                    throw this.HttpException(HttpStatusCode.ExpectationFailed,
-                        "Can not add constancy quality check to an approved acceptance quality check.");
-
-                // A caller-supplied Guid is kept. Otherwise a new one is generated. A fresh
-                // MediaDto is created with its own guid instead of reusing the looked-up media,
-                // copying only its descriptive fields from the request.
-                var newDto = new ConstancyQualityCheckDto
-                {
-                    Guid = constancyQualityCheck.Guid ?? Guid.NewGuid(),
-                    DateTime = constancyQualityCheck.DateTime,
-                    RootMedium = new MediaDto()
-                    {
-                        Guid = Guid.NewGuid(),
-                        Location = constancyQualityCheck.RootMedium.Location,
-                        LocationType = constancyQualityCheck.RootMedium.LocationType,
-                        MediaFormat = constancyQualityCheck.RootMedium.MediaFormat,
-                        Type = constancyQualityCheck.RootMedium.Type,
-                        UploadDate = constancyQualityCheck.RootMedium.UploadDate
-                    },
-                    QualityCheckCreated = constancyQualityCheck.QualityCheckCreated,
-                    QualityCheckVersion = constancyQualityCheck.QualityCheckVersion,
-                    ToleranceValuesJson = constancyQualityCheck.ToleranceValuesJson,
-                    ToleranceValuesJsonVersion = constancyQualityCheck.ToleranceValuesJsonVersion,
-                    Title = constancyQualityCheck.Title,
-                    IsDeleted = constancyQualityCheck.IsDeleted,
-                    OwningAcceptanceQualityCheck = media.OwningAcceptanceQualityCheck
-                };
-
-                _dataRepository.Save(newDto);
-
-                // Reloads with inherited data before mapping so the result carries the specialized
-                // fields. The outer cast relies on the mapper returning a
-                // ConstancyQualityCheckInfo for this DTO.
-                return _dataRepository.LoadWithInherited(newDto).Map((MapContext)_specializedRepository);
-            });
-        }
-
-        /// <inheritdoc />
-        /// <summary>
-        /// Adds an acceptance quality check with the specified info.
-        /// </summary>
-        [ActionName("AddAcceptanceQualityCheck")]
-        [Route("qualityCheck/acceptance")]
-        [HttpPost]
-        public AcceptanceQualityCheckInfo AddAcceptanceQualityCheck(
-            NewAcceptanceQualityCheckInfo acceptanceQualityCheck)
-        {
-            return (AcceptanceQualityCheckInfo)_lock
-                .Write<QualityCheckInfo>(() =>
-                {
-                    // Unlike the constancy path, UploadDate is stamped with local server time here
-                    // rather than taken from the request.
-                    var newDto = new AcceptanceQualityCheckDto
-                    {
-                        Guid = acceptanceQualityCheck.Guid ?? Guid.NewGuid(),
-                        DateTime = acceptanceQualityCheck.DateTime,
-                        RootMedium = new MediaDto()
-                        {
-                            Guid = Guid.NewGuid(),
-                            Location = acceptanceQualityCheck.RootMedium.Location,
-                            LocationType = acceptanceQualityCheck.RootMedium.LocationType,
-                            MediaFormat = acceptanceQualityCheck.RootMedium.MediaFormat,
-                            Type = acceptanceQualityCheck.RootMedium.Type,
-                            UploadDate = DateTime.Now,
-                        },
-                        QualityCheckCreated = acceptanceQualityCheck.QualityCheckCreated,
-                        QualityCheckVersion = acceptanceQualityCheck.QualityCheckVersion,
-                        ToleranceValuesJson = acceptanceQualityCheck.ToleranceValuesJson,
-                        ToleranceValuesJsonVersion = acceptanceQualityCheck.ToleranceValuesJsonVersion,
-                        Approved = acceptanceQualityCheck.Approved,
-                        Title = acceptanceQualityCheck.Title,
-                        IsDeleted = acceptanceQualityCheck.IsDeleted,
-                    };
-
-                    _dataRepository.Save(newDto);
-
-                    // Relies on the mapper returning an AcceptanceQualityCheckInfo for this DTO.
-                    // Otherwise the outer cast throws.
-                    return _dataRepository.LoadWithInherited(newDto).Map((MapContext)_specializedRepository);
-                });
+                .Select(x => x.Map(MapContext.Start(_specializedRepository), includeDeleted)).Cast<AcceptanceQualityCheckInfo>().ToArray();
         }
 
         [ActionName("DeleteQualityCheck")]
@@ -457,22 +312,9 @@ namespace VelnoLin.Data.DeviceManagement
             {
                 // Looks up the base QualityCheckDto so both acceptance and constancy checks can be
                 // soft-deleted through this one route.
-                var media = GetByGuid<QualityCheckDto>(qualityCheck);
+                var media = GetByGuid<QualityCheckSlimDto>(qualityCheck);
 
                 Delete(media);
-            });
-        }
-
-        [ActionName("DeleteQualityCheck")]
-        [HttpPost]
-        [Route("qualityCheck/undelete")]
-        public void UndeleteQualityCheck([FromBody] Guid qualityCheck)
-        {
-            _lock.Write(() =>
-            {
-                var media = GetByGuid<QualityCheckDto>(qualityCheck);
-
-                Undelete(media);
             });
         }
 

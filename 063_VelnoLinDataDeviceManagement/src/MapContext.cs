@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -7,7 +8,7 @@ namespace VelnoLin.Data.DeviceManagement
     /// Immutable record of the route path walked during mapping; each step produces a new context
     /// sharing the same repository.
     /// </summary>
-    internal class MapContext
+    internal class MapContext : IDisposable
     {
         private readonly List<Route> _hops;
 
@@ -38,5 +39,12 @@ namespace VelnoLin.Data.DeviceManagement
         /// </summary>
         internal bool Matches(params IEnumerable<Route>[] possibleRoutes) =>
             possibleRoutes.Any(route => route.SequenceEqual(_hops));
+
+        /// <summary>
+        /// A context holds no more than its hops: the callers' using blocks have nothing to release.
+        /// </summary>
+        public void Dispose()
+        {
+        }
     }
 }

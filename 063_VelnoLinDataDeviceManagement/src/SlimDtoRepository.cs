@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using VelnoLin.Data.Dto;
+using VelnoLin.Data.Dto.Base;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Tools.Extensions.Query;
 using VelnoLin.Tools.Extensions.Query.Contracts;
@@ -106,7 +107,7 @@ internal class SlimDtoRepository
         var query = new AndQueryList();
         // The key list is passed whole, so a set with 3 linked components yields one query over 3
         // keys, not 3 queries.
-        query.AddQueryEntry("Key", relationships, QueryOperator.ContainedWithin);
+        query.AddQueryEntry("Key", relationships, QueryOperator.In);
         query.AddIncludeDeletedFilterCriteria(includeDeleted);
         return _dataRepository.Search<HardwareComponentSlimDto>(query);
     }
@@ -126,7 +127,7 @@ internal class SlimDtoRepository
             return new List<HardwareSetSlimDto>();
 
         var query = new AndQueryList();
-        query.AddQueryEntry("Key", relationships, QueryOperator.ContainedWithin);
+        query.AddQueryEntry("Key", relationships, QueryOperator.In);
         query.AddIncludeDeletedFilterCriteria(includeDeleted);
         return _dataRepository.Search<HardwareSetSlimDto>(query);
     }
@@ -149,7 +150,7 @@ internal class SlimDtoRepository
             return new List<MediaBaseSlimDto>();
 
         var query = new AndQueryList();
-        query.AddQueryEntry("Key", relationships, QueryOperator.ContainedWithin);
+        query.AddQueryEntry("Key", relationships, QueryOperator.In);
         query.AddIncludeDeletedFilterCriteria(includeDeleted);
         return _dataRepository.Search<MediaBaseSlimDto>(query);
     }
@@ -157,7 +158,7 @@ internal class SlimDtoRepository
     /// <summary>
     /// Load all quality checks conducted on the specified hardware set.
     /// </summary>
-    public IList<QualityCheckSlimDto> LoadQualityChecks(HardwareSetSlimDto hardwareSetDto, bool includeDeleted)
+    public IList<QualityCheckSlimDto> LoadQualityChecks(HardwareSetSlimDto hardwareSetDto, bool includeDeleted = false)
     {
         // The deleted filter is added first here, but the entries are ANDed, so the order does not
         // change the result.
@@ -172,7 +173,7 @@ internal class SlimDtoRepository
     public IList<QualityCheckSlimDto> LoadAllConstancyQualityChecks(bool includeDeleted)
     {
         var query = new AndQueryList().AddIncludeDeletedFilterCriteria(includeDeleted);
-        query.AddQueryEntry("AcceptanceQualityCheckId", null, QueryOperator.IsNull);
+        query.AddQueryEntry("AcceptanceQualityCheckId", null, QueryOperator.NotEq);
         return _dataRepository.Search<QualityCheckSlimDto>(query);
     }
 
@@ -182,7 +183,7 @@ internal class SlimDtoRepository
     public IList<QualityCheckSlimDto> LoadAllAcceptanceQualityChecks(bool includeDeleted)
     {
         var query = new AndQueryList().AddIncludeDeletedFilterCriteria(includeDeleted);
-        query.AddQueryEntry("AcceptanceQualityCheckId", null, QueryOperator.IsNotNull);
+        query.AddQueryEntry("AcceptanceQualityCheckId", null, QueryOperator.Eq);
         return _dataRepository.Search<QualityCheckSlimDto>(query);
     }
 
@@ -193,7 +194,7 @@ internal class SlimDtoRepository
     {
         var query = new AndQueryList().AddIncludeDeletedFilterCriteria(includeDeleted);
         query.AddQueryEntry("HardwareSetId", hardwareSetDto.Key);
-        query.AddQueryEntry("AcceptanceQualityCheckId", null, QueryOperator.IsNotNull);
+        query.AddQueryEntry("AcceptanceQualityCheckId", null, QueryOperator.Eq);
         return _dataRepository.Search<QualityCheckSlimDto>(query);
     }
 
@@ -218,7 +219,7 @@ internal class SlimDtoRepository
     /// <summary>
     /// Loads the constancy quality checks associated with this acceptance quality check.
     /// </summary>
-    public IList<QualityCheckSlimDto> LoadChildren(QualityCheckSlimDto qualityCheckDto, bool includeDeleted)
+    public IList<QualityCheckSlimDto> LoadChildren(QualityCheckSlimDto qualityCheckDto, bool includeDeleted = false)
     {
         var query = new AndQueryList();
         // Children are found by their AcceptanceQualityCheckId pointing at this check's Key.
@@ -246,7 +247,7 @@ internal class SlimDtoRepository
     /// <summary>
     /// Loads all associated hardware sets given the specified device.
     /// </summary>
-    public IList<HardwareSetSlimDto> LoadHardwareSets(DeviceSlimDto deviceDto, bool includeDeleted)
+    public IList<HardwareSetSlimDto> LoadHardwareSets(DeviceSlimDto deviceDto, bool includeDeleted = false)
     {
         var query = new AndQueryList();
         // Hardware sets point to their device through DeviceId. No relationship table is involved,
@@ -254,5 +255,42 @@ internal class SlimDtoRepository
         query.AddQueryEntry("DeviceId", deviceDto.Key);
         query.AddIncludeDeletedFilterCriteria(includeDeleted);
         return _dataRepository.Search<HardwareSetSlimDto>(query);
+    }
+
+    /// <summary>
+    /// Loads all records of the type, the deleted ones only if asked for.
+    /// </summary>
+    public IList<T> GetAll<T>(bool includeDeleted) where T : DtoStandardBase
+        => _dataRepository.Search<T>(new AndQueryList().AddIncludeDeletedFilterCriteria(includeDeleted));
+
+    /// <summary>
+    /// Loads the device that is not deleted with the given UID, or null.
+    /// </summary>
+    public DeviceSlimDto? TryGetByUid(string deviceUid)
+        => FindNotDeleted<DeviceSlimDto>("DeviceUid", deviceUid).FirstOrDefault();
+
+    /// <summary>
+    /// Loads the hardware component that is not deleted with the given name, or null.
+    /// </summary>
+    public HardwareComponentSlimDto? TryGetHardwareComponentByName(string name)
+        => FindNotDeleted<HardwareComponentSlimDto>("Name", name).FirstOrDefault();
+
+    /// <summary>
+    /// Loads the hardware set that is not deleted with the given name, or null.
+    /// </summary>
+    public HardwareSetSlimDto? TryGetHardwareSetByName(string name)
+        => FindNotDeleted<HardwareSetSlimDto>("Name", name).FirstOrDefault();
+
+    /// <summary>
+    /// Loads all hardware components that are not deleted with the given manufacturer's serial number.
+    /// </summary>
+    public IList<HardwareComponentSlimDto> FindMatchingHardwareComponentsBySerialNumber(string serialNumber)
+        => FindNotDeleted<HardwareComponentSlimDto>("SerialNumber", serialNumber);
+
+    private IList<T> FindNotDeleted<T>(string property, object value) where T : DtoStandardBase
+    {
+        var query = new AndQueryList().AddIncludeDeletedFilterCriteria(false);
+        query.AddQueryEntry(property, value);
+        return _dataRepository.Search<T>(query);
     }
 }

@@ -12,7 +12,7 @@ namespace VelnoLin.Data.DeviceManagement
         /// Maps a device and, only when it is the root of the walk, its hardware sets; reached from
         /// any other record, the sets list is empty.
         /// </summary>
-        internal static DeviceInfo Map(this DeviceSlimDto deviceDto, SlimMapContext context, bool includeDeleted)
+        internal static DeviceInfo Map(this DeviceSlimDto deviceDto, MapContext context, bool includeDeleted = false)
         {
             context = context.Continue(Route.Device);
 
@@ -25,7 +25,7 @@ namespace VelnoLin.Data.DeviceManagement
             return info;
         }
 
-        internal static HardwareSetInfo Map(this HardwareSetSlimDto hardwareSetDto, SlimMapContext context, bool includeDeleted)
+        internal static HardwareSetInfo Map(this HardwareSetSlimDto hardwareSetDto, MapContext context, bool includeDeleted = false)
         {
             // Each Map first appends its own hop, so every Matches test below sees the full path
             // from the root including this record.
@@ -45,7 +45,7 @@ namespace VelnoLin.Data.DeviceManagement
             return info;
         }
 
-        internal static HardwareComponentInfo Map(this HardwareComponentSlimDto hardwareComponentDto, SlimMapContext context, bool includeDeleted)
+        internal static HardwareComponentInfo Map(this HardwareComponentSlimDto hardwareComponentDto, MapContext context, bool includeDeleted = false)
         {
             context = context.Continue(Route.HwComp);
 
@@ -56,7 +56,7 @@ namespace VelnoLin.Data.DeviceManagement
             return info;
         }
 
-        internal static QualityCheckInfo Map(this QualityCheckSlimDto qualityCheckDto, SlimMapContext context, bool includeDeleted)
+        internal static QualityCheckInfo Map(this QualityCheckSlimDto qualityCheckDto, MapContext context, bool includeDeleted = false)
         {
             context = context.Continue(Route.QualityInfo);
 
