@@ -108,14 +108,14 @@ namespace Evvovik.GrayScaleEditor.Models
 
             if (MediaFrameModelLeft == frame.Model)
             {
-                frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.ChangeViewContextMenuItem,
+                frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.ChangeViewContextMenuItem, Resources.ChangeViewContextMenuItem,
                     CreateChangeFrameTypeItems(frame, out _leftContextMenuItemIconUri), iconResourceKey: _leftContextMenuItemIconUri));
             }
 
             if (MediaFrameModelMiddle == frame.Model)
             {
 
-                frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.ChangeViewContextMenuItem,
+                frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.ChangeViewContextMenuItem, Resources.ChangeViewContextMenuItem,
                     CreateChangeFrameTypeItems(frame, out _middleContextMenuItemIconUri), iconResourceKey: _middleContextMenuItemIconUri));
             }
         }

@@ -110,7 +110,7 @@ namespace Evvovik.Presentation.Imaging3D
             // resolved only when the stored startup action runs.
             container.Register<IToolbarView, ToolbarView>();
 
-            var apPaversion = _configuration.CephProjectionType == CephProjectionType.Ap ? MFTypeResources.Label_Ceph_Frontal_AP : MFTypeResources.Label_Ceph_Frontal_PA;
+            var apPaversion = _configuration.CephProjectionType == CephProjectionType.AP ? MFTypeResources.Label_Ceph_Frontal_AP : MFTypeResources.Label_Ceph_Frontal_PA;
             // The label fills a format placeholder, e.g. "Frontal {0} view unavailable" with the
             // AP label.
             var disbaledTooltip = string.Format(Resources.Tooltip_DisabledChangeViewToApPaWidget, apPaversion);

@@ -9,6 +9,7 @@ using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.Model;
 using VelnoLin.Presentation.Model.Contracts.IDataTypes;
 using VelnoLin.Presentation.Model.MediaFrame;
+using VelnoLin.Presentation.Model.MediaFrame.Base;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Presentation.Imaging3D.Contracts;
@@ -23,10 +24,8 @@ namespace Evvovik.Presentation.Imaging3D
     {
         private IPanoramaInspectorViewModel _panoramaInspector;
 
-        public InspectableMediaFrameVolPanoramaViewModel(Func<IVolumeModelAdapter> volumeModelAdapterFactory, ILoggerService loggerService,
-                                        INotifyPropertyChangedTalkThroughListener notifyPropertyChangedTalkThroughListener,
-                                        INotifyPropertyChangedListener mediaRootPropertyChangedListener)
-            : base(volumeModelAdapterFactory, loggerService, notifyPropertyChangedTalkThroughListener, mediaRootPropertyChangedListener)
+        public InspectableMediaFrameVolPanoramaViewModel(MediaFrameViewModelBaseDIArgs diArgs)
+            : base(diArgs)
         {
             // The toggle is always executable; it flips the inspector's visibility directly.
             ToggleInspectionWindowCommand = new FenterixUICommand(ToggleInspectionWindow, () => true);

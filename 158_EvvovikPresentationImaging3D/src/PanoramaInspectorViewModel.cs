@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using VelnoLin.Presentation.Model.Contracts.IDataTypes;
 using VelnoLin.Presentation.Model.MediaFrame;
+using VelnoLin.Presentation.Model.MediaFrame.Base;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using Evvovik.Presentation.Imaging3D.Contracts;
@@ -17,16 +18,8 @@ namespace Evvovik.Presentation.Imaging3D
 
         private double _boundingThickness;
 
-        public PanoramaInspectorViewModel(
-            Func<IVolumeModelAdapter> volumeModelAdapterFactory,
-            ILoggerService loggerService,
-            INotifyPropertyChangedTalkThroughListener notifyPropertyChangedTalkThroughListener,
-            INotifyPropertyChangedListener mediaRootPropertyChangedListener)
-            : base(
-                   volumeModelAdapterFactory,
-                   loggerService,
-                   notifyPropertyChangedTalkThroughListener,
-                   mediaRootPropertyChangedListener)
+        public PanoramaInspectorViewModel(MediaFrameViewModelBaseDIArgs diArgs)
+            : base(diArgs)
         {
             Visibility = Visibility.Visible;
         }
@@ -64,9 +57,9 @@ namespace Evvovik.Presentation.Imaging3D
         {
             base.OnModelChangedAttachListener(listener);
 
-            listener.Attach(PanoramaModel, m => m.DefaultPanoramaRegion, () =>
+            listener.Attach(Model, m => m.DefaultPanoramaRegion, () =>
             {
-                BoundingThickness = PanoramaModel.DefaultPanoramaRegion.Thickness;
+                BoundingThickness = Model.DefaultPanoramaRegion.Thickness;
             });
         }
     }

@@ -8,5 +8,8 @@ namespace Evvovik.Presentation.Imaging3D.Contracts
     public interface IInspectableMediaFrameVolPanoramaViewModel : IMediaFrameVolPanoramaViewModel
     {
         IPanoramaInspectorViewModel PanoramaInspector { get; set; }
+
+        /// <summary>Whether the panorama inspector is shown.</summary>
+        bool IsInspectorVisible { get; set; }
     }
 }

@@ -1,4 +1,5 @@
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 
 namespace Evvovik.Business.Imaging3D.Contracts
@@ -6,7 +7,7 @@ namespace Evvovik.Business.Imaging3D.Contracts
     /// <summary>
     /// The examination 3D workspace: one volume shown in a layout that the user switches.
     /// </summary>
-    public interface IImaging3DWorkspace : ISidexisMediaWorkspaceModel, IViewDirectionProvider
+    public interface IImaging3DWorkspace : ISidexisMediaWorkspaceModel, IViewDirectionProvider, IMediaWorkspacePrototype
     {
         /// <summary>
         /// The current layout; null until a volume is shown.

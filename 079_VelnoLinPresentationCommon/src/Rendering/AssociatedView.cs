@@ -16,6 +16,11 @@ namespace VelnoLin.Presentation.Common.Rendering
         /// </summary>
         private readonly WeakReference _view;
 
+        public AssociatedView(FrameworkElement view)
+        {
+            _view = new WeakReference(view);
+        }
+
         /// <summary>
         /// Gets the view associated with this mixin
         /// </summary>

@@ -6,6 +6,14 @@ namespace VelnoLin.Tools.Extensions
     public static class StringExtensions
     {
         /// <summary>
+        /// string.Format with the value as the format.
+        /// </summary>
+        public static string FormatString(this string format, params object[] args)
+        {
+            return string.Format(format, args);
+        }
+
+        /// <summary>
         /// Determines whether the <paramref name="value"/> is null or empty.
         /// </summary>
         public static bool IsNullOrEmpty(this string value)

@@ -5,24 +5,16 @@ using VelnoLin.Business.MediaManagement.Contracts.Extensions;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
-using VelnoLin.Business.MediaManagement.Contracts.MediaType;
-using VelnoLin.Presentation.Annotations.Contracts;
 using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
-using VelnoLin.Presentation.Scenes3D.MediaType;
-using VelnoLin.Presentation.Scenes3D.MediaType.BaseTypes;
-using VelnoLin.Presentation.Scenes3D.Navigation;
 using VelnoLin.Tools.Domain.Core;
-using VelnoLin.Tools.Extensions.Extensions;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.TypeMapping;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.Imaging3D.Contracts;
 using Evvovik.Presentation.Imaging3D.Contracts;
-using Evvovik.Presentation.Imaging3D.Container;
-using Evvovik.Presentation.Imaging3D.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Tools;
 using System;
 using System.Collections.Generic;
@@ -131,6 +123,30 @@ namespace Evvovik.Presentation.Imaging3D.Layouts
             UpdateFreeHandAnnotationPoints(coronalAnnotation, coronalSline);
             UpdateFreeHandAnnotationPoints(panoramAnnotation, sline);
             UpdateFreeHandAnnotationPoints(axialPanoramaAnnotation, sline);
+        }
+
+        /// <summary>
+        /// Keeps the freehand outlines that the layout provider put on the 3D view (the coronal section at the LSA
+        /// focus point and the panorama hull) and on the axial slice (the panorama hull) on the curve: they follow
+        /// the LSA and axial focus points, with half the thickness of the LSA region as the hull's half width.
+        /// </summary>
+        private void SynchronizeFreeHandAnnotation()
+        {
+            var annotations = Perspective3DVolume.Model.Annotations.Concat(AxialSliceVolume.Model.Annotations)
+                .OfType<FreeHandAnnotationModel>().ToList();
+            var coronalAnnotation = annotations.FirstOrDefault(IsCoronalAnnotation);
+            var panoramaAnnotation = annotations.FirstOrDefault(IsPanoramaAnnotation);
+            var axialPanoramaAnnotation = annotations.FirstOrDefault(IsAxialPanoramaAnnotation);
+            if (coronalAnnotation == null || panoramaAnnotation == null || axialPanoramaAnnotation == null)
+            {
+                return;
+            }
+
+            Action update = () => UpdateAnnotations(coronalAnnotation, panoramaAnnotation, axialPanoramaAnnotation,
+                ((IMediaFrameVolSliceCurvedModel)LsaVolume.Model).EffectivePanoramaRegion.Thickness / 2);
+            _notifyPropertyChangedListener.Attach(LsaVolume.Model, m => m.FocusPoint, update);
+            _notifyPropertyChangedListener.Attach(AxialSliceVolume.Model, m => m.FocusPoint, update);
+            update();
         }
 
         private void UpdateFreeHandAnnotationPoints(IAnchoredAnnotationModel annotation, IEnumerable<Point3D> newPoints)

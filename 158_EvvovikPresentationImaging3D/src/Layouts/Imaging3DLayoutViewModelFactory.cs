@@ -8,9 +8,7 @@ using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
-using VelnoLin.Tools.Extensions.Strings;
 using VelnoLin.Tools.IntegrationTesting;
-using VelnoLin.Tools.Media;
 using Evvovik.Business.Imaging3D.Contracts;
 using Evvovik.Presentation.Imaging3D.Contracts;
 

@@ -323,14 +323,14 @@ namespace Evvovik.Presentation.Imaging3D.Tools.Behaviors
         {
             // Requests go through the workspace model instead of changing the view directly. The
             // model then raises the layout events that every panel handles.
-            var owner = AssociatedObject.FindParent<Imaging3DWorkspaceView>().ViewModel.Model;
+            var owner = VisualTreeTools.FindParent<Imaging3DWorkspaceView>(AssociatedObject).ViewModel.Model;
 
             owner.MaximizeFrame(owner.CurrentMediaFrame);
         }
 
         private void RaiseDemaximizeRequest()
         {
-            var owner = AssociatedObject.FindParent<Imaging3DWorkspaceView>().ViewModel.Model;
+            var owner = VisualTreeTools.FindParent<Imaging3DWorkspaceView>(AssociatedObject).ViewModel.Model;
 
             owner.DemaximizeFrame();
         }
