@@ -125,6 +125,12 @@ namespace VelnoLin.Tools.Order
         /// other clients when they have arrived)
         /// </summary>
         [EnumMember]
-        ApiImport
+        ApiImport,
+
+        /// <summary>
+        /// An order for media that the office information system (OIS) generated, as a view box of a viewset
+        /// </summary>
+        [EnumMember]
+        ByOisGeneratedMedia
     }
 }
