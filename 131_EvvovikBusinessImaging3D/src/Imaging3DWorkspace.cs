@@ -279,7 +279,7 @@ namespace Evvovik.Business.Imaging3D
 
         public IMediaWorkspaceModelInternal GetInstance()
         {
-            var result = _workspaceFactory.Invoke();
+            var result = (Imaging3DWorkspace)_workspaceFactory.Invoke();
 
             result.LogicalTypeName = LogicalTypeName;
             result.Title = Title;
@@ -307,7 +307,7 @@ namespace Evvovik.Business.Imaging3D
             if (!IsEnoughMemoryAvailableToOpenMedia(frames.Select(it => it.MediaRoot)))
             {
                 return new WorkspaceRestorationResult(false,
-                    WorkspaceRestorationIssue.InsufficientMemory.AsEnumerable());
+                    WorkspaceRestorationIssue.CannotAllocateMemory.AsEnumerable());
             }
 
             // A frame whose media is deleted, or hidden while the filter does not show deleted
@@ -315,7 +315,7 @@ namespace Evvovik.Business.Imaging3D
             if (frames.Any(it => it.MediaRoot.IsDeleted || (it.MediaRoot.IsHidden && !MediaFilter.ShowDeletedData)))
             {
                 return new WorkspaceRestorationResult(false,
-                    WorkspaceRestorationIssue.MissingData.AsEnumerable());
+                    WorkspaceRestorationIssue.MediaDeleted.AsEnumerable());
             }
 
             _restoreInfo.MediaFrameModels = frames;
@@ -509,7 +509,7 @@ namespace Evvovik.Business.Imaging3D
             {
                 _layoutManager.TryUnregisterView(_view);
                 UnregisterCommonCommands(_view);
-                _view.View.ViewModel.Dispose();
+                ((IImaging3DWorkspaceView)_view.View).ViewModel.Dispose();
             }
 
             MediaFramesInternal.Clear();
