@@ -116,7 +116,7 @@ namespace Evvovik.Api.AppServices.V2.Internal.Client.AttachHelper
       newRasterImageModel.Import(
         pixelData,
         new RasterImageHeader(info.ImageHeader.PixelWidth, info.ImageHeader.PixelHeight, info.ImageHeader.PixelFormat.ToWpfPixelFormat(), null, null),
-        new AcquisitionInfoSource(acquisitionInfoNew, isComputed: false));
+        new AcquisitionInfoSource(acquisitionInfoNew, isImport: false));
 
       // Saving is done under the root's lock so the tree is not written concurrently; the lock is
       // released even if the save throws.
@@ -138,7 +138,7 @@ namespace Evvovik.Api.AppServices.V2.Internal.Client.AttachHelper
                {
                  PatientInfo = null,
                  RasterImageSummary = ToMediaInfo(root.RootNode.Patient.Guid, result),
-                 ScanGuid = result.RasterImage.TryGetScan().Guid
+                 ScanGuid = result.TryGetScan().Guid
                };
     }
 

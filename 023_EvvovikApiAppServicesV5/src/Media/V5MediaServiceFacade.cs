@@ -267,7 +267,7 @@ namespace Evvovik.Api.AppServices.V5.Media
                 info.AutoCorrAcquisitionInfo.MapValuesTo(acquisitionInfo);
             }
 
-            newRasterImageModel.Import(imageData, new RasterImageHeader(info.ImageHeader.PixelWidth, info.ImageHeader.PixelHeight, info.ImageHeader.PixelFormat.ToWpfPixelFormat()),
+            newRasterImageModel.Import(imageData, new RasterImageHeader(info.ImageHeader.PixelWidth, info.ImageHeader.PixelHeight, info.ImageHeader.PixelFormat.ToWpfPixelFormat(), null, null),
                 new AcquisitionInfoSource(acquisitionInfo), false);
 
             ((INewMediaBaseModel)newRasterImageModel).Insert();
@@ -406,7 +406,7 @@ namespace Evvovik.Api.AppServices.V5.Media
                 {
                     return null;
                 }
-                return _patientManager.GetPatientModel(patient.Value);
+                return _patientManager.TryGetPatient(patient.Value, false);
             }
             catch (Exception ex)
             {
@@ -519,7 +519,7 @@ namespace Evvovik.Api.AppServices.V5.Media
 			var patient = _patientDataService.GetByGuid(key);
 			if (patient == null)
             {
-	            throw this.NotFoundException(key);
+	            throw this.NotFoundException(key.ToString());
             }
 			return patient;
 		}
@@ -679,37 +679,12 @@ namespace Evvovik.Api.AppServices.V5.Media
         }
 
         /// <summary>
-        /// For Image, the classification must be one of the listed values, and the list includes
-        /// Volume. For Volume, only Volume or GenericThreeDX is allowed. Other categories are not
-        /// checked.
+        /// An image may take any classification; a volume only the volume classification. Other
+        /// categories are not checked.
         /// </summary>
         private void AssertClassificationMatchesCategory(MediaCategory category, DescriptorRegistrationRequest request)
         {
-            if (category == MediaCategory.Image && request.RegistrationMediaClassification != RegistrationMediaClassification.Volume
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GeneticImage
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericVideo
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericCamera
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericPanorex
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericCeph
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericFoto
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericIntraOral
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericFax
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericSidexisIntegraPerio
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericTwainScanner
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericTxt
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericCapturePad
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericEHealthInvoices
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericEHealthPictures
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericEHealthScanner
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericScanner
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericSidexisXGaze
-                )
-            {
-                throw new HttpRequestValidationException($"The given media classification '{request.RegistrationMediaClassification}' cannot be used with media category '{category}'");
-            }
-
-            if (category == MediaCategory.Volume && request.RegistrationMediaClassification != RegistrationMediaClassification.Volume
-                && request.RegistrationMediaClassification != RegistrationMediaClassification.GenericThreeDX)
+            if (category == MediaCategory.Volume && request.RegistrationMediaClassification != RegistrationMediaClassification.ExtraoralXRayVolume)
             {
                 throw new HttpRequestValidationException($"The given media classification '{request.RegistrationMediaClassification}' cannot be used with media category '{category}'");
             }
@@ -906,7 +881,7 @@ namespace Evvovik.Api.AppServices.V5.Media
         {
             // The media must be in the patient's summary set, otherwise NotFound is returned. This
             // keeps one patient's route from serving another patient's media.
-            if (!_mediaSummaryGateway.GetSummarySetByPatientGuid(patientId, false).Summaries.Select(mediaSummary => mediaSummary.Guid).Contains(mediaGuid))
+            if (!_mediaSummaryGateway.GetSummarySetByPatientGuid(patientId).Summaries.Select(mediaSummary => mediaSummary.Guid).Contains(mediaGuid))
             {
                 throw this.NotFoundException(mediaGuid.ToString("D"));
             }
@@ -1001,7 +976,7 @@ namespace Evvovik.Api.AppServices.V5.Media
                 return null;
             }
 
-            var pngSnapshotPath = mediaBaseDto.BuildSnapshotPath();
+            var pngSnapshotPath = DtoExtensions.BuildSnapshotPath(mediaBaseDto);
             if (!_chunkService.Exists(pngSnapshotPath))
             {
                 return null;
@@ -1025,7 +1000,7 @@ namespace Evvovik.Api.AppServices.V5.Media
 
             model.Load();
 
-            var acquisitionInfoSource = _acquisitionInfoGateway.TryGetMainAcquisitionInfoSource(model);
+            var acquisitionInfoSource = _acquisitionInfoGateway.TryGetAcquisitionInfoSource(model);
             if (acquisitionInfoSource == null)
             {
                 throw this.NotSupportedException($"No non legacy acquisition info for media with GUID {mediaId} was found.");
@@ -1100,7 +1075,7 @@ namespace Evvovik.Api.AppServices.V5.Media
                 throw this.NotFoundException($"The patient with guid '{patient}' was not found.");
             }
 
-            var summarySet = _mediaSummaryGateway.GetSummarySetByPatientGuid(patientDo.Guid, false);
+            var summarySet = _mediaSummaryGateway.GetSummarySetByPatientGuid(patientDo.Guid);
             var containers = _mediaSummaryContainerBuilder.BuildContainer(summarySet, false);
             return containers.Where(mediaSummaryContainer => mediaSummaryContainer.IsSelectableByUser() && mediaSummaryContainer.IsVisibleByDeletionState(false))
                 .Select(mediaSummaryContainer => ToMediaInfo(patient, mediaSummaryContainer)).ToArray();
@@ -1154,7 +1129,7 @@ namespace Evvovik.Api.AppServices.V5.Media
                 throw this.NotFoundException(mediaGuid.ToString("D"));
             }
 
-            var acquisitionInfoSource = _acquisitionInfoGateway.TryGetMainAcquisitionInfoSource(mediaModel);
+            var acquisitionInfoSource = _acquisitionInfoGateway.TryGetAcquisitionInfoSource(mediaModel);
             if (acquisitionInfoSource == null)
             {
                 throw this.NotSupportedException($"No non legacy acquisition info for media with GUID {mediaGuid} was found.");
@@ -1359,7 +1334,7 @@ namespace Evvovik.Api.AppServices.V5.Media
             var mediaBaseDto = _mediaBaseDataService.GetByGuid(mediaBaseGuid);
             if (mediaBaseDto == null)
             {
-                throw this.NotFoundException(mediaBaseGuid);
+                throw this.NotFoundException(mediaBaseGuid.ToString());
             }
 
             var volumeKind = GetVolumeKind(mediaBaseDto);

@@ -85,7 +85,7 @@ namespace Evvovik.Api.AppServices.V5.Order
         {
             // The patient, media descriptor and execution mode are all resolved before the order
             // is created and saved.
-            var patient = _patientManager.GetPatientModel(orderCreateInfo.PatientId);
+            var patient = _patientManager.TryGetPatient(orderCreateInfo.PatientId, false);
             var orderMediaType = _mediaBaseDescriptorManager.GetByLogicalName(orderCreateInfo.DescriptorLogicalName);
             var orderExecutionMode = orderCreateInfo.ExecutionMode.ToFenterix();
             var orderModel = _orderManager.CreateOrderModel(patient, orderMediaType, orderExecutionMode);
@@ -105,7 +105,7 @@ namespace Evvovik.Api.AppServices.V5.Order
 
             if (orderUpdateInfo.Patient != null)
             {
-                var patientModel = _patientManager.GetPatientModel(orderUpdateInfo.Patient.Id);
+                var patientModel = _patientManager.TryGetPatient(orderUpdateInfo.Patient.Id, false);
                 // The patient snapshot takes the key and Guid from the stored patient. The names,
                 // birth date and pregnancy data come from the request, so they may differ from the
                 // stored patient record.

@@ -95,7 +95,7 @@ namespace Evvovik.Api.AppServices.V5.Viewset {
         [Route("")]
         [ActionName("CreateViewsetInstance")]
         public Guid CreateViewsetInstance(ViewsetInstanceCreationInfo viewsetInstanceCreationInfo) {
-            var targetPatient = _patientManager.GetPatientModel(viewsetInstanceCreationInfo.PatientId);
+            var targetPatient = _patientManager.TryGetPatient(viewsetInstanceCreationInfo.PatientId, false);
             var descriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(viewsetInstanceCreationInfo.DescriptorLogicalName);
             var orderModel = _orderManager.GetOrderModel(viewsetInstanceCreationInfo.OrderId);
 
@@ -191,7 +191,7 @@ namespace Evvovik.Api.AppServices.V5.Viewset {
                 orientation == IntraoralSensorOrientation.Rotated   ? SensorOrientation.VerticalTop :
                                                                       default(SensorOrientation);
 
-            var fileName = sensorOrientation.TryGetSensorGuidanceFileName(sensorHolderSystem, classicRegions);
+            var fileName = Evvovik.Exposure.Common.Viewsets.SensorGuidanceExtensions.TryGetSensorGuidanceFileName(sensorOrientation, sensorHolderSystem, classicRegions);
             // No guide image for this orientation and region set gives 404, with the inputs echoed
             // in the message.
             if (fileName == null)

@@ -147,24 +147,22 @@ namespace Evvovik.Api.AppServices.V2.Media
             switch (format)
             {
                 //PreviewImage
-                case MediaFormat.Default:
+                case MediaFormat.preview:
                     // Media without a stored preview get the bundled default JPEG from the
                     // assembly's Resources folder.
                     return string.IsNullOrEmpty(mediaContainer.Info.PreviewImagePath)
                             ? File.OpenRead(Path.GetDirectoryName(GetType().Assembly.Location) + @"\Resources\DefaultPreviewImage.jpg").CreateResponse("image/jpeg")
                             : _chunkService.LoadChunk(mediaContainer.Info.PreviewImagePath).CreateResponse("image/jpeg");
                 //PNG
-                case MediaFormat.Png:
+                case MediaFormat.png:
                     return ExportToBitmap(mediaContainer, ".png").CreateResponse("image/png");
                 //JPEG
-                case MediaFormat.Jpeg:
+                case MediaFormat.jpg:
                     return ExportToBitmap(mediaContainer, ".jpg").CreateResponse("image/jpeg");
                 //TIFF
-                case MediaFormat.Tiff:
+                case MediaFormat.tiff:
                     return ExportToBitmap(mediaContainer, ".tif").CreateResponse("image/tiff");
-                // Original is rejected like unknown values; only preview, PNG, JPEG and TIFF are
-                // served.
-                case MediaFormat.Original:
+                // Only preview, PNG, JPEG and TIFF are served; unknown values are rejected.
                 default:
                     throw this.BadRequestException("format");
             }
@@ -205,16 +203,16 @@ namespace Evvovik.Api.AppServices.V2.Media
                 ImageAreaDoseProduct = info.General.ImageAreaDoseProduct,
                 ImageProcessingSoftwareVersion = info.General.ImageProcessingSoftwareVersion,
                 JawForm = info.General.JawForm.HasValue
-                              ? (info.General.JawForm == VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Bitewing ?
-                                    JawFormEnum.Bitewing : (info.General.JawForm == VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Panorex ? JawFormEnum.Panorex : JawFormEnum.Ceph))
+                              ? (info.General.JawForm == VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Regular ?
+                                    JawFormEnum.Regular : (info.General.JawForm == VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum.Pointed ? JawFormEnum.Pointed : JawFormEnum.Angular))
                               : (JawFormEnum?)null,
                 Region = info.General.Region,
                 SequenceId = info.General.SequenceID,
                 TakeType = info.General.TakeType,
                 TempleWidth = info.General.TempleWidth.HasValue
-                                  ? (info.General.TempleWidth == VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.MediumSmall
-                                        ? TempleWidthEnum.MediumSmall
-                                        : (info.General.TempleWidth == VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Medium ? TempleWidthEnum.Medium : TempleWidthEnum.Small))
+                                  ? (info.General.TempleWidth == VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Small
+                                        ? TempleWidthEnum.Small
+                                        : (info.General.TempleWidth == VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum.Medium ? TempleWidthEnum.Medium : TempleWidthEnum.Large))
                                   : (TempleWidthEnum?)null,
                 TripodPosition = info.General.TripodPosition,
                 TubeSerial = info.General.TubeSerial,
@@ -257,7 +255,7 @@ namespace Evvovik.Api.AppServices.V2.Media
             // Invalid summaries are not ignored here, and only containers selectable by the user
             // are listed.
             return _mediaSummaryContainerBuilder
-                .BuildContainer(_mediaSummaryGateway.GetSummarySetByPatientGuid(patients.Guid), ignoreInvalidSummaries: false)
+                .BuildContainer(_mediaSummaryGateway.GetSummarySetByPatientGuid(patients.Guid), onlySelectables: false)
                 .Where(it => it.IsSelectableByUser())
                 .Select(it => ToMediaInfo(patient, it))
                 .ToArray();
@@ -266,7 +264,7 @@ namespace Evvovik.Api.AppServices.V2.Media
         private MediaInfo ToMediaInfo(Guid? patientId, IMediaSummaryContainer container)
         {
             return container.ToAppServiceDto(
-                GetMediaUrl(patientId, container, MediaFormat.Default),
+                GetMediaUrl(patientId, container, MediaFormat.preview),
                 GetMediaUrl(patientId, container),
                 patientId.HasValue ? string.Format("{0}/v2/patient/{1}/media/{2}/acquisitionInfo", _addressResolver.GetBaseAddress(Request), patientId.Value, container.Info.Guid.ToString("D")) : string.Empty,
                 _findingDataService);
@@ -367,7 +365,7 @@ namespace Evvovik.Api.AppServices.V2.Media
             // Single throws if the summary set yields no raster image container for the new guid,
             // or more than one.
             var rasterImageContainer = _mediaSummaryContainerBuilder
-                .BuildContainer(_mediaSummaryGateway.GetSummarySet(rasterImageModel.Guid), ignoreInvalidSummaries: false)
+                .BuildContainer(_mediaSummaryGateway.GetSummarySet(rasterImageModel.Guid), onlySelectables: false)
                 .ToList()
                 .OfType<IRasterImageContainer>()
                 .Single(it => it.RasterImage.Guid == rasterImageModel.Guid);
@@ -385,7 +383,7 @@ namespace Evvovik.Api.AppServices.V2.Media
             var orderModel = TryGetOrder(orderId);
             if (orderModel != null)
             {
-                rootModel.SetOrder(orderModel);
+                ((INewMediaBaseModel)rootModel).SetOrder(orderModel);
             }
         }
 
@@ -408,7 +406,7 @@ namespace Evvovik.Api.AppServices.V2.Media
                     return null;
                 }
 
-                var patientModel = _patientManager.GetPatientModel(patient.Value);
+                var patientModel = _patientManager.TryGetPatient(patient.Value, false);
                 return patientModel;
             }
 
@@ -486,11 +484,11 @@ namespace Evvovik.Api.AppServices.V2.Media
                 info.AutoCorrAcquisitionInfo.MapValuesTo(newAcquisitionInfo);
             }
             newRasterImageModel.Import(imageData,
-                new RasterImageHeader(info.ImageHeader.PixelWidth, info.ImageHeader.PixelHeight, info.ImageHeader.PixelFormat.ToWpfPixelFormat()),
+                new RasterImageHeader(info.ImageHeader.PixelWidth, info.ImageHeader.PixelHeight, info.ImageHeader.PixelFormat.ToWpfPixelFormat(), null, null),
                 new AcquisitionInfoSource(newAcquisitionInfo));
             // Insert runs before the preview is built. The preview is then served by the Default
             // format branch of DoGet.
-            newRasterImageModel.Insert();
+            ((INewMediaBaseModel)newRasterImageModel).Insert();
 
             newRasterImageModel.CreateOrRefreshPreviewImage();
 
@@ -505,7 +503,7 @@ namespace Evvovik.Api.AppServices.V2.Media
             // The new image is expected to appear as a computed raster image container, not as a
             // plain raster image container.
             var rasterImageContainer = _mediaSummaryContainerBuilder
-                .BuildContainer(_mediaSummaryGateway.GetSummarySet(newRasterImageModel.Guid), ignoreInvalidSummaries: false)
+                .BuildContainer(_mediaSummaryGateway.GetSummarySet(newRasterImageModel.Guid), onlySelectables: false)
                 .ToList()
                 .OfType<IComputedRasterImageContainer>()
                 .Single(it => it.RasterImage.Guid == newRasterImageModel.Guid);
@@ -550,7 +548,7 @@ namespace Evvovik.Api.AppServices.V2.Media
             var requestingStation = order != null ? order.RequestingStation : string.Empty;
 
             var volumeSummary = _mediaSummaryContainerBuilder
-                .BuildContainer(_mediaSummaryGateway.GetSummarySet(volumeGuid), ignoreInvalidSummaries: false)
+                .BuildContainer(_mediaSummaryGateway.GetSummarySet(volumeGuid), onlySelectables: false)
                 .OfType<IVolumeContainer>()
                 .Single(it => it.Volume.Guid == volumeGuid);
 
@@ -678,7 +676,7 @@ namespace Evvovik.Api.AppServices.V2.Media
 
             if (model == null)
             {
-                throw this.NotFoundException(key);
+                throw this.NotFoundException(key.ToString());
             }
 
             return model;
@@ -691,7 +689,7 @@ namespace Evvovik.Api.AppServices.V2.Media
         private IMediaSummaryContainer GetMediaContainer(Guid key, long mediaSummaryContainerHash)
         {
             var container = _mediaSummaryContainerBuilder
-                .BuildContainer(_mediaSummaryGateway.GetSummarySet(key), ignoreInvalidSummaries: false)
+                .BuildContainer(_mediaSummaryGateway.GetSummarySet(key), onlySelectables: false)
                 .FirstOrDefault(it => it.Info.Hash == mediaSummaryContainerHash);
 
             if (container != null)
@@ -699,7 +697,7 @@ namespace Evvovik.Api.AppServices.V2.Media
                 return container;
             }
 
-            throw this.NotFoundException(new { key, mediaSummaryContainerHash });
+            throw this.NotFoundException(new { key, mediaSummaryContainerHash }.ToString());
         }
 
         private string GetMediaUrl(Guid? patientId, IMediaSummaryContainer container, MediaFormat? mediaFormat = null)

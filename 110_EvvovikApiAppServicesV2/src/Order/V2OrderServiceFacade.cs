@@ -61,7 +61,7 @@ namespace Evvovik.Api.AppServices.V2.Order
             // Patient and descriptor are looked up before the order is created so the order model
             // is built from existing models; what happens for an unknown id or logical name is
             // decided by the managers.
-            var patientModel = _patientManager.GetPatientModel(orderCreateInfo.PatientId);
+            var patientModel = _patientManager.TryGetPatient(orderCreateInfo.PatientId, false);
             var mediaBaseDescriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(orderCreateInfo.DescriptorLogicalName);
 
             // Orders created through this endpoint always use the AutoAccept mode.
@@ -89,7 +89,7 @@ namespace Evvovik.Api.AppServices.V2.Order
 
             if (orderUpdateInfo.Patient != null)
             {
-                var updatePatientModel = _patientManager.GetPatientModel(orderUpdateInfo.Patient.Id);
+                var updatePatientModel = _patientManager.TryGetPatient(orderUpdateInfo.Patient.Id, false);
 
                 // The order holds a snapshot: key and Guid come from the stored patient, while
                 // name, birth date and sex come from the request, so the snapshot can differ from

@@ -43,7 +43,6 @@ using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.Order;
-using ExportResult = VelnoLin.Business.MediaManagement.Contracts.ImportExport.ExportResult;
 using FenterixJawFormEnum = VelnoLin.Business.MediaManagement.Contracts.Acquisition.JawFormEnum;
 using FenterixTempleWidthEnum = VelnoLin.Business.MediaManagement.Contracts.Acquisition.TempleWidthEnum;
 using JawFormEnum = Evvovik.Api.AppServices.V3.Types.Media.JawFormEnum;
@@ -145,7 +144,7 @@ namespace Evvovik.Api.AppServices.V3.Media
             info.ImageProcessingHints?.MapValuesTo(acquisitionInfo);
             info.ExposureQuality?.MapValuesTo(acquisitionInfo);
             rasterImageModel.Import(imageData, info.ImageHeader.ToFenterix(), new AcquisitionInfoSource(acquisitionInfo));
-            var anatomicRegions = VelnoLin.Business.Model.AnatomicRegion.ClassicRegionCollection.Build(AnatomicRegionFilter.FilterAnatomicRegions(info.AnatomicRegions));
+            var anatomicRegions = VelnoLin.Tools.Types.ClassicRegionCollection.Build(AnatomicRegionFilter.FilterAnatomicRegions(info.AnatomicRegions));
             rasterImageModel.ClassicRegions = anatomicRegions;
             rasterImageModel.IsInitial = true;
 
@@ -288,7 +287,7 @@ namespace Evvovik.Api.AppServices.V3.Media
             // mapped.
             newRasterImageModel.Import(
                 imageData,
-                new RasterImageHeader(info.ImageHeader.PixelWidth, info.ImageHeader.PixelHeight, info.ImageHeader.PixelFormat.ToWpfPixelFormat()),
+                new RasterImageHeader(info.ImageHeader.PixelWidth, info.ImageHeader.PixelHeight, info.ImageHeader.PixelFormat.ToWpfPixelFormat(), null, null),
                 new AcquisitionInfoSource(acquisitionInfo));
 
             ((INewMediaBaseModel) newRasterImageModel).Insert();
@@ -420,7 +419,7 @@ namespace Evvovik.Api.AppServices.V3.Media
             volumeModel.Import(info.VolumeHeader.ToFenterix(), new AcquisitionInfoSource(acquisitionInfo), volumeData);
             volumeModel.IsInitial = true;
 
-            var anatomicRegions = VelnoLin.Business.Model.AnatomicRegion.ClassicRegionCollection.Build(AnatomicRegionFilter.FilterAnatomicRegions(info.AnatomicRegions));
+            var anatomicRegions = VelnoLin.Tools.Types.ClassicRegionCollection.Build(AnatomicRegionFilter.FilterAnatomicRegions(info.AnatomicRegions));
             volumeModel.ClassicRegions = anatomicRegions;
 
             actionModel.RootNode.SetPatient(patientModel);
@@ -446,7 +445,7 @@ namespace Evvovik.Api.AppServices.V3.Media
                 {
                     return null;
                 }
-                return _patientManager.GetPatientModel(patient.Value);
+                return _patientManager.TryGetPatient(patient.Value, false);
             }
             return null;
         }
@@ -569,7 +568,7 @@ namespace Evvovik.Api.AppServices.V3.Media
         {
             var patientDto = _patientDataService.GetByGuid(key);
             if (patientDto == null)
-                throw this.NotFoundException(key);
+                throw this.NotFoundException(key.ToString());
 
             return patientDto;
         }
@@ -625,7 +624,7 @@ namespace Evvovik.Api.AppServices.V3.Media
 
             if (updateInfo.AnatomicRegions != null)
             {
-            rasterImageModel.ClassicRegions = VelnoLin.Business.Model.AnatomicRegion.ClassicRegionCollection.Build(AnatomicRegionFilter.FilterAnatomicRegions(updateInfo.AnatomicRegions.AnatomicRegions));
+            rasterImageModel.ClassicRegions = VelnoLin.Tools.Types.ClassicRegionCollection.Build(AnatomicRegionFilter.FilterAnatomicRegions(updateInfo.AnatomicRegions.AnatomicRegions));
             }
 
             // The lease is disposed only after a successful save. A LockException during the save
@@ -1124,7 +1123,7 @@ namespace Evvovik.Api.AppServices.V3.Media
             {
                 return container;
             }
-            throw this.NotFoundException(new { key, mediaSummaryContainerHash });
+            throw this.NotFoundException(new { key, mediaSummaryContainerHash }.ToString());
         }
 
         private string GetMediaUrl(Guid? patientId, IMediaSummaryContainer container, MediaFormat? mediaFormat = null)
@@ -1174,7 +1173,7 @@ namespace Evvovik.Api.AppServices.V3.Media
             var mediaDto = _mediaBaseDataService.GetByGuid(mediaGuid);
             if (mediaDto == null)
             {
-                throw this.NotFoundException(mediaGuid);
+                throw this.NotFoundException(mediaGuid.ToString());
             }
 
             var kind = GetVolumeKind(mediaDto);

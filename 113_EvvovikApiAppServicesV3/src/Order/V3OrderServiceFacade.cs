@@ -55,7 +55,7 @@ namespace Evvovik.Api.AppServices.V3.Order
         [HttpPost, Route, ActionName("CreateOrder")]
         public OrderInfo Create(OrderCreateInfo orderCreateInfo)
         {
-            var patient = _patientManager.GetPatientModel(orderCreateInfo.PatientId);
+            var patient = _patientManager.TryGetPatient(orderCreateInfo.PatientId, false);
 
             // New orders always start in Manual execution mode. The descriptor is resolved by
             // logical name before the order is saved.
@@ -73,7 +73,7 @@ namespace Evvovik.Api.AppServices.V3.Order
             // "leave unchanged", so this endpoint can never clear a field.
             if (orderUpdateInfo.Patient != null)
             {
-                var patient = _patientManager.GetPatientModel(orderUpdateInfo.Patient.Id);
+                var patient = _patientManager.TryGetPatient(orderUpdateInfo.Patient.Id, false);
                 // The snapshot keeps the key and guid of the stored patient but takes the names,
                 // birth date and sex from the request. Sex is mapped between the two enums by
                 // member name, so both enums must keep the same names.

@@ -116,7 +116,7 @@ namespace Evvovik.Api.AppServices.V3.Viewset
         {
             // Patient, descriptor and order are loaded before any checks, so an unknown id fails
             // inside the managers before anything is written.
-            var currentPatient = _patientManager.GetPatientModel(viewsetInstanceCreationInfo.PatientId);
+            var currentPatient = _patientManager.TryGetPatient(viewsetInstanceCreationInfo.PatientId, false);
             var descriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(viewsetInstanceCreationInfo.DescriptorLogicalName);
             var orderModel = _orderManager.GetOrderModel(viewsetInstanceCreationInfo.OrderId);
             var viewsetDto = viewsetInstanceCreationInfo.ToFenterixType();
@@ -212,7 +212,7 @@ namespace Evvovik.Api.AppServices.V3.Viewset
                     .ToList();
             }
 
-            var guideFile = sensorOrientation.TryGetSensorGuidanceFileName(sensorHolderSystem, anatomicRegionsList);
+            var guideFile = SensorGuidanceExtensions.TryGetSensorGuidanceFileName(sensorOrientation, sensorHolderSystem, anatomicRegionsList);
 
             if (guideFile == null)
                 throw this.NotFoundException(string.Format("Orientation: {0}, Regions: {1}", orientation, anatomicRegions));
@@ -247,7 +247,7 @@ namespace Evvovik.Api.AppServices.V3.Viewset
         private IScanModel CreateViewsetScanModel(IMediaBaseDescriptorModel descriptorModel, IOrderModel order, IPatientModel currentPatient)
         {
             var viewsetScan = _mediaFactory.CreateMediaModel<IScanModel>(descriptorModel.LogicalName);
-            viewsetScan.RootNode.SetOrder(order);
+            ((INewMediaBaseModel)viewsetScan.RootNode).SetOrder(order);
             viewsetScan.RootNode.SetPatient(currentPatient);
             return viewsetScan;
         }

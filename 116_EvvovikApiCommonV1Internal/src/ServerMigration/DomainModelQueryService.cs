@@ -26,7 +26,7 @@ namespace Evvovik.Api.Common.V1.Internal.ServerMigration
         {
             // ToList runs the query now, so the caller gets a snapshot. Every patient model must
             // implement IIdentifyable, or the cast throws InvalidCastException.
-            return _patientManager.GetAllPatientModels().Select(it => ((IIdentifyable)it).Guid).ToList();
+            return _patientManager.GetAllPatients(false).Select(it => ((IIdentifyable)it).Guid).ToList();
         }
 
         public IEnumerable<Guid> GetAllMediaGuids(Guid patientGuid)

@@ -45,7 +45,7 @@ namespace Evvovik.Api.Common.V2.Internal.Acquisition
 
         public void Import(BitmapSource bitmap, RasterImageTypes imageType, string captureDevice, Guid patientGuid, bool tryDisplayMedia, bool isBillingRelevant)
         {
-            var patient = _patientManager.GetPatientModel(patientGuid);
+            var patient = _patientManager.TryGetPatient(patientGuid, false);
             var createdMedia = DoImport(bitmap, imageType, captureDevice, patient);    
 
             var defaultMedia = new List<Guid>();
@@ -148,7 +148,7 @@ namespace Evvovik.Api.Common.V2.Internal.Acquisition
 
             // Orientation is normalised before export so the TIFF uses the same top-left layout as
             // the patient import.
-            rawBuffer.SetImageOrientationToTopLeft(rasterImageHeader);
+            rawBuffer.SetImageOrientationToTopLeft(rasterImageHeader, ImageOrientation.TopLeft);
 
             var tags = CreateDefaultTiffTags(captureDevice);
             var supplementalData = CreateSupplementalData(acquisitionInfo);
@@ -173,7 +173,7 @@ namespace Evvovik.Api.Common.V2.Internal.Acquisition
             var rawBuffer = rasterImage.Item2;
             var rasterImageHeader = rasterImage.Item1;
 
-            rawBuffer.SetImageOrientationToTopLeft(rasterImageHeader);
+            rawBuffer.SetImageOrientationToTopLeft(rasterImageHeader, ImageOrientation.TopLeft);
 
             // False is passed along with the acquisition info on every import here.
             image.Import(rawBuffer, rasterImageHeader, new AcquisitionInfoSource(acquisitionInfo, false));

@@ -22,7 +22,7 @@ namespace Evvovik.Api.Common.V2.Internal.ServerMigration
         {
             // The list is materialized so callers get a snapshot of patient guids rather than a
             // deferred query over the patient manager.
-            return _patientManager.GetAllPatientModels().Select(it => it.Guid).ToList();
+            return _patientManager.GetAllPatients(false).Select(it => it.Guid).ToList();
         }
 
         public IEnumerable<Guid> GetAllMediaGuids(Guid patientGuid)
