@@ -26,7 +26,6 @@ namespace Evvovik.Business.MediaDisplay
   using Evvovik.Sidexis.Business.Common.MediaWorkspace;
   using Evvovik.Sidexis.Business.Common.Tools;
   using VelnoLin.Business.MediaManagement.Contracts.Exceptions;
-  using Tools;
 
   /// <summary>
   /// Light desk media workspace model belonging to a doctor user.

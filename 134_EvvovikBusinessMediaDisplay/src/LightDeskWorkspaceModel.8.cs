@@ -25,7 +25,6 @@ using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Progress;
 using VelnoLin.Tools.Types;
-using VelnoLin.Tools.Validation;
 using Evvovik.Business.MediaDisplay.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;

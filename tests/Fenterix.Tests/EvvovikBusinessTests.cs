@@ -1,7 +1,17 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text;
 using System.Threading;
+using Evvovik.Business.Slida.SidexisExecutionLogic;
+using Evvovik.Galdedor.SlidaCore.FileHandling;
+using Evvovik.Sidexis.Business.Common.Contracts.Configuration.Slida;
+using Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessingContracts;
+using Evvovik.Sidexis.SlidaCore.TokenProcessors;
+using Evvovik.Sidexis.SlidaCore.TokenProducers;
+using Evvovik.Sidexis.SlidaCore.Tokens;
+using Evvovik.Sidexis.SlidaCore.TokenValidation;
 using Evvovik.Business.MediaRelocation.Server;
 using Evvovik.Business.Sidexis3GApp.WorkspaceNavigation;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
@@ -30,6 +40,7 @@ using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
+using VelnoLin.Tools.Extensions.Patient;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Xunit;
 
@@ -130,6 +141,79 @@ namespace Fenterix.Tests
             Assert.True(keys.Back());
             Assert.False(keys.Back());
             Assert.Equal(new[] { "Home", "PatientSelection", "DeviceSelection", "PatientSelection", "MediaSelection", "PatientSelection", "Home" }, screens.Shown);
+        }
+
+        /// <summary>
+        /// SLIDA input: the practice software's S token in the station's mailbox file is parsed, validated and processed
+        /// through the program's own token processing over the patient manager (SQLite): its patient is created with the
+        /// token's external card id and registered; a second S token finds the same patient.
+        /// </summary>
+        [Fact]
+        public void AStartTokenInTheMailboxFileCreatesItsPatientAndRegistersIt()
+        {
+            var layer = new PatientLayer();
+            var screens = new Screens();
+            var registration = new PatientRegistrationManager(layer.PatientManager, layer.Locker, new StandardPatientClosable(), layer.Events);
+            IWorkflowStep[] steps = null;
+            var manager = new WorkflowManager(() => steps, new InlineDispatcher());
+            steps = new IWorkflowStep[] { new PatientRegistrationWorkflowStep(registration, layer.PatientManager), new PatientSelectionWorkflowStep(() => screens) };
+            var encoding = Encoding.GetEncoding(1252);
+            var lastName = "Sl" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var mailbox = Path.Combine(Path.GetTempPath(), "slida-" + Guid.NewGuid().ToString("N"), "slida.dat");
+            Directory.CreateDirectory(Path.GetDirectoryName(mailbox));
+            byte[] Start(string station) => SlidaLine(encoding, "S", lastName, "Ida", "03.04.1985", "P-4711", station,
+                DateTime.Now.ToString("dd.MM.yyyy"), DateTime.Now.ToString("HH:mm:ss"), "PVS", "SIDEXIS");
+            File.WriteAllBytes(mailbox, Start("WS01").Concat(Start("WS02")).ToArray());
+            var repository = new NHibernateDataRepository(DataLayerSqliteTests.Database.Value.TorreTix, LoggerService.GetInstance());
+            var media = new TokenProcessingMedia(new MediaQueryDataService(repository), null, null, null, null, null);
+            var context = new TokenProcessingContext
+            {
+                Configuration = new SlidaProcessingConfiguration(new SlidaConfiguration { MailboxFile = mailbox }),
+                Logger = new TokenProcessingLogger(LoggerService.GetInstance()),
+                Patient = new TokenProcessingPatient(layer.PatientManager, new MediaQueryDataService(repository), media, () => null),
+                Media = media,
+                Workflow = new TokenProcessingWorkflow(manager, null, null, null, null),
+                Order = new TokenProcessingOrder(null, null, null, null, manager),
+                SlidaEncoding = encoding
+            };
+
+            List<Evvovik.Sidexis.SlidaCore.Contracts.TokenProducers.TokenEntry> entries;
+            using (var mailboxFile = new BinaryFileOverwriter(mailbox, encoding, 1))
+            {
+                var parser = new BinaryTokenParser(encoding, true, mailboxFile.ReadByteLines(), "ws01");
+                entries = parser.Parse();
+                mailboxFile.OverWriteByteLines(parser.StationIrrelevantTokenEntries.Select(entry => entry.Data).ToList());
+            }
+            Assert.True(BinaryTokenValidator.IsValid(entries.Single().Token).IsValid);
+            var processor = new STokenProcessor(context);
+            var result = processor.Process(new[] { (SToken)entries.Single().Token }).Single();
+
+            Assert.True(result.Success, result.Message);
+            var patient = layer.PatientManager.GetPatients(new PatientInfo("Ida", lastName, new DateTime(1985, 4, 3), "P-4711", null), true).Single();
+            Assert.Equal(("P-4711", true), (patient.ExternalPatientId, patient.IsCardIdExternal));
+            Assert.Equal(patient.Guid, registration.RegisteredPatient.Guid);
+            Assert.Equal(new[] { "PatientSelection" }, screens.Shown);
+            Assert.Equal(Start("WS02"), File.ReadAllBytes(mailbox));
+
+            Assert.True(processor.Process(new[] { (SToken)entries.Single().Token }).Single().Success);
+            Assert.Single(layer.PatientManager.GetPatients(new PatientInfo("Ida", lastName, new DateTime(1985, 4, 3), "P-4711", null), true));
+        }
+
+        /// <summary>
+        /// One SLIDA token as the practice software writes it: the line's length (two bytes), the type and each field,
+        /// each closed by a zero byte, and a line break.
+        /// </summary>
+        private static byte[] SlidaLine(Encoding encoding, string type, params string[] fields)
+        {
+            var body = new List<byte>(encoding.GetBytes(type)) { 0 };
+            foreach (var field in fields)
+            {
+                body.AddRange(encoding.GetBytes(field));
+                body.Add(0);
+            }
+            body.AddRange(encoding.GetBytes(Environment.NewLine));
+            body.InsertRange(0, BitConverter.GetBytes((ushort)(body.Count + 2)));
+            return body.ToArray();
         }
 
         /// <summary>

@@ -176,7 +176,7 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
             //// If this is the case, restore quits anyway (e.g. failed to lock media) or the system behaves badly and cannot be avoided since it would require too mush communication with the data lifecylce manager
             if(!IsEnoughMemoryAvailableToOpenMedia(invalidFrames.Select(it => it.MediaRoot)))
             {
-                issues.Add(WorkspaceRestorationIssue.MediaSizeTooLarge);
+                issues.Add(WorkspaceRestorationIssue.CannotAllocateMemory);
                 return new WorkspaceRestorationResult(false, issues);
             }
 

@@ -83,9 +83,9 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
                         // A copy is rendered so that adapting parameters and resetting zoom does
                         // not change the frame shown on screen.
                         var frame = MediaFrameFactory.Copy(CurrentMediaFrame);
-                        // Clearing LeaveZoom from the parameter mode means zoom is adapted too, so
-                        // the clipboard image does not carry the viewer's zoom.
-                        frame.Adapt(FrameAdaptMode.Parameters & ~FrameAdaptMode.LeaveZoom);
+                        // The zoom is adapted to show the whole region of interest, so the
+                        // clipboard image does not carry the viewer's zoom.
+                        frame.Adapt(FrameAdaptMode.ZoomToFitRoi);
                         Clipboard.SetImage(diArgs.RenderService.Render(frame, CurrentMediaFrame.ContentSize));
                     }, o => CurrentMediaFrame != null);
 
@@ -281,7 +281,7 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
             // references.
             MediaFrameHacks.UpdateDataFilterParameterAndFrameReferencesHack(originalFrame, frame);
 
-            frame.Adapt(FrameAdaptMode.Data);
+            frame.Adapt(FrameAdaptMode.Export);
 
             var renderer = RenderService.TryGetRenderer<IMediaFrameModelRenderer>(frame);
             if (renderer != null)
