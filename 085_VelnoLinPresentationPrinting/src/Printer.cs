@@ -137,6 +137,18 @@ namespace VelnoLin.Presentation.Printing
             }
         }
 
+        public bool TrySetPageOrientationOnCurrentPrintTicket(PageOrientation pageOrientation, out PageOrientation? previousPageOrientation)
+        {
+            previousPageOrientation = NativePageOrientation;
+            if (previousPageOrientation == pageOrientation)
+            {
+                return false;
+            }
+
+            PrintTicket.PageOrientation = pageOrientation.ToDotNetPageOrientation();
+            return true;
+        }
+
         public PrinterType Type => PrintQueue.GetPrinterType();
 
         /// <summary>

@@ -39,6 +39,12 @@ namespace VelnoLin.Presentation.Printing.Contracts
         PageOrientation NativePageOrientation { get; }
 
         /// <summary>
+        /// Sets the orientation of the printer's current print ticket for the next print; false, with the ticket
+        /// unchanged, when it already has that orientation. The previous one comes back for restoring it.
+        /// </summary>
+        bool TrySetPageOrientationOnCurrentPrintTicket(PageOrientation pageOrientation, out PageOrientation? previousPageOrientation);
+
+        /// <summary>
         /// Gets the printer type.
         /// </summary>
         PrinterType Type { get; }

@@ -302,20 +302,20 @@ namespace Evvovik.Business.MediaDisplay
         {
             // AlmostEqual is used instead of ==, so widths and heights that are only near zero
             // after the auto layout also count as zero.
-            frames.Where(frame => Evvovik.Sidexis.Business.Common.Extensions.FloatingPointExtensions.AlmostEqual(frame.Width, 0) ||
-                Evvovik.Sidexis.Business.Common.Extensions.FloatingPointExtensions.AlmostEqual(frame.Height, 0))
+            frames.Where(frame => global::FloatingPointExtensions.AlmostEqual(frame.Width, 0) ||
+                global::FloatingPointExtensions.AlmostEqual(frame.Height, 0))
                 .ForEach(frame =>
                 {
                     Logger.Error($"Replacing incorrect frame size from light desk auto layout for frame {frame}");
 
-                    if (Evvovik.Sidexis.Business.Common.Extensions.FloatingPointExtensions.AlmostEqual(frame.Width, 0))
+                    if (global::FloatingPointExtensions.AlmostEqual(frame.Width, 0))
                     {
                         // Only the zero dimension is replaced; a frame that is 0 by 300 keeps its
                         // height of 300 and gets the minimum width.
                         frame.Width = Evvovik.Sidexis.Business.Common.Contracts.SharedProperties.MinMediaFrameWidth;
                     }
 
-                    if (Evvovik.Sidexis.Business.Common.Extensions.FloatingPointExtensions.AlmostEqual(frame.Height, 0))
+                    if (global::FloatingPointExtensions.AlmostEqual(frame.Height, 0))
                     {
                         frame.Height = Evvovik.Sidexis.Business.Common.Contracts.SharedProperties.MinMediaFrameHeight;
                     }

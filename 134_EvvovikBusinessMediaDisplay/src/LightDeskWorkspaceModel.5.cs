@@ -191,7 +191,7 @@ namespace Evvovik.Business.MediaDisplay
                     frameToAdd.Value.Height = positioning.Height;
                 }
                 var addedFrames = DoPublishedAdd(framesToAdd.Values, new List<IPlaceholderModel>(), visibleSize, default(Point), false,
-                        autoRequestLayout, setProperties: true, enforceLayout: false);
+                        autoRequestLayout, setProperties: true, isViewsetUpate: false);
                 // Frames that DoPublishedAdd rejected are dropped from the tree and from the
                 // constraint map, so the caller never receives a constraint for a frame that is
                 // absent.

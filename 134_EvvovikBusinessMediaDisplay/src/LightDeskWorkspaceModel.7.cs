@@ -378,7 +378,7 @@ namespace Evvovik.Business.MediaDisplay
         /// </summary>
         /// <param name="functionToLock">The function to lock.</param>
         /// <param name="data">The data to provide to the function.</param>
-        protected object ExecuteWithProcessLock(Func<object, object> functionToLock, object data)
+        protected object ExecuteWithProcessLock(Func<object, object> functionToLock, object data = null)
         {
             // A thread that already holds the lock runs the function directly instead of entering
             // again. Nested calls on that thread then never wait on the timeout, and only the

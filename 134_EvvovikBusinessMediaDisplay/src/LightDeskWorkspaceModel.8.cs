@@ -83,7 +83,7 @@ namespace Evvovik.Business.MediaDisplay
                 throw new FenterixLockMediaException($"Could not lock media models {string.Join(", ", mediaBaseModels)}");
             }
 
-            var frames = PerformAddFrames(representationTreePairs.Keys, null, anchor, centeredAnchor, addFramesAsNew: true, enforceLayout: enforceLayout);
+            var frames = PerformAddFrames(representationTreePairs.Keys, null, anchor, centeredAnchor, setProperties: true, enforceLayout: enforceLayout);
             MediaCheck.CheckAcquisitionWasInterrupted(mediaModels);
 
             instanceExternalDependency?.PostAdd(frames);
@@ -207,7 +207,7 @@ namespace Evvovik.Business.MediaDisplay
             var scanModel = treeNode.Parent.Data.Model as IScanModel;
 
             var viewsetDto = ViewsetRepository.LoadMetadata(scanModel);
-            var viewsetTemplateDto = ViewsetQueryService.GetViewsetTemplateWithLogicalName(viewsetDto.AssociatedMediaDescriptorName);
+            var viewsetTemplateDto = ViewsetQueryService.TryGetViewsetTemplateWithLogicalName(viewsetDto.AssociatedMediaDescriptorName);
             if (null == viewsetTemplateDto)
             {
                 return false;
@@ -285,7 +285,7 @@ namespace Evvovik.Business.MediaDisplay
             {
                 // Clearing the maximized frame forces a relayout, while switching directly to
                 // another frame below does not.
-                ResetMaximizeFrame(forceRelayout:true);
+                ResetMaximizeFrame(performUpdate:true);
             }
             else if (null == ProtectedMaximizedFrame && null != frame)
             {
@@ -303,7 +303,7 @@ namespace Evvovik.Business.MediaDisplay
                 {
                     return;
                 }
-                ResetMaximizeFrame(forceRelayout:false);
+                ResetMaximizeFrame(performUpdate:false);
                 DoMaximizeFrame(frame);                
             }
 
@@ -406,7 +406,7 @@ namespace Evvovik.Business.MediaDisplay
 
             // The change notification is raised on a pool task, so it does not run synchronously
             // inside the caller's state transition.
-            Task.Factory.StartNew(() => RaisePropertyChanged(() => LayoutStateInformation));
+            Task.Factory.StartNew(() => RaisePropertyChanged(() => ProtectedLayoutState));
 
             // Entering Requested immediately tries to start the layout, so a request posted while
             // a layout was running is served once the state moves on.

@@ -233,7 +233,7 @@ namespace Evvovik.Business.Reporting
 			return null;
 		}
 
-		private IEnumerable<string> GetLocalizedRegions(VelnoLin.Business.Model.AnatomicRegion.IClassicRegionCollection regions)
+		private IEnumerable<string> GetLocalizedRegions(IEnumerable<string> regions)
 		{
 			// The region names follow the site's FDI dental chart setting.
 			return regions.Select(it => VelnoLin.Business.Model.AnatomicRegion.AnatomicRegion.CreateFromString(it, _siteManager.IsDentalChartFDI).LocalizedToothNumber);

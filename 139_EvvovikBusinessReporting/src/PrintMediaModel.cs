@@ -290,6 +290,21 @@ namespace Evvovik.Business.Reporting
          ReRenderPreview();
       }
 
+      /// <summary>
+      /// Runs a step of the print workflow; its failure is reported to the user instead of thrown.
+      /// </summary>
+      private void SafePrintAction(Action action)
+      {
+         try
+         {
+            action();
+         }
+         catch (Exception e)
+         {
+            PublishErrorMessage(e);
+         }
+      }
+
       private void PublishErrorMessage(Exception e)
       {
          if (e is PrintSystemException)

@@ -16,6 +16,15 @@ namespace Evvovik.Sidexis.Business.Common.Contracts
     /// </summary>
     public static class Extensions
     {
+        /// <summary>
+        /// Lets a dictionary entry be taken apart into its key and value (foreach (var (key, value) in ...)).
+        /// </summary>
+        public static void Deconstruct<TKey, TValue>(this KeyValuePair<TKey, TValue> pair, out TKey key, out TValue value)
+        {
+            key = pair.Key;
+            value = pair.Value;
+        }
+
         public static string TimeString(this System.TimeSpan timeSpan)
         {
             var text = new System.Text.StringBuilder();

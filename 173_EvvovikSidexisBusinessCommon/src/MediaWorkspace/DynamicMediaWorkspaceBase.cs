@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
@@ -13,6 +14,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
 using VelnoLin.Business.MediaManagement.Interaction;
 using VelnoLin.Business.MediaManagement.MediaBase;
+using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Tools.Extensions;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
@@ -31,6 +33,7 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
         private readonly IMediaFrameVolProjectionMapper _mediaFrameVolProjectionMapper;
         private readonly IMediaManager _mediaManager;
         private readonly ViewsetScanModelFinder _viewsetScanModelFinder;
+        private readonly Dictionary<Guid, ILockContainer> _mediaLocks = new Dictionary<Guid, ILockContainer>();
 
         #endregion
 
@@ -188,7 +191,7 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
             // previous frames.
             if (!TryLockMedia(mediaRoots, false))
             {
-                issues.Add(WorkspaceRestorationIssue.MediaLockError);
+                issues.Add(WorkspaceRestorationIssue.CannotLockMedia);
                 return new WorkspaceRestorationResult(false, issues);
             }
 
@@ -198,12 +201,12 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
             OnRestoredFramesAdded(invalidFrames);
 
             // Error-free frames that were left out because their media is deleted or hidden are
-            // reported as SomeFramesWereNotRestored. The success flag is true only if at least one
+            // reported as MediaDeleted. The success flag is true only if at least one
             // frame was added.
             if (validFrames.Any(item => item.MediaRoot.IsDeleted || (item.MediaRoot.IsHidden && !MediaFilter.ShowDeletedData)))
             {
                 return new WorkspaceRestorationResult(invalidFrames.Any(),
-                      IEnumerableExtensions.AsEnumerable(WorkspaceRestorationIssue.SomeFramesWereNotRestored));
+                      IEnumerableExtensions.AsEnumerable(WorkspaceRestorationIssue.MediaDeleted));
             }
 
             // An empty input, or one where every frame was filtered out, gives false with no
@@ -343,5 +346,50 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
         }
 
         #endregion
+        /// <summary>
+        /// Read-locks the trees of the given media for as long as they stay in the workspace, so that no other station
+        /// changes or deletes them meanwhile; media already locked by the workspace keep their locks. False, with none
+        /// of the new locks kept, when another station holds a lock that stands against them. A safe lock (lockSafe) is
+        /// a read lock as well.
+        /// </summary>
+        protected bool TryLockMedia(IEnumerable<IMediaBaseModel> media, bool lockSafe)
+        {
+            var taken = new List<Guid>();
+            try
+            {
+                foreach (var medium in media.Where(it => !_mediaLocks.ContainsKey(it.Guid)).ToList())
+                {
+                    var patientGuid = medium.RootNode?.Patient?.Guid;
+                    _mediaLocks[medium.Guid] = Locker.Acquire(medium.GetSelfAndAllChildrenModels()
+                        .Select(it => new LockRequest(it.Guid, LockLevel.Read, LockType.Media, patientGuid)));
+                    taken.Add(medium.Guid);
+                }
+
+                return true;
+            }
+            catch (LockException exception)
+            {
+                Logger.Warn("The media of the workspace could not be locked.", exception);
+                taken.ForEach(UnlockMedia);
+                return false;
+            }
+        }
+
+        /// <summary>
+        /// Releases the workspace's locks on the tree of a medium that leaves it.
+        /// </summary>
+        protected void UnlockMedia(IMediaBaseModel medium)
+        {
+            UnlockMedia(medium.Guid);
+        }
+
+        private void UnlockMedia(Guid mediumGuid)
+        {
+            if (_mediaLocks.TryGetValue(mediumGuid, out var locks))
+            {
+                _mediaLocks.Remove(mediumGuid);
+                locks.Dispose();
+            }
+        }
     }
 }
