@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using DicomWrapper;
+using DicomFileWrapper;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Tools.MediaFileIO;
 using Evvovik.MediaImExport.FileImport.Directory;
@@ -28,8 +28,9 @@ namespace Evvovik.MediaImExport.FileImport
 
         public IMediaInfoSource GatherMedia(IStreamProvider streamProvider)
         {
-            using (var stream = streamProvider.ProvideStream())
-            using (var dicomReader = new DicomReader(stream))
+            // The reader lists a DICOMDIR's records only when it was opened on the file's path, so
+            // it is opened on the path the stream provider names rather than on its stream.
+            using (var dicomReader = new DicomReader(streamProvider.Filepath))
             {
                 if (!dicomReader.IsDicomDir())
                 {
@@ -38,31 +39,28 @@ namespace Evvovik.MediaImExport.FileImport
 
                 string pathPrefix = Path.GetDirectoryName(streamProvider.Filepath);
                 var mediaDirectoryImport = new SeriesPathsHolder(pathPrefix);
-                var patientIDs = dicomReader.GetAllPatientIDs();
-                foreach (string patientID in patientIDs)
+                // The directory's records in their order, grouped by the series that holds them;
+                // records before any series record belong to none and are left aside.
+                var entriesBySeries = DicomDirReader.GetEntries(streamProvider.Filepath)
+                    .Where(entry => entry.SeriesUID != null)
+                    .GroupBy(entry => entry.SeriesUID);
+                foreach (var series in entriesBySeries)
                 {
-                    foreach (string studyUID in dicomReader.GetAllStudyUIDsForPatient(patientID))
-                    {
-                        foreach (string seriesUID in dicomReader.GetAllSeriesUIDsForStudy(patientID, studyUID))
-                        {
-                            List<string> relativePaths = dicomReader.GetAllSeriesElements(patientID, studyUID, seriesUID)
-                                .Select(it => it._relativePath).ToList();
+                    List<string> relativePaths = series.Select(it => it.RelativePath).ToList();
 
-                            mediaDirectoryImport.AddSeriesPaths(seriesUID, relativePaths);
-                        }
-                    }
+                    mediaDirectoryImport.AddSeriesPaths(series.Key, relativePaths);
                 }
 
                 return new MultiMediaInfoSource(
-                    dicomReader.GetAllRepresentatives()
-                        .Select(rep => ToStreamProvider(mediaDirectoryImport, rep, pathPrefix)).ToList(),
+                    dicomReader.GetEvvovikRepresentativePaths()
+                        .Select(relativePath => ToStreamProvider(mediaDirectoryImport, relativePath, pathPrefix)).ToList(),
                     _dicomDirCompatibleImporters);
             }
         }
 
-        private static IDirectoryStreamProvider ToStreamProvider(SeriesPathsHolder seriesPathsHolder, Representative representative, string pathPrefix)
+        private static IDirectoryStreamProvider ToStreamProvider(SeriesPathsHolder seriesPathsHolder, string relativeRepresentativePath, string pathPrefix)
         {
-            return new DicomDir.DirectoryStreamProvider(pathPrefix + "\\\\" + representative.relRepresentativePath, seriesPathsHolder);
+            return new DicomDir.DirectoryStreamProvider(pathPrefix + "\\\\" + relativeRepresentativePath, seriesPathsHolder);
         }
     }
 }
