@@ -15,6 +15,16 @@ namespace VelnoLin.Business.PatientManagement.Contracts
         }
 
         /// <summary>
+        /// True when the imported patient data hold a name or a birth date at all.
+        /// </summary>
+        public static bool IsNotEmpty(this PatientImportInfo patientInfo)
+        {
+            return !string.IsNullOrEmpty(patientInfo.FirstName)
+                   || !string.IsNullOrEmpty(patientInfo.LastName)
+                   || patientInfo.BirthDate.HasValue;
+        }
+
+        /// <summary>
         /// The patient's data in the form that imported media carry.
         /// </summary>
         public static PatientImportInfo GetPatientImportInfo(this IPatientModel patient)

@@ -19,7 +19,7 @@ namespace Evvovik.ImportModule
         /// The view model is disposed when the view is unregistered; a DataContext of any other
         /// type, or null, is left untouched.
         /// </summary>
-        public void OnUnregistered()
+        public void OnUnregistered(bool saveConfiguration)
         {
             var mediaImportItemViewModel = DataContext as MediaImportItemViewModel;
             mediaImportItemViewModel?.Dispose();

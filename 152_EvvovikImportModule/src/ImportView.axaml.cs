@@ -31,7 +31,7 @@ namespace Evvovik.ImportModule
       /// The view owns its view model's lifetime: unregistering the view disposes it, so the view
       /// must not be registered again with the same view model.
       /// </summary>
-      public void OnUnregistered()
+      public void OnUnregistered(bool saveConfiguration)
       {
          (this.DataContext as ImportViewModel)?.Dispose();
       }

@@ -9,9 +9,9 @@ namespace Evvovik.ImportModule
 
     using Business.Import.Contracts;
     using Business.Import.Contracts.Events;
-    using ImportModule.MediaImport;
-    using ImportModule.SelectFiles;
-    using ImportModule.StateMachine;
+    using Evvovik.ImportModule.MediaImport;
+    using Evvovik.ImportModule.SelectFiles;
+    using Evvovik.ImportModule.StateMachine;
 
     using VelnoLin.Business.MediaManagement.Contracts;
     using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;

@@ -625,12 +625,11 @@ namespace Evvovik.ImportModule
         private bool IsInternalCardIdAlreadyExisting()
         {
             var orQueryList = new OrQueryList();
-            // Matching uses Contains on both ID columns, so an entry that is a substring of an
-            // existing ID also counts as taken.
-            orQueryList.AddQueryEntry("InternalCardId", InternalCardId, QueryOperator.Contains);
-            orQueryList.AddQueryEntry("ExternalPatientId", InternalCardId, QueryOperator.Contains);
+            // Matching looks for the entry within the card ID column (internal and external ids
+            // share it), so an entry that is a substring of an existing ID also counts as taken.
+            orQueryList.AddQueryEntry("CardId", $"%{InternalCardId}%", QueryOperator.Like);
 
-            int result = _patientManager.GetPatientQueryCount(orQueryList);
+            int result = _patientManager.GetPatientCount(orQueryList);
             return (result > 0);
         }
 
@@ -706,7 +705,7 @@ namespace Evvovik.ImportModule
             }
 
             var patientdata = new PatientInfo(firstName, lastName, BirthDate, ExternalPatientId, null);
-            IPatientModel equalPatient = _patientManager.FindExistingPatient(patientdata);
+            IPatientModel equalPatient = _patientManager.GetPatients(patientdata).FirstOrDefault();
             if (equalPatient != null)
             {
                 // A match counts as a duplicate only if its card ID also agrees. An empty trim

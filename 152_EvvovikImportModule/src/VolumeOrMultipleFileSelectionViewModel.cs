@@ -45,17 +45,17 @@ namespace Evvovik.ImportModule
       }
 
       /// <summary>
-      /// OpenFile is always included; the other two flags are added only when the matching property
-      /// below is true.
+      /// AbortOnly is always included, since aborting is always offered; the other two flags are
+      /// added only when the matching property below is true, and take precedence in the converters.
       /// </summary>
       public VolumeOrMultipleFileCapability VolumeOrMultipleFileCapability
       {
          get
          {
             return
-               VolumeOrMultipleFileCapability.OpenFile | 
-               (IsOpenFolderAsVolumePossible ? VolumeOrMultipleFileCapability.OpenFolderAsVolume : 0) |
-               (IsOpenFolderAsMultipleFilesPossible ? VolumeOrMultipleFileCapability.OpenFolderAsMultipleFiles : 0);
+               VolumeOrMultipleFileCapability.AbortOnly | 
+               (IsOpenFolderAsVolumePossible ? VolumeOrMultipleFileCapability.Volume : 0) |
+               (IsOpenFolderAsMultipleFilesPossible ? VolumeOrMultipleFileCapability.MultipleFiles : 0);
          }
       }
 

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Tools.Extensions.IO;
+using Evvovik.Business.Import.Utils;
 using Evvovik.ImportModule.Helper;
 using Evvovik.ImportModule.Resources.Properties;
 using Evvovik.ImportModule.Utils;

@@ -17,6 +17,7 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.Import;
 using Evvovik.Business.Import.Contracts;
+using Evvovik.Business.Import.Contracts.Events;
 using Evvovik.DirectoryMonitoring.InteractiveFileImport.Contracts;
 using Evvovik.DirectoryMonitoring.InteractiveFileImport.Utils;
 using Evvovik.ImportModule.Resources.Properties;

@@ -7,6 +7,7 @@ using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using Evvovik.Business.Import.Contracts;
+using Evvovik.Business.Import.Contracts.Events;
 using Evvovik.DirectoryMonitoring.InteractiveFileImport.Contracts;
 
 namespace Evvovik.DirectoryMonitoring.InteractiveFileImport

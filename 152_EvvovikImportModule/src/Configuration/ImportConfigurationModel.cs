@@ -4,9 +4,7 @@ using VelnoLin.Shell.Contracts;
 using VelnoLin.Shell.Contracts.Export;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Shell.Contracts.Settings;
-using VelnoLin.Shell.Contracts.Startup;
 using VelnoLin.Shell.Contracts.UserInput;
-using VelnoLin.Shell.Export;
 using VelnoLin.Shell.Settings;
 using Evvovik.Business.Import.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Help;
@@ -60,7 +58,7 @@ namespace Evvovik.ImportModule.Configuration
 
         private object CreateLayoutableView(ILayoutManager layoutManager)
         {
-            var customView = new LayoutableView(_importConfigurationViewRaw);
+            var customView = new LayoutableView(_importConfigurationViewRaw, VelnoLin.Tools.Context.ContextCategory.SettingsConfig);
             customView.RegisterContextHelp(Evvovik.Sidexis.Business.Common.Contracts.Help.Help.HelpFilename,
                 Evvovik.ImportModule.Resources.Properties.Resources.HelpTitle);
             

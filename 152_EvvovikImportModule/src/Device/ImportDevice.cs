@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using VelnoLin.Business.DeviceManagement.Contracts;
-using VelnoLin.Business.Model.Contracts.DescriptorType;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts;
@@ -86,13 +85,13 @@ namespace Evvovik.ImportModule.Device
       }
 
       /// <summary>
-      /// Scanning does not acquire anything; it opens the file selection with no volume or folder
-      /// options and no preset selection.
+      /// Scanning does not acquire anything; it opens the file selection with no file already in
+      /// the import list and no view to return to.
       /// </summary>
       public override void DoScan(IOrderModel orderModel, IPatientModel patientModel)
       {
          _eventAggregator.GetEvent<RaiseFileSelectionDialogEvent>().Publish(new RaiseFileSelectionDialogEventArgs(
-            VolumeOrMultipleFileCapability.None,
+            0,
             null));
       }
    }

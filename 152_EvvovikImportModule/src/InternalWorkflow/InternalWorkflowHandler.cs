@@ -38,6 +38,7 @@ namespace Evvovik.ImportModule.InternalWorkflow
     {
         private List<IObserver<IEnumerable<IMediaImportItem>>> _mediaItemsObservers;
         private readonly IPatientManager _patientManager;
+        private readonly IPatientRegistrationManager _patientRegistrationManager;
         private readonly IFenterixEventAggregator _eventAggregator;
         private readonly ILayoutManager _layoutManager;
         private readonly ILoggerService _loggerService;
@@ -54,7 +55,7 @@ namespace Evvovik.ImportModule.InternalWorkflow
         private readonly IUserInputController _userInputController;
         private readonly IThirdPartyImporter _thirdPartyImporter;
 
-        public InternalWorkflowHandler(IPatientManager patientManager, IPatientListModel patientListModel,
+        public InternalWorkflowHandler(IPatientManager patientManager, IPatientRegistrationManager patientRegistrationManager, IPatientListModel patientListModel,
             IFenterixEventAggregator eventAggregator, IUserManager userManager, ILoggerService loggerService,
             ILayoutManager layoutManager, IWorkflowManager workflowManager, IUserInputController userInputController,
             QuaraRix container)
@@ -67,6 +68,7 @@ namespace Evvovik.ImportModule.InternalWorkflow
                 _thirdPartyImporter = container.Resolve<IThirdPartyImporter>();
 
             _patientManager = patientManager;
+            _patientRegistrationManager = patientRegistrationManager;
             _patientListModel = patientListModel;
             _eventAggregator = eventAggregator;
             _userManager = userManager;
@@ -83,13 +85,13 @@ namespace Evvovik.ImportModule.InternalWorkflow
             // UI thread. Anything that touches views has to marshal back, as
             // ProceedAfterMediaItemsLoaded does.
             eventAggregator.GetEvent<RequestStreamProviderEvaluationEvent>()
-                .Subscribe(EvaluateSelectedStreamProviders, FenterixThreadOption.AsyncNewThread);
+                .Subscribe(EvaluateSelectedStreamProviders, FenterixThreadOption.BackgroundThread);
 
             eventAggregator.GetEvent<CancelPatientSelectionEvent>().Subscribe(OnPatientSelectionCancelled,
-                FenterixThreadOption.AsyncNewThread);
+                FenterixThreadOption.BackgroundThread);
 
             eventAggregator.GetEvent<PatientSelectedEvent>()
-                .Subscribe(ProceedWithSelectedPatient, FenterixThreadOption.AsyncNewThread);
+                .Subscribe(ProceedWithSelectedPatient, FenterixThreadOption.BackgroundThread);
         }
 
         private void OnPatientSelectionCancelled(bool obj)
@@ -136,7 +138,7 @@ namespace Evvovik.ImportModule.InternalWorkflow
                 {
                     _workflowManager.PerformWorkflowStep<PatientRegistrationWorkflowStep>();
 
-                    _patientManager.CloseCurrentPatientModel();
+                    _patientRegistrationManager.RegisterPatient(null);
                 }
                 else
                 {
@@ -144,7 +146,7 @@ namespace Evvovik.ImportModule.InternalWorkflow
                     {
                         _workflowManager.PerformWorkflowStep<HomeWorkflowStep>();
 
-                        _patientManager.CloseCurrentPatientModel();
+                        _patientRegistrationManager.RegisterPatient(null);
                     }
                 }
             }
@@ -245,7 +247,7 @@ namespace Evvovik.ImportModule.InternalWorkflow
         {
             _patientSelectionScreenRaw?.CleanupPatientFilter();
             _patientListModel.UpdateData();
-            _patientManager.OpenPatientModel(selectedPatient.Guid);
+            _patientRegistrationManager.RegisterPatient(selectedPatient);
             _setDragAndDropBehaviorEvent.Publish(true);
 
             PublishAndClearMediaItems();
@@ -317,9 +319,9 @@ namespace Evvovik.ImportModule.InternalWorkflow
                     PatientListModel = _patientListModel, ImportItemStatus = itemsWithPatientStatus
                 };
             _patientSelectionScreenRaw = new PatientSelectionScreen(_patientSelectionViewModel);
-            _patientSelectionScreen = new LayoutableView(_patientSelectionScreenRaw);
+            _patientSelectionScreen = new LayoutableView(_patientSelectionScreenRaw, VelnoLin.Tools.Context.ContextCategory.All);
             
-            _patientSelectionScreen.RegisterContextHelp(Sidexis.Business.Common.Contracts.Help.Help.HelpFilename);
+            _patientSelectionScreen.RegisterContextHelp(Sidexis.Business.Common.Contracts.Help.Help.HelpFilename, Resources.Properties.Resources.HelpTitle);
 
             _layoutManager.TryRegisterView(_patientSelectionScreen);
         }
@@ -363,10 +365,12 @@ namespace Evvovik.ImportModule.InternalWorkflow
                     if (mediaImportItem.MediaInfo.PatientInfo.Value.IsNotEmpty())
                     {
                         patientInfo = mediaImportItem.MediaInfo.PatientInfo.Value;
-                        bool foundUnique;
-                        // Known means a unique match, PartiallyKnown means several matches, and
-                        // Unknown means no match.
-                        patientState = _patientManager.TryFindPatient(patientInfo, out foundUnique) ? (foundUnique ? PatientState.Known : PatientState.PartiallyKnown) : PatientState.Unknown;
+                        // InDatabase means a unique match, InDatabasePotentialDuplicate means
+                        // several matches, and NotInDataBase means no match.
+                        bool isAmbiguous;
+                        patientState = _patientManager.TryFindPatientForImport(patientInfo, out isAmbiguous) != null
+                            ? PatientState.InDatabase
+                            : (isAmbiguous ? PatientState.InDatabasePotentialDuplicate : PatientState.NotInDataBase);
                     }
                 }
 

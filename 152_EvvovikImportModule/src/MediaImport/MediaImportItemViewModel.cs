@@ -233,8 +233,8 @@ namespace Evvovik.ImportModule.MediaImport
                     return false;
                 }
 
-                if (loggedInPatientInfo.Value.LastName != originalPatient.LastName || loggedInPatientInfo.Value.FirstName != originalPatient.FirstName
-                    || loggedInPatientInfo.Value.BirthDate != originalPatient.BirthDate)
+                if (loggedInPatientInfo.LastName != originalPatient.LastName || loggedInPatientInfo.FirstName != originalPatient.FirstName
+                    || loggedInPatientInfo.BirthDate != originalPatient.BirthDate)
                 {
                     return true;
                 }
@@ -279,6 +279,8 @@ namespace Evvovik.ImportModule.MediaImport
         public Guid? MediaGuid => MediaImportItemOriginal?.MediaInfo?.TopLevelGuid;
 
         public IMediaImportItem MediaImportItemOriginal { get; }
+
+        public bool IsSelfContained => MediaImportItemOriginal.IsSelfContained;
         public MediaInfo MediaInfo => MediaImportItemOriginal?.MediaInfo;
 
         public ImageSource MediaType

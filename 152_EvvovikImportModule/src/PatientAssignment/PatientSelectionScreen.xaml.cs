@@ -42,7 +42,7 @@ namespace Evvovik.ImportModule.PatientAssignment
         /// The view model is disposed when the screen leaves its region, so the same instance must
         /// not be reused afterwards.
         /// </summary>
-        public void OnUnregistered()
+        public void OnUnregistered(bool saveConfiguration)
         {
             (this.DataContext as PatientSelectionViewModel)?.Dispose();
         }

@@ -29,6 +29,7 @@ namespace Evvovik.ImportModule.PatientAssignment
         private PatientEditorViewModel _patientEditorViewModel;
         private IPatientListModel _patientListModel;
         private readonly IPatientManager _patientManager;
+        private readonly IUserManager _userManager;
         private IPatientModel _selectedPatient;
         private IFenterixEventAggregator _eventAggregator;
         #region Fields
@@ -47,6 +48,7 @@ namespace Evvovik.ImportModule.PatientAssignment
             _eventAggregator = eventAggregator;
 
             _patientManager = patientManager;
+            _userManager = userManager;
             // The editor gets this instance as its owner, which lets it call back into SavePatient
             // and DoCancelEditMode.
             _patientEditorViewModel = new PatientEditorViewModel(this, _patientManager, userManager, loggerService);
@@ -311,36 +313,23 @@ namespace Evvovik.ImportModule.PatientAssignment
         }
 
         /// <summary>
-        /// A set internal card id wins: the external id is then blanked. Empty ids are stored as
-        /// null, not as empty strings.
+        /// A set internal card id (the editor's) wins: the external id is then blanked. Empty ids
+        /// are stored as null, not as empty strings.
         /// </summary>
         internal void SavePatient(PatientInfo patientInfo, object obj)
         {
-            IPatientModel patient = _patientManager.CreatePatientModel(patientInfo);
-            if (!string.IsNullOrEmpty(patientInfo.InternalCardId))
-            {
-                //External patient Id may only be used if internal card Id is unset.
-                patient.ExternalPatientId = string.Empty;
-            }
-            // Editor values overwrite what CreatePatientModel took from patientInfo for these
-            // fields.
-            patient.InternalCardId = PatientEditorViewModel.InternalCardId;
-            patient.InsuranceNumber = PatientEditorViewModel.InsuranceNumber;
-            patient.AttendingDoctorModel = PatientEditorViewModel.AttendingDoctorModel;
-            patient.Sex = PatientEditorViewModel.Sex;
-            patient.EntryDate = DateTime.Now;
-            patient.Birthplace = PatientEditorViewModel.Birthplace;
-
-            if (string.IsNullOrEmpty(patient.InternalCardId))
-            {
-                patient.InternalCardId = null;
-            }
-
-            if (string.IsNullOrEmpty(patient.ExternalPatientId))
-            {
-                patient.ExternalPatientId = null;
-            }
-            _patientManager.SavePatientModel(patient);
+            string internalCardId = string.IsNullOrEmpty(PatientEditorViewModel.InternalCardId) ? null : PatientEditorViewModel.InternalCardId;
+            //External patient Id may only be used if internal card Id is unset.
+            string externalCardId = internalCardId != null || string.IsNullOrEmpty(patientInfo.ExternalCardId) ? null : patientInfo.ExternalCardId;
+            var editModel = _patientManager.GetOrCreateFromPatientInfo(
+                new PatientInfo(patientInfo.FirstName, patientInfo.LastName, patientInfo.BirthDate, externalCardId, internalCardId));
+            // Editor values for these fields are set on top of what the patient info gave.
+            editModel.InsuranceNumber.Set(PatientEditorViewModel.InsuranceNumber);
+            editModel.AttendingDoctor.Set(PatientEditorViewModel.AttendingDoctorModel == null ? null : _userManager.GetEditModel(PatientEditorViewModel.AttendingDoctorModel));
+            editModel.Gender.Set(PatientEditorViewModel.Sex);
+            editModel.EntryDate.Set(DateTime.Now);
+            editModel.BirthPlace.Set(PatientEditorViewModel.Birthplace);
+            IPatientModel patient = _patientManager.CreateOrUpdate(editModel);
 
             // The patient is saved before it is selected and announced, so receivers of
             // PatientSelectedEvent get a stored patient.
@@ -400,7 +389,7 @@ namespace Evvovik.ImportModule.PatientAssignment
         {
             // Writes the field directly, so no change notification for SelectedPatient is raised
             // here.
-            _selectedPatient = PatientListModel.SelectedItem.Model;
+            _selectedPatient = PatientListModel.SelectedItem.PatientModel;
             _eventAggregator.GetEvent<PatientSelectedEvent>().Publish(_selectedPatient);
         }
 

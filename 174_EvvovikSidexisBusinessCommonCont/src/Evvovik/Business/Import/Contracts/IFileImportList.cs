@@ -1,7 +1,7 @@
 using System.Collections.Generic;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 
-namespace Evvovik.DirectoryMonitoring.InteractiveFileImport.Contracts
+namespace Evvovik.Business.Import.Contracts
 {
     /// <summary>
     /// The list of the interactive import that files are added to (by the file dialog, by dropping, by a monitor).

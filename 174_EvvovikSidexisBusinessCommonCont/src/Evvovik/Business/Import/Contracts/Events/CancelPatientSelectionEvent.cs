@@ -1,0 +1,11 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace Evvovik.Business.Import.Contracts.Events
+{
+    /// <summary>
+    /// Published when the patient selection of an import is cancelled.
+    /// </summary>
+    public class CancelPatientSelectionEvent : ValraRix<bool>
+    {
+    }
+}
