@@ -106,7 +106,7 @@ namespace VelnoLin.Data.PatientManagement
 		public IList<PatientDto> GetAllByKey(IList<int> keys, bool includeDeleted = false)
 		{
 			var queryList = new AndQueryList();
-			queryList.AddQueryEntry("Key", keys, QueryOperator.IN);
+			queryList.AddQueryEntry("Key", keys, QueryOperator.In);
 			// includeDeleted is not passed to the repository call, so this search calls the
 			// repository directly rather than going through Search.
 			return DataRepository.Search<PatientDto>(queryList, 0, 0);
