@@ -30,6 +30,8 @@ namespace Evvovik.Quatato.Visualization
         /// Only for test and analysis purposes
         /// </summary>
         private static readonly bool _renderBoundingBox;
+        private static readonly int _configuredView3DMaximumVoxelCount;
+        private static readonly int _configuredView3DSlices;
 
         static PresentationConfiguration()
         {
@@ -60,6 +62,8 @@ namespace Evvovik.Quatato.Visualization
             View3DLoresMode = section.GetConfigurationValue("View3DLoresMode", false);
             View3DLoresMaximumVoxelCount = section.GetConfigurationValue("View3DLoresMaximumVoxelCount", 256);
             View3DLoresSlices = section.GetConfigurationValue("View3DLoresSlices", 260);
+            _configuredView3DMaximumVoxelCount = View3DMaximumVoxelCount;
+            _configuredView3DSlices = View3DSlices;
             // Last field read; like the others it cannot change after the static constructor has
             // run.
             _renderBoundingBox = section.GetConfigurationValue("RenderBoundingBox", false);
@@ -164,6 +168,28 @@ namespace Evvovik.Quatato.Visualization
         public static bool RenderBoundingBox
         {
             get { return _renderBoundingBox; }
+        }
+
+        /// <summary>
+        /// The 3D view renders its volume at the low-resolution size of the section.
+        /// </summary>
+        public static void SetToLowPerformance() => SetView3DSize(View3DLoresMaximumVoxelCount, View3DLoresSlices);
+
+        /// <summary>
+        /// The 3D view renders its volume halfway between the low-resolution and the configured size.
+        /// </summary>
+        public static void SetToMidPerformance() =>
+            SetView3DSize((View3DLoresMaximumVoxelCount + _configuredView3DMaximumVoxelCount) / 2, (View3DLoresSlices + _configuredView3DSlices) / 2);
+
+        /// <summary>
+        /// The 3D view renders its volume at the size the section configures.
+        /// </summary>
+        public static void SetToHighPerformance() => SetView3DSize(_configuredView3DMaximumVoxelCount, _configuredView3DSlices);
+
+        private static void SetView3DSize(int maximumVoxelCount, int slices)
+        {
+            View3DMaximumVoxelCount = maximumVoxelCount;
+            View3DSlices = slices;
         }
     }
 }
