@@ -88,6 +88,7 @@ using VelnoLin.Services.NotificationService.Contracts;
 using VelnoLin.Services.NotificationService.Legacy;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Services.Notifications.Contract;
+using ConnectionState = VelnoLin.Business.Model.Contracts.Events.ConnectionState;
 using VelnoLin.Services.ReadWriteLockService.Client;
 using VelnoLin.Services.ReadWriteLockService.Contracts;
 using VelnoLin.Shell.Contracts.Help;
