@@ -32,11 +32,13 @@ namespace VelnoLin.Data.PatientManagement
     /// and must not hold per-call state.
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
-    public sealed class LegacyPatientDataService : DataServiceBase<PatientDto>, ILegacyPatientDataService
+    public sealed class LegacyPatientDataService : DataServiceBase<PatientDto>, ILegacyPatientDataService, IPatientDataService
     {
         private readonly ILogger _logger;
         private readonly INotificationSendingManager _notificationSendingManager;
         private readonly IFenterixSubscriptionToken _eventSubscriptionToken;
+        // Set for the calls of one SaveWithoutNotification only (the service serves concurrent calls).
+        private readonly AsyncLocal<bool> _withoutNotification = new AsyncLocal<bool>();
         
         #region Construction 
 
@@ -219,6 +221,23 @@ namespace VelnoLin.Data.PatientManagement
                 invalidPatientsSaveResults.Concat(failedSavesDueToFaults));
         }
 
+        /// <summary>
+        /// Saves as <see cref="DataServiceBase{TDto}.Save"/> does, but sends no notification of the change: for a
+        /// patient that an application (an import), not a user, changed.
+        /// </summary>
+        public PatientDto SaveWithoutNotification(PatientDto item)
+        {
+            _withoutNotification.Value = true;
+            try
+            {
+                return Save(item);
+            }
+            finally
+            {
+                _withoutNotification.Value = false;
+            }
+        }
+
         public void AddDeletionTag(int patientId, string stationId, int userId)
         {
             UpdateDeletionTag(patientId, true);
@@ -266,7 +285,8 @@ namespace VelnoLin.Data.PatientManagement
                 var category = insert ? CrudCategory.Create : CrudCategory.Update;
                 // Not awaited. The notification is published without delaying the save, and any
                 // failure in it is not seen by this method. On insert, oldDto is null.
-                SendPatientNotificationAsync(oldDto, savedDto, category);
+                if (!_withoutNotification.Value)
+                    SendPatientNotificationAsync(oldDto, savedDto, category);
             }, cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
 
             return savedDto;

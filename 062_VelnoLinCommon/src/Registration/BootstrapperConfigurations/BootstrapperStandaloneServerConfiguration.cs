@@ -56,7 +56,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterSingletonInstance<VelnoLin.Tools.IMediaShare, VelnoLin.Tools.MediaShare>();
             container.RegisterSingletonInstance<VelnoLin.Tools.ISecureMediaShare, VelnoLin.Tools.SecureMediaShare>();
 
-            container.RegisterSingletonInstance<ILegacyPatientDataService, LegacyPatientDataService>();
+            container.Fluent(c => c.RegisterType<LegacyPatientDataService>().SetRole<ILegacyPatientDataService>().SetRole<IPatientDataService>().Singleton());
             container.RegisterSingletonInstance<IFindingDataService, FindingDataService>();
             container.RegisterSingletonInstance<IOrderHelperDataService, OrderHelperDataService>();
             container.RegisterSingletonInstance<IOrderDataService, OrderDataService>();
