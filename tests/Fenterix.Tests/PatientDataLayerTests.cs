@@ -1,15 +1,18 @@
 using System;
 using System.Collections.Concurrent;
+using System.Reflection;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Services.Notifications.EventBridge;
 using PatientNotification = VelnoLin.Data.Notifications.Dto.V1.Patients.PatientNotification;
 using VelnoLin.Data.PatientManagement;
 using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Events;
 using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using Xunit;
 
@@ -36,12 +39,23 @@ namespace Fenterix.Tests
             IPatientDataService service = new LegacyPatientDataService(new NHibernateDataRepository(torreTix, LoggerService.GetInstance()),
                 new NotificationManager(new NotificationRegistry(), receiver), sendingManager, LoggerService.GetInstance(), new FenterixEventAggregator());
 
-            var quiet = service.SaveWithoutNotification(NewPatient("Quiet"));
-            service.Save(NewPatient("Told"));
+            try
+            {
+                var quiet = service.SaveWithoutNotification(NewPatient("Quiet"));
+                service.Save(NewPatient("Told"));
 
-            Assert.Equal(quiet.LastName, service.GetByGuid(quiet.Guid).LastName);
-            Assert.True(created.TryTake(out var first, TimeSpan.FromSeconds(60)));
-            Assert.StartsWith("Told", first);
+                Assert.Equal(quiet.LastName, service.GetByGuid(quiet.Guid).LastName);
+                Assert.True(created.TryTake(out var first, TimeSpan.FromSeconds(60)));
+                Assert.StartsWith("Told", first);
+            }
+            finally
+            {
+                // The program's event aggregator is process-wide: the service would go on saving the last media
+                // dates of the other tests' patients.
+                var token = (IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
+                    .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
+                new FenterixEventAggregator().GetEvent<UpdateLastMediaEvent>().Unsubscribe(token);
+            }
         }
 
         private static PatientDto NewPatient(string lastName) => new PatientDto
