@@ -8,12 +8,13 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Web.Http;
-using System.Web.Http.Dependencies;
-using System.Web.Http.Dispatcher;
 using Evvovik.Api.AppServices.V3.Metadata;
 using Evvovik.Api.AppServices.V5.Device;
 using Evvovik.Api.AppServices.V5.Types.Device;
+using Microsoft.Practices.Unity;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
+using VelnoLin.Services.Host;
+using VelnoLin.Tools.Extensions.Container;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -21,19 +22,16 @@ namespace Fenterix.Tests
     public class AppServicesTests
     {
         /// <summary>
-        /// The V3 metadata REST job in memory: Web API 2 with the attribute routes of the controller, which
-        /// the dependency resolver builds over an in-memory key value store (the server's store is a
-        /// database).
+        /// The V3 metadata REST job in memory: the server's Web API configuration with the attribute routes of the
+        /// controller, which its container builds over an in-memory key value store (the server's store is a database).
         /// </summary>
         [Fact]
         public async Task MetadataIsStoredAndReadBackUnderItsRouteAndABadRequestNamesTheMissingPart()
         {
             var store = new MemoryKeyValueStore();
-            var config = new HttpConfiguration();
-            config.Services.Replace(typeof(IHttpControllerTypeResolver), new OnlyTheseControllers(typeof(V3MetadataServiceFacade)));
-            config.DependencyResolver = new Resolver(() => new V3MetadataServiceFacade(store));
-            config.MapHttpAttributeRoutes();
-            config.EnsureInitialized();
+            var container = new FenterixContainer(new UnityContainer());
+            container.RegisterSingletonInstance<IKeyValueStore>(store);
+            var config = WebApiHost.CreateConfiguration(container, new[] { typeof(V3MetadataServiceFacade) }, "/");
 
             using (var client = new HttpClient(new HttpServer(config)) { BaseAddress = new Uri("http://localhost/") })
             {
@@ -89,32 +87,6 @@ namespace Fenterix.Tests
 
             var blankKey = Assert.Throws<HttpResponseException>(() => Registration("sensor-4711", new UserDefinedInformation { Key = " " }).AssertIsValid());
             Assert.Contains("Key must not be empty.", await blankKey.Response.Content.ReadAsStringAsync());
-        }
-
-        private sealed class OnlyTheseControllers : IHttpControllerTypeResolver
-        {
-            private readonly Type[] _types;
-
-            public OnlyTheseControllers(params Type[] types) => _types = types;
-
-            public ICollection<Type> GetControllerTypes(IAssembliesResolver assembliesResolver) => _types;
-        }
-
-        private sealed class Resolver : IDependencyResolver
-        {
-            private readonly Func<object> _controller;
-
-            public Resolver(Func<object> controller) => _controller = controller;
-
-            public object GetService(Type serviceType) => serviceType == typeof(V3MetadataServiceFacade) ? _controller() : null;
-
-            public IEnumerable<object> GetServices(Type serviceType) => Enumerable.Empty<object>();
-
-            public IDependencyScope BeginScope() => this;
-
-            public void Dispose()
-            {
-            }
         }
 
         private sealed class MemoryKeyValueStore : IKeyValueStore

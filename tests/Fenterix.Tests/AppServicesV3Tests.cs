@@ -6,16 +6,17 @@ using System.Net;
 using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
-using System.Web.Http.Dependencies;
-using System.Web.Http.Dispatcher;
 using Evvovik.Api.AppServices.V3.Patients;
 using Evvovik.Api.AppServices.V3.Types.Helper;
 using Evvovik.Api.AppServices.V3.Types.Indication;
 using Evvovik.Api.AppServices.V3.Types.Media;
 using Evvovik.Sidexis.Business.Common.Contracts.Indication;
 using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
+using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
 using VelnoLin.Data.Dto;
+using VelnoLin.Services.Host;
+using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Communication;
 using Xunit;
 
@@ -24,20 +25,18 @@ namespace Fenterix.Tests
     public class AppServicesV3Tests
     {
         /// <summary>
-        /// The V3 snippet REST job in memory on Web API 2: the controller is found by reflection as the
-        /// server facade finds it (it is internal), its repository comes from the factory for the asked
-        /// culture (the server's reads resources that are not in the build).
+        /// The V3 snippet REST job in memory on the server's Web API configuration: the controller is found by
+        /// reflection as the server facade finds it (it is internal), its repository comes from the factory for the
+        /// asked culture (the server's reads resources that are not in the build).
         /// </summary>
         [Fact]
         public async Task SnippetsAreServedPerModalityInIndexOrderAndAnUnknownCultureIsRefused()
         {
             var controllerType = typeof(PatientConverter).Assembly.GetType("Evvovik.Api.AppServices.V3.Indication.V3IndicationController", true);
             var factory = new SnippetFactory();
-            var config = new HttpConfiguration();
-            config.Services.Replace(typeof(IHttpControllerTypeResolver), new OnlyTheseControllers(controllerType));
-            config.DependencyResolver = new Resolver(controllerType, () => Activator.CreateInstance(controllerType, factory));
-            config.MapHttpAttributeRoutes();
-            config.EnsureInitialized();
+            var container = new FenterixContainer(new UnityContainer());
+            container.RegisterSingletonInstance<ISnippetRepositoryFactory>(factory);
+            var config = WebApiHost.CreateConfiguration(container, new[] { controllerType }, "/");
 
             using (var client = new HttpClient(new HttpServer(config)) { BaseAddress = new Uri("http://localhost/") })
             {
@@ -60,7 +59,7 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// A stored patient as V3 clients get it: the sex by its name, the date of the latest media, and
-        /// the media list under the V3 route on the address the request came in on.
+        /// the media list under the V3 route on the address the request came in on (the server's address resolver).
         /// </summary>
         [Fact]
         public void APatientIsConvertedWithItsMediaListOnTheRequestsAddress()
@@ -79,7 +78,7 @@ namespace Fenterix.Tests
             };
             var request = new HttpRequestMessage(HttpMethod.Get, "http://server:8080/v3/order");
 
-            var info = new PatientConverter(new RequestAddress()).ToAppServiceDto(patient, request);
+            var info = new PatientConverter(new WebApiAddressResolver()).ToAppServiceDto(patient, request);
 
             Assert.Equal(guid, info.Id);
             Assert.Equal(Evvovik.Api.AppServices.V3.Types.Patient.Sex.Female, info.Sex);
@@ -134,44 +133,6 @@ namespace Fenterix.Tests
             public IReadOnlyCollection<IndicationText> TextTemplatesFor3D => Texts("volume");
             public IReadOnlyCollection<IndicationText> TextTemplatesForPan => Texts("pan");
             public IReadOnlyCollection<IndicationText> TextTemplatesForIntraoral => Texts();
-        }
-
-        private sealed class RequestAddress : IWebApiAddressResolver
-        {
-            public string GetBaseAddress(HttpRequestMessage request) => request.RequestUri.GetLeftPart(UriPartial.Authority);
-            public string GetSecuredBaseAddress(HttpRequestMessage request) => throw new NotSupportedException();
-            public string GetHighlySecuredBaseAddress(HttpRequestMessage request) => throw new NotSupportedException();
-        }
-
-        private sealed class OnlyTheseControllers : IHttpControllerTypeResolver
-        {
-            private readonly Type[] _types;
-
-            public OnlyTheseControllers(params Type[] types) => _types = types;
-
-            public ICollection<Type> GetControllerTypes(IAssembliesResolver assembliesResolver) => _types;
-        }
-
-        private sealed class Resolver : IDependencyResolver
-        {
-            private readonly Type _controllerType;
-            private readonly Func<object> _controller;
-
-            public Resolver(Type controllerType, Func<object> controller)
-            {
-                _controllerType = controllerType;
-                _controller = controller;
-            }
-
-            public object GetService(Type serviceType) => serviceType == _controllerType ? _controller() : null;
-
-            public IEnumerable<object> GetServices(Type serviceType) => Enumerable.Empty<object>();
-
-            public IDependencyScope BeginScope() => this;
-
-            public void Dispose()
-            {
-            }
         }
     }
 }

@@ -249,6 +249,10 @@ namespace VelnoLin.Tools.Extensions.Modularity
 
         private void ValidateModuleDirectories()
         {
+            // A program whose modules are in its own library probes its own folder: nothing stands twice.
+            if (Path.GetFullPath(_modulePath).TrimEnd(Path.DirectorySeparatorChar) == Path.GetDirectoryName(GetType().Assembly.Location))
+                return;
+
             // File names are compared lower-cased because Windows file names are case-insensitive.
             // The plugin folder is searched recursively, but the application folder only at its
             // top level.

@@ -104,7 +104,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 
                 var executionContext = container.Resolve<IExecutionContext>();
 
-                // Scans the program folder and then its Shared subfolder for "*.Api.*.dll". A
+                // Scans the program folder and then its Shared subfolder for "*.Api.*.dll", then
+                // this library itself. A
                 // facade is kept only if the module filter allows its file name and one of its
                 // attribute's first-argument values parses to the current ModuleExecutionContext.
                 // Abstract types are dropped before the container resolves each one as an
@@ -118,6 +119,12 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
                             new DirectoryInfo($"{Path.GetDirectoryName(this.GetType().Assembly.Location)}" + @"\Shared"),
                             false,
                             "*.Api.*.dll",
+                            typeof(FenterixFacadeContextAttribute))).Concat(
+                        // All parts are built into one library: its own stubs stand beside the API assemblies.
+                        TypeFinderHelper.FindReflectedTypesWithAttribute(
+                            new DirectoryInfo($"{Path.GetDirectoryName(this.GetType().Assembly.Location)}"),
+                            false,
+                            Path.GetFileName(this.GetType().Assembly.Location),
                             typeof(FenterixFacadeContextAttribute))).Where(facade =>
                             ShallApiBeLoaded(((LoadedTypeDefinition)facade.TypeDefinition).Assembly.FileName, executionContext.ModuleFilter) && ((CustomAttributeArgument[])facade.MatchAttribute.ConstructorArguments[0].Value).Any(customAttributeArgument =>
                                                      executionContext.ExecutionContext == (ModuleExecutionContext)Enum.Parse(typeof(ModuleExecutionContext), customAttributeArgument.Value.ToString())))
