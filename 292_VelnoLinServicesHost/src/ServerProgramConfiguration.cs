@@ -1,0 +1,62 @@
+using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Modularity;
+using VelnoLin.Tools.ServiceDiscovery;
+
+namespace VelnoLin.Services.Host
+{
+    /// <summary>
+    /// What the server program adds to the configurations of its role and layer. Its bootstrapper runs in the Server
+    /// execution context: the API configuration loads the facade stubs of that context and the module catalog the
+    /// server-role modules. The server's other facade stubs name other contexts; after the modules, this loads the stubs
+    /// of each of those contexts as the API configuration loads the stubs of its own, into the same container.
+    /// </summary>
+    public sealed class ServerProgramConfiguration : FenterixBootstrapperConfigurationBase
+    {
+        private readonly ModuleExecutionContext[] _contexts;
+
+        public ServerProgramConfiguration(params ModuleExecutionContext[] contexts) => _contexts = contexts;
+
+        public override void ConfigureContainer(QuaraRix container)
+        {
+            // The stubs announce their endpoints to the discovery registrar, which nothing else registers.
+            container.RegisterSingletonInstance<IDiscoveryServiceRegistrar, EndpointInfoRegistrar>();
+        }
+
+        public override void InitializeModules(QuaraRix container)
+        {
+            var server = container.Resolve<IExecutionContext>();
+            foreach (var context in _contexts)
+            {
+                container.RegisterSingletonInstance<IExecutionContext>(new OtherExecutionContext(context, server.ModuleFilter));
+                new BootstrapperApiConfiguration().InitializeModules(container);
+            }
+
+            container.RegisterSingletonInstance(server);
+        }
+
+        private sealed class OtherExecutionContext : IExecutionContext
+        {
+            public OtherExecutionContext(ModuleExecutionContext executionContext, ModuleFilter moduleFilter)
+            {
+                ExecutionContext = executionContext;
+                ModuleFilter = moduleFilter;
+            }
+
+            public ModuleExecutionContext ExecutionContext { get; }
+
+            public ModuleFilter ModuleFilter { get; }
+        }
+
+        /// <summary>
+        /// Stand-in for the discovery client of the maker's own discovery server (DiscoveryServiceManager, left out; that
+        /// server is not rebuilt): the endpoints that the stubs announce are published nowhere.
+        /// </summary>
+        private sealed class EndpointInfoRegistrar : IDiscoveryServiceRegistrar
+        {
+            public void RegisterEndpointInfo(IEndpointInfoProvider endpointInfoProvider)
+            {
+            }
+        }
+    }
+}
