@@ -1,0 +1,31 @@
+using System.Collections.Generic;
+using System.Linq;
+using VelnoLin.Common.Registration;
+using VelnoLin.Tools.Configuration;
+using VelnoLin.Tools.Configuration.Contracts.FenterixRestRole;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Modularity;
+
+namespace Evvovik.Sidexis.Client
+{
+    /// <summary>
+    /// The client's role and its bootstrapper configurations. The settings' role (serviceConsumer FenterixRestRole)
+    /// names the machine: a client of a server works with it over REST and WCF (ClientServer); on the server's own
+    /// machine the client runs the server's data layer in-process (Standalone).
+    /// </summary>
+    public static class ClientMappings
+    {
+        public static RestRole Role => RestRoleProvider.Role == FenterixRestRoles.Client ? RestRole.ClientServer : RestRole.Standalone;
+
+        public static ModuleExecutionContext GetExecutionContext(RestRole role) =>
+            role == RestRole.ClientServer ? ModuleExecutionContext.Client : ModuleExecutionContext.Standalone;
+
+        /// <summary>
+        /// The configurations of the role and of the shell layer, then the client's own.
+        /// </summary>
+        public static IList<IFenterixBootstrapperConfiguration> GetMappings(RestRole role) =>
+            new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(role), new ShellLayerRequirement())
+                .Append(new ClientConfiguration())
+                .ToList();
+    }
+}
