@@ -21,11 +21,11 @@ namespace Evvovik.Sidexis.Client
             role == RestRole.ClientServer ? ModuleExecutionContext.Client : ModuleExecutionContext.Standalone;
 
         /// <summary>
-        /// The configurations of the role and of the shell layer, then the client's own.
+        /// The configurations of the role and of the shell layer, then the client's own with the program's arguments.
         /// </summary>
-        public static IList<IFenterixBootstrapperConfiguration> GetMappings(RestRole role) =>
+        public static IList<IFenterixBootstrapperConfiguration> GetMappings(RestRole role, IEnumerable<string> commandLine) =>
             new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(role), new ShellLayerRequirement())
-                .Append(new ClientConfiguration())
+                .Append(new ClientConfiguration(commandLine))
                 .ToList();
     }
 }

@@ -4,15 +4,20 @@ using System.IO;
 using System.Linq;
 using Evvovik.Business.Import.Contracts;
 using Evvovik.ImportModule;
+using Evvovik.Sidexis.Business.Common.Contracts.CommandLine;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Client;
+using Microsoft.Practices.Unity;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -49,17 +54,20 @@ namespace Fenterix.Tests
         }
 
         [Fact]
-        public void APatientIdOnTheCommandLineOpensThatPatient()
+        public void TheClientRunsAPatientIdOnTheCommandLineAfterThePatientManagementRegisteredIt()
         {
+            var container = new FenterixContainer(new UnityContainer());
+            container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
+            container.Fluent(c => c.RegisterSingletonInstance(_eventAggregator).SetRole<IFenterixEventAggregator>());
+            var configuration = new ClientConfiguration(new[] { "/p", "42" });
+            configuration.ConfigureContainer(container);
+            // As the patient management module registers "/p" while it initializes.
             var openedPatients = new List<int>();
-            _handler.RegisterCommand("/p", parts => openedPatients.Add(int.Parse(parts.First())));
-            var importList = new RecordingImportList();
-            RegisterImportModule(importList, null);
+            container.Resolve<ICommandLineHandler>().RegisterCommand("/p", parts => openedPatients.Add(int.Parse(parts.First())));
 
-            _handler.Execute(new[] { "/p", "42" });
+            configuration.InitializeModules(container);
 
             Assert.Equal(new[] { 42 }, openedPatients);
-            Assert.Empty(importList.Files);
             Assert.Empty(_messages);
         }
 
