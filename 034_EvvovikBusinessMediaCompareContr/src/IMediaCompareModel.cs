@@ -14,7 +14,7 @@ namespace Evvovik.Business.MediaCompare.Contracts
 		Raster      = 2
 	}
 
-	public interface IMediaCompareModel : IMediaWorkspaceModelInternal, ISidexisMediaWorkspaceModel
+	public interface IMediaCompareModel : IMediaWorkspaceModelInternal, ISidexisMediaWorkspaceModel, IMediaWorkspacePrototype
 	{
 		void ToggleSynchronizeFocus();
 		bool IsFocusSynchronized { get; }
@@ -23,6 +23,11 @@ namespace Evvovik.Business.MediaCompare.Contracts
 		/// Get-only delegate rather than an event, so callers can't attach handlers with +=.
 		/// </summary>
 		Action VisibleElementsChanged { get; }
+
+		/// <summary>
+		/// The number of frames that the view shows.
+		/// </summary>
+		int ElementsVisible { set; }
 
 		void ResetFrameRegistration();
 	}

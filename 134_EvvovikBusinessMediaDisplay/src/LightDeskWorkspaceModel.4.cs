@@ -189,7 +189,7 @@ namespace Evvovik.Business.MediaDisplay
                 {
                     rasterFrame.Width = VisibleSize.Width;
                     rasterFrame.Height = VisibleSize.Height;
-                    rasterFrame.Adapt(FrameAdaptMode.ResizeWithZoomReset);
+                    rasterFrame.Adapt(FrameAdaptMode.ZoomToFitRoi);
                 });
             }
 
@@ -199,7 +199,7 @@ namespace Evvovik.Business.MediaDisplay
             frame.X = 0;
             frame.Y = 0;
 
-            frame.Adapt(FrameAdaptMode.ResizeWithZoomReset);
+            frame.Adapt(FrameAdaptMode.ZoomToFitRoi);
 
             ProtectedMaximizedFrame = frame;
 

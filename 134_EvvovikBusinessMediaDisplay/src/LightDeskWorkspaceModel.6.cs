@@ -251,7 +251,7 @@ namespace Evvovik.Business.MediaDisplay
 
                 // and adapt frame to gaps, viewset here is never empty as it is guaranteed to at least have only gaps
                 // only increment or equal increments are allowed, so adapt fits
-                frame.Adapt(FrameAdaptMode.Fit);
+                frame.Adapt(FrameAdaptMode.FitRoi);
             }
             else if (setProperties)
             {
@@ -267,11 +267,11 @@ namespace Evvovik.Business.MediaDisplay
                 {
                     x -= width / 2;
                     y -= height / 2;
-                    adaptMode = FrameAdaptMode.Center;
+                    adaptMode = FrameAdaptMode.ShrinkToFitRoi;
                 }
                 else
                 {
-                    adaptMode = FrameAdaptMode.UniformToFill;
+                    adaptMode = FrameAdaptMode.TopLeftAnchoredShrinkToFitRoi;
                 }
 
                 // Each further item is offset by count steps, so several items added at once do

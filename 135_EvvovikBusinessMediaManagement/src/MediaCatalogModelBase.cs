@@ -196,7 +196,7 @@ namespace Evvovik.Business.MediaManagement
 
         internal IPatientModel OpenPatient(Guid patientGuid)
         {
-            return _patientManager.OpenPatientModel(patientGuid);
+            return _patientManager.TryGetPatient(patientGuid, false);
         }
 
         internal IMediaBaseModel LoadMediaModel(Guid guid)

@@ -14,6 +14,7 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.Context;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
+using Evvovik.Business.MediaManagement.Contracts;
 using Evvovik.Presentation.MediaManagement.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Help;
 using Evvovik.Sidexis.Business.Common.Contracts.Tools;

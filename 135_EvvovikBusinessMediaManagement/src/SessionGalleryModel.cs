@@ -42,7 +42,7 @@ namespace Evvovik.Business.MediaManagement
             if (_patientManager.CurrentPatientModel == null)
                 return new List<MediaSessionSummary>();
 
-            var sessions = _mediaSessionPersistenceGateway.GetSessionsForPatient(_patientManager.CurrentPatientModel.Guid);
+            var sessions = _mediaSessionPersistenceGateway.GetSessionsForPatient(_patientManager.CurrentPatientModel.Guid, false);
             // Ascending, so the oldest modified session comes first. Ties keep the gateway's
             // order.
             return sessions.OrderBy(x => x.LastModified).ToList();

@@ -27,7 +27,7 @@ namespace Evvovik.Business.PatientManagement
 
         public void RegisterPatientAndShowTimeline(System.Guid patientGuid, IPatientDisplayModel patientDisplayModel)
         {
-            var patientModel = _patientManager.GetPatientModel(patientGuid);
+            var patientModel = _patientManager.TryGetPatient(patientGuid, false);
             // The display view is registered before the patient, while the registration check
             // still uses the no-patient payload.
             RegisterPatientDisplayView(patientDisplayModel);
@@ -36,7 +36,7 @@ namespace Evvovik.Business.PatientManagement
 
         public void RegisterPatientAndShowTimeline(int patientId, IPatientDisplayModel patientDisplayModel)
         {
-            var patientModel = _patientManager.GetPatientModel(patientId);
+            var patientModel = _patientManager.TryGetPatient(patientId, false);
             RegisterPatientDisplayView(patientDisplayModel);
             RegisterPatientAndShowTimeline(patientModel);
         }

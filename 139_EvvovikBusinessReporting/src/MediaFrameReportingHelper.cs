@@ -1,6 +1,8 @@
 using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
+using VelnoLin.Business.MediaManagement.Contracts.MediaAspects;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
+using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 
 namespace Evvovik.Business.Reporting
@@ -13,8 +15,8 @@ namespace Evvovik.Business.Reporting
 		/// </summary>
 		public static void ShowCompleteRoi(this IMediaFrameModel that, IUIDispatcherContext uiContext)
 		{
-			that.Adapt(FrameAdaptMode.UncropBase);
-			that.Adapt(FrameAdaptMode.ResetMirroring);
+			that.Adapt(FrameAdaptMode.FitRoi);
+			(that as IMirrorable)?.SetMirroring(AxisAligned2DMirroring.None);
 		}
 
 		/// <summary>

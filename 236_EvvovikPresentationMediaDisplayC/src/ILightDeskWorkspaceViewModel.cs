@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Windows;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Presentation.Common.Contracts;
+using VelnoLin.Tools.Callbacks.Contracts;
 using Evvovik.Business.MediaDisplay.Contracts;
 
 namespace Evvovik.Presentation.MediaDisplay.Contracts
@@ -10,10 +11,8 @@ namespace Evvovik.Presentation.MediaDisplay.Contracts
     /// <summary>
     /// Contract of the view model LightDeskWorkspaceViewModel, as the modules and views use it.
     /// </summary>
-    public interface ILightDeskWorkspaceViewModel
+    public interface ILightDeskWorkspaceViewModel : IViewModel<ILightDeskWorkspaceModel>
     {
-        ILightDeskWorkspaceModel Model { get; }
-
         ILightDeskElementViewModel CurrentElement { get; }
 
         IFenterixUICommand<Vector> CurrentFramePanCommand { get; }

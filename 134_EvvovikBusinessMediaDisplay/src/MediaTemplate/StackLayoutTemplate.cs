@@ -27,7 +27,7 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
                 f.Y = 0;
                 f.Width = workspaceSize.Width;
                 f.Height = workspaceSize.Height;
-                f.Adapt(FrameAdaptMode.SpanWorkspace);
+                f.Adapt(FrameAdaptMode.SetWidthToFitRoiARAndZoomToFitRoi);
             }
 
             PostAdaptionLayout(frames, workspaceSize);

@@ -43,7 +43,7 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
                 f.Height = workspaceSize.Height;
                 // Frames first span the whole workspace and adapt to it, which sets the aspect
                 // ratio used below for frames without a view box.
-                f.Adapt(FrameAdaptMode.SpanWorkspace);
+                f.Adapt(FrameAdaptMode.SetWidthToFitRoiARAndZoomToFitRoi);
             }
 
             PostAdaptionLayout(frames, workspaceSize);

@@ -189,7 +189,7 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
 
                 // The preset is applied to every frame that started with zero size, not only to
                 // the ones given the minimum size.
-                item.Adapt(FrameAdaptMode.ApplyPreset);
+                item.Adapt(FrameAdaptMode.SetWidthToFitRoiARAndZoomToFitRoi);
             }
 
             // The second pass rearranges the rows and packs exposures and volumes using the sizes
@@ -233,7 +233,7 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
                 }
                 // The adapt step runs even for frames without a matching constraint, and those
                 // frames keep their previous geometry.
-                mediaFrameModel.Adapt(FrameAdaptMode.ApplyPresetToLightDesk);
+                mediaFrameModel.Adapt(FrameAdaptMode.ZoomToFitRoi);
             }
 
             foreach (var placeholder in placeholdersWithLayoutConstraints)
@@ -536,33 +536,33 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
                 }
                 switch (item.MediaRoot.MediaDescriptor.Classification)
                 {
-                    case MediaClassification.Documentation:
+                    case MediaClassification.ExtraoralXRayOPG:
                         opgs.Add(item);
                         continue;
-                    case MediaClassification.Panorama:
-                    case MediaClassification.Dvt2D:
+                    case MediaClassification.ExtraoralXRayBitewing:
+                    case MediaClassification.IntraoralXRayBitewing:
                         bitewings.Add(item);
                         continue;
-                    case MediaClassification.MedicalImage:
+                    case MediaClassification.Photo:
                         exposures.Add(item);
                         continue;
-                    case MediaClassification.PanoCefSequence:
+                    case MediaClassification.IntraoralXRayEndoSequence:
                         sequences.Add(item);
                         continue;
-                    case MediaClassification.XAndNumberedRay:
-                    case MediaClassification.XrayBitewing:
+                    case MediaClassification.IntraoralXRay:
+                    case MediaClassification.IntraoralXRayStatus:
                         xrays.Add(item);
                         continue;
-                    case MediaClassification.Scan3D:
+                    case MediaClassification.ExtraoralXRayVolume:
                         volumes.Add(item);
                         continue;
-                    case MediaClassification.Sephalo:
-                    case MediaClassification.Thumb:
-                    case MediaClassification.ThumbFreeLeft:
-                    case MediaClassification.ThumbFreeRight:
+                    case MediaClassification.ExtraoralXRayCeph:
+                    case MediaClassification.ExtraoralXRayCephLateral:
+                    case MediaClassification.ExtraoralXRayCephAP:
+                    case MediaClassification.ExtraoralXRayCephPA:
                         ceph.Add(item);
                         continue;
-                    case MediaClassification.Tsa:
+                    case MediaClassification.ExtraoralXRayTransversal:
                         tsa.Add(item);
                         continue;
                     // Any classification not listed here is treated as an exposure.

@@ -35,7 +35,7 @@ namespace Evvovik.Business.MediaDisplay.Widgets
             set => PropertyChanged.CompareSetRaiseProperty(ref _showSelectableFrameTypes, value, () => ShowSelectableFrameTypes);
         }
 
-        public MFType CurrentMediaFrameChangeType => Context?.Let(i => i.CurrentMediaFrame.GetMFType());
+        public MFType CurrentMediaFrameChangeType => Context?.GetValueOrDefault(i => i.CurrentMediaFrame.GetMFType());
 
         private IDynamicMediaWorkspaceBase DynamicMediaWorkspace => Context as IDynamicMediaWorkspaceBase;
 
@@ -76,7 +76,7 @@ namespace Evvovik.Business.MediaDisplay.Widgets
         #region Overrides of CommandWidgetModelBase<IMediaWorkspaceModel>
         protected override bool CanExecuteCommand()
         {
-            var mediaframe = Context?.Let(i => i.CurrentMediaFrame);
+            var mediaframe = Context?.GetValueOrDefault(i => i.CurrentMediaFrame);
             // Disabled while the selection is already shown and when there is no current frame.
             if (ShowSelectableFrameTypes || mediaframe == null) { return false; }
 

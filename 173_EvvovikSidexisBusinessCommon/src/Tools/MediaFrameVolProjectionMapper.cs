@@ -204,7 +204,7 @@ namespace Evvovik.Sidexis.Business.Common.Tools
                 .DefineMap<TSrc, TDest>()
                 .Prop(i => i.Height)
                 .Action((src, dest) => {
-                                dest.Adapt(FrameAdaptMode.UseBottomLeftAsFocus);
+                                dest.Adapt(FrameAdaptMode.SetWidthToFitRoiAR);
                             });
         }
 
@@ -280,7 +280,7 @@ namespace Evvovik.Sidexis.Business.Common.Tools
                 {
                     dest.MeshOpacity = _propertyStore.GetRemainingProperty<double>(dest, "MeshOpacity");
                 })
-                .Action((src, dest) => { dest.Adapt(FrameAdaptMode.UseBottomLeftAsFocus); });
+                .Action((src, dest) => { dest.Adapt(FrameAdaptMode.SetWidthToFitRoiAR); });
         }
 
         /// <summary>
@@ -321,7 +321,7 @@ namespace Evvovik.Sidexis.Business.Common.Tools
                 {
                     _propertyStore.SaveRemainingProperty(dest, "MeshOpacity", src.MeshOpacity);
                 })
-                .Action((src, dest) => { dest.Adapt(FrameAdaptMode.UseBottomLeftAsFocus); });
+                .Action((src, dest) => { dest.Adapt(FrameAdaptMode.SetWidthToFitRoiAR); });
         }
 
 
