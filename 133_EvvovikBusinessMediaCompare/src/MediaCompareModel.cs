@@ -10,6 +10,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensio
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+using VelnoLin.Business.MediaManagement.MediaBase.Memory;
 using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Tools.Context;

@@ -31,7 +31,7 @@ namespace Evvovik.Business.MediaManagement
             _helpManager = helpManager;
         }
 
-        public LayoutableView CreateLayoutableView(ContextCategory category, IMediaManagementModel model, string description)
+        public LayoutableView CreateLayoutableView(ContextCategory category, IMediaManagementModel model, string description = null)
         {
             // Both factories are resolved per call, so every view gets a fresh view model built
             // around the same model instance.

@@ -179,7 +179,7 @@ namespace Evvovik.Business.MediaManagement
 
             // The media list is loaded only while it is empty, so repeated calls don't reload it.
             if (this.MediaSummaryListCount < 1)
-                UpdateMediaList(registerForNotificationCenter: true);
+                UpdateMediaList(true);
         }
 
         /// <summary>

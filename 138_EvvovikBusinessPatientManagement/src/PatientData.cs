@@ -8,6 +8,8 @@ using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Tools;
 using VelnoLin.Business.OrderManagement.Contracts;
 using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
 
 namespace Evvovik.Business.PatientManagement
 {
@@ -84,5 +86,33 @@ namespace Evvovik.Business.PatientManagement
         public bool IsSaving { get; private set; }
         public bool IsCreating { get; private set; }
         public bool CanModify { get; private set; }
+
+        public bool IsDeleted { get; set; }
+        public Sex Gender => Sex;
+        public string BirthPlace => Birthplace;
+
+        /// <summary>
+        /// The external id when <see cref="IsCardIdExternal"/> is set, else the internal card id.
+        /// </summary>
+        public string CardId
+        {
+            get { return IsCardIdExternal ? ExternalPatientId : InternalCardId; }
+            set { if (IsCardIdExternal) ExternalPatientId = value; else InternalCardId = value; }
+        }
+
+        public bool IsCardIdExternal { get; set; }
+
+        public IUserModel TryGetAttendingDoctor() => AttendingDoctorModel;
+        public Task<IUserModel> TryGetAttendingDoctorAsync(CancellationToken cancellationToken = default) => Task.FromResult(TryGetAttendingDoctor());
+        public MemoryStream TryGetPatientImage() => PatientImage;
+        public Task<MemoryStream> TryGetPatientImageAsync(CancellationToken cancellationToken = default) => Task.FromResult(PatientImage);
+        public MemoryStream GetPatientImage() => PatientImage;
+        public Task<MemoryStream> GetPatientImageAsync() => Task.FromResult(PatientImage);
+        public bool GetHasPatientImage() => PatientImage != null;
+        public Task<bool> GetHasPatientImageAsync() => Task.FromResult(GetHasPatientImage());
+        public void SetPatientImageUnloaded() => PatientImage = null;
+        public bool GetHasDisplayableMedia(bool includeDeleted = false) => HasXRayImages;
+        public Task<bool> GetHasDisplayableMediaAsync(bool includeDeleted = false, CancellationToken cancellationToken = default) => Task.FromResult(HasXRayImages);
+        public bool Equals(IPatientModel other) => other != null && other.Guid == Guid;
     }
 }

@@ -152,6 +152,12 @@ namespace Evvovik.Business.PatientManagement
 
             NewPatientCommand = new FenterixUICommand(x => OnNewPatientCommand(),
                                                  x => CanDoNewPatientCommand());
+
+            DeletePatientCommand = new FenterixUICommand(x => _patientManager.DeletePatient(SelectedPatient),
+                                                    x => !IsInEditState && SelectedPatient != null && !SelectedPatient.IsDeleted && _patientManager.CanDelete(SelectedPatient, out _));
+
+            UndeletePatientCommand = new FenterixUICommand(x => _patientManager.UndeletePatient(SelectedPatient),
+                                                      x => !IsInEditState && SelectedPatient != null && SelectedPatient.IsDeleted && _patientManager.CanUndelete(SelectedPatient, out _));
         }
 
         #endregion Construction
@@ -196,6 +202,8 @@ namespace Evvovik.Business.PatientManagement
         public IFenterixUICommand RegisterAndGotoNextStepCommand { get; private set; }
         public IFenterixUICommand NewPatientCommand { get; private set; }
         public IFenterixUICommand EditPatientCommand { get; private set; }
+        public IFenterixUICommand DeletePatientCommand { get; private set; }
+        public IFenterixUICommand UndeletePatientCommand { get; private set; }
 
         public IPatientModel EditPatient
         {
@@ -225,6 +233,18 @@ namespace Evvovik.Business.PatientManagement
         public IPatientModel SelectedPatient
         {
             get { return _selectedPatientItem == null ? null : _selectedPatientItem.Model; }
+            set
+            {
+                // The list selects a row that holds the given patient; null clears the selection.
+                if (Equals(SelectedPatient, value)) return;
+                IPatientListPresentationItem item = null;
+                if (value != null)
+                {
+                    item = GetNewPatientListModel();
+                    item.AttachData(value);
+                }
+                PatientListModel.SelectedItem = item;
+            }
         }
 
         public bool IsInEditState
