@@ -44,9 +44,10 @@ namespace Evvovik.Exposure.Client
 		private const int DEFAULT_EXPOSURE_COUNTDOWN_IN_SECONDS = 5;
 		private const bool DEFAULT_SHOW_SENSOR_GUIDANCE = true;
 
+		// The same default as the stored template configuration's.
 		private const SensorHolderSystem
 			DEFAULT_SENSOR_HOLDER_SYSTEM =
-				SensorHolderSystem.Valtara_evvovik;
+				SensorHolderSystem.AimRight;
 
 		/// <summary>
 		///     Use this to synchronize all identical static properties of multiple instances.

@@ -2,6 +2,7 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using Evvovik.Exposure.Common.Viewsets.Interfaces;
+using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
 
 namespace Evvovik.Exposure.Common.Viewsets
 {
@@ -18,6 +19,17 @@ namespace Evvovik.Exposure.Common.Viewsets
 			InitializeComponent();
 
 			DataContextChanged += HandleDataContextChanged;
+		}
+
+		/// <summary>
+		/// How far one unit of this view reaches in its window, across and down (with the transforms of the views
+		/// that hold it, a turn of the sensor's image included); one each while the view stands in no window.
+		/// </summary>
+		public Vector GetScale(SensorOrientation sensorOrientation)
+		{
+			var window = Window.GetWindow(this);
+			var unit = window == null ? new Rect(0, 0, 1, 1) : TransformToAncestor(window).TransformBounds(new Rect(0, 0, 1, 1));
+			return new Vector(unit.Width, unit.Height);
 		}
 
 		/// <summary>

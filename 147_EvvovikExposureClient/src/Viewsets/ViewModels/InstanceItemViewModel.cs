@@ -71,15 +71,15 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
 
         protected void PerformFrameUpdateConditionally(SensorOrientation previousOrientation)
         {
-            // An empty MaximumSize or an Unspecified orientation on either side leaves the frame
+            // An empty MaximumSize or an Undefined orientation on either side leaves the frame
             // untouched, because there is no bound or direction to rotate against.
-            if (Size.Empty == MaximumSize || previousOrientation == SensorOrientation.Unspecified || SensorOrientation == SensorOrientation.Unspecified)
+            if (Size.Empty == MaximumSize || previousOrientation == SensorOrientation.Undefined || SensorOrientation == SensorOrientation.Undefined)
                 return;
-            // Skip when the orientation stays within the same group (RotatedKC/RotatedReverseKC or
-            // Normal/ReverseKC), or when the frame already has the shape of the new group: wide
+            // Skip when the orientation stays within the same group (the horizontal Degree090/Degree270
+            // or the vertical Degree000/Degree180), or when the frame already has the shape of the new group: wide
             // for rotated, tall for normal. Only a group change on a frame that still has the old
             // aspect swaps width and height.
-            if (((SensorOrientation.RotatedReverseKC == previousOrientation || SensorOrientation.RotatedKC == previousOrientation) ? (SensorOrientation.RotatedReverseKC == SensorOrientation || SensorOrientation.RotatedKC == SensorOrientation) : (SensorOrientation.Normal == SensorOrientation || SensorOrientation.ReverseKC == SensorOrientation)) || ((SensorOrientation.RotatedReverseKC == SensorOrientation || SensorOrientation.RotatedKC == SensorOrientation) && Frame.Width > Frame.Height) || ((SensorOrientation.Normal == SensorOrientation || SensorOrientation.ReverseKC == SensorOrientation) && Frame.Height > Frame.Width))
+            if (((SensorOrientation.Degree270 == previousOrientation || SensorOrientation.Degree090 == previousOrientation) ? (SensorOrientation.Degree270 == SensorOrientation || SensorOrientation.Degree090 == SensorOrientation) : (SensorOrientation.Degree000 == SensorOrientation || SensorOrientation.Degree180 == SensorOrientation)) || ((SensorOrientation.Degree270 == SensorOrientation || SensorOrientation.Degree090 == SensorOrientation) && Frame.Width > Frame.Height) || ((SensorOrientation.Degree000 == SensorOrientation || SensorOrientation.Degree180 == SensorOrientation) && Frame.Height > Frame.Width))
                 return;
             // Width and height trade places, each capped by the opposite maximum dimension, so the
             // swapped frame never exceeds MaximumSize.

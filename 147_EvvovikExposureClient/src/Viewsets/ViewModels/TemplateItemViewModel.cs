@@ -141,73 +141,73 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
 
             switch (AnatomicRegions.First().LogicalName)
             {
-                case AnatomicRegionName.TOOTH_11 :
-                case AnatomicRegionName.TOOTH_12 :
-                case AnatomicRegionName.TOOTH_13 :
-                case AnatomicRegionName.TOOTH_21 :
-                case AnatomicRegionName.TOOTH_22 :
-                case AnatomicRegionName.TOOTH_23 :
-                case AnatomicRegionName.TOOTH_51 :
-                case AnatomicRegionName.TOOTH_52 :
-                case AnatomicRegionName.TOOTH_61 :
-                case AnatomicRegionName.TOOTH_62 :
+                case AnatomicRegionName.Tooth11 :
+                case AnatomicRegionName.Tooth12 :
+                case AnatomicRegionName.Tooth13 :
+                case AnatomicRegionName.Tooth21 :
+                case AnatomicRegionName.Tooth22 :
+                case AnatomicRegionName.Tooth23 :
+                case AnatomicRegionName.Tooth51 :
+                case AnatomicRegionName.Tooth52 :
+                case AnatomicRegionName.Tooth61 :
+                case AnatomicRegionName.Tooth62 :
                 {
                     // The teeth in this group default to ToothUp.
                     SensorOrientation = SensorOrientation.ToothUp;
                     break;
                 }
-                case AnatomicRegionName.TOOTH_24 :
-                case AnatomicRegionName.TOOTH_25 :
-                case AnatomicRegionName.TOOTH_26 :
-                case AnatomicRegionName.TOOTH_27 :
-                case AnatomicRegionName.TOOTH_28 :
-                case AnatomicRegionName.TOOTH_34 :
-                case AnatomicRegionName.TOOTH_35 :
-                case AnatomicRegionName.TOOTH_36 :
-                case AnatomicRegionName.TOOTH_37 :
-                case AnatomicRegionName.TOOTH_38 :
-                case AnatomicRegionName.TOOTH_63 :
-                case AnatomicRegionName.TOOTH_64 :
-                case AnatomicRegionName.TOOTH_65 :
-                case AnatomicRegionName.TOOTH_73 :
-                case AnatomicRegionName.TOOTH_74 :
-                case AnatomicRegionName.TOOTH_75 :
+                case AnatomicRegionName.Tooth24 :
+                case AnatomicRegionName.Tooth25 :
+                case AnatomicRegionName.Tooth26 :
+                case AnatomicRegionName.Tooth27 :
+                case AnatomicRegionName.Tooth28 :
+                case AnatomicRegionName.Tooth34 :
+                case AnatomicRegionName.Tooth35 :
+                case AnatomicRegionName.Tooth36 :
+                case AnatomicRegionName.Tooth37 :
+                case AnatomicRegionName.Tooth38 :
+                case AnatomicRegionName.Tooth63 :
+                case AnatomicRegionName.Tooth64 :
+                case AnatomicRegionName.Tooth65 :
+                case AnatomicRegionName.Tooth73 :
+                case AnatomicRegionName.Tooth74 :
+                case AnatomicRegionName.Tooth75 :
                 {
                     // The teeth in this group default to ToothUpDistal.
                     SensorOrientation = SensorOrientation.ToothUpDistal;
                     break;
                 }
-                case AnatomicRegionName.TOOTH_31 :
-                case AnatomicRegionName.TOOTH_32 :
-                case AnatomicRegionName.TOOTH_33 :
-                case AnatomicRegionName.TOOTH_41 :
-                case AnatomicRegionName.TOOTH_42 :
-                case AnatomicRegionName.TOOTH_43 :
-                case AnatomicRegionName.TOOTH_71 :
-                case AnatomicRegionName.TOOTH_72 :
-                case AnatomicRegionName.TOOTH_81 :
-                case AnatomicRegionName.TOOTH_82 :
+                case AnatomicRegionName.Tooth31 :
+                case AnatomicRegionName.Tooth32 :
+                case AnatomicRegionName.Tooth33 :
+                case AnatomicRegionName.Tooth41 :
+                case AnatomicRegionName.Tooth42 :
+                case AnatomicRegionName.Tooth43 :
+                case AnatomicRegionName.Tooth71 :
+                case AnatomicRegionName.Tooth72 :
+                case AnatomicRegionName.Tooth81 :
+                case AnatomicRegionName.Tooth82 :
                 {
                     // The teeth in this group default to ToothUpMesial.
                     SensorOrientation = SensorOrientation.ToothUpMesial;
                     break;
                 }
-                case AnatomicRegionName.TOOTH_14 :
-                case AnatomicRegionName.TOOTH_15 :
-                case AnatomicRegionName.TOOTH_16 :
-                case AnatomicRegionName.TOOTH_17 :
-                case AnatomicRegionName.TOOTH_18 :
-                case AnatomicRegionName.TOOTH_44 :
-                case AnatomicRegionName.TOOTH_45 :
-                case AnatomicRegionName.TOOTH_46 :
-                case AnatomicRegionName.TOOTH_47 :
-                case AnatomicRegionName.TOOTH_48 :
-                case AnatomicRegionName.TOOTH_53 :
-                case AnatomicRegionName.TOOTH_54 :
-                case AnatomicRegionName.TOOTH_55 :
-                case AnatomicRegionName.TOOTH_83 :
-                case AnatomicRegionName.TOOTH_84 :
-                case AnatomicRegionName.TOOTH_85 :
+                case AnatomicRegionName.Tooth14 :
+                case AnatomicRegionName.Tooth15 :
+                case AnatomicRegionName.Tooth16 :
+                case AnatomicRegionName.Tooth17 :
+                case AnatomicRegionName.Tooth18 :
+                case AnatomicRegionName.Tooth44 :
+                case AnatomicRegionName.Tooth45 :
+                case AnatomicRegionName.Tooth46 :
+                case AnatomicRegionName.Tooth47 :
+                case AnatomicRegionName.Tooth48 :
+                case AnatomicRegionName.Tooth53 :
+                case AnatomicRegionName.Tooth54 :
+                case AnatomicRegionName.Tooth55 :
+                case AnatomicRegionName.Tooth83 :
+                case AnatomicRegionName.Tooth84 :
+                case AnatomicRegionName.Tooth85 :
                 {
                     // The teeth in this group default to ToothRight.
                     SensorOrientation = SensorOrientation.ToothRight;
