@@ -17,7 +17,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
-using VelnoLin.Business.MediaManagement.Contracts.Session.MediaWorkspace;
 using VelnoLin.Business.MediaManagement.Interaction;
 using VelnoLin.Business.MediaManagement.MediaBase.Memory;
 using VelnoLin.Business.MediaManagement.MediaFrame.Base;
@@ -42,12 +41,10 @@ using VelnoLin.Tools.Extensions.Progress;
 using VelnoLin.Tools.Extensions.Progress.Contracts;
 using VelnoLin.Tools.TypeMapping;
 using Evvovik.Business.Imaging3D.Contracts;
-using Evvovik.Business.Imaging3D.Contracts.VolumeSlices;
 using Evvovik.Imaging3D.Resources.Properties;
 using Evvovik.Presentation.Imaging3D.Contracts;
 using Evvovik.Sidexis.Business.Common;
 using Evvovik.Sidexis.Business.Common.Contracts.Help;
-using Evvovik.Sidexis.Business.Common.Contracts.MediaCheck;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 using Evvovik.Sidexis.Business.Common.MediaSummaryContainer;
@@ -282,7 +279,7 @@ namespace Evvovik.Business.Imaging3D
 
         public IMediaWorkspaceModelInternal GetInstance()
         {
-            var result = _workspaceFactory.Invoke();
+            var result = (Imaging3DWorkspace)_workspaceFactory.Invoke();
 
             result.LogicalTypeName = LogicalTypeName;
             result.Title = Title;
@@ -310,7 +307,7 @@ namespace Evvovik.Business.Imaging3D
             if (!IsEnoughMemoryAvailableToOpenMedia(frames.Select(it => it.MediaRoot)))
             {
                 return new WorkspaceRestorationResult(false,
-                    WorkspaceRestorationIssue.InsufficientMemory.AsEnumerable());
+                    WorkspaceRestorationIssue.CannotAllocateMemory.AsEnumerable());
             }
 
             // A frame whose media is deleted, or hidden while the filter does not show deleted
@@ -318,7 +315,7 @@ namespace Evvovik.Business.Imaging3D
             if (frames.Any(it => it.MediaRoot.IsDeleted || (it.MediaRoot.IsHidden && !MediaFilter.ShowDeletedData)))
             {
                 return new WorkspaceRestorationResult(false,
-                    WorkspaceRestorationIssue.MissingData.AsEnumerable());
+                    WorkspaceRestorationIssue.MediaDeleted.AsEnumerable());
             }
 
             _restoreInfo.MediaFrameModels = frames;
@@ -512,7 +509,7 @@ namespace Evvovik.Business.Imaging3D
             {
                 _layoutManager.TryUnregisterView(_view);
                 UnregisterCommonCommands(_view);
-                _view.View.ViewModel.Dispose();
+                ((IImaging3DWorkspaceView)_view.View).ViewModel.Dispose();
             }
 
             MediaFramesInternal.Clear();

@@ -95,7 +95,7 @@ namespace Evvovik.Api.AppServices.V5.Viewset {
         [Route("")]
         [ActionName("CreateViewsetInstance")]
         public Guid CreateViewsetInstance(ViewsetInstanceCreationInfo viewsetInstanceCreationInfo) {
-            var targetPatient = _patientManager.GetPatientModel(viewsetInstanceCreationInfo.PatientId);
+            var targetPatient = _patientManager.TryGetPatient(viewsetInstanceCreationInfo.PatientId, false);
             var descriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(viewsetInstanceCreationInfo.DescriptorLogicalName);
             var orderModel = _orderManager.GetOrderModel(viewsetInstanceCreationInfo.OrderId);
 
@@ -185,13 +185,13 @@ namespace Evvovik.Api.AppServices.V5.Viewset {
             // Maps the API enum onto the exposure enum; an unmatched value falls back to the
             // default.
             var sensorOrientation =
-                orientation == IntraoralSensorOrientation.Unknown   ? SensorOrientation.Unknown :
-                orientation == IntraoralSensorOrientation.Landscape ? SensorOrientation.Landscape :
-                orientation == IntraoralSensorOrientation.Portrait  ? SensorOrientation.Portrait :
-                orientation == IntraoralSensorOrientation.Rotated   ? SensorOrientation.Rotated :
+                orientation == IntraoralSensorOrientation.Unknown   ? SensorOrientation.Undefined :
+                orientation == IntraoralSensorOrientation.Landscape ? SensorOrientation.HorizontalLeft :
+                orientation == IntraoralSensorOrientation.Portrait  ? SensorOrientation.VerticalBottom :
+                orientation == IntraoralSensorOrientation.Rotated   ? SensorOrientation.VerticalTop :
                                                                       default(SensorOrientation);
 
-            var fileName = sensorOrientation.TryGetSensorGuidanceFileName(sensorHolderSystem, classicRegions);
+            var fileName = Evvovik.Exposure.Common.Viewsets.SensorGuidanceExtensions.TryGetSensorGuidanceFileName(sensorOrientation, sensorHolderSystem, classicRegions);
             // No guide image for this orientation and region set gives 404, with the inputs echoed
             // in the message.
             if (fileName == null)
