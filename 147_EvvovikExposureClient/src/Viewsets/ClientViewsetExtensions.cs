@@ -1,19 +1,93 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Business.Model.AnatomicRegion;
+using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
+using VelnoLin.Data.Dto.Viewsets;
+using VelnoLin.Tools.Types;
+using Evvovik.Exposure.Client.Viewsets.ViewModels;
 using Evvovik.Exposure.Common.Viewsets;
+using Evvovik.Exposure.Common.Viewsets.Interfaces;
 using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
 
 namespace Evvovik.Exposure.Client.Viewsets
 {
     /// <summary>
-    /// What the client's viewset view models need beside the common viewset conversions: the sensor turned a quarter,
-    /// and the floating image that follows the cursor while a box is dragged.
+    /// What the client's viewset view models need beside the common viewset conversions: a stored template as the
+    /// editor's template and back, the sensor turned a quarter, and the floating image that follows the cursor while a
+    /// box is dragged.
     /// </summary>
     public static class ClientViewsetExtensions
     {
+        /// <summary>
+        /// The stored template as the editor shows it: its boxes as template items, its name and description those of
+        /// its media descriptor in the current UI culture (the descriptor's logical name where it has none), and the
+        /// descriptor's big icon.
+        /// </summary>
+        public static ITemplateViewModel TransformTemplate(this ViewsetTemplateDto templateDto, IMediaDescriptorNameResolver mediaDescriptorNameResolver,
+            IMediaBaseDescriptorManager mediaBaseDescriptorManager, IImageRepository imageRepository)
+        {
+            var totalSize = templateDto.TotalSize.TransformSize();
+            var items = (templateDto.ViewBoxes ?? Enumerable.Empty<ViewBoxDto>())
+                .Select(viewBoxDto => (ITemplateItemViewModel)new TemplateItemViewModel(
+                    viewBoxDto.MediaDescriptorLogicalName,
+                    viewBoxDto.SensorRotation.TransformSensorOrientation(),
+                    viewBoxDto.Frame.TransformRectangle(),
+                    viewBoxDto.OrderPosition,
+                    totalSize,
+                    ClassicRegionCollection.SafeDeserialize(viewBoxDto.AnatomicRegion)
+                        .Select(item => AnatomicRegion.CreateFromString(item, SettingsAdapter.IsDentalChartFdi))))
+                .ToList();
+            var descriptor = mediaBaseDescriptorManager.TryGetByLogicalName(templateDto.AssociatedMediaDescriptorName);
+            var icon = descriptor == null ? null : imageRepository.TryGetBigDescriptorIcon(descriptor);
+            icon?.Freeze();
+
+            var template = new TemplateViewModel(templateDto.AssociatedMediaDescriptorName, totalSize, items, icon,
+                descriptor == null ? templateDto.AssociatedMediaDescriptorName : mediaDescriptorNameResolver.ShortName(descriptor, CultureInfo.CurrentUICulture),
+                descriptor == null ? string.Empty : mediaDescriptorNameResolver.VerboseName(descriptor, CultureInfo.CurrentUICulture),
+                templateDto.IsSystemTemplate)
+            {
+                CreationTimeStamp = templateDto.CreationTimeStamp,
+                LastUsageTimeStamp = templateDto.LastUsageTimeStamp
+            };
+            template.ResetModifiedFlags();
+            return template;
+        }
+
+        /// <summary>
+        /// The editor's template as a template to store: each item as a box with its frame, sensor rotation and
+        /// regions, and the name and description as the localization of the current UI culture.
+        /// </summary>
+        public static ViewsetTemplateDto TransformTemplateBack(this ITemplateViewModel templateViewModel)
+        {
+            return new ViewsetTemplateDto
+            {
+                AssociatedMediaDescriptorName = templateViewModel.AssociatedMediaDescriptorName,
+                CreationTimeStamp = templateViewModel.CreationTimeStamp,
+                LastUsageTimeStamp = templateViewModel.LastUsageTimeStamp,
+                TotalSize = templateViewModel.TotalSize.TransformSizeBack(),
+                IsSystemTemplate = templateViewModel.IsSystemTemplate,
+                ViewBoxes = templateViewModel.ViewsetItems.Select(item => new ViewBoxDto
+                {
+                    MediaDescriptorLogicalName = item.MediaDescriptorLogicalName,
+                    SensorRotation = item.SensorOrientation.TransformSensorOrientationBack(),
+                    Frame = item.Frame.TransformRectangleBack(),
+                    OrderPosition = item.OrderPosition,
+                    AnatomicRegion = item.AnatomicRegions.ToClassicRegionCollection().Serialize()
+                }).ToList(),
+                DescriptorLocalizations = new List<DescriptorLocalizationDto>
+                {
+                    new DescriptorLocalizationDto { Culture = CultureInfo.CurrentUICulture.Name, ShortName = templateViewModel.Name, VerboseName = templateViewModel.Description }
+                }
+            };
+        }
+
         [StructLayout(LayoutKind.Sequential)]
         public struct NativePoint
         {
