@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.MediaFileIO;
@@ -10,13 +11,29 @@ using Evvovik.MediaStorage.Tools;
 
 namespace Evvovik.MediaStorage.Save
 {
-    public class DicomMultiFrameSaver : IMediaBaseModelSaver
+    public class DicomMultiFrameSaver : IMediaBaseModelSaver, IVolumeSaver
     {
         private readonly AcquisitionInfoGateway _acquisitionInfoGateway;
+        private readonly IChunkService _chunkService;
 
-        public DicomMultiFrameSaver(AcquisitionInfoGateway acquisitionInfoGateway)
+        public DicomMultiFrameSaver(AcquisitionInfoGateway acquisitionInfoGateway, IChunkService chunkService)
         {
             _acquisitionInfoGateway = acquisitionInfoGateway;
+            _chunkService = chunkService;
+        }
+
+        /// <summary>
+        /// As the volume saver of its file type, the DICOM stream of the volume is stored at the medium's virtual path
+        /// through the chunk service, as the medium's other binary data is.
+        /// </summary>
+        public void Save(string virtualPath, IVolumeModel volumeModel)
+        {
+            using (var stream = Save(volumeModel))
+            using (var memoryStream = new MemoryStream())
+            {
+                stream.CopyTo(memoryStream);
+                _chunkService.Save(virtualPath, memoryStream.ToArray());
+            }
         }
         public string SupportedFileType
         {

@@ -91,8 +91,6 @@ public class BootstrapperEvvovikConfiguration : FenterixBootstrapperConfiguratio
         // DicomSingleFrameSaver is also registered as a media saver in RegisterEncoders. This
         // plain registration lets it be resolved by its concrete type.
         container.Register<DicomSingleFrameSaver>();
-
-        container.Register<RawInfoToEvvovikTiffConverter>();
     }
 
     private static void RegisterDecoders(QuaraRix container)
@@ -122,7 +120,7 @@ public class BootstrapperEvvovikConfiguration : FenterixBootstrapperConfiguratio
         container.RegisterImporter<StlToCadCamCaseImporter>();
         container.Register<IStlToCadCamCaseImporter, StlToCadCamCaseImporter>();
 
-        container.RegisterImporter<DicomSidexis4MultiFrameFileImporter>();
+        container.RegisterImporter<DicomMultiFrameFileImporter>();
 
         // Register the volume file importer as a possible DICOM directory importer. 
         RegisterDirectoryImporter<EvvovikVolumeFileImport>(container);
