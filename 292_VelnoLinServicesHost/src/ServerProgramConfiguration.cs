@@ -1,4 +1,11 @@
+using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Services.LockingService.Contracts.Service;
+using VelnoLin.Services.LockingService.Contracts.Service.Configuration;
+using VelnoLin.Services.LockingService.Service;
+using VelnoLin.Services.ProvisioningService.Contracts;
+using VelnoLin.Tools.Communication;
+using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.ServiceDiscovery;
@@ -6,7 +13,8 @@ using VelnoLin.Tools.ServiceDiscovery;
 namespace VelnoLin.Services.Host
 {
     /// <summary>
-    /// What the server program adds to the configurations of its role and layer. Its bootstrapper runs in the Server
+    /// What the server program adds to the configurations of its role and layer: the discovery registrar and the hosts of
+    /// the WCF services that the clients name (locking, provisioning, notification; the maintenance contract has no operation to serve). Its bootstrapper runs in the Server
     /// execution context: the API configuration loads the facade stubs of that context and the module catalog the
     /// server-role modules. The server's other facade stubs name other contexts; after the modules, this loads the stubs
     /// of each of those contexts as the API configuration loads the stubs of its own, into the same container.
@@ -21,6 +29,16 @@ namespace VelnoLin.Services.Host
         {
             // The stubs announce their endpoints to the discovery registrar, which nothing else registers.
             container.RegisterSingletonInstance<IDiscoveryServiceRegistrar, EndpointInfoRegistrar>();
+        }
+
+        public override void InitializeComponents(QuaraRix container)
+        {
+            // The WCF services that the clients reach under these endpoint names; no stub or module registers their hosts.
+            var hosts = container.Resolve<IServiceHostRegistrar>();
+            var locking = new LockingServiceFacade(new LockingServiceLogic(LockingServiceConfiguration.Section.LeaseTimeout));
+            hosts.RegisterHost<ILockingService>(() => locking, "lockingService", new ServiceMetadata<ILockingService>());
+            hosts.RegisterHost(container.Resolve<IProvisioningService>, "provisioningService", new ServiceMetadata<IProvisioningService>());
+            hosts.RegisterHost(container.Resolve<INotificationService>, "notificationService", new ServiceMetadata<INotificationService>());
         }
 
         public override void InitializeModules(QuaraRix container)

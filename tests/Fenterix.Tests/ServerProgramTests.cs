@@ -1,14 +1,22 @@
 using System;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.ServiceModel;
+using System.ServiceModel.Description;
 using Microsoft.Practices.Unity;
 using VelnoLin.Common;
+using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Services.Host;
+using VelnoLin.Services.LockingService.Contracts.Service;
+using VelnoLin.Services.NotificationService.Legacy;
 using VelnoLin.Services.ProvisioningService.Contracts;
+using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Communication.WcfProxy;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
@@ -26,6 +34,43 @@ namespace Fenterix.Tests
         [Fact]
         public void TheV3EntryPointAnswersOverHttpOnTheAppServicesPort()
         {
+            using (var hosting = StartHosting())
+            using (var client = new HttpClient())
+            {
+                var answer = client.GetAsync(hosting.Prefixes[0] + "v3").Result;
+
+                Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
+                Assert.Contains("App Services V3", answer.Content.ReadAsStringAsync().Result);
+            }
+        }
+
+        /// <summary>
+        /// The locking service that the server program hosts over WCF on the data-services port: through the code's own
+        /// client proxy, a lock that one session holds is refused to another until the first releases it.
+        /// </summary>
+        [Fact]
+        public void ALockTakenThroughTheHostedLockingServiceIsRefusedToASecondHolder()
+        {
+            using (var hosting = StartHosting())
+            {
+                var address = hosting.ServiceAddresses.Single(uri => uri.AbsolutePath.EndsWith("/lockingService"));
+                var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(ILockingService)), new BasicHttpBinding(), new EndpointAddress(address));
+                var locking = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<ILockingService>(), endpoint);
+                var resource = new[] { Guid.NewGuid().ToString() };
+
+                Assert.True(locking.AcquireSafe("first", resource, "first", false).Single().Success);
+                Assert.False(locking.AcquireSafe("second", resource, "second", false).Single().Success);
+                locking.Release("first", resource);
+                Assert.True(locking.AcquireSafe("second", resource, "second", false).Single().Success);
+            }
+        }
+
+        /// <summary>
+        /// The server's hosting on free ports of this machine, over what the V3 stub registered with the server role's
+        /// registrars and the WCF hosts that the server program's configuration registers.
+        /// </summary>
+        private static ServerHosting StartHosting()
+        {
             var configuration = ServiceConsumerConfiguration.GetInstance();
             configuration.AppServicesPort = FreePort();
             configuration.SecuredAppServicesPort = FreePort();
@@ -41,19 +86,15 @@ namespace Fenterix.Tests
             container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
             container.Fluent(c => c.RegisterSingletonInstance(new Discovery()).SetRole<IDiscoveryServiceRegistrar>());
             container.Fluent(c => c.RegisterSingletonInstance(new VelnoLin.Data.Services.ProvisioningService()).SetRole<IProvisioningService>());
+            container.Fluent(c => c.RegisterSingletonInstance(new NotificationServiceFacade(new LegacyNotificationManager(LoggerService.GetInstance(), TimeSpan.FromSeconds(30))))
+                .SetRole<INotificationService>());
+            new ServerProgramConfiguration().InitializeComponents(container);
             ((FenterixFacadeStub) Activator.CreateInstance(typeof(FenterixFacadeStub).Assembly.GetType("Evvovik.Api.AppServices.V3.AppServicesServerFacadeStub", true), true))
                 .RegisterComponents(container);
 
-            using (var hosting = new ServerHosting(container))
-            using (var client = new HttpClient())
-            {
-                hosting.Start();
-
-                var answer = client.GetAsync(hosting.Prefixes[0] + "v3").Result;
-
-                Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
-                Assert.Contains("App Services V3", answer.Content.ReadAsStringAsync().Result);
-            }
+            var hosting = new ServerHosting(container);
+            hosting.Start();
+            return hosting;
         }
 
         private static string FreePort()
