@@ -8,8 +8,6 @@ using System.Runtime.InteropServices;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.Documents;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Tools.Filesystem;
-using VelnoLin.Tools.Filesystem.Contracts;
 
 using Evvovik.OptionsManager.Contracts;
 

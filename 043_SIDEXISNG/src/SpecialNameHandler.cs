@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
 using VelnoLin.Tools.Documents;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
@@ -235,6 +237,46 @@ namespace SIDEXISNG
                     return;
             }
             throw new ArgumentException("key");
+        }
+
+        /// <summary>
+        /// The readable special names are the names of the repository's string properties, e.g. "OptManProbing",
+        /// each read through its getter; the printer list stands under the name of its class, "AvailablePrinters".
+        /// </summary>
+        private Dictionary<string, Func<string>> BuildSpecialNameGetters(SpecialNameRepository specialNameRepository, AvailablePrinters availablePrinters)
+        {
+            var getters = GetSpecialNameProperties(property => property.GetGetMethod())
+                .ToDictionary(property => property.Name, property => (Func<string>)Delegate.CreateDelegate(typeof(Func<string>), specialNameRepository, property.GetGetMethod()));
+            getters[nameof(AvailablePrinters)] = availablePrinters.GetPrinterXML;
+            return getters;
+        }
+
+        /// <summary>
+        /// The writable special names are the repository's string properties with a setter, and the printer list.
+        /// </summary>
+        private Dictionary<string, Action<string>> BuildSpecialNameSetters(SpecialNameRepository specialNameRepository, AvailablePrinters availablePrinters)
+        {
+            var setters = GetSpecialNameProperties(property => property.GetSetMethod())
+                .ToDictionary(property => property.Name, property => (Action<string>)Delegate.CreateDelegate(typeof(Action<string>), specialNameRepository, property.GetSetMethod()));
+            setters[nameof(AvailablePrinters)] = availablePrinters.SetPrinterXML;
+            return setters;
+        }
+
+        /// <summary>
+        /// The special actions are the repository's public methods without parameters, named as they are, e.g.
+        /// "SyncSLIDASettingsToSidexis4".
+        /// </summary>
+        private Dictionary<string, Action> BuildSpecialActionPerformer(SpecialActionRepository specialActionRepository)
+        {
+            return typeof(SpecialActionRepository).GetMethods(BindingFlags.Public | BindingFlags.Instance | BindingFlags.DeclaredOnly)
+                .Where(method => method.ReturnType == typeof(void) && method.GetParameters().Length == 0)
+                .ToDictionary(method => method.Name, method => (Action)Delegate.CreateDelegate(typeof(Action), specialActionRepository, method));
+        }
+
+        private static IEnumerable<PropertyInfo> GetSpecialNameProperties(Func<PropertyInfo, MethodInfo> accessor)
+        {
+            return typeof(SpecialNameRepository).GetProperties(BindingFlags.Public | BindingFlags.Instance)
+                .Where(property => property.PropertyType == typeof(string) && accessor(property) != null);
         }
 
         private void PerformSpecialAction(string key)

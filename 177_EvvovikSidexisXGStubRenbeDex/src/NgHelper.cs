@@ -3,7 +3,7 @@ using System.Linq;
 
 namespace Evvovik.SidexisXGStub.RenbeDex
 {
-    public class NgHelper
+    public static class NgHelper
     {
         private static readonly Dictionary<string, string> _tokens = new Dictionary<string, string>
         {
@@ -32,7 +32,7 @@ namespace Evvovik.SidexisXGStub.RenbeDex
             // Reverses the mapping, walking the entries in the same order.
             return _tokens.Aggregate(input, (current, token) => current.Replace(token.Value, token.Key));
         }
-        public static string EnsurePostfixBackSlash(string path)
+        public static string EnsurePostfixBackSlash(this string path)
         {
             return !path.EndsWith("\\") ? path + "\\" : path;
         }

@@ -46,6 +46,14 @@ namespace VelnoLin.Tools.Exceptions
                 _actualValue = actualValue.ToString();
         }
 
+        /// <summary>
+        /// The message is the format with its arguments filled in.
+        /// </summary>
+        public FenterixInvalidArgumentException(string format, object[] args)
+            : base(string.Format(format, args))
+        {
+        }
+
         public FenterixInvalidArgumentException(string message, Exception innerException)
             : base(message, innerException)
         {

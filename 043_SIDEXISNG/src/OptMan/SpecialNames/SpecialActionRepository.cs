@@ -300,7 +300,7 @@ namespace SIDEXISNG.OptMan.SpecialNames
 
                     EnableThirdPartyVolumeExport = externalManufacturer.Equals("1"),
                     ThirdPartyVolumeExportProfileName = externalManufacturerProfile,
-                    SlidaExportOption = SIDEXISNG.OptMan.Util.SlidaXGToSidexis4Converter.TryConvertSlidaExportOption(receiveVolume, SlidaExportOption.AsExternalRecord)
+                    SlidaExportOption = SIDEXISNG.OptMan.Util.SlidaXGToSidexis4Converter.TryConvertSlidaExportOption(receiveVolume, SlidaExportOption.PartnerCanReceiveVolume)
                 };
 
                 _logger.Info($"[CreateOrderProductConfigurationItem] The following values have been determined for partner with name '{sectionName}':");

@@ -8,7 +8,7 @@ namespace SIDEXISNG.OptMan.Util
         /// <summary>
         /// Maps the legacy ReceiveVolume value: "0", "1" and "2" give the three options. Any other
         /// number, null, empty or non-numeric text gives defaultExportOption. int.Parse accepts
-        /// surrounding whitespace, so " 1" maps to Temporarily.
+        /// surrounding whitespace, so " 1" maps to Sidexis.
         /// </summary>
         public static SlidaExportOption TryConvertSlidaExportOption(string receiveVolumeXg, SlidaExportOption defaultExportOption)
         {
@@ -19,11 +19,11 @@ namespace SIDEXISNG.OptMan.Util
                 switch (receiveValue)
                 {
                     case 0:
-                        return SlidaExportOption.AsExternalRecord;
+                        return SlidaExportOption.PartnerCanReceiveVolume;
                     case 1:
-                        return SlidaExportOption.Temporarily;
+                        return SlidaExportOption.Sidexis;
                     case 2:
-                        return SlidaExportOption.ToTheOwnStation;
+                        return SlidaExportOption.Thumbnail2D;
                     default:
                         return defaultExportOption;
                 }

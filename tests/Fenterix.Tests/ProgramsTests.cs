@@ -1,0 +1,147 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using System.Threading.Tasks;
+using ConfigMigration;
+using Microsoft.Practices.Unity;
+using SIDEXISNG;
+using SIDEXISNG.OptMan;
+using SIDEXISNG.OptMan.SpecialNames;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Container;
+using Evvovik.OptionsManager.Contracts;
+using VelnoLin.Business.MediaManagement.Contracts.Configuration.AutoPostprocessing;
+using VelnoLin.Business.Model.Contracts.Configuration;
+using VelnoLin.Business.UserManagement.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using Evvovik.Sidexis.Business.Common.Contracts.Configuration.Slida;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The programs of their own, each through its own classes as its start joins them.
+    /// </summary>
+    public class ProgramsTests
+    {
+        /// <summary>
+        /// ConfigMigration (part 001) on a station that is not the master: the old installation's ini files and language
+        /// folder are copied into the new one, and the SLIDA input and auto post-processing settings of the copied files
+        /// are stored as the station's configuration.
+        /// </summary>
+        [Fact]
+        public void ConfigMigrationCopiesTheOldFilesAndMigratesTheirSettings()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "FenterixConfigMigration", Guid.NewGuid().ToString("N"));
+            var oldPath = Path.Combine(root, "old");
+            var newPath = Path.Combine(root, "new");
+            Directory.CreateDirectory(Path.Combine(oldPath, "!langdb"));
+            Directory.CreateDirectory(newPath);
+            File.WriteAllText(Path.Combine(oldPath, "sidexis.ini"), "[CONFIG]\r\nAutoGetTakeReq=1\r\n[Autopost]\r\nXIAutopost=1\r\nXIBrightness=3\r\n");
+            File.WriteAllText(Path.Combine(oldPath, "sifiledb.ini"), "[Location]\r\nNet=1\r\n[FromStation0]\r\nFile=C:\\Slida\\mailbox.txt\r\n[Dialogues]\r\nAutoSelectSingleReq=1\r\n");
+            File.WriteAllText(Path.Combine(oldPath, "ngpiman.ini"), "[Plugins]\r\n");
+            File.WriteAllText(Path.Combine(oldPath, "!langdb", "1031.lng"), "Deutsch");
+            var configuration = new StationConfiguration();
+            var loggerService = LoggerService.GetInstance();
+            try
+            {
+                new ConfigMigration.ConfigMigration(loggerService, new BlacklistProvider(loggerService), new FileFacade(loggerService), configuration, null, null)
+                    .Run(new[] { $"-newsidexispath={newPath}", $"-oldsidexispath={oldPath}", "-masterstation=another-station", $"-pdatapath={root}" });
+
+                Assert.Contains("XIAutopost=1", File.ReadAllText(Path.Combine(newPath, "sidexis.ini")));
+                Assert.True(File.Exists(Path.Combine(newPath, "ngpiman.ini")));
+                Assert.Equal("Deutsch", File.ReadAllText(Path.Combine(newPath, "!langdb", "1031.lng")));
+                var slida = configuration.Stored<SlidaConfiguration>();
+                Assert.Equal("C:\\Slida\\mailbox.txt", slida.MailboxFile);
+                Assert.True(slida.SingleOrderAccept);
+                Assert.True(slida.AcceptOrdersAfterPatientLogin);
+                var autoPostprocessing = Assert.Single(configuration.Stored<AutoPostprocessingConfiguration>().Items);
+                Assert.Equal(AutoPostProcImageType.XI, autoPostprocessing.ImageType);
+                Assert.True(autoPostprocessing.Autopost);
+                Assert.Equal(3, autoPostprocessing.Brightness);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// The options manager (part 043), as its COM clients call it: options of an ini file (file/section/key) and of
+        /// an xml file (file/xpath) are read and written, a missing one gives the default, and a special name answers.
+        /// </summary>
+        [Fact]
+        public void TheOptionsManagerReadsAndWritesTheOptionsOfIniAndXmlFiles()
+        {
+            var loggerService = LoggerService.GetInstance();
+            // The file system facade reads the data path from the media share of MediaShare.config.
+            _ = MediaLayerTests.MediaShareFolder.Value;
+            var container = new FenterixContainer(new UnityContainer());
+            container.Register<IMediaShare, MediaShare>();
+            var repository = new SpecialNameRepository(new MediaShareResolver(container), null, null, null, loggerService, null);
+            var fileSystemFacade = new FileSystemFacade(repository);
+            var specialNameHandler = new SpecialNameHandler(fileSystemFacade, loggerService, repository, new PrinterFactory(loggerService), new SpecialActionRepository(fileSystemFacade, null, loggerService));
+            IOptionsManager optionsManager = new OptionsManager(fileSystemFacade, specialNameHandler, loggerService);
+            // A file that exists as named is taken as it is, beside the working folder.
+            var name = "options-" + Guid.NewGuid().ToString("N");
+            File.WriteAllText(Path.Combine(Environment.CurrentDirectory, name + ".ini"), "[Paths]\r\nImages=C:\\Images\r\n");
+            File.WriteAllText(Path.Combine(Environment.CurrentDirectory, name + ".xml"), "<CONFIG><SLIDA><PATH>C:\\Slida</PATH></SLIDA></CONFIG>");
+            try
+            {
+                Assert.Equal("C:\\Images", optionsManager.GetOption(name + ".ini/Paths/Images", "none"));
+                Assert.Equal("none", optionsManager.GetOption(name + ".ini/Paths/Export", "none"));
+                Assert.Equal(0, optionsManager.SetOption(name + ".ini/Paths/Export", "D:\\Export"));
+                Assert.Equal("D:\\Export", optionsManager.GetOption(name + ".ini/Paths/Export", "none"));
+                Assert.Equal("C:\\Images", optionsManager.GetOption(name + ".ini/Paths/Images", "none"));
+
+                Assert.Equal("C:\\Slida", optionsManager.GetOption(name + ".xml/CONFIG/SLIDA/PATH", "none"));
+                Assert.Equal(0, optionsManager.SetOption(name + ".xml/CONFIG/SLIDA/PATH", "E:\\Slida"));
+                Assert.Equal("E:\\Slida", optionsManager.GetOption(name + ".xml/CONFIG/SLIDA/PATH", "none"));
+
+                Assert.Equal("running", optionsManager.GetOption("OptManProbing", string.Empty));
+            }
+            finally
+            {
+                File.Delete(Path.Combine(Environment.CurrentDirectory, name + ".ini"));
+                File.Delete(Path.Combine(Environment.CurrentDirectory, name + ".xml"));
+            }
+        }
+
+        /// <summary>
+        /// The station's configuration as the server keeps it, in memory: what is stored is loaded again.
+        /// </summary>
+        private sealed class StationConfiguration : IFenterixCategorizedConfiguration
+        {
+            private readonly Dictionary<Type, object> _station = new Dictionary<Type, object>();
+            private readonly Dictionary<Type, object> _global = new Dictionary<Type, object>();
+
+            public T Stored<T>() => (T)_station[typeof(T)];
+
+            private static T Load<T>(Dictionary<Type, object> store) where T : class, new() => store.TryGetValue(typeof(T), out var value) ? (T)value : new T();
+
+            public T LoadGlobalConfigurationFor<T>() where T : class, IVersionableConfiguration, new() => Load<T>(_global);
+            public Task<T> LoadGlobalConfigurationForAsync<T>(CancellationToken cancellationToken = default) where T : class, IVersionableConfiguration, new() => Task.FromResult(Load<T>(_global));
+            public Stream TryLoadGlobalConfigurationFor(string key) => null;
+            public Task<Stream> TryLoadGlobalConfigurationForAsync(string key, CancellationToken cancellationToken = default) => Task.FromResult<Stream>(null);
+            public T LoadStationSpecificConfigurationFor<T>() where T : class, IVersionableConfiguration, new() => Load<T>(_station);
+            public Task<T> LoadStationSpecificConfigurationForAsync<T>(CancellationToken cancellationToken = default) where T : class, IVersionableConfiguration, new() => Task.FromResult(Load<T>(_station));
+            public Stream TryLoadStationSpecificConfigurationFor(string key) => null;
+            public Task<Stream> TryLoadStationSpecificConfigurationForAsync(string key, CancellationToken cancellationToken = default) => Task.FromResult<Stream>(null);
+            public T LoadUserSpecificConfigurationFor<T>(IUserModel user) where T : class, IVersionableConfiguration, new() => new T();
+            public void StoreGlobalConfigurationFor<T>(T config) where T : class, IVersionableConfiguration, new() => _global[typeof(T)] = config;
+            public Task StoreGlobalConfigurationForAsync<T>(T config, CancellationToken cancellationToken = default) where T : class, IVersionableConfiguration, new() { StoreGlobalConfigurationFor(config); return Task.CompletedTask; }
+            public void StoreGlobalConfigurationFor(Stream config, string key) => throw new NotSupportedException();
+            public void StoreStationSpecificConfigurationFor<T>(T config) where T : class, IVersionableConfiguration, new() => _station[typeof(T)] = config;
+            public Task StoreStationSpecificConfigurationAsync<T>(T config, CancellationToken cancellationToken = default) where T : class, IVersionableConfiguration, new() { StoreStationSpecificConfigurationFor(config); return Task.CompletedTask; }
+            public void StoreStationSpecificConfigurationFor(Stream config, string key) => throw new NotSupportedException();
+            public void StoreUserSpecificConfigurationFor<T>(T config, IUserModel user) where T : class, IVersionableConfiguration, new() => throw new NotSupportedException();
+            public bool ExistsGlobalConfigurationFor<T>() where T : class, IVersionableConfiguration, new() => _global.ContainsKey(typeof(T));
+            public Task<bool> ExistsGlobalConfigurationForAsync<T>(CancellationToken cancellationToken) where T : class, IVersionableConfiguration, new() => Task.FromResult(ExistsGlobalConfigurationFor<T>());
+            public bool ExistsStationSpecificConfigurationFor<T>() where T : class, IVersionableConfiguration, new() => _station.ContainsKey(typeof(T));
+            public Task<bool> ExistsStationSpecificConfigurationForAsync<T>(CancellationToken cancellation) where T : class, IVersionableConfiguration, new() => Task.FromResult(ExistsStationSpecificConfigurationFor<T>());
+            public bool ExistsUserSpecificConfigurationFor<T>(IUserModel user) where T : class, IVersionableConfiguration, new() => false;
+            public Task<bool> ExistsUserSpecificConfigurationForAsync<T>(IUserModel user, CancellationToken cancellationToken) where T : class, IVersionableConfiguration, new() => Task.FromResult(false);
+        }
+    }
+}
