@@ -3,7 +3,13 @@ using System.Collections.Generic;
 using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
+using System.Reflection;
 using ConfigMigration;
+using System.Runtime.Serialization;
+using Evvovik.Galdedor.PasswordTool.ViewModels;
+using VelnoLin.Infrastructure.Advanced.WindowsUserManagement;
+using Evvovik.Sidexis.PasswordTool.Models.Exceptions;
+using Evvovik.Sidexis.PasswordTool.ViewModels;
 using Microsoft.Practices.Unity;
 using SIDEXISNG;
 using SIDEXISNG.OptMan;
@@ -106,6 +112,41 @@ namespace Fenterix.Tests
                 File.Delete(Path.Combine(Environment.CurrentDirectory, name + ".ini"));
                 File.Delete(Path.Combine(Environment.CurrentDirectory, name + ".xml"));
             }
+        }
+
+        /// <summary>
+        /// The password tool (105): the administrator password must not be empty, must hold a lower-case and an
+        /// upper-case letter, a digit and another sign in at least eight characters, and may be at most 255 long.
+        /// </summary>
+        [Fact]
+        public void ThePasswordToolRefusesAnAdministratorPasswordAgainstItsRules()
+        {
+            // Its dialog service is the shell's, a WPF one; the rules are checked without it, as the tool checks them
+            // before it asks anything.
+            var viewModel = (Sidexis4AdminPasswordSettingsViewModel)FormatterServices.GetUninitializedObject(typeof(Sidexis4AdminPasswordSettingsViewModel));
+            typeof(PasswordSettingsViewModelBase).GetField("<Logger>k__BackingField", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(viewModel, LoggerService.GetInstance().GetLogger(typeof(Sidexis4AdminPasswordSettingsViewModel)));
+            var password = typeof(PasswordSettingsViewModelBase).GetField("_password", BindingFlags.Instance | BindingFlags.NonPublic);
+            var validate = typeof(Sidexis4AdminPasswordSettingsViewModel).GetMethod("Validate", BindingFlags.Instance | BindingFlags.NonPublic);
+            Exception Validate(string value)
+            {
+                password.SetValue(viewModel, value);
+                try
+                {
+                    validate.Invoke(viewModel, null);
+                    return null;
+                }
+                catch (TargetInvocationException exception)
+                {
+                    return exception.InnerException;
+                }
+            }
+
+            Assert.IsType<PasswordValidationException>(Validate(" "));
+            Assert.Equal(NET_API_STATUS.NERR_PasswordTooShort, Assert.IsType<PasswordPolicyException>(Validate("password1!")).StatusCode);
+            Assert.Equal(NET_API_STATUS.NERR_PasswordTooShort, Assert.IsType<PasswordPolicyException>(Validate("Pa1!")).StatusCode);
+            Assert.Equal(NET_API_STATUS.NERR_PasswordTooLong, Assert.IsType<PasswordPolicyException>(Validate("Pa1!" + new string('x', 252))).StatusCode);
+            Assert.Null(Validate("Pa1!" + new string('x', 251)));
         }
 
         /// <summary>
