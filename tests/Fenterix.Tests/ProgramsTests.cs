@@ -4,7 +4,21 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Reflection;
+using System.Dynamic;
+using System.Linq;
 using ConfigMigration;
+using ImpromptuInterface;
+using PreviewImageGenerator;
+using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryTypes;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryTypes.Types;
+using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
+using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Data.Dto.Media;
+using VelnoLin.Services.LockingService.Contracts.Client;
+using VelnoLin.Tools.Extensions.Media.Contracts;
+using VelnoLin.Tools.Types;
 using System.Runtime.Serialization;
 using Evvovik.Galdedor.PasswordTool.ViewModels;
 using VelnoLin.Infrastructure.Advanced.WindowsUserManagement;
@@ -147,6 +161,99 @@ namespace Fenterix.Tests
             Assert.Equal(NET_API_STATUS.NERR_PasswordTooShort, Assert.IsType<PasswordPolicyException>(Validate("Pa1!")).StatusCode);
             Assert.Equal(NET_API_STATUS.NERR_PasswordTooLong, Assert.IsType<PasswordPolicyException>(Validate("Pa1!" + new string('x', 252))).StatusCode);
             Assert.Null(Validate("Pa1!" + new string('x', 251)));
+        }
+
+        /// <summary>
+        /// The preview image generator (106) goes through all patients' media and loads only the volumes, raster images
+        /// and surfaces that have no preview and are not outsourced.
+        /// </summary>
+        [Fact]
+        public void ThePreviewImageGeneratorChoosesTheMediaWithoutAPreview()
+        {
+            var volumeWithoutPreview = new VolumeMediaSummary(new MediaNode(null, false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()), new Lazy<VolumeHeader>(() => default));
+            var volumeWithPreview = new VolumeMediaSummary(new MediaNode("preview.png", false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()), new Lazy<VolumeHeader>(() => default));
+            var surfaceWithoutPreview = new SurfaceMediaSummary(new MediaNode(null, false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()));
+            var outsourcedSurface = new SurfaceMediaSummary(new MediaNode(null, true), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()));
+            var mesh = new MeshMediaSummary(new MediaNode(null, false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()));
+            var media = new Calls();
+            media.Answers["GetAllPatients"] = _ => new List<IPatientModel> { new Calls().ActLike<IPatientModel>() };
+            media.Answers["GetSummarySet"] = _ => new SummarySet(new IMediaSummary[] { volumeWithoutPreview, volumeWithPreview, surfaceWithoutPreview, outsourcedSurface, mesh });
+            media.Answers["GetMediaModel"] = _ => null;
+
+            new Workflow(media.ActLike<IMediaManager>(), new TypedSummaries(), media.ActLike<IMediaSummaryGateway>(), media.ActLike<IPatientManager>(), null,
+                LoggerService.GetInstance(), media.ActLike<ILockManager>()).Start();
+
+            Assert.Equal(new[] { volumeWithoutPreview.Guid, surfaceWithoutPreview.Guid }, media.Received.Where(call => call.Name == "GetMediaModel").Select(call => (Guid)call.Arguments[0]));
+        }
+
+        /// <summary>
+        /// Answers the calls that a test names and records every call.
+        /// </summary>
+        private sealed class Calls : DynamicObject
+        {
+            public Dictionary<string, Func<object[], object>> Answers { get; } = new Dictionary<string, Func<object[], object>>();
+
+            public List<(string Name, object[] Arguments)> Received { get; } = new List<(string, object[])>();
+
+            public override bool TryInvokeMember(InvokeMemberBinder binder, object[] args, out object result)
+            {
+                Received.Add((binder.Name, args));
+                result = Answers.TryGetValue(binder.Name, out var answer) ? answer(args) : null;
+                return true;
+            }
+        }
+
+        /// <summary>
+        /// The summaries are typed already.
+        /// </summary>
+        private sealed class TypedSummaries : ITypedMediaSummaryBuilder
+        {
+            public IEnumerable<TypedMediaSummary> ToTypedMediaSummaries(IEnumerable<IMediaSummary> mediaSummaries, bool lazyMetadata = true) => mediaSummaries.Cast<TypedMediaSummary>();
+        }
+
+        private sealed class SummarySet : IMediaSummarySet
+        {
+            public SummarySet(IReadOnlyCollection<IMediaSummary> summaries) => Summaries = summaries;
+
+            public IReadOnlyCollection<IMediaSummary> Summaries { get; }
+        }
+
+        /// <summary>
+        /// The stored summary of one medium: its preview and whether it is outsourced.
+        /// </summary>
+        private sealed class MediaNode : IMediaSummary
+        {
+            public MediaNode(string previewImagePath, bool isOutsourced)
+            {
+                PreviewImagePath = previewImagePath;
+                IsOutsourced = isOutsourced;
+            }
+
+            public int Id => 0;
+            public Guid Guid { get; } = Guid.NewGuid();
+            public Guid RootGuid => Guid;
+            public Guid? ParentGuid => null;
+            public Guid? PatientGuid => null;
+            public Guid? OrderGuid => null;
+            public string Name => Guid.ToString();
+            public bool IsInitial => false;
+            public bool? WasCreatedOnSite => null;
+            public DateTime CreationTimeStamp => DateTime.MinValue;
+            public DateTime InsertionTimeStamp => DateTime.MinValue;
+            public DateTime? LatestUseDateTime => null;
+            public string PreviewImagePath { get; }
+            public string ImportHash => null;
+            public bool IsOutsourced { get; }
+            public bool IsDeleted => false;
+            public bool IsHidden => false;
+            public bool IsMediaTypeRegistered => true;
+            public ClassicRegionCollection AnatomicRegionLight => null;
+            public IMediaBaseDescriptorModel MediaDescriptor => null;
+            public DateTime? MediaModified => null;
+            public MediaState State => default;
+            public bool? IsReimport => null;
+            public OutsourcingInfo GetOutsourcingInfo() => null;
+            public IPatientInfo TryGetPatient() => null;
         }
 
         /// <summary>
