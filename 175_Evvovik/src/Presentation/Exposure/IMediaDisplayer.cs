@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using Evvovik.Sidexis.Business.Common.Contracts.Media;
 
 namespace Evvovik.Presentation.Exposure
 {

@@ -18,6 +18,7 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Types;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Shell.Resources.Properties;
+using Evvovik.Sidexis.Business.Common.Contracts.MediaManagement;
 
 namespace VelnoLin.Shell
 {
@@ -45,7 +46,7 @@ namespace VelnoLin.Shell
             // here to clear hidden images from open workspaces. Restore notifications are ignored.
             notificationClient.RegisterFor<HideMediaNotification>(n =>
             {
-                if (n.Action == HideMediaAction.Hide)
+                if (n.Action == HideMediaAction.Hidden)
                 {
                     OnHideMedia(n.MediaList);
                 }
@@ -61,14 +62,14 @@ namespace VelnoLin.Shell
 
             // An image that is a root in its own viewset belongs to a series and can't be hidden
             // alone.
-            if (_viewsetQueryService.TryGetAllRootGuidsFromViewset(mediaBaseModel.RootNode).Contains(mediaBaseModel.Guid))
+            if (_viewsetQueryService.GetAllScanModelAndImageGuidsFromViewset(mediaBaseModel).Contains(mediaBaseModel.Guid))
             {
                 return new QueryRejection(WidgetResources.MediaDeleteDialog_CannotHideDueToBeingPartOfAFMXSeries).AsEnumerable<QueryObjection>();
             }
 
             // The check covers the whole deletion root and all its children, not just the selected
             // image, because hiding takes the whole tree.
-            var mediaList = _mediaManager.GetDeletionRoot(mediaBaseModel).GetSelfAndAllChildrenModels().ToList();
+            var mediaList = _mediaManager.GetSpecializedSubtreeRoot(mediaBaseModel).GetSelfAndAllChildrenModels().ToList();
             var openWorkspaces = _sessionManager.CurrentMediaSession?.OpenMediaWorkspaces.Where(openWorkspace => openWorkspace.Media.Intersect(mediaList).Any()).ToList()
                                  ?? new List<IMediaWorkspaceModel>();
             // Exactly one open workspace may show the affected images. Zero (including when there
@@ -137,7 +138,7 @@ namespace VelnoLin.Shell
                 // Everyone is informed only after the manager has hidden the images. This
                 // notification then reaches this class's own handler, which clears the images from
                 // the open workspaces.
-                _notificationClient.Inform(new HideMediaNotification(hiddenMediaGuids, HideMediaAction.Hide));
+                _notificationClient.Inform(new HideMediaNotification(hiddenMediaGuids, HideMediaAction.Hidden));
             }
             catch (FenterixLockMediaException)
             {
@@ -174,7 +175,7 @@ namespace VelnoLin.Shell
             try
             {
                 _mediaManager.UnHideMedia(mediaBaseModel, out var unhiddenMediaGuids);
-                _notificationClient.Inform(new HideMediaNotification(unhiddenMediaGuids, HideMediaAction.Restore));
+                _notificationClient.Inform(new HideMediaNotification(unhiddenMediaGuids, HideMediaAction.UnHidden));
             }
             catch (FenterixLockMediaException)
             {

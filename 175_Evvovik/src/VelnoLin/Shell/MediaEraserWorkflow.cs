@@ -76,12 +76,12 @@ namespace VelnoLin.Shell
 
             // Media whose guid is among the root guids of its viewset is rejected before any
             // workspace lookup, so such media is never removed frame by frame.
-            if (_viewsetQueryService.TryGetAllRootGuidsFromViewset(mediaBaseModel.RootNode).Contains(mediaBaseModel.Guid))
+            if (_viewsetQueryService.GetAllScanModelAndImageGuidsFromViewset(mediaBaseModel).Contains(mediaBaseModel.Guid))
                 return new QueryRejection(WidgetResources.MediaDeleteDialog_CannotDeleteDueToBeingPartOfAFMXSeries).AsEnumerable();
 
             // The check covers the whole deletion root and all its children, not only the given
             // model, because deleting one item removes its dependents too.
-            var mediaList = _mediaManager.GetDeletionRoot(mediaBaseModel).GetSelfAndAllChildrenModels().ToList();
+            var mediaList = _mediaManager.GetSpecializedSubtreeRoot(mediaBaseModel).GetSelfAndAllChildrenModels().ToList();
             // With no current session the list is empty, giving a count of 0 and a rejection
             // instead of a null dereference.
             var eligibleWorkspaces = (_sessionManager.CurrentMediaSession?.OpenMediaWorkspaces.Where(openWorkspace => openWorkspace.Media.Intersect(mediaList).Any()).ToList() ?? new List<IMediaWorkspaceModel>());

@@ -69,6 +69,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
             {
                 return new ContextMenuItem(
                     type.ToTextResource(),
+                    type.ToTextResource(),
                     () => _execute(type),
                     () => _canExecute(type),
                     string.Format(MFTypeResources.ContextMenu_Tooltip_ChangeProjection, type.ToTextResource()),

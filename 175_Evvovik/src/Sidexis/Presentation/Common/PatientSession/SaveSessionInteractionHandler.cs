@@ -33,10 +33,10 @@ namespace Evvovik.Sidexis.Presentation.Common.PatientSession
 
             // The first delegate checks against this snapshot. The second queries the gateway
             // again on every call.
-            var cachedSessions = _mediaSessionPersistenceGateway.GetSessionsForPatient(patientGuid);
+            var cachedSessions = _mediaSessionPersistenceGateway.GetSessionsForPatient(patientGuid, false);
             var questionViewModel = new SaveSessionUserDialog(mode, originalTitle,
                 title => sessionWithTitleAlreadyExists(title, cachedSessions),
-                title => sessionWithTitleAlreadyExists(title, _mediaSessionPersistenceGateway.GetSessionsForPatient(patientGuid)));
+                title => sessionWithTitleAlreadyExists(title, _mediaSessionPersistenceGateway.GetSessionsForPatient(patientGuid, false)));
 
             var dlg = _dialogService.CreateModalDialog(questionViewModel, Resources.SaveSessionHeadline);
 

@@ -1,4 +1,5 @@
 using System.Windows;
+using Evvovik.Galdedor.Presentation.Common.Reporting;
 
 namespace Evvovik.Sidexis.Presentation.Common.Reporting
 {
