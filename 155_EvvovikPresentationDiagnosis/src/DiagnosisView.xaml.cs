@@ -40,7 +40,7 @@ namespace Evvovik.Presentation.Diagnosis
         protected override IFenterixCategorizedConfiguration CategorizedConfiguration => _categorizedConfiguration;
 
         /// <inheritdoc/>
-        public override string ViewTitle => Resources.ToolbarTitle;
+        public override string ViewTitle => Evvovik.Diagnosis.Resources.Properties.Resources.ToolbarTitle;
 
         private void GridMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {

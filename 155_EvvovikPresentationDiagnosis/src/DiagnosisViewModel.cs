@@ -75,7 +75,7 @@ public class DiagnosisViewModel : ViewModelBase, IDiagnosisViewModel
         // SingleOrDefault throws on duplicate guids.
         var currentSiteConfiguration = siteManager.LoadConfiguration();
         var defaultUserGuid = currentSiteConfiguration.DefaultUserGuid ?? Guid.Empty;
-        _doctorModelList = userManager.GetActiveUserModelsByRoleName(RoleNames.TreatingDoctor).ToList();
+        _doctorModelList = userManager.GetActiveUserModelsByRoleName(RoleNames.Doctor).ToList();
         _selectedDoctor = _doctorModelList.SingleOrDefault(it => defaultUserGuid == it.Guid) ?? _doctorModelList.First();
     }
 

@@ -9,8 +9,6 @@ using VelnoLin.Business.Model.AnatomicRegion;
 using VelnoLin.Business.Model.Contracts;
 using VelnoLin.Business.SiteManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts;
-using VelnoLin.Presentation.Common.Events;
-using VelnoLin.Tools.Events;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Types;
 using Evvovik.Presentation.Diagnosis.Contracts;

@@ -1,5 +1,4 @@
 using System;
-using VelnoLin.Business.Extensions;
 using VelnoLin.Business.FindingManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.OrderManagement.Contracts;

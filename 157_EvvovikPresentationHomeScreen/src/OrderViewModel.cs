@@ -90,8 +90,9 @@ namespace Evvovik.Presentation.HomeScreen
         private void DeleteOrder()
         {
             // A failed deletion leaves the order listed and only shows an error message to the
-            // user.
-            if (!_orderManager.TryDeleteOrder(OrderModel))
+            // user. The order manager reports no result: an order in progress is not deleted.
+            _orderManager.TryDeleteOrder(OrderModel);
+            if (OrderModel.State == VelnoLin.Tools.Order.OrderState.InProgress)
             {
                 _confirmMessage.Show(new ConfirmMessage(HomeScreenResources.OrderStateError));
             }

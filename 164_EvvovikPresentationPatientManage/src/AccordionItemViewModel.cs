@@ -103,7 +103,9 @@ namespace Evvovik.Presentation.PatientManagement
 
             // Any findings change refreshes this item, whatever media id the event carries, so
             // HasDiagnosis is re-read from the finding manager each time.
-            eventAggregator.GetEvent<FindingEvents.FindingsChangedEvent>().Subscribe(mediaId => this.UpdateHasFinding());
+            eventAggregator.GetEvent<FindingEvents.FindingCreatedEvent>().Subscribe(argument => this.UpdateHasFinding());
+            eventAggregator.GetEvent<FindingEvents.FindingModifiedEvent>().Subscribe(argument => this.UpdateHasFinding());
+            eventAggregator.GetEvent<FindingEvents.FindingDeletedEvent>().Subscribe(argument => this.UpdateHasFinding());
 
             this.Media = mediaSummaryContainer;
             this._orderProcessor = orderProcessor;

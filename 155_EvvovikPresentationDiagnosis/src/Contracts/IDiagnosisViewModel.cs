@@ -2,7 +2,6 @@ using System.ComponentModel;
 using VelnoLin.Business.FindingManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Presentation.Common.Contracts;
-using VelnoLin.Presentation.Common.Events;
 
 namespace Evvovik.Presentation.Diagnosis.Contracts
 {

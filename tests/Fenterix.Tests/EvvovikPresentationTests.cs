@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.IO;
+using System.Linq;
+using Evvovik.Business.HomeScreen;
+using Evvovik.Business.HomeScreen.Contracts;
+using Evvovik.Sidexis.Business.Common.Contracts.Export;
+using Evvovik.Presentation.Export.RasterImageExport;
+using Evvovik.Presentation.Export.RasterImageExport.Contracts;
+using Evvovik.Presentation.HomeScreen;
+using Evvovik.Sidexis.Business.Common.Contracts.Configuration.Reminder;
+using VelnoLin.Api.NotificationService.V1;
+using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
+using VelnoLin.Tools.Extensions.Logging;
+using Xunit;
+using ExportResources = Evvovik.Export.Resources.Properties.Resources;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The view-model rules of the Evvovik screens that run without WPF: the home screen's reminder queue and
+    /// the validation of the export folder.
+    /// </summary>
+    public class EvvovikPresentationTests
+    {
+        /// <summary>The notification client of the station: records what it is told to inform the others of.</summary>
+        private sealed class RecordingNotificationClient : INotificationClient
+        {
+            public List<object> Informed { get; } = new List<object>();
+            public Guid ClientGuid { get; } = Guid.NewGuid();
+            public event Action CommunicationEstablished { add { } remove { } }
+            public event Action CommunicationLost { add { } remove { } }
+            public IDisposable RegisterFor<T>(Action<T> callback) => throw new NotSupportedException();
+            public void Inform(object notification) => Informed.Add(notification);
+        }
+
+        /// <summary>The global reminder configuration: counts its saves.</summary>
+        private sealed class ReminderConfigurationStore : IReminderConfigurationModel
+        {
+            public List<Reminder> ReminderList { get; } = new List<Reminder>();
+            public int Saves { get; private set; }
+            public void SaveConfiguration() => Saves++;
+            public void AddNeededRemindersIfNecessary() { }
+            public event PropertyChangedEventHandler PropertyChanged { add { } remove { } }
+        }
+
+        [Fact]
+        public void ReminderQueue_ShowsTheEarliestDueDayFirst_AndDoneReschedulesByTheInterval()
+        {
+            var store = new ReminderConfigurationStore();
+            var client = new RecordingNotificationClient();
+            Reminder Due(string name, int days) => new Reminder { Name = name, ReminderDate = DateTime.Now.AddDays(days), IntervalInDays = 30, IsReminderTurnedOn = true };
+            var reminders = new[] { Due("Backup", 5), Due("Calibration", -2), Due("Quality check", 0) };
+            store.ReminderList.AddRange(reminders.Select(it => new Reminder { Name = it.Name }));
+
+            // The home screen builds the queue this way and sorts it by the view models' own comparison.
+            var queue = reminders.Select(it => new ReminderViewModel(new ReminderModel(it, store, null, null, null), LoggerService.GetInstance(), client)).ToList();
+            queue.Sort();
+
+            Assert.Equal(new[] { "Calibration", "Quality check", "Backup" }, queue.Select(it => it.Name));
+            Assert.Equal(new[] { "Red", "White", "White" }, queue.Select(it => it.DateColor));
+
+            var overdue = queue[0];
+            overdue.Done = true;
+
+            Assert.Equal(DateTime.Now.AddDays(30).Date, overdue.Model.Date.Date);
+            Assert.Equal(DateTime.Now.Date, overdue.Model.LastExecutionDate.Value.Date);
+            Assert.Equal("White", overdue.DateColor);
+            Assert.Equal(overdue.Model.Date, store.ReminderList.Single(it => it.Name == "Calibration").ReminderDate);
+            Assert.Equal(1, store.Saves);
+            Assert.IsType<ReminderUpdatedNotification>(Assert.Single(client.Informed));
+        }
+
+        /// <summary>The export of the raster images in progress: its folder and options, held in memory.</summary>
+        private sealed class RasterImageExport : IRasterImageExportModel
+        {
+            private string _exportDirectory;
+            public event PropertyChangedEventHandler PropertyChanged;
+            public event Action ExportFinished { add { } remove { } }
+            public CodecFileFormat ExportFormat => null;
+            public bool Anonymize { get; set; }
+            public string ExportDirectory
+            {
+                get => _exportDirectory;
+                set { _exportDirectory = value; PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(nameof(ExportDirectory))); }
+            }
+            public string ExportDirectoyErrorResource() => throw new NotSupportedException();
+            public void ShowExport() => throw new NotSupportedException();
+            public void ConfirmExport(IList<IRasterImageExportItem> exportItems) => throw new NotSupportedException();
+            public void CancelExport(bool navigateBack) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void ExportOptions_RefuseAMissingOrUnknownFolder_AndFollowTheFolderOfTheExport()
+        {
+            var export = new RasterImageExport();
+            var viewModel = new RasterImageExportOptionsViewModel(export, new NotifyPropertyChangedListener());
+            var changed = new List<string>();
+            viewModel.PropertyChanged += (sender, args) => changed.Add(args.PropertyName);
+
+            Assert.Equal(ExportResources.ExportDirectoryNotSpecified, viewModel[nameof(viewModel.ExportDirectory)]);
+
+            export.ExportDirectory = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Assert.Contains(nameof(viewModel.ExportDirectory), changed);
+            Assert.Equal(ExportResources.ExportDirectoryNotExists, viewModel[nameof(viewModel.ExportDirectory)]);
+            Assert.Equal(string.Empty, viewModel[nameof(viewModel.Anonymize)]);
+        }
+    }
+}
