@@ -22,6 +22,10 @@ namespace Evvovik.Business.PatientManagement.Contracts
         IFenterixUICommand OpenMediaSelectionPhaseCommand { get; }
         IPatientModel CurrentPatient { get; }
         bool IsInEditState { get; }
+        /// <summary>
+        /// The patient list of the selection screen: its search, doctor filter and selected item.
+        /// </summary>
+        VelnoLin.Presentation.PatientManagement.Contracts.IPatientListModel PatientListModel { get; }
         IFenterixUICommand OpenAcquisitionPhaseCommand { get; }
         IFenterixUICommand RegisterAndGotoNextStepCommand { get; }
         /// <summary>

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
-using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaBaseModelExtension;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
@@ -11,7 +10,6 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.ActionQuery;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using Evvovik.Business.PatientManagementModule;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 
 namespace Evvovik.Presentation.PatientManagement

@@ -4,7 +4,6 @@ using VelnoLin.Tools.Commands;
 using VelnoLin.Tools.Commands.Contracts;
 using VelnoLin.Tools.Types;
 using Evvovik.Presentation.PatientManagement.Contracts;
-using Evvovik.Sidexis.Presentation.Common.Wizard;
 using System.Collections.Generic;
 using System.Windows.Media.Imaging;
 using Evvovik.Sidexis.Presentation.Common.Extensions;

@@ -8,7 +8,6 @@ using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Events;
 using VelnoLin.Business.MediaManagement.Contracts.Exceptions;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
-using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaBaseModelExtension;
 using VelnoLin.Business.MediaManagement.Contracts.Viewset;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.Dto;

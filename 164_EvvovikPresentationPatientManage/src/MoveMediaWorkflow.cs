@@ -10,7 +10,6 @@ using VelnoLin.Shell.Contracts.UserInput;
 using VelnoLin.Tools.ActionQuery;
 using Evvovik.Presentation.PatientManagement.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.PatientManagement;
-using Guard = VelnoLin.Tools.Guard;
 
 // ReSharper disable once CheckNamespace
 namespace Evvovik.Presentation.PatientManagement

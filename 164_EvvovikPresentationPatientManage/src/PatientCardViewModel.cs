@@ -366,8 +366,8 @@ namespace Evvovik.Presentation.PatientManagement
             _patientSelectionWorkflowStepContext = patientSelectionWorkflowStepContext;
             _eventAggregator = eventAggregator;
 
-            // Registered with RegistrationOrder.AfterDeleted, so this callback is ordered relative
-            // to the handlers of that registrar rather than running first.
+            // Registered with RegistrationOrder.Background (the registrar's later order, the draw
+            // update), so this callback runs after the handlers registered to run immediately.
             importFinishedRegistrar.RegisterForImportFinished(
                 e =>
                 {
@@ -382,7 +382,7 @@ namespace Evvovik.Presentation.PatientManagement
                             OnMediaImportFinished(e);
                             UpdateLastMediaIfNeccessary(e.ImportedMedia);
                         });
-                }, RegistrationOrder.AfterDeleted);
+                }, RegistrationOrder.Background);
 
             _eventAggregator.GetEvent<PatientRegistrationChangedEvent>().Subscribe(OnPatientChanged, FenterixThreadOption.UIThread, false);
             

@@ -11,7 +11,6 @@ using FixationControler = Evvovik.Sidexis.Business.Common.Contracts.Configuratio
 using FixationSaver = Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement.IHipaaConfigurationWriter;
 using PsMgmt = Evvovik.Business.PatientManagement;
 using VelnoLin.Resources;
-using VelnoLin.Tools.Extensions.Prism;
 using VelnoLin.Shell.Contracts;
 using VelnoLin.Shell.Contracts.Settings;
 using Evvovik.Sidexis.Business.Common.Contracts;

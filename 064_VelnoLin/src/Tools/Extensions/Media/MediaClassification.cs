@@ -97,6 +97,13 @@ namespace VelnoLin.Tools.Extensions.Media
         XiTeroXperienceRGB,
 
         // The high-resolution single frames of a fluoroscopy, which carry no dose of their own.
-        SingleFrameHighResolutionFluoro
+        SingleFrameHighResolutionFluoro,
+
+        // Media that came from outside, from a remote or another station, or whose kind is unknown: the patient
+        // card offers no new order with them.
+        External,
+        Awarium,
+        Remote,
+        UnknownMultimedia
     }
 }
