@@ -101,7 +101,7 @@ namespace Evvovik.Presentation.MediaCompare
             // laid out.
             Dispatcher.CurrentDispatcher.BeginInvoke(new Action(() => { Focus(); }), DispatcherPriority.Loaded, null); 
         }
-        public void OnUnregistered() { }
+        public void OnUnregistered(bool saveConfiguration) { }
         public void SetKeyboardFocus() {
             Focus();
         }

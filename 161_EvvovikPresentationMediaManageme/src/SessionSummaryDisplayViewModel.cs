@@ -392,7 +392,7 @@ namespace Evvovik.Presentation.MediaManagement
                     // This queries the gateway on every validation, so it must be set whenever a
                     // non-anonymous summary is shown.
                     var duplicatedNames =
-                        _mediaSessionPersistenceGateway.GetSessionsForPatient(MediaSessionSummary.PatientGuid)
+                        _mediaSessionPersistenceGateway.GetSessionsForPatient(MediaSessionSummary.PatientGuid, false)
                             .Where(session => !session.Guid.Equals(_mediaSessionSummary.Guid))
                             .Where(session => session.Title.ToLower().Equals(SessionName.ToLower()));
 

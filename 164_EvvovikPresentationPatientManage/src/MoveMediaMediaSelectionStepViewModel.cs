@@ -7,6 +7,7 @@ using Evvovik.Presentation.PatientManagement.Contracts;
 using System.Collections.Generic;
 using System.Windows.Media.Imaging;
 using Evvovik.Sidexis.Presentation.Common.Extensions;
+using VelnoLin.Tools.Extensions;
 
 namespace Evvovik.Presentation.PatientManagement
 {

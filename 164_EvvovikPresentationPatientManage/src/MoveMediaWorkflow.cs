@@ -93,7 +93,7 @@ namespace Evvovik.Presentation.PatientManagement
 
         private IList<IMediaBaseModelRoot> GetAllRelevantRoots(IMediaBaseModelRoot media)
         {
-            var allMediaRootGuids = _viewsetQueryService.TryGetAllRootGuidsFromViewset(media);
+            var allMediaRootGuids = _viewsetQueryService.GetAllScanModelAndImageGuidsFromViewset(media);
 
             // A null or empty viewset result falls back to the selected root alone.
             if (allMediaRootGuids != null && allMediaRootGuids.Any())

@@ -32,6 +32,7 @@ using VelnoLin.Tools.Extensions.Threading.Contracts;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Presentation.Common;
+using ImageHelper = VelnoLin.Presentation.Common.ImageHelper;
 using Evvovik.Business.PatientManagement.Contracts;
 using Evvovik.Presentation.PatientManagement.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;

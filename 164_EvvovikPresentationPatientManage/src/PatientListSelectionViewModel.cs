@@ -302,7 +302,7 @@ namespace Evvovik.Presentation.PatientManagement
         {
             if (e.PropertyName == "SelectedPatient")
             {
-                _patientCardViewModel.SetTargetPatient(PatientListModel.SelectedItem?.Model);
+                _patientCardViewModel.SetTargetPatient(PatientListModel.SelectedItem?.PatientModel);
             }
         }
 

@@ -35,7 +35,7 @@ namespace Evvovik.Presentation.Reporting
             // Items are built once. Actions the locator offers after construction never appear in
             // this menu.
             _items = compatibleActions.ConvertAll(action =>
-                new ContextMenuItem(action.DisplayName,
+                new ContextMenuItem(action.DisplayName, action.DisplayName,
                     () => Execute(action),
                     () => CanExecute(action),
                     action.Tooltip,

@@ -1,7 +1,6 @@
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.Common.Contracts;
-using VelnoLin.Presentation.Common.ViewModels.Contracts;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Tools.Context;
 using VelnoLin.Tools.Extensions.Container.Contracts;

@@ -22,6 +22,11 @@ namespace VelnoLin.Tools.Extensions.Events.Contracts
         /// Other names of the background thread that subscribers use.
         /// </summary>
         Background = BackgroundThread,
-        BackgroundThreadAwait = BackgroundThread
+        BackgroundThreadAwait = BackgroundThread,
+
+        /// <summary>
+        /// Another name of the publisher's thread that subscribers use.
+        /// </summary>
+        CurrentThread = PublisherThread
     }
 }

@@ -16,7 +16,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Extensions
         /// </summary>
         /// <param name="dateTime"></param>
         /// <returns></returns>
-        public static string GetPeriodUntilNow(DateTime dateTime)
+        public static string GetPeriodUntilNow(this DateTime dateTime)
         {
             return GetPeriodUntilNow(dateTime, DateTime.Now);
         }
