@@ -56,8 +56,13 @@ namespace VelnoLin.Business.DeviceManagement
         {
             lock (_lock)
             {
-                _deviceModels.Remove(deviceModel);
+                if (!_deviceModels.Remove(deviceModel))
+                {
+                    return;
+                }
             }
+
+            _eventAggregator.GetEvent<DeviceUnregisteredEvent>().Publish(deviceModel);
         }
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using VelnoLin.Business.DeviceManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.Viewset;
@@ -95,6 +96,15 @@ namespace VelnoLin.Business.MediaManagement.Viewset
                 .SingleOrDefault(viewsetTemplateDto =>
                     string.Equals(viewsetTemplateDto.AssociatedMediaDescriptorName, logicalName,
                         StringComparison.InvariantCultureIgnoreCase));
+        }
+
+        /// <inheritdoc />
+        public IReadOnlyCollection<ViewsetTemplateDto> GetViewsetTemplatesForDevice(IDeviceModel deviceModel)
+        {
+            var supportedMedia = new HashSet<string>(deviceModel.GetSupportedMedia().Select(media => media.LogicalName), StringComparer.OrdinalIgnoreCase);
+            return GetAllViewsetTemplates()
+                .Where(viewsetTemplateDto => viewsetTemplateDto.ViewBoxes.All(viewBox => supportedMedia.Contains(viewBox.MediaDescriptorLogicalName)))
+                .ToList();
         }
 
         /// <inheritdoc />

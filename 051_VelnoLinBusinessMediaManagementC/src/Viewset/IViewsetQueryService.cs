@@ -1,3 +1,4 @@
+using VelnoLin.Business.DeviceManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts;
@@ -22,6 +23,10 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Viewset
         /// Returns null when no template has that logical name.
         /// </summary>
         ViewsetTemplateDto TryGetViewsetTemplateWithLogicalName(string logicalName);
+        /// <summary>
+        /// The templates whose boxes all take media that the device acquires.
+        /// </summary>
+        IReadOnlyCollection<ViewsetTemplateDto> GetViewsetTemplatesForDevice(IDeviceModel deviceModel);
         /// <summary>
         /// Returns null when the order has no viewset scan.
         /// </summary>

@@ -139,7 +139,7 @@ namespace Evvovik.Exposure.Client.ViewModels
             Timer.Start();
         }
 
-        private void HandleOrderRepositoryChange(OrderEventData orderEventData)
+        private void HandleOrderRepositoryChange(OrderStateChangedEventData orderEventData)
         {
             // Order events for other patients, or any event before a patient is set, are ignored.
             if (CurrentPatientModel != null && CurrentPatientModel.Guid == orderEventData.PatientGuid)
@@ -291,7 +291,7 @@ namespace Evvovik.Exposure.Client.ViewModels
 
         public bool ShouldBeEnabled(IDeviceModel deviceModel)
         {
-            if (deviceModel.CurrentState.State == DeviceState.Deactivated)
+            if (deviceModel.CurrentState.State == DeviceState.Disabled)
             {
                 return false;
             }

@@ -1,0 +1,11 @@
+using VelnoLin.Tools.Extensions.Events;
+
+namespace VelnoLin.Business.DeviceManagement.Contracts
+{
+    /// <summary>
+    /// Is sent when a device was unregistered from the device manager; the payload is the device.
+    /// </summary>
+    public class DeviceUnregisteredEvent : ValraRix<IDeviceModel>
+    {
+    }
+}
