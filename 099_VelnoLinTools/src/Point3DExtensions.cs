@@ -14,6 +14,23 @@ namespace VelnoLin.Tools
         /// Projects <paramref name="point"/> with <paramref name="matrix"/> into <paramref name="viewport"/>;
         /// Z is the projected depth.
         /// </summary>
+        /// <summary>A point is valid when none of its coordinates is NaN or infinite.</summary>
+        public static bool IsValid(this Point3D point)
+        {
+            return IsFinite(point.X) && IsFinite(point.Y) && IsFinite(point.Z);
+        }
+
+        /// <summary>A point is valid when none of its coordinates is NaN or infinite.</summary>
+        public static bool IsValid(this Point point)
+        {
+            return IsFinite(point.X) && IsFinite(point.Y);
+        }
+
+        private static bool IsFinite(double value)
+        {
+            return !double.IsNaN(value) && !double.IsInfinity(value);
+        }
+
         public static Point3D Project(this Point3D point, Matrix3D matrix, Rect viewport)
         {
             var normalized = matrix.Transform(point);

@@ -67,6 +67,13 @@ namespace Evvovik.Quatato.Domain
             Radius = Math.Min(sizeX, sizeY)/2;
         }
 
+        /// <summary>An extent of the given box whose radius the caller knows (e.g. its frame's radius).</summary>
+        public SceneExtent(Rect3D box, double radius) : this()
+        {
+            Box = box;
+            Radius = radius;
+        }
+
         public SceneExtent(double sizeX, double sizeY) : this()
         {
             Radius = Math.Min(sizeX, sizeY) / 2;

@@ -19,6 +19,20 @@ namespace Evvovik.Quatato.Visualization.DX
 	{
 		private CompiledCamera m_Camera;
 
+		/// <summary>
+		/// Sets up the shared device configuration once for the process; without Direct3D the configuration
+		/// creates no device, so <see cref="D3DDevice"/> stays null.
+		/// </summary>
+		public static unsafe void InitializeDirect3D(IntPtr hWnd)
+		{
+			if (IsDirect3DInitialized)
+				return;
+			s_D3DConfig = new D3DConfig();
+			s_D3DConfig.CreateD3D();
+			s_pDevice = s_D3DConfig.CreateDevice((HWND__*)hWnd.ToPointer());
+			IsDirect3DInitialized = true;
+		}
+
 		void ReleaseBackBuffer(object sender, EventArgs e)
 		{
 		}

@@ -38,6 +38,11 @@ namespace Evvovik.Quatato.Visualization
         public abstract Scene SceneBase { get; }
 
         /// <summary>
+        /// False while a projection image is computed in the background, true once the image is complete.
+        /// </summary>
+        public bool ImageCalculationCompleted { get; protected set; } = true;
+
+        /// <summary>
         /// Gets the volume.
         /// </summary>
         /// <value>

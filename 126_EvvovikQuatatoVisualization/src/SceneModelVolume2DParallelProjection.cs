@@ -18,7 +18,6 @@ namespace Evvovik.Quatato.Visualization
 	{
 		public double CurrentAdaptiveGammaFactor { get; private set; }
 
-		public event Action<bool> ImageCalculationCompleted = e => { };
 
 		#region Fields
 
@@ -34,6 +33,11 @@ namespace Evvovik.Quatato.Visualization
 		/// Used to check if a computation is currently running
 		/// </summary>
 		private Task _finishRunningComputation;
+
+		/// <summary>
+		/// The running computation whose result is dropped (see <see cref="CancelAsynchronousRendering"/>).
+		/// </summary>
+		private Task _cancelledComputation;
 
 	    #endregion
 
@@ -93,7 +97,7 @@ namespace Evvovik.Quatato.Visualization
 		/// </summary>
 		protected override Image AsynchronousProjectionImageGeneration()
 		{
-			ImageCalculationCompleted(false);
+			ImageCalculationCompleted = false;
 
 			Task taskToWait;
 			Image image;
@@ -123,20 +127,38 @@ namespace Evvovik.Quatato.Visualization
 				// start a fresh computation.
 				_finishRunningComputation = t.ContinueWith(previousTask =>
 																	 {
+																		 bool cancelled;
 																		 lock (this)
 																		 {
-																			 Resume(taskData, previousTask.Result);
+																			 cancelled = _cancelledComputation == _finishRunningComputation;
+																			 if (!cancelled)
+																				 Resume(taskData, previousTask.Result);
 
 																			 _finishRunningComputation = null;
+																			 _cancelledComputation = null;
 																		 }
 
+																		 if (cancelled)
+																			 return;
 																		 Scene.RenderScene();
-																		 ImageCalculationCompleted(true);
+																		 ImageCalculationCompleted = true;
 																	 });
 				_renderRectangle = taskData.RenderRectangle;
 
 
 				return m_Image;
+			}
+		}
+
+		/// <summary>
+		/// Drops the result of the running background computation: it neither replaces the image nor renders the
+		/// scene again; the next image request starts a new one.
+		/// </summary>
+		public void CancelAsynchronousRendering()
+		{
+			lock (this)
+			{
+				_cancelledComputation = _finishRunningComputation;
 			}
 		}
 

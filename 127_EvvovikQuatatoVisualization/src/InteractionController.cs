@@ -170,6 +170,16 @@ namespace Evvovik.Quatato.Visualization
 	/// <summary>
 	/// Queued input is drained once per rendering state change, unless a drain is already running.
 	/// </summary>
+	/// <summary>
+	/// Queues the event as above and tells whether an interactor of the scene is responsible: the last
+	/// processed event found one.
+	/// </summary>
+	public void FilterAndQueueEvent(InputEvent e, ref bool isResponsible)
+	{
+	  FilterAndQueueEvent(e);
+	  isResponsible = m_Response == InteractorResponse.Responsible;
+	}
+
 	private void RenderEngine_RenderingStateChanging(object sender, RenderingStateChangingEventArgs e)
 	{
 	  if (!MyScene.Rendering.IsProcessingEvents)

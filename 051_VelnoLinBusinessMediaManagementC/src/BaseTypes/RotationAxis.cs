@@ -13,6 +13,9 @@ namespace VelnoLin.Business.MediaManagement.Contracts.BaseTypes
         /// </summary>
         UAxis,
         VAxis,
-        NAxis
+        NAxis,
+        U = UAxis,
+        V = VAxis,
+        W = NAxis
     }
 }

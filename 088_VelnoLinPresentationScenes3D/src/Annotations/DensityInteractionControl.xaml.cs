@@ -8,6 +8,7 @@ using VelnoLin.Business.Model;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Presentation.Scenes3D.Contracts.IViewportScenes;
+using VelnoLin.Presentation.Scenes3D.Volume.Rendering;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Mixins;
 
@@ -30,7 +31,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 
             // The provider is fetched through the model's Mixin cache, so every control on the
             // same model shares one provider; the factory runs only when none is stored yet.
-            _densityProvider = _mediaFrameViewBase.ViewModel.Model.Mixin().Get(() =>
+            _densityProvider = _mediaFrameViewBase.ViewModel.Model.Mixin().Get<IDensityProvider>(() =>
                         {
                             if (_mediaFrameViewBase.ViewModel.Model is IMediaFrameRasterImageModel rasterImageModel)
                                 return new RasterImageDensityProvider(rasterImageModel);

@@ -17,6 +17,13 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 			_notifyPropertyChangedListener = notifyPropertyChangedListener;
 		}
 
+		/// <summary>The indicator of a slice frame, turned as the frame's slice lies in its region of interest.</summary>
+		public OrientationIndicatorSliceViewModel(IMediaFrameVolSliceProjection mediaFrame, INotifyPropertyChangedListener notifyPropertyChangedListener)
+			: this(notifyPropertyChangedListener)
+		{
+			TransformationMatrix = GetTransformationMatrix(mediaFrame);
+		}
+
 		/// <summary>
 		/// Builds the indicator rotation from the slice's world transform, taken relative to the
 		/// region-of-interest transform.

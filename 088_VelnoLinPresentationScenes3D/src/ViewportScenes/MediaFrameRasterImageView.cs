@@ -182,7 +182,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 
             // The projected viewport bounding box is computed on every left button press. Only its
             // viewport part is used here, to test the click position.
-            _scene2D.CalculateProjectedRoiBoundingBox(ref roiBB, ref viewportBB, Matrix3D.Identity);
+            _scene2D.CalculateProjectedRoiBoundingBox(out roiBB, out viewportBB, Matrix3D.Identity);
 
             if (Interaction is WidgetAnnotationInteraction widgetAnnotationInteraction)
             {

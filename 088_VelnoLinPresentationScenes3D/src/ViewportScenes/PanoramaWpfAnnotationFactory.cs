@@ -26,6 +26,28 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 
         #endregion
 
+        #region Constructors
+
+        /// <summary>
+        /// The panorama shows the orientation indicator, fixed: a panorama is always seen from the front.
+        /// </summary>
+        public PanoramaWpfAnnotationFactory(Evvovik.Quatato.Visualization.Scene2DProjectionSplineRoi scene, IMediaFrameViewBase view,
+            VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts.INotifyPropertyChangedListenerFactory notifyPropertyChangedListenerFactory)
+        {
+            _view = view;
+            _notifyPropertyChangedListenerFactory = notifyPropertyChangedListenerFactory;
+            _adapterRegistrations = new List<AnnotationWpfRegistration>
+            {
+                AnnotationWpfRegistration.Create<IOrientationIndicator3DAnnotationModel>(CreateOrientationIndicator)
+            };
+            _offscreenAdapterRegistrations = new List<AnnotationWpfRegistration>
+            {
+                AnnotationWpfRegistration.CreateForOffscreenRendering<IOrientationIndicator3DAnnotationModel>((annotation, _) => CreateOrientationIndicator(annotation))
+            };
+        }
+
+        #endregion
+
         #region Public Methods and Operators
 
         /// <summary>

@@ -71,6 +71,11 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
         /// Adapts the copy of a frame that an image view export renders: the content outside the ROI is cropped,
         /// as with <see cref="CropOutsideRoi"/>.
         /// </summary>
-        Export = CropOutsideRoi
+        Export = CropOutsideRoi,
+
+        /// <summary>
+        /// The adaptation of a frame rendered on its own (e.g. a media's preview): the whole ROI fits.
+        /// </summary>
+        Default = FitRoi
     }
 }

@@ -28,7 +28,8 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
         IInteractionHost,
         IFilterHost,
         IIdentifyable,
-        IClosable
+        IClosable,
+        VelnoLin.Tools.Extensions.Mixins.IMixinHost
     {
         /// <summary>
         /// Gets or sets the title.

@@ -83,7 +83,7 @@ public abstract class MediaFrameViewVolSliceProjection : MediaFrameViewVolProjec
 
         var roiBoundingBox = new Rect();
         var projectedRoiBoundingBox = new Rect();
-        ((Scene) Scene).CalculateProjectedRoiBoundingBox(ref roiBoundingBox, ref projectedRoiBoundingBox, matrix);
+        ((Scene) Scene).CalculateProjectedRoiBoundingBox(out roiBoundingBox, out projectedRoiBoundingBox, matrix);
 
         // Editing starts only when a widget annotation interaction is active and the click falls
         // inside the projected ROI box; the base handler runs in every case.
