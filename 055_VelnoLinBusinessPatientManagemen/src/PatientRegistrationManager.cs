@@ -53,7 +53,7 @@ namespace VelnoLin.Business.PatientManagement
             _eventAggregator = eventAggregator;
 
             _subscriptions = new PriroNixEventSubscriptionManager(this, _eventAggregator);
-            _subscriptions.Subscribe<DataIntegrityRefreshAdvisedEvent, RefreshAdvisedEventArgs>(OnRefreshAdvised, FenterixThreadOption.BackgroundThreadAwait);
+            _subscriptions.Subscribe<DataIntegrityRefreshAdvisedEvent, RefreshAdvisedEventArgs>(OnRefreshAdvised, FenterixThreadOption.BackgroundThread);
         }
 
         /// <inheritdoc cref="IPatientRegistrationManager"/>
@@ -136,10 +136,10 @@ namespace VelnoLin.Business.PatientManagement
 
                     if (patient is not null)
                     {
-                        await _subscriptions.SubscribeAsync<PatientUpdatedEvent, PatientUpdatedEventArgs>(OnPatientUpdated, patient.Guid, cancellationToken, FenterixThreadOption.BackgroundThreadAwait).ConfigureAwait(false);
+                        await _subscriptions.SubscribeAsync<PatientUpdatedEvent, PatientUpdatedEventArgs>(OnPatientUpdated, patient.Guid, cancellationToken, FenterixThreadOption.BackgroundThread).ConfigureAwait(false);
                         // The bulk changes are subscribed once, while any patient is registered.
                         if (current is null)
-                            await _subscriptions.SubscribeAsync<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, cancellationToken, FenterixThreadOption.BackgroundThreadAwait).ConfigureAwait(false);
+                            await _subscriptions.SubscribeAsync<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, cancellationToken, FenterixThreadOption.BackgroundThread).ConfigureAwait(false);
                     }
                     else if (current is not null)
                     {
@@ -221,9 +221,9 @@ namespace VelnoLin.Business.PatientManagement
 
                     if (patient is not null)
                     {
-                        _subscriptions.Subscribe<PatientUpdatedEvent, PatientUpdatedEventArgs>(OnPatientUpdated, patient.Guid, FenterixThreadOption.BackgroundThreadAwait);
+                        _subscriptions.Subscribe<PatientUpdatedEvent, PatientUpdatedEventArgs>(OnPatientUpdated, patient.Guid, FenterixThreadOption.BackgroundThread);
                         if (current is null)
-                            _subscriptions.Subscribe<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, FenterixThreadOption.BackgroundThreadAwait);
+                            _subscriptions.Subscribe<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, FenterixThreadOption.BackgroundThread);
                     }
                     else if (current is not null)
                     {

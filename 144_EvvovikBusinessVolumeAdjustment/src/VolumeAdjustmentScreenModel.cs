@@ -73,10 +73,10 @@ namespace Evvovik.Business.VolumeAdjustment
             // ResetView receives the ViewRegisteredEvent token.
             _onViewActivatedToken = _eventAggregator
                 .GetEvent<LayoutEvents.WorkspaceChangedEvent>()
-                .Subscribe((obj)=> OnViewActivated(obj), FenterixThreadOption.DispatcherThreadSync);
+                .Subscribe((obj)=> OnViewActivated(obj), FenterixThreadOption.UIThread);
             _onViewActivatedToken = _eventAggregator
                 .GetEvent<LayoutEvents.ViewRegisteredEvent>()
-                .Subscribe((obj)=> OnViewActivated(obj), FenterixThreadOption.DispatcherThreadSync);
+                .Subscribe((obj)=> OnViewActivated(obj), FenterixThreadOption.UIThread);
             PanoramaCurveEditorModel = new PanoramaCurveEditorModel(mediaFrameFactory,
                 volume,
                 configuration,

@@ -98,7 +98,7 @@ namespace Evvovik.Presentation.MediaCompare
 
             // Changes to the current frame coming from the aggregator are handled on the main
             // thread, where CurrentMediaFrame and the bound collection are updated.
-            _eventAggregator.GetEvent<CurrentMediaFrameChangedEvent>().Subscribe(arg => UpdateCurrentMediaFrame(), FenterixThreadOption.Main);
+            _eventAggregator.GetEvent<CurrentMediaFrameChangedEvent>().Subscribe(arg => UpdateCurrentMediaFrame(), FenterixThreadOption.UIThread);
 
             // The CanExecute predicate dereferences CurrentMediaFrame, so it expects a current
             // frame to exist whenever the command is queried.

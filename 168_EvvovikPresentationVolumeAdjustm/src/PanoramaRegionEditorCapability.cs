@@ -59,7 +59,7 @@ namespace Evvovik.Presentation.VolumeAdjustment
             // never shown for a different patient.
             eventAggregator.GetEvent<PatientRegistrationChangedEvent>().Subscribe(
                 i => TryUnregisterView(),
-                FenterixThreadOption.DispatcherThread);
+                FenterixThreadOption.UIThread);
             Id = Guid.NewGuid();
         }
 

@@ -30,19 +30,19 @@ namespace VelnoLin.Business.PatientManagement.PatientList
             // Each HasSubscription check skips a handler that is already registered, so a start
             // that was cancelled partway can be retried without duplicates.
             if (!_subscriptions.HasSubscription<PatientUpdatedEvent, PatientUpdatedEventArgs>(OnPatientUpdated))
-                await _subscriptions.SubscribeAsync<PatientUpdatedEvent, PatientUpdatedEventArgs>(OnPatientUpdated, cancellationToken, FenterixThreadOption.Background).ConfigureAwait(false);
+                await _subscriptions.SubscribeAsync<PatientUpdatedEvent, PatientUpdatedEventArgs>(OnPatientUpdated, cancellationToken, FenterixThreadOption.BackgroundThread).ConfigureAwait(false);
 
             if (!_subscriptions.HasSubscription<PatientCreatedEvent, PatientCreatedEventArgs>(OnPatientCreated))
-                await _subscriptions.SubscribeAsync<PatientCreatedEvent, PatientCreatedEventArgs>(OnPatientCreated, cancellationToken, FenterixThreadOption.Background).ConfigureAwait(false);
+                await _subscriptions.SubscribeAsync<PatientCreatedEvent, PatientCreatedEventArgs>(OnPatientCreated, cancellationToken, FenterixThreadOption.BackgroundThread).ConfigureAwait(false);
 
             if (!_subscriptions.HasSubscription<PatientRemovedEvent, PatientRemovedEventArgs>(OnPatientRemoved))
-                await _subscriptions.SubscribeAsync<PatientRemovedEvent, PatientRemovedEventArgs>(OnPatientRemoved, cancellationToken, FenterixThreadOption.Background).ConfigureAwait(false);
+                await _subscriptions.SubscribeAsync<PatientRemovedEvent, PatientRemovedEventArgs>(OnPatientRemoved, cancellationToken, FenterixThreadOption.BackgroundThread).ConfigureAwait(false);
 
             if (!_subscriptions.HasSubscription<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange))
-                await _subscriptions.SubscribeAsync<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, cancellationToken, FenterixThreadOption.Background).ConfigureAwait(false);
+                await _subscriptions.SubscribeAsync<PatientBulkChangeEvent, PatientBulkChangeEventArgs>(OnPatientBulkChange, cancellationToken, FenterixThreadOption.BackgroundThread).ConfigureAwait(false);
 
             if (!_subscriptions.HasSubscription<DataIntegrityRefreshAdvisedEvent, RefreshAdvisedEventArgs>(OnRefreshAdvised))
-                await _subscriptions.SubscribeAsync<DataIntegrityRefreshAdvisedEvent, RefreshAdvisedEventArgs>(OnRefreshAdvised, cancellationToken, FenterixThreadOption.Background).ConfigureAwait(false);
+                await _subscriptions.SubscribeAsync<DataIntegrityRefreshAdvisedEvent, RefreshAdvisedEventArgs>(OnRefreshAdvised, cancellationToken, FenterixThreadOption.BackgroundThread).ConfigureAwait(false);
 
             // Set only after all five subscriptions succeed, so a cancelled or failing start
             // leaves the provider startable again.

@@ -152,15 +152,15 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
             // handler still compares the medium Guid to pick out this image.
             await _eventSubscriptions
                 .SubscribeAsync<MediaChangedEvent, MediaChangedEventArgument>(OnMediaChangedEvent,
-                _frameModel.MediaRoot.RootNode.Patient.Guid, CancellationToken.None, FenterixThreadOption.Background).ConfigureAwait(false);
+                _frameModel.MediaRoot.RootNode.Patient.Guid, CancellationToken.None, FenterixThreadOption.BackgroundThread).ConfigureAwait(false);
 
             await _eventSubscriptions
                 .SubscribeAsync<MediaInfoChangedEvent, MediaInfoChangedEventArgs>(OnMediaInfoChangedEvent,
-                CancellationToken.None, FenterixThreadOption.Background).ConfigureAwait(false);
+                CancellationToken.None, FenterixThreadOption.BackgroundThread).ConfigureAwait(false);
 
             // Region changes are not filtered by media here; the handler refreshes whichever
             // region editor is currently in the static list.
-            await _eventSubscriptions.SubscribeAsync<AnatomicRegionChangedEvent, AnatomicRegionChangedEventArgs>(HandleAnatomicRegionsChanged, CancellationToken.None, FenterixThreadOption.Background).ConfigureAwait(false);
+            await _eventSubscriptions.SubscribeAsync<AnatomicRegionChangedEvent, AnatomicRegionChangedEventArgs>(HandleAnatomicRegionsChanged, CancellationToken.None, FenterixThreadOption.BackgroundThread).ConfigureAwait(false);
         }
 
         /// <summary>

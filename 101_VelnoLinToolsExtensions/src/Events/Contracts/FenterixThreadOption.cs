@@ -8,25 +8,6 @@ namespace VelnoLin.Tools.Extensions.Events.Contracts
     {
         PublisherThread,
         UIThread,
-        BackgroundThread,
-
-        /// <summary>
-        /// Other names of the UI thread that subscribers use.
-        /// </summary>
-        DispatcherThread = UIThread,
-        DispatcherThreadSync = UIThread,
-        UIDispatcher = UIThread,
-        Main = UIThread,
-
-        /// <summary>
-        /// Other names of the background thread that subscribers use.
-        /// </summary>
-        Background = BackgroundThread,
-        BackgroundThreadAwait = BackgroundThread,
-
-        /// <summary>
-        /// Another name of the publisher's thread that subscribers use.
-        /// </summary>
-        CurrentThread = PublisherThread
+        BackgroundThread
     }
 }

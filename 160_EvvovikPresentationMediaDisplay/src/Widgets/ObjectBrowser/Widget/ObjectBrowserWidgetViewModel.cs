@@ -43,10 +43,10 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Widget
 
             // All four events lead to the same full Refresh on the UI dispatcher, so SelectedFrame
             // is only changed on the UI thread by these handlers.
-            eventAggregator.GetEvent<MediaDisplayEvents.CurrentMediaWorkspaceChangedEvent>().Subscribe(c => Refresh(), FenterixThreadOption.UIDispatcher);
-            eventAggregator.GetEvent<MediaDisplayEvents.CurrentMediaSessionChangedEvent>().Subscribe(c => Refresh(), FenterixThreadOption.UIDispatcher); 
-            eventAggregator.GetEvent<MediaDisplayEvents.CurrentMediaFrameChangedEvent>().Subscribe(c => Refresh(), FenterixThreadOption.UIDispatcher);
-            eventAggregator.GetEvent<MediaDisplayEvents.SelectedMediaFramesChangedEvent>().Subscribe(c => Refresh(), FenterixThreadOption.UIDispatcher);
+            eventAggregator.GetEvent<MediaDisplayEvents.CurrentMediaWorkspaceChangedEvent>().Subscribe(c => Refresh(), FenterixThreadOption.UIThread);
+            eventAggregator.GetEvent<MediaDisplayEvents.CurrentMediaSessionChangedEvent>().Subscribe(c => Refresh(), FenterixThreadOption.UIThread); 
+            eventAggregator.GetEvent<MediaDisplayEvents.CurrentMediaFrameChangedEvent>().Subscribe(c => Refresh(), FenterixThreadOption.UIThread);
+            eventAggregator.GetEvent<MediaDisplayEvents.SelectedMediaFramesChangedEvent>().Subscribe(c => Refresh(), FenterixThreadOption.UIThread);
 
             // The initial Refresh fills the selection before any event has fired.
             Refresh();
