@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using System.ServiceModel.Channels;
+using System.ServiceModel.Description;
 using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.WcfProxy;
 
@@ -61,6 +62,9 @@ namespace VelnoLin.Services.Host
             var host = new ServiceHost(service.ServiceFacadeFactory(), new Uri(baseAddress, service.RelativeAddress));
             // One instance serves every call, as the factory hands it out.
             host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.Single;
+            // No help page: Mono opens its listener through a transaction flow channel that leaves a completed
+            // transaction as the opening thread's ambient one, which fails every later database session there.
+            host.Description.Behaviors.Find<ServiceDebugBehavior>().HttpHelpPageEnabled = false;
             foreach (var registration in ServiceBehaviourRegistrar.GetServerBehaviourRegistrations())
             {
                 if (!host.Description.Behaviors.Contains(registration.Key))
