@@ -42,6 +42,8 @@ namespace VelnoLin.Business.MediaManagement.Filters
 
             public string DataFilterParameters => string.Empty;
 
+            public IDataFilterDescription DataFilter { get; } = new IdentityDescription();
+
             public MetaType FilterParameters => null;
 
             public bool CanConfigureExternally => false;
@@ -57,6 +59,13 @@ namespace VelnoLin.Business.MediaManagement.Filters
             public void Apply()
             {
             }
+        }
+
+        private sealed class IdentityDescription : IDataFilterDescription
+        {
+            public Func<string> Name { get; } = () => nameof(IdentityFilterPlugin);
+
+            public string FilterParameters => string.Empty;
         }
     }
 }

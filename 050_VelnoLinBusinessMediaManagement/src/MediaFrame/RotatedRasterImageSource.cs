@@ -59,6 +59,8 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
         public string DataFilterParameters => _source.DataFilterParameters;
 
+        public VelnoLin.Business.MediaManagement.Contracts.Filters.IDataFilterDescription DataFilter => _source.DataFilter;
+
         public void Apply() => _source.Apply();
 
         public void ConfigureExternally() => _source.ConfigureExternally();

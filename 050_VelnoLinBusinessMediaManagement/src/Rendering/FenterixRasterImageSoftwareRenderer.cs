@@ -1,10 +1,13 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Runtime.InteropServices;
 using VelnoLin.Business.MediaManagement.Contracts.Filters;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.Contracts.Rendering;
+using VelnoLin.Business.MediaManagement.Filters;
+using VelnoLin.Business.MediaManagement.MediaFrame;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 
@@ -92,6 +95,52 @@ namespace VelnoLin.Business.MediaManagement.Rendering
 				dataFilter is IFilteredRasterImageSource filteredRasterImageSource &&
 				!string.IsNullOrEmpty(filteredRasterImageSource.DataFilterParameters) &&
 				filteredRasterImageSource.DataFilter.Name().Contains("ASTRA");
+		}
+
+		/// <summary>Gets a copy of the model's default source image, mirrored and rotated as the model says, with the view
+		/// filters of the chain applied in their order.</summary>
+		/// <param name="rasterImageModel">Current raster image model.</param>
+		/// <param name="filterLocator">Overall filter locator source.</param>
+		/// <param name="filterChain">A set of filters to apply in a given order, or <c>null</c>.</param>
+		/// <returns>Mirrored/rotated and filtered image.</returns>
+		private static IFenterixRasterImage GetMirroredRotatedAndFilteredImage(IRasterImageModel rasterImageModel, IFilterLocator filterLocator, IEnumerable<IFenterixViewFilter> filterChain)
+		{
+			IFenterixRasterImage image;
+			using (var source = new RotatedRasterImageSource(rasterImageModel.GetDefaultSourceInstance()))
+			{
+				image = source.RasterImage.Copy();
+			}
+
+			var filters = filterChain == null ? new List<IFenterixViewFilter>() : filterChain.Where(filter => filter != null).ToList();
+			if (filters.Count == 0) return image;
+
+			// The filters work in place on the pinned pixels of the copy.
+			var header = image.Header;
+			var pixels = GCHandle.Alloc(image.PixelData, GCHandleType.Pinned);
+			try
+			{
+				var filterData = new FilterData2D
+				{
+					Data = pixels.AddrOfPinnedObject(),
+					Width = (uint) header.PixelWidth,
+					Height = (uint) header.PixelHeight,
+					Stride = (uint) header.Stride,
+					Format = header.Format.ToPixelColorFormat(),
+					MaxGrayValue = (uint) Math.Min(uint.MaxValue, (1L << header.Format.BitsPerPixel) - 1)
+				};
+				foreach (var filter in filters)
+				{
+					filter.SetInput(filterData);
+					filter.SetOutput(filterData);
+					filter.Apply();
+				}
+			}
+			finally
+			{
+				pixels.Free();
+			}
+
+			return image;
 		}
 
 		/// <summary>Gets the mirrored/rotated image.</summary>

@@ -1,6 +1,11 @@
+using System;
+using System.Windows;
 using VelnoLin.Business.MediaManagement.Annotations;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Media.Contracts;
 using VelnoLin.Tools.TextRendering;
+using VelnoLin.Tools.Types;
 
 namespace VelnoLin.Business.MediaManagement.Rendering
 {
@@ -11,6 +16,51 @@ namespace VelnoLin.Business.MediaManagement.Rendering
         public IFenterixRasterImage RasterImage { get; private set; }
         public bool HasLRMarkers { get; private set; }
         public bool HasBurnedInLRMarkers { get; private set; }
+
+        #endregion
+
+        #region Constructors
+
+        /// <summary>
+        /// Blends the side markers into a copy of the (unrotated) image: "R" at the left edge and "L" at the right
+        /// edge, swapped when the model is mirrored left to right. Media that carry no side markers (intraoral
+        /// images, photos) keep the image as it is.
+        /// </summary>
+        public LRMarkerProcessor(IRasterImageModel rasterImageModel, IFenterixRasterImage rasterImage)
+        {
+            RasterImage = rasterImage;
+            if (rasterImageModel == null || rasterImage == null || rasterImageModel.ShouldLRMarkerBeRemoved())
+            {
+                return;
+            }
+
+            bool swapped = (rasterImageModel.Mirroring & AxisAligned2DMirroring.Vertical) == AxisAligned2DMirroring.Vertical;
+            var markers = new[]
+            {
+                new TextAnnotationItem(swapped ? "L" : "R", Alignment2D.CenterLeft, new Point(-1, 0)),
+                new TextAnnotationItem(swapped ? "R" : "L", Alignment2D.CenterRight, new Point(1, 0))
+            };
+
+            var header = rasterImage.Header;
+            var compositor = new RasterImageCompositor(rasterImage);
+            foreach (var marker in markers)
+            {
+                var text = new TextRenderer(marker, header.Format, header.PixelWidth, header.PixelHeight);
+                int x = MapToPixelCoords(marker.Anchor.X, 1.0, header.PixelWidth);
+                int y = MapToPixelCoords(marker.Anchor.Y, 1.0, header.PixelHeight) - text.Height / 2;
+                if (marker.TextAlignment == Alignment2D.CenterRight)
+                {
+                    x -= text.Width;
+                }
+
+                x = Math.Max(0, Math.Min(x, header.PixelWidth - text.Width));
+                y = Math.Max(0, Math.Min(y, header.PixelHeight - text.Height));
+                compositor.Blend(new RasterImageCompositorData(text.Pixels, x, y, text.Width, text.Height));
+            }
+
+            RasterImage = compositor.CreateSnapshot();
+            HasLRMarkers = true;
+        }
 
         #endregion
 

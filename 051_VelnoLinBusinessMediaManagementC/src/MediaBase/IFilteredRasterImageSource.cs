@@ -10,5 +10,10 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase
         /// </summary>
         string DataFilterParameters { get; }
         void UpdateDataFilterParameters(string dataFilterParameters);
+
+        /// <summary>
+        /// The data filter whose output this source provides.
+        /// </summary>
+        Filters.IDataFilterDescription DataFilter { get; }
     }
 }
