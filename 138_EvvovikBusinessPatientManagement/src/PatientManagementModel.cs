@@ -232,7 +232,7 @@ namespace Evvovik.Business.PatientManagement
 
         public IPatientModel SelectedPatient
         {
-            get { return _selectedPatientItem == null ? null : _selectedPatientItem.Model; }
+            get { return _selectedPatientItem == null ? null : _selectedPatientItem.PatientModel; }
             set
             {
                 // The list selects a row that holds the given patient; null clears the selection.
@@ -241,7 +241,7 @@ namespace Evvovik.Business.PatientManagement
                 if (value != null)
                 {
                     item = GetNewPatientListModel();
-                    item.AttachData(value);
+                    ((IDataListPresentationItem<IPatientModel>)item).AttachData(value);
                 }
                 PatientListModel.SelectedItem = item;
             }
@@ -337,7 +337,7 @@ namespace Evvovik.Business.PatientManagement
 
                     // The event carries the editor's model, not the created one. Exposure then
                     // starts directly for the new patient.
-                    _eventAggregator.GetEvent<PatientCreatedEvent>().Publish(EditPatient);
+                    _eventAggregator.GetEvent<CommonEvents.PatientCreatedEvent>().Publish(EditPatient);
                     EditPatient = null;
 
                     _patientManagement.RegisterAndShowExposurePhase(newPatient);
