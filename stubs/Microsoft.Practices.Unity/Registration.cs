@@ -96,7 +96,7 @@ namespace Microsoft.Practices.Unity
             return new Forwarding(manager);
         }
 
-        private sealed class Forwarding : global::Unity.Lifetime.LifetimeManager, global::Unity.Lifetime.ITypeLifetimeManager, global::Unity.Lifetime.IInstanceLifetimeManager, IDisposable
+        private sealed class Forwarding : global::Unity.Lifetime.LifetimeManager, global::Unity.Lifetime.ITypeLifetimeManager, global::Unity.Lifetime.IInstanceLifetimeManager
         {
             private readonly LifetimeManager _manager;
 
@@ -114,8 +114,6 @@ namespace Microsoft.Practices.Unity
             public override void RemoveValue(global::Unity.Lifetime.ILifetimeContainer container = null) => _manager.RemoveValue();
 
             protected override global::Unity.Lifetime.LifetimeManager OnCreateLifetimeManager() => new Forwarding(_manager);
-
-            public void Dispose() => (_manager as IDisposable)?.Dispose();
         }
     }
 

@@ -43,6 +43,10 @@ namespace Microsoft.Practices.Unity
         private readonly UnityContainer _parent;
         private readonly Bridge _bridge = new Bridge();
         private readonly List<IBuilderStrategy> _strategies = new List<IBuilderStrategy>();
+        // Lifetime managers of the code's own kind, disposed with the container as Unity 2/3 does; Unity 5 would
+        // dispose one as soon as a registration of the same type replaces it (e.g. a factory registered under its own
+        // type and then under the same type as its role), leaving the new registration's shared factory disposed.
+        private readonly List<IDisposable> _lifetimeManagers = new List<IDisposable>();
 
         public UnityContainer() : this(new global::Unity.UnityContainer(), null)
         {
@@ -77,14 +81,24 @@ namespace Microsoft.Practices.Unity
         public IUnityContainer RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers)
         {
             var members = (injectionMembers ?? new InjectionMember[0]).Select(m => m.ToUnity()).ToArray();
+            Keep(lifetimeManager);
             _inner.RegisterType(from ?? to, to, NoEmpty(name), (global::Unity.Lifetime.ITypeLifetimeManager)LifetimeBridge.ForType(lifetimeManager), members);
             return this;
         }
 
         public IUnityContainer RegisterInstance(Type t, string name, object instance, LifetimeManager lifetime)
         {
+            Keep(lifetime);
             _inner.RegisterInstance(t, NoEmpty(name), instance, LifetimeBridge.ForInstance(lifetime));
             return this;
+        }
+
+        private void Keep(LifetimeManager lifetimeManager)
+        {
+            if (lifetimeManager is IDisposable disposable)
+            {
+                _lifetimeManagers.Add(disposable);
+            }
         }
 
         public object Resolve(Type t, string name, params ResolverOverride[] resolverOverrides)
@@ -145,7 +159,11 @@ namespace Microsoft.Practices.Unity
 
         public IUnityContainer CreateChildContainer() => new UnityContainer(_inner.CreateChildContainer(), this);
 
-        public void Dispose() => _inner.Dispose();
+        public void Dispose()
+        {
+            _inner.Dispose();
+            _lifetimeManagers.ForEach(lifetimeManager => lifetimeManager.Dispose());
+        }
 
         private IEnumerable<IBuilderStrategy> Chain()
         {
