@@ -13,11 +13,12 @@ using VelnoLin.Tools.ServiceDiscovery;
 namespace VelnoLin.Services.Host
 {
     /// <summary>
-    /// What the server program adds to the configurations of its role and layer: the discovery registrar and the hosts of
-    /// the WCF services that the clients name (locking, provisioning, notification; the maintenance contract has no operation to serve). Its bootstrapper runs in the Server
-    /// execution context: the API configuration loads the facade stubs of that context and the module catalog the
-    /// server-role modules. The server's other facade stubs name other contexts; after the modules, this loads the stubs
-    /// of each of those contexts as the API configuration loads the stubs of its own, into the same container.
+    /// What the server program adds to the configurations of its role and layer: the discovery registrar, the Web API
+    /// address resolver and the hosts of the WCF services that the clients name (locking, provisioning, notification; the
+    /// maintenance contract has no operation to serve). Its bootstrapper runs in the Server execution context: the API
+    /// configuration loads the facade stubs of that context and the module catalog the server-role modules. The server's
+    /// other facade stubs name other contexts; after the modules, this loads the stubs of each of those contexts as the
+    /// API configuration loads the stubs of its own, into the same container.
     /// </summary>
     public sealed class ServerProgramConfiguration : FenterixBootstrapperConfigurationBase
     {
@@ -29,6 +30,8 @@ namespace VelnoLin.Services.Host
         {
             // The stubs announce their endpoints to the discovery registrar, which nothing else registers.
             container.RegisterSingletonInstance<IDiscoveryServiceRegistrar, EndpointInfoRegistrar>();
+            // The controllers build the addresses in their answers on the server's own.
+            container.Fluent(c => c.RegisterType<WebApiAddressResolver>().SetRole<IWebApiAddressResolver>().SetRole<ISecuredWebApiAddressResolver>().Singleton());
         }
 
         public override void InitializeComponents(QuaraRix container)

@@ -20,7 +20,6 @@ using VelnoLin.Tools.Extensions.Communication.WcfProxy;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Tools.ServiceDiscovery;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -67,7 +66,7 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The server's hosting on free ports of this machine, over what the V3 stub registered with the server role's
-        /// registrars and the WCF hosts that the server program's configuration registers.
+        /// registrars and what the server program's configuration registers (its WCF hosts among them).
         /// </summary>
         private static ServerHosting StartHosting()
         {
@@ -84,11 +83,12 @@ namespace Fenterix.Tests
             container.RegisterSingletonInstance<IServiceHostRegistrar, ServiceHostRegistrar>();
             container.RegisterSingletonInstance<IDataServicesRegistrar, DataServicesRegistrar>();
             container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
-            container.Fluent(c => c.RegisterSingletonInstance(new Discovery()).SetRole<IDiscoveryServiceRegistrar>());
             container.Fluent(c => c.RegisterSingletonInstance(new VelnoLin.Data.Services.ProvisioningService()).SetRole<IProvisioningService>());
             container.Fluent(c => c.RegisterSingletonInstance(new NotificationServiceFacade(new LegacyNotificationManager(LoggerService.GetInstance(), TimeSpan.FromSeconds(30))))
                 .SetRole<INotificationService>());
-            new ServerProgramConfiguration().InitializeComponents(container);
+            var program = new ServerProgramConfiguration();
+            program.ConfigureContainer(container);
+            program.InitializeComponents(container);
             ((FenterixFacadeStub) Activator.CreateInstance(typeof(FenterixFacadeStub).Assembly.GetType("Evvovik.Api.AppServices.V3.AppServicesServerFacadeStub", true), true))
                 .RegisterComponents(container);
 
@@ -104,13 +104,6 @@ namespace Fenterix.Tests
             var port = ((IPEndPoint) listener.LocalEndpoint).Port;
             listener.Stop();
             return port.ToString();
-        }
-
-        private sealed class Discovery : IDiscoveryServiceRegistrar
-        {
-            public void RegisterEndpointInfo(IEndpointInfoProvider endpointInfoProvider)
-            {
-            }
         }
     }
 }
