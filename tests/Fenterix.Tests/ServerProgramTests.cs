@@ -19,15 +19,25 @@ using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Communication.WcfProxy;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
 {
     /// <summary>
+    /// The hosting's listeners and WCF hosts run apart from the other tests, as the locking service's do.
+    /// </summary>
+    [CollectionDefinition(nameof(ServerProgramTests), DisableParallelization = true)]
+    public class ServerProgramCollection
+    {
+    }
+
+    /// <summary>
     /// The server program's hosting: what the facade stubs registered with the server's registrars is served over HTTP
     /// on the ports of the service consumer configuration, below the app services' URL root.
     /// </summary>
+    [Collection(nameof(ServerProgramTests))]
     public class ServerProgramTests
     {
         [Fact]
@@ -65,6 +75,26 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The facade stubs of the server's other execution contexts come from the library itself, as the API
+        /// configuration finds its own: the WorkServiceTask stub hands on the DS-Hub notification controller, and the
+        /// server's execution context stays the container's.
+        /// </summary>
+        [Fact]
+        public void TheStubsOfTheOtherServerContextsAreLoadedFromTheLibrary()
+        {
+            var container = new FenterixContainer(new UnityContainer());
+            var registrar = new WebApiRegistrar();
+            container.Fluent(c => c.RegisterSingletonInstance(registrar).SetRole<IWebApiRegistrar>().SetRole<IWebApiMetadata>());
+            var server = new ServerContext();
+            container.RegisterSingletonInstance<IExecutionContext>(server);
+
+            new ServerProgramConfiguration(ModuleExecutionContext.WorkServiceTask).InitializeModules(container);
+
+            Assert.Equal(new[] { "Evvovik.DSHub.Notifications.NotificationController" }, registrar.WebApiServiceHostInfos.Select(info => info.ControllerType.FullName));
+            Assert.Same(server, container.Resolve<IExecutionContext>());
+        }
+
+        /// <summary>
         /// The server's hosting on free ports of this machine, over what the V3 stub registered with the server role's
         /// registrars and what the server program's configuration registers (its WCF hosts among them).
         /// </summary>
@@ -95,6 +125,13 @@ namespace Fenterix.Tests
             var hosting = new ServerHosting(container);
             hosting.Start();
             return hosting;
+        }
+
+        private sealed class ServerContext : IExecutionContext
+        {
+            public ModuleExecutionContext ExecutionContext => ModuleExecutionContext.Server;
+
+            public ModuleFilter ModuleFilter { get; } = ModuleFilter.CreateAndConfigureBySection();
         }
 
         private static string FreePort()
