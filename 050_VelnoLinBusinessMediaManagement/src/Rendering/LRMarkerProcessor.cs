@@ -1,5 +1,4 @@
 using System;
-using System.Windows;
 using VelnoLin.Business.MediaManagement.Annotations;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Tools.Extensions.Media;
@@ -34,12 +33,7 @@ namespace VelnoLin.Business.MediaManagement.Rendering
                 return;
             }
 
-            bool swapped = (rasterImageModel.Mirroring & AxisAligned2DMirroring.Vertical) == AxisAligned2DMirroring.Vertical;
-            var markers = new[]
-            {
-                new TextAnnotationItem(swapped ? "L" : "R", Alignment2D.CenterLeft, new Point(-1, 0)),
-                new TextAnnotationItem(swapped ? "R" : "L", Alignment2D.CenterRight, new Point(1, 0))
-            };
+            var markers = OrientationAnnotationModel.GetSideMarkers(rasterImageModel.Mirroring);
 
             var header = rasterImage.Header;
             var compositor = new RasterImageCompositor(rasterImage);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Presentation.Scenes3D.DataTypes;
@@ -11,6 +12,17 @@ namespace VelnoLin.Presentation.Scenes3D.DataTypesA10
   {
     private readonly PanoramaRegion _splineData;
     private CatmullRomSpline _spline;
+
+    /// <summary>
+    /// The curve through the region's transformed control points, with the region's up vector, sampled every
+    /// <paramref name="sampling"/> (mm).
+    /// </summary>
+    public SplineComputation(PanoramaRegion splineData, double sampling)
+    {
+      _splineData = splineData;
+      _spline = new CatmullRomSpline(splineData.Spline.TransformedControlPoints.ToList(), splineData.Up);
+      _spline.ComputeSampledPointsAndNormals(sampling);
+    }
 
 
     /// <summary>
