@@ -33,7 +33,6 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
         private readonly IMediaFrameVolProjectionMapper _mediaFrameVolProjectionMapper;
         private readonly IMediaManager _mediaManager;
         private readonly ViewsetScanModelFinder _viewsetScanModelFinder;
-        private readonly Dictionary<Guid, ILockContainer> _mediaLocks = new Dictionary<Guid, ILockContainer>();
 
         #endregion
 
@@ -346,50 +345,5 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
         }
 
         #endregion
-        /// <summary>
-        /// Read-locks the trees of the given media for as long as they stay in the workspace, so that no other station
-        /// changes or deletes them meanwhile; media already locked by the workspace keep their locks. False, with none
-        /// of the new locks kept, when another station holds a lock that stands against them. A safe lock (lockSafe) is
-        /// a read lock as well.
-        /// </summary>
-        protected bool TryLockMedia(IEnumerable<IMediaBaseModel> media, bool lockSafe)
-        {
-            var taken = new List<Guid>();
-            try
-            {
-                foreach (var medium in media.Where(it => !_mediaLocks.ContainsKey(it.Guid)).ToList())
-                {
-                    var patientGuid = medium.RootNode?.Patient?.Guid;
-                    _mediaLocks[medium.Guid] = Locker.Acquire(medium.GetSelfAndAllChildrenModels()
-                        .Select(it => new LockRequest(it.Guid, LockLevel.Read, LockType.Media, patientGuid)));
-                    taken.Add(medium.Guid);
-                }
-
-                return true;
-            }
-            catch (LockException exception)
-            {
-                Logger.Warn("The media of the workspace could not be locked.", exception);
-                taken.ForEach(UnlockMedia);
-                return false;
-            }
-        }
-
-        /// <summary>
-        /// Releases the workspace's locks on the tree of a medium that leaves it.
-        /// </summary>
-        protected void UnlockMedia(IMediaBaseModel medium)
-        {
-            UnlockMedia(medium.Guid);
-        }
-
-        private void UnlockMedia(Guid mediumGuid)
-        {
-            if (_mediaLocks.TryGetValue(mediumGuid, out var locks))
-            {
-                _mediaLocks.Remove(mediumGuid);
-                locks.Dispose();
-            }
-        }
     }
 }
