@@ -27,6 +27,11 @@ namespace VelnoLin.Tools.Domain.Core
         private double _height; // height is in z-direction of the roi
         private int _modificationCount;
 
+        /// <summary>The region of a bare curve: no height and not shifted along its normals.</summary>
+        public SplineDefinedRoi(SplineBase spline, double thickness) : this(spline, thickness, 0, 0)
+        {
+        }
+
         public SplineDefinedRoi(SplineBase spline, double thickness, double height, double roiOffsetNormal)
         {
             // Interlocked keeps instance numbers unique when ROIs are created on several threads.

@@ -80,6 +80,14 @@ namespace Evvovik.Quatato.Domain {
     }
 
     /// <summary>
+    /// The scan of a volume known by its id (its tag) and the size of its voxels.
+    /// </summary>
+    public VolumeScan(Guid isaTag, Size3D voxelSize) : this() {
+      ISATag = isaTag;
+      VoxelSize = voxelSize;
+    }
+
+    /// <summary>
     /// Finalizer
     /// </summary>
     ~VolumeScan() {

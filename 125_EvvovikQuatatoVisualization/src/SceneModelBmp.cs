@@ -113,6 +113,12 @@ namespace Evvovik.Quatato.Visualization
             set { m_Gamma = value; }
         }
 
+        /// <summary>Whether the image is drawn inverted (the renderer's part: plain here, see RenderEngineDX).</summary>
+        public virtual bool ApplyInversion { get; set; }
+
+        /// <summary>Whether the image is drawn in pseudo colours (the renderer's part: plain here).</summary>
+        public virtual bool ApplyPseudoColors { get; set; }
+
         public virtual Action<QuatatoFilterData> FilterFunction
         {
             get { return m_FilterFunction; }

@@ -133,7 +133,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
       var points = leftPoints.ToList();
       // Right edge goes in reversed so the outline runs along one side and back along the other.
       // With 3 samples this gives L0 L1 L2 R2 R1 R0, then L0 again.
-      points.AddRange(rightPoints.Reverse());
+      points.AddRange(Enumerable.Reverse(rightPoints));
       // Repeating the first point closes the band; this throws on an empty spline, since points[0]
       // does not exist when there are no samples.
       points.Add(points[0]);

@@ -12,6 +12,16 @@ namespace VelnoLin.Presentation.Scenes3D.DataTypesA10
     private readonly PanoramaRegion _splineData;
     private CatmullRomSpline _spline;
 
+    /// <summary>
+    /// The curve through the region's transformed control points (normals about +Z, as the region's own
+    /// spline builds them), sampled every <paramref name="sampling"/> mm.
+    /// </summary>
+    public SplineComputation(PanoramaRegion splineData, double sampling)
+    {
+      _splineData = splineData;
+      _spline = new CatmullRomSpline(System.Linq.Enumerable.ToList(splineData.Spline.TransformedControlPoints), new Vector3D(0, 0, 1));
+      _spline.ComputeSampledPointsAndNormals(sampling);
+    }
 
     /// <summary>
     /// Source data of the spline computation.

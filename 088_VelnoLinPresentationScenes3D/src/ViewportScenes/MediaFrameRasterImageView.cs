@@ -169,7 +169,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 
         #region Overrides
 
-        private Scene2DAnnotationAdapterFactory _annotationQuatatoAdapterFactory;
+        private IAnnotationAdapterFactory _annotationQuatatoAdapterFactory;
 
         /// <summary>
         /// Called when [preview mouse left button down].
