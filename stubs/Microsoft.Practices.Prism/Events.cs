@@ -128,7 +128,9 @@ namespace Microsoft.Practices.Prism.Events
                 throw new ArgumentNullException(nameof(action));
             }
 
-            var option = (ThreadOption)Enum.Parse(typeof(ThreadOption), threadOption.ToString());
+            // By name; a caller's enum may name a value under another name too (its ToString then gives either), so
+            // an unknown name goes by the value.
+            var option = Enum.TryParse(threadOption.ToString(), out ThreadOption named) ? named : (ThreadOption)Convert.ToInt32(threadOption);
             var context = option == ThreadOption.UIThread ? SynchronizationContext.Current ?? _uiContext : null;
             return InternalSubscribe(new Subscription(action, filter, keepSubscriberReferenceAlive, option, context));
         }
