@@ -188,6 +188,7 @@ namespace Evvovik.Quatato.Visualization
 			Visualization.SceneModels.ParallelProjectionData taskData = CreateProjectionData();
 			var t = ComputeProjection(taskData);
 			Resume(taskData, t);
+			ImageCalculationCompleted = true;
 			return m_Image;
 		}
 
