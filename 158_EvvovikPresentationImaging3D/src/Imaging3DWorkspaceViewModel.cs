@@ -71,18 +71,19 @@ namespace Evvovik.Presentation.Imaging3D
                     CanExecuteRemoveMeasurement);
 
             // Volume panorama frames get an extra toggle entry that shows or hides the inspection
-            // window; the entry is enabled only while the inspector is visible.
+            // window; it is checked (and offers hiding) while the inspector is visible.
             MediaFrameViewModelFactory.RegisterOnCreated<IInspectableMediaFrameVolPanoramaViewModel>(
                 frame =>
                 {
                     frame.ContextMenuConfig.Children.Add(
                         new VelnoLin.Presentation.Common.Contracts.ContextMenu.ContextMenuToggleItem(
                             Resources.ShowInspectionWindow,
+                            Resources.ShowInspectionWindow,
                             Resources.HideInspectionWindow,
                             frame.ToggleInspectionWindowCommand,
                             Resources.InspectionWindowToolTip,
-                            resourceLocalizedFilePath: "Evvovik.Sidexis.Common.Resources;component/Resources/IconInspectionView.png",
-                            isEnabledFunc: () => frame.IsInspectorVisible));
+                            iconResourceKey: "Evvovik.Sidexis.Common.Resources;component/Resources/IconInspectionView.png",
+                            isChecked: () => frame.IsInspectorVisible));
                 });
 
             // Every created frame, including panorama frames, gets the move-media context-menu

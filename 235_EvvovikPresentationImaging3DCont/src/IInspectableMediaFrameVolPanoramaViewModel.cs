@@ -11,5 +11,8 @@ namespace Evvovik.Presentation.Imaging3D.Contracts
 
         /// <summary>Whether the panorama inspector is shown.</summary>
         bool IsInspectorVisible { get; set; }
+
+        /// <summary>Shows or hides the panorama inspector.</summary>
+        VelnoLin.Presentation.Common.Contracts.IFenterixUICommand ToggleInspectionWindowCommand { get; }
     }
 }
