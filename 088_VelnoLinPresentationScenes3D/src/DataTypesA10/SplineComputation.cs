@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Presentation.Scenes3D.DataTypes;
@@ -12,6 +13,15 @@ namespace VelnoLin.Presentation.Scenes3D.DataTypesA10
     private readonly PanoramaRegion _splineData;
     private CatmullRomSpline _spline;
 
+    /// <summary>
+    /// The region's curve through its transformed control points, sampled every <paramref name="sampling"/> mm.
+    /// </summary>
+    public SplineComputation(PanoramaRegion splineData, double sampling)
+    {
+      _splineData = splineData;
+      _spline = new CatmullRomSpline(splineData.Spline.TransformedControlPoints.ToList(), splineData.Up);
+      _spline.ComputeSampledPointsAndNormals(sampling);
+    }
 
     /// <summary>
     /// Source data of the spline computation.
