@@ -19,16 +19,25 @@ using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Communication.WcfProxy;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Tools.ServiceDiscovery;
 using Xunit;
 
 namespace Fenterix.Tests
 {
     /// <summary>
+    /// The hosting's listeners and WCF hosts run apart from the other tests, as the locking service's do.
+    /// </summary>
+    [CollectionDefinition(nameof(ServerProgramTests), DisableParallelization = true)]
+    public class ServerProgramCollection
+    {
+    }
+
+    /// <summary>
     /// The server program's hosting: what the facade stubs registered with the server's registrars is served over HTTP
     /// on the ports of the service consumer configuration, below the app services' URL root.
     /// </summary>
+    [Collection(nameof(ServerProgramTests))]
     public class ServerProgramTests
     {
         [Fact]
@@ -66,8 +75,28 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The facade stubs of the server's other execution contexts come from the library itself, as the API
+        /// configuration finds its own: the WorkServiceTask stub hands on the DS-Hub notification controller, and the
+        /// server's execution context stays the container's.
+        /// </summary>
+        [Fact]
+        public void TheStubsOfTheOtherServerContextsAreLoadedFromTheLibrary()
+        {
+            var container = new FenterixContainer(new UnityContainer());
+            var registrar = new WebApiRegistrar();
+            container.Fluent(c => c.RegisterSingletonInstance(registrar).SetRole<IWebApiRegistrar>().SetRole<IWebApiMetadata>());
+            var server = new ServerContext();
+            container.RegisterSingletonInstance<IExecutionContext>(server);
+
+            new ServerProgramConfiguration(ModuleExecutionContext.WorkServiceTask).InitializeModules(container);
+
+            Assert.Equal(new[] { "Evvovik.DSHub.Notifications.NotificationController" }, registrar.WebApiServiceHostInfos.Select(info => info.ControllerType.FullName));
+            Assert.Same(server, container.Resolve<IExecutionContext>());
+        }
+
+        /// <summary>
         /// The server's hosting on free ports of this machine, over what the V3 stub registered with the server role's
-        /// registrars and the WCF hosts that the server program's configuration registers.
+        /// registrars and what the server program's configuration registers (its WCF hosts among them).
         /// </summary>
         private static ServerHosting StartHosting()
         {
@@ -84,17 +113,25 @@ namespace Fenterix.Tests
             container.RegisterSingletonInstance<IServiceHostRegistrar, ServiceHostRegistrar>();
             container.RegisterSingletonInstance<IDataServicesRegistrar, DataServicesRegistrar>();
             container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
-            container.Fluent(c => c.RegisterSingletonInstance(new Discovery()).SetRole<IDiscoveryServiceRegistrar>());
             container.Fluent(c => c.RegisterSingletonInstance(new VelnoLin.Data.Services.ProvisioningService()).SetRole<IProvisioningService>());
             container.Fluent(c => c.RegisterSingletonInstance(new NotificationServiceFacade(new LegacyNotificationManager(LoggerService.GetInstance(), TimeSpan.FromSeconds(30))))
                 .SetRole<INotificationService>());
-            new ServerProgramConfiguration().InitializeComponents(container);
+            var program = new ServerProgramConfiguration();
+            program.ConfigureContainer(container);
+            program.InitializeComponents(container);
             ((FenterixFacadeStub) Activator.CreateInstance(typeof(FenterixFacadeStub).Assembly.GetType("Evvovik.Api.AppServices.V3.AppServicesServerFacadeStub", true), true))
                 .RegisterComponents(container);
 
             var hosting = new ServerHosting(container);
             hosting.Start();
             return hosting;
+        }
+
+        private sealed class ServerContext : IExecutionContext
+        {
+            public ModuleExecutionContext ExecutionContext => ModuleExecutionContext.Server;
+
+            public ModuleFilter ModuleFilter { get; } = ModuleFilter.CreateAndConfigureBySection();
         }
 
         private static string FreePort()
@@ -104,13 +141,6 @@ namespace Fenterix.Tests
             var port = ((IPEndPoint) listener.LocalEndpoint).Port;
             listener.Stop();
             return port.ToString();
-        }
-
-        private sealed class Discovery : IDiscoveryServiceRegistrar
-        {
-            public void RegisterEndpointInfo(IEndpointInfoProvider endpointInfoProvider)
-            {
-            }
         }
     }
 }
