@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Presentation.Scenes3D.DataTypes;
@@ -14,12 +13,13 @@ namespace VelnoLin.Presentation.Scenes3D.DataTypesA10
     private CatmullRomSpline _spline;
 
     /// <summary>
-    /// The region's curve through its transformed control points, sampled every <paramref name="sampling"/> mm.
+    /// The curve through the region's transformed control points (normals about +Z, as the region's own
+    /// spline builds them), sampled every <paramref name="sampling"/> mm.
     /// </summary>
     public SplineComputation(PanoramaRegion splineData, double sampling)
     {
       _splineData = splineData;
-      _spline = new CatmullRomSpline(splineData.Spline.TransformedControlPoints.ToList(), splineData.Up);
+      _spline = new CatmullRomSpline(System.Linq.Enumerable.ToList(splineData.Spline.TransformedControlPoints), new Vector3D(0, 0, 1));
       _spline.ComputeSampledPointsAndNormals(sampling);
     }
 
