@@ -54,6 +54,7 @@ namespace Evvovik.Api.AppServices.V5.Patients
         public static PatientDto ToDataServiceDto(this PatientInfoCreate patientInfo, int? attendingDoctorKey)
             => new PatientDto
             {
+                Guid = Guid.NewGuid(),
                 FirstName = patientInfo.FirstName, 
                 LastName = patientInfo.LastName,
                 Sex = patientInfo.Sex.ToString().ToEnum<VelnoLin.Tools.Sex>(),

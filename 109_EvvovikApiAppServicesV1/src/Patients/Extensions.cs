@@ -35,13 +35,14 @@ namespace Evvovik.Api.AppServices.V1.Patients
         }
 
         /// <summary>
-        /// Only fields the app can set are copied. The new record gets no Guid and its card id is not
+        /// Only fields the app can set are copied. The new record gets a new Guid and its card id is not
         /// external, so it is never read-only when it comes back.
         /// </summary>
         public static PatientDto ToDataServiceDto(this PatientInfoCreate that, int? attendingDoctorKey)
         {
             return new PatientDto
             {
+                Guid = System.Guid.NewGuid(),
                 FirstName = that.FirstName,
                 LastName = that.LastName,
                 Sex = that.Sex.ToString().ToEnum<VelnoLin.Tools.Sex>(),

@@ -55,10 +55,11 @@ namespace Evvovik.Api.AppServices.V2.Patients
         /// </returns>
         public static PatientDto ToDataServiceDto(this PatientInfoCreate that, int? attendingDoctorKey)
         {
-            // Converts a create request into a new data DTO; Guid is left unset, the card id is not
+            // Converts a create request into a new data DTO with a new Guid, the card id is not
             // external, and a missing entry date defaults to the local server time.
             return new PatientDto
                    {
+                       Guid = Guid.NewGuid(),
                        FirstName = that.FirstName,
                        LastName = that.LastName,
                        Sex = that.Sex.ToString().ToEnum<VelnoLin.Tools.Sex>(),
