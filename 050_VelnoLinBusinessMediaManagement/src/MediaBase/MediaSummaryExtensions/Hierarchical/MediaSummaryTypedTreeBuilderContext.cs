@@ -11,6 +11,11 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hie
     {
         private readonly ITypedMediaSummaryBuilder _typedMediaSummaryBuilder;
 
+        public MediaSummaryTypedTreeBuilderContext(ITypedMediaSummaryBuilder typedMediaSummaryBuilder)
+        {
+            _typedMediaSummaryBuilder = typedMediaSummaryBuilder;
+        }
+
         /// <summary>
         /// Builds the untyped trees first, then converts each node to its typed counterpart with
         /// the same structure.
