@@ -13,9 +13,6 @@ namespace VelnoLin.Business.MediaManagement.Contracts.BaseTypes
         /// </summary>
         UAxis,
         VAxis,
-        NAxis,
-        U = UAxis,
-        V = VAxis,
-        W = NAxis
+        NAxis
     }
 }

@@ -53,7 +53,7 @@ namespace VelnoLin.Presentation.Scenes3D.Rendering
             frame.MediaRoot = Context;
             Context = frame.MediaRoot;
 
-            frame.Adapt(FrameAdaptMode.Default);
+            frame.Adapt(FrameAdaptMode.FitRoi);
 
             // The renderer is created for this call only and disposed in the finally block,
             // whether rendering succeeds or throws.

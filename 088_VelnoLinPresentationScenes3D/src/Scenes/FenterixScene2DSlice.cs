@@ -105,14 +105,14 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
                         break;
                     case InteractionStateEnum.Rotating:
                         // X maps to U, Y to V and Z to W; any other axis value falls back to U.
-                        var rotationAxis = RotationAxis.U;
+                        var rotationAxis = RotationAxis.UAxis;
                         if (axisRotation.RotationAxis == RotAxis.Y)
                         {
-                            rotationAxis = RotationAxis.V;
+                            rotationAxis = RotationAxis.VAxis;
                         }
                         else if (axisRotation.RotationAxis == RotAxis.Z)
                         {
-                            rotationAxis = RotationAxis.W;
+                            rotationAxis = RotationAxis.NAxis;
                         }
 
                         var rotationRequest = new AxisRotationRequest(rotationAxis, axisRotation.Angle);

@@ -283,7 +283,7 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
             // references.
             MediaFrameHacks.UpdateDataFilterParameterAndFrameReferencesHack(originalFrame, frame);
 
-            frame.Adapt(FrameAdaptMode.Export);
+            frame.Adapt(FrameAdaptMode.CropOutsideRoi);
 
             var renderer = RenderService.TryGetRenderer<IMediaFrameModelRenderer>(frame);
             if (renderer != null)

@@ -65,17 +65,6 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
         /// Fits the frame to the extent of its data; only frames that know that extent (the
         /// panorama fitted to its volume) handle it.
         /// </summary>
-        ToData,
-
-        /// <summary>
-        /// Adapts the copy of a frame that an image view export renders: the content outside the ROI is cropped,
-        /// as with <see cref="CropOutsideRoi"/>.
-        /// </summary>
-        Export = CropOutsideRoi,
-
-        /// <summary>
-        /// The adaptation of a frame rendered on its own (e.g. a media's preview): the whole ROI fits.
-        /// </summary>
-        Default = FitRoi
+        ToData
     }
 }
