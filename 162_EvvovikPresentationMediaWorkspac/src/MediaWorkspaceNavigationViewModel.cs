@@ -96,8 +96,8 @@ namespace Evvovik.Presentation.MediaWorkspaceNavigation
 			// Items and _items refer to the same collection, so removing from _items updates what
 			// the view binds to.
 			Items = _items = new ObservableCollection<IMediaWorkspaceNavigationItemViewModel>(GetCurrentMediaWorkspaceNavigationItemViewModel());
-			_eventAggregator.GetEvent<MediaDisplayEvents.CurrentMediaSessionChangedEvent>().Subscribe(ObserveCurrentMediaSession, FenterixThreadOption.CurrentThread);
-			_eventAggregator.GetEvent<MediaDisplayEvents.CurrentMediaWorkspaceChangedEvent>().Subscribe(ObserveCurrentWorkspaceChanged, FenterixThreadOption.CurrentThread);
+			_eventAggregator.GetEvent<MediaDisplayEvents.CurrentMediaSessionChangedEvent>().Subscribe(ObserveCurrentMediaSession, FenterixThreadOption.PublisherThread);
+			_eventAggregator.GetEvent<MediaDisplayEvents.CurrentMediaWorkspaceChangedEvent>().Subscribe(ObserveCurrentWorkspaceChanged, FenterixThreadOption.PublisherThread);
 
 			_saveSessionCommand = new FenterixUICommand(OnSessionSave);
 

@@ -22,11 +22,6 @@ namespace VelnoLin.Tools.Extensions.Events.Contracts
         /// Other names of the background thread that subscribers use.
         /// </summary>
         Background = BackgroundThread,
-        BackgroundThreadAwait = BackgroundThread,
-
-        /// <summary>
-        /// Another name of the publisher's thread that subscribers use.
-        /// </summary>
-        CurrentThread = PublisherThread
+        BackgroundThreadAwait = BackgroundThread
     }
 }
