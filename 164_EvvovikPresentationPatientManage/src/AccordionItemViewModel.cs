@@ -330,7 +330,7 @@ namespace Evvovik.Presentation.PatientManagement
         {
             // The order is saved before it is handed to the processor, so the processor works on a
             // persisted order.
-            var orderModel = this._orderManager.CreateOrderModel(this._patientModel, this.Media.Info.MediaDescriptor, OrderExecutionMode.FromCms);
+            var orderModel = this._orderManager.CreateOrderModel(this._patientModel, this.Media.Info.MediaDescriptor, OrderExecutionMode.Manual);
             this._orderManager.SaveOrder(orderModel);
 
             // The order is already saved at this point, so it stays saved even if processing

@@ -1,0 +1,9 @@
+namespace Evvovik.Presentation.Sidexis3GApp.Contracts.WorkspaceNavigation
+{
+    /// <summary>
+    /// Contract of the view model of the workflow's phase bar, as the view uses it.
+    /// </summary>
+    public interface IPhaseBarViewModel
+    {
+    }
+}
