@@ -1,6 +1,7 @@
 namespace Evvovik.Presentation.PatientManagement
 {
     using System;
+    using System.Linq;
     using System.Windows.Media;
     using JetBrains.Annotations;
     using VelnoLin.Business.FindingManagement.Contracts;
@@ -330,7 +331,7 @@ namespace Evvovik.Presentation.PatientManagement
         {
             // The order is saved before it is handed to the processor, so the processor works on a
             // persisted order.
-            var orderModel = this._orderManager.CreateOrderModel(this._patientModel, this.Media.Info.MediaDescriptor, OrderExecutionMode.Manual);
+            var orderModel = this._orderManager.CreateOrderModel(this._patientModel, this.Media.Info.MediaDescriptor, VelnoLin.Tools.Order.OrderExecutionMode.Manual);
             this._orderManager.SaveOrder(orderModel);
 
             // The order is already saved at this point, so it stays saved even if processing

@@ -242,7 +242,7 @@ namespace Evvovik.Presentation.PatientManagement
         /// </summary>
         private IList<IMediaBaseModelRoot> GetAllRelevantRoots(IMediaBaseModelRoot media)
         {
-            var otherRootGuids = _viewsetQueryService.TryGetAllRootGuidsFromViewset(media);
+            var otherRootGuids = _viewsetQueryService.GetAllScanModelAndImageGuidsFromViewset(media);
             if (otherRootGuids != null && otherRootGuids.Any())
             {
                 return otherRootGuids.Select(it => _mediaManager.GetMediaModel<IMediaBaseModel>(it).RootNode).Distinct().ToList();

@@ -100,24 +100,24 @@ namespace Evvovik.Presentation.Reporting
             container.Register<IPrintMediaModel, PrintMediaModel>();
 
             // single image print - default category
-            container.RegisterCommandWidget<ImagePrintWidget, PrintWidgetViewFactory<ImagePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconPrint.png", WidgetResources.ToolTip_EnabledSingleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledSingleImagePrintCommandWidget);
+            container.RegisterCommandWidget<ImagePrintWidget, PrintWidgetViewFactory<ImagePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconPrint.png", null, WidgetResources.ToolTip_EnabledSingleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledSingleImagePrintCommandWidget);
 
             // workspace print - default category
-            container.RegisterCommandWidget<WorkspacePrintWidget, PrintWidgetViewFactory<WorkspacePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconMultiplePrint.png", WidgetResources.ToolTip_EnabledMultipleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledMultipleImagePrintCommandWidget);
+            container.RegisterCommandWidget<WorkspacePrintWidget, PrintWidgetViewFactory<WorkspacePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconMultiplePrint.png", null, WidgetResources.ToolTip_EnabledMultipleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledMultipleImagePrintCommandWidget);
 
             // print media
-            container.RegisterCommandWidget<ZoomInWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ZoomInWidget, ReportingResources.ToolTip_EnabledZoomInWidget, ReportingResources.ToolTip_DisabledZoomInWidget);
-            container.RegisterCommandWidget<ZoomOutWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ZoomOutWidget, ReportingResources.ToolTip_EnabledZoomOutWidget, ReportingResources.ToolTip_DisabledZoomOutWidget);
-            container.RegisterCommandWidget<FitToWholePageWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ShowFitWholePage, ReportingResources.ToolTip_EnabledFitToWholePageWidget, ReportingResources.ToolTip_DisabledFitToWholePageWidget);
-            container.RegisterCommandWidget<FitToWidthWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ShowFitToWidth, ReportingResources.ToolTip_EnabledFitToWidthWidget, ReportingResources.ToolTip_DisabledFitToWidthWidget);
-            container.RegisterCommandWidget<ShowActualSizeWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ShowActualSize, ReportingResources.ToolTip_EnabledShowActualSizeWidget, ReportingResources.ToolTip_DisabledShowActualSizeWidget);
+            container.RegisterCommandWidget<ZoomInWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ZoomInWidget, null, ReportingResources.ToolTip_EnabledZoomInWidget, ReportingResources.ToolTip_DisabledZoomInWidget);
+            container.RegisterCommandWidget<ZoomOutWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ZoomOutWidget, null, ReportingResources.ToolTip_EnabledZoomOutWidget, ReportingResources.ToolTip_DisabledZoomOutWidget);
+            container.RegisterCommandWidget<FitToWholePageWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ShowFitWholePage, null, ReportingResources.ToolTip_EnabledFitToWholePageWidget, ReportingResources.ToolTip_DisabledFitToWholePageWidget);
+            container.RegisterCommandWidget<FitToWidthWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ShowFitToWidth, null, ReportingResources.ToolTip_EnabledFitToWidthWidget, ReportingResources.ToolTip_DisabledFitToWidthWidget);
+            container.RegisterCommandWidget<ShowActualSizeWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ShowActualSize, null, ReportingResources.ToolTip_EnabledShowActualSizeWidget, ReportingResources.ToolTip_DisabledShowActualSizeWidget);
             // Printer selection and settings are plain widgets with their own view factories, not
             // command buttons, and they use the wide small size.
             container.RegisterWidget<PrinterSelectionWidget, PrinterSelectionWidgetViewFactory>(ToolbarRegistrationCategory.PrintPreview, ReportingResources.PrintingToolbar_PrinterCategoryDisplayName, WidgetPresentationSize.WideSmall);
             container.RegisterWidget<PrinterSettingsWidget, PrinterSettingsWidgetViewFactory>(ToolbarRegistrationCategory.PrintPreview, ReportingResources.PrintingToolbar_PrinterSettingsCategoryDisplayName, WidgetPresentationSize.WideSmall);
             // The anonymization toggle shares the printer settings category, so it is grouped with
             // the settings widget in the print preview toolbar.
-            container.RegisterToggleCommandWidget<AnonymizedPatientInfoWidget>(ToolbarRegistrationCategory.PrintPreview, ReportingResources.PrintingToolbar_PrinterSettingsCategoryDisplayName, UIResources.Icon_AnonymizedPatientInfoWidget, ReportingResources.ToolTip_EnabledAnonymizedPatientInfoWidget, ReportingResources.ToolTip_DisabledAnonymizedPatientInfoWidget);
+            container.RegisterToggleCommandWidget<AnonymizedPatientInfoWidget>(ToolbarRegistrationCategory.PrintPreview, ReportingResources.PrintingToolbar_PrinterSettingsCategoryDisplayName, UIResources.Icon_AnonymizedPatientInfoWidget, null, ReportingResources.ToolTip_EnabledAnonymizedPatientInfoWidget, ReportingResources.ToolTip_DisabledAnonymizedPatientInfoWidget);
         }
 
         /// <summary>

@@ -11,9 +11,9 @@ namespace VelnoLin.Tools.Extensions.RuleEvaluation
     {
         private readonly IReadOnlyList<TRule> _rules;
 
-        public RuleEvaluator(TRule[] rules)
+        public RuleEvaluator(IEnumerable<TRule> rules)
         {
-            _rules = rules;
+            _rules = rules.ToList();
         }
 
         public TRule Validate(TInput inputToValidate)
