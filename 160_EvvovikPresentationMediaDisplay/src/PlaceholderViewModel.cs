@@ -141,12 +141,12 @@ namespace Evvovik.Presentation.MediaDisplay
 
             // was this viewset deactivated
             IOrderModel order = ViewsetScan?.TryGetOrderFromTree();
-            if (order == null || (order.State != OrderState.Cancelled && order.State != OrderState.Hidden))
+            if (order == null || (order.State != OrderState.Cancelled && order.State != OrderState.Deactivated))
                 return false;
 
             // is this viewset still the latest version?
             var viewsetDto = ViewsetRepository.LoadMetadata(ViewsetScan);
-            ViewsetTemplateDto viewsetTemplateDto = ViewsetQueryService.GetViewsetTemplateWithLogicalName(viewsetDto.AssociatedMediaDescriptorName);
+            ViewsetTemplateDto viewsetTemplateDto = ViewsetQueryService.TryGetViewsetTemplateWithLogicalName(viewsetDto.AssociatedMediaDescriptorName);
 
             if (viewsetTemplateDto == null)
                 return false;
