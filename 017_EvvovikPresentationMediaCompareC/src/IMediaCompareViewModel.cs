@@ -23,5 +23,10 @@ namespace Evvovik.Presentation.MediaCompare.Contracts
         bool IsInFrameAdjustmentMode { get; set; }
 
         bool IsFocusSynchronized { get; }
+
+        /// <summary>
+        /// The number of frames the view shows; it is handed on to the model.
+        /// </summary>
+        int ElementsVisible { set; }
     }
 }
