@@ -276,7 +276,7 @@ namespace Evvovik.Presentation.MediaCompare
                         {
                             rasterImageModel.Width = contentPresenter.ActualWidth;
                             rasterImageModel.Height = contentPresenter.ActualHeight;
-                            rasterImageModel.Adapt(FrameAdaptMode.Default);
+                            rasterImageModel.Adapt(FrameAdaptMode.FitRoi);
                         });
                     }
 
