@@ -26,6 +26,17 @@ namespace VelnoLin.Business.MediaManagement.Viewset
         private readonly IMediaSummaryGateway _mediaSummaryGateway;
         private readonly ILogger _logger;
 
+        public ViewsetQueryService(IOrderManager orderManager, IMediaManager mediaManager, IViewsetRepository viewsetRepository,
+            IViewsetDataService viewsetDataService, IMediaSummaryGateway mediaSummaryGateway, ILoggerService loggerService)
+        {
+            _orderManager = orderManager;
+            _mediaManager = mediaManager;
+            _viewsetRepository = viewsetRepository;
+            _viewsetDataService = viewsetDataService;
+            _mediaSummaryGateway = mediaSummaryGateway;
+            _logger = loggerService?.GetLogger(GetType());
+        }
+
         /// <inheritdoc />
         public bool IsMediaPartOfViewset(Guid mediaGuid)
         {
