@@ -10,7 +10,6 @@ using VelnoLin.Shell.Contracts.UserInput;
 using VelnoLin.Tools.ActionQuery;
 using Evvovik.Presentation.PatientManagement.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.PatientManagement;
-using Guard = VelnoLin.Tools.Guard;
 
 // ReSharper disable once CheckNamespace
 namespace Evvovik.Presentation.PatientManagement
@@ -94,7 +93,7 @@ namespace Evvovik.Presentation.PatientManagement
 
         private IList<IMediaBaseModelRoot> GetAllRelevantRoots(IMediaBaseModelRoot media)
         {
-            var allMediaRootGuids = _viewsetQueryService.TryGetAllRootGuidsFromViewset(media);
+            var allMediaRootGuids = _viewsetQueryService.GetAllScanModelAndImageGuidsFromViewset(media);
 
             // A null or empty viewset result falls back to the selected root alone.
             if (allMediaRootGuids != null && allMediaRootGuids.Any())
