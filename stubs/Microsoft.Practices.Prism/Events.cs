@@ -128,7 +128,8 @@ namespace Microsoft.Practices.Prism.Events
                 throw new ArgumentNullException(nameof(action));
             }
 
-            var option = (ThreadOption)Enum.Parse(typeof(ThreadOption), threadOption.ToString());
+            // By value: the callers' thread option enum gives some values several names.
+            var option = (ThreadOption)Convert.ToInt32(threadOption);
             var context = option == ThreadOption.UIThread ? SynchronizationContext.Current ?? _uiContext : null;
             return InternalSubscribe(new Subscription(action, filter, keepSubscriberReferenceAlive, option, context));
         }
