@@ -128,8 +128,9 @@ namespace Microsoft.Practices.Prism.Events
                 throw new ArgumentNullException(nameof(action));
             }
 
-            // By value: the callers' thread option enum gives some values several names.
-            var option = (ThreadOption)Convert.ToInt32(threadOption);
+            // By name; a caller's enum may name a value under another name too (its ToString then gives either), so
+            // an unknown name goes by the value.
+            var option = Enum.TryParse(threadOption.ToString(), out ThreadOption named) ? named : (ThreadOption)Convert.ToInt32(threadOption);
             var context = option == ThreadOption.UIThread ? SynchronizationContext.Current ?? _uiContext : null;
             return InternalSubscribe(new Subscription(action, filter, keepSubscriberReferenceAlive, option, context));
         }
