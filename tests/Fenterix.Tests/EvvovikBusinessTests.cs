@@ -161,8 +161,9 @@ namespace Fenterix.Tests
             var lastName = "Sl" + Guid.NewGuid().ToString("N").Substring(0, 12);
             var mailbox = Path.Combine(Path.GetTempPath(), "slida-" + Guid.NewGuid().ToString("N"), "slida.dat");
             Directory.CreateDirectory(Path.GetDirectoryName(mailbox));
+            var written = DateTime.Now;
             byte[] Start(string station) => SlidaLine(encoding, "S", lastName, "Ida", "03.04.1985", "P-4711", station,
-                DateTime.Now.ToString("dd.MM.yyyy"), DateTime.Now.ToString("HH:mm:ss"), "PVS", "SIDEXIS");
+                written.ToString("dd.MM.yyyy"), written.ToString("HH:mm:ss"), "PVS", "SIDEXIS");
             File.WriteAllBytes(mailbox, Start("WS01").Concat(Start("WS02")).ToArray());
             var repository = new NHibernateDataRepository(DataLayerSqliteTests.Database.Value.TorreTix, LoggerService.GetInstance());
             var media = new TokenProcessingMedia(new MediaQueryDataService(repository), null, null, null, null, null);
