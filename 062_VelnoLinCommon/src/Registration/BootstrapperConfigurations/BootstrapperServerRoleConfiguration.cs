@@ -5,6 +5,8 @@ using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Common.Registration.Extensions;
 using VelnoLin.Services.NotificationService.Contracts;
 using VelnoLin.Services.NotificationService.Server;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 
@@ -25,6 +27,13 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 
             // Replaces the standalone forwarder: notifications are forwarded to the connected clients.
             container.RegisterSingletonInstance<INotificationForwarder, NotificationForwarder>();
+
+            // The notification managers of the server's own services, over the registered sender and receiver, as the
+            // client role registers them.
+            container.RegisterSingletonInstance<INotificationRegistry, NotificationRegistry>();
+            container.RegisterSingletonInstance<INotificationManager, NotificationManager>();
+            container.RegisterSingletonInstance<INotificationSendingManager, NotificationSendingManager>();
+            container.RegisterSingletonInstance<INotificationReceivingManager, NotificationReceivingManager>();
 
             // One registrar serves the stubs that register controllers and the host that reads their metadata.
             container.Fluent(c => c.RegisterType<WebApiRegistrar>().SetRole<IWebApiRegistrar>().SetRole<IWebApiMetadata>().Singleton());
