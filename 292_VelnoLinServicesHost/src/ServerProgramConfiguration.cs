@@ -3,6 +3,7 @@ using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Services.LockingService.Contracts.Service;
 using VelnoLin.Services.LockingService.Contracts.Service.Configuration;
 using VelnoLin.Services.LockingService.Service;
+using VelnoLin.Services.NotificationService.Server;
 using VelnoLin.Services.ProvisioningService.Contracts;
 using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.Extensions.Communication;
@@ -32,6 +33,9 @@ namespace VelnoLin.Services.Host
             container.RegisterSingletonInstance<IDiscoveryServiceRegistrar, EndpointInfoRegistrar>();
             // The controllers build the addresses in their answers on the server's own.
             container.Fluent(c => c.RegisterType<WebApiAddressResolver>().SetRole<IWebApiAddressResolver>().SetRole<ISecuredWebApiAddressResolver>().Singleton());
+            // The server's notifications go out to the clients connected to its notification hub; registered here, as
+            // the essential layer's (legacy, silent) sender comes after the role's configuration.
+            container.RegisterSingletonInstance<VelnoLin.Services.NotificationService.Contracts.INotificationSender, NotificationServiceSender>();
         }
 
         public override void InitializeComponents(QuaraRix container)
