@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using Evvovik.Sidexis.Client;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using Xunit;
@@ -7,22 +8,24 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The configuration set that BootstrapperConfigurationFactory gives each role, as the programs ask for it
-    /// (essential layer only, so that no WPF type is touched under Mono).
+    /// The configuration set that BootstrapperConfigurationFactory gives each role, as the programs ask for it: the
+    /// client's own call (ClientMappings, shell layer) and the server program's (essential layer).
     /// </summary>
     public class BootstrapperConfigurationTests
     {
         [Theory]
         [InlineData(RestRole.Standalone, typeof(BootstrapperStandaloneServerConfiguration))]
         [InlineData(RestRole.ClientServer, typeof(BootstrapperRestClientConfiguration))]
-        public void EachClientRoleGetsItsServerSideBesideTheEssentialLayer(RestRole role, Type serverSide)
+        public void EachClientRoleGetsItsServerSideBesideTheShellLayer(RestRole role, Type serverSide)
         {
-            var types = new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(role), new EssentialLayerRequirement()).Select(configuration => configuration.GetType()).ToList();
+            var types = ClientMappings.GetMappings(role, new string[0]).Select(configuration => configuration.GetType()).ToList();
 
             Assert.Equal(new[]
             {
                 typeof(BootstrapperShutdownConfiguration), typeof(BootstrapperClientRoleConfiguration), serverSide, typeof(BootstrapperApiConfiguration),
-                typeof(BootstrapperEssentialConfiguration), typeof(BootstrapperEvvovikConfiguration), typeof(BootstrapperInitializationServiceConfiguration)
+                typeof(BootstrapperEssentialConfiguration), typeof(BootstrapperEvvovikConfiguration), typeof(BootstrapperWidgetConfiguration),
+                typeof(BootstrapperPresentationConfiguration), typeof(BootstrapperShellConfiguration), typeof(BootstrapperInitializationServiceConfiguration),
+                typeof(ClientConfiguration)
             }, types);
         }
 
