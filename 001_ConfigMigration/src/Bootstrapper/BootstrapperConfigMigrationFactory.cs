@@ -15,6 +15,7 @@ namespace ConfigMigration.Bootstrapper
         {
             return new List<IFenterixBootstrapperConfiguration>
                    {
+                       new BootstrapperClientRoleConfiguration(),
                        new BootstrapperEssentialConfiguration(),
                        new BootstrapperInitializationServiceConfiguration(),
                        new BootstrapperRestClientConfiguration(),

@@ -1,6 +1,9 @@
 using VelnoLin.Business.MediaManagement;
 using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Common.Registration.Extensions;
+using VelnoLin.Services.ReadWriteLockService.Contracts;
+using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Services.MaintenanceService.Contracts.Service;
 using VelnoLin.Services.ProvisioningService.Contracts;
 using VelnoLin.Tools.Extensions.Communication.WcfProxy;
@@ -27,6 +30,11 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterSingletonInstance<WcfClientProxyGenerator>();
             container.RegisterClientProxy<IProvisioningService>("provisioningService");
             container.RegisterClientProxy<IMaintenanceService>("maintenanceService");
+            container.RegisterClientProxy<IExternalMetadataRepository>("externalMetadataRepository");
+            container.RegisterClientProxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService");
+            container.RegisterClientProxy<ILockService>("lockService");
+            container.RegisterClientProxy<IMediaSessionDataService>("mediaSessionDataService");
+            container.RegisterClientProxy<IMediaQueryDataService>("mediaQueryDataService");
         }
     }
 }
