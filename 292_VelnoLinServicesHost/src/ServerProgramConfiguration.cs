@@ -36,14 +36,18 @@ namespace VelnoLin.Services.Host
             // The server's notifications go out to the clients connected to its notification hub; registered here, as
             // the essential layer's (legacy, silent) sender comes after the role's configuration.
             container.RegisterSingletonInstance<VelnoLin.Services.NotificationService.Contracts.INotificationSender, NotificationServiceSender>();
+            // The in-process API's notification client (V1/V2 stubs), over the server's sender and receiver.
+            container.RegisterSingletonInstance<INotificationClient, VelnoLin.Services.NotificationService.Legacy.NotificationClient>();
+            // The locking service that the server hosts, and the media locks that the server's own stubs take through it.
+            container.RegisterSingletonInstance<ILockingService>(new LockingServiceFacade(new LockingServiceLogic(LockingServiceConfiguration.Section.LeaseTimeout)));
+            container.RegisterSingletonInstance<VelnoLin.Services.LockingService.Contracts.Client.ILockManager, VelnoLin.Services.LockingService.Client.LockManager>();
         }
 
         public override void InitializeComponents(QuaraRix container)
         {
             // The WCF services that the clients reach under these endpoint names; no stub or module registers their hosts.
             var hosts = container.Resolve<IServiceHostRegistrar>();
-            var locking = new LockingServiceFacade(new LockingServiceLogic(LockingServiceConfiguration.Section.LeaseTimeout));
-            hosts.RegisterHost<ILockingService>(() => locking, "lockingService", new ServiceMetadata<ILockingService>());
+            hosts.RegisterHost(container.Resolve<ILockingService>, "lockingService", new ServiceMetadata<ILockingService>());
             hosts.RegisterHost(container.Resolve<IProvisioningService>, "provisioningService", new ServiceMetadata<IProvisioningService>());
             hosts.RegisterHost(container.Resolve<INotificationService>, "notificationService", new ServiceMetadata<INotificationService>());
         }

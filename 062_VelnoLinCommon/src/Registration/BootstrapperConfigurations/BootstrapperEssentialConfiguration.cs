@@ -5,6 +5,8 @@ using VelnoLin.Business.DeviceManagement.Contracts;
 using VelnoLin.Business.FindingManagement;
 using VelnoLin.Business.FindingManagement.Contracts;
 using VelnoLin.Business.MediaManagement;
+using VelnoLin.Business.MediaManagement.Contracts.Locking;
+using VelnoLin.Business.MediaManagement.Locking;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Acquisition;
 using VelnoLin.Business.MediaManagement.Contracts.EventBridge;
@@ -146,6 +148,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.Fluent(lockManagerConfiguration => lockManagerConfiguration.Register<ILockManager>(() => LockClientParticipantsFactory.CreateLockManager(container.Resolve<ILockService>(), container.Resolve<ILoggerService>(), container.Resolve<INotificationManager>(), container.Resolve<INotificationReceivingManager>())).SetRole<ILockManager>().Singleton());
 
             container.RegisterSingletonInstance<ILocker, Locker>();
+            // Each user of media locks holds its own helper and disposes it; the shell registers the client's.
+            container.Register<IMediaLockHelper, StandardMediaLockHelper>();
 
             container.Register<ICachingHelper<IVersionableConfiguration>, CachingHelper<IVersionableConfiguration>>();
             container.Register<ICachingHelper<Array>, CachingHelper<Array>>();

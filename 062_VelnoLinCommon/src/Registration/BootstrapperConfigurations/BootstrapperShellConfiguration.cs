@@ -39,6 +39,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 
             container
                 .RegisterSingletonInstance<IShell, VelnoLin.Presentation.Shell.Shell>();
+            container.Register<VelnoLin.Business.MediaManagement.Contracts.Locking.IMediaLockHelper, VelnoLin.Shell.ClientMediaLockHelper>();
             container
                 .RegisterSingletonInstance<PreviewImageCacheController, PreviewImageCacheController>();
             
