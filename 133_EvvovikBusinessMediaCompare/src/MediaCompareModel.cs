@@ -229,21 +229,8 @@ namespace Evvovik.Business.MediaCompare
 
         #region Overrides of DynamicMediaWorkspaceBase
 
-        public override bool CanChangeMediaFrame(IMediaFrameModel frameToChange, MFType newMediaFrameType)
-        {
-            if (frameToChange == null || !MediaFrames.Contains(frameToChange))
-                return false;
-
-            MFType mfType;
-            if (!MediaFrameTypeConfiguration.TryDetermineMFType(frameToChange.MediaRoot, newMediaFrameType, out mfType))
-                return false;
-
-            var projectionType = mfType.ToVolumeProjectionType();
-            var volFrame = frameToChange as IMediaFrameVolProjection;
-            return volFrame != null && volFrame.GetMFType() != mfType &&
-                   (volFrame.ProjectionType == projectionType ||
-                    MediaFrameFactory.CanCreateFrame(frameToChange.MediaRoot, projectionType.ToMFType()));
-        }
+        public override bool CanChangeMediaFrame(IMediaFrameModel frameToChange, MFType newMediaFrameType) =>
+            CanChangeVolumeProjectionFrame(frameToChange, newMediaFrameType);
 
         protected override void ChangeMediaFrameOverride(IMediaFrameModel frameToChange, MFType newMediaFrameType)
         {

@@ -311,30 +311,7 @@ namespace Evvovik.Business.MediaDisplay
         /// <returns>True if the frame can be changed.</returns>
         public override bool CanChangeMediaFrame(IMediaFrameModel frameToChange, MFType newMediaFrameType)
         {
-            // can be null (if not located on the workspace)
-            if (frameToChange == null || !MediaFrames.Contains(frameToChange))
-            {
-                // A null frame, or one not on this workspace, can never be changed.
-                return false;
-            }
-
-            MFType mfType;
-            if (!MediaFrameTypeConfiguration.TryDetermineMFType(frameToChange.MediaRoot, newMediaFrameType, out mfType))
-            {
-                return false;
-            }
-
-            // The projection type is taken from the resolved MFType, not from the requested one.
-            var projectionType = mfType.ToVolumeProjectionType();
-
-
-            var volFrame = frameToChange as IMediaFrameVolProjection;
-            // Only volume projection frames qualify, and only when the resolved type differs from
-            // the current one. A matching projection type is accepted directly; otherwise the
-            // factory must be able to create a frame for that projection.
-            return volFrame != null && volFrame.GetMFType() != mfType &&
-                (volFrame.ProjectionType == projectionType ||
-                MediaFrameFactory.CanCreateFrame(frameToChange.MediaRoot, projectionType.ToMFType()));
+            return CanChangeVolumeProjectionFrame(frameToChange, newMediaFrameType);
         }
 
         /// <summary>

@@ -106,6 +106,40 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
         public abstract bool CanChangeMediaFrame(IMediaFrameModel frameToChange, MFType newMediaFrameType);
 
         /// <summary>
+        /// Whether the given frame on this workspace is a <see cref="IMediaFrameVolProjection"/> that can be changed to a
+        /// display of type <paramref name="newMediaFrameType"/>: the resolved type must differ from the frame's, and its
+        /// projection must be the frame's or one the factory can create a frame for. Non-volume projection frames cannot
+        /// be changed.
+        /// </summary>
+        protected bool CanChangeVolumeProjectionFrame(IMediaFrameModel frameToChange, MFType newMediaFrameType)
+        {
+            // can be null (if not located on the workspace)
+            if (frameToChange == null || !MediaFrames.Contains(frameToChange))
+            {
+                // A null frame, or one not on this workspace, can never be changed.
+                return false;
+            }
+
+            MFType mfType;
+            if (!MediaFrameTypeConfiguration.TryDetermineMFType(frameToChange.MediaRoot, newMediaFrameType, out mfType))
+            {
+                return false;
+            }
+
+            // The projection type is taken from the resolved MFType, not from the requested one.
+            var projectionType = mfType.ToVolumeProjectionType();
+
+
+            var volFrame = frameToChange as IMediaFrameVolProjection;
+            // Only volume projection frames qualify, and only when the resolved type differs from
+            // the current one. A matching projection type is accepted directly; otherwise the
+            // factory must be able to create a frame for that projection.
+            return volFrame != null && volFrame.GetMFType() != mfType &&
+                (volFrame.ProjectionType == projectionType ||
+                MediaFrameFactory.CanCreateFrame(frameToChange.MediaRoot, projectionType.ToMFType()));
+        }
+
+        /// <summary>
         /// Implements the logic to actually replace the frame instance in the workspace.
         /// </summary>
         protected abstract void DoReplaceFrame(IMediaFrameModel oldFrame, IMediaFrameModel newFrame);
