@@ -179,6 +179,21 @@ namespace VelnoLin.Business.PatientManagement
 			return impediments.IsEmpty();
 		}
 
+		/// <summary>
+		/// Reads the registered patient again from storage and announces it as updated, so that what shows the current
+		/// patient takes the stored state, e.g. after media were moved to or from that patient.
+		/// </summary>
+		public void RefreshHack_OnlyCallThisIfYouKnowWhatYouAreDoing()
+		{
+			var current = CurrentPatientModel;
+			var reloaded = current == null ? null : TryGetPatient(current.Guid, true);
+			if (reloaded == null)
+				return;
+
+			CurrentPatientModel = reloaded;
+			_eventAggregator.GetEvent<Contracts.Events.PatientUpdatedEvent>().Publish(new Contracts.Events.PatientUpdatedEventArgs(reloaded.Guid, reloaded, current, VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.Manual));
+		}
+
 		#endregion
 
 		#region Legacy access

@@ -129,5 +129,10 @@ namespace VelnoLin.Business.PatientManagement.Contracts
 
         int GetPatientDisplayableMediaCount(IPatientModel patientModel, bool includeDeleted);
         Task<int> GetPatientDisplayableMediaCountAsync(IPatientModel patientModel, bool includeDeleted, CancellationToken cancellationToken = default);
+
+        /// <summary>
+        /// Reads the registered patient again from storage and announces it as updated.
+        /// </summary>
+        void RefreshHack_OnlyCallThisIfYouKnowWhatYouAreDoing();
     }
 }

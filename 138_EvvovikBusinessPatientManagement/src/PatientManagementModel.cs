@@ -1,4 +1,4 @@
-#region
+﻿#region
 
 using System;
 using System.Collections.Generic;
@@ -30,6 +30,7 @@ using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Patient;
 using VelnoLin.Tools.Extensions.Threading;
+using VelnoLin.Tools.Extensions.Threading.Contracts;
 using VelnoLin.Tools.Types;
 using Evvovik.Business.PatientManagement.Contracts;
 using Evvovik.ImportModule.Resources.Properties;
@@ -70,6 +71,8 @@ namespace Evvovik.Business.PatientManagement
         private VelnoLin.Tools.Comparer<PatientDto> _editPatientComparer;
         private TimeoutRunner _patienUpdateRunner;
         private readonly IPatientClosable _patientClosable;
+        private readonly PatientListPresentationItemFactory _patientListItemFactory;
+        private readonly IUserManager _userManager;
 
         #endregion member
 
@@ -86,8 +89,12 @@ namespace Evvovik.Business.PatientManagement
                                       IPatientDataService patientDataService,
                                       IWorkflowManager workflowManager,
                                       IPatientClosable patientClosable,
-                                      TimeoutRunnerFactory timeoutRunnerFactory)
+                                      TimeoutRunnerFactory timeoutRunnerFactory,
+                                      IUIDispatcherContext dispatcherContext,
+                                      IUserManager userManager)
         {
+            _userManager = userManager;
+            _patientListItemFactory = new PatientListPresentationItemFactory(dispatcherContext, loggerService);
             _workflowManager = workflowManager;
             _layoutManager = layoutManager;
             _patientManagement = patientManagement;
@@ -305,10 +312,10 @@ namespace Evvovik.Business.PatientManagement
                         firstName: EditPatient.FirstName,
                         lastName: EditPatient.LastName,
                         birthDate: EditPatient.BirthDate,
-                        extId: !useInternalCardId ? EditPatient.ExternalPatientId : EditPatient.InternalCardId,
-                        insuranceNumber: null);
+                        cardId: !useInternalCardId ? EditPatient.ExternalPatientId : EditPatient.InternalCardId,
+                        isCardIdExternal: !useInternalCardId);
 
-                    var newPatient = _patientManager.CreatePatientModel(patientInfo); // to set the gernerated properties and values
+                    var newPatient = CreatePatientModel(patientInfo); // to set the gernerated properties and values
                     if (useInternalCardId)
                         newPatient.ExternalPatientId = string.Empty;
                     newPatient.InternalCardId = EditPatient.InternalCardId;
@@ -325,12 +332,12 @@ namespace Evvovik.Business.PatientManagement
 
                     // The image is assigned only after a first save, so a patient with an image is
                     // saved twice.
-                    _patientManager.SavePatientModel(newPatient);
+                    SavePatientModel(newPatient);
 
                     if (EditPatient.PatientImage != null)
                     {
                         newPatient.PatientImage = EditPatient.PatientImage;
-                        _patientManager.SavePatientModel(newPatient);
+                        SavePatientModel(newPatient);
                     }
 
                     ClosePatientEditor();
@@ -378,7 +385,7 @@ namespace Evvovik.Business.PatientManagement
                                                                             showCompareFailedMessage = true;
                                                                             return;
                                                                         }
-                                                                        _patientManager.SavePatientModel(EditPatient);
+                                                                        SavePatientModel(EditPatient);
                                                                         // If the edited patient is the one currently
                                                                         // registered, the manager's current model is updated
                                                                         // field by field instead of being replaced.
@@ -427,9 +434,45 @@ namespace Evvovik.Business.PatientManagement
             EditPatient = null;
         }
 
+        /// <summary>
+        /// Stores a new patient with the given names, birth date and card id, so that it has its generated key and Guid;
+        /// the patient manager creates patients through edit models.
+        /// </summary>
+        private IPatientModel CreatePatientModel(PatientInfo patientInfo)
+        {
+            var editModel = _patientManager.GetEditModel(null);
+            editModel.FirstName.Set(patientInfo.FirstName);
+            editModel.LastName.Set(patientInfo.LastName);
+            editModel.BirthDate.Set(patientInfo.BirthDate);
+            editModel.CardId.Set(patientInfo.CardId);
+            editModel.IsCardIdExternal.Set(patientInfo.IsCardIdExternal);
+            return _patientManager.CreateOrUpdate(editModel);
+        }
+
+        /// <summary>
+        /// Saves the fields of the given patient model over its stored record through an edit model of that record.
+        /// </summary>
+        private void SavePatientModel(IPatientModel patient)
+        {
+            var editModel = _patientManager.GetEditModel(_patientManager.TryGetPatient(patient.Guid, true));
+            editModel.FirstName.Set(patient.FirstName);
+            editModel.LastName.Set(patient.LastName);
+            editModel.BirthDate.Set(patient.BirthDate);
+            editModel.BirthPlace.Set(patient.Birthplace);
+            editModel.Gender.Set(patient.Sex);
+            editModel.EntryDate.Set(patient.EntryDate);
+            editModel.InsuranceNumber.Set(patient.InsuranceNumber);
+            editModel.CardId.Set(patient.CardId);
+            editModel.IsCardIdExternal.Set(patient.IsCardIdExternal);
+            editModel.AttendingDoctor.Set(patient.AttendingDoctorModel == null ? null : _userManager.GetEditModel(patient.AttendingDoctorModel));
+            if (patient.PatientImage != null)
+                editModel.PatientImage.Set(patient.PatientImage);
+            _patientManager.CreateOrUpdate(editModel);
+        }
+
         public IPatientListPresentationItem GetNewPatientListModel()
         {
-            return new PatientListPresentationItem();
+            return _patientListItemFactory.Create(0);
         }
 
         private void SelectedPatientItemPropertyChanged(object sender, PropertyChangedEventArgs e)

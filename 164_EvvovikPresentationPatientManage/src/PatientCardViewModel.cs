@@ -764,7 +764,7 @@ namespace Evvovik.Presentation.PatientManagement
                 {
                     // The session with the greatest RecentListDate counts as the last one.
                     var lastSession =
-                        _mediaSessionPersistenceGateway.GetSessionsForPatient(_patient.Guid).OrderBy(it => it.RecentListDate)
+                        _mediaSessionPersistenceGateway.GetSessionsForPatient(_patient.Guid, false).OrderBy(it => it.RecentListDate)
                             .LastOrDefault();
 
                     // With no session, _lastSession keeps its previous value; only the hidden

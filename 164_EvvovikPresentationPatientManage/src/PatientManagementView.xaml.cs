@@ -1,7 +1,6 @@
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Shell.Contracts.Settings;
-using Evvovik.Presentation.Common.PatientManagement;
 using Evvovik.Presentation.PatientManagement.Contracts;
 using System;
 using System.ComponentModel;
@@ -56,7 +55,7 @@ namespace Evvovik.Presentation.PatientManagement
         // We need this for automatic selection detection. Needed for hippa specific detection.
         if (vm != null)
         {
-          vm.PatientListView = PatientListDataGrid.PatientListView;
+          vm.PatientListView = PatientListDataGrid;
         }
 
         NotifyPropertyChanged("ViewModel");
@@ -114,7 +113,6 @@ namespace Evvovik.Presentation.PatientManagement
     private void OnIsVisibleChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
     {
       PatientListDataGrid.Focus();
-      PatientListDataGrid.TryToGetKeyboardFocus();
 
       // Handlers are registered while visible and unregistered when hidden. ViewModel must be set
       // before the first visibility change, or this throws.
@@ -141,12 +139,12 @@ namespace Evvovik.Presentation.PatientManagement
       // moves focus into the list, and marking it handled keeps the key from the search box.
       if (senderAsFrameworkElement.Name == "PatientList" && e.Key == Key.Down && PatientListDataGrid.IsKeyboardFocusWithin == false)
       {
-        PatientListDataGrid.TryToGetKeyboardFocus();
+        PatientListDataGrid.Focus();
         e.Handled = true;
       }
 
       // Up on the first selected row hands focus back to the search field.
-      if (senderAsFrameworkElement.Name == "PatientList" && e.Key == Key.Up && PatientListDataGrid.IsKeyboardFocusWithin && PatientListDataGrid.IsFirstElementSelected())
+      if (senderAsFrameworkElement.Name == "PatientList" && e.Key == Key.Up && PatientListDataGrid.IsKeyboardFocusWithin && PatientListDataGrid.SelectedIndex == 0)
       {
         PatientSearch.SetInputFocus();
         e.Handled = true;
