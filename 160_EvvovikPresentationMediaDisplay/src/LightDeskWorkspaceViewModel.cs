@@ -68,7 +68,7 @@ namespace Evvovik.Presentation.MediaDisplay
     public class LightDeskWorkspaceViewModel
         : DynamicMediaWorkspaceViewModelBase<ILightDeskWorkspaceModel>, ILightDeskWorkspaceViewModel
     {
-        private readonly CachedObservable<IRequest> _viewRequests;
+        private readonly CachedObservable<IRequest> _viewRequests = new CachedObservable<IRequest>();
 
         private readonly FenterixUICommand<ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel, MFType>>
             _changeMediaViewCommand;

@@ -314,7 +314,7 @@ namespace Evvovik.Presentation.MediaDisplay.FrameCrop
             var originalResolution = model.Resolution;
 
             var frameState = VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base.AdaptationHelper.ComputeAdaptation(
-               VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base.FrameAdaptMode.ResizeFrame,
+               VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base.FrameAdaptMode.FitRoi,
                model.GetFrameState(),
                model.TryGetVisualizationInfo());
 

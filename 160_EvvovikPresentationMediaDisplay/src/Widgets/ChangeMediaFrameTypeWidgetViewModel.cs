@@ -104,7 +104,7 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets
             {
                 // A real change also refreshes the widget command and the Icon binding; setting
                 // the same value raises nothing.
-                CompareSetRaiseProperty(ref _isChangingViewMenuOpen, value, UpdateWidgetCommand);
+                CompareSetRaiseProperty(ref _isChangingViewMenuOpen, value, () => IsChangingViewMenuOpen, UpdateWidgetCommand);
             }
         }
 

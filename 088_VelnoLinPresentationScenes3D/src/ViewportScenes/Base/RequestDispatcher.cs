@@ -24,6 +24,19 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
         private bool _requestQueueDirty;
         private bool _predicateRequestQueueDirty;
 
+        /// <summary>
+        /// Requests are handled on the given dispatcher's thread; a buffered one invalidates the arrange pass through
+        /// <paramref name="invalidateArrange"/> and runs in <see cref="HandleArrangeRequests"/>.
+        /// </summary>
+        public RequestDispatcher(Dispatcher dispatcher, Action invalidateArrange)
+        {
+            _dispatcher = dispatcher;
+            _invalidateArrange = invalidateArrange;
+            _requestQueue = new List<IRequest>();
+            _predicateRequestQueue = new List<IRequest>();
+            _handler = new List<RequestHandlerInfo>();
+        }
+
         public void SubscribeTo(IObservable<IRequest> observable)
         {
             // Only one source is observed at a time; subscribing again drops the previous
