@@ -19,6 +19,16 @@ namespace VelnoLin.Tools.Extensions
 
         public double Z { get; }
 
+        /// <summary>
+        /// The same rotation with another angle about U.
+        /// </summary>
+        public Rotation SetU(double u) => new Rotation(u, V, Z);
+
+        /// <summary>
+        /// The same rotation with another angle about V.
+        /// </summary>
+        public Rotation SetV(double v) => new Rotation(U, v, Z);
+
         public override bool Equals(object obj)
         {
             return obj is Rotation other && U.Equals(other.U) && V.Equals(other.V) && Z.Equals(other.Z);

@@ -13,7 +13,7 @@ namespace Evvovik.Presentation.MediaDisplay.Contracts
     /// </summary>
     public interface ILightDeskWorkspaceViewModel : IViewModel<ILightDeskWorkspaceModel>
     {
-        ILightDeskElementViewModel CurrentElement { get; }
+        ILightDeskElementViewModel CurrentElement { get; set; }
 
         IFenterixUICommand<Vector> CurrentFramePanCommand { get; }
 

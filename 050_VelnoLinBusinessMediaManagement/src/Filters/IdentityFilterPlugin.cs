@@ -20,14 +20,14 @@ namespace VelnoLin.Business.MediaManagement.Filters
 
         public IFilteredRasterImageSource BuildFilterableImageSource(IRasterImageModelInternal model)
         {
-            return new Source(model);
+            return new IdentityRasterImageSource(model);
         }
 
-        private sealed class Source : IFilteredRasterImageSource
+        public sealed class IdentityRasterImageSource : IFilteredRasterImageSource
         {
             private readonly IRasterImageModelInternal _model;
 
-            public Source(IRasterImageModelInternal model)
+            internal IdentityRasterImageSource(IRasterImageModelInternal model)
             {
                 _model = model;
             }

@@ -248,7 +248,7 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.MediaFrames
                 // A null filter or the identity source means no data filter is applied, so nothing
                 // is listed.
                 if (mediaFrameRasterImageModel.DataFilter != null 
-                    && !(mediaFrameRasterImageModel.DataFilter is VelnoLin.Business.MediaManagement.Filters.IdentityRasterImageSource))
+                    && !(mediaFrameRasterImageModel.DataFilter is VelnoLin.Business.MediaManagement.Filters.IdentityFilterPlugin.IdentityRasterImageSource))
                 {
                     _dataFilters.Add(new DataFilterViewModel(mediaFrameRasterImageModel.DataFilter));
                 }
