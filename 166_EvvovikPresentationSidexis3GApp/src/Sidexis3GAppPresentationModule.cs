@@ -14,6 +14,7 @@ using Evvovik.Presentation.Sidexis3GApp.AboutDialog;
 using Evvovik.Presentation.Sidexis3GApp.ConfirmMessage;
 using Evvovik.Presentation.Sidexis3GApp.Contracts;
 using Evvovik.Presentation.Sidexis3GApp.Contracts.License;
+using WELVEZA.License;
 using Evvovik.Presentation.Sidexis3GApp.Contracts.MenuBar;
 using Evvovik.Presentation.Sidexis3GApp.Contracts.ProgressMessages;
 using Evvovik.Presentation.Sidexis3GApp.Contracts.Settings;

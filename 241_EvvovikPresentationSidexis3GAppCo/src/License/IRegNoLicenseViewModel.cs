@@ -1,3 +1,5 @@
+using System;
+
 namespace Evvovik.Presentation.Sidexis3GApp.Contracts.License
 {
     /// <summary>
@@ -5,5 +7,10 @@ namespace Evvovik.Presentation.Sidexis3GApp.Contracts.License
     /// </summary>
     public interface IRegNoLicenseViewModel
     {
+        /// <summary>
+        /// Raised when the view is done: a registration number that passes was stored, or the user put the
+        /// registration off.
+        /// </summary>
+        event EventHandler Closed;
     }
 }

@@ -3,7 +3,7 @@ namespace Evvovik.Presentation.Sidexis3GApp.Contracts.MenuBar
     /// <summary>
     /// Contract of the view model of the menu bar, as the view uses it.
     /// </summary>
-    public interface IMenuBarViewModel
+    public interface IMenuBarViewModel : VelnoLin.Presentation.Common.Contracts.IViewModel<VelnoLin.Tools.Extensions.Commands.Contracts.IFenterixCommandManager>
     {
     }
 }
