@@ -4,6 +4,9 @@ using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Common.Registration.Extensions;
 using VelnoLin.Services.ReadWriteLockService.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
+using VelnoLin.Data.FindingManagement.Contracts;
+using VelnoLin.Data.OrderManagement.Contracts;
+using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Services.MaintenanceService.Contracts.Service;
 using VelnoLin.Services.ProvisioningService.Contracts;
 using VelnoLin.Tools.Extensions.Communication.WcfProxy;
@@ -21,6 +24,9 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         public override void ConfigureContainer(QuaraRix container)
         {
             container.RegisterSingletonInstance<IMediaFactory, ClientServerMediaFactory>();
+            // The media share is a network share that the client reaches itself, as MediaShare.config beside it names it.
+            container.RegisterSingletonInstance<VelnoLin.Tools.IMediaShare, VelnoLin.Tools.MediaShare>();
+            container.RegisterSingletonInstance<VelnoLin.Tools.ISecureMediaShare, VelnoLin.Tools.SecureMediaShare>();
 
             // The serializer of the types must be registered before the clients, which resolve it.
             container.RegisterDataServicesTypes();
@@ -35,6 +41,9 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterClientProxy<ILockService>("lockService");
             container.RegisterClientProxy<IMediaSessionDataService>("mediaSessionDataService");
             container.RegisterClientProxy<IMediaQueryDataService>("mediaQueryDataService");
+            container.RegisterClientProxy<ILegacyPatientDataService>("legacyPatientDataService");
+            container.RegisterClientProxy<IOrderDataService>("orderDataService");
+            container.RegisterClientProxy<IFindingDataService>("findingDataService");
         }
     }
 }

@@ -76,6 +76,7 @@ namespace VelnoLin.Common.Registration.Extensions
             RegisterDataServiceClient<IMediaBaseDataService, MediaBaseDataServiceClient>(container, dataServicesBaseAddress, serializer);
             RegisterDataServiceClient<IMediaStorageDataService, MediaStorageDataServiceClient>(container, dataServicesBaseAddress, serializer);
             RegisterDataServiceClient<IMediaSummaryDataService, MediaSummaryDataServiceClient>(container, dataServicesBaseAddress, serializer);
+            RegisterDataServiceClient<IMoveMediaDataService, MoveMediaDataServiceClient>(container, dataServicesBaseAddress, serializer);
             RegisterDataServiceClient<IEnvironmentInformationService, EnvironmentInformationServiceClient>(container, dataServicesBaseAddress, serializer);
 
             RegisterDataServiceClient<IPatientStorageService, PatientStorageServiceClient>(container, dataServicesBaseAddress, serializer);
