@@ -134,7 +134,7 @@ namespace Fenterix.Tests
         /// A container with the registrars and services that the server's stubs resolve while they register, after
         /// the stub of the given type registered its components.
         /// </summary>
-        private static (QuaraRix Container, WebApiRegistrar Registrar) RegisterStub(string stubTypeName)
+        internal static (QuaraRix Container, WebApiRegistrar Registrar) RegisterStub(string stubTypeName)
         {
             var container = new FenterixContainer(new UnityContainer());
             var registrar = new WebApiRegistrar();
@@ -151,7 +151,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// A service that the job at hand does not use: any call to it fails.
         /// </summary>
-        private static T Unused<T>() where T : class => new NoMembers().ActLike<T>();
+        internal static T Unused<T>() where T : class => new NoMembers().ActLike<T>();
 
         private sealed class NoMembers : DynamicObject
         {

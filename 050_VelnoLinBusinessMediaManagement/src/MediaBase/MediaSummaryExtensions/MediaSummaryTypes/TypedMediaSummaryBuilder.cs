@@ -66,7 +66,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Med
                // evaluated under the same flag as the metadata.
                return new RasterImageMediaSummary(mediaSummary,
                   new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()).EvaluateWhen(loadMetadataImmediately),
-                  new Lazy<RasterImageHeader>(() => default(RasterImageHeader)).EvaluateWhen(loadMetadataImmediately));
+                  new Lazy<object>(() => default(RasterImageHeader)).EvaluateWhen(loadMetadataImmediately));
             }
 
             case MediaCategory.Scan :

@@ -12,9 +12,11 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExte
    /// </summary>
    public class RasterImageMediaSummary : TypedMediaSummary
    {
-      private readonly Lazy<RasterImageHeader> _rasterImageHeader;
+      // Held as object: the header's type holds a WPF pixel format, and where WPF is missing (Mono) no
+      // Lazy<RasterImageHeader> can be created once that type failed to load, though no summary list reads the header.
+      private readonly Lazy<object> _rasterImageHeader;
 
-      public RasterImageMediaSummary(IMediaSummary mediaSummary, Lazy<MediaBaseMetadata> mediaBaseMetadata, Lazy<RasterImageHeader> rasterImageHeader)
+      public RasterImageMediaSummary(IMediaSummary mediaSummary, Lazy<MediaBaseMetadata> mediaBaseMetadata, Lazy<object> rasterImageHeader)
           : base(mediaSummary, mediaBaseMetadata)
       {
          _rasterImageHeader = rasterImageHeader;
@@ -23,6 +25,6 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExte
       /// <summary>
       /// The first read runs the Lazy factory; any exception from it is raised here.
       /// </summary>
-      public RasterImageHeader RasterImageHeader => _rasterImageHeader.Value;
+      public RasterImageHeader RasterImageHeader => (RasterImageHeader)_rasterImageHeader.Value;
    }
 }
