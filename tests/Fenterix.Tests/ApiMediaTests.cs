@@ -1,31 +1,38 @@
-using System;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Http;
 using System.Net.Http.Headers;
+using System.Net.Http;
+using System.Net;
 using System.Text;
 using System.Threading.Tasks;
 using System.Web.Http;
+using System;
 using Evvovik.Api.AppServices.V5.Types.Media;
+using Evvovik.Api.Planning.V3.Runtime.AggregationContexts;
+using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
+using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Business.MediaManagement;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Acquisition;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer;
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hierarchical;
 using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.MediaSummaryContainer;
 using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.MediaSummaryTypes;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.Model.ExternalMetaData.Namespace;
+using VelnoLin.Business.Model.Locking;
 using VelnoLin.Business.Model.MediaBaseDescriptor;
 using VelnoLin.Business.OrderManagement.Contracts;
+using VelnoLin.Business.PatientManagement;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Business.UserManagement;
 using VelnoLin.Business.UserManagement.Contracts;
+using VelnoLin.Common;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.FindingManagement;
 using VelnoLin.Data.FindingManagement.Contracts;
@@ -34,7 +41,6 @@ using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Data.MediaManagement;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.OrderManagement;
-using VelnoLin.Data.OrderManagement.Contracts;
 using VelnoLin.Data.PatientManagement;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Base;
@@ -43,23 +49,28 @@ using VelnoLin.Data.UserManagement;
 using VelnoLin.Data.UserManagement.Contracts;
 using VelnoLin.Fundamentals.CachingBehavior;
 using VelnoLin.Fundamentals.Cryptography;
-using VelnoLin.Services.NotificationService.Contracts;
+using VelnoLin.Services.Host;
 using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.Notifications;
+using VelnoLin.Services.ReadWriteLockService;
+using VelnoLin.Services.ReadWriteLockService.Client;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Communication;
+using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Media;
-using VelnoLin.Services.Host;
+using VelnoLin.Tools.Extensions.Runtime;
 using Xunit;
 
 namespace Fenterix.Tests
 {
     /// <summary>
     /// The V5 media routes over HTTPS, as the V5 stub registers their controller, with a linked user's Basic
-    /// credentials, on the SQLite database and the media share of the test run.
+    /// credentials, and the media context of the Planning V3 client API, on the SQLite database and the media share of
+    /// the test run.
     /// </summary>
     [Collection("SQLite data layer")]
     public class ApiMediaTests
@@ -71,9 +82,10 @@ namespace Fenterix.Tests
         [Fact]
         public async Task TheV5MediaListOfAPatientNamesItsStoredImage()
         {
-            var server = new V5Server();
-            var patient = server.Patient();
-            var image = server.Image(patient);
+            var layer = new MediaLayer();
+            var patient = layer.Patient();
+            var image = layer.Image(patient);
+            var server = new V5Server(layer);
 
             using (var client = server.Client())
             {
@@ -93,7 +105,8 @@ namespace Fenterix.Tests
         [Fact]
         public async Task TheRasterImageUploadKeepsTheAcquisitionUnderTheTokenOfItsUploadAddress()
         {
-            var server = new V5Server();
+            var layer = new MediaLayer();
+            var server = new V5Server(layer);
             var patient = Guid.NewGuid();
 
             using (var client = server.Client())
@@ -108,82 +121,173 @@ namespace Fenterix.Tests
                 Assert.StartsWith("https://server:42929/V5/media/rasterimage/", uploadUrl);
                 var token = uploadUrl.Substring("https://server:42929/V5/media/rasterimage/".Length);
                 var kept = JsonConvert.DeserializeObject<RasterImageAcquisitionInfo>(File.ReadAllText(
-                    Path.Combine(new MediaShare().UncPath, "AcquisitionDataInProgressV5", token, "header.json")));
+                    Path.Combine(layer.Share.UncPath, "AcquisitionDataInProgressV5", token, "header.json")));
                 Assert.Equal((patient, "XRay2D.Intraoral", 2, PixelFormat.Gray8), (kept.Patient.Value, kept.ImageDescriptor, kept.ImageHeader.PixelWidth, kept.ImageHeader.PixelFormat));
             }
         }
 
         /// <summary>
-        /// The V5 stub's controllers with the data and business services that the media routes use, as the server joins
-        /// them, on the SQLite database and the media share; the services that these routes do not reach fail if called.
+        /// The media context that a Planning V3 client module takes from the client's container, as the planning stub
+        /// registers it, answers the patient that the user registered and that patient's stored image. (The extension host
+        /// that hands a module its registrars holds the shell registrar, whose about dialog takes a WPF UIElement: it
+        /// cannot load under Mono and is followed through the code.)
         /// </summary>
-        private sealed class V5Server
+        [Fact]
+        public async Task ThePlanningMediaContextOfAClientModuleSeesTheCurrentPatientsMedia()
         {
-            private readonly HttpConfiguration _config;
-            private readonly TorreTix _torreTix;
-            private readonly MediaBaseDataService _media;
-            private readonly ChunkService _chunks;
-            private readonly LegacyPatientDataService _patients;
-            private readonly UserDto _user;
+            var layer = new MediaLayer();
+            var patient = layer.Patient();
+            var image = layer.Image(patient);
+            var container = new FenterixContainer(new UnityContainer());
+            layer.Register(container);
+            var userManager = new UserManager(container, layer.Users, new RoleDataService(layer.Repository), layer.EventAggregator, new CachingHelper<Array>(), layer.NotificationManager);
+            var lockService = LockServerParticipantsFactory.CreateLockService(layer.Logger, layer.NotificationManager, layer.SendingManager);
+            var locker = new Locker(LockClientParticipantsFactory.CreateLockManager(lockService, layer.Logger, layer.NotificationManager,
+                new NotificationReceivingManager(layer.Receiver)), lockService, layer.Logger, layer.EventAggregator);
+            locker.Initialize("ApiMediaTests");
+            PatientManager patientManager = null;
+            patientManager = new PatientManager(layer.Logger, layer.EventAggregator, new PatientCompactDataService(layer.QueryProvider),
+                new PatientStorageService(null, layer.QueryProvider, new NHibernateDbEntityScopedManipulator(layer.Logger, layer.TorreTix), null, layer.SendingManager, null),
+                new PatientModelFactory(() => patientManager, userManager), new PatientLegacyModelFactory(() => patientManager, userManager), userManager,
+                new MediaQueryDataService(layer.Repository), layer.Media, new MediaSessionDataService(layer.Repository, layer.QueryProvider), locker);
+            await new PatientRegistrationManager(patientManager, locker, new VelnoLin.StandardPatientClosable(), layer.EventAggregator)
+                .RegisterPatientAsync(await patientManager.TryGetPatientAsync(patient.Guid, false));
+            container.Fluent(c => c.RegisterSingletonInstance(patientManager).SetRole<IPatientManager>());
+            Unused<IProbingRegistrar>(container);
+            Unused<IMediaSessionManager>(container);
+            Unused<INotificationClient>(container);
+            Unused<IKeyValueStore>(container);
+            Unused<IExternalMetadataRepository>(container);
+            Unused<IVolumeHeaderDataGateway>(container);
+            var stub = (FenterixFacadeStub) container.Resolve(typeof(FenterixFacadeStub).Assembly.GetType("Evvovik.Api.Planning.V3.Internal.Framework.PlanningFacadeStub", true));
+            stub.RegisterComponents(container);
 
-            public V5Server()
+            var queries = container.Resolve<IMediaContext>().QueryService;
+
+            var current = queries.TryGetCurrentPatient();
+            Assert.Equal((patient.Guid, "Media-V5"), (current.Guid, current.LastName));
+            var media = queries.GetMediaByPatient(current.Guid).Single();
+            Assert.Equal((image.Guid, image.Descriptor.LogicalName, patient.Guid), (media.Guid, media.DescriptorLogicalName, media.PatientGuid));
+        }
+
+        private static void Unused<T>(QuaraRix container) where T : class =>
+            container.Fluent(c => c.RegisterSingletonInstance(ApiTests.Unused<T>()).SetRole<T>());
+
+        /// <summary>
+        /// The data services and the media summaries on the SQLite database and the media share of the test run, joined as
+        /// the server joins them.
+        /// </summary>
+        private sealed class MediaLayer
+        {
+            public MediaLayer()
             {
                 _ = MediaLayerTests.MediaShareFolder.Value;
                 var (torreTix, error) = DataLayerSqliteTests.Database.Value;
                 Assert.Equal(string.Empty, error);
-                _torreTix = torreTix;
-                var logger = LoggerService.GetInstance();
-                var receiver = new StandaloneNotificationReceiver();
-                var notificationManager = new NotificationManager(new NotificationRegistry(), receiver);
-                var sendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
-                var repository = new NHibernateDataRepository(torreTix, logger);
-                var queryProvider = new NHibernateDbQueryProvider(torreTix);
-                var eventAggregator = new FenterixEventAggregator();
-                var share = new MediaShare();
-                _chunks = new ChunkService(new ChunkFileRepository(new VirtualStorage(share, new VirtualStorageLocationProvider(), logger)), logger);
-                _media = new MediaBaseDataService(queryProvider, repository, sendingManager, eventAggregator);
-                var patients = _patients = new LegacyPatientDataService(repository, notificationManager, sendingManager, logger, eventAggregator);
-                var users = new UserDataService(repository);
-                var roles = new RoleDataService(repository);
-                var descriptors = new MediaBaseDescriptorManager(new MediaBaseDescriptorDataService(repository, notificationManager, sendingManager), null, logger);
-                var namespaces = new NamespaceRepository(() => _chunks, logger, null);
-                namespaces.DefineNamespaceFor("FENTERIX.Internal.MediaBaseModel").DefineTypedMetadata<IMediaBaseModel, MediaBaseMetadata>(nameof(IMediaBaseModel), nameof(MediaBaseMetadata));
-                namespaces.DefineNamespaceFor("Evvovik.Business.Codecs").DefineTypedMetadata<IMediaBaseModel, AcquisitionInfoS42>("IMediaBaseModel", "AcquisitionInfoS41");
+                TorreTix = torreTix;
+                NotificationManager = new NotificationManager(new NotificationRegistry(), Receiver);
+                SendingManager = new NotificationSendingManager(new StandaloneNotificationSender(Receiver));
+                Repository = new NHibernateDataRepository(torreTix, Logger);
+                QueryProvider = new NHibernateDbQueryProvider(torreTix);
+                Chunks = new ChunkService(new ChunkFileRepository(new VirtualStorage(Share, new VirtualStorageLocationProvider(), Logger)), Logger);
+                Media = new MediaBaseDataService(QueryProvider, Repository, SendingManager, EventAggregator);
+                Patients = new LegacyPatientDataService(Repository, NotificationManager, SendingManager, Logger, EventAggregator);
+                Users = new UserDataService(Repository);
+                Namespaces = new NamespaceRepository(() => Chunks, Logger, null);
+                Namespaces.DefineNamespaceFor("FENTERIX.Internal.MediaBaseModel").DefineTypedMetadata<IMediaBaseModel, MediaBaseMetadata>(nameof(IMediaBaseModel), nameof(MediaBaseMetadata));
+                Namespaces.DefineNamespaceFor("Evvovik.Business.Codecs").DefineTypedMetadata<IMediaBaseModel, AcquisitionInfoS42>("IMediaBaseModel", "AcquisitionInfoS41");
+            }
 
-                var (container, registrar) = ApiTests.RegisterStub("Evvovik.Api.AppServices.V5.AppServicesServerFacadeStub");
-                var userManager = new UserManager(container, users, roles, eventAggregator, new CachingHelper<Array>(), notificationManager);
-                container.Register<IUserModel, UserModel>();
-                container.Fluent(c => c.RegisterSingletonInstance(userManager).SetRole<IUserManager>());
-                container.Fluent(c => c.RegisterSingletonInstance(patients).SetRole<IPatientDataService>());
-                container.Fluent(c => c.RegisterSingletonInstance(users).SetRole<IUserDataService>());
-                container.Fluent(c => c.RegisterSingletonInstance(new WebApiAddressResolver()).SetRole<ISecuredWebApiAddressResolver>());
-                container.Fluent(c => c.RegisterSingletonInstance(new FindingDataService(queryProvider, repository, sendingManager, notificationManager)).SetRole<IFindingDataService>());
-                container.Fluent(c => c.RegisterSingletonInstance(_media).SetRole<IMediaBaseDataService>());
+            public ILoggerService Logger { get; } = LoggerService.GetInstance();
+            public StandaloneNotificationReceiver Receiver { get; } = new StandaloneNotificationReceiver();
+            public FenterixEventAggregator EventAggregator { get; } = new FenterixEventAggregator();
+            public MediaShare Share { get; } = new MediaShare();
+            public TorreTix TorreTix { get; }
+            public NotificationManager NotificationManager { get; }
+            public NotificationSendingManager SendingManager { get; }
+            public NHibernateDataRepository Repository { get; }
+            public NHibernateDbQueryProvider QueryProvider { get; }
+            public ChunkService Chunks { get; }
+            public MediaBaseDataService Media { get; }
+            public LegacyPatientDataService Patients { get; }
+            public UserDataService Users { get; }
+            public NamespaceRepository Namespaces { get; }
+
+            /// <summary>
+            /// The media services that the media routes and the planning host resolve.
+            /// </summary>
+            public void Register(QuaraRix container)
+            {
+                var descriptors = new MediaBaseDescriptorManager(new MediaBaseDescriptorDataService(Repository, NotificationManager, SendingManager), null, Logger);
+                container.Fluent(c => c.RegisterSingletonInstance(Media).SetRole<IMediaBaseDataService>());
                 container.Fluent(c => c.RegisterSingletonInstance(descriptors).SetRole<IMediaBaseDescriptorManager>());
-                container.Fluent(c => c.RegisterSingletonInstance(share).SetRole<IMediaShare>());
-                container.Fluent(c => c.RegisterSingletonInstance(namespaces).SetRole<INamespaceRepository>());
-                container.Fluent(c => c.RegisterSingletonInstance(new MediaSummaryGateway(container, descriptors, _media, new MediaQueryDataService(repository), patients,
-                    new OrderDataService(repository, notificationManager, sendingManager, new OrderHelperDataService(queryProvider), logger))).SetRole<IMediaSummaryGateway>());
+                container.Fluent(c => c.RegisterSingletonInstance(Namespaces).SetRole<INamespaceRepository>());
+                container.Fluent(c => c.RegisterSingletonInstance(new MediaSummaryGateway(container, descriptors, Media, new MediaQueryDataService(Repository), Patients,
+                    new OrderDataService(Repository, NotificationManager, SendingManager, new OrderHelperDataService(QueryProvider), Logger))).SetRole<IMediaSummaryGateway>());
                 container.Fluent(c => c.RegisterSingletonInstance(new MediaSummaryContainerBuilder(
-                    () => new MediaSummaryTypedTreeBuilderContext(new TypedMediaSummaryBuilder(namespaces)), () => new MediaSummaryContainerBuilderContext())).SetRole<IMediaSummaryContainerBuilder>());
+                    () => new MediaSummaryTypedTreeBuilderContext(new TypedMediaSummaryBuilder(Namespaces)), () => new MediaSummaryContainerBuilderContext())).SetRole<IMediaSummaryContainerBuilder>());
+            }
+
+            public PatientDto Patient() =>
+                Patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Mia", LastName = "Media-V5", Sex = VelnoLin.Tools.Sex.Female, BirthDate = new DateTime(1990, 3, 4), EntryDate = DateTime.Now });
+
+            /// <summary>
+            /// A stored raster image of the patient, its record's data file on the media share.
+            /// </summary>
+            public MediaBaseDto Image(PatientDto patient)
+            {
+                var descriptor = new MediaBaseDescriptorDto { LogicalName = "XRay2D.Intraoral-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true };
+                using (var session = TorreTix.GetNewSession())
+                {
+                    session.Save(descriptor);
+                    session.Flush();
+                }
+                var guid = Guid.NewGuid();
+                var image = Media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "bitewing", PatientKey = patient.Key, RootNode = guid });
+                image.FilePath = Chunks.GetVirtualPath(image) + ".dcm";
+                Chunks.Save(image.FilePath, new byte[] { 7 });
+                return Media.Save(image);
+            }
+        }
+
+        /// <summary>
+        /// The V5 stub's controllers with the services that the media routes use; the services that these routes do not
+        /// reach fail if called.
+        /// </summary>
+        private sealed class V5Server
+        {
+            private readonly HttpConfiguration _config;
+            private readonly UserDto _user;
+
+            public V5Server(MediaLayer layer)
+            {
+                var (container, registrar) = ApiTests.RegisterStub("Evvovik.Api.AppServices.V5.AppServicesServerFacadeStub");
+                layer.Register(container);
+                var roles = new RoleDataService(layer.Repository);
+                container.Register<IUserModel, UserModel>();
+                container.Fluent(c => c.RegisterSingletonInstance(new UserManager(container, layer.Users, roles, layer.EventAggregator, new CachingHelper<Array>(),
+                    layer.NotificationManager)).SetRole<IUserManager>());
+                container.Fluent(c => c.RegisterSingletonInstance(layer.Patients).SetRole<IPatientDataService>());
+                container.Fluent(c => c.RegisterSingletonInstance(layer.Users).SetRole<IUserDataService>());
+                container.Fluent(c => c.RegisterSingletonInstance(new WebApiAddressResolver()).SetRole<ISecuredWebApiAddressResolver>());
+                container.Fluent(c => c.RegisterSingletonInstance(new FindingDataService(layer.QueryProvider, layer.Repository, layer.SendingManager, layer.NotificationManager))
+                    .SetRole<IFindingDataService>());
+                container.Fluent(c => c.RegisterSingletonInstance(layer.Share).SetRole<IMediaShare>());
                 Unused<IPatientManager>(container);
                 Unused<IChunkService>(container);
                 Unused<IExporterLocator>(container);
                 Unused<IMediaManager>(container);
                 Unused<IMediaFactory>(container);
                 Unused<IOrderManager>(container);
-                Unused<INotificationSender>(container);
+                Unused<VelnoLin.Services.NotificationService.Contracts.INotificationSender>(container);
                 Unused<IVolumeHeaderDataGateway>(container);
                 Unused<IVolumeLoadSaveService>(container);
                 _config = WebApiHost.CreateConfiguration(container, registrar.WebApiServiceHostInfos.Select(it => it.ControllerType), "/");
 
                 var role = roles.GetUserRoleByName("Doctor") ?? roles.Save(new RoleDto { Guid = Guid.NewGuid(), RoleName = "Doctor", IsVisible = true });
-                _user = users.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Lina", LastName = "Link", IsActive = true, IsVisible = true, Roles = new[] { role },
+                _user = layer.Users.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Lina", LastName = "Link", IsActive = true, IsVisible = true, Roles = new[] { role },
                     Password = PasswordHasher.CreateSaltedHashString("link") });
             }
-
-            private static void Unused<T>(QuaraRix container) where T : class =>
-                container.Fluent(c => c.RegisterSingletonInstance(ApiTests.Unused<T>()).SetRole<T>());
 
             /// <summary>
             /// A client of the app services that links as the test's user.
@@ -194,30 +298,6 @@ namespace Fenterix.Tests
                 client.DefaultRequestHeaders.Authorization = new AuthenticationHeaderValue("Basic",
                     Convert.ToBase64String(Encoding.UTF8.GetBytes($"{_user.Guid:D}:link")));
                 return client;
-            }
-
-            public PatientDto Patient()
-            {
-                return _patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Mia", LastName = "Media-V5", Sex = Sex.Female,
-                    BirthDate = new DateTime(1990, 3, 4), EntryDate = DateTime.Now });
-            }
-
-            /// <summary>
-            /// A stored raster image of the patient, its record's data file on the media share.
-            /// </summary>
-            public MediaBaseDto Image(PatientDto patient)
-            {
-                var descriptor = new MediaBaseDescriptorDto { LogicalName = "XRay2D.Intraoral-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true };
-                using (var session = _torreTix.GetNewSession())
-                {
-                    session.Save(descriptor);
-                    session.Flush();
-                }
-                var guid = Guid.NewGuid();
-                var image = _media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "bitewing", PatientKey = patient.Key, RootNode = guid });
-                image.FilePath = _chunks.GetVirtualPath(image) + ".dcm";
-                _chunks.Save(image.FilePath, new byte[] { 7 });
-                return _media.Save(image);
             }
         }
     }
