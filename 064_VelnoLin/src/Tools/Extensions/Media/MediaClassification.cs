@@ -104,6 +104,11 @@ namespace VelnoLin.Tools.Extensions.Media
         External,
         Awarium,
         Remote,
-        UnknownMultimedia
+        UnknownMultimedia,
+
+        PhotoStimulableStorage,
+        Scratchbox,
+        Label,
+        BitesWick
     }
 }

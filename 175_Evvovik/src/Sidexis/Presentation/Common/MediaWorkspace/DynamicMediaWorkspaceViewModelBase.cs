@@ -42,11 +42,11 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
                     new ContextMenuItem
                     (
                         VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCW90,
+                        VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCW90,
                         () => rotatable.RotateCommand.Execute(90d),
                         () => rotatable.RotateCommand.CanExecute(90d),
                         VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCW90Tooltip,
                         "VelnoLin.Resources;component/Icons/IconRotate_cw.png",
-                        null,
                         null,
                         null,
                         null
@@ -57,11 +57,11 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
                     new ContextMenuItem
                     (
                         VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCCW90,
+                        VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCCW90,
                         () => rotatable.RotateCommand.Execute(-90d),
                         () => rotatable.RotateCommand.CanExecute(-90d),
                         VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCCW90Tooltip,
                         "VelnoLin.Resources;component/Icons/IconRotate_ccw.png",
-                        null,
                         null,
                         null,
                         null
@@ -80,13 +80,14 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
             var contextMenuItem = new ContextMenuItem
             (
                 Resources.Label_ChangeView,
+                Resources.Label_ChangeView,
                 subContextMenuItems,
                 null,
-                this.IconUri,
-                null,
-                null,
-                () => subContextMenuItems.Any(item => item.Command.CanExecute(frame))
-            );
+                this.IconUri
+            )
+            {
+                IsEnabled = subContextMenuItems.Any(item => item.Command.CanExecute(frame))
+            };
             frame.ContextMenuConfig.Children.Add(contextMenuItem);
         }
 

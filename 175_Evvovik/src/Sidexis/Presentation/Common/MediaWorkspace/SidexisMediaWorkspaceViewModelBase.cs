@@ -119,7 +119,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
 
       // Register context menu item retake if retakable:
       MediaFrameViewModelFactory.RegisterOnCreated(
-        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.Viewset_Tooltip_Button_Retake_Enabled,
+        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.Viewset_Tooltip_Button_Retake_Enabled, Resources.Viewset_Tooltip_Button_Retake_Enabled,
                                   () => Retake(frame),
                                   () => CanRetake(frame),
                                   Resources.Viewset_Tooltip_Button_Retake_Enabled,
@@ -127,7 +127,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
 
       // Register context menu item print if printable:
       MediaFrameViewModelFactory.RegisterOnCreated(
-        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(BasicResources.PrintFrameCommand,
+        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(BasicResources.PrintFrameCommand, BasicResources.PrintFrameCommand,
                                   () => Print(frame),
                                   () => CanPrint(frame),
                                   BasicResources.PrintFrameCommandToolTip,
@@ -135,16 +135,16 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
 
       // Register context menu item frame adjustment:
       MediaFrameViewModelFactory.RegisterOnCreated(
-        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(BasicResources.FrameAdjustModeCommand,
+        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(BasicResources.FrameAdjustModeCommand, BasicResources.FrameAdjustModeCommand,
                                   () => Model.Toggle<BrightnessContrastAdjustmentInteraction>(),
                                   () => Model.CanToggle<BrightnessContrastAdjustmentInteraction>() && frame.Model.CanHandleInteraction(new BrightnessContrastAdjustmentInteraction()),
                                   BasicResources.FrameAdjustModeCommandTooltip,
                                   "VelnoLin.Resources;component/Icons/IconContrast.png",
-                                  isCheckedChanged: () => Model.IsSetTo<BrightnessContrastAdjustmentInteraction>())));
+                                  isChecked: () => Model.IsSetTo<BrightnessContrastAdjustmentInteraction>())));
 
       // Register context menu item reset frame adjustment:
       MediaFrameViewModelFactory.RegisterOnCreated(
-        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(BasicResources.FrameResetAdjustmentCommand,
+        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(BasicResources.FrameResetAdjustmentCommand, BasicResources.FrameResetAdjustmentCommand,
                                   () => ResetBrightnessAndContrastAdjustment(frame),
                                   () => CanResetBrightnessAndContrastAdjustment(frame),
                                   BasicResources.FrameResetAdjustmentCommandTooltip,
@@ -152,7 +152,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
 
       // Register context menu item 3d-adjust if applicable:
       MediaFrameViewModelFactory.RegisterOnCreated<IMediaFrameViewModelVolProjection>(
-        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.ContextMenu_3DAdjust,
+        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.ContextMenu_3DAdjust, Resources.ContextMenu_3DAdjust,
                                   () => OpenPanoramaCurveEditor(frame),
                                   () => CanOpenPanoramaCurveEditor(frame),
                                   Resources.ContextMenu_3DAdjust,
@@ -160,7 +160,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
 
       // Register context menu item transfer function editor if applicable:
       MediaFrameViewModelFactory.RegisterOnCreated<IMediaFrameVol3DViewModel>(
-        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.ContextMenu_TransferFunctionEditor,
+        frame => frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.ContextMenu_TransferFunctionEditor, Resources.ContextMenu_TransferFunctionEditor,
                                   () => ShowTransferFunctionEditor(frame),
                                   () => CanShowTransferFunctionEditor(frame),
                                   Resources.ToolTip_TransferFunctionEditor,
@@ -367,7 +367,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
     {
       // A standard retake creates and saves a new order for the current patient with the same
       // media descriptor, then processes it right away.
-      var orderModel = _args.OrderManager.CreateOrderModel(_args.PatientManager.CurrentPatientModel, frame.Model.MediaRoot.MediaDescriptor, OrderExecutionMode.Default);
+      var orderModel = _args.OrderManager.CreateOrderModel(_args.PatientManager.CurrentPatientModel, frame.Model.MediaRoot.MediaDescriptor);
       _args.OrderManager.SaveOrder(orderModel);
 
       // We do this synchronized to avoid possible problems in the OrderViewController.
@@ -432,7 +432,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
 
     protected void CreateMoveMediaContextMenu(IMoveMediaWorkflow workflow, IMediaFrameViewModel frame)
     {
-      frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.MoveMediaContextMenu,
+      frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.MoveMediaContextMenu, Resources.MoveMediaContextMenu,
         () => workflow.MoveMedia(frame.Model.MediaRoot),
         () => workflow.CanMoveMedia(frame.Model.MediaRoot),
         Resources.MoveMediaContextMenuTooltip,
