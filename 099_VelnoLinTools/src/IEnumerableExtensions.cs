@@ -113,6 +113,22 @@ public static class IEnumerableExtensions
         return source.MinBy(selector, Comparer<TKey>.Default);
     }
 
+    /// <summary>
+    /// The elements up to and including the first one that matches the predicate; all of them when
+    /// none matches.
+    /// </summary>
+    public static IEnumerable<TSource> TakeUntil<TSource>(this IEnumerable<TSource> source, Func<TSource, bool> predicate)
+    {
+        foreach (var item in source)
+        {
+            yield return item;
+            if (predicate(item))
+            {
+                yield break;
+            }
+        }
+    }
+
     public static Dictionary<TKey, TValue> ToDictionary<TKey, TValue>(this IEnumerable<Tuple<TKey, TValue>> tuples)
     {
         // A duplicate Item1 makes ToDictionary throw, and a null key throws as well.

@@ -325,6 +325,8 @@ namespace Evvovik.Business.Sidexis3GApp
             _container.RegisterSingletonInstance<IMainWorkflowPhaseControl, MainWorkflowPhaseModel>();
             _container.RegisterSingletonInstance<CloseApplicationWorkflow, CloseApplicationWorkflow>();
             _container.RegisterSingletonInstance<OpenPatientAndShowMediaWorkflow, OpenPatientAndShowMediaWorkflow>();
+            _container.RegisterSingletonInstance<Evvovik.Sidexis.Business.Common.Contracts.MediaManagement.IMediaEraserWorkflow, VelnoLin.Shell.MediaEraserWorkflow>();
+            _container.RegisterSingletonInstance<Evvovik.Sidexis.Business.Common.Contracts.MediaManagement.IHideMediaWorkflow, VelnoLin.Shell.HideMediaWorkflow>();
             _container.RegisterSingletonInstance<IWorkflowStepTerminationInterruptor<ExaminationWorkflowStep>, ExaminationWorkflowStepTerminationInterruptor>();
 
             _container.RegisterSingletonInstance<IWorkflowStep, HomeWorkflowStep>( "Home" );

@@ -41,5 +41,28 @@ namespace Evvovik.Presentation.MediaManagement.Helper
             cursorFile.Position = 0;
             return new Cursor(cursorFile);
         }
+
+        /// <summary>
+        /// The cursor of a drag of count items: the first item's brush at the given size, with the
+        /// count in its corner when more than one item is dragged.
+        /// </summary>
+        public static Cursor GetCustomCursor(Brush brush, Size size, int count)
+        {
+            var visual = new DrawingVisual();
+            using (var context = visual.RenderOpen())
+            {
+                context.DrawRectangle(brush, null, new Rect(size));
+                if (count > 1)
+                {
+                    var text = new FormattedText(count.ToString(), System.Globalization.CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface("Segoe UI"), 16, Brushes.White);
+                    context.DrawRectangle(Brushes.Black, null, new Rect(0, 0, text.Width + 8, text.Height + 4));
+                    context.DrawText(text, new Point(4, 2));
+                }
+            }
+
+            var image = new RenderTargetBitmap((int)size.Width, (int)size.Height, 96, 96, PixelFormats.Pbgra32);
+            image.Render(visual);
+            return GetCustomCursor(image, size);
+        }
     }
 }

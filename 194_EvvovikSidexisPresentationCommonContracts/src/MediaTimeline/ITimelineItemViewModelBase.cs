@@ -14,6 +14,8 @@ namespace Evvovik.Sidexis.Presentation.Common.Contracts
 
         bool IsSelected { get; set; }
 
+        bool IsPreviewed { get; set; }
+
         bool IsEnabled { get; set; }
 
         bool BrushUpdateRequired { get; set; }

@@ -109,6 +109,25 @@ namespace VelnoLin.Tools.Extensions.Media
         PhotoStimulableStorage,
         Scratchbox,
         Label,
-        BitesWick
+        BitesWick,
+
+        Model,
+        CephVolume,
+        FindingBase,
+        ViewSet,
+        File,
+        PatientPicture,
+        Document,
+        Virtuo,
+        PanoramaOverview,
+        AWS,
+        Evvovik,
+        Video,
+        ClinCheck,
+        PanoramaSplitScreen,
+        Dolphin3DReport,
+        StructuredLight,
+        RayXarm,
+        MediaTag
     }
 }

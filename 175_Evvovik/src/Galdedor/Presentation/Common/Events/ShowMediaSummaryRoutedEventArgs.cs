@@ -10,7 +10,7 @@ namespace Evvovik.Galdedor.Presentation.Common.Events
     {
         #region constructor/destructor
 
-        public ShowMediaSummaryRoutedEventArgs(RoutedEvent routedEvent, MediaSummaryAction summaryAction, object displayInfo)
+        public ShowMediaSummaryRoutedEventArgs(RoutedEvent routedEvent, MediaSummaryAction summaryAction, object displayInfo = null)
             : base(routedEvent)
         {
             SummaryAction = summaryAction;

@@ -11,9 +11,9 @@ using System.Windows.Threading;
 using VelnoLin.Tools;
 using VelnoLin.Tools.EventArguments;
 using Evvovik.Sidexis.Presentation.Common.Contracts;
-using TimelineLabel = Evvovik.Galdedor.Presentation.Common.MediaTimeline.TimelineView.TimelineLabel;
+using TimelineLabel = Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineView.TimelineLabel;
 
-namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline
+namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
 {
     /// <summary>
     /// Cover-flow strip for one date. Every item lives in _sortedData; after each grouping pass it

@@ -6,7 +6,7 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.Types;
 using Evvovik.Sidexis.Presentation.Common.Contracts;
 
-namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline
+namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
 {
     public class CoverflowViewModel : NotifyPropertyChangedBase, ICoverflowViewModel
     {

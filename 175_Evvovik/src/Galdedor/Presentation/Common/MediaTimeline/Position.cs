@@ -1,4 +1,4 @@
-namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline
+namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
 {
     /// <summary>
     /// The side of the timeline on which an element is placed.

@@ -14,7 +14,7 @@ using VelnoLin.Tools;
 using VelnoLin.Tools.Base;
 using VelnoLin.Tools.Types;
 
-namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline
+namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
 {
     /// <summary>
     /// TimelineItemViewModel for Sessions

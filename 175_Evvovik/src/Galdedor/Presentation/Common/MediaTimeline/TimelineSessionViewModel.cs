@@ -17,11 +17,12 @@ using VelnoLin.Tools.Base;
 using VelnoLin.Tools.EventArguments;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 
+using Evvovik.Sidexis.Business.Common.MediaSession;
 using Evvovik.Sidexis.Common.Resources.Properties;
 
 using Evvovik.Sidexis.Presentation.Common.Contracts;
 
-namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline
+namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
 {
     /// <summary>
     /// ViewModel for the Session-Visualization in Media-View
@@ -205,7 +206,7 @@ namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline
             if (_patientManager.CurrentPatientModel == null) return;
 
             foreach (MediaSessionSummary session in
-                _mediaSessionPersistenceGateway.GetSessionsForPatient(_patientManager.CurrentPatientModel.Guid))
+                _mediaSessionPersistenceGateway.GetSessionsForPatient(_patientManager.CurrentPatientModel.Guid, false))
             {
                 TimelineSessionItemViewModel viewModel =
                     new TimelineSessionItemViewModel(session, FenterixFeatureInfo, FindingManager,
@@ -402,7 +403,7 @@ namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline
             // Single throws unless exactly one stored session has the Guid, so the null check
             // after it only guards a null element in the returned list.
             MediaSessionSummary newSession =
-                _mediaSessionPersistenceGateway.GetSessionsForPatient(_patientManager.CurrentPatientModel.Guid)
+                _mediaSessionPersistenceGateway.GetSessionsForPatient(_patientManager.CurrentPatientModel.Guid, false)
                     .Single(x => x.Guid.Equals(guid));
 
             if (newSession == null) return;

@@ -1,6 +1,7 @@
 using System.Linq;
 using System.Windows.Media;
 using Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineMirrorView;
+using Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineView;
 
 namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
 {

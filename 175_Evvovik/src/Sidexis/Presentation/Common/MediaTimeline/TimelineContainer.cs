@@ -285,7 +285,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
                 {
                     // The flag is cleared here so that later passes skip this item.
                     item.BrushUpdateRequired = false;
-                    var brush = TimelineBrushGenerator.Generate(item, previewImage);
+                    var brush = TimelineBrushGenerator.Generate(item, previewImage, false);
                     item.SetBrushes(brush);
                 }));
 

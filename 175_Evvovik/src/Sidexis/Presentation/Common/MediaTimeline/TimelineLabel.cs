@@ -1,7 +1,9 @@
+using System;
+using System.Globalization;
 using System.Windows;
 using System.Windows.Media;
 
-namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
+namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineView
 {
     /// <summary>
     /// Represents the base definition for timeline labels
@@ -76,6 +78,17 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
                 SetBrushColor(newColor);
 
             }
+        }
+
+        /// <summary>
+        /// Size of the text quad in scene units: one line is MaxTextHeight high and as wide as the
+        /// text's own proportions make it, at most MaxTextWidth.
+        /// </summary>
+        protected static Size MeasureText(string text)
+        {
+            var formattedText = new FormattedText(text, CultureInfo.CurrentUICulture, FlowDirection.LeftToRight, new Typeface("Segoe UI"), 12, Brushes.White);
+            var width = formattedText.WidthIncludingTrailingWhitespace / formattedText.Height * MaxTextHeight;
+            return new Size(Math.Min(width, MaxTextWidth), MaxTextHeight);
         }
 
         /// <summary>

@@ -550,7 +550,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
                 new MediaClassificationToDisplay()
                 {
                     LocalizedName = Resources.Timeline_ClassificationLabel_Pan,
-                    MappedMediaClassifications = new List<MediaClassification>(){MediaClassification.Pan}
+                    MappedMediaClassifications = new List<MediaClassification>(){MediaClassification.ExtraoralXRayOPG}
                 },
                 new MediaClassificationToDisplay()
                 {
@@ -562,10 +562,10 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
                     LocalizedName = Resources.Timeline_ClassificationLabel_Ceph,
                     MappedMediaClassifications = new List<MediaClassification>()
                     {
-                        MediaClassification.CephLateral,
-                        MediaClassification.CephFrontal,
+                        MediaClassification.ExtraoralXRayCephLateral,
+                        MediaClassification.ExtraoralXRayCephAP,
                         MediaClassification.CephVolume,
-                        MediaClassification.CephPosteroAnterior
+                        MediaClassification.ExtraoralXRayCephPA
                     }
                 },
                 new MediaClassificationToDisplay()
@@ -608,7 +608,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
                         MediaClassification.StructuredLight,
                         MediaClassification.RayXarm,
                         MediaClassification.MediaTag,
-                        MediaClassification.None
+                        MediaClassification.Void
                     }
                 }
             };

@@ -22,6 +22,8 @@ using VelnoLin.Presentation.Controls.OpenMedia;
 using VelnoLin.Tools;
 using VelnoLin.Tools.EventArguments;
 using VelnoLin.Tools.Exceptions;
+using Evvovik.Galdedor.Presentation.Common.Events;
+using Evvovik.Presentation.MediaManagement.Helper;
 using Evvovik.Sidexis.Presentation.Common.Contracts;
 using Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineAnimation;
 using Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineView;
@@ -1674,7 +1676,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
         {
             if (_touchDownPositionOnScreen == null || _touchUpPositionOnScreen == null)
             {
-                throw new FenterixMissingDataException();
+                throw new FenterixMissingDataException("The touch down or touch up position is missing.");
             }
 
             return Math.Abs(_touchDownPositionOnScreen.Position.Y - _touchUpPositionOnScreen.Position.Y) >= TOUCH_SCROLL_DELTA;
@@ -1704,7 +1706,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
         {
             if (_touchDownPositionOnScreen == null || _touchUpPositionOnScreen == null)
             {
-                throw new FenterixMissingDataException();
+                throw new FenterixMissingDataException("The touch down or touch up position is missing.");
             }
             return _touchDownPositionOnScreen.Position.Y < _touchUpPositionOnScreen.Position.Y;
         }

@@ -1,4 +1,4 @@
-namespace Evvovik.Galdedor.Presentation.Common.MediaTimeline.TimelineView
+namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineView
 {
     /// <summary>
     /// Specifies constants that define which modifier keys are pressed 

@@ -453,7 +453,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline.Tools
 			/// <summary>
 			/// Returns null instead of throwing when either key is missing.
 			/// </summary>
-			public Brush Get(BrushBorderType type, bool mirror)
+			public Brush Get(BrushBorderType type, bool mirror = false)
 			{
 				Dictionary<bool, Brush> mirrorDictionary;
 				if (TryGetValue(type, out mirrorDictionary) == false)
