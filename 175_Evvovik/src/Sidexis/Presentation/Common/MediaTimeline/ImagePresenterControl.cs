@@ -176,7 +176,9 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
         private void OnItemSelected(object sender, FenterixItemSelectionChangedArgs<ITimelineItemViewModelBase> e)
         {
             UpdateBrushes();
-            FixMediaSummaryEvent(this, e);
+            // A selected item pins its summary; deselecting leaves the summary to whoever releases it.
+            if (e.IsSelected)
+                FixMediaSummaryEvent(this, e);
         }
 
         private void OnItemPropertyChanged(object sender, PropertyChangedEventArgs e)
