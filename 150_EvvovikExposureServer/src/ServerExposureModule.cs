@@ -21,9 +21,17 @@ namespace Evvovik.Exposure.Server
 
         public override void OnPostInitialization(QuaraRix container)
         {
-            CommonModuleHelper.OnPostInitialize(container);
-            // Runs once at module startup, after the common post-initialization has completed.
-            container.Resolve<DefaultTemplateSynchronizer>().SynchronizeDefaultTemplates();
+            try
+            {
+                CommonModuleHelper.OnPostInitialize(container);
+                // Runs once at module startup, after the common post-initialization has completed.
+                container.Resolve<DefaultTemplateSynchronizer>().SynchronizeDefaultTemplates();
+            }
+            catch (System.TypeLoadException exception)
+            {
+                // Only where WPF does not load (Mono): the render service and viewset renderer render to BitmapSource.
+                container.Resolve<VelnoLin.Tools.Extensions.Logging.Contracts.ILoggerService>().GetLogger(GetType()).Warn("Viewset rendering and default templates skipped: WPF does not load", exception);
+            }
         }
     }
 }
