@@ -351,3 +351,11 @@ create table ProvisioningJob (
     PluginConfigurationMigrationStatus INT not null,
     StationConfigurationMigrationStatus INT not null
 )
+--#NEXTSTATEMENT#
+-- The user roles (RoleNames) and the administrator whose password the password tool sets (S4AdminUserPasswordHandler.S4AdminGuid).
+insert into Role (Guid, RoleName, IsDeleted, IsVisible) values
+    (randomblob(16), 'Doctor', 0, 1), (randomblob(16), 'DentalAssistant', 0, 1), (randomblob(16), 'RadiologyTech', 0, 1), (randomblob(16), 'Administrator', 0, 1)
+--#NEXTSTATEMENT#
+insert into FenterixUser (Guid, LastName, IsActive, IsDeleted, IsVisible) values (X'DECD0C975227A84FB5A10240D98CCF8D', 'Administrator', 1, 0, 1)
+--#NEXTSTATEMENT#
+insert into FenterixUserRole (UserId, RoleId) select UserId, RoleId from FenterixUser, Role where RoleName = 'Administrator'

@@ -21,6 +21,8 @@ namespace VelnoLin.Services.NotificationService.Server
             _jsonSettings = new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.Auto,
+                // As the notification service logic does: a DTO that holds its parent (a descriptor's localizations) goes out once, by reference.
+                PreserveReferencesHandling = PreserveReferencesHandling.Objects,
                 Binder = new JsonBinder()
             };
 			_logger = loggerService.GetLogger(GetType());

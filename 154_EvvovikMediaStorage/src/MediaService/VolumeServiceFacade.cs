@@ -13,7 +13,7 @@ namespace Evvovik.MediaStorage.MediaService
     /// written to it.
     /// </summary>
     [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
-    public class VolumeServiceFacade : IVolumeService
+    public class VolumeServiceFacade : IVolumeService, IVolumeLoadSaveService
     {
         private readonly IMediaShare _mediaShare;
         private readonly MediaLoaderServiceFacade _mediaLoader;
@@ -50,6 +50,10 @@ namespace Evvovik.MediaStorage.MediaService
         {
             return _mediaLoader.LoadXGVolume(volumePath, compressionMode == CompressionMode.Compress);
         }
+
+        public Stream LoadVolume(string path, bool compress) => _mediaLoader.LoadVolume(path, compress);
+
+        public Stream LoadXGVolume(string volumePath, bool compress) => _mediaLoader.LoadXGVolume(volumePath, compress);
 
         public string TryGetVolumeMainPath(string virtualPath, string fileType)
         {

@@ -114,6 +114,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
                 .Singleton());
 
             container.Register<IVolumeService, VolumeServiceFacade>();
+            // The same facade loads and saves volumes for the app services' media controllers.
+            container.Register<IVolumeLoadSaveService, VolumeServiceFacade>();
 
             container.Register<IPackageService, PackageServiceFacade>();
 
