@@ -1,17 +1,18 @@
 using System;
+using System.Diagnostics;
+using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Description;
+using System.Threading;
+using System.Xml.Linq;
 using Microsoft.Practices.Unity;
-using VelnoLin.Common;
-using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Services.Host;
 using VelnoLin.Services.LockingService.Contracts.Service;
-using VelnoLin.Services.NotificationService.Legacy;
-using VelnoLin.Services.ProvisioningService.Contracts;
 using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Extensions.Communication;
@@ -20,7 +21,6 @@ using VelnoLin.Tools.Extensions.Communication.WcfProxy;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Modularity;
-using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -34,19 +34,131 @@ namespace Fenterix.Tests
     }
 
     /// <summary>
+    /// The server program as it starts (mono VelnoLin.Services.Host.exe, from a copy of its folder whose configuration
+    /// names free ports of this machine over http): a new SQLite database, the bootstrapper in the server role and the
+    /// hosting of what the registrars collected. The data-encryption certificate of an installation that it needs is the
+    /// test one where the user's store lacks it. Stopped by ending its process.
+    /// </summary>
+    public sealed class ServerProgramFixture : IDisposable
+    {
+        private readonly string _folder = Path.Combine(Path.GetTempPath(), "ServerProgramTests-" + Guid.NewGuid().ToString("N"));
+        private readonly Process _program;
+
+        public ServerProgramFixture()
+        {
+            var built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/VelnoLin.Services.Host/bin/Debug/net48"));
+            Directory.CreateDirectory(_folder);
+            foreach (var file in Directory.GetFiles(built).Where(file => Path.GetFileName(file) != "Fenterix.db"))
+            {
+                File.Copy(file, Path.Combine(_folder, Path.GetFileName(file)));
+            }
+
+            var configurationFile = Path.Combine(_folder, "VelnoLin.Services.Host.exe.config");
+            var configuration = XDocument.Load(configurationFile);
+            var consumer = configuration.Root.Element("serviceConsumer");
+            foreach (var port in new[] { "AppServicesPort", "SecuredAppServicesPort", "HighSecuredAppServicesPort", "DataServicesPort", "SecuredDataServicesPort" })
+            {
+                consumer.SetAttributeValue(port, FreePort());
+            }
+
+            consumer.SetAttributeValue("SecuredAppServicesHttpTransport", "http");
+            consumer.SetAttributeValue("SecuredDataServicesHttpTransport", "http");
+            configuration.Save(configurationFile);
+            // The URL roots are the configuration's defaults, which the program's configuration keeps.
+            var defaults = ServiceConsumerConfiguration.GetInstance();
+            AppServices = $"http://localhost:{consumer.Attribute("AppServicesPort").Value}/{defaults.AppServicesUrlRoot}/";
+            Services = $"http://localhost:{consumer.Attribute("DataServicesPort").Value}/{defaults.UrlRoot}/";
+
+            using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+            {
+                store.Open(OpenFlags.ReadWrite);
+                if (store.Certificates.Find(X509FindType.FindBySubjectName, "Galdedor[DataEncryption]", false).Count == 0)
+                {
+                    store.Add(TestCertificates.DataEncryption());
+                }
+            }
+
+            var start = new ProcessStartInfo("mono", "VelnoLin.Services.Host.exe")
+            {
+                WorkingDirectory = _folder,
+                UseShellExecute = false,
+                RedirectStandardOutput = true,
+                RedirectStandardError = true
+            };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            _program = Process.Start(start);
+            _program.BeginOutputReadLine();
+            _program.BeginErrorReadLine();
+
+            // Serving once the entry point answers; the start takes a while (the database, the configurations, the modules).
+            using (var client = new HttpClient())
+            {
+                for (var waited = 0; !_program.HasExited && waited < 180; waited++)
+                {
+                    try
+                    {
+                        client.GetAsync(AppServices + "v3").Result.EnsureSuccessStatusCode();
+                        return;
+                    }
+                    catch (AggregateException)
+                    {
+                        Thread.Sleep(1000);
+                    }
+                }
+            }
+
+            Dispose();
+            throw new InvalidOperationException("The server program did not start.");
+        }
+
+        /// <summary>
+        /// The root of the app services on the app-services port.
+        /// </summary>
+        public string AppServices { get; }
+
+        /// <summary>
+        /// The root of the WCF services on the data-services port.
+        /// </summary>
+        public string Services { get; }
+
+        public void Dispose()
+        {
+            if (!_program.HasExited)
+            {
+                _program.Kill();
+                _program.WaitForExit();
+            }
+
+            Directory.Delete(_folder, true);
+        }
+
+        private static string FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint) listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port.ToString();
+        }
+    }
+
+    /// <summary>
     /// The server program's hosting: what the facade stubs registered with the server's registrars is served over HTTP
-    /// on the ports of the service consumer configuration, below the app services' URL root.
+    /// on the ports of the service consumer configuration, below the app services' URL root, and its WCF services.
     /// </summary>
     [Collection(nameof(ServerProgramTests))]
-    public class ServerProgramTests
+    public class ServerProgramTests : IClassFixture<ServerProgramFixture>
     {
+        private readonly ServerProgramFixture _server;
+
+        public ServerProgramTests(ServerProgramFixture server) => _server = server;
+
         [Fact]
         public void TheV3EntryPointAnswersOverHttpOnTheAppServicesPort()
         {
-            using (var hosting = StartHosting())
             using (var client = new HttpClient())
             {
-                var answer = client.GetAsync(hosting.Prefixes[0] + "v3").Result;
+                var answer = client.GetAsync(_server.AppServices + "v3").Result;
 
                 Assert.Equal(HttpStatusCode.OK, answer.StatusCode);
                 Assert.Contains("App Services V3", answer.Content.ReadAsStringAsync().Result);
@@ -60,18 +172,15 @@ namespace Fenterix.Tests
         [Fact]
         public void ALockTakenThroughTheHostedLockingServiceIsRefusedToASecondHolder()
         {
-            using (var hosting = StartHosting())
-            {
-                var address = hosting.ServiceAddresses.Single(uri => uri.AbsolutePath.EndsWith("/lockingService"));
-                var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(ILockingService)), new BasicHttpBinding(), new EndpointAddress(address));
-                var locking = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<ILockingService>(), endpoint);
-                var resource = new[] { Guid.NewGuid().ToString() };
+            var address = new Uri(_server.Services + "lockingService");
+            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(ILockingService)), new BasicHttpBinding(), new EndpointAddress(address));
+            var locking = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<ILockingService>(), endpoint);
+            var resource = new[] { Guid.NewGuid().ToString() };
 
-                Assert.True(locking.AcquireSafe("first", resource, "first", false).Single().Success);
-                Assert.False(locking.AcquireSafe("second", resource, "second", false).Single().Success);
-                locking.Release("first", resource);
-                Assert.True(locking.AcquireSafe("second", resource, "second", false).Single().Success);
-            }
+            Assert.True(locking.AcquireSafe("first", resource, "first", false).Single().Success);
+            Assert.False(locking.AcquireSafe("second", resource, "second", false).Single().Success);
+            locking.Release("first", resource);
+            Assert.True(locking.AcquireSafe("second", resource, "second", false).Single().Success);
         }
 
         /// <summary>
@@ -94,53 +203,11 @@ namespace Fenterix.Tests
             Assert.Same(server, container.Resolve<IExecutionContext>());
         }
 
-        /// <summary>
-        /// The server's hosting on free ports of this machine, over what the V3 stub registered with the server role's
-        /// registrars and what the server program's configuration registers (its WCF hosts among them).
-        /// </summary>
-        private static ServerHosting StartHosting()
-        {
-            var configuration = ServiceConsumerConfiguration.GetInstance();
-            configuration.AppServicesPort = FreePort();
-            configuration.SecuredAppServicesPort = FreePort();
-            configuration.HighSecuredAppServicesPort = FreePort();
-            configuration.SecuredDataServicesPort = FreePort();
-            configuration.DataServicesPort = FreePort();
-            configuration.SecuredAppServicesHttpTransport = configuration.SecuredDataServicesHttpTransport = configuration.HttpTransport = "http";
-
-            var container = new FenterixContainer(new UnityContainer());
-            container.Fluent(c => c.RegisterType<WebApiRegistrar>().SetRole<IWebApiRegistrar>().SetRole<IWebApiMetadata>().Singleton());
-            container.RegisterSingletonInstance<IServiceHostRegistrar, ServiceHostRegistrar>();
-            container.RegisterSingletonInstance<IDataServicesRegistrar, DataServicesRegistrar>();
-            container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
-            container.Fluent(c => c.RegisterSingletonInstance(new VelnoLin.Data.Services.ProvisioningService()).SetRole<IProvisioningService>());
-            container.Fluent(c => c.RegisterSingletonInstance(new NotificationServiceFacade(new LegacyNotificationManager(LoggerService.GetInstance(), TimeSpan.FromSeconds(30))))
-                .SetRole<INotificationService>());
-            var program = new ServerProgramConfiguration();
-            program.ConfigureContainer(container);
-            program.InitializeComponents(container);
-            ((FenterixFacadeStub) Activator.CreateInstance(typeof(FenterixFacadeStub).Assembly.GetType("Evvovik.Api.AppServices.V3.AppServicesServerFacadeStub", true), true))
-                .RegisterComponents(container);
-
-            var hosting = new ServerHosting(container);
-            hosting.Start();
-            return hosting;
-        }
-
         private sealed class ServerContext : IExecutionContext
         {
             public ModuleExecutionContext ExecutionContext => ModuleExecutionContext.Server;
 
             public ModuleFilter ModuleFilter { get; } = ModuleFilter.CreateAndConfigureBySection();
-        }
-
-        private static string FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint) listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port.ToString();
         }
     }
 }
