@@ -239,6 +239,7 @@ namespace Evvovik.Api.AppServices.V5.Patients
             // A new doctor gets only the Doctor role and just the names from the request.
             var user = new VelnoLin.Data.Dto.UserDto
             {
+                Guid = Guid.NewGuid(),
                 FirstName = attendingDoctor.FirstName,
                 LastName = attendingDoctor.LastName,
                 Roles = role.AsEnumerable().ToList()

@@ -249,6 +249,7 @@ namespace Evvovik.Api.AppServices.V1.Patients
 
             var createDoctor = new UserDto
             {
+                Guid = Guid.NewGuid(),
                 FirstName = attendingDoctor.FirstName,
                 LastName = attendingDoctor.LastName,
                 Roles = attendingDoctorRole.AsEnumerable().ToList()

@@ -246,7 +246,7 @@ namespace Evvovik.Api.AppServices.V2.Patients
             }
             var doctorRole = _roleDataService.GetUserRoleByName(RoleNames.Doctor.ToString());
             // Only the doctor role is given to the new user.
-            var newUser = new VelnoLin.Data.Dto.UserDto {FirstName = attendingDoctor.FirstName, LastName = attendingDoctor.LastName, Roles = doctorRole.AsEnumerable().ToList()};
+            var newUser = new VelnoLin.Data.Dto.UserDto {Guid = Guid.NewGuid(), FirstName = attendingDoctor.FirstName, LastName = attendingDoctor.LastName, Roles = doctorRole.AsEnumerable().ToList()};
             return _userDataService.Save(newUser).Key;
         }
 
