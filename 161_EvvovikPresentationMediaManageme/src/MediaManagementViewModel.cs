@@ -10,6 +10,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
 using VelnoLin.Business.SiteManagement.Contracts;
 using VelnoLin.Presentation.Common.Commands;
+using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.Common.Models;
 using VelnoLin.Presentation.Controls.Contracts.OpenMedia;
 using VelnoLin.Presentation.Controls.OpenMedia;
@@ -459,6 +460,8 @@ namespace Evvovik.Presentation.MediaManagement
         }
 
         public bool IsVisible { get; set; }
+
+        Evvovik.Sidexis.Presentation.Common.Contracts.ITimelineViewModel IMediaManagementViewModel.TimelineViewModel => TimelineViewModel;
 
         public void ResetMediaSelection()
         {
