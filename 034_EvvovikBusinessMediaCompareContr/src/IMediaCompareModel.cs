@@ -14,7 +14,7 @@ namespace Evvovik.Business.MediaCompare.Contracts
 		Raster      = 2
 	}
 
-	public interface IMediaCompareModel : IMediaWorkspaceModelInternal, ISidexisMediaWorkspaceModel, IMediaWorkspacePrototype
+	public interface IMediaCompareModel : IMediaWorkspaceModelInternal, IDynamicMediaWorkspaceBase, IMediaWorkspacePrototype
 	{
 		void ToggleSynchronizeFocus();
 		bool IsFocusSynchronized { get; }

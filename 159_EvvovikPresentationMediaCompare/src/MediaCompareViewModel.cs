@@ -7,18 +7,15 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.MediaBase;
 using VelnoLin.Business.MediaManagement.MediaBase.Memory;
 using VelnoLin.Business.Model.Contracts.Events;
-using VelnoLin.Business.Model.Contracts.PhysicalQuantites;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.Common.Commands;
+using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.Common.Contracts.Commands;
 using VelnoLin.Presentation.Common.Contracts.ContextMenu;
-using VelnoLin.Presentation.Common.Contracts.MediaWorkspace.Events;
 using VelnoLin.Presentation.Model.Contracts;
-using VelnoLin.Presentation.Model.Contracts.Annotations;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Presentation.Model.Contracts.PrioritizedItems;
-using VelnoLin.Presentation.Model.Contracts.Scenes3D;
 using VelnoLin.Presentation.Model.Interaction;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Tools;
@@ -111,7 +108,7 @@ namespace Evvovik.Presentation.MediaCompare
             // synchronize toggle and the move-media entries to each frame's context menu.
             MediaFrameViewModelFactory.RegisterOnCreated<IMediaFrameViewModel>(frame => //post hook modification
             {
-                frame.ContextMenuConfig.Children.Add(new ContextMenuToggleItem(MediaCompareResources.Label_SynchronizeViews,
+                frame.ContextMenuConfig.Children.Add(new ContextMenuToggleItem(MediaCompareResources.Label_SynchronizeViews, MediaCompareResources.Label_SynchronizeViews,
                                                    MediaCompareResources.Label_ReleaseSynchronizeViews,
                                                    () => Model.InvokeOnInstanceIfNotNull(m => m.ToggleSynchronizeFocus()), () => Model != null,
                                                    MediaCompareResources.Tooltip_SynchronizeViews,
@@ -187,7 +184,7 @@ namespace Evvovik.Presentation.MediaCompare
                     () =>
                     {
                         foreach (var annotationModels in MediaFrames.Select(x => x.Annotations))
-                            annotationModels.ForEach(al => al.ForEach(a => a.IsSelected = false));
+                            annotationModels.ForEach(a => a.IsSelected = false);
 
                         // A null view model passes a null frame to the model.
                         Model.CurrentMediaFrame = value.GetValueOrDefault(i => i.Model);
