@@ -91,7 +91,8 @@ namespace Evvovik.Presentation.MediaDisplay
         /// <summary>
         ///     Initializes a new instance of the <see cref="LightDeskWorkspaceViewModel" /> class.
         /// </summary>
-        public LightDeskWorkspaceViewModel()
+        public LightDeskWorkspaceViewModel(DynamicMediaWorkspaceViewModelBaseDIArgs baseDiArgs)
+            : base(baseDiArgs)
         {
             _changeMediaViewCommand =
                 new FenterixUICommand<ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel, MFType>>(
@@ -116,7 +117,7 @@ namespace Evvovik.Presentation.MediaDisplay
             SpecificFrameCloseCommand = new FenterixUICommand<ObviRixContextUICommandArg<ILightDeskElementViewModel>>(
                 ExecuteCloseSpecificFrame, CanExecuteCloseSpecificFrame);
 
-            _propertyListener = PropertyListenerHelper.Create();
+            _propertyListener = new VelnoLin.Tools.Extensions.NotifyPropertyChanged.NotifyPropertyChangedTalkThroughListener();
             _mediaFrameViewModelCollectionSynchronizer = new ObservableCollectionSynchronizer<object, ILightDeskElementViewModel>(ElementViewModelConstructFunc ,OnElementViewModelConstructException);
         }
         /// <summary>
@@ -380,7 +381,7 @@ namespace Evvovik.Presentation.MediaDisplay
                         if ((visualizationInfo.Roi.Width < instance.VisibleSize.Width) &&
                             (visualizationInfo.Roi.Height < instance.VisibleSize.Height))
                         {
-                            frame.Adapt(FrameAdaptMode.FrameAutoZoomFit);
+                            frame.Adapt(FrameAdaptMode.ZoomToFitRoi);
                         }
                     });
                 });
@@ -521,7 +522,7 @@ namespace Evvovik.Presentation.MediaDisplay
         private void ConfigureFrameContextMenu(IMediaFrameViewModel frame)
         {
             // Hide is offered only for media that is not hidden, and unhide only for hidden media.
-            frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.HideMediaContextMenu,
+            frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.HideMediaContextMenu, Resources.HideMediaContextMenu,
                 () => MediaHider.HideMedia(frame.Model.MediaRoot, false),
                 () => !MediaHider.CanHideMedia(frame.Model.MediaRoot).IsRejected(),
                 Resources.HideMediaContextMenuTooltip,
@@ -531,7 +532,7 @@ namespace Evvovik.Presentation.MediaDisplay
                 Resources.DisabledHideMediaContextMenuTooltip,
                 () => !frame.Model.MediaRoot.IsHidden));
 
-            frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.UnHideMediaContextMenu,
+            frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.UnHideMediaContextMenu, Resources.UnHideMediaContextMenu,
                 () => MediaHider.UnHideMedia(frame.Model.MediaRoot),
                 () => !MediaHider.CanUnHideMedia(frame.Model.MediaRoot).IsRejected(),
                 Resources.UnHideMediaContextMenu,
@@ -542,7 +543,7 @@ namespace Evvovik.Presentation.MediaDisplay
                 () => frame.Model.MediaRoot.IsHidden));
 
             // The swap entry is always visible, and CanSwapImages decides whether it is enabled.
-            frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.SwapImagesContextMenu,
+            frame.ContextMenuConfig.Children.Add(new ContextMenuItem(Resources.SwapImagesContextMenu, Resources.SwapImagesContextMenu,
                 () => SwapImages(frame),
                 () => CanSwapImages(frame),
                 Resources.SwapImagesContextMenuTooltip,
@@ -600,7 +601,7 @@ namespace Evvovik.Presentation.MediaDisplay
 
             // Only media frames and placeholders are valid items. The synchronizer reports this
             // error to OnElementViewModelConstructException.
-            throw new FenterixInvalidTypeException("Type of Model is not recognized:" + model.GetType());
+            throw new VelnoLin.Tools.Exceptions.FenterixInvalidTypeException("Type of Model is not recognized:" + model.GetType());
         }
 
         /// <summary>

@@ -1,7 +1,9 @@
 using System.Collections.Generic;
 using System.Windows;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
+using VelnoLin.Tools.Types;
 using VelnoLin.Tools;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 
@@ -52,5 +54,17 @@ namespace Evvovik.Business.MediaDisplay.Contracts
         void SetLayout(ILightDeskLayoutTemplate layoutTemplate);
 
         void RequestLayout();
+
+        IFenterixReadOnlyList<IPlaceholderModel> Placeholders { get; }
+
+        bool IsClosing { get; }
+
+        bool IsFrameInViewsetMode(IMediaFrameModel frame);
+
+        bool CanFramePerformViewsetRetake(IMediaFrameModel frame);
+
+        bool IsViewsetOpened(IScanModel scanModel);
+
+        IScanModel TryGetViewsetScanModel(IMediaFrameModel frame);
     }
 }

@@ -76,8 +76,8 @@ namespace VelnoLin.Presentation.Common.Contracts.ContextMenu
             SetDescription(text, toolTip, iconResourceKey, categoryKey, null);
         }
 
-        public ContextMenuItem(string name, string text, Action execute, Func<bool> canExecute = null, string toolTip = null, string iconResourceKey = null, string categoryKey = null, Func<bool> isChecked = null, string disabledStateToolTip = null)
-            : this(name, execute == null ? null : (Action<object>)(_ => execute()), canExecute == null ? null : (Predicate<object>)(_ => canExecute()), null, ToPredicate(isChecked))
+        public ContextMenuItem(string name, string text, Action execute, Func<bool> canExecute = null, string toolTip = null, string iconResourceKey = null, string categoryKey = null, Func<bool> isChecked = null, string disabledStateToolTip = null, Func<bool> isVisible = null)
+            : this(name, execute == null ? null : (Action<object>)(_ => execute()), canExecute == null ? null : (Predicate<object>)(_ => canExecute()), null, ToPredicate(isChecked), ToPredicate(isVisible))
         {
             SetDescription(text, toolTip, iconResourceKey, categoryKey, disabledStateToolTip);
         }
