@@ -327,6 +327,7 @@ namespace Evvovik.Business.Sidexis3GApp
             _container.RegisterSingletonInstance<OpenPatientAndShowMediaWorkflow, OpenPatientAndShowMediaWorkflow>();
             _container.RegisterSingletonInstance<Evvovik.Sidexis.Business.Common.Contracts.MediaManagement.IMediaEraserWorkflow, VelnoLin.Shell.MediaEraserWorkflow>();
             _container.RegisterSingletonInstance<Evvovik.Sidexis.Business.Common.Contracts.MediaManagement.IHideMediaWorkflow, VelnoLin.Shell.HideMediaWorkflow>();
+            _container.RegisterSingletonInstance<Evvovik.Sidexis.Presentation.Common.Contracts.IOrderProcessor, Evvovik.Exposure.Client.OrderSource.OrderProcessor>();
             _container.RegisterSingletonInstance<IWorkflowStepTerminationInterruptor<ExaminationWorkflowStep>, ExaminationWorkflowStepTerminationInterruptor>();
 
             _container.RegisterSingletonInstance<IWorkflowStep, HomeWorkflowStep>( "Home" );
