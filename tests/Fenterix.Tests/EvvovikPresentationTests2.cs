@@ -1,32 +1,64 @@
+using System;
 using System.Collections.Generic;
 using System.Dynamic;
 using System.Windows;
 using Evvovik.Business.MediaDisplay;
 using Evvovik.Business.MediaDisplay.Contracts;
+using Evvovik.Exposure.Client.OrderSource;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
+using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using ImpromptuInterface;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+using VelnoLin.Business.Model.Contracts.Events;
+using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
+using VelnoLin.Business.OrderManagement;
+using VelnoLin.Business.OrderManagement.Contracts;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Events.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
 using Xunit;
+using ExposureResources = Evvovik.Exposure.Resources.Properties.Resources;
 
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// More view-model rules of the Evvovik screens that run without WPF: the light desk's layout choice.
+    /// More rules of the Evvovik screens that run without WPF: the light desk's layout choice and how an order is
+    /// taken up for acquisition.
     /// </summary>
     public class EvvovikPresentationTests2
     {
         /// <summary>A workspace that records the calls it receives.</summary>
         private sealed class Calls : DynamicObject
         {
+            public Dictionary<string, Func<object[], object>> Answers { get; } = new Dictionary<string, Func<object[], object>>();
+
             public List<(string Name, object[] Arguments)> Received { get; } = new List<(string, object[])>();
 
             public override bool TryInvokeMember(InvokeMemberBinder binder, object[] args, out object result)
             {
                 Received.Add((binder.Name, args));
-                result = null;
+                result = Answers.TryGetValue(binder.Name, out var answer) ? answer(args) : null;
                 return true;
             }
+        }
+
+        /// <summary>The workflow: allows every step and records what is performed with which payload.</summary>
+        private sealed class Workflow : IWorkflowManager
+        {
+            public List<(Type Step, object Payload)> Performed { get; } = new List<(Type, object)>();
+            public event Action<bool> EnableWorkflowChanged { add { } remove { } }
+            public event Action<ActiveWorkflowChangedEvent> ActiveWorkflowChanged { add { } remove { } }
+            public IWorkflowStep ActiveWorkflowStep => null;
+            public bool IsWorkflowEnabled => true;
+            public TWorkflowStep TryRetrieveWorkflowStep<TWorkflowStep>() where TWorkflowStep : IWorkflowStep => default;
+            public bool CanPerformWorkflowStep<TStep, TPayload>(TPayload input) where TStep : IWorkflowStep<TPayload> => true;
+            public bool CanPerformWorkflowStep<TStep>() where TStep : IWorkflowStep => true;
+            public void PerformWorkflowStep<TStep, TPayload>(TPayload input) where TStep : IWorkflowStep<TPayload> => Performed.Add((typeof(TStep), input));
+            public void PerformWorkflowStep<TStep>() where TStep : IWorkflowStep => Performed.Add((typeof(TStep), null));
+            public void EnableWorkflow() { }
+            public void DisableWorkflow() { }
         }
 
         private sealed class ZoneTemplate : IZoneLayoutTemplate
@@ -60,6 +92,31 @@ namespace Fenterix.Tests
             Assert.Same(zone, calls.Received[0].Arguments[0]);
             Assert.Same(zone, calls.Received[2].Arguments[0]);
             Assert.Same(stack, calls.Received[4].Arguments[0]);
+        }
+
+        [Fact]
+        public void AnAcceptedOrder_OpensItsPatient_ThenTheDeviceSelectionWithTheOrder_AndAFailureIsTold()
+        {
+            var patientGuid = Guid.NewGuid();
+            var orderModel = new OrderModel(null, null) { Patient = new PatientSnapshot(7, patientGuid, "Ada", "Doe", null, Sex.Female) };
+            var orderManager = new Calls();
+            orderManager.Answers["TryRefreshOrderInternal"] = _ => true;
+            var workflow = new Workflow();
+            var events = new FenterixEventAggregator();
+            var told = new List<string>();
+            events.GetEvent<ConfirmMessageEvent>().Subscribe(m => told.AddRange(m.Messages), FenterixThreadOption.PublisherThread, true);
+            var processor = new OrderProcessor(orderManager.ActLike<IOrderManager>(), new Calls().ActLike<IMediaDescriptorNameResolver>(), workflow, events, LoggerService.GetInstance());
+
+            processor.ProcessOrderSafe(orderModel, true);
+
+            Assert.Equal(new[] { typeof(PatientRegistrationWorkflowStep), typeof(DeviceSelectionWorkflowStep) }, workflow.Performed.ConvertAll(p => p.Step));
+            Assert.Equal(patientGuid, ((RegisterPatientPayload)workflow.Performed[0].Payload).PatientGuid);
+            Assert.Same(orderModel, ((DeviceSelectionPayload)workflow.Performed[1].Payload).OrderSource.OrderModel);
+            Assert.Empty(told);
+
+            orderManager.Answers["TryRefreshOrderInternal"] = _ => throw new InvalidOperationException();
+            processor.ProcessOrderSafe(orderModel, true);
+            Assert.Equal(new[] { ExposureResources.ProcessOrderFail }, told);
         }
     }
 }
