@@ -29,6 +29,8 @@ namespace Fenterix.Tests
         // TorreTix keeps one pooled SQLite connection for the process, so all tests share one database file.
         internal static readonly Lazy<(TorreTix TorreTix, string Error)> Database = new Lazy<(TorreTix, string)>(CreateDatabase);
 
+        internal static string ConfigFile { get; private set; }
+
         private static (TorreTix, string) CreateDatabase()
         {
             var folder = Path.Combine(Path.GetTempPath(), "fenterix-data-" + Guid.NewGuid().ToString("N"));
@@ -36,6 +38,7 @@ namespace Fenterix.Tests
             var config = DatabaseManagementTests.WriteHibernateConfig(Path.Combine(folder, "hibernate.cfg"),
                 DatabaseDescriptorReaderWriter.SQLiteDriver, "NHibernate.Dialect.SQLiteDialect",
                 "Data Source=" + Path.Combine(folder, "sidexis.db"));
+            ConfigFile = config;
 
             // The schema that the SQLite database management gives a new database.
             var descriptor = new DatabaseDescriptorReaderWriter().Read(config);

@@ -1,0 +1,76 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.Serialization;
+using Microsoft.Practices.Unity;
+using VelnoLin;
+using VelnoLin.Common.Registration;
+using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Data.PatientManagement;
+using VelnoLin.Data.Services.Contracts.Events;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Events.Contracts;
+using VelnoLin.Tools.Extensions.Modularity;
+using VelnoLin.Tools.Extensions.Runtime;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The container that the bootstrapper builds for a client in the Standalone role (the server's data layer
+    /// in-process), with the role's configurations up to the essential layer (the shell layer above it is WPF's), on the
+    /// hibernate.cfg beside the program that names the SQLite database of <see cref="DataLayerSqliteTests"/>.
+    /// </summary>
+    [Collection("SQLite data layer")]
+    public class StandaloneServerContainerTests
+    {
+        [Fact]
+        public void EveryServiceThatTheStandaloneServerConfigurationRegistersResolves()
+        {
+            Assert.Equal(string.Empty, DataLayerSqliteTests.Database.Value.Error);
+            File.Copy(DataLayerSqliteTests.ConfigFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg"), true);
+            // The configuration's registrations, read from a container of its own.
+            var own = new UnityContainer();
+            new BootstrapperStandaloneServerConfiguration().ConfigureContainer(new FenterixContainer(own));
+            var registrations = own.Registrations.ToList();
+
+            // The test host has no entry assembly, beside which the bootstrapper's assembly resolver reads a program's
+            // binding redirects: the resolver is built up to there (its probing lists), without redirects and hook.
+            var resolver = FormatterServices.GetUninitializedObject(typeof(ExternalAssemblyResolver));
+            Assert.Throws<TargetInvocationException>(() => typeof(ExternalAssemblyResolver).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance)[0].Invoke(resolver, new object[] { null }));
+            typeof(ExternalAssemblyResolver).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, resolver);
+
+            var bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()),
+                "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Standalone);
+            bootstrapper.Run();
+            var container = bootstrapper.Container.Resolve<IUnityContainer>();
+
+            try
+            {
+                Assert.Empty(registrations.Select(registration =>
+                {
+                    try
+                    {
+                        container.Resolve(registration.RegisteredType, registration.Name);
+                        return null;
+                    }
+                    catch (Exception e)
+                    {
+                        return $"{registration.RegisteredType}: {e.GetBaseException().Message}";
+                    }
+                }).Where(failure => failure != null));
+            }
+            finally
+            {
+                // The program's event aggregator is process-wide: the patient data service would go on saving the last
+                // media dates of the other tests' patients.
+                var token = (IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
+                    .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(container.Resolve<LegacyPatientDataService>());
+                new FenterixEventAggregator().GetEvent<UpdateLastMediaEvent>().Unsubscribe(token);
+                bootstrapper.Shutdown();
+            }
+        }
+    }
+}
