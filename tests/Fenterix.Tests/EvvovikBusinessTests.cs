@@ -16,28 +16,16 @@ using Evvovik.Business.MediaRelocation.Server;
 using Evvovik.Business.Sidexis3GApp.WorkspaceNavigation;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.Common.Workflow;
-using Microsoft.Practices.Unity;
 using VelnoLin;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
-using VelnoLin.Business.Model.Locking;
 using VelnoLin.Business.PatientManagement;
 using VelnoLin.Business.PatientManagement.Contracts;
-using VelnoLin.Business.UserManagement;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Data.MediaManagement;
-using VelnoLin.Data.PatientManagement;
-using VelnoLin.Data.UserManagement;
-using VelnoLin.Fundamentals.CachingBehavior;
-using VelnoLin.Services.NotificationService.Standalone;
-using VelnoLin.Services.Notifications;
-using VelnoLin.Services.ReadWriteLockService;
-using VelnoLin.Services.ReadWriteLockService.Client;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Exceptions;
-using VelnoLin.Tools.Extensions.Container;
-using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Patient;
@@ -248,55 +236,6 @@ namespace Fenterix.Tests
             public void BeginInvoke(Action action) => action();
             public void Invoke(Action action) => action();
             public void ForceApplicationEvents() { }
-        }
-
-        /// <summary>
-        /// The patient and user layer on the SQLite database of <see cref="DataLayerSqliteTests"/>, joined as the
-        /// essential and standalone server configurations join it (as in <see cref="PatientLayerTests"/>).
-        /// </summary>
-        private sealed class PatientLayer
-        {
-            public readonly FenterixEventAggregator Events = new FenterixEventAggregator();
-            public readonly IPatientManager PatientManager;
-            public readonly Locker Locker;
-
-            public PatientLayer()
-            {
-                var (torreTix, error) = DataLayerSqliteTests.Database.Value;
-                Assert.Equal(string.Empty, error);
-                var logger = LoggerService.GetInstance();
-                var receiver = new StandaloneNotificationReceiver();
-                var notificationManager = new NotificationManager(new NotificationRegistry(), receiver);
-                var sendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
-                var repository = new NHibernateDataRepository(torreTix, logger);
-                var queryProvider = new NHibernateDbQueryProvider(torreTix);
-                var container = new FenterixContainer(new UnityContainer());
-                var userManager = new UserManager(container, new UserDataService(repository), new RoleDataService(repository), Events, new CachingHelper<Array>(), notificationManager);
-                container.Register<IUserModel, UserModel>();
-                container.Fluent(configuration => configuration.RegisterSingletonInstance(userManager).SetRole<IUserManager>());
-                var lockService = LockServerParticipantsFactory.CreateLockService(logger, notificationManager, sendingManager);
-                Locker = new Locker(LockClientParticipantsFactory.CreateLockManager(lockService, logger, notificationManager, new NotificationReceivingManager(receiver)),
-                    lockService, logger, Events);
-                Locker.Initialize("EvvovikBusinessTests");
-                var storageService = new PatientStorageService(null, queryProvider, new NHibernateDbEntityScopedManipulator(logger, torreTix), null, sendingManager, null);
-                PatientManager patientManager = null;
-                patientManager = new PatientManager(logger, Events, new PatientCompactDataService(queryProvider), storageService,
-                    new PatientModelFactory(() => patientManager, userManager), new PatientLegacyModelFactory(() => patientManager, userManager), userManager,
-                    new MediaQueryDataService(repository), new MediaBaseDataService(queryProvider, repository, sendingManager, Events),
-                    new MediaSessionDataService(repository, queryProvider), Locker);
-                PatientManager = patientManager;
-            }
-
-            public IPatientModel Create(string firstName, DateTime? latestMediaDate)
-            {
-                var editModel = PatientManager.GetEditModel(null);
-                editModel.FirstName.Set(firstName);
-                editModel.LastName.Set("Wf" + Guid.NewGuid().ToString("N").Substring(0, 12));
-                editModel.BirthDate.Set(new DateTime(1979, 8, 9));
-                editModel.Gender.Set(Sex.Female);
-                editModel.LatestMediaDate.Set(latestMediaDate);
-                return PatientManager.CreateOrUpdate(editModel);
-            }
         }
     }
 }

@@ -48,11 +48,7 @@ namespace Fenterix.Tests
     [Collection("SQLite data layer")]
     public class PatientLayerTests
     {
-        private readonly FenterixEventAggregator _eventAggregator = new FenterixEventAggregator();
-        private readonly UserManager _userManager;
-        private readonly IUserDataService _userDataService;
-        private readonly IRoleDataService _roleDataService;
-        private readonly IPatientManager _patientManager;
+        private readonly PatientLayer _layer = new PatientLayer();
         private readonly MediaBaseDescriptorManager _descriptorManager;
         private readonly IOrderManager _orderManager;
         private readonly PatientRegistrationManager _registrationManager;
@@ -60,82 +56,54 @@ namespace Fenterix.Tests
 
         public PatientLayerTests()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
-            Assert.Equal(string.Empty, error);
-            var logger = LoggerService.GetInstance();
-            var receiver = new StandaloneNotificationReceiver();
-            var notificationManager = new NotificationManager(new NotificationRegistry(), receiver);
-            var sendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
-            var repository = new NHibernateDataRepository(torreTix, logger);
-            var queryProvider = new NHibernateDbQueryProvider(torreTix);
+            _patientList = new PatientListDataProvider(new PatientCompactDataService(_layer.QueryProvider), new PatientModelFactory(() => _layer.PatientManager, _layer.UserManager), _layer.Events);
+            _registrationManager = new PatientRegistrationManager(_layer.PatientManager, _layer.Locker, new StandardPatientClosable(), _layer.Events);
 
-            var container = new FenterixContainer(new UnityContainer());
-            _userDataService = new UserDataService(repository);
-            _roleDataService = new RoleDataService(repository);
-            _userManager = new UserManager(container, _userDataService, _roleDataService, _eventAggregator, new CachingHelper<Array>(), notificationManager);
-            container.Register<IUserModel, UserModel>();
-            container.Fluent(configuration => configuration.RegisterSingletonInstance(_userManager).SetRole<IUserManager>());
-
-            var lockService = LockServerParticipantsFactory.CreateLockService(logger, notificationManager, sendingManager);
-            var locker = new Locker(LockClientParticipantsFactory.CreateLockManager(lockService, logger, notificationManager, new NotificationReceivingManager(receiver)),
-                lockService, logger, _eventAggregator);
-            locker.Initialize("PatientLayerTests");
-
-            var storageService = new PatientStorageService(null, queryProvider, new NHibernateDbEntityScopedManipulator(logger, torreTix), null, sendingManager, null);
-            PatientManager patientManager = null;
-            patientManager = new PatientManager(logger, _eventAggregator, new PatientCompactDataService(queryProvider), storageService,
-                new PatientModelFactory(() => patientManager, _userManager), new PatientLegacyModelFactory(() => patientManager, _userManager), _userManager,
-                new MediaQueryDataService(repository), new MediaBaseDataService(queryProvider, repository, sendingManager, _eventAggregator),
-                new MediaSessionDataService(repository, queryProvider), locker);
-            _patientManager = patientManager;
-            _patientList = new PatientListDataProvider(new PatientCompactDataService(queryProvider), new PatientModelFactory(() => patientManager, _userManager), _eventAggregator);
-            _registrationManager = new PatientRegistrationManager(patientManager, locker, new StandardPatientClosable(), _eventAggregator);
-
-            var mediaBaseDataService = new MediaBaseDataService(queryProvider, repository, sendingManager, _eventAggregator);
-            _descriptorManager = new MediaBaseDescriptorManager(new MediaBaseDescriptorDataService(repository, notificationManager, sendingManager),
-                null, logger);
-            _orderManager = new OrderManager(_descriptorManager, _userManager, new OrderDataService(repository, notificationManager, sendingManager,
-                new OrderHelperDataService(queryProvider), logger), mediaBaseDataService, logger);
+            _descriptorManager = new MediaBaseDescriptorManager(new MediaBaseDescriptorDataService(_layer.Repository, _layer.NotificationManager, _layer.SendingManager),
+                null, LoggerService.GetInstance());
+            _orderManager = new OrderManager(_descriptorManager, _layer.UserManager, new OrderDataService(_layer.Repository, _layer.NotificationManager, _layer.SendingManager,
+                new OrderHelperDataService(_layer.QueryProvider), LoggerService.GetInstance()), new MediaBaseDataService(_layer.QueryProvider, _layer.Repository, _layer.SendingManager, _layer.Events),
+                LoggerService.GetInstance());
         }
 
         private async Task<IPatientModel> CreatePatientAsync(string lastName)
         {
-            var editModel = _patientManager.GetEditModel(null);
+            var editModel = _layer.PatientManager.GetEditModel(null);
             editModel.FirstName.Set("Greta");
             editModel.LastName.Set(lastName);
             editModel.BirthDate.Set(new DateTime(1981, 5, 17));
             editModel.Gender.Set(Sex.Female);
-            return await _patientManager.CreateOrUpdateAsync(editModel);
+            return await _layer.PatientManager.CreateOrUpdateAsync(editModel);
         }
 
         [Fact]
         public async Task APatientIsCreatedFoundChangedDeletedAndRestoredThroughThePatientManagerAndTheStorageService()
         {
             var cardId = "K-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var editModel = _patientManager.GetEditModel(null);
+            var editModel = _layer.PatientManager.GetEditModel(null);
             editModel.FirstName.Set("Greta");
             editModel.LastName.Set("Lindqvist");
             editModel.BirthDate.Set(new DateTime(1981, 5, 17));
             editModel.CardId.Set(cardId);
             editModel.Gender.Set(Sex.Female);
 
-            var created = await _patientManager.CreateOrUpdateAsync(editModel);
+            var created = await _layer.PatientManager.CreateOrUpdateAsync(editModel);
 
-            var found = await _patientManager.TryGetPatientByCardIdAsync(cardId, false);
+            var found = await _layer.PatientManager.TryGetPatientByCardIdAsync(cardId, false);
             Assert.Equal((created.Guid, "Greta", "Lindqvist", Sex.Female, cardId), (found.Guid, found.FirstName, found.LastName, found.Sex, found.InternalCardId));
             Assert.True(found.Key > 0);
 
-            var change = _patientManager.GetEditModel(found);
+            var change = _layer.PatientManager.GetEditModel(found);
             change.LastName.Set("Lindqvist-Berg");
-            await _patientManager.CreateOrUpdateAsync(change);
-            Assert.Equal("Lindqvist-Berg", (await _patientManager.TryGetPatientAsync(created.Guid, false)).LastName);
+            await _layer.PatientManager.CreateOrUpdateAsync(change);
+            Assert.Equal("Lindqvist-Berg", (await _layer.PatientManager.TryGetPatientAsync(created.Guid, false)).LastName);
 
-            var deleted = await _patientManager.DeletePatientAsync(found);
+            var deleted = await _layer.PatientManager.DeletePatientAsync(found);
             Assert.True(deleted.IsDeleted);
-            Assert.Null(await _patientManager.TryGetPatientAsync(created.Guid, false));
-            Assert.True((await _patientManager.TryGetPatientAsync(created.Guid, true)).IsDeleted);
+            Assert.Null(await _layer.PatientManager.TryGetPatientAsync(created.Guid, false));
+            Assert.True((await _layer.PatientManager.TryGetPatientAsync(created.Guid, true)).IsDeleted);
 
-            var restored = await _patientManager.UndeletePatientAsync(deleted);
+            var restored = await _layer.PatientManager.UndeletePatientAsync(deleted);
             Assert.False(restored.IsDeleted);
         }
 
@@ -146,7 +114,7 @@ namespace Fenterix.Tests
             var b = await CreatePatientAsync(tag + "B");
             var c = await CreatePatientAsync(tag + "C");
             var a = await CreatePatientAsync(tag + "A");
-            await _patientManager.DeletePatientAsync(await CreatePatientAsync(tag + "D"));
+            await _layer.PatientManager.DeletePatientAsync(await CreatePatientAsync(tag + "D"));
 
             _patientList.FilterInfo = _patientList.ParseSearchText(tag, null, false);
             Assert.Equal(3, await _patientList.GetCountAsync());
@@ -191,22 +159,22 @@ namespace Fenterix.Tests
         public async Task AnEditIsRefusedWithoutAFirstNameOrAnIdentifierAndWithTheCardIdOfAnotherPatient()
         {
             var cardId = "C-" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            var existing = _patientManager.GetEditModel(null);
+            var existing = _layer.PatientManager.GetEditModel(null);
             existing.FirstName.Set("Jon");
             existing.LastName.Set("Holm");
             existing.CardId.Set(cardId);
-            await _patientManager.CreateOrUpdateAsync(existing);
+            await _layer.PatientManager.CreateOrUpdateAsync(existing);
 
-            var incomplete = _patientManager.GetEditModel(null);
+            var incomplete = _layer.PatientManager.GetEditModel(null);
             incomplete.LastName.Set("Holm");
-            var duplicate = _patientManager.GetEditModel(null);
+            var duplicate = _layer.PatientManager.GetEditModel(null);
             duplicate.FirstName.Set("Jonas");
             duplicate.LastName.Set("Holm");
             duplicate.CardId.Set(cardId);
 
             Assert.Equal(new[] { BasicPatientManagementImpediments.FirstNameMissing, BasicPatientManagementImpediments.CardIdOrBirthDateRequired },
-                await _patientManager.CanCreateOrUpdateAsync(incomplete));
-            Assert.Equal(new[] { BasicPatientManagementImpediments.PatientCardIdNotUnique }, await _patientManager.CanCreateOrUpdateAsync(duplicate));
+                await _layer.PatientManager.CanCreateOrUpdateAsync(incomplete));
+            Assert.Equal(new[] { BasicPatientManagementImpediments.PatientCardIdNotUnique }, await _layer.PatientManager.CanCreateOrUpdateAsync(duplicate));
         }
 
         [Fact]
@@ -216,13 +184,13 @@ namespace Fenterix.Tests
             var second = await CreatePatientAsync("Open-" + Guid.NewGuid().ToString("N").Substring(0, 8));
 
             await _registrationManager.RegisterPatientAsync(first);
-            Assert.Equal(first.Guid, _patientManager.CurrentPatientModel.Guid);
+            Assert.Equal(first.Guid, _layer.PatientManager.CurrentPatientModel.Guid);
 
             await _registrationManager.RegisterPatientAsync(second);
-            Assert.Equal(second.Guid, _patientManager.CurrentPatientModel.Guid);
+            Assert.Equal(second.Guid, _layer.PatientManager.CurrentPatientModel.Guid);
 
             await _registrationManager.RegisterPatientAsync(null);
-            Assert.Null(_patientManager.CurrentPatientModel);
+            Assert.Null(_layer.PatientManager.CurrentPatientModel);
         }
 
         [Fact]
@@ -247,18 +215,79 @@ namespace Fenterix.Tests
         [Fact]
         public void TheUserManagerListsTheUsersWithTheirRolesAndTheActiveUsersOfARole()
         {
-            var roles = _roleDataService.GetAll();
-            var doctor = roles.FirstOrDefault(role => role.RoleName == "Doctor") ?? _roleDataService.Save(new RoleDto { Guid = Guid.NewGuid(), RoleName = "Doctor", IsVisible = true });
+            var roles = _layer.RoleDataService.GetAll();
+            var doctor = roles.FirstOrDefault(role => role.RoleName == "Doctor") ?? _layer.RoleDataService.Save(new RoleDto { Guid = Guid.NewGuid(), RoleName = "Doctor", IsVisible = true });
             var lastName = "Ahlberg-" + Guid.NewGuid().ToString("N");
-            var active = _userDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Ines", LastName = lastName, IsActive = true, IsVisible = true, Roles = new[] { doctor } });
-            _userDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Olaf", LastName = lastName, IsActive = false, IsVisible = true, Roles = new[] { doctor } });
+            var active = _layer.UserDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Ines", LastName = lastName, IsActive = true, IsVisible = true, Roles = new[] { doctor } });
+            _layer.UserDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Olaf", LastName = lastName, IsActive = false, IsVisible = true, Roles = new[] { doctor } });
 
-            var listed = _userManager.GetAllUsers().Where(user => user.LastName == lastName).ToList();
+            var listed = _layer.UserManager.GetAllUsers().Where(user => user.LastName == lastName).ToList();
 
             Assert.Equal(new[] { "Ines", "Olaf" }, listed.Select(user => user.FirstName).OrderBy(name => name));
             Assert.All(listed, user => Assert.Equal(RoleNames.Doctor, Assert.Single(user.Roles)));
-            Assert.Equal(new[] { active.Guid }, _userManager.GetActiveUserModelsByRoleName(RoleNames.Doctor).Where(user => user.LastName == lastName).Select(user => user.Guid));
-            Assert.Equal(doctor.Guid, _userManager.Doctor.Guid);
+            Assert.Equal(new[] { active.Guid }, _layer.UserManager.GetActiveUserModelsByRoleName(RoleNames.Doctor).Where(user => user.LastName == lastName).Select(user => user.Guid));
+            Assert.Equal(doctor.Guid, _layer.UserManager.Doctor.Guid);
+        }
+    }
+
+    /// <summary>
+    /// The patient and user layer on the SQLite database of <see cref="DataLayerSqliteTests"/>, joined as the essential and
+    /// standalone server configurations join it, for the tests of the patient layer and of the workflows above it.
+    /// </summary>
+    internal sealed class PatientLayer
+    {
+        public readonly FenterixEventAggregator Events = new FenterixEventAggregator();
+        public readonly NHibernateDataRepository Repository;
+        public readonly NHibernateDbQueryProvider QueryProvider;
+        public readonly NotificationManager NotificationManager;
+        public readonly NotificationSendingManager SendingManager;
+        public readonly IUserDataService UserDataService;
+        public readonly IRoleDataService RoleDataService;
+        public readonly UserManager UserManager;
+        public readonly Locker Locker;
+        public readonly IPatientManager PatientManager;
+
+        public PatientLayer()
+        {
+            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            Assert.Equal(string.Empty, error);
+            var logger = LoggerService.GetInstance();
+            var receiver = new StandaloneNotificationReceiver();
+            NotificationManager = new NotificationManager(new NotificationRegistry(), receiver);
+            SendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
+            Repository = new NHibernateDataRepository(torreTix, logger);
+            QueryProvider = new NHibernateDbQueryProvider(torreTix);
+
+            var container = new FenterixContainer(new UnityContainer());
+            UserDataService = new UserDataService(Repository);
+            RoleDataService = new RoleDataService(Repository);
+            UserManager = new UserManager(container, UserDataService, RoleDataService, Events, new CachingHelper<Array>(), NotificationManager);
+            container.Register<IUserModel, UserModel>();
+            container.Fluent(configuration => configuration.RegisterSingletonInstance(UserManager).SetRole<IUserManager>());
+
+            var lockService = LockServerParticipantsFactory.CreateLockService(logger, NotificationManager, SendingManager);
+            Locker = new Locker(LockClientParticipantsFactory.CreateLockManager(lockService, logger, NotificationManager, new NotificationReceivingManager(receiver)),
+                lockService, logger, Events);
+            Locker.Initialize(nameof(PatientLayer));
+
+            var storageService = new PatientStorageService(null, QueryProvider, new NHibernateDbEntityScopedManipulator(logger, torreTix), null, SendingManager, null);
+            PatientManager patientManager = null;
+            patientManager = new PatientManager(logger, Events, new PatientCompactDataService(QueryProvider), storageService,
+                new PatientModelFactory(() => patientManager, UserManager), new PatientLegacyModelFactory(() => patientManager, UserManager), UserManager,
+                new MediaQueryDataService(Repository), new MediaBaseDataService(QueryProvider, Repository, SendingManager, Events),
+                new MediaSessionDataService(Repository, QueryProvider), Locker);
+            PatientManager = patientManager;
+        }
+
+        public IPatientModel Create(string firstName, DateTime? latestMediaDate)
+        {
+            var editModel = PatientManager.GetEditModel(null);
+            editModel.FirstName.Set(firstName);
+            editModel.LastName.Set("Wf" + Guid.NewGuid().ToString("N").Substring(0, 12));
+            editModel.BirthDate.Set(new DateTime(1979, 8, 9));
+            editModel.Gender.Set(Sex.Female);
+            editModel.LatestMediaDate.Set(latestMediaDate);
+            return PatientManager.CreateOrUpdate(editModel);
         }
     }
 }
