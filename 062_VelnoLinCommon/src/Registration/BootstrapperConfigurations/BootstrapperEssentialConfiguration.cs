@@ -150,6 +150,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterSingletonInstance<ILocker, Locker>();
             // Each user of media locks holds its own helper and disposes it; the shell registers the client's.
             container.Register<IMediaLockHelper, StandardMediaLockHelper>();
+            // The lock manager of the media locks, one for all helpers, over the role's locking service.
+            container.Fluent(c => c.RegisterType<VelnoLin.Services.LockingService.Client.LockManager>().SetRole<VelnoLin.Services.LockingService.Contracts.Client.ILockManager>().Singleton());
 
             container.Register<ICachingHelper<IVersionableConfiguration>, CachingHelper<IVersionableConfiguration>>();
             container.Register<ICachingHelper<Array>, CachingHelper<Array>>();

@@ -25,6 +25,9 @@ using VelnoLin.Services.ReadWriteLockService;
 using VelnoLin.Services.NotificationService.Legacy;
 using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.ReadWriteLockService.Contracts;
+using VelnoLin.Services.LockingService.Contracts.Service;
+using VelnoLin.Services.LockingService.Contracts.Service.Configuration;
+using VelnoLin.Services.LockingService.Service;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.NotificationService.Contracts;
 using VelnoLin.Services.MaintenanceService.Contracts.Service;
@@ -112,6 +115,10 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
                 container.Resolve<INotificationSendingManager>()))
                 .SetRole<ILockService>()
                 .Singleton());
+
+            // The locking service that the media locks go through (the essential layer's lock manager), in-process too.
+            container.Fluent(c => c.Register<ILockingService>(() => new LockingServiceFacade(new LockingServiceLogic(LockingServiceConfiguration.Section.LeaseTimeout)))
+                .SetRole<ILockingService>().Singleton());
 
             container.Register<IVolumeService, VolumeServiceFacade>();
 
