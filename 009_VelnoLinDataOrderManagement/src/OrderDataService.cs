@@ -215,12 +215,12 @@ namespace VelnoLin.Data.OrderManagement
                     break;
                 }
 
-                case CanChangeOrderStateResult.NoOk:
+                case CanChangeOrderStateResult.ThrowOnFail:
                 {
                     throw new FenterixInvalidOperationException(String.Format("State change from {0} to {1} not possible", receivedOrder.State, targetState));
                 }
 
-                case CanChangeOrderStateResult.Warning:
+                case CanChangeOrderStateResult.SuppressOnFail:
                 {
                     _logger.Warn($"Suppressed exception because of invalid state change from {receivedOrder.State} to {targetState} ");
                     return;
@@ -248,68 +248,68 @@ namespace VelnoLin.Data.OrderManagement
             {
                 if (targetState == OrderState.Scheduled || targetState == OrderState.Approved)
                 {
-                    return CanChangeOrderStateResult.Warning;
+                    return CanChangeOrderStateResult.SuppressOnFail;
                 }
                 if (targetState == OrderState.Accepted)
                 {
                     return CanChangeOrderStateResult.Ok;
                 }
-                return CanChangeOrderStateResult.NoOk;
+                return CanChangeOrderStateResult.ThrowOnFail;
             }
 
             if (originState == OrderState.Accepted)
             {
                 if (targetState == OrderState.Accepted)
                 {
-                    return CanChangeOrderStateResult.Warning;
+                    return CanChangeOrderStateResult.SuppressOnFail;
                 }
                 if (targetState == OrderState.Scheduled || targetState == OrderState.InProgress)
                 {
                     return CanChangeOrderStateResult.Ok;
                 }
-                return CanChangeOrderStateResult.NoOk;
+                return CanChangeOrderStateResult.ThrowOnFail;
             }
 
             if (originState == OrderState.InProgress)
             {
                 if (targetState == OrderState.InProgress)
                 {
-                    return CanChangeOrderStateResult.Warning;
+                    return CanChangeOrderStateResult.SuppressOnFail;
                 }
                 if (targetState == OrderState.Accepted || targetState == OrderState.Completed)
                 {
                     return CanChangeOrderStateResult.Ok;
                 }
-                return CanChangeOrderStateResult.NoOk;
+                return CanChangeOrderStateResult.ThrowOnFail;
             }
 
             if (originState == OrderState.Completed)
             {
                 if (targetState == OrderState.Completed || targetState == OrderState.Scheduled)
                 {
-                    return CanChangeOrderStateResult.Warning;
+                    return CanChangeOrderStateResult.SuppressOnFail;
                 }
                 if (targetState == OrderState.Approved || targetState == OrderState.Accepted)
                 {
                     return CanChangeOrderStateResult.Ok;
                 }
-                return CanChangeOrderStateResult.NoOk;
+                return CanChangeOrderStateResult.ThrowOnFail;
             }
 
             if (originState == OrderState.Approved)
             {
                 if (targetState == OrderState.Approved)
                 {
-                    return CanChangeOrderStateResult.Warning;
+                    return CanChangeOrderStateResult.SuppressOnFail;
                 }
                 if (targetState == OrderState.Accepted)
                 {
                     return CanChangeOrderStateResult.Ok;
                 }
-                return CanChangeOrderStateResult.NoOk;
+                return CanChangeOrderStateResult.ThrowOnFail;
             }
 
-            return CanChangeOrderStateResult.NoOk;
+            return CanChangeOrderStateResult.ThrowOnFail;
         }
 
 

@@ -21,12 +21,6 @@ namespace VelnoLin.Data.OrderManagement.Contracts
         ///     If the action failed but the client dosen't need to registered the failed order in the
         ///     alarm list.
         /// </summary>
-        SuppressOnFail,
-
-        /// <summary>
-        /// The order data service's names: NoOk throws, Warning is only logged.
-        /// </summary>
-        NoOk = ThrowOnFail,
-        Warning = SuppressOnFail
+        SuppressOnFail
     }
 }

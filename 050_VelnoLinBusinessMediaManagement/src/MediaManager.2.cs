@@ -118,7 +118,7 @@ namespace VelnoLin.Business.MediaManagement
 			modifiedMediaGuids = ExecuteOperationWithLock(
 				allItemsBelow,
 				ii => ((IHideMediaBaseModel)ii).Hide(),
-				LockLevel.Patient,
+				LockLevel.Write,
 				false);
 
 			var notification = new MediaHideNotification(modifiedMediaGuids.ToList(), modelMediaId);
@@ -147,7 +147,7 @@ namespace VelnoLin.Business.MediaManagement
 			modifiedMediaGuids = ExecuteOperationWithLock(
 				allItemsList,
 				ii => ((IHideMediaBaseModel)ii).UnHide(),
-				LockLevel.Patient,
+				LockLevel.Write,
 				false);
 
 			var identifyable = model.RootNode as IIdentifyable;
@@ -172,7 +172,7 @@ namespace VelnoLin.Business.MediaManagement
 			modifiedMediaGuids = ExecuteOperationWithLock(
 				allItemsBelow,
 				ii => ((IDeleteMediaBaseModel)ii).Delete(),
-				LockLevel.Patient,
+				LockLevel.Write,
 				true);
 
 			var modelRootGuid = GetRoot(model).Guid;
@@ -195,7 +195,7 @@ namespace VelnoLin.Business.MediaManagement
 			modifiedMediaGuids = ExecuteOperationWithLock(
 				allItemsBelow,
 				ii => ((IDeleteMediaBaseModel)ii).Restore(),
-				LockLevel.Patient,
+				LockLevel.Write,
 				false);
 
 			var notification = new MediaDeleteNotification(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeleteAction.Restore);

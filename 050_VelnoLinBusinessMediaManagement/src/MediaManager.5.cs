@@ -347,7 +347,7 @@ namespace VelnoLin.Business.MediaManagement
         {
             // The lock is keyed by the medium Guid and scoped to the patient of its root node, so
             // the medium must be attached to a root that has a patient.
-            return new LockRequest(medium.Guid, level, LockType.DataChangeLock, medium.RootNode.Patient.Guid);
+            return new LockRequest(medium.Guid, level, LockType.Media, medium.RootNode.Patient.Guid);
         }
 
         private void LoadSubtree(IMediaBaseModelRoot medium)

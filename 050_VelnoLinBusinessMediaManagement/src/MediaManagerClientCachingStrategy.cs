@@ -135,7 +135,7 @@ namespace VelnoLin.Business.MediaManagement
                 {
                     // The patient guid is optional and passes as null when RootNode has no
                     // patient. RootNode itself is dereferenced and must not be null.
-                    var lockInfo = new LockRequest(model.Guid, LockLevel.Read, LockType.IfNotLocked, model.RootNode.Patient?.Guid);
+                    var lockInfo = new LockRequest(model.Guid, LockLevel.Read, LockType.Media, model.RootNode.Patient?.Guid);
 
                     // The lock is acquired before the request is recorded. If AcquireLock throws,
                     // nothing is cached and there is nothing to release later.

@@ -57,11 +57,11 @@ namespace Evvovik.Business.Filters
             // without an error.
             switch (InputModel.Format)
             {
-                case PixelColorFormat.ByteGray:
+                case PixelColorFormat.Gray8:
                     FilterWrapper.ManagedFilter.ApplyCLAHEToGray8(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride, OutputModel.MaxGrayValue);
                     break;
-                case PixelColorFormat.ShortGray:
+                case PixelColorFormat.Gray16:
                     FilterWrapper.ManagedFilter.ApplyCLAHEToGray16(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride, OutputModel.MaxGrayValue);
                     break;

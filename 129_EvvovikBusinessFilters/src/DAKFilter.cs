@@ -63,11 +63,11 @@ namespace Evvovik.Business.Filters
             // maximum grey value is passed in either case.
             switch (InputModel.Format)
             {
-                case PixelColorFormat.ByteGray:
+                case PixelColorFormat.Gray8:
                     FilterWrapper.ManagedFilter.ApplyDAKToGray8(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride);
                     break;
-                case PixelColorFormat.ShortGray:
+                case PixelColorFormat.Gray16:
                     FilterWrapper.ManagedFilter.ApplyDAKToGray16(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride);
                     break;

@@ -56,11 +56,11 @@ namespace Evvovik.Business.Filters
             // 16-bit grey are left untouched.
             switch (InputModel.Format)
             {
-                case PixelColorFormat.ByteGray:
+                case PixelColorFormat.Gray8:
                     FilterWrapper.ManagedFilter.ApplyLowPassToGray8(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride);
                     break;
-                case PixelColorFormat.ShortGray:
+                case PixelColorFormat.Gray16:
                     FilterWrapper.ManagedFilter.ApplyLowPassToGray16(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride, InputModel.MaxGrayValue);
                     break;

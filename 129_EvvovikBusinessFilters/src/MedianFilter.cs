@@ -69,11 +69,11 @@ namespace Evvovik.Business.Filters
             // pass through unchanged.
             switch (InputModel.Format)
             {
-                case PixelColorFormat.ByteGray:
+                case PixelColorFormat.Gray8:
                     FilterWrapper.ManagedFilter.ApplyMedianToGray8(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride);
                     break;
-                case PixelColorFormat.ShortGray:
+                case PixelColorFormat.Gray16:
                     FilterWrapper.ManagedFilter.ApplyMedianToGray16(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride);
                     break;

@@ -50,7 +50,7 @@ namespace Evvovik.Business.Filters
                 var filterData = new FilterData2D
                 {
                     Data = pinData.AddrOfPinnedObject(),
-                    Format = PixelColorFormat.ByteGray,
+                    Format = PixelColorFormat.Gray8,
                     Height = 1,
                     MaxGrayValue = 255,
                     Stride = 4,

@@ -75,11 +75,11 @@ namespace Evvovik.Business.Filters
             // grey are left untouched.
             switch (InputModel.Format)
             {
-                case PixelColorFormat.ByteGray:
+                case PixelColorFormat.Gray8:
                     FilterWrapper.ManagedFilter.ApplyReliefToGray8(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride, InputModel.MaxGrayValue);
                     break;
-                case PixelColorFormat.ShortGray:
+                case PixelColorFormat.Gray16:
                     FilterWrapper.ManagedFilter.ApplyReliefToGray16(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride, InputModel.MaxGrayValue);
                     break;

@@ -103,11 +103,11 @@ namespace Evvovik.Business.Filters
             // maximum; other formats are left untouched.
             switch (InputModel.Format)
             {
-                case PixelColorFormat.ByteGray:
+                case PixelColorFormat.Gray8:
                     FilterWrapper.ManagedFilter.ApplyUnsharpToGray8(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride, 255, Radius1, Radius2, Amount, Threshold);
                     break;
-                case PixelColorFormat.ShortGray:
+                case PixelColorFormat.Gray16:
                     FilterWrapper.ManagedFilter.ApplyUnsharpToGray16(OutputModel.Data, OutputModel.Width,
                         OutputModel.Height, OutputModel.Stride, OutputModel.MaxGrayValue, Radius1, Radius2, Amount,
                         Threshold);

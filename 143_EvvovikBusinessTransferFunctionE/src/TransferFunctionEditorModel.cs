@@ -186,7 +186,7 @@ namespace Evvovik.Business.TransferfunctionEditor
             _layoutManager.RegisterView(TransferFunctionEditorView);
 
             // The thumbnail dock is hidden while editing and registered again in CleanReferences.
-            _bottomDockView = _layoutManager.GetRegisteredViewsByCategory(ContextCategory.MenuPacsThumbnailsInstances55).FirstOrDefault();
+            _bottomDockView = _layoutManager.GetRegisteredViewsByCategory(ContextCategory.Dock2).FirstOrDefault();
 
             if (_bottomDockView != null)
                 _layoutManager.UnregisterView(_bottomDockView);

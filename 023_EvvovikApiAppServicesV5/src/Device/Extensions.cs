@@ -30,19 +30,19 @@ namespace Evvovik.Api.AppServices.V5.Device
         {
             switch (classicTakeType)
             {
-                case Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.TijImage:
+                case Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayIntraoral:
                     return "XI";
 
-                case Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.TileImage:
+                case Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayVolume:
                     return "XV";
 
-                case Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.TicImage:
+                case Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayExtraoralCeph:
                     return "XC";
 
-                case Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.TipImage:
+                case Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayExtraoralPanorama:
                     return "XP";
 
-                case Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.TisImage:
+                case Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayExtraoralSagital:
                     return "XS";
 
                 default:
@@ -65,19 +65,19 @@ namespace Evvovik.Api.AppServices.V5.Device
             switch (classicTakeTypeString)
             {
                 case "XI":
-                    return Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.TijImage;
+                    return Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayIntraoral;
 
                 case "XV":
-                    return Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.TileImage;
+                    return Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayVolume;
 
                 case "XC":
-                    return Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.TicImage;
+                    return Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayExtraoralCeph;
 
                 case "XP":
-                    return Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.TipImage;
+                    return Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayExtraoralPanorama;
 
                 case "XS":
-                    return Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.TisImage;
+                    return Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayExtraoralSagital;
 
                 default:
                     throw new ArgumentOutOfRangeException("classicTakeTypeString", classicTakeTypeString, null);

@@ -4,15 +4,9 @@ namespace Evvovik.Api.AppServices.V2.Types.Media
 {
     /// <summary>
     /// Stride in ImageHeader is given alongside the format because rows may be padded; for Bgr24 at
-    /// 100 pixels wide a stride of at least 300 bytes is needed. The client names the formats by
-    /// their WPF names, the server by what they hold; each server name is the same value as the
-    /// client name of its format.
+    /// 100 pixels wide a stride of at least 300 bytes is needed.
     /// </summary>
-    public enum PixelFormat
-    {
-        Gray16, Bgr24, Bgra32, Bgr32,
-        BlackWhite = Gray16, Color = Bgr24, ColorAndAlpha = Bgra32, ColorWithPad = Bgr32
-    }
+    public enum PixelFormat { Gray16, Bgr24, Bgra32, Bgr32 }
 
     public enum TempleWidthEnum { Small, Medium, Large }
 

@@ -17,12 +17,6 @@ namespace Evvovik.Api.AppServices.V5.Types.Media
         [EnumMember(Value = "XP")]
         XrayExtraoralPanorama,
         [EnumMember(Value = "XS")]
-        XrayExtraoralSagital,
-        // The names under which the device registration reads and writes the codes above.
-        TijImage = XrayIntraoral,
-        TileImage = XrayVolume,
-        TicImage = XrayExtraoralCeph,
-        TipImage = XrayExtraoralPanorama,
-        TisImage = XrayExtraoralSagital
+        XrayExtraoralSagital
     }
 }

@@ -43,12 +43,6 @@ namespace VelnoLin.Business.MediaManagement.Interaction
         {
             ENDO_ROTATION,
             ENDO_FOCUSPOINT_MOVEMENT,
-
-            /// <summary>
-            /// Other names of the members that callers use.
-            /// </summary>
-            Path = ENDO_FOCUSPOINT_MOVEMENT,
-            None = ENDO_ROTATION
         }
     }
 }

@@ -84,7 +84,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
             {
                 // Comparing a nullable with a value gives false when the hint is null, so no hint
                 // falls through to return null.
-                if (volumeProjectionHint == VolumeProjectionType.Volume3DSurface)
+                if (volumeProjectionHint == VolumeProjectionType.Perspective3D)
                 {
                     return typeof(IMediaFrameVol3DModel);
                 }
@@ -93,7 +93,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
             if (typeof(ISurfaceModel).IsAssignableFrom(mediaBaseModelType))
             {
-                if (volumeProjectionHint == VolumeProjectionType.Volume3DSurface)
+                if (volumeProjectionHint == VolumeProjectionType.Perspective3D)
                 {
                     return typeof(IMediaFrameVol3DModel);
                 }
@@ -104,15 +104,15 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
             {
                 switch (volumeProjectionHint.Value)
                 {
-                    case VolumeProjectionType.Volume3DSurface:
+                    case VolumeProjectionType.Perspective3D:
                         return typeof(IMediaFrameVol3DModel);
-                    case VolumeProjectionType.SliceSimple:
+                    case VolumeProjectionType.Slice:
                         return typeof(IMediaFrameVolSliceModel);
                     case VolumeProjectionType.SliceCurved:
                         return typeof(IMediaFrameVolSliceCurvedModel);
-                    case VolumeProjectionType.SliceThick:
+                    case VolumeProjectionType.ThickSlice:
                         return typeof(IMediaFrameVolThickSliceModel);
-                    case VolumeProjectionType.VolumePanorama:
+                    case VolumeProjectionType.Panorama:
                         return typeof(IMediaFrameVolPanoramaModel);
                 }
             }
@@ -132,13 +132,13 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
             }
 
             if (typeof(ISurfaceContainer).IsAssignableFrom(mediaSummaryContainerType)
-                && volumeProjectionHint == VolumeProjectionType.Volume3DSurface)
+                && volumeProjectionHint == VolumeProjectionType.Perspective3D)
             {
                 return typeof(IMediaFrameVol3DModel);
             }
 
             if (typeof(ICadCamCaseContainer).IsAssignableFrom(mediaSummaryContainerType)
-                && volumeProjectionHint == VolumeProjectionType.Volume3DSurface)
+                && volumeProjectionHint == VolumeProjectionType.Perspective3D)
             {
                 return typeof(IMediaFrameVol3DModel);
             }
@@ -148,15 +148,15 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
             {
                 switch (volumeProjectionHint.Value)
                 {
-                    case VolumeProjectionType.Volume3DSurface:
+                    case VolumeProjectionType.Perspective3D:
                         return typeof(IMediaFrameVol3DModel);
-                    case VolumeProjectionType.SliceSimple:
+                    case VolumeProjectionType.Slice:
                         return typeof(IMediaFrameVolSliceModel);
                     case VolumeProjectionType.SliceCurved:
                         return typeof(IMediaFrameVolSliceCurvedModel);
-                    case VolumeProjectionType.SliceThick:
+                    case VolumeProjectionType.ThickSlice:
                         return typeof(IMediaFrameVolThickSliceModel);
-                    case VolumeProjectionType.VolumePanorama:
+                    case VolumeProjectionType.Panorama:
                         return typeof(IMediaFrameVolPanoramaModel);
                 }
             }

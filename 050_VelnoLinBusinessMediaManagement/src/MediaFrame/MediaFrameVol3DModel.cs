@@ -198,7 +198,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
         public override VolumeProjectionType ProjectionType
         {
-            get { return VolumeProjectionType.SpatialPlanning; }
+            get { return VolumeProjectionType.Perspective3D; }
         }
 
         public ITransferFunctionModel TransferFunction

@@ -71,7 +71,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
             }
         }
 
-        public override VolumeProjectionType ProjectionType => VolumeProjectionType.PanoramaCurve;
+        public override VolumeProjectionType ProjectionType => VolumeProjectionType.Panorama;
 
         private PanoramaRegion _customPanoramaRegion;
 

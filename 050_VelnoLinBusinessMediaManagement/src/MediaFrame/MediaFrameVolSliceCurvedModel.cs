@@ -42,7 +42,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         /// <inheritdoc />
         public override VolumeProjectionType ProjectionType
         {
-            get => VolumeProjectionType.CurvedModel;
+            get => VolumeProjectionType.SliceCurved;
         }
 
         private Contracts.BaseTypes.PanoramaRegion _customPanoramaRegion;

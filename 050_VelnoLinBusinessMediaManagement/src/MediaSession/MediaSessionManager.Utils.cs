@@ -73,8 +73,8 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
                 if (internalSession != null && internalSession.MediaSessionId > 0)
                 {
-                    LockRequest writeLockRequest = new LockRequest(internalSession.Guid, LockLevel.Write, LockType.Normal);
-                    LockRequest readLockRequest = new LockRequest(internalSession.Guid, LockLevel.Read, LockType.Normal);
+                    LockRequest writeLockRequest = new LockRequest(internalSession.Guid, LockLevel.Write, LockType.Session);
+                    LockRequest readLockRequest = new LockRequest(internalSession.Guid, LockLevel.Read, LockType.Session);
                     // Both levels are requested together. The write lock is released again by
                     // ConditionallyReduceToReadLock once the switch is complete.
                     _locker.AcquireLocks(new List<LockRequest> { readLockRequest, writeLockRequest });

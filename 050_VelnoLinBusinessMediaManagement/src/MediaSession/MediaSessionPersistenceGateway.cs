@@ -77,7 +77,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
             _logger.DebugFormat(string.Format("Pushing session with Guid '{0}' on top of recent list.", sessionGuid));
             var sessionDto = _mediaSessionDataService.GetByGuid(sessionGuid);
 
-            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Regular, LockType.ExternalAsync, sessionDto.PatientGuid)))
+            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Write, LockType.Session, sessionDto.PatientGuid)))
             {
                 DoPushSessionOnTopOfRecentList(sessionDto);
                 _mediaSessionDataService.Save(sessionDto);
@@ -96,7 +96,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
             // An unknown GUID is an error for rename, whereas DoDeleteSession just returns false.
             if (mediaSession == null) throw new FenterixInvalidOperationException(string.Format("Session with Guid '{0}' not found.", sessionGuid));
 
-            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Regular, LockType.ExternalAsync, mediaSession.PatientGuid)))
+            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Write, LockType.Session, mediaSession.PatientGuid)))
             {
                 mediaSession.Title = title;
                 _mediaSessionDataService.Save(mediaSession);
@@ -120,7 +120,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
             // A shared lock is enough here because this path only reads the stored hash and puts
             // the model's GUIDs back afterwards.
-            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Shared, LockType.ExternalAsync, session.PatientGuid)))
+            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Read, LockType.Session, session.PatientGuid)))
             {
                 var persistables = GetPersistables(session);
                 string newSerializationHash;
@@ -183,7 +183,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
             _logger.Debug(string.Format("Start saving anonymous media session with Guid '{0}'...", sessionGuid));
 
-            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Regular, LockType.ExternalAsync, patientGuid)))
+            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Write, LockType.Session, patientGuid)))
             {
                 _logger.Debug(string.Format("Saving anonymous media session with Guid {0}.", sessionGuid));
                 // An anonymous save must have a blank title. A titled session has to go through
@@ -251,7 +251,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
         {
             var sessionGuid = session.Guid;
             _logger.Debug(string.Format("Start updating session hash for session with Guid '{0}'...", sessionGuid));
-            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Regular, LockType.ExternalAsync, session.PatientGuid)))
+            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Write, LockType.Session, session.PatientGuid)))
             {
                 _logger.Debug(string.Format("Updating session hash for session with Guid '{0}'", sessionGuid));
                 var sessionModelInternal = AsInternal(session);
@@ -316,7 +316,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
             // Deletion takes the System lock level, which is distinct from the Regular level used
             // for saves and renames.
-            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.System, LockType.ExternalAsync, sessionDto.PatientGuid)))
+            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Exclusive, LockType.Session, sessionDto.PatientGuid)))
             {
                 _logger.Debug(string.Format("Deleting session with Guid '{0}'.", sessionGuid));
                 // Metadata is removed before the database row. The preview chunk is deleted only
@@ -377,7 +377,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
             _logger.Debug(string.Format("Saving named session with Guid '{0}' and name '{1}'.", sessionGuid, newSessionTitle));
 
-            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Regular, LockType.ExternalAsync, patientGuid)))
+            using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Write, LockType.Session, patientGuid)))
             {
                 var sessionModelInternal = AsInternal(session);
                 var heldLocks = _locker.GetHeldLocks(new List<Guid> { sessionGuid }, LockOwnerScope.Mine);

@@ -27,12 +27,6 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Annotations
         YellowAndDashed, // Only the border, yellow and dashed (the slice planes in the 3D view of the ceph layouts)
         GeometryYellow, // The border in yellow, in the caller's line style (the curved slices of the panorama layout)
         GeometryOrange, // The border in orange, in the caller's line style
-        Solid, // Border and axes drawn as solid lines (a rectangle with its axis, when no appearance is given)
-
-        /// <summary>
-        /// Other names of the members that callers use.
-        /// </summary>
-        Ticks = Small,
-        FullLength = Full
+        Solid // Border and axes drawn as solid lines (a rectangle with its axis, when no appearance is given)
     }
 }

@@ -25,8 +25,6 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Annotations
         Pixel = 0,
         MillimeterRef = 1, ///< 1 mm have actually been measured
         MillimeterStar = 2, ///< 1 displayed mm should correspond to 1 mm in reality, should actually never happen
-        MagnificationCorrectedMillimeter = MillimeterRef,
-        OverlayMillimeter = MillimeterStar,
         Micrometer = 3, ///< the pixel size of the image is known
         PhysicalUnit = 4, ///< calibrated against a reference measurement
         MESO = 5, ///< millimeter of a volume, taken from its voxel size

@@ -24,15 +24,5 @@ namespace VelnoLin.Business.Model.Contracts.Locking
         /// Opens the way for "special" writes and reads of the guid, e.g. when handling locks themselves.
         /// </summary>
         Exclusive,
-
-        /// <summary>
-        /// The names under which the media manager and the media session persistence ask for the levels above:
-        /// a patient's media are changed under a write lock of the patient, a session is read under a shared,
-        /// written under a regular and repaired under a system lock.
-        /// </summary>
-        Patient = Write,
-        Regular = Write,
-        Shared = Read,
-        System = Exclusive,
     }
 }

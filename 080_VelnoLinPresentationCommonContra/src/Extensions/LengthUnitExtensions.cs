@@ -15,9 +15,9 @@ namespace VelnoLin.Presentation.Common.Contracts.Extensions
             {
                 case LogicalUnit.Pixel:
                     return BasicResources.Pixel;
-                case LogicalUnit.MagnificationCorrectedMillimeter:
+                case LogicalUnit.MillimeterRef:
                     return BasicResources.MillimeterRef;
-                case LogicalUnit.OverlayMillimeter:
+                case LogicalUnit.MillimeterStar:
                     return BasicResources.MillimeterStar;
                 default:
                     // Any other unit throws, so a new LogicalUnit member needs a case here before

@@ -108,11 +108,11 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
                     return CornerPosition.TopRight;
                 case Alignment2D.TopCenter:
                     return CornerPosition.TopRight;
-                case Alignment2D.MiddleLeft:
+                case Alignment2D.CenterLeft:
                     return CornerPosition.TopLeft;
-                case Alignment2D.MiddleRight:
+                case Alignment2D.CenterRight:
                     return CornerPosition.TopRight;
-                case Alignment2D.MiddleCenter:
+                case Alignment2D.CenterCenter:
                     return CornerPosition.TopRight;
                 case Alignment2D.BottomLeft:
                     return CornerPosition.BottomLeft;

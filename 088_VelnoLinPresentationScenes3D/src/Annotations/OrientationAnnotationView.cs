@@ -192,7 +192,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
             this._centerRightContentPresenter.Content = null;
 
             // A centred label does not depend on rotation, so the angle logic is skipped.
-            if (this.AnnotationPosition == Alignment2D.Center)
+            if (this.AnnotationPosition == Alignment2D.CenterCenter)
             {
                 this._centerCenterContentPresenter.Content = this.GetTextPresentation(this.AnnotationText);
                 return;
@@ -202,19 +202,19 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
             // top-right and top add 180, bottom-right and right add 270. These match the group
             // order below (bottom, left, top, right side of the frame).
             if (this.AnnotationPosition == Alignment2D.TopLeft ||
-                this.AnnotationPosition == Alignment2D.Left)
+                this.AnnotationPosition == Alignment2D.CenterLeft)
             {
                 newRotationValue += 90;
             }
 
             if (this.AnnotationPosition == Alignment2D.TopRight ||
-                this.AnnotationPosition == Alignment2D.Top)
+                this.AnnotationPosition == Alignment2D.TopCenter)
             {
                 newRotationValue += 180;
             }
 
             if (this.AnnotationPosition == Alignment2D.BottomRight ||
-                this.AnnotationPosition == Alignment2D.Right)
+                this.AnnotationPosition == Alignment2D.CenterRight)
             {
                 newRotationValue += 270;
             }
@@ -303,10 +303,10 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
         {
             var centerAlignments = new List<Alignment2D>
             {
-                Alignment2D.Bottom,
-                Alignment2D.Left,
-                Alignment2D.Right,
-                Alignment2D.Top
+                Alignment2D.BottomCenter,
+                Alignment2D.CenterLeft,
+                Alignment2D.CenterRight,
+                Alignment2D.TopCenter
             };
 
             return centerAlignments.Contains(alignment2D);

@@ -70,11 +70,11 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
             // (-1, 0) TopLeft, (0, -1) BotRight. Negative Y maps to a bottom corner.
             if (pos.X < 0 && pos.Y < 0)
             {
-                AnnotationPosition = Alignment2D.BotLeft;
+                AnnotationPosition = Alignment2D.BottomLeft;
             }
             else if (pos.X >= 0 && pos.Y < 0)
             {
-                AnnotationPosition = Alignment2D.BotRight;
+                AnnotationPosition = Alignment2D.BottomRight;
             }
             else if (pos.X < 0 && pos.Y >= 0)
             {

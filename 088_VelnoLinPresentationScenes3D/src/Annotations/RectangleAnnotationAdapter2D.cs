@@ -140,7 +140,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
         {
             switch (Annotation.Appearance)
             {
-                case RectangleAnnotationAppearance.FullLength:
+                case RectangleAnnotationAppearance.Full:
                     var rect        = _scene.ViewRectangle;
                     // This is the diagonal of the view rectangle, e.g. edges 3 and 4 give 5. No
                     // two points in the view are farther apart, so a line this long from any

@@ -56,11 +56,11 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
          Vector3D normalUnitary = orientedRectangle.U;
          // With the Ticks appearance both sides are twice the annotated object's radius; otherwise
          // the fixed sizes are 25 along U and 40 along V.
-         double normalOffset = (Annotation.Appearance == RectangleAnnotationAppearance.Ticks) ? Annotation.AnnotatedObject.Radius * 2 : 25;
+         double normalOffset = (Annotation.Appearance == RectangleAnnotationAppearance.Small) ? Annotation.AnnotatedObject.Radius * 2 : 25;
          Vector3D normal = normalUnitary * normalOffset;
          orientedRectangle = Annotation.Rectangle;
          Vector3D sideUnitary = orientedRectangle.V;
-         double rangeOffset = (Annotation.Appearance == RectangleAnnotationAppearance.Ticks) ? Annotation.AnnotatedObject.Radius * 2 : 40;
+         double rangeOffset = (Annotation.Appearance == RectangleAnnotationAppearance.Small) ? Annotation.AnnotatedObject.Radius * 2 : 40;
          Vector3D vectorToSide = sideUnitary * rangeOffset;
          // The rectangle is centred on P: with the fixed sizes, P1 and P3 lie 12.5 along U and 20
          // along V on opposite sides of it, giving a 25 by 40 outline.

@@ -44,7 +44,7 @@ namespace VelnoLin.Presentation.Scenes3D.Rendering
         {
             _logger.Debug($"Rendering {Context}");
 
-            var frameType = _mediaFrameFactory.GetFrameType(Context, VolumeProjectionType.SAG);
+            var frameType = _mediaFrameFactory.GetFrameType(Context, VolumeProjectionType.Slice);
 
             var frame = _mediaFrameFactory.CreateNewWithoutDefaultAnnotations(frameType);
 

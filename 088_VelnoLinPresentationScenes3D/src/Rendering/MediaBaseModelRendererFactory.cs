@@ -26,9 +26,9 @@ namespace VelnoLin.Presentation.Scenes3D.Rendering
         {
             // The frame is created only when the factory reports it can, so unsupported media
             // returns false without creating anything.
-            if (_mediaFrameFactory.CanCreateNewAndSetMedia(context, VolumeProjectionType.SAG))
+            if (_mediaFrameFactory.CanCreateNewAndSetMedia(context, VolumeProjectionType.Slice))
             {
-                var frame = _mediaFrameFactory.CreateNewAndSetMedia(context, VolumeProjectionType.SAG);
+                var frame = _mediaFrameFactory.CreateNewAndSetMedia(context, VolumeProjectionType.Slice);
 
                 return _frameRenderService.CanRender(frame);
             }

@@ -65,7 +65,7 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
             if (!(_context.Interaction is EndoLayoutInteraction interaction))
                 return;
 
-            interaction.EndoInteractionMode = EndoLayoutInteraction.EndoInteractionModeEnum.Path;
+            interaction.EndoInteractionMode = EndoLayoutInteraction.EndoInteractionModeEnum.ENDO_FOCUSPOINT_MOVEMENT;
             // Only the Starting and Finishing states are passed on; moving states just update the
             // focus point.
             switch (interactionState)

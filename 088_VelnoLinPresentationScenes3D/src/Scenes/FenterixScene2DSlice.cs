@@ -96,8 +96,8 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
             // replaced, so this call performs no rotation and only a later call can rotate.
             if (_context.Interaction is EndoLayoutInteraction interaction)
             {
-                // The mode is reset to None so that a rotation is not treated as a path move.
-                interaction.EndoInteractionMode = EndoLayoutInteraction.EndoInteractionModeEnum.None;
+                // The mode is reset to rotation so that a rotation is not treated as a path move.
+                interaction.EndoInteractionMode = EndoLayoutInteraction.EndoInteractionModeEnum.ENDO_ROTATION;
                 switch (axisRotation.RotationState)
                 {
                     case InteractionStateEnum.Starting:

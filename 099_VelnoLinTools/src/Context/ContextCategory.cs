@@ -80,8 +80,7 @@ namespace VelnoLin.Tools.Context
 
         /// <summary>
         /// Categories of the media screens: the workspaces, the galleries, the editors shown above a workspace, and
-        /// the thumbnail dock at the bottom (Dock2, which the transfer function editor names
-        /// MenuPacsThumbnailsInstances55).
+        /// the thumbnail dock at the bottom (Dock2).
         /// </summary>
         Global,
         ActiveMediaDocument,
@@ -98,7 +97,6 @@ namespace VelnoLin.Tools.Context
         VolumeGeneration,
         PanoramaExam,
         Dock2,
-        MenuPacsThumbnailsInstances55 = Dock2,
 
         // The application's own areas: its main view, content, overlays, tool and menu bars, progress messages,
         // settings, patient and diagnosis views

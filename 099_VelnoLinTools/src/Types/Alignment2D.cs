@@ -19,20 +19,6 @@ namespace VelnoLin.Tools.Types
 		BottomCenter,
 		BottomRight,
 
-		Stretch,
-
-		/// <summary>
-		/// Other names of the members that callers use.
-		/// </summary>
-		MiddleLeft = CenterLeft,
-		MiddleCenter = CenterCenter,
-		MiddleRight = CenterRight,
-		Top = TopCenter,
-		Bottom = BottomCenter,
-		Left = CenterLeft,
-		Right = CenterRight,
-		Center = CenterCenter,
-		BotLeft = BottomLeft,
-		BotRight = BottomRight
+		Stretch
 	}
 }

@@ -37,16 +37,6 @@ namespace VelnoLin.Tools.Extensions.Media
         Gray16 = 104,
 
         /// <summary>
-        /// Gray8 under the name that the filters use.
-        /// </summary>
-        ByteGray = Gray8,
-
-        /// <summary>
-        /// Gray16 under the name that the filters use.
-        /// </summary>
-        ShortGray = Gray16,
-
-        /// <summary>
         /// Defines the Indexed1.
         /// </summary>
         Indexed1 = 200,

@@ -174,16 +174,16 @@ namespace Evvovik.Api.AppServices.V2.Media
         {
             switch (that)
             {
-                case PixelFormat.BlackWhite:
+                case PixelFormat.Gray16:
                     return PixelFormats.Gray16;
 
-                case PixelFormat.Color:
+                case PixelFormat.Bgr24:
                     return PixelFormats.Bgr24;
 
-                case PixelFormat.ColorAndAlpha:
+                case PixelFormat.Bgra32:
                     return PixelFormats.Bgra32;
 
-                case PixelFormat.ColorWithPad:
+                case PixelFormat.Bgr32:
                     return PixelFormats.Bgr32;
                 default:
                     throw new ArgumentOutOfRangeException("that");

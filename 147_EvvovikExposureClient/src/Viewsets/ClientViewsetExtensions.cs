@@ -106,10 +106,10 @@ namespace Evvovik.Exposure.Client.Viewsets
         {
             switch (sensorOrientation)
             {
-                case SensorOrientation.Degree000: return SensorOrientation.Degree090;
-                case SensorOrientation.Degree090: return SensorOrientation.Degree180;
-                case SensorOrientation.Degree180: return SensorOrientation.Degree270;
-                case SensorOrientation.Degree270: return SensorOrientation.Degree000;
+                case SensorOrientation.VerticalBottom: return SensorOrientation.HorizontalLeft;
+                case SensorOrientation.HorizontalLeft: return SensorOrientation.VerticalTop;
+                case SensorOrientation.VerticalTop: return SensorOrientation.HorizontalRight;
+                case SensorOrientation.HorizontalRight: return SensorOrientation.VerticalBottom;
                 default: return sensorOrientation;
             }
         }
@@ -118,10 +118,10 @@ namespace Evvovik.Exposure.Client.Viewsets
         {
             switch (sensorOrientation)
             {
-                case SensorOrientation.Degree000: return SensorOrientation.Degree270;
-                case SensorOrientation.Degree090: return SensorOrientation.Degree000;
-                case SensorOrientation.Degree180: return SensorOrientation.Degree090;
-                case SensorOrientation.Degree270: return SensorOrientation.Degree180;
+                case SensorOrientation.VerticalBottom: return SensorOrientation.HorizontalRight;
+                case SensorOrientation.HorizontalLeft: return SensorOrientation.VerticalBottom;
+                case SensorOrientation.VerticalTop: return SensorOrientation.HorizontalLeft;
+                case SensorOrientation.HorizontalRight: return SensorOrientation.VerticalTop;
                 default: return sensorOrientation;
             }
         }
@@ -132,7 +132,7 @@ namespace Evvovik.Exposure.Client.Viewsets
         /// </summary>
         public static Window CreateDragDropFeedbackItem(ViewsetItemView view, SensorOrientation sensorOrientation, ImageSource image)
         {
-            var turned = sensorOrientation == SensorOrientation.Degree090 || sensorOrientation == SensorOrientation.Degree270;
+            var turned = sensorOrientation == SensorOrientation.HorizontalLeft || sensorOrientation == SensorOrientation.HorizontalRight;
             var width = view.ActualWidth * ViewsetDefinitions.DragAndDropFeedbackObjectAdditionalWidthScalingFactor;
             var height = view.ActualHeight * ViewsetDefinitions.DragAndDropFeedbackObjectAdditionalHeightScalingFactor;
             var content = new Image
@@ -141,7 +141,7 @@ namespace Evvovik.Exposure.Client.Viewsets
                 Stretch = Stretch.Uniform,
                 Width = turned ? height : width,
                 Height = turned ? width : height,
-                LayoutTransform = new RotateTransform(90 * ((int)sensorOrientation - (int)SensorOrientation.Degree000))
+                LayoutTransform = new RotateTransform(90 * ((int)sensorOrientation - (int)SensorOrientation.VerticalBottom))
             };
 
             return new Window

@@ -24,16 +24,16 @@ namespace Evvovik.Exposure.Common.Viewsets
 					return SensorOrientation.Undefined;
 
 				case 0:
-					return SensorOrientation.Degree000;
+					return SensorOrientation.VerticalBottom;
 
 				case 90:
-					return SensorOrientation.Degree090;
+					return SensorOrientation.HorizontalLeft;
 
 				case 180:
-					return SensorOrientation.Degree180;
+					return SensorOrientation.VerticalTop;
 
 				case 270:
-					return SensorOrientation.Degree270;
+					return SensorOrientation.HorizontalRight;
 
 				default:
 					throw new ArgumentOutOfRangeException();
@@ -50,16 +50,16 @@ namespace Evvovik.Exposure.Common.Viewsets
 				case SensorOrientation.Undefined:
 					return null;
 
-				case SensorOrientation.Degree000:
+				case SensorOrientation.VerticalBottom:
 					return 0;
 
-				case SensorOrientation.Degree090:
+				case SensorOrientation.HorizontalLeft:
 					return 90;
 
-				case SensorOrientation.Degree180:
+				case SensorOrientation.VerticalTop:
 					return 180;
 
-				case SensorOrientation.Degree270:
+				case SensorOrientation.HorizontalRight:
 					return 270;
 
 				default:

@@ -71,7 +71,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.MediaFrame
             {
                 if (type is MFTypePlanarSliceLsa || type is MFTypePlanarSliceTsa)
                 {
-                    return VolumeProjectionType.CurvedSlice;
+                    return VolumeProjectionType.SliceCurved;
                 }
                 return VolumeProjectionType.Slice;
             }
@@ -137,7 +137,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.MediaFrame
                     return MFTypes.Panorama;
                 case VolumeProjectionType.Slice:
                     return MFTypes.PlanarSlice;
-                case VolumeProjectionType.CurvedSlice:
+                case VolumeProjectionType.SliceCurved:
                     return MFTypes.PlanarSliceTSA;
                 case VolumeProjectionType.ThickSlice:
                     return MFTypes.PlanarCeph;
@@ -163,7 +163,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.MediaFrame
                         return MFTypes.Panorama;
                     case VolumeProjectionType.Slice:
                     case VolumeProjectionType.ThickSlice:
-                    case VolumeProjectionType.CurvedSlice:
+                    case VolumeProjectionType.SliceCurved:
                         // The cast assumes every model reporting a slice projection type also
                         // implements IMediaFrameVolSliceProjection; otherwise an
                         // InvalidCastException is thrown.

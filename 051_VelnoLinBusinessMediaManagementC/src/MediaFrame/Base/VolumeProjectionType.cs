@@ -28,21 +28,6 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
         /// <summary>
         /// Perspective 3D.
         /// </summary>
-        Perspective3D,
-
-        // The names that other parts use for the same projections.
-        SliceSimple = Slice,
-        SliceThick = ThickSlice,
-        CurvedSlice = SliceCurved,
-        CurvedModel = SliceCurved,
-        VolumePanorama = Panorama,
-        PanoramaCurve = Panorama,
-        Volume3DSurface = Perspective3D,
-        SpatialPlanning = Perspective3D,
-
-        /// <summary>
-        /// Other names of the members that callers use.
-        /// </summary>
-        SAG = Slice
+        Perspective3D
     }
 }

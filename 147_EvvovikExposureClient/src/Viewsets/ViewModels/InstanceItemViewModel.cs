@@ -79,7 +79,7 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
             // or the vertical Degree000/Degree180), or when the frame already has the shape of the new group: wide
             // for rotated, tall for normal. Only a group change on a frame that still has the old
             // aspect swaps width and height.
-            if (((SensorOrientation.Degree270 == previousOrientation || SensorOrientation.Degree090 == previousOrientation) ? (SensorOrientation.Degree270 == SensorOrientation || SensorOrientation.Degree090 == SensorOrientation) : (SensorOrientation.Degree000 == SensorOrientation || SensorOrientation.Degree180 == SensorOrientation)) || ((SensorOrientation.Degree270 == SensorOrientation || SensorOrientation.Degree090 == SensorOrientation) && Frame.Width > Frame.Height) || ((SensorOrientation.Degree000 == SensorOrientation || SensorOrientation.Degree180 == SensorOrientation) && Frame.Height > Frame.Width))
+            if (((SensorOrientation.HorizontalRight == previousOrientation || SensorOrientation.HorizontalLeft == previousOrientation) ? (SensorOrientation.HorizontalRight == SensorOrientation || SensorOrientation.HorizontalLeft == SensorOrientation) : (SensorOrientation.VerticalBottom == SensorOrientation || SensorOrientation.VerticalTop == SensorOrientation)) || ((SensorOrientation.HorizontalRight == SensorOrientation || SensorOrientation.HorizontalLeft == SensorOrientation) && Frame.Width > Frame.Height) || ((SensorOrientation.VerticalBottom == SensorOrientation || SensorOrientation.VerticalTop == SensorOrientation) && Frame.Height > Frame.Width))
                 return;
             // Width and height trade places, each capped by the opposite maximum dimension, so the
             // swapped frame never exceeds MaximumSize.

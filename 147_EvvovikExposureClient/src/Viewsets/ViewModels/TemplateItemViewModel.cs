@@ -41,7 +41,7 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
         /// Initializes a new instance of the <see cref="TemplateItemViewModel"/> class.
         /// </summary>
         public TemplateItemViewModel()
-            : this(string.Empty, SensorOrientation.ToothRight, ViewsetDefinitions.BaseFrame, 0, ViewsetDefinitions.BaseTotalSize, Enumerable.Empty<IAnatomicRegion>())
+            : this(string.Empty, SensorOrientation.HorizontalLeft, ViewsetDefinitions.BaseFrame, 0, ViewsetDefinitions.BaseTotalSize, Enumerable.Empty<IAnatomicRegion>())
         {
         }
 
@@ -50,7 +50,7 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
         /// </summary>
         /// <param name="setOnce">True if page anatomic regions shall be set once, e.g. after being restored from disk.</param>
         public TemplateItemViewModel(bool setOnce)
-            : this(string.Empty, SensorOrientation.ToothRight, ViewsetDefinitions.BaseFrame, 0, ViewsetDefinitions.BaseTotalSize, Enumerable.Empty<IAnatomicRegion>(), setOnce)
+            : this(string.Empty, SensorOrientation.HorizontalLeft, ViewsetDefinitions.BaseFrame, 0, ViewsetDefinitions.BaseTotalSize, Enumerable.Empty<IAnatomicRegion>(), setOnce)
         {
         }
 
@@ -153,7 +153,7 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
                 case AnatomicRegionName.Tooth62 :
                 {
                     // The teeth in this group default to ToothUp.
-                    SensorOrientation = SensorOrientation.ToothUp;
+                    SensorOrientation = SensorOrientation.VerticalBottom;
                     break;
                 }
                 case AnatomicRegionName.Tooth24 :
@@ -174,7 +174,7 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
                 case AnatomicRegionName.Tooth75 :
                 {
                     // The teeth in this group default to ToothUpDistal.
-                    SensorOrientation = SensorOrientation.ToothUpDistal;
+                    SensorOrientation = SensorOrientation.HorizontalRight;
                     break;
                 }
                 case AnatomicRegionName.Tooth31 :
@@ -189,7 +189,7 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
                 case AnatomicRegionName.Tooth82 :
                 {
                     // The teeth in this group default to ToothUpMesial.
-                    SensorOrientation = SensorOrientation.ToothUpMesial;
+                    SensorOrientation = SensorOrientation.VerticalTop;
                     break;
                 }
                 case AnatomicRegionName.Tooth14 :
@@ -210,7 +210,7 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
                 case AnatomicRegionName.Tooth85 :
                 {
                     // The teeth in this group default to ToothRight.
-                    SensorOrientation = SensorOrientation.ToothRight;
+                    SensorOrientation = SensorOrientation.HorizontalLeft;
                     break;
                 }
                 default:

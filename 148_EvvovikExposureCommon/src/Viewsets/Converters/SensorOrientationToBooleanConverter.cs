@@ -57,8 +57,8 @@ namespace Evvovik.Exposure.Common.Viewsets.Converters
             // An unchecked control writes None back, not the previous orientation. A missing
             // parameter also writes None, whatever the control state is.
             return parameter != null
-                ? ((bool)value ? (SensorOrientation)parameter : SensorOrientation.None)
-                : SensorOrientation.None;
+                ? ((bool)value ? (SensorOrientation)parameter : SensorOrientation.Undefined)
+                : SensorOrientation.Undefined;
         }
     }
 }

@@ -56,8 +56,8 @@ namespace Evvovik.Exposure.Common.Viewsets.Converters
             // Only Visible maps back to the parameter orientation. Hidden and Collapsed both write
             // None, and so does a missing parameter.
             return parameter != null
-                ? ((Visibility)value == Visibility.Visible ? (SensorOrientation)parameter : SensorOrientation.None)
-                : SensorOrientation.None;
+                ? ((Visibility)value == Visibility.Visible ? (SensorOrientation)parameter : SensorOrientation.Undefined)
+                : SensorOrientation.Undefined;
         }
     }
 }
