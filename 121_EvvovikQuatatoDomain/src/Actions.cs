@@ -99,10 +99,7 @@ namespace Evvovik.Quatato.Domain
         public enum ActionStackType
         {
             Undo,
-            Navigate,
-            // Other names: moves of the 2D slice focus point (Rof) navigate, other edits (Crop) are undone.
-            Rof = Navigate,
-            Crop = Undo
+            Navigate
         }
         /// <summary>
         /// Amount of undo steps

@@ -419,7 +419,7 @@ namespace Evvovik.Quatato.Visualization.DX
 				// This is a UI initiated re-draw request.
 				RenderCore(lockToken, updateImageBuffer: true);
 
-				NotifyRenderingStateChangingDuringExclusiveAccess(lockToken, RenderingStateChangingEventArgs.RenderingState.RenderingStopped, m_Scene, now);
+				NotifyRenderingStateChangingDuringExclusiveAccess(lockToken, RenderingStateChangingEventArgs.RenderingState.Idle, m_Scene, now);
 			}
 			catch (Exception exc)
 			{

@@ -337,10 +337,10 @@ namespace Evvovik.Quatato.Visualization.DX
                             TimeSpan logicalTime = render_engine.Device.LogicalTime;
 
                             render_engine.NotifyRenderingStateChangingDuringExclusiveAccess(
-                                exclusiveGuard, RenderingStateChangingEventArgs.RenderingState.Before, render_engine.Scene, logicalTime);
+                                exclusiveGuard, RenderingStateChangingEventArgs.RenderingState.Starting, render_engine.Scene, logicalTime);
                             render_engine.RenderCore(exclusiveGuard, true);
                             render_engine.NotifyRenderingStateChangingDuringExclusiveAccess(
-                                exclusiveGuard, RenderingStateChangingEventArgs.RenderingState.After, render_engine.Scene, logicalTime);
+                                exclusiveGuard, RenderingStateChangingEventArgs.RenderingState.Finished, render_engine.Scene, logicalTime);
                         }
 
                         render_engine = null;

@@ -93,7 +93,7 @@ namespace Evvovik.Quatato.UI
             else if (e.XButton2 == MouseButtonState.Pressed)
                 mb = MouseButtonType.XButton2;
 
-            return CreateMouseEvent(e, mb, MouseEventType.Move);
+            return CreateMouseEvent(e, mb, MouseEventType.MouseMove);
         }
 
         /// <summary>
@@ -106,7 +106,7 @@ namespace Evvovik.Quatato.UI
         {
             // Delta is passed through unscaled as WPF gives it, signed by direction; callers
             // dividing by a notch size must do so themselves.
-            return CreateMouseEvent(e, MouseButtonType.None, MouseEventType.Wheel, e.Delta);
+            return CreateMouseEvent(e, MouseButtonType.None, MouseEventType.MouseWheel, e.Delta);
         }
 
         /// <summary>

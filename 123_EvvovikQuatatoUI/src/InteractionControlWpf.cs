@@ -98,7 +98,7 @@ namespace Evvovik.Quatato.UI
             // With no subscriber the key event is dropped and not marked handled, so it keeps
             // routing normally.
             if (InputEvent != null)
-                InputEvent(_eventTranslator.CreateKeyEvent(e, KeyEventType.Press));
+                InputEvent(_eventTranslator.CreateKeyEvent(e, KeyEventType.KeyDown));
         }
 
         /// <summary>
@@ -107,7 +107,7 @@ namespace Evvovik.Quatato.UI
         protected override void OnKeyUp(KeyEventArgs e)
         {
             if (InputEvent != null)
-                InputEvent(_eventTranslator.CreateKeyEvent(e, KeyEventType.Release));
+                InputEvent(_eventTranslator.CreateKeyEvent(e, KeyEventType.KeyUp));
         }
 
         /// <summary>
@@ -118,7 +118,7 @@ namespace Evvovik.Quatato.UI
         protected override void OnMouseDoubleClick(MouseButtonEventArgs e)
         {
             if (InputEvent != null)
-                InputEvent(_eventTranslator.CreateMouseButtonEvent(e, MouseEventType.DoubleClick));
+                InputEvent(_eventTranslator.CreateMouseButtonEvent(e, MouseEventType.MouseDoubleClick));
         }
 
         /// <summary>
@@ -127,7 +127,7 @@ namespace Evvovik.Quatato.UI
         protected override void OnMouseDown(MouseButtonEventArgs e)
         {
             if (InputEvent != null)
-                InputEvent(_eventTranslator.CreateMouseButtonEvent(e, MouseEventType.Press));
+                InputEvent(_eventTranslator.CreateMouseButtonEvent(e, MouseEventType.MouseDown));
         }
 
         /// <summary>
@@ -145,7 +145,7 @@ namespace Evvovik.Quatato.UI
         protected override void OnMouseUp(MouseButtonEventArgs e)
         {
             if (InputEvent != null)
-                InputEvent(_eventTranslator.CreateMouseButtonEvent(e, MouseEventType.Release));
+                InputEvent(_eventTranslator.CreateMouseButtonEvent(e, MouseEventType.MouseUp));
         }
 
         /// <summary>

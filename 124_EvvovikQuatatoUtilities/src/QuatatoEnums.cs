@@ -24,8 +24,6 @@ namespace Evvovik.Quatato.Utilities {
 		CenterRight,
 		BottomLeft,
 		BottomCenter,
-		BottomRight,
-		LeftCenter = CenterLeft,
-		RightCenter = CenterRight
+		BottomRight
 	}
 }

@@ -40,9 +40,9 @@ namespace Evvovik.Quatato.Visualization
                 SurfaceRendererGroup.RenderModes.ZFunc = RenderModes3D.CompareFunc.Less;
                 // Drawing twice, culling CW and then CCW, shows both faces of each mesh when there
                 // is no ray caster to blend with.
-                SurfaceRendererGroup.RenderModes.CullMode = RenderModes3D.Cull.CW;
+                SurfaceRendererGroup.RenderModes.CullMode = RenderModes3D.Cull.Cw;
                 SurfaceRendererGroup.Render();
-                SurfaceRendererGroup.RenderModes.CullMode = RenderModes3D.Cull.CCW;
+                SurfaceRendererGroup.RenderModes.CullMode = RenderModes3D.Cull.Ccw;
                 SurfaceRendererGroup.Render();
             }
             else

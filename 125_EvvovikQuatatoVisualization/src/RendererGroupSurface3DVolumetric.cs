@@ -24,7 +24,7 @@ namespace Evvovik.Quatato.Visualization
                 m_MeshRenderers = new RendererGroupList<Scene3DVolumetric>(priority, scene);
                 // The group blends by source alpha, so translucent surfaces mix with what is
                 // already drawn behind them.
-                RenderModes = new RenderModes3D { AlphaBlendEnable = true, SrcBlend = RenderModes3D.BlendFunc.SourceAlpha, DstBlend = RenderModes3D.BlendFunc.InverseSourceAlpha };
+                RenderModes = new RenderModes3D { AlphaBlendEnable = true, SrcBlend = RenderModes3D.BlendFunc.SrcAlpha, DstBlend = RenderModes3D.BlendFunc.InvSrcAlpha };
             }
             catch
             {
@@ -134,8 +134,8 @@ namespace Evvovik.Quatato.Visualization
             // on right after.
             RenderModes.SetDefaults();
             RenderModes.AlphaBlendEnable = true;
-            RenderModes.SrcBlend = RenderModes3D.BlendFunc.SourceAlpha;
-            RenderModes.DstBlend = RenderModes3D.BlendFunc.InverseSourceAlpha;
+            RenderModes.SrcBlend = RenderModes3D.BlendFunc.SrcAlpha;
+            RenderModes.DstBlend = RenderModes3D.BlendFunc.InvSrcAlpha;
         }
         #endregion
         #region Fields

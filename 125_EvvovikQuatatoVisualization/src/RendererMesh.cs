@@ -151,7 +151,7 @@ namespace Evvovik.Quatato.Visualization
             RenderModes = new RenderModes3D();
             // Counterclockwise is the starting culling value; SceneModelMesh overwrites it before
             // each frame.
-            DisableTextureing = RenderModes3D.Cull.Counterclockwise;
+            DisableTextureing = RenderModes3D.Cull.Ccw;
             m_pCurrentTechnique = null;
 
             //create the effect

@@ -240,7 +240,7 @@ namespace Evvovik.Quatato.Visualization
         {
             // Pen and points are passed as delegates, so each draw reads the current region of
             // interest and pens.
-            var renderer = new RendererLines(Priorities.Renderers[typeof(SceneModelBoundingBox)], Scene, pointSource, LineRenderMode.Single, penSource);
+            var renderer = new RendererLines(Priorities.Renderers[typeof(SceneModelBoundingBox)], Scene, pointSource, LineRenderMode.LineList, penSource);
             AddRenderer(renderer);
         }
         #endregion

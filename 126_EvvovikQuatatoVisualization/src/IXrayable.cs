@@ -45,10 +45,7 @@ namespace Evvovik.Quatato.Visualization
         /// <summary>
         /// Fokuspunkt wird gar nicht angezeigt - "Gitter" nicht sichtbar
         /// </summary>
-        None,
-
-        Invisible = Hidden,
-        No = Hidden
+        None
     }
 
     /// <summary>
@@ -58,6 +55,5 @@ namespace Evvovik.Quatato.Visualization
     {
         Horisontal,
         Vertical,
-        Horizontal = Horisontal,
     }
 }

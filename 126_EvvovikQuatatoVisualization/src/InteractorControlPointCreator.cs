@@ -16,10 +16,10 @@ namespace Evvovik.Quatato.Visualization
 
             // Every state uses the freehand cursor, so the cursor stays the same throughout the
             // gesture.
-            var idleState = CreateState(Cursors.CustomCursors.ActiveFreehandMeasurement, InteractorResponse.OnlyKnownEvents);
-            var waitForFirstPointState = CreateState(Cursors.CustomCursors.ActiveFreehandMeasurement, InteractorResponse.Greedy);
-            var addFirstPointState = CreateState(Cursors.CustomCursors.ActiveFreehandMeasurement, InteractorResponse.Greedy);
-            var drawState = CreateState(Cursors.CustomCursors.ActiveFreehandMeasurement, InteractorResponse.Greedy);
+            var idleState = CreateState(Cursors.CustomCursors.ActiveFreehandMeasurement, InteractorResponse.CursorChange);
+            var waitForFirstPointState = CreateState(Cursors.CustomCursors.ActiveFreehandMeasurement, InteractorResponse.Responsible);
+            var addFirstPointState = CreateState(Cursors.CustomCursors.ActiveFreehandMeasurement, InteractorResponse.Responsible);
+            var drawState = CreateState(Cursors.CustomCursors.ActiveFreehandMeasurement, InteractorResponse.Responsible);
 
             SetInitialState(InteractionContexts.SelectContext, idleState);
             // Drawing can start only in pre-create context; select context stays idle.
@@ -27,11 +27,11 @@ namespace Evvovik.Quatato.Visualization
 
             // skip events
             CreateTransition<MouseEvent>(waitForFirstPointState, waitForFirstPointState,
-                                         e => e.Type == MouseEventType.Move && e.Button == MouseButtonType.None);
+                                         e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.None);
 
             // left down
             CreateTransition<MouseEvent>(waitForFirstPointState, addFirstPointState,
-                                         e => (e.Type == MouseEventType.ButtonDown && e.Button == MouseButtonType.Left),
+                                         e => (e.Type == MouseEventType.MouseDown && e.Button == MouseButtonType.Left),
                                          e =>
                                              {
                                                  // The pressed button switches the context to object
@@ -42,13 +42,13 @@ namespace Evvovik.Quatato.Visualization
                                              });
 
             // The press itself adds no point; the first move with the button held adds it.
-            CreateTransition<MouseEvent>(addFirstPointState, drawState, e => e.Type == MouseEventType.Move && e.Button == MouseButtonType.Left, AddFirstPoint);
+            CreateTransition<MouseEvent>(addFirstPointState, drawState, e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.Left, AddFirstPoint);
 
             // draw
-            CreateTransition<MouseEvent>(drawState, drawState, e => e.Type == MouseEventType.Move && e.Button == MouseButtonType.Left, AddNewPoint);
+            CreateTransition<MouseEvent>(drawState, drawState, e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.Left, AddNewPoint);
 
             // finish
-            CreateTransition<MouseEvent>(drawState, idleState, e => (e.Type == MouseEventType.ButtonUp && e.Button == MouseButtonType.Left),  Finish);
+            CreateTransition<MouseEvent>(drawState, idleState, e => (e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Left),  Finish);
         }
 
         /// <summary>

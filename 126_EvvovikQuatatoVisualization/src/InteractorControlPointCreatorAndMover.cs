@@ -22,12 +22,12 @@ namespace Evvovik.Quatato.Visualization
             // Scene updates are delayed 350 ms.
             _delayedUpdateTime = 350;
 
-            var idleState = CreateState(Cursors.CustomCursors.Arrow, InteractorResponse.OnlyKnownEvents, "idle");
-            var waitForFirstPointState = CreateState(measurementCursor, InteractorResponse.Greedy, "waitForFirstPoint");
-            var addFirstPointState = CreateState(measurementCursor, InteractorResponse.Greedy, "addFirstPoint");
-            var moveState = CreateState(measurementCursor, InteractorResponse.Greedy, "movePoint");
-            var awaitMouseUpState = CreateState(measurementCursor, InteractorResponse.Greedy, "awaitMouseUp");
-            var moveOrFinish = CreateState(measurementCursor, InteractorResponse.Greedy, "awaitAddOrFinish");
+            var idleState = CreateState(Cursors.CustomCursors.Arrow, InteractorResponse.CursorChange, "idle");
+            var waitForFirstPointState = CreateState(measurementCursor, InteractorResponse.Responsible, "waitForFirstPoint");
+            var addFirstPointState = CreateState(measurementCursor, InteractorResponse.Responsible, "addFirstPoint");
+            var moveState = CreateState(measurementCursor, InteractorResponse.Responsible, "movePoint");
+            var awaitMouseUpState = CreateState(measurementCursor, InteractorResponse.Responsible, "awaitMouseUp");
+            var moveOrFinish = CreateState(measurementCursor, InteractorResponse.Responsible, "awaitAddOrFinish");
 
             // In select context the interactor stays idle; only pre-create context starts
             // placement.
@@ -36,11 +36,11 @@ namespace Evvovik.Quatato.Visualization
 
             // skip events
             CreateTransition<MouseEvent>(waitForFirstPointState, waitForFirstPointState,
-                                         e => e.Type == MouseEventType.Move && e.Button == MouseButtonType.None);
+                                         e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.None);
 
             // left down
             CreateTransition<MouseEvent>(waitForFirstPointState, addFirstPointState,
-                                         e => e.Type == MouseEventType.ButtonDown && e.Button == MouseButtonType.Left && IsInClientArea(e.ToPoint()),
+                                         e => e.Type == MouseEventType.MouseDown && e.Button == MouseButtonType.Left && IsInClientArea(e.ToPoint()),
                                          e =>
                                              {
                                                  MyScene.Interaction.Context.Current = InteractionContexts.CreateObjectContext;
@@ -50,35 +50,35 @@ namespace Evvovik.Quatato.Visualization
             // The first point is added on button release, not on press, and only inside the
             // visible area.
             CreateTransition<MouseEvent>(addFirstPointState, moveOrFinish,
-                                         e => e.Type == MouseEventType.ButtonUp && e.Button == MouseButtonType.Left && IsInClientArea(e.ToPoint()),
+                                         e => e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Left && IsInClientArea(e.ToPoint()),
                                          AddNewPoint);
 
             // up/down
             CreateTransition<MouseEvent>(moveState, moveState,
-                                         e => e.Type == MouseEventType.Move && e.Button == MouseButtonType.None && CanSetPointPosition(e.ToPoint()), SetPointPosition);
+                                         e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.None && CanSetPointPosition(e.ToPoint()), SetPointPosition);
 
             // A click inside the visible area fixes the trailing point; a click outside cancels
             // via Abort.
             CreateTransition<MouseEvent>(moveState, awaitMouseUpState,
-                                         e => e.Type == MouseEventType.ButtonDown && e.Button == MouseButtonType.Left && IsInClientArea(e.ToPoint()));
+                                         e => e.Type == MouseEventType.MouseDown && e.Button == MouseButtonType.Left && IsInClientArea(e.ToPoint()));
 
             CreateTransition<MouseEvent>(moveState, idleState,
-                                         e => e.Type == MouseEventType.ButtonDown && e.Button == MouseButtonType.Left && !IsInClientArea(e.ToPoint()), 
+                                         e => e.Type == MouseEventType.MouseDown && e.Button == MouseButtonType.Left && !IsInClientArea(e.ToPoint()), 
                                          e => Abort());
 
             // mover mouse -> finish
             CreateTransition<MouseEvent>(awaitMouseUpState, moveOrFinish,
-                                         e => e.Type == MouseEventType.ButtonUp && e.Button == MouseButtonType.Left && !_pointCreator.IsComplete);
+                                         e => e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Left && !_pointCreator.IsComplete);
 
             CreateTransition<MouseEvent>(awaitMouseUpState, idleState,
-                                         e => e.Type == MouseEventType.ButtonUp && e.Button == MouseButtonType.Left && _pointCreator.IsComplete, Finish);
+                                         e => e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Left && _pointCreator.IsComplete, Finish);
 
             // move again
             CreateTransition<MouseEvent>(moveOrFinish, moveState,
-                                         e => (e.Type == MouseEventType.Move && CanSetPointPosition(e.ToPoint())), AddNewPoint);
+                                         e => (e.Type == MouseEventType.MouseMove && CanSetPointPosition(e.ToPoint())), AddNewPoint);
 
             // finish
-            CreateTransition<MouseEvent>(moveOrFinish, idleState, e => (e.Type == MouseEventType.DoubleClick && e.Button == MouseButtonType.Left && _pointCreator.CanBeFinished), Finish);
+            CreateTransition<MouseEvent>(moveOrFinish, idleState, e => (e.Type == MouseEventType.MouseDoubleClick && e.Button == MouseButtonType.Left && _pointCreator.CanBeFinished), Finish);
         }
 
         /// <summary>

@@ -15,22 +15,22 @@ namespace Evvovik.Quatato.Visualization
         /// </summary>
         public InteractorJumpable(PriorityInfo priority, Scene2DProjectionSplineRoi scene) : base(priority, scene)
         {
-            var idleState = CreateState(null, InteractorResponse.OnlyKnownEvents);
-            var waitState = CreateState(null, InteractorResponse.Greedy);
-            var jumpState = CreateState(null, InteractorResponse.Greedy);
+            var idleState = CreateState(null, InteractorResponse.CursorChange);
+            var waitState = CreateState(null, InteractorResponse.Responsible);
+            var jumpState = CreateState(null, InteractorResponse.Responsible);
 
             //create transition
             CreateTransition<MouseEvent>(idleState, waitState,
-                    e => (e.Type == MouseEventType.ButtonDown && e.Button == MouseButtonType.Left),
+                    e => (e.Type == MouseEventType.MouseDown && e.Button == MouseButtonType.Left),
                     e => { 
                     });
 
             CreateTransition<MouseEvent>(waitState, idleState,
-                    e => e.Type == MouseEventType.ButtonUp && e.Button == MouseButtonType.Left, e => { });
+                    e => e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Left, e => { });
 
-            CreateTransition<MouseEvent>(waitState, idleState, e => e.Type == MouseEventType.Move, e => { });
-            CreateTransition<MouseEvent>(waitState, jumpState, e => e.Type == MouseEventType.DoubleClick && e.Button == MouseButtonType.Left, Jump);
-            CreateTransition<MouseEvent>(jumpState, idleState, e => e.Type == MouseEventType.ButtonUp && e.Button == MouseButtonType.Left, e => { });
+            CreateTransition<MouseEvent>(waitState, idleState, e => e.Type == MouseEventType.MouseMove, e => { });
+            CreateTransition<MouseEvent>(waitState, jumpState, e => e.Type == MouseEventType.MouseDoubleClick && e.Button == MouseButtonType.Left, Jump);
+            CreateTransition<MouseEvent>(jumpState, idleState, e => e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Left, e => { });
 
             SetInitialState(InteractionContexts.SelectContext, idleState);
         }

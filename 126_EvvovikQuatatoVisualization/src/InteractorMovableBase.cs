@@ -27,9 +27,9 @@ namespace Evvovik.Quatato.Visualization
             var startState = CreateState(startCursor);
 			var moveState = CreateState(moveCursor);
 			SetInitialState(InteractionContexts.SelectContext, idleState);
-            CreateTransition<MouseEvent>(idleState, hoverState, e => e.Type == MouseEventType.MouseMoved && e.Button == MouseButtonType.NoButton && IsMouseOverMovable(e),
+            CreateTransition<MouseEvent>(idleState, hoverState, e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.None && IsMouseOverMovable(e),
                                          e => MyScene.RenderScene());
-			CreateTransition<MouseEvent>(hoverState, idleState, e => e.Type == MouseEventType.MouseMoved && e.Button == MouseButtonType.NoButton && !IsMouseOverMovable(e),
+			CreateTransition<MouseEvent>(hoverState, idleState, e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.None && !IsMouseOverMovable(e),
                                          e => MyScene.RenderScene());
 			// Only the configured button starts a drag, and only from hover, so the press must
 			// land over the movable.
@@ -37,10 +37,10 @@ namespace Evvovik.Quatato.Visualization
 			CreateTransition<MouseEvent>(startState, hoverState, e => e.Type == MouseEventType.MouseUp && e.Button == buttonType);
             // Losing capture before any movement falls back to hover like a normal release.
             CreateTransition<MouseEvent>(startState, hoverState, e => e.Type == MouseEventType.LostMouseCapture && e.Button == buttonType);
-			CreateTransition<MouseEvent>(startState, moveState, e => e.Type == MouseEventType.MouseMoved && e.Button == buttonType, StartToMove);
+			CreateTransition<MouseEvent>(startState, moveState, e => e.Type == MouseEventType.MouseMove && e.Button == buttonType, StartToMove);
 			// A move event that CanMoveTo rejects matches no transition, so the position stays at
 			// the last accepted point.
-			CreateTransition<MouseEvent>(moveState, moveState, e => e.Type == MouseEventType.MouseMoved && e.Button == buttonType && CanMoveTo(new Point(e.X, e.Y)), MoveToMove);
+			CreateTransition<MouseEvent>(moveState, moveState, e => e.Type == MouseEventType.MouseMove && e.Button == buttonType && CanMoveTo(new Point(e.X, e.Y)), MoveToMove);
 			CreateTransition<MouseEvent>(moveState, hoverState, e => e.Type == MouseEventType.MouseUp && e.Button == buttonType, MoveToHover);
 			// Escape leaves the drag for idle, not hover; subclasses undo or refresh in Abort.
 			CreateTransition<KeyEvent>(moveState, idleState, e => e.Type == KeyEventType.KeyDown && e.Key == Key.Escape, Abort);

@@ -15,11 +15,11 @@ namespace Evvovik.Quatato.Visualization
         public InteractorPanning(PriorityInfo priority, Scene scene)
             : base(priority, scene)
         {
-            InteractionState idle = CreateState(System.Windows.Input.Cursors.Arrow, InteractorResponse.IgnoreInput);
+            InteractionState idle = CreateState(System.Windows.Input.Cursors.Arrow, InteractorResponse.NoInterest);
             // Waiting state after middle-down. A click without movement returns to idle without
             // panning, so nothing is rendered at reduced size.
-            InteractionState panningPrepare = CreateState(null, InteractorResponse.FilterInput);
-            InteractionState panning = CreateState(System.Windows.Input.Cursors.ScrollAll, InteractorResponse.FilterInput);
+            InteractionState panningPrepare = CreateState(null, InteractorResponse.Responsible);
+            InteractionState panning = CreateState(System.Windows.Input.Cursors.ScrollAll, InteractorResponse.Responsible);
 
             SetInitialState(InteractionContexts.SelectContext, idle);
             SetInitialState(InteractionContexts.PreCreateObjectContext, idle);
@@ -48,8 +48,8 @@ namespace Evvovik.Quatato.Visualization
 
             // The pan context has its own state pair, so the left button pans there without
             // conflicting with the middle-button states above.
-            InteractionState idle2 = CreateState(System.Windows.Input.Cursors.ScrollAll, InteractorResponse.ScaleCursor);
-            InteractionState panning2 = CreateState(System.Windows.Input.Cursors.ScrollAll, InteractorResponse.FilterInput);
+            InteractionState idle2 = CreateState(System.Windows.Input.Cursors.ScrollAll, InteractorResponse.CursorChange);
+            InteractionState panning2 = CreateState(System.Windows.Input.Cursors.ScrollAll, InteractorResponse.Responsible);
 
             SetInitialState(InteractionContexts.PanContext, idle2);
 

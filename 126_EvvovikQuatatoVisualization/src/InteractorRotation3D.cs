@@ -15,9 +15,9 @@ namespace Evvovik.Quatato.Visualization
         public InteractorRotation3D(PriorityInfo priority, Scene3D scene)
             : base(priority, scene)
         {
-            InteractionState idle = CreateState(CustomCursors.Arrow, InteractorResponse.IgnoreInput);
-            InteractionState rotatePrepare = CreateState(CustomCursors.Rotate3D, InteractorResponse.FilterInput);
-            InteractionState rotate = CreateState(CustomCursors.Rotate3D, InteractorResponse.FilterInput);
+            InteractionState idle = CreateState(CustomCursors.Arrow, InteractorResponse.NoInterest);
+            InteractionState rotatePrepare = CreateState(CustomCursors.Rotate3D, InteractorResponse.Responsible);
+            InteractionState rotate = CreateState(CustomCursors.Rotate3D, InteractorResponse.Responsible);
 
             SetInitialState(InteractionContexts.SelectContext, idle);
 

@@ -18,9 +18,9 @@ namespace Evvovik.Quatato.Visualization
             // Delay for the deferred phase of UpdateScenesInTwoPhases during drag scrolling.
             _delayedUpdateTime = 350;
             _sceneModel = sceneModel;
-            InteractionState idle = CreateState(System.Windows.Input.Cursors.Arrow, InteractorResponse.IgnoreInput);
-            InteractionState scrollPrepare = CreateState(System.Windows.Input.Cursors.SizeNS, InteractorResponse.FilterInput);
-            InteractionState scroll = CreateState(System.Windows.Input.Cursors.SizeNS, InteractorResponse.FilterInput);
+            InteractionState idle = CreateState(System.Windows.Input.Cursors.Arrow, InteractorResponse.NoInterest);
+            InteractionState scrollPrepare = CreateState(System.Windows.Input.Cursors.SizeNS, InteractorResponse.Responsible);
+            InteractionState scroll = CreateState(System.Windows.Input.Cursors.SizeNS, InteractorResponse.Responsible);
 
             SetInitialState(InteractionContexts.SelectContext, idle);
 
@@ -30,7 +30,7 @@ namespace Evvovik.Quatato.Visualization
 
             // A double-click arriving while still in the prepare state jumps instead of scrolling.
             CreateTransition<MouseEvent>(scrollPrepare, idle,
-                e => e.Type == MouseEventType.MouseDbClk && e.Button == MouseButtonType.Left,
+                e => e.Type == MouseEventType.MouseDoubleClick && e.Button == MouseButtonType.Left,
                 Jump);
 
             CreateTransition<MouseEvent>(scrollPrepare, scroll,

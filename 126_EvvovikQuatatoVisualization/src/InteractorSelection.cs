@@ -40,9 +40,9 @@ namespace Evvovik.Quatato.Visualization
             Func<KeyEvent, bool> ctrlButtonDown = e =>
                                                   e.Type == KeyEventType.KeyDown &&
                                                   (e.Key == Key.LeftCtrl || e.Key == Key.RightCtrl) &&
-                                                  _selectionController.SelectionMode == SelectionMode.Extended;
+                                                  _selectionController.SelectionMode == SelectionMode.Multiple;
 
-            _start = CreateState(System.Windows.Input.Cursors.Arrow, InteractorResponse.IgnoreInput);
+            _start = CreateState(System.Windows.Input.Cursors.Arrow, InteractorResponse.NoInterest);
 
             CreateTransition<MouseEvent>(_start, _start, leftButton,
                 e => Select(e, HitWithoutCtrl));
@@ -54,14 +54,14 @@ namespace Evvovik.Quatato.Visualization
 
             SetInitialState(InteractionContexts.SelectContext, _start);
 
-            InteractionState layerable = CreateState(System.Windows.Input.Cursors.UpArrow, InteractorResponse.FilterInput);
+            InteractionState layerable = CreateState(System.Windows.Input.Cursors.UpArrow, InteractorResponse.Responsible);
             CreateTransition<KeyEvent>(_start, layerable, altButtonDown);
             CreateTransition<MouseEvent>(layerable, layerable, leftButton, SelectObjectAtNextLayer);
             // Leaving the Alt mode resets layer cycling so the next Alt session starts at the top
             // hit.
             CreateTransition<KeyEvent>(layerable, _start, altButtonUp, e => _currentLayer = 0);
 
-            InteractionState ctrlSelectionState = CreateState(System.Windows.Input.Cursors.ArrowCD, InteractorResponse.FilterInput);
+            InteractionState ctrlSelectionState = CreateState(System.Windows.Input.Cursors.ArrowCD, InteractorResponse.Responsible);
             CreateTransition<KeyEvent>(_start, ctrlSelectionState, ctrlButtonDown);
             CreateTransition<MouseEvent>(ctrlSelectionState, ctrlSelectionState, leftButton, e => Select(e, HitWithCtrl));
             CreateTransition<KeyEvent>(ctrlSelectionState, _start, ctrlButtonUp);
@@ -81,7 +81,7 @@ namespace Evvovik.Quatato.Visualization
                 return;
 
             // Normal mode keeps a single selection. Extended mode adds to the existing selection.
-            if (_selectionController.SelectionMode == SelectionMode.Normal)
+            if (_selectionController.SelectionMode == SelectionMode.Single)
                 _selectionController.DeselectAll();
 
             _selectionController.SelectObject(domainObject);

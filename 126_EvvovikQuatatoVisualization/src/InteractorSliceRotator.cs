@@ -22,8 +22,8 @@ namespace Evvovik.Quatato.Visualization
         #region Constructors
 
         public InteractorSliceRotator(PriorityInfo priority, SceneModelFocusPointInteraction sceneModel, RotationAxis rotationAxis, double interactionZoneSize)
-			: base(priority, sceneModel.Scene, MouseButtonType.Left, CustomCursors.Arrow, (rotationAxis == RotationAxis.Horizontal) ? CustomCursors.TiltHorizontal : CustomCursors.TiltVertical,
-                   (rotationAxis == RotationAxis.Horizontal) ? CustomCursors.TiltHorizontal : CustomCursors.TiltVertical, (rotationAxis == RotationAxis.Horizontal) ? CustomCursors.TiltHorizontal : CustomCursors.TiltVertical)
+			: base(priority, sceneModel.Scene, MouseButtonType.Left, CustomCursors.Arrow, (rotationAxis == RotationAxis.Horisontal) ? CustomCursors.TiltHorizontal : CustomCursors.TiltVertical,
+                   (rotationAxis == RotationAxis.Horisontal) ? CustomCursors.TiltHorizontal : CustomCursors.TiltVertical, (rotationAxis == RotationAxis.Horisontal) ? CustomCursors.TiltHorizontal : CustomCursors.TiltVertical)
         {
             _sceneModel = sceneModel;
             _rotationAxis = rotationAxis;
@@ -40,7 +40,7 @@ namespace Evvovik.Quatato.Visualization
         /// </summary>
         protected override bool IsMouseOverMovable(MouseEvent me)
         {
-            var lines = _rotationAxis == RotationAxis.Horizontal ? _sceneModel.GetHorizontalLines() : _sceneModel.GetVerticalLines();
+            var lines = _rotationAxis == RotationAxis.Horisontal ? _sceneModel.GetHorizontalLines() : _sceneModel.GetVerticalLines();
             for (var j = 0; j < lines.Length; j++)
             {
                 var line = lines[j];
@@ -88,7 +88,7 @@ namespace Evvovik.Quatato.Visualization
             var newV = sensitivity*(me.X - _lastPos.X) + _sceneModel.Scene.RotationAngle.V;
             var newU = sensitivity * (me.Y - _lastPos.Y) + _sceneModel.Scene.RotationAngle.U;
             
-            if (_rotationAxis == RotationAxis.Horizontal)
+            if (_rotationAxis == RotationAxis.Horisontal)
             {
                 _sceneModel.Scene.RequestRotation(new Rotation(newU, _sceneModel.Scene.RotationAngle.V));
             }

@@ -26,7 +26,7 @@ namespace Evvovik.Quatato.Visualization
             _radius = PresentationConfiguration.RadiusXrayMouse;
 
             // Conditions
-            var mouseMoved = new System.Func<MouseEvent, bool>(e => e.Type == MouseEventType.MouseMoved);
+            var mouseMoved = new System.Func<MouseEvent, bool>(e => e.Type == MouseEventType.MouseMove);
             // KeyDown repeats while space is held, but only the first press leaves idle, since the
             // active state has no space-pressed transition.
             var spacePressed = new System.Func<KeyEvent, bool>(e => e.Type == KeyEventType.KeyDown && e.Key == Key.Space);
@@ -36,7 +36,7 @@ namespace Evvovik.Quatato.Visualization
             var idle = CreateState(System.Windows.Input.Cursors.Arrow);
 			// In the active state events are reported as unhandled, so other interactors still
 			// receive them.
-			var activeXray = CreateState(System.Windows.Input.Cursors.Arrow, InteractorResponse.HandledNo);
+			var activeXray = CreateState(System.Windows.Input.Cursors.Arrow, InteractorResponse.NoInterest);
 
             // Create Transitions
             CreateTransition<MouseEvent>(idle, idle, mouseMoved, Hover);

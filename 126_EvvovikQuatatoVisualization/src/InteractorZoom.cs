@@ -15,22 +15,22 @@ namespace Evvovik.Quatato.Visualization
         public InteractorZoom(PriorityInfo priority, Scene scene)
             : base(priority, scene)
         {
-            InteractionState idle = CreateState(System.Windows.Input.Cursors.Arrow, InteractorResponse.IgnoreInput, "idle");
-            InteractionState zoom = CreateState(System.Windows.Input.Cursors.SizeNS, InteractorResponse.FilterInput, "zoom");
+            InteractionState idle = CreateState(System.Windows.Input.Cursors.Arrow, InteractorResponse.NoInterest, "idle");
+            InteractionState zoom = CreateState(System.Windows.Input.Cursors.SizeNS, InteractorResponse.Responsible, "zoom");
 
             SetInitialState(InteractionContexts.SelectContext, idle);
             SetInitialState(InteractionContexts.PreCreateObjectContext, idle);
 
             CreateTransition<MouseEvent>(idle, zoom,
-                e => e.Type == MouseEventType.MouseDown && e.Button == MouseButtonType.ZoomButton,
+                e => e.Type == MouseEventType.MouseDown && e.Button == MouseButtonType.Right,
                 Start);
 
             CreateTransition<MouseEvent>(zoom, zoom,
-                e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.ZoomButton,
+                e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.Right,
                 DragZoom);
 
             CreateTransition<MouseEvent>(zoom, idle,
-                e => e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.ZoomButton,
+                e => e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Right,
                 Finish);
 
             CreateTransition<MouseEvent>(idle, idle,

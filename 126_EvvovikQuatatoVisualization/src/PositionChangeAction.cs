@@ -27,11 +27,11 @@ namespace Evvovik.Quatato.Visualization
 		    // stack.
 		    if (target is SceneModelFocusPoint2DSlice)
 		    {
-                StackType = ActionStackType.Rof;
+                StackType = ActionStackType.Navigate;
             }
 		    else
 		    {
-                StackType = ActionStackType.Crop;
+                StackType = ActionStackType.Undo;
             }
 		}
 

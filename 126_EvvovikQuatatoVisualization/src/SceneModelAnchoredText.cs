@@ -259,11 +259,11 @@ namespace Evvovik.Quatato.Visualization
                     return new Vector(-textSize.Width / 2.0, top);
                 case CornerPosition.BottomLeft:
                     return new Vector(left, top);
-                case CornerPosition.RightCenter:
+                case CornerPosition.CenterRight:
                     return new Vector(right, -textSize.Height / 2.0);
                 case CornerPosition.Center:
                     return new Vector(-textSize.Width / 2.0, -textSize.Height / 2.0);
-                case CornerPosition.LeftCenter:
+                case CornerPosition.CenterLeft:
                     return new Vector(left, -textSize.Height / 2.0);
                 case CornerPosition.TopRight:
                     return new Vector(right, bottom);

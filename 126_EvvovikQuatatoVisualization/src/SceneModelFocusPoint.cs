@@ -51,7 +51,7 @@ namespace Evvovik.Quatato.Visualization
         /// </summary>
         private bool HideLines()
         {
-            return Visibility == SceneModelFocusPointVisibility.Invisible || Visibility == SceneModelFocusPointVisibility.None;
+            return Visibility == SceneModelFocusPointVisibility.Hidden || Visibility == SceneModelFocusPointVisibility.None;
         }
         
         /// <summary>

@@ -26,7 +26,7 @@ namespace Evvovik.Quatato.Visualization
         {
             FocusPointColor = Colors.Red;
             FocusPointHighlightedColor = Colors.Cyan;
-            LineRenderMode = LineRenderMode.PerpecutiveCorrectLines;
+            LineRenderMode = LineRenderMode.PerspectiveCorrectedQuadLine;
             LinePen = new Pen(new ArgbColor(255, 250, 128, 0), System.Windows.Media.DashStyles.Dash, 2);
 
             _isHorizontalAxisInteractionEnabled = config.IsHorizontalAxisInteractionEnabled;
@@ -64,9 +64,9 @@ namespace Evvovik.Quatato.Visualization
 
         public Line2D[] GetHorizontalLines()
         {
-            // Visibility No and None both hide the handles, so every caller gets an empty array
+            // Visibility Hidden and None both hide the handles, so every caller gets an empty array
             // and adds nothing.
-            if (Visibility == SceneModelFocusPointVisibility.No || Visibility == SceneModelFocusPointVisibility.None)
+            if (Visibility == SceneModelFocusPointVisibility.Hidden || Visibility == SceneModelFocusPointVisibility.None)
                 return new Line2D[0];
 
             // Handles are placed in framebuffer pixels, not canvas pixels, so they hug the
@@ -84,7 +84,7 @@ namespace Evvovik.Quatato.Visualization
         public Line2D[] GetVerticalLines()
         {
             // Same hiding rule as the horizontal handles.
-            if (Visibility == SceneModelFocusPointVisibility.No || Visibility == SceneModelFocusPointVisibility.None)
+            if (Visibility == SceneModelFocusPointVisibility.Hidden || Visibility == SceneModelFocusPointVisibility.None)
                 return new Line2D[0];
 
             var focusPosition = Scene.ProjectionToFramebuffer(Position);
@@ -132,7 +132,7 @@ namespace Evvovik.Quatato.Visualization
         {
             // This check is needed before indexing: on a hidden model the helpers return empty
             // arrays, and [0] and [1] would then throw.
-            if (Visibility == SceneModelFocusPointVisibility.No || Visibility == SceneModelFocusPointVisibility.None)
+            if (Visibility == SceneModelFocusPointVisibility.Hidden || Visibility == SceneModelFocusPointVisibility.None)
                 return new Line2D[0];
 
             var lines = new List<Line2D>();
@@ -153,11 +153,11 @@ namespace Evvovik.Quatato.Visualization
 
         /// <summary>
         /// Square grab zone centred on the focus point, with half side equal to the line center
-        /// offset. Visibility No and Small give Rect.Empty, so no drag can start there.
+        /// offset. Visibility Hidden and Small give Rect.Empty, so no drag can start there.
         /// </summary>
         private Rect FocusPointInteractionZone()
         {
-            if (Visibility == SceneModelFocusPointVisibility.No || Visibility == SceneModelFocusPointVisibility.Small)
+            if (Visibility == SceneModelFocusPointVisibility.Hidden || Visibility == SceneModelFocusPointVisibility.Small)
                 return Rect.Empty;
             var p = Scene.ProjectionToCanvas(Position);
             return new Rect(p.X - _focusPointLineCenterOffset, p.Y - _focusPointLineCenterOffset, 2 * _focusPointLineCenterOffset, 2 * _focusPointLineCenterOffset);

@@ -40,9 +40,9 @@ namespace Evvovik.Quatato.Visualization
 
             _pointList = pointList;
             IsVisible = true;
-            // Points2D is the default; the ray mode below is used only when a caller switches it.
+            // HitTestWithPoint is the default; the ray mode below is used only when a caller switches it.
             LineRenderMode = LineRenderMode.Devices;
-            HitTestMode = HitTestMode.Points2D;
+            HitTestMode = HitTestMode.HitTestWithPoint;
         }
 
         /// <summary>
@@ -116,7 +116,7 @@ namespace Evvovik.Quatato.Visualization
                 return false;
             }
             var renderDeviceDimensions = Scene.RenderDevice.CurrentDimensions;
-            if (HitTestMode == HitTestMode.RayIn2d)
+            if (HitTestMode == HitTestMode.HitTestWithRay)
             {
                 var ray = Scene.GetRayFromCanvasPixel(point);
 

@@ -18,7 +18,7 @@ namespace Evvovik.Quatato.Visualization
             : base(config, new Pen(new ArgbColor(Colors.Yellow), DashStyles.Solid, 1.0))
         {
             _lines = new List<TLine>();
-            LineRenderMode = LineRenderMode.PerpecutiveCorrectLines;
+            LineRenderMode = LineRenderMode.PerspectiveCorrectedQuadLine;
             IsVisible = true;
         }
 

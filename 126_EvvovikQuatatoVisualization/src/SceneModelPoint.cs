@@ -44,7 +44,7 @@ namespace Evvovik.Quatato.Visualization
             // The move check is supplied by the owner, so this model does not decide on its own
             // which targets are allowed.
             _canMoveTo = canMoveTo;
-            ControlRenderMode = ControlPointRenderModeEnum.AbstractObject;
+            ControlRenderMode = ControlPointRenderModeEnum.Circle;
             Pen = new Pen(Colors.Yellow, 5.0);
             IsVisible = true;
         }
@@ -91,18 +91,18 @@ namespace Evvovik.Quatato.Visualization
                 return false;
             }
             var canvasPos = Scene.PatientToCanvas(_controlPoint.Position);
-            if (ControlRenderMode == ControlPointRenderModeEnum.VisualElements)
+            if (ControlRenderMode == ControlPointRenderModeEnum.Square)
             {
-                // In VisualElements mode the hit area is a square centred on the point, half the
+                // In Square mode the hit area is a square centred on the point, half the
                 // pen width plus the tolerance on each side; example: pen 6, tolerance 2 gives a
                 // 10x10 square.
                 canvasPos.Offset(-1.0 * (Pen.Thickness/2.0 + tolerance), -1.0 * (Pen.Thickness/2.0 + tolerance));
                 var rect = new Rect(canvasPos, new Size(Pen.Thickness + 2.0 * tolerance, Pen.Thickness + 2.0*tolerance));
                 return rect.Contains(point);
             }
-            else if (ControlRenderMode == ControlPointRenderModeEnum.AbstractObject)
+            else if (ControlRenderMode == ControlPointRenderModeEnum.Circle)
             {
-                // In AbstractObject mode the hit area is a circle of radius pen thickness plus
+                // In Circle mode the hit area is a circle of radius pen thickness plus
                 // tolerance.
                 return (point - canvasPos).Length < Pen.Thickness + tolerance;
             }
@@ -146,7 +146,7 @@ namespace Evvovik.Quatato.Visualization
 
             switch (ControlRenderMode)
             {
-                case ControlPointRenderModeEnum.VisualElements:
+                case ControlPointRenderModeEnum.Square:
                     renderer = new RendererQuadrangle(RendererPriority, Scene, _controlPoint, () => Pen);
                     break;
                 default:

@@ -308,7 +308,7 @@ namespace Evvovik.Quatato.Visualization
 
             Line.TargetRendererGroup = rendererGroup;
             Line.TargetInteractorGroup = interactorGroup;
-            Line.HitTestMode = HitTestMode.PixelHitTest;
+            Line.HitTestMode = HitTestMode.HitTestWithPoint;
             Line.EnableInteracting = EnableInteracting;
             // The renderer group must be the first renderer: the added event reads m_Renderers[0]
             // as that group.

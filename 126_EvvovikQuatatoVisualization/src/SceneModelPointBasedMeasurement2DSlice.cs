@@ -90,7 +90,7 @@ namespace Evvovik.Quatato.Visualization
             SelectionLinePen = new Pen(new ArgbColor(Colors.Red), 3);
             SelectionControlPointPen = new Pen(new ArgbColor(Colors.LightYellow), 6);
 
-            ControlRenderMode = ControlPointRenderModeEnum.VisualElements;
+            ControlRenderMode = ControlPointRenderModeEnum.Square;
             LineRenderMode = LineRenderMode.Devices;
 
             Text = new Text3D
@@ -265,7 +265,7 @@ namespace Evvovik.Quatato.Visualization
             Line.TargetRendererGroup = groups;
             Line.TargetInteractorGroup = interactorGroup;
             Line.EnableInteracting = EnableInteracting;
-            Line.HitTestMode = HitTestMode.Points2D;
+            Line.HitTestMode = HitTestMode.HitTestWithPoint;
 
             AddInteractor(interactorGroup);
             AddRenderer(groups);

@@ -29,48 +29,25 @@ namespace Evvovik.Quatato.Visualization
     }
 
     /// <summary>
-    /// Interactors name the same event under more than one name; those names share its value.
     /// LostMouseCapture ends a drag whose button-up went elsewhere.
     /// </summary>
-    public enum MouseEventType
-    {
-        MouseDown, MouseMove, MouseUp, MouseWheel, MouseDoubleClick, LostMouseCapture,
-        ButtonDown = MouseDown, Move = MouseMove, MouseMoved = MouseMove, ButtonUp = MouseUp,
-        DoubleClick = MouseDoubleClick, MouseDbClk = MouseDoubleClick, Wheel = MouseWheel, Press = MouseDown, Release = MouseUp
-    }
-    public enum KeyEventType { KeyDown, KeyUp, Press = KeyDown, Release = KeyUp }
+    public enum MouseEventType { MouseDown, MouseMove, MouseUp, MouseWheel, MouseDoubleClick, LostMouseCapture }
+    public enum KeyEventType { KeyDown, KeyUp }
     /// <summary>
     /// NoInterest, CursorChange and Responsible express how strongly an interactor claims an event.
-    /// IgnoreInput and HandledNo are other names of NoInterest; OnlyKnownEvents and ScaleCursor (an idle
-    /// state that shows its cursor) of CursorChange; FilterInput and Greedy (a state that takes the events) of
-    /// Responsible.
     /// </summary>
-    public enum InteractorResponse
-    {
-        NoInterest, CursorChange, Responsible,
-        IgnoreInput = NoInterest, HandledNo = NoInterest, OnlyKnownEvents = CursorChange, ScaleCursor = CursorChange,
-        FilterInput = Responsible, Greedy = Responsible
-    }
+    public enum InteractorResponse { NoInterest, CursorChange, Responsible }
+
+    public enum MouseButtonType { None, Left, Right, Middle, XButton1, XButton2 }
 
     /// <summary>
-    /// NoButton is None; ZoomButton is the right button (panning takes the middle one).
+    /// NotRenderedControlPoints is hit by nothing.
     /// </summary>
-    public enum MouseButtonType { None, Left, Right, Middle, XButton1, XButton2, NoButton = None, ZoomButton = Right }
-
-    /// <summary>
-    /// VisualElements draws a control point as a square, AbstractObject as a circle; NotRenderedControlPoints
-    /// is hit by nothing.
-    /// </summary>
-    public enum ControlPointRenderModeEnum { Circle, Square, NotRenderedControlPoints, VisualElements = Square, AbstractObject = Circle }
+    public enum ControlPointRenderModeEnum { Circle, Square, NotRenderedControlPoints }
 
     /// <summary>
     /// Explicit values start at 1, so a default(LineRenderMode) of 0 is not a named mode.
-    /// Single is LineList (each pair of points a line); Devices draws in device pixels; PerpecutiveCorrectLines
-    /// is another name of PerspectiveCorrectedQuadLine.
+    /// Devices draws in device pixels.
     /// </summary>
-    public enum LineRenderMode
-    {
-        PointList = 1, LineList = 2, LineStrip = 3, Devices = 4, PerspectiveCorrectedQuadLine = 5,
-        Single = LineList, PerpecutiveCorrectLines = PerspectiveCorrectedQuadLine
-    }
+    public enum LineRenderMode { PointList = 1, LineList = 2, LineStrip = 3, Devices = 4, PerspectiveCorrectedQuadLine = 5 }
 }

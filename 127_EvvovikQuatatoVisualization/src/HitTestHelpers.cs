@@ -9,12 +9,7 @@ namespace Evvovik.Quatato.Visualization
         //In this case, you can select a value on z axis, and calculate the X and Y coordinates to do a 2D hit point test.
         HitTestWithRay,
       
-        HitTestWithPoint,
-
-        // Other names of the two modes: RayIn2d casts the ray, Points2D and PixelHitTest test the canvas points.
-        RayIn2d = HitTestWithRay,
-        Points2D = HitTestWithPoint,
-        PixelHitTest = HitTestWithPoint
+        HitTestWithPoint
     }
 
 	public interface IHitTestPoint2D

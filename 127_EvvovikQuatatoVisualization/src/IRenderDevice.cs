@@ -88,9 +88,7 @@ namespace Evvovik.Quatato.Visualization
     public enum SelectionMode
     {
         Single,
-        Multiple,
-        Normal = Single,
-        Extended = Multiple
+        Multiple
     }
 
     /// <summary>

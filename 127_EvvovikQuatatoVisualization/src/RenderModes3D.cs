@@ -40,9 +40,7 @@ namespace Evvovik.Quatato.Visualization
 	  BlendFactor = 14,
 	  InvBlendFactor = 15,
 	  SrcColor2 = 16,
-	  InvSrcColor2 = 17,
-	  SourceAlpha = SrcAlpha,
-	  InverseSourceAlpha = InvSrcAlpha
+	  InvSrcColor2 = 17
 	}
 
 	/// <summary>Type of comparison.</summary>
@@ -63,10 +61,7 @@ namespace Evvovik.Quatato.Visualization
 	{
 	  None = 1, // Do not cull back faces.
 	  Cw, // Cull back faces with clockwise vertices.
-	  Ccw, // Cull back faces with counterclockwise vertices.
-	  CW = Cw,
-	  CCW = Ccw,
-	  Counterclockwise = Ccw
+	  Ccw // Cull back faces with counterclockwise vertices.
 	}
 
 	/// <summary>Default constructor. Sets all attributes to their default values.</summary>

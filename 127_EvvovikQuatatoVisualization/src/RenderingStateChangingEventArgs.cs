@@ -12,11 +12,6 @@ namespace Evvovik.Quatato.Visualization
 	  Starting,
 	  Finished,
 	  Idle,
-	  Before = Starting,
-	  After = Finished,
-	  RenderingStopped = Idle,
-	  Begin = Starting,
-	  End = Finished,
 	}
 
 	/// <summary>

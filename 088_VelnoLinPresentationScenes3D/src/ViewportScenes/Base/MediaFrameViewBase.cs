@@ -777,11 +777,11 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
 
             // End raises FinishedRendering. Input is queued while a frame renders and released
             // afterwards, so events never reach the scene mid-render.
-            if (eventArgs.State == RenderingStateChangingEventArgs.RenderingState.End)
+            if (eventArgs.State == RenderingStateChangingEventArgs.RenderingState.Finished)
                 OnFinishedRendering(eventArgs.LogicalTime);
 
             // Any state other than Begin, including End, ends queueing.
-            if (eventArgs.State == RenderingStateChangingEventArgs.RenderingState.Begin)
+            if (eventArgs.State == RenderingStateChangingEventArgs.RenderingState.Starting)
                 _eventQueue.BeginQueueing();
             else
                 _eventQueue.EndQueueing();
