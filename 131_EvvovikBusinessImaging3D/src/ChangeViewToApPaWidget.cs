@@ -9,7 +9,7 @@ namespace Evvovik.Business.Imaging3D
     public class ChangeViewToApPaWidget : ChangeViewModeWidget
     {
         public ChangeViewToApPaWidget(WidgetCategoryModel category) : base(
-            category, Imaging3DLayoutModus.ApPa)
+            category, Imaging3DLayoutModus.CephApPa)
         {
         }
     }

@@ -9,7 +9,7 @@ namespace Evvovik.Business.Imaging3D
     public class ChangeViewToLateralWidget : ChangeViewModeWidget
     {
         public ChangeViewToLateralWidget(WidgetCategoryModel category) : base(
-            category, Imaging3DLayoutModus.Lateral)
+            category, Imaging3DLayoutModus.CephLateral)
         {
         }
     }

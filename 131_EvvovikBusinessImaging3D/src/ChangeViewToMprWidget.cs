@@ -10,7 +10,7 @@ namespace Evvovik.Business.Imaging3D
 		/// the workspace is already in it.
 		/// </summary>
 		public ChangeViewToMprWidget(WidgetCategoryModel category)
-			: base(category, Imaging3DLayoutModus.MultiPlanarReconstruction)
+			: base(category, Imaging3DLayoutModus.Mpr)
 		{
 		}
 	}

@@ -60,14 +60,14 @@ namespace Evvovik.Business.Imaging3D
         }
 
         /// <summary>
-        /// Gets the modus for this layout <see cref="Imaging3DLayoutModus.DualLayout" />.
+        /// Gets the modus for this layout <see cref="Imaging3DLayoutModus.Galaxis" />.
         /// </summary>
         /// <value>The modus for this layout</value>
         public Imaging3DLayoutModus Modus
         {
             // This layout always reports the dual layout modus, whatever volume it was created
             // from.
-            get { return Imaging3DLayoutModus.DualLayout; }
+            get { return Imaging3DLayoutModus.Galaxis; }
         }
 
         /// <summary>

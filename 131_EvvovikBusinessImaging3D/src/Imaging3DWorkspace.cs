@@ -58,7 +58,7 @@ namespace Evvovik.Business.Imaging3D
     {
         private readonly object _addLock = new object();
 
-        private const Imaging3DLayoutModus DEFAULT_MODUS = Imaging3DLayoutModus.TwoByTwo;
+        private const Imaging3DLayoutModus DEFAULT_MODUS = Imaging3DLayoutModus.Mpr;
 
         private readonly ILayoutManager _layoutManager;
 
@@ -477,7 +477,7 @@ namespace Evvovik.Business.Imaging3D
             // The cost is always computed for the two-by-two layout, regardless of the current
             // modus.
             return
-                _layoutHelper.CreateLayoutProvider(Imaging3DLayoutModus.TwoByTwo).CalcCreateMemCost(volume);
+                _layoutHelper.CreateLayoutProvider(Imaging3DLayoutModus.Mpr).CalcCreateMemCost(volume);
         }
 
         public override void Show()

@@ -1,8 +1,7 @@
 namespace Evvovik.Business.Imaging3D.Contracts
 {
     /// <summary>
-    /// The layouts of the examination 3D workspace. The code names several of them in more than one way; those
-    /// names stand for the same layout.
+    /// The layouts of the examination 3D workspace.
     /// </summary>
     public enum Imaging3DLayoutModus
     {
@@ -24,16 +23,6 @@ namespace Evvovik.Business.Imaging3D.Contracts
         /// <summary>
         /// 3D view, axial slice, lateral ceph projection and coronal slice.
         /// </summary>
-        CephLateral,
-
-        TwoByTwo = Mpr,
-        MultiPlanarReconstruction = Mpr,
-        MultiPlanarRepresentation = Mpr,
-        DualLayout = Galaxis,
-        Tsa_Lsa = Galaxis,
-        ApPa = CephApPa,
-        Ceph_ApPa = CephApPa,
-        Lateral = CephLateral,
-        Ceph_Lateral = CephLateral
+        CephLateral
     }
 }

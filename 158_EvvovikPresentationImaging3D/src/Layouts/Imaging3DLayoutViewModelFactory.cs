@@ -43,22 +43,22 @@ namespace Evvovik.Presentation.Imaging3D.Layouts
 
             // The mode decides the layout type. The "as" casts yield null when the layout object
             // does not implement the interface its mode implies.
-            if (imaging3DLayout.Modus == Imaging3DLayoutModus.Ceph_ApPa)
+            if (imaging3DLayout.Modus == Imaging3DLayoutModus.CephApPa)
             {
                 return CreateCephApPaLayoutViewModel(imaging3DLayout as ICephLayout);
             }
             
-            if (imaging3DLayout.Modus == Imaging3DLayoutModus.Ceph_Lateral)
+            if (imaging3DLayout.Modus == Imaging3DLayoutModus.CephLateral)
             {
                 return CreateCephLateralLayoutViewModel(imaging3DLayout as ICephLayout);
             }
 
-            if (imaging3DLayout.Modus == Imaging3DLayoutModus.Tsa_Lsa)
+            if (imaging3DLayout.Modus == Imaging3DLayoutModus.Galaxis)
             {
                 return CreateGalaxisLayoutViewModel(imaging3DLayout as IGalaxisLayout);
             }
 
-            if (imaging3DLayout.Modus == Imaging3DLayoutModus.MultiPlanarRepresentation)
+            if (imaging3DLayout.Modus == Imaging3DLayoutModus.Mpr)
             {
                 return CreateMprLayoutViewModel(imaging3DLayout as IMprLayout); 
             }
