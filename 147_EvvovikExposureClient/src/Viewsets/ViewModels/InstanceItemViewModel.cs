@@ -75,8 +75,8 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
             // untouched, because there is no bound or direction to rotate against.
             if (Size.Empty == MaximumSize || previousOrientation == SensorOrientation.Undefined || SensorOrientation == SensorOrientation.Undefined)
                 return;
-            // Skip when the orientation stays within the same group (the horizontal Degree090/Degree270
-            // or the vertical Degree000/Degree180), or when the frame already has the shape of the new group: wide
+            // Skip when the orientation stays within the same group (the horizontal HorizontalLeft/HorizontalRight
+            // or the vertical VerticalBottom/VerticalTop), or when the frame already has the shape of the new group: wide
             // for rotated, tall for normal. Only a group change on a frame that still has the old
             // aspect swaps width and height.
             if (((SensorOrientation.HorizontalRight == previousOrientation || SensorOrientation.HorizontalLeft == previousOrientation) ? (SensorOrientation.HorizontalRight == SensorOrientation || SensorOrientation.HorizontalLeft == SensorOrientation) : (SensorOrientation.VerticalBottom == SensorOrientation || SensorOrientation.VerticalTop == SensorOrientation)) || ((SensorOrientation.HorizontalRight == SensorOrientation || SensorOrientation.HorizontalLeft == SensorOrientation) && Frame.Width > Frame.Height) || ((SensorOrientation.VerticalBottom == SensorOrientation || SensorOrientation.VerticalTop == SensorOrientation) && Frame.Height > Frame.Width))
