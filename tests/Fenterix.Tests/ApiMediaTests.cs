@@ -73,7 +73,7 @@ namespace Fenterix.Tests
     /// the test run.
     /// </summary>
     [Collection("SQLite data layer")]
-    public class ApiMediaTests
+    public partial class ApiMediaTests
     {
         /// <summary>
         /// GET v5/patient/{id}/media lists the patient's stored image through the media summaries and their containers,

@@ -632,9 +632,18 @@ namespace Evvovik.Api.AppServices.V5.Media
         {
             if (icon != null)
             {
-                _mediaBaseDescriptorManager.UpdateIcon(logicalName, ToBitmapImage(icon).ToPngStream().ToArray());
+                _mediaBaseDescriptorManager.UpdateIcon(logicalName, ToPngIcon(icon));
                 _logger.Info(string.Format("MediaBaseDescriptor '{0}' has been updated: New icon", logicalName));
             }
+        }
+
+        /// <summary>
+        /// The icon's WPF decoding in a method of its own, so that a request without an icon never
+        /// loads a WPF type (under Mono, which has no WPF).
+        /// </summary>
+        private byte[] ToPngIcon(byte[] icon)
+        {
+            return ToBitmapImage(icon).ToPngStream().ToArray();
         }
 
         /// <summary>
