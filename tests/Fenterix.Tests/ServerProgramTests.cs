@@ -184,6 +184,52 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The database backup, run as its users run it (from a copy of its folder, a SQL Server hibernate.cfg above it and
+        /// its App.config's provisioning endpoint on this server), asks the server program's provisioning service over WCF
+        /// for the server job; the server on SQLite answers its error (its provisioning reads SQL Server only), which the
+        /// backup logs, and it backs up nothing.
+        /// </summary>
+        [Fact]
+        public void TheBackupAsksTheServerProgramsProvisioningServiceForTheServerJob()
+        {
+            var built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/Evvovik.Data.DatabaseAdministration/bin/Debug/net48"));
+            var root = Path.Combine(Path.GetTempPath(), "ServerProgramTests-" + Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine(root, "backup", "net48");
+            Directory.CreateDirectory(folder);
+            Directory.CreateDirectory(Path.Combine(root, "backup", "SOUP"));
+            foreach (var file in Directory.GetFiles(built).Where(file => !file.EndsWith(".log")))
+            {
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)));
+            }
+
+            File.WriteAllText(Path.Combine(root, "backup", "hibernate.cfg"), "<hibernate-configuration xmlns=\"urn:nhibernate-configuration-2.2\"><session-factory>" +
+                "<property name=\"connection.driver_class\">NHibernate.Driver.SqlClientDriver</property>" +
+                "<property name=\"connection.connection_string\">Data Source=localhost;Initial Catalog=SIDEXIS</property></session-factory></hibernate-configuration>");
+            var configurationFile = Path.Combine(folder, "Evvovik.Data.DatabaseAdministration.exe.config");
+            var configuration = XDocument.Load(configurationFile);
+            configuration.Descendants("endpoint").Single().SetAttributeValue("address", _server.Services + "provisioningService");
+            configuration.Save(configurationFile);
+            try
+            {
+                var start = new ProcessStartInfo("mono", "Evvovik.Data.DatabaseAdministration.exe") { UseShellExecute = false, WorkingDirectory = folder };
+                start.EnvironmentVariables["MONO_IOMAP"] = "all";
+                using (var process = Process.Start(start))
+                {
+                    process.WaitForExit();
+                }
+
+                var log = File.ReadAllText(Path.Combine(folder, "Evvovik.Data.DatabaseAdministration.log"));
+                Assert.Contains("Could not get server provisioning job from database.", log);
+                Assert.DoesNotContain("communication exception", log);
+                Assert.DoesNotContain("Database backup done.", log);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
         /// The facade stubs of the server's other execution contexts come from the library itself, as the API
         /// configuration finds its own: the WorkServiceTask stub hands on the DS-Hub notification controller, and the
         /// server's execution context stays the container's.
