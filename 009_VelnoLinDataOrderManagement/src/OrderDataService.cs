@@ -238,9 +238,9 @@ namespace VelnoLin.Data.OrderManagement
             SendOrderStateChangedNotification(orderGuid, patientGuid, oldState, targetState);
         }
         /// <summary>
-        /// Transition table. Ok saves and notifies, NoOk throws, and Warning is only logged and
-        /// returns without saving. Every self-transition is a Warning. Any origin not listed here,
-        /// and any target not listed for an origin, is NoOk.
+        /// Transition table. Ok saves and notifies, ThrowOnFail throws, and SuppressOnFail is only logged and
+        /// returns without saving. Every self-transition is SuppressOnFail. Any origin not listed here,
+        /// and any target not listed for an origin, is ThrowOnFail.
         /// </summary>
         private static CanChangeOrderStateResult CanChangeOrderState(OrderState originState, OrderState targetState)
         {
@@ -492,7 +492,7 @@ namespace VelnoLin.Data.OrderManagement
         {
             var orderState = orderDto.State;
             // A broken order is walked to Completed one allowed step at a time, because
-            // CanChangeOrderState rejects a direct jump (Scheduled to Completed is NoOk). Each
+            // CanChangeOrderState rejects a direct jump (Scheduled to Completed is ThrowOnFail). Each
             // step runs in its own transaction and sends no notification, so a failure part way
             // leaves the order in an intermediate state.
             if (orderState <= OrderState.Accepted)

@@ -314,7 +314,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
                 return false;
             }
 
-            // Deletion takes the System lock level, which is distinct from the Regular level used
+            // Deletion takes the Exclusive lock level, which is distinct from the Write level used
             // for saves and renames.
             using (_locker.Acquire(new LockRequest(sessionGuid, LockLevel.Exclusive, LockType.Session, sessionDto.PatientGuid)))
             {

@@ -95,8 +95,8 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 
         /// <summary>
         /// Only four corners exist, so centre and middle alignments fold onto a neighbouring
-        /// corner. TopCenter, MiddleCenter and BottomCenter take the right side, and
-        /// MiddleLeft/MiddleRight take the top. Unknown values fall back to TopRight.
+        /// corner. TopCenter, CenterCenter and BottomCenter take the right side, and
+        /// CenterLeft/CenterRight take the top. Unknown values fall back to TopRight.
         /// </summary>
         private static CornerPosition ToCornerPosition(Alignment2D textAlignment)
         {

@@ -67,7 +67,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 
             var pos = item.Anchor;
             // Quadrant by the anchor's sign, with zero counted as positive: (0, 0) goes TopRight,
-            // (-1, 0) TopLeft, (0, -1) BotRight. Negative Y maps to a bottom corner.
+            // (-1, 0) TopLeft, (0, -1) BottomRight. Negative Y maps to a bottom corner.
             if (pos.X < 0 && pos.Y < 0)
             {
                 AnnotationPosition = Alignment2D.BottomLeft;

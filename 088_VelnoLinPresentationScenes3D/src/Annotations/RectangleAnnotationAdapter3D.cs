@@ -54,7 +54,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
          var cornerP4 = orientedRectangle.P;
          orientedRectangle = Annotation.Rectangle;
          Vector3D normalUnitary = orientedRectangle.U;
-         // With the Ticks appearance both sides are twice the annotated object's radius; otherwise
+         // With the Small appearance both sides are twice the annotated object's radius; otherwise
          // the fixed sizes are 25 along U and 40 along V.
          double normalOffset = (Annotation.Appearance == RectangleAnnotationAppearance.Small) ? Annotation.AnnotatedObject.Radius * 2 : 25;
          Vector3D normal = normalUnitary * normalOffset;

@@ -17,7 +17,6 @@ namespace Evvovik.Presentation.Sidexis3GApp.License
     {
         private readonly IRegNoLicenseModel _regNoLicenseModel;
         private string _registrationNumber;
-        private bool _isRegistrationNumberRefused;
 
         public RegNoLicenseViewModel(IRegNoLicenseModel regNoLicenseModel)
         {
@@ -40,15 +39,6 @@ namespace Evvovik.Presentation.Sidexis3GApp.License
             set { CompareSetRaiseProperty(ref _registrationNumber, value, () => RegistrationNumber); }
         }
 
-        /// <summary>
-        /// Whether the last number entered was not accepted.
-        /// </summary>
-        public bool IsRegistrationNumberRefused
-        {
-            get { return _isRegistrationNumberRefused; }
-            private set { CompareSetRaiseProperty(ref _isRegistrationNumberRefused, value, () => IsRegistrationNumberRefused); }
-        }
-
         public ICommand OkCommand { get; }
 
         public ICommand RemindLaterCommand { get; }
@@ -59,8 +49,7 @@ namespace Evvovik.Presentation.Sidexis3GApp.License
             if (long.TryParse(RegistrationNumber?.Trim(), out number))
                 _regNoLicenseModel.SaveRegistration(new RegistrationInfo { RegistrationNumber = number });
 
-            IsRegistrationNumberRefused = _regNoLicenseModel.RegistrationRequired();
-            if (!IsRegistrationNumberRefused)
+            if (!_regNoLicenseModel.RegistrationRequired())
                 Closed?.Invoke(this, EventArgs.Empty);
         }
     }

@@ -775,12 +775,12 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
             if (SceneViewObj == null || eventArgs.Scene != SceneViewObj.Scene)
                 return;
 
-            // End raises FinishedRendering. Input is queued while a frame renders and released
+            // Finished raises FinishedRendering. Input is queued while a frame renders and released
             // afterwards, so events never reach the scene mid-render.
             if (eventArgs.State == RenderingStateChangingEventArgs.RenderingState.Finished)
                 OnFinishedRendering(eventArgs.LogicalTime);
 
-            // Any state other than Begin, including End, ends queueing.
+            // Any state other than Starting, including Finished, ends queueing.
             if (eventArgs.State == RenderingStateChangingEventArgs.RenderingState.Starting)
                 _eventQueue.BeginQueueing();
             else

@@ -152,7 +152,7 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
                 case AnatomicRegionName.Tooth61 :
                 case AnatomicRegionName.Tooth62 :
                 {
-                    // The teeth in this group default to ToothUp.
+                    // The teeth in this group default to VerticalBottom.
                     SensorOrientation = SensorOrientation.VerticalBottom;
                     break;
                 }
@@ -209,7 +209,7 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
                 case AnatomicRegionName.Tooth84 :
                 case AnatomicRegionName.Tooth85 :
                 {
-                    // The teeth in this group default to ToothRight.
+                    // The teeth in this group default to HorizontalLeft.
                     SensorOrientation = SensorOrientation.HorizontalLeft;
                     break;
                 }

@@ -54,8 +54,8 @@ namespace Evvovik.Exposure.Common.Viewsets.Converters
         /// </returns>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // An unchecked control writes None back, not the previous orientation. A missing
-            // parameter also writes None, whatever the control state is.
+            // An unchecked control writes Undefined back, not the previous orientation. A missing
+            // parameter also writes Undefined, whatever the control state is.
             return parameter != null
                 ? ((bool)value ? (SensorOrientation)parameter : SensorOrientation.Undefined)
                 : SensorOrientation.Undefined;

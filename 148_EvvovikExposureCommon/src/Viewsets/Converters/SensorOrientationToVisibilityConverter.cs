@@ -54,7 +54,7 @@ namespace Evvovik.Exposure.Common.Viewsets.Converters
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
             // Only Visible maps back to the parameter orientation. Hidden and Collapsed both write
-            // None, and so does a missing parameter.
+            // Undefined, and so does a missing parameter.
             return parameter != null
                 ? ((Visibility)value == Visibility.Visible ? (SensorOrientation)parameter : SensorOrientation.Undefined)
                 : SensorOrientation.Undefined;
