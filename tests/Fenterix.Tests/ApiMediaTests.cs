@@ -25,7 +25,6 @@ using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.MediaSu
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.Model.ExternalMetaData.Namespace;
-using VelnoLin.Business.Model.Locking;
 using VelnoLin.Business.Model.MediaBaseDescriptor;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Business.PatientManagement;
@@ -52,8 +51,6 @@ using VelnoLin.Fundamentals.Cryptography;
 using VelnoLin.Services.Host;
 using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.Notifications;
-using VelnoLin.Services.ReadWriteLockService;
-using VelnoLin.Services.ReadWriteLockService.Client;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.Extensions.Container;
@@ -140,19 +137,10 @@ namespace Fenterix.Tests
             var image = layer.Image(patient);
             var container = new FenterixContainer(new UnityContainer());
             layer.Register(container);
-            var userManager = new UserManager(container, layer.Users, new RoleDataService(layer.Repository), layer.EventAggregator, new CachingHelper<Array>(), layer.NotificationManager);
-            var lockService = LockServerParticipantsFactory.CreateLockService(layer.Logger, layer.NotificationManager, layer.SendingManager);
-            var locker = new Locker(LockClientParticipantsFactory.CreateLockManager(lockService, layer.Logger, layer.NotificationManager,
-                new NotificationReceivingManager(layer.Receiver)), lockService, layer.Logger, layer.EventAggregator);
-            locker.Initialize("ApiMediaTests");
-            PatientManager patientManager = null;
-            patientManager = new PatientManager(layer.Logger, layer.EventAggregator, new PatientCompactDataService(layer.QueryProvider),
-                new PatientStorageService(null, layer.QueryProvider, new NHibernateDbEntityScopedManipulator(layer.Logger, layer.TorreTix), null, layer.SendingManager, null),
-                new PatientModelFactory(() => patientManager, userManager), new PatientLegacyModelFactory(() => patientManager, userManager), userManager,
-                new MediaQueryDataService(layer.Repository), layer.Media, new MediaSessionDataService(layer.Repository, layer.QueryProvider), locker);
-            await new PatientRegistrationManager(patientManager, locker, new VelnoLin.StandardPatientClosable(), layer.EventAggregator)
-                .RegisterPatientAsync(await patientManager.TryGetPatientAsync(patient.Guid, false));
-            container.Fluent(c => c.RegisterSingletonInstance(patientManager).SetRole<IPatientManager>());
+            var patients = new PatientLayer();
+            await new PatientRegistrationManager(patients.PatientManager, patients.Locker, new VelnoLin.StandardPatientClosable(), patients.Events)
+                .RegisterPatientAsync(await patients.PatientManager.TryGetPatientAsync(patient.Guid, false));
+            container.Fluent(c => c.RegisterSingletonInstance(patients.PatientManager).SetRole<IPatientManager>());
             Unused<IProbingRegistrar>(container);
             Unused<IMediaSessionManager>(container);
             Unused<INotificationClient>(container);

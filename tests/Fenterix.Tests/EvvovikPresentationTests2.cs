@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Dynamic;
 using System.Windows;
 using Evvovik.Business.MediaDisplay;
 using Evvovik.Business.MediaDisplay.Contracts;
@@ -20,6 +19,7 @@ using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using Xunit;
 using ExposureResources = Evvovik.Exposure.Resources.Properties.Resources;
+using Calls = Fenterix.Tests.ProgramsTests.Calls;
 
 namespace Fenterix.Tests
 {
@@ -29,21 +29,6 @@ namespace Fenterix.Tests
     /// </summary>
     public class EvvovikPresentationTests2
     {
-        /// <summary>A workspace that records the calls it receives.</summary>
-        private sealed class Calls : DynamicObject
-        {
-            public Dictionary<string, Func<object[], object>> Answers { get; } = new Dictionary<string, Func<object[], object>>();
-
-            public List<(string Name, object[] Arguments)> Received { get; } = new List<(string, object[])>();
-
-            public override bool TryInvokeMember(InvokeMemberBinder binder, object[] args, out object result)
-            {
-                Received.Add((binder.Name, args));
-                result = Answers.TryGetValue(binder.Name, out var answer) ? answer(args) : null;
-                return true;
-            }
-        }
-
         /// <summary>The workflow: allows every step and records what is performed with which payload.</summary>
         private sealed class Workflow : IWorkflowManager
         {

@@ -189,7 +189,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// Answers the calls that a test names and records every call.
         /// </summary>
-        private sealed class Calls : DynamicObject
+        internal sealed class Calls : DynamicObject
         {
             public Dictionary<string, Func<object[], object>> Answers { get; } = new Dictionary<string, Func<object[], object>>();
 
