@@ -22,10 +22,7 @@ namespace Evvovik.Presentation.MediaManagement
         protected MediaCatalogViewModelBase(IFenterixEventAggregator eventAggregator, IMediaSummaryContainerBuilder mediaSummaryContainerBuilder,
                                             TimelineViewModel timelineViewModel, IUIDispatcherContext dispatcherContext)
         {
-            EventAggregator = eventAggregator;
-            MediaSummaryContainerBuilder = mediaSummaryContainerBuilder;
             TimelineViewModel = timelineViewModel;
-            DispatcherContext = dispatcherContext;
             TimelineViewModel.TimelineMediaViewModel.SelectedItems.CollectionChanged += (s, e) => OnSelectedItemsChanged();
             TimelineViewModel.TimelineSessionViewModel.SelectedItems.CollectionChanged += (s, e) => OnSelectedItemsChanged();
         }
@@ -33,12 +30,6 @@ namespace Evvovik.Presentation.MediaManagement
         public event EventHandler ResetSelectionRequired;
 
         public TimelineViewModel TimelineViewModel { get; }
-
-        protected IFenterixEventAggregator EventAggregator { get; }
-
-        protected IMediaSummaryContainerBuilder MediaSummaryContainerBuilder { get; }
-
-        protected IUIDispatcherContext DispatcherContext { get; }
 
         /// <summary>
         /// A timeline item was activated (e.g. double-clicked).
