@@ -6,7 +6,6 @@ namespace VelnoLin.Presentation.Common.InputEvents
     public enum KeyEventType
     {
         KeyDown,
-        KeyUp,
-        Down = KeyDown
+        KeyUp
     }
 }

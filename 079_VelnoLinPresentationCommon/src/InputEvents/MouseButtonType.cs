@@ -7,10 +7,9 @@ namespace VelnoLin.Presentation.Common.InputEvents
     {
         None,
         Left,
-        Middle,
+        Mid,
         Right,
         X1,
-        X2,
-        Mid = Middle
+        X2
     }
 }

@@ -1,8 +1,7 @@
 namespace VelnoLin.Presentation.Common.InputEvents
 {
     /// <summary>
-    /// What happened to the mouse. Interactors name the same event under more than one name; those
-    /// names share its value.
+    /// What happened to the mouse.
     /// </summary>
     public enum MouseEventType
     {
@@ -12,14 +11,6 @@ namespace VelnoLin.Presentation.Common.InputEvents
         Wheel,
         DoubleClick,
         Enter,
-        Leave,
-        Moved = Move,
-        ButtonDown = Down,
-        ButtonUp = Up,
-        MouseMove = Move,
-        MouseDown = Down,
-        MouseUp = Up,
-        MouseLeave = Leave,
-        ScrollWheel = Wheel
+        Leave
     }
 }

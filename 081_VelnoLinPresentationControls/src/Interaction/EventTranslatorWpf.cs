@@ -57,7 +57,7 @@ namespace VelnoLin.Presentation.Controls.Interaction
                     break;
 
                 case MouseButton.Middle:
-                    mb = MouseButtonType.Middle;
+                    mb = MouseButtonType.Mid;
                     break;
 
                 case MouseButton.Right:
@@ -86,7 +86,7 @@ namespace VelnoLin.Presentation.Controls.Interaction
             // Right, Middle, X1, X2 wins.
             if (e.LeftButton == MouseButtonState.Pressed) mb = MouseButtonType.Left;
             else if (e.RightButton == MouseButtonState.Pressed) mb = MouseButtonType.Right;
-            else if (e.MiddleButton == MouseButtonState.Pressed) mb = MouseButtonType.Middle;
+            else if (e.MiddleButton == MouseButtonState.Pressed) mb = MouseButtonType.Mid;
             else if (e.XButton1 == MouseButtonState.Pressed) mb = MouseButtonType.X1;
             else if (e.XButton2 == MouseButtonState.Pressed) mb = MouseButtonType.X2;
 

@@ -87,7 +87,7 @@ namespace VelnoLin.Presentation.Controls.Interaction
          var inputEventHandler = InputEvent;
          if (inputEventHandler == null) return;
 
-         inputEventHandler(_eventTranslator.CreateMouseButtonEvent(e, MouseEventType.ButtonDown));
+         inputEventHandler(_eventTranslator.CreateMouseButtonEvent(e, MouseEventType.Down));
       }
 
       protected override void OnMouseMove(MouseEventArgs e)
@@ -103,7 +103,7 @@ namespace VelnoLin.Presentation.Controls.Interaction
          var inputEventHandler = InputEvent;
          if (inputEventHandler == null) return;
 
-         inputEventHandler(_eventTranslator.CreateMouseButtonEvent(e, MouseEventType.ButtonUp));
+         inputEventHandler(_eventTranslator.CreateMouseButtonEvent(e, MouseEventType.Up));
       }
 
       protected override void OnMouseWheel(MouseWheelEventArgs e)

@@ -48,7 +48,7 @@ namespace VelnoLin.Presentation.Scenes3D.Tools
             switch (button)
             {
                 case MouseButtonType.Left: return Evvovik.Quatato.Visualization.MouseButtonType.Left;
-                case MouseButtonType.Middle: return Evvovik.Quatato.Visualization.MouseButtonType.Middle;
+                case MouseButtonType.Mid: return Evvovik.Quatato.Visualization.MouseButtonType.Middle;
                 case MouseButtonType.Right: return Evvovik.Quatato.Visualization.MouseButtonType.Right;
                 case MouseButtonType.X1: return Evvovik.Quatato.Visualization.MouseButtonType.XButton1;
                 case MouseButtonType.X2: return Evvovik.Quatato.Visualization.MouseButtonType.XButton2;

@@ -135,7 +135,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
                 if (e is MouseEvent mouseEvent)
                 {
                     // If the last queued event is a Mouse Move, replace it with the newest one
-                    if (mouseEvent.Type == MouseEventType.Moved)
+                    if (mouseEvent.Type == MouseEventType.Move)
                     {
                         int eventListLength = _inputEventsList.Count - 1;
 
@@ -144,7 +144,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
                         if (eventListLength >= 0 && _inputEventsList[eventListLength] is MouseEvent lastMouseEvent)
                         {
                             // This event needs to be replaced
-                            if (lastMouseEvent.Type == MouseEventType.Moved)
+                            if (lastMouseEvent.Type == MouseEventType.Move)
                             {
                                 _inputEventsList[eventListLength] = mouseEvent;
                                 return;

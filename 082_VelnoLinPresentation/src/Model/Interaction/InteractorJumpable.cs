@@ -24,28 +24,28 @@ namespace VelnoLin.Presentation.Model.Interaction
 
             // Start selection
             CreateTransition<MouseEvent>(idleState, selectState, 
-                e => e.Type == MouseEventType.MouseDown && e.Button == MouseButtonType.Left,
+                e => e.Type == MouseEventType.Down && e.Button == MouseButtonType.Left,
                 e => { });
 
             // Abort selection
             CreateTransition<MouseEvent>(selectState, idleState, 
-                e => e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Left, 
+                e => e.Type == MouseEventType.Up && e.Button == MouseButtonType.Left, 
                 e => { });
 
             // Leaving the view while selecting returns to idle, so a later move without a fresh
             // press never jumps.
             CreateTransition<MouseEvent>(selectState, idleState, 
-                e => e.Type == MouseEventType.MouseLeave, 
+                e => e.Type == MouseEventType.Leave, 
                 e => { });
 
             // Start jump
             CreateTransition<MouseEvent>(selectState, jumpState, 
-                e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.Left, 
+                e => e.Type == MouseEventType.Move && e.Button == MouseButtonType.Left, 
                 Jump);
 
             // End jump
             CreateTransition<MouseEvent>(jumpState, idleState,
-                e => e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Left,
+                e => e.Type == MouseEventType.Up && e.Button == MouseButtonType.Left,
                 e => { });
 
             // The interactor starts idle in the select context and only leaves it on a left press.

@@ -54,7 +54,7 @@ namespace VelnoLin.Presentation.Model.Interaction
             CreateTransition<MouseEvent>(moveState, hoverState, e => (e.Type == MouseEventType.Up) && (e.Button == MouseButtonType.Left), MoveToHover);
             // Escape only aborts while moving; it returns to idle, not hover, so the cursor resets
             // until the next move event.
-            CreateTransition<KeyEvent>(moveState, idleState, e => (e.Type == KeyEventType.Down) && (e.Key == Key.Escape), Abort);
+            CreateTransition<KeyEvent>(moveState, idleState, e => (e.Type == KeyEventType.KeyDown) && (e.Key == Key.Escape), Abort);
         }
 
         protected abstract bool IsMouseOverMovable(MouseEvent me);

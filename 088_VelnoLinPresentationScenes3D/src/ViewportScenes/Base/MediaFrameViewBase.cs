@@ -636,7 +636,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
                 // Interaction counts as active inside the scene ROI. Scroll wheel events count as
                 // active anywhere in the view.
                 ViewModel.InteractionActive = SceneViewObj.Scene.IsPointInsideROI(inputPosition) ||
-                                              mouseEvent.Type == MouseEventType.ScrollWheel;
+                                              mouseEvent.Type == MouseEventType.Wheel;
             }
 
             // The Quatato interactor sees every event first. Its ref flag tells the view model
