@@ -76,11 +76,11 @@ namespace VelnoLin.Business.OrderManagement
         {
             switch (notification.OrderNotificationAction)
             {
-                case OrderNotificationAction.OrderRaised:
+                case OrderNotificationAction.Create:
                     return OrderEventAction.Created;
-                case OrderNotificationAction.OrderUpdated:
+                case OrderNotificationAction.Update:
                     return OrderEventAction.Modified;
-                case OrderNotificationAction.OrderCancelled:
+                case OrderNotificationAction.Delete:
                     return OrderEventAction.Deleted;
                 default:
                     // An unknown action throws inside the receive handler, so no OrderEvent is

@@ -177,7 +177,7 @@ namespace VelnoLin.Business.MediaManagement
 
 			var modelRootGuid = GetRoot(model).Guid;
 
-			var notification = new MediaDeleteNotification(modifiedMediaGuids.ToList(), modelRootGuid, MediaDeleteAction.Delete);
+			var notification = new MediaDeleteNotification(modifiedMediaGuids.ToList(), modelRootGuid, MediaDeleteAction.SoftDelete);
 			using (new NotificationScope(NotificationScopeSelection.DisableSending))
 			{
 				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, modelRootGuid));

@@ -131,7 +131,7 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
                         {
                             _notificationSendingManager.PublishNotificationAsync(
                                 new PublishUseCaseNotificationRequest(new MediaInfoChangedNotification
-                                    (_mediaRoot.Guid, MediaInfoChangeType.DapChanged)));
+                                    (_mediaRoot.Guid, MediaInfoChangeType.LocalOnly)));
                         }
 
                         saveResult = true;

@@ -14,8 +14,7 @@ namespace VelnoLin.Data.Notifications.Dto.V1.Media
         SoftDelete,
         ReversibleDelete,
         IrreversibleDelete,
-        Restore,
-        Delete = SoftDelete
+        Restore
     }
 
     public class MediaDeleteNotification

@@ -19,12 +19,11 @@ namespace VelnoLin.Data.Notifications.Dto.V1.NotificationEnums
 
     /// <summary>
     /// Which part of a medium's information changed. A change of the dose area product (the one
-    /// change that is told this way) concerns only the clients' local view.
+    /// change that is told this way) concerns only the clients' local view: LocalOnly.
     /// </summary>
     public enum MediaInfoChangeType
     {
-        LocalOnly,
-        DapChanged = LocalOnly
+        LocalOnly
     }
 
     /// <summary>

@@ -3,17 +3,13 @@ using System;
 namespace VelnoLin.Data.Notifications.Dto.V1.Order
 {
     /// <summary>
-    /// What happened to an order. The data service names the actions Create, Update and Delete;
-    /// the clients know them as an order raised, updated and cancelled.
+    /// What happened to an order.
     /// </summary>
     public enum OrderNotificationAction
     {
         Create,
         Update,
-        Delete,
-        OrderRaised = Create,
-        OrderUpdated = Update,
-        OrderCancelled = Delete
+        Delete
     }
 
     /// <summary>
