@@ -128,19 +128,19 @@ namespace Evvovik.Api.AppServices.V5.Device
             switch (classicTakeType)
             {
                 case "XI":
-                    return AppServices.V3.Types.Media.ClassicTakeType.TijImage;
+                    return AppServices.V3.Types.Media.ClassicTakeType.Ceph;
 
                 case "XV":
-                    return AppServices.V3.Types.Media.ClassicTakeType.TileImage;
+                    return AppServices.V3.Types.Media.ClassicTakeType.Volume;
 
                 case "XC":
-                    return AppServices.V3.Types.Media.ClassicTakeType.TicImage;
+                    return AppServices.V3.Types.Media.ClassicTakeType.Unknown;
 
                 case "XP":
-                    return AppServices.V3.Types.Media.ClassicTakeType.TipImage;
+                    return AppServices.V3.Types.Media.ClassicTakeType.Pan;
 
                 case "XS":
-                    return AppServices.V3.Types.Media.ClassicTakeType.TisImage;
+                    return AppServices.V3.Types.Media.ClassicTakeType.Intraoral;
 
                 default:
                     throw new ArgumentOutOfRangeException("classicTakeType", classicTakeType, null);

@@ -3,8 +3,7 @@ namespace Evvovik.Api.AppServices.V3.Types.Media
     /// <summary>
     /// The take types a V3 device accepts. The V3 service stores them as the two-letter codes of
     /// the classic take order types (Ceph XI, Pan XP, Intraoral XS, Volume XV, Unknown XC); the V5
-    /// service reads stored codes back under the image names, each the same value as the type
-    /// that writes its code.
+    /// service reads stored codes back into the type that writes each code.
     /// </summary>
     public enum ClassicTakeType
     {
@@ -12,11 +11,6 @@ namespace Evvovik.Api.AppServices.V3.Types.Media
         Pan,
         Intraoral,
         Volume,
-        Unknown,
-        TijImage = Ceph,
-        TipImage = Pan,
-        TisImage = Intraoral,
-        TileImage = Volume,
-        TicImage = Unknown
+        Unknown
     }
 }
