@@ -23,9 +23,18 @@ namespace VelnoLin.Business.Provisioning.JobEngine
         {
             // An explicitly set dispatcher wins; otherwise the current application's dispatcher is
             // used, which can be null.
-            get { return _uiDispatcher ?? System.Windows.Application.Current?.Dispatcher; }
+            get { return _uiDispatcher ?? ApplicationDispatcher(); }
             set { _uiDispatcher = value; }
         }
+
+        /// <summary>
+        /// No application runs where WPF's framework assembly is not loaded, so its application type is looked up
+        /// only where it is (Mono has none).
+        /// </summary>
+        private static Dispatcher ApplicationDispatcher() =>
+            AppDomain.CurrentDomain.GetAssemblies().Any(assembly => assembly.GetName().Name == "PresentationFramework") ? CurrentApplicationDispatcher() : null;
+
+        private static Dispatcher CurrentApplicationDispatcher() => System.Windows.Application.Current?.Dispatcher;
 
         public static async Task<Response> ExecuteJobAsync(
             IEnumerable<AsyncActionStep> asyncSteps,

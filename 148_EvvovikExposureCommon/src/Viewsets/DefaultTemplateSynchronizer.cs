@@ -68,17 +68,23 @@ namespace Evvovik.Exposure.Common.Viewsets
                        null, string.Empty);
                     _mediaBaseDescriptorManager.SaveMediaBaseDescriptorModel(mediaDescriptorModel);
 
-                    // The icon is rendered from the template layout at the normed scale and saved
-                    // as PNG.
-                    var bitmapSource = _viewsetRenderer.Render(new ViewsetDto
-                    {
-                        TotalSize = template.TotalSize,
-                        ViewBoxes = template.ViewBoxes
-                    }, true, false, ViewsetDefinitions.NormedScale);
-                    var icon = bitmapSource.ToPngStream().ToArray();
-                    _mediaBaseDescriptorManager.UpdateIcon(mediaDescriptorModel.LogicalName, icon);
+                    _mediaBaseDescriptorManager.UpdateIcon(mediaDescriptorModel.LogicalName, RenderIcon(template));
                 }
             }
+        }
+
+        /// <summary>
+        /// The icon is rendered from the template layout at the normed scale and saved as PNG. Only this method
+        /// touches the WPF bitmap types.
+        /// </summary>
+        private byte[] RenderIcon(ViewsetTemplateDto template)
+        {
+            var bitmapSource = _viewsetRenderer.Render(new ViewsetDto
+            {
+                TotalSize = template.TotalSize,
+                ViewBoxes = template.ViewBoxes
+            }, true, false, ViewsetDefinitions.NormedScale);
+            return bitmapSource.ToPngStream().ToArray();
         }
 
         /// <summary>
