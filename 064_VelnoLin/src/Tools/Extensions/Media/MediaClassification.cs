@@ -104,6 +104,30 @@ namespace VelnoLin.Tools.Extensions.Media
         External,
         Awarium,
         Remote,
-        UnknownMultimedia
+        UnknownMultimedia,
+
+        PhotoStimulableStorage,
+        Scratchbox,
+        Label,
+        BitesWick,
+
+        Model,
+        CephVolume,
+        FindingBase,
+        ViewSet,
+        File,
+        PatientPicture,
+        Document,
+        Virtuo,
+        PanoramaOverview,
+        AWS,
+        Evvovik,
+        Video,
+        ClinCheck,
+        PanoramaSplitScreen,
+        Dolphin3DReport,
+        StructuredLight,
+        RayXarm,
+        MediaTag
     }
 }
