@@ -1,10 +1,9 @@
 using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Services.LockingService.Contracts.Service;
-using VelnoLin.Services.LockingService.Contracts.Service.Configuration;
-using VelnoLin.Services.LockingService.Service;
 using VelnoLin.Services.NotificationService.Server;
 using VelnoLin.Services.ProvisioningService.Contracts;
+using VelnoLin.Services.ReadWriteLockService.Contracts;
 using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.Extensions.Container.Contracts;
@@ -15,8 +14,8 @@ namespace VelnoLin.Services.Host
 {
     /// <summary>
     /// What the server program adds to the configurations of its role and layer: the discovery registrar, the Web API
-    /// address resolver and the hosts of the WCF services that the clients name (locking, provisioning, notification; the
-    /// maintenance contract has no operation to serve). Its bootstrapper runs in the Server execution context: the API
+    /// address resolver and the hosts of the WCF services that the clients name (locking, read-write lock, provisioning,
+    /// notification; the maintenance contract has no operation to serve). Its bootstrapper runs in the Server execution context: the API
     /// configuration loads the facade stubs of that context and the module catalog the server-role modules. The server's
     /// other facade stubs name other contexts; after the modules, this loads the stubs of each of those contexts as the
     /// API configuration loads the stubs of its own, into the same container.
@@ -38,9 +37,6 @@ namespace VelnoLin.Services.Host
             container.RegisterSingletonInstance<VelnoLin.Services.NotificationService.Contracts.INotificationSender, NotificationServiceSender>();
             // The in-process API's notification client (V1/V2 stubs), over the server's sender and receiver.
             container.RegisterSingletonInstance<INotificationClient, VelnoLin.Services.NotificationService.Legacy.NotificationClient>();
-            // The locking service that the server hosts, and the media locks that the server's own stubs take through it.
-            container.RegisterSingletonInstance<ILockingService>(new LockingServiceFacade(new LockingServiceLogic(LockingServiceConfiguration.Section.LeaseTimeout)));
-            container.RegisterSingletonInstance<VelnoLin.Services.LockingService.Contracts.Client.ILockManager, VelnoLin.Services.LockingService.Client.LockManager>();
         }
 
         public override void InitializeComponents(QuaraRix container)
@@ -48,6 +44,7 @@ namespace VelnoLin.Services.Host
             // The WCF services that the clients reach under these endpoint names; no stub or module registers their hosts.
             var hosts = container.Resolve<IServiceHostRegistrar>();
             hosts.RegisterHost(container.Resolve<ILockingService>, "lockingService", new ServiceMetadata<ILockingService>());
+            hosts.RegisterHost(container.Resolve<ILockService>, "lockService", new ServiceMetadata<ILockService>());
             hosts.RegisterHost(container.Resolve<IProvisioningService>, "provisioningService", new ServiceMetadata<IProvisioningService>());
             hosts.RegisterHost(container.Resolve<INotificationService>, "notificationService", new ServiceMetadata<INotificationService>());
         }

@@ -3,6 +3,7 @@ using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Common.Registration.Extensions;
 using VelnoLin.Services.ReadWriteLockService.Contracts;
+using VelnoLin.Services.LockingService.Contracts.Service;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.FindingManagement.Contracts;
 using VelnoLin.Data.OrderManagement.Contracts;
@@ -39,6 +40,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterClientProxy<IExternalMetadataRepository>("externalMetadataRepository");
             container.RegisterClientProxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService");
             container.RegisterClientProxy<ILockService>("lockService");
+            container.RegisterClientProxy<ILockingService>("lockingService");
             container.RegisterClientProxy<IMediaSessionDataService>("mediaSessionDataService");
             container.RegisterClientProxy<IMediaQueryDataService>("mediaQueryDataService");
             container.RegisterClientProxy<ILegacyPatientDataService>("legacyPatientDataService");

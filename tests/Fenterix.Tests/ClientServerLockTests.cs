@@ -1,0 +1,44 @@
+using System;
+using System.Linq;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using VelnoLin.Services.ReadWriteLockService.Contracts;
+using VelnoLin.Services.ReadWriteLockService.Contracts.Exceptions;
+using VelnoLin.Tools.Communication;
+using VelnoLin.Tools.Extensions.Communication.WcfProxy;
+using VelnoLin.Tools.Extensions.Logging;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The read-write lock service that the clients' "lockService" endpoint names, as the server program hosts it.
+    /// </summary>
+    [Collection(nameof(ServerProgramTests))]
+    public class ClientServerLockTests : IClassFixture<ServerProgramFixture>
+    {
+        private readonly ServerProgramFixture _server;
+
+        public ClientServerLockTests(ServerProgramFixture server) => _server = server;
+
+        /// <summary>
+        /// Through the code's own client proxy, a write lock that one client holds refuses another client's write lock on
+        /// the same media with the blocking lock's owner.
+        /// </summary>
+        [Fact]
+        public void AWriteLockTakenThroughTheHostedLockServiceIsRefusedToAnotherClient()
+        {
+            var address = new EndpointAddress(new Uri(_server.Services + "lockService"));
+            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(ILockService)), new BasicHttpBinding(), address);
+            var locks = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<ILockService>(), endpoint);
+            var media = Guid.NewGuid();
+            locks.Register("first", "first");
+            locks.Register("second", "second");
+
+            locks.AcquireLocks("first", new[] { new LockRequest(media, LockLevel.Write, LockType.Media) });
+
+            var refused = Assert.Throws<FaultException<LockFault>>(() => locks.AcquireLocks("second", new[] { new LockRequest(media, LockLevel.Write, LockType.Media) }));
+            Assert.Equal("first", refused.Detail.BlockingLocks.Single().Owner);
+        }
+    }
+}
