@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -158,7 +159,7 @@ namespace Fenterix.Tests
 
         private sealed class Host : IRawDataEraserContext, IPatientManagerFacade, IMediaSummaryGatewayFacade, IMetadataFacade, ILoggerFacade
         {
-            private readonly Dictionary<string, byte[]> _store = new Dictionary<string, byte[]>();
+            private readonly ConcurrentDictionary<string, byte[]> _store = new ConcurrentDictionary<string, byte[]>();
             private readonly List<IMediaSummaryFacade> _summaries = new List<IMediaSummaryFacade>();
             private readonly Guid _patient = Guid.NewGuid();
 
@@ -217,7 +218,7 @@ namespace Fenterix.Tests
                 => _store.ContainsKey(Key(anchorGuid, metadataNamespace, metadataPath));
 
             public void DeleteMetadata(Guid anchorGuid, string metadataNamespace, string metadataPath)
-                => _store.Remove(Key(anchorGuid, metadataNamespace, metadataPath));
+                => _store.TryRemove(Key(anchorGuid, metadataNamespace, metadataPath), out _);
 
             public void Debug(object message) => Log.Add(message.ToString());
             public void Info(object message) => Log.Add(message.ToString());
