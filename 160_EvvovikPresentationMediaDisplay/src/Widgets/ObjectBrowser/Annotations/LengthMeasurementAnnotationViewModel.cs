@@ -10,15 +10,21 @@ using System.Windows.Media.Imaging;
 namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Annotations
 {
     /// <summary>
-    /// Annotation row for a length measurement: the length with two decimals and the unit of its frame.
+    /// Annotation row for a length measurement: the length with two decimals and the unit of its frame. A reference
+    /// measurement's row is the same but for its icon.
     /// </summary>
     public class LengthMeasurementAnnotationViewModel : AnnotationViewModel
     {
-        private readonly ILengthMeasurementModel _annotation;
+        private readonly ILengthMeasurementModelBase _annotation;
         private readonly ImageSource _typeIcon;
         private readonly IFenterixUICommand _confirmColorCommand;
 
         internal LengthMeasurementAnnotationViewModel(ILengthMeasurementModel annotation, Action removeAnnotation, Action annotationSelected)
+            : this(annotation, "IconMeasurementLength.png", removeAnnotation, annotationSelected)
+        {
+        }
+
+        protected LengthMeasurementAnnotationViewModel(ILengthMeasurementModelBase annotation, string iconName, Action removeAnnotation, Action annotationSelected)
             : base(annotation, removeAnnotation, annotationSelected)
         {
             _annotation = annotation;
@@ -27,7 +33,7 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Annotations
                 RaisePropertyChanged(() => CurrentValue);
             };
 
-            _typeIcon = new BitmapImage(new Uri("pack://application:,,,/VelnoLin.Resources;component/Icons/IconMeasurementLength.png", UriKind.Absolute));
+            _typeIcon = new BitmapImage(new Uri("pack://application:,,,/VelnoLin.Resources;component/Icons/" + iconName, UriKind.Absolute));
             // As for the angle: the picked colour reaches the model only when confirmed.
             _confirmColorCommand = new FenterixUICommand(o =>
             {

@@ -1,60 +1,16 @@
 using VelnoLin.Business.MediaManagement.Contracts.Annotations;
-using VelnoLin.Presentation.Common.Commands;
-using VelnoLin.Presentation.Common.Contracts;
-using VelnoLin.Presentation.Common.Contracts.Extensions;
 using System;
-using System.ComponentModel;
-using System.Windows.Media;
-using System.Windows.Media.Imaging;
 
 namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Annotations
 {
     /// <summary>
     /// Annotation row for a reference measurement (the length that calibrates its frame): the length with two decimals and the unit of its frame.
     /// </summary>
-    public class ReferenceMeasurementAnnotationViewModel : AnnotationViewModel
+    public class ReferenceMeasurementAnnotationViewModel : LengthMeasurementAnnotationViewModel
     {
-        private readonly IReferenceMeasurementModel _annotation;
-        private readonly ImageSource _typeIcon;
-        private readonly IFenterixUICommand _confirmColorCommand;
-
         internal ReferenceMeasurementAnnotationViewModel(IReferenceMeasurementModel annotation, Action removeAnnotation, Action annotationSelected)
-            : base(annotation, removeAnnotation, annotationSelected)
+            : base(annotation, "IconMeasurementReference.png", removeAnnotation, annotationSelected)
         {
-            _annotation = annotation;
-            ((INotifyPropertyChanged)_annotation).PropertyChanged += (s, e) =>
-            {
-                RaisePropertyChanged(() => CurrentValue);
-            };
-
-            _typeIcon = new BitmapImage(new Uri("pack://application:,,,/VelnoLin.Resources;component/Icons/IconMeasurementReference.png", UriKind.Absolute));
-            // As for the angle: the picked colour reaches the model only when confirmed.
-            _confirmColorCommand = new FenterixUICommand(o =>
-            {
-                _annotation.Color = PickedColor;
-            });
-
-            PickedColor = Color;
-        }
-
-        public override ImageSource TypeIcon
-        {
-            get { return _typeIcon; }
-        }
-
-        public override string CurrentValue
-        {
-            get { return _annotation.Length.ToString("F2") + " " + _annotation.LengthUnit?.LogicalUnit.ToDisplayText(); }
-        }
-
-        public override IFenterixUICommand ConfirmColorCommand
-        {
-            get { return _confirmColorCommand; }
-        }
-
-        public override bool HasDetailsContent
-        {
-            get { return false; }
         }
     }
 }
