@@ -16,13 +16,24 @@ namespace Fenterix.Tests
         /// <summary>
         /// The stored summary of one media node, as the media manager reads it before it loads models.
         /// </summary>
-        private sealed class Summary : IMediaSummary
+        internal sealed class Summary : IMediaSummary
         {
             public Summary(Guid guid, Guid rootGuid, Guid? parentGuid)
             {
                 Guid = guid;
                 RootGuid = rootGuid;
                 ParentGuid = parentGuid;
+            }
+
+            /// <summary>
+            /// A medium of its own (a root): its preview and whether it is outsourced.
+            /// </summary>
+            public Summary(string previewImagePath, bool isOutsourced)
+                : this(Guid.NewGuid(), Guid.Empty, null)
+            {
+                RootGuid = Guid;
+                PreviewImagePath = previewImagePath;
+                IsOutsourced = isOutsourced;
             }
 
             public int Id => 0;
@@ -37,9 +48,9 @@ namespace Fenterix.Tests
             public DateTime CreationTimeStamp => DateTime.MinValue;
             public DateTime InsertionTimeStamp => DateTime.MinValue;
             public DateTime? LatestUseDateTime => null;
-            public string PreviewImagePath => null;
+            public string PreviewImagePath { get; }
             public string ImportHash => null;
-            public bool IsOutsourced => false;
+            public bool IsOutsourced { get; }
             public bool IsDeleted => false;
             public bool IsHidden => false;
             public bool IsMediaTypeRegistered => true;

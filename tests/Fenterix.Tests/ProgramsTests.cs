@@ -170,11 +170,11 @@ namespace Fenterix.Tests
         [Fact]
         public void ThePreviewImageGeneratorChoosesTheMediaWithoutAPreview()
         {
-            var volumeWithoutPreview = new VolumeMediaSummary(new MediaNode(null, false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()), new Lazy<VolumeHeader>(() => default));
-            var volumeWithPreview = new VolumeMediaSummary(new MediaNode("preview.png", false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()), new Lazy<VolumeHeader>(() => default));
-            var surfaceWithoutPreview = new SurfaceMediaSummary(new MediaNode(null, false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()));
-            var outsourcedSurface = new SurfaceMediaSummary(new MediaNode(null, true), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()));
-            var mesh = new MeshMediaSummary(new MediaNode(null, false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()));
+            var volumeWithoutPreview = new VolumeMediaSummary(new MediaManagementTests.Summary(null, false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()), new Lazy<VolumeHeader>(() => default));
+            var volumeWithPreview = new VolumeMediaSummary(new MediaManagementTests.Summary("preview.png", false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()), new Lazy<VolumeHeader>(() => default));
+            var surfaceWithoutPreview = new SurfaceMediaSummary(new MediaManagementTests.Summary(null, false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()));
+            var outsourcedSurface = new SurfaceMediaSummary(new MediaManagementTests.Summary(null, true), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()));
+            var mesh = new MeshMediaSummary(new MediaManagementTests.Summary(null, false), new Lazy<MediaBaseMetadata>(() => new MediaBaseMetadata()));
             var media = new Calls();
             media.Answers["GetAllPatients"] = _ => new List<IPatientModel> { new Calls().ActLike<IPatientModel>() };
             media.Answers["GetSummarySet"] = _ => new SummarySet(new IMediaSummary[] { volumeWithoutPreview, volumeWithPreview, surfaceWithoutPreview, outsourcedSurface, mesh });
@@ -216,44 +216,6 @@ namespace Fenterix.Tests
             public SummarySet(IReadOnlyCollection<IMediaSummary> summaries) => Summaries = summaries;
 
             public IReadOnlyCollection<IMediaSummary> Summaries { get; }
-        }
-
-        /// <summary>
-        /// The stored summary of one medium: its preview and whether it is outsourced.
-        /// </summary>
-        private sealed class MediaNode : IMediaSummary
-        {
-            public MediaNode(string previewImagePath, bool isOutsourced)
-            {
-                PreviewImagePath = previewImagePath;
-                IsOutsourced = isOutsourced;
-            }
-
-            public int Id => 0;
-            public Guid Guid { get; } = Guid.NewGuid();
-            public Guid RootGuid => Guid;
-            public Guid? ParentGuid => null;
-            public Guid? PatientGuid => null;
-            public Guid? OrderGuid => null;
-            public string Name => Guid.ToString();
-            public bool IsInitial => false;
-            public bool? WasCreatedOnSite => null;
-            public DateTime CreationTimeStamp => DateTime.MinValue;
-            public DateTime InsertionTimeStamp => DateTime.MinValue;
-            public DateTime? LatestUseDateTime => null;
-            public string PreviewImagePath { get; }
-            public string ImportHash => null;
-            public bool IsOutsourced { get; }
-            public bool IsDeleted => false;
-            public bool IsHidden => false;
-            public bool IsMediaTypeRegistered => true;
-            public ClassicRegionCollection AnatomicRegionLight => null;
-            public IMediaBaseDescriptorModel MediaDescriptor => null;
-            public DateTime? MediaModified => null;
-            public MediaState State => default;
-            public bool? IsReimport => null;
-            public OutsourcingInfo GetOutsourcingInfo() => null;
-            public IPatientInfo TryGetPatient() => null;
         }
 
         /// <summary>
