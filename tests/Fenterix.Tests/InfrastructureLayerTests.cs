@@ -1,21 +1,23 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
 using System.Web.Http;
-using System.Web.Http.Dependencies;
-using System.Web.Http.Dispatcher;
+using Microsoft.Practices.Unity;
 using ProtoBuf.Meta;
 using VelnoLin.Common.Protobuf;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Data.UserManagement;
 using VelnoLin.Data.UserManagement.Client;
+using VelnoLin.Data.UserManagement.Contracts;
 using VelnoLin.Data.UserManagement.WebApi;
 using VelnoLin.Infrastructure.DatabaseManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
+using VelnoLin.Services.Host;
+using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.WebApi.Serialization;
 using VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf;
 using ProvisioningJobRepository = VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob.ProvisioningJobRepository;
 using Xunit;
@@ -90,12 +92,11 @@ namespace Fenterix.Tests
             var serializer = new ProtobufSerializer(new ProtobufTypeModelProvider(RuntimeTypeModel.Create()));
             var service = new RoleDataService(new NHibernateDataRepository(torreTix, LoggerService.GetInstance()));
 
-            var config = new HttpConfiguration();
-            config.Services.Replace(typeof(IHttpControllerTypeResolver), new OnlyRoleController());
-            config.DependencyResolver = new RoleControllerResolver(() => new RoleDataServiceController(service, new ProtobufSerializer(
-                new ProtobufTypeModelProvider(RuntimeTypeModel.Create()))));
-            config.MapHttpAttributeRoutes();
-            config.EnsureInitialized();
+            // The server's own Web API configuration, whose container builds the controller.
+            var container = new FenterixContainer(new UnityContainer());
+            container.RegisterSingletonInstance<IRoleDataService>(service);
+            container.RegisterSingletonInstance<ISerializer>(new ProtobufSerializer(new ProtobufTypeModelProvider(RuntimeTypeModel.Create())));
+            var config = WebApiHost.CreateConfiguration(container, new[] { typeof(RoleDataServiceController) }, "/");
 
             var client = new RoleDataServiceClient(new HttpClient(new HttpServer(config)) { BaseAddress = new Uri("http://localhost/") }, serializer);
             var name = "Radiologist-" + Guid.NewGuid().ToString("N");
@@ -107,28 +108,6 @@ namespace Fenterix.Tests
             Assert.Contains(client.GetAll(), role => role.Guid == saved.Guid);
             // The service's refusal reaches the client as the failed call.
             Assert.Throws<InvalidOperationException>(() => client.GetUserRoleByName(""));
-        }
-
-        private sealed class OnlyRoleController : IHttpControllerTypeResolver
-        {
-            public ICollection<Type> GetControllerTypes(IAssembliesResolver assembliesResolver) => new[] { typeof(RoleDataServiceController) };
-        }
-
-        private sealed class RoleControllerResolver : IDependencyResolver
-        {
-            private readonly Func<object> _controller;
-
-            public RoleControllerResolver(Func<object> controller) => _controller = controller;
-
-            public object GetService(Type serviceType) => serviceType == typeof(RoleDataServiceController) ? _controller() : null;
-
-            public IEnumerable<object> GetServices(Type serviceType) => Enumerable.Empty<object>();
-
-            public IDependencyScope BeginScope() => this;
-
-            public void Dispose()
-            {
-            }
         }
     }
 }

@@ -129,8 +129,9 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The password tool (105): the administrator password must not be empty, must hold a lower-case and an
-        /// upper-case letter, a digit and another sign in at least eight characters, and may be at most 255 long.
+        /// The password tool (105): the administrator password must not be empty nor a standard password, must hold a
+        /// lower-case and an upper-case letter, a digit and another sign in at least eight characters, and may be at
+        /// most 255 long.
         /// </summary>
         [Fact]
         public void ThePasswordToolRefusesAnAdministratorPasswordAgainstItsRules()
@@ -157,6 +158,8 @@ namespace Fenterix.Tests
             }
 
             Assert.IsType<PasswordValidationException>(Validate(" "));
+            // The installation's standard passwords are refused as a password of the history.
+            Assert.Equal(NET_API_STATUS.NERR_PasswordHistConflict, Assert.IsType<PasswordPolicyException>(Validate("<DEFAULT_PASSWORD_1>")).StatusCode);
             Assert.Equal(NET_API_STATUS.NERR_PasswordTooShort, Assert.IsType<PasswordPolicyException>(Validate("password1!")).StatusCode);
             Assert.Equal(NET_API_STATUS.NERR_PasswordTooShort, Assert.IsType<PasswordPolicyException>(Validate("Pa1!")).StatusCode);
             Assert.Equal(NET_API_STATUS.NERR_PasswordTooLong, Assert.IsType<PasswordPolicyException>(Validate("Pa1!" + new string('x', 252))).StatusCode);

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
-using System.Security.Cryptography.X509Certificates;
 using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Threading;
@@ -69,14 +68,7 @@ namespace Fenterix.Tests
             AppServices = $"http://localhost:{consumer.Attribute("AppServicesPort").Value}/{defaults.AppServicesUrlRoot}/";
             Services = $"http://localhost:{consumer.Attribute("DataServicesPort").Value}/{defaults.UrlRoot}/";
 
-            using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
-            {
-                store.Open(OpenFlags.ReadWrite);
-                if (store.Certificates.Find(X509FindType.FindBySubjectName, "Galdedor[DataEncryption]", false).Count == 0)
-                {
-                    store.Add(TestCertificates.DataEncryption());
-                }
-            }
+            TestCertificates.EnsureDataEncryptionInstalled();
 
             var start = new ProcessStartInfo("mono", "VelnoLin.Services.Host.exe")
             {

@@ -30,6 +30,7 @@ namespace Fenterix.Tests
         public void EveryServiceThatTheStandaloneServerConfigurationRegistersResolves()
         {
             Assert.Equal(string.Empty, DataLayerSqliteTests.Database.Value.Error);
+            TestCertificates.EnsureDataEncryptionInstalled();
             File.Copy(DataLayerSqliteTests.ConfigFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg"), true);
             // The configuration's registrations, read from a container of its own.
             var own = new UnityContainer();

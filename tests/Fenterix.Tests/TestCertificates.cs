@@ -10,6 +10,27 @@ namespace Fenterix.Tests
     /// </summary>
     internal static class TestCertificates
     {
+        private static readonly Lazy<bool> DataEncryptionInstalled = new Lazy<bool>(() =>
+        {
+            using (var store = new X509Store(StoreName.My, StoreLocation.CurrentUser))
+            {
+                store.Open(OpenFlags.ReadWrite);
+                if (store.Certificates.Find(X509FindType.FindBySubjectName, "Galdedor[DataEncryption]", false).Count == 0)
+                {
+                    store.Add(DataEncryption());
+                }
+            }
+
+            return true;
+        });
+
+        /// <summary>
+        /// Makes sure that the user's My store holds a data encryption certificate of an installation, which the
+        /// essential layer's data encryption (DataEncryptor.Instance) and the server program read from there: the test
+        /// one where the store lacks it. Every test that runs either calls this first.
+        /// </summary>
+        public static void EnsureDataEncryptionInstalled() => _ = DataEncryptionInstalled.Value;
+
         public static X509Certificate2 DataEncryption() => Load(DataEncryptionPfx);
 
         public static X509Certificate2 Other() => Load(OtherPfx);
