@@ -1,9 +1,11 @@
 using System;
 using System.Diagnostics;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Navigation;
+using Evvovik.Galdedor.PasswordTool.ViewModels;
 using Evvovik.Sidexis.PasswordTool.ViewModels;
 
 
@@ -64,6 +66,14 @@ namespace Evvovik.Sidexis.PasswordTool
             {
                 DragMove();
             }
+        }
+
+
+        private void PasswordBox_OnPasswordChanged(object sender, RoutedEventArgs args)
+        {
+            // PasswordBox.Password is not bindable, so the box hands its text to its setting's Password.
+            var passwordBox = (PasswordBox) sender;
+            ((PasswordSettingsViewModelBase) passwordBox.DataContext).Password = passwordBox.Password;
         }
 
 
