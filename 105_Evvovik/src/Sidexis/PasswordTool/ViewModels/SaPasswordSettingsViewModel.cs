@@ -25,6 +25,7 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
         {
             _databaseDescriptorManager = databaseDescriptorManager;
             Description = Resources.PasswordDescription_Sa;
+            IsEditEnabled = CanChangeSaDbPassword();
         }
         #endregion
 

@@ -28,6 +28,7 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
         {
             _databaseDescriptorManager = databaseDescriptorManager;
             Description = Resources.PasswordDescription_Admin;
+            IsEditEnabled = true;
         }
 
         /// <summary>

@@ -51,6 +51,7 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
         {
             _databaseDescriptorManager = databaseDescriptorManager;
             Description = Resources.PasswordDescription_Service;
+            IsEditEnabled = CanSetPassword();
         }
 
         #region Properties
