@@ -49,9 +49,21 @@ namespace VelnoLin.Tools.Extensions.Modularity
         {
         }
 
+        /// <summary>
+        /// A module names its dictionary in the assembly that it was built into,
+        /// pack://application:,,,/&lt;Assembly&gt;;component/&lt;path&gt;; the one library (Fenterix) holds every module's
+        /// page under &lt;Assembly&gt;/&lt;path&gt; (Fenterix.csproj names each so).
+        /// </summary>
+        public static Uri InLibrary(Uri moduleResourceDictionaryUri)
+        {
+            var uri = moduleResourceDictionaryUri.OriginalString;
+            var assemblyAndPath = uri.Substring(uri.IndexOf(",,,/", StringComparison.Ordinal) + 4);
+            return new Uri("pack://application:,,,/Fenterix;component/" + assemblyAndPath.Replace(";component/", "/"));
+        }
+
         private void MergeResourceDictionary()
         {
-            Application.Current?.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = ModuleResourceDictionaryUri });
+            Application.Current?.Resources.MergedDictionaries.Add(new ResourceDictionary { Source = InLibrary(ModuleResourceDictionaryUri) });
         }
     }
 }

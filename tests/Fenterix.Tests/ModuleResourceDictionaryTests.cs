@@ -1,0 +1,71 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Resources;
+using System.Runtime.Serialization;
+using VelnoLin.Tools.Extensions.Modularity;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    public class ModuleResourceDictionaryTests
+    {
+        // The first stage merges each module's dictionary from the library (FenterixModuleBase.InLibrary): a page that
+        // the markup compiler put into Fenterix.g.resources as BAML, under its lower-case resource name.
+        [Fact]
+        public void EachModuleDictionaryIsABamlResourceOfTheLibrary()
+        {
+            var library = typeof(FenterixModuleBase).Assembly;
+            var resources = new HashSet<string>();
+            using (var reader = new ResourceReader(library.GetManifestResourceStream("Fenterix.g.resources")))
+            {
+                var entries = reader.GetEnumerator();
+                while (entries.MoveNext())
+                    resources.Add((string)entries.Key);
+            }
+
+            Type[] types;
+            try
+            {
+                types = library.GetTypes();
+            }
+            catch (ReflectionTypeLoadException e)
+            {
+                types = e.Types.Where(type => type != null).ToArray();
+            }
+
+            var modules = types.Where(type => !type.IsAbstract && type.IsSubclassOf(typeof(FenterixModuleBase))
+                && type.GetProperty(nameof(FenterixModuleBase.ModuleResourceDictionaryUri)).DeclaringType != typeof(FenterixModuleBase)).ToList();
+
+            // WPF registers the pack scheme when it starts (System.IO.Packaging); the modules' URIs need it.
+            if (!UriParser.IsKnownScheme("pack"))
+                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+
+            var missing = new List<string>();
+            foreach (var type in modules)
+            {
+                // The field initializers that hold the URI run before the constructor's body, which may need services
+                // (null here).
+                var module = (FenterixModuleBase)FormatterServices.GetUninitializedObject(type);
+                var constructor = type.GetConstructors()[0];
+                try
+                {
+                    constructor.Invoke(module, new object[constructor.GetParameters().Length]);
+                }
+                catch (TargetInvocationException)
+                {
+                }
+
+                var uri = FenterixModuleBase.InLibrary(module.ModuleResourceDictionaryUri).OriginalString;
+                var name = uri.Substring(uri.IndexOf(";component/", StringComparison.Ordinal) + 11).ToLowerInvariant().Replace(".xaml", ".baml");
+                if (!resources.Contains(name))
+                    missing.Add(type.FullName + ": " + name);
+            }
+
+            // All fourteen modules that name one loaded here, none was dropped with the types that need WPF.
+            Assert.Equal(14, modules.Count);
+            Assert.Empty(missing);
+        }
+    }
+}
