@@ -8,7 +8,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
     /// <summary>
     /// Reads and rewrites the connection string, driver and dialect properties of an NHibernate
-    /// configuration file, for SQL Server or SQL Server Compact only.
+    /// configuration file, for SQL Server or SQL Server Compact; a SQLite file is read as
+    /// DatabaseDescriptorReaderWriter reads it.
     /// </summary>
     public static class HibernateManagement
     {
@@ -48,8 +49,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 throw new ConfigurationErrorsException(string.Format("Unable to find element '{0}' with namespace '{1}' in Hibernate configuration file '{2}'.", XpathConnectionString, Xmlns, configFilePath));
             }
             var connectionString = connectionStringNode.InnerText;
-            // Comparison is exact and case sensitive; an assembly-qualified or differently cased
-            // driver name ends in the exception below.
+            // Comparison is exact and case sensitive; any other driver name goes to the reader and
+            // writer, which reads SQLite and throws for the rest.
             if (driverNode.InnerText == CeDriver)
             {
                 return new DatabaseDescriptor(DatabaseSystemName.SqlServerCe, connectionString);
@@ -60,7 +61,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             }
             else
             {
-                throw new ConfigurationErrorsException(string.Format("Unexpected Hibernate driver: '{0}'.",driverNode.InnerText));
+                return new DatabaseDescriptorReaderWriter().Read(connectionString, driverNode.InnerText);
             }
         }
 

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
@@ -97,6 +98,9 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             try
             {
                 databaseDescriptor.Assert();
+                // SQLite's job store is read by the provisioning job repository, which the factory below lacks.
+                if (databaseDescriptor.DatabaseSystem == DatabaseSystemName.SQLite)
+                    return ProvisioningJob.ProvisioningJobRepository.LoadClientItems(databaseDescriptor, compatiblityVersionId, out errorMessage)?.ToList();
                 var items = DataProviderFactory.Create(databaseDescriptor, compatiblityVersionId).RetrieveClientProvisioningJobItems(databaseDescriptor, out errorMessage);
 
                 if (String.IsNullOrEmpty(errorMessage))

@@ -1,5 +1,8 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
+using System.Linq;
+using VelnoLin.Data.Services;
 using VelnoLin.Infrastructure.DatabaseManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using ProvisioningJobRepository = VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob.ProvisioningJobRepository;
@@ -8,6 +11,11 @@ using Xunit;
 
 namespace Fenterix.Tests
 {
+    /// <summary>
+    /// In the data layer's collection, since the provisioning service reads the hibernate.cfg beside the program, which
+    /// the Standalone container's test writes too.
+    /// </summary>
+    [Collection("SQLite data layer")]
     public class ProvisioningTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "fenterix-prov-" + Guid.NewGuid().ToString("N"));
@@ -69,6 +77,59 @@ namespace Fenterix.Tests
             new ProvisioningConfigurationRepository(descriptor).SaveCurrentDatabaseVersion(new Version(4, 3));
             Assert.Null(ProvisioningJobRepository.TryLoadServerItems(descriptor, out errorMessage));
             Assert.True(errorMessage == string.Empty, errorMessage);
+        }
+
+        /// <summary>
+        /// The provisioning service as the Standalone role registers it, on the hibernate.cfg beside the program that
+        /// names a new SQLite database: with the environment record alone the station is refused with the server wizard's
+        /// hint; once the server's and this station's jobs are stored as the README has a user store them (sqlite3's SQL),
+        /// it is valid, and a job's state saved through the service is read back.
+        /// </summary>
+        [Fact]
+        public void TheServiceVerifiesTheStationOnSqliteOnceTheWizardsRecordsAreStored()
+        {
+            var database = Path.Combine(_folder, "Fenterix.db");
+            CreateConfigurationDatabase("Fenterix.db");
+            DatabaseManagementTests.WriteHibernateConfig(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg"),
+                DatabaseDescriptorReaderWriter.SQLiteDriver, "NHibernate.Dialect.SQLiteDialect", "Data Source=" + database);
+            var (package, version) = (SidexisProductInformation.Sidexis4PackageId, SidexisProductInformation.Sidexis420.VersionId);
+            var service = new ProvisioningService();
+            var request = new EnvironmentVerificationRequest(package, version, "1.0.0.0", Environment.MachineName, false);
+
+            using (var connection = new SQLiteConnection("Data Source=" + database))
+            {
+                connection.Open();
+                void Run(string sql)
+                {
+                    using (var command = new SQLiteCommand(sql, connection))
+                    {
+                        foreach (var (name, value) in new[] { ("@package", package), ("@version", version), ("@server", Guid.NewGuid()), ("@client", Guid.NewGuid()) })
+                        {
+                            command.Parameters.AddWithValue(name, value.ToString());
+                        }
+                        command.ExecuteNonQuery();
+                    }
+                }
+
+                Run("INSERT INTO Configuration (ConfigGroupKey, ConfigKey, ConfigValue) VALUES (0, 'currentversion', '1.0.0.0'), (0, 'migrationstatus', '4'), (0, 'provisioningstatus', '4')");
+                var refused = service.Verify(request);
+                Assert.False(refused.Result);
+                Assert.Contains("Complete the Server Provisioning Wizard first", string.Join(" ", refused.Hints.Select(hint => hint.Message)));
+
+                Run("INSERT INTO ProvisioningJob (Id, PackageId, VersionId, StartedAt, IsContinuation, JobType, TargetType, Target, JobStatus, " +
+                    "PdataPath, DbSqlServerIsIntegratedSecurityAvailable, SecuredDataServicesPort, HighSecuredAppServicesPort, RabbitMqServicePort, " +
+                    "GlobalConfigurationMigrationStatus, PluginConfigurationMigrationStatus, StationConfigurationMigrationStatus) VALUES " +
+                    "(@server, @package, @version, datetime('now'), 0, 0, 0, 'server', 4, 'PDATA', 0, 42930, 42931, 0, 0, 0, 0), " +
+                    "(@client, @package, @version, datetime('now'), 0, 0, 1, 'localhost', 4, NULL, 0, 42930, 42931, 0, 0, 0, 0)");
+            }
+
+            var valid = service.Verify(request);
+            Assert.True(valid.Result, string.Join(" ", valid.Hints.Select(hint => hint.Message)));
+            var station = new GetClientProvisioningJobRequest(package, version, Environment.MachineName);
+            var job = service.GetClientInitialJob(station).Result;
+            job.JobStatus = JobStatus.Started;
+            Assert.True(service.SaveProvisioningJobDescriptor(new SaveProvisioningJobRequest(job, package, version)).Succeeded);
+            Assert.Equal(JobStatus.Started, service.GetClientInitialJob(station).Result.JobStatus);
         }
     }
 }

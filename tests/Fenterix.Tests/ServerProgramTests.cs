@@ -186,8 +186,8 @@ namespace Fenterix.Tests
         /// <summary>
         /// The database backup, run as its users run it (from a copy of its folder, a SQL Server hibernate.cfg above it and
         /// its App.config's provisioning endpoint on this server), asks the server program's provisioning service over WCF
-        /// for the server job; the server on SQLite answers its error (its provisioning reads SQL Server only), which the
-        /// backup logs, and it backs up nothing.
+        /// for the server job; the server's new SQLite database holds none (the server wizard stores it), which the backup
+        /// logs, and it backs up nothing.
         /// </summary>
         [Fact]
         public void TheBackupAsksTheServerProgramsProvisioningServiceForTheServerJob()
@@ -219,7 +219,7 @@ namespace Fenterix.Tests
                 }
 
                 var log = File.ReadAllText(Path.Combine(folder, "Evvovik.Data.DatabaseAdministration.log"));
-                Assert.Contains("Could not get server provisioning job from database.", log);
+                Assert.Contains("Unable to find server provisioning record in database.", log);
                 Assert.DoesNotContain("communication exception", log);
                 Assert.DoesNotContain("Database backup done.", log);
             }
