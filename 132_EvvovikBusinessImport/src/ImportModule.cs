@@ -16,7 +16,9 @@ namespace Evvovik.Business.Import
 			container.Register<IMediaImportItemProcessor, MediaImportItemProcessor>();
 			container.Register<Contracts.IDuplicateChecker, DuplicateChecker>();
 			container.RegisterSingletonInstance<MediaImportListener>();
-			container.RegisterSingletonInstance<ModelImportFactories>();
+			// One instance serves the processor's IModelImportFactories and SafeModelImporters' class.
+			container.Fluent(c => c.RegisterType<ModelImportFactories>().SetRole<ModelImportFactories>().SetRole<IModelImportFactories>().Singleton());
+			container.RegisterSingletonInstance<ISafeModelImporters, SafeModelImporters>();
 			container.RegisterSingletonInstance<ImportContractsChecker>();
 			// One ImportWorker instance is created now and served for both worker interfaces.
 			container.RegisterAndResolveSingletonInstance(typeof(ImportWorker), typeof(Contracts.IImportWorker), typeof(Contracts.IImportWorkerInternal));

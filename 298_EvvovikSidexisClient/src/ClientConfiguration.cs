@@ -1,27 +1,93 @@
 using System.Collections.Generic;
+using System.Windows;
+using Evvovik.Business.Import;
+using Evvovik.Presentation.MediaManagement;
+using Evvovik.Presentation.MediaManagement.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.CommandLine;
+using Evvovik.Sidexis.Business.Common.Contracts.ConfirmMessage;
+using Evvovik.Sidexis.Business.Common.Contracts.Export;
+using Evvovik.Sidexis.Business.Common.Contracts.Import;
+using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
+using Evvovik.Sidexis.Business.Common.Contracts.MediaManagement;
+using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
+using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
+using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
+using Evvovik.Sidexis.Business.Common.Export;
+using Evvovik.Sidexis.Business.Common.Media;
+using Evvovik.Sidexis.Business.Common.MediaFrame;
+using Evvovik.Sidexis.Business.Common.Tools;
+using Evvovik.Sidexis.Business.Common.Viewsets;
+using Evvovik.Sidexis.Business.Common.Workflow;
+using Evvovik.Sidexis.Business.KeyboardCommandManager;
+using Evvovik.Sidexis.Business.KeyboardCommandManager.Contracts;
+using Evvovik.Sidexis.Presentation.Common.Contracts.MediaWorkspaceNavigation;
+using Evvovik.Sidexis.Presentation.Common.MediaWorkspceNavigation;
+using Evvovik.Sidexis.Presentation.Common.PatientSession;
+using Evvovik.Sidexis.Presentation.Common.Reporting;
+using VelnoLin.Api.NotificationService.V1;
+using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Tools.Base;
 using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Container.Contracts.Extensions;
+using VelnoLin.Tools.Extensions.Threading;
+using VelnoLin.Tools.Extensions.Threading.Contracts;
 
 namespace Evvovik.Sidexis.Client
 {
     /// <summary>
-    /// What the client program adds to the configurations of its role and layer: the command line handler, one
-    /// instance with which the modules register their commands while they initialize; once they all have, it runs
-    /// the program's arguments.
+    /// What the client program adds to the configurations of its role and layer: the WPF application, which the shell's
+    /// closable takes; the command line handler, one instance with which the modules register their commands while they
+    /// initialize; once they all have, it runs the program's arguments. And the services of the Sidexis business and
+    /// presentation parts that the client's modules resolve and no configuration registers (as WELVEZA's configuration
+    /// registers them for its program).
     /// </summary>
     public class ClientConfiguration : FenterixBootstrapperConfigurationBase
     {
+        private readonly RestRole _role;
         private readonly IEnumerable<string> _commandLine;
 
-        public ClientConfiguration(IEnumerable<string> commandLine)
+        public ClientConfiguration(RestRole role, IEnumerable<string> commandLine)
         {
+            _role = role;
             _commandLine = commandLine;
         }
 
         public override void ConfigureContainer(QuaraRix container)
         {
+            container.Fluent(c => c.RegisterSingletonInstance(Application.Current).SetRole<Application>());
             container.Fluent(c => c.RegisterType<CommandLineHandler>().SetRole<ICommandLineHandler>().SetRole<CommandLineHandler>().Singleton());
+
+            container.Register<IUIDispatcherContext, UIDispatcherContext>();
+            container.RegisterSingletonInstance<IFenterixFeatureInfo, FenterixFeatureInfo>();
+            container.RegisterSingletonInstance<IApplicationFeatureInfoProvider, DefaultApplicationFeatureInfoProvider>();
+            container.RegisterSingletonInstance<IKeyboardCommandDispatcher, KeyboardCommandDispatcher>();
+            container.RegisterSingletonInstance<IWorkflowManager, WorkflowManager>();
+            container.RegisterSingletonInstance<IKeyWorkflow, KeyWorkflow>();
+            container.RegisterSingletonInstance<IImportFinishedRegistrar, ImportNotificationHandler>();
+            container.RegisterSingletonInstance<IMediaSaver, MediaSaver>();
+            container.Register<ISaveSessionInteractionHandler, SaveSessionInteractionHandler>();
+            container.RegisterSingletonInstance<IExportPluginsFactory, ExportPluginsFactory>();
+            container.RegisterSingletonInstance<IReportService, ReportService>();
+            container.RegisterSingletonInstance<IMediaWorkspaceNavigationRegistrar, MediaWorkspaceNavigationRegistrar>();
+            container.RegisterSingletonInstance<ISidexisMediaFrameFactory, SidexisMediaFrameFactory>();
+            container.RegisterSingletonInstance<IViewsetChangedBroker, ViewsetChangedBroker>();
+            // A mapper keeps what it mapped for the way back: each workspace has its own.
+            container.Register<IMediaFrameVolProjectionMapper, MediaFrameVolProjectionMapper>();
+            container.Register<IMediaManagementViewModelFactory, MediaManagementViewModelFactory>();
+            container.Register<IMediaManagementViewFactory, MediaManagementViewFactory>();
+
+            // The server's V1 notification service and patient data service, which the standalone server registers
+            // in-process, through their WCF proxies (the server program hosts the first as "notificationService").
+            if (_role == RestRole.ClientServer)
+            {
+                container.RegisterClientProxy<INotificationService>("notificationService");
+                container.RegisterClientProxy<IPatientDataService>("patientDataService");
+            }
+
+            // The modules' and the in-process API's (V1/V2) notification client, which polls that notification service.
+            container.RegisterSingletonInstance<INotificationClient, VelnoLin.Api.NotificationService.V1.Client.NotificationClient>();
         }
 
         /// <summary>

@@ -25,7 +25,7 @@ namespace Evvovik.Sidexis.Client
         /// </summary>
         public static IList<IFenterixBootstrapperConfiguration> GetMappings(RestRole role, IEnumerable<string> commandLine) =>
             new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(role), new ShellLayerRequirement())
-                .Append(new ClientConfiguration(commandLine))
+                .Append(new ClientConfiguration(role, commandLine))
                 .ToList();
     }
 }

@@ -12,6 +12,7 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Common.Registration;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Events;
@@ -59,8 +60,10 @@ namespace Fenterix.Tests
             var container = new FenterixContainer(new UnityContainer());
             container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
             container.Fluent(c => c.RegisterSingletonInstance(_eventAggregator).SetRole<IFenterixEventAggregator>());
-            var configuration = new ClientConfiguration(new[] { "/p", "42" });
-            configuration.ConfigureContainer(container);
+            // The configuration's registrations begin with WPF's application, which Mono lacks: the handler is registered
+            // as the configuration registers it (ClientContainerTests reads that registration).
+            container.Fluent(c => c.RegisterType<CommandLineHandler>().SetRole<ICommandLineHandler>().SetRole<CommandLineHandler>().Singleton());
+            var configuration = new ClientConfiguration(RestRole.Standalone, new[] { "/p", "42" });
             // As the patient management module registers "/p" while it initializes.
             var openedPatients = new List<int>();
             container.Resolve<ICommandLineHandler>().RegisterCommand("/p", parts => openedPatients.Add(int.Parse(parts.First())));
