@@ -27,7 +27,7 @@ namespace Fenterix.Tests
 
     public class ModuleCatalogTests
     {
-        private class ProbingResult : IModuleProbingResult
+        internal class ProbingResult : IModuleProbingResult
         {
             public List<MismatchingModule> Mismatching { get; } = new List<MismatchingModule>();
 

@@ -36,12 +36,7 @@ namespace Fenterix.Tests
             new BootstrapperStandaloneServerConfiguration().ConfigureContainer(new FenterixContainer(own));
             var registrations = own.Registrations.ToList();
 
-            // The test host has no entry assembly, beside which the bootstrapper's assembly resolver reads a program's
-            // binding redirects: the resolver is built up to there (its probing lists), without redirects and hook.
-            var resolver = FormatterServices.GetUninitializedObject(typeof(ExternalAssemblyResolver));
-            Assert.Throws<TargetInvocationException>(() => typeof(ExternalAssemblyResolver).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance)[0].Invoke(resolver, new object[] { null }));
-            typeof(ExternalAssemblyResolver).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, resolver);
-
+            UseAssemblyResolverWithoutEntryAssembly();
             var bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()),
                 "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Standalone);
             bootstrapper.Run();
@@ -71,6 +66,17 @@ namespace Fenterix.Tests
                 new FenterixEventAggregator().GetEvent<UpdateLastMediaEvent>().Unsubscribe(token);
                 bootstrapper.Shutdown();
             }
+        }
+
+        /// <summary>
+        /// The test host has no entry assembly, beside which the bootstrapper's assembly resolver reads a program's
+        /// binding redirects: the resolver is built up to there (its probing lists), without redirects and hook.
+        /// </summary>
+        internal static void UseAssemblyResolverWithoutEntryAssembly()
+        {
+            var resolver = FormatterServices.GetUninitializedObject(typeof(ExternalAssemblyResolver));
+            Assert.Throws<TargetInvocationException>(() => typeof(ExternalAssemblyResolver).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance)[0].Invoke(resolver, new object[] { null }));
+            typeof(ExternalAssemblyResolver).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, resolver);
         }
     }
 }

@@ -1,0 +1,304 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using Evvovik.Sidexis.Client;
+using Microsoft.Practices.Unity;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin;
+using VelnoLin.Common;
+using VelnoLin.Common.Registration;
+using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Modularity;
+using Xunit;
+using Xunit.Abstractions;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The client program's container in each role, as its bootstrapper fills it from ClientMappings.GetMappings under
+    /// the client's own App.config (build/Sidexis4), holds every service that the library's client modules (those of
+    /// the program's module catalog), the facade stubs that the API configuration loads for the role and the client's
+    /// configurations resolve. What they resolve is read from their code with Cecil: their Resolve calls, and the
+    /// parameters of the constructor of each class of the library that the container builds for them (the modules and
+    /// stubs themselves, what they resolve by its class, the classes that they register for a service, and so on down).
+    /// What the configurations register is the container's (the classes that they register are not followed); what the
+    /// modules and stubs register in their stages, and a configuration that WPF's absence stops under Mono (the shell's,
+    /// the client's own), is read from their code.
+    /// </summary>
+    public class ClientContainerTests
+    {
+        private readonly ITestOutputHelper _output;
+
+        public ClientContainerTests(ITestOutputHelper output) => _output = output;
+
+        [Theory]
+        [InlineData(RestRole.Standalone)]
+        [InlineData(RestRole.ClientServer)]
+        public void EveryServiceThatTheClientsModulesAndConfigurationsResolveIsRegistered(RestRole role)
+        {
+            // Mono does not unload a domain whose threads still run: it ends with the test host.
+            var domain = AppDomain.CreateDomain("Sidexis4", null, new AppDomainSetup
+            {
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/Sidexis4/App.config")),
+            });
+            domain.SetData(nameof(RestRole), role);
+            domain.DoCallBack(FindUnregistered);
+
+            // A service that no class of the library implements is a missing class, not a missing registration.
+            foreach (var service in (string[])domain.GetData("classless"))
+            {
+                _output.WriteLine("No class implements " + service);
+            }
+
+            Assert.Empty((string[])domain.GetData("unregistered"));
+        }
+
+        private static void FindUnregistered()
+        {
+            var role = (RestRole)AppDomain.CurrentDomain.GetData(nameof(RestRole));
+            var context = ClientMappings.GetExecutionContext(role);
+            var path = typeof(FenterixBootstrapper).Assembly.Location;
+            var library = ModuleDefinition.ReadModule(path);
+            var registrations = new Registrations();
+
+            StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
+            var configurations = ClientMappings.GetMappings(role, new string[0]);
+            var bootstrapper = new FenterixBootstrapper(configurations.Select(c => new RegistrationsOf(c, library, registrations)).ToList(),
+                "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), context);
+            bootstrapper.Run();
+            foreach (var registration in bootstrapper.Container.Resolve<IUnityContainer>().Registrations)
+            {
+                registrations.Add(NameOf(registration.RegisteredType), false);
+                registrations.Add(NameOf(registration.MappedToType), false);
+            }
+
+            bootstrapper.Shutdown();
+
+            var modules = new FenterixDirectoryModuleCatalog(Path.GetDirectoryName(path), Path.GetFileName(path), context,
+                    LoggerService.GetInstance().GetLogger(typeof(ClientContainerTests)), new ModuleCatalogTests.ProbingResult(), ModuleFilter.CreateAndConfigureBySection(), null)
+                .Modules.Select(module => library.GetType(module.ModuleType.Split(',')[0]));
+            var stubs = library.Types.Where(type => !type.IsAbstract && type.CustomAttributes.Any(attribute => attribute.AttributeType.Name == nameof(FenterixFacadeContextAttribute)
+                && ((CustomAttributeArgument[])attribute.ConstructorArguments[0].Value).Any(argument => Convert.ToInt32(argument.Value) == (int)context)));
+            var parts = modules.Concat(stubs).ToList();
+            parts.ForEach(registrations.Read);
+
+            // The container builds the modules and stubs; the program builds the configurations.
+            var missing = parts.Select(part => new { part, built = true })
+                .Concat(configurations.Select(configuration => new { part = library.GetType(configuration.GetType().FullName), built = false }))
+                .SelectMany(p => registrations.Missing(p.part, p.built).Select(service => new { service, of = $"{service.Name}{service.Via} ({p.part.FullName})" }))
+                .ToList();
+            var implemented = new HashSet<string>(library.Types.SelectMany(type => type.NestedTypes.Concat(new[] { type })).Where(type => !type.IsAbstract)
+                .SelectMany(type => BaseTypes(type).SelectMany(b => b.Interfaces.Concat(new[] { (TypeReference)b }))).Select(NameOf));
+            AppDomain.CurrentDomain.SetData("unregistered", missing.Where(m => m.service.Outside || implemented.Contains(m.service.Name)).Select(m => m.of).Distinct().ToArray());
+            AppDomain.CurrentDomain.SetData("classless", missing.Where(m => !m.service.Outside && !implemented.Contains(m.service.Name)).Select(m => m.of).Distinct().ToArray());
+        }
+
+        /// <summary>
+        /// A configuration's registrations only, as the bootstrapper makes them before anything starts.
+        /// </summary>
+        private sealed class RegistrationsOf : FenterixBootstrapperConfigurationBase
+        {
+            private readonly IFenterixBootstrapperConfiguration _configuration;
+            private readonly ModuleDefinition _library;
+            private readonly Registrations _registrations;
+
+            public RegistrationsOf(IFenterixBootstrapperConfiguration configuration, ModuleDefinition library, Registrations registrations)
+            {
+                _configuration = configuration;
+                _library = library;
+                _registrations = registrations;
+            }
+
+            public override void ConfigureContainer(QuaraRix container)
+            {
+                try
+                {
+                    _configuration.ConfigureContainer(container);
+                }
+                catch (FileNotFoundException e) when (e.FileName.StartsWith("Presentation"))
+                {
+                    _registrations.Read(_library.GetType(_configuration.GetType().FullName));
+                }
+            }
+        }
+
+        private sealed class Service
+        {
+            public string Name;
+            public string Via;
+            public bool Outside;
+        }
+
+        private sealed class Registrations
+        {
+            private readonly HashSet<string> _registered = new HashSet<string>();
+            private readonly HashSet<string> _given = new HashSet<string>();
+            private readonly Dictionary<string, List<TypeDefinition>> _classes = new Dictionary<string, List<TypeDefinition>>();
+
+            public void Add(string service, bool given)
+            {
+                _registered.Add(service);
+                if (given)
+                {
+                    _given.Add(service);
+                }
+            }
+
+            /// <summary>
+            /// A part's registrations: the types of each Register call and each role that it sets, and the class that the
+            /// container builds for a role from its greatest constructor; not so what a call hands an instance, a
+            /// factory or injection members for.
+            /// </summary>
+            public void Read(TypeDefinition part)
+            {
+                TypeDefinition built = null;
+                foreach (var call in Calls(part, method => method.Name.StartsWith("Register") || method.Name == "SetRole" || method.Name == "AddToRoles"))
+                {
+                    var method = (MethodReference)call.Operand;
+                    var roles = method.Name == "SetRole" || method.Name == "AddToRoles";
+                    var given = method is GenericInstanceMethod && !roles && method.Parameters.Any(parameter =>
+                            parameter.ParameterType.Name != nameof(String) && parameter.ParameterType.Name != nameof(QuaraRix) && !IsInjectionMembers(parameter.ParameterType))
+                        || HasInjectionMembers(call);
+                    var types = (method as GenericInstanceMethod)?.GenericArguments.ToList() ?? TypeArguments(call);
+                    types.ForEach(type => Add(NameOf(type), given));
+                    // RegisterType<T>().SetRole<TRole>(), Register<TRole, T>(), RegisterAndResolveSingletonInstance(typeof(T), typeof(TRole), ...)
+                    var type = given || types.Count == 0 ? null : method.Name.StartsWith("RegisterAndResolve") ? types[0] : types.Last();
+                    built = roles ? built : type?.Scope == type?.Module ? type?.Resolve() : null;
+                    foreach (var role in built == null ? new TypeReference[0] : roles ? types : types.Where(t => t != type))
+                    {
+                        if (!_classes.TryGetValue(NameOf(role), out var classes))
+                        {
+                            _classes[NameOf(role)] = classes = new List<TypeDefinition>();
+                        }
+
+                        classes.Add(built);
+                    }
+                }
+            }
+
+            /// <summary>
+            /// The services that the container needs for a part and that are not registered: what the part resolves,
+            /// and the parameters of the constructor of each class of the library that the container builds for it.
+            /// </summary>
+            public IEnumerable<Service> Missing(TypeDefinition part, bool built)
+            {
+                var seen = new HashSet<TypeDefinition>();
+                var resolved = Calls(part, method => method.Name == "Resolve" || method.Name.StartsWith("RegisterAndResolve"))
+                    .Select(call => call.Operand is GenericInstanceMethod generic ? generic.GenericArguments[0] : TypeArguments(call).FirstOrDefault())
+                    .Where(type => type != null);
+                return resolved.Concat(built ? new TypeReference[] { part } : new TypeReference[0]).SelectMany(type => Missing(type, seen, "")).ToList();
+            }
+
+            private IEnumerable<Service> Missing(TypeReference type, HashSet<TypeDefinition> seen, string via)
+            {
+                var generic = type as GenericInstanceType;
+                // The container answers for all registrations of a service.
+                if (generic?.Name == "IEnumerable`1" || type.IsArray)
+                {
+                    return new Service[0];
+                }
+
+                if (generic?.Name == "Func`1" || generic?.Name == "Lazy`1")
+                {
+                    return Missing(generic.GenericArguments[0], seen, via);
+                }
+
+                var definition = type.Scope == type.Module ? type.Resolve() : null;
+                var service = new Service { Name = NameOf(type), Via = via, Outside = definition == null };
+                // A Func with arguments builds the registered class of its result (the container's delegate factory).
+                if (generic?.Name.StartsWith("Func`") == true)
+                {
+                    return _registered.Contains(NameOf(generic.GenericArguments.Last())) ? new Service[0] : new[] { service };
+                }
+
+                if (type is GenericParameter || _given.Contains(service.Name) || definition != null && !definition.IsInterface && !definition.IsAbstract && !seen.Add(definition))
+                {
+                    return new Service[0];
+                }
+
+                if (definition == null || definition.IsInterface || definition.IsAbstract)
+                {
+                    return !_registered.Contains(service.Name) ? new[] { service }
+                        : _classes.TryGetValue(service.Name, out var classes) ? classes.SelectMany(c => Missing(c, seen, via)).ToList() : new List<Service>();
+                }
+
+                var constructor = definition.Methods.Where(method => method.IsConstructor && !method.IsStatic && method.IsPublic)
+                    .OrderByDescending(method => method.Parameters.Count).FirstOrDefault();
+                return constructor?.Parameters.SelectMany(parameter => Missing(parameter.ParameterType, seen, $" via {definition.Name}{via}")).ToList() ?? new List<Service>();
+            }
+        }
+
+        private static bool IsInjectionMembers(TypeReference type) => type.Name == nameof(FenterixInjectionMember) + "[]";
+
+        /// <summary>
+        /// Whether a call is handed injection members: the array that it takes is not empty.
+        /// </summary>
+        private static bool HasInjectionMembers(Instruction call)
+        {
+            if (!((MethodReference)call.Operand).Parameters.Any(parameter => IsInjectionMembers(parameter.ParameterType)))
+            {
+                return false;
+            }
+
+            for (var i = call.Previous; i != null; i = i.Previous)
+            {
+                if (i.OpCode == OpCodes.Newarr && ((TypeReference)i.Operand).Name == nameof(FenterixInjectionMember))
+                {
+                    return i.Previous.OpCode != OpCodes.Ldc_I4_0;
+                }
+
+                if (i.Operand is MethodReference method && (method.Name == nameof(Array.Empty) || method.Parameters.Any(parameter => IsInjectionMembers(parameter.ParameterType))))
+                {
+                    return false;
+                }
+            }
+
+            return false;
+        }
+
+        private static IEnumerable<TypeDefinition> BaseTypes(TypeDefinition type)
+        {
+            for (var t = type; t != null; t = t.BaseType?.Scope == type.Module ? t.BaseType.Resolve() : null)
+            {
+                yield return t;
+            }
+        }
+
+        /// <summary>
+        /// The calls that a class makes, in its methods, its lambdas and those of its base classes in the library.
+        /// </summary>
+        private static IEnumerable<Instruction> Calls(TypeDefinition type, Func<MethodReference, bool> match) =>
+            BaseTypes(type).SelectMany(t => t.NestedTypes.Concat(new[] { t })).SelectMany(t => t.Methods).Where(method => method.HasBody)
+                .SelectMany(method => method.Body.Instructions)
+                .Where(i => (i.OpCode == OpCodes.Call || i.OpCode == OpCodes.Callvirt) && match((MethodReference)i.Operand));
+
+        /// <summary>
+        /// The types that a call's typeof arguments name, in their order.
+        /// </summary>
+        private static List<TypeReference> TypeArguments(Instruction call)
+        {
+            var types = new List<TypeReference>();
+            for (var i = call.Previous; i != null && !(i.Operand is MethodReference method && method.Name != nameof(Type.GetTypeFromHandle)); i = i.Previous)
+            {
+                if (i.OpCode == OpCodes.Ldtoken && i.Operand is TypeReference type)
+                {
+                    types.Insert(0, type);
+                }
+            }
+
+            return types;
+        }
+
+        private static string NameOf(TypeReference type) => type.FullName.Replace('/', '+');
+
+        private static string NameOf(Type type) => type.IsGenericType && !type.IsGenericTypeDefinition
+            ? $"{type.GetGenericTypeDefinition().FullName}<{string.Join(",", type.GetGenericArguments().Select(NameOf))}>"
+            : type.FullName;
+    }
+}
