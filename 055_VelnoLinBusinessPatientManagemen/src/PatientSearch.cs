@@ -182,7 +182,8 @@ namespace VelnoLin.Business.PatientManagement
 
         private IList<IPatientModel> DoSearchPatients(int pageIndex, int pageSize, QueryList? query)
         {
-            return _patientManager.SearchPatient(query, pageSize, pageIndex).ToList();
+            // The data service pages the matching records, as it counts them; the patient manager gives their models.
+            return _patientDataService.SearchPatients(query, pageSize, pageIndex).Select(patient => _patientManager.TryGetPatient(patient.Guid, false)).ToList();
         }
 
         public IList<IPatientModel> SearchMatchingPatients(string searchText, int pageIndex, int pageSize, IList<string> searchFields, int doctorId, string? sortMemberPath = null, ListSortDirection? sortDirection = null)
@@ -199,7 +200,7 @@ namespace VelnoLin.Business.PatientManagement
         public IList<IPatientModel> SearchDetailedForPatients(int index, int numberOfResults)
         {
             var queryList = BuildDetailedQuery();
-            return _patientManager.SearchPatient(queryList, numberOfResults, index).ToList();
+            return DoSearchPatients(index, numberOfResults, queryList);
         }
 
         /// <summary>
@@ -210,7 +211,7 @@ namespace VelnoLin.Business.PatientManagement
         {
             lock (_lock)
             {
-                var patient = _patientManager.GetPatientModel(guid);
+                var patient = _patientManager.TryGetPatient(guid, false);
                 var matchingPatients = new List<IPatientModel>();
 
                 if (patient is not null)

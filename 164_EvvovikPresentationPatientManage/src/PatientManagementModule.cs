@@ -1,3 +1,7 @@
+using VelnoLin.Business.PatientManagement;
+using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Presentation.PatientManagement;
+using VelnoLin.Presentation.PatientManagement.Contracts;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
@@ -49,6 +53,9 @@ namespace Evvovik.Presentation.PatientManagement
             // Single facade instance so the one started in OnStartUp is the one workflow steps
             // resolve as their context.
             container.Fluent(c => c.RegisterType<PatientScreenFacade>().SetRole<IPatientSelectionWorkflowStepContext>().Singleton());
+            // Shared as well: one patient list for the patient screens and the import's patient selection, which updates it.
+            container.RegisterSingletonInstance<IPatientSearch, PatientSearch>();
+            container.RegisterSingletonInstance<IPatientListModel, PatientListModel>();
 
             // The section is created before any initialization phase, so the controller registered
             // next can find it when resolved; title is used for both name and description, and 2

@@ -22,6 +22,7 @@ using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.UserManagement;
 using VelnoLin.Data.UserManagement.Contracts;
 using VelnoLin.Fundamentals.CachingBehavior;
+using VelnoLin.Presentation.PatientManagement;
 using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Services.ReadWriteLockService;
@@ -156,6 +157,40 @@ namespace Fenterix.Tests
         }
 
         [Fact]
+        public void ThePatientListModelListsThePatientsOfItsSearchTextAndAttendingDoctorAndReadsAPatientStoredSinceOnUpdate()
+        {
+            var tag = "Model" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var doctor = _layer.UserDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Ines", LastName = tag, IsActive = true, IsVisible = true, Roles = new[] { DoctorRole() } });
+            StorePatient(tag + "A", doctor.Key);
+            StorePatient(tag + "B", null);
+            var model = new PatientListModel(_patientList, null, _layer.UserManager, null, LoggerService.GetInstance());
+            var changes = 0;
+            model.DataChanged += (sender, args) => changes++;
+            string[] Listed() => model.FetchRange(0, model.FetchCount()).Select(patient => patient.LastName).ToArray();
+
+            // As the patient screen hands the search text on, normalized for the database.
+            model.SearchText = tag + "%";
+            Assert.Equal(new[] { tag + "A", tag + "B" }, Listed());
+            model.AttendingDoctorId = doctor.Key;
+            Assert.Equal(new[] { tag + "A" }, Listed());
+
+            // Stored past the patient manager (as by another station): only UpdateData brings it into the list.
+            StorePatient(tag + "C", doctor.Key);
+            model.UpdateData();
+            Assert.Equal(new[] { tag + "A", tag + "C" }, Listed());
+            Assert.Equal(3, changes);
+        }
+
+        private static void StorePatient(string lastName, int? attendingDoctorId)
+        {
+            using (var session = DataLayerSqliteTests.Database.Value.TorreTix.GetNewSession())
+            {
+                session.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Greta", LastName = lastName, Sex = Sex.Female, EntryDate = DateTime.Now, AttendingDoctorId = attendingDoctorId });
+                session.Flush();
+            }
+        }
+
+        [Fact]
         public async Task AnEditIsRefusedWithoutAFirstNameOrAnIdentifierAndWithTheCardIdOfAnotherPatient()
         {
             var cardId = "C-" + Guid.NewGuid().ToString("N").Substring(0, 8);
@@ -215,8 +250,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheUserManagerListsTheUsersWithTheirRolesAndTheActiveUsersOfARole()
         {
-            var roles = _layer.RoleDataService.GetAll();
-            var doctor = roles.FirstOrDefault(role => role.RoleName == "Doctor") ?? _layer.RoleDataService.Save(new RoleDto { Guid = Guid.NewGuid(), RoleName = "Doctor", IsVisible = true });
+            var doctor = DoctorRole();
             var lastName = "Ahlberg-" + Guid.NewGuid().ToString("N");
             var active = _layer.UserDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Ines", LastName = lastName, IsActive = true, IsVisible = true, Roles = new[] { doctor } });
             _layer.UserDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Olaf", LastName = lastName, IsActive = false, IsVisible = true, Roles = new[] { doctor } });
@@ -228,6 +262,9 @@ namespace Fenterix.Tests
             Assert.Equal(new[] { active.Guid }, _layer.UserManager.GetActiveUserModelsByRoleName(RoleNames.Doctor).Where(user => user.LastName == lastName).Select(user => user.Guid));
             Assert.Equal(doctor.Guid, _layer.UserManager.Doctor.Guid);
         }
+
+        private RoleDto DoctorRole() => _layer.RoleDataService.GetAll().FirstOrDefault(role => role.RoleName == "Doctor")
+            ?? _layer.RoleDataService.Save(new RoleDto { Guid = Guid.NewGuid(), RoleName = "Doctor", IsVisible = true });
     }
 
     /// <summary>
