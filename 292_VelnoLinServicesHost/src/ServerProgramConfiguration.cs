@@ -1,5 +1,11 @@
 using VelnoLin.Api.NotificationService.V1;
+using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Data.FindingManagement.Contracts;
+using VelnoLin.Data.MediaManagement.Contracts;
+using VelnoLin.Data.OrderManagement.Contracts;
+using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Viewsets;
 using VelnoLin.Services.LockingService.Contracts.Service;
 using VelnoLin.Services.NotificationService.Server;
 using VelnoLin.Services.ProvisioningService.Contracts;
@@ -15,7 +21,8 @@ namespace VelnoLin.Services.Host
     /// <summary>
     /// What the server program adds to the configurations of its role and layer: the discovery registrar, the Web API
     /// address resolver and the hosts of the WCF services that the clients name (locking, read-write lock, provisioning,
-    /// notification; the maintenance contract has no operation to serve). Its bootstrapper runs in the Server execution context: the API
+    /// notification, and the data services that the clients' proxies reach; the maintenance contract has no operation
+    /// to serve). Its bootstrapper runs in the Server execution context: the API
     /// configuration loads the facade stubs of that context and the module catalog the server-role modules. The server's
     /// other facade stubs name other contexts; after the modules, this loads the stubs of each of those contexts as the
     /// API configuration loads the stubs of its own, into the same container.
@@ -47,6 +54,15 @@ namespace VelnoLin.Services.Host
             hosts.RegisterHost(container.Resolve<ILockService>, "lockService", new ServiceMetadata<ILockService>());
             hosts.RegisterHost(container.Resolve<IProvisioningService>, "provisioningService", new ServiceMetadata<IProvisioningService>());
             hosts.RegisterHost(container.Resolve<INotificationService>, "notificationService", new ServiceMetadata<INotificationService>());
+            hosts.RegisterHost(container.Resolve<IExternalMetadataRepository>, "externalMetadataRepository", new ServiceMetadata<IExternalMetadataRepository>());
+            hosts.RegisterHost(container.Resolve<IMediaBaseDescriptorDataService>, "mediaBaseDescriptorDataService", new ServiceMetadata<IMediaBaseDescriptorDataService>());
+            hosts.RegisterHost(container.Resolve<IMediaSessionDataService>, "mediaSessionDataService", new ServiceMetadata<IMediaSessionDataService>());
+            hosts.RegisterHost(container.Resolve<IMediaQueryDataService>, "mediaQueryDataService", new ServiceMetadata<IMediaQueryDataService>());
+            hosts.RegisterHost(container.Resolve<ILegacyPatientDataService>, "legacyPatientDataService", new ServiceMetadata<ILegacyPatientDataService>());
+            hosts.RegisterHost(container.Resolve<IPatientDataService>, "patientDataService", new ServiceMetadata<IPatientDataService>());
+            hosts.RegisterHost(container.Resolve<IOrderDataService>, "orderDataService", new ServiceMetadata<IOrderDataService>());
+            hosts.RegisterHost(container.Resolve<IFindingDataService>, "findingDataService", new ServiceMetadata<IFindingDataService>());
+            hosts.RegisterHost(container.Resolve<IViewsetDataService>, "viewsetDataService", new ServiceMetadata<IViewsetDataService>());
         }
 
         public override void InitializeModules(QuaraRix container)

@@ -79,7 +79,7 @@ namespace Evvovik.Sidexis.Client
             container.Register<IMediaManagementViewFactory, MediaManagementViewFactory>();
 
             // The server's V1 notification service and patient data service, which the standalone server registers
-            // in-process, through their WCF proxies (the server program hosts the first as "notificationService").
+            // in-process, through their WCF proxies (the server program hosts them under these names).
             if (_role == RestRole.ClientServer)
             {
                 container.RegisterClientProxy<INotificationService>("notificationService");

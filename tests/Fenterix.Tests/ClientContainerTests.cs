@@ -25,10 +25,10 @@ namespace Fenterix.Tests
     /// the program's module catalog), the facade stubs that the API configuration loads for the role and the client's
     /// configurations resolve. What they resolve is read from their code with Cecil: their Resolve calls, and the
     /// parameters of the constructor of each class of the library that the container builds for them (the modules and
-    /// stubs themselves, what they resolve by its class, the classes that they register for a service, and so on down).
-    /// What the configurations register is the container's (the classes that they register are not followed); what the
-    /// modules and stubs register in their stages, and a configuration that WPF's absence stops under Mono (the shell's,
-    /// the client's own), is read from their code.
+    /// stubs themselves, what they resolve by its class, the classes that they and the configurations register for a
+    /// service, and so on down). What the configurations register is the container's; what the modules and stubs
+    /// register in their stages, and a configuration that WPF's absence stops under Mono (the shell's, the client's own),
+    /// is read from their code.
     /// </summary>
     public class ClientContainerTests
     {
@@ -72,10 +72,18 @@ namespace Fenterix.Tests
             var bootstrapper = new FenterixBootstrapper(configurations.Select(c => new RegistrationsOf(c, library, registrations)).ToList(),
                 "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), context);
             bootstrapper.Run();
-            foreach (var registration in bootstrapper.Container.Resolve<IUnityContainer>().Registrations)
+            // Unity 5's registrations, under the stand-in's, tell what the container holds already (built or given).
+            var container = (global::Unity.IUnityContainer)bootstrapper.Container.Resolve<IUnityContainer>().Resolve(typeof(global::Unity.IUnityContainer), null);
+            foreach (var registration in container.Registrations)
             {
                 registrations.Add(NameOf(registration.RegisteredType), false);
                 registrations.Add(NameOf(registration.MappedToType), false);
+                // The class that the container is yet to build for a service: its constructor's parameters are followed too.
+                if (registration.MappedToType != registration.RegisteredType && library.GetType(registration.MappedToType.FullName, true) is TypeDefinition built
+                    && (registration.LifetimeManager?.GetValue() ?? global::Unity.Lifetime.LifetimeManager.NoValue) == global::Unity.Lifetime.LifetimeManager.NoValue)
+                {
+                    registrations.AddClass(NameOf(registration.RegisteredType), built);
+                }
             }
 
             bootstrapper.Shutdown();
@@ -172,14 +180,19 @@ namespace Fenterix.Tests
                     built = roles ? built : type?.Scope == type?.Module ? type?.Resolve() : null;
                     foreach (var role in built == null ? new TypeReference[0] : roles ? types : types.Where(t => t != type))
                     {
-                        if (!_classes.TryGetValue(NameOf(role), out var classes))
-                        {
-                            _classes[NameOf(role)] = classes = new List<TypeDefinition>();
-                        }
-
-                        classes.Add(built);
+                        AddClass(NameOf(role), built);
                     }
                 }
+            }
+
+            public void AddClass(string service, TypeDefinition built)
+            {
+                if (!_classes.TryGetValue(service, out var classes))
+                {
+                    _classes[service] = classes = new List<TypeDefinition>();
+                }
+
+                classes.Add(built);
             }
 
             /// <summary>

@@ -176,6 +176,24 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// Each server service that the client program's proxies name (the client endpoints of build/Sidexis4's App.config,
+        /// but the maintenance service's, whose contract WCF refuses) is hosted: its address answers a GET otherwise than
+        /// an address that nothing hosts.
+        /// </summary>
+        [Fact]
+        public void EveryServiceThatTheClientsProxiesNameIsHosted()
+        {
+            var configuration = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/Sidexis4/App.config"));
+            var names = configuration.Descendants("client").Elements("endpoint").Select(endpoint => endpoint.Attribute("name").Value).Where(name => name != "maintenanceService");
+            using (var client = new HttpClient())
+            {
+                var unhosted = client.GetAsync(_server.Services + Guid.NewGuid()).Result.StatusCode;
+
+                Assert.Empty(names.Where(name => client.GetAsync(_server.Services + name).Result.StatusCode == unhosted));
+            }
+        }
+
+        /// <summary>
         /// The database backup, run as its users run it (from a copy of its folder, a SQL Server hibernate.cfg above it and
         /// its App.config's provisioning endpoint on this server), asks the server program's provisioning service over WCF
         /// for the server job; the server's new SQLite database holds none (the server wizard stores it), which the backup

@@ -8,6 +8,7 @@ using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.FindingManagement.Contracts;
 using VelnoLin.Data.OrderManagement.Contracts;
 using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Viewsets;
 using VelnoLin.Services.MaintenanceService.Contracts.Service;
 using VelnoLin.Services.ProvisioningService.Contracts;
 using VelnoLin.Tools.Extensions.Communication.WcfProxy;
@@ -46,6 +47,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterClientProxy<ILegacyPatientDataService>("legacyPatientDataService");
             container.RegisterClientProxy<IOrderDataService>("orderDataService");
             container.RegisterClientProxy<IFindingDataService>("findingDataService");
+            container.RegisterClientProxy<IViewsetDataService>("viewsetDataService");
         }
     }
 }
