@@ -15,7 +15,6 @@ using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace Fenterix.Tests
 {
@@ -32,10 +31,6 @@ namespace Fenterix.Tests
     /// </summary>
     public class ClientContainerTests
     {
-        private readonly ITestOutputHelper _output;
-
-        public ClientContainerTests(ITestOutputHelper output) => _output = output;
-
         [Theory]
         [InlineData(RestRole.Standalone)]
         [InlineData(RestRole.ClientServer)]
@@ -49,12 +44,6 @@ namespace Fenterix.Tests
             });
             domain.SetData(nameof(RestRole), role);
             domain.DoCallBack(FindUnregistered);
-
-            // A service that no class of the library implements is a missing class, not a missing registration.
-            foreach (var service in (string[])domain.GetData("classless"))
-            {
-                _output.WriteLine("No class implements " + service);
-            }
 
             Assert.Empty((string[])domain.GetData("unregistered"));
         }
@@ -101,10 +90,7 @@ namespace Fenterix.Tests
                 .Concat(configurations.Select(configuration => new { part = library.GetType(configuration.GetType().FullName), built = false }))
                 .SelectMany(p => registrations.Missing(p.part, p.built).Select(service => new { service, of = $"{service.Name}{service.Via} ({p.part.FullName})" }))
                 .ToList();
-            var implemented = new HashSet<string>(library.Types.SelectMany(type => type.NestedTypes.Concat(new[] { type })).Where(type => !type.IsAbstract)
-                .SelectMany(type => BaseTypes(type).SelectMany(b => b.Interfaces.Concat(new[] { (TypeReference)b }))).Select(NameOf));
-            AppDomain.CurrentDomain.SetData("unregistered", missing.Where(m => m.service.Outside || implemented.Contains(m.service.Name)).Select(m => m.of).Distinct().ToArray());
-            AppDomain.CurrentDomain.SetData("classless", missing.Where(m => !m.service.Outside && !implemented.Contains(m.service.Name)).Select(m => m.of).Distinct().ToArray());
+            AppDomain.CurrentDomain.SetData("unregistered", missing.Select(m => m.of).Distinct().ToArray());
         }
 
         /// <summary>
