@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Modularity.Contracts;
@@ -62,18 +63,8 @@ namespace Fenterix.Tests
         public void TheCatalogFindsTheModulesOfTheLibraryForItsRole()
         {
             var library = typeof(FenterixModuleAttribute).Assembly;
-            Type[] types;
-            try
-            {
-                types = library.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                // Types built on WPF do not load under Mono; modules are not among them.
-                types = e.Types.Where(type => type != null).ToArray();
-            }
-
-            var modules = (from type in types
+            // Types built on WPF do not load under Mono; modules are not among them.
+            var modules = (from type in library.GetLoadableTypes()
                            where !type.IsAbstract
                            let attribute = ModuleAttributeOf(type)
                            where attribute != null

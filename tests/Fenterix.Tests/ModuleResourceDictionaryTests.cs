@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using System.Resources;
 using System.Runtime.Serialization;
+using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
 
@@ -25,17 +26,7 @@ namespace Fenterix.Tests
                     resources.Add((string)entries.Key);
             }
 
-            Type[] types;
-            try
-            {
-                types = library.GetTypes();
-            }
-            catch (ReflectionTypeLoadException e)
-            {
-                types = e.Types.Where(type => type != null).ToArray();
-            }
-
-            var modules = types.Where(type => !type.IsAbstract && type.IsSubclassOf(typeof(FenterixModuleBase))
+            var modules = library.GetLoadableTypes().Where(type => !type.IsAbstract && type.IsSubclassOf(typeof(FenterixModuleBase))
                 && type.GetProperty(nameof(FenterixModuleBase.ModuleResourceDictionaryUri)).DeclaringType != typeof(FenterixModuleBase)).ToList();
 
             // WPF registers the pack scheme when it starts (System.IO.Packaging); the modules' URIs need it.
