@@ -1,5 +1,7 @@
 using System.Collections.Generic;
 using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Controls.Primitives;
 using Evvovik.Business.Import;
 using Evvovik.Presentation.MediaManagement;
 using Evvovik.Presentation.MediaManagement.Contracts;
@@ -28,6 +30,9 @@ using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Shell.Contracts.Layout;
+using VelnoLin.Shell.Docking;
+using VelnoLin.Shell.Layout;
 using VelnoLin.Tools.Base;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Container.Contracts.Extensions;
@@ -41,7 +46,8 @@ namespace Evvovik.Sidexis.Client
     /// closable takes; the command line handler, one instance with which the modules register their commands while they
     /// initialize; once they all have, it runs the program's arguments. And the services of the Sidexis business and
     /// presentation parts that the client's modules resolve and no configuration registers (as WELVEZA's configuration
-    /// registers them for its program).
+    /// registers them for its program). And the region adapters of the shell's elements, as the preview generator's
+    /// configuration maps them.
     /// </summary>
     public class ClientConfiguration : FenterixBootstrapperConfigurationBase
     {
@@ -77,6 +83,8 @@ namespace Evvovik.Sidexis.Client
             container.Register<IMediaFrameVolProjectionMapper, MediaFrameVolProjectionMapper>();
             container.Register<IMediaManagementViewModelFactory, MediaManagementViewModelFactory>();
             container.Register<IMediaManagementViewFactory, MediaManagementViewFactory>();
+            // One instance: ConfigureRegionAdapterMappings maps it for the dock hosts.
+            container.RegisterSingletonInstance<IDockHostAdapter, DockHostAdapter>();
 
             // The server's V1 notification service and patient data service, which the standalone server registers
             // in-process, through their WCF proxies (the server program hosts them under these names).
@@ -88,6 +96,17 @@ namespace Evvovik.Sidexis.Client
 
             // The modules' and the in-process API's (V1/V2) notification client, which polls that notification service.
             container.RegisterSingletonInstance<INotificationClient, VelnoLin.Api.NotificationService.V1.Client.NotificationClient>();
+        }
+
+        /// <summary>
+        /// The adapters through which the bootstrapper creates the regions that the shell's elements name.
+        /// </summary>
+        public override void ConfigureRegionAdapterMappings(QuaraRix container, IFenterixRegionAdapterMappings mappings)
+        {
+            mappings.RegisterMapping(typeof(DockHost), container.Resolve<IDockHostAdapter>().ToRegionAdapter());
+            mappings.RegisterMapping(typeof(ContentControl), container.Resolve<FenterixContentControlRegionAdapter>().ToRegionAdapter());
+            mappings.RegisterMapping(typeof(ItemsControl), container.Resolve<FenterixItemsControlRegionAdapter>().ToRegionAdapter());
+            mappings.RegisterMapping(typeof(Selector), container.Resolve<FenterixSelectorRegionAdapter>().ToRegionAdapter());
         }
 
         /// <summary>

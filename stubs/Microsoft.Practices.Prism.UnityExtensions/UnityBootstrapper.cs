@@ -1,7 +1,8 @@
 // Stand-in for Prism 4's UnityBootstrapper and UnityServiceLocatorAdapter (Microsoft.Practices.Prism.UnityExtensions):
 // Run creates the logger, the module catalog and the container, configures the container (Prism's services where the
 // program has not registered its own), sets the service locator, configures the region adapter mappings, creates the
-// shell and initializes the modules through the module manager, in that order. Setting a region manager on the shell,
+// shell, creates the regions that the shell's elements name (RegionManager.CreateRegions, through the mapped adapters)
+// and initializes the modules through the module manager, in that order. Setting a region manager on the shell,
 // default region adapters and behaviors of the real library are not here.
 using System;
 using System.Collections.Generic;
@@ -30,6 +31,12 @@ namespace Microsoft.Practices.Prism.UnityExtensions
             ConfigureRegionAdapterMappings();
             Logger.Log("Creating the shell.", Category.Debug, Priority.Low);
             Shell = CreateShell();
+            if (Shell != null)
+            {
+                Logger.Log("Creating the shell's regions.", Category.Debug, Priority.Low);
+                RegionManager.CreateRegions(Shell, Container.Resolve<RegionAdapterMappings>());
+            }
+
             if (Container.IsRegistered<IModuleManager>())
             {
                 Logger.Log("Initializing the modules.", Category.Debug, Priority.Low);

@@ -1,8 +1,11 @@
 // Stand-in for Prism 4's regions (Microsoft.Practices.Prism.Regions and .Regions.Behaviors): regions that hold views,
 // sort them (by SortComparison, by default by ViewSortHintAttribute) and track which are active, raising collection
 // changes for both lists; AllActiveRegion; behaviors; the adapter base that creates a region for a control; the
-// mapping from control types to adapters. The RegionManager, region names in XAML, navigation and the default
-// adapters and behaviors of the real library are not here: the code creates its regions through its own adapters.
+// mapping from control types to adapters; RegionManager.RegionName, the region that an element of the XAML names,
+// created through the adapter mapped to the element's type when the bootstrapper hands its shell to CreateRegions.
+// Not here: the region manager's collection of regions, scoped region managers, regions created later for elements
+// of views (only the shell's are created, once), navigation and the default adapters and behaviors of the real
+// library: the code creates its regions through its own adapters.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -12,6 +15,35 @@ using System.Windows;
 
 namespace Microsoft.Practices.Prism.Regions
 {
+    /// <summary>The name of the region that an element hosts, set in XAML, and the creation of those regions.</summary>
+    public static class RegionManager
+    {
+        public static readonly DependencyProperty RegionNameProperty =
+            DependencyProperty.RegisterAttached("RegionName", typeof(string), typeof(RegionManager));
+
+        public static string GetRegionName(DependencyObject regionTarget) => (string)regionTarget.GetValue(RegionNameProperty);
+
+        public static void SetRegionName(DependencyObject regionTarget, string regionName) => regionTarget.SetValue(RegionNameProperty, regionName);
+
+        /// <summary>
+        /// Creates the region of the element and of each element below it in the logical tree that names one, through
+        /// the adapter that the mappings hold for the element's type (or its nearest base type).
+        /// </summary>
+        public static void CreateRegions(DependencyObject element, RegionAdapterMappings regionAdapterMappings)
+        {
+            var regionName = GetRegionName(element);
+            if (!string.IsNullOrEmpty(regionName))
+            {
+                regionAdapterMappings.GetMapping(element.GetType()).Initialize(element, regionName);
+            }
+
+            foreach (var child in LogicalTreeHelper.GetChildren(element).OfType<DependencyObject>().ToList())
+            {
+                CreateRegions(child, regionAdapterMappings);
+            }
+        }
+    }
+
     public interface IViewsCollection : IEnumerable<object>, INotifyCollectionChanged
     {
         bool Contains(object value);

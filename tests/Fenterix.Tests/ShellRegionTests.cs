@@ -1,0 +1,283 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Xml.Linq;
+using Evvovik.Sidexis.Client;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin.Shell.Contracts.Layout;
+using VelnoLin.Tools.Context;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The client's layout manager places a registered view in the region that its category names (RegionMappingManager
+    /// files each region under the category that its name parses to); the bootstrapper creates the regions that the
+    /// shell's elements name through the adapters that ClientConfiguration maps. WPF does not load under Mono, so the
+    /// categories are read from the library with Cecil, and the region names from the parts' XAML.
+    /// </summary>
+    public class ShellRegionTests
+    {
+        // Named, not loaded: their members name WPF types.
+        private const string LayoutableViewType = "VelnoLin.Shell.Contracts.Layout.LayoutableView";
+        private const string LayoutManagerType = "VelnoLin.Shell.Contracts.Layout.ILayoutManager";
+
+        private static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
+        private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(ClientConfiguration).Assembly.Location);
+        private static readonly List<TypeDefinition> Types = Library.GetTypes().ToList();
+        private static readonly List<Instruction> CallInstructions = Types.SelectMany(type => type.Methods).Where(method => method.HasBody)
+            .SelectMany(method => method.Body.Instructions).Where(i => i.OpCode.FlowControl == FlowControl.Call).ToList();
+
+        /// <summary>
+        /// Each category that the library hands to a layoutable view (a LayoutableView it constructs, or one that the
+        /// layout manager creates), where the class that names the category, or one whose method returns that view,
+        /// registers views with the layout manager, has a region in the shell or in a view.
+        /// </summary>
+        [Fact]
+        public void EachCategoryOfARegisteredViewHasARegion()
+        {
+            var regions = new HashSet<string>(RegionElements().Select(element => element.Region));
+            var categories = new Dictionary<string, HashSet<string>>();
+            foreach (var call in CallInstructions.Where(IsViewCreation))
+            {
+                var method = (MethodReference)call.Operand;
+                var index = method.Parameters.ToList().FindIndex(parameter => parameter.ParameterType.Name == nameof(ContextCategory));
+                foreach (var (category, at) in Constants(Producer(call, method.Parameters.Count - index - 1), 0).Where(c => Registers(c.at, 0)))
+                {
+                    if (!categories.ContainsKey(category))
+                    {
+                        categories[category] = new HashSet<string>();
+                    }
+
+                    categories[category].Add(at.DeclaringType.FullName);
+                }
+            }
+
+            Assert.Contains(nameof(ContextCategory.Overlay2), categories.Keys);
+            Assert.Empty(categories.Where(category => !regions.Contains(category.Key)).Select(category => $"{category.Key} ({string.Join(", ", category.Value)})"));
+        }
+
+        /// <summary>
+        /// The adapter that creates an element's region is mapped for its type or a base type.
+        /// </summary>
+        [Fact]
+        public void ClientConfigurationMapsAnAdapterForEachElementThatNamesARegion()
+        {
+            var mapped = new HashSet<string>(Types.Single(type => type.FullName == typeof(ClientConfiguration).FullName).Methods
+                .Single(method => method.Name == nameof(ClientConfiguration.ConfigureRegionAdapterMappings)).Body.Instructions
+                .Where(i => i.OpCode == OpCodes.Ldtoken).Select(i => ((TypeReference)i.Operand).FullName));
+
+            var elements = RegionElements().ToList();
+            Assert.NotEmpty(elements);
+            Assert.Empty(elements.Where(element => !BaseTypes(element.Type).Any(mapped.Contains)).Select(element => $"{element.Type} {element.Region} ({element.File})"));
+        }
+
+        private static IEnumerable<(string File, string Type, string Region)> RegionElements() =>
+            Directory.GetDirectories(Root).Where(part => Directory.Exists(Path.Combine(part, "src")))
+                .SelectMany(part => Directory.GetFiles(Path.Combine(part, "src"), "*.xaml", SearchOption.AllDirectories))
+                .SelectMany(file => XDocument.Load(file).Descendants().SelectMany(element => element.Attributes()
+                    .Where(attribute => attribute.Name.LocalName == "RegionManager.RegionName")
+                    .Select(attribute => (file.Substring(Root.Length + 1), TypeName(element.Name), attribute.Value))));
+
+        /// <summary>
+        /// The full name of an element's type: of its clr-namespace, or, for WPF's own, the library's reference to it.
+        /// </summary>
+        private static string TypeName(XName name) => name.NamespaceName.StartsWith("clr-namespace:")
+            ? name.NamespaceName.Substring(14).Split(';')[0] + "." + name.LocalName
+            : Library.GetTypeReferences().First(type => type.Name == name.LocalName && type.Namespace.StartsWith("System.Windows")).FullName;
+
+        /// <summary>
+        /// The type and its base types, as far as the library holds them.
+        /// </summary>
+        private static IEnumerable<string> BaseTypes(string fullName)
+        {
+            yield return fullName;
+            for (var type = Types.FirstOrDefault(t => t.FullName == fullName); type?.BaseType != null; type = type.BaseType.Scope == Library ? type.BaseType.Resolve() : null)
+            {
+                yield return type.BaseType.FullName;
+            }
+        }
+
+        private static bool IsViewCreation(Instruction call)
+        {
+            var method = (MethodReference)call.Operand;
+            return call.OpCode == OpCodes.Newobj && method.DeclaringType.FullName == LayoutableViewType
+                || method.Name == nameof(ILayoutManager.CreateLayoutableView) && method.DeclaringType.FullName == LayoutManagerType;
+        }
+
+        /// <summary>
+        /// The categories that a value can be, each with the method that names it: a constant, or followed back from a
+        /// parameter to the arguments of the calls, from a field to what is stored in it, from a call to what it returns.
+        /// </summary>
+        private static IEnumerable<(string category, MethodDefinition at)> Constants(Instruction value, int depth)
+        {
+            var method = value == null || depth > 6 ? null : Method(value);
+            if (method == null)
+            {
+                yield break;
+            }
+
+            var constant = Constant(value);
+            if (constant != null)
+            {
+                yield return (Enum.GetName(typeof(ContextCategory), constant) ?? constant.ToString(), method);
+                yield break;
+            }
+
+            IEnumerable<Instruction> sources = new Instruction[0];
+            var parameter = Parameter(value, method);
+            if (parameter >= 0)
+            {
+                sources = CallInstructions.Where(call => IsCallOf(call, method)).Select(call => Producer(call, method.Parameters.Count - parameter - 1));
+            }
+            else if (value.Operand is FieldReference field && (value.OpCode == OpCodes.Ldfld || value.OpCode == OpCodes.Ldsfld))
+            {
+                sources = Types.SelectMany(type => type.Methods).Where(m => m.HasBody).SelectMany(m => m.Body.Instructions)
+                    .Where(i => (i.OpCode == OpCodes.Stfld || i.OpCode == OpCodes.Stsfld) && i.Operand is FieldReference stored
+                        && stored.Name == field.Name && stored.DeclaringType.GetElementType().FullName == field.DeclaringType.GetElementType().FullName)
+                    .Select(i => Producer(i, 0));
+            }
+            else if (value.OpCode.FlowControl == FlowControl.Call && Own((MethodReference)value.Operand) is MethodDefinition called && called.HasBody)
+            {
+                sources = called.Body.Instructions.Where(i => i.OpCode == OpCodes.Ret).Select(i => Producer(i, 0));
+            }
+
+            foreach (var source in sources.ToList())
+            {
+                foreach (var found in Constants(source, depth + 1))
+                {
+                    yield return found;
+                }
+            }
+        }
+
+        /// <summary>
+        /// Whether the class of the method (or a base class) registers views, or a caller's does with the view that the
+        /// method returns.
+        /// </summary>
+        private static bool Registers(MethodDefinition method, int depth)
+        {
+            var type = method.DeclaringType;
+            while (type.DeclaringType != null)
+            {
+                type = type.DeclaringType;
+            }
+
+            for (var t = type; t != null; t = t.BaseType?.GetElementType().Scope == Library ? t.BaseType.Resolve() : null)
+            {
+                if (t.NestedTypes.Concat(new[] { t }).SelectMany(n => n.Methods).Where(m => m.HasBody).SelectMany(m => m.Body.Instructions).Any(i =>
+                        i.OpCode.FlowControl == FlowControl.Call && i.Operand is MethodReference called && called.DeclaringType.FullName == LayoutManagerType
+                        && (called.Name == nameof(ILayoutManager.RegisterView) || called.Name == nameof(ILayoutManager.TryRegisterView))))
+                {
+                    return true;
+                }
+            }
+
+            return depth < 3 && method.ReturnType.FullName == LayoutableViewType
+                && CallInstructions.Where(call => IsCallOf(call, method)).Any(call => Registers(Method(call), depth + 1));
+        }
+
+        private static MethodDefinition Own(MethodReference method) => method.DeclaringType.GetElementType().Scope == Library ? method.Resolve() : null;
+
+        private static readonly Dictionary<Instruction, MethodDefinition> Methods = Types.SelectMany(type => type.Methods).Where(method => method.HasBody)
+            .SelectMany(method => method.Body.Instructions.Select(i => (i, method))).ToDictionary(p => p.i, p => p.method);
+
+        private static MethodDefinition Method(Instruction instruction) => Methods.TryGetValue(instruction, out var method) ? method : null;
+
+        /// <summary>
+        /// Whether a call calls the method, or the method of an interface that the method's class implements.
+        /// </summary>
+        private static bool IsCallOf(Instruction call, MethodDefinition method)
+        {
+            var called = Own((MethodReference)call.Operand);
+            return called == method || called != null && called.DeclaringType.IsInterface && called.Name == method.Name
+                && called.Parameters.Count == method.Parameters.Count && method.DeclaringType.Interfaces.Any(i => i.FullName == called.DeclaringType.FullName);
+        }
+
+        private static int? Constant(Instruction i)
+        {
+            switch (i.OpCode.Code)
+            {
+                case Code.Ldc_I4:
+                    return (int)i.Operand;
+                case Code.Ldc_I4_S:
+                    return (sbyte)i.Operand;
+                default:
+                    return i.OpCode.Code >= Code.Ldc_I4_M1 && i.OpCode.Code <= Code.Ldc_I4_8 ? i.OpCode.Code - Code.Ldc_I4_0 : (int?)null;
+            }
+        }
+
+        /// <summary>
+        /// The index of the parameter that the instruction loads, or -1.
+        /// </summary>
+        private static int Parameter(Instruction i, MethodDefinition method)
+        {
+            if (i.OpCode == OpCodes.Ldarg_S || i.OpCode == OpCodes.Ldarg)
+            {
+                return ((ParameterDefinition)i.Operand).Index;
+            }
+
+            return i.OpCode.Code >= Code.Ldarg_0 && i.OpCode.Code <= Code.Ldarg_3 ? i.OpCode.Code - Code.Ldarg_0 - (method.HasThis ? 1 : 0) : -1;
+        }
+
+        /// <summary>
+        /// The instruction that pushed the value lying the given depth below the top of the stack before the
+        /// instruction (straight-line code).
+        /// </summary>
+        private static Instruction Producer(Instruction at, int depth)
+        {
+            for (var i = at.Previous; i != null; i = i.Previous)
+            {
+                var pushes = Pushes(i);
+                if (depth < pushes)
+                {
+                    return i;
+                }
+
+                depth += Pops(i) - pushes;
+            }
+
+            return null;
+        }
+
+        private static int Pushes(Instruction i)
+        {
+            if (i.OpCode.FlowControl == FlowControl.Call)
+            {
+                return i.OpCode == OpCodes.Newobj || ((MethodReference)i.Operand).ReturnType.MetadataType != MetadataType.Void ? 1 : 0;
+            }
+
+            return i.OpCode.StackBehaviourPush == StackBehaviour.Push0 ? 0 : i.OpCode.StackBehaviourPush == StackBehaviour.Push1_push1 ? 2 : 1;
+        }
+
+        private static int Pops(Instruction i)
+        {
+            if (i.OpCode.FlowControl == FlowControl.Call)
+            {
+                var method = (MethodReference)i.Operand;
+                return method.Parameters.Count + (method.HasThis && i.OpCode != OpCodes.Newobj ? 1 : 0);
+            }
+
+            switch (i.OpCode.StackBehaviourPop)
+            {
+                case StackBehaviour.Pop0:
+                case StackBehaviour.PopAll:
+                    return 0;
+                case StackBehaviour.Pop1:
+                case StackBehaviour.Popi:
+                case StackBehaviour.Popref:
+                    return 1;
+                case StackBehaviour.Popref_popi_popi:
+                case StackBehaviour.Popref_popi_popi8:
+                case StackBehaviour.Popref_popi_popr4:
+                case StackBehaviour.Popref_popi_popr8:
+                case StackBehaviour.Popref_popi_popref:
+                    return 3;
+                default:
+                    return 2;
+            }
+        }
+    }
+}
