@@ -8,11 +8,14 @@ using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Modularity.Contracts;
 
 using Evvovik.Business.SiteManagement.Contracts;
+using Evvovik.Presentation.SiteManagement;
+using Evvovik.Presentation.SiteManagement.Contracts;
 
 namespace Evvovik.Business.SiteManagement
 {
     /// <summary>
-    /// Registers the site, user and language settings pages under the general settings section.
+    /// Registers the site, user and language settings pages under the general settings section, with the views and view
+    /// models that the pages create.
     /// </summary>
     [FenterixModule(ModuleName = "Business.SiteManagement")]
     public class SiteManagementModule : FenterixModuleBase
@@ -44,6 +47,12 @@ namespace Evvovik.Business.SiteManagement
             container.RegisterSingletonInstance<IUserSettingsConfigModel, UserSettingsConfigModel>(
                 new FenterixInjectionConstructor(_generalSection, typeof(ILayoutManager), typeof(ISiteManager), typeof(VelnoLin.Business.UserManagement.Contracts.IUserManager), typeof(IFenterixEventAggregator)));
             container.RegisterSingletonInstance<ILanguageSettingsConfigModel, LanguageSettingsConfigModel>();
+            container.Register<ISiteSettingsConfigView, SiteSettingsConfigView>();
+            container.Register<ISiteSettingsConfigViewModel, SiteSettingsConfigViewModel>();
+            container.Register<ILanguageSettingsConfigView, LanguageSettingsConfigView>();
+            container.Register<ILanguageSettingsConfigViewModel, LanguageSettingsConfigViewModel>();
+            container.Register<IUserSettingsConfigView, UserSettingsConfigView>();
+            container.Register<IUserSettingsConfigViewModel, UserSettingsConfigViewModel>();
         }
 
         public override void OnStartUp(QuaraRix container)

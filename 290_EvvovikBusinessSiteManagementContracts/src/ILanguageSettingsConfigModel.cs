@@ -1,3 +1,6 @@
+using System.Globalization;
+using VelnoLin.Shell.Contracts.Settings;
+
 namespace Evvovik.Business.SiteManagement.Contracts
 {
     /// <summary>
@@ -5,5 +8,8 @@ namespace Evvovik.Business.SiteManagement.Contracts
     /// </summary>
     public interface ILanguageSettingsConfigModel
     {
+        IContent Content { get; set; }
+
+        CultureInfo SelectedUserLanguage { get; set; }
     }
 }

@@ -1,3 +1,6 @@
+using VelnoLin.Business.SiteManagement.Contracts;
+using VelnoLin.Shell.Contracts.Settings;
+
 namespace Evvovik.Business.SiteManagement.Contracts
 {
     /// <summary>
@@ -5,5 +8,8 @@ namespace Evvovik.Business.SiteManagement.Contracts
     /// </summary>
     public interface ISiteSettingsConfigModel
     {
+        IContent Content { get; set; }
+
+        ISiteModel SiteConfiguration { get; }
     }
 }

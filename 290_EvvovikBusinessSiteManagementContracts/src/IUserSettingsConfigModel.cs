@@ -1,3 +1,5 @@
+using VelnoLin.Shell.Contracts.Settings;
+
 namespace Evvovik.Business.SiteManagement.Contracts
 {
     /// <summary>
@@ -5,5 +7,8 @@ namespace Evvovik.Business.SiteManagement.Contracts
     /// </summary>
     public interface IUserSettingsConfigModel
     {
+        IContent Content { get; set; }
+
+        UserConfiguration UserConfigurationOptions { get; }
     }
 }
