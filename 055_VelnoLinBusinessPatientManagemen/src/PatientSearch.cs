@@ -183,7 +183,8 @@ namespace VelnoLin.Business.PatientManagement
         private IList<IPatientModel> DoSearchPatients(int pageIndex, int pageSize, QueryList? query)
         {
             // The data service pages the matching records, as it counts them; the patient manager gives their models.
-            return _patientDataService.SearchPatients(query, pageSize, pageIndex).Select(patient => _patientManager.TryGetPatient(patient.Guid, false)).ToList();
+            // A record for which the patient manager finds no model is left out.
+            return _patientDataService.SearchPatients(query, pageSize, pageIndex).Select(patient => _patientManager.TryGetPatient(patient.Guid, false)).Where(patient => patient != null).ToList();
         }
 
         public IList<IPatientModel> SearchMatchingPatients(string searchText, int pageIndex, int pageSize, IList<string> searchFields, int doctorId, string? sortMemberPath = null, ListSortDirection? sortDirection = null)
@@ -374,13 +375,7 @@ namespace VelnoLin.Business.PatientManagement
             // An id below 1 means no doctor filter, and the query is returned unchanged.
             if (doctorId < 1) return query;
 
-            if (query.QueryType == QueryListType.Or)
-            {
-                query.AddQueryEntry("AttendingDoctorId", doctorId);
-                return query;
-            }
-
-            // A non-OR list is wrapped so the doctor id is ANDed with the whole original query.
+            // The list is wrapped so the doctor id is ANDed with the whole original query.
             var andQueryList = new AndQueryList();
             andQueryList.AddQueryEntry("AttendingDoctorId", doctorId);
             andQueryList.AddSubQueryList(query);

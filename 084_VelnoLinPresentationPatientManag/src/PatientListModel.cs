@@ -2,14 +2,11 @@ namespace VelnoLin.Presentation.PatientManagement
 {
     using System;
     using System.Collections.Generic;
-    using System.Linq;
 
     using VelnoLin.Business.PatientManagement;
     using VelnoLin.Business.PatientManagement.Contracts;
-    using VelnoLin.Business.PatientManagement.Contracts.PatientList;
     using VelnoLin.Business.UserManagement.Contracts;
     using VelnoLin.Presentation.PatientManagement.Contracts;
-    using VelnoLin.Tools.Extensions;
     using VelnoLin.Tools.Extensions.Logging.Contracts;
     using VelnoLin.Tools.Extensions.Threading.Contracts;
     using VelnoLin.Tools.Types;
@@ -17,12 +14,11 @@ namespace VelnoLin.Presentation.PatientManagement
 
     /// <summary>
     /// The patient list that the patient screens and the import's patient selection show, one for all of them: the
-    /// patients of the patient list data provider that match the search text and the attending doctor, paged into
+    /// patients that <see cref="Search"/> finds for the search text, the search fields and the attending doctor, paged into
     /// <see cref="VirtualPatientList"/> (this model is its data provider), and the row the user selected.
     /// </summary>
     public sealed class PatientListModel : NotifyPropertyChangedBase, IPatientListModel, IDataProvider<IPatientModel>
     {
-        private readonly IPatientListDataProvider _dataProvider;
         private readonly IUserManager _userManager;
         private readonly IUIDispatcherContext _dispatcher;
         private readonly ILoggerService _loggerService;
@@ -31,9 +27,8 @@ namespace VelnoLin.Presentation.PatientManagement
         private string _searchText;
         private long _attendingDoctorId;
 
-        public PatientListModel(IPatientListDataProvider dataProvider, IPatientSearch search, IUserManager userManager, IUIDispatcherContext dispatcher, ILoggerService loggerService)
+        public PatientListModel(IPatientSearch search, IUserManager userManager, IUIDispatcherContext dispatcher, ILoggerService loggerService)
         {
-            _dataProvider = dataProvider;
             Search = search;
             _userManager = userManager;
             _dispatcher = dispatcher;
@@ -78,10 +73,6 @@ namespace VelnoLin.Presentation.PatientManagement
             }
         }
 
-        /// <summary>
-        /// The data provider looks for the search text in its own fields: last name, first name and card id (the external
-        /// patient id among them).
-        /// </summary>
         public IList<string> SearchFields { get; set; }
 
         public long AttendingDoctorId
@@ -105,49 +96,18 @@ namespace VelnoLin.Presentation.PatientManagement
         public int PageSize { get; set; } = PatientListDefinitions.DefaultPageSize;
 
         /// <summary>
-        /// Drops what the data provider holds, so that the list reads the patients stored since.
+        /// The list reads anew, with the patients stored since.
         /// </summary>
-        public void UpdateData()
-        {
-            _dataProvider.ClearCache();
-            DataChanged?.Invoke(this, EventArgs.Empty);
-        }
+        public void UpdateData() => DataChanged?.Invoke(this, EventArgs.Empty);
+
+        public int FetchCount() => Search.GetAllPatientsCountForSearchQuery(SearchFields, SearchText ?? string.Empty, (int)AttendingDoctorId);
 
         /// <summary>
-        /// The data provider cancels a read whose search has been replaced meanwhile; the list, told by
-        /// <see cref="DataChanged"/>, reads anew and drops what the replaced read returns (none here).
+        /// The list reads whole pages of <see cref="PageSize"/>.
         /// </summary>
-        public int FetchCount()
-        {
-            try
-            {
-                return _dataProvider.GetCountAsync().WaitAndUnwrapException();
-            }
-            catch (OperationCanceledException)
-            {
-                return 0;
-            }
-        }
+        public IList<IPatientModel> FetchRange(int startPos, int count) =>
+            Search.SearchMatchingPatients(SearchText ?? string.Empty, startPos / PageSize, PageSize, SearchFields, (int)AttendingDoctorId, null, null);
 
-        public IList<IPatientModel> FetchRange(int startPos, int count)
-        {
-            try
-            {
-                return _dataProvider.GetRangeAsync(startPos, count).WaitAndUnwrapException().ToList();
-            }
-            catch (OperationCanceledException)
-            {
-                return new List<IPatientModel>();
-            }
-        }
-
-        private void ApplyFilter()
-        {
-            // The data provider parses the user's form of the text (the wild cards * and ?) and adds the trailing % itself.
-            var text = (SearchText ?? string.Empty).TrimEnd('%').Replace('%', '*').Replace('_', '?');
-            var doctor = AttendingDoctorId > 0 ? _userManager.GetUserModel((int)AttendingDoctorId) : null;
-            _dataProvider.FilterInfo = _dataProvider.ParseSearchText(text, doctor, false);
-            DataChanged?.Invoke(this, EventArgs.Empty);
-        }
+        private void ApplyFilter() => DataChanged?.Invoke(this, EventArgs.Empty);
     }
 }

@@ -1,6 +1,7 @@
 using System;
 using System.ComponentModel;
 using System.Linq;
+using System.Reflection;
 using System.Threading.Tasks;
 using Microsoft.Practices.Unity;
 using VelnoLin.Business.Model.Locking;
@@ -19,6 +20,7 @@ using VelnoLin.Data.MediaManagement;
 using VelnoLin.Data.OrderManagement;
 using VelnoLin.Data.PatientManagement;
 using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Events;
 using VelnoLin.Data.UserManagement;
 using VelnoLin.Data.UserManagement.Contracts;
 using VelnoLin.Fundamentals.CachingBehavior;
@@ -31,6 +33,7 @@ using VelnoLin;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
@@ -163,7 +166,16 @@ namespace Fenterix.Tests
             var doctor = _layer.UserDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Ines", LastName = tag, IsActive = true, IsVisible = true, Roles = new[] { DoctorRole() } });
             StorePatient(tag + "A", doctor.Key);
             StorePatient(tag + "B", null);
-            var model = new PatientListModel(_patientList, null, _layer.UserManager, null, LoggerService.GetInstance());
+            // WPF registers the pack scheme when it starts (System.IO.Packaging); the search's resource URI needs it.
+            if (!UriParser.IsKnownScheme("pack"))
+                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+            var patients = new LegacyPatientDataService(_layer.Repository, _layer.NotificationManager, _layer.SendingManager, LoggerService.GetInstance(), _layer.Events);
+            // The program's event aggregator is process-wide: subscribed, the service would go on saving the last media dates of
+            // the other tests' patients.
+            _layer.Events.GetEvent<UpdateLastMediaEvent>().Unsubscribe((IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
+                .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(patients));
+            var search = new PatientSearch(LoggerService.GetInstance(), _layer.PatientManager, patients);
+            var model = new PatientListModel(search, _layer.UserManager, null, LoggerService.GetInstance());
             var changes = 0;
             model.DataChanged += (sender, args) => changes++;
             string[] Listed() => model.FetchRange(0, model.FetchCount()).Select(patient => patient.LastName).ToArray();
@@ -179,13 +191,19 @@ namespace Fenterix.Tests
             model.UpdateData();
             Assert.Equal(new[] { tag + "A", tag + "C" }, Listed());
             Assert.Equal(3, changes);
+
+            // A token search, as the patient screen starts it: the search text is looked for in the external patient id alone.
+            StorePatient("Token" + tag, doctor.Key, tag + "-7");
+            model.SearchFields = new[] { "ExternalPatientId" };
+            Assert.Equal(new[] { "Token" + tag }, Listed());
         }
 
-        private static void StorePatient(string lastName, int? attendingDoctorId)
+        private static void StorePatient(string lastName, int? attendingDoctorId, string externalPatientId = null)
         {
             using (var session = DataLayerSqliteTests.Database.Value.TorreTix.GetNewSession())
             {
-                session.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Greta", LastName = lastName, Sex = Sex.Female, EntryDate = DateTime.Now, AttendingDoctorId = attendingDoctorId });
+                session.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Greta", LastName = lastName, Sex = Sex.Female, EntryDate = DateTime.Now, AttendingDoctorId = attendingDoctorId,
+                    ExternalPatientId = externalPatientId });
                 session.Flush();
             }
         }

@@ -19,6 +19,7 @@ namespace Fenterix.Tests
     public class ProvisioningTests : IDisposable
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "fenterix-prov-" + Guid.NewGuid().ToString("N"));
+        private Action _restoreHibernateConfig = () => { };
 
         public ProvisioningTests()
         {
@@ -27,6 +28,7 @@ namespace Fenterix.Tests
 
         public void Dispose()
         {
+            _restoreHibernateConfig();
             try { Directory.Delete(_folder, true); } catch (IOException) { }
         }
 
@@ -90,7 +92,11 @@ namespace Fenterix.Tests
         {
             var database = Path.Combine(_folder, "Fenterix.db");
             CreateConfigurationDatabase("Fenterix.db");
-            DatabaseManagementTests.WriteHibernateConfig(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg"),
+            // What stood beside the program before is put back when the test ends.
+            var hibernateConfig = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg");
+            var previous = File.Exists(hibernateConfig) ? File.ReadAllText(hibernateConfig) : null;
+            _restoreHibernateConfig = () => { if (previous == null) File.Delete(hibernateConfig); else File.WriteAllText(hibernateConfig, previous); };
+            DatabaseManagementTests.WriteHibernateConfig(hibernateConfig,
                 DatabaseDescriptorReaderWriter.SQLiteDriver, "NHibernate.Dialect.SQLiteDialect", "Data Source=" + database);
             var (package, version) = (SidexisProductInformation.Sidexis4PackageId, SidexisProductInformation.Sidexis420.VersionId);
             var service = new ProvisioningService();

@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Media;
 using VelnoLin.Tools.Commands.Contracts;
 using VelnoLin.Tools.Context;
@@ -56,6 +57,17 @@ namespace VelnoLin.Tools.Commands
                 new FenterixCommandContext { Command = this, DataContext = parameter }));
         }
 
-        public void RaiseCanExecuteChangedEvent() => CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        /// <summary>
+        /// Raises the event on the application's UI thread, where the bound controls' handlers run: a call from another
+        /// thread (a task's continuation) is handed to the UI dispatcher. Without an application it raises it in place.
+        /// </summary>
+        public void RaiseCanExecuteChangedEvent()
+        {
+            var dispatcher = Application.Current?.Dispatcher;
+            if (dispatcher != null && !dispatcher.CheckAccess())
+                dispatcher.BeginInvoke(new Action(RaiseCanExecuteChangedEvent));
+            else
+                CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+        }
     }
 }

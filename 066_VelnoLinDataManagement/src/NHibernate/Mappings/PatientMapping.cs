@@ -44,6 +44,9 @@ namespace VelnoLin.Data.Management.NHibernate.Mappings
             Map(x => x.CardId).Length(32).Nullable().Index("Patient_CardId");
             // The "0" default lets rows inserted without this column count as an internal card id.
             Map(x => x.IsCardIdExternal).Not.Nullable().Default("0");
+            // The card id under the patient model's two names, which the patient search queries; read only, as CardId holds it.
+            Map(x => x.ExternalPatientId).Formula("case when IsCardIdExternal = 1 then CardId end").Access.ReadOnly();
+            Map(x => x.InternalCardId).Formula("case when IsCardIdExternal = 0 then CardId end").Access.ReadOnly();
         }    
     }
 }
