@@ -9,12 +9,14 @@ using Evvovik.Sidexis.Business.Common.Contracts.Export;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaManagement;
+using Evvovik.Sidexis.Business.Common.Contracts.PatientManagement;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
 using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.Common.Export;
 using Evvovik.Sidexis.Business.Common.Media;
 using Evvovik.Sidexis.Business.Common.MediaFrame;
+using Evvovik.Sidexis.Business.Common.PatientManagement;
 using Evvovik.Sidexis.Business.Common.Tools;
 using Evvovik.Sidexis.Business.Common.Viewsets;
 using Evvovik.Sidexis.Business.Common.Workflow;
@@ -71,12 +73,18 @@ namespace Evvovik.Sidexis.Client
             container.RegisterSingletonInstance<IExportPluginsFactory, ExportPluginsFactory>();
             container.RegisterSingletonInstance<IReportService, ReportService>();
             container.RegisterSingletonInstance<IMediaWorkspaceNavigationRegistrar, MediaWorkspaceNavigationRegistrar>();
+            container.RegisterSingletonInstance<IPatientManagementEventReceiver, PatientManagementEventReceiver>();
             container.RegisterSingletonInstance<ISidexisMediaFrameFactory, SidexisMediaFrameFactory>();
             container.RegisterSingletonInstance<IViewsetChangedBroker, ViewsetChangedBroker>();
             // A mapper keeps what it mapped for the way back: each workspace has its own.
             container.Register<IMediaFrameVolProjectionMapper, MediaFrameVolProjectionMapper>();
             container.Register<IMediaManagementViewModelFactory, MediaManagementViewModelFactory>();
             container.Register<IMediaManagementViewFactory, MediaManagementViewFactory>();
+            container.Register<IMediaManagementView, MediaManagementView>();
+            container.Register<IMediaGallery, MediaGallery>();
+            container.Register<IMediaGalleryViewModel, MediaGalleryViewModel>();
+            container.Register<ISessionGallery, SessionGallery>();
+            container.Register<ISessionGalleryViewModel, SessionGalleryViewModel>();
 
             // The server's V1 notification service and patient data service, which the standalone server registers
             // in-process, through their WCF proxies (the server program hosts them under these names).
@@ -86,8 +94,10 @@ namespace Evvovik.Sidexis.Client
                 container.RegisterClientProxy<IPatientDataService>("patientDataService");
             }
 
-            // The modules' and the in-process API's (V1/V2) notification client, which polls that notification service.
-            container.RegisterSingletonInstance<INotificationClient, VelnoLin.Api.NotificationService.V1.Client.NotificationClient>();
+            // The modules' and the in-process API's (V1/V2) notification client, which polls that notification service
+            // and sends through it (the SLIDA inbox's patient notifications).
+            container.Fluent(c => c.RegisterType<VelnoLin.Api.NotificationService.V1.Client.NotificationClient>()
+                .SetRole<INotificationClient>().SetRole<INotificationSender>().Singleton());
         }
 
         /// <summary>

@@ -22,12 +22,14 @@ namespace Fenterix.Tests
     /// The client program's container in each role, as its bootstrapper fills it from ClientMappings.GetMappings under
     /// the client's own App.config (build/Sidexis4), holds every service that the library's client modules (those of
     /// the program's module catalog), the facade stubs that the API configuration loads for the role and the client's
-    /// configurations resolve. What they resolve is read from their code with Cecil: their Resolve calls, and the
-    /// parameters of the constructor of each class of the library that the container builds for them (the modules and
-    /// stubs themselves, what they resolve by its class, the classes that they and the configurations register for a
-    /// service, and so on down). What the configurations register is the container's; what the modules and stubs
-    /// register in their stages, and a configuration that WPF's absence stops under Mono (the shell's, the client's own),
-    /// is read from their code.
+    /// configurations resolve. What they resolve is read from their code with Cecil: their Resolve calls (but for one
+    /// that the code first finds registered) and the view and view model of each view that they have the layout manager
+    /// create (CreateLayoutableView), and, for each class of the library that the container builds for them (the modules
+    /// and stubs themselves, what they resolve by its class, the classes that they and the configurations register for
+    /// a service, and so on down), the parameters of its constructor and what its code resolves, its own and that of the
+    /// classes of the library that it creates. What the configurations register is the container's; what the modules and
+    /// stubs register in their stages, and a configuration that WPF's absence stops under Mono (the shell's, the
+    /// client's own, the presentation's), is read from their code.
     /// </summary>
     public class ClientContainerTests
     {
@@ -115,7 +117,7 @@ namespace Fenterix.Tests
                 {
                     _configuration.ConfigureContainer(container);
                 }
-                catch (FileNotFoundException e) when (e.FileName.StartsWith("Presentation"))
+                catch (Exception e) when (e is FileNotFoundException missing && missing.FileName.StartsWith("Presentation") || e is TypeLoadException)
                 {
                     _registrations.Read(_library.GetType(_configuration.GetType().FullName));
                 }
@@ -126,7 +128,6 @@ namespace Fenterix.Tests
         {
             public string Name;
             public string Via;
-            public bool Outside;
         }
 
         private sealed class Registrations
@@ -134,6 +135,7 @@ namespace Fenterix.Tests
             private readonly HashSet<string> _registered = new HashSet<string>();
             private readonly HashSet<string> _given = new HashSet<string>();
             private readonly Dictionary<string, List<TypeDefinition>> _classes = new Dictionary<string, List<TypeDefinition>>();
+            private readonly HashSet<TypeDefinition> _injected = new HashSet<TypeDefinition>();
 
             public void Add(string service, bool given)
             {
@@ -146,8 +148,8 @@ namespace Fenterix.Tests
 
             /// <summary>
             /// A part's registrations: the types of each Register call and each role that it sets, and the class that the
-            /// container builds for a role from its greatest constructor; not so what a call hands an instance, a
-            /// factory or injection members for.
+            /// container builds for a role from its greatest constructor, or from the one that the call's injection
+            /// members name; not so what a call hands an instance or a factory for.
             /// </summary>
             public void Read(TypeDefinition part)
             {
@@ -157,13 +159,17 @@ namespace Fenterix.Tests
                     var method = (MethodReference)call.Operand;
                     var roles = method.Name == "SetRole" || method.Name == "AddToRoles";
                     var given = method is GenericInstanceMethod && !roles && method.Parameters.Any(parameter =>
-                            parameter.ParameterType.Name != nameof(String) && parameter.ParameterType.Name != nameof(QuaraRix) && !IsInjectionMembers(parameter.ParameterType))
-                        || HasInjectionMembers(call);
+                            parameter.ParameterType.Name != nameof(String) && parameter.ParameterType.Name != nameof(QuaraRix) && !IsInjectionMembers(parameter.ParameterType));
                     var types = (method as GenericInstanceMethod)?.GenericArguments.ToList() ?? TypeArguments(call);
                     types.ForEach(type => Add(NameOf(type), given));
                     // RegisterType<T>().SetRole<TRole>(), Register<TRole, T>(), RegisterAndResolveSingletonInstance(typeof(T), typeof(TRole), ...)
                     var type = given || types.Count == 0 ? null : method.Name.StartsWith("RegisterAndResolve") ? types[0] : types.Last();
                     built = roles ? built : type?.Scope == type?.Module ? type?.Resolve() : null;
+                    if (built != null && HasInjectionMembers(call))
+                    {
+                        _injected.Add(built);
+                    }
+
                     foreach (var role in built == null ? new TypeReference[0] : roles ? types : types.Where(t => t != type))
                     {
                         AddClass(NameOf(role), built);
@@ -183,18 +189,49 @@ namespace Fenterix.Tests
 
             /// <summary>
             /// The services that the container needs for a part and that are not registered: what the part resolves,
-            /// and the parameters of the constructor of each class of the library that the container builds for it.
+            /// and for each class of the library that the container builds for it, the parameters of its constructor and
+            /// what its code resolves, its own and that of the classes of the library that it creates.
             /// </summary>
             public IEnumerable<Service> Missing(TypeDefinition part, bool built)
             {
-                var seen = new HashSet<TypeDefinition>();
-                var resolved = Calls(part, method => method.Name == "Resolve" || method.Name.StartsWith("RegisterAndResolve"))
-                    .Select(call => call.Operand is GenericInstanceMethod generic ? generic.GenericArguments[0] : TypeArguments(call).FirstOrDefault())
-                    .Where(type => type != null);
-                return resolved.Concat(built ? new TypeReference[] { part } : new TypeReference[0]).SelectMany(type => Missing(type, seen, "")).ToList();
+                var seen = new HashSet<IMemberDefinition>();
+                return (built ? Missing(part, seen, "") : Code(part, seen, "")).ToList();
             }
 
-            private IEnumerable<Service> Missing(TypeReference type, HashSet<TypeDefinition> seen, string via)
+            /// <summary>
+            /// What a class's code needs: what it resolves, and what the code of each class of the library that it creates
+            /// needs (the creator hands that one its constructor's arguments).
+            /// </summary>
+            private IEnumerable<Service> Code(TypeDefinition type, HashSet<IMemberDefinition> seen, string via)
+            {
+                if (!seen.Add(type))
+                {
+                    return new Service[0];
+                }
+
+                var inner = $" via {type.Name}{via}";
+                var created = Calls(type, method => method.Name == ".ctor" && method.DeclaringType.Scope == method.Module)
+                    .Select(call => ((MethodReference)call.Operand).DeclaringType.Resolve());
+                return Resolved(type).SelectMany(t => Missing(t, seen, inner)).Concat(created.SelectMany(c => Code(c, seen, inner))).ToList();
+            }
+
+            /// <summary>
+            /// What a class resolves: the type of each Resolve call, but for one that it first finds registered, and the
+            /// view and view model of each view that it has the layout manager create (CreateLayoutableView&lt;TView,
+            /// TViewModel, TModel&gt; resolves both).
+            /// </summary>
+            private static IEnumerable<TypeReference> Resolved(TypeDefinition type)
+            {
+                var optional = new HashSet<string>(Calls(type, method => method.Name == "IsTypeRegistered" || method.Name == "IsRegistered")
+                    .Select(call => call.Operand is GenericInstanceMethod generic ? NameOf(generic.GenericArguments[0]) : null));
+                return Calls(type, method => method.Name == "Resolve" || method.Name.StartsWith("RegisterAndResolve") || method.Name == "CreateLayoutableView")
+                    .SelectMany(call => call.Operand is GenericInstanceMethod generic
+                        ? generic.Name == "CreateLayoutableView" ? generic.GenericArguments.Take(generic.GenericArguments.Count > 1 ? 2 : 0) : generic.GenericArguments.Take(1)
+                        : TypeArguments(call).Take(1))
+                    .Where(t => !optional.Contains(NameOf(t)));
+            }
+
+            private IEnumerable<Service> Missing(TypeReference type, HashSet<IMemberDefinition> seen, string via)
             {
                 var generic = type as GenericInstanceType;
                 // The container answers for all registrations of a service.
@@ -209,14 +246,14 @@ namespace Fenterix.Tests
                 }
 
                 var definition = type.Scope == type.Module ? type.Resolve() : null;
-                var service = new Service { Name = NameOf(type), Via = via, Outside = definition == null };
+                var service = new Service { Name = NameOf(type), Via = via };
                 // A Func with arguments builds the registered class of its result (the container's delegate factory).
                 if (generic?.Name.StartsWith("Func`") == true)
                 {
                     return _registered.Contains(NameOf(generic.GenericArguments.Last())) ? new Service[0] : new[] { service };
                 }
 
-                if (type is GenericParameter || _given.Contains(service.Name) || definition != null && !definition.IsInterface && !definition.IsAbstract && !seen.Add(definition))
+                if (type is GenericParameter || _given.Contains(service.Name))
                 {
                     return new Service[0];
                 }
@@ -227,9 +264,10 @@ namespace Fenterix.Tests
                         : _classes.TryGetValue(service.Name, out var classes) ? classes.SelectMany(c => Missing(c, seen, via)).ToList() : new List<Service>();
                 }
 
-                var constructor = definition.Methods.Where(method => method.IsConstructor && !method.IsStatic && method.IsPublic)
+                var constructor = _injected.Contains(definition) ? null : definition.Methods.Where(method => method.IsConstructor && !method.IsStatic && method.IsPublic)
                     .OrderByDescending(method => method.Parameters.Count).FirstOrDefault();
-                return constructor?.Parameters.SelectMany(parameter => Missing(parameter.ParameterType, seen, $" via {definition.Name}{via}")).ToList() ?? new List<Service>();
+                return (constructor != null && seen.Add(constructor) ? constructor.Parameters.Select(parameter => parameter.ParameterType) : new TypeReference[0])
+                    .SelectMany(parameter => Missing(parameter, seen, $" via {definition.Name}{via}")).Concat(Code(definition, seen, via)).ToList();
             }
         }
 
@@ -270,12 +308,13 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The calls that a class makes, in its methods, its lambdas and those of its base classes in the library.
+        /// The calls that a class makes, to constructors too, in its methods, its lambdas and those of its base classes in
+        /// the library.
         /// </summary>
         private static IEnumerable<Instruction> Calls(TypeDefinition type, Func<MethodReference, bool> match) =>
             BaseTypes(type).SelectMany(t => t.NestedTypes.Concat(new[] { t })).SelectMany(t => t.Methods).Where(method => method.HasBody)
                 .SelectMany(method => method.Body.Instructions)
-                .Where(i => (i.OpCode == OpCodes.Call || i.OpCode == OpCodes.Callvirt) && match((MethodReference)i.Operand));
+                .Where(i => (i.OpCode == OpCodes.Call || i.OpCode == OpCodes.Callvirt || i.OpCode == OpCodes.Newobj) && match((MethodReference)i.Operand));
 
         /// <summary>
         /// The types that a call's typeof arguments name, in their order.

@@ -1,6 +1,9 @@
 using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
 using VelnoLin.Business.MediaManagement.MediaFrame;
+using VelnoLin.Presentation.Common.Contracts.Text;
+using VelnoLin.Presentation.Common.Text;
+using VelnoLin.Presentation.Model.Contracts.IDataTypes;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Presentation.Model.MediaFrame;
 using VelnoLin.Presentation.Scenes3D.DataTypesA10;
@@ -9,8 +12,9 @@ using VelnoLin.Tools.Extensions.Container.Contracts;
 namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 {
     /// <summary>
-    /// What displaying media needs: the frames of the media, their view models and the spline computations of
-    /// the panorama curves.
+    /// What displaying media needs: the frames of the media, their view models (each under the name of its frame's
+    /// class, which the view model factory resolves) with the volume, mesh and text input adapters that they take,
+    /// and the spline computations of the panorama curves.
     /// </summary>
     public class BootstrapperPresentationConfiguration : FenterixBootstrapperConfigurationBase
     {
@@ -20,6 +24,16 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 
             // The creation hooks registered through the interceptor run in the same factory.
             container.Fluent(c => c.RegisterType<MediaFrameViewModelFactory>().SetRole<IMediaFrameViewModelFactory>().SetRole<IMediaFrameViewModelInterceptor>().Singleton());
+            container.Register<IMediaFrameViewModel, MediaFrameRasterImageViewModel>(typeof(MediaFrameRasterImageModel).ToString());
+            container.Register<IMediaFrameViewModel, MediaFrameVol3DViewModel>(typeof(MediaFrameVol3DModel).ToString());
+            container.Register<IMediaFrameViewModel, MediaFrameVolPanoramaViewModel>(typeof(MediaFrameVolPanoramaModel).ToString());
+            container.Register<IMediaFrameViewModel, MediaFrameVolSliceViewModel>(typeof(MediaFrameVolSliceModel).ToString());
+            container.Register<IMediaFrameViewModel, MediaFrameVolSliceCurvedViewModel>(typeof(MediaFrameVolSliceCurvedModel).ToString());
+            container.Register<IMediaFrameViewModel, MediaFrameVolThickSliceViewModel>(typeof(MediaFrameVolThickSliceModel).ToString());
+            container.Register<IMediaFrameVol3DViewModel, MediaFrameVol3DViewModel>();
+            container.Register<IVolumeModelAdapter, VolumeModelAdapter>();
+            container.Register<IMeshModelAdapter, MeshModelAdapter>();
+            container.Register<ITextInputProvider, TextInputProvider>();
 
             container.RegisterSingletonInstance<ISplineComputationFactory, SplineComputationFactory>();
         }
