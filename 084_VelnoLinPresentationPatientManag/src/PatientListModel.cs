@@ -69,7 +69,7 @@ namespace VelnoLin.Presentation.PatientManagement
             {
                 if (value == _searchText) return;
                 _searchText = value;
-                ApplyFilter();
+                UpdateData();
             }
         }
 
@@ -82,7 +82,7 @@ namespace VelnoLin.Presentation.PatientManagement
             {
                 if (value == _attendingDoctorId) return;
                 _attendingDoctorId = value;
-                ApplyFilter();
+                UpdateData();
             }
         }
 
@@ -107,7 +107,5 @@ namespace VelnoLin.Presentation.PatientManagement
         /// </summary>
         public IList<IPatientModel> FetchRange(int startPos, int count) =>
             Search.SearchMatchingPatients(SearchText ?? string.Empty, startPos / PageSize, PageSize, SearchFields, (int)AttendingDoctorId, null, null);
-
-        private void ApplyFilter() => DataChanged?.Invoke(this, EventArgs.Empty);
     }
 }
