@@ -9,9 +9,14 @@ using System.ServiceModel;
 using System.ServiceModel.Description;
 using System.Threading;
 using System.Xml.Linq;
+using Evvovik.RawDataEraser.Client;
+using Evvovik.RawDataEraser.Client.ViewInterfaces;
+using Evvovik.RawDataEraser.ServiceContracts;
 using Microsoft.Practices.Unity;
 using VelnoLin.Services.Host;
 using VelnoLin.Services.LockingService.Contracts.Service;
+using VelnoLin.Shell.Contracts.Settings;
+using VelnoLin.Shell.Settings;
 using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Extensions.Communication;
@@ -191,6 +196,37 @@ namespace Fenterix.Tests
 
                 Assert.Empty(names.Where(name => client.GetAsync(_server.Services + name).Result.StatusCode == unhosted));
             }
+        }
+
+        /// <summary>
+        /// The raw data eraser's settings page over the client's proxy of the hosted eraser service (the "rawDataEraser"
+        /// endpoint): a chosen interval marks the page modified, is saved through the service and loaded back by a new page.
+        /// The page's model adds it to a settings section, a WPF type, so a plain model stands in for it.
+        /// </summary>
+        [Fact]
+        public void TheRawDataEraserPageSavesItsIntervalThroughTheHostedService()
+        {
+            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(IRawDataEraserService)), new BasicHttpBinding(),
+                new EndpointAddress(new Uri(_server.Services + "rawDataEraser")));
+            var eraser = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<IRawDataEraserService>(), endpoint);
+            var model = new PageModel();
+            var page = new DeleteRawDataViewModel(eraser) { Model = model };
+            page.LoadConfiguration();
+
+            page.Frequency = DeletionInterval.Weekly;
+            Assert.True(model.Content.IsModified);
+            page.SaveConfiguration();
+
+            var again = new DeleteRawDataViewModel(eraser) { Model = new PageModel() };
+            again.LoadConfiguration();
+            Assert.Equal(DeletionInterval.Weekly, again.Frequency);
+        }
+
+        private sealed class PageModel : IDeleteRawDataModel
+        {
+            public IContent Content { get; } = new Content(() => null, _ => { }, _ => { });
+
+            public IDeleteRawDataViewModel ViewInstance { get; set; }
         }
 
         /// <summary>

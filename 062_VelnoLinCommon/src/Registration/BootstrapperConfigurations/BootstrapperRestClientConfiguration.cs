@@ -48,6 +48,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterClientProxy<IOrderDataService>("orderDataService");
             container.RegisterClientProxy<IFindingDataService>("findingDataService");
             container.RegisterClientProxy<IViewsetDataService>("viewsetDataService");
+            container.RegisterClientProxy<Evvovik.RawDataEraser.ServiceContracts.IRawDataEraserService>("rawDataEraser");
         }
     }
 }

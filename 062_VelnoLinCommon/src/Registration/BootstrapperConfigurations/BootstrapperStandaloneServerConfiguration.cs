@@ -136,6 +136,16 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
                 container.Resolve<ILoggerService>(),
                 TimeSpan.FromSeconds(30)
             )).SetRole<ILegacyNotificationManager>().Singleton());
+
+            // The raw data eraser service in-process, with the facades of its plug-ins' context, as the server's eraser
+            // module (171) registers them.
+            container.Fluent(c => c.Register(() => new Evvovik.RawDataEraser.ServiceImplementation.Internal.V2.LoggerFacade(
+                container.Resolve<ILoggerService>().GetLogger("RawDataEraserContext"))).SetRole<Evvovik.Api.RawDataEraser.V2.ILoggerFacade>());
+            container.Register<Evvovik.Api.RawDataEraser.V2.IPatientManagerFacade, Evvovik.RawDataEraser.ServiceImplementation.Internal.V2.PatientManagerFacade>();
+            container.Register<Evvovik.Api.RawDataEraser.V2.IMediaSummaryGatewayFacade, Evvovik.RawDataEraser.ServiceImplementation.Internal.V2.MediaSummaryGatewayFacade>();
+            container.Register<Evvovik.Api.RawDataEraser.V2.INamespaceLocatorFacade, Evvovik.RawDataEraser.ServiceImplementation.Internal.V2.NamespaceLocatorFacade>();
+            container.Register<Evvovik.Api.RawDataEraser.V2.IMetadataFacade, Evvovik.RawDataEraser.ServiceImplementation.Internal.V2.MetadataFacade>();
+            container.RegisterSingletonInstance<Evvovik.RawDataEraser.ServiceContracts.IRawDataEraserService, Evvovik.RawDataEraser.ServiceImplementation.RawDataEraserServiceHost>();
         }
     }
 }
