@@ -2,7 +2,11 @@
 // extensions and their context, registrations and the resolution error, with the members that the code calls. The
 // work is handed on to the served Unity 5 container (namespace Unity): registrations, lifetimes, injection members,
 // child containers and resolution all run there. Teardown, which Unity 5 dropped, runs the extensions' strategies
-// here. Empty names count as no name, as in Unity 2.
+// here. Empty names count as no name, as in Unity 2. Where Unity 5 differs, the registrations keep Unity 2/3's rules:
+// a type registered with no type to map from keeps the registration it has; a lifetime belongs to the class that a
+// registration builds (or the type an instance is registered under) and its name, so the mappings to one class share
+// it and a registration without a lifetime keeps the class's; a mapping to an array is all named registrations of its
+// element type, which Unity 5 resolves itself.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -47,6 +51,8 @@ namespace Microsoft.Practices.Unity
         // dispose one as soon as a registration of the same type replaces it (e.g. a factory registered under its own
         // type and then under the same type as its role), leaving the new registration's shared factory disposed.
         private readonly List<IDisposable> _lifetimeManagers = new List<IDisposable>();
+        // The lifetime of each class (or instance type) and name, as Unity 2/3 keeps it; Unity 5's registrations ask it through ClassLifetime.
+        private readonly Dictionary<Tuple<Type, string>, global::Unity.Lifetime.LifetimeManager> _lifetimes = new Dictionary<Tuple<Type, string>, global::Unity.Lifetime.LifetimeManager>();
 
         public UnityContainer() : this(new global::Unity.UnityContainer(), null)
         {
@@ -80,17 +86,71 @@ namespace Microsoft.Practices.Unity
 
         public IUnityContainer RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers)
         {
+            name = NoEmpty(name);
             var members = (injectionMembers ?? new InjectionMember[0]).Select(m => m.ToUnity()).ToArray();
             Keep(lifetimeManager);
-            _inner.RegisterType(from ?? to, to, NoEmpty(name), (global::Unity.Lifetime.ITypeLifetimeManager)LifetimeBridge.ForType(lifetimeManager), members);
+            if (to.ContainsGenericParameters)
+            {
+                // Unity 5 gives each closed type of an open one its own lifetime.
+                _inner.RegisterType(from ?? to, to, name, (global::Unity.Lifetime.ITypeLifetimeManager)LifetimeBridge.ForType(lifetimeManager), members);
+                return this;
+            }
+
+            if (from == null && lifetimeManager == null && members.Length == 0 && _inner.IsRegistered(to, name))
+            {
+                return this;
+            }
+
+            if (lifetimeManager != null)
+            {
+                SetLifetime(to, name, LifetimeBridge.ForType(lifetimeManager));
+            }
+
+            if (to.IsArray && from != null && from != to)
+            {
+                // Unity 5 would build the mapped array through its constructor.
+                _inner.RegisterType(from, from, name, new ClassLifetime(this, to, name), new global::Unity.Injection.InjectionFactory(container => container.Resolve(to, null)));
+                return this;
+            }
+
+            _inner.RegisterType(from ?? to, to, name, new ClassLifetime(this, to, name), members);
             return this;
         }
 
         public IUnityContainer RegisterInstance(Type t, string name, object instance, LifetimeManager lifetime)
         {
+            name = NoEmpty(name);
             Keep(lifetime);
-            _inner.RegisterInstance(t, NoEmpty(name), instance, LifetimeBridge.ForInstance(lifetime));
+            SetLifetime(t, name, (global::Unity.Lifetime.LifetimeManager)LifetimeBridge.ForInstance(lifetime));
+            _inner.RegisterInstance(t, name, instance, new ClassLifetime(this, t, name));
             return this;
+        }
+
+        private void SetLifetime(Type type, string name, global::Unity.Lifetime.LifetimeManager lifetime)
+        {
+            lock (_lifetimes)
+            {
+                _lifetimes[Tuple.Create(type, name)] = lifetime;
+            }
+
+            if (lifetime is IDisposable disposable)
+            {
+                _lifetimeManagers.Add(disposable);
+            }
+        }
+
+        /// <summary>The lifetime of a class and name, this container's or else its parent's; none means a new object on every resolve.</summary>
+        private global::Unity.Lifetime.LifetimeManager LifetimeOf(Type type, string name)
+        {
+            lock (_lifetimes)
+            {
+                if (_lifetimes.TryGetValue(Tuple.Create(type, name), out var lifetime))
+                {
+                    return lifetime;
+                }
+            }
+
+            return _parent?.LifetimeOf(type, name);
         }
 
         private void Keep(LifetimeManager lifetimeManager)
@@ -162,7 +222,7 @@ namespace Microsoft.Practices.Unity
         public void Dispose()
         {
             _inner.Dispose();
-            _lifetimeManagers.ForEach(lifetimeManager => lifetimeManager.Dispose());
+            Enumerable.Reverse(_lifetimeManagers).ToList().ForEach(lifetimeManager => lifetimeManager.Dispose());
         }
 
         private IEnumerable<IBuilderStrategy> Chain()
@@ -196,6 +256,59 @@ namespace Microsoft.Practices.Unity
             }
 
             internal void Add(global::Unity.Strategies.BuilderStrategy strategy, global::Unity.Builder.UnityBuildStage stage) => Context.Strategies.Add(strategy, stage);
+        }
+
+        /// <summary>
+        /// A Unity 5 registration's lifetime: the one that the container keeps for the class and name that it builds.
+        /// The container disposes that one; Unity 5 disposes this one when a registration replaces it.
+        /// </summary>
+        private sealed class ClassLifetime : global::Unity.Lifetime.SynchronizedLifetimeManager, global::Unity.Lifetime.ITypeLifetimeManager, global::Unity.Lifetime.IInstanceLifetimeManager
+        {
+            private readonly UnityContainer _container;
+            private readonly Type _type;
+            private readonly string _name;
+
+            internal ClassLifetime(UnityContainer container, Type type, string name)
+            {
+                _container = container;
+                _type = type;
+                _name = name;
+            }
+
+            private global::Unity.Lifetime.LifetimeManager Lifetime => _container.LifetimeOf(_type, _name);
+
+            public override object GetValue(global::Unity.Lifetime.ILifetimeContainer container = null) => Lifetime?.GetValue(container) ?? NoValue;
+
+            public override object TryGetValue(global::Unity.Lifetime.ILifetimeContainer container = null) => Lifetime?.TryGetValue(container) ?? NoValue;
+
+            /// <summary>A mapping's build that the class's own registration has set already (Unity 5 resolves the class) releases the lock instead.</summary>
+            public override void SetValue(object newValue, global::Unity.Lifetime.ILifetimeContainer container = null)
+            {
+                var lifetime = Lifetime;
+                if (lifetime?.TryGetValue(container) == NoValue)
+                {
+                    lifetime.SetValue(newValue, container);
+                }
+                else
+                {
+                    (lifetime as global::Unity.Lifetime.SynchronizedLifetimeManager)?.Recover();
+                }
+            }
+
+            public override void RemoveValue(global::Unity.Lifetime.ILifetimeContainer container = null) => Lifetime?.RemoveValue(container);
+
+            protected override object SynchronizedGetValue(global::Unity.Lifetime.ILifetimeContainer container) => GetValue(container);
+
+            protected override void SynchronizedSetValue(object newValue, global::Unity.Lifetime.ILifetimeContainer container) => SetValue(newValue, container);
+
+            /// <summary>A build that failed releases the lock that the class's lifetime took for it.</summary>
+            protected override void TryExit() => (Lifetime as global::Unity.Lifetime.SynchronizedLifetimeManager)?.Recover();
+
+            protected override void Dispose(bool disposing)
+            {
+            }
+
+            protected override global::Unity.Lifetime.LifetimeManager OnCreateLifetimeManager() => new ClassLifetime(_container, _type, _name);
         }
 
         /// <summary>Runs a strategy of the old kind inside Unity 5's build, with the object built so far.</summary>

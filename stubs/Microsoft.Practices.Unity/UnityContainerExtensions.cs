@@ -1,5 +1,6 @@
 // Stand-in for the shorter forms of registration, resolving and checking that Unity 2/3 (Microsoft.Practices.Unity)
-// offers as extension methods on IUnityContainer; each one calls the container's own method.
+// offers as extension methods on IUnityContainer; each one calls the container's own method. A type registered alone
+// is passed with no type to map from, as in Unity 2/3.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -9,16 +10,16 @@ namespace Microsoft.Practices.Unity
     public static class UnityContainerExtensions
     {
         public static IUnityContainer RegisterType<T>(this IUnityContainer container, params InjectionMember[] injectionMembers) =>
-            container.RegisterType(typeof(T), typeof(T), null, null, injectionMembers);
+            container.RegisterType(null, typeof(T), null, null, injectionMembers);
 
         public static IUnityContainer RegisterType<T>(this IUnityContainer container, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers) =>
-            container.RegisterType(typeof(T), typeof(T), null, lifetimeManager, injectionMembers);
+            container.RegisterType(null, typeof(T), null, lifetimeManager, injectionMembers);
 
         public static IUnityContainer RegisterType<T>(this IUnityContainer container, string name, params InjectionMember[] injectionMembers) =>
-            container.RegisterType(typeof(T), typeof(T), name, null, injectionMembers);
+            container.RegisterType(null, typeof(T), name, null, injectionMembers);
 
         public static IUnityContainer RegisterType<T>(this IUnityContainer container, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers) =>
-            container.RegisterType(typeof(T), typeof(T), name, lifetimeManager, injectionMembers);
+            container.RegisterType(null, typeof(T), name, lifetimeManager, injectionMembers);
 
         public static IUnityContainer RegisterType<TFrom, TTo>(this IUnityContainer container, params InjectionMember[] injectionMembers) where TTo : TFrom =>
             container.RegisterType(typeof(TFrom), typeof(TTo), null, null, injectionMembers);
@@ -33,13 +34,13 @@ namespace Microsoft.Practices.Unity
             container.RegisterType(typeof(TFrom), typeof(TTo), name, lifetimeManager, injectionMembers);
 
         public static IUnityContainer RegisterType(this IUnityContainer container, Type t, params InjectionMember[] injectionMembers) =>
-            container.RegisterType(t, t, null, null, injectionMembers);
+            container.RegisterType(null, t, null, null, injectionMembers);
 
         public static IUnityContainer RegisterType(this IUnityContainer container, Type t, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers) =>
-            container.RegisterType(t, t, null, lifetimeManager, injectionMembers);
+            container.RegisterType(null, t, null, lifetimeManager, injectionMembers);
 
         public static IUnityContainer RegisterType(this IUnityContainer container, Type t, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers) =>
-            container.RegisterType(t, t, name, lifetimeManager, injectionMembers);
+            container.RegisterType(null, t, name, lifetimeManager, injectionMembers);
 
         public static IUnityContainer RegisterType(this IUnityContainer container, Type from, Type to, params InjectionMember[] injectionMembers) =>
             container.RegisterType(from, to, null, null, injectionMembers);

@@ -2,11 +2,21 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
+using Evvovik.Business.Reporting;
+using Evvovik.ImportModule.Helper;
+using Evvovik.MediaStorage;
+using Evvovik.Presentation.Reporting;
+using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
+using Evvovik.Sidexis.Business.Common.Reporting;
 using Evvovik.Sidexis.Client;
 using Microsoft.Practices.Unity;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 using VelnoLin;
+using VelnoLin.Business.MediaManagement.Contracts.Export;
+using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
+using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Common;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
@@ -14,6 +24,7 @@ using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Modularity;
+using VelnoLin.Tools.Extensions.Modularity.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -38,6 +49,25 @@ namespace Fenterix.Tests
         [InlineData(RestRole.ClientServer)]
         public void EveryServiceThatTheClientsModulesAndConfigurationsResolveIsRegistered(RestRole role)
         {
+            Assert.Empty(RunInClientDomain(role, FindUnregistered));
+        }
+
+        /// <summary>
+        /// The client's configurations and modules' registrations resolve as under Unity 2/3, which they rely on
+        /// (issue 37): the import module's registration of IExporterLocator as itself keeps its mapping, a singleton
+        /// that it registers again without a lifetime (as it does ImportController, which Mono cannot build, to add
+        /// IFileImportList) stays one instance, the ExportableImageViewProvider singleton is one under both of its
+        /// interfaces, and a service mapped to an array (the print actions, the toolbar's widgets) is all its named
+        /// registrations.
+        /// </summary>
+        [Fact]
+        public void TheClientsRegistrationsResolveAsUnity2Does()
+        {
+            Assert.Empty(RunInClientDomain(RestRole.Standalone, FindUnresolved));
+        }
+
+        private static string[] RunInClientDomain(RestRole role, CrossAppDomainDelegate callback)
+        {
             // Mono does not unload a domain whose threads still run: it ends with the test host.
             var domain = AppDomain.CreateDomain("Sidexis4", null, new AppDomainSetup
             {
@@ -45,9 +75,68 @@ namespace Fenterix.Tests
                 ConfigurationFile = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/Sidexis4/App.config")),
             });
             domain.SetData(nameof(RestRole), role);
-            domain.DoCallBack(FindUnregistered);
+            domain.DoCallBack(callback);
+            return (string[])domain.GetData("failures");
+        }
 
-            Assert.Empty((string[])domain.GetData("unregistered"));
+        private static void FindUnresolved()
+        {
+            TestCertificates.EnsureDataEncryptionInstalled();
+            var role = (RestRole)AppDomain.CurrentDomain.GetData(nameof(RestRole));
+            var library = ModuleDefinition.ReadModule(typeof(FenterixBootstrapper).Assembly.Location);
+            StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
+            var bootstrapper = new FenterixBootstrapper(ClientMappings.GetMappings(role, new string[0]).Select(c => new RegistrationsOf(c, library, new Registrations())).ToList(),
+                "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ClientMappings.GetExecutionContext(role));
+            bootstrapper.Run();
+            var container = bootstrapper.Container;
+            // The client's modules register in their first stage, as far as Mono builds and runs them (WPF, the machine's services).
+            var path = typeof(FenterixBootstrapper).Assembly.Location;
+            foreach (var module in new FenterixDirectoryModuleCatalog(Path.GetDirectoryName(path), Path.GetFileName(path), ClientMappings.GetExecutionContext(role),
+                    LoggerService.GetInstance().GetLogger(typeof(ClientContainerTests)), new ModuleCatalogTests.ProbingResult(), ModuleFilter.CreateAndConfigureBySection(), null).Modules)
+            {
+                try
+                {
+                    ((IFenterixModule)container.Resolve(Type.GetType(module.ModuleType))).OnPreInitialization(container);
+                }
+                catch (Exception)
+                {
+                }
+            }
+
+            // The reporting module, which Mono cannot build, registers its print actions, and the workflow they take (here its class, unbuilt).
+            container.RegisterSingletonInstance<IPrintWorkflow>((PreviewPrintWorkflow)FormatterServices.GetUninitializedObject(typeof(PreviewPrintWorkflow)));
+            container.RegisterPrintAction<StandardImagePrintAction>();
+            container.RegisterPrintAction<StandardWorkspacePrintAction>();
+
+            var failures = new List<string>();
+            void Check(string what, Func<bool> holds)
+            {
+                try
+                {
+                    if (!holds())
+                    {
+                        failures.Add(what);
+                    }
+                }
+                catch (Exception e)
+                {
+                    failures.Add($"{what}: {e.GetType().Name} {e.Message}");
+                }
+            }
+
+            Check("IExporterLocator", () => container.Resolve<IExporterLocator>() is ExporterLocator);
+            Check("the print actions", () => container.Resolve<IPrintActionLocator>().PrintActions.Select(a => a.GetType()).SequenceEqual(new[] { typeof(StandardImagePrintAction), typeof(StandardWorkspacePrintAction) }));
+            Check("the toolbar's widgets", () => container.Resolve<IEnumerable<IWidgetModel>>() != null);
+            Check("one ExportableImageViewProvider", () => container.Resolve<IExportableImageViewProvider>() == container.Resolve<IImageViewExportProviderRegistrar>());
+            Check("one singleton when registered again", () =>
+            {
+                // As the import module's stages do with ImportController, which needs WPF to be built: its initialization
+                // resolves the singleton, its post-initialization registers the class again, with no lifetime.
+                var helper = container.Resolve<FileImportHelper>();
+                container.RegisterAndResolveSingletonInstance(typeof(FileImportHelper), typeof(FileImportHelper));
+                return container.Resolve<FileImportHelper>() == helper;
+            });
+            AppDomain.CurrentDomain.SetData("failures", failures.ToArray());
         }
 
         private static void FindUnregistered()
@@ -92,7 +181,7 @@ namespace Fenterix.Tests
                 .Concat(configurations.Select(configuration => new { part = library.GetType(configuration.GetType().FullName), built = false }))
                 .SelectMany(p => registrations.Missing(p.part, p.built).Select(service => new { service, of = $"{service.Name}{service.Via} ({p.part.FullName})" }))
                 .ToList();
-            AppDomain.CurrentDomain.SetData("unregistered", missing.Select(m => m.of).Distinct().ToArray());
+            AppDomain.CurrentDomain.SetData("failures", missing.Select(m => m.of).Distinct().ToArray());
         }
 
         /// <summary>
