@@ -15,13 +15,13 @@ namespace VelnoLin.Business.MediaManagement.Contracts
 		public const int HALF_ROTATION = 180;
 		public const int THREE_QUARTER_ROTATION = 270;
 
-		public static BitmapSource HorizontalMirroringIcon { get; } = GetIcon("VelnoLin.Resources;component/Icons/IconFlipHorizontal.png");
-		public static BitmapSource VerticalMirroringIcon { get; } = GetIcon("VelnoLin.Resources;component/Icons/IconFlipVertical.png");
+		public static BitmapSource HorizontalMirroringIcon { get; } = GetIcon("Fenterix;component/VelnoLin.Resources/Icons/IconFlipHorizontal.png");
+		public static BitmapSource VerticalMirroringIcon { get; } = GetIcon("Fenterix;component/VelnoLin.Resources/Icons/IconFlipVertical.png");
 		/// <summary>
 		/// Monochrome variants only applicable to the overlay of mirroring markers.
 		/// </summary>
-		public static BitmapSource HorizontalMonochromeMirroringIcon { get; } = GetIcon("VelnoLin.Resources;component/Icons/IconFlipHorizontalMonochrome.png");
-		public static BitmapSource VerticalMonochromeMirroringIcon { get; } = GetIcon("VelnoLin.Resources;component/Icons/IconFlipVerticalMonochrome.png");
+		public static BitmapSource HorizontalMonochromeMirroringIcon { get; } = GetIcon("Fenterix;component/VelnoLin.Resources/Icons/IconFlipHorizontalMonochrome.png");
+		public static BitmapSource VerticalMonochromeMirroringIcon { get; } = GetIcon("Fenterix;component/VelnoLin.Resources/Icons/IconFlipVerticalMonochrome.png");
 
 		/// <summary>
 		/// Frozen so the shared static icons can be used from any thread; a missing resource leaves

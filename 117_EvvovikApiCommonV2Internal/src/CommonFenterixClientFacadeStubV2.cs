@@ -164,7 +164,7 @@ namespace Evvovik.Api.Common.V2.Internal
         {
             Application.Current.Resources.MergedDictionaries.Add(new ResourceDictionary
             {
-                Source = new Uri("pack://application:,,,/Evvovik.Api.Common.V2.Internal;component/Resources/Styles.xaml")
+                Source = new Uri("pack://application:,,,/Fenterix;component/Evvovik.Api.Common.V2.Internal/Resources/Styles.xaml")
             });
         }
 

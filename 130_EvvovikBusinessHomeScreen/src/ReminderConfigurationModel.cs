@@ -48,7 +48,7 @@ namespace Evvovik.Business.HomeScreen
       // replaces the list with the stored one.
       Content content = new Content(() => CreateLayoutableView(layoutManager), settings => SaveConfiguration(), settings => LoadConfiguration());
 
-      var workspace = settingsManager.CreateSection("UiWorkspaceSelect_General", BasicResources.GeneralSettings, BasicResources.GeneralSettings, new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconSettings.png"), 1);
+      var workspace = settingsManager.CreateSection("UiWorkspaceSelect_General", BasicResources.GeneralSettings, BasicResources.GeneralSettings, new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconSettings.png"), 1);
       workspace.AddCategory("ReminderCategory", Resources.Reminder, 1000, null, content, null, false);
 
       Content = content;

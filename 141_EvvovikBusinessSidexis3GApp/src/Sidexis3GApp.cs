@@ -179,7 +179,7 @@ namespace Evvovik.Business.Sidexis3GApp
             ISection generalSettings = settingsManager.CreateSection( "UiWorkspaceSelect_General",
                 VelnoLin.Resources.Properties.BasicResources.GeneralSettings,
                 VelnoLin.Resources.Properties.BasicResources.GeneralSettings,
-                new Uri( "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconSettings.png" ),
+                new Uri( "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconSettings.png" ),
                 1 );
 
             // Register Presentation Settings Section
@@ -233,7 +233,7 @@ namespace Evvovik.Business.Sidexis3GApp
 
         public Uri ImageUri
         {
-            get { return new Uri( "pack://application:,,,/Evvovik.Sidexis3GApp.Resources;component/Images/Sidexis3g_Home.png" ); }
+            get { return new Uri( "pack://application:,,,/Fenterix;component/Evvovik.Sidexis3GApp.Resources/Images/Sidexis3g_Home.png" ); }
         }
 
         private LayoutableView ProductLogoView
@@ -629,7 +629,7 @@ namespace Evvovik.Business.Sidexis3GApp
                 }
             }, o => true );
             helpCommand.Title =  string.Empty;
-            helpCommand.ImageUri = new Uri( "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconHelp.png" );
+            helpCommand.ImageUri = new Uri( "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconHelp.png" );
             // The hints 100, 999 and 9999 put help, window mode and close in that order. They sort
             // the same way whether compared as text or as numbers.
             helpCommand.OrderHint = "100";
@@ -644,7 +644,7 @@ namespace Evvovik.Business.Sidexis3GApp
                 _eventAggregator.GetEvent<WindowModeChangeEvent>().Publish( _isInWindowMode );
             }, o => true );
             windowModeChoice.Title = string.Empty;
-            windowModeChoice.ImageUri = new Uri( "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconExit.png" );
+            windowModeChoice.ImageUri = new Uri( "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconExit.png" );
             windowModeChoice.OrderHint = "999";
             windowModeChoice.Tooltip = Evvovik.Sidexis3GApp.Resources.Properties.Resources.Tooltip_WindowMode;
             commandManager.RegisterCommand( windowModeChoice, Guid.Empty );
@@ -656,7 +656,7 @@ namespace Evvovik.Business.Sidexis3GApp
                 closeApplicationWorkflow.ExecuteIfPossible();
             }, o => closeApplicationWorkflow.CanExecute );
             closeApplicationChoice.Title = string.Empty;
-            closeApplicationChoice.ImageUri = new Uri( "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconExit.png" );
+            closeApplicationChoice.ImageUri = new Uri( "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconExit.png" );
             closeApplicationChoice.OrderHint = "9999";
             closeApplicationChoice.Tooltip = Evvovik.Sidexis3GApp.Resources.Properties.Resources.Tooltip_AppClose;
             commandManager.RegisterCommand( closeApplicationChoice, Guid.Empty );

@@ -43,7 +43,7 @@ namespace Evvovik.Business.SiteManagement
                 "UiWorkspaceSelect_General",
                 VelnoLin.Resources.Properties.BasicResources.GeneralSettings,
                 VelnoLin.Resources.Properties.BasicResources.GeneralSettings,
-                new System.Uri(@"pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconSettings.png"),
+                new System.Uri(@"pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconSettings.png"),
                 1);
 
             // Only the save callback does work; loading is a no-op because the selection is

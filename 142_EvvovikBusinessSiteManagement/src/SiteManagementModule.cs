@@ -31,7 +31,7 @@ namespace Evvovik.Business.SiteManagement
                 "UiWorkspaceSelect_General",
                 VelnoLin.Resources.Properties.BasicResources.GeneralSettings,
                 VelnoLin.Resources.Properties.BasicResources.GeneralSettings,
-                new System.Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconSettings.png"),
+                new System.Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconSettings.png"),
                 1);
             // The settings manager is only needed to create the section, so the reference resolved
             // here is torn down afterwards.

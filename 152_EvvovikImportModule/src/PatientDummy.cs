@@ -14,7 +14,7 @@ namespace Evvovik.ImportModule
         public PatientDummy(Sex sex)
         {
             var icon = sex == Sex.Male ? "IconMale" : sex == Sex.Female ? "IconFemale" : "IconDummy";
-            Image = new BitmapImage(new Uri($"pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/{icon}.png", UriKind.Absolute));
+            Image = new BitmapImage(new Uri($"pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/{icon}.png", UriKind.Absolute));
         }
 
         public ImageSource Image { get; }

@@ -73,7 +73,7 @@ namespace Evvovik.Presentation.Export
                 "UiWorkspaceSelect_Output",
                 Evvovik.Export.Resources.Properties.Resources.SettingsSectionTitle,
                 Evvovik.Export.Resources.Properties.Resources.SettingsSectionLongTitle,
-                new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconOutput.png"),
+                new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconOutput.png"),
                 9
                 );
 

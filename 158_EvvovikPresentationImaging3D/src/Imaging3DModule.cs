@@ -141,7 +141,7 @@ namespace Evvovik.Presentation.Imaging3D
 
         public override void OnStartUp(QuaraRix container)
         {
-            container.Resolve<IMediaSessionIconRegistrar>().RegisterIconForWorkspaceType("Examination3D", new Uri(@"pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Icon3DExamination.png"));
+            container.Resolve<IMediaSessionIconRegistrar>().RegisterIconForWorkspaceType("Examination3D", new Uri(@"pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Icon3DExamination.png"));
 
             // The action is null if OnInitialization has not run, and the call is then skipped.
             _startupImaging3DToolBar.InvokeIfNotNull(container);

@@ -82,7 +82,7 @@ namespace Evvovik.Presentation.Imaging3D
                             Resources.HideInspectionWindow,
                             frame.ToggleInspectionWindowCommand,
                             Resources.InspectionWindowToolTip,
-                            iconResourceKey: "Evvovik.Sidexis.Common.Resources;component/Resources/IconInspectionView.png",
+                            iconResourceKey: "Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconInspectionView.png",
                             isChecked: () => frame.IsInspectorVisible));
                 });
 

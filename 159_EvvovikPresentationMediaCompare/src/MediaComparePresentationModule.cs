@@ -66,7 +66,7 @@ namespace Evvovik.Presentation.MediaCompare
 			// The "CompareDesk" key must match the workspace type used by media sessions, or the
 			// icon is never shown.
 			mediaSessionIconRegistrar.RegisterIconForWorkspaceType("CompareDesk",
-			                                                       new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconCompare.png", UriKind.Absolute));
+			                                                       new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconCompare.png", UriKind.Absolute));
 
 			// The toolbar startup action is set only in OnInitialization; if initialization did
 			// not run, the field stays null and the toolbar is skipped rather than throwing.

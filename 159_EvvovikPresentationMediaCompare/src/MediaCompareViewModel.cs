@@ -112,9 +112,9 @@ namespace Evvovik.Presentation.MediaCompare
                                                    MediaCompareResources.Label_ReleaseSynchronizeViews,
                                                    () => Model.InvokeOnInstanceIfNotNull(m => m.ToggleSynchronizeFocus()), () => Model != null,
                                                    MediaCompareResources.Tooltip_SynchronizeViews,
-                                                   "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconLink.png",
+                                                   "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconLink.png",
                                                    null,
-                                                   () => IsFocusSynchronized, null, "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconUnLink.png"));
+                                                   () => IsFocusSynchronized, null, "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconUnLink.png"));
             });
 
             MediaFrameViewModelFactory.RegisterOnCreated<IMediaFrameViewModel>(frame => //post hook modification

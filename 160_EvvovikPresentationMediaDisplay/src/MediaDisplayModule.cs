@@ -120,7 +120,7 @@ namespace Evvovik.Presentation.MediaDisplay
         public override void OnStartUp(QuaraRix container)
         {
             IMediaSessionIconRegistrar mediaSessionIconRegistrar = container.Resolve<IMediaSessionIconRegistrar>();
-            mediaSessionIconRegistrar.RegisterIconForWorkspaceType("Lightdesk", new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconLightdesk.png", UriKind.Absolute));
+            mediaSessionIconRegistrar.RegisterIconForWorkspaceType("Lightdesk", new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconLightdesk.png", UriKind.Absolute));
 
             IOpenMediaRegistrar openMediaRegistrar = container.Resolve<IOpenMediaRegistrar>();
             openMediaRegistrar.RegisterWorkspaceInOpenMediaControl("Lightdesk", 

@@ -285,13 +285,13 @@ namespace Evvovik.Presentation.MediaManagement
             if (isSessionIcon)
             {
                 mediaSwitchIcon.BeginInit();
-                mediaSwitchIcon.UriSource = new Uri("pack://application:,,,/Evvovik.Presentation.MediaManagementModule;component/Resources/IconSwitchtoTimelineMedia.png");
+                mediaSwitchIcon.UriSource = new Uri("pack://application:,,,/Fenterix;component/Evvovik.Presentation.MediaManagementModule/Resources/IconSwitchtoTimelineMedia.png");
                 mediaSwitchIcon.EndInit();
             }
             else
             {
                 mediaSwitchIcon.BeginInit();
-                mediaSwitchIcon.UriSource = new Uri("pack://application:,,,/Evvovik.Presentation.MediaManagementModule;component/Resources/IconSwitchtoTimelineSession.png");
+                mediaSwitchIcon.UriSource = new Uri("pack://application:,,,/Fenterix;component/Evvovik.Presentation.MediaManagementModule/Resources/IconSwitchtoTimelineSession.png");
                 mediaSwitchIcon.EndInit();
             }
 

@@ -218,7 +218,7 @@ namespace Evvovik.Presentation.MediaWorkspaceNavigation
 		{
 			// Fallback icon used when the registrar gives no description set or an empty
 			// IconResourceKey for the logical type name.
-			var iconUri = "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconLightdesk.png";
+			var iconUri = "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconLightdesk.png";
 			var descriptions = _mediaWorkspaceNavigationRestistrar.GetUiDescriptionSet(mediaWorkspaceModel.LogicalTypeName);
 			if (descriptions != null && descriptions.IconResourceKey.IsNotNullOrEmpty())
 				iconUri = descriptions.IconResourceKey;

@@ -403,15 +403,15 @@ namespace Evvovik.Presentation.PatientManagement
             
             // Load Gender Images: Not so nice, but this is a quick fix for PatientCardView not being composed by the shell.
             _maleImage = ImageHelper.LoadFromUri(
-                new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconMale.png",
+                new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconMale.png",
                     UriKind.Absolute));
             _femaleImage = ImageHelper.LoadFromUri(
-                new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconFemale.png",
+                new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconFemale.png",
                     UriKind.Absolute));
             _dummyImage = ImageHelper.LoadFromUri(
-                new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconDummy.png",
+                new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconDummy.png",
                     UriKind.Absolute));
-            _defaultImage = ImageHelper.LoadFromUri(new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/DefaultImage.png", UriKind.Absolute));
+            _defaultImage = ImageHelper.LoadFromUri(new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/DefaultImage.png", UriKind.Absolute));
             
             #region Notification Register for Update-Thumbnail
 

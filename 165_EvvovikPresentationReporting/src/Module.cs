@@ -100,10 +100,10 @@ namespace Evvovik.Presentation.Reporting
             container.Register<IPrintMediaModel, PrintMediaModel>();
 
             // single image print - default category
-            container.RegisterCommandWidget<ImagePrintWidget, PrintWidgetViewFactory<ImagePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconPrint.png", null, WidgetResources.ToolTip_EnabledSingleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledSingleImagePrintCommandWidget);
+            container.RegisterCommandWidget<ImagePrintWidget, PrintWidgetViewFactory<ImagePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconPrint.png", null, WidgetResources.ToolTip_EnabledSingleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledSingleImagePrintCommandWidget);
 
             // workspace print - default category
-            container.RegisterCommandWidget<WorkspacePrintWidget, PrintWidgetViewFactory<WorkspacePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconMultiplePrint.png", null, WidgetResources.ToolTip_EnabledMultipleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledMultipleImagePrintCommandWidget);
+            container.RegisterCommandWidget<WorkspacePrintWidget, PrintWidgetViewFactory<WorkspacePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconMultiplePrint.png", null, WidgetResources.ToolTip_EnabledMultipleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledMultipleImagePrintCommandWidget);
 
             // print media
             container.RegisterCommandWidget<ZoomInWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ZoomInWidget, null, ReportingResources.ToolTip_EnabledZoomInWidget, ReportingResources.ToolTip_DisabledZoomInWidget);

@@ -14,16 +14,16 @@ namespace Evvovik.Presentation.Reporting
         /// <summary>
         /// Relative pack paths, resolved by Application.LoadComponent.
         /// </summary>
-        private const string SINGLE_IMAGE_REPORT_URI = "/Evvovik.Presentation.ReportingModule;component/Reports/SingleImageReport.xaml";
-        private const string MULTI_IMAGE_REPORT_URI = "/Evvovik.Presentation.ReportingModule;component/Reports/MultiImageReport.xaml";
+        private const string SINGLE_IMAGE_REPORT_URI = "/Fenterix;component/Evvovik.Presentation.ReportingModule/Reports/SingleImageReport.xaml";
+        private const string MULTI_IMAGE_REPORT_URI = "/Fenterix;component/Evvovik.Presentation.ReportingModule/Reports/MultiImageReport.xaml";
 
-        private const string DEFAULT_STYLE_URI = "/Evvovik.Presentation.ReportingModule;component/Reports/DefaultStyle.xaml";
-        private const string DEFAULT_HEADER_URI = "/Evvovik.Presentation.ReportingModule;component/Reports/DefaultHeader.xaml";
-        private const string DEFAULT_FOOTER_URI = "/Evvovik.Presentation.ReportingModule;component/Reports/DefaultFooter.xaml";
+        private const string DEFAULT_STYLE_URI = "/Fenterix;component/Evvovik.Presentation.ReportingModule/Reports/DefaultStyle.xaml";
+        private const string DEFAULT_HEADER_URI = "/Fenterix;component/Evvovik.Presentation.ReportingModule/Reports/DefaultHeader.xaml";
+        private const string DEFAULT_FOOTER_URI = "/Fenterix;component/Evvovik.Presentation.ReportingModule/Reports/DefaultFooter.xaml";
 
-        private const string DICOM_STYLE_URI = "/Evvovik.Presentation.ReportingModule;component/Reports/DicomStyle.xaml";
-        private const string DICOM_HEADER_URI = "/Evvovik.Presentation.ReportingModule;component/Reports/DicomHeader.xaml";
-        private const string DICOM_FOOTER_URI = "/Evvovik.Presentation.ReportingModule;component/Reports/DicomFooter.xaml";
+        private const string DICOM_STYLE_URI = "/Fenterix;component/Evvovik.Presentation.ReportingModule/Reports/DicomStyle.xaml";
+        private const string DICOM_HEADER_URI = "/Fenterix;component/Evvovik.Presentation.ReportingModule/Reports/DicomHeader.xaml";
+        private const string DICOM_FOOTER_URI = "/Fenterix;component/Evvovik.Presentation.ReportingModule/Reports/DicomFooter.xaml";
 
         /// <summary>
         /// Guards _styles, which is filled lazily on first request.

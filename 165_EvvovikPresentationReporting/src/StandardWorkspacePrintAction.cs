@@ -26,7 +26,7 @@ namespace Evvovik.Presentation.Reporting
             DisplayName = Resources.PrintAction_StandardPrinter_Workspace;
             // Pack URI into another assembly. That assembly must be present at runtime for the
             // icon to load.
-            Icon = "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconMultiplePrint.png";
+            Icon = "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconMultiplePrint.png";
         }
 
         /// <inheritdoc />

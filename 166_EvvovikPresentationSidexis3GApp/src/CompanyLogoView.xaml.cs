@@ -52,7 +52,7 @@ namespace Evvovik.Presentation.Sidexis3GApp
         {
             // The logo is loaded from another resource assembly by pack URI, so that assembly has
             // to be present at runtime.
-            Logo.Source = new BitmapImage(new System.Uri(@"pack://application:,,,/Evvovik.Sidexis3GApp.Resources;component/Images/EvvovikLogoBottom.png"));
+            Logo.Source = new BitmapImage(new System.Uri(@"pack://application:,,,/Fenterix;component/Evvovik.Sidexis3GApp.Resources/Images/EvvovikLogoBottom.png"));
         }
     }
 }

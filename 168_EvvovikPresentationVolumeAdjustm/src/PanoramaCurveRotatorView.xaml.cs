@@ -27,7 +27,7 @@ namespace Evvovik.Presentation.VolumeAdjustment
             InitializeComponent();
             // The hover image is loaded here, but the default image is only known once the XAML
             // source is set, so it is read in the Loaded handler.
-            _overImg = new BitmapImage(new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconRestore_2Over.png"));
+            _overImg = new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconRestore_2Over.png"));
 
             if (DesignTime.IsInDesignMode == false)
                 this.RegisterForDebug();

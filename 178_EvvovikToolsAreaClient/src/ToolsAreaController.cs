@@ -38,7 +38,7 @@ namespace Evvovik.ToolsArea.Client
             // be performed.
             var toolsAreaCommand = commandManager.CreateCommand("ToolsArea", ContextCategory.Patient, x => ShowToolsArea(), x => CanShowToolsArea());
             toolsAreaCommand.Title = "TODO";
-            toolsAreaCommand.ImageUri = new Uri("pack://application:,,,/Evvovik.ToolsAreaModule;component/Resources/Icon.png");
+            toolsAreaCommand.ImageUri = new Uri("pack://application:,,,/Fenterix;component/Evvovik.ToolsAreaModule/Resources/Icon.png");
             toolsAreaCommand.OrderHint = "670";
             toolsAreaCommand.Tooltip = global::Sidexis.ToolsArea.Resources.Properties.Resources.Tooltip;
             commandManager.RegisterCommand(toolsAreaCommand, Guid.Empty);

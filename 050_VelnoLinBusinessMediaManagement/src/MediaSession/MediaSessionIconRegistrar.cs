@@ -23,7 +23,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
             // A new pack URI is built on every miss. It points to an icon embedded in this
             // assembly.
-            return new Uri("pack://application:,,,/VelnoLin.Business.MediaManagement;component/MediaSession/Resources/WorkspaceDefaultIcon.png");
+            return new Uri("pack://application:,,,/Fenterix;component/VelnoLin.Business.MediaManagement/MediaSession/Resources/WorkspaceDefaultIcon.png");
         }
    }
 }

@@ -18,7 +18,7 @@ namespace VelnoLin.Presentation.Scenes3D.Tools
             // copy.
             _resourceDictionary = new ResourceDictionary
             {
-                Source = new Uri("/VelnoLin.Presentation.Scenes3D;component/Themes/Generic.xaml", UriKind.Relative)
+                Source = new Uri("/Fenterix;component/VelnoLin.Presentation.Scenes3D/Themes/Generic.xaml", UriKind.Relative)
             };
         }
 

@@ -24,26 +24,26 @@ namespace Evvovik.ImportModule.Converter
       if (import)
       {
         if (originalIssue == ImportItemIssues.NoIssue && currentIssue==ImportItemIssues.NoIssue)
-          return new BitmapImage(new Uri("pack://application:,,,/Evvovik.ImportModule;component/Resources/Import.png"));
+          return new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/Evvovik.ImportModule/Resources/Import.png"));
 
         if(currentIssue==ImportItemIssues.NoIssue || currentIssue==ImportItemIssues.ShowDuplicateHint)
-          return new BitmapImage(new Uri("pack://application:,,,/Evvovik.ImportModule;component/Resources/ImportWithInfo.png"));
+          return new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/Evvovik.ImportModule/Resources/ImportWithInfo.png"));
       }
 
       if (originalIssue == ImportItemIssues.NoIssue && currentIssue == ImportItemIssues.NoIssue)
-        return new BitmapImage(new Uri("pack://application:,,,/Evvovik.ImportModule;component/Resources/NoImport.png"));
+        return new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/Evvovik.ImportModule/Resources/NoImport.png"));
 
       // Format and 32-bit volume issues outrank every other flag and mark the item as not
       // importable at all.
       if (currentIssue.HasFlag(ImportItemIssues.InvalidFileFormat) || currentIssue.HasFlag(ImportItemIssues.VolumeIn32BitContext))
-        return new BitmapImage(new Uri("pack://application:,,,/Evvovik.ImportModule;component/Resources/NotImportable.png"));
+        return new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/Evvovik.ImportModule/Resources/NotImportable.png"));
 
       // Issues that were present initially but are now cleared, or reduced to the duplicate hint,
       // show the info variant.
       if (currentIssue == ImportItemIssues.NoIssue || currentIssue == ImportItemIssues.ShowDuplicateHint)
-        return new BitmapImage(new Uri("pack://application:,,,/Evvovik.ImportModule;component/Resources/NoImportWithInfo.png"));
+        return new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/Evvovik.ImportModule/Resources/NoImportWithInfo.png"));
 
-      return new BitmapImage(new Uri("pack://application:,,,/Evvovik.ImportModule;component/Resources/NoImportWithWarning.png"));
+      return new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/Evvovik.ImportModule/Resources/NoImportWithWarning.png"));
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

@@ -25,11 +25,11 @@ namespace Evvovik.ImportModule.Converter
         // An item that never had an issue gets no image at all.
         if (originalIssues == ImportItemIssues.NoIssue)
           return null;
-        return new BitmapImage(new Uri("pack://application:,,,/Evvovik.ImportModule;component/Resources/Info.png"));
+        return new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/Evvovik.ImportModule/Resources/Info.png"));
       }
 
 
-      return new BitmapImage(new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconWarning.png"));
+      return new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconWarning.png"));
     }
 
     public object[] ConvertBack(object value, Type[] targetTypes, object parameter, CultureInfo culture)

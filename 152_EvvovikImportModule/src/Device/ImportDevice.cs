@@ -47,7 +47,7 @@ namespace Evvovik.ImportModule.Device
       public override string Name => Resources.Properties.Resources.ImportWorkspaceName;
 
       public override Uri PreviewImage =>
-         new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconFileImport.png");
+         new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconFileImport.png");
 
       public override IDeviceState CurrentState
       {

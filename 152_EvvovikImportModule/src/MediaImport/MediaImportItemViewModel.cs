@@ -82,7 +82,7 @@ namespace Evvovik.ImportModule.MediaImport
             _allInfos = GetSelfAndAllChildren(MediaImportItemOriginal.MediaInfo).Where(it => it.IsValidMedia && !it.IsContainer && it.MediaPreviewImage != null).ToList();
             if (!CanImport)
             {
-                ErrorImage = GetImageSource("/VelnoLin.Resources;component/Icons/IconCancel.png");
+                ErrorImage = GetImageSource("/Fenterix;component/VelnoLin.Resources/Icons/IconCancel.png");
                 PreviewImageVisibility = System.Windows.Visibility.Collapsed;
                 ErrorImageVisibility = System.Windows.Visibility.Visible;
             }
@@ -651,7 +651,7 @@ namespace Evvovik.ImportModule.MediaImport
             }
 
             // Items with no preview stream show a default image.
-            displayImage = displayImage ?? GetImageSource("/Evvovik.Sidexis.Common.Resources;component/Resources/Big/DefaultImage.png");
+            displayImage = displayImage ?? GetImageSource("/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/DefaultImage.png");
             MediaType = TryGetDescriptorIcon(_currentMediaInfo);
             DisplayImage = displayImage;
 

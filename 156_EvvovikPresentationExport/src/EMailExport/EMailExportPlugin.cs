@@ -51,7 +51,7 @@ namespace Evvovik.Presentation.Export.EMailExport
         {
             get 
             {
-                return new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconEmail.png");
+                return new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconEmail.png");
             }
         }
 

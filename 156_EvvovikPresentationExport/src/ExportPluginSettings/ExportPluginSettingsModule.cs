@@ -34,7 +34,7 @@ namespace Evvovik.Presentation.Export.ExportPluginSettings
 			_outputSection = settingsManager.CreateSection("UiWorkspaceSelect_Output",
 				Evvovik.Export.Resources.Properties.Resources.SettingsSectionTitle,
 				Evvovik.Export.Resources.Properties.Resources.SettingsSectionLongTitle,
-				new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconSettings.png"), 10);
+				new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconSettings.png"), 10);
 
 			// The settings manager resolved here is released straight away, and only the section
 			// is kept.

@@ -39,7 +39,7 @@ namespace Evvovik.Presentation.Export.RasterImageExport
 		/// <summary>
 		///     Gets the path to the icon displayed in export section
 		/// </summary>
-		public Uri ExportIcon => new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/Icon_2DExportb.png");
+		public Uri ExportIcon => new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/Icon_2DExportb.png");
 
 		/// <summary>
 		///     Gets the tool tip of the export icon in export section

@@ -31,7 +31,7 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport.Utils
 
         public override string Location { get { return BasicResources.UnitLocationImport; } }
         public override string Name { get { return Resources.ImportWorkspaceName; } }
-        public override Uri PreviewImage { get { return new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconFileImport.png"); } }
+        public override Uri PreviewImage { get { return new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconFileImport.png"); } }
         public override IDeviceState CurrentState
         {
             get

@@ -92,7 +92,7 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
             var binding = new Binding { Source = bindingSource, Path = new PropertyPath(path) };
             // The icons are loaded from pack URIs in the resources assembly, so that assembly has
             // to be loadable when the menu is built.
-            var image = new Image { Source = new BitmapImage(new Uri(rotateCounterClockwise ? "pack://application:,,,/VelnoLin.Resources;component/Icons/IconRotate_ccw.png" : "pack://application:,,,/VelnoLin.Resources;component/Icons/IconRotate_cw.png")), Height = 20D, Stretch = Stretch.Uniform};
+            var image = new Image { Source = new BitmapImage(new Uri(rotateCounterClockwise ? "pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconRotate_ccw.png" : "pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconRotate_cw.png")), Height = 20D, Stretch = Stretch.Uniform};
             menuItem.Icon = image;
             menuItem.SetBinding(MenuItem.CommandProperty, binding);
 

@@ -56,7 +56,7 @@ namespace Evvovik.SettingsExplorer.Client
                 x => ShowSettingsExplorer(),
                 x => CanShowSettingsExplorer());
             openSettingsCommand.Title = Resources.SettingsWorkspaceName;
-            openSettingsCommand.ImageUri = new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconSettings.png");
+            openSettingsCommand.ImageUri = new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconSettings.png");
             openSettingsCommand.OrderHint = "679";
             openSettingsCommand.Tooltip = Resources.SettingsWorkspaceName;
             // Registered under Guid.Empty rather than a view id. The command is enabled only while

@@ -105,8 +105,8 @@ namespace VelnoLin.Shell
         {
             if (!suppressUserMessage)
             {
-                var ok = new Option(BasicResources.Yes, new Uri("pack://application:,,,/VelnoLin.Resources;component/Icons/IconApply.png"));
-                var cancel = new Option(BasicResources.No, new Uri("pack://application:,,,/VelnoLin.Resources;component/Icons/IconCancel.png"));
+                var ok = new Option(BasicResources.Yes, new Uri("pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconApply.png"));
+                var cancel = new Option(BasicResources.No, new Uri("pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconCancel.png"));
                 var options = new[] { ok, cancel }.ToList();
 
                 var option = _dialogService.ShowOptionsDialog(new OptionsDialogData(BasicResources.HideMediaTitle, BasicResources.HideMediaDescription, options));
@@ -155,8 +155,8 @@ namespace VelnoLin.Shell
 
         public void UnHideMedia(IMediaBaseModel mediaBaseModel)
         {
-            var ok = new Option(BasicResources.Yes, new Uri("pack://application:,,,/VelnoLin.Resources;component/Icons/IconApply.png"));
-            var cancel = new Option(BasicResources.No, new Uri("pack://application:,,,/VelnoLin.Resources;component/Icons/IconCancel.png"));
+            var ok = new Option(BasicResources.Yes, new Uri("pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconApply.png"));
+            var cancel = new Option(BasicResources.No, new Uri("pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconCancel.png"));
             var options = new[] { ok, cancel }.ToList();
 
             var option = _dialogService.ShowOptionsDialog(new OptionsDialogData(WidgetResources.MediaRestoreDialog_RestoreMedia, WidgetResources.MediaRestoreDialog_QuestionRestoreMedia, options));

@@ -121,8 +121,8 @@ namespace VelnoLin.Shell
             // rejection message.
             if (!suppressUserMessage)
             {
-                var optYes = new Option(BasicResources.Yes, new Uri(@"pack://application:,,,/VelnoLin.Resources;component/Icons/IconApply.png"));
-                var optNo = new Option(BasicResources.No, new Uri(@"pack://application:,,,/VelnoLin.Resources;component/Icons/IconCancel.png"));
+                var optYes = new Option(BasicResources.Yes, new Uri(@"pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconApply.png"));
+                var optNo = new Option(BasicResources.No, new Uri(@"pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconCancel.png"));
                 var dlgResult = _dialogService.ShowOptionsDialog(new OptionsDialogData(BasicResources.DeleteMediaTitle, BasicResources.DeleteMediaDescription, new[] { optYes, optNo }.ToList()));
                 // Only an explicit No cancels; any other dialog result, including one that matches
                 // neither option, continues with the deletion.
@@ -172,8 +172,8 @@ namespace VelnoLin.Shell
         public void RestoreMedia(IMediaBaseModel mediaBaseModel)
         {
             //Ask User
-            var optYes = new Option(BasicResources.Yes, new Uri(@"pack://application:,,,/VelnoLin.Resources;component/Icons/IconApply.png"));
-            var optNo = new Option(BasicResources.No, new Uri(@"pack://application:,,,/VelnoLin.Resources;component/Icons/IconCancel.png"));
+            var optYes = new Option(BasicResources.Yes, new Uri(@"pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconApply.png"));
+            var optNo = new Option(BasicResources.No, new Uri(@"pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconCancel.png"));
             var dlgResult = _dialogService.ShowOptionsDialog(new OptionsDialogData(WidgetResources.MediaRestoreDialog_RestoreMedia, WidgetResources.MediaRestoreDialog_QuestionRestoreMedia, new[] { optYes, optNo }.ToList()));
             // As with deletion, only an explicit No cancels the restore.
             if (dlgResult == optNo)

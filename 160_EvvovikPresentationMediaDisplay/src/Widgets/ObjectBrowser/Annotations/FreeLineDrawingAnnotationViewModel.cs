@@ -27,7 +27,7 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Annotations
                 RaisePropertyChanged(() => CurrentValue);
             };
 
-            _typeIcon = new BitmapImage(new Uri("pack://application:,,,/VelnoLin.Resources;component/Icons/IconFreeLineDrawing.png", UriKind.Absolute));
+            _typeIcon = new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconFreeLineDrawing.png", UriKind.Absolute));
             // As for the angle: the picked colour reaches the model only when confirmed.
             _confirmColorCommand = new FenterixUICommand(o =>
             {

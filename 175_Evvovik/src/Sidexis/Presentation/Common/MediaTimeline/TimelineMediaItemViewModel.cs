@@ -153,7 +153,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
             catch (Exception exception)
             {
                 Name = string.Empty;
-                Icon = new BitmapImage(new Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/DeviceError.png"));
+                Icon = new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/DeviceError.png"));
                 // The big icon reuses the small error image.
                 BigIcon = Icon;
                 IsEnabled = false;

@@ -27,7 +27,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
             : base(args.BaseArgs)
         {
             _changeViewContextMenuHelper = args.ChangeViewContextMenuHelper;
-            IconUri = "pack://application:,,,/VelnoLin.Resources;component/Icons/IconCancel.png";
+            IconUri = "pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconCancel.png";
 
             // Every created volume projection frame gets the change view submenu through this
             // hook.
@@ -46,7 +46,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
                         () => rotatable.RotateCommand.Execute(90d),
                         () => rotatable.RotateCommand.CanExecute(90d),
                         VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCW90Tooltip,
-                        "VelnoLin.Resources;component/Icons/IconRotate_cw.png",
+                        "Fenterix;component/VelnoLin.Resources/Icons/IconRotate_cw.png",
                         null,
                         null,
                         null
@@ -61,7 +61,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
                         () => rotatable.RotateCommand.Execute(-90d),
                         () => rotatable.RotateCommand.CanExecute(-90d),
                         VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCCW90Tooltip,
-                        "VelnoLin.Resources;component/Icons/IconRotate_ccw.png",
+                        "Fenterix;component/VelnoLin.Resources/Icons/IconRotate_ccw.png",
                         null,
                         null,
                         null

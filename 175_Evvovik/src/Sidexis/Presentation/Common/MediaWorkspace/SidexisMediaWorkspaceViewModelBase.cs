@@ -123,7 +123,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
                                   () => Retake(frame),
                                   () => CanRetake(frame),
                                   Resources.Viewset_Tooltip_Button_Retake_Enabled,
-                                  "VelnoLin.Resources;component/Icons/IconRetake.png")));
+                                  "Fenterix;component/VelnoLin.Resources/Icons/IconRetake.png")));
 
       // Register context menu item print if printable:
       MediaFrameViewModelFactory.RegisterOnCreated(
@@ -131,7 +131,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
                                   () => Print(frame),
                                   () => CanPrint(frame),
                                   BasicResources.PrintFrameCommandToolTip,
-                                  "VelnoLin.Resources;component/Icons/IconPrinter.png")));
+                                  "Fenterix;component/VelnoLin.Resources/Icons/IconPrinter.png")));
 
       // Register context menu item frame adjustment:
       MediaFrameViewModelFactory.RegisterOnCreated(
@@ -139,7 +139,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
                                   () => Model.Toggle<BrightnessContrastAdjustmentInteraction>(),
                                   () => Model.CanToggle<BrightnessContrastAdjustmentInteraction>() && frame.Model.CanHandleInteraction(new BrightnessContrastAdjustmentInteraction()),
                                   BasicResources.FrameAdjustModeCommandTooltip,
-                                  "VelnoLin.Resources;component/Icons/IconContrast.png",
+                                  "Fenterix;component/VelnoLin.Resources/Icons/IconContrast.png",
                                   isChecked: () => Model.IsSetTo<BrightnessContrastAdjustmentInteraction>())));
 
       // Register context menu item reset frame adjustment:
@@ -148,7 +148,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
                                   () => ResetBrightnessAndContrastAdjustment(frame),
                                   () => CanResetBrightnessAndContrastAdjustment(frame),
                                   BasicResources.FrameResetAdjustmentCommandTooltip,
-                                  "VelnoLin.Resources;component/Icons/IconContrast_Reset.png")));
+                                  "Fenterix;component/VelnoLin.Resources/Icons/IconContrast_Reset.png")));
 
       // Register context menu item 3d-adjust if applicable:
       MediaFrameViewModelFactory.RegisterOnCreated<IMediaFrameViewModelVolProjection>(
@@ -156,7 +156,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
                                   () => OpenPanoramaCurveEditor(frame),
                                   () => CanOpenPanoramaCurveEditor(frame),
                                   Resources.ContextMenu_3DAdjust,
-                                  "Evvovik.Sidexis.Common.Resources;component/Resources/IconPanoramaCurve.png")));
+                                  "Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconPanoramaCurve.png")));
 
       // Register context menu item transfer function editor if applicable:
       MediaFrameViewModelFactory.RegisterOnCreated<IMediaFrameVol3DViewModel>(
@@ -164,7 +164,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
                                   () => ShowTransferFunctionEditor(frame),
                                   () => CanShowTransferFunctionEditor(frame),
                                   Resources.ToolTip_TransferFunctionEditor,
-                                  "Evvovik.Sidexis.Common.Resources;component/Resources/IconTransferCurve.png")));
+                                  "Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconTransferCurve.png")));
 
       #region IZoomFrameHost
 
@@ -436,7 +436,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
         () => workflow.MoveMedia(frame.Model.MediaRoot),
         () => workflow.CanMoveMedia(frame.Model.MediaRoot),
         Resources.MoveMediaContextMenuTooltip,
-        "pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/IconMoveMedia.png",
+        "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconMoveMedia.png",
         null,
         null,
         Resources.MoveMediaDisabledContextMenuTooltip));
