@@ -21,7 +21,7 @@ namespace VelnoLin.Presentation.Printing
     private readonly IFenterixCategorizedConfiguration _configuration;
     private Printer _currentPrinter;
     private Printer _defaultPrinter;
-    private static readonly EnumeratedPrintQueueTypes[] PrintersToCollect;
+    private static readonly EnumeratedPrintQueueTypes[] PrintersToCollect = { EnumeratedPrintQueueTypes.Local, EnumeratedPrintQueueTypes.Connections };
     private IList<Printer> _availablePrinters;
     private bool _performRefresh;
 

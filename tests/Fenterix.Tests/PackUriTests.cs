@@ -22,10 +22,7 @@ namespace Fenterix.Tests
         private const string Component = ";component/";
 
         // Pending issue 40, which writes this dictionary: remove at its merge.
-        // Pending issue 43, which writes the report templates.
-        private static readonly string[] Pending = new[] { "velnolin.presentation.scenes3d/themes/generic.baml" }
-            .Concat(new[] { "SingleImageReport", "MultiImageReport", "DefaultStyle", "DefaultHeader", "DefaultFooter", "DicomStyle", "DicomHeader", "DicomFooter" }
-                .Select(name => "evvovik.presentation.reportingmodule/reports/" + name.ToLowerInvariant() + ".baml")).ToArray();
+        private static readonly string[] Pending = { "velnolin.presentation.scenes3d/themes/generic.baml" };
 
         [Fact]
         public void EachPackUriOfTheCodeNamesAResourceOfTheLibrary()
