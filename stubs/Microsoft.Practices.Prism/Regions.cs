@@ -1,7 +1,8 @@
 // Stand-in for Prism 4's regions (Microsoft.Practices.Prism.Regions and .Regions.Behaviors): regions that hold views,
 // sort them (by SortComparison, by default by ViewSortHintAttribute) and track which are active, raising collection
-// changes for both lists; AllActiveRegion; behaviors; the adapter base that creates a region for a control; the
-// mapping from control types to adapters; RegionManager.RegionName, the region that an element of the XAML names,
+// changes for both lists; AllActiveRegion; SingleActiveRegion (one active view at a time, as Prism's content control
+// adapter creates it); behaviors; the adapter base that creates a region for a control; the mapping from control
+// types to adapters; RegionManager.RegionName, the region that an element of the XAML names,
 // created through the adapter mapped to the element's type when the bootstrapper hands its shell to CreateRegions.
 // Not here: the region manager's collection of regions, scoped region managers, regions created later for elements
 // of views (only the shell's are created, once), navigation and the default adapters and behaviors of the real
@@ -178,6 +179,15 @@ namespace Microsoft.Practices.Prism.Regions
             }
         }
 
+        public virtual void Deactivate(object view)
+        {
+            var item = Find(view);
+            if (item.IsActive)
+            {
+                _activeViews.Change(() => item.IsActive = false, view, NotifyCollectionChangedAction.Remove);
+            }
+        }
+
         public object GetView(string viewName) => _items.FirstOrDefault(i => i.Name == viewName)?.View;
 
         private ViewItem Find(object view) =>
@@ -220,6 +230,21 @@ namespace Microsoft.Practices.Prism.Regions
             {
                 throw new ArgumentException("The view is not in the region.", nameof(view));
             }
+        }
+    }
+
+    /// <summary>A region in which one view at a time is active: activating a view deactivates the active one.</summary>
+    public class SingleActiveRegion : Region
+    {
+        public override void Activate(object view)
+        {
+            var active = ActiveViews.FirstOrDefault();
+            if (active != null && active != view)
+            {
+                Deactivate(active);
+            }
+
+            base.Activate(view);
         }
     }
 

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using Evvovik.Sidexis.Client;
+using Microsoft.Practices.Prism.Regions;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 using VelnoLin.Shell.Contracts.Layout;
@@ -33,12 +34,18 @@ namespace Fenterix.Tests
         /// <summary>
         /// Each category that the library hands to a layoutable view (a LayoutableView it constructs, or one that the
         /// layout manager creates), where the class that names the category, or one whose method returns that view,
-        /// registers views with the layout manager, has a region in the shell or in a view.
+        /// registers views with the layout manager, has a region in the shell or in a view (a screen's: the Workspace
+        /// region of the work area).
         /// </summary>
         [Fact]
         public void EachCategoryOfARegisteredViewHasARegion()
         {
             var regions = new HashSet<string>(RegionElements().Select(element => element.Region));
+            if (regions.Contains(nameof(ContextCategory.Workspace)))
+            {
+                regions.UnionWith(ContextCategories.WorkArea.Select(category => category.ToString()));
+            }
+
             var categories = new Dictionary<string, HashSet<string>>();
             foreach (var call in CallInstructions.Where(IsViewCreation))
             {
@@ -72,6 +79,62 @@ namespace Fenterix.Tests
             var elements = RegionElements().ToList();
             Assert.NotEmpty(elements);
             Assert.Empty(elements.Where(element => !BaseTypes(element.Type).Any(mapped.Contains)).Select(element => $"{element.Type} {element.Region} ({element.File})"));
+        }
+
+        /// <summary>
+        /// The screens share the work area: the region mapping manager files the Workspace region under each category
+        /// of a screen (ContextCategories.WorkArea) and no XAML names another region for one; the adapter of the
+        /// region's element creates a region in which activating a view deactivates the active one; the layout
+        /// manager makes the view activated in that region the current workspace.
+        /// </summary>
+        [Fact]
+        public void EachScreenCategoryReachesTheOneWorkAreaRegionWhoseViewIsTheCurrentWorkspace()
+        {
+            var screens = new[]
+            {
+                ContextCategory.Workspace, ContextCategory.Main, ContextCategory.Content, ContextCategory.PatientView,
+                ContextCategory.MediaManagement, ContextCategory.All, ContextCategory.Examination3D, ContextCategory.Presentation,
+                ContextCategory.Datasheet, ContextCategory.ExportImages, ContextCategory.EmailExport, ContextCategory.FrontEnd,
+                ContextCategory.ImageAnalysis, ContextCategory.PanoramaExam,
+            };
+            Assert.Subset(new HashSet<ContextCategory>(ContextCategories.WorkArea), new HashSet<ContextCategory>(screens));
+            Assert.Contains(Method("VelnoLin.Shell.Layout.RegionMappingManager", "Register").Body.Instructions, i => i.OpCode == OpCodes.Ldsfld
+                && i.Operand is FieldReference field && field.Name == nameof(ContextCategories.WorkArea) && field.DeclaringType.FullName == typeof(ContextCategories).FullName);
+
+            var workArea = Assert.Single(RegionElements(), element => ContextCategories.WorkArea.Any(category => category.ToString() == element.Region));
+            Assert.Equal(nameof(ContextCategory.Workspace), workArea.Region);
+
+            // The adapter that ClientConfiguration maps for the element's type (the Resolve after its ldtoken), and the
+            // region that it creates.
+            var mapping = Method(typeof(ClientConfiguration).FullName, nameof(ClientConfiguration.ConfigureRegionAdapterMappings)).Body.Instructions
+                .First(i => i.OpCode == OpCodes.Ldtoken && BaseTypes(workArea.Type).Contains(((TypeReference)i.Operand).FullName));
+            var adapter = ((GenericInstanceMethod)Following(mapping).First(i => i.Operand is GenericInstanceMethod resolve && resolve.Name == "Resolve").Operand).GenericArguments[0];
+            var regionType = ((MethodReference)Method(adapter.FullName, "CreateRegion").Body.Instructions.Single(i => i.OpCode == OpCodes.Newobj).Operand).DeclaringType;
+            var region = (IRegion)Activator.CreateInstance(Type.GetType($"{regionType.FullName}, {regionType.Scope.Name}", true));
+            object shown = new object(), next = new object();
+            region.Add(shown);
+            region.Add(next);
+            region.Activate(shown);
+            region.Activate(next);
+            Assert.Equal(new[] { next }, region.ActiveViews);
+
+            // ActivateView sets the current workspace where the region is the one of the Workspace category.
+            var activateView = Method("VelnoLin.Shell.Layout.LayoutManager", "ActivateView");
+            Assert.Contains(activateView.Body.Instructions, i => i.Operand is MethodReference called && called.Name == "set_CurrentWorkspace");
+            Assert.Contains(activateView.Body.Instructions, i => Pops(i) == 2 && new[] { Producer(i, 0), Producer(i, 1) } is var operands
+                && operands.Any(o => o != null && Parameter(o, activateView) == 0)
+                && operands.Any(o => o?.Operand is MethodReference getRegion && getRegion.Name == nameof(IRegionMappingManager.GetRegion)
+                    && Constant(Producer(o, 0)) == (int)ContextCategory.Workspace));
+        }
+
+        private static MethodDefinition Method(string type, string name) => Types.Single(t => t.FullName == type).Methods.Single(m => m.Name == name);
+
+        private static IEnumerable<Instruction> Following(Instruction instruction)
+        {
+            for (var i = instruction.Next; i != null; i = i.Next)
+            {
+                yield return i;
+            }
         }
 
         private static IEnumerable<(string File, string Type, string Region)> RegionElements() =>

@@ -9,7 +9,8 @@ namespace VelnoLin.Shell.Layout
     using VelnoLin.Shell.Contracts.Layout;
 
     /// <summary>
-    /// FenterixContentControlRegionAdapter Class: a content control shows the active view of its region.
+    /// FenterixContentControlRegionAdapter Class: a content control shows the active view of its region, in which
+    /// one view at a time is active.
     /// </summary>
     public partial class FenterixContentControlRegionAdapter : RegionAdapterBase<ContentControl>
     {
@@ -22,8 +23,8 @@ namespace VelnoLin.Shell.Layout
         }
 
         /// <summary>
-        /// Adapt - the content of the control follows the first active view of the region; a view added while no
-        /// view is active becomes active.
+        /// Adapt - the content of the control follows the active view of the region; a view added while no view is
+        /// active becomes active.
         /// </summary>
         protected override void Adapt(IRegion region, ContentControl regionTarget)
         {
@@ -62,7 +63,7 @@ namespace VelnoLin.Shell.Layout
         /// <returns>IRegion</returns>
         protected override IRegion CreateRegion()
         {
-            return new Region();
+            return new SingleActiveRegion();
         }
     }
 }

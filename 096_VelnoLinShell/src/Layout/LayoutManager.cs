@@ -325,9 +325,8 @@ namespace VelnoLin.Shell.Layout
                 this._regionMappingManager.UpdateIInterOpViews(layoutableView, true);
                 this._eventAggregator.GetEvent<LayoutEvents.ViewUnregisteredEvent>().Publish(registeredView);
 
-                // Unregistering any workspace view replaces the current workspace with an empty
-                // one, even when the removed view was not the current workspace.
-                if (layoutableView.Category == ContextCategory.Workspace)
+                // Unregistering the current workspace replaces it with an empty one.
+                if (registeredView.View == CurrentWorkspace?.View)
                 {
                     CurrentWorkspace = EmptyWorkspace.Create();
                 }
@@ -651,7 +650,7 @@ namespace VelnoLin.Shell.Layout
             // handlers see the view already active.
             _regionMappingManager.UpdateIInterOpViews(layoutableView, false);
 
-            if (layoutableView.Category == ContextCategory.Workspace)
+            if (region == _regionMappingManager.GetRegion(ContextCategory.Workspace))
             {
                 this.CurrentWorkspace = layoutableView;
             }

@@ -10,7 +10,8 @@ namespace VelnoLin.Shell.Layout
 
     /// <summary>
     /// RegionMappingManager Class: keeps the regions that the region adapters register, each under the context
-    /// category that its name gives, with the control that shows it.
+    /// category that its name gives (the Workspace region under each category of the work area), with the control
+    /// that shows it.
     /// </summary>
     public class RegionMappingManager : IRegionMappingManager
     {
@@ -35,8 +36,12 @@ namespace VelnoLin.Shell.Layout
                 ContextCategory category;
                 if (Enum.TryParse(region.Name, out category))
                 {
-                    _regions[category] = region;
-                    _mappings[category] = new RegionMapping { RegionName = region.Name };
+                    // The work area's region holds the screens of every category of the work area.
+                    foreach (var filed in category == ContextCategory.Workspace ? ContextCategories.WorkArea : new[] { category })
+                    {
+                        _regions[filed] = region;
+                        _mappings[filed] = new RegionMapping { RegionName = region.Name };
+                    }
                 }
             }
         }

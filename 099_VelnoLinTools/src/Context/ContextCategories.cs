@@ -12,6 +12,21 @@ namespace VelnoLin.Tools.Context
         public const ContextCategory ModalUserInput = ContextCategory.SystemModalForm;
 
         /// <summary>
+        /// The categories of the screens, which share the shell's work area: one screen at a time, a screen shown
+        /// replaces the one before it and is the current workspace. The plug-ins' workspaces, home screen, home view,
+        /// patient list, media selection, light desk and import screens, 3D examination, print preview and file
+        /// selection, export overview, image and e-mail export, exposure, the V3 API's export view, panorama editor.
+        /// </summary>
+        public static readonly ContextCategory[] WorkArea =
+        {
+            ContextCategory.Workspace, ContextCategory.Main, ContextCategory.Content, ContextCategory.PatientView,
+            ContextCategory.MediaManagement, ContextCategory.All, ContextCategory.Examination3D,
+            ContextCategory.Presentation, ContextCategory.Datasheet, ContextCategory.ExportImages,
+            ContextCategory.EmailExport, ContextCategory.FrontEnd, ContextCategory.ImageAnalysis,
+            ContextCategory.PanoramaExam
+        };
+
+        /// <summary>
         /// Areas of the application's main window.
         /// </summary>
         public static class Presentation
