@@ -8,6 +8,7 @@ using System.Xml.Serialization;
 using Evvovik.Acquisition.SidexisServer.DTOs;
 using Evvovik.Api.RawDataEraser.V2;
 using Evvovik.EO2RawDataEraser;
+using Evvovik.RawDataEraser.Client;
 using Evvovik.RawDataEraser.ServiceImplementation;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
@@ -91,10 +92,11 @@ namespace Fenterix.Tests
         /// <summary>
         /// The eraser service as its host builds it: the plug-in folder on the media share (marked by its
         /// S4_RawDataEraser_ file) is cached and loaded, its factory gets the context, the found eraser enters the
-        /// stored settings, and RunNow queues an erase of one category that removes only what is past its retention.
+        /// stored settings, and the settings page's delete now (its view model over the service) queues an erase of one
+        /// category that removes only what is past its retention.
         /// </summary>
         [Fact]
-        public void TheServiceLoadsThePluginFromTheShareAndRunNowErasesWhatIsPastTheRetention()
+        public void TheServiceLoadsThePluginFromTheShareAndThePagesDeleteNowErasesWhatIsPastTheRetention()
         {
             var share = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fenterix-eraser-" + Guid.NewGuid().ToString("N"));
             var pluginFolder = System.IO.Path.Combine(share, "Plugins", "EO2");
@@ -116,10 +118,11 @@ namespace Fenterix.Tests
                 queue.Start("RawDataEraserWorker");
                 var service = new RawDataEraserService(new RawDataEraserConfigurationStore(share), factories, queue, LoggerService.GetInstance());
 
-                var category = service.GetCurrentSettings().EraserSettings.Single().RawDataCategories.Single(c => c.Guid == Category);
-                Assert.Equal(category.Guid, new RawDataEraserConfigurationStore(share).Read().EraserSettings.Single().RawDataCategories.Single(c => c.Guid == Category).Guid);
-                category.EffectivePeroidInDays = 30;
-                service.RunNow(category);
+                var page = new DeleteRawDataViewModel(service);
+                page.LoadConfiguration();
+                Assert.Equal(Category, new RawDataEraserConfigurationStore(share).Read().EraserSettings.Single().RawDataCategories.Single(c => c.Guid == Category).Guid);
+                page.Categories.Single(c => c.Guid == Category).EffectivePeroidInDays = 30;
+                page.DeleteRawDataNow(Category);
 
                 for (var i = 0; i < 100 && host.KeysOf(old).Any(); i++)
                 {
