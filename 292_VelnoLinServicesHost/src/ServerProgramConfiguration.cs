@@ -21,11 +21,11 @@ namespace VelnoLin.Services.Host
     /// <summary>
     /// What the server program adds to the configurations of its role and layer: the discovery registrar, the Web API
     /// address resolver and the hosts of the WCF services that the clients name (locking, read-write lock, provisioning,
-    /// notification, and the data services that the clients' proxies reach; the maintenance contract has no operation
+    /// notification, package, and the data services that the clients' proxies reach; the maintenance contract has no operation
     /// to serve). Its bootstrapper runs in the Server execution context: the API
     /// configuration loads the facade stubs of that context and the module catalog the server-role modules. The server's
-    /// other facade stubs name other contexts; after the modules, this loads the stubs of each of those contexts as the
-    /// API configuration loads the stubs of its own, into the same container.
+    /// other facade stubs name other contexts; after the modules, this loads the stubs of each of those contexts
+    /// (BootstrapperOtherContextsApiConfiguration).
     /// </summary>
     public sealed class ServerProgramConfiguration : FenterixBootstrapperConfigurationBase
     {
@@ -44,6 +44,8 @@ namespace VelnoLin.Services.Host
             container.RegisterSingletonInstance<VelnoLin.Services.NotificationService.Contracts.INotificationSender, NotificationServiceSender>();
             // The in-process API's notification client (V1/V2 stubs), over the server's sender and receiver.
             container.RegisterSingletonInstance<INotificationClient, VelnoLin.Services.NotificationService.Legacy.NotificationClient>();
+            // The clients' package managers list and download the server's packages through it.
+            container.Register<VelnoLin.Common.PackageDeployment.IPackageService, VelnoLin.Common.PackageDeployment.PackageServiceFacade>();
         }
 
         public override void InitializeComponents(QuaraRix container)
@@ -63,32 +65,11 @@ namespace VelnoLin.Services.Host
             hosts.RegisterHost(container.Resolve<IOrderDataService>, "orderDataService", new ServiceMetadata<IOrderDataService>());
             hosts.RegisterHost(container.Resolve<IFindingDataService>, "findingDataService", new ServiceMetadata<IFindingDataService>());
             hosts.RegisterHost(container.Resolve<IViewsetDataService>, "viewsetDataService", new ServiceMetadata<IViewsetDataService>());
+            hosts.RegisterHost(container.Resolve<VelnoLin.Common.PackageDeployment.IPackageService>, "packageService", new ServiceMetadata<VelnoLin.Common.PackageDeployment.IPackageService>());
         }
 
-        public override void InitializeModules(QuaraRix container)
-        {
-            var server = container.Resolve<IExecutionContext>();
-            foreach (var context in _contexts)
-            {
-                container.RegisterSingletonInstance<IExecutionContext>(new OtherExecutionContext(context, server.ModuleFilter));
-                new BootstrapperApiConfiguration().InitializeModules(container);
-            }
-
-            container.RegisterSingletonInstance(server);
-        }
-
-        private sealed class OtherExecutionContext : IExecutionContext
-        {
-            public OtherExecutionContext(ModuleExecutionContext executionContext, ModuleFilter moduleFilter)
-            {
-                ExecutionContext = executionContext;
-                ModuleFilter = moduleFilter;
-            }
-
-            public ModuleExecutionContext ExecutionContext { get; }
-
-            public ModuleFilter ModuleFilter { get; }
-        }
+        public override void InitializeModules(QuaraRix container) =>
+            new BootstrapperOtherContextsApiConfiguration(_contexts).InitializeModules(container);
 
         /// <summary>
         /// Stand-in for the discovery client of the maker's own discovery server (DiscoveryServiceManager, left out; that

@@ -100,6 +100,8 @@ namespace Evvovik.Sidexis.Client
             {
                 container.RegisterClientProxy<INotificationService>("notificationService");
                 container.RegisterClientProxy<IPatientDataService>("patientDataService");
+                // The package service of the client package manager, which V2's client facade stub takes.
+                container.RegisterClientProxy<VelnoLin.Common.PackageDeployment.IPackageService>("packageService");
             }
 
             // The modules' and the in-process API's (V1/V2) notification client, which polls that notification service

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using VelnoLin.Common.Registration;
+using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Configuration.Contracts.FenterixRestRole;
 using VelnoLin.Tools.Extensions.Container.Contracts;
@@ -21,11 +22,23 @@ namespace Evvovik.Sidexis.Client
             role == RestRole.ClientServer ? ModuleExecutionContext.Client : ModuleExecutionContext.Standalone;
 
         /// <summary>
-        /// The configurations of the role and of the shell layer, then the client's own with the program's arguments.
+        /// The contexts of the API's client facade stubs: V3's (Client), V1's (GuiApp) and V2's (XrayStandalone).
         /// </summary>
-        public static IList<IFenterixBootstrapperConfiguration> GetMappings(RestRole role, IEnumerable<string> commandLine) =>
-            new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(role), new ShellLayerRequirement())
+        private static readonly ModuleExecutionContext[] ApiClientContexts = { ModuleExecutionContext.Client, ModuleExecutionContext.GuiApp, ModuleExecutionContext.XrayStandalone };
+
+        /// <summary>
+        /// The configurations of the role and of the shell layer, then the client's own with the program's arguments.
+        /// Beside the API configuration, which loads the facade stubs of the program's context, the stubs of the API's
+        /// other client contexts load, before the modules' stages run (V1's and V2's register their plug-ins for one).
+        /// </summary>
+        public static IList<IFenterixBootstrapperConfiguration> GetMappings(RestRole role, IEnumerable<string> commandLine)
+        {
+            var mappings = new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(role), new ShellLayerRequirement())
                 .Append(new ClientConfiguration(role, commandLine))
                 .ToList();
+            mappings.Insert(mappings.FindIndex(mapping => mapping is BootstrapperApiConfiguration) + 1,
+                new BootstrapperOtherContextsApiConfiguration(ApiClientContexts.Where(context => context != GetExecutionContext(role)).ToArray()));
+            return mappings;
+        }
     }
 }

@@ -23,6 +23,7 @@ namespace Fenterix.Tests
             Assert.Equal(new[]
             {
                 typeof(BootstrapperShutdownConfiguration), typeof(BootstrapperClientRoleConfiguration), serverSide, typeof(BootstrapperApiConfiguration),
+                typeof(BootstrapperOtherContextsApiConfiguration),
                 typeof(BootstrapperEssentialConfiguration), typeof(BootstrapperEvvovikConfiguration), typeof(BootstrapperWidgetConfiguration),
                 typeof(BootstrapperPresentationConfiguration), typeof(BootstrapperShellConfiguration), typeof(BootstrapperInitializationServiceConfiguration),
                 typeof(ClientConfiguration)

@@ -82,8 +82,10 @@ namespace Fenterix.Tests
             var modules = new FenterixDirectoryModuleCatalog(Path.GetDirectoryName(path), Path.GetFileName(path), context,
                     LoggerService.GetInstance().GetLogger(typeof(ClientContainerTests)), new ModuleCatalogTests.ProbingResult(), ModuleFilter.CreateAndConfigureBySection(), null)
                 .Modules.Select(module => library.GetType(module.ModuleType.Split(',')[0]));
+            // The stubs of the program's context and of the API's other client contexts, which the client loads beside them.
+            var contexts = configurations.OfType<BootstrapperOtherContextsApiConfiguration>().SelectMany(c => c.Contexts).Append(context).Select(c => (int)c).ToList();
             var stubs = library.Types.Where(type => !type.IsAbstract && type.CustomAttributes.Any(attribute => attribute.AttributeType.Name == nameof(FenterixFacadeContextAttribute)
-                && ((CustomAttributeArgument[])attribute.ConstructorArguments[0].Value).Any(argument => Convert.ToInt32(argument.Value) == (int)context)));
+                && ((CustomAttributeArgument[])attribute.ConstructorArguments[0].Value).Any(argument => contexts.Contains(Convert.ToInt32(argument.Value)))));
             var parts = modules.Concat(stubs).ToList();
             parts.ForEach(registrations.Read);
 

@@ -1,7 +1,10 @@
 using System;
+using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using Evvovik.Api.Common.V2;
 using Evvovik.Business.Import.Contracts;
 using Evvovik.ImportModule;
 using Evvovik.Sidexis.Business.Common.Contracts.CommandLine;
@@ -12,13 +15,18 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Common;
+using VelnoLin.Common.PackageDeployment;
 using VelnoLin.Common.Registration;
+using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Modularity;
+using VelnoLin.Tools.Extensions.Modularity.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -124,6 +132,110 @@ namespace Fenterix.Tests
 
             Assert.Equal(new[] { 5 }, openedPatients);
             Assert.Equal(new[] { "The command line parameter \"/p\" could not be executed." }, _messages);
+        }
+
+        /// <summary>
+        /// The client's API configurations, as the client sets them up, load V1's, V2's and V3's client facade stubs in
+        /// either role (recorded, not run: V2's merges WPF styles and its closures hold WPF types, which Mono lacks).
+        /// V2's search for plug-ins, over the package folder of the client's package manager, finds a plug-in (test data:
+        /// an IGenericClientStub in a *Module.dll compiled here), which registers through V2's registrar as its stage does.
+        /// </summary>
+        [Theory]
+        [InlineData(RestRole.Standalone)]
+        [InlineData(RestRole.ClientServer)]
+        public void TheClientLoadsV1V2AndV3sClientStubsAndV2FindsAPluginInThePackageFolder(RestRole role)
+        {
+            var container = new StubRecordingContainer();
+            container.RegisterSingletonInstance<IExecutionContext>(new ClientContext(ClientMappings.GetExecutionContext(role)));
+
+            foreach (var configuration in ClientMappings.GetMappings(role, new string[0]).Where(it => it is BootstrapperApiConfiguration || it is BootstrapperOtherContextsApiConfiguration))
+            {
+                configuration.InitializeModules(container);
+            }
+
+            const string v2 = "Evvovik.Api.Common.V2.Internal.CommonFenterixClientFacadeStubV2";
+            Assert.Subset(new HashSet<string>(container.Stubs), new HashSet<string>
+            {
+                "Evvovik.Api.Common.V1.Internal.CommonFenterixClientFacadeStubV1", v2, "Evvovik.Api.AppServices.V3.AppServicesClientFacadeStub"
+            });
+
+            container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
+            new BootstrapperClientRoleConfiguration().ConfigureContainer(container);
+            container.Fluent(c => c.RegisterSingletonInstance(ApiTests.Unused<IPackageService>()).SetRole<IPackageService>());
+            // The essential layer's package helper, which the package manager takes.
+            var library = typeof(IClientPackageManager).Assembly;
+            container.RegisterType(library.GetType("VelnoLin.Common.PackageDeployment.IPackageHelper", true), library.GetType("VelnoLin.Common.PackageDeployment.PackageHelper", true));
+            var packages = container.Resolve<IClientPackageManager>().GetDeploymentPath();
+            var name = "TestPlugin" + Guid.NewGuid().ToString("N");
+            var package = Path.Combine(packages, name);
+            Directory.CreateDirectory(package);
+            try
+            {
+                var compiled = new Microsoft.CSharp.CSharpCodeProvider().CompileAssemblyFromSource(
+                    new CompilerParameters(new[] { library.Location }, Path.Combine(package, name + "Module.dll")),
+                    "public class TestPlugin : Evvovik.Api.Common.V2.IGenericClientStub {" +
+                    " public void RegisterComponents(Evvovik.Api.Common.V2.IServiceRegistrar registrar) { registrar.RegisterSingletonInstance(this); }" +
+                    " public void WireComponents(Evvovik.Api.Common.V2.IServiceLocator locator) { }" +
+                    " public void ActivateComponents(Evvovik.Api.Common.V2.IServiceLocator locator) { } }");
+                Assert.Empty(compiled.Errors);
+
+                var found = (IEnumerable<LoadedTypeDefinition>)library.GetType(v2, true).GetMethod("FindClientStubTypes", BindingFlags.NonPublic | BindingFlags.Static)
+                    .Invoke(null, new object[] { new DirectoryInfo(packages) });
+                var plugin = found.Select(type => type.LoadReflectedType()).Single(type => type.Assembly.GetName().Name == name + "Module");
+                var registrar = (IServiceRegistrar)Activator.CreateInstance(library.GetType("Evvovik.Api.Common.V2.Internal.ContainerWrapping.ServiceRegistrar", true), container);
+                ((IGenericClientStub)container.Resolve(plugin)).RegisterComponents(registrar);
+                registrar.GetType().GetMethod("Apply").Invoke(registrar, null);
+
+                Assert.True(container.IsTypeRegistered(plugin));
+            }
+            finally
+            {
+                Directory.Delete(package, true);
+            }
+        }
+
+        private sealed class ClientContext : IExecutionContext
+        {
+            public ClientContext(ModuleExecutionContext executionContext) => ExecutionContext = executionContext;
+
+            public ModuleExecutionContext ExecutionContext { get; }
+
+            public ModuleFilter ModuleFilter { get; } = ModuleFilter.CreateAndConfigureBySection();
+        }
+
+        /// <summary>
+        /// Records the facade stubs that the API configurations resolve and hands each a stub that does nothing.
+        /// </summary>
+        private sealed class StubRecordingContainer : FenterixContainer, QuaraRix
+        {
+            public StubRecordingContainer()
+                : base(new UnityContainer())
+            {
+            }
+
+            public List<string> Stubs { get; } = new List<string>();
+
+            public new object Resolve(Type type)
+            {
+                if (!typeof(FenterixFacadeStub).IsAssignableFrom(type))
+                {
+                    return base.Resolve(type);
+                }
+
+                Stubs.Add(type.FullName);
+                return new NoStub();
+            }
+        }
+
+        private sealed class NoStub : FenterixFacadeStub
+        {
+            public override void RegisterComponents(QuaraRix container)
+            {
+            }
+
+            public override void InitializeFacadeConsumers(QuaraRix container)
+            {
+            }
         }
 
         private class RecordingImportList : IFileImportList
