@@ -14,6 +14,7 @@ using Evvovik.Sidexis.SlidaCore.Tokens;
 using Evvovik.Sidexis.SlidaCore.TokenValidation;
 using Evvovik.Business.MediaRelocation.Server;
 using Evvovik.Business.Sidexis3GApp.WorkspaceNavigation;
+using Evvovik.Presentation.Sidexis3GApp.WorkspaceNavigation;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.Common.Workflow;
 using VelnoLin;
@@ -129,6 +130,23 @@ namespace Fenterix.Tests
             Assert.True(keys.Back());
             Assert.False(keys.Back());
             Assert.Equal(new[] { "Home", "PatientSelection", "DeviceSelection", "PatientSelection", "MediaSelection", "PatientSelection", "Home" }, screens.Shown);
+        }
+
+        /// <summary>
+        /// The phase bar's view model over the main workflow phase model, as the client's module builds them, lists the
+        /// phases and marks the one that the workflow's active step belongs to.
+        /// </summary>
+        [Fact]
+        public void ThePhaseBarMarksThePhaseOfTheActiveStep()
+        {
+            var screens = new Screens();
+            var manager = new WorkflowManager(() => new IWorkflowStep[] { new HomeWorkflowStep(() => screens), new PatientSelectionWorkflowStep(() => screens) }, new InlineDispatcher());
+            var phaseBar = new PhaseBarViewModel(new InlineDispatcher()) { Model = new MainWorkflowPhaseModel(manager) };
+
+            manager.PerformWorkflowStep<PatientSelectionWorkflowStep>();
+            Assert.Equal(MainWorkflowPhases.PATIENTS_PHASE, phaseBar.Phases.Single(item => item.IsActive).Phase);
+            manager.PerformWorkflowStep<HomeWorkflowStep>();
+            Assert.Equal(MainWorkflowPhases.HOME_PHASE, phaseBar.Phases.Single(item => item.IsActive).Phase);
         }
 
         /// <summary>
