@@ -23,7 +23,7 @@ namespace Evvovik.RawDataEraser.Client
 				"UiWorkspaceSelect_General",
 				VelnoLin.Resources.Properties.BasicResources.GeneralSettings,
 				VelnoLin.Resources.Properties.BasicResources.GeneralSettings,
-				new System.Uri("pack://application:,,,/Evvovik.Sidexis.Common.Resources;component/Resources/Big/IconSettings.png"),
+				new System.Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconSettings.png"),
 				1);
 		}
 
