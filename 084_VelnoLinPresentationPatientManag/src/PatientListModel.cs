@@ -25,6 +25,7 @@ namespace VelnoLin.Presentation.PatientManagement
         private VirtualReadonlyCollection<IPatientListPresentationItem, IPatientModel> _virtualPatientList;
         private IPatientListPresentationItem _selectedItem;
         private string _searchText;
+        private IList<string> _searchFields;
         private long _attendingDoctorId;
 
         public PatientListModel(IPatientSearch search, IUserManager userManager, IUIDispatcherContext dispatcher, ILoggerService loggerService)
@@ -73,7 +74,16 @@ namespace VelnoLin.Presentation.PatientManagement
             }
         }
 
-        public IList<string> SearchFields { get; set; }
+        public IList<string> SearchFields
+        {
+            get => _searchFields;
+            set
+            {
+                if (value == _searchFields) return;
+                _searchFields = value;
+                UpdateData();
+            }
+        }
 
         public long AttendingDoctorId
         {

@@ -14,8 +14,7 @@ using Evvovik.Presentation.SiteManagement.Contracts;
 namespace Evvovik.Business.SiteManagement
 {
     /// <summary>
-    /// Registers the site, user and language settings pages under the general settings section, with the views and view
-    /// models that the pages create.
+    /// Registers the site, user and language settings pages under the general settings section.
     /// </summary>
     [FenterixModule(ModuleName = "Business.SiteManagement")]
     public class SiteManagementModule : FenterixModuleBase

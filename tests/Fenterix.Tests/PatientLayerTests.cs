@@ -192,9 +192,11 @@ namespace Fenterix.Tests
             Assert.Equal(new[] { tag + "A", tag + "C" }, Listed());
             Assert.Equal(3, changes);
 
-            // A token search, as the patient screen starts it: the search text is looked for in the external patient id alone.
+            // A token search, as the patient screen starts it: the search text is looked for in the external patient id alone;
+            // the screen sets the fields after the text, and the list reads anew with them.
             StorePatient("Token" + tag, doctor.Key, tag + "-7");
             model.SearchFields = new[] { "ExternalPatientId" };
+            Assert.Equal(4, changes);
             Assert.Equal(new[] { "Token" + tag }, Listed());
         }
 
