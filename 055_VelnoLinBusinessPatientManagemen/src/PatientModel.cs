@@ -18,9 +18,9 @@ namespace VelnoLin.Business.PatientManagement
     /// patient managers. The card id is either an external one (<see cref="ExternalPatientId"/>) or one given here
     /// (<see cref="InternalCardId"/>), as <see cref="IsCardIdExternal"/> says.
     /// </summary>
-    public class PatientModel : IPatientModel, IIdentifyable, IDtoAccess<PatientCompactDto>
+    public class PatientModel : IPatientModel, IPatientModelInternal, IIdentifyable, IDtoAccess<PatientCompactDto>
     {
-        private readonly PatientCompactDto _dto;
+        private PatientCompactDto _dto;
         private readonly IPatientManager _patientManager;
         private readonly IUserManager _userManager;
         private MemoryStream _patientImage;
@@ -168,6 +168,38 @@ namespace VelnoLin.Business.PatientManagement
 
         public Task<bool> GetHasDisplayableMediaAsync(bool includeDeleted = false, CancellationToken cancellationToken = default)
             => Task.Run(() => GetHasDisplayableMedia(includeDeleted), cancellationToken);
+
+        Guid IPatientModelInternal.Guid { get => _dto.Guid; set => _dto.Guid = value; }
+
+        /// <summary>
+        /// The held record in the form of the patient data service; a record set here replaces the held one.
+        /// </summary>
+        PatientDto IPatientModelInternal.Patient
+        {
+            get => new PatientDto
+            {
+                Key = _dto.Key, Guid = _dto.Guid, IsDeleted = _dto.IsDeleted, DeletionDate = _dto.DeletionDate, FirstName = _dto.FirstName,
+                LastName = _dto.LastName, CardId = _dto.CardId, Sex = _dto.Gender, InsuranceNumber = _dto.InsuranceNumber,
+                AttendingDoctorId = _dto.AttendingDoctorId, BirthDate = _dto.BirthDate, Birthplace = _dto.BirthPlace, EntryDate = _dto.EntryDate,
+                IsCardIdExternal = _dto.IsCardIdExternal, LatestMediaDate = _dto.LatestMediaDate, EntityModified = _dto.EntityModified,
+                PatientModified = _dto.PatientModified
+            };
+            set
+            {
+                _dto = value.ToCompactDto();
+                OnPropertyChanged(nameof(IPatientModelInternal.Patient));
+            }
+        }
+
+        void IPatientModelInternal.Save() => _patientManager.CreateOrUpdate(_patientManager.GetEditModel(this));
+
+        void IPatientModelInternal.Delete() => _patientManager.DeletePatient(this);
+
+        void IPatientModelInternal.Undelete() => _patientManager.UndeletePatient(this);
+
+        int IPatientModelInternal.GetPatientMediaCount(bool includeDeleted) => GetMediaCount(includeDeleted);
+
+        IPatientModel IPatientModelInternal.Clone() => new PatientModel(_dto.Clone(), _patientManager, _userManager);
 
         public bool Equals(IPatientModel other) => other != null && other.Guid == Guid;
 

@@ -12,6 +12,7 @@ using VelnoLin.Business.PatientManagement.Contracts.Events;
 using VelnoLin.Tools;
 using VelnoLin.Tools.ActionQuery;
 using VelnoLin.Tools.Async;
+using VelnoLin.Tools.EventArguments;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Events;
@@ -182,6 +183,8 @@ namespace VelnoLin.Business.PatientManagement
             // Published outside the mutex so handlers may call back into this manager, including a
             // further registration, without deadlocking.
             await _eventAggregator.GetEvent<PatientRegistrationChangedEvent>().PublishAsync(new PatientRegistrationChangedEventArgs(patient, current), cancellationToken).ConfigureAwait(false);
+            // The first version of the event, which most subscribers take.
+            await _eventAggregator.GetEvent<Contracts.PatientRegistrationChangedEvent>().PublishAsync(new FenterixValueChangedEventArgs<IPatientModel>(current, patient), cancellationToken).ConfigureAwait(false);
         }
 
         /// <inheritdoc cref="IPatientRegistrationManager"/>
@@ -259,6 +262,7 @@ namespace VelnoLin.Business.PatientManagement
 
             // Published outside the mutex for the same reason as the async variant.
             _eventAggregator.GetEvent<PatientRegistrationChangedEvent>().Publish(new PatientRegistrationChangedEventArgs(patient, current));
+            _eventAggregator.GetEvent<Contracts.PatientRegistrationChangedEvent>().Publish(new FenterixValueChangedEventArgs<IPatientModel>(current, patient));
         }
 
         /// <inheritdoc cref="IPatientRegistrationManager"/>

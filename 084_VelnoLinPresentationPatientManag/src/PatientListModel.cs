@@ -2,6 +2,7 @@ namespace VelnoLin.Presentation.PatientManagement
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
 
     using VelnoLin.Business.PatientManagement;
     using VelnoLin.Business.PatientManagement.Contracts;
@@ -101,7 +102,10 @@ namespace VelnoLin.Presentation.PatientManagement
         /// </summary>
         public IUserModel AttendingDoctorModel { get; set; }
 
-        public IEnumerable<IUserModel> DoctorModelList => _userManager.GetActiveUserModelsByRoleName(RoleNames.Doctor);
+        /// <summary>
+        /// As the search control's doctor list takes it.
+        /// </summary>
+        public ObservableCollection<IUserModel> DoctorModelList => new ObservableCollection<IUserModel>(_userManager.GetActiveUserModelsByRoleName(RoleNames.Doctor));
 
         public int PageSize { get; set; } = PatientListDefinitions.DefaultPageSize;
 

@@ -77,6 +77,23 @@ namespace VelnoLin.Presentation.PatientManagement
             set => this.SearchTextBox.GhostText = value;
         }
 
+        /// <summary>
+        /// The doctor chosen in the combo, as the screens bind it.
+        /// </summary>
+        public IUserModel SelectedDoctor
+        {
+            get => (IUserModel)this.GetValue(SelectedDoctorProperty);
+
+            set => this.SetValue(SelectedDoctorProperty, value);
+        }
+
+        public ObservableCollection<IUserModel> DoctorItemsSource
+        {
+            get => (ObservableCollection<IUserModel>)this.GetValue(DoctorItemsSourceProperty);
+
+            set => this.SetValue(DoctorItemsSourceProperty, value);
+        }
+
         public IUserModel SelectedItem
         {
             get => (IUserModel)this.DoctorCombo.SelectedItem;

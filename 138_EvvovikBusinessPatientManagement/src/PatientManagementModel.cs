@@ -464,7 +464,9 @@ namespace Evvovik.Business.PatientManagement
             editModel.InsuranceNumber.Set(patient.InsuranceNumber);
             editModel.CardId.Set(patient.CardId);
             editModel.IsCardIdExternal.Set(patient.IsCardIdExternal);
-            editModel.AttendingDoctor.Set(patient.AttendingDoctorModel == null ? null : _userManager.GetEditModel(patient.AttendingDoctorModel));
+            // The patient manager stores the doctor that the edit model names (it takes no empty one).
+            if (patient.AttendingDoctorModel != null)
+                editModel.AttendingDoctor.Set(_userManager.GetEditModel(patient.AttendingDoctorModel));
             if (patient.PatientImage != null)
                 editModel.PatientImage.Set(patient.PatientImage);
             _patientManager.CreateOrUpdate(editModel);

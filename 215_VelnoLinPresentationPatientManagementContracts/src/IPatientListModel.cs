@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Tools.Virtualization;
@@ -37,7 +38,7 @@ namespace VelnoLin.Presentation.PatientManagement.Contracts
 
         IUserModel AttendingDoctorModel { get; set; }
 
-        IEnumerable<IUserModel> DoctorModelList { get; }
+        ObservableCollection<IUserModel> DoctorModelList { get; }
 
         /// <summary>
         /// Reloads the list with the current search.

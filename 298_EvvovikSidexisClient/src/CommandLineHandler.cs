@@ -12,13 +12,16 @@ namespace Evvovik.Sidexis.Client
     /// <summary>
     /// The client's command line. The modules register their commands while they initialize ("/p &lt;patientId&gt;" of the
     /// patient management, "*" for the files to import of the import module); the start then hands over the program's
-    /// arguments. A registered command takes the arguments up to the next registered command; arguments that stand
-    /// before any command are files, handed to "*" (with their switches, such as "/d" of a Wrap&amp;Go medium). A
+    /// arguments. A registered command takes the arguments up to the next registered command, "/p" its one value;
+    /// arguments that stand before any command or after the value of "/p" are files, handed to "*" (with their switches,
+    /// such as "/d" of a Wrap&amp;Go medium). A
     /// switch that no module registered, or files while no module imports, is refused with a message.
     /// </summary>
     public class CommandLineHandler : ICommandLineHandler
     {
         public const string FilesCommand = "*";
+
+        private const string PatientCommand = "/p";
 
         private readonly Dictionary<string, Action<List<string>>> _commands = new Dictionary<string, Action<List<string>>>(StringComparer.OrdinalIgnoreCase);
         private readonly ILogger _logger;
@@ -50,7 +53,7 @@ namespace Evvovik.Sidexis.Client
                 }
                 else
                 {
-                    if (calls.Count == 0)
+                    if (calls.Count == 0 || string.Equals(calls.Last().Key, PatientCommand, StringComparison.OrdinalIgnoreCase) && calls.Last().Value.Count == 1)
                     {
                         calls.Add(new KeyValuePair<string, List<string>>(FilesCommand, new List<string>()));
                     }

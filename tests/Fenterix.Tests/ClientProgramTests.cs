@@ -102,6 +102,24 @@ namespace Fenterix.Tests
         }
 
         [Fact]
+        public void ThePatientIdTakesItsOneValueAndTheFilesAfterItGoToTheImport()
+        {
+            var folder = CreateFolderWithFiles("a.png");
+            var importWorker = new RecordingImportWorker();
+            RegisterImportModule(new RecordingImportList(), importWorker);
+            var openedPatients = new List<string>();
+            _handler.RegisterCommand("/p", parts => openedPatients.AddRange(parts));
+
+            // The README's form: Sidexis4.exe /p <patientId> <files> /d
+            _handler.Execute(new[] { "/p", "7", Path.Combine(folder, "a.png"), "/d" });
+
+            Assert.Equal(new[] { "7" }, openedPatients);
+            Assert.Equal(new[] { Path.Combine(folder, "a.png") }, importWorker.Files);
+            Assert.True(importWorker.WrapAndGo);
+            Assert.Empty(_messages);
+        }
+
+        [Fact]
         public void AnUnknownCommandOrFilesWithoutAnImportModuleAreRefused()
         {
             var openedPatients = new List<string>();

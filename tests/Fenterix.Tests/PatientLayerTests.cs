@@ -1,9 +1,17 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Evvovik.Business.PatientManagement;
+using Evvovik.Sidexis.Business.Common.Contracts.Tools;
+using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
+using ImpromptuInterface;
 using Microsoft.Practices.Unity;
+using VelnoLin.Api.NotificationService.V1;
+using VelnoLin.Business.Model.Contracts.Events;
+using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Business.Model.Locking;
 using VelnoLin.Business.Model.MediaBaseDescriptor;
 using VelnoLin.Business.OrderManagement;
@@ -25,10 +33,12 @@ using VelnoLin.Data.UserManagement;
 using VelnoLin.Data.UserManagement.Contracts;
 using VelnoLin.Fundamentals.CachingBehavior;
 using VelnoLin.Presentation.PatientManagement;
+using VelnoLin.Presentation.PatientManagement.Contracts;
 using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Services.ReadWriteLockService;
 using VelnoLin.Services.ReadWriteLockService.Client;
+using VelnoLin.Services.LockingService.Contracts.Client;
 using VelnoLin;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Container;
@@ -169,12 +179,7 @@ namespace Fenterix.Tests
             // WPF registers the pack scheme when it starts (System.IO.Packaging); the search's resource URI needs it.
             if (!UriParser.IsKnownScheme("pack"))
                 UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
-            var patients = new LegacyPatientDataService(_layer.Repository, _layer.NotificationManager, _layer.SendingManager, LoggerService.GetInstance(), _layer.Events);
-            // The program's event aggregator is process-wide: subscribed, the service would go on saving the last media dates of
-            // the other tests' patients.
-            _layer.Events.GetEvent<UpdateLastMediaEvent>().Unsubscribe((IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
-                .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(patients));
-            var search = new PatientSearch(LoggerService.GetInstance(), _layer.PatientManager, patients);
+            var search = new PatientSearch(LoggerService.GetInstance(), _layer.PatientManager, LegacyPatients());
             var model = new PatientListModel(search, _layer.UserManager, null, LoggerService.GetInstance());
             var changes = 0;
             model.DataChanged += (sender, args) => changes++;
@@ -198,6 +203,16 @@ namespace Fenterix.Tests
             model.SearchFields = new[] { "ExternalPatientId" };
             Assert.Equal(4, changes);
             Assert.Equal(new[] { "Token" + tag }, Listed());
+        }
+
+        private LegacyPatientDataService LegacyPatients()
+        {
+            var patients = new LegacyPatientDataService(_layer.Repository, _layer.NotificationManager, _layer.SendingManager, LoggerService.GetInstance(), _layer.Events);
+            // The program's event aggregator is process-wide: subscribed, the service would go on saving the last media dates of
+            // the other tests' patients.
+            _layer.Events.GetEvent<UpdateLastMediaEvent>().Unsubscribe((IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
+                .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(patients));
+            return patients;
         }
 
         private static void StorePatient(string lastName, int? attendingDoctorId, string externalPatientId = null)
@@ -233,19 +248,71 @@ namespace Fenterix.Tests
         }
 
         [Fact]
-        public async Task ARegisteredPatientIsThePatientManagersCurrentPatientUntilAnotherIsRegistered()
+        public async Task ARegisteredPatientReachesTheSubscribersOfBothVersionsOfTheRegistrationEventUntilAnotherIsRegistered()
         {
             var first = await CreatePatientAsync("Open-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             var second = await CreatePatientAsync("Open-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            // As the essential configuration registers the registration manager, over the layer's services.
+            var container = new FenterixContainer(new UnityContainer());
+            container.Fluent(c => c.RegisterSingletonInstance(_layer.PatientManager).SetRole<IPatientManager>());
+            container.Fluent(c => c.RegisterSingletonInstance(_layer.Locker).SetRole<ILocker>());
+            container.Fluent(c => c.RegisterSingletonInstance(new StandardPatientClosable()).SetRole<IPatientClosable>());
+            container.Fluent(c => c.RegisterSingletonInstance(_layer.Events).SetRole<IFenterixEventAggregator>());
+            container.RegisterSingletonInstance<IPatientRegistrationManager, PatientRegistrationManager>();
+            var registrationManager = container.Resolve<IPatientRegistrationManager>();
+            // The title's model takes the first version of the event (on the UI thread: here the test's synchronization context,
+            // so it is waited for), the patient manager the one of the Events namespace.
+            var title = new PatientDisplayModel(_layer.Events);
+            async Task<Guid?> Title(Guid? expected)
+            {
+                for (var i = 0; i < 100 && title.CurrentPatient?.Guid != expected; i++)
+                    await Task.Delay(50);
+                return title.CurrentPatient?.Guid;
+            }
 
-            await _registrationManager.RegisterPatientAsync(first);
+            await registrationManager.RegisterPatientAsync(first);
             Assert.Equal(first.Guid, _layer.PatientManager.CurrentPatientModel.Guid);
+            Assert.Equal(first.Guid, await Title(first.Guid));
 
-            await _registrationManager.RegisterPatientAsync(second);
+            registrationManager.RegisterPatient(second);
             Assert.Equal(second.Guid, _layer.PatientManager.CurrentPatientModel.Guid);
+            Assert.Equal(second.Guid, await Title(second.Guid));
 
-            await _registrationManager.RegisterPatientAsync(null);
+            await registrationManager.RegisterPatientAsync(null);
             Assert.Null(_layer.PatientManager.CurrentPatientModel);
+            Assert.Null(await Title(null));
+        }
+
+        [Fact]
+        public async Task AStoredPatientIsEditedThroughThePatientScreensModel()
+        {
+            var patient = await CreatePatientAsync("Edit-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            var workflow = new ProgramsTests.Calls();
+            var locks = new ProgramsTests.Calls();
+            locks.Answers["LockResource"] = args => new ILockLease[] { null };
+            locks.Answers["InvokeInSafeLock"] = args => { ((Action)args[1])(); return null; };
+            var row = new ProgramsTests.Calls();
+            row.Answers["get_PatientModel"] = args => patient;
+            var messages = new List<string>();
+            _layer.Events.GetEvent<ConfirmMessageEvent>().Subscribe(message => messages.AddRange(message.Messages), FenterixThreadOption.PublisherThread, true);
+            var model = new PatientManagementModel(null, null, _layer.Events, LoggerService.GetInstance(), _layer.PatientManager,
+                new PatientListModel(null, _layer.UserManager, null, LoggerService.GetInstance()), locks.ActLike<ILockManager>(), new ProgramsTests.Calls().ActLike<INotificationClient>(),
+                LegacyPatients(), workflow.ActLike<IWorkflowManager>(), new StandardPatientClosable(), new TimeoutRunnerFactory(), new WorkflowTests.InlineDispatcher(), _layer.UserManager);
+            // The list's selection handler asks WPF's Application, and a list row WPF's weak event manager, which Mono lacks:
+            // the selected row, which the model asks only for its patient, is set as that handler sets it.
+            typeof(PatientManagementModel).GetField("_selectedPatientItem", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(model, row.ActLike<IPatientListPresentationItem>());
+
+            // The edit freezes the stored record as the patient model holds it; the save compares the record read again with it.
+            model.EditPatientCommand.Execute(null);
+            Assert.True(model.IsInEditState);
+            var lastName = patient.LastName + "-Berg";
+            model.EditPatient.LastName = lastName;
+            model.SavePatient();
+
+            Assert.Empty(messages);
+            Assert.Equal(lastName, (await _layer.PatientManager.TryGetPatientAsync(patient.Guid, false)).LastName);
+            Assert.Equal(new[] { "DisableWorkflow", "EnableWorkflow" }, workflow.Received.Select(call => call.Name));
         }
 
         [Fact]

@@ -20,7 +20,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// The UI dispatcher of a test: the work runs on the calling thread.
         /// </summary>
-        private sealed class InlineDispatcher : IUIDispatcherContext
+        internal sealed class InlineDispatcher : IUIDispatcherContext
         {
             public bool IsDispatchRequired => false;
             public bool IsUIThread(Thread possibleUiThread) => true;
