@@ -2,6 +2,7 @@ namespace VelnoLin.Presentation.PatientManagement
 {
     using System;
     using System.Collections.Generic;
+    using System.Collections.ObjectModel;
 
     using VelnoLin.Business.PatientManagement;
     using VelnoLin.Business.PatientManagement.Contracts;
@@ -25,6 +26,7 @@ namespace VelnoLin.Presentation.PatientManagement
         private VirtualReadonlyCollection<IPatientListPresentationItem, IPatientModel> _virtualPatientList;
         private IPatientListPresentationItem _selectedItem;
         private string _searchText;
+        private IList<string> _searchFields;
         private long _attendingDoctorId;
 
         public PatientListModel(IPatientSearch search, IUserManager userManager, IUIDispatcherContext dispatcher, ILoggerService loggerService)
@@ -73,7 +75,16 @@ namespace VelnoLin.Presentation.PatientManagement
             }
         }
 
-        public IList<string> SearchFields { get; set; }
+        public IList<string> SearchFields
+        {
+            get => _searchFields;
+            set
+            {
+                if (value == _searchFields) return;
+                _searchFields = value;
+                UpdateData();
+            }
+        }
 
         public long AttendingDoctorId
         {
@@ -91,7 +102,10 @@ namespace VelnoLin.Presentation.PatientManagement
         /// </summary>
         public IUserModel AttendingDoctorModel { get; set; }
 
-        public IEnumerable<IUserModel> DoctorModelList => _userManager.GetActiveUserModelsByRoleName(RoleNames.Doctor);
+        /// <summary>
+        /// As the search control's doctor list takes it.
+        /// </summary>
+        public ObservableCollection<IUserModel> DoctorModelList => new ObservableCollection<IUserModel>(_userManager.GetActiveUserModelsByRoleName(RoleNames.Doctor));
 
         public int PageSize { get; set; } = PatientListDefinitions.DefaultPageSize;
 
