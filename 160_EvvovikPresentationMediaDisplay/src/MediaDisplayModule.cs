@@ -8,6 +8,7 @@ namespace Evvovik.Presentation.MediaDisplay
     using VelnoLin.Shell.Widgets;
     using VelnoLin.Shell.Widgets.Contracts;
     using VelnoLin.Shell.Widgets.Extensions;
+    using VelnoLin.Shell.Widgets.Widget;
     using VelnoLin.Tools.Extensions.Container;
     using VelnoLin.Tools.Extensions.Container.Contracts;
     using VelnoLin.Tools.Extensions.Modularity;
@@ -35,6 +36,8 @@ namespace Evvovik.Presentation.MediaDisplay
     [FenterixModule(ModuleName = "Presentation.MediaDisplay")]
     public class MediaDisplayModule : FenterixModuleBase
     {
+        // The icon of a tool whose resources name none.
+        private const string BlankIcon = "pack://application:,,,/Fenterix;component/089_VelnoLinResourcesProperties/src/Images/Blank.png";
         private readonly Uri _moduleResourceUri = new Uri("pack://application:,,,/Evvovik.Presentation.MediaDisplayModule;component/Resources/ModuleResourceDictionary.xaml");
         private Action<QuaraRix> _startupLightDeskToolBar;
 
@@ -91,6 +94,18 @@ namespace Evvovik.Presentation.MediaDisplay
             container.RegisterCommandWidget<ChangeMediaFrameTypeWidget, ChangeMediaFrameTypeWidgetViewFactory>(new[] { ToolbarRegistrationCategory.LightDesk, ToolbarRegistrationCategory.MediaCompare }, WidgetCategories.Generic, Evvovik.Sidexis.Common.Resources.Properties.UIResources.Icon_AxialSliceView, null, Evvovik.MediaDisplay.Resources.Properties.Resources.ToolTip_EnabledChangeMediaFrameTypeWidgetCommandWidget, Evvovik.MediaDisplay.Resources.Properties.Resources.ToolTip_DisabledChangeMediaFrameTypeWidgetCommandWidget);
             container.RegisterToggleCommandWidget<TogglePositionGuideWidget>(ToolbarRegistrationCategory.All, WidgetCategories.Generic, Evvovik.MediaDisplay.Resources.Properties.ModuleResources.Icon_TogglePositionGuideWidget, null, Evvovik.MediaDisplay.Resources.Properties.Resources.ToolTip_EnabledTogglePositionGuideWidget, Evvovik.MediaDisplay.Resources.Properties.Resources.ToolTip_DisabledTogglePositionGuideWidget);
                                                 
+            // The frame's tools: rotate, reset brightness/contrast, and one toggle for each interaction.
+            container.RegisterCommandWidget<RotateQuarterClockwiseCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.FrameManipulation, BlankIcon, null, VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCW90Tooltip, VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCW90DisabledTooltip);
+            container.RegisterCommandWidget<RotateQuarterAntiClockwiseCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.FrameManipulation, BlankIcon, null, VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCCW90Tooltip, VelnoLin.Resources.Properties.BasicResources.FrameRotateCommandCCW90DisabledTooltip);
+            container.RegisterCommandWidget<ResetBrightnessContrastCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.FrameManipulation, VelnoLin.Shell.Resources.Properties.WidgetIcons.Icon_ResetBrightnessContrastCommandWidget, null, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_EnabledResetBrightnessContrastCommandWidget, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_DisabledResetBrightnessContrastCommandWidget);
+            container.RegisterToggleCommandWidget<ToggleAdjustmentModeCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.FrameManipulation, VelnoLin.Shell.Resources.Properties.WidgetIcons.Icon_ToggleAdjustmentModeCommandWidget, null, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_EnabledToggleAdjustmentModeCommandWidget, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_DisabledToggleAdjustmentModeCommandWidget);
+            container.RegisterToggleCommandWidget<ToggleClipping3DCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.FrameManipulation, VelnoLin.Shell.Resources.Properties.WidgetIcons.Icon_ToggleClipping3DCommandWidget, null, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_EnabledToggleClipping3DCommandWidget, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_DisabledToggleClipping3DCommandWidget);
+            container.RegisterToggleCommandWidget<ToggleDensityMeasurementCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.MeasurementTools, VelnoLin.Shell.Resources.Properties.WidgetIcons.Icon_DensityMeasurement, null, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_EnabledToggleDensityMeasurementCommandWidget, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_DisabledToggleDensityMeasurementCommandWidget);
+            container.RegisterToggleCommandWidget<ToggleAngleMeasurementCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.MeasurementTools, VelnoLin.Shell.Resources.Properties.WidgetIcons.Icon_ToggleAngleMeasurementCommandWidget, null, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_EnabledToggleAngleMeasurementCommandWidget, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_DisabledToggleAngleMeasurementCommandWidget);
+            container.RegisterToggleCommandWidget<ToggleDistanceMeasurementCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.MeasurementTools, VelnoLin.Shell.Resources.Properties.WidgetIcons.Icon_ToggleDistanceMeasurementCommandWidget, null, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_EnabledToggleDistanceMeasurementCommandWidget, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_DisabledToggleDistanceMeasurementCommandWidget);
+            container.RegisterToggleCommandWidget<ToggleFreeLineDrawingCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.Editing, VelnoLin.Shell.Resources.Properties.WidgetIcons.Icon_ToggleFreeLineDrawingCommandWidget, null, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_EnabledToggleFreeLineDrawingCommandWidget, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_DisabledToggleFreeLineDrawingCommandWidget);
+            container.RegisterToggleCommandWidget<ToggleFreeTextCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.Editing, BlankIcon, null, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_EnabledToggleFreeTextCommandWidget, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_DisabledToggleFreeTextCommandWidget);
+            container.RegisterToggleCommandWidget<ToggleReferenceMeasurementCommandWidget>(ToolbarRegistrationCategory.LightDesk, WidgetCategories.MeasurementTools, VelnoLin.Shell.Resources.Properties.WidgetIcons.Icon_ToggleReferenceMeasurementCommandWidget, null, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_EnabledToggleReferenceMeasurementCommandWidget, VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_DisabledToggleReferenceMeasurementCommandWidget);
             container.RegisterWidget<ObjectBrowserWidget, Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Widget.ObjectBrowserWidgetViewFactory>(
                 ToolbarRegistrationCategory.All, 
                 WidgetCategories.Utility, 

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents;
+using VelnoLin.Business.MediaManagement.Contracts.Interaction;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Shell.Widgets.Contracts;
@@ -90,6 +91,8 @@ namespace Evvovik.Sidexis.Business.Common
       // Workspace widgets are kept only if one of their acceptable context types matches the
       // actual workspace instance, as catalog results may target related workspace types.
       allPossibleWidgets.AddRange(GetWidgets(mediaWorkspaceModel).Where(i => i.AcceptableContextTypes.Any(t => t.IsInstanceOfType(mediaWorkspaceModel))));
+      // The interaction toggles work on the workspace as the host of its frames' interaction.
+      allPossibleWidgets.AddRange(GetWidgets(mediaWorkspaceModel as IInteractionHost));
       
       UpdateWidgetsIfRequired(allPossibleWidgets);
     }

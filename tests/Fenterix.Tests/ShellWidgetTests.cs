@@ -2,12 +2,23 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading;
+using Evvovik.Sidexis.Business.Common.Contracts;
+using Microsoft.Practices.Unity;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin.Business.MediaManagement.Contracts.Interaction;
+using VelnoLin.Business.MediaManagement.Interaction;
+using VelnoLin.Shell.Contracts.Widgets;
 using VelnoLin.Shell.Widgets;
 using VelnoLin.Shell.Widgets.CommandWidgets;
 using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Shell.Widgets.Contracts.CommandWidgets;
 using VelnoLin.Shell.Widgets.Contracts.Exception;
 using VelnoLin.Shell.Widgets.Toolbar;
+using VelnoLin.Shell.Widgets.Widget;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Xunit;
 
@@ -45,6 +56,24 @@ namespace Fenterix.Tests
             public void BeginInvoke(Action action) => action();
             public void Invoke(Action action) => action();
             public void ForceApplicationEvents() { }
+        }
+
+        /// <summary>
+        /// Stands for the light desk's workspace over a stored 2D image, which Mono cannot load: it takes what its raster
+        /// frame handles, and hands the interaction set on it to the frame.
+        /// </summary>
+        private sealed class LightDesk : IInteractionHost
+        {
+            public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
+            public IInteraction Interaction { get; private set; }
+            public IInteraction FrameInteraction { get; private set; }
+            public bool CanHandleInteraction(IInteraction interaction) => interaction is NoSpecificInteraction || interaction is DistanceMeasurementInteraction;
+
+            public void SetInteraction(IInteraction interaction)
+            {
+                Interaction = FrameInteraction = interaction;
+                PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(Interaction)));
+            }
         }
 
         private sealed class ToolbarCollectPolicy : IWidgetCollectPolicy
@@ -164,6 +193,62 @@ namespace Fenterix.Tests
 
             var unknown = new ToolbarViewModel(Enumerable.Empty<IWidgetViewFactory>(), arbiter);
             Assert.Throws<WidgetViewFactoryNotFoundException>(() => unknown.Model = toolbarModel);
+        }
+
+        /// <summary>
+        /// The light desk's module registers for the light desk's toolbar the rotate and reset widgets and one toggle for
+        /// each interaction that FenterixWidgetIds names and the library holds (read from its code with Cecil: the module
+        /// names WPF types). The distance measurement toggle, as the catalog registration builds it and the catalog hands
+        /// it to the light desk's toolbar for the workspace, sets its interaction, and a second toggle ends it. The light
+        /// desk's workspace model and its raster frames do not load under Mono (MediaWorkspaceBase and MediaFrameBase
+        /// name PresentationCore types), so a host stands for them.
+        /// </summary>
+        [Fact]
+        public void TheLightDeskRegistersItsFrameToolsAndTheDistanceMeasurementTogglesOnTheWorkspace()
+        {
+            var types = ModuleDefinition.ReadModule(typeof(WidgetCatalog).Assembly.Location).GetTypes().ToList();
+            var registered = new List<string>();
+            var named = new List<string>();
+            foreach (var instruction in types.Single(t => t.FullName == "Evvovik.Presentation.MediaDisplay.MediaDisplayModule")
+                         .Methods.Single(m => m.Name == "OnInitialization").Body.Instructions.Where(i => i.Operand is MemberReference))
+            {
+                var member = (MemberReference)instruction.Operand;
+                if (member is GenericInstanceMethod method && method.Name.StartsWith("Register") && method.Name.Contains("CommandWidget"))
+                {
+                    if (named.Contains("get_LightDesk") || named.Contains("get_All"))
+                        registered.Add(method.GenericArguments[0].Name);
+                    named.Clear();
+                }
+                else
+                    named.Add(member.Name);
+            }
+
+            var toggles = types.Where(t => t.BaseType is GenericInstanceType b && b.ElementType.FullName == typeof(MediaWorkspaceInteractionToggleCommandWidget<>).FullName)
+                .ToDictionary(t => ((GenericInstanceType)t.BaseType).GenericArguments[0].Name, t => t.Name);
+            var interactions = typeof(FenterixWidgetIds).GetFields().Where(f => f.Name.StartsWith("MediaFrameInteraction_"))
+                .Select(f => f.Name.Substring("MediaFrameInteraction_".Length) + "Interaction")
+                .Where(name => types.Any(t => t.FullName == typeof(NoSpecificInteraction).Namespace + "." + name)).ToList();
+            Assert.Contains("DistanceMeasurementInteraction", interactions);
+            Assert.All(interactions, interaction => Assert.Contains(interaction, toggles.Keys));
+            Assert.Superset(new HashSet<string>(interactions.Select(interaction => toggles[interaction])
+                .Concat(new[] { nameof(RotateQuarterClockwiseCommandWidget), nameof(RotateQuarterAntiClockwiseCommandWidget), nameof(ResetBrightnessContrastCommandWidget) })), new HashSet<string>(registered));
+
+            var container = new FenterixContainer(new UnityContainer());
+            container.Register<INotifyPropertyChangedListener, NotifyPropertyChangedListener>();
+            var catalog = new WidgetCatalog();
+            new WidgetCatalogRegistration(container, catalog).RegisterWidget<ToggleDistanceMeasurementCommandWidget>(nameof(ToggleDistanceMeasurementCommandWidget), WidgetCategories.MeasurementTools, new[] { ToolbarRegistrationCategory.LightDesk });
+            var lightDesk = new LightDesk();
+            var widget = (ToggleDistanceMeasurementCommandWidget)catalog.Get<IInteractionHost>(lightDesk, categories => categories.Contains(ToolbarRegistrationCategory.LightDesk)).Single();
+
+            Assert.Equal(FenterixWidgetIds.MediaFrameInteraction_DistanceMeasurement, widget.Id);
+            Assert.False(widget.IsChecked);
+            Assert.True(widget.CanExcecute());
+            widget.Excecute();
+            Assert.IsType<DistanceMeasurementInteraction>(lightDesk.FrameInteraction);
+            Assert.True(widget.IsChecked);
+            widget.Excecute();
+            Assert.IsType<NoSpecificInteraction>(lightDesk.FrameInteraction);
+            Assert.False(widget.IsChecked);
         }
     }
 }
