@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
+using VelnoLin.Tools.Extensions.Modularity;
 
 namespace VelnoLin.Presentation.Scenes3D.Tools
 {
@@ -18,7 +19,7 @@ namespace VelnoLin.Presentation.Scenes3D.Tools
             // copy.
             _resourceDictionary = new ResourceDictionary
             {
-                Source = new Uri("/VelnoLin.Presentation.Scenes3D;component/Themes/Generic.xaml", UriKind.Relative)
+                Source = FenterixModuleBase.InLibrary(new Uri("pack://application:,,,/VelnoLin.Presentation.Scenes3D;component/Themes/Generic.xaml"))
             };
         }
 
