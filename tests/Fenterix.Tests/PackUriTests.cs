@@ -21,9 +21,6 @@ namespace Fenterix.Tests
     {
         private const string Component = ";component/";
 
-        // Pending issue 40, which writes this dictionary: remove at its merge.
-        private static readonly string[] Pending = { "velnolin.presentation.scenes3d/themes/generic.baml" };
-
         [Fact]
         public void EachPackUriOfTheCodeNamesAResourceOfTheLibrary()
         {
@@ -68,7 +65,7 @@ namespace Fenterix.Tests
                         var name = relative.Substring(relative.IndexOf(Component, StringComparison.Ordinal) + Component.Length).ToLowerInvariant().Replace(".xaml", ".baml");
 
                         // An empty assembly is the code's own (CustomCursors names typeof(CustomCursors).Assembly): the library.
-                        if (assembly != "Fenterix" && assembly != "" || !resources.Contains(name) && !Pending.Contains(name))
+                        if (assembly != "Fenterix" && assembly != "" || !resources.Contains(name))
                             missing.Add($"{method.DeclaringType.FullName}.{method.Name}: {loaded}");
                     }
                 }
