@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
@@ -12,7 +14,9 @@ namespace Evvovik.Presentation.VolumeAdjustment
 {
     /// <summary>
     /// View model of the panorama curve step. Rotation is the rotation of the panorama region's spline around the
-    /// z axis; setting it gives the panorama frame a region with the same curve, turned.
+    /// z axis; setting it gives the panorama frame a region with the same curve, turned. The curve is one of the
+    /// model's presets (PanoramaCurve names the one that the current control points match, null for none; choosing one
+    /// loads its spline), shown in the model's panorama and axial frames.
     /// </summary>
     public class PanoramaCurveEditorViewModel : NotifyPropertyChangedBase, IPanoramaCurveEditorViewModel
     {
@@ -25,11 +29,44 @@ namespace Evvovik.Presentation.VolumeAdjustment
         {
             _model = model;
             _changeListener = changeListener;
+            PanoramaFrame = mediaFrameViewModelFactory.CreateViewModel(model.MediaFramePanoramaModel);
+            AxialFrame = mediaFrameViewModelFactory.CreateViewModel(model.MediaFrameVolumeAxialModel);
 
-            // A region set on the frame, here or by the frame's own interaction, shows as a new Rotation.
+            // A region set on the frame, here, by a preset or by the frame's own interaction, shows as a new Rotation,
+            // curve and control points.
             _changeListener.Attach(PanoramaRegionFrame, () => PanoramaRegionFrame.EffectivePanoramaRegion,
-                () => RaisePropertyChanged(() => Rotation));
+                () =>
+                {
+                    RaisePropertyChanged(() => Rotation);
+                    RaisePropertyChanged(nameof(PanoramaCurve));
+                    RaisePropertyChanged(nameof(ControlPoints));
+                    RaisePropertyChanged(nameof(IsModified));
+                });
         }
+
+        public IMediaFrameViewModel PanoramaFrame { get; }
+
+        public IMediaFrameViewModel AxialFrame { get; }
+
+        public IEnumerable<string> PanoramaCurveNames => _model.PanoramaCurveNames;
+
+        public string PanoramaCurve
+        {
+            get { return _model.GetPresetNameFromCurrentControlPoints(); }
+            set
+            {
+                // A curve that matches no preset shows as none chosen; that choice loads nothing.
+                if (value != null)
+                    _model.LoadAndSetSpline(value);
+            }
+        }
+
+        /// <summary>
+        /// The curve's control points as they lie in the volume: rotated and moved.
+        /// </summary>
+        public IEnumerable<Point3D> ControlPoints => PanoramaRegionFrame.EffectivePanoramaRegion.Spline.TransformedControlPoints;
+
+        public bool IsModified => _model.IsModified;
 
         public double Rotation
         {

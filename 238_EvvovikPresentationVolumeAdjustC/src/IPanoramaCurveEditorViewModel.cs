@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.ComponentModel;
+using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 
 namespace Evvovik.Presentation.VolumeAdjustment.Contracts
 {
@@ -12,5 +14,24 @@ namespace Evvovik.Presentation.VolumeAdjustment.Contracts
         /// Rotation of the panorama curve in degrees.
         /// </summary>
         double Rotation { get; set; }
+
+        IMediaFrameViewModel PanoramaFrame { get; }
+
+        IMediaFrameViewModel AxialFrame { get; }
+
+        /// <summary>
+        /// The names of the curve presets to choose from.
+        /// </summary>
+        IEnumerable<string> PanoramaCurveNames { get; }
+
+        /// <summary>
+        /// The preset that the current curve matches (null for none); setting one loads its curve.
+        /// </summary>
+        string PanoramaCurve { get; set; }
+
+        /// <summary>
+        /// Whether the curve differs from the volume's default one.
+        /// </summary>
+        bool IsModified { get; }
     }
 }
