@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
 using Newtonsoft.Json;
 using VelnoLin.Business.DeviceManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts;
@@ -44,7 +43,6 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
         private static readonly object _deviceListUpdateLock = new object();
 
         private readonly string APPSERVICE_V5_BASE_URL = string.Empty;
-        private readonly ContentControl _viewPresenter;
         private readonly IDeviceManager _deviceManager;
         private readonly Func<string, NetworkDeviceModel> _networkDeviceModelFactory;
         private readonly ILogger _logger;

@@ -14,6 +14,23 @@ using VelnoLin.Data.Services.Base;
 using VelnoLin.Data.Services.Viewsets;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Logging;
+using Evvovik.Exposure.Client;
+using Evvovik.ImportModule.Device;
+using Evvovik.Sidexis.Business.Common.Contracts;
+using Evvovik.Sidexis.Business.Common.Contracts.ConfirmMessage;
+using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
+using Evvovik.Sidexis.Business.Common.Workflow;
+using Microsoft.Practices.Unity;
+using VelnoLin.Business.DeviceManagement;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions;
+using VelnoLin.Business.MediaManagement.Contracts.Viewset;
+using VelnoLin.Business.PatientManagement;
+using VelnoLin.Shell.Contracts.Help;
+using VelnoLin.Shell.Contracts.Layout;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -42,6 +59,69 @@ namespace Fenterix.Tests
             public override bool CheckAvailability(IOrderModel orderModel) => true;
             public override IList<IMediaBaseDescriptorModel> GetSupportedMedia() => _supportedMedia;
             public override int GetRequiredSpace(string descriptorLogicalName) => 0;
+        }
+
+        /// <summary>
+        /// The device selection step as the client's container builds it (the step as the 3G application registers it,
+        /// its context as the exposure client's module does): it can be performed once the device manager holds a device
+        /// (the import device), and for the registered patient it creates the exposure's view model, whose device list
+        /// (WPF's CollectionViewSource) stops it under Mono; the view that its Init registers is followed through the code.
+        /// </summary>
+        [Fact]
+        public void TheDeviceSelectionStepShowsTheExposuresSelectionOfTheManagersDevicesForTheRegisteredPatient()
+        {
+            var layer = new PatientLayer();
+            var patient = layer.Create("Dora", null);
+            new PatientRegistrationManager(layer.PatientManager, layer.Locker, new VelnoLin.StandardPatientClosable(), layer.Events).RegisterPatient(patient);
+            var container = new FenterixContainer(new UnityContainer());
+            var devices = new DeviceManager(layer.Events);
+            container.RegisterSingletonInstance<IDeviceManager>(devices);
+            container.RegisterSingletonInstance(layer.PatientManager);
+            container.RegisterSingletonInstance<VelnoLin.Tools.Extensions.Events.Contracts.IFenterixEventAggregator>(layer.Events);
+            container.RegisterSingletonInstance<ILoggerService>(LoggerService.GetInstance());
+            container.Register<IDeviceState, DeviceStateModel>();
+            container.RegisterSingletonInstance<IUIDispatcherContext>(new InlineDispatcher());
+            container.RegisterSingletonInstance(Absent<ILayoutManager>());
+            container.RegisterSingletonInstance(Absent<IHelpManager>());
+            container.RegisterSingletonInstance(Absent<IMediaBaseModelToSummaryHelper>());
+            container.RegisterSingletonInstance(Absent<IMediaDescriptorNameResolver>());
+            container.RegisterSingletonInstance(Absent<IOrderManager>());
+            container.RegisterSingletonInstance(Absent<IViewsetQueryService>());
+            container.RegisterSingletonInstance(Absent<IConfirmMessageController>());
+            container.RegisterSingletonInstance<IWorkflowManager, WorkflowManager>();
+            container.RegisterSingletonInstance<IWorkflowStep, DeviceSelectionWorkflowStep>("DeviceSelection");
+            new ExposureClientModule().OnPreInitialization(container);
+            var workflow = container.Resolve<IWorkflowManager>();
+
+            Assert.False(workflow.CanPerformWorkflowStep<DeviceSelectionWorkflowStep, DeviceSelectionPayload>(null));
+            devices.RegisterDevice(new ImportDevice(container, layer.Events));
+            Assert.True(workflow.CanPerformWorkflowStep<DeviceSelectionWorkflowStep, DeviceSelectionPayload>(null));
+
+            var stopped = Assert.Throws<global::Unity.ResolutionFailedException>(() => workflow.PerformWorkflowStep<DeviceSelectionWorkflowStep, DeviceSelectionPayload>(null));
+            Assert.Equal(typeof(Evvovik.Exposure.Client.ViewModels.ExposureViewModel).Name, stopped.TypeRequested);
+            Assert.StartsWith("PresentationFramework", Assert.IsType<System.IO.FileNotFoundException>(stopped.GetBaseException()).FileName);
+        }
+
+        private sealed class InlineDispatcher : IUIDispatcherContext
+        {
+            public bool IsDispatchRequired => false;
+            public bool IsUIThread(System.Threading.Thread possibleUiThread) => true;
+            public void BeginInvoke(Action action) => action();
+            public void Invoke(Action action) => action();
+            public void ForceApplicationEvents() { }
+        }
+
+        /// <summary>
+        /// A service that the step's path takes and that this test does not reach: every call answers the default.
+        /// </summary>
+        private static T Absent<T>() => (T)new AbsentService(typeof(T)).GetTransparentProxy();
+
+        private sealed class AbsentService : System.Runtime.Remoting.Proxies.RealProxy
+        {
+            public AbsentService(Type service) : base(service) { }
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage message) =>
+                new System.Runtime.Remoting.Messaging.ReturnMessage(null, null, 0, null, (System.Runtime.Remoting.Messaging.IMethodCallMessage)message);
         }
 
         /// <summary>

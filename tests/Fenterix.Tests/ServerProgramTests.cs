@@ -240,6 +240,73 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// A network device registers over V5's device registration route of the server program; the client's network
+        /// device manager (019), on the service consumer configuration's secured app-services address, reads V5's list
+        /// and registers the device's model with the device manager.
+        /// </summary>
+        [Fact]
+        public void ANetworkDeviceRegisteredOverTheV5RouteJoinsTheClientsDeviceList()
+        {
+            var uid = "sensor-" + Guid.NewGuid().ToString("N");
+            var registration = Newtonsoft.Json.JsonConvert.SerializeObject(new Evvovik.Api.AppServices.V5.Types.Device.DeviceRegistrationInfo
+            {
+                Uid = uid, DisplayName = "Network sensor", AcquisitionViewUrl = "http://localhost/acquire", DeviceStatusUrl = "http://localhost/status"
+            });
+            using (var client = new HttpClient())
+            {
+                var posted = client.PostAsync(_server.AppServices + "v5/deviceRegistration", new StringContent(registration, System.Text.Encoding.UTF8, "application/json")).Result;
+                Assert.True(posted.IsSuccessStatusCode, posted.Content.ReadAsStringAsync().Result);
+            }
+
+            var library = typeof(Evvovik.Api.AppServices.V5.Device.DeviceRegistrationExtensions).Assembly;
+            var modelType = library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceModel", true);
+            var logger = LoggerService.GetInstance();
+            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(null, null, logger);
+            // The module's container builds the manager's Func<string, NetworkDeviceModel> from the model's constructor:
+            // the device's uid, the services that its Update and logging use.
+            var models = typeof(ServerProgramTests).GetMethod(nameof(Factory), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .MakeGenericMethod(modelType).Invoke(null, new object[] { new Func<string, object>(device => Activator.CreateInstance(modelType, logger, null, null, null, null,
+                    descriptors, null, null, null, null, device, null)) });
+            var deviceManager = new VelnoLin.Business.DeviceManagement.DeviceManager(new VelnoLin.Tools.Extensions.Events.FenterixEventAggregator());
+
+            var consumer = ServiceConsumerConfiguration.GetInstance();
+            var (transport, port) = (consumer.SecuredAppServicesHttpTransport, consumer.SecuredAppServicesPort);
+            consumer.SecuredAppServicesHttpTransport = "http";
+            consumer.SecuredAppServicesPort = new Uri(_server.AppServices).Port.ToString();
+            IDisposable manager;
+            try
+            {
+                manager = (IDisposable)Activator.CreateInstance(library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceManager", true),
+                    deviceManager, new Receiver(), null, logger, null, models, null);
+            }
+            finally
+            {
+                (consumer.SecuredAppServicesHttpTransport, consumer.SecuredAppServicesPort) = (transport, port);
+            }
+
+            using (manager)
+            {
+                for (var waited = 0; waited < 60 && !deviceManager.ExistingDeviceModels.Any(); waited++)
+                {
+                    Thread.Sleep(500);
+                }
+
+                var device = Assert.Single(deviceManager.ExistingDeviceModels);
+                Assert.Equal(("Network sensor", uid), (device.Name, (string)modelType.GetProperty("Uid").GetValue(device)));
+            }
+        }
+
+        private static Func<string, T> Factory<T>(Func<string, object> create) => uid => (T)create(uid);
+
+        private sealed class Receiver : VelnoLin.Services.NotificationService.Contracts.INotificationReceiver
+        {
+            public event Action CommunicationEstablished { add { } remove { } }
+            public event Action CommunicationLost { add { } remove { } }
+            public System.Collections.ObjectModel.ReadOnlyCollection<Type> RegisteredMessageTypes => null;
+            public IDisposable RegisterFor<T>(Action<T> callback) => new System.IO.MemoryStream();
+        }
+
+        /// <summary>
         /// The facade stubs of the server's other execution contexts come from the library itself, as the API
         /// configuration finds its own: the WorkServiceTask stub hands on the DS-Hub notification controller, and the
         /// server's execution context stays the container's.
