@@ -1,6 +1,7 @@
 #region
 
 using System;
+using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Shell.Contracts.Settings;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
@@ -76,6 +77,13 @@ namespace Evvovik.Presentation.Export
                 new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Big/IconOutput.png"),
                 9
                 );
+
+            // A new installation holds no export profiles; the raster and e-mail config models look up their defaults.
+            var configuration = container.Resolve<IFenterixCategorizedConfiguration>();
+            if (!configuration.ExistsGlobalConfigurationFor<ExportProfilesConfiguration>())
+            {
+                configuration.StoreGlobalConfigurationFor(ExportProfilesConfiguration.CreateDefaultConfiguration());
+            }
 
             // Resolved right away so the raster config view model is created during
             // pre-initialization rather than on first use.

@@ -34,6 +34,7 @@ namespace Microsoft.Office.Interop.Outlook
     [TypeIdentifier]
     [ComImport]
     [Guid("0006303B-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMember("Item")]
     public interface Recipients : IEnumerable
     {
@@ -46,6 +47,7 @@ namespace Microsoft.Office.Interop.Outlook
     [TypeIdentifier]
     [ComImport]
     [Guid("00063045-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Recipient
     {
         [DispId(113)]
@@ -60,6 +62,7 @@ namespace Microsoft.Office.Interop.Outlook
     [TypeIdentifier]
     [ComImport]
     [Guid("00063034-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface _MailItem
     {
         [DispId(61557)]
@@ -125,6 +128,7 @@ namespace Microsoft.Office.Interop.Outlook
     [TypeIdentifier]
     [ComImport]
     [Guid("0006303C-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     [DefaultMember("Item")]
     public interface Attachments : IEnumerable
     {
@@ -148,6 +152,7 @@ namespace Microsoft.Office.Interop.Outlook
     [TypeIdentifier]
     [ComImport]
     [Guid("00063001-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Application
     {
         [DispId(278)]
@@ -176,6 +181,7 @@ namespace Microsoft.Office.Interop.Outlook
     [TypeIdentifier]
     [ComImport]
     [Guid("00063002-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface NameSpace
     {
         [DispId(64352)]
@@ -194,6 +200,7 @@ namespace Microsoft.Office.Interop.Outlook
     [TypeIdentifier]
     [ComImport]
     [Guid("000630C4-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Accounts : IEnumerable
     {
         [DispId(80)]
@@ -211,6 +218,7 @@ namespace Microsoft.Office.Interop.Outlook
     [TypeIdentifier]
     [ComImport]
     [Guid("00063007-0000-0000-C000-000000000046")]
+    [InterfaceType(ComInterfaceType.InterfaceIsIDispatch)]
     public interface Attachment
     {
     }
