@@ -80,7 +80,7 @@ namespace Fenterix.Tests
         private static IEnumerable<(string Source, XElement Root)> Dictionaries(ModuleDefinition library, string source)
         {
             var links = XDocument.Load(Path.Combine(Root, "Fenterix.csproj")).Descendants().Where(element => element.Name.LocalName == "Page" && element.Attribute("Link") != null)
-                .ToDictionary(element => element.Attribute("Link").Value, element => element.Attribute("Update").Value);
+                .ToDictionary(element => element.Attribute("Link").Value, element => (element.Attribute("Update") ?? element.Attribute("Include")).Value);
             var resources = new HashSet<string>();
             using (var reader = new ResourceReader(library.Resources.OfType<EmbeddedResource>().Single(r => r.Name == "Fenterix.g.resources").GetResourceStream()))
             {
