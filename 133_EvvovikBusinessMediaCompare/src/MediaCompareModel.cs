@@ -203,7 +203,7 @@ namespace Evvovik.Business.MediaCompare
         {
             if (_view == null)
             {
-                _view = _layoutManager.CreateLayoutableView<IMediaCompareView, IMediaCompareViewModel, IMediaCompareModel>(ContextCategory.Context7, this);
+                _view = _layoutManager.CreateLayoutableView<IMediaCompareView, IMediaCompareViewModel, IMediaCompareModel>(ContextCategory.All, this);
             }
 
             _layoutManager.RegisterView(_view);

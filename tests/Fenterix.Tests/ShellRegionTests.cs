@@ -85,7 +85,8 @@ namespace Fenterix.Tests
         /// The screens share the work area: the region mapping manager files the Workspace region under each category
         /// of a screen (ContextCategories.WorkArea) and no XAML names another region for one; the adapter of the
         /// region's element creates a region in which activating a view deactivates the active one; the layout
-        /// manager makes the view activated in that region the current workspace.
+        /// manager makes the view activated in that region the current workspace. The toolbars beside the screens are
+        /// docked in a panel of their own.
         /// </summary>
         [Fact]
         public void EachScreenCategoryReachesTheOneWorkAreaRegionWhoseViewIsTheCurrentWorkspace()
@@ -98,6 +99,20 @@ namespace Fenterix.Tests
                 ContextCategory.ImageAnalysis, ContextCategory.PanoramaExam,
             };
             Assert.Subset(new HashSet<ContextCategory>(ContextCategories.WorkArea), new HashSet<ContextCategory>(screens));
+
+            // The compare desk is a screen of the work area too; the toolbars shown beside a screen (each toolbar
+            // visibility controller's category) are docked in one panel beside it, none in the work area.
+            var compare = CallInstructions.Single(call => IsViewCreation(call) && Method(call).DeclaringType.FullName == "Evvovik.Business.MediaCompare.MediaCompareModel");
+            Assert.Contains((ContextCategory)Constant(Producer(compare, 2)), ContextCategories.WorkArea);
+            var toolbars = Types.Where(type => type.BaseType?.GetElementType().FullName == "Evvovik.Sidexis.Business.Common.ToolbarVisibilityController`2")
+                .ToDictionary(type => type.Name, type => (ContextCategory)Constant(Producer(type.Methods.Single(m => m.IsConstructor).Body.Instructions
+                    .Single(i => i.OpCode == OpCodes.Call && ((MethodReference)i.Operand).Name == ".ctor"), 3)));
+            Assert.Contains("MediaCompareToolbarVisibilityController", toolbars.Keys);
+            Assert.Empty(toolbars.Where(toolbar => ContextCategories.WorkArea.Contains(toolbar.Value)));
+            var shell = XDocument.Load(Path.Combine(Root, "096_VelnoLinShell/src/VelnoLin/Presentation/Shell/Shell.xaml"));
+            var docks = toolbars.Values.Select(toolbar => shell.Descendants().Single(element => element.Attributes()
+                .Any(attribute => attribute.Name.LocalName == "RegionManager.RegionName" && attribute.Value == toolbar.ToString())).Parent).Distinct();
+            Assert.Equal("DockPanel", Assert.Single(docks).Name.LocalName);
             Assert.Contains(Method("VelnoLin.Shell.Layout.RegionMappingManager", "Register").Body.Instructions, i => i.OpCode == OpCodes.Ldsfld
                 && i.Operand is FieldReference field && field.Name == nameof(ContextCategories.WorkArea) && field.DeclaringType.FullName == typeof(ContextCategories).FullName);
 

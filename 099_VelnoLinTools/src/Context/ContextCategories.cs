@@ -14,8 +14,8 @@ namespace VelnoLin.Tools.Context
         /// <summary>
         /// The categories of the screens, which share the shell's work area: one screen at a time, a screen shown
         /// replaces the one before it and is the current workspace. The plug-ins' workspaces, home screen, home view,
-        /// patient list, media selection, light desk and import screens, 3D examination, print preview and file
-        /// selection, export overview, image and e-mail export, exposure, the V3 API's export view, panorama editor.
+        /// patient list, media selection, light desk, compare desk and import screens, 3D examination, print preview
+        /// and file selection, export overview, image and e-mail export, exposure, the V3 API's export view, panorama editor.
         /// </summary>
         public static readonly ContextCategory[] WorkArea =
         {
