@@ -67,7 +67,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
 
         /// <summary>
         /// Takes over what the server knows of the device: its name, state, pages, icon and the take types it
-        /// accepts, which name the descriptors of the media it supports.
+        /// accepts (classic take types such as "XI"), whose descriptors are the media it supports.
         /// </summary>
         public void Update(string name, DeviceState currentDeviceState, Uri acquisitionViewUrl, Uri settingsViewUrl,
             Uri deviceStatusUrl, DateTime lastUpdateTime, Uri iconUri, bool useWholeSpaceForAcquisitionView, string[] acceptedTakeTypes)
@@ -79,7 +79,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
             LastServerUpdateTime = lastUpdateTime;
             _iconUri = iconUri;
             _useWholeSpaceForAcquisitionView = useWholeSpaceForAcquisitionView;
-            _supportedMedia = (acceptedTakeTypes ?? new string[0]).Select(_mediaBaseDescriptorManager.TryGetByLogicalName).Where(it => it != null).ToList();
+            _supportedMedia = (acceptedTakeTypes ?? new string[0]).SelectMany(_mediaBaseDescriptorManager.GetByClassicTakeType).ToList();
             SetCurrentState(currentDeviceState);
             RaisePropertyChanged(nameof(Name));
         }

@@ -13,6 +13,7 @@ using Evvovik.RawDataEraser.Client;
 using Evvovik.RawDataEraser.Client.ViewInterfaces;
 using Evvovik.RawDataEraser.ServiceContracts;
 using Microsoft.Practices.Unity;
+using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Services.Host;
 using VelnoLin.Services.LockingService.Contracts.Service;
 using VelnoLin.Shell.Contracts.Settings;
@@ -24,6 +25,7 @@ using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Communication.WcfProxy;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
 
@@ -278,7 +280,9 @@ namespace Fenterix.Tests
         /// <summary>
         /// A network device registers over V5's device registration route of the server program; the client's network
         /// device manager (019), on the service consumer configuration's secured app-services address, reads V5's list
-        /// and registers the device's model with the device manager.
+        /// and registers the device's model with the device manager. The take types that the device accepts arrive as the
+        /// model's supported media: the descriptors of that classic take type, over the client's proxy of the hosted
+        /// descriptor data service.
         /// </summary>
         [Fact]
         public void ANetworkDeviceRegisteredOverTheV5RouteJoinsTheClientsDeviceList()
@@ -286,7 +290,8 @@ namespace Fenterix.Tests
             var uid = "sensor-" + Guid.NewGuid().ToString("N");
             var registration = Newtonsoft.Json.JsonConvert.SerializeObject(new Evvovik.Api.AppServices.V5.Types.Device.DeviceRegistrationInfo
             {
-                Uid = uid, DisplayName = "Network sensor", AcquisitionViewUrl = "http://localhost/acquire", DeviceStatusUrl = "http://localhost/status"
+                Uid = uid, DisplayName = "Network sensor", AcquisitionViewUrl = "http://localhost/acquire", DeviceStatusUrl = "http://localhost/status",
+                AcceptedTakeTypes = new[] { Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayIntraoral }
             });
             using (var client = new HttpClient())
             {
@@ -297,7 +302,12 @@ namespace Fenterix.Tests
             var library = typeof(Evvovik.Api.AppServices.V5.Device.DeviceRegistrationExtensions).Assembly;
             var modelType = library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceModel", true);
             var logger = LoggerService.GetInstance();
-            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(null, null, logger);
+            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(IMediaBaseDescriptorDataService)), new BasicHttpBinding(),
+                new EndpointAddress(new Uri(_server.Services + "mediaBaseDescriptorDataService")));
+            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(
+                new WcfClientProxyGenerator(logger).Create(new ServiceMetadata<IMediaBaseDescriptorDataService>(), endpoint), null, logger);
+            var intraoral = "XRay2D.Intraoral-" + Guid.NewGuid().ToString("N");
+            descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel(intraoral, MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, "XI", string.Empty));
             // The module's container builds the manager's Func<string, NetworkDeviceModel> from the model's constructor:
             // the device's uid, the services that its Update and logging use.
             var models = typeof(ServerProgramTests).GetMethod(nameof(Factory), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
@@ -329,6 +339,7 @@ namespace Fenterix.Tests
 
                 var device = Assert.Single(deviceManager.ExistingDeviceModels);
                 Assert.Equal(("Network sensor", uid), (device.Name, (string)modelType.GetProperty("Uid").GetValue(device)));
+                Assert.Contains(intraoral, device.GetSupportedMedia().Select(media => media.LogicalName));
             }
         }
 
