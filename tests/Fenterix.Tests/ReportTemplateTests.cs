@@ -5,6 +5,7 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Mono.Cecil;
+using Mono.Cecil.Cil;
 using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
 
@@ -131,6 +132,33 @@ namespace Fenterix.Tests
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// WPF refuses a dependency property of a value type whose metadata's default is null, so the report's elements,
+        /// which the templates are made of, could not load: no property of theirs is registered so.
+        /// </summary>
+        [Fact]
+        public void TheReportElementsRegisterNoValueTypePropertyWithANullDefault()
+        {
+            var resolver = new DefaultAssemblyResolver();
+            resolver.AddSearchDirectory(Path.Combine(Path.GetDirectoryName(typeof(FenterixModuleBase).Assembly.Location), "WpfReference"));
+            var library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location, new ReaderParameters { AssemblyResolver = resolver });
+            var faults = new List<string>();
+            foreach (var name in new[] { "ReportDocument", "FlowDocumentElements.HeaderFooterBase", "ReportMetadata", "ReportFragment" })
+            {
+                var instructions = library.GetType("Evvovik.Sidexis.Presentation.Common.Reporting." + name).Methods.Single(method => method.IsConstructor && method.IsStatic).Body.Instructions;
+                // Register(name, typeof(property), typeof(owner), new ...PropertyMetadata(null)): the property's type is the
+                // second type token before the default.
+                foreach (var instruction in instructions.Where(i => i.OpCode == OpCodes.Ldnull && i.Next.OpCode == OpCodes.Newobj && ((MethodReference)i.Next.Operand).DeclaringType.Name.EndsWith("PropertyMetadata")))
+                {
+                    var property = (TypeReference)instructions.Take(instructions.IndexOf(instruction)).Where(i => i.OpCode == OpCodes.Ldtoken).Reverse().Skip(1).First().Operand;
+                    if (property.Resolve().IsValueType)
+                        faults.Add($"{name}: {property.Name} with a null default");
+                }
+            }
+
+            Assert.True(faults.Count == 0, string.Join(Environment.NewLine, faults));
         }
 
         private static TypeReference Type(string fullName) => Library.GetType(fullName);

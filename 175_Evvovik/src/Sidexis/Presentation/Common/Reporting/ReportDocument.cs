@@ -52,19 +52,19 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting
             "ReferencePaperHeight",
             typeof(double),
             typeof(ReportDocument),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(double)));
 
         public static readonly DependencyProperty FontSizeProperty = DependencyProperty.Register(
             "FontSize",
             typeof(double),
             typeof(ReportDocument),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(double)));
 
         public static readonly DependencyProperty LayoutFormatProperty = DependencyProperty.Register(
             "LayoutFormat",
             typeof(ReportLayoutFormats),
             typeof(ReportDocument),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(ReportLayoutFormats)));
 
         #endregion DependencyProperty
 
