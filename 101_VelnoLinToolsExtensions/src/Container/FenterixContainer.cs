@@ -205,9 +205,9 @@ namespace VelnoLin.Tools.Extensions.Container
 		{
 			ExecuteWriterLockedAction(() =>
 			{
-				// A new ContainerControlledLifetimeManager per call means each registration holds
-				// its own single instance. Registering the same mapping twice does not share an
-				// object.
+				// A new ContainerControlledLifetimeManager per call replaces the implementation's: the
+				// mappings to one class share its single instance. Registering the same mapping twice does
+				// not share an object.
 				_container
 				.RegisterType<TInterface, TImplementation>(
 					name,

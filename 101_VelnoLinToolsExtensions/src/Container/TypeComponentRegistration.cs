@@ -32,9 +32,9 @@ namespace VelnoLin.Tools.Extensions.Container
         {
             if (this.IsSingleton)
             {
-                // The concrete type gets its own singleton manager, and each service mapping below
-                // gets a separate one, so resolving by the class and by a service type can yield
-                // different instances.
+                // Each registration below gives the concrete type (and name) a new singleton manager:
+                // the class and its unnamed service mappings share one instance; a mapping appended
+                // under a new name has its own.
                 container.RegisterType(this.InstanceType, new ContainerControlledLifetimeManager());
 
                 foreach (var type in this.ServiceTypes)
