@@ -24,8 +24,8 @@ namespace Evvovik.Presentation.Reporting
             _printWorkflow = printWorkflow;
             // Localized menu text.
             DisplayName = Resources.PrintAction_StandardPrinter_Workspace;
-            // Pack URI into another assembly. That assembly must be present at runtime for the
-            // icon to load.
+            // Pack URI into the library, which must hold the icon under this path for it to
+            // load.
             Icon = "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconMultiplePrint.png";
         }
 

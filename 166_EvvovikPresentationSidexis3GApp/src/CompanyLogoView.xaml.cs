@@ -50,8 +50,8 @@ namespace Evvovik.Presentation.Sidexis3GApp
         }
         private void Logo_Loaded(object sender, RoutedEventArgs e)
         {
-            // The logo is loaded from another resource assembly by pack URI, so that assembly has
-            // to be present at runtime.
+            // The logo is loaded by pack URI from the library, which has to hold it under this
+            // path.
             Logo.Source = new BitmapImage(new System.Uri(@"pack://application:,,,/Fenterix;component/Evvovik.Sidexis3GApp.Resources/Images/EvvovikLogoBottom.png"));
         }
     }

@@ -14,7 +14,7 @@ namespace Fenterix.Tests
     /// Each resource that the library's code loads by pack URI (/&lt;Assembly&gt;;component/&lt;path&gt;, or its
     /// pack://application:,,, form) is a resource of the library, Fenterix.g.resources: a URI of the library as written,
     /// one of another assembly as FenterixModuleBase.InLibrary turns it where the code hands it there (a module's
-    /// dictionary, or a URI of a class whose code calls InLibrary). WPF does not load under Mono, so the URIs are read
+    /// dictionary). WPF does not load under Mono, so the URIs are read
     /// from the library with Cecil.
     /// </summary>
     public class PackUriTests

@@ -90,8 +90,8 @@ namespace Evvovik.Exposure.Client.Viewsets.ViewModels
             // The Command is bound by property path rather than assigned directly, so it resolves
             // against whatever source the menu was generated for.
             var binding = new Binding { Source = bindingSource, Path = new PropertyPath(path) };
-            // The icons are loaded from pack URIs in the resources assembly, so that assembly has
-            // to be loadable when the menu is built.
+            // The icons are loaded from pack URIs in the library, so it has to hold them under
+            // these paths when the menu is built.
             var image = new Image { Source = new BitmapImage(new Uri(rotateCounterClockwise ? "pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconRotate_ccw.png" : "pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconRotate_cw.png")), Height = 20D, Stretch = Stretch.Uniform};
             menuItem.Icon = image;
             menuItem.SetBinding(MenuItem.CommandProperty, binding);

@@ -27,8 +27,8 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Annotations
                 RaisePropertyChanged(() => CurrentValue);
             };
 
-            // Absolute pack URI, so the icon must be present in the VelnoLin.Resources assembly at
-            // run time or image loading fails.
+            // Absolute pack URI, so the icon must be present in the library under this path or
+            // image loading fails.
             _typeIcon = new BitmapImage(new Uri("pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconMeasurementAngle.png", UriKind.Absolute));
             // The colour chosen in the picker is applied to the model only when confirmed; until
             // then PickedColor is just a pending value.
