@@ -252,14 +252,6 @@ namespace Fenterix.Tests
         {
             var first = await CreatePatientAsync("Open-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             var second = await CreatePatientAsync("Open-" + Guid.NewGuid().ToString("N").Substring(0, 8));
-            // As the essential configuration registers the registration manager, over the layer's services.
-            var container = new FenterixContainer(new UnityContainer());
-            container.Fluent(c => c.RegisterSingletonInstance(_layer.PatientManager).SetRole<IPatientManager>());
-            container.Fluent(c => c.RegisterSingletonInstance(_layer.Locker).SetRole<ILocker>());
-            container.Fluent(c => c.RegisterSingletonInstance(new StandardPatientClosable()).SetRole<IPatientClosable>());
-            container.Fluent(c => c.RegisterSingletonInstance(_layer.Events).SetRole<IFenterixEventAggregator>());
-            container.RegisterSingletonInstance<IPatientRegistrationManager, PatientRegistrationManager>();
-            var registrationManager = container.Resolve<IPatientRegistrationManager>();
             // The title's model takes the first version of the event (on the UI thread: here the test's synchronization context,
             // so it is waited for), the patient manager the one of the Events namespace.
             var title = new PatientDisplayModel(_layer.Events);
@@ -270,15 +262,15 @@ namespace Fenterix.Tests
                 return title.CurrentPatient?.Guid;
             }
 
-            await registrationManager.RegisterPatientAsync(first);
+            await _registrationManager.RegisterPatientAsync(first);
             Assert.Equal(first.Guid, _layer.PatientManager.CurrentPatientModel.Guid);
             Assert.Equal(first.Guid, await Title(first.Guid));
 
-            registrationManager.RegisterPatient(second);
+            _registrationManager.RegisterPatient(second);
             Assert.Equal(second.Guid, _layer.PatientManager.CurrentPatientModel.Guid);
             Assert.Equal(second.Guid, await Title(second.Guid));
 
-            await registrationManager.RegisterPatientAsync(null);
+            await _registrationManager.RegisterPatientAsync(null);
             Assert.Null(_layer.PatientManager.CurrentPatientModel);
             Assert.Null(await Title(null));
         }

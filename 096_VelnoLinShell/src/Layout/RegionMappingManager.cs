@@ -97,7 +97,7 @@ namespace VelnoLin.Shell.Layout
             lock (_sync)
             {
                 covering = _regions.Where(pair => CoveringCategories.Contains(pair.Key)).Select(pair => pair.Value).ToList();
-                covered = _regions.Where(pair => !CoveringCategories.Contains(pair.Key)).Select(pair => pair.Value).ToList();
+                covered = _regions.Where(pair => !CoveringCategories.Contains(pair.Key)).Select(pair => pair.Value).Distinct().ToList();
             }
 
             object leaving = isUnregister && view != null ? view.View : null;
