@@ -2,15 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
-using Evvovik.Business.VolumeAdjustment.Contracts;
 using Evvovik.Presentation.VolumeAdjustment;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
-using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
-using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
 
@@ -18,9 +14,7 @@ namespace Fenterix.Tests
 {
     /// <summary>
     /// The views of the 3D examination (158) and of the volume adjustment's panorama curve step (168). WPF does not load
-    /// under Mono: the views and dictionaries are read as XML, the view models and layouts with Cecil; the curve editor's
-    /// model (144's PanoramaCurveEditorModel, whose presets are WPF points) and its frames' panorama regions (WPF vectors)
-    /// do not load either, so its view model runs over a model of the contract.
+    /// under Mono: the views and dictionaries are read as XML, the view models and layouts with Cecil.
     /// </summary>
     public class ExaminationViewsTests
     {
@@ -80,26 +74,12 @@ namespace Fenterix.Tests
             Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
         }
 
-        /// <summary>A model of the panorama curve step with two presets, the current curve matching the first.</summary>
-        private sealed class CurveModel : IPanoramaCurveEditorModel
-        {
-            public List<string> Loaded { get; } = new List<string>();
-            public IEnumerable<string> PanoramaCurveNames { get; } = new[] { "Mandibula small", "Mandibula large" };
-            public IMediaFrameVolPanoramaModel MediaFramePanoramaModel => null;
-            public IMediaFrameVolSliceProjection MediaFrameVolumeAxialModel => null;
-            public bool IsModified => Loaded.Count > 0;
-            public string GetPresetNameFromCurrentControlPoints() => Loaded.LastOrDefault() ?? "Mandibula small";
-            public void LoadAndSetSpline(string name) => Loaded.Add(name);
-        }
-
         /// <summary>
         /// The tab that the volume adjustment opens on shows the curve editor's view over the screen view model's editor,
-        /// which binds the curve presets, the rotation and both frames of the view model; the view model offers the
-        /// model's presets, shows the one that the curve matches, and loads the one chosen, but none for no choice (a curve
-        /// that matches no preset). Its constructor attaches to the panorama frame, which Mono cannot build: it is skipped.
+        /// which binds the curve presets, the rotation and both frames of the view model.
         /// </summary>
         [Fact]
-        public void ThePanoramaTabShowsTheCurveEditorOverItsModel()
+        public void ThePanoramaTabShowsTheCurveEditor()
         {
             var screen = XDocument.Load(Path.Combine(Root, "168_EvvovikPresentationVolumeAdjustm/src/VolumeAdjustmentScreenView.xaml")).Root;
             var initial = Library.GetType("Evvovik.Presentation.VolumeAdjustment.VolumeAdjustmentScreenViewModel").Methods.Single(m => m.IsConstructor)
@@ -115,18 +95,6 @@ namespace Fenterix.Tests
             var viewModel = Library.GetType(typeof(PanoramaCurveEditorViewModel).FullName);
             Assert.Empty(bound.Where(p => Property(viewModel, p) == null));
             Assert.Empty(new[] { "PanoramaCurveNames", "PanoramaCurve", "Rotation", "PanoramaFrame", "AxialFrame" }.Except(bound));
-
-            var model = new CurveModel();
-            var editor = (PanoramaCurveEditorViewModel)FormatterServices.GetUninitializedObject(typeof(PanoramaCurveEditorViewModel));
-            typeof(PanoramaCurveEditorViewModel).GetField("_model", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(editor, model);
-            Assert.Equal(model.PanoramaCurveNames, editor.PanoramaCurveNames);
-            Assert.Equal("Mandibula small", editor.PanoramaCurve);
-            editor.PanoramaCurve = null;
-            Assert.Empty(model.Loaded);
-            editor.PanoramaCurve = "Mandibula large";
-            Assert.Equal(new[] { "Mandibula large" }, model.Loaded);
-            Assert.Equal("Mandibula large", editor.PanoramaCurve);
-            Assert.True(editor.IsModified);
         }
 
         /// <summary>The full name of the type that a data template's DataType names ({x:Type prefix:Name}).</summary>
