@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Configuration;
 using System.Linq;
 using System.Windows;
+using System.Windows.Controls;
 using Newtonsoft.Json;
 using VelnoLin.Business.DeviceManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts;

@@ -75,7 +75,8 @@ namespace Evvovik.Exposure.Client
             var acceptedOrder = selectedOrderModel.AcceptOrder(patient, selectedDeviceModel.GetDefaultMedia());
             if (selectedDeviceModel is IDeviceModelWithView deviceWithView)
             {
-                ShowProgramView(deviceWithView, acceptedOrder, deviceWithView.CreateContext(acceptedOrder.OrderModel, patient));
+                ShowProgramView(deviceWithView, acceptedOrder, deviceWithView.CreateContext(acceptedOrder.OrderModel, patient),
+                    order => ShowDeviceSelection(new DeviceSelectionPayload(order)));
             }
             else
             {
@@ -113,7 +114,8 @@ namespace Evvovik.Exposure.Client
             if (payload.SelectedDevice is IDeviceModelWithView deviceWithView)
             {
                 ShowProgramView(deviceWithView, payload.AmbientOrderSource,
-                    deviceWithView.CreateViewsetContext(order, patient, payload.ViewsetScan, payload.OrderPosition));
+                    deviceWithView.CreateViewsetContext(order, patient, payload.ViewsetScan, payload.OrderPosition),
+                    released => ShowFmxContinueOrRetakeDeviceSelection(payload));
             }
             else
             {
@@ -158,13 +160,12 @@ namespace Evvovik.Exposure.Client
 
         /// <summary>
         /// The device's view in the program view, registered as the device selection's is; the scan starts once it is
-        /// shown. Going back releases the order and shows the device selection with it.
+        /// shown. Going back releases the order and shows the device selection that the acquisition came from.
         /// </summary>
-        private void ShowProgramView(IDeviceModel device, IAcceptedOrderSource acceptedOrder, AcquisitionContext acquisitionContext)
+        private void ShowProgramView(IDeviceModel device, IAcceptedOrderSource acceptedOrder, AcquisitionContext acquisitionContext, Action<IScheduledOrderSource> goBack)
         {
             CloseAcquisition();
             _acquisitionContext = acquisitionContext;
-            Action<IScheduledOrderSource> goBack = order => ShowDeviceSelection(new DeviceSelectionPayload(order));
             acquisitionContext.GoBack += () => goBack(acceptedOrder.ReleaseOrder());
             var programViewModel = new ProgramViewModel(new ProgramViewModelCtorArgs(device, acceptedOrder, acquisitionContext.View, goBack));
             _acquisitionView = new LayoutableView(new Views.ProgramView(programViewModel), ContextCategory.FrontEnd, _helpManager, typeof(Views.ProgramView).FullName);

@@ -17,7 +17,8 @@ namespace Evvovik.RawDataEraser.Client
 		public DeleteRawDataModel(ISection section, ILayoutManager layoutManager)
 		{
 			_layoutManager = layoutManager;
-			Content = new Content(CreateLayoutableView, _ => ViewInstance.SaveConfiguration(), _ => ViewInstance.LoadConfiguration());
+			// The settings explorer resets a page before it first creates its view: there is no view model to reload then.
+			Content = new Content(CreateLayoutableView, _ => ViewInstance.SaveConfiguration(), _ => ViewInstance?.LoadConfiguration());
 			// The eraser's settings are the server's, so the page is global.
 			section.AddCategory("DeleteRawDataCategory", "Raw data deletion", 40, null, Content);
 		}

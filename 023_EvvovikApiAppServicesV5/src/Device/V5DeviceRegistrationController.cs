@@ -8,7 +8,7 @@ namespace Evvovik.Api.AppServices.V5.Device
 {
     /// <summary>
     /// The network devices' registrations of V5 over the device registration manager, written as V3's controller:
-    /// calls that use the manager's Devices hold a lock on the manager instance.
+    /// Get, RegisterOrUpdate and Unregister hold a lock on the manager instance.
     /// </summary>
     [RoutePrefix("v5/deviceRegistration")]
     internal class V5DeviceRegistrationController : ApiController
