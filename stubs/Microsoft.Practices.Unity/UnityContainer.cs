@@ -47,9 +47,10 @@ namespace Microsoft.Practices.Unity
         private readonly UnityContainer _parent;
         private readonly Bridge _bridge = new Bridge();
         private readonly List<IBuilderStrategy> _strategies = new List<IBuilderStrategy>();
-        // Lifetime managers of the code's own kind, disposed with the container as Unity 2/3 does; Unity 5 would
-        // dispose one as soon as a registration of the same type replaces it (e.g. a factory registered under its own
-        // type and then under the same type as its role), leaving the new registration's shared factory disposed.
+        // Lifetime managers of the code's own kind and the classes' (SetLifetime), disposed with the container as
+        // Unity 2/3 does; Unity 5 would dispose one as soon as a registration of the same type replaces it (e.g. a
+        // factory registered under its own type and then under the same type as its role), leaving the new
+        // registration's shared factory disposed.
         private readonly List<IDisposable> _lifetimeManagers = new List<IDisposable>();
         // The lifetime of each class (or instance type) and name, as Unity 2/3 keeps it; Unity 5's registrations ask it through ClassLifetime.
         private readonly Dictionary<Tuple<Type, string>, global::Unity.Lifetime.LifetimeManager> _lifetimes = new Dictionary<Tuple<Type, string>, global::Unity.Lifetime.LifetimeManager>();
@@ -133,10 +134,7 @@ namespace Microsoft.Practices.Unity
                 _lifetimes[Tuple.Create(type, name)] = lifetime;
             }
 
-            if (lifetime is IDisposable disposable)
-            {
-                _lifetimeManagers.Add(disposable);
-            }
+            Keep(lifetime);
         }
 
         /// <summary>The lifetime of a class and name, this container's or else its parent's; none means a new object on every resolve.</summary>
@@ -153,7 +151,7 @@ namespace Microsoft.Practices.Unity
             return _parent?.LifetimeOf(type, name);
         }
 
-        private void Keep(LifetimeManager lifetimeManager)
+        private void Keep(object lifetimeManager)
         {
             if (lifetimeManager is IDisposable disposable)
             {
