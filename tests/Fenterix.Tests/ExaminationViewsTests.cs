@@ -21,7 +21,6 @@ namespace Fenterix.Tests
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
         private const string FrameViewModel = "VelnoLin.Presentation.Model.Contracts.MediaFrame.IMediaFrameViewModel";
 
-        private static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
 
         /// <summary>
@@ -32,13 +31,13 @@ namespace Fenterix.Tests
         [Fact]
         public void EachLayoutOf131HasADataTemplateThatShowsItsFrames()
         {
-            Assert.Equal("{Binding Layout}", (string)XDocument.Load(Path.Combine(Root, "158_EvvovikPresentationImaging3D/src/Imaging3DWorkspaceView.xaml")).Root.Attribute("Content"));
+            Assert.Equal("{Binding Layout}", (string)XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "158_EvvovikPresentationImaging3D/src/Imaging3DWorkspaceView.xaml")).Root.Attribute("Content"));
 
             var uri = Library.GetType("Evvovik.Presentation.Imaging3D.Imaging3DModule").Methods.Where(m => m.IsConstructor && m.HasBody)
                 .SelectMany(m => m.Body.Instructions).Select(i => i.Operand).OfType<string>().Single(s => s.StartsWith("pack://"));
             var link = uri.Substring(uri.IndexOf(",,,/", StringComparison.Ordinal) + 4).Replace(";component/", "/");
-            var page = XDocument.Load(Path.Combine(Root, "Fenterix.csproj")).Descendants("Page").Single(p => (string)p.Attribute("Link") == link);
-            var templates = XDocument.Load(Path.Combine(Root, (string)page.Attribute("Update"))).Root.Elements(XName.Get("DataTemplate", Presentation))
+            var page = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "Fenterix.csproj")).Descendants("Page").Single(p => (string)p.Attribute("Link") == link);
+            var templates = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, (string)page.Attribute("Update"))).Root.Elements(XName.Get("DataTemplate", Presentation))
                 .ToDictionary(t => DataType(t), t => t);
 
             // The layouts' own contracts (IGalaxisLayout, ...) that the classes of 131 implement, each the model of the
@@ -81,14 +80,14 @@ namespace Fenterix.Tests
         [Fact]
         public void ThePanoramaTabShowsTheCurveEditor()
         {
-            var screen = XDocument.Load(Path.Combine(Root, "168_EvvovikPresentationVolumeAdjustm/src/VolumeAdjustmentScreenView.xaml")).Root;
+            var screen = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "168_EvvovikPresentationVolumeAdjustm/src/VolumeAdjustmentScreenView.xaml")).Root;
             var initial = Library.GetType("Evvovik.Presentation.VolumeAdjustment.VolumeAdjustmentScreenViewModel").Methods.Single(m => m.IsConstructor)
                 .Body.Instructions.Single(i => (i.Operand as FieldReference)?.Name == "_currentTabIndex").Previous;
             var initialTab = initial.Operand is sbyte index ? index : initial.OpCode.Code - Code.Ldc_I4_0;
             var tab = screen.Descendants(XName.Get("TabItem", Presentation)).ElementAt(initialTab).Elements().Single();
             Assert.Equal("{Binding PanoramaCurveEditorViewModel}", (string)tab.Attribute("DataContext"));
             var viewType = tab.Name.NamespaceName.Substring("clr-namespace:".Length) + "." + tab.Name.LocalName;
-            var view = Directory.GetFiles(Path.Combine(Root, "168_EvvovikPresentationVolumeAdjustm/src"), "*.xaml").Select(XDocument.Load)
+            var view = Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, "168_EvvovikPresentationVolumeAdjustm/src"), "*.xaml").Select(XDocument.Load)
                 .Single(x => (string)x.Root.Attribute(XName.Get("Class", "http://schemas.microsoft.com/winfx/2006/xaml")) == viewType);
             var bound = view.Descendants().SelectMany(e => e.Attributes()).Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value)
                 .Where(p => p.Length > 0).ToList();

@@ -23,7 +23,6 @@ namespace Fenterix.Tests
         private const string Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
         private const string ImageReportInfoItem = "Evvovik.Sidexis.Business.Common.Reporting.ImageReportInfoItem";
 
-        private static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
 
         // The report's data: MediaFrameSingleImageReportBuilder hands the service one ImageReportInfoItem,
@@ -37,8 +36,8 @@ namespace Fenterix.Tests
         [Fact]
         public void EachTemplateIsAPageOfTheLibraryThatBindsWhatTheReportServiceHandsIt()
         {
-            var pages = XDocument.Load(Path.Combine(Root, "Fenterix.csproj")).Descendants("Page").Where(page => page.Attribute("Link") != null)
-                .ToDictionary(page => page.Attribute("Link").Value, page => Path.Combine(Root, (page.Attribute("Update") ?? page.Attribute("Include")).Value));
+            var pages = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "Fenterix.csproj")).Descendants("Page").Where(page => page.Attribute("Link") != null)
+                .ToDictionary(page => page.Attribute("Link").Value, page => Path.Combine(ThemeDictionaryTests.Root, (page.Attribute("Update") ?? page.Attribute("Include")).Value));
             var uris = Type("Evvovik.Presentation.Reporting.ReportTemplateProvider").Resolve().Fields.Where(field => field.HasConstant && field.Name.EndsWith("_URI")).ToList();
 
             var missing = new List<string>();

@@ -25,7 +25,6 @@ namespace Fenterix.Tests
         private const string LayoutableViewType = "VelnoLin.Shell.Contracts.Layout.LayoutableView";
         private const string LayoutManagerType = "VelnoLin.Shell.Contracts.Layout.ILayoutManager";
 
-        private static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(ClientConfiguration).Assembly.Location);
         private static readonly List<TypeDefinition> Types = Library.GetTypes().ToList();
         private static readonly List<Instruction> CallInstructions = Types.SelectMany(type => type.Methods).Where(method => method.HasBody)
@@ -109,7 +108,7 @@ namespace Fenterix.Tests
                     .Single(i => i.OpCode == OpCodes.Call && ((MethodReference)i.Operand).Name == ".ctor"), 3)));
             Assert.Contains("MediaCompareToolbarVisibilityController", toolbars.Keys);
             Assert.Empty(toolbars.Where(toolbar => ContextCategories.WorkArea.Contains(toolbar.Value)));
-            var shell = XDocument.Load(Path.Combine(Root, "096_VelnoLinShell/src/VelnoLin/Presentation/Shell/Shell.xaml"));
+            var shell = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "096_VelnoLinShell/src/VelnoLin/Presentation/Shell/Shell.xaml"));
             var docks = toolbars.Values.Select(toolbar => shell.Descendants().Single(element => element.Attributes()
                 .Any(attribute => attribute.Name.LocalName == "RegionManager.RegionName" && attribute.Value == toolbar.ToString())).Parent).Distinct();
             Assert.Equal("DockPanel", Assert.Single(docks).Name.LocalName);
@@ -153,11 +152,11 @@ namespace Fenterix.Tests
         }
 
         private static IEnumerable<(string File, string Type, string Region)> RegionElements() =>
-            Directory.GetDirectories(Root).Where(part => Directory.Exists(Path.Combine(part, "src")))
+            Directory.GetDirectories(ThemeDictionaryTests.Root).Where(part => Directory.Exists(Path.Combine(part, "src")))
                 .SelectMany(part => Directory.GetFiles(Path.Combine(part, "src"), "*.xaml", SearchOption.AllDirectories))
                 .SelectMany(file => XDocument.Load(file).Descendants().SelectMany(element => element.Attributes()
                     .Where(attribute => attribute.Name.LocalName == "RegionManager.RegionName")
-                    .Select(attribute => (file.Substring(Root.Length + 1), TypeName(element.Name), attribute.Value))));
+                    .Select(attribute => (file.Substring(ThemeDictionaryTests.Root.Length + 1), TypeName(element.Name), attribute.Value))));
 
         /// <summary>
         /// The full name of an element's type: of its clr-namespace, or, for WPF's own, the library's reference to it.

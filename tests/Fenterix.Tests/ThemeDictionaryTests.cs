@@ -24,7 +24,7 @@ namespace Fenterix.Tests
         private const string XamlNamespace = "http://schemas.microsoft.com/winfx/2006/xaml";
         private const string FrameDictionaryInLibrary = "/Fenterix;component/VelnoLin.Presentation.Scenes3D/Themes/Generic.xaml";
 
-        private static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
+        internal static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         private static readonly string LibraryPath = typeof(ClientConfiguration).Assembly.Location;
 
         [Fact]
