@@ -36,8 +36,7 @@ namespace Fenterix.Tests
             var uri = Library.GetType("Evvovik.Presentation.Imaging3D.Imaging3DModule").Methods.Where(m => m.IsConstructor && m.HasBody)
                 .SelectMany(m => m.Body.Instructions).Select(i => i.Operand).OfType<string>().Single(s => s.StartsWith("pack://"));
             var link = uri.Substring(uri.IndexOf(",,,/", StringComparison.Ordinal) + 4).Replace(";component/", "/");
-            var page = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "Fenterix.csproj")).Descendants("Page").Single(p => (string)p.Attribute("Link") == link);
-            var templates = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, (string)page.Attribute("Update"))).Root.Elements(XName.Get("DataTemplate", Presentation))
+            var templates = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, ThemeDictionaryTests.LinkedPages()[link])).Root.Elements(XName.Get("DataTemplate", Presentation))
                 .ToDictionary(t => DataType(t), t => t);
 
             // The layouts' own contracts (IGalaxisLayout, ...) that the classes of 131 implement, each the model of the

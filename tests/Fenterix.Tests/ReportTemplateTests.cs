@@ -36,8 +36,7 @@ namespace Fenterix.Tests
         [Fact]
         public void EachTemplateIsAPageOfTheLibraryThatBindsWhatTheReportServiceHandsIt()
         {
-            var pages = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "Fenterix.csproj")).Descendants("Page").Where(page => page.Attribute("Link") != null)
-                .ToDictionary(page => page.Attribute("Link").Value, page => Path.Combine(ThemeDictionaryTests.Root, (page.Attribute("Update") ?? page.Attribute("Include")).Value));
+            var pages = ThemeDictionaryTests.LinkedPages();
             var uris = Type("Evvovik.Presentation.Reporting.ReportTemplateProvider").Resolve().Fields.Where(field => field.HasConstant && field.Name.EndsWith("_URI")).ToList();
 
             var missing = new List<string>();
@@ -50,7 +49,7 @@ namespace Fenterix.Tests
                     continue;
                 }
 
-                var root = XDocument.Load(file).Root;
+                var root = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, file)).Root;
                 var words = uri.Name.Split('_').ToList(); // SINGLE_IMAGE_REPORT_URI, DEFAULT_HEADER_URI, ...
                 var kind = words[words.Count - 2];
                 if (kind == "REPORT")

@@ -79,8 +79,7 @@ namespace Fenterix.Tests
         /// </summary>
         private static IEnumerable<(string Source, XElement Root)> Dictionaries(ModuleDefinition library, string source)
         {
-            var links = XDocument.Load(Path.Combine(Root, "Fenterix.csproj")).Descendants().Where(element => element.Name.LocalName == "Page" && element.Attribute("Link") != null)
-                .ToDictionary(element => element.Attribute("Link").Value, element => (element.Attribute("Update") ?? element.Attribute("Include")).Value);
+            var links = LinkedPages();
             var resources = new HashSet<string>();
             using (var reader = new ResourceReader(library.Resources.OfType<EmbeddedResource>().Single(r => r.Name == "Fenterix.g.resources").GetResourceStream()))
             {
@@ -100,6 +99,13 @@ namespace Fenterix.Tests
                     sources.Enqueue(merged.Attribute("Source").Value);
             }
         }
+
+        /// <summary>
+        /// The pages that Fenterix.csproj gives a Link: each one's file, under the root, by its path in the library.
+        /// </summary>
+        internal static Dictionary<string, string> LinkedPages() =>
+            XDocument.Load(Path.Combine(Root, "Fenterix.csproj")).Descendants().Where(element => element.Name.LocalName == "Page" && element.Attribute("Link") != null)
+                .ToDictionary(element => element.Attribute("Link").Value, element => (element.Attribute("Update") ?? element.Attribute("Include")).Value);
 
         /// <summary>
         /// The parts that the control's code, or that of a base class of the library, looks up in its template by name
