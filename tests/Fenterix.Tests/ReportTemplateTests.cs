@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
-using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -23,7 +22,7 @@ namespace Fenterix.Tests
         private const string Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
         private const string ImageReportInfoItem = "Evvovik.Sidexis.Business.Common.Reporting.ImageReportInfoItem";
 
-        private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
+        private static readonly ModuleDefinition Library = ThemeDictionaryTests.ReadLibraryWithWpf();
 
         // The report's data: MediaFrameSingleImageReportBuilder hands the service one ImageReportInfoItem,
         // MediaWorkspaceReportBuilder a list of them, one a frame.
@@ -139,13 +138,10 @@ namespace Fenterix.Tests
         [Fact]
         public void TheReportElementsRegisterNoValueTypePropertyWithANullDefault()
         {
-            var resolver = new DefaultAssemblyResolver();
-            resolver.AddSearchDirectory(Path.Combine(Path.GetDirectoryName(typeof(FenterixModuleBase).Assembly.Location), "WpfReference"));
-            var library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location, new ReaderParameters { AssemblyResolver = resolver });
             var faults = new List<string>();
             foreach (var name in new[] { "ReportDocument", "FlowDocumentElements.HeaderFooterBase", "ReportMetadata", "ReportFragment" })
             {
-                var instructions = library.GetType("Evvovik.Sidexis.Presentation.Common.Reporting." + name).Methods.Single(method => method.IsConstructor && method.IsStatic).Body.Instructions;
+                var instructions = Library.GetType("Evvovik.Sidexis.Presentation.Common.Reporting." + name).Methods.Single(method => method.IsConstructor && method.IsStatic).Body.Instructions;
                 // Register(name, typeof(property), typeof(owner), new ...PropertyMetadata(null)): the property's type is the
                 // second type token before the default.
                 foreach (var instruction in instructions.Where(i => i.OpCode == OpCodes.Ldnull && i.Next.OpCode == OpCodes.Newobj && ((MethodReference)i.Next.Operand).DeclaringType.Name.EndsWith("PropertyMetadata")))

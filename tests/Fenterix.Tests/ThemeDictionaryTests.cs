@@ -30,11 +30,9 @@ namespace Fenterix.Tests
         [Fact]
         public void EachControlThatSetsItsDefaultStyleKeyHasItsStyleWithThePartsThatItsCodeLooksUp()
         {
-            var resolver = new DefaultAssemblyResolver();
-            resolver.AddSearchDirectory(Path.Combine(Path.GetDirectoryName(LibraryPath), "WpfReference"));
-            var library = ModuleDefinition.ReadModule(LibraryPath, new ReaderParameters { AssemblyResolver = resolver });
+            var library = ReadLibraryWithWpf();
             var wpf = new[] { "PresentationFramework", "PresentationCore", "WindowsBase" }
-                .SelectMany(name => resolver.Resolve(name).MainModule.Types).Where(type => type.IsPublic).ToList();
+                .SelectMany(name => library.AssemblyResolver.Resolve(name).MainModule.Types).Where(type => type.IsPublic).ToList();
 
             var dictionaries = Dictionaries(library, "/Fenterix;component/Themes/Generic.xaml").ToList();
             var styles = dictionaries.SelectMany(dictionary => dictionary.Root.Elements().Where(element => element.Name.LocalName == "Style"))
@@ -71,6 +69,17 @@ namespace Fenterix.Tests
                 .Select(key => "the frame dictionary: no " + key));
 
             Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
+        }
+
+        /// <summary>
+        /// The library, read with a resolver that finds WPF's assemblies as well (their reference assemblies, in the
+        /// WpfReference folder).
+        /// </summary>
+        internal static ModuleDefinition ReadLibraryWithWpf()
+        {
+            var resolver = new DefaultAssemblyResolver();
+            resolver.AddSearchDirectory(Path.Combine(Path.GetDirectoryName(LibraryPath), "WpfReference"));
+            return ModuleDefinition.ReadModule(LibraryPath, new ReaderParameters { AssemblyResolver = resolver });
         }
 
         /// <summary>
