@@ -18,13 +18,7 @@ namespace Fenterix.Tests
         public void EachModuleDictionaryIsABamlResourceOfTheLibrary()
         {
             var library = typeof(FenterixModuleBase).Assembly;
-            var resources = new HashSet<string>();
-            using (var reader = new ResourceReader(library.GetManifestResourceStream("Fenterix.g.resources")))
-            {
-                var entries = reader.GetEnumerator();
-                while (entries.MoveNext())
-                    resources.Add((string)entries.Key);
-            }
+            var resources = LibraryResources();
 
             var modules = library.GetLoadableTypes().Where(type => !type.IsAbstract && type.IsSubclassOf(typeof(FenterixModuleBase))
                 && type.GetProperty(nameof(FenterixModuleBase.ModuleResourceDictionaryUri)).DeclaringType != typeof(FenterixModuleBase)).ToList();
@@ -57,6 +51,22 @@ namespace Fenterix.Tests
             // All fourteen modules that name one loaded here, none was dropped with the types that need WPF.
             Assert.Equal(14, modules.Count);
             Assert.Empty(missing);
+        }
+
+        /// <summary>
+        /// The names of the library's resources in Fenterix.g.resources.
+        /// </summary>
+        internal static HashSet<string> LibraryResources()
+        {
+            var resources = new HashSet<string>();
+            using (var reader = new ResourceReader(typeof(FenterixModuleBase).Assembly.GetManifestResourceStream("Fenterix.g.resources")))
+            {
+                var entries = reader.GetEnumerator();
+                while (entries.MoveNext())
+                    resources.Add((string)entries.Key);
+            }
+
+            return resources;
         }
     }
 }

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Resources;
 using System.Text.RegularExpressions;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
@@ -24,13 +23,7 @@ namespace Fenterix.Tests
         [Fact]
         public void EachPackUriOfTheCodeNamesAResourceOfTheLibrary()
         {
-            var resources = new HashSet<string>();
-            using (var reader = new ResourceReader(typeof(FenterixModuleBase).Assembly.GetManifestResourceStream("Fenterix.g.resources")))
-            {
-                var entries = reader.GetEnumerator();
-                while (entries.MoveNext())
-                    resources.Add((string)entries.Key);
-            }
+            var resources = ModuleResourceDictionaryTests.LibraryResources();
 
             // WPF registers the pack scheme when it starts (System.IO.Packaging); InLibrary's URIs need it.
             if (!UriParser.IsKnownScheme("pack"))

@@ -1,9 +1,7 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Resources;
 using System.Xml.Linq;
 using Evvovik.Sidexis.Client;
 using Mono.Cecil;
@@ -34,7 +32,7 @@ namespace Fenterix.Tests
             var wpf = new[] { "PresentationFramework", "PresentationCore", "WindowsBase" }
                 .SelectMany(name => library.AssemblyResolver.Resolve(name).MainModule.Types).Where(type => type.IsPublic).ToList();
 
-            var dictionaries = Dictionaries(library, "/Fenterix;component/Themes/Generic.xaml").ToList();
+            var dictionaries = Dictionaries("/Fenterix;component/Themes/Generic.xaml").ToList();
             var styles = dictionaries.SelectMany(dictionary => dictionary.Root.Elements().Where(element => element.Name.LocalName == "Style"))
                 .ToDictionary(style => TypeName(style, style.Attribute("TargetType").Value));
 
@@ -86,15 +84,10 @@ namespace Fenterix.Tests
         /// The dictionary of a pack path in the library and the dictionaries that it merges, each a page of the library
         /// (its BAML a resource of the library) under its own path or the Link that Fenterix.csproj gives it.
         /// </summary>
-        private static IEnumerable<(string Source, XElement Root)> Dictionaries(ModuleDefinition library, string source)
+        private static IEnumerable<(string Source, XElement Root)> Dictionaries(string source)
         {
             var links = LinkedPages();
-            var resources = new HashSet<string>();
-            using (var reader = new ResourceReader(library.Resources.OfType<EmbeddedResource>().Single(r => r.Name == "Fenterix.g.resources").GetResourceStream()))
-            {
-                foreach (DictionaryEntry entry in reader)
-                    resources.Add((string)entry.Key);
-            }
+            var resources = ModuleResourceDictionaryTests.LibraryResources();
 
             var sources = new Queue<string>(new[] { source });
             while (sources.Count > 0)
