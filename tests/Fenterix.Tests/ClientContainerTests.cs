@@ -390,7 +390,7 @@ namespace Fenterix.Tests
             return false;
         }
 
-        private static IEnumerable<TypeDefinition> BaseTypes(TypeDefinition type)
+        internal static IEnumerable<TypeDefinition> BaseTypes(TypeDefinition type)
         {
             for (var t = type; t != null; t = t.BaseType?.Scope == type.Module ? t.BaseType.Resolve() : null)
             {
@@ -402,7 +402,7 @@ namespace Fenterix.Tests
         /// The calls that a class makes, to constructors too, in its methods, its lambdas and those of its base classes in
         /// the library.
         /// </summary>
-        private static IEnumerable<Instruction> Calls(TypeDefinition type, Func<MethodReference, bool> match) =>
+        internal static IEnumerable<Instruction> Calls(TypeDefinition type, Func<MethodReference, bool> match) =>
             BaseTypes(type).SelectMany(t => t.NestedTypes.Concat(new[] { t })).SelectMany(t => t.Methods).Where(method => method.HasBody)
                 .SelectMany(method => method.Body.Instructions)
                 .Where(i => (i.OpCode == OpCodes.Call || i.OpCode == OpCodes.Callvirt || i.OpCode == OpCodes.Newobj) && match((MethodReference)i.Operand));

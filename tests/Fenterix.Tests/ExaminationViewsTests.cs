@@ -103,14 +103,8 @@ namespace Fenterix.Tests
         }
 
         /// <summary>The properties of the type and its base types in the library.</summary>
-        private static IEnumerable<PropertyDefinition> Properties(TypeReference type)
-        {
-            for (var t = type.Scope == Library ? type.Resolve() : null; t != null; t = t.BaseType?.Scope == Library ? t.BaseType.Resolve() : null)
-            {
-                foreach (var property in t.Properties)
-                    yield return property;
-            }
-        }
+        private static IEnumerable<PropertyDefinition> Properties(TypeReference type) =>
+            ClientContainerTests.BaseTypes(type.Scope == Library ? type.Resolve() : null).SelectMany(t => t.Properties);
 
         private static PropertyDefinition Property(TypeReference type, string name) => Properties(type).FirstOrDefault(p => p.Name == name);
 

@@ -119,17 +119,8 @@ namespace Fenterix.Tests
         /// <summary>
         /// The type of the named property of the type or its base types in the library.
         /// </summary>
-        private static TypeReference Property(TypeReference type, string name)
-        {
-            for (var t = type.Scope == Library ? type.Resolve() : null; t != null; t = t.BaseType?.Scope == Library ? t.BaseType.Resolve() : null)
-            {
-                var property = t.Properties.FirstOrDefault(p => p.Name == name);
-                if (property != null)
-                    return property.PropertyType;
-            }
-
-            return null;
-        }
+        private static TypeReference Property(TypeReference type, string name) =>
+            ClientContainerTests.BaseTypes(type.Scope == Library ? type.Resolve() : null).SelectMany(t => t.Properties).FirstOrDefault(p => p.Name == name)?.PropertyType;
 
         /// <summary>
         /// WPF refuses a dependency property of a value type whose metadata's default is null, so the report's elements,

@@ -242,14 +242,10 @@ namespace Fenterix.Tests
                 type = type.DeclaringType;
             }
 
-            for (var t = type; t != null; t = t.BaseType?.GetElementType().Scope == Library ? t.BaseType.Resolve() : null)
+            if (ClientContainerTests.Calls(type, called => called.DeclaringType.FullName == LayoutManagerType
+                    && (called.Name == nameof(ILayoutManager.RegisterView) || called.Name == nameof(ILayoutManager.TryRegisterView))).Any())
             {
-                if (t.NestedTypes.Concat(new[] { t }).SelectMany(n => n.Methods).Where(m => m.HasBody).SelectMany(m => m.Body.Instructions).Any(i =>
-                        i.OpCode.FlowControl == FlowControl.Call && i.Operand is MethodReference called && called.DeclaringType.FullName == LayoutManagerType
-                        && (called.Name == nameof(ILayoutManager.RegisterView) || called.Name == nameof(ILayoutManager.TryRegisterView))))
-                {
-                    return true;
-                }
+                return true;
             }
 
             return depth < 3 && method.ReturnType.FullName == LayoutableViewType
