@@ -80,7 +80,7 @@ namespace Fenterix.Tests
             container.RegisterSingletonInstance<VelnoLin.Tools.Extensions.Events.Contracts.IFenterixEventAggregator>(layer.Events);
             container.RegisterSingletonInstance<ILoggerService>(LoggerService.GetInstance());
             container.Register<IDeviceState, DeviceStateModel>();
-            container.RegisterSingletonInstance<IUIDispatcherContext>(new InlineDispatcher());
+            container.RegisterSingletonInstance<IUIDispatcherContext>(new WorkflowTests.InlineDispatcher());
             container.RegisterSingletonInstance(Absent<ILayoutManager>());
             container.RegisterSingletonInstance(Absent<IHelpManager>());
             container.RegisterSingletonInstance(Absent<IMediaBaseModelToSummaryHelper>());
@@ -100,15 +100,6 @@ namespace Fenterix.Tests
             var stopped = Assert.Throws<global::Unity.ResolutionFailedException>(() => workflow.PerformWorkflowStep<DeviceSelectionWorkflowStep, DeviceSelectionPayload>(null));
             Assert.Equal(typeof(Evvovik.Exposure.Client.ViewModels.ExposureViewModel).Name, stopped.TypeRequested);
             Assert.StartsWith("PresentationFramework", Assert.IsType<System.IO.FileNotFoundException>(stopped.GetBaseException()).FileName);
-        }
-
-        private sealed class InlineDispatcher : IUIDispatcherContext
-        {
-            public bool IsDispatchRequired => false;
-            public bool IsUIThread(System.Threading.Thread possibleUiThread) => true;
-            public void BeginInvoke(Action action) => action();
-            public void Invoke(Action action) => action();
-            public void ForceApplicationEvents() { }
         }
 
         /// <summary>
