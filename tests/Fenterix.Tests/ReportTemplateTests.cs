@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
-using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -23,8 +22,7 @@ namespace Fenterix.Tests
         private const string Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
         private const string ImageReportInfoItem = "Evvovik.Sidexis.Business.Common.Reporting.ImageReportInfoItem";
 
-        private static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
-        private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
+        private static readonly ModuleDefinition Library = ThemeDictionaryTests.ReadLibraryWithWpf();
 
         // The report's data: MediaFrameSingleImageReportBuilder hands the service one ImageReportInfoItem,
         // MediaWorkspaceReportBuilder a list of them, one a frame.
@@ -37,8 +35,7 @@ namespace Fenterix.Tests
         [Fact]
         public void EachTemplateIsAPageOfTheLibraryThatBindsWhatTheReportServiceHandsIt()
         {
-            var pages = XDocument.Load(Path.Combine(Root, "Fenterix.csproj")).Descendants("Page").Where(page => page.Attribute("Link") != null)
-                .ToDictionary(page => page.Attribute("Link").Value, page => Path.Combine(Root, (page.Attribute("Update") ?? page.Attribute("Include")).Value));
+            var pages = ThemeDictionaryTests.LinkedPages();
             var uris = Type("Evvovik.Presentation.Reporting.ReportTemplateProvider").Resolve().Fields.Where(field => field.HasConstant && field.Name.EndsWith("_URI")).ToList();
 
             var missing = new List<string>();
@@ -51,7 +48,7 @@ namespace Fenterix.Tests
                     continue;
                 }
 
-                var root = XDocument.Load(file).Root;
+                var root = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, file)).Root;
                 var words = uri.Name.Split('_').ToList(); // SINGLE_IMAGE_REPORT_URI, DEFAULT_HEADER_URI, ...
                 var kind = words[words.Count - 2];
                 if (kind == "REPORT")
@@ -122,17 +119,8 @@ namespace Fenterix.Tests
         /// <summary>
         /// The type of the named property of the type or its base types in the library.
         /// </summary>
-        private static TypeReference Property(TypeReference type, string name)
-        {
-            for (var t = type.Scope == Library ? type.Resolve() : null; t != null; t = t.BaseType?.Scope == Library ? t.BaseType.Resolve() : null)
-            {
-                var property = t.Properties.FirstOrDefault(p => p.Name == name);
-                if (property != null)
-                    return property.PropertyType;
-            }
-
-            return null;
-        }
+        private static TypeReference Property(TypeReference type, string name) =>
+            ClientContainerTests.BaseTypes(type.Scope == Library ? type.Resolve() : null).SelectMany(t => t.Properties).FirstOrDefault(p => p.Name == name)?.PropertyType;
 
         /// <summary>
         /// WPF refuses a dependency property of a value type whose metadata's default is null, so the report's elements,
@@ -141,13 +129,10 @@ namespace Fenterix.Tests
         [Fact]
         public void TheReportElementsRegisterNoValueTypePropertyWithANullDefault()
         {
-            var resolver = new DefaultAssemblyResolver();
-            resolver.AddSearchDirectory(Path.Combine(Path.GetDirectoryName(typeof(FenterixModuleBase).Assembly.Location), "WpfReference"));
-            var library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location, new ReaderParameters { AssemblyResolver = resolver });
             var faults = new List<string>();
             foreach (var name in new[] { "ReportDocument", "FlowDocumentElements.HeaderFooterBase", "ReportMetadata", "ReportFragment" })
             {
-                var instructions = library.GetType("Evvovik.Sidexis.Presentation.Common.Reporting." + name).Methods.Single(method => method.IsConstructor && method.IsStatic).Body.Instructions;
+                var instructions = Library.GetType("Evvovik.Sidexis.Presentation.Common.Reporting." + name).Methods.Single(method => method.IsConstructor && method.IsStatic).Body.Instructions;
                 // Register(name, typeof(property), typeof(owner), new ...PropertyMetadata(null)): the property's type is the
                 // second type token before the default.
                 foreach (var instruction in instructions.Where(i => i.OpCode == OpCodes.Ldnull && i.Next.OpCode == OpCodes.Newobj && ((MethodReference)i.Next.Operand).DeclaringType.Name.EndsWith("PropertyMetadata")))

@@ -1,9 +1,7 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Resources;
 using System.Xml.Linq;
 using Evvovik.Sidexis.Client;
 using Mono.Cecil;
@@ -24,19 +22,17 @@ namespace Fenterix.Tests
         private const string XamlNamespace = "http://schemas.microsoft.com/winfx/2006/xaml";
         private const string FrameDictionaryInLibrary = "/Fenterix;component/VelnoLin.Presentation.Scenes3D/Themes/Generic.xaml";
 
-        private static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
+        internal static readonly string Root = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../.."));
         private static readonly string LibraryPath = typeof(ClientConfiguration).Assembly.Location;
 
         [Fact]
         public void EachControlThatSetsItsDefaultStyleKeyHasItsStyleWithThePartsThatItsCodeLooksUp()
         {
-            var resolver = new DefaultAssemblyResolver();
-            resolver.AddSearchDirectory(Path.Combine(Path.GetDirectoryName(LibraryPath), "WpfReference"));
-            var library = ModuleDefinition.ReadModule(LibraryPath, new ReaderParameters { AssemblyResolver = resolver });
+            var library = ReadLibraryWithWpf();
             var wpf = new[] { "PresentationFramework", "PresentationCore", "WindowsBase" }
-                .SelectMany(name => resolver.Resolve(name).MainModule.Types).Where(type => type.IsPublic).ToList();
+                .SelectMany(name => library.AssemblyResolver.Resolve(name).MainModule.Types).Where(type => type.IsPublic).ToList();
 
-            var dictionaries = Dictionaries(library, "/Fenterix;component/Themes/Generic.xaml").ToList();
+            var dictionaries = Dictionaries("/Fenterix;component/Themes/Generic.xaml").ToList();
             var styles = dictionaries.SelectMany(dictionary => dictionary.Root.Elements().Where(element => element.Name.LocalName == "Style"))
                 .ToDictionary(style => TypeName(style, style.Attribute("TargetType").Value));
 
@@ -74,19 +70,24 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The library, read with a resolver that finds WPF's assemblies as well (their reference assemblies, in the
+        /// WpfReference folder).
+        /// </summary>
+        internal static ModuleDefinition ReadLibraryWithWpf()
+        {
+            var resolver = new DefaultAssemblyResolver();
+            resolver.AddSearchDirectory(Path.Combine(Path.GetDirectoryName(LibraryPath), "WpfReference"));
+            return ModuleDefinition.ReadModule(LibraryPath, new ReaderParameters { AssemblyResolver = resolver });
+        }
+
+        /// <summary>
         /// The dictionary of a pack path in the library and the dictionaries that it merges, each a page of the library
         /// (its BAML a resource of the library) under its own path or the Link that Fenterix.csproj gives it.
         /// </summary>
-        private static IEnumerable<(string Source, XElement Root)> Dictionaries(ModuleDefinition library, string source)
+        private static IEnumerable<(string Source, XElement Root)> Dictionaries(string source)
         {
-            var links = XDocument.Load(Path.Combine(Root, "Fenterix.csproj")).Descendants().Where(element => element.Name.LocalName == "Page" && element.Attribute("Link") != null)
-                .ToDictionary(element => element.Attribute("Link").Value, element => (element.Attribute("Update") ?? element.Attribute("Include")).Value);
-            var resources = new HashSet<string>();
-            using (var reader = new ResourceReader(library.Resources.OfType<EmbeddedResource>().Single(r => r.Name == "Fenterix.g.resources").GetResourceStream()))
-            {
-                foreach (DictionaryEntry entry in reader)
-                    resources.Add((string)entry.Key);
-            }
+            var links = LinkedPages();
+            var resources = ModuleResourceDictionaryTests.LibraryResources();
 
             var sources = new Queue<string>(new[] { source });
             while (sources.Count > 0)
@@ -100,6 +101,13 @@ namespace Fenterix.Tests
                     sources.Enqueue(merged.Attribute("Source").Value);
             }
         }
+
+        /// <summary>
+        /// The pages that Fenterix.csproj gives a Link: each one's file, under the root, by its path in the library.
+        /// </summary>
+        internal static Dictionary<string, string> LinkedPages() =>
+            XDocument.Load(Path.Combine(Root, "Fenterix.csproj")).Descendants().Where(element => element.Name.LocalName == "Page" && element.Attribute("Link") != null)
+                .ToDictionary(element => element.Attribute("Link").Value, element => (element.Attribute("Update") ?? element.Attribute("Include")).Value);
 
         /// <summary>
         /// The parts that the control's code, or that of a base class of the library, looks up in its template by name
