@@ -47,6 +47,9 @@ namespace Fenterix.Tests
     /// The device manager as the modules use it: a module registers its device, the exposure and home
     /// screens hear of it and list it.
     /// </summary>
+    // The device events are the process's (the aggregators share their events): the tests that register devices run in one
+    // collection, so that another test's device is never announced here.
+    [Collection("SQLite data layer")]
     public class DeviceManagerTests
     {
         private sealed class ImportLikeDevice : DeviceModelBase

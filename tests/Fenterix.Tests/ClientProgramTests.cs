@@ -35,6 +35,9 @@ namespace Fenterix.Tests
     /// The client program's start without WPF: its command line handler with the commands that the modules register
     /// (the import module's "*" through its own interpreter; the patient management's "/p" as its module registers it).
     /// </summary>
+    // The confirm messages are one event of the process (the aggregators share their events): the tests that tell or
+    // read them run in one collection, so that one test's messages never reach another's.
+    [Collection("SQLite data layer")]
     public class ClientProgramTests
     {
         private readonly FenterixEventAggregator _eventAggregator = new FenterixEventAggregator();

@@ -27,6 +27,9 @@ namespace Fenterix.Tests
     /// More rules of the Evvovik screens that run without WPF: the light desk's layout choice and how an order is
     /// taken up for acquisition.
     /// </summary>
+    // The confirm messages are one event of the process (the aggregators share their events): the tests that tell or
+    // read them run in one collection, so that one test's messages never reach another's.
+    [Collection("SQLite data layer")]
     public class EvvovikPresentationTests2
     {
         /// <summary>The workflow: allows every step and records what is performed with which payload.</summary>
