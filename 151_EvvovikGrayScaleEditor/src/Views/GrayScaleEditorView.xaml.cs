@@ -23,6 +23,19 @@ namespace Evvovik.GrayScaleEditor.Views
             // surrounding window.
             this.AddHandler(PreviewMouseDoubleClickEvent,
                             new MouseButtonEventHandler((sender, args) => { args.Handled = true; }));
+
+            // The window's bounds as the view model has them; moving either bound applies both, and a reset shows
+            // the restored window.
+            ShowWindow();
+            LowerValue.ValueChanged += (sender, args) => ViewModel.ApplyRelativeValues(LowerValue.Value, UpperValue.Value);
+            UpperValue.ValueChanged += (sender, args) => ViewModel.ApplyRelativeValues(LowerValue.Value, UpperValue.Value);
+            ViewModel.ResetDone += (sender, args) => ShowWindow();
+        }
+
+        private void ShowWindow()
+        {
+            LowerValue.Value = ViewModel.RelativeCenter - ViewModel.RelativeWidth / 2;
+            UpperValue.Value = ViewModel.RelativeCenter + ViewModel.RelativeWidth / 2;
         }
     }
 }

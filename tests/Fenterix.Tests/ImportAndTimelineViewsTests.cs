@@ -1,0 +1,141 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Mono.Cecil;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The views of the import (152), of its grey scale editor (151) and the labels of the media timeline (175). WPF does
+    /// not load under Mono: the views are read as XML, their view models and classes with Cecil (as ExaminationViewsTests).
+    /// </summary>
+    public class ImportAndTimelineViewsTests
+    {
+        private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+        private const string Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
+
+        private static readonly ModuleDefinition Library = ThemeDictionaryTests.ReadLibraryWithWpf();
+
+        /// <summary>
+        /// The import view binds its three commands, the grid's selection, the selected item as the details' view model
+        /// and the warnings; the grid's columns and the details bind the item's values, among them its own commands (the
+        /// grey scale adjustment of a third-party volume), and nothing that the view models lack.
+        /// </summary>
+        [Fact]
+        public void TheImportViewBindsItsCommandsSelectionDetailsAndWarnings()
+        {
+            var view = Load("152_EvvovikImportModule/src/ImportView.xaml");
+            var columns = view.Descendants(XName.Get("DataGrid.Columns", Presentation)).SelectMany(c => c.DescendantsAndSelf()).ToList();
+            var viewModel = Type("Evvovik.ImportModule.ImportViewModel");
+            var item = Type("Evvovik.ImportModule.MediaImport.MediaImportItemViewModel");
+            var details = Load("152_EvvovikImportModule/src/ImportItemDetails.xaml").DescendantsAndSelf().ToList();
+
+            Assert.Empty(Missing(view.DescendantsAndSelf().Except(columns), viewModel).Concat(Missing(columns, item)).Concat(Missing(details, item)));
+            Assert.Empty(new[] { "ImportCommand", "CancelCommand", "SelectMoreItemsCommand", "ImportLimitationWarningText", "LimitationWarningTextVisibility", "MaximumNumberOfFilesReachedText" }
+                .Except(Bound(view.DescendantsAndSelf().Except(columns))));
+            Assert.Equal("{Binding SelectedMediaImportItem}", (string)Named(view, "dataGridImportFiles").Attribute("SelectedItem"));
+            Assert.Equal("{Binding SelectedMediaImportItem}", (string)Named(view, "_importItemDetails").Attribute("DataContext"));
+            Assert.Contains("ImportLimitationWarningText", Bound(Named(view, "PART_ImportLimit").DescendantsAndSelf()));
+            Assert.NotEmpty(Bound(columns));
+            Assert.Empty(new[] { "DoImport", "MediaDate", "Location", "AdjustHistogrammCommand", "ReassignItemCommand", "AcknowledgeDuplicateStateCommand" }.Except(Bound(details)));
+        }
+
+        /// <summary>
+        /// The dialog of a folder of many files shows its capability through the header, question and hint converters
+        /// (the hint's parameter the presenter _this, whose view model gives the count) and offers the volume, the single
+        /// files and the abort.
+        /// </summary>
+        [Fact]
+        public void TheFolderDialogShowsItsCapabilityThroughItsConvertersAndOffersItsChoices()
+        {
+            var view = Load("152_EvvovikImportModule/src/VolumeOrMultipleFileSelectionDialog.xaml");
+            var elements = view.DescendantsAndSelf().ToList();
+            Assert.Empty(Missing(elements, Type("Evvovik.ImportModule.VolumeOrMultipleFileSelectionViewModel")));
+            Assert.Empty(new[] { "OpenFolderAsVolumeCommand", "OpenFolderAsMultipleFilesCommand", "AbortSelectionCommand" }.Except(Bound(elements)));
+
+            var converters = elements.Where(e => (string)e.Attribute(XName.Get("Key", Xaml)) != null)
+                .ToDictionary(e => (string)e.Attribute(XName.Get("Key", Xaml)), e => e.Name.NamespaceName.Substring("clr-namespace:".Length) + "." + e.Name.LocalName);
+            var shown = elements.SelectMany(e => e.Attributes()).Select(a => Regex.Match(a.Value, @"^\{Binding VolumeOrMultipleFileCapability, Converter=\{StaticResource (\w+)\}(, ConverterParameter=(.*))?\}$"))
+                .Where(m => m.Success).ToDictionary(m => converters[m.Groups[1].Value], m => m.Groups[3].Value);
+            const string Converters = "Evvovik.ImportModule.Converter.VolumeOrMultipleFile";
+            Assert.Equal(new[] { "Header", "Hint", "Question" }.Select(c => Converters + c + "Converter"), shown.Keys.OrderBy(k => k));
+            Assert.Equal("{x:Reference _this}", shown[Converters + "HintConverter"]);
+            Assert.Equal("ContentPresenter", Named(view, "_this").Name.LocalName);
+        }
+
+        /// <summary>
+        /// The grey scale editor shows its three previews, the histogram, the cut areas' switch, the bone value shift with
+        /// its range and the reset, apply and cancel commands; its code hands the window's bounds to the view model.
+        /// </summary>
+        [Fact]
+        public void TheGreyScaleEditorShowsItsViewModel()
+        {
+            var elements = Load("151_EvvovikGrayScaleEditor/src/Views/GrayScaleEditorView.xaml").DescendantsAndSelf().ToList();
+            Assert.Empty(Missing(elements, Type("Evvovik.GrayScaleEditor.ViewModels.GrayScaleEditorViewModel")));
+            Assert.Empty(new[] { "PreviewImageLeft", "PreviewImageMiddle", "PreviewImageRight", "HistogramImage", "ShowCutAreas", "BoneValueShift", "BoneValueShiftRange", "Apply", "Cancel", "Reset" }
+                .Except(Bound(elements)));
+            Assert.NotEmpty(ClientContainerTests.Calls(Type("Evvovik.GrayScaleEditor.Views.GrayScaleEditorView"), m => m.Name == "ApplyRelativeValues"));
+        }
+
+        /// <summary>
+        /// The timeline's 3D items (the date labels, their mirrors, the image's mirror) hold 3D visuals as their content,
+        /// which their base (UiElement3DCollection) takes as its children, and their model in the base's Model: a label
+        /// whose page holds a model group has it there, AbsoluteDateTimelineLabel keeps its visuals.
+        /// </summary>
+        [Fact]
+        public void EachTimelineItemHoldsVisualsAsItsContentAndItsModelInTheBase()
+        {
+            var pages = Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, "175_Evvovik/src/Sidexis/Presentation/Common/MediaTimeline"), "*.xaml", SearchOption.AllDirectories)
+                .Select(XDocument.Load).Select(x => x.Root)
+                .Where(root => Derives(Type((string)root.Attribute(XName.Get("Class", Xaml))), "Evvovik.Sidexis.Presentation.Common.MediaTimeline.ImagePresenterControlBase"))
+                .ToDictionary(root => ((string)root.Attribute(XName.Get("Class", Xaml))).Split('.').Last());
+            var faults = new List<string>();
+            foreach (var page in pages)
+            {
+                var content = page.Value.Elements().Where(e => !e.Name.LocalName.Contains(".")).ToList();
+                faults.AddRange(content.Where(e => !Derives(ElementType(e), "System.Windows.Media.Media3D.Visual3D")).Select(e => $"{page.Key}: content {e.Name.LocalName} is no Visual3D"));
+                faults.AddRange(page.Value.Elements().Where(e => e.Name.LocalName.EndsWith(".Model")).SelectMany(e => e.Elements())
+                    .Where(e => !Derives(ElementType(e), "System.Windows.Media.Media3D.Model3D")).Select(e => $"{page.Key}: model {e.Name.LocalName} is no Model3D"));
+            }
+
+            Assert.Equal(5, pages.Count);
+            Assert.True(faults.Count == 0, string.Join(Environment.NewLine, faults));
+            Assert.Equal(3, pages["AbsoluteDateTimelineLabel"].Elements().Count(e => !e.Name.LocalName.Contains(".")));
+            Assert.Equal(4, pages.Values.Count(p => p.Elements().Any(e => e.Name.LocalName.EndsWith(".Model"))));
+        }
+
+        private static XElement Load(string path) => XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, path)).Root;
+
+        private static XElement Named(XElement view, string name) => view.Descendants().Single(e => (string)e.Attribute(XName.Get("Name", Xaml)) == name);
+
+        private static TypeDefinition Type(string fullName) => Library.GetType(fullName);
+
+        /// <summary>The first step of each binding's path in the elements' attributes.</summary>
+        private static List<string> Bound(IEnumerable<XElement> elements) =>
+            elements.SelectMany(e => e.Attributes()).Select(a => Regex.Match(a.Value, @"^\{Binding (?:Path=)?(\w+)").Groups[1].Value).Where(p => p.Length > 0).ToList();
+
+        private static IEnumerable<string> Missing(IEnumerable<XElement> elements, TypeDefinition viewModel) =>
+            Bound(elements).Where(p => !ClientContainerTests.BaseTypes(viewModel).SelectMany(t => t.Properties).Any(q => q.Name == p)).Select(p => $"{viewModel.Name} lacks {p}");
+
+        /// <summary>The type of an element: a WPF type of the presentation namespace, or one of the library.</summary>
+        private static TypeDefinition ElementType(XElement element) => element.Name.NamespaceName == Presentation
+            ? new[] { "PresentationCore", "PresentationFramework" }.Select(a => Library.AssemblyResolver.Resolve(AssemblyNameReference.Parse(a)).MainModule)
+                .SelectMany(m => m.Types).FirstOrDefault(t => t.IsPublic && t.Name == element.Name.LocalName && t.Namespace.StartsWith("System.Windows"))
+            : Type(element.Name.NamespaceName.Substring("clr-namespace:".Length) + "." + element.Name.LocalName);
+
+        private static bool Derives(TypeDefinition type, string baseType)
+        {
+            for (var t = type; t != null; t = t.BaseType?.Resolve())
+            {
+                if (t.FullName == baseType)
+                    return true;
+            }
+
+            return false;
+        }
+    }
+}
