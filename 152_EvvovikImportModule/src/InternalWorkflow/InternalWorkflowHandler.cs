@@ -18,6 +18,7 @@ using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Threading.Contracts;
 using VelnoLin.Tools.IntegrationTesting;
 using Evvovik.Business.Import;
 using Evvovik.Business.Import.Contracts;
@@ -54,11 +55,12 @@ namespace Evvovik.ImportModule.InternalWorkflow
         private PatientSelectionScreen _patientSelectionScreenRaw;
         private readonly IUserInputController _userInputController;
         private readonly IThirdPartyImporter _thirdPartyImporter;
+        private readonly IUIDispatcherContext _dispatcherContext;
 
         public InternalWorkflowHandler(IPatientManager patientManager, IPatientRegistrationManager patientRegistrationManager, IPatientListModel patientListModel,
             IFenterixEventAggregator eventAggregator, IUserManager userManager, ILoggerService loggerService,
             ILayoutManager layoutManager, IWorkflowManager workflowManager, IUserInputController userInputController,
-            QuaraRix container)
+            QuaraRix container, IUIDispatcherContext dispatcherContext)
         {
             _mediaItemsObservers = new List<IObserver<IEnumerable<IMediaImportItem>>>();
 
@@ -76,6 +78,7 @@ namespace Evvovik.ImportModule.InternalWorkflow
             _layoutManager = layoutManager;
             _workflowManager = workflowManager;
             _userInputController = userInputController;
+            _dispatcherContext = dispatcherContext;
 
             _setDragAndDropBehaviorEvent = _eventAggregator.GetEvent<SetDragAndDropBehaviorEvent>();
 
@@ -181,7 +184,7 @@ namespace Evvovik.ImportModule.InternalWorkflow
                     _workflowManager.PerformWorkflowStep<HomeWorkflowStep>();
             }
 
-            _patientSelectionScreenRaw?.CleanupPatientFilter();
+            _dispatcherContext.Invoke(CleanupPatientFilter);
 
             // This reset must come last. Every branch above reads _preservedWorkflowStep.
             _preservedWorkflowStep = null;
@@ -245,13 +248,18 @@ namespace Evvovik.ImportModule.InternalWorkflow
         /// </summary>
         public void ProceedWithSelectedPatient(IPatientModel selectedPatient)
         {
-            _patientSelectionScreenRaw?.CleanupPatientFilter();
+            _dispatcherContext.Invoke(CleanupPatientFilter);
             _patientListModel.UpdateData();
             _patientRegistrationManager.RegisterPatient(selectedPatient);
             _setDragAndDropBehaviorEvent.Publish(true);
 
             PublishAndClearMediaItems();
         }
+
+        /// <summary>
+        /// The search control's text box is written on the UI thread.
+        /// </summary>
+        private void CleanupPatientFilter() => _patientSelectionScreenRaw?.CleanupPatientFilter();
 
         /// <summary>
         /// Observers receive the same list instance, which is then dropped from this handler. A

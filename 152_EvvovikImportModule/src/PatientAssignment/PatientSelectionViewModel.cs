@@ -32,6 +32,7 @@ namespace Evvovik.ImportModule.PatientAssignment
         private readonly IUserManager _userManager;
         private IPatientModel _selectedPatient;
         private IFenterixEventAggregator _eventAggregator;
+        private IUserModel _attendingDoctorModel;
         #region Fields
 
         private string _patientSummaryText;
@@ -205,6 +206,21 @@ namespace Evvovik.ImportModule.PatientAssignment
                 CompareSetRaiseProperty(ref _patientListModel, value, () => PatientListModel);
                 CheckUniqueSearchResult();
                 TrySelectDefaultDoctor();
+            }
+        }
+
+        /// <summary>
+        /// The doctor chosen in the search control: the list shows that doctor's patients (key 0, all, for none), as the
+        /// patient screen filters.
+        /// </summary>
+        public IUserModel AttendingDoctorModel
+        {
+            get => _attendingDoctorModel;
+            set
+            {
+                _attendingDoctorModel = value;
+                PatientListModel.AttendingDoctorId = value?.Key ?? 0;
+                RaisePropertyChanged(() => AttendingDoctorModel);
             }
         }
 

@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Tools.Extensions.Modularity;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The patient screen's card and open buttons (164), the patient model's own save (055) and the import's patient selection
+    /// (152): the patient model runs on the SQLite database of <see cref="DataLayerSqliteTests"/>; the views, and the import's
+    /// classes that Mono cannot load, are read as XML and with Cecil, as <see cref="ExaminationViewsTests"/> reads them.
+    /// </summary>
+    [Collection("SQLite data layer")]
+    public class PatientCardAndImportSelectionTests
+    {
+        private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+        private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
+        private readonly PatientLayer _layer = new PatientLayer();
+
+        /// <summary>A name changed on the patient model is stored by the model's own save.</summary>
+        [Fact]
+        public void APatientModelSavesItsChangedValuesOverItsStoredRecord()
+        {
+            var patient = _layer.Create("Saved", null);
+            var lastName = patient.LastName + "-Berg";
+            patient.LastName = lastName;
+
+            ((IPatientModelInternal)patient).Save();
+
+            Assert.Equal(lastName, _layer.PatientManager.TryGetPatient(patient.Guid, false).LastName);
+        }
+
+        /// <summary>
+        /// The import's selection screen's doctor box (a view model that Mono cannot load: its commands hold WPF brushes) sets
+        /// the doctor's key that the list filters by, as the patient screen's box does.
+        /// </summary>
+        [Fact]
+        public void TheDoctorBoxOfTheImportsPatientSelectionFiltersTheListByTheDoctor()
+        {
+            var screen = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "152_EvvovikImportModule/src/PatientAssignment/PatientSelectionScreen.xaml")).Root;
+            var box = screen.Descendants().Single(e => e.Name.LocalName == "PatientSearchControl");
+            PropertyDefinition doctor = null;
+            TypeReference type = Library.GetType("Evvovik.ImportModule.PatientAssignment.PatientSelectionViewModel");
+            foreach (var name in Regex.Match((string)box.Attribute("SelectedDoctor"), @"^\{Binding ([\w.]+)\}$").Groups[1].Value.Split('.'))
+                type = (doctor = Property(type, name))?.PropertyType;
+
+            Assert.Contains(doctor?.SetMethod?.Body?.Instructions ?? Enumerable.Empty<Instruction>(),
+                i => (i.Operand as MethodReference)?.FullName == "System.Void VelnoLin.Presentation.PatientManagement.Contracts.IPatientListModel::set_AttendingDoctorId(System.Int64)");
+        }
+
+        /// <summary>
+        /// The internal workflow (which Mono cannot load: it holds the WPF selection screen) handles the chosen patient and
+        /// the cancelled selection on a background thread: it registers the patient there and hands what touches the
+        /// selection screen to the UI thread's dispatcher.
+        /// </summary>
+        [Fact]
+        public void TheImportsWorkflowRegistersTheChosenPatientAndTouchesTheSelectionScreenOnTheUIThread()
+        {
+            var handler = Library.GetType("Evvovik.ImportModule.InternalWorkflow.InternalWorkflowHandler");
+            var calls = new List<MethodReference>();
+            var seen = new HashSet<MethodDefinition>();
+            void Walk(MethodDefinition method)
+            {
+                if (!seen.Add(method) || !method.HasBody)
+                    return;
+                foreach (var called in method.Body.Instructions.Where(i => i.OpCode.FlowControl == FlowControl.Call).Select(i => (MethodReference)i.Operand))
+                {
+                    calls.Add(called);
+                    if (called.DeclaringType.FullName == handler.FullName)
+                        Walk(called.Resolve());
+                }
+            }
+
+            Walk(handler.Methods.Single(m => m.Name == "ProceedWithSelectedPatient"));
+            Assert.Contains(calls, c => c.Name == "RegisterPatient" && c.DeclaringType.Name == "IPatientRegistrationManager");
+            Walk(handler.Methods.Single(m => m.Name == "OnPatientSelectionCancelled"));
+            Assert.Empty(calls.Where(c => c.DeclaringType.Name == "PatientSelectionScreen").Select(c => c.FullName));
+            Assert.Contains(calls, c => c.Name == "Invoke" && c.DeclaringType.Name == "IUIDispatcherContext");
+        }
+
+        /// <summary>
+        /// The patient screen shows its card over the card's view model, which binds the card's values, and offers the
+        /// screen's two open commands on buttons.
+        /// </summary>
+        [Fact]
+        public void ThePatientScreenShowsTheCardOfItsCardViewModelAndOffersItsOpenCommands()
+        {
+            var folder = Path.Combine(ThemeDictionaryTests.Root, "164_EvvovikPresentationPatientManage/src");
+            var screen = XDocument.Load(Path.Combine(folder, "PatientManagementView.xaml")).Root;
+            var screenViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientManagementViewModel");
+            Assert.Empty(new[] { "OpenMediaSelectionPhaseCommand", "OpenAcquisitionPhaseCommand" }.Except(screen.Descendants(XName.Get("Button", Presentation))
+                .Select(b => Regex.Match((string)b.Attribute("Command") ?? "", @"^\{Binding (\w+)\}$").Groups[1].Value)));
+
+            var card = screen.Descendants().Single(e => (string)e.Attribute(XName.Get("Name", "http://schemas.microsoft.com/winfx/2006/xaml")) == "Front");
+            var path = Regex.Match((string)card.Attribute("DataContext") ?? "", @"^\{Binding ([\w.]+)\}$").Groups[1].Value.Split('.');
+            TypeReference cardType = screenViewModel;
+            foreach (var name in path)
+                cardType = Property(cardType, name)?.PropertyType;
+            Assert.Equal("Evvovik.Presentation.PatientManagement.Contracts.IPatientCardViewModel", cardType?.FullName);
+
+            var cardBound = Bound(XDocument.Load(Path.Combine(folder, "PatientCardView.xaml")).Root);
+            var cardViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientCardViewModel");
+            Assert.Empty(new[] { "LastName", "FirstName", "DisplayId", "Birthday", "Birthplace", "InsuranceNumber", "AttendingDoctor", "EntryDate", "LatestMediaDate",
+                "PatientImage", "LatestPreviewImages", "RestoreLastSessionPreviewImage", "LastSessionName", "LastSessionDate", "RestoreLastSessionVisibility" }.Except(cardBound));
+            Assert.Empty(cardBound.Where(p => Property(cardViewModel, p) == null && Property(Library.GetType("Evvovik.Presentation.PatientManagement.AccordionItemViewModel"), p) == null));
+        }
+
+        /// <summary>The properties that the view's plain bindings ({Binding Name}) name.</summary>
+        private static List<string> Bound(XElement view) => view.Descendants().SelectMany(e => e.Attributes())
+            .Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value).Where(p => p.Length > 0).ToList();
+
+        private static PropertyDefinition Property(TypeReference type, string name) => type == null ? null
+            : ClientContainerTests.BaseTypes(type.Resolve()).SelectMany(t => t.Properties).FirstOrDefault(p => p.Name == name);
+    }
+}
