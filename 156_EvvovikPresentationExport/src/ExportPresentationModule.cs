@@ -2,7 +2,10 @@
 
 using System;
 using VelnoLin.Business.Model.Contracts.Configuration;
+using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Shell.Contracts.Settings;
+using VelnoLin.Shell.Settings;
+using VelnoLin.Tools.Context;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Modularity.Contracts;
@@ -101,6 +104,16 @@ namespace Evvovik.Presentation.Export
             // Resolving the model at this point adds the export profiles category to the settings
             // section and loads the stored profiles.
             container.Resolve<IExportProfilesConfigModel>();
+
+            // The e-mail export's page: a category of the output section, as the folder export's is, whose content its
+            // model holds.
+            var emailExportConfigModel = (EMailExportConfigModel)container.Resolve<IEMailExportConfigModel>();
+            var layoutManager = container.Resolve<ILayoutManager>();
+            emailExportConfigModel.Content = new Content(
+                () => layoutManager.CreateLayoutableView<IEMailExportConfigView, IEMailExportConfigViewModel, IEMailExportConfigModel>(ContextCategory.Datasheet, emailExportConfigModel).View,
+                settings => emailExportConfigModel.SaveConfiguration(), settings => emailExportConfigModel.LoadConfiguration());
+            container.Resolve<ISettingsManager>().GetSection("UiWorkspaceSelect_Output")
+                .AddCategory("EMailExportCategory", Resources.EMailExportHeading, 60, emailExportConfigModel.Content);
         }
 
         public override void OnPostInitialization(QuaraRix container)

@@ -1,4 +1,6 @@
 using System.Windows.Controls;
+using System.Windows.Data;
+using Evvovik.Business.HomeScreen;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Tools.Extensions;
 using Evvovik.Presentation.HomeScreen.Contracts;
@@ -27,6 +29,14 @@ namespace Evvovik.Presentation.HomeScreen
             // element, is not an IReminderConfigurationViewModel, so callers must check for null.
             get { return DataContext as IReminderConfigurationViewModel; }
             set { DataContext = value; }
+        }
+
+        /// <summary>
+        /// An edit of the selected reminder marks the page modified, so that the settings save it.
+        /// </summary>
+        private void OnEdited(object sender, DataTransferEventArgs e)
+        {
+            ((ReminderConfigurationModel)ViewModel.Model).Content.IsModified = true;
         }
     }
 }

@@ -141,6 +141,14 @@ namespace Evvovik.RawDataEraser.Client
             ViewModel.GlobalInfoString = String.Empty;
         }
 
+        /// <summary>
+        /// An edit of a category's enabling or retention marks the page modified, so that the settings save it.
+        /// </summary>
+        private void OnCategoryEdited(object sender, System.Windows.Data.DataTransferEventArgs e)
+        {
+            ViewModel.Model.Content.IsModified = true;
+        }
+
 #pragma warning disable RCS1163, IDE0060
 
         [SuppressMessage("Style", "IDE0060:Nicht verwendete Parameter entfernen", Justification = "Keeps method signature")]

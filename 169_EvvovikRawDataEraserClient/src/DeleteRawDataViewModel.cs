@@ -34,6 +34,26 @@ namespace Evvovik.RawDataEraser.Client
 			set { CompareSetRaiseProperty(ref _frequency, value, () => Frequency, () => Model.Content.IsModified = true); }
 		}
 
+		// The schedule's time of day and its day (of the week for Weekly, of the month for Monthly), edited in the
+		// loaded settings, which the save stores as a whole.
+		public short TimeOfDayHour
+		{
+			get { return _settings.ActivationSettings.TimeOfDayHour; }
+			set { _settings.ActivationSettings.TimeOfDayHour = value; Edited(() => TimeOfDayHour); }
+		}
+
+		public short TimeOfDayMinute
+		{
+			get { return _settings.ActivationSettings.TimeOfDayMinute; }
+			set { _settings.ActivationSettings.TimeOfDayMinute = value; Edited(() => TimeOfDayMinute); }
+		}
+
+		public short DayOfInterval
+		{
+			get { return _settings.ActivationSettings.DayOfInterval; }
+			set { _settings.ActivationSettings.DayOfInterval = value; Edited(() => DayOfInterval); }
+		}
+
 		public string GlobalErrorString
 		{
 			get { return _globalErrorString; }
@@ -51,6 +71,9 @@ namespace Evvovik.RawDataEraser.Client
 			_settings = _rawDataEraserService.GetCurrentSettings();
 			_frequency = _settings.ActivationSettings.DeletionInterval;
 			RaisePropertyChanged(() => Frequency);
+			RaisePropertyChanged(() => TimeOfDayHour);
+			RaisePropertyChanged(() => TimeOfDayMinute);
+			RaisePropertyChanged(() => DayOfInterval);
 			Categories.Clear();
 			foreach (var category in _settings.EraserSettings.SelectMany(eraser => eraser.RawDataCategories))
 			{
@@ -67,6 +90,12 @@ namespace Evvovik.RawDataEraser.Client
 		public void DeleteRawDataNow(Guid categoryGuid)
 		{
 			_rawDataEraserService.RunNow(_settings.EraserSettings.SelectMany(eraser => eraser.RawDataCategories).Single(category => category.Guid == categoryGuid));
+		}
+
+		private void Edited(System.Linq.Expressions.Expression<Func<short>> property)
+		{
+			Model.Content.IsModified = true;
+			RaisePropertyChanged(property);
 		}
 
 		/// <summary>

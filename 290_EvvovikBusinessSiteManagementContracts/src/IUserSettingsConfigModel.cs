@@ -10,5 +10,12 @@ namespace Evvovik.Business.SiteManagement.Contracts
         IContent Content { get; set; }
 
         UserConfiguration UserConfigurationOptions { get; }
+
+        void AddUserConfigurationItem(UserConfigurationItem item);
+
+        /// <summary>
+        /// The user leaves the list, and storage with the next save.
+        /// </summary>
+        void RemoveUserConfigurationItem(UserConfigurationItem item);
     }
 }

@@ -1,12 +1,12 @@
-using System.Collections.Generic;
+using System.Collections.ObjectModel;
 
 namespace Evvovik.Business.SiteManagement.Contracts
 {
     /// <summary>
-    /// The users as the user settings page edits them, one item a user.
+    /// The users as the user settings page edits them, one item a user; the page's list shows the users added and removed.
     /// </summary>
     public class UserConfiguration
     {
-        public List<UserConfigurationItem> UserConfigurationItems { get; } = new List<UserConfigurationItem>();
+        public ObservableCollection<UserConfigurationItem> UserConfigurationItems { get; } = new ObservableCollection<UserConfigurationItem>();
     }
 }

@@ -1,49 +1,207 @@
-using System.Collections.Generic;
+using System;
+using System.IO;
+using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using Evvovik.Business.SiteManagement;
 using Evvovik.Business.SiteManagement.Contracts;
-using VelnoLin.Infrastructure.DatabaseManagement.PasswordManagement;
+using Evvovik.Presentation.Export.Configuration;
+using Evvovik.Presentation.Export.EMailExport;
+using Evvovik.Presentation.Export.RasterImageExport;
+using Evvovik.Presentation.SiteManagement;
+using Evvovik.RawDataEraser.Client;
+using Evvovik.RawDataEraser.Client.ViewInterfaces;
+using Evvovik.RawDataEraser.ServiceContracts;
+using Evvovik.RawDataEraser.ServiceImplementation;
+using Mono.Cecil;
+using VelnoLin.Business.Model.Configuration;
+using VelnoLin.Business.Model.Contracts.Configuration;
+using VelnoLin.Data.Management.File;
+using VelnoLin.Data.Services.Base;
+using VelnoLin.Fundamentals.CachingBehavior;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Services.NotificationService.Standalone;
+using VelnoLin.Shell.Contracts.Settings;
+using VelnoLin.Shell.Settings;
+using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.ServerPlugins;
 using Xunit;
 
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The settings pages that the modules add to the settings explorer, saved as the explorer saves a modified page.
+    /// The settings pages that the modules add to the settings explorer: what their view models edit is what the explorer
+    /// saves, and what their views bind is what their view models hold. A page model that adds itself to a settings
+    /// section (a WPF type) is made without its constructor, with what the constructor would set.
     /// </summary>
     [Collection("SQLite data layer")]
     public class SettingsPagesTests
     {
+        private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+        private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(RasterImageExportConfigModel).Assembly.Location);
+
         /// <summary>
-        /// The user page's model, saved as the settings explorer saves it, over the user manager of the database that the
-        /// programs create (<see cref="DataLayerSqliteTests"/>): the administrator that the database seeds, renamed on the
-        /// page, is stored. The page's constructor adds it to the general section and its load reads the site model, both
-        /// of which hold WPF types that Mono lacks: the model is made without them, with the services that the site
-        /// management module injects, and holds the administrator as its load attaches each user (the other tests' users
-        /// of that database are left off).
+        /// The default export profiles that the export module stores on a global configuration that holds none, read back
+        /// from the share by another station's configuration: the folder export's default is the 2D profile and the e-mail
+        /// export's the e-mail profile, which its model stores as the station's default.
         /// </summary>
         [Fact]
-        public void TheUserPageSavesTheSeededAdministrator()
+        public void TheDefaultExportProfilesAreTheFolderAndEMailExportsDefaults()
+        {
+            _ = MediaLayerTests.MediaShareFolder.Value;
+            Configuration().StoreGlobalConfigurationFor(ExportProfilesConfiguration.CreateDefaultConfiguration());
+
+            var station = Configuration();
+            var profiles = station.LoadGlobalConfigurationFor<ExportProfilesConfiguration>().OutputProfiles;
+            Assert.Equal(ProfileType.TwoD, new RasterImageExportConfigModel(station).DefaultOutputProfile.ProfileType);
+            var email = new EMailExportConfigModel(station);
+
+            Assert.Equal(ProfileType.Email, email.EMailExportConfigOptions.DefaultOutputProfile.ProfileType);
+            Assert.Contains(profiles, p => p.Key == email.EMailExportConfigOptions.DefaultOutputProfile.Key);
+            Assert.Equal(email.EMailExportConfigOptions.DefaultOutputProfile.Key, station.LoadStationSpecificConfigurationFor<EMailExportConfiguration>().DefaultOutputProfile.Key);
+        }
+
+        /// <summary>
+        /// A user added on the user page (its view model over the page's model, over the user manager of the database that
+        /// the programs create), named and saved, is stored; removed and saved, it is gone.
+        /// </summary>
+        [Fact]
+        public void AUserAddedOnTheUserPageIsStoredAndRemovedAgain()
         {
             var layer = new PatientLayer();
-            var page = (UserSettingsConfigModel)FormatterServices.GetUninitializedObject(typeof(UserSettingsConfigModel));
+            var model = (UserSettingsConfigModel)FormatterServices.GetUninitializedObject(typeof(UserSettingsConfigModel));
             foreach (var (field, value) in new (string, object)[] { ("_userManager", layer.UserManager), ("_eventAggregator", layer.Events),
-                ("_deletedUsers", new List<UserConfigurationItem>()) })
+                ("_deletedUsers", new System.Collections.Generic.List<UserConfigurationItem>()) })
             {
-                typeof(UserSettingsConfigModel).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, value);
+                typeof(UserSettingsConfigModel).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(model, value);
             }
 
-            var administrator = new UserConfigurationItem();
-            administrator.AttachUserModel(layer.UserManager.GetUserModel(S4AdminUserPasswordHandler.S4AdminGuid));
-            var options = new UserConfiguration();
-            options.UserConfigurationItems.Add(administrator);
-            typeof(UserSettingsConfigModel).GetProperty(nameof(page.UserConfigurationOptions)).SetValue(page, options);
+            typeof(UserSettingsConfigModel).GetProperty(nameof(model.UserConfigurationOptions)).SetValue(model, new UserConfiguration());
+            model.Content = new Content(() => null, _ => model.SaveConfiguration(), _ => { });
+            var page = new UserSettingsConfigViewModel(layer.UserManager) { Model = model };
 
-            administrator.FenterixUser.FirstName = "Ada ";
+            page.AddUserCommand.Execute(null);
+            var added = page.SelectedUser;
+            added.FenterixUser.LastName = "Lovelace";
+            Assert.True(model.Content.IsModified);
+            model.SaveConfiguration();
+            Assert.Equal("Lovelace", new PatientLayer().UserManager.GetUserModel(added.FenterixUser.Guid)?.LastName);
+
+            page.SelectedUser = added;
+            page.RemoveUserCommand.Execute(null);
+            model.SaveConfiguration();
+            Assert.Empty(model.UserConfigurationOptions.UserConfigurationItems);
+            Assert.Null(new PatientLayer().UserManager.GetUserModel(added.FenterixUser.Guid));
+        }
+
+        /// <summary>
+        /// The raw data eraser's schedule (hour, minute and day) set on its page's view model over the eraser service marks
+        /// the page modified and is what the service, started anew over the stored settings, gives a new page after the save.
+        /// </summary>
+        [Fact]
+        public void TheRawDataPagesScheduleIsSavedThroughTheEraserService()
+        {
+            var share = Path.Combine(Path.GetTempPath(), "fenterix-eraser-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(share, "Plugins"));
+            Directory.CreateDirectory(Path.Combine(share, "Cache"));
+            var factoryTypes = new[] { typeof(Evvovik.Api.RawDataEraser.V2.IRawDataEraserPluginFactory) };
+            var plugins = new PluginRepository(LoggerService.GetInstance(), Path.Combine(share, "Plugins"), Path.Combine(share, "Cache"), factoryTypes);
+            plugins.Startup();
+            var factories = new FactoryRepository(plugins, factoryTypes, new System.Collections.Generic.Dictionary<Type, Func<object>>(), LoggerService.GetInstance().GetLogger("test"));
+            var service = new RawDataEraserService(new RawDataEraserConfigurationStore(share), factories, null, LoggerService.GetInstance());
+            var model = new PageModel();
+            var page = new DeleteRawDataViewModel(service) { Model = model };
+            page.LoadConfiguration();
+
+            page.Frequency = DeletionInterval.Monthly;
+            page.DayOfInterval = 15;
+            page.TimeOfDayHour = 2;
+            page.TimeOfDayMinute = 30;
+            Assert.True(model.Content.IsModified);
             page.SaveConfiguration();
 
-            Assert.Equal("Ada", new PatientLayer().UserManager.GetUserModel(S4AdminUserPasswordHandler.S4AdminGuid).FirstName);
+            var again = new DeleteRawDataViewModel(new RawDataEraserService(new RawDataEraserConfigurationStore(share), factories, null, LoggerService.GetInstance()))
+                { Model = new PageModel() };
+            again.LoadConfiguration();
+            Assert.Equal(new[] { 15, 2, 30 }, new int[] { again.DayOfInterval, again.TimeOfDayHour, again.TimeOfDayMinute });
+        }
+
+        /// <summary>
+        /// The pages' views bind what their view models hold (the e-mail options, the export profiles, the e-mail settings,
+        /// the users, the raw data eraser with its categories), and the e-mail settings page is a category of the output
+        /// section, whose content its model holds.
+        /// </summary>
+        [Fact]
+        public void ThePagesBindWhatTheirViewModelsHold()
+        {
+            var pages = new (string View, string ViewModel, string[] Bound)[]
+            {
+                ("156_EvvovikPresentationExport/src/EMailExport/EMailExportOptionsView.xaml", "Evvovik.Presentation.Export.EMailExport.EMailExportOptionsViewModel", new[] { "Anonymize" }),
+                ("156_EvvovikPresentationExport/src/ExportProfilesConfigView.xaml", "Evvovik.Presentation.Export.ExportProfilesConfigViewModel",
+                    new[] { "ProfileList", "SelectedProfile", "ProfileTypes", "SelectedProfileType", "ProfileName", "ExportFormats", "SelectedExportFormat", "Anonymize",
+                        "AddOutputProfileCommand", "DeleteOutputProfileCommand" }),
+                ("015_EvvovikPresentationSiteManagemen/src/UserSettingsConfigView.xaml", "Evvovik.Presentation.SiteManagement.UserSettingsConfigViewModel",
+                    new[] { "SelectedUser", "AddUserCommand", "RemoveUserCommand" }),
+                ("169_EvvovikRawDataEraserClient/src/DeleteRawDataView.xaml", "Evvovik.RawDataEraser.Client.DeleteRawDataViewModel",
+                    new[] { "Frequency", "Categories", "TimeOfDayHour", "TimeOfDayMinute", "DayOfInterval", "GlobalInfoString" }),
+            };
+            foreach (var (view, viewModel, expected) in pages)
+            {
+                var document = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, view));
+                // The bindings of the page itself, not those of its item templates or of a part that binds another object.
+                var bound = document.Descendants().Where(e => !e.Ancestors().Any(a => a.Name.LocalName == "DataTemplate" || a.Attribute("DataContext") != null))
+                    .SelectMany(e => e.Attributes())
+                    .Select(a => Regex.Match(a.Value, @"^\{Binding ([\w.]+)").Groups[1].Value.Split('.')[0]).Where(p => p.Length > 0).ToList();
+                Assert.Empty(expected.Except(bound));
+                var type = Library.GetType(viewModel);
+                Assert.Empty(bound.Where(p => ClientContainerTests.BaseTypes(type).All(t => t.Properties.All(q => q.Name != p))));
+            }
+
+            var template = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "169_EvvovikRawDataEraserClient/src/DeleteRawDataView.xaml"))
+                .Descendants(XName.Get("DataTemplate", Presentation)).Single().ToString();
+            Assert.Contains("{Binding IsEnabled", template);
+            Assert.Contains("{Binding EffectivePeroidInDays", template);
+
+            var module = Library.GetType("Evvovik.Presentation.Export.ExportPresentationModule");
+            Assert.Contains("EMailExportCategory", module.Methods.Single(m => m.Name == "OnInitialization").Body.Instructions.Select(i => i.Operand).OfType<string>());
+            Assert.NotEmpty(ClientContainerTests.Calls(module, m => m.Name == "AddCategory" && m.DeclaringType.FullName == "VelnoLin.Shell.Contracts.Settings.ISection"));
+            Assert.NotEmpty(ClientContainerTests.Calls(module, m => m.Name == "set_Content" && m.DeclaringType.Name == "EMailExportConfigModel"));
+            Assert.NotEmpty(ClientContainerTests.Calls(module, m => m.Name == "CreateLayoutableView" && m is GenericInstanceMethod g
+                && g.GenericArguments[0].Name == "IEMailExportConfigView"));
+        }
+
+        /// <summary>
+        /// An edit of a reminder in place (the fields of the selected reminder) marks the page modified, as the site and
+        /// user pages' edits do: each of its bindings notifies, and the page handles the notice.
+        /// </summary>
+        [Fact]
+        public void AReminderEditedInPlaceMarksThePageModified()
+        {
+            var page = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "157_EvvovikPresentationHomeScreen/src/ReminderConfigurationView.xaml"));
+            var editor = page.Descendants().Single(e => (string)e.Attribute("DataContext") == "{Binding SelectedReminder}");
+
+            Assert.Equal("OnEdited", (string)editor.Attribute("Binding.SourceUpdated"));
+            Assert.All(editor.Elements().SelectMany(e => e.Attributes()).Where(a => a.Value.StartsWith("{Binding")), a => Assert.Contains("NotifyOnSourceUpdated=True", a.Value));
+            Assert.NotEmpty(ClientContainerTests.Calls(Library.GetType("Evvovik.Presentation.HomeScreen.ReminderConfigurationView"), m => m.Name == "set_IsModified"));
+        }
+
+        private static FenterixCategorizedConfiguration Configuration()
+        {
+            var chunks = new ChunkService(new ChunkFileRepository(new VirtualStorage(new MediaShare(), new VirtualStorageLocationProvider(), LoggerService.GetInstance())),
+                LoggerService.GetInstance());
+            return new FenterixCategorizedConfiguration(() => chunks, LoggerService.GetInstance(), new PathGenerator(LoggerService.GetInstance()),
+                new CategorizedConfigurationSerializer(), null, new NotificationSendingManager(new StandaloneNotificationSender(new StandaloneNotificationReceiver())), new CachingHelper<IVersionableConfiguration>(), new CachingHelper<IVersionableConfiguration>(),
+                new CachingHelper<IVersionableConfiguration>(), null);
+        }
+
+        private sealed class PageModel : IDeleteRawDataModel
+        {
+            public IContent Content { get; } = new Content(() => null, _ => { }, _ => { });
+
+            public IDeleteRawDataViewModel ViewInstance { get; set; }
         }
     }
 }

@@ -1,9 +1,11 @@
+using VelnoLin.Presentation.Common.Contracts;
+
 namespace Evvovik.Presentation.Export.EMailExport.Contracts
 {
     /// <summary>
     /// Contract of the view model EMailExportConfigViewModel, as the modules and views use it.
     /// </summary>
-    public interface IEMailExportConfigViewModel
+    public interface IEMailExportConfigViewModel : IViewModel<IEMailExportConfigModel>
     {
     }
 }
