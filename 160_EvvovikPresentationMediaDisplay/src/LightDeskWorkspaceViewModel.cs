@@ -91,9 +91,27 @@ namespace Evvovik.Presentation.MediaDisplay
         /// <summary>
         ///     Initializes a new instance of the <see cref="LightDeskWorkspaceViewModel" /> class.
         /// </summary>
-        public LightDeskWorkspaceViewModel(DynamicMediaWorkspaceViewModelBaseDIArgs baseDiArgs)
+        public LightDeskWorkspaceViewModel(DynamicMediaWorkspaceViewModelBaseDIArgs baseDiArgs, IFenterixEventAggregator eventAggregator,
+            IUIDispatcherContext dispatcherContext, ILoggerService loggerService, IMediaSessionManager mediaSessionManager,
+            IHideMediaWorkflow mediaHider, IMoveMediaWorkflow mediaMover, Func<LightDeskMediaFrameViewModel> outerMediaFrameViewModelFactory,
+            Func<PlaceholderViewModel> placeholderViewModelFactory, IUserInputController userInputController,
+            IViewsetChangedBroker viewsetChangedBroker, IViewsetRepository viewsetRepository, IViewboxRenderStrategy viewboxRenderStrategy,
+            IViewsetMutationService viewsetMutationService)
             : base(baseDiArgs)
         {
+            EventAggregator = eventAggregator;
+            DispatcherContext = dispatcherContext;
+            LoggerService = loggerService;
+            MediaSessionManager = mediaSessionManager;
+            MediaHider = mediaHider;
+            MediaMover = mediaMover;
+            OuterMediaFrameViewModelFactory = outerMediaFrameViewModelFactory;
+            PlaceholderViewModelFactory = placeholderViewModelFactory;
+            UserInputController = userInputController;
+            ViewsetChangedBroker = viewsetChangedBroker;
+            ViewsetRepository = viewsetRepository;
+            ViewboxRenderStrategy = viewboxRenderStrategy;
+            ViewsetMutationService = viewsetMutationService;
             _changeMediaViewCommand =
                 new FenterixUICommand<ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel, MFType>>(
                     arg => ExecuteChangeView((IMediaFrameViewModelVolProjection)arg.SourceContext.InnerViewModel, arg.Parameter),
@@ -119,6 +137,10 @@ namespace Evvovik.Presentation.MediaDisplay
 
             _propertyListener = new VelnoLin.Tools.Extensions.NotifyPropertyChanged.NotifyPropertyChangedTalkThroughListener();
             _mediaFrameViewModelCollectionSynchronizer = new ObservableCollectionSynchronizer<object, ILightDeskElementViewModel>(ElementViewModelConstructFunc ,OnElementViewModelConstructException);
+            MediaWorkspaceElementViewModels = new ReadOnlyObservableCollection<ILightDeskElementViewModel>(_mediaFrameViewModelCollectionSynchronizer.ObservableCollection);
+
+            MediaFrameViewModelFactory.RegisterOnCreated(ConfigureFrameContextMenu);
+            MediaFrameViewModelFactory.RegisterOnCreated(ConfigureMoveMediaContextMenu);
         }
         /// <summary>
         /// Both getters and setters of the current element go through this lock, since selection

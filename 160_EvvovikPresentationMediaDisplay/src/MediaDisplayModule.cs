@@ -62,6 +62,7 @@ namespace Evvovik.Presentation.MediaDisplay
             container.Register<ILightDeskWorkspaceView, LightDeskWorkspaceView>();
             container.Register<ILightDeskWorkspaceViewModel, LightDeskWorkspaceViewModel>();
             container.Register<LightDeskMediaFrameViewModel>();
+            container.Register<PlaceholderViewModel>();
 
             // Layout Workspace Services
             container.RegisterSingletonInstance<IMediaFrameHelper, MediaFrameHelper>();

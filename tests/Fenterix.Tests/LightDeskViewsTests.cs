@@ -1,0 +1,191 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The light desk's view (160) and view model, the toolbars' template (096), the workspace list (162), the object
+    /// browser (160) and the compare desk's frame container (159). WPF does not load under Mono: the views and
+    /// dictionaries are read as XML, their view models with Cecil (ExaminationViewsTests' helpers).
+    /// </summary>
+    public class LightDeskViewsTests
+    {
+        private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+        private const string Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
+        private static readonly string[] Scopes = { "DataTemplate", "ControlTemplate", "ItemsPanelTemplate", "Style" };
+
+        /// <summary>
+        /// The light desk's list shows the view model's elements, each at its place, a frame's view by the frame template
+        /// selector; each handler of the view's code (a method taking an object and event arguments) is wired.
+        /// </summary>
+        [Fact]
+        public void TheLightDeskListShowsTheElementsAndEachHandlerOfTheViewIsWired()
+        {
+            var view = Load("160_EvvovikPresentationMediaDisplay/src/LightDeskWorkspaceView.xaml");
+            var list = Named(view, "MediaFrameList");
+            var viewModel = Type("Evvovik.Presentation.MediaDisplay.LightDeskWorkspaceViewModel");
+            Assert.Equal("MediaWorkspaceElementViewModels", Path((string)list.Attribute("ItemsSource")));
+            Assert.Empty(Unbound(view, viewModel));
+            var templates = list.Descendants(XName.Get("DataTemplate", Presentation)).ToDictionary(ExaminationViewsTests.DataType);
+            var frame = templates["Evvovik.Presentation.MediaDisplay.LightDeskMediaFrameViewModel"].Descendants().Single(e => Path((string)e.Attribute("Content")) == "InnerViewModel");
+            Assert.Contains("MediaFrameTemplateSelectorKey", (string)frame.Attribute("ContentTemplateSelector"));
+            Assert.Empty(templates.SelectMany(t => Unbound(t.Value, Type(t.Key))));
+            Assert.Empty(Unbound(list.Descendants(XName.Get("Style", Presentation)).Single(), Type("Evvovik.Presentation.MediaDisplay.Contracts.ILightDeskElementViewModel")));
+
+            var code = Type("Evvovik.Presentation.MediaDisplay.LightDeskWorkspaceView").Resolve();
+            var wired = code.Methods.Where(m => m.HasBody).SelectMany(m => m.Body.Instructions).Where(i => i.OpCode == OpCodes.Ldftn)
+                .Select(i => ((MethodReference)i.Operand).Name).ToList();
+            var handlers = code.Methods.Where(m => m.Parameters.Count == 2 && m.Parameters[0].ParameterType.FullName == "System.Object"
+                && m.Parameters[1].ParameterType.Name.EndsWith("EventArgs") && !m.IsVirtual && !m.Name.StartsWith("<")).Select(m => m.Name).ToList();
+            // A handler on an element of the library's own types is wired by name from the compiled page, not in Connect.
+            wired.AddRange(view.DescendantsAndSelf().SelectMany(e => e.Attributes()).Select(a => a.Value));
+            Assert.Contains("OnElementEdited", handlers);
+            Assert.Empty(handlers.Except(wired));
+        }
+
+        /// <summary>
+        /// A toolbar's accordion shows each of its items (a category's widgets) by the category's name over the views of
+        /// its widgets.
+        /// </summary>
+        [Fact]
+        public void AToolbarSectionShowsItsCategoryAndTheViewsOfItsWidgets()
+        {
+            var style = Load("096_VelnoLinShell/src/Themes/Generic.xaml").Elements(XName.Get("Style", Presentation))
+                .Single(s => ((string)s.Attribute("TargetType")).EndsWith(":ToolbarView}"));
+            var accordion = style.Descendants().Single(e => (string)e.Attribute(XName.Get("Name", Xaml)) == "PART_Accordion");
+            var item = Type("VelnoLin.Shell.Widgets.WidgetToolbarItemViewModel");
+            var template = accordion.Descendants(XName.Get("DataTemplate", Presentation)).Single(t => t.Attribute("DataType") != null && ExaminationViewsTests.DataType(t) == item.FullName);
+            var widgets = ExaminationViewsTests.Property(item, Path((string)template.Elements().Single().Attribute("ItemsSource")));
+            Assert.Equal("VelnoLin.Shell.Widgets.Contracts.IWidgetView", ((GenericInstanceType)widgets.PropertyType).GenericArguments.Single().FullName);
+            var header = accordion.Elements().Single(e => e.Name.LocalName.EndsWith(".ItemHeaderTemplate")).Elements().Single();
+            Assert.NotEmpty(Paths(header));
+            Assert.Empty(Unbound(template, item).Concat(Unbound(header, item)));
+        }
+
+        /// <summary>
+        /// The workspace list shows the session's workspaces and the one chosen, each by its icon and title with a button
+        /// that closes it.
+        /// </summary>
+        [Fact]
+        public void TheWorkspaceListShowsTheWorkspacesAndTheChosenOne()
+        {
+            var list = Named(Load("162_EvvovikPresentationMediaWorkspac/src/MediaWorkspaceNavigationView.xaml"), "Workspaces");
+            var viewModel = Type("Evvovik.Presentation.MediaWorkspaceNavigation.MediaWorkspaceNavigationViewModel");
+            Assert.Equal("Items", Path((string)list.Attribute("ItemsSource")));
+            Assert.Equal("SelectedItem", Path((string)list.Attribute("SelectedItem")));
+            Assert.Empty(Unbound(list, viewModel));
+            var template = list.Descendants(XName.Get("DataTemplate", Presentation)).Single();
+            Assert.Empty(Unbound(template, Type("Evvovik.Presentation.MediaWorkspaceNavigation.MediaWorkspaceNavigationItemViewModel")));
+            var close = template.Descendants().Select(e => (string)e.Attribute("Command")).Single(c => c != null);
+            Assert.StartsWith("{Binding DataContext.CloseItemCommand,", close);
+            Assert.NotNull(ExaminationViewsTests.Property(viewModel, "CloseItemCommand"));
+        }
+
+        /// <summary>
+        /// The object browser shows the selected frame's annotations, view filters (each in the filter view, which shows
+        /// its view model) and data filters (each in the filter control over its parameters).
+        /// </summary>
+        [Fact]
+        public void TheObjectBrowserShowsTheSelectedFramesAnnotationsAndFilters()
+        {
+            const string folder = "160_EvvovikPresentationMediaDisplay/src/Widgets/ObjectBrowser/";
+            var view = Load(folder + "Widget/ObjectBrowserWidgetView.xaml");
+            var viewModel = Type("Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Widget.ObjectBrowserWidgetViewModel");
+            var shown = new Dictionary<string, string>();
+            foreach (var name in new[] { "AnnotationsItemsControl", "ViewFiltersItemsControl", "DataFiltersItemsControl" })
+            {
+                var control = Named(view, name);
+                var path = Path((string)control.Attribute("ItemsSource"));
+                var items = path.Split('.').Aggregate((TypeReference)viewModel, (t, p) => ExaminationViewsTests.Property(t, p)?.PropertyType);
+                var element = ((GenericInstanceType)items).GenericArguments.Single();
+                var template = control.Descendants(XName.Get("DataTemplate", Presentation)).Single();
+                Assert.Empty(Unbound(template, element));
+                shown[path] = string.Join(" ", Paths(template).Concat(template.Descendants().Select(e => e.Name.LocalName)));
+            }
+
+            Assert.Equal(new[] { "SelectedFrame.Annotations", "SelectedFrame.DataFilters", "SelectedFrame.ViewFilters" }, shown.Keys.OrderBy(k => k));
+            Assert.Empty(new[] { "TypeIcon", "CurrentValue", "IsVisible", "RemoveCommand", "BringIntoFocusCommand" }.Where(p => !shown["SelectedFrame.Annotations"].Contains(p)));
+            Assert.Contains("GenericFilterView", shown["SelectedFrame.ViewFilters"]);
+            Assert.Contains("GenericFilterControl", shown["SelectedFrame.DataFilters"]);
+            var filterView = Load(folder + "Filter/GenericFilterView.xaml").Elements().Single();
+            Assert.Equal("ViewModel", Regex.Match((string)filterView.Attribute("DataContext") ?? "", @"^\{Binding (\w+), ElementName=root\}$").Groups[1].Value);
+            Assert.Empty(Unbound(filterView, Type("Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Filter.ViewFilterViewModel")));
+            Assert.True(Paths(filterView).Count() > 2);
+        }
+
+        /// <summary>A compare frame's container has a button that runs its close command.</summary>
+        [Fact]
+        public void TheCompareFramesContainerHasAButtonThatClosesIt()
+        {
+            var style = Load("159_EvvovikPresentationMediaCompare/src/Themes/Generic.xaml").Elements(XName.Get("Style", Presentation))
+                .Single(s => ((string)s.Attribute("TargetType")).EndsWith(":CompareItemContainer}"));
+            var button = style.Descendants(XName.Get("ControlTemplate", Presentation)).Single().Descendants(XName.Get("Button", Presentation)).Single();
+            Assert.Equal("{TemplateBinding CloseCommand}", (string)button.Attribute("Command"));
+            Assert.NotNull(ExaminationViewsTests.Property(Type("Evvovik.Presentation.MediaCompare.CompareItemContainer"), "CloseCommand"));
+        }
+
+        /// <summary>
+        /// The light desk's view model (which Mono cannot load: it holds WPF types) sets each member of a class type that
+        /// its code reads and that only a constructor can set from what its constructor is handed, among them the elements
+        /// that its synchronizer makes; it registers its two frame menus with the frame view model factory; the frames and
+        /// placeholders that it has the container make are registered in the module beside it. That the container holds
+        /// what its constructor takes is ClientContainerTests'.
+        /// </summary>
+        [Fact]
+        public void TheLightDeskViewModelGetsWhatItReadsThroughItsConstructorAndRegistersItsFrameMenus()
+        {
+            var type = Type("Evvovik.Presentation.MediaDisplay.LightDeskWorkspaceViewModel").Resolve();
+            var constructor = type.Methods.Single(m => m.IsConstructor && !m.IsStatic);
+            var stored = constructor.Body.Instructions.Where(i => i.OpCode == OpCodes.Stfld).Select(i => ((FieldReference)i.Operand).Name).ToList();
+            var read = ClientContainerTests.Calls(type, m => m.DeclaringType.Resolve() == type && m.Name.StartsWith("get_")).Select(i => ((MethodReference)i.Operand).Name.Substring(4));
+            var unset = type.Properties.Where(p => p.SetMethod == null && !p.PropertyType.IsValueType && read.Contains(p.Name)
+                    && type.Fields.Any(f => f.Name == $"<{p.Name}>k__BackingField") && !stored.Contains($"<{p.Name}>k__BackingField"))
+                .Select(p => p.Name).ToList();
+            Assert.Empty(unset);
+            Assert.Contains("MediaWorkspaceElementViewModels", read);
+
+            var registered = constructor.Body.Instructions.Where(i => i.OpCode == OpCodes.Ldftn && i.Next.Next.Operand is MethodReference m && m.Name == "RegisterOnCreated")
+                .Select(i => ((MethodReference)i.Operand).Name);
+            Assert.Equal(new[] { "ConfigureFrameContextMenu", "ConfigureMoveMediaContextMenu" }, registered.OrderBy(n => n));
+
+            var module = Type("Evvovik.Presentation.MediaDisplay.MediaDisplayModule").Resolve();
+            var inModule = ClientContainerTests.Calls(module, m => m.Name == "Register" && m is GenericInstanceMethod)
+                .SelectMany(i => ((GenericInstanceMethod)i.Operand).GenericArguments).Select(t => t.FullName).ToList();
+            var made = constructor.Parameters.Select(p => p.ParameterType).OfType<GenericInstanceType>().Where(t => t.Name == "Func`1").Select(t => t.GenericArguments[0].FullName).ToList();
+            Assert.Equal(2, made.Count);
+            Assert.Empty(made.Except(inModule));
+        }
+
+        private static XElement Load(string file) => XDocument.Load(System.IO.Path.Combine(ThemeDictionaryTests.Root, file)).Root;
+
+        private static XElement Named(XElement root, string name) => root.DescendantsAndSelf().Single(e => (string)e.Attribute(XName.Get("Name", Xaml)) == name);
+
+        private static TypeReference Type(string fullName) => ExaminationViewsTests.Library.GetType(fullName);
+
+        /// <summary>The path of a binding to the DataContext ({Binding Path, ...}); null for another source or none.</summary>
+        private static string Path(string value)
+        {
+            var binding = Regex.Match(value ?? "", @"^\{Binding (?:Path=)?([\w.]+)(,.*)?\}$");
+            return binding.Success && !Regex.IsMatch(binding.Groups[2].Value, "RelativeSource|ElementName|Source=") ? binding.Groups[1].Value : null;
+        }
+
+        /// <summary>The paths bound in a scope (a view, template or style) whose DataContext is the scope's, not a nested one's.</summary>
+        private static IEnumerable<string> Paths(XElement scope) =>
+            scope.DescendantsAndSelf().Where(e => !e.Ancestors().TakeWhile(a => a != scope).Any(a => Scopes.Contains(a.Name.LocalName)))
+                .SelectMany(e => e.Attributes()).Select(a => Path(a.Value)).Where(p => p != null);
+
+        /// <summary>The paths bound in a scope that its DataContext's type lacks.</summary>
+        private static IEnumerable<string> Unbound(XElement scope, TypeReference type) =>
+            Paths(scope).Where(p => p.Split('.').Aggregate(type, (t, name) => t == null ? null : Property(t, name)?.PropertyType) == null).ToList();
+
+        /// <summary>A property of a type, its base types or (for an interface) the interfaces that it extends.</summary>
+        private static PropertyDefinition Property(TypeReference type, string name) => ExaminationViewsTests.Property(type, name)
+            ?? (type.Scope == ExaminationViewsTests.Library ? type.Resolve() : null)?.Interfaces.Select(i => Property(i, name)).FirstOrDefault(p => p != null);
+    }
+}
