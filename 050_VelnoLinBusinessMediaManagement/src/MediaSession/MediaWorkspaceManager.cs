@@ -28,6 +28,11 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
         /// </summary>
         private readonly List<IMediaWorkspacePrototype> _mediaWorkspaceCatalog = new List<IMediaWorkspacePrototype>();
 
+        public MediaWorkspaceManager(ILoggerService loggerService)
+        {
+            _logger = loggerService.GetLogger(GetType());
+        }
+
         /// <inheritdoc />
         public event EventHandler<WorkspacePrototypeAddedEventArgs> WorkspacePrototypeAdded;
 

@@ -17,7 +17,13 @@ namespace VelnoLin.Presentation.Model.MediaFrame
     {
         private readonly QuaraRix _container;
         private readonly ILogger _logger;
-        private readonly List<Action<IMediaFrameViewModel>> _creationHooks;
+        private readonly List<Action<IMediaFrameViewModel>> _creationHooks = new List<Action<IMediaFrameViewModel>>();
+
+        public MediaFrameViewModelFactory(QuaraRix container, ILoggerService loggerService)
+        {
+            _container = container;
+            _logger = loggerService.GetLogger(GetType());
+        }
 
         /// <summary>
         /// The container is keyed by the model's runtime type name, so each model type needs its
