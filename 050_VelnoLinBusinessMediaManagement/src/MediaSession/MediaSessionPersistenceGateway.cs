@@ -58,6 +58,21 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
         #endregion
 
+        public MediaSessionPersistenceGateway(IMediaSessionDataService mediaSessionDataService, IChunkService chunkService, IRenderService renderService,
+            IImageRepoCacheController imageRepoCacheController, ISecureMediaShare mediaShare, ILocker locker, INamespaceRepository namespaceRepository,
+            ILoggerService loggerService, INotificationSendingManager notificationSendingManager)
+        {
+            _mediaSessionDataService = mediaSessionDataService;
+            _chunkService = chunkService;
+            _renderService = renderService;
+            _imageRepoCacheController = imageRepoCacheController;
+            _mediaShare = mediaShare;
+            _locker = locker;
+            _namespace = namespaceRepository.GetNamespaceFor(MediaSessionPersistenceNamespaceName);
+            _logger = loggerService.GetLogger(GetType());
+            _notificationSendingManager = notificationSendingManager;
+        }
+
         #region Other Methods
         public IReadOnlyCollection<MediaSessionSummary> GetSessionsForPatient(Guid patientGuid, bool includeDeleted)
         {

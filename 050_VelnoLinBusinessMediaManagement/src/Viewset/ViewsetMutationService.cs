@@ -29,6 +29,18 @@ namespace VelnoLin.Business.MediaManagement.Viewset
         private readonly IViewsetHandlingHelper _viewsetHandlingHelper;
         private readonly ILogger _logger;
 
+        public ViewsetMutationService(IMediaManager mediaManager, IMediaSummaryGateway mediaSummaryGateway, IMediaSummaryContainerBuilder mediaSummaryContainerBuilder,
+            IOrderManager orderManager, IViewsetRepository viewsetRepository, IViewsetHandlingHelper viewsetHandlingHelper, ILoggerService loggerService)
+        {
+            _mediaManager = mediaManager;
+            _mediaSummaryGateway = mediaSummaryGateway;
+            _mediaSummaryContainerBuilder = mediaSummaryContainerBuilder;
+            _orderManager = orderManager;
+            _viewsetRepository = viewsetRepository;
+            _viewsetHandlingHelper = viewsetHandlingHelper;
+            _logger = loggerService.GetLogger(GetType());
+        }
+
         /// <summary>
         /// Order matters here. Preconditions are checked before anything is loaded. Restore or
         /// delete runs before regions are adapted, and detaching runs before attaching. Metadata is

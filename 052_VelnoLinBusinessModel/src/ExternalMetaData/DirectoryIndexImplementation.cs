@@ -7,8 +7,8 @@ namespace VelnoLin.Business.Model.ExternalMetaData
 {
     internal class DirectoryIndexImplementation
     {
-        private readonly List<string> _indexedDirs;
-        private readonly List<string> _rootDirectories;
+        private readonly List<string> _indexedDirs = new List<string>();
+        private readonly List<string> _rootDirectories = new List<string>();
 
         internal IReadOnlyCollection<string> GetFlatDirectoryFullNames()
         {

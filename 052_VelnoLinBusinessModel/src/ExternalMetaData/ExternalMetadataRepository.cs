@@ -6,6 +6,8 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.IO;
 
 namespace VelnoLin.Business.Model.ExternalMetaData
 {
@@ -19,6 +21,17 @@ namespace VelnoLin.Business.Model.ExternalMetaData
       private readonly string _mediaSharePath;
       private readonly DirectoryIndexQueingWrapper _directoryIndex;
 
+      /// <summary>
+      /// The index holds the target folders of both metadata systems on the media share (Metadata\namespace\bucket\guid,
+      /// Metadata.KeyValueStore\bucket\guid), kept up to date by the share's folder events.
+      /// </summary>
+      public ExternalMetadataRepository(IMediaShare mediaShare, IDirectoryWatcher directoryWatcher)
+      {
+         _mediaSharePath = mediaShare.UncPath;
+         _directoryIndex = new DirectoryIndexQueingWrapper(directoryWatcher);
+         _directoryIndex.AddPath(Path.Combine(_mediaSharePath, PathGenerator.RootPath), 2);
+         _directoryIndex.AddPath(Path.Combine(_mediaSharePath, KeyValue.KeyValueStore.RootPath), 1);
+      }
 
       /// <summary>
       /// Key-value results come first, then SQL results.

@@ -232,6 +232,7 @@ namespace VelnoLin.Shell.Docking
             HasItems = false;
             floatingWindows = new Dictionary<IDockModel, FloatingWindow>();
             items.CollectionChanged += HandleCollectionChanged;
+            CloseWindowCommand = new VelnoLin.Presentation.Common.Commands.FenterixUICommand(HandleWindowClose);
         }
 
         /// <summary>

@@ -16,6 +16,12 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions
         private readonly IMediaSummaryGateway _summaryGateway;
         private readonly IMediaSummaryContainerBuilder _containerBuilder;
 
+        public MediaBaseModelToSummaryHelper(IMediaSummaryGateway summaryGateway, IMediaSummaryContainerBuilder containerBuilder)
+        {
+            _summaryGateway = summaryGateway;
+            _containerBuilder = containerBuilder;
+        }
+
         /// <inheritdoc cref="IMediaBaseModelToSummaryHelper"/>
         public IMediaSummaryContainer GetMediaContainerForRepresentative(IMediaBaseModel context)
         {

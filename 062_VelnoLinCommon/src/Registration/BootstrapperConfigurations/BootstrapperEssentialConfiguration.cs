@@ -408,6 +408,11 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
                 .DefineTypedMetadata<MediaSessionModel, MetaObject>(nameof(MediaSessionModel), nameof(MetaObject))
                 .DefineTypedMetadata<IMediaSessionModel, HashBag>(nameof(MediaSessionModel), "PersistenceHashBag");
 
+            // The viewset repository keeps a viewset scan's layout and an order's view box in one namespace.
+            ((INamespaceDefiner)namespaceRepository).DefineNamespaceFor(ViewsetRepository.ViewsetNamespace)
+                .DefineTypedMetadata<IScanModel, VelnoLin.Data.Dto.Viewsets.ViewsetDto>(nameof(IScanModel), nameof(VelnoLin.Data.Dto.Viewsets.ViewsetDto))
+                .DefineTypedMetadata<IOrderModel, VelnoLin.Data.Dto.Viewsets.ViewBoxDto>(nameof(IOrderModel), nameof(VelnoLin.Data.Dto.Viewsets.ViewBoxDto));
+
             ((INamespaceDefiner)namespaceRepository).DefineNamespaceFor("FENTERIX.Internal.Diagnosis")
                 .DefineTypedMetadata<IFindingModel, ViewFocusStateMetaData>(nameof(IFindingModel), nameof(ViewFocusStateMetaData));
 

@@ -1,0 +1,125 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Collections.Generic;
+using ImpromptuInterface;
+using Microsoft.Practices.Unity;
+using VelnoLin;
+using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+using VelnoLin.Business.MediaManagement.Contracts.Viewset;
+using VelnoLin.Business.Model.Contracts.ExternalMetadata;
+using VelnoLin.Data.Dto.Viewsets;
+using VelnoLin.Common.Registration;
+using VelnoLin.Data.PatientManagement;
+using VelnoLin.Data.Services.Contracts.Events;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Events.Contracts;
+using VelnoLin.Tools.Extensions.Modularity;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The classes whose fields only their constructors set, as the bootstrapper joins them for a client in the
+    /// Standalone role (the server's data layer in-process) up to the essential layer, on the SQLite database of
+    /// <see cref="DataLayerSqliteTests"/> and the media share of <see cref="MediaLayerTests"/>.
+    /// </summary>
+    [Collection("SQLite data layer")]
+    public class ConstructedServicesTests : IClassFixture<ConstructedServicesTests.Program>
+    {
+        private readonly Program _program;
+
+        public ConstructedServicesTests(Program program) => _program = program;
+
+        public sealed class Program : IDisposable
+        {
+            private readonly FenterixBootstrapper _bootstrapper;
+
+            public Program()
+            {
+                Assert.Equal(string.Empty, DataLayerSqliteTests.Database.Value.Error);
+                _ = MediaLayerTests.MediaShareFolder.Value;
+                TestCertificates.EnsureDataEncryptionInstalled();
+                File.Copy(DataLayerSqliteTests.ConfigFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg"), true);
+                StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
+                _bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()),
+                    "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Standalone);
+                _bootstrapper.Run();
+            }
+
+            public QuaraRix Container => _bootstrapper.Container;
+
+            public void Dispose()
+            {
+                var unity = Container.Resolve<IUnityContainer>();
+                var token = (IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
+                    .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(unity.Resolve<LegacyPatientDataService>());
+                new FenterixEventAggregator().GetEvent<UpdateLastMediaEvent>().Unsubscribe(token);
+                _bootstrapper.Shutdown();
+            }
+        }
+
+        /// <summary>
+        /// What the client's modules do at start-up (the light desk, compare and 3D modules register their workspace
+        /// prototypes, whose classes are WPF's, so a plain prototype stands in for them): the workspace manager takes
+        /// each into its catalog once and announces it.
+        /// </summary>
+        [Fact]
+        public void AWorkspacePrototypeRegistersOnceWithTheWorkspaceManager()
+        {
+            var calls = new ProgramsTests.Calls();
+            calls.Answers["get_LogicalTypeName"] = _ => "CompareDesk";
+            var prototype = calls.ActLike<IMediaWorkspacePrototype>();
+            calls.Answers["Equals"] = other => ReferenceEquals(other[0], prototype);
+            var manager = _program.Container.Resolve<IMediaWorkspaceManager>();
+            var announced = 0;
+            manager.WorkspacePrototypeAdded += (sender, args) => announced++;
+
+            manager.RegisterPrototype(prototype);
+            manager.RegisterPrototype(prototype);
+
+            Assert.Contains(prototype, manager.MediaWorkspaceCatalog);
+            Assert.Equal(1, announced);
+        }
+
+        /// <summary>
+        /// A medium's metadata is stored on the media share through the chunk service and its namespace, read back and
+        /// deleted; each store and delete asks the external metadata repository for the target's streams.
+        /// </summary>
+        [Fact]
+        public void AMediasMetadataIsStoredReadAndDeletedThroughItsNamespace()
+        {
+            var media = _program.Container.Resolve<INamespaceRepository>().GetNamespaceFor(MediaBaseModelConstants.GenericMetadataNamespaceName);
+            var guid = Guid.NewGuid();
+
+            media.StoreMetadataFor(new MediaBaseMetadata { Name = "Bitewing", CustomRegion = "17" }, typeof(IMediaBaseModel), guid);
+
+            var stored = (MediaBaseMetadata)media.LoadMetadataFor(guid, typeof(IMediaBaseModel), typeof(MediaBaseMetadata));
+            Assert.Equal(("Bitewing", "17"), (stored.Name, stored.CustomRegion));
+            Assert.NotEmpty(media.DeleteMetadataFor(guid, typeof(IMediaBaseModel), typeof(MediaBaseMetadata)));
+            Assert.False(media.HasMetadataFor(guid, typeof(IMediaBaseModel), typeof(MediaBaseMetadata)));
+        }
+
+        /// <summary>
+        /// The viewset repository, as the V5 viewset routes (GET, PUT) and the viewset mutation service use it, keeps a
+        /// viewset scan's layout in the viewset namespace.
+        /// </summary>
+        [Fact]
+        public void AViewsetsLayoutIsSavedAndLoadedThroughTheViewsetRepository()
+        {
+            var repository = _program.Container.Resolve<IViewsetRepository>();
+            var scan = Guid.NewGuid();
+            var layout = new ViewsetDto { AssociatedMediaDescriptorName = "Viewset.Status4", ViewBoxes = new List<ViewBoxDto> { new ViewBoxDto { AnatomicRegion = "18", AssociatedImageGuid = Guid.NewGuid() } } };
+
+            repository.SaveMetadata(scan, layout);
+
+            var loaded = repository.LoadMetadata(scan);
+            Assert.Equal("Viewset.Status4", loaded.AssociatedMediaDescriptorName);
+            Assert.Equal((layout.ViewBoxes[0].AnatomicRegion, layout.ViewBoxes[0].AssociatedImageGuid), (loaded.ViewBoxes.Single().AnatomicRegion, loaded.ViewBoxes.Single().AssociatedImageGuid));
+        }
+    }
+}
