@@ -25,9 +25,11 @@ using Evvovik.Sidexis.Business.Common.Workflow;
 using Evvovik.Sidexis.Business.KeyboardCommandManager;
 using Evvovik.Sidexis.Business.KeyboardCommandManager.Contracts;
 using Evvovik.Sidexis.Presentation.Common.Contracts.MediaWorkspaceNavigation;
+using Evvovik.Sidexis.Presentation.Common.Contracts.Traybar;
 using Evvovik.Sidexis.Presentation.Common.MediaWorkspceNavigation;
 using Evvovik.Sidexis.Presentation.Common.PatientSession;
 using Evvovik.Sidexis.Presentation.Common.Reporting;
+using Evvovik.Sidexis.Presentation.Common.Traybar;
 using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
@@ -91,6 +93,9 @@ namespace Evvovik.Sidexis.Client
             container.Register<IMediaGalleryViewModel, MediaGalleryViewModel>();
             container.Register<ISessionGallery, SessionGallery>();
             container.Register<ISessionGalleryViewModel, SessionGalleryViewModel>();
+            // The tray icon of a V1/V2 plug-in (IViewService.RegisterTrayIcon), which the layout manager creates.
+            container.Register<ICommandTraybarItemView, CommandTraybarItemView>();
+            container.Register<ICommandTraybarItemViewModel, CommandTraybarItemViewModel>();
             // One instance: ConfigureRegionAdapterMappings maps it for the dock hosts.
             container.RegisterSingletonInstance<IDockHostAdapter, DockHostAdapter>();
 

@@ -1,4 +1,9 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using VelnoLin.Presentation.Common;
+using VelnoLin.Shell.Contracts.Help;
+using VelnoLin.Tools.Context;
 using VelnoLin.Tools.Extensions.Commands.Contracts;
 using Evvovik.Presentation.Sidexis3GApp.Contracts.MenuBar;
 
@@ -6,9 +11,51 @@ namespace Evvovik.Presentation.Sidexis3GApp.MenuBar
 {
     /// <summary>
     /// View model of the menu bar in the workflow's top area; its model is the command manager whose commands the bar
-    /// offers.
+    /// offers: the global ones (Guid.Empty) of the menu's categories, in their OrderHint order, again whenever the
+    /// registered commands change. The help item offers the help manager's global help items as its command's parameter.
     /// </summary>
     public class MenuBarViewModel : ViewModelBase<IFenterixCommandManager>, IMenuBarViewModel
     {
+        private readonly IHelpManager _helpManager;
+        private IList<CommandViewModel> _commands = new List<CommandViewModel>();
+
+        public MenuBarViewModel(IHelpManager helpManager)
+        {
+            _helpManager = helpManager;
+        }
+
+        public IList<CommandViewModel> Commands
+        {
+            get { return _commands; }
+            private set { CompareSetRaiseProperty(ref _commands, value); }
+        }
+
+        public IEnumerable<HelpItem> HelpItems
+        {
+            get { return _helpManager.AvailableGlobalHelpItems; }
+        }
+
+        protected override void ModelChanged(IFenterixCommandManager oldModel, IFenterixCommandManager newModel)
+        {
+            if (oldModel != null)
+                oldModel.RegisteredCommandsChanged -= OnRegisteredCommandsChanged;
+            if (newModel != null)
+                newModel.RegisteredCommandsChanged += OnRegisteredCommandsChanged;
+            OnRegisteredCommandsChanged(newModel, EventArgs.Empty);
+        }
+
+        protected override void Dispose(bool isDisposing)
+        {
+            if (isDisposing && Model != null)
+                Model.RegisteredCommandsChanged -= OnRegisteredCommandsChanged;
+        }
+
+        private void OnRegisteredCommandsChanged(object sender, EventArgs e)
+        {
+            Commands = Model == null ? new List<CommandViewModel>()
+                : Model.GetRegisteredCommands(Guid.Empty)
+                    .Where(command => command.Category == ContextCategory.Controls || command.Category == ContextCategory.Settings)
+                    .OrderBy(command => int.Parse(command.OrderHint)).Select(command => new CommandViewModel(command)).ToList();
+        }
     }
 }
