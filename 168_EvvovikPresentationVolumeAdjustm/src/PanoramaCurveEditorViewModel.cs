@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Windows.Media.Media3D;
 using VelnoLin.Business.MediaManagement.Contracts.BaseTypes;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
@@ -32,15 +31,13 @@ namespace Evvovik.Presentation.VolumeAdjustment
             PanoramaFrame = mediaFrameViewModelFactory.CreateViewModel(model.MediaFramePanoramaModel);
             AxialFrame = mediaFrameViewModelFactory.CreateViewModel(model.MediaFrameVolumeAxialModel);
 
-            // A region set on the frame, here, by a preset or by the frame's own interaction, shows as a new Rotation,
-            // curve and control points.
+            // A region set on the frame, here, by a preset or by the frame's own interaction, shows as a new Rotation
+            // and curve.
             _changeListener.Attach(PanoramaRegionFrame, () => PanoramaRegionFrame.EffectivePanoramaRegion,
                 () =>
                 {
                     RaisePropertyChanged(() => Rotation);
                     RaisePropertyChanged(nameof(PanoramaCurve));
-                    RaisePropertyChanged(nameof(ControlPoints));
-                    RaisePropertyChanged(nameof(IsModified));
                 });
         }
 
@@ -60,13 +57,6 @@ namespace Evvovik.Presentation.VolumeAdjustment
                     _model.LoadAndSetSpline(value);
             }
         }
-
-        /// <summary>
-        /// The curve's control points as they lie in the volume: rotated and moved.
-        /// </summary>
-        public IEnumerable<Point3D> ControlPoints => PanoramaRegionFrame.EffectivePanoramaRegion.Spline.TransformedControlPoints;
-
-        public bool IsModified => _model.IsModified;
 
         public double Rotation
         {

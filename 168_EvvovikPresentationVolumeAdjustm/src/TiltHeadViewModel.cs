@@ -1,3 +1,4 @@
+using System;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Types;
@@ -7,8 +8,9 @@ using Evvovik.Presentation.VolumeAdjustment.Contracts;
 namespace Evvovik.Presentation.VolumeAdjustment
 {
     /// <summary>
-    /// View model of the tilt head step: it hands the view's adjustment flag to the model and passes the model's
-    /// changes of it on to the view.
+    /// View model of the tilt head step: it shows the model's two ceph projections, turns the model's tilt correction
+    /// by the view's angle, hands the view's adjustment flag to the model and passes the model's changes of it on to the
+    /// view.
     /// </summary>
     public class TiltHeadViewModel : NotifyPropertyChangedBase, ITiltHeadViewModel
     {
@@ -20,7 +22,27 @@ namespace Evvovik.Presentation.VolumeAdjustment
         {
             _model = model;
             _talkThroughListener = talkThroughListener;
+            CephApFrame = mediaFrameViewModelFactory.CreateViewModel(model.CephApModel);
+            CephLateralFrame = mediaFrameViewModelFactory.CreateViewModel(model.CephLateralModel);
             _talkThroughListener.AttachPassThrough(_model, m => m.IsAdjustmentInProgress, this);
+        }
+
+        public IMediaFrameViewModel CephApFrame { get; }
+
+        public IMediaFrameViewModel CephLateralFrame { get; }
+
+        /// <summary>
+        /// The tilt in the frontal (ceph AP) view in degrees: the correction's rotation around the y axis, the
+        /// frontal view's depth axis; the correction's other rotations and its translation stay.
+        /// </summary>
+        public double Angle
+        {
+            get { return _model.TiltCorrection.Pitch * 180 / Math.PI; }
+            set
+            {
+                var tilt = _model.TiltCorrection;
+                _model.TiltCorrection = new Pose3D(tilt.Roll, value * Math.PI / 180, tilt.Yaw, tilt.X, tilt.Y, tilt.Z);
+            }
         }
 
         public bool IsAdjustmentInProgress

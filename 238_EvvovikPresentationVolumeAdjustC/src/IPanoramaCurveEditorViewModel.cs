@@ -28,10 +28,5 @@ namespace Evvovik.Presentation.VolumeAdjustment.Contracts
         /// The preset that the current curve matches (null for none); setting one loads its curve.
         /// </summary>
         string PanoramaCurve { get; set; }
-
-        /// <summary>
-        /// Whether the curve differs from the volume's default one.
-        /// </summary>
-        bool IsModified { get; }
     }
 }

@@ -1,5 +1,6 @@
 using System;
 using System.ComponentModel;
+using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 
 namespace Evvovik.Presentation.VolumeAdjustment.Contracts
 {
@@ -9,5 +10,14 @@ namespace Evvovik.Presentation.VolumeAdjustment.Contracts
     public interface ITiltHeadViewModel : INotifyPropertyChanged, IDisposable
     {
         bool IsAdjustmentInProgress { get; set; }
+
+        IMediaFrameViewModel CephApFrame { get; }
+
+        IMediaFrameViewModel CephLateralFrame { get; }
+
+        /// <summary>
+        /// Tilt of the head in the frontal view in degrees.
+        /// </summary>
+        double Angle { get; set; }
     }
 }

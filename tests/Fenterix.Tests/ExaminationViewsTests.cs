@@ -13,12 +13,14 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The views of the 3D examination (158) and of the volume adjustment's panorama curve step (168). WPF does not load
+    /// The views of the 3D examination (158) and of the volume adjustment's tilt head and panorama curve steps (168). WPF does not load
     /// under Mono: the views and dictionaries are read as XML, the view models and layouts with Cecil.
     /// </summary>
     public class ExaminationViewsTests
     {
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+        private const string VolumeAdjustment = "168_EvvovikPresentationVolumeAdjustm/src";
+        private static readonly XNamespace Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
         private const string FrameViewModel = "VelnoLin.Presentation.Model.Contracts.MediaFrame.IMediaFrameViewModel";
 
         private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
@@ -74,26 +76,82 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The tab that the volume adjustment opens on shows the curve editor's view over the screen view model's editor,
-        /// which binds the curve presets, the rotation and both frames of the view model.
+        /// which binds the curve presets and both frames of the view model, and turns the curve with the first commit's
+        /// rotator: the view's code hands it the view model (a plain property, which no binding sets), and it turns
+        /// around the centre of an element of the view, with an image to take the mouse.
         /// </summary>
         [Fact]
         public void ThePanoramaTabShowsTheCurveEditor()
         {
-            var screen = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "168_EvvovikPresentationVolumeAdjustm/src/VolumeAdjustmentScreenView.xaml")).Root;
             var initial = Library.GetType("Evvovik.Presentation.VolumeAdjustment.VolumeAdjustmentScreenViewModel").Methods.Single(m => m.IsConstructor)
                 .Body.Instructions.Single(i => (i.Operand as FieldReference)?.Name == "_currentTabIndex").Previous;
-            var initialTab = initial.Operand is sbyte index ? index : initial.OpCode.Code - Code.Ldc_I4_0;
-            var tab = screen.Descendants(XName.Get("TabItem", Presentation)).ElementAt(initialTab).Elements().Single();
+            var (tab, view, viewType) = ScreenTab(initial.Operand is sbyte index ? index : initial.OpCode.Code - Code.Ldc_I4_0);
             Assert.Equal("{Binding PanoramaCurveEditorViewModel}", (string)tab.Attribute("DataContext"));
-            var viewType = tab.Name.NamespaceName.Substring("clr-namespace:".Length) + "." + tab.Name.LocalName;
-            var view = Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, "168_EvvovikPresentationVolumeAdjustm/src"), "*.xaml").Select(XDocument.Load)
-                .Single(x => (string)x.Root.Attribute(XName.Get("Class", "http://schemas.microsoft.com/winfx/2006/xaml")) == viewType);
-            var bound = view.Descendants().SelectMany(e => e.Attributes()).Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value)
-                .Where(p => p.Length > 0).ToList();
+            var bound = Bound(view);
             var viewModel = Library.GetType(typeof(PanoramaCurveEditorViewModel).FullName);
             Assert.Empty(bound.Where(p => Property(viewModel, p) == null));
-            Assert.Empty(new[] { "PanoramaCurveNames", "PanoramaCurve", "Rotation", "PanoramaFrame", "AxialFrame" }.Except(bound));
+            Assert.Empty(new[] { "PanoramaCurveNames", "PanoramaCurve", "PanoramaFrame", "AxialFrame" }.Except(bound));
+
+            var rotator = view.Descendants().Single(e => TypeOf(e) == $"{typeof(TiltHeadViewModel).Namespace}.{nameof(PanoramaCurveRotatorView)}");
+            Assert.NotEmpty(ClientContainerTests.Calls(viewType, m => m.Name == "set_ViewModel" && m.DeclaringType.Name == nameof(PanoramaCurveRotatorView)));
+            var names = view.Descendants().Select(e => (string)e.Attribute(Xaml + "Name")).ToList();
+            Assert.All(new[] { "TargetControlWidth", "TargetControlHeight" },
+                size => Assert.Contains(Regex.Match((string)rotator.Attribute(size) ?? "", @"ElementName=(\w+)").Groups[1].Value, names));
+            var image = (string)XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, VolumeAdjustment, "PanoramaCurveRotatorView.xaml")).Descendants()
+                .Single(e => (string)e.Attribute(Xaml + "Name") == "rotImg").Attribute("Source") ?? "";
+            Assert.Contains(image.Substring(image.IndexOf(";component/", StringComparison.Ordinal) + 11).ToLowerInvariant(), ModuleResourceDictionaryTests.LibraryResources());
         }
+
+        /// <summary>
+        /// The tilt head tab shows the tilt head view over the screen view model's tilt head view model: each ceph
+        /// presenter shows a frame that the view model's constructor has the frame factory build from one of the model's
+        /// two ceph projections, with the media frame template of 088's dictionary, which the view merges (the thick slice
+        /// view has no default style); the rotation control's angle is bound, and all that the view binds the view
+        /// model has.
+        /// </summary>
+        [Fact]
+        public void TheTiltHeadTabShowsTheCephFramesAndTakesTheAngle()
+        {
+            var (tab, view, _) = ScreenTab(0);
+            Assert.Equal("{Binding TiltHeadViewModel}", (string)tab.Attribute("DataContext"));
+            var viewModel = Library.GetType(typeof(TiltHeadViewModel).FullName);
+            Assert.Empty(Bound(view).Where(p => Property(viewModel, p) == null));
+            Assert.Equal("{Binding Angle}", (string)view.Descendants().Single(e => TypeOf(e) == $"{viewModel.Namespace}.{nameof(RotationControl)}").Attribute("Angle"));
+
+            var dictionary = ThemeDictionaryTests.LinkedPages().TryGetValue(((string)view.Descendants().Single(e => e.Name.LocalName == "ResourceDictionary").Attribute("Source"))
+                .Replace("/Fenterix;component/", ""), out var page) ? XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, page)) : null;
+            var thickSliceTemplate = (string)dictionary?.Descendants().Single(e => e.Name.LocalName == "MediaFrameVolThickSliceView").Attribute("Template");
+            var constructor = viewModel.Methods.Single(m => m.IsConstructor).Body.Instructions;
+            var projections = new List<string>();
+            foreach (var presenter in view.Descendants().Where(e => e.Name.LocalName == "MediaFrameVolThickSliceView"))
+            {
+                Assert.Equal(thickSliceTemplate, (string)presenter.Attribute("Template"));
+                var frame = Regex.Match((string)presenter.Attribute("DataContext") ?? "", @"^\{Binding (\w+)\}$").Groups[1].Value;
+                var set = constructor.Single(i => (i.Operand as FieldReference)?.Name == $"<{frame}>k__BackingField");
+                Assert.Equal("CreateViewModel", ((MethodReference)set.Previous.Operand).Name);
+                projections.Add(((MethodReference)set.Previous.Previous.Operand).Name);
+            }
+
+            Assert.Equal(new[] { "get_CephApModel", "get_CephLateralModel" }, projections.OrderBy(p => p));
+        }
+
+        /// <summary>The screen's tab's content, and the view (the root of its page) and view type that it names.</summary>
+        private static (XElement Tab, XElement View, TypeDefinition ViewType) ScreenTab(int index)
+        {
+            var screen = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, VolumeAdjustment, "VolumeAdjustmentScreenView.xaml")).Root;
+            var tab = screen.Descendants(XName.Get("TabItem", Presentation)).ElementAt(index).Elements().Single();
+            var view = Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, VolumeAdjustment), "*.xaml").Select(XDocument.Load)
+                .Single(x => (string)x.Root.Attribute(Xaml + "Class") == TypeOf(tab)).Root;
+            return (tab, view, Library.GetType(TypeOf(tab)));
+        }
+
+        /// <summary>The full name of the type that a XAML element of a clr-namespace names.</summary>
+        private static string TypeOf(XElement element) =>
+            element.Name.NamespaceName.StartsWith("clr-namespace:") ? element.Name.NamespaceName.Substring("clr-namespace:".Length).Split(';')[0] + "." + element.Name.LocalName : null;
+
+        /// <summary>The properties that the view's plain bindings ({Binding Name}) name.</summary>
+        private static List<string> Bound(XElement view) =>
+            view.Descendants().SelectMany(e => e.Attributes()).Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value).Where(p => p.Length > 0).ToList();
 
         /// <summary>The full name of the type that a data template's DataType names ({x:Type prefix:Name}).</summary>
         private static string DataType(XElement template)
