@@ -5,7 +5,9 @@
 // here. Empty names count as no name, as in Unity 2. Where Unity 5 differs, the registrations keep Unity 2/3's rules:
 // a type registered with no type to map from keeps the registration it has; a lifetime belongs to the class that a
 // registration builds (or the type an instance is registered under) and its name, so the mappings to one class share
-// it and a registration without a lifetime keeps the class's; a mapping to an array is all named registrations of its
+// it and a registration without a lifetime keeps the class's, and the class resolved as itself (or as a constructor's
+// parameter) has it too: where the class has no registration of its own under that name, it is registered as itself
+// with the class's lifetime (a registration that the container's checks and list leave out); a mapping to an array is all named registrations of its
 // element type, which Unity 5 resolves itself.
 using System;
 using System.Collections.Generic;
@@ -54,6 +56,8 @@ namespace Microsoft.Practices.Unity
         private readonly List<IDisposable> _lifetimeManagers = new List<IDisposable>();
         // The lifetime of each class (or instance type) and name, as Unity 2/3 keeps it; Unity 5's registrations ask it through ClassLifetime.
         private readonly Dictionary<Tuple<Type, string>, global::Unity.Lifetime.LifetimeManager> _lifetimes = new Dictionary<Tuple<Type, string>, global::Unity.Lifetime.LifetimeManager>();
+        // The classes and names registered as themselves only for a mapping's lifetime, which Unity 2/3 would not count as registered.
+        private readonly HashSet<Tuple<Type, string>> _classesOnly = new HashSet<Tuple<Type, string>>();
 
         public UnityContainer() : this(new global::Unity.UnityContainer(), null)
         {
@@ -81,15 +85,37 @@ namespace Microsoft.Practices.Unity
         public IUnityContainer Parent => _parent;
 
         public IEnumerable<ContainerRegistration> Registrations =>
-            _inner.Registrations.Select(r => new ContainerRegistration(r.RegisteredType, r.MappedToType, r.Name)).ToList();
+            _inner.Registrations.Where(r => r.RegisteredType != r.MappedToType || !IsClassOnly(r.RegisteredType, r.Name))
+                .Select(r => new ContainerRegistration(r.RegisteredType, r.MappedToType, r.Name)).ToList();
 
-        internal bool IsRegistered(Type t, string name) => _inner.IsRegistered(t, NoEmpty(name));
+        internal bool IsRegistered(Type t, string name) => _inner.IsRegistered(t, NoEmpty(name)) && !IsClassOnly(t, NoEmpty(name));
+
+        private bool IsClassOnly(Type type, string name)
+        {
+            lock (_classesOnly)
+            {
+                if (_classesOnly.Contains(Tuple.Create(type, name)))
+                {
+                    return true;
+                }
+            }
+
+            return _parent?.IsClassOnly(type, name) == true;
+        }
 
         public IUnityContainer RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers)
         {
             name = NoEmpty(name);
             var members = (injectionMembers ?? new InjectionMember[0]).Select(m => m.ToUnity()).ToArray();
             Keep(lifetimeManager);
+            if (from == null || from == to)
+            {
+                lock (_classesOnly)
+                {
+                    _classesOnly.Remove(Tuple.Create(to, name));
+                }
+            }
+
             if (to.ContainsGenericParameters)
             {
                 // Unity 5 gives each closed type of an open one its own lifetime.
@@ -105,6 +131,16 @@ namespace Microsoft.Practices.Unity
             if (lifetimeManager != null)
             {
                 SetLifetime(to, name, LifetimeBridge.ForType(lifetimeManager));
+                if (from != null && from != to && !to.IsArray && !_inner.IsRegistered(to, name))
+                {
+                    // Unity 2/3 keeps the lifetime under the class that the mapping builds, with the constructor that it names.
+                    lock (_classesOnly)
+                    {
+                        _classesOnly.Add(Tuple.Create(to, name));
+                    }
+
+                    _inner.RegisterType(to, to, name, new ClassLifetime(this, to, name), (injectionMembers ?? new InjectionMember[0]).OfType<InjectionConstructor>().Select(m => m.ToUnity()).ToArray());
+                }
             }
 
             if (to.IsArray && from != null && from != to)
@@ -122,6 +158,11 @@ namespace Microsoft.Practices.Unity
         {
             name = NoEmpty(name);
             Keep(lifetime);
+            lock (_classesOnly)
+            {
+                _classesOnly.Remove(Tuple.Create(t, name));
+            }
+
             SetLifetime(t, name, (global::Unity.Lifetime.LifetimeManager)LifetimeBridge.ForInstance(lifetime));
             _inner.RegisterInstance(t, name, instance, new ClassLifetime(this, t, name));
             return this;

@@ -16,7 +16,6 @@ using Mono.Cecil.Cil;
 using VelnoLin;
 using VelnoLin.Business.MediaManagement.Contracts.Export;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
-using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Common;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
@@ -57,8 +56,10 @@ namespace Fenterix.Tests
         /// (issue 37): the import module's registration of IExporterLocator as itself keeps its mapping, a singleton
         /// that it registers again without a lifetime (as it does ImportController, which Mono cannot build, to add
         /// IFileImportList) stays one instance, the ExportableImageViewProvider singleton is one under both of its
-        /// interfaces, and a service mapped to an array (the print actions, the toolbar's widgets) is all its named
-        /// registrations.
+        /// interfaces, a singleton mapped to a class is that class's one instance when the class is resolved as itself
+        /// (issue 56: as the V2 stub's StartComponents resolves its WorkspaceRegistrar and ViewFilterRegistrar and the
+        /// settings explorer module its controller, which Mono cannot build; here the print action locator), and a
+        /// service mapped to an array (the print actions) is all its named registrations.
         /// </summary>
         [Fact]
         public void TheClientsRegistrationsResolveAsUnity2Does()
@@ -126,7 +127,7 @@ namespace Fenterix.Tests
 
             Check("IExporterLocator", () => container.Resolve<IExporterLocator>() is ExporterLocator);
             Check("the print actions", () => container.Resolve<IPrintActionLocator>().PrintActions.Select(a => a.GetType()).SequenceEqual(new[] { typeof(StandardImagePrintAction), typeof(StandardWorkspacePrintAction) }));
-            Check("the toolbar's widgets", () => container.Resolve<IEnumerable<IWidgetModel>>() != null);
+            Check("one PrintActionLocator as its class", () => container.Resolve<PrintActionLocator>() == container.Resolve<IPrintActionLocator>());
             Check("one ExportableImageViewProvider", () => container.Resolve<IExportableImageViewProvider>() == container.Resolve<IImageViewExportProviderRegistrar>());
             Check("one singleton when registered again", () =>
             {

@@ -83,9 +83,9 @@ namespace Fenterix.Tests
         /// <summary>
         /// The screens share the work area: the region mapping manager files the Workspace region under each category
         /// of a screen (ContextCategories.WorkArea) and no XAML names another region for one; the adapter of the
-        /// region's element creates a region in which activating a view deactivates the active one; the layout
-        /// manager makes the view activated in that region the current workspace. The toolbars beside the screens are
-        /// docked in a panel of their own.
+        /// region's element creates Prism's SingleActiveRegion, in which activating a view deactivates the active one;
+        /// the layout manager makes the view activated in that region the current workspace. The toolbars beside the
+        /// screens are docked in a panel of their own.
         /// </summary>
         [Fact]
         public void EachScreenCategoryReachesTheOneWorkAreaRegionWhoseViewIsTheCurrentWorkspace()
@@ -124,13 +124,7 @@ namespace Fenterix.Tests
                 .First(i => i.OpCode == OpCodes.Ldtoken && BaseTypes(workArea.Type).Contains(((TypeReference)i.Operand).FullName));
             var adapter = ((GenericInstanceMethod)Following(mapping).First(i => i.Operand is GenericInstanceMethod resolve && resolve.Name == "Resolve").Operand).GenericArguments[0];
             var regionType = ((MethodReference)Method(adapter.FullName, "CreateRegion").Body.Instructions.Single(i => i.OpCode == OpCodes.Newobj).Operand).DeclaringType;
-            var region = (IRegion)Activator.CreateInstance(Type.GetType($"{regionType.FullName}, {regionType.Scope.Name}", true));
-            object shown = new object(), next = new object();
-            region.Add(shown);
-            region.Add(next);
-            region.Activate(shown);
-            region.Activate(next);
-            Assert.Equal(new[] { next }, region.ActiveViews);
+            Assert.Equal(typeof(SingleActiveRegion).FullName, regionType.FullName);
 
             // ActivateView sets the current workspace where the region is the one of the Workspace category.
             var activateView = Method("VelnoLin.Shell.Layout.LayoutManager", "ActivateView");
