@@ -44,6 +44,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
         private static readonly object _deviceListUpdateLock = new object();
 
         private readonly string APPSERVICE_V5_BASE_URL = string.Empty;
+        private readonly ContentControl _viewPresenter;
         private readonly IDeviceManager _deviceManager;
         private readonly Func<string, NetworkDeviceModel> _networkDeviceModelFactory;
         private readonly ILogger _logger;

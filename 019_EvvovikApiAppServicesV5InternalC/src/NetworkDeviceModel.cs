@@ -136,7 +136,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
 
         /// <summary>
         /// Takes over what the server knows of the device: its name, state, pages, icon, place, scan modes and
-        /// the take types it accepts (classic take types such as "XI"), whose descriptors are the media it supports.
+        /// the take types it accepts (classic take types such as "XI"), whose descriptors (by the logical name that each maps to) are the media it supports.
         /// </summary>
         public void Update(string name, Evvovik.Api.AppServices.V5.Types.Device.DeviceState currentDeviceState, Uri acquisitionViewUrl,
             Uri settingsViewUrl, Uri deviceStatusUrl, DateTime lastUpdateTime, Uri iconUri, bool useWholeSpaceForAcquisitionView,
@@ -149,7 +149,8 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
             LastServerUpdateTime = lastUpdateTime;
             _iconUri = iconUri;
             _useWholeSpaceForAcquisitionView = useWholeSpaceForAcquisitionView;
-            _supportedMedia = (acceptedTakeTypes ?? new string[0]).SelectMany(_mediaBaseDescriptorManager.GetByClassicTakeType).ToList();
+            _supportedMedia = (acceptedTakeTypes ?? new string[0]).Select(takeType => DDMediaTypeConverter.TryGetLogicalNameForClassicTakeType(takeType, string.Empty))
+                .Where(logicalName => logicalName != null).Select(_mediaBaseDescriptorManager.TryGetByLogicalName).Where(descriptor => descriptor != null).ToList();
             _location = location;
             _supportedScanModes = supportedScanModes;
             ShowInSettings = showInSettings;

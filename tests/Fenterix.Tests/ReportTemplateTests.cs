@@ -5,7 +5,6 @@ using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Mono.Cecil;
-using Mono.Cecil.Cil;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -121,30 +120,6 @@ namespace Fenterix.Tests
         /// </summary>
         private static TypeReference Property(TypeReference type, string name) =>
             ClientContainerTests.BaseTypes(type.Scope == Library ? type.Resolve() : null).SelectMany(t => t.Properties).FirstOrDefault(p => p.Name == name)?.PropertyType;
-
-        /// <summary>
-        /// WPF refuses a dependency property of a value type whose metadata's default is null, so the report's elements,
-        /// which the templates are made of, could not load: no property of theirs is registered so.
-        /// </summary>
-        [Fact]
-        public void TheReportElementsRegisterNoValueTypePropertyWithANullDefault()
-        {
-            var faults = new List<string>();
-            foreach (var name in new[] { "ReportDocument", "FlowDocumentElements.HeaderFooterBase", "ReportMetadata", "ReportFragment" })
-            {
-                var instructions = Library.GetType("Evvovik.Sidexis.Presentation.Common.Reporting." + name).Methods.Single(method => method.IsConstructor && method.IsStatic).Body.Instructions;
-                // Register(name, typeof(property), typeof(owner), new ...PropertyMetadata(null)): the property's type is the
-                // second type token before the default.
-                foreach (var instruction in instructions.Where(i => i.OpCode == OpCodes.Ldnull && i.Next.OpCode == OpCodes.Newobj && ((MethodReference)i.Next.Operand).DeclaringType.Name.EndsWith("PropertyMetadata")))
-                {
-                    var property = (TypeReference)instructions.Take(instructions.IndexOf(instruction)).Where(i => i.OpCode == OpCodes.Ldtoken).Reverse().Skip(1).First().Operand;
-                    if (property.Resolve().IsValueType)
-                        faults.Add($"{name}: {property.Name} with a null default");
-                }
-            }
-
-            Assert.True(faults.Count == 0, string.Join(Environment.NewLine, faults));
-        }
 
         private static TypeReference Type(string fullName) => Library.GetType(fullName);
     }

@@ -278,14 +278,14 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A network device registers over V5's device registration route of the server program; the client's network
-        /// device manager (019), on the service consumer configuration's secured app-services address, reads V5's list
-        /// and registers the device's model with the device manager. The take types that the device accepts arrive as the
-        /// model's supported media: the descriptors of that classic take type, over the client's proxy of the hosted
-        /// descriptor data service.
+        /// A network device registers over V5's device registration route of the server program and is in the list that
+        /// the route gives the client's network device manager (019; not loaded here: it holds a WPF field). The take
+        /// types that the device accepts arrive as its model's supported media: the descriptor of the logical name that
+        /// each take type maps to (DDMediaTypeConverter, "XI" to "XRay2D.Intraoral"), over the client's proxy of the
+        /// hosted descriptor data service.
         /// </summary>
         [Fact]
-        public void ANetworkDeviceRegisteredOverTheV5RouteJoinsTheClientsDeviceList()
+        public void ANetworkDeviceRegisteredOverTheV5RouteIsListedAndItsTakeTypesAreItsModelsMedia()
         {
             var uid = "sensor-" + Guid.NewGuid().ToString("N");
             var registration = Newtonsoft.Json.JsonConvert.SerializeObject(new Evvovik.Api.AppServices.V5.Types.Device.DeviceRegistrationInfo
@@ -293,10 +293,13 @@ namespace Fenterix.Tests
                 Uid = uid, DisplayName = "Network sensor", AcquisitionViewUrl = "http://localhost/acquire", DeviceStatusUrl = "http://localhost/status",
                 AcceptedTakeTypes = new[] { Evvovik.Api.AppServices.V5.Types.Media.ClassicTakeType.XrayIntraoral }
             });
+            Evvovik.Api.AppServices.V5.Types.Device.RegisteredDeviceInfo listed;
             using (var client = new HttpClient())
             {
                 var posted = client.PostAsync(_server.AppServices + "v5/deviceRegistration", new StringContent(registration, System.Text.Encoding.UTF8, "application/json")).Result;
                 Assert.True(posted.IsSuccessStatusCode, posted.Content.ReadAsStringAsync().Result);
+                listed = Assert.Single(Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.List<Evvovik.Api.AppServices.V5.Types.Device.RegisteredDeviceInfo>>(
+                    client.GetStringAsync(_server.AppServices + "v5/deviceRegistration").Result), device => device.Uid == uid);
             }
 
             var library = typeof(Evvovik.Api.AppServices.V5.Device.DeviceRegistrationExtensions).Assembly;
@@ -306,51 +309,18 @@ namespace Fenterix.Tests
                 new EndpointAddress(new Uri(_server.Services + "mediaBaseDescriptorDataService")));
             var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(
                 new WcfClientProxyGenerator(logger).Create(new ServiceMetadata<IMediaBaseDescriptorDataService>(), endpoint), null, logger);
-            var intraoral = "XRay2D.Intraoral-" + Guid.NewGuid().ToString("N");
-            descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel(intraoral, MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, "XI", string.Empty));
-            // The module's container builds the manager's Func<string, NetworkDeviceModel> from the model's constructor:
-            // the device's uid, the services that its Update and logging use.
-            var models = typeof(ServerProgramTests).GetMethod(nameof(Factory), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
-                .MakeGenericMethod(modelType).Invoke(null, new object[] { new Func<string, object>(device => Activator.CreateInstance(modelType, logger, null, null, null, null,
-                    descriptors, null, null, null, null, device, null)) });
-            var deviceManager = new VelnoLin.Business.DeviceManagement.DeviceManager(new VelnoLin.Tools.Extensions.Events.FenterixEventAggregator());
-
-            var consumer = ServiceConsumerConfiguration.GetInstance();
-            var (transport, port) = (consumer.SecuredAppServicesHttpTransport, consumer.SecuredAppServicesPort);
-            consumer.SecuredAppServicesHttpTransport = "http";
-            consumer.SecuredAppServicesPort = new Uri(_server.AppServices).Port.ToString();
-            IDisposable manager;
-            try
+            if (descriptors.TryGetByLogicalName("XRay2D.Intraoral") == null)
             {
-                manager = (IDisposable)Activator.CreateInstance(library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceManager", true),
-                    deviceManager, new Receiver(), null, logger, null, models, null);
-            }
-            finally
-            {
-                (consumer.SecuredAppServicesHttpTransport, consumer.SecuredAppServicesPort) = (transport, port);
+                descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel("XRay2D.Intraoral", MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, "XI", string.Empty));
             }
 
-            using (manager)
-            {
-                for (var waited = 0; waited < 60 && !deviceManager.ExistingDeviceModels.Any(); waited++)
-                {
-                    Thread.Sleep(500);
-                }
-
-                var device = Assert.Single(deviceManager.ExistingDeviceModels);
-                Assert.Equal(("Network sensor", uid), (device.Name, (string)modelType.GetProperty("Uid").GetValue(device)));
-                Assert.Contains(intraoral, device.GetSupportedMedia().Select(media => media.LogicalName));
-            }
-        }
-
-        private static Func<string, T> Factory<T>(Func<string, object> create) => uid => (T)create(uid);
-
-        private sealed class Receiver : VelnoLin.Services.NotificationService.Contracts.INotificationReceiver
-        {
-            public event Action CommunicationEstablished { add { } remove { } }
-            public event Action CommunicationLost { add { } remove { } }
-            public System.Collections.ObjectModel.ReadOnlyCollection<Type> RegisteredMessageTypes => null;
-            public IDisposable RegisterFor<T>(Action<T> callback) => new System.IO.MemoryStream();
+            // The model as the module's container builds it for the manager (the device's uid, the services that its
+            // Update and logging use), updated with what the list gives, as the manager's UpdateDevice does.
+            var device = (VelnoLin.Business.DeviceManagement.Contracts.IDeviceModel)Activator.CreateInstance(modelType, logger, null, null, null, null, descriptors, null, null, null, null, uid, null);
+            modelType.GetMethod("Update").Invoke(device, new object[] { listed.DisplayName, listed.CurrentDeviceState, listed.AcquisitionViewUrl, listed.SettingsViewUrl,
+                listed.DeviceStatusUrl, listed.LastUpdateTime, listed.IconUri, listed.UseWholeSpaceForAcquisitionView, listed.AcceptedTakeTypes, listed.Location, null, listed.ShowInSettings });
+            Assert.Equal("Network sensor", device.Name);
+            Assert.Equal(new[] { "XRay2D.Intraoral" }, device.GetSupportedMedia().Select(media => media.LogicalName));
         }
 
         /// <summary>

@@ -5,8 +5,6 @@ using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Tools.Exceptions;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Media;
-using VelnoLin.Tools.Extensions.Query;
-using VelnoLin.Tools.Extensions.Query.Contracts;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -15,7 +13,7 @@ namespace VelnoLin.Business.Model.MediaBaseDescriptor
 {
     /// <summary>
     /// The media descriptors (the kinds of media, such as a modality) over the media base descriptor data service: models
-    /// of stored descriptors found by logical name or classic take type, new descriptors, and their icons, which lie as chunks at the
+    /// of stored descriptors found by logical name, new descriptors, and their icons, which lie as chunks at the
     /// descriptor's icon path (the big icon beside it, its name ending in "_big").
     /// </summary>
     public sealed class MediaBaseDescriptorManager : IMediaBaseDescriptorManager, IMediaBaseDescriptorFactoryInternal
@@ -38,13 +36,6 @@ namespace VelnoLin.Business.Model.MediaBaseDescriptor
         {
             var mediaBaseDescriptor = _mediaBaseDescriptorDataService.GetByLogicalName(logicalName);
             return mediaBaseDescriptor is null ? null : CreateMediaBaseDescriptorModel(mediaBaseDescriptor);
-        }
-
-        public IList<IMediaBaseDescriptorModel> GetByClassicTakeType(string classicTakeType)
-        {
-            var query = new AndQueryList();
-            query.AddQueryEntry(nameof(MediaBaseDescriptorDto.ClassicTakeType), classicTakeType, QueryOperator.Eq);
-            return _mediaBaseDescriptorDataService.SearchMediaBaseDescriptorDtos(query, 0, 0).Select(CreateMediaBaseDescriptorModel).ToList();
         }
 
         public IMediaBaseDescriptorModel CreateMediaBaseDescriptorModel(MediaBaseDescriptorDto mediaBaseDescriptor)

@@ -26,11 +26,6 @@ namespace VelnoLin.Business.Model.Contracts.MediaBaseDescriptor
         IMediaBaseDescriptorModel TryGetByLogicalName(string logicalName);
 
         /// <summary>
-        /// Returns the MediaBaseDescriptors of a classic take type, such as "XI", as network devices name what they accept.
-        /// </summary>
-        IList<IMediaBaseDescriptorModel> GetByClassicTakeType(string classicTakeType);
-
-        /// <summary>
         /// Creates a instance of an IMediaBaseDescriptorModel, not adding it to the MediaBaseDescriptorModelManagers store; this
         /// however is done when creating a Medium
         /// </summary>

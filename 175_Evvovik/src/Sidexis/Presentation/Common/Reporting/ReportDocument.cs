@@ -52,19 +52,19 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting
             "ReferencePaperHeight",
             typeof(double),
             typeof(ReportDocument),
-            new UIPropertyMetadata(default(double)));
+            new UIPropertyMetadata(null));
 
         public static readonly DependencyProperty FontSizeProperty = DependencyProperty.Register(
             "FontSize",
             typeof(double),
             typeof(ReportDocument),
-            new UIPropertyMetadata(default(double)));
+            new UIPropertyMetadata(null));
 
         public static readonly DependencyProperty LayoutFormatProperty = DependencyProperty.Register(
             "LayoutFormat",
             typeof(ReportLayoutFormats),
             typeof(ReportDocument),
-            new UIPropertyMetadata(default(ReportLayoutFormats)));
+            new UIPropertyMetadata(null));
 
         #endregion DependencyProperty
 

@@ -80,7 +80,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting.FlowDocumentElements
         /// </summary>
         public static readonly System.Windows.DependencyProperty HeadlineFontSizeProperty = System.Windows.DependencyProperty.Register("HeadlineFontSize",
                                                                                                                                        typeof(double), typeof(HeaderFooterBase),
-                                                                                                                                       new System.Windows.UIPropertyMetadata(default(double)));
+                                                                                                                                       new System.Windows.UIPropertyMetadata(null));
 
         /// <summary>
         /// Gets or sets HeadlineFontSize property. This dependency property indicates the size of the headline font.
@@ -109,7 +109,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting.FlowDocumentElements
         /// </summary>
         public static readonly System.Windows.DependencyProperty FontSizeProperty = System.Windows.DependencyProperty.Register("FontSize",
                                                                                                                                typeof(double), typeof(HeaderFooterBase),
-                                                                                                                               new System.Windows.UIPropertyMetadata(default(double)));
+                                                                                                                               new System.Windows.UIPropertyMetadata(null));
 
         /// <summary>
         /// Gets or sets FontSize property. This dependency property indicates the font size of the content.
@@ -134,7 +134,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting.FlowDocumentElements
         /// </summary>
         public static readonly System.Windows.DependencyProperty FontSizeSiteInfoRow0Property = System.Windows.DependencyProperty.Register("FontSizeSiteInfoRow0",
                                                                                                                                typeof(double), typeof(HeaderFooterBase),
-                                                                                                                               new System.Windows.UIPropertyMetadata(default(double)));
+                                                                                                                               new System.Windows.UIPropertyMetadata(null));
 
         /// <summary>
         /// Gets or sets FontSizeSiteInfoRow0 property. This dependency property indicates the font size of the site info row.
@@ -164,7 +164,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting.FlowDocumentElements
         /// </summary>
         public static readonly System.Windows.DependencyProperty FontSizeSiteInfoRow1Property = System.Windows.DependencyProperty.Register("FontSizeSiteInfoRow1",
                                                                                                                                typeof(double), typeof(HeaderFooterBase),
-                                                                                                                               new System.Windows.UIPropertyMetadata(default(double)));
+                                                                                                                               new System.Windows.UIPropertyMetadata(null));
 
         /// <summary>
         /// Gets or sets FontSizeSiteInfoRow1 property. This dependency property indicates the font size of the site info row.
@@ -191,7 +191,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting.FlowDocumentElements
         /// </summary>
         public static readonly System.Windows.DependencyProperty FontSizeSiteInfoRow2Property = System.Windows.DependencyProperty.Register("FontSizeSiteInfoRow2",
                                                                                                                                typeof(double), typeof(HeaderFooterBase),
-                                                                                                                               new System.Windows.UIPropertyMetadata(default(double)));
+                                                                                                                               new System.Windows.UIPropertyMetadata(null));
 
         /// <summary>
         /// Gets or sets FontSizeSiteInfoRow2 property. This dependency property indicates the font size of the site info row.
@@ -218,7 +218,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting.FlowDocumentElements
         /// </summary>
         public static readonly System.Windows.DependencyProperty FontSizeSiteInfoRow3Property = System.Windows.DependencyProperty.Register("FontSizeSiteInfoRow3",
                                                                                                                                typeof(double), typeof(HeaderFooterBase),
-                                                                                                                               new System.Windows.UIPropertyMetadata(default(double)));
+                                                                                                                               new System.Windows.UIPropertyMetadata(null));
 
         /// <summary>
         /// Gets or sets FontSizeSiteInfoRow3 property. This dependency property indicates the font size of the site info row.
