@@ -7,6 +7,7 @@ using Microsoft.Practices.Unity;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 using VelnoLin.Business.MediaManagement.Contracts.Interaction;
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.Interaction;
 using VelnoLin.Shell.Contracts.Widgets;
 using VelnoLin.Shell.Widgets;
@@ -17,6 +18,7 @@ using VelnoLin.Shell.Widgets.Contracts.Exception;
 using VelnoLin.Shell.Widgets.Toolbar;
 using VelnoLin.Shell.Widgets.Widget;
 using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
@@ -29,6 +31,8 @@ namespace Fenterix.Tests
     /// a collect policy reports them through the widget controller to the toolbar model, and the toolbar view
     /// model turns the model's widgets into ordered items, one per category.
     /// </summary>
+    // The light desk's test publishes a process-wide event (the current workspace), as the tests of that collection do.
+    [Collection("SQLite data layer")]
     public class ShellWidgetTests
     {
         private sealed class Toolbar : IRegistrationCategory
@@ -73,6 +77,34 @@ namespace Fenterix.Tests
             {
                 Interaction = FrameInteraction = interaction;
                 PropertyChanged?.Invoke(this, new System.ComponentModel.PropertyChangedEventArgs(nameof(Interaction)));
+            }
+        }
+
+        private sealed class LightDeskToolbarCollectPolicy : Evvovik.Sidexis.Business.Common.MediaWorkspaceWidgetCollectPolicy<IMediaWorkspaceModel>
+        {
+            public LightDeskToolbarCollectPolicy(FenterixEventAggregator eventAggregator, IWidgetCatalog catalog)
+                : base(new[] { ToolbarRegistrationCategory.LightDesk }, eventAggregator, catalog, null)
+            {
+            }
+        }
+
+        /// <summary>The light desk's workspace model: a workspace whose interactions the host takes.</summary>
+        private sealed class LightDeskWorkspace : System.Runtime.Remoting.Proxies.RealProxy, System.Runtime.Remoting.IRemotingTypeInfo
+        {
+            private readonly LightDesk _host;
+
+            public LightDeskWorkspace(LightDesk host) : base(typeof(IMediaWorkspaceModel)) => _host = host;
+
+            public string TypeName { get; set; }
+
+            public bool CanCastTo(Type fromType, object o) => fromType.IsAssignableFrom(typeof(IMediaWorkspaceModel)) || fromType.IsInstanceOfType(_host);
+
+            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage message)
+            {
+                var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)message;
+                var result = call.MethodBase.DeclaringType.IsInstanceOfType(_host) ? call.MethodBase.Invoke(_host, call.Args)
+                    : call.MethodBase.Name == "GetType" ? typeof(IMediaWorkspaceModel) : call.MethodBase.Name == "GetHashCode" ? 1 : (object)null;
+                return new System.Runtime.Remoting.Messaging.ReturnMessage(result, null, 0, call.LogicalCallContext, call);
             }
         }
 
@@ -198,10 +230,11 @@ namespace Fenterix.Tests
         /// <summary>
         /// The light desk's module registers for the light desk's toolbar the rotate and reset widgets and one toggle for
         /// each interaction that FenterixWidgetIds names and the library holds (read from its code with Cecil: the module
-        /// names WPF types). The distance measurement toggle, as the catalog registration builds it and the catalog hands
-        /// it to the light desk's toolbar for the workspace, sets its interaction, and a second toggle ends it. The light
-        /// desk's workspace model and its raster frames do not load under Mono (MediaWorkspaceBase and MediaFrameBase
-        /// name PresentationCore types), so a host stands for them.
+        /// names WPF types). The distance measurement toggle, as the catalog registration builds it and 173's collect
+        /// policy collects it for the light desk's toolbar when a workspace becomes the current one (the workspace handed
+        /// on as the host of its frames' interaction), sets its interaction, and a second toggle ends it. The light desk's
+        /// workspace model and its raster frames do not load under Mono (MediaWorkspaceBase and MediaFrameBase name
+        /// PresentationCore types), so a workspace that hands its interactions to a host stands for them.
         /// </summary>
         [Fact]
         public void TheLightDeskRegistersItsFrameToolsAndTheDistanceMeasurementTogglesOnTheWorkspace()
@@ -237,8 +270,25 @@ namespace Fenterix.Tests
             container.Register<INotifyPropertyChangedListener, NotifyPropertyChangedListener>();
             var catalog = new WidgetCatalog();
             new WidgetCatalogRegistration(container, catalog).RegisterWidget<ToggleDistanceMeasurementCommandWidget>(nameof(ToggleDistanceMeasurementCommandWidget), WidgetCategories.MeasurementTools, new[] { ToolbarRegistrationCategory.LightDesk });
+            // The light desk's toolbar collects its widgets when a workspace becomes the current one, through 173's collect
+            // policy with the light desk's toolbar (LightDeskWidgetCollectPolicy, whose workspace class Mono cannot load).
             var lightDesk = new LightDesk();
-            var widget = (ToggleDistanceMeasurementCommandWidget)catalog.Get<IInteractionHost>(lightDesk, categories => categories.Contains(ToolbarRegistrationCategory.LightDesk)).Single();
+            var eventAggregator = new FenterixEventAggregator();
+            var collected = new List<IWidgetModel>();
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            try
+            {
+                new LightDeskToolbarCollectPolicy(eventAggregator, catalog) { UpdateWidgetRequiredCallback = (widgets, force) => collected.AddRange(widgets) };
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
+
+            eventAggregator.GetEvent<VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents.CurrentMediaWorkspaceChangedEvent>()
+                .Publish(new VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents.CurrentMediaWorkspaceChangedEventArgs(null, null, (IMediaWorkspaceModel)new LightDeskWorkspace(lightDesk).GetTransparentProxy()));
+            var widget = (ToggleDistanceMeasurementCommandWidget)Assert.Single(collected);
 
             Assert.Equal(FenterixWidgetIds.MediaFrameInteraction_DistanceMeasurement, widget.Id);
             Assert.False(widget.IsChecked);
