@@ -16,8 +16,8 @@ namespace Evvovik.Business.Import
 			container.Register<IMediaImportItemProcessor, MediaImportItemProcessor>();
 			container.Register<Contracts.IDuplicateChecker, DuplicateChecker>();
 			container.RegisterSingletonInstance<MediaImportListener>();
-			// One instance serves the processor's IModelImportFactories and SafeModelImporters' class.
-			container.Fluent(c => c.RegisterType<ModelImportFactories>().SetRole<ModelImportFactories>().SetRole<IModelImportFactories>().Singleton());
+			container.RegisterSingletonInstance<ModelImportFactories>();
+			container.RegisterSingletonInstance<IModelImportFactories, ModelImportFactories>();
 			container.RegisterSingletonInstance<ISafeModelImporters, SafeModelImporters>();
 			container.RegisterSingletonInstance<ImportContractsChecker>();
 			// One ImportWorker instance is created now and served for both worker interfaces.
