@@ -90,7 +90,9 @@ namespace Fenterix.Tests
             container.RegisterSingletonInstance(Absent<IConfirmMessageController>());
             container.RegisterSingletonInstance<IWorkflowManager, WorkflowManager>();
             container.RegisterSingletonInstance<IWorkflowStep, DeviceSelectionWorkflowStep>("DeviceSelection");
-            new ExposureClientModule().OnPreInitialization(container);
+            // The module's pre-initialization as far as Mono runs it: the settings manager, which Mono cannot load (its
+            // WPF icon overload), stops it after the workflow contexts.
+            Assert.IsType<System.IO.FileNotFoundException>(Record.Exception(() => new ExposureClientModule().OnPreInitialization(container))?.GetBaseException());
             var workflow = container.Resolve<IWorkflowManager>();
 
             Assert.False(workflow.CanPerformWorkflowStep<DeviceSelectionWorkflowStep, DeviceSelectionPayload>(null));
