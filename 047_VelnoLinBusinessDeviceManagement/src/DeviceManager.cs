@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using System.Linq;
 using VelnoLin.Business.DeviceManagement.Contracts;
 using VelnoLin.Infrastructure.Core.Assertions;
 using VelnoLin.Tools.Extensions.Events.Contracts;
@@ -19,21 +18,13 @@ namespace VelnoLin.Business.DeviceManagement
         public DeviceManager(IFenterixEventAggregator eventAggregator)
         {
             _eventAggregator = eventAggregator;
+            ExistingDeviceModels = _deviceModels.AsReadOnly();
         }
 
         /// <summary>
-        /// Gets a snapshot, so a caller may register or unregister devices while it walks the list.
+        /// Gets a live read-only view of the list, so a view over it sees the devices that register later.
         /// </summary>
-        public IEnumerable<IDeviceModel> ExistingDeviceModels
-        {
-            get
-            {
-                lock (_lock)
-                {
-                    return _deviceModels.ToList();
-                }
-            }
-        }
+        public IEnumerable<IDeviceModel> ExistingDeviceModels { get; }
 
         public void RegisterDevice(IDeviceModel deviceModel)
         {

@@ -71,16 +71,19 @@ namespace Fenterix.Tests
             eventAggregator.GetEvent<DeviceRegisteredEvent>().Subscribe(subscriber, FenterixThreadOption.PublisherThread);
             IDeviceManager deviceManager = new DeviceManager(eventAggregator);
             var device = new ImportLikeDevice();
+            // A live read-only view: the list read before a device registers (as the exposure's device view holds it) shows it.
+            var listed = deviceManager.ExistingDeviceModels;
 
             deviceManager.RegisterDevice(device);
             deviceManager.RegisterDevice(device);
 
-            Assert.Equal(new IDeviceModel[] { device }, deviceManager.ExistingDeviceModels);
+            Assert.Equal(new IDeviceModel[] { device }, listed);
+            Assert.True(((ICollection<IDeviceModel>)listed).IsReadOnly);
             Assert.Equal(new IDeviceModel[] { device }, announced);
 
             deviceManager.UnregisterDevice(device);
 
-            Assert.Empty(deviceManager.ExistingDeviceModels);
+            Assert.Empty(listed);
             eventAggregator.GetEvent<DeviceRegisteredEvent>().Unsubscribe(subscriber);
         }
     }

@@ -21,7 +21,7 @@ namespace Fenterix.Tests
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
         private const string FrameViewModel = "VelnoLin.Presentation.Model.Contracts.MediaFrame.IMediaFrameViewModel";
 
-        private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
+        internal static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
 
         /// <summary>
         /// The workspace's view shows its view model's layout; the 3D module's dictionary (the page that its URI names in
@@ -106,7 +106,7 @@ namespace Fenterix.Tests
         private static IEnumerable<PropertyDefinition> Properties(TypeReference type) =>
             ClientContainerTests.BaseTypes(type.Scope == Library ? type.Resolve() : null).SelectMany(t => t.Properties);
 
-        private static PropertyDefinition Property(TypeReference type, string name) => Properties(type).FirstOrDefault(p => p.Name == name);
+        internal static PropertyDefinition Property(TypeReference type, string name) => Properties(type).FirstOrDefault(p => p.Name == name);
 
         private static bool IsFrame(TypeReference type) =>
             type.FullName == FrameViewModel || type.Scope == Library && type.Resolve()?.Interfaces.Any(IsFrame) == true;

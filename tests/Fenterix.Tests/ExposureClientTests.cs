@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Modularity;
+using VelnoLin.Tools.Extensions.Modularity.Contracts;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// The exposure's client side (issue 55). The settings manager, the settings adapter and the tools area's registrar
+    /// hold WPF types (Mono does not even load the settings manager, whose icon overload takes an ImageSource), so the
+    /// module stages that reach them are read from the library, and the views from their XAML.
+    /// </summary>
+    public class ExposureClientTests
+    {
+        private static readonly string[] Stages = { "OnPreInitialization", "OnInitialization", "OnPostInitialization", "OnStartUp" };
+
+        /// <summary>
+        /// In the client's module catalog (either role), stage by stage as the modules run: the exposure's settings
+        /// section is created in a stage before the one in which the import module resolves its controller (whose
+        /// configuration model asks for the section), and the viewset settings page and the template editor are
+        /// registered in the exposure module's post-initialization.
+        /// </summary>
+        [Theory]
+        [InlineData(ModuleExecutionContext.Client)]
+        [InlineData(ModuleExecutionContext.Standalone)]
+        public void TheExposureSectionIsCreatedBeforeTheImportAsksForItAndTheViewsetPagesAreRegistered(ModuleExecutionContext context)
+        {
+            var library = ExaminationViewsTests.Library;
+            var path = typeof(FenterixModuleBase).Assembly.Location;
+            var modules = new FenterixDirectoryModuleCatalog(Path.GetDirectoryName(path), Path.GetFileName(path), context,
+                    LoggerService.GetInstance().GetLogger(typeof(ExposureClientTests)), new ModuleCatalogTests.ProbingResult(), ModuleFilter.CreateAndConfigureBySection(), null)
+                .Modules.Select(module => library.GetType(module.ModuleType.Split(',')[0])).ToList();
+
+            // The first stage in which a module's code makes a call that matches.
+            int Stage(Func<Instruction, bool> call) => Array.FindIndex(Stages, stage => modules
+                .SelectMany(module => module.Methods.Where(method => method.Name == stage && method.HasBody))
+                .SelectMany(method => method.Body.Instructions).Any(i => i.Operand is MethodReference && call(i)));
+
+            var created = Stage(i => ((MethodReference)i.Operand).Name == "CreateSection" && Arguments(i).Contains("UiWorkspaceSelect_Exposure"));
+            var asked = Stage(i => i.Operand is GenericInstanceMethod resolve && resolve.Name == "Resolve" && resolve.GenericArguments[0].FullName == "Evvovik.ImportModule.ImportController");
+            Assert.InRange(created, 0, asked - 1);
+            Assert.Equal(2, Stage(i => ((MethodReference)i.Operand).FullName.EndsWith("SettingsAdapter::RegisterConfigurationSettings()")));
+            Assert.Equal(2, Stage(i => ((MethodReference)i.Operand).FullName.EndsWith("ViewsetEditorAdapter::RegisterTemplateEditor()")));
+        }
+
+        /// <summary>
+        /// The exposure's device selection lists the devices, each a button on the acquire command, and the orders; the
+        /// viewset view shows its items through the item view, placed as the item view models say; 041's network device
+        /// settings list the devices with their settings command; 019's browser host shows its loading view as 041's.
+        /// Each binds nothing that its view model lacks.
+        /// </summary>
+        [Fact]
+        public void TheExposureAndDeviceViewsBindTheirViewModels()
+        {
+            var failures = new List<string>();
+            failures.AddRange(Unbound("147_EvvovikExposureClient/src/Views/ExposureView.xaml", "Evvovik.Exposure.Client.ViewModels.ExposureViewModel",
+                "VelnoLin.Business.DeviceManagement.Contracts.IDeviceModel", "Devices", "AcquireCommand", "Orders", "SelectedOrder", "IsSelectedOrderChangeable"));
+            failures.AddRange(Unbound("148_EvvovikExposureCommon/src/Viewsets/ViewsetView.xaml", "Evvovik.Exposure.Common.Viewsets.Interfaces.IRenderingViewModel",
+                "Evvovik.Exposure.Common.Viewsets.Interfaces.IRenderingItemViewModel", "ViewsetItems", "VisualSize", "VisualFrame", "ZIndex"));
+            failures.AddRange(Unbound("041_EvvovikApiAppServices/src/Common/Views/CommonNetworkDeviceSettingsView.xaml", "Evvovik.Api.AppServices.CommonClientModule.Views.CommonNetworkDeviceViewModel",
+                "Evvovik.Api.AppServices.CommonTypes.NetworkDeviceSettings", "Devices", "ShowUrl", "DisplayName", "IconUri"));
+            Assert.Empty(failures);
+
+            Assert.Single(View("148_EvvovikExposureCommon/src/Viewsets/ViewsetView.xaml").Descendants(XName.Get("DataTemplate", Presentation)).Elements(), e => e.Name.LocalName == "ViewsetItemView");
+            string Loading(string view) => (string)View(view).Descendants().Single(e => e.Name.LocalName == "LoadingView").Attribute("Visibility");
+            Assert.Equal(Loading("041_EvvovikApiAppServices/src/CommonClientModule/WebView/BrowserHostControl.xaml"), Loading("019_EvvovikApiAppServicesV5InternalC/src/WebView/BrowserHostControl.xaml"));
+        }
+
+        private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+
+        private static XElement View(string path) => XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, path)).Root;
+
+        /// <summary>
+        /// What a view binds that its view model (or, in a data template or an item style, the item's; through the
+        /// view's DataContext, the view model's) lacks, and the expected properties that it does not bind.
+        /// </summary>
+        private static IEnumerable<string> Unbound(string path, string viewModelName, string itemName, params string[] expected)
+        {
+            var viewModel = ExaminationViewsTests.Library.GetType(viewModelName);
+            var item = ExaminationViewsTests.Library.GetType(itemName);
+            var bound = new List<string>();
+            foreach (var attribute in View(path).Descendants().SelectMany(e => e.Attributes()))
+            {
+                var binding = Regex.Match(attribute.Value, @"^\{Binding(?: Path=)? ?([\w.]*)");
+                if (!binding.Success || binding.Groups[1].Value.Length == 0)
+                    continue;
+                var property = binding.Groups[1].Value.Split('.');
+                var inItem = attribute.Parent.AncestorsAndSelf().Any(e => e.Name.LocalName == "DataTemplate" || e.Name.LocalName == "Style") && property[0] != "DataContext";
+                var name = property[0] == "DataContext" ? property[1] : property[0];
+                bound.Add(name);
+                if (ExaminationViewsTests.Property(inItem ? item : viewModel, name) == null)
+                    yield return $"{Path.GetFileName(path)} binds {name}, which {(inItem ? item : viewModel).Name} lacks";
+            }
+
+            foreach (var missing in expected.Except(bound))
+                yield return $"{Path.GetFileName(path)} does not bind {missing}";
+        }
+
+        /// <summary>The strings that the instructions just before a call load.</summary>
+        private static IEnumerable<string> Arguments(Instruction call)
+        {
+            for (var (i, n) = (call.Previous, 0); i != null && n < 16; i = i.Previous, n++)
+            {
+                if (i.OpCode == OpCodes.Ldstr)
+                    yield return (string)i.Operand;
+            }
+        }
+    }
+}
