@@ -27,6 +27,8 @@ using VelnoLin.Presentation.Scenes3D.Contracts.IViewportScenes;
 using VelnoLin.Tools.Extensions.Color;
 using VelnoLin.Business.MediaManagement.Interaction;
 using Evvovik.Quatato.Utilities;
+using VelnoLin.Business.MediaManagement.Contracts.MediaFrame;
+using VelnoLin.Presentation.Scenes3D.Scenes;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 {
@@ -206,6 +208,21 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
         protected override void OnFocusPointChanged(IFenterixFocusPoint oldFocusPoint, IFenterixFocusPoint newFocusPoint)
         {
             // do nothing, there is no focus point for a raster image view.
+        }
+
+        protected override void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
+        {
+            base.OnDataContextChanged(sender, dependencyPropertyChangedEventArgs);
+
+            // The scene and visu manager are created once, for the first view model; the 2D annotation adapters
+            // are left out of the build, so the Quatato scene draws no annotations.
+            if (ViewModel == null || _scene2D != null)
+                return;
+
+            _scene2D = new FenterixSceneRasterImage((IMediaFrameRasterImageModel)ViewModel.Model);
+            _scene2D.RenderDevice = SceneViewObj;
+            _visuManager = new VisuManagerRasterImage(_scene2D, ViewModel.GetProgressManager());
+            _annotationQuatatoAdapterFactory = new EmptyAnnotationFactory();
         }
 
         #endregion

@@ -7,6 +7,7 @@ using VelnoLin.Presentation.Scenes3D.ViewportScenes.Base;
 using VelnoLin.Tools;
 using Evvovik.Quatato.UI;
 using Evvovik.Quatato.Visualization;
+using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 {
@@ -61,6 +62,21 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
         private void Initialize()
         {
             SceneViewObj = new SceneView();
+        }
+
+        protected override void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
+        {
+            base.OnDataContextChanged(sender, dependencyPropertyChangedEventArgs);
+
+            // The scene and visu manager are created once, for the first view model; the 2D annotation adapters
+            // are left out of the build, so the Quatato scene draws no annotations.
+            if (ViewModel == null || _scene2D != null)
+                return;
+
+            _scene2D = new FenterixSplineRoiScene((IMediaFrameVolSliceProjection)ViewModel.Model);
+            _scene2D.RenderDevice = SceneViewObj;
+            _visuManager = new VisuManagerThinSliceProjection(_scene2D);
+            _annotationQuatatoAdapterFactory = new EmptyAnnotationFactory();
         }
 
         #endregion

@@ -23,6 +23,8 @@ using VelnoLin.Business.MediaManagement.MediaFrame.Base;
 using VelnoLin.Presentation.Scenes3D.Contracts.Annotation;
 using VelnoLin.Tools.Extensions.Color;
 using Evvovik.Quatato.UI;
+using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
+using VelnoLin.Presentation.Scenes3D.Scenes;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 {
@@ -118,6 +120,21 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
         private void Initialize()
         {
             SceneViewObj = new SceneView();
+        }
+
+        protected override void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
+        {
+            base.OnDataContextChanged(sender, dependencyPropertyChangedEventArgs);
+
+            // The scene and visu manager are created once, for the first view model; the 2D annotation adapters
+            // are left out of the build, so the Quatato scene draws no annotations.
+            if (ViewModel == null || _scene2D != null)
+                return;
+
+            _scene2D = new FenterixBoxRoiScene((IMediaFrameVolSliceProjection)ViewModel.Model);
+            _scene2D.RenderDevice = SceneViewObj;
+            _visuManager = new VisuManagerThinSliceProjection(_scene2D);
+            _annotationQuatatoAdapterFactory = new EmptyAnnotationFactory();
         }
     }
 }

@@ -44,6 +44,19 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
 			StaticLogger = LoggerService.GetInstance().GetLogger(typeof(VisuManagerRasterImage));
 		}
 
+		/// <summary>
+		/// Like the other visu managers, the scene starts in the select context with pan active; the filter progress
+		/// manager hears of each filter applied to the bitmap.
+		/// </summary>
+		public VisuManagerRasterImage(Scene2D scene, IFilterProgressManager filterProgressManager)
+		{
+			_scene = scene;
+			_filterProgressManager = filterProgressManager;
+			_scene.Interaction.Context = new SharedInteractionContext(InteractionContexts.SelectContext);
+			_sceneModelPanInteractor = new SceneModelPanInteractor(new SceneModelConfig<Scene2D>(scene));
+			_sceneModelPanInteractor.Activate();
+		}
+
 		public void SetBitmap(IFenterixRasterImage image)
 		{
 			var	 scene = _scene;
