@@ -50,9 +50,6 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 
         internal override VisuManagerVolumeProjection VisuManagerVolumeProjection => _visuManager;
         protected override Scene Scene => _scene2D;
-        /// <summary>
-        /// Never assigned here, so this stays null unless something sets it.
-        /// </summary>
         protected override IAnnotationAdapterFactory AnnotationQuatatoAdapterFactory => _annotationQuatatoAdapterFactory;
 
         #region Functions
