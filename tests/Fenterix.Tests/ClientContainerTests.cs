@@ -178,6 +178,10 @@ namespace Fenterix.Tests
                 && ((CustomAttributeArgument[])attribute.ConstructorArguments[0].Value).Any(argument => contexts.Contains(Convert.ToInt32(argument.Value)))));
             var parts = modules.Concat(stubs).ToList();
             parts.ForEach(registrations.Read);
+            // What a module hands its container to, to register (148's CommonModuleHelper), registers for it.
+            modules.SelectMany(module => Calls(module, method => !method.HasThis && method.DeclaringType.Scope == method.Module && method.Parameters.Any(p => p.ParameterType.Name == nameof(QuaraRix))
+                    && !method.Resolve().CustomAttributes.Any(attribute => attribute.AttributeType.Name == nameof(System.Runtime.CompilerServices.ExtensionAttribute))))
+                .Select(call => ((MethodReference)call.Operand).DeclaringType.Resolve()).Distinct().ToList().ForEach(registrations.Read);
 
             // The container builds the modules and stubs; the program builds the configurations.
             var missing = parts.Select(part => new { part, built = true })
