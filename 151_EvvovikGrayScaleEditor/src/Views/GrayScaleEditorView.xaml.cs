@@ -34,8 +34,11 @@ namespace Evvovik.GrayScaleEditor.Views
 
         private void ShowWindow()
         {
-            LowerValue.Value = ViewModel.RelativeCenter - ViewModel.RelativeWidth / 2;
-            UpperValue.Value = ViewModel.RelativeCenter + ViewModel.RelativeWidth / 2;
+            // Both bounds are read before either is shown: showing the lower one applies it with the old upper one.
+            var lower = ViewModel.RelativeCenter - ViewModel.RelativeWidth / 2;
+            var upper = ViewModel.RelativeCenter + ViewModel.RelativeWidth / 2;
+            LowerValue.Value = lower;
+            UpperValue.Value = upper;
         }
     }
 }
