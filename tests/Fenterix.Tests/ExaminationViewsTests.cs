@@ -150,7 +150,7 @@ namespace Fenterix.Tests
             element.Name.NamespaceName.StartsWith("clr-namespace:") ? element.Name.NamespaceName.Substring("clr-namespace:".Length).Split(';')[0] + "." + element.Name.LocalName : null;
 
         /// <summary>The properties that the view's plain bindings ({Binding Name}) name.</summary>
-        private static List<string> Bound(XElement view) =>
+        internal static List<string> Bound(XElement view) =>
             view.Descendants().SelectMany(e => e.Attributes()).Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value).Where(p => p.Length > 0).ToList();
 
         /// <summary>The full name of the type that a data template's DataType names ({x:Type prefix:Name}).</summary>

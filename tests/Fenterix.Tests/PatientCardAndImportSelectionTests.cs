@@ -7,7 +7,6 @@ using System.Xml.Linq;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 using VelnoLin.Business.PatientManagement.Contracts;
-using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -21,7 +20,7 @@ namespace Fenterix.Tests
     public class PatientCardAndImportSelectionTests
     {
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
-        private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
+        private static readonly ModuleDefinition Library = ExaminationViewsTests.Library;
         private readonly PatientLayer _layer = new PatientLayer();
 
         /// <summary>A name changed on the patient model is stored by the model's own save.</summary>
@@ -49,7 +48,7 @@ namespace Fenterix.Tests
             PropertyDefinition doctor = null;
             TypeReference type = Library.GetType("Evvovik.ImportModule.PatientAssignment.PatientSelectionViewModel");
             foreach (var name in Regex.Match((string)box.Attribute("SelectedDoctor"), @"^\{Binding ([\w.]+)\}$").Groups[1].Value.Split('.'))
-                type = (doctor = Property(type, name))?.PropertyType;
+                type = (doctor = ExaminationViewsTests.Property(type, name))?.PropertyType;
 
             Assert.Contains(doctor?.SetMethod?.Body?.Instructions ?? Enumerable.Empty<Instruction>(),
                 i => (i.Operand as MethodReference)?.FullName == "System.Void VelnoLin.Presentation.PatientManagement.Contracts.IPatientListModel::set_AttendingDoctorId(System.Int64)");
@@ -102,21 +101,14 @@ namespace Fenterix.Tests
             var path = Regex.Match((string)card.Attribute("DataContext") ?? "", @"^\{Binding ([\w.]+)\}$").Groups[1].Value.Split('.');
             TypeReference cardType = screenViewModel;
             foreach (var name in path)
-                cardType = Property(cardType, name)?.PropertyType;
+                cardType = ExaminationViewsTests.Property(cardType, name)?.PropertyType;
             Assert.Equal("Evvovik.Presentation.PatientManagement.Contracts.IPatientCardViewModel", cardType?.FullName);
 
-            var cardBound = Bound(XDocument.Load(Path.Combine(folder, "PatientCardView.xaml")).Root);
+            var cardBound = ExaminationViewsTests.Bound(XDocument.Load(Path.Combine(folder, "PatientCardView.xaml")).Root);
             var cardViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientCardViewModel");
             Assert.Empty(new[] { "LastName", "FirstName", "DisplayId", "Birthday", "Birthplace", "InsuranceNumber", "AttendingDoctor", "EntryDate", "LatestMediaDate",
                 "PatientImage", "LatestPreviewImages", "RestoreLastSessionPreviewImage", "LastSessionName", "LastSessionDate", "RestoreLastSessionVisibility" }.Except(cardBound));
-            Assert.Empty(cardBound.Where(p => Property(cardViewModel, p) == null && Property(Library.GetType("Evvovik.Presentation.PatientManagement.AccordionItemViewModel"), p) == null));
+            Assert.Empty(cardBound.Where(p => ExaminationViewsTests.Property(cardViewModel, p) == null && ExaminationViewsTests.Property(Library.GetType("Evvovik.Presentation.PatientManagement.AccordionItemViewModel"), p) == null));
         }
-
-        /// <summary>The properties that the view's plain bindings ({Binding Name}) name.</summary>
-        private static List<string> Bound(XElement view) => view.Descendants().SelectMany(e => e.Attributes())
-            .Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value).Where(p => p.Length > 0).ToList();
-
-        private static PropertyDefinition Property(TypeReference type, string name) => type == null ? null
-            : ClientContainerTests.BaseTypes(type.Resolve()).SelectMany(t => t.Properties).FirstOrDefault(p => p.Name == name);
     }
 }

@@ -41,7 +41,7 @@ namespace Fenterix.Tests
     public class SettingsPagesTests
     {
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
-        private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(RasterImageExportConfigModel).Assembly.Location);
+        private static readonly ModuleDefinition Library = ExaminationViewsTests.Library;
 
         /// <summary>
         /// The default export profiles that the export module stores on a global configuration that holds none, read back
