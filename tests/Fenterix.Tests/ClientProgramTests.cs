@@ -159,7 +159,8 @@ namespace Fenterix.Tests
         /// The client's API configurations, as the client sets them up, load V1's, V2's and V3's client facade stubs in
         /// either role (recorded, not run: V2's merges WPF styles and its closures hold WPF types, which Mono lacks).
         /// V2's search for plug-ins, over the package folder of the client's package manager, finds a plug-in (test data:
-        /// an IGenericClientStub in a *Module.dll compiled here), which registers through V2's registrar as its stage does.
+        /// an IGenericClientStub in a *Module.dll compiled here), which registers through V2's registrar as its stage does;
+        /// the stub's code hands that folder to its search.
         /// </summary>
         [Theory]
         [InlineData(RestRole.Standalone)]
@@ -200,6 +201,11 @@ namespace Fenterix.Tests
                     " public void ActivateComponents(Evvovik.Api.Common.V2.IServiceLocator locator) { } }");
                 Assert.Empty(compiled.Errors);
 
+                // The stub searches the package manager's folder as it starts (read from its code, which Mono cannot run).
+                Assert.Contains(ExaminationViewsTests.Library.GetType(v2).Methods.Where(method => method.HasBody).SelectMany(method => method.Body.Instructions), call =>
+                    (call.Operand as Mono.Cecil.MethodReference)?.Name == nameof(IClientPackageManager.GetDeploymentPath)
+                    && (call.Next.Operand as Mono.Cecil.MethodReference)?.DeclaringType.Name == nameof(DirectoryInfo)
+                    && (call.Next.Next.Operand as Mono.Cecil.MethodReference)?.Name == "FindClientStubTypes");
                 var found = (IEnumerable<LoadedTypeDefinition>)library.GetType(v2, true).GetMethod("FindClientStubTypes", BindingFlags.NonPublic | BindingFlags.Static)
                     .Invoke(null, new object[] { new DirectoryInfo(packages) });
                 var plugin = found.Select(type => type.LoadReflectedType()).Single(type => type.Assembly.GetName().Name == name + "Module");
