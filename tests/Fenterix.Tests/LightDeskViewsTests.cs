@@ -31,6 +31,8 @@ namespace Fenterix.Tests
             var list = Named(view, "MediaFrameList");
             var viewModel = Type("Evvovik.Presentation.MediaDisplay.LightDeskWorkspaceViewModel");
             Assert.Equal("MediaWorkspaceElementViewModels", Path((string)list.Attribute("ItemsSource")));
+            // The wheel's handler sets the list's selection, which would end a one-way binding to the current element.
+            Assert.Equal("{Binding CurrentElement}", (string)list.Attribute("SelectedItem"));
             Assert.Empty(Unbound(view, viewModel));
             var templates = list.Descendants(XName.Get("DataTemplate", Presentation)).ToDictionary(ExaminationViewsTests.DataType);
             var frame = templates["Evvovik.Presentation.MediaDisplay.LightDeskMediaFrameViewModel"].Descendants().Single(e => Path((string)e.Attribute("Content")) == "InnerViewModel");
