@@ -35,11 +35,7 @@ namespace Fenterix.Tests
         {
             Assert.Equal("{Binding Layout}", (string)XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "158_EvvovikPresentationImaging3D/src/Imaging3DWorkspaceView.xaml")).Root.Attribute("Content"));
 
-            var uri = Library.GetType("Evvovik.Presentation.Imaging3D.Imaging3DModule").Methods.Where(m => m.IsConstructor && m.HasBody)
-                .SelectMany(m => m.Body.Instructions).Select(i => i.Operand).OfType<string>().Single(s => s.StartsWith("pack://"));
-            var link = uri.Substring(uri.IndexOf(",,,/", StringComparison.Ordinal) + 4).Replace(";component/", "/");
-            var templates = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, ThemeDictionaryTests.LinkedPages()[link])).Root.Elements(XName.Get("DataTemplate", Presentation))
-                .ToDictionary(t => DataType(t), t => t);
+            var templates = ModuleTemplates("Evvovik.Presentation.Imaging3D.Imaging3DModule").ToDictionary(t => DataType(t), t => t);
 
             // The layouts' own contracts (IGalaxisLayout, ...) that the classes of 131 implement, each the model of the
             // layout view models that derive from Imaging3DLayoutViewModel<contract> (a ceph template serves both ceph views).
@@ -152,6 +148,15 @@ namespace Fenterix.Tests
         /// <summary>The properties that the view's plain bindings ({Binding Name}) name.</summary>
         private static List<string> Bound(XElement view) =>
             view.Descendants().SelectMany(e => e.Attributes()).Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value).Where(p => p.Length > 0).ToList();
+
+        /// <summary>The data templates of a module's dictionary: the page that the URI in the module's constructor names in the library.</summary>
+        internal static IEnumerable<XElement> ModuleTemplates(string module)
+        {
+            var uri = Library.GetType(module).Methods.Where(m => m.IsConstructor && m.HasBody)
+                .SelectMany(m => m.Body.Instructions).Select(i => i.Operand).OfType<string>().Single(s => s.StartsWith("pack://"));
+            var link = uri.Substring(uri.IndexOf(",,,/", StringComparison.Ordinal) + 4).Replace(";component/", "/");
+            return XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, ThemeDictionaryTests.LinkedPages()[link])).Root.Elements(XName.Get("DataTemplate", Presentation));
+        }
 
         /// <summary>The full name of the type that a data template's DataType names ({x:Type prefix:Name}).</summary>
         internal static string DataType(XElement template)

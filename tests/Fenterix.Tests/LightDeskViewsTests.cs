@@ -164,7 +164,7 @@ namespace Fenterix.Tests
             Assert.Empty(made.Except(inModule));
         }
 
-        private static XElement Load(string file) => XDocument.Load(System.IO.Path.Combine(ThemeDictionaryTests.Root, file)).Root;
+        internal static XElement Load(string file) => XDocument.Load(System.IO.Path.Combine(ThemeDictionaryTests.Root, file)).Root;
 
         private static XElement Named(XElement root, string name) => root.DescendantsAndSelf().Single(e => (string)e.Attribute(XName.Get("Name", Xaml)) == name);
 
@@ -187,7 +187,7 @@ namespace Fenterix.Tests
             Paths(scope).Where(p => p.Split('.').Aggregate(type, (t, name) => t == null ? null : Property(t, name)?.PropertyType) == null).ToList();
 
         /// <summary>A property of a type, its base types or (for an interface) the interfaces that it extends.</summary>
-        private static PropertyDefinition Property(TypeReference type, string name) => ExaminationViewsTests.Property(type, name)
+        internal static PropertyDefinition Property(TypeReference type, string name) => ExaminationViewsTests.Property(type, name)
             ?? (type.Scope == ExaminationViewsTests.Library ? type.Resolve() : null)?.Interfaces.Select(i => Property(i, name)).FirstOrDefault(p => p != null);
     }
 }

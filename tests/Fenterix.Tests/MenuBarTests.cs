@@ -1,6 +1,4 @@
-using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -12,7 +10,6 @@ using Mono.Cecil.Cil;
 using VelnoLin.Common.Registration;
 using VelnoLin.Tools.Commands.Contracts;
 using VelnoLin.Tools.Extensions.Commands.Contracts;
-using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -26,7 +23,7 @@ namespace Fenterix.Tests
     {
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
 
-        private static readonly ModuleDefinition Library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
+        private static readonly ModuleDefinition Library = ExaminationViewsTests.Library;
 
         /// <summary>
         /// The menu bar view model offers the global commands that the application registers as it initializes (help,
@@ -88,15 +85,12 @@ namespace Fenterix.Tests
         [Fact]
         public void TheMenuViewListsItsCommandsThroughTheTemplatesOfTheModulesDictionary()
         {
-            var view = Xaml("166_EvvovikPresentationSidexis3GApp/src/MenuBar/MenuBarView.xaml").Descendants(XName.Get("ItemsControl", Presentation)).Single();
+            var view = LightDeskViewsTests.Load("166_EvvovikPresentationSidexis3GApp/src/MenuBar/MenuBarView.xaml").Descendants(XName.Get("ItemsControl", Presentation)).Single();
             Assert.Equal("Commands", Bound(view, "ItemsSource"));
             Assert.NotNull(Property("Evvovik.Presentation.Sidexis3GApp.MenuBar.MenuBarViewModel", "Commands"));
             Assert.Equal("CommandButtonTemplateSelector", view.Descendants().Single(e => e.Parent.Name.LocalName == "ItemsControl.ItemTemplateSelector").Name.LocalName);
 
-            var uri = Library.GetType("Evvovik.Presentation.Sidexis3GApp.Sidexis3GAppPresentationModule").Methods.Where(m => m.IsConstructor && m.HasBody)
-                .SelectMany(m => m.Body.Instructions).Select(i => i.Operand).OfType<string>().Single(s => s.StartsWith("pack://"));
-            var link = uri.Substring(uri.IndexOf(",,,/", StringComparison.Ordinal) + 4).Replace(";component/", "/");
-            var templates = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, ThemeDictionaryTests.LinkedPages()[link])).Root.Elements(XName.Get("DataTemplate", Presentation))
+            var templates = ExaminationViewsTests.ModuleTemplates("Evvovik.Presentation.Sidexis3GApp.Sidexis3GAppPresentationModule")
                 .ToDictionary(t => (string)t.Attribute(XName.Get("Key", "http://schemas.microsoft.com/winfx/2006/xaml")));
             var looked = Library.GetType("Evvovik.Presentation.Sidexis3GApp.Converter.CommandButtonTemplateSelector").Methods.Where(m => m.HasBody)
                 .SelectMany(m => m.Body.Instructions).Select(i => i.Operand).OfType<string>().Where(s => s.EndsWith("MenuBarItem")).ToList();
@@ -152,23 +146,16 @@ namespace Fenterix.Tests
                 Assert.Empty(parameters.Where(p => !registrations.Any(r => r.Contains(p))));
             }
 
-            var view = Xaml("175_Evvovik/src/Sidexis/Presentation/Common/Traybar/CommandTraybarItemView.xaml").Root;
+            var view = LightDeskViewsTests.Load("175_Evvovik/src/Sidexis/Presentation/Common/Traybar/CommandTraybarItemView.xaml");
             Assert.Equal(new[] { "Command", "Content" }, new[] { Bound(view, "Command"), Bound(view, "Content") });
             Assert.Empty(view.Attributes().Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value)
                 .Where(p => p.Length > 0 && Property("Evvovik.Sidexis.Presentation.Common.Traybar.CommandTraybarItemViewModel", p) == null));
         }
 
-        private static XDocument Xaml(string path) => XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, path));
-
         /// <summary>The path that an attribute binds ({Binding Path}), or null.</summary>
         private static string Bound(XElement element, string attribute) =>
             Regex.Match((string)element.Attribute(attribute) ?? "", @"^\{Binding ([\w.]+)\}$") is var m && m.Success ? m.Groups[1].Value : null;
 
-        private static PropertyDefinition Property(string type, string name)
-        {
-            var definition = Library.GetType(type);
-            return ClientContainerTests.BaseTypes(definition).Concat(definition.Interfaces.Select(i => i.Resolve()))
-                .SelectMany(t => t.Properties).FirstOrDefault(p => p.Name == name);
-        }
+        private static PropertyDefinition Property(string type, string name) => LightDeskViewsTests.Property(Library.GetType(type), name);
     }
 }
