@@ -55,6 +55,8 @@ namespace Fenterix.Tests
 
             public void Dispose()
             {
+                // The program's event aggregator is process-wide: the patient data service would go on saving the last
+                // media dates of the other tests' patients.
                 var unity = Container.Resolve<IUnityContainer>();
                 var token = (IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
                     .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(unity.Resolve<LegacyPatientDataService>());

@@ -1,18 +1,10 @@
 using System;
-using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
 using Microsoft.Practices.Unity;
-using VelnoLin;
-using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
-using VelnoLin.Data.PatientManagement;
-using VelnoLin.Data.Services.Contracts.Events;
 using VelnoLin.Tools.Extensions.Container;
-using VelnoLin.Tools.Extensions.Events;
-using VelnoLin.Tools.Extensions.Events.Contracts;
-using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Runtime;
 using Xunit;
 
@@ -29,22 +21,14 @@ namespace Fenterix.Tests
         [Fact]
         public void EveryServiceThatTheStandaloneServerConfigurationRegistersResolves()
         {
-            Assert.Equal(string.Empty, DataLayerSqliteTests.Database.Value.Error);
-            TestCertificates.EnsureDataEncryptionInstalled();
-            File.Copy(DataLayerSqliteTests.ConfigFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg"), true);
             // The configuration's registrations, read from a container of its own.
             var own = new UnityContainer();
             new BootstrapperStandaloneServerConfiguration().ConfigureContainer(new FenterixContainer(own));
             var registrations = own.Registrations.ToList();
 
-            UseAssemblyResolverWithoutEntryAssembly();
-            var bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()),
-                "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Standalone);
-            bootstrapper.Run();
-            var container = bootstrapper.Container.Resolve<IUnityContainer>();
-
-            try
+            using (var program = new ConstructedServicesTests.Program())
             {
+                var container = program.Container.Resolve<IUnityContainer>();
                 Assert.Empty(registrations.Select(registration =>
                 {
                     try
@@ -57,15 +41,6 @@ namespace Fenterix.Tests
                         return $"{registration.RegisteredType}: {e.GetBaseException().Message}";
                     }
                 }).Where(failure => failure != null));
-            }
-            finally
-            {
-                // The program's event aggregator is process-wide: the patient data service would go on saving the last
-                // media dates of the other tests' patients.
-                var token = (IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
-                    .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(container.Resolve<LegacyPatientDataService>());
-                new FenterixEventAggregator().GetEvent<UpdateLastMediaEvent>().Unsubscribe(token);
-                bootstrapper.Shutdown();
             }
         }
 
