@@ -17,12 +17,13 @@ namespace VelnoLin.Presentation.Model.MediaFrame
     {
         private readonly QuaraRix _container;
         private readonly ILogger _logger;
-        private readonly List<Action<IMediaFrameViewModel>> _creationHooks = new List<Action<IMediaFrameViewModel>>();
+        private readonly List<Action<IMediaFrameViewModel>> _creationHooks;
 
         public MediaFrameViewModelFactory(QuaraRix container, ILoggerService loggerService)
         {
             _container = container;
             _logger = loggerService.GetLogger(GetType());
+            _creationHooks = new List<Action<IMediaFrameViewModel>>();
         }
 
         /// <summary>
