@@ -9,10 +9,14 @@ using VelnoLin;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
 using VelnoLin.Business.MediaManagement.Contracts.Viewset;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
+using VelnoLin.Business.Model.Contracts.Locking;
+using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Viewsets;
 using VelnoLin.Common.Registration;
+using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.PatientManagement;
 using VelnoLin.Data.Services.Contracts.Events;
 using VelnoLin.Tools.Extensions.Container.Contracts;
@@ -49,6 +53,8 @@ namespace Fenterix.Tests
                 _bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()),
                     "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Standalone);
                 _bootstrapper.Run();
+                // As the client's start does (108's configuration), before a lock is taken.
+                Container.Resolve<ILocker>().Initialize(nameof(ConstructedServicesTests));
             }
 
             public QuaraRix Container => _bootstrapper.Container;
@@ -120,6 +126,28 @@ namespace Fenterix.Tests
             var loaded = repository.LoadMetadata(scan);
             Assert.Equal("Viewset.Status4", loaded.AssociatedMediaDescriptorName);
             Assert.Equal((layout.ViewBoxes[0].AnatomicRegion, layout.ViewBoxes[0].AssociatedImageGuid), (loaded.ViewBoxes.Single().AnatomicRegion, loaded.ViewBoxes.Single().AssociatedImageGuid));
+        }
+
+        /// <summary>
+        /// The session gallery's list and its rename and delete, through the session persistence gateway, of a session
+        /// that is stored as the gateway's save stores it (the media session data service). The save itself draws its
+        /// preview with WPF, and the render service (whose Render returns a BitmapSource) and the shell's image repository
+        /// that the gateway takes cannot load under Mono: the gateway gets neither, as the list, rename and delete use neither.
+        /// </summary>
+        [Fact]
+        public void ASessionStoredForAPatientIsListedRenamedAndDeletedThroughTheSessionGateway()
+        {
+            var gateway = _program.Container.Resolve<IUnityContainer>().Resolve<IMediaSessionPersistenceGateway>(
+                new ParameterOverride("renderService", null), new ParameterOverride("imageRepoCacheController", null));
+            var patient = Guid.NewGuid();
+            var session = _program.Container.Resolve<IMediaSessionDataService>().Save(new MediaSessionDto
+                { Guid = Guid.NewGuid(), PatientGuid = patient, Title = "Caries check", CreationTimeStamp = DateTime.Now, MediaWorkspaceDtos = new List<MediaWorkspaceDto>() });
+
+            Assert.Equal(session.Guid, Assert.Single(gateway.GetSessionsForPatient(patient, false)).Guid);
+            gateway.RenameSession(session.Guid, "Recall");
+            Assert.Equal("Recall", Assert.Single(gateway.GetSessionsForPatient(patient, false)).Title);
+            Assert.True(gateway.DeleteSession(session.Guid));
+            Assert.Empty(gateway.GetSessionsForPatient(patient, false));
         }
     }
 }
