@@ -13,6 +13,10 @@ using Evvovik.RawDataEraser.Client;
 using Evvovik.RawDataEraser.Client.ViewInterfaces;
 using Evvovik.RawDataEraser.ServiceContracts;
 using Microsoft.Practices.Unity;
+using VelnoLin.Business.OrderManagement.Contracts;
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.OrderManagement.Contracts;
+using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Services.Host;
 using VelnoLin.Services.LockingService.Contracts.Service;
@@ -27,6 +31,7 @@ using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Modularity;
+using VelnoLin.Tools.Order;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -322,6 +327,34 @@ namespace Fenterix.Tests
             Assert.Equal("Network sensor", device.Name);
             Assert.Equal(new[] { "XRay2D.Intraoral" }, device.GetSupportedMedia().Select(media => media.LogicalName));
         }
+
+        /// <summary>
+        /// The records that the client's proxies of the hosted legacy patient and order data services carry arrive whole
+        /// (PatientDto and OrderDto are data contracts, sent as the operations' parameters): a patient saved over the legacy
+        /// patient data service is found by its guid, as the client's media summaries look it up, and the order that the
+        /// client's order manager (016) creates for it and saves over the order data service is read back with its patient.
+        /// </summary>
+        [Fact]
+        public void APatientAndItsOrderAreSavedAndReadOverTheClientsProxiesOfTheHostedDataServices()
+        {
+            var patients = Proxy<ILegacyPatientDataService>("legacyPatientDataService");
+            var patient = patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Vera", LastName = "Proxy", BirthDate = new DateTime(1990, 3, 4) });
+            Assert.Equal((patient.Key, "Proxy"), (patients.GetByGuid(patient.Guid).Key, patient.LastName));
+
+            var logger = LoggerService.GetInstance();
+            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, logger);
+            var descriptor = descriptors.CreateMediaBaseDescriptorModel("Order-" + Guid.NewGuid().ToString("N"), MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, null, string.Empty);
+            descriptors.SaveMediaBaseDescriptorModel(descriptor);
+            var orders = new VelnoLin.Business.OrderManagement.OrderManager(descriptors, null, Proxy<IOrderDataService>("orderDataService"), null, logger);
+            var order = orders.CreateOrderModel(new PatientSnapshot(patient.Key, patient.Guid, patient.FirstName, patient.LastName, patient.BirthDate, patient.Sex), descriptor);
+            orders.SaveOrder(order);
+
+            var loaded = orders.GetOrderModel(((IAccessOrderModelKey)order).Key);
+            Assert.Equal((patient.Guid, OrderState.Scheduled, descriptor.LogicalName), (loaded.Patient.Guid, loaded.State, loaded.OrderMediaType.LogicalName));
+        }
+
+        private T Proxy<T>(string name) where T : class => new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<T>(),
+            new ServiceEndpoint(ContractDescription.GetContract(typeof(T)), new BasicHttpBinding(), new EndpointAddress(new Uri(_server.Services + name))));
 
         /// <summary>
         /// The facade stubs of the server's other execution contexts come from the library itself, as the API

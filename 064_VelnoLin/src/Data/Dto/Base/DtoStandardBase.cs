@@ -6,7 +6,6 @@ using System.ServiceModel;
 
 namespace VelnoLin.Data.Dto.Base
 {
-    [MessageContract]
     [DataContract]
     [Serializable]
     public abstract class DtoStandardBase : DtoBase
