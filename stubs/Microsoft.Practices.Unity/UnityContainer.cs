@@ -108,12 +108,9 @@ namespace Microsoft.Practices.Unity
             name = NoEmpty(name);
             var members = (injectionMembers ?? new InjectionMember[0]).Select(m => m.ToUnity()).ToArray();
             Keep(lifetimeManager);
-            if (from == null || from == to)
+            lock (_classesOnly)
             {
-                lock (_classesOnly)
-                {
-                    _classesOnly.Remove(Tuple.Create(to, name));
-                }
+                _classesOnly.Remove(Tuple.Create(from ?? to, name));
             }
 
             if (to.ContainsGenericParameters)
