@@ -69,14 +69,12 @@ namespace Fenterix.Tests
                 "Evvovik.Api.AppServices.CommonTypes.NetworkDeviceSettings", "Devices", "ShowUrl", "DisplayName", "IconUri"));
             Assert.Empty(failures);
 
-            Assert.Single(View("148_EvvovikExposureCommon/src/Viewsets/ViewsetView.xaml").Descendants(XName.Get("DataTemplate", Presentation)).Elements(), e => e.Name.LocalName == "ViewsetItemView");
-            string Loading(string view) => (string)View(view).Descendants().Single(e => e.Name.LocalName == "LoadingView").Attribute("Visibility");
+            Assert.Single(LightDeskViewsTests.Load("148_EvvovikExposureCommon/src/Viewsets/ViewsetView.xaml").Descendants(XName.Get("DataTemplate", Presentation)).Elements(), e => e.Name.LocalName == "ViewsetItemView");
+            string Loading(string view) => (string)LightDeskViewsTests.Load(view).Descendants().Single(e => e.Name.LocalName == "LoadingView").Attribute("Visibility");
             Assert.Equal(Loading("041_EvvovikApiAppServices/src/CommonClientModule/WebView/BrowserHostControl.xaml"), Loading("019_EvvovikApiAppServicesV5InternalC/src/WebView/BrowserHostControl.xaml"));
         }
 
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
-
-        private static XElement View(string path) => XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, path)).Root;
 
         /// <summary>
         /// What a view binds that its view model (or, in a data template or an item style, the item's; through the
@@ -87,7 +85,7 @@ namespace Fenterix.Tests
             var viewModel = ExaminationViewsTests.Library.GetType(viewModelName);
             var item = ExaminationViewsTests.Library.GetType(itemName);
             var bound = new List<string>();
-            foreach (var attribute in View(path).Descendants().SelectMany(e => e.Attributes()))
+            foreach (var attribute in LightDeskViewsTests.Load(path).Descendants().SelectMany(e => e.Attributes()))
             {
                 var binding = Regex.Match(attribute.Value, @"^\{Binding(?: Path=)? ?([\w.]*)");
                 if (!binding.Success || binding.Groups[1].Value.Length == 0)
