@@ -7,7 +7,6 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Media;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
 
 namespace VelnoLin.Business.Model.MediaBaseDescriptor
 {
