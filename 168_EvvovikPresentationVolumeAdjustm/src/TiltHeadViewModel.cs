@@ -1,4 +1,3 @@
-using System;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged.Contracts;
 using VelnoLin.Tools.Types;
@@ -37,11 +36,11 @@ namespace Evvovik.Presentation.VolumeAdjustment
         /// </summary>
         public double Angle
         {
-            get { return _model.TiltCorrection.Pitch * 180 / Math.PI; }
+            get { return _model.TiltCorrection.Pitch.ToDegrees(); }
             set
             {
                 var tilt = _model.TiltCorrection;
-                _model.TiltCorrection = new Pose3D(tilt.Roll, value * Math.PI / 180, tilt.Yaw, tilt.X, tilt.Y, tilt.Z);
+                _model.TiltCorrection = new Pose3D(tilt.Roll, value.ToRadians(), tilt.Yaw, tilt.X, tilt.Y, tilt.Z);
             }
         }
 
