@@ -1,3 +1,4 @@
+using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Tools.Extensions.Patient;
 using System;
@@ -43,6 +44,29 @@ namespace VelnoLin.Business.PatientManagement
             => !string.IsNullOrWhiteSpace(patientImportInfo.FirstName)
                && !string.IsNullOrWhiteSpace(patientImportInfo.LastName)
                && patientImportInfo.BirthDate.HasValue;
+
+        /// <summary>
+        /// Sets a patient's values over its stored record through an edit model of that record and stores it.
+        /// </summary>
+        public static void SaveOverStoredRecord(this Contracts.IPatientManager patientManager, IUserManager userManager, Contracts.IPatientModel patient)
+        {
+            var editModel = patientManager.GetEditModel(patientManager.TryGetPatient(patient.Guid, true));
+            editModel.FirstName.Set(patient.FirstName);
+            editModel.LastName.Set(patient.LastName);
+            editModel.BirthDate.Set(patient.BirthDate);
+            editModel.BirthPlace.Set(patient.Birthplace);
+            editModel.Gender.Set(patient.Sex);
+            editModel.EntryDate.Set(patient.EntryDate);
+            editModel.InsuranceNumber.Set(patient.InsuranceNumber);
+            editModel.CardId.Set(patient.CardId);
+            editModel.IsCardIdExternal.Set(patient.IsCardIdExternal);
+            // The patient manager stores the doctor that the edit model names (it takes no empty one).
+            if (patient.AttendingDoctorModel != null)
+                editModel.AttendingDoctor.Set(userManager.GetEditModel(patient.AttendingDoctorModel));
+            if (patient.PatientImage != null)
+                editModel.PatientImage.Set(patient.PatientImage);
+            patientManager.CreateOrUpdate(editModel);
+        }
 
         /// <summary>
         /// Converts patient to patient compact

@@ -194,25 +194,7 @@ namespace VelnoLin.Business.PatientManagement
         /// <summary>
         /// Sets this model's values over its stored record through an edit model of that record, as the patient screen saves.
         /// </summary>
-        void IPatientModelInternal.Save()
-        {
-            var editModel = _patientManager.GetEditModel(_patientManager.TryGetPatient(Guid, true));
-            editModel.FirstName.Set(FirstName);
-            editModel.LastName.Set(LastName);
-            editModel.BirthDate.Set(BirthDate);
-            editModel.BirthPlace.Set(Birthplace);
-            editModel.Gender.Set(Sex);
-            editModel.EntryDate.Set(EntryDate);
-            editModel.InsuranceNumber.Set(InsuranceNumber);
-            editModel.CardId.Set(CardId);
-            editModel.IsCardIdExternal.Set(IsCardIdExternal);
-            // The patient manager stores the doctor that the edit model names (it takes no empty one).
-            if (AttendingDoctorModel != null)
-                editModel.AttendingDoctor.Set(_userManager.GetEditModel(AttendingDoctorModel));
-            if (PatientImage != null)
-                editModel.PatientImage.Set(PatientImage);
-            _patientManager.CreateOrUpdate(editModel);
-        }
+        void IPatientModelInternal.Save() => _patientManager.SaveOverStoredRecord(_userManager, this);
 
         void IPatientModelInternal.Delete() => _patientManager.DeletePatient(this);
 

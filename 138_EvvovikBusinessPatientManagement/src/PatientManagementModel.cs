@@ -9,6 +9,7 @@ using System.Linq.Expressions;
 using System.Windows;
 using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Business.Model.Contracts.Events;
+using VelnoLin.Business.PatientManagement;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
@@ -454,22 +455,7 @@ namespace Evvovik.Business.PatientManagement
         /// </summary>
         private void SavePatientModel(IPatientModel patient)
         {
-            var editModel = _patientManager.GetEditModel(_patientManager.TryGetPatient(patient.Guid, true));
-            editModel.FirstName.Set(patient.FirstName);
-            editModel.LastName.Set(patient.LastName);
-            editModel.BirthDate.Set(patient.BirthDate);
-            editModel.BirthPlace.Set(patient.Birthplace);
-            editModel.Gender.Set(patient.Sex);
-            editModel.EntryDate.Set(patient.EntryDate);
-            editModel.InsuranceNumber.Set(patient.InsuranceNumber);
-            editModel.CardId.Set(patient.CardId);
-            editModel.IsCardIdExternal.Set(patient.IsCardIdExternal);
-            // The patient manager stores the doctor that the edit model names (it takes no empty one).
-            if (patient.AttendingDoctorModel != null)
-                editModel.AttendingDoctor.Set(_userManager.GetEditModel(patient.AttendingDoctorModel));
-            if (patient.PatientImage != null)
-                editModel.PatientImage.Set(patient.PatientImage);
-            _patientManager.CreateOrUpdate(editModel);
+            _patientManager.SaveOverStoredRecord(_userManager, patient);
         }
 
         public IPatientListPresentationItem GetNewPatientListModel()
