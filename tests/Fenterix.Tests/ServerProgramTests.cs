@@ -176,9 +176,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ALockTakenThroughTheHostedLockingServiceIsRefusedToASecondHolder()
         {
-            var address = new Uri(_server.Services + "lockingService");
-            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(ILockingService)), new BasicHttpBinding(), new EndpointAddress(address));
-            var locking = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<ILockingService>(), endpoint);
+            var locking = Proxy<ILockingService>("lockingService");
             var resource = new[] { Guid.NewGuid().ToString() };
 
             Assert.True(locking.AcquireSafe("first", resource, "first", false).Single().Success);
@@ -213,9 +211,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheRawDataEraserPageSavesItsIntervalThroughTheHostedService()
         {
-            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(IRawDataEraserService)), new BasicHttpBinding(),
-                new EndpointAddress(new Uri(_server.Services + "rawDataEraser")));
-            var eraser = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<IRawDataEraserService>(), endpoint);
+            var eraser = Proxy<IRawDataEraserService>("rawDataEraser");
             var model = new PageModel();
             var page = new DeleteRawDataViewModel(eraser) { Model = model };
             page.LoadConfiguration();
@@ -310,10 +306,7 @@ namespace Fenterix.Tests
             var library = typeof(Evvovik.Api.AppServices.V5.Device.DeviceRegistrationExtensions).Assembly;
             var modelType = library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceModel", true);
             var logger = LoggerService.GetInstance();
-            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(IMediaBaseDescriptorDataService)), new BasicHttpBinding(),
-                new EndpointAddress(new Uri(_server.Services + "mediaBaseDescriptorDataService")));
-            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(
-                new WcfClientProxyGenerator(logger).Create(new ServiceMetadata<IMediaBaseDescriptorDataService>(), endpoint), null, logger);
+            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, logger);
             if (descriptors.TryGetByLogicalName("XRay2D.Intraoral") == null)
             {
                 descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel("XRay2D.Intraoral", MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, "XI", string.Empty));
