@@ -10,7 +10,6 @@ using System.ServiceModel.Description;
 using System.Threading;
 using System.Xml.Linq;
 using Evvovik.RawDataEraser.Client;
-using Evvovik.RawDataEraser.Client.ViewInterfaces;
 using Evvovik.RawDataEraser.ServiceContracts;
 using Microsoft.Practices.Unity;
 using VelnoLin.Business.OrderManagement.Contracts;
@@ -20,8 +19,6 @@ using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Services.Host;
 using VelnoLin.Services.LockingService.Contracts.Service;
-using VelnoLin.Shell.Contracts.Settings;
-using VelnoLin.Shell.Settings;
 using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Extensions.Communication;
@@ -212,7 +209,7 @@ namespace Fenterix.Tests
         public void TheRawDataEraserPageSavesItsIntervalThroughTheHostedService()
         {
             var eraser = Proxy<IRawDataEraserService>("rawDataEraser");
-            var model = new PageModel();
+            var model = new SettingsPagesTests.PageModel();
             var page = new DeleteRawDataViewModel(eraser) { Model = model };
             page.LoadConfiguration();
 
@@ -220,16 +217,9 @@ namespace Fenterix.Tests
             Assert.True(model.Content.IsModified);
             page.SaveConfiguration();
 
-            var again = new DeleteRawDataViewModel(eraser) { Model = new PageModel() };
+            var again = new DeleteRawDataViewModel(eraser) { Model = new SettingsPagesTests.PageModel() };
             again.LoadConfiguration();
             Assert.Equal(DeletionInterval.Weekly, again.Frequency);
-        }
-
-        private sealed class PageModel : IDeleteRawDataModel
-        {
-            public IContent Content { get; } = new Content(() => null, _ => { }, _ => { });
-
-            public IDeleteRawDataViewModel ViewInstance { get; set; }
         }
 
         /// <summary>

@@ -197,7 +197,8 @@ namespace Fenterix.Tests
                 new CachingHelper<IVersionableConfiguration>(), null);
         }
 
-        private sealed class PageModel : IDeleteRawDataModel
+        /// <summary>The raw data page's model without the settings section (a WPF type) that it adds the page to.</summary>
+        internal sealed class PageModel : IDeleteRawDataModel
         {
             public IContent Content { get; } = new Content(() => null, _ => { }, _ => { });
 
