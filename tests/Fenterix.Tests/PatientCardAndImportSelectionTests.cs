@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -43,7 +42,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheDoctorBoxOfTheImportsPatientSelectionFiltersTheListByTheDoctor()
         {
-            var screen = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "152_EvvovikImportModule/src/PatientAssignment/PatientSelectionScreen.xaml")).Root;
+            var screen = LightDeskViewsTests.Load("152_EvvovikImportModule/src/PatientAssignment/PatientSelectionScreen.xaml");
             var box = screen.Descendants().Single(e => e.Name.LocalName == "PatientSearchControl");
             PropertyDefinition doctor = null;
             TypeReference type = Library.GetType("Evvovik.ImportModule.PatientAssignment.PatientSelectionViewModel");
@@ -91,8 +90,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ThePatientScreenShowsTheCardOfItsCardViewModelAndOffersItsOpenCommands()
         {
-            var folder = Path.Combine(ThemeDictionaryTests.Root, "164_EvvovikPresentationPatientManage/src");
-            var screen = XDocument.Load(Path.Combine(folder, "PatientManagementView.xaml")).Root;
+            var screen = LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/PatientManagementView.xaml");
             var screenViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientManagementViewModel");
             Assert.Empty(new[] { "OpenMediaSelectionPhaseCommand", "OpenAcquisitionPhaseCommand" }.Except(screen.Descendants(XName.Get("Button", Presentation))
                 .Select(b => Regex.Match((string)b.Attribute("Command") ?? "", @"^\{Binding (\w+)\}$").Groups[1].Value)));
@@ -104,7 +102,7 @@ namespace Fenterix.Tests
                 cardType = ExaminationViewsTests.Property(cardType, name)?.PropertyType;
             Assert.Equal("Evvovik.Presentation.PatientManagement.Contracts.IPatientCardViewModel", cardType?.FullName);
 
-            var cardBound = ExaminationViewsTests.Bound(XDocument.Load(Path.Combine(folder, "PatientCardView.xaml")).Root);
+            var cardBound = ExaminationViewsTests.Bound(LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/PatientCardView.xaml"));
             var cardViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientCardViewModel");
             Assert.Empty(new[] { "LastName", "FirstName", "DisplayId", "Birthday", "Birthplace", "InsuranceNumber", "AttendingDoctor", "EntryDate", "LatestMediaDate",
                 "PatientImage", "LatestPreviewImages", "RestoreLastSessionPreviewImage", "LastSessionName", "LastSessionDate", "RestoreLastSessionVisibility" }.Except(cardBound));

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
@@ -47,7 +46,7 @@ namespace Fenterix.Tests
                     continue;
                 }
 
-                var root = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, file)).Root;
+                var root = LightDeskViewsTests.Load(file);
                 var words = uri.Name.Split('_').ToList(); // SINGLE_IMAGE_REPORT_URI, DEFAULT_HEADER_URI, ...
                 var kind = words[words.Count - 2];
                 if (kind == "REPORT")
