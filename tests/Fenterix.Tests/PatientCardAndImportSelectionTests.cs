@@ -44,10 +44,7 @@ namespace Fenterix.Tests
         {
             var screen = LightDeskViewsTests.Load("152_EvvovikImportModule/src/PatientAssignment/PatientSelectionScreen.xaml");
             var box = screen.Descendants().Single(e => e.Name.LocalName == "PatientSearchControl");
-            PropertyDefinition doctor = null;
-            TypeReference type = Library.GetType("Evvovik.ImportModule.PatientAssignment.PatientSelectionViewModel");
-            foreach (var name in Regex.Match((string)box.Attribute("SelectedDoctor"), @"^\{Binding ([\w.]+)\}$").Groups[1].Value.Split('.'))
-                type = (doctor = ExaminationViewsTests.Property(type, name))?.PropertyType;
+            var doctor = BoundProperty(Library.GetType("Evvovik.ImportModule.PatientAssignment.PatientSelectionViewModel"), (string)box.Attribute("SelectedDoctor"));
 
             Assert.Contains(doctor?.SetMethod?.Body?.Instructions ?? Enumerable.Empty<Instruction>(),
                 i => (i.Operand as MethodReference)?.FullName == "System.Void VelnoLin.Presentation.PatientManagement.Contracts.IPatientListModel::set_AttendingDoctorId(System.Int64)");
@@ -96,17 +93,22 @@ namespace Fenterix.Tests
                 .Select(b => Regex.Match((string)b.Attribute("Command") ?? "", @"^\{Binding (\w+)\}$").Groups[1].Value)));
 
             var card = screen.Descendants().Single(e => (string)e.Attribute(XName.Get("Name", "http://schemas.microsoft.com/winfx/2006/xaml")) == "Front");
-            var path = Regex.Match((string)card.Attribute("DataContext") ?? "", @"^\{Binding ([\w.]+)\}$").Groups[1].Value.Split('.');
-            TypeReference cardType = screenViewModel;
-            foreach (var name in path)
-                cardType = ExaminationViewsTests.Property(cardType, name)?.PropertyType;
-            Assert.Equal("Evvovik.Presentation.PatientManagement.Contracts.IPatientCardViewModel", cardType?.FullName);
+            Assert.Equal("Evvovik.Presentation.PatientManagement.Contracts.IPatientCardViewModel", BoundProperty(screenViewModel, (string)card.Attribute("DataContext"))?.PropertyType.FullName);
 
             var cardBound = ExaminationViewsTests.Bound(LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/PatientCardView.xaml"));
             var cardViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientCardViewModel");
             Assert.Empty(new[] { "LastName", "FirstName", "DisplayId", "Birthday", "Birthplace", "InsuranceNumber", "AttendingDoctor", "EntryDate", "LatestMediaDate",
                 "PatientImage", "LatestPreviewImages", "RestoreLastSessionPreviewImage", "LastSessionName", "LastSessionDate", "RestoreLastSessionVisibility" }.Except(cardBound));
             Assert.Empty(cardBound.Where(p => ExaminationViewsTests.Property(cardViewModel, p) == null && ExaminationViewsTests.Property(Library.GetType("Evvovik.Presentation.PatientManagement.AccordionItemViewModel"), p) == null));
+        }
+
+        /// <summary>The property that a plain binding ({Binding A.B}) ends at, from the type of its data context.</summary>
+        private static PropertyDefinition BoundProperty(TypeReference type, string binding)
+        {
+            PropertyDefinition property = null;
+            foreach (var name in Regex.Match(binding ?? "", @"^\{Binding ([\w.]+)\}$").Groups[1].Value.Split('.'))
+                type = (property = ExaminationViewsTests.Property(type, name))?.PropertyType;
+            return property;
         }
     }
 }
