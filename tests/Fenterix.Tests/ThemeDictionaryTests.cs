@@ -115,7 +115,7 @@ namespace Fenterix.Tests
         /// </summary>
         private static IEnumerable<(string Name, TypeReference Cast)> LookedUpParts(TypeDefinition control)
         {
-            for (var type = control; type != null; type = type.BaseType.Scope == control.Module ? type.BaseType.Resolve() : null)
+            foreach (var type in ClientContainerTests.BaseTypes(control))
             {
                 foreach (var call in type.Methods.Where(method => method.HasBody).SelectMany(method => method.Body.Instructions)
                              .Where(i => i.OpCode.FlowControl == FlowControl.Call && ((MethodReference)i.Operand).Name is var name
