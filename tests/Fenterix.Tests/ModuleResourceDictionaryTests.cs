@@ -23,9 +23,8 @@ namespace Fenterix.Tests
             var modules = library.GetLoadableTypes().Where(type => !type.IsAbstract && type.IsSubclassOf(typeof(FenterixModuleBase))
                 && type.GetProperty(nameof(FenterixModuleBase.ModuleResourceDictionaryUri)).DeclaringType != typeof(FenterixModuleBase)).ToList();
 
-            // WPF registers the pack scheme when it starts (System.IO.Packaging); the modules' URIs need it.
-            if (!UriParser.IsKnownScheme("pack"))
-                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+            // The modules' URIs need the pack scheme.
+            RegisterPackScheme();
 
             var missing = new List<string>();
             foreach (var type in modules)
@@ -51,6 +50,15 @@ namespace Fenterix.Tests
             // All fourteen modules that name one loaded here, none was dropped with the types that need WPF.
             Assert.Equal(14, modules.Count);
             Assert.Empty(missing);
+        }
+
+        /// <summary>
+        /// Registers the pack scheme, as WPF does when it starts (System.IO.Packaging).
+        /// </summary>
+        internal static void RegisterPackScheme()
+        {
+            if (!UriParser.IsKnownScheme("pack"))
+                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
         }
 
         /// <summary>

@@ -25,9 +25,8 @@ namespace Fenterix.Tests
         {
             var resources = ModuleResourceDictionaryTests.LibraryResources();
 
-            // WPF registers the pack scheme when it starts (System.IO.Packaging); InLibrary's URIs need it.
-            if (!UriParser.IsKnownScheme("pack"))
-                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+            // InLibrary's URIs need the pack scheme.
+            ModuleResourceDictionaryTests.RegisterPackScheme();
 
             var library = ModuleDefinition.ReadModule(typeof(FenterixModuleBase).Assembly.Location);
             var methods = library.GetTypes().SelectMany(type => type.Methods).Where(method => method.HasBody).ToList();

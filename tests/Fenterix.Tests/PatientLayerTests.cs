@@ -176,9 +176,8 @@ namespace Fenterix.Tests
             var doctor = _layer.UserDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Ines", LastName = tag, IsActive = true, IsVisible = true, Roles = new[] { DoctorRole() } });
             StorePatient(tag + "A", doctor.Key);
             StorePatient(tag + "B", null);
-            // WPF registers the pack scheme when it starts (System.IO.Packaging); the search's resource URI needs it.
-            if (!UriParser.IsKnownScheme("pack"))
-                UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+            // The search's resource URI needs the pack scheme.
+            ModuleResourceDictionaryTests.RegisterPackScheme();
             var search = new PatientSearch(LoggerService.GetInstance(), _layer.PatientManager, LegacyPatients());
             var model = new PatientListModel(search, _layer.UserManager, null, LoggerService.GetInstance());
             var changes = 0;
