@@ -10,7 +10,6 @@ using System.ServiceModel.Description;
 using System.Threading;
 using System.Xml.Linq;
 using Evvovik.RawDataEraser.Client;
-using Evvovik.RawDataEraser.Client.ViewInterfaces;
 using Evvovik.RawDataEraser.ServiceContracts;
 using Microsoft.Practices.Unity;
 using VelnoLin.Business.OrderManagement.Contracts;
@@ -20,8 +19,6 @@ using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Services.Host;
 using VelnoLin.Services.LockingService.Contracts.Service;
-using VelnoLin.Shell.Contracts.Settings;
-using VelnoLin.Shell.Settings;
 using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Extensions.Communication;
@@ -176,9 +173,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ALockTakenThroughTheHostedLockingServiceIsRefusedToASecondHolder()
         {
-            var address = new Uri(_server.Services + "lockingService");
-            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(ILockingService)), new BasicHttpBinding(), new EndpointAddress(address));
-            var locking = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<ILockingService>(), endpoint);
+            var locking = Proxy<ILockingService>("lockingService");
             var resource = new[] { Guid.NewGuid().ToString() };
 
             Assert.True(locking.AcquireSafe("first", resource, "first", false).Single().Success);
@@ -213,10 +208,8 @@ namespace Fenterix.Tests
         [Fact]
         public void TheRawDataEraserPageSavesItsIntervalThroughTheHostedService()
         {
-            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(IRawDataEraserService)), new BasicHttpBinding(),
-                new EndpointAddress(new Uri(_server.Services + "rawDataEraser")));
-            var eraser = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<IRawDataEraserService>(), endpoint);
-            var model = new PageModel();
+            var eraser = Proxy<IRawDataEraserService>("rawDataEraser");
+            var model = new SettingsPagesTests.PageModel();
             var page = new DeleteRawDataViewModel(eraser) { Model = model };
             page.LoadConfiguration();
 
@@ -224,16 +217,9 @@ namespace Fenterix.Tests
             Assert.True(model.Content.IsModified);
             page.SaveConfiguration();
 
-            var again = new DeleteRawDataViewModel(eraser) { Model = new PageModel() };
+            var again = new DeleteRawDataViewModel(eraser) { Model = new SettingsPagesTests.PageModel() };
             again.LoadConfiguration();
             Assert.Equal(DeletionInterval.Weekly, again.Frequency);
-        }
-
-        private sealed class PageModel : IDeleteRawDataModel
-        {
-            public IContent Content { get; } = new Content(() => null, _ => { }, _ => { });
-
-            public IDeleteRawDataViewModel ViewInstance { get; set; }
         }
 
         /// <summary>
@@ -310,10 +296,7 @@ namespace Fenterix.Tests
             var library = typeof(Evvovik.Api.AppServices.V5.Device.DeviceRegistrationExtensions).Assembly;
             var modelType = library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceModel", true);
             var logger = LoggerService.GetInstance();
-            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(IMediaBaseDescriptorDataService)), new BasicHttpBinding(),
-                new EndpointAddress(new Uri(_server.Services + "mediaBaseDescriptorDataService")));
-            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(
-                new WcfClientProxyGenerator(logger).Create(new ServiceMetadata<IMediaBaseDescriptorDataService>(), endpoint), null, logger);
+            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, logger);
             if (descriptors.TryGetByLogicalName("XRay2D.Intraoral") == null)
             {
                 descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel("XRay2D.Intraoral", MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, "XI", string.Empty));
