@@ -58,8 +58,7 @@ namespace Fenterix.Tests
                         continue;
                     }
 
-                    var bound = template.Descendants().SelectMany(e => e.Attributes()).Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value)
-                        .Where(p => p.Length > 0).ToList();
+                    var bound = Bound(template);
                     missing.AddRange(bound.Where(p => Property(viewModel, p) == null).Select(p => $"{viewModel.Name} binds {p}, which it lacks"));
                     missing.AddRange(Properties(viewModel).Where(p => p.Name != "CurrentMediaFrame" && IsFrame(p.PropertyType) && !bound.Contains(p.Name))
                         .Select(p => $"{viewModel.Name}: frame {p.Name} is not shown"));
