@@ -28,18 +28,18 @@ namespace Fenterix.Tests
         [Fact]
         public void TheImportViewBindsItsCommandsSelectionDetailsAndWarnings()
         {
-            var view = Load("152_EvvovikImportModule/src/ImportView.xaml");
+            var view = LightDeskViewsTests.Load("152_EvvovikImportModule/src/ImportView.xaml");
             var columns = view.Descendants(XName.Get("DataGrid.Columns", Presentation)).SelectMany(c => c.DescendantsAndSelf()).ToList();
             var viewModel = Type("Evvovik.ImportModule.ImportViewModel");
             var item = Type("Evvovik.ImportModule.MediaImport.MediaImportItemViewModel");
-            var details = Load("152_EvvovikImportModule/src/ImportItemDetails.xaml").DescendantsAndSelf().ToList();
+            var details = LightDeskViewsTests.Load("152_EvvovikImportModule/src/ImportItemDetails.xaml").DescendantsAndSelf().ToList();
 
             Assert.Empty(Missing(view.DescendantsAndSelf().Except(columns), viewModel).Concat(Missing(columns, item)).Concat(Missing(details, item)));
             Assert.Empty(new[] { "ImportCommand", "CancelCommand", "SelectMoreItemsCommand", "ImportLimitationWarningText", "LimitationWarningTextVisibility", "MaximumNumberOfFilesReachedText" }
                 .Except(Bound(view.DescendantsAndSelf().Except(columns))));
-            Assert.Equal("{Binding SelectedMediaImportItem}", (string)Named(view, "dataGridImportFiles").Attribute("SelectedItem"));
-            Assert.Equal("{Binding SelectedMediaImportItem}", (string)Named(view, "_importItemDetails").Attribute("DataContext"));
-            Assert.Contains("ImportLimitationWarningText", Bound(Named(view, "PART_ImportLimit").DescendantsAndSelf()));
+            Assert.Equal("{Binding SelectedMediaImportItem}", (string)LightDeskViewsTests.Named(view, "dataGridImportFiles").Attribute("SelectedItem"));
+            Assert.Equal("{Binding SelectedMediaImportItem}", (string)LightDeskViewsTests.Named(view, "_importItemDetails").Attribute("DataContext"));
+            Assert.Contains("ImportLimitationWarningText", Bound(LightDeskViewsTests.Named(view, "PART_ImportLimit").DescendantsAndSelf()));
             Assert.NotEmpty(Bound(columns));
             Assert.Empty(new[] { "DoImport", "MediaDate", "Location", "AdjustHistogrammCommand", "ReassignItemCommand", "AcknowledgeDuplicateStateCommand" }.Except(Bound(details)));
         }
@@ -52,7 +52,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheFolderDialogShowsItsCapabilityThroughItsConvertersAndOffersItsChoices()
         {
-            var view = Load("152_EvvovikImportModule/src/VolumeOrMultipleFileSelectionDialog.xaml");
+            var view = LightDeskViewsTests.Load("152_EvvovikImportModule/src/VolumeOrMultipleFileSelectionDialog.xaml");
             var elements = view.DescendantsAndSelf().ToList();
             Assert.Empty(Missing(elements, Type("Evvovik.ImportModule.VolumeOrMultipleFileSelectionViewModel")));
             Assert.Empty(new[] { "OpenFolderAsVolumeCommand", "OpenFolderAsMultipleFilesCommand", "AbortSelectionCommand" }.Except(Bound(elements)));
@@ -64,7 +64,7 @@ namespace Fenterix.Tests
             const string Converters = "Evvovik.ImportModule.Converter.VolumeOrMultipleFile";
             Assert.Equal(new[] { "Header", "Hint", "Question" }.Select(c => Converters + c + "Converter"), shown.Keys.OrderBy(k => k));
             Assert.Equal("{x:Reference _this}", shown[Converters + "HintConverter"]);
-            Assert.Equal("ContentPresenter", Named(view, "_this").Name.LocalName);
+            Assert.Equal("ContentPresenter", LightDeskViewsTests.Named(view, "_this").Name.LocalName);
         }
 
         /// <summary>
@@ -74,7 +74,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheGreyScaleEditorShowsItsViewModel()
         {
-            var elements = Load("151_EvvovikGrayScaleEditor/src/Views/GrayScaleEditorView.xaml").DescendantsAndSelf().ToList();
+            var elements = LightDeskViewsTests.Load("151_EvvovikGrayScaleEditor/src/Views/GrayScaleEditorView.xaml").DescendantsAndSelf().ToList();
             Assert.Empty(Missing(elements, Type("Evvovik.GrayScaleEditor.ViewModels.GrayScaleEditorViewModel")));
             Assert.Empty(new[] { "PreviewImageLeft", "PreviewImageMiddle", "PreviewImageRight", "HistogramImage", "ShowCutAreas", "BoneValueShift", "BoneValueShiftRange", "Apply", "Cancel", "Reset" }
                 .Except(Bound(elements)));
@@ -107,10 +107,6 @@ namespace Fenterix.Tests
             Assert.Equal(3, pages["AbsoluteDateTimelineLabel"].Elements().Count(e => !e.Name.LocalName.Contains(".")));
             Assert.Equal(4, pages.Values.Count(p => p.Elements().Any(e => e.Name.LocalName.EndsWith(".Model"))));
         }
-
-        private static XElement Load(string path) => XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, path)).Root;
-
-        private static XElement Named(XElement view, string name) => view.Descendants().Single(e => (string)e.Attribute(XName.Get("Name", Xaml)) == name);
 
         private static TypeDefinition Type(string fullName) => Library.GetType(fullName);
 

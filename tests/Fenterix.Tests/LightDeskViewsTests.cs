@@ -166,7 +166,7 @@ namespace Fenterix.Tests
 
         internal static XElement Load(string file) => XDocument.Load(System.IO.Path.Combine(ThemeDictionaryTests.Root, file)).Root;
 
-        private static XElement Named(XElement root, string name) => root.DescendantsAndSelf().Single(e => (string)e.Attribute(XName.Get("Name", Xaml)) == name);
+        internal static XElement Named(XElement root, string name) => root.DescendantsAndSelf().Single(e => (string)e.Attribute(XName.Get("Name", Xaml)) == name);
 
         private static TypeReference Type(string fullName) => ExaminationViewsTests.Library.GetType(fullName);
 
