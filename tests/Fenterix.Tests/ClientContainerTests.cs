@@ -10,6 +10,7 @@ using Evvovik.Presentation.Reporting;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
 using Evvovik.Sidexis.Business.Common.Reporting;
 using Evvovik.Sidexis.Client;
+using Microsoft.Practices.Prism.Modularity;
 using Microsoft.Practices.Unity;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
@@ -91,9 +92,7 @@ namespace Fenterix.Tests
             bootstrapper.Run();
             var container = bootstrapper.Container;
             // The client's modules register in their first stage, as far as Mono builds and runs them (WPF, the machine's services).
-            var path = typeof(FenterixBootstrapper).Assembly.Location;
-            foreach (var module in new FenterixDirectoryModuleCatalog(Path.GetDirectoryName(path), Path.GetFileName(path), ClientMappings.GetExecutionContext(role),
-                    LoggerService.GetInstance().GetLogger(typeof(ClientContainerTests)), new ModuleCatalogTests.ProbingResult(), ModuleFilter.CreateAndConfigureBySection(), null).Modules)
+            foreach (var module in ClientModules(ClientMappings.GetExecutionContext(role)))
             {
                 try
                 {
@@ -169,9 +168,7 @@ namespace Fenterix.Tests
 
             bootstrapper.Shutdown();
 
-            var modules = new FenterixDirectoryModuleCatalog(Path.GetDirectoryName(path), Path.GetFileName(path), context,
-                    LoggerService.GetInstance().GetLogger(typeof(ClientContainerTests)), new ModuleCatalogTests.ProbingResult(), ModuleFilter.CreateAndConfigureBySection(), null)
-                .Modules.Select(module => library.GetType(module.ModuleType.Split(',')[0]));
+            var modules = ClientModules(context).Select(module => library.GetType(module.ModuleType.Split(',')[0]));
             // The stubs of the program's context and of the API's other client contexts, which the client loads beside them.
             var contexts = configurations.OfType<BootstrapperOtherContextsApiConfiguration>().SelectMany(c => c.Contexts).Append(context).Select(c => (int)c).ToList();
             var stubs = library.Types.Where(type => !type.IsAbstract && type.CustomAttributes.Any(attribute => attribute.AttributeType.Name == nameof(FenterixFacadeContextAttribute)
@@ -189,6 +186,14 @@ namespace Fenterix.Tests
                 .SelectMany(p => registrations.Missing(p.part, p.built).Select(service => new { service, of = $"{service.Name}{service.Via} ({p.part.FullName})" }))
                 .ToList();
             AppDomain.CurrentDomain.SetData("failures", missing.Select(m => m.of).Distinct().ToArray());
+        }
+
+        /// <summary>The modules of the client's catalog (the library's) in the context, in their order.</summary>
+        internal static IEnumerable<ModuleInfo> ClientModules(ModuleExecutionContext context)
+        {
+            var path = typeof(FenterixBootstrapper).Assembly.Location;
+            return new FenterixDirectoryModuleCatalog(Path.GetDirectoryName(path), Path.GetFileName(path), context,
+                LoggerService.GetInstance().GetLogger(typeof(ClientContainerTests)), new ModuleCatalogTests.ProbingResult(), ModuleFilter.CreateAndConfigureBySection(), null).Modules;
         }
 
         /// <summary>

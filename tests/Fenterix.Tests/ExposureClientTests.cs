@@ -6,7 +6,6 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
-using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Modularity.Contracts;
 using Xunit;
@@ -33,11 +32,7 @@ namespace Fenterix.Tests
         [InlineData(ModuleExecutionContext.Standalone)]
         public void TheExposureSectionIsCreatedBeforeTheImportAsksForItAndTheViewsetPagesAreRegistered(ModuleExecutionContext context)
         {
-            var library = ExaminationViewsTests.Library;
-            var path = typeof(FenterixModuleBase).Assembly.Location;
-            var modules = new FenterixDirectoryModuleCatalog(Path.GetDirectoryName(path), Path.GetFileName(path), context,
-                    LoggerService.GetInstance().GetLogger(typeof(ExposureClientTests)), new ModuleCatalogTests.ProbingResult(), ModuleFilter.CreateAndConfigureBySection(), null)
-                .Modules.Select(module => library.GetType(module.ModuleType.Split(',')[0])).ToList();
+            var modules = ClientContainerTests.ClientModules(context).Select(module => ExaminationViewsTests.Library.GetType(module.ModuleType.Split(',')[0])).ToList();
 
             // The first stage in which a module's code makes a call that matches.
             int Stage(Func<Instruction, bool> call) => Array.FindIndex(Stages, stage => modules
