@@ -107,15 +107,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// A service that the step's path takes and that this test does not reach: every call answers the default.
         /// </summary>
-        private static T Absent<T>() => (T)new AbsentService(typeof(T)).GetTransparentProxy();
-
-        private sealed class AbsentService : System.Runtime.Remoting.Proxies.RealProxy
-        {
-            public AbsentService(Type service) : base(service) { }
-
-            public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage message) =>
-                new System.Runtime.Remoting.Messaging.ReturnMessage(null, null, 0, null, (System.Runtime.Remoting.Messaging.IMethodCallMessage)message);
-        }
+        private static T Absent<T>() => TiltHeadTests.StandIn<T>(call => null);
 
         /// <summary>
         /// The full-mouth (FMX) selection offers a device the stored templates whose boxes all take media that the

@@ -41,7 +41,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>An object of the contract T whose every call answers what the function gives for it.</summary>
-        private static T StandIn<T>(Func<IMethodCallMessage, object> answer) => (T)new Answering(typeof(T), answer).GetTransparentProxy();
+        internal static T StandIn<T>(Func<IMethodCallMessage, object> answer) => (T)new Answering(typeof(T), answer).GetTransparentProxy();
 
         private sealed class Answering : RealProxy
         {
