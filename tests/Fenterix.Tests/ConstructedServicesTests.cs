@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Collections.Generic;
 using ImpromptuInterface;
 using Microsoft.Practices.Unity;
@@ -18,10 +17,7 @@ using VelnoLin.Data.Dto.Viewsets;
 using VelnoLin.Common.Registration;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.PatientManagement;
-using VelnoLin.Data.Services.Contracts.Events;
 using VelnoLin.Tools.Extensions.Container.Contracts;
-using VelnoLin.Tools.Extensions.Events;
-using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
 
@@ -61,12 +57,7 @@ namespace Fenterix.Tests
 
             public void Dispose()
             {
-                // The program's event aggregator is process-wide: the patient data service would go on saving the last
-                // media dates of the other tests' patients.
-                var unity = Container.Resolve<IUnityContainer>();
-                var token = (IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
-                    .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(unity.Resolve<LegacyPatientDataService>());
-                new FenterixEventAggregator().GetEvent<UpdateLastMediaEvent>().Unsubscribe(token);
+                PatientDataLayerTests.StopSavingLastMediaDates(Container.Resolve<IUnityContainer>().Resolve<LegacyPatientDataService>());
                 _bootstrapper.Shutdown();
             }
         }

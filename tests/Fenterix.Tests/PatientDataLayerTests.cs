@@ -50,13 +50,17 @@ namespace Fenterix.Tests
             }
             finally
             {
-                // The program's event aggregator is process-wide: the service would go on saving the last media
-                // dates of the other tests' patients.
-                var token = (IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
-                    .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service);
-                new FenterixEventAggregator().GetEvent<UpdateLastMediaEvent>().Unsubscribe(token);
+                StopSavingLastMediaDates((LegacyPatientDataService)service);
             }
         }
+
+        /// <summary>
+        /// The program's event aggregator is process-wide: subscribed, a patient data service would go on saving the last
+        /// media dates of the other tests' patients.
+        /// </summary>
+        internal static void StopSavingLastMediaDates(LegacyPatientDataService service) =>
+            new FenterixEventAggregator().GetEvent<UpdateLastMediaEvent>().Unsubscribe((IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
+                .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service));
 
         private static PatientDto NewPatient(string lastName) => new PatientDto
         {

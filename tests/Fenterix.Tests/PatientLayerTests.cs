@@ -28,7 +28,6 @@ using VelnoLin.Data.MediaManagement;
 using VelnoLin.Data.OrderManagement;
 using VelnoLin.Data.PatientManagement;
 using VelnoLin.Data.PatientManagement.Contracts;
-using VelnoLin.Data.Services.Contracts.Events;
 using VelnoLin.Data.UserManagement;
 using VelnoLin.Data.UserManagement.Contracts;
 using VelnoLin.Fundamentals.CachingBehavior;
@@ -207,10 +206,7 @@ namespace Fenterix.Tests
         private LegacyPatientDataService LegacyPatients()
         {
             var patients = new LegacyPatientDataService(_layer.Repository, _layer.NotificationManager, _layer.SendingManager, LoggerService.GetInstance(), _layer.Events);
-            // The program's event aggregator is process-wide: subscribed, the service would go on saving the last media dates of
-            // the other tests' patients.
-            _layer.Events.GetEvent<UpdateLastMediaEvent>().Unsubscribe((IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
-                .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(patients));
+            PatientDataLayerTests.StopSavingLastMediaDates(patients);
             return patients;
         }
 
