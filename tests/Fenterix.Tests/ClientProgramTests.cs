@@ -168,7 +168,7 @@ namespace Fenterix.Tests
         public void TheClientLoadsV1V2AndV3sClientStubsAndV2FindsAPluginInThePackageFolder(RestRole role)
         {
             var container = new StubRecordingContainer();
-            container.RegisterSingletonInstance<IExecutionContext>(new ClientContext(ClientMappings.GetExecutionContext(role)));
+            container.RegisterSingletonInstance<IExecutionContext>(new ModuleInitializationTests.TestExecutionContext { ExecutionContext = ClientMappings.GetExecutionContext(role), ModuleFilter = ModuleFilter.CreateAndConfigureBySection() });
 
             foreach (var configuration in ClientMappings.GetMappings(role, new string[0]).Where(it => it is BootstrapperApiConfiguration || it is BootstrapperOtherContextsApiConfiguration))
             {
@@ -219,15 +219,6 @@ namespace Fenterix.Tests
             {
                 Directory.Delete(package, true);
             }
-        }
-
-        private sealed class ClientContext : IExecutionContext
-        {
-            public ClientContext(ModuleExecutionContext executionContext) => ExecutionContext = executionContext;
-
-            public ModuleExecutionContext ExecutionContext { get; }
-
-            public ModuleFilter ModuleFilter { get; } = ModuleFilter.CreateAndConfigureBySection();
         }
 
         /// <summary>

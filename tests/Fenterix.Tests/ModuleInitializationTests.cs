@@ -69,7 +69,7 @@ namespace Fenterix.Tests
             public IReadOnlyCollection<MismatchingModule> WrongVersionedModules => new MismatchingModule[0];
         }
 
-        private class TestExecutionContext : IExecutionContext
+        internal class TestExecutionContext : IExecutionContext
         {
             public ModuleExecutionContext ExecutionContext { get; set; }
 

@@ -350,20 +350,13 @@ namespace Fenterix.Tests
             var container = new FenterixContainer(new UnityContainer());
             var registrar = new WebApiRegistrar();
             container.Fluent(c => c.RegisterSingletonInstance(registrar).SetRole<IWebApiRegistrar>().SetRole<IWebApiMetadata>());
-            var server = new ServerContext();
+            var server = new ModuleInitializationTests.TestExecutionContext { ExecutionContext = ModuleExecutionContext.Server, ModuleFilter = ModuleFilter.CreateAndConfigureBySection() };
             container.RegisterSingletonInstance<IExecutionContext>(server);
 
             new ServerProgramConfiguration(ModuleExecutionContext.WorkServiceTask).InitializeModules(container);
 
             Assert.Equal(new[] { "Evvovik.DSHub.Notifications.NotificationController" }, registrar.WebApiServiceHostInfos.Select(info => info.ControllerType.FullName));
             Assert.Same(server, container.Resolve<IExecutionContext>());
-        }
-
-        private sealed class ServerContext : IExecutionContext
-        {
-            public ModuleExecutionContext ExecutionContext => ModuleExecutionContext.Server;
-
-            public ModuleFilter ModuleFilter { get; } = ModuleFilter.CreateAndConfigureBySection();
         }
     }
 }
