@@ -313,6 +313,12 @@ namespace Evvovik.Presentation.MediaDisplay
             Focus();
         }
 
+        private void OnLightDeskSizeChanged(object sender, SizeChangedEventArgs e)
+        {
+            // Frames are laid out and maximized against the size that the desk is shown at.
+            if (ViewModel != null) ViewModel.LightDeskSize = e.NewSize;
+        }
+
         private void OnMouseDown(object sender, MouseButtonEventArgs args)
         {
             Focus();

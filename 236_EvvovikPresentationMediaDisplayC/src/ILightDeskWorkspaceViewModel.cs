@@ -19,6 +19,9 @@ namespace Evvovik.Presentation.MediaDisplay.Contracts
 
         IFenterixUICommand<double> CurrentFrameZoomCommand { get; }
 
+        /// <summary>The size that the view shows the desk at.</summary>
+        Size LightDeskSize { get; set; }
+
         /// <summary>
         /// Requests of the view model to its view, e.g. to bring an element into sight.
         /// </summary>

@@ -22,7 +22,8 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The light desk's list shows the view model's elements, each at its place, a frame's view by the frame template
-        /// selector; each handler of the view's code (a method taking an object and event arguments) is wired.
+        /// selector with a thumb that moves it; the view hands its size on; each handler of the view's code (a method
+        /// taking an object and event arguments) is wired.
         /// </summary>
         [Fact]
         public void TheLightDeskListShowsTheElementsAndEachHandlerOfTheViewIsWired()
@@ -35,12 +36,28 @@ namespace Fenterix.Tests
             Assert.Equal("{Binding CurrentElement}", (string)list.Attribute("SelectedItem"));
             Assert.Empty(Unbound(view, viewModel));
             var templates = list.Descendants(XName.Get("DataTemplate", Presentation)).ToDictionary(ExaminationViewsTests.DataType);
-            var frame = templates["Evvovik.Presentation.MediaDisplay.LightDeskMediaFrameViewModel"].Descendants().Single(e => Path((string)e.Attribute("Content")) == "InnerViewModel");
+            const string frameViewModel = "Evvovik.Presentation.MediaDisplay.LightDeskMediaFrameViewModel";
+            var frame = templates[frameViewModel].Descendants().Single(e => Path((string)e.Attribute("Content")) == "InnerViewModel");
             Assert.Contains("MediaFrameTemplateSelectorKey", (string)frame.Attribute("ContentTemplateSelector"));
             Assert.Empty(templates.SelectMany(t => Unbound(t.Value, Type(t.Key))));
-            Assert.Empty(Unbound(list.Descendants(XName.Get("Style", Presentation)).Single(), Type("Evvovik.Presentation.MediaDisplay.Contracts.ILightDeskElementViewModel")));
+            // The thumb whose drag the view's handlers turn into a move of its element (the frame, its DataContext).
+            Assert.Single(templates[frameViewModel].Descendants(XName.Get("Thumb", Presentation)));
 
+            // A frame stands where its inner view model (which tells of each move) puts it, at its own z-index, hidden while
+            // another frame is maximized; a placeholder has a style of its own.
+            var selector = list.Elements().Single(e => e.Name.LocalName.EndsWith(".ItemContainerStyleSelector")).Elements().Single();
+            Assert.Equal("LightDeskWorkspaceItemContainerStyleSelector", selector.Name.LocalName);
+            var styles = selector.Elements().ToDictionary(e => e.Name.LocalName.Split('.').Last(), e => e.Elements().Single());
+            Assert.Equal(new[] { "Canvas.Left=InnerViewModel.X", "Canvas.Top=InnerViewModel.Y", "Panel.ZIndex=ZIndex", "Visibility=Visibility" },
+                styles["LightDeskItemStyle"].Elements().Select(e => $"{(string)e.Attribute("Property")}={Path((string)e.Attribute("Value"))}"));
+            Assert.Empty(Unbound(styles["LightDeskItemStyle"], Type(frameViewModel)));
+            Assert.Equal(3, Paths(styles["PlaceholderStyle"]).Count());
+            Assert.Empty(Unbound(styles["PlaceholderStyle"], Type("Evvovik.Presentation.MediaDisplay.PlaceholderViewModel")));
+
+            // The desk's size reaches the view model, which lays the frames out and maximizes them against it.
             var code = Type("Evvovik.Presentation.MediaDisplay.LightDeskWorkspaceView").Resolve();
+            var sized = code.Methods.Where(m => m.HasBody && m.Body.Instructions.Any(i => (i.Operand as MethodReference)?.Name == "set_LightDeskSize"));
+            Assert.Contains((string)list.Attribute("SizeChanged"), sized.Select(m => m.Name));
             var wired = code.Methods.Where(m => m.HasBody).SelectMany(m => m.Body.Instructions).Where(i => i.OpCode == OpCodes.Ldftn)
                 .Select(i => ((MethodReference)i.Operand).Name).ToList();
             var handlers = code.Methods.Where(m => m.Parameters.Count == 2 && m.Parameters[0].ParameterType.FullName == "System.Object"
