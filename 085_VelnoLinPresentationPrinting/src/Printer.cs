@@ -140,6 +140,8 @@ namespace VelnoLin.Presentation.Printing
         public bool TrySetPageOrientationOnCurrentPrintTicket(PageOrientation pageOrientation, out PageOrientation? previousPageOrientation)
         {
             previousPageOrientation = NativePageOrientation;
+            // The print service prints with the final ticket, which carries the orientation whether or not it changes.
+            FinalizePrintTicketForPrinting(pageOrientation);
             if (previousPageOrientation == pageOrientation)
             {
                 return false;

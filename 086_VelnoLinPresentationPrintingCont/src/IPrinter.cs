@@ -39,8 +39,9 @@ namespace VelnoLin.Presentation.Printing.Contracts
         PageOrientation NativePageOrientation { get; }
 
         /// <summary>
-        /// Sets the orientation of the printer's current print ticket for the next print; false, with the ticket
-        /// unchanged, when it already has that orientation. The previous one comes back for restoring it.
+        /// Sets the orientation of the printer's current print ticket for the next print and finalizes the ticket with it;
+        /// false, with the current ticket unchanged, when it already has that orientation. The previous one comes back for
+        /// restoring it.
         /// </summary>
         bool TrySetPageOrientationOnCurrentPrintTicket(PageOrientation pageOrientation, out PageOrientation? previousPageOrientation);
 

@@ -148,19 +148,25 @@ namespace Fenterix.Tests
         internal static List<string> Bound(XElement view) =>
             view.Descendants().SelectMany(e => e.Attributes()).Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value).Where(p => p.Length > 0).ToList();
 
-        /// <summary>The data templates of a module's dictionary: the page that the URI in the module's constructor names in the library.</summary>
-        internal static IEnumerable<XElement> ModuleTemplates(string module)
+        /// <summary>The data templates of a module's dictionary.</summary>
+        internal static IEnumerable<XElement> ModuleTemplates(string module) => ModuleDictionary(module).Elements(XName.Get("DataTemplate", Presentation));
+
+        /// <summary>A module's dictionary: the page that the URI in the module's constructor names in the library.</summary>
+        internal static XElement ModuleDictionary(string module)
         {
             var uri = Library.GetType(module).Methods.Where(m => m.IsConstructor && m.HasBody)
                 .SelectMany(m => m.Body.Instructions).Select(i => i.Operand).OfType<string>().Single(s => s.StartsWith("pack://"));
             var link = uri.Substring(uri.IndexOf(",,,/", StringComparison.Ordinal) + 4).Replace(";component/", "/");
-            return XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, ThemeDictionaryTests.LinkedPages()[link])).Root.Elements(XName.Get("DataTemplate", Presentation));
+            return XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, ThemeDictionaryTests.LinkedPages()[link])).Root;
         }
 
         /// <summary>The full name of the type that a data template's DataType names ({x:Type prefix:Name}).</summary>
-        internal static string DataType(XElement template)
+        internal static string DataType(XElement template) => TypeNamed(template, "DataType");
+
+        /// <summary>The full name of the type that an element's attribute names ({x:Type prefix:Name}).</summary>
+        internal static string TypeNamed(XElement template, string attribute)
         {
-            var name = Regex.Match((string)template.Attribute("DataType") ?? "", @"^\{x:Type (\w+):(\w+)\}$");
+            var name = Regex.Match((string)template.Attribute(attribute) ?? "", @"^\{x:Type (\w+):(\w+)\}$");
             return template.GetNamespaceOfPrefix(name.Groups[1].Value)?.NamespaceName.Substring("clr-namespace:".Length).Split(';')[0] + "." + name.Groups[2].Value;
         }
 

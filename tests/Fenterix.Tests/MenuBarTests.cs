@@ -153,7 +153,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>The path that an attribute binds ({Binding Path}), or null.</summary>
-        private static string Bound(XElement element, string attribute) =>
+        internal static string Bound(XElement element, string attribute) =>
             Regex.Match((string)element.Attribute(attribute) ?? "", @"^\{Binding ([\w.]+)\}$") is var m && m.Success ? m.Groups[1].Value : null;
 
         private static PropertyDefinition Property(string type, string name) => LightDeskViewsTests.Property(Library.GetType(type), name);

@@ -29,6 +29,15 @@ namespace VelnoLin.Presentation.Scenes3D.Rendering
         private IMediaFrameModel _context;
         private bool _isDisposed;
 
+        public MediaFrameModelRenderer(ILoggerService loggerService, IMediaFrameViewModelFactory viewModelFactory, MediaFrameTemplateFactory mediaFrameTemplateFactory, IUIDispatcherContext uiDispatcher)
+        {
+            _contextLock = new object();
+            _logger = loggerService.GetLogger(GetType());
+            _viewModelFactory = viewModelFactory;
+            _mediaFrameTemplateFactory = mediaFrameTemplateFactory;
+            _uiDispatcher = uiDispatcher;
+        }
+
         public IMediaFrameModel Context
         {
             get

@@ -6,15 +6,20 @@ using VelnoLin.Presentation.Common.Text;
 using VelnoLin.Presentation.Model.Contracts.IDataTypes;
 using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 using VelnoLin.Presentation.Model.MediaFrame;
+using VelnoLin.Presentation.Scenes3D;
+using VelnoLin.Presentation.Scenes3D.Contracts;
 using VelnoLin.Presentation.Scenes3D.DataTypesA10;
+using VelnoLin.Presentation.Scenes3D.Rendering;
 using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Rendering;
 
 namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 {
     /// <summary>
     /// What displaying media needs: the frames of the media, their view models (each under the name of its frame's
     /// class, which the view model factory resolves) with the volume, mesh and text input adapters that they take,
-    /// and the spline computations of the panorama curves.
+    /// and the spline computations of the panorama curves; the renderer factory of the frames, which the render service
+    /// gets (the print preview's reports and the workspaces' exports render frames through it).
     /// </summary>
     public class BootstrapperPresentationConfiguration : FenterixBootstrapperConfigurationBase
     {
@@ -36,6 +41,12 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.Register<ITextInputProvider, TextInputProvider>();
 
             container.RegisterSingletonInstance<ISplineComputationFactory, SplineComputationFactory>();
+            container.RegisterSingletonInstance<IMediaFrameViewCapability, MediaFrameViewCapability>();
+        }
+
+        public override void InitializeComponents(QuaraRix container)
+        {
+            container.Resolve<IRenderServiceRegistrar>().RegisterRendererFactory(container.Resolve<MediaFrameModelRendererFactory>());
         }
     }
 }

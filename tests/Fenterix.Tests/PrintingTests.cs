@@ -1,0 +1,97 @@
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
+using Evvovik.Sidexis.Client;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin.Common.Registration;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// Printing from the light desk: the print button's menu (165) and the change frame type button's (160), the print
+    /// preview's renderer of a frame and the ticket that the print service prints with. WPF and System.Printing do not
+    /// load under Mono: the dictionaries are read as XML, the code with Cecil.
+    /// </summary>
+    public class PrintingTests
+    {
+        private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+        private static readonly XNamespace Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
+
+        private static readonly ModuleDefinition Library = ExaminationViewsTests.Library;
+
+        /// <summary>
+        /// The views that the modules' widget view factories create get their style in the module's dictionary: a menu
+        /// of their own (a resource that is not shared) over their view model's items, each by its text and command. The
+        /// print view opens it on a click; the frame type view by ContextMenuOnLeftClickProperties (160).
+        /// </summary>
+        [Theory]
+        [InlineData("Evvovik.Presentation.Reporting.Module", "Evvovik.Presentation.Reporting.Widgets.PrintWidgetView", "Evvovik.Presentation.Reporting.PrintWidgetViewModel`1", null)]
+        [InlineData("Evvovik.Presentation.MediaDisplay.MediaDisplayModule", "Evvovik.Presentation.MediaDisplay.Widgets.ChangeMediaFrameTypeWidgetView",
+            "Evvovik.Presentation.MediaDisplay.Widgets.ChangeMediaFrameTypeWidgetViewModel", "ContextMenuOnLeftClickProperties.Activate")]
+        public void TheWidgetViewsGetAMenuOverTheirViewModelsItemsFromTheirStyles(string module, string view, string viewModel, string opensOnLeftClick)
+        {
+            var dictionary = ExaminationViewsTests.ModuleDictionary(module);
+            var style = dictionary.Elements(XName.Get("Style", Presentation)).SingleOrDefault(s => ExaminationViewsTests.TypeNamed(s, "TargetType") == view);
+            Assert.NotNull(style);
+            var setters = style.Elements(XName.Get("Setter", Presentation)).ToDictionary(s => (string)s.Attribute("Property"), s => (string)s.Attribute("Value"));
+            var key = Regex.Match(setters["ContextMenu"], @"^\{DynamicResource (\w+)\}$").Groups[1].Value;
+            var menu = dictionary.Elements(XName.Get("ContextMenu", Presentation)).Single(m => (string)m.Attribute(Xaml + "Key") == key);
+            Assert.Equal("False", (string)menu.Attribute(Xaml + "Shared"));
+
+            var items = (GenericInstanceType)LightDeskViewsTests.Property(Library.GetType(viewModel), MenuBarTests.Bound(menu, "ItemsSource")).PropertyType;
+            Assert.Equal("VelnoLin.Presentation.Common.Contracts.ContextMenu.ContextMenuItem", items.GenericArguments.Single().FullName);
+            var item = menu.Descendants(XName.Get("Setter", Presentation)).ToDictionary(s => (string)s.Attribute("Property"), s => MenuBarTests.Bound(s, "Value"));
+            Assert.Equal(new[] { "Text", "Command" }, new[] { item["Header"], item["Command"] });
+            if (opensOnLeftClick != null)
+            {
+                Assert.Equal("True", setters.Single(s => s.Key.EndsWith(":" + opensOnLeftClick)).Value);
+            }
+        }
+
+        /// <summary>
+        /// The report builders of the print preview (139) ask the client's render services (IMediaFrameModelRenderService
+        /// over 062's RenderService) for a frame's IMediaFrameModelRenderer: a configuration of the client registers with
+        /// the render service a factory whose renderer of a frame is one, and which gets the fields that it reads through
+        /// its constructor.
+        /// </summary>
+        [Fact]
+        public void ThePrintPreviewGetsARendererForAFrameFromTheClientsRenderServices()
+        {
+            var factories = ClientMappings.GetMappings(RestRole.Standalone, new string[0]).Select(c => Library.GetType(c.GetType().FullName))
+                .SelectMany(c => ClientContainerTests.Calls(c, m => m.Name == "RegisterRendererFactory"))
+                .Select(call => ((GenericInstanceMethod)call.Previous.Operand).GenericArguments.Single().Resolve());
+            var renderer = factories.SelectMany(ClientContainerTests.BaseTypes).Select(t => t.BaseType).OfType<GenericInstanceType>()
+                .Single(t => t.Name == "TypeBasedRendererFactory`2" && t.GenericArguments[0].Name == "IMediaFrameModel").GenericArguments[1].Resolve();
+            Assert.Contains(renderer.Interfaces, i => i.FullName == "VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Rendering.IMediaFrameModelRenderer");
+            var stored = renderer.Methods.Where(m => m.IsConstructor).SelectMany(m => m.Body.Instructions).Where(i => i.OpCode == OpCodes.Stfld).Select(i => ((FieldReference)i.Operand).Name);
+            Assert.Empty(renderer.Fields.Where(f => f.IsInitOnly && !f.IsStatic).Select(f => f.Name).Except(stored));
+        }
+
+        /// <summary>
+        /// Printing from the preview (PrintMediaModel, 139) sets the report's orientation on the printer, then has the print
+        /// service print with the printer's final ticket, which only FinalizePrintTicketForPrinting sets: setting the
+        /// orientation finalizes the ticket with it, whether or not the printer's orientation changes.
+        /// </summary>
+        [Fact]
+        public void ThePrintTicketHandedToThePrintServiceCarriesTheChosenOrientation()
+        {
+            var preview = Library.GetType("Evvovik.Business.Reporting.PrintMediaModel");
+            var printing = preview.NestedTypes.Append(preview).SelectMany(t => t.Methods).Where(m => m.HasBody)
+                .Select(m => m.Body.Instructions.Select(Called).ToList()).Single(calls => calls.Contains("Print"));
+            Assert.InRange(printing.IndexOf("TrySetPageOrientationOnCurrentPrintTicket"), 0, printing.IndexOf("Print"));
+            var print = Library.GetType("VelnoLin.Presentation.Printing.PrintService").Methods.Single(m => m.Name == "Print" && m.IsStatic);
+            Assert.Contains(print.Body.Instructions, i => Called(i) == "get_FinalPrintTicket");
+
+            var printer = Library.GetType("VelnoLin.Presentation.Printing.Printer");
+            Assert.Equal(new[] { "FinalizePrintTicketForPrinting" }, printer.Methods.Where(m => m.HasBody && m.Body.Instructions.Any(i => Called(i) == "set_FinalPrintTicket")).Select(m => m.Name));
+            var code = printer.Methods.Single(m => m.Name == "TrySetPageOrientationOnCurrentPrintTicket").Body.Instructions;
+            var finalize = code.SingleOrDefault(i => Called(i) == "FinalizePrintTicketForPrinting");
+            Assert.Equal(OpCodes.Ldarg_1, finalize?.Previous.OpCode);
+            Assert.DoesNotContain(code.TakeWhile(i => i != finalize), i => i.OpCode.FlowControl == FlowControl.Branch || i.OpCode.FlowControl == FlowControl.Cond_Branch || i.OpCode.FlowControl == FlowControl.Return);
+        }
+
+        private static string Called(Instruction instruction) => (instruction.Operand as MethodReference)?.Name;
+    }
+}
