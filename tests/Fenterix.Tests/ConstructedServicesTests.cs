@@ -12,11 +12,14 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
 using VelnoLin.Business.MediaManagement.Contracts.Viewset;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
 using VelnoLin.Business.Model.Contracts.Locking;
+using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Viewsets;
 using VelnoLin.Common.Registration;
+using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.PatientManagement;
+using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
@@ -26,7 +29,7 @@ namespace Fenterix.Tests
     /// <summary>
     /// The classes whose fields only their constructors set, as the bootstrapper joins them for a client in the
     /// Standalone role (the server's data layer in-process) up to the essential layer, on the SQLite database of
-    /// <see cref="DataLayerSqliteTests"/> and the media share of <see cref="MediaLayerTests"/>.
+    /// <see cref="DataLayerSqliteTests"/> and a temporary media share that the fixture removes.
     /// </summary>
     [Collection("SQLite data layer")]
     public class ConstructedServicesTests : IClassFixture<ConstructedServicesTests.Program>
@@ -38,6 +41,7 @@ namespace Fenterix.Tests
         public sealed class Program : IDisposable
         {
             private readonly FenterixBootstrapper _bootstrapper;
+            private readonly string _share = Path.Combine(Path.GetTempPath(), "fenterix-share-" + Guid.NewGuid().ToString("N"));
 
             public Program()
             {
@@ -46,7 +50,7 @@ namespace Fenterix.Tests
                 TestCertificates.EnsureDataEncryptionInstalled();
                 File.Copy(DataLayerSqliteTests.ConfigFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg"), true);
                 StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
-                _bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()),
+                _bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()).Append(new TemporaryShare(_share)),
                     "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Standalone);
                 _bootstrapper.Run();
                 // As the client's start does (108's configuration), before a lock is taken.
@@ -55,10 +59,22 @@ namespace Fenterix.Tests
 
             public QuaraRix Container => _bootstrapper.Container;
 
+            /// <summary>The program's media share is the fixture's temporary folder.</summary>
+            private sealed class TemporaryShare : FenterixBootstrapperConfigurationBase
+            {
+                private readonly string _folder;
+
+                public TemporaryShare(string folder) => _folder = folder;
+
+                public override void ConfigureContainer(QuaraRix container) => container.RegisterSingletonInstance(TiltHeadTests.StandIn<IMediaShare>(call => _folder));
+            }
+
             public void Dispose()
             {
                 PatientDataLayerTests.StopSavingLastMediaDates(Container.Resolve<IUnityContainer>().Resolve<LegacyPatientDataService>());
                 _bootstrapper.Shutdown();
+                if (Directory.Exists(_share))
+                    Directory.Delete(_share, true);
             }
         }
 
@@ -105,10 +121,10 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The viewset repository, as the V5 viewset routes (GET, PUT) and the viewset mutation service use it, keeps a
-        /// viewset scan's layout in the viewset namespace.
+        /// viewset scan's layout in the viewset namespace, and an order's view box, which it attaches, reads and detaches.
         /// </summary>
         [Fact]
-        public void AViewsetsLayoutIsSavedAndLoadedThroughTheViewsetRepository()
+        public void AViewsetsLayoutAndAnOrdersViewBoxAreKeptThroughTheViewsetRepository()
         {
             var repository = _program.Container.Resolve<IViewsetRepository>();
             var scan = Guid.NewGuid();
@@ -119,6 +135,13 @@ namespace Fenterix.Tests
             var loaded = repository.LoadMetadata(scan);
             Assert.Equal("Viewset.Status4", loaded.AssociatedMediaDescriptorName);
             Assert.Equal((layout.ViewBoxes[0].AnatomicRegion, layout.ViewBoxes[0].AssociatedImageGuid), (loaded.ViewBoxes.Single().AnatomicRegion, loaded.ViewBoxes.Single().AssociatedImageGuid));
+
+            var orderGuid = Guid.NewGuid();
+            var order = TiltHeadTests.StandIn<IOrderModel>(call => call.MethodName == "get_Guid" ? (object)orderGuid : null);
+            repository.AttachViewBoxDtoAsMetadata(order, layout.ViewBoxes[0]);
+            Assert.Equal("18", repository.TryGetViewBoxDtoFromOrderMetaData(order).AnatomicRegion);
+            repository.DetachViewBoxDtoAsMetadata(order, layout.ViewBoxes[0]);
+            Assert.Null(repository.TryGetViewBoxDtoFromOrderMetaData(order));
         }
 
         /// <summary>

@@ -47,6 +47,7 @@ namespace Fenterix.Tests
             Assert.Empty(menu.Select(c => c.Category).Except(categories));
             Assert.DoesNotContain(key.Category, categories);
             Assert.Contains(code, i => (i.Operand as MethodReference)?.Name == "get_OrderHint" && (i.Next.Operand as MethodReference)?.FullName == "System.Int32 System.Int32::Parse(System.String)");
+            Assert.Contains(code, i => (i.Operand as MethodReference)?.Name == nameof(Enumerable.OrderBy));
             Assert.Contains(code, i => (i.Operand as MethodReference)?.FullName == "System.Void Evvovik.Presentation.Sidexis3GApp.CommandViewModel::.ctor(VelnoLin.Tools.Commands.Contracts.IFenterixCommand)");
 
             // The handler of RegisteredCommandsChanged reads the model's global commands into Commands; a new model is read too.
