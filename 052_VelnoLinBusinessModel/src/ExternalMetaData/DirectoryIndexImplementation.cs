@@ -7,8 +7,14 @@ namespace VelnoLin.Business.Model.ExternalMetaData
 {
     internal class DirectoryIndexImplementation
     {
-        private readonly List<string> _indexedDirs = new List<string>();
-        private readonly List<string> _rootDirectories = new List<string>();
+        private readonly List<string> _indexedDirs;
+        private readonly List<string> _rootDirectories;
+
+        public DirectoryIndexImplementation()
+        {
+            _indexedDirs = new List<string>();
+            _rootDirectories = new List<string>();
+        }
 
         internal IReadOnlyCollection<string> GetFlatDirectoryFullNames()
         {
