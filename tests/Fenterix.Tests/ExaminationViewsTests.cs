@@ -70,18 +70,19 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The tab that the volume adjustment opens on shows the curve editor's view over the screen view model's editor,
-        /// which binds the curve presets and both frames of the view model, and turns the curve with the first commit's
-        /// rotator: the view's code hands it the view model (a plain property, which no binding sets), and it turns
-        /// around the centre of an element of the view, with an image to take the mouse.
+        /// The tab that the volume adjustment opens on shows the screen view model's editor through the screen's data
+        /// template of the editor's class, the curve editor's view, which binds the curve presets and both frames of the
+        /// view model, and turns the curve with the first commit's rotator: the view's code hands it the view model (a
+        /// plain property, which no binding sets), and it turns around the centre of an element of the view, with an image
+        /// to take the mouse.
         /// </summary>
         [Fact]
         public void ThePanoramaTabShowsTheCurveEditor()
         {
             var initial = Library.GetType("Evvovik.Presentation.VolumeAdjustment.VolumeAdjustmentScreenViewModel").Methods.Single(m => m.IsConstructor)
                 .Body.Instructions.Single(i => (i.Operand as FieldReference)?.Name == "_currentTabIndex").Previous;
-            var (tab, view, viewType) = ScreenTab(initial.Operand is sbyte index ? index : initial.OpCode.Code - Code.Ldc_I4_0);
-            Assert.Equal("{Binding PanoramaCurveEditorViewModel}", (string)tab.Attribute("DataContext"));
+            var (tab, view, viewType, shownType) = ScreenTab(initial.Operand is sbyte index ? index : initial.OpCode.Code - Code.Ldc_I4_0);
+            Assert.Equal(("{Binding PanoramaCurveEditorViewModel}", typeof(PanoramaCurveEditorViewModel).FullName), ((string)tab.Attribute("Content"), shownType));
             var bound = Bound(view);
             var viewModel = Library.GetType(typeof(PanoramaCurveEditorViewModel).FullName);
             Assert.Empty(bound.Where(p => Property(viewModel, p) == null));
@@ -100,27 +101,27 @@ namespace Fenterix.Tests
         /// <summary>
         /// The tilt head tab shows the tilt head view over the screen view model's tilt head view model: each ceph
         /// presenter shows a frame that the view model's constructor has the frame factory build from one of the model's
-        /// two ceph projections, with the media frame template of 088's dictionary, which the view merges (the thick slice
-        /// view has no default style); the rotation control's angle is bound, and all that the view binds the view
-        /// model has.
+        /// two ceph projections, with the thick slice view's style in 088's theme dictionary, which sets the media frame
+        /// template (the thick slice view has no default style); the rotation control's angle is bound, and all that the
+        /// view binds the view model has.
         /// </summary>
         [Fact]
         public void TheTiltHeadTabShowsTheCephFramesAndTakesTheAngle()
         {
-            var (tab, view, _) = ScreenTab(0);
+            var (tab, view, _, _) = ScreenTab(0);
             Assert.Equal("{Binding TiltHeadViewModel}", (string)tab.Attribute("DataContext"));
             var viewModel = Library.GetType(typeof(TiltHeadViewModel).FullName);
             Assert.Empty(Bound(view).Where(p => Property(viewModel, p) == null));
             Assert.Equal("{Binding Angle}", (string)view.Descendants().Single(e => TypeOf(e) == $"{viewModel.Namespace}.{nameof(RotationControl)}").Attribute("Angle"));
 
-            var dictionary = ThemeDictionaryTests.LinkedPages().TryGetValue(((string)view.Descendants().Single(e => e.Name.LocalName == "ResourceDictionary").Attribute("Source"))
-                .Replace("/Fenterix;component/", ""), out var page) ? XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, page)) : null;
-            var thickSliceTemplate = (string)dictionary?.Descendants().Single(e => e.Name.LocalName == "MediaFrameVolThickSliceView").Attribute("Template");
+            var dictionary = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, ThemeDictionaryTests.LinkedPages()["VelnoLin.Presentation.Scenes3D/Themes/Generic.xaml"]));
+            var style = dictionary.Root.Elements(XName.Get("Style", Presentation)).Single(e => ((string)e.Attribute("TargetType")).EndsWith(":MediaFrameVolThickSliceView}"));
+            Assert.Equal("{StaticResource MediaFrameViewTemplate}", (string)style.Elements().Single(e => (string)e.Attribute("Property") == "Template").Attribute("Value"));
             var constructor = viewModel.Methods.Single(m => m.IsConstructor).Body.Instructions;
             var projections = new List<string>();
             foreach (var presenter in view.Descendants().Where(e => e.Name.LocalName == "MediaFrameVolThickSliceView"))
             {
-                Assert.Equal(thickSliceTemplate, (string)presenter.Attribute("Template"));
+                Assert.Equal("{DynamicResource {x:Type scenes:MediaFrameVolThickSliceView}}", (string)presenter.Attribute("Style"));
                 var frame = Regex.Match((string)presenter.Attribute("DataContext") ?? "", @"^\{Binding (\w+)\}$").Groups[1].Value;
                 var set = constructor.Single(i => (i.Operand as FieldReference)?.Name == $"<{frame}>k__BackingField");
                 Assert.Equal("CreateViewModel", ((MethodReference)set.Previous.Operand).Name);
@@ -130,14 +131,19 @@ namespace Fenterix.Tests
             Assert.Equal(new[] { "get_CephApModel", "get_CephLateralModel" }, projections.OrderBy(p => p));
         }
 
-        /// <summary>The screen's tab's content, and the view (the root of its page) and view type that it names.</summary>
-        private static (XElement Tab, XElement View, TypeDefinition ViewType) ScreenTab(int index)
+        /// <summary>
+        /// The screen's tab's content, and the view (the root of its page) and view type that it names, or that the screen's
+        /// data template shows for a content control, with the type that the template is for.
+        /// </summary>
+        private static (XElement Tab, XElement View, TypeDefinition ViewType, string ShownType) ScreenTab(int index)
         {
             var screen = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, VolumeAdjustment, "VolumeAdjustmentScreenView.xaml")).Root;
             var tab = screen.Descendants(XName.Get("TabItem", Presentation)).ElementAt(index).Elements().Single();
+            var template = tab.Name.LocalName == "ContentControl" ? screen.Descendants(XName.Get("DataTemplate", Presentation)).Single() : null;
+            var shown = template?.Elements().Single() ?? tab;
             var view = Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, VolumeAdjustment), "*.xaml").Select(XDocument.Load)
-                .Single(x => (string)x.Root.Attribute(Xaml + "Class") == TypeOf(tab)).Root;
-            return (tab, view, Library.GetType(TypeOf(tab)));
+                .Single(x => (string)x.Root.Attribute(Xaml + "Class") == TypeOf(shown)).Root;
+            return (tab, view, Library.GetType(TypeOf(shown)), template == null ? null : DataType(template));
         }
 
         /// <summary>The full name of the type that a XAML element of a clr-namespace names.</summary>
