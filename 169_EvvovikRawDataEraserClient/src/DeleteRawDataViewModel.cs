@@ -16,6 +16,9 @@ namespace Evvovik.RawDataEraser.Client
 		private readonly IRawDataEraserService _rawDataEraserService;
 		private EraserOverviewDatagram _settings = new EraserOverviewDatagram();
 		private DeletionInterval _frequency;
+		private short _timeOfDayHour;
+		private short _timeOfDayMinute;
+		private short _dayOfInterval;
 		private string _globalErrorString = string.Empty;
 		private string _globalInfoString = string.Empty;
 
@@ -34,24 +37,23 @@ namespace Evvovik.RawDataEraser.Client
 			set { CompareSetRaiseProperty(ref _frequency, value, () => Frequency, () => Model.Content.IsModified = true); }
 		}
 
-		// The schedule's time of day and its day (of the week for Weekly, of the month for Monthly), edited in the
-		// loaded settings, which the save stores as a whole.
+		// The schedule's time of day and its day (of the week for Weekly, of the month for Monthly), loaded and saved as the interval is.
 		public short TimeOfDayHour
 		{
-			get { return _settings.ActivationSettings.TimeOfDayHour; }
-			set { _settings.ActivationSettings.TimeOfDayHour = value; Edited(() => TimeOfDayHour); }
+			get { return _timeOfDayHour; }
+			set { CompareSetRaiseProperty(ref _timeOfDayHour, value, () => TimeOfDayHour, () => Model.Content.IsModified = true); }
 		}
 
 		public short TimeOfDayMinute
 		{
-			get { return _settings.ActivationSettings.TimeOfDayMinute; }
-			set { _settings.ActivationSettings.TimeOfDayMinute = value; Edited(() => TimeOfDayMinute); }
+			get { return _timeOfDayMinute; }
+			set { CompareSetRaiseProperty(ref _timeOfDayMinute, value, () => TimeOfDayMinute, () => Model.Content.IsModified = true); }
 		}
 
 		public short DayOfInterval
 		{
-			get { return _settings.ActivationSettings.DayOfInterval; }
-			set { _settings.ActivationSettings.DayOfInterval = value; Edited(() => DayOfInterval); }
+			get { return _dayOfInterval; }
+			set { CompareSetRaiseProperty(ref _dayOfInterval, value, () => DayOfInterval, () => Model.Content.IsModified = true); }
 		}
 
 		public string GlobalErrorString
@@ -70,6 +72,9 @@ namespace Evvovik.RawDataEraser.Client
 		{
 			_settings = _rawDataEraserService.GetCurrentSettings();
 			_frequency = _settings.ActivationSettings.DeletionInterval;
+			_timeOfDayHour = _settings.ActivationSettings.TimeOfDayHour;
+			_timeOfDayMinute = _settings.ActivationSettings.TimeOfDayMinute;
+			_dayOfInterval = _settings.ActivationSettings.DayOfInterval;
 			RaisePropertyChanged(() => Frequency);
 			RaisePropertyChanged(() => TimeOfDayHour);
 			RaisePropertyChanged(() => TimeOfDayMinute);
@@ -84,18 +89,15 @@ namespace Evvovik.RawDataEraser.Client
 		public void SaveConfiguration()
 		{
 			_settings.ActivationSettings.DeletionInterval = Frequency;
+			_settings.ActivationSettings.TimeOfDayHour = TimeOfDayHour;
+			_settings.ActivationSettings.TimeOfDayMinute = TimeOfDayMinute;
+			_settings.ActivationSettings.DayOfInterval = DayOfInterval;
 			_rawDataEraserService.UpdateSettings(_settings);
 		}
 
 		public void DeleteRawDataNow(Guid categoryGuid)
 		{
 			_rawDataEraserService.RunNow(_settings.EraserSettings.SelectMany(eraser => eraser.RawDataCategories).Single(category => category.Guid == categoryGuid));
-		}
-
-		private void Edited(System.Linq.Expressions.Expression<Func<short>> property)
-		{
-			Model.Content.IsModified = true;
-			RaisePropertyChanged(property);
 		}
 
 		/// <summary>

@@ -9,6 +9,7 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Threading;
+using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Shell.Docking.Events;
@@ -232,7 +233,7 @@ namespace VelnoLin.Shell.Docking
             HasItems = false;
             floatingWindows = new Dictionary<IDockModel, FloatingWindow>();
             items.CollectionChanged += HandleCollectionChanged;
-            CloseWindowCommand = new VelnoLin.Presentation.Common.Commands.FenterixUICommand(HandleWindowClose);
+            CloseWindowCommand = new FenterixUICommand(HandleWindowClose);
         }
 
         /// <summary>

@@ -71,6 +71,7 @@ using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts.Events;
 using VelnoLin.Business.UserManagement.Events;
 using VelnoLin.Common.PackageDeployment;
+using VelnoLin.Data.Dto.Viewsets;
 using VelnoLin.Data.Management.Contracts;
 using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Fundamentals.CachingBehavior;
@@ -410,8 +411,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 
             // The viewset repository keeps a viewset scan's layout and an order's view box in one namespace.
             ((INamespaceDefiner)namespaceRepository).DefineNamespaceFor(ViewsetRepository.ViewsetNamespace)
-                .DefineTypedMetadata<IScanModel, VelnoLin.Data.Dto.Viewsets.ViewsetDto>(nameof(IScanModel), nameof(VelnoLin.Data.Dto.Viewsets.ViewsetDto))
-                .DefineTypedMetadata<IOrderModel, VelnoLin.Data.Dto.Viewsets.ViewBoxDto>(nameof(IOrderModel), nameof(VelnoLin.Data.Dto.Viewsets.ViewBoxDto));
+                .DefineTypedMetadata<IScanModel, ViewsetDto>(nameof(IScanModel), nameof(ViewsetDto))
+                .DefineTypedMetadata<IOrderModel, ViewBoxDto>(nameof(IOrderModel), nameof(ViewBoxDto));
 
             ((INamespaceDefiner)namespaceRepository).DefineNamespaceFor("FENTERIX.Internal.Diagnosis")
                 .DefineTypedMetadata<IFindingModel, ViewFocusStateMetaData>(nameof(IFindingModel), nameof(ViewFocusStateMetaData));
