@@ -1,3 +1,4 @@
+using System.Windows;
 using System.Windows.Controls;
 
 namespace VelnoLin.Presentation.Controls
@@ -8,5 +9,9 @@ namespace VelnoLin.Presentation.Controls
     /// </summary>
     public class IconButton : Button
     {
+        static IconButton()
+        {
+            DefaultStyleKeyProperty.OverrideMetadata(typeof(IconButton), new FrameworkPropertyMetadata(typeof(IconButton)));
+        }
     }
 }

@@ -70,6 +70,32 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// A press on a frame of a 3D layout makes it the layout's current frame: each element of the layout templates that
+        /// shows a frame takes the frames' style, whose template attaches 158's selection behaviour to the presenter of
+        /// the frame (whose DataContext is its content, the frame) with the layout, the DataContext of the element.
+        /// </summary>
+        [Fact]
+        public void EachFrameOfThe3DLayoutsSelectsItselfAsTheLayoutsCurrentFrame()
+        {
+            var templates = ModuleTemplates("Evvovik.Presentation.Imaging3D.Imaging3DModule").ToList();
+            var behavior = Library.GetType("Evvovik.Presentation.Imaging3D.SelectCurrentImagingMediaFrameBehavior");
+            var frames = templates.SelectMany(t => t.Descendants().Where(e => Property(Library.GetType(DataType(t)), LightDeskViewsTests.Path((string)e.Attribute("Content")) ?? "") is { } p && IsFrame(p.PropertyType))).ToList();
+            Assert.Equal(13, frames.Count);
+            foreach (var frame in frames)
+            {
+                Assert.Equal("ContentControl", frame.Name.LocalName);
+                var style = templates[0].Parent.Elements(XName.Get("Style", Presentation)).Single(s => (string)frame.Attribute("Style") == $"{{StaticResource {(string)s.Attribute(Xaml + "Key")}}}");
+                var presenter = style.Descendants(XName.Get("ControlTemplate", Presentation)).SingleOrDefault()?.Elements().Single();
+                Assert.Equal("ContentPresenter", presenter?.Name.LocalName);
+                var selection = presenter.Element(XName.Get("Interaction.Behaviors", "clr-namespace:System.Windows.Interactivity;assembly=System.Windows.Interactivity")).Elements().Single();
+                Assert.Equal(behavior.FullName, TypeOf(selection));
+                Assert.Equal("{Binding DataContext, RelativeSource={RelativeSource AncestorType=ContentControl}}", (string)selection.Attribute("Layout"));
+            }
+
+            Assert.Equal("Evvovik.Presentation.Imaging3D.Contracts.IImaging3DLayoutViewModel", Property(behavior, "Layout").PropertyType.FullName);
+        }
+
+        /// <summary>
         /// The tab that the volume adjustment opens on shows the curve editor's view over the screen view model's editor,
         /// which binds the curve presets and both frames of the view model, and turns the curve with the first commit's
         /// rotator: the view's code hands it the view model (a plain property, which no binding sets), and it turns

@@ -171,7 +171,7 @@ namespace Fenterix.Tests
         private static TypeReference Type(string fullName) => ExaminationViewsTests.Library.GetType(fullName);
 
         /// <summary>The path of a binding to the DataContext ({Binding Path, ...}); null for another source or none.</summary>
-        private static string Path(string value)
+        internal static string Path(string value)
         {
             var binding = Regex.Match(value ?? "", @"^\{Binding (?:Path=)?([\w.]+)(,.*)?\}$");
             return binding.Success && !Regex.IsMatch(binding.Groups[2].Value, "RelativeSource|ElementName|Source=") ? binding.Groups[1].Value : null;
@@ -183,7 +183,7 @@ namespace Fenterix.Tests
                 .SelectMany(e => e.Attributes()).Select(a => Path(a.Value)).Where(p => p != null);
 
         /// <summary>The paths bound in a scope that its DataContext's type lacks.</summary>
-        private static IEnumerable<string> Unbound(XElement scope, TypeReference type) =>
+        internal static IEnumerable<string> Unbound(XElement scope, TypeReference type) =>
             Paths(scope).Where(p => p.Split('.').Aggregate(type, (t, name) => t == null ? null : Property(t, name)?.PropertyType) == null).ToList();
 
         /// <summary>A property of a type, its base types or (for an interface) the interfaces that it extends.</summary>

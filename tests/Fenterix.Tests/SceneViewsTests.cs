@@ -1,4 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
+using System.Text.RegularExpressions;
+using System.Xml.Linq;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 using Xunit;
@@ -7,10 +10,71 @@ namespace Fenterix.Tests
 {
     /// <summary>
     /// The frame views of 088's viewport scenes (raster image, slice, curved slice, thick slice, panorama). WPF does not
-    /// load under Mono: their code is read with Cecil.
+    /// load under Mono: their code is read with Cecil, 088's dictionary as XML.
     /// </summary>
     public class SceneViewsTests
     {
+        private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
+        private static readonly XNamespace Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
+
+        /// <summary>
+        /// The view of each frame template of 088's dictionary takes its data (the image and LUT, the volume's loader,
+        /// the focus point, zoom, display settings (brightness, contrast, gamma, inversion, pseudo colours), interaction, annotations and filters) from a property of that type of
+        /// the view model that the frame template factory picks the template for, through its style or the template,
+        /// and shows a menu over the view model's ContextMenuConfig, which the synchronizing behaviour refreshes.
+        /// </summary>
+        [Fact]
+        public void EachFrameViewIsBoundToItsViewModelsDataAndMenu()
+        {
+            var library = ExaminationViewsTests.Library;
+            var dictionary = LightDeskViewsTests.Load("088_VelnoLinPresentationScenes3D/src/Themes/Generic.xaml");
+            var styles = dictionary.Elements(XName.Get("Style", Presentation)).ToList();
+            var select = library.GetType("VelnoLin.Presentation.Scenes3D.Tools.MediaFrameTemplateFactory").Methods.Single(m => m.Name == "SelectTemplate").Body.Instructions;
+            var viewModels = select.Where(i => i.OpCode == OpCodes.Isinst && i.Next.OpCode == OpCodes.Ldnull).ToDictionary(
+                i => (string)select.SkipWhile(c => c != i).Select(c => c.Operand).OfType<MethodReference>().First(m => m.DeclaringType.Name == "ThemeKeys")
+                    .Resolve().Body.Instructions.Single(c => c.OpCode == OpCodes.Ldstr).Operand, i => (TypeReference)i.Operand);
+            var data = new[] { "RasterImage", "LUT", "VolumeLoader", "FocusPoint", "Zoom", "Brightness", "Contrast", "Gamma", "ApplyInversion", "ApplyPseudoColors", "Interaction",
+                "Annotations", "Filters" };
+
+            var item = library.GetType("VelnoLin.Presentation.Common.Contracts.ContextMenu.ContextMenuItem");
+            var missing = new List<string>();
+            foreach (var template in dictionary.Elements(XName.Get("DataTemplate", Presentation)).Where(t => t.HasElements))
+            {
+                var viewModel = viewModels[Regex.Match((string)template.Attribute(Xaml + "Key"), @"ResourceId=(\w+)\}").Groups[1].Value];
+                var view = template.Elements().Single();
+                var viewType = library.GetType(view.Name.NamespaceName.Substring("clr-namespace:".Length) + "." + view.Name.LocalName);
+                // The style that the view names or the one of its type, and the styles that it is based on; the view's own values come last.
+                var chain = new List<XElement>();
+                var style = styles.SingleOrDefault(s => (string)view.Attribute("Style") == $"{{StaticResource {(string)s.Attribute(Xaml + "Key")}}}")
+                    ?? styles.SingleOrDefault(s => ((string)s.Attribute("TargetType")).EndsWith(":" + view.Name.LocalName + "}"));
+                for (; style != null; style = styles.SingleOrDefault(s => (string)style.Attribute("BasedOn") == $"{{StaticResource {(string)s.Attribute(Xaml + "Key")}}}"))
+                    chain.Insert(0, style);
+                var setters = chain.SelectMany(s => s.Elements(XName.Get("Setter", Presentation))).ToList();
+                var values = setters.Select(s => ((string)s.Attribute("Property"), (string)s.Attribute("Value"))).Concat(view.Attributes().Select(a => (a.Name.LocalName, a.Value)))
+                    .GroupBy(v => v.Item1).ToDictionary(g => g.Key, g => g.Last().Item2);
+
+                // A public property each (the panorama view hides FocusPoint behind a private one of a narrower type).
+                foreach (var property in data.Select(name => ClientContainerTests.BaseTypes(viewType).SelectMany(t => t.Properties)
+                             .FirstOrDefault(p => p.Name == name && p.GetMethod.IsPublic)).Where(p => p != null))
+                {
+                    var path = LightDeskViewsTests.Path(values.TryGetValue(property.Name, out var value) ? value : null);
+                    if ((path == null ? null : LightDeskViewsTests.Property(viewModel, path))?.PropertyType.FullName != property.PropertyType.FullName)
+                        missing.Add($"{viewType.Name}.{property.Name} is not bound to a {property.PropertyType.Name} of {viewModel.Name} ({path ?? "no binding"})");
+                }
+
+                var menu = setters.Where(s => (string)s.Attribute("Property") == "ContextMenu").Descendants(XName.Get("ContextMenu", Presentation)).LastOrDefault();
+                var behavior = menu?.Descendants().SingleOrDefault(e => e.Name.LocalName == "SynchronizedItemsBehavior");
+                var itemStyle = menu?.Element(XName.Get("ContextMenu.ItemContainerStyle", Presentation))?.Element(XName.Get("Style", Presentation));
+                if (LightDeskViewsTests.Path((string)menu?.Attribute("ItemsSource")) != "ContextMenuConfig.Children" || LightDeskViewsTests.Property(viewModel, "ContextMenuConfig") == null
+                    || LightDeskViewsTests.Path((string)behavior?.Attribute("FenterixContextMenuConfig")) != "ContextMenuConfig" || itemStyle == null)
+                    missing.Add($"{viewType.Name} shows no menu over {viewModel.Name}.ContextMenuConfig");
+                else
+                    missing.AddRange(LightDeskViewsTests.Unbound(itemStyle, item).Select(p => $"{viewType.Name}'s menu item binds {p}, which ContextMenuItem lacks"));
+            }
+
+            Assert.True(missing.Count == 0, string.Join(System.Environment.NewLine, missing));
+        }
+
         /// <summary>
         /// Each view, and each class of the scenes that a view creates (its scene, visu manager, annotation factories),
         /// assigns every field of a class that its code reads: a frame's image, LUT, volume and annotations reach a scene
