@@ -150,6 +150,7 @@ namespace Evvovik.Business.SiteManagement
         public void LoadConfiguration()
         { 
             this.UserConfigurationOptions = new UserConfiguration();
+            this._deletedUsers.Clear();
 
             this._siteModel = this._siteManager.LoadConfiguration();
 

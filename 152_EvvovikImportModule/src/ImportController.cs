@@ -52,6 +52,8 @@ namespace Evvovik.ImportModule
         private bool _interactionStarted;
         private int _runningGatherings;
         private LayoutableView _lastView;
+        private LayoutableView _volumeOrFilesDialog;
+        private LayoutableView _viewBeforeVolumeOrFilesDialog;
         private LayoutableView _importView;
         private ImportViewModel _importViewModel;
         private IDisposable _uiLock;
@@ -144,9 +146,10 @@ namespace Evvovik.ImportModule
         /// </summary>
         public void ShowVolumeOrMultipleFileSelectionDialog(List<string> files, LayoutableView previousView)
         {
+            _viewBeforeVolumeOrFilesDialog = previousView ?? _layoutManager.CurrentWorkspace;
             var viewModel = new VolumeOrMultipleFileSelectionViewModel(_internalWorkflowHandler, _workflowManager, files,
-                previousView ?? _layoutManager.CurrentWorkspace, _featureInfo);
-            var view = new LayoutableView(new VolumeOrMultipleFileSelectionDialog(viewModel), ContextCategory.All, _helpManager);
+                _viewBeforeVolumeOrFilesDialog, _featureInfo);
+            var view = _volumeOrFilesDialog = new LayoutableView(new VolumeOrMultipleFileSelectionDialog(viewModel), ContextCategory.All, _helpManager);
             view.RegisterContextHelp(Sidexis.Business.Common.Contracts.Help.Help.HelpFilename, Resources.Properties.Resources.HelpTitle);
             _layoutManager.TryRegisterView(view);
         }
@@ -249,7 +252,8 @@ namespace Evvovik.ImportModule
             var configuration = _importConfigurationModel.ConfigImportOptions;
             DeleteFilesDefault = deleteOverride ?? configuration.DeleteFiles;
             ImportDuplicatesDefault = configuration.ImportDuplicates;
-            _lastView = _layoutManager.CurrentWorkspace;
+            // A choice in the volume-or-files dialog starts the interaction while the dialog is still shown.
+            _lastView = _layoutManager.CurrentWorkspace == _volumeOrFilesDialog ? _viewBeforeVolumeOrFilesDialog : _layoutManager.CurrentWorkspace;
             _interactionStarted = true;
         }
 

@@ -47,9 +47,10 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The exposure's device selection lists the devices, each a button on the acquire command, and the orders; the
-        /// viewset view shows its items through the item view, placed as the item view models say; 041's network device
-        /// settings list the devices with their settings command; 019's browser host shows its loading view as 041's.
+        /// The exposure's device selection lists the devices, each a button on the acquire command, and the orders, each
+        /// with its media type and age (issue 68); the viewset view shows its items through the item view, placed as the
+        /// item view models say; 041's network device settings list the devices with their settings command; 019's
+        /// browser host shows its loading view as 041's.
         /// Each binds nothing that its view model lacks.
         /// </summary>
         [Fact]
@@ -57,7 +58,7 @@ namespace Fenterix.Tests
         {
             var failures = new List<string>();
             failures.AddRange(Unbound("147_EvvovikExposureClient/src/Views/ExposureView.xaml", "Evvovik.Exposure.Client.ViewModels.ExposureViewModel",
-                "VelnoLin.Business.DeviceManagement.Contracts.IDeviceModel", "Devices", "AcquireCommand", "Orders", "SelectedOrder", "IsSelectedOrderChangeable"));
+                "VelnoLin.Business.DeviceManagement.Contracts.IDeviceModel|Evvovik.Exposure.Client.OrderSource.AmbientOrderSource", "Devices", "AcquireCommand", "Orders", "SelectedOrder", "IsSelectedOrderChangeable", "MediaTypeName", "DeltaTime"));
             failures.AddRange(Unbound("148_EvvovikExposureCommon/src/Viewsets/ViewsetView.xaml", "Evvovik.Exposure.Common.Viewsets.Interfaces.IRenderingViewModel",
                 "Evvovik.Exposure.Common.Viewsets.Interfaces.IRenderingItemViewModel", "ViewsetItems", "VisualSize", "VisualFrame", "ZIndex"));
             failures.AddRange(Unbound("041_EvvovikApiAppServices/src/Common/Views/CommonNetworkDeviceSettingsView.xaml", "Evvovik.Api.AppServices.CommonClientModule.Views.CommonNetworkDeviceViewModel",
@@ -72,13 +73,14 @@ namespace Fenterix.Tests
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
 
         /// <summary>
-        /// What a view binds that its view model (or, in a data template or an item style, the item's; through the
-        /// view's DataContext, the view model's) lacks, and the expected properties that it does not bind.
+        /// What a view binds that its view model (or, in a data template or an item style, the item's, one of the item
+        /// types separated by '|'; through the view's DataContext, the view model's) lacks, and the expected properties
+        /// that it does not bind.
         /// </summary>
         private static IEnumerable<string> Unbound(string path, string viewModelName, string itemName, params string[] expected)
         {
             var viewModel = ExaminationViewsTests.Library.GetType(viewModelName);
-            var item = ExaminationViewsTests.Library.GetType(itemName);
+            var items = itemName.Split('|').Select(type => ExaminationViewsTests.Library.GetType(type)).ToList();
             var bound = new List<string>();
             foreach (var attribute in LightDeskViewsTests.Load(path).Descendants().SelectMany(e => e.Attributes()))
             {
@@ -89,8 +91,9 @@ namespace Fenterix.Tests
                 var inItem = attribute.Parent.AncestorsAndSelf().Any(e => e.Name.LocalName == "DataTemplate" || e.Name.LocalName == "Style") && property[0] != "DataContext";
                 var name = property[0] == "DataContext" ? property[1] : property[0];
                 bound.Add(name);
-                if (ExaminationViewsTests.Property(inItem ? item : viewModel, name) == null)
-                    yield return $"{Path.GetFileName(path)} binds {name}, which {(inItem ? item : viewModel).Name} lacks";
+                var owner = inItem ? items.FirstOrDefault(i => ExaminationViewsTests.Property(i, name) != null) ?? items[0] : viewModel;
+                if (ExaminationViewsTests.Property(owner, name) == null)
+                    yield return $"{Path.GetFileName(path)} binds {name}, which {owner.Name} lacks";
             }
 
             foreach (var missing in expected.Except(bound))

@@ -18,6 +18,8 @@ using Evvovik.RawDataEraser.ServiceImplementation;
 using Mono.Cecil;
 using VelnoLin.Business.Model.Configuration;
 using VelnoLin.Business.Model.Contracts.Configuration;
+using VelnoLin.Business.SiteManagement.Contracts;
+using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Management.File;
 using VelnoLin.Data.Services.Base;
 using VelnoLin.Fundamentals.CachingBehavior;
@@ -66,21 +68,27 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// A user added on the user page (its view model over the page's model, over the user manager of the database that
-        /// the programs create), named and saved, is stored; removed and saved, it is gone.
+        /// the programs create), named and saved, is stored; removed and cancelled (the page reloaded), it is still stored
+        /// after the page's next save (issue 68); removed and saved, it is gone.
         /// </summary>
         [Fact]
         public void AUserAddedOnTheUserPageIsStoredAndRemovedAgain()
         {
             var layer = new PatientLayer();
             var model = (UserSettingsConfigModel)FormatterServices.GetUninitializedObject(typeof(UserSettingsConfigModel));
-            foreach (var (field, value) in new (string, object)[] { ("_userManager", layer.UserManager), ("_eventAggregator", layer.Events),
+            // The site's model holds a WPF image and cannot load here, so the page's reload reads no user (whose default
+            // flag it would take from that model) and no site model; the rest goes to the user manager.
+            var users = TiltHeadTests.StandIn<IUserManager>(call => call.MethodName == nameof(IUserManager.GetAllUsers)
+                ? new System.Collections.Generic.List<IUserModel>() : call.MethodBase.Invoke(layer.UserManager, call.Args));
+            foreach (var (field, value) in new (string, object)[] { ("_userManager", users), ("_eventAggregator", layer.Events),
+                ("_siteManager", TiltHeadTests.StandIn<ISiteManager>(call => null)),
                 ("_deletedUsers", new System.Collections.Generic.List<UserConfigurationItem>()) })
             {
                 typeof(UserSettingsConfigModel).GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(model, value);
             }
 
             typeof(UserSettingsConfigModel).GetProperty(nameof(model.UserConfigurationOptions)).SetValue(model, new UserConfiguration());
-            model.Content = new Content(() => null, _ => model.SaveConfiguration(), _ => { });
+            model.Content = new Content(() => null, _ => model.SaveConfiguration(), _ => model.LoadConfiguration());
             var page = new UserSettingsConfigViewModel(layer.UserManager) { Model = model };
 
             page.AddUserCommand.Execute(null);
@@ -90,6 +98,14 @@ namespace Fenterix.Tests
             model.SaveConfiguration();
             Assert.Equal("Lovelace", new PatientLayer().UserManager.GetUserModel(added.FenterixUser.Guid)?.LastName);
 
+            page.SelectedUser = added;
+            page.RemoveUserCommand.Execute(null);
+            model.Content.Reset();
+            model.SaveConfiguration();
+            Assert.Equal("Lovelace", new PatientLayer().UserManager.GetUserModel(added.FenterixUser.Guid)?.LastName);
+
+            // The reload read no user; the page lists the stored one again.
+            model.AddUserConfigurationItem(added);
             page.SelectedUser = added;
             page.RemoveUserCommand.Execute(null);
             model.SaveConfiguration();
