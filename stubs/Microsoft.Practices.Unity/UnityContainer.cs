@@ -284,14 +284,34 @@ namespace Microsoft.Practices.Unity
         private static global::Unity.Resolution.ResolverOverride[] ToUnity(ResolverOverride[] overrides) =>
             (overrides ?? new ResolverOverride[0]).Select(o => o.ToUnity()).ToArray();
 
-        /// <summary>Gives access to Unity 5's strategy chain of the wrapped container.</summary>
+        /// <summary>
+        /// Gives access to Unity 5's strategy chain of the wrapped container, whose constructor choice it narrows to the
+        /// public constructors where a class has one, as Unity 2/3 chooses (Unity 5 would take an internal one too).
+        /// </summary>
         private sealed class Bridge : global::Unity.Extension.UnityContainerExtension
         {
             protected override void Initialize()
             {
+                foreach (var constructors in ((IEnumerable<global::Unity.Processors.MemberProcessor>)Context.BuildPlanStrategies).OfType<global::Unity.Processors.ConstructorProcessor>())
+                {
+                    if (!(constructors.SelectMethod.Target is PublicConstructors))
+                    {
+                        constructors.SelectMethod = new PublicConstructors(constructors.SelectMethod).Select;
+                    }
+                }
             }
 
             internal void Add(global::Unity.Strategies.BuilderStrategy strategy, global::Unity.Builder.UnityBuildStage stage) => Context.Strategies.Add(strategy, stage);
+        }
+
+        private sealed class PublicConstructors
+        {
+            private readonly Func<Type, System.Reflection.ConstructorInfo[], object> _select;
+
+            internal PublicConstructors(Func<Type, System.Reflection.ConstructorInfo[], object> select) => _select = select;
+
+            internal object Select(Type type, System.Reflection.ConstructorInfo[] constructors) =>
+                _select(type, constructors.Any(c => c.IsPublic) ? constructors.Where(c => c.IsPublic).ToArray() : constructors);
         }
 
         /// <summary>

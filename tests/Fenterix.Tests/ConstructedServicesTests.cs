@@ -16,10 +16,8 @@ using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Viewsets;
 using VelnoLin.Common.Registration;
-using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.PatientManagement;
-using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
 using Xunit;
@@ -29,7 +27,7 @@ namespace Fenterix.Tests
     /// <summary>
     /// The classes whose fields only their constructors set, as the bootstrapper joins them for a client in the
     /// Standalone role (the server's data layer in-process) up to the essential layer, on the SQLite database of
-    /// <see cref="DataLayerSqliteTests"/> and a temporary media share that the fixture removes.
+    /// <see cref="DataLayerSqliteTests"/> and the media share that MediaShare.config names, <see cref="MediaLayerTests"/>' folder.
     /// </summary>
     [Collection("SQLite data layer")]
     public class ConstructedServicesTests : IClassFixture<ConstructedServicesTests.Program>
@@ -41,7 +39,6 @@ namespace Fenterix.Tests
         public sealed class Program : IDisposable
         {
             private readonly FenterixBootstrapper _bootstrapper;
-            private readonly string _share = Path.Combine(Path.GetTempPath(), "fenterix-share-" + Guid.NewGuid().ToString("N"));
 
             public Program()
             {
@@ -50,7 +47,7 @@ namespace Fenterix.Tests
                 TestCertificates.EnsureDataEncryptionInstalled();
                 File.Copy(DataLayerSqliteTests.ConfigFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg"), true);
                 StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
-                _bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()).Append(new TemporaryShare(_share)),
+                _bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()),
                     "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Standalone);
                 _bootstrapper.Run();
                 // As the client's start does (108's configuration), before a lock is taken.
@@ -59,22 +56,10 @@ namespace Fenterix.Tests
 
             public QuaraRix Container => _bootstrapper.Container;
 
-            /// <summary>The program's media share is the fixture's temporary folder.</summary>
-            private sealed class TemporaryShare : FenterixBootstrapperConfigurationBase
-            {
-                private readonly string _folder;
-
-                public TemporaryShare(string folder) => _folder = folder;
-
-                public override void ConfigureContainer(QuaraRix container) => container.RegisterSingletonInstance(TiltHeadTests.StandIn<IMediaShare>(call => _folder));
-            }
-
             public void Dispose()
             {
                 PatientDataLayerTests.StopSavingLastMediaDates(Container.Resolve<IUnityContainer>().Resolve<LegacyPatientDataService>());
                 _bootstrapper.Shutdown();
-                if (Directory.Exists(_share))
-                    Directory.Delete(_share, true);
             }
         }
 
@@ -102,7 +87,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A medium's metadata is stored on the media share through the chunk service and its namespace, read back and
+        /// A medium's metadata is stored on the media share that MediaShare.config names through the chunk service and its namespace, read back and
         /// deleted; each store and delete asks the external metadata repository for the target's streams.
         /// </summary>
         [Fact]
@@ -112,6 +97,7 @@ namespace Fenterix.Tests
             var guid = Guid.NewGuid();
 
             media.StoreMetadataFor(new MediaBaseMetadata { Name = "Bitewing", CustomRegion = "17" }, typeof(IMediaBaseModel), guid);
+            Assert.True(Directory.Exists(Path.Combine(MediaLayerTests.MediaShareFolder.Value, "Metadata")));
 
             var stored = (MediaBaseMetadata)media.LoadMetadataFor(guid, typeof(IMediaBaseModel), typeof(MediaBaseMetadata));
             Assert.Equal(("Bitewing", "17"), (stored.Name, stored.CustomRegion));
