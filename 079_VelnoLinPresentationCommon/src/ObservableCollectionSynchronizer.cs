@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
+using VelnoLin.Tools.Extensions.Threading.Contracts;
 
 namespace VelnoLin.Presentation.Common
 {
@@ -9,7 +10,7 @@ namespace VelnoLin.Presentation.Common
     /// Mirrors a sequence of models into an observable collection of their view models: each
     /// <see cref="Synchronize"/> removes the view models of the models that are gone, makes one for
     /// each new model and puts them into the order of the models, keeping the view models of the
-    /// models that stay.
+    /// models that stay. Given the UI dispatcher, it changes the collection there, since a view may bind it.
     /// </summary>
     /// <typeparam name="TModel">The model type.</typeparam>
     /// <typeparam name="TViewModel">The view model type.</typeparam>
@@ -17,15 +18,18 @@ namespace VelnoLin.Presentation.Common
     {
         private readonly Func<TModel, TViewModel> _constructViewModel;
         private readonly Action<TModel, Exception> _onConstructException;
+        private readonly IUIDispatcherContext _dispatcherContext;
         private readonly List<TModel> _models = new List<TModel>();
 
         /// <param name="constructViewModel">Makes the view model of a model.</param>
         /// <param name="onConstructException">Told of a model whose view model could not be made; that model
         /// gets no view model. It is called after the collection is synchronized, so it may synchronize again.</param>
-        public ObservableCollectionSynchronizer(Func<TModel, TViewModel> constructViewModel, Action<TModel, Exception> onConstructException)
+        /// <param name="dispatcherContext">The UI dispatcher on which the collection changes; none changes it on the caller's thread.</param>
+        public ObservableCollectionSynchronizer(Func<TModel, TViewModel> constructViewModel, Action<TModel, Exception> onConstructException, IUIDispatcherContext dispatcherContext = null)
         {
             _constructViewModel = constructViewModel;
             _onConstructException = onConstructException;
+            _dispatcherContext = dispatcherContext;
         }
 
         /// <summary>
@@ -38,6 +42,12 @@ namespace VelnoLin.Presentation.Common
         /// </summary>
         public void Synchronize(IEnumerable<TModel> models)
         {
+            if (_dispatcherContext != null && _dispatcherContext.IsDispatchRequired)
+            {
+                _dispatcherContext.Invoke(() => Synchronize(models));
+                return;
+            }
+
             var targetModels = models?.ToList() ?? new List<TModel>();
             var failures = new List<Tuple<TModel, Exception>>();
 

@@ -85,7 +85,7 @@ namespace Evvovik.Presentation.MediaCompare
             _dispatcher = dispatcher;
             _mediaMover = mediaMover;
 
-            _collectionSynchronizer = new ObservableCollectionSynchronizer<IMediaFrameModel, IMediaFrameViewModel>(ElementViewModelConstructFunc, OnViewModelConstructException);
+            _collectionSynchronizer = new ObservableCollectionSynchronizer<IMediaFrameModel, IMediaFrameViewModel>(ElementViewModelConstructFunc, OnViewModelConstructException, dispatcher);
 
             //wrap in a readonly for deliverence to view(binding)
             _mediaFrameViewModelsReadOnly = new ReadOnlyObservableCollection<IMediaFrameViewModel>(_collectionSynchronizer.ObservableCollection);

@@ -136,7 +136,7 @@ namespace Evvovik.Presentation.MediaDisplay
                 ExecuteCloseSpecificFrame, CanExecuteCloseSpecificFrame);
 
             _propertyListener = new VelnoLin.Tools.Extensions.NotifyPropertyChanged.NotifyPropertyChangedTalkThroughListener();
-            _mediaFrameViewModelCollectionSynchronizer = new ObservableCollectionSynchronizer<object, ILightDeskElementViewModel>(ElementViewModelConstructFunc ,OnElementViewModelConstructException);
+            _mediaFrameViewModelCollectionSynchronizer = new ObservableCollectionSynchronizer<object, ILightDeskElementViewModel>(ElementViewModelConstructFunc ,OnElementViewModelConstructException, dispatcherContext);
             MediaWorkspaceElementViewModels = new ReadOnlyObservableCollection<ILightDeskElementViewModel>(_mediaFrameViewModelCollectionSynchronizer.ObservableCollection);
 
             MediaFrameViewModelFactory.RegisterOnCreated(ConfigureFrameContextMenu);

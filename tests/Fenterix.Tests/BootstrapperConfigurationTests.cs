@@ -1,8 +1,16 @@
 using System;
 using System.Linq;
 using Evvovik.Sidexis.Client;
+using Microsoft.Practices.Unity;
+using Mono.Cecil;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Presentation.Model.Contracts.MediaFrame;
+using VelnoLin.Presentation.Model.MediaFrame;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -28,6 +36,32 @@ namespace Fenterix.Tests
                 typeof(BootstrapperPresentationConfiguration), typeof(BootstrapperShellConfiguration), typeof(BootstrapperInitializationServiceConfiguration),
                 typeof(ClientConfiguration)
             }, types);
+        }
+
+        /// <summary>
+        /// The client's presentation configuration gives each workspace view model (each resolve of the factory that
+        /// its base arguments take) a frame view model factory of its own, to which it adds its frames' creation hooks.
+        /// The configuration's call that registers the factory is read from its code and made on a container: the
+        /// configuration also names the frames' classes, which Mono no longer loads once a test has tried to build one
+        /// (their base MediaFrameBase names PresentationCore types).
+        /// </summary>
+        [Fact]
+        public void EachWorkspaceViewModelGetsAFrameViewModelFactoryOfItsOwn()
+        {
+            var library = typeof(BootstrapperPresentationConfiguration).Assembly;
+            var call = (GenericInstanceMethod)ClientContainerTests.Calls(ModuleDefinition.ReadModule(library.Location).GetType(typeof(BootstrapperPresentationConfiguration).FullName),
+                method => method is GenericInstanceMethod generic && generic.GenericArguments.Any(type => type.Name == nameof(MediaFrameViewModelFactory))).Single().Operand;
+            var container = new FenterixContainer(new UnityContainer());
+            container.RegisterSingletonInstance<QuaraRix>(container);
+            container.RegisterSingletonInstance<ILoggerService>(LoggerService.GetInstance());
+
+            // The call as made: no name, no injection members.
+            var register = typeof(QuaraRix).GetMethods().Single(method => method.Name == call.Name && method.GetGenericArguments().Length == call.GenericArguments.Count
+                && method.GetParameters().Select(parameter => parameter.ParameterType.Name).SequenceEqual(call.Parameters.Select(parameter => parameter.ParameterType.Name)));
+            register.MakeGenericMethod(call.GenericArguments.Select(type => library.GetType(type.FullName, true)).ToArray())
+                .Invoke(container, register.GetParameters().Select(parameter => (object)Array.CreateInstance(parameter.ParameterType.GetElementType(), 0)).ToArray());
+
+            Assert.NotSame(container.Resolve<IMediaFrameViewModelFactory>(), container.Resolve<IMediaFrameViewModelFactory>());
         }
 
         [Fact]

@@ -41,13 +41,17 @@ namespace Fenterix.Tests
             public string Name { get; }
         }
 
-        /// <summary>A command widget that works on text contexts only.</summary>
+        /// <summary>
+        /// A command widget that works on text contexts only, and on none that is empty: its check reads its Context, as
+        /// 129's filter widgets (Relief, Sharpen, ...) read their frame's filters there (a frame Mono cannot make).
+        /// </summary>
         private sealed class UpperCaseWidget : CommandWidgetModelBase<object>
         {
             public UpperCaseWidget(string id, WidgetCategories category) : base(id, new WidgetCategoryModel { Type = category }) { }
             public List<Tuple<object, object>> ContextChanges { get; } = new List<Tuple<object, object>>();
             public string Result { get; private set; }
             public override IEnumerable<Type> AcceptableContextTypes => new[] { typeof(string) };
+            public override bool IsReadyForContext(object context) => base.IsReadyForContext(context) && ((string)Context).Length > 0;
             protected override bool CanExecuteCommand() => ((string)Context).Length > 0;
             protected override void ExecuteCommand() => Result = ((string)Context).ToUpperInvariant();
             protected override void ContextChanged(object oldValue, object newValue) => ContextChanges.Add(Tuple.Create(oldValue, newValue));
@@ -191,6 +195,9 @@ namespace Fenterix.Tests
             Assert.False(offered.CanExcecute());
             offered.Excecute();
             Assert.Null(offered.Result);
+
+            // Nor does it keep a context that its check, reading its Context, finds it not ready for.
+            Assert.Null(catalog.Get<object>(string.Empty, categories => true).Cast<UpperCaseWidget>().Single().Context);
 
             // Only widgets of the asked context type are offered.
             Assert.Empty(catalog.Get("text", categories => true));

@@ -1,13 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
+using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.Common.Workflow;
+using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+using VelnoLin.Business.MediaManagement.MediaSession;
+using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Xunit;
+using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents;
 
 namespace Fenterix.Tests
 {
+    // The session model publishes process-wide events (the current workspace) that the light desk's toolbar test hears,
+    // so its tests run in that test's collection.
+    [Collection("SQLite data layer")]
     public class SidexisStepsTests
     {
         private sealed class InlineDispatcher : IUIDispatcherContext
@@ -41,6 +50,84 @@ namespace Fenterix.Tests
             screen.CanShowHomeScreen = false;
             Assert.False(manager.CanPerformWorkflowStep<HomeWorkflowStep, HomePayload>(new HomePayload(order)));
             Assert.Throws<CannotPerformWorkflowStepException>(() => manager.PerformWorkflowStep<HomeWorkflowStep>());
+        }
+
+        /// <summary>
+        /// The examination step of 174 over the workflow manager, as DisplayMediaWorkflowStep and the workspace list
+        /// reach it through ShowCurrentWorkspaceWorkflow: performing it shows the session's workspace, and while it is
+        /// active, each later call shows the workspace that is current then.
+        /// </summary>
+        [Fact]
+        public void TheExaminationStepShowsItsWorkspaceAndWhileActiveTheNewlyCurrentOne()
+        {
+            var shown = new List<IMediaWorkspaceModel>();
+            var session = Session();
+            var first = Workspace(shown);
+            var second = Workspace(shown);
+            session.Add(first);
+            session.Add(second);
+            session.CurrentMediaWorkspace = first;
+            var sessions = TiltHeadTests.StandIn<IMediaSessionManager>(call => call.MethodName == "get_CurrentMediaSession" ? session : null);
+            var manager = new WorkflowManager(() => new IWorkflowStep[] { new ExaminationWorkflowStep(sessions, null) }, new InlineDispatcher());
+            var showCurrentWorkspace = new ShowCurrentWorkspaceWorkflow(manager, sessions);
+
+            Assert.True(showCurrentWorkspace.TryExecute());
+            Assert.IsType<ExaminationWorkflowStep>(manager.ActiveWorkflowStep);
+            Assert.Equal(new[] { first }, shown);
+
+            session.CurrentMediaWorkspace = second;
+            Assert.True(showCurrentWorkspace.TryExecute());
+            Assert.Equal(new[] { first, second }, shown);
+        }
+
+        /// <summary>
+        /// Closing the current workspace (as the workspace list's CloseItem does, which then selects the one before it)
+        /// leaves no workspace current: the caller chooses the next one.
+        /// </summary>
+        [Fact]
+        public void RemovingTheCurrentWorkspaceLeavesTheChoiceOfTheNextToTheCaller()
+        {
+            var session = Session();
+            var first = Workspace(new List<IMediaWorkspaceModel>());
+            var second = Workspace(new List<IMediaWorkspaceModel>());
+            session.Add(first);
+            session.Add(second);
+            session.CurrentMediaWorkspace = second;
+
+            session.Remove(second);
+
+            Assert.Equal(new[] { first }, session.OpenMediaWorkspaces);
+            Assert.Null(session.CurrentMediaWorkspace);
+        }
+
+        /// <summary>
+        /// 050's session model, for no registered patient. Its current workspace's event (one for the process) is made
+        /// without the test's synchronization context, as the light desk's toolbar test makes it, so that the subscribers
+        /// on the UI thread of whichever test are called at once.
+        /// </summary>
+        private static MediaSessionModel Session()
+        {
+            var events = new FenterixEventAggregator();
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(null);
+            events.GetEvent<CurrentMediaWorkspaceChangedEvent>();
+            SynchronizationContext.SetSynchronizationContext(context);
+            return new MediaSessionModel(null, null, events, TiltHeadTests.StandIn<IPatientRegistrationManager>(call => null));
+        }
+
+        /// <summary>A workspace of the examination category that records each time it is shown.</summary>
+        private static IMediaWorkspaceModelInternal Workspace(List<IMediaWorkspaceModel> shown)
+        {
+            IMediaWorkspaceModelInternal workspace = null;
+            workspace = TiltHeadTests.StandIn<IMediaWorkspaceModelInternal>(call =>
+            {
+                if (call.MethodName == "Show")
+                    shown.Add(workspace);
+                return call.MethodName == "get_LogicalCategoryName" ? "Evvovik"
+                    : call.MethodName == "Equals" ? ReferenceEquals(workspace, call.Args[0])
+                    : call.MethodName == "GetHashCode" ? 0 : (object)null;
+            });
+            return workspace;
         }
     }
 }

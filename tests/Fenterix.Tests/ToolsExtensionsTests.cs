@@ -1,13 +1,17 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using DicomFileWrapper;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.Core.Weak;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Mixins;
+using VelnoLin.Tools.Extensions.Threading.Contracts;
 using VelnoLin.Tools.MediaFileIO;
 using VelnoLin.Tools.MediaFileIO.DicomTagGroups;
 using Xunit;
@@ -124,6 +128,65 @@ namespace Fenterix.Tests
 
             synchronizer.Synchronize(null);
             Assert.Empty(synchronizer.ObservableCollection);
+        }
+
+        /// <summary>
+        /// Given the UI dispatcher, the synchronizer changes the collection that the view binds on it, also for a change
+        /// that it receives on another thread (as the light desk's does for a frame added on DisplayMediaWorkflowStep's
+        /// pool thread).
+        /// </summary>
+        [Fact]
+        public void TheSynchronizerChangesItsCollectionOnTheDispatcher()
+        {
+            var ui = new TestThreadDispatcher();
+            var synchronizer = new ObservableCollectionSynchronizer<string, string>(model => model.ToUpperInvariant(), null, ui);
+            var threads = new List<Thread>();
+            synchronizer.ObservableCollection.CollectionChanged += (sender, change) => threads.Add(Thread.CurrentThread);
+
+            ui.RunUntil(Task.Run(() => synchronizer.Synchronize(new[] { "a", "b" })));
+
+            Assert.Equal(new[] { "A", "B" }, synchronizer.ObservableCollection);
+            Assert.Equal(new[] { Thread.CurrentThread, Thread.CurrentThread }, threads);
+        }
+
+        /// <summary>The dispatcher of the test's thread: work that another thread invokes waits until the test runs it.</summary>
+        private sealed class TestThreadDispatcher : IUIDispatcherContext
+        {
+            private readonly Thread _thread = Thread.CurrentThread;
+            private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();
+
+            public bool IsDispatchRequired => Thread.CurrentThread != _thread;
+            public bool IsUIThread(Thread possibleUiThread) => possibleUiThread == _thread;
+            public void BeginInvoke(Action action) => _queue.Add(action);
+            public void ForceApplicationEvents() { }
+
+            public void Invoke(Action action)
+            {
+                if (!IsDispatchRequired)
+                {
+                    action();
+                    return;
+                }
+
+                var done = new ManualResetEventSlim();
+                _queue.Add(() =>
+                {
+                    try { action(); }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
+
+            public void RunUntil(Task work)
+            {
+                while (!work.IsCompleted)
+                {
+                    if (_queue.TryTake(out var action, 10))
+                        action();
+                }
+
+                work.Wait();
+            }
         }
 
         private class Host : IMixinHost

@@ -165,7 +165,8 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
         }
 
         /// <summary>
-        /// Closes the workspace and takes it out of the session; the workspace shown before it becomes current.
+        /// Closes the workspace and takes it out of the session; when it was the current one, none is current until the
+        /// caller chooses the next.
         /// </summary>
         public void Remove(IMediaWorkspaceModel workspace)
         {
@@ -179,7 +180,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
             _workspaces.RemoveAt(index);
             if (ReferenceEquals(_currentMediaWorkspace, workspace))
             {
-                CurrentMediaWorkspace = _workspaces.Count == 0 ? null : _workspaces[Math.Max(0, index - 1)];
+                CurrentMediaWorkspace = null;
             }
 
             workspace.OnClosed();

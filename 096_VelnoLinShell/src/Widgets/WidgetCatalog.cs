@@ -17,8 +17,9 @@ namespace VelnoLin.Shell.Widgets
 
         /// <summary>
         /// Returns a clone of each widget working on TContext whose categories the comparer
-        /// accepts, in the order of registration. A clone gets the context only if it is ready
-        /// for it; else it stays without context.
+        /// accepts, in the order of registration. A clone is given the context and keeps it only if
+        /// it is ready for it (129's filter widgets read their Context in the check); else it stays
+        /// without context.
         /// </summary>
         public IEnumerable<IWidgetModel<TContext>> Get<TContext>(TContext context, Func<IEnumerable<IRegistrationCategory>, bool> registrationCategoryComparer)
         {
@@ -35,8 +36,9 @@ namespace VelnoLin.Shell.Widgets
                     continue;
 
                 var widget = prototype.Clone();
-                if (widget.IsReadyForContext(context))
-                    widget.Context = context;
+                widget.Context = context;
+                if (!widget.IsReadyForContext(context))
+                    widget.Context = default;
                 result.Add(widget);
             }
 

@@ -41,12 +41,13 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace
         }
 
         /// <summary>
-        /// An active step already shows the current workspace, so it is not performed again.
+        /// An active step is not performed again: the now-current workspace is shown in it.
         /// </summary>
         private bool TryActivate<TStep>() where TStep : IWorkflowStep
         {
             if (_workflowManager.ActiveWorkflowStep is TStep)
             {
+                (_mediaSessionManager.CurrentMediaSession.CurrentMediaWorkspace as IMediaWorkspaceModelInternal)?.Show();
                 return true;
             }
             if (!_workflowManager.CanPerformWorkflowStep<TStep>())

@@ -26,14 +26,17 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Workflow
         }
 
         /// <summary>
-        /// Makes the step's workspace the session's current one.
+        /// Makes the step's workspace the session's current one and shows it.
         /// </summary>
         public virtual void Perform()
         {
             var session = _mediaSessionManager.CurrentMediaSession;
             var workspace = TryGetWorkspaceToShow(session);
             if (workspace != null)
+            {
                 session.CurrentMediaWorkspace = workspace;
+                workspace.Show();
+            }
         }
 
         public virtual void OnTerminated()

@@ -22,8 +22,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         {
             container.RegisterSingletonInstance<IMediaFrameFactory, MediaFrameFactory>();
 
-            // The creation hooks registered through the interceptor run in the same factory.
-            container.Fluent(c => c.RegisterType<MediaFrameViewModelFactory>().SetRole<IMediaFrameViewModelFactory>().SetRole<IMediaFrameViewModelInterceptor>().Singleton());
+            // A factory for each view model that takes one, so that the creation hooks it adds run on its own frames only.
+            container.Register<IMediaFrameViewModelFactory, MediaFrameViewModelFactory>();
             container.Register<IMediaFrameViewModel, MediaFrameRasterImageViewModel>(typeof(MediaFrameRasterImageModel).ToString());
             container.Register<IMediaFrameViewModel, MediaFrameVol3DViewModel>(typeof(MediaFrameVol3DModel).ToString());
             container.Register<IMediaFrameViewModel, MediaFrameVolPanoramaViewModel>(typeof(MediaFrameVolPanoramaModel).ToString());
