@@ -54,7 +54,7 @@ using UIResources = Evvovik.Sidexis.Common.Resources.Properties.UIResources;
 
 namespace Evvovik.Business.Sidexis3GApp
 {
-    [FenterixModule(ModuleName = "Business.Sidexis3GApp")]
+    [FenterixModule(ModuleName = "Business.Sidexis3GApp", DependsOn = new[] { "Presentation.Sidexis3GApp" })]
     public class Sidexis3GApp : FenterixModuleBase, ISidexis3GAppModel, IProgressMessagesModel, INotifyPropertyChanged
     {
         private const int GWL_EXSTYLE      = -20;

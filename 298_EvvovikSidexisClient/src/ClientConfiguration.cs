@@ -84,6 +84,11 @@ namespace Evvovik.Sidexis.Client
             container.RegisterSingletonInstance<IPatientManagementEventReceiver, PatientManagementEventReceiver>();
             container.RegisterSingletonInstance<ISidexisMediaFrameFactory, SidexisMediaFrameFactory>();
             container.RegisterSingletonInstance<IViewsetChangedBroker, ViewsetChangedBroker>();
+            // The Sidexis HIPAA configuration, which the patient module's HIPAA controller, the print reports and the API
+            // read and write: one instance under both roles (as the options manager's and the migration's configurations).
+            container.Fluent(c => c.RegisterType<Evvovik.Sidexis.Business.Common.Configuration.PatientManagement.HipaaConfigurationModel>()
+                .SetRole<Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement.IHipaaConfigurationGateway>()
+                .SetRole<Evvovik.Sidexis.Business.Common.Contracts.Configuration.PatientManagement.IHipaaConfigurationWriter>().Singleton());
             // A mapper keeps what it mapped for the way back: each workspace has its own.
             container.Register<IMediaFrameVolProjectionMapper, MediaFrameVolProjectionMapper>();
             container.Register<IMediaManagementViewModelFactory, MediaManagementViewModelFactory>();

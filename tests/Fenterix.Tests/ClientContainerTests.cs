@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.Serialization;
 using Evvovik.Business.Reporting;
 using Evvovik.ImportModule.Helper;
@@ -20,6 +21,8 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Common;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Shell.Widgets;
+using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
@@ -40,7 +43,8 @@ namespace Fenterix.Tests
     /// a service, and so on down), the parameters of its constructor and what its code resolves, its own and that of the
     /// classes of the library that it creates. What the configurations register is the container's; what the modules and
     /// stubs register in their stages, and a configuration that WPF's absence stops under Mono (the shell's, the
-    /// client's own, the presentation's), is read from their code.
+    /// client's own, the presentation's), is read from their code. And stage by stage, that what each stage of the
+    /// modules resolves is registered by then.
     /// </summary>
     public class ClientContainerTests
     {
@@ -50,6 +54,21 @@ namespace Fenterix.Tests
         public void EveryServiceThatTheClientsModulesAndConfigurationsResolveIsRegistered(RestRole role)
         {
             Assert.Empty(RunInClientDomain(role, FindUnregistered));
+        }
+
+        /// <summary>
+        /// The client's modules in each role find, stage by stage in the order in which the module initialization
+        /// service runs them, what they resolve registered by then (issue 65): so the logo views that the business
+        /// application's initialization registers find their view models, which the presentation module's registers;
+        /// the patient module's HIPAA controller and the print report builders find the Sidexis HIPAA configuration;
+        /// the reporting module's print widgets are built from their id and category.
+        /// </summary>
+        [Theory]
+        [InlineData(RestRole.Standalone)]
+        [InlineData(RestRole.ClientServer)]
+        public void EachStageOfTheClientsModulesFindsWhatItResolvesRegistered(RestRole role)
+        {
+            Assert.Empty(RunInClientDomain(role, FindUnregisteredByStage));
         }
 
         /// <summary>
@@ -142,14 +161,66 @@ namespace Fenterix.Tests
         private static void FindUnregistered()
         {
             var role = (RestRole)AppDomain.CurrentDomain.GetData(nameof(RestRole));
+            var registrations = RegisteredByConfigurations(role, out var library, out var configurations, out var modules, out var stubs);
+            var parts = modules.Concat(stubs).ToList();
+            parts.ForEach(registrations.Read);
+            // What a module hands its container to, to register (148's CommonModuleHelper), registers for it.
+            modules.SelectMany(module => Calls(module, IsHelper)).Select(call => ((MethodReference)call.Operand).DeclaringType.Resolve()).Distinct().ToList().ForEach(registrations.Read);
+
+            // The container builds the modules and stubs; the program builds the configurations.
+            var missing = parts.Select(part => new { part, built = true })
+                .Concat(configurations.Select(configuration => new { part = library.GetType(configuration.GetType().FullName), built = false }))
+                .SelectMany(p => registrations.Missing(p.part, p.built).Select(service => new { service, of = $"{service.Name}{service.Via} ({p.part.FullName})" }))
+                .ToList();
+            AppDomain.CurrentDomain.SetData("failures", missing.Select(m => m.of).Distinct().ToArray());
+        }
+
+        /// <summary>
+        /// The stages of the client's modules, in the order in which the module initialization service runs them: the
+        /// module manager hands it the catalog's modules dependencies first, and each registers its stages as it comes.
+        /// What a stage resolves must be registered by then: by the configurations or the facade stubs, by an earlier
+        /// stage, or earlier in the same one.
+        /// </summary>
+        private static void FindUnregisteredByStage()
+        {
+            var role = (RestRole)AppDomain.CurrentDomain.GetData(nameof(RestRole));
+            var registrations = RegisteredByConfigurations(role, out var library, out _, out _, out var stubs);
+            stubs.ForEach(registrations.Read);
+
+            var catalog = new ModuleCatalog();
+            ClientModules(ClientMappings.GetExecutionContext(role)).ToList().ForEach(catalog.Items.Add);
+            var service = new ModuleInitializationService();
+            var stages = new List<(TypeDefinition module, string stage)>();
+            foreach (var module in catalog.CompleteListWithDependencies(catalog.Modules).Cast<FenterixModuleInfo>())
+            {
+                var type = library.GetType(module.ModuleType.Split(',')[0]);
+                Action<QuaraRix> Stage(string name) => container => stages.Add((type, name));
+                service.RegisterForStage(null, module.ModuleName, module.LoadOrder, module.IsLegacy, module.DependsOn, null, Stage(nameof(IFenterixModule.OnPreInitialization)),
+                    Stage(nameof(IFenterixModule.OnInitialization)), Stage(nameof(IFenterixModule.OnPostInitialization)), Stage(nameof(IFenterixModule.OnStartUp)));
+            }
+
+            service.Initialize(null);
+            var failures = stages.SelectMany(s => registrations.Stage(s.module, s.stage).Select(missing => $"{missing.Name}{missing.Via} ({s.module.FullName}.{s.stage})"))
+                .Concat(registrations.Later().Select(missing => $"{missing.Name}{missing.Via}")).ToList();
+            AppDomain.CurrentDomain.SetData("failures", failures.Distinct().ToArray());
+        }
+
+        /// <summary>
+        /// What the role's configurations register: the container's registrations once the bootstrapper has run them,
+        /// and those that WPF's absence stops, read from their code. With the modules of the client's catalog and the
+        /// facade stubs that it loads.
+        /// </summary>
+        private static Registrations RegisteredByConfigurations(RestRole role, out ModuleDefinition library, out IList<IFenterixBootstrapperConfiguration> configurations,
+            out List<TypeDefinition> modules, out List<TypeDefinition> stubs)
+        {
             var context = ClientMappings.GetExecutionContext(role);
             var path = typeof(FenterixBootstrapper).Assembly.Location;
-            var library = ModuleDefinition.ReadModule(path);
+            var read = library = ModuleDefinition.ReadModule(path);
             var registrations = new Registrations();
 
             StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
-            var configurations = ClientMappings.GetMappings(role, new string[0]);
-            var bootstrapper = new FenterixBootstrapper(configurations.Select(c => new RegistrationsOf(c, library, registrations)).ToList(),
+            configurations = ClientMappings.GetMappings(role, new string[0]);
+            var bootstrapper = new FenterixBootstrapper(configurations.Select(c => new RegistrationsOf(c, read, registrations)).ToList(),
                 "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), context);
             bootstrapper.Run();
             // Unity 5's registrations, under the stand-in's, tell what the container holds already (built or given).
@@ -168,25 +239,19 @@ namespace Fenterix.Tests
 
             bootstrapper.Shutdown();
 
-            var modules = ClientModules(context).Select(module => library.GetType(module.ModuleType.Split(',')[0]));
+            modules = ClientModules(context).Select(module => read.GetType(module.ModuleType.Split(',')[0])).ToList();
             // The stubs of the program's context and of the API's other client contexts, which the client loads beside them.
             var contexts = configurations.OfType<BootstrapperOtherContextsApiConfiguration>().SelectMany(c => c.Contexts).Append(context).Select(c => (int)c).ToList();
-            var stubs = library.Types.Where(type => !type.IsAbstract && type.CustomAttributes.Any(attribute => attribute.AttributeType.Name == nameof(FenterixFacadeContextAttribute)
-                && ((CustomAttributeArgument[])attribute.ConstructorArguments[0].Value).Any(argument => contexts.Contains(Convert.ToInt32(argument.Value)))));
-            var parts = modules.Concat(stubs).ToList();
-            parts.ForEach(registrations.Read);
-            // What a module hands its container to, to register (148's CommonModuleHelper), registers for it.
-            modules.SelectMany(module => Calls(module, method => !method.HasThis && method.DeclaringType.Scope == method.Module && method.Parameters.Any(p => p.ParameterType.Name == nameof(QuaraRix))
-                    && !method.Resolve().CustomAttributes.Any(attribute => attribute.AttributeType.Name == nameof(System.Runtime.CompilerServices.ExtensionAttribute))))
-                .Select(call => ((MethodReference)call.Operand).DeclaringType.Resolve()).Distinct().ToList().ForEach(registrations.Read);
-
-            // The container builds the modules and stubs; the program builds the configurations.
-            var missing = parts.Select(part => new { part, built = true })
-                .Concat(configurations.Select(configuration => new { part = library.GetType(configuration.GetType().FullName), built = false }))
-                .SelectMany(p => registrations.Missing(p.part, p.built).Select(service => new { service, of = $"{service.Name}{service.Via} ({p.part.FullName})" }))
-                .ToList();
-            AppDomain.CurrentDomain.SetData("failures", missing.Select(m => m.of).Distinct().ToArray());
+            stubs = library.Types.Where(type => !type.IsAbstract && type.CustomAttributes.Any(attribute => attribute.AttributeType.Name == nameof(FenterixFacadeContextAttribute)
+                && ((CustomAttributeArgument[])attribute.ConstructorArguments[0].Value).Any(argument => contexts.Contains(Convert.ToInt32(argument.Value))))).ToList();
+            return registrations;
         }
+
+        /// <summary>
+        /// A helper that a module hands its container to, to register (148's CommonModuleHelper).
+        /// </summary>
+        private static bool IsHelper(MethodReference method) => !method.HasThis && method.DeclaringType.Scope == method.Module && method.Parameters.Any(p => p.ParameterType.Name == nameof(QuaraRix))
+            && !method.Resolve().CustomAttributes.Any(attribute => attribute.AttributeType.Name == nameof(System.Runtime.CompilerServices.ExtensionAttribute));
 
         /// <summary>The modules of the client's catalog (the library's) in the context, in their order.</summary>
         internal static IEnumerable<ModuleInfo> ClientModules(ModuleExecutionContext context)
@@ -235,8 +300,11 @@ namespace Fenterix.Tests
         {
             private readonly HashSet<string> _registered = new HashSet<string>();
             private readonly HashSet<string> _given = new HashSet<string>();
-            private readonly Dictionary<string, List<TypeDefinition>> _classes = new Dictionary<string, List<TypeDefinition>>();
-            private readonly HashSet<TypeDefinition> _injected = new HashSet<TypeDefinition>();
+            private readonly Dictionary<string, List<TypeReference>> _classes = new Dictionary<string, List<TypeReference>>();
+            private readonly Dictionary<TypeDefinition, List<TypeReference>> _injected = new Dictionary<TypeDefinition, List<TypeReference>>();
+            private readonly List<(TypeReference type, string via)> _later = new List<(TypeReference, string)>();
+            private TypeReference _built;
+            private string _stage;
 
             public void Add(string service, bool given)
             {
@@ -249,40 +317,40 @@ namespace Fenterix.Tests
 
             /// <summary>
             /// A part's registrations: the types of each Register call and each role that it sets, and the class that the
-            /// container builds for a role from its greatest constructor, or from the one that the call's injection
-            /// members name; not so what a call hands an instance or a factory for.
+            /// container builds for a role from its greatest constructor, or from the types that the call's injection
+            /// constructor names; not so what a call hands an instance or a factory for.
             /// </summary>
-            public void Read(TypeDefinition part)
-            {
-                TypeDefinition built = null;
-                foreach (var call in Calls(part, method => method.Name.StartsWith("Register") || method.Name == "SetRole" || method.Name == "AddToRoles"))
-                {
-                    var method = (MethodReference)call.Operand;
-                    var roles = method.Name == "SetRole" || method.Name == "AddToRoles";
-                    var given = method is GenericInstanceMethod && !roles && method.Parameters.Any(parameter =>
-                            parameter.ParameterType.Name != nameof(String) && parameter.ParameterType.Name != nameof(QuaraRix) && !IsInjectionMembers(parameter.ParameterType));
-                    var types = (method as GenericInstanceMethod)?.GenericArguments.ToList() ?? TypeArguments(call);
-                    types.ForEach(type => Add(NameOf(type), given));
-                    // RegisterType<T>().SetRole<TRole>(), Register<TRole, T>(), RegisterAndResolveSingletonInstance(typeof(T), typeof(TRole), ...)
-                    var type = given || types.Count == 0 ? null : method.Name.StartsWith("RegisterAndResolve") ? types[0] : types.Last();
-                    built = roles ? built : type?.Scope == type?.Module ? type?.Resolve() : null;
-                    if (built != null && HasInjectionMembers(call))
-                    {
-                        _injected.Add(built);
-                    }
+            public void Read(TypeDefinition part) => Calls(part, IsRegistration).ToList().ForEach(Read);
 
-                    foreach (var role in built == null ? new TypeReference[0] : roles ? types : types.Where(t => t != type))
-                    {
-                        AddClass(NameOf(role), built);
-                    }
+            private static bool IsRegistration(MethodReference method) => method.Name.StartsWith("Register") || method.Name == "SetRole" || method.Name == "AddToRoles";
+
+            private void Read(Instruction call)
+            {
+                var method = (MethodReference)call.Operand;
+                var roles = method.Name == "SetRole" || method.Name == "AddToRoles";
+                var given = method is GenericInstanceMethod && !roles && method.Parameters.Any(parameter =>
+                        parameter.ParameterType.Name != nameof(String) && parameter.ParameterType.Name != nameof(QuaraRix) && !IsInjectionMembers(parameter.ParameterType));
+                var types = (method as GenericInstanceMethod)?.GenericArguments.ToList() ?? TypeArguments(call);
+                types.ForEach(type => Add(NameOf(type), given));
+                // RegisterType<T>().SetRole<TRole>(), Register<TRole, T>(), RegisterAndResolveSingletonInstance(typeof(T), typeof(TRole), ...)
+                var type = given || types.Count == 0 ? null : method.Name.StartsWith("RegisterAndResolve") ? types[0] : types.Last();
+                _built = roles ? _built : type?.Scope == type?.Module && type?.Resolve() != null ? type : null;
+                if (_built != null && HasInjectionMembers(call))
+                {
+                    _injected[_built.Resolve()] = InjectionConstructorTypes(call);
+                }
+
+                foreach (var role in _built == null ? new TypeReference[0] : roles ? types : types.Where(t => t != type))
+                {
+                    AddClass(NameOf(role), _built);
                 }
             }
 
-            public void AddClass(string service, TypeDefinition built)
+            public void AddClass(string service, TypeReference built)
             {
                 if (!_classes.TryGetValue(service, out var classes))
                 {
-                    _classes[service] = classes = new List<TypeDefinition>();
+                    _classes[service] = classes = new List<TypeReference>();
                 }
 
                 classes.Add(built);
@@ -295,17 +363,89 @@ namespace Fenterix.Tests
             /// </summary>
             public IEnumerable<Service> Missing(TypeDefinition part, bool built)
             {
-                var seen = new HashSet<IMemberDefinition>();
+                var seen = new HashSet<string>();
                 return (built ? Missing(part, seen, "") : Code(part, seen, "")).ToList();
+            }
+
+            /// <summary>
+            /// What a module's stage needs that is not registered by then, in the order of its code: what it resolves and
+            /// the widgets that it registers, as it registers its services; its code is the stage's method and the
+            /// methods, getters and lambdas of the module (and of a helper that it hands its container to) that it calls.
+            /// A class that the container builds needs the parameters of its constructor and what that resolves.
+            /// </summary>
+            public IEnumerable<Service> Stage(TypeDefinition module, string stage)
+            {
+                _stage = $" ({module.FullName}.{stage})";
+                var method = BaseTypes(module).SelectMany(t => t.Methods).FirstOrDefault(m => m.Name == stage && m.HasBody);
+                var own = new HashSet<TypeDefinition>(BaseTypes(module).SelectMany(t => t.NestedTypes.Append(t)));
+                return method == null ? new Service[0] : Run(method, own, Optional(module), new HashSet<MethodDefinition>()).ToList();
+            }
+
+            private IEnumerable<Service> Run(MethodDefinition method, HashSet<TypeDefinition> own, HashSet<string> optional, HashSet<MethodDefinition> run)
+            {
+                if (!run.Add(method))
+                {
+                    yield break;
+                }
+
+                foreach (var instruction in method.Body.Instructions.Where(i => i.Operand is MethodReference))
+                {
+                    var called = (MethodReference)instruction.Operand;
+                    var definition = called.DeclaringType.Scope == called.Module ? called.Resolve() : null;
+                    var walked = definition?.HasBody == true && (own.Contains(definition.DeclaringType) || IsHelper(called) && own.Add(definition.DeclaringType));
+                    var services = walked ? Run(definition, own, optional, run)
+                        : instruction.OpCode == OpCodes.Ldftn ? new Service[0]
+                        : called.DeclaringType.FullName == typeof(VelnoLin.Shell.Widgets.Extensions.QuaraRixExtensions).FullName && called is GenericInstanceMethod widget ? Widget(widget.GenericArguments[0], called.Module)
+                        : IsResolve(called) ? ResolvedBy(instruction).Where(t => !optional.Contains(NameOf(t))).SelectMany(t => Missing(t, new HashSet<string>(), ""))
+                        : new Service[0];
+                    foreach (var service in services)
+                    {
+                        yield return service;
+                    }
+
+                    if (!walked && instruction.OpCode != OpCodes.Ldftn && IsRegistration(called))
+                    {
+                        Read(instruction);
+                    }
+                }
+            }
+
+            /// <summary>
+            /// What the factories that the stages' classes take build when they are called, once all stages have run.
+            /// </summary>
+            public IEnumerable<Service> Later()
+            {
+                _stage = " (later)";
+                var built = new HashSet<string>();
+                for (var i = 0; i < _later.Count; i++)
+                {
+                    foreach (var service in built.Add(NameOf(_later[i].type)) ? Missing(_later[i].type, new HashSet<string>(), _later[i].via) : new Service[0])
+                    {
+                        yield return service;
+                    }
+                }
+            }
+
+            /// <summary>
+            /// A widget as the widget catalog registration builds it: registered with the values that it hands the
+            /// container for the widget's constructor, of which each type is resolved.
+            /// </summary>
+            private IEnumerable<Service> Widget(TypeReference widget, ModuleDefinition library)
+            {
+                var type = typeof(FenterixBootstrapper).Assembly.GetType(NameOf(widget), true);
+                var values = typeof(WidgetCatalogRegistration).GetMethod("GetConstructorValues", BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(type);
+                var arguments = values.GetParameters().Select(p => p.ParameterType == typeof(string) ? (object)type.Name : new WidgetCategoryModel()).ToArray();
+                return ((object[])values.Invoke(null, arguments)).OfType<Type>()
+                    .SelectMany(t => Missing(t.Assembly == type.Assembly ? library.GetType(t.FullName, true) : library.Import(t), new HashSet<string>(), $" via {widget.Name}"));
             }
 
             /// <summary>
             /// What a class's code needs: what it resolves, and what the code of each class of the library that it creates
             /// needs (the creator hands that one its constructor's arguments).
             /// </summary>
-            private IEnumerable<Service> Code(TypeDefinition type, HashSet<IMemberDefinition> seen, string via)
+            private IEnumerable<Service> Code(TypeDefinition type, HashSet<string> seen, string via)
             {
-                if (!seen.Add(type))
+                if (!seen.Add(type.FullName))
                 {
                     return new Service[0];
                 }
@@ -323,27 +463,34 @@ namespace Fenterix.Tests
             /// </summary>
             private static IEnumerable<TypeReference> Resolved(TypeDefinition type)
             {
-                var optional = new HashSet<string>(Calls(type, method => method.Name == "IsTypeRegistered" || method.Name == "IsRegistered")
-                    .Select(call => call.Operand is GenericInstanceMethod generic ? NameOf(generic.GenericArguments[0]) : null));
-                return Calls(type, method => method.Name == "Resolve" || method.Name.StartsWith("RegisterAndResolve") || method.Name == "CreateLayoutableView")
-                    .SelectMany(call => call.Operand is GenericInstanceMethod generic
-                        ? generic.Name == "CreateLayoutableView" ? generic.GenericArguments.Take(generic.GenericArguments.Count > 1 ? 2 : 0) : generic.GenericArguments.Take(1)
-                        : TypeArguments(call).Take(1))
-                    .Where(t => !optional.Contains(NameOf(t)));
+                var optional = Optional(type);
+                return Calls(type, IsResolve).SelectMany(ResolvedBy).Where(t => !optional.Contains(NameOf(t)));
             }
 
-            private IEnumerable<Service> Missing(TypeReference type, HashSet<IMemberDefinition> seen, string via)
+            private static HashSet<string> Optional(TypeDefinition type) => new HashSet<string>(Calls(type, method => method.Name == "IsTypeRegistered" || method.Name == "IsRegistered")
+                .Select(call => call.Operand is GenericInstanceMethod generic ? NameOf(generic.GenericArguments[0]) : null));
+
+            private static bool IsResolve(MethodReference method) => method.Name == "Resolve" || method.Name.StartsWith("RegisterAndResolve") || method.Name == "CreateLayoutableView";
+
+            private static IEnumerable<TypeReference> ResolvedBy(Instruction call) => call.Operand is GenericInstanceMethod generic
+                ? generic.Name == "CreateLayoutableView" ? generic.GenericArguments.Take(generic.GenericArguments.Count > 1 ? 2 : 0) : generic.GenericArguments.Take(1)
+                : TypeArguments(call).Take(1);
+
+            private IEnumerable<Service> Missing(TypeReference type, HashSet<string> seen, string via)
             {
                 var generic = type as GenericInstanceType;
-                // The container answers for all registrations of a service.
+                // The container answers for all registrations of a service: each class registered for it is built.
                 if (generic?.Name == "IEnumerable`1" || type.IsArray)
                 {
-                    return new Service[0];
+                    var element = generic?.GenericArguments[0] ?? ((ArrayType)type).ElementType;
+                    return _classes.TryGetValue(NameOf(element), out var all) ? all.SelectMany(c => Missing(c, seen, via)).ToList() : new List<Service>();
                 }
 
+                // A factory builds its class when it is called: in a stage, once all stages have run.
                 if (generic?.Name == "Func`1" || generic?.Name == "Lazy`1")
                 {
-                    return Missing(generic.GenericArguments[0], seen, via);
+                    _later.AddRange(_stage == null ? new (TypeReference, string)[0] : new[] { (generic.GenericArguments[0], via + _stage) });
+                    return _stage == null ? Missing(generic.GenericArguments[0], seen, via) : new Service[0];
                 }
 
                 var definition = type.Scope == type.Module ? type.Resolve() : null;
@@ -365,11 +512,53 @@ namespace Fenterix.Tests
                         : _classes.TryGetValue(service.Name, out var classes) ? classes.SelectMany(c => Missing(c, seen, via)).ToList() : new List<Service>();
                 }
 
-                var constructor = _injected.Contains(definition) ? null : definition.Methods.Where(method => method.IsConstructor && !method.IsStatic && method.IsPublic)
-                    .OrderByDescending(method => method.Parameters.Count).FirstOrDefault();
-                return (constructor != null && seen.Add(constructor) ? constructor.Parameters.Select(parameter => parameter.ParameterType) : new TypeReference[0])
-                    .SelectMany(parameter => Missing(parameter, seen, $" via {definition.Name}{via}")).Concat(Code(definition, seen, via)).ToList();
+                // The constructor's parameters (those of a generic class as it is built), or the types that the registration's injection constructor names.
+                var constructor = definition.Methods.Where(method => method.IsConstructor && !method.IsStatic && method.IsPublic).OrderByDescending(method => method.Parameters.Count).FirstOrDefault();
+                var parameters = _injected.TryGetValue(definition, out var injected) ? injected
+                    : constructor?.Parameters.Select(parameter => generic == null ? parameter.ParameterType : Substitute(parameter.ParameterType, generic)).ToList() ?? new List<TypeReference>();
+                var needed = (seen.Add(NameOf(type) + "..ctor") ? parameters : new List<TypeReference>()).SelectMany(parameter => Missing(parameter, seen, $" via {definition.Name}{via}"));
+                // In a stage, a class that the container builds needs what its constructor resolves then, not what its code resolves later.
+                return needed.Concat(_stage == null ? Code(definition, seen, via)
+                    : constructor == null || injected != null ? new Service[0]
+                    : constructor.Body.Instructions.Where(i => i.Operand is MethodReference m && IsResolve(m)).SelectMany(ResolvedBy).Where(t => !Optional(definition).Contains(NameOf(t)))
+                        .SelectMany(t => Missing(t, seen, $" via {definition.Name}{via}"))).ToList();
             }
+
+            /// <summary>
+            /// A parameter's type in a generic class as it is built with its arguments.
+            /// </summary>
+            private static TypeReference Substitute(TypeReference type, GenericInstanceType built)
+            {
+                if (type is GenericParameter parameter && parameter.Type == GenericParameterType.Type)
+                {
+                    return built.GenericArguments[parameter.Position];
+                }
+
+                if (!(type is GenericInstanceType generic))
+                {
+                    return type;
+                }
+
+                var substituted = new GenericInstanceType(generic.ElementType);
+                generic.GenericArguments.Select(argument => Substitute(argument, built)).ToList().ForEach(substituted.GenericArguments.Add);
+                return substituted;
+            }
+        }
+
+        /// <summary>
+        /// The types that the injection constructor of a registration names (the container resolves them), in its order.
+        /// </summary>
+        private static List<TypeReference> InjectionConstructorTypes(Instruction call)
+        {
+            for (var i = call.Previous; i != null; i = i.Previous)
+            {
+                if (i.OpCode == OpCodes.Newobj && ((MethodReference)i.Operand).DeclaringType.Name == nameof(FenterixInjectionConstructor))
+                {
+                    return TypeArguments(i);
+                }
+            }
+
+            return new List<TypeReference>();
         }
 
         private static bool IsInjectionMembers(TypeReference type) => type.Name == nameof(FenterixInjectionMember) + "[]";

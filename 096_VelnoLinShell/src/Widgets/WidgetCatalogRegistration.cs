@@ -37,7 +37,7 @@ namespace VelnoLin.Shell.Widgets
                 throw new WidgetModelWithContextNotImplementedException($"The widget {typeof(TWidget).FullName} does not implement IWidgetModel<TContext>.");
 
             var categoryModel = new WidgetCategoryModel { Type = category };
-            _container.Register<IWidgetModel, TWidget>(widgetName, new FenterixInjectionConstructor(GetConstructorValues<TWidget>(categoryModel)));
+            _container.Register<IWidgetModel, TWidget>(widgetName, new FenterixInjectionConstructor(GetConstructorValues<TWidget>(widgetName, categoryModel)));
             var widget = _container.Resolve<IWidgetModel>(widgetName);
 
             typeof(IWidgetCatalog).GetMethod(nameof(IWidgetCatalog.Register))
@@ -47,12 +47,13 @@ namespace VelnoLin.Shell.Widgets
 
         /// <summary>
         /// One value for each parameter of the widget's first constructor: the category model for a
-        /// WidgetCategoryModel parameter, else the parameter's type for the container to resolve.
+        /// WidgetCategoryModel parameter, the widget's name for a string (its id), else the parameter's
+        /// type for the container to resolve.
         /// </summary>
-        private static object[] GetConstructorValues<TWidget>(WidgetCategoryModel categoryModel)
+        private static object[] GetConstructorValues<TWidget>(string widgetName, WidgetCategoryModel categoryModel)
         {
             return typeof(TWidget).GetConstructors().First().GetParameters()
-                .Select(p => p.ParameterType == typeof(WidgetCategoryModel) ? categoryModel : (object)p.ParameterType)
+                .Select(p => p.ParameterType == typeof(WidgetCategoryModel) ? categoryModel : p.ParameterType == typeof(string) ? widgetName : (object)p.ParameterType)
                 .ToArray();
         }
     }
