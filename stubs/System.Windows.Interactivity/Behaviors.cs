@@ -1,13 +1,17 @@
 // A stand-in for System.Windows.Interactivity (the Blend SDK behaviours), written from its callers in this tree.
 // It does the work for real: a behaviour, trigger or action added to Interaction.GetBehaviors/GetTriggers of an
 // element is attached to it (AssociatedObject set, then OnAttached), and detached again when it is removed or the
-// collection is cleared (OnDetaching, then AssociatedObject cleared). Not here: the designer support of Blend, and
-// XAML inheritance context (behaviours are plain DependencyObjects, not Freezables).
+// collection is cleared (OnDetaching, then AssociatedObject cleared). As in the library, behaviours, triggers and actions
+// are Freezables (Animatable) in FreezableCollections held in the element's attached properties, so WPF hands them the
+// element's inheritance context and bindings on their properties resolve against its DataContext. They are never
+// frozen. Not here: the designer support of Blend.
 // This file: the attach/detach plumbing, Behavior and BehaviorCollection.
 namespace System.Windows.Interactivity
 {
-    using System.Collections.ObjectModel;
+    using System.Collections.Generic;
+    using System.Collections.Specialized;
     using System.Globalization;
+    using System.Windows.Media.Animation;
 
     /// <summary>
     /// An object that is attached to one element at a time.
@@ -70,7 +74,7 @@ namespace System.Windows.Interactivity
     /// <summary>
     /// Adds behaviour to the element it is attached to.
     /// </summary>
-    public abstract class Behavior : DependencyObject, IAttachedObject
+    public abstract class Behavior : Animatable, IAttachedObject
     {
         private readonly Attachment _attachment;
 
@@ -110,6 +114,11 @@ namespace System.Windows.Interactivity
         protected virtual void OnDetaching()
         {
         }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return (Freezable)Activator.CreateInstance(GetType());
+        }
     }
 
     /// <summary>
@@ -127,8 +136,16 @@ namespace System.Windows.Interactivity
     /// <summary>
     /// A collection whose items are attached to the element the collection belongs to.
     /// </summary>
-    public abstract class AttachableCollection<T> : Collection<T>, IAttachedObject where T : class, IAttachedObject
+    public abstract class AttachableCollection<T> : FreezableCollection<T>, IAttachedObject where T : DependencyObject, IAttachedObject
     {
+        // The items as last reported: a reset (Clear) does not name the items it removed.
+        private readonly List<T> _items = new List<T>();
+
+        protected AttachableCollection()
+        {
+            ((INotifyCollectionChanged)this).CollectionChanged += OnCollectionChanged;
+        }
+
         public DependencyObject AssociatedObject { get; private set; }
 
         public void Attach(DependencyObject dependencyObject)
@@ -160,56 +177,47 @@ namespace System.Windows.Interactivity
             AssociatedObject = null;
         }
 
-        protected override void InsertItem(int index, T item)
+        protected override Freezable CreateInstanceCore()
         {
-            if (item == null)
-            {
-                throw new ArgumentNullException(nameof(item));
-            }
-
-            if (Contains(item))
-            {
-                throw new InvalidOperationException("The item is in the collection already.");
-            }
-
-            if (AssociatedObject != null)
-            {
-                item.Attach(AssociatedObject);
-            }
-
-            base.InsertItem(index, item);
+            return (Freezable)Activator.CreateInstance(GetType());
         }
 
-        protected override void SetItem(int index, T item)
+        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (item == null)
+            if (e.Action == NotifyCollectionChangedAction.Reset)
             {
-                throw new ArgumentNullException(nameof(item));
+                foreach (var item in _items)
+                {
+                    item.Detach();
+                }
+
+                _items.Clear();
             }
 
-            this[index].Detach();
-            if (AssociatedObject != null)
-            {
-                item.Attach(AssociatedObject);
-            }
-
-            base.SetItem(index, item);
-        }
-
-        protected override void RemoveItem(int index)
-        {
-            this[index].Detach();
-            base.RemoveItem(index);
-        }
-
-        protected override void ClearItems()
-        {
-            foreach (var item in this)
+            foreach (T item in e.OldItems ?? new T[0])
             {
                 item.Detach();
+                _items.Remove(item);
             }
 
-            base.ClearItems();
+            foreach (T item in e.NewItems ?? new T[0])
+            {
+                if (item == null)
+                {
+                    throw new ArgumentNullException(nameof(item));
+                }
+
+                if (_items.Contains(item))
+                {
+                    throw new InvalidOperationException("The item is in the collection already.");
+                }
+
+                _items.Add(item);
+                if (AssociatedObject != null)
+                {
+                    item.Attach(AssociatedObject);
+                }
+            }
         }
     }
 

@@ -7,11 +7,12 @@ namespace System.Windows.Interactivity
     using System.Linq;
     using System.Linq.Expressions;
     using System.Reflection;
+    using System.Windows.Media.Animation;
 
     /// <summary>
     /// Something that a trigger does.
     /// </summary>
-    public abstract class TriggerAction : DependencyObject, IAttachedObject
+    public abstract class TriggerAction : Animatable, IAttachedObject
     {
         private readonly Attachment _attachment;
 
@@ -52,6 +53,11 @@ namespace System.Windows.Interactivity
         }
 
         protected abstract void Invoke(object parameter);
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return (Freezable)Activator.CreateInstance(GetType());
+        }
 
         internal void CallInvoke(object parameter)
         {
@@ -105,17 +111,21 @@ namespace System.Windows.Interactivity
     /// <summary>
     /// Invokes its actions when something happens on the element it is attached to.
     /// </summary>
-    public abstract class TriggerBase : DependencyObject, IAttachedObject
+    public abstract class TriggerBase : Animatable, IAttachedObject
     {
+        // A property, not a field, so the actions get the trigger's inheritance context.
+        private static readonly DependencyPropertyKey ActionsPropertyKey = DependencyProperty.RegisterReadOnly(
+            nameof(Actions), typeof(TriggerActionCollection), typeof(TriggerBase), new PropertyMetadata(null));
+
         private readonly Attachment _attachment;
 
         internal TriggerBase(Type associatedType)
         {
             _attachment = new Attachment(associatedType);
-            Actions = new TriggerActionCollection();
+            SetValue(ActionsPropertyKey, new TriggerActionCollection());
         }
 
-        public TriggerActionCollection Actions { get; }
+        public TriggerActionCollection Actions => (TriggerActionCollection)GetValue(ActionsPropertyKey.DependencyProperty);
 
         DependencyObject IAttachedObject.AssociatedObject => AssociatedObject;
 
@@ -148,6 +158,11 @@ namespace System.Windows.Interactivity
 
         protected virtual void OnDetaching()
         {
+        }
+
+        protected override Freezable CreateInstanceCore()
+        {
+            return (Freezable)Activator.CreateInstance(GetType());
         }
 
         protected void InvokeActions(object parameter)
