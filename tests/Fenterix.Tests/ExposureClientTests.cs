@@ -48,7 +48,7 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The exposure's device selection lists the devices, each a button on the acquire command, and the orders, each
-        /// with its media type and age (issue 68); the viewset view shows its items through the item view, placed as the
+        /// with its media type and age (issue 68), the new-order and continuing entries by their names; the viewset view shows its items through the item view, placed as the
         /// item view models say; 041's network device settings list the devices with their settings command; 019's
         /// browser host shows its loading view as 041's.
         /// Each binds nothing that its view model lacks.
@@ -64,6 +64,12 @@ namespace Fenterix.Tests
             failures.AddRange(Unbound("041_EvvovikApiAppServices/src/Common/Views/CommonNetworkDeviceSettingsView.xaml", "Evvovik.Api.AppServices.CommonClientModule.Views.CommonNetworkDeviceViewModel",
                 "Evvovik.Api.AppServices.CommonTypes.NetworkDeviceSettings", "Devices", "ShowUrl", "DisplayName", "IconUri"));
             Assert.Empty(failures);
+            // Each order source that the order box lists (the new-order entry first) has its template, none its class name or
+            // nothing; the entries named by 149's resources read their names.
+            var templates = LightDeskViewsTests.Load("147_EvvovikExposureClient/src/Views/ExposureView.xaml").Descendants(XName.Get("DataTemplate", Presentation)).Where(t => t.Attribute("DataType") != null).ToList();
+            Assert.Empty(ExaminationViewsTests.Library.Types.Where(t => !t.IsAbstract && t.Interfaces.Any(i => i.Name == "IScheduledOrderSource")).Select(t => t.FullName).Except(templates.Select(ExaminationViewsTests.DataType)));
+            foreach (var name in templates.Elements().Select(e => Regex.Match((string)e.Attribute("Text") ?? "", @"^\{x:Static resources:Resources\.(\w+)\}$")).Where(m => m.Success))
+                Assert.NotEmpty((string)typeof(Evvovik.Exposure.Resources.Properties.Resources).GetProperty(name.Groups[1].Value).GetValue(null));
 
             Assert.Single(LightDeskViewsTests.Load("148_EvvovikExposureCommon/src/Viewsets/ViewsetView.xaml").Descendants(XName.Get("DataTemplate", Presentation)).Elements(), e => e.Name.LocalName == "ViewsetItemView");
             string Loading(string view) => (string)LightDeskViewsTests.Load(view).Descendants().Single(e => e.Name.LocalName == "LoadingView").Attribute("Visibility");
