@@ -201,6 +201,8 @@ namespace Evvovik.Presentation.PatientManagement
 
                 //update all
                 this.RaisePropertyChanged(() => this.Model);
+                this.RaisePropertyChanged(() => this.NewCommand);
+                this.RaisePropertyChanged(() => this.EditCommand);
             }
         }
 

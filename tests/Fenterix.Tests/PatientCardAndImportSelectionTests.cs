@@ -102,6 +102,43 @@ namespace Fenterix.Tests
             Assert.Empty(cardBound.Where(p => ExaminationViewsTests.Property(cardViewModel, p) == null && ExaminationViewsTests.Property(Library.GetType("Evvovik.Presentation.PatientManagement.AccordionItemViewModel"), p) == null));
         }
 
+        /// <summary>
+        /// The patient screen's New and Edit run the commands of the model that the layout manager hands the screen once its
+        /// view holds the view model (the model whose editing the screen shows): the list's view model, which passes them on
+        /// from its model, tells them anew when it gets another model.
+        /// </summary>
+        [Fact]
+        public void ThePatientScreensNewAndEditRunTheCommandsOfTheModelThatTheScreenIsHanded()
+        {
+            var screen = LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/PatientManagementView.xaml");
+            var commands = screen.Descendants(XName.Get("Button", Presentation)).Select(b => LightDeskViewsTests.Path((string)b.Attribute("Command")))
+                .Where(p => p != null && p.StartsWith("PatientListViewModel.")).Select(p => p.Substring("PatientListViewModel.".Length)).ToList();
+            Assert.Equal(new[] { "NewCommand", "EditCommand" }, commands);
+
+            var list = Library.GetType("Evvovik.Presentation.PatientManagement.PatientListSelectionViewModel").Resolve();
+            var told = list.Properties.Single(p => p.Name == "Model").SetMethod.Body.Instructions.Where(i => i.OpCode == OpCodes.Ldtoken)
+                .Select(i => (i.Operand as MethodReference)?.Name);
+            Assert.Empty(commands.Select(c => "get_" + c).Except(told));
+        }
+
+        /// <summary>
+        /// Moving media to another patient shows its dialog under the input lock: the dialog's header, the page of each of its
+        /// steps (the patients' search and list, the chosen patient and the images that move, the result), Next and Cancel.
+        /// </summary>
+        [Fact]
+        public void TheMoveMediaDialogShowsEachStepWithItsNextAndCancelButtons()
+        {
+            const string Namespace = "Evvovik.Presentation.PatientManagement.";
+            var style = LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/Themes/Generic.xaml").Elements()
+                .Single(e => ExaminationViewsTests.TypeNamed(e, "TargetType") == Namespace + "MoveMediaView");
+            var templates = style.Descendants(XName.Get("DataTemplate", Presentation)).Where(t => t.Attribute("DataType") != null).ToDictionary(ExaminationViewsTests.DataType);
+
+            Assert.Equal(new[] { "MoveMediaMediaSelectionStepViewModel", "MoveMediaViewModel", "PatientListSelectionViewModel", "ResultStepViewModel" }.Select(n => Namespace + n),
+                templates.Keys.OrderBy(k => k));
+            Assert.Empty(templates.SelectMany(t => LightDeskViewsTests.Unbound(t.Value, Library.GetType(t.Key))));
+            Assert.Empty(new[] { "Header", "Step", "NextStepLabel", "NextStepCommand", "CancelCommand" }.Except(ExaminationViewsTests.Bound(templates[Namespace + "MoveMediaViewModel"])));
+        }
+
         /// <summary>The property that a plain binding ({Binding A.B}) ends at, from the type of its data context.</summary>
         private static PropertyDefinition BoundProperty(TypeReference type, string binding)
         {
