@@ -33,7 +33,7 @@ namespace Fenterix.Tests
 
         private static (TorreTix, string) CreateDatabase()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "fenterix-data-" + Guid.NewGuid().ToString("N"));
+            var folder = MediaLayerTests.RemovedWhenTheRunEnds(Path.Combine(Path.GetTempPath(), "fenterix-data-" + Guid.NewGuid().ToString("N")));
             Directory.CreateDirectory(folder);
             var config = DatabaseManagementTests.WriteHibernateConfig(Path.Combine(folder, "hibernate.cfg"),
                 DatabaseDescriptorReaderWriter.SQLiteDriver, "NHibernate.Dialect.SQLiteDialect",

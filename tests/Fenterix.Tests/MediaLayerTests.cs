@@ -26,11 +26,11 @@ namespace Fenterix.Tests
     {
         /// <summary>
         /// MediaShare.config beside the test assembly names one media share folder for the test run, as a program's
-        /// MediaShare.config names its PDATA share.
+        /// MediaShare.config names its PDATA share; the folder goes when the test run ends.
         /// </summary>
         internal static readonly Lazy<string> MediaShareFolder = new Lazy<string>(() =>
         {
-            var folder = Path.Combine(Path.GetTempPath(), "fenterix-pdata-" + Guid.NewGuid().ToString("N"));
+            var folder = RemovedWhenTheRunEnds(Path.Combine(Path.GetTempPath(), "fenterix-pdata-" + Guid.NewGuid().ToString("N")));
             Directory.CreateDirectory(folder);
             File.WriteAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, RepositoryRootSection.ConfigurationFileName),
                 "<?xml version=\"1.0\"?><configuration><configSections>" +
@@ -38,6 +38,24 @@ namespace Fenterix.Tests
                 $"<RepositoryRoot uncPath=\"{folder}\" secUncPath=\"{folder}\"/></configuration>");
             return folder;
         });
+
+        /// <summary>A test's temporary folder, removed when the test run ends.</summary>
+        internal static string RemovedWhenTheRunEnds(string folder)
+        {
+            EventHandler remove = (sender, args) =>
+            {
+                try
+                {
+                    Directory.Delete(folder, true);
+                }
+                catch (IOException)
+                {
+                }
+            };
+            AppDomain.CurrentDomain.DomainUnload += remove;
+            AppDomain.CurrentDomain.ProcessExit += remove;
+            return folder;
+        }
 
         private sealed class Layer
         {

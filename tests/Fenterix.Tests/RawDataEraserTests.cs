@@ -98,7 +98,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheServiceLoadsThePluginFromTheShareAndThePagesDeleteNowErasesWhatIsPastTheRetention()
         {
-            var share = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fenterix-eraser-" + Guid.NewGuid().ToString("N"));
+            var share = MediaLayerTests.RemovedWhenTheRunEnds(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fenterix-eraser-" + Guid.NewGuid().ToString("N")));
             var pluginFolder = System.IO.Path.Combine(share, "Plugins", "EO2");
             Directory.CreateDirectory(pluginFolder);
             File.WriteAllText(System.IO.Path.Combine(pluginFolder, "S4_RawDataEraser_EO2.txt"), "");

@@ -120,7 +120,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheRawDataPagesScheduleIsSavedThroughTheEraserService()
         {
-            var share = Path.Combine(Path.GetTempPath(), "fenterix-eraser-" + Guid.NewGuid().ToString("N"));
+            var share = MediaLayerTests.RemovedWhenTheRunEnds(Path.Combine(Path.GetTempPath(), "fenterix-eraser-" + Guid.NewGuid().ToString("N")));
             Directory.CreateDirectory(Path.Combine(share, "Plugins"));
             Directory.CreateDirectory(Path.Combine(share, "Cache"));
             var factoryTypes = new[] { typeof(Evvovik.Api.RawDataEraser.V2.IRawDataEraserPluginFactory) };
