@@ -107,6 +107,7 @@ namespace VelnoLin.Business.PatientManagement
                 _eventAggregator.GetEvent<PatientCreatedEvent>().Publish(new PatientCreatedEventArgs(newModel.Guid, newModel, VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.Manual));
             else
                 _eventAggregator.GetEvent<PatientUpdatedEvent>().Publish(new PatientUpdatedEventArgs(newModel.Guid, newModel, patientModel, VelnoLin.Tools.Extensions.Events.SelectiveEventTrigger.Manual));
+            _eventAggregator.GetEvent<PatientSavedEvent>().Publish(newModel);
 
             // The photo needs the patient's Guid, so it is stored only after the record has been
             // saved.

@@ -99,6 +99,8 @@ namespace Fenterix.Tests
             editModel.BirthDate.Set(new DateTime(1981, 5, 17));
             editModel.CardId.Set(cardId);
             editModel.Gender.Set(Sex.Female);
+            var saved = new List<Guid>();
+            _layer.Events.GetEvent<PatientSavedEvent>().Subscribe(patient => saved.Add(patient.Guid), FenterixThreadOption.PublisherThread, true);
 
             var created = await _layer.PatientManager.CreateOrUpdateAsync(editModel);
 
@@ -110,6 +112,8 @@ namespace Fenterix.Tests
             change.LastName.Set("Lindqvist-Berg");
             await _layer.PatientManager.CreateOrUpdateAsync(change);
             Assert.Equal("Lindqvist-Berg", (await _layer.PatientManager.TryGetPatientAsync(created.Guid, false)).LastName);
+            // The title and the plug-ins' saved-patient callbacks hear of each save.
+            Assert.Equal(2, saved.Count(guid => guid == created.Guid));
 
             var deleted = await _layer.PatientManager.DeletePatientAsync(found);
             Assert.True(deleted.IsDeleted);
