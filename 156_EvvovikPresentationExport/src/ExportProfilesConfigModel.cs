@@ -166,8 +166,8 @@ namespace Evvovik.Presentation.Export
         #endregion
 
         /// <summary>
-        /// Returns false when the profile is the station-specific default of the e-mail or raster
-        /// export, and true otherwise, despite the method name. Profiles are compared by Key only.
+        /// Returns true when the profile is the station-specific default of the e-mail or raster
+        /// export, and false otherwise. Profiles are compared by Key only.
         /// </summary>
         public bool IsDefaultProfile(Evvovik.Presentation.Export.Configuration.OutputProfile profile)
         {
@@ -187,11 +187,11 @@ namespace Evvovik.Presentation.Export
                 )
               )
             {
-                return false;
+                return true;
             }
             else
             {
-                return true;
+                return false;
             }
         }
 

@@ -7,6 +7,7 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Evvovik.Business.SiteManagement;
 using Evvovik.Business.SiteManagement.Contracts;
+using Evvovik.Presentation.Export;
 using Evvovik.Presentation.Export.Configuration;
 using Evvovik.Presentation.Export.EMailExport;
 using Evvovik.Presentation.Export.RasterImageExport;
@@ -64,6 +65,23 @@ namespace Fenterix.Tests
             Assert.Equal(ProfileType.Email, email.EMailExportConfigOptions.DefaultOutputProfile.ProfileType);
             Assert.Contains(profiles, p => p.Key == email.EMailExportConfigOptions.DefaultOutputProfile.Key);
             Assert.Equal(email.EMailExportConfigOptions.DefaultOutputProfile.Key, station.LoadStationSpecificConfigurationFor<EMailExportConfiguration>().DefaultOutputProfile.Key);
+        }
+
+        /// <summary>
+        /// The export profiles page deletes only a profile that is no station's default (its delete command asks the model
+        /// whether the profile is a default one): the e-mail export's default is one, a profile added beside it is not.
+        /// </summary>
+        [Fact]
+        public void TheExportProfilesPageKeepsTheEMailExportsDefaultProfile()
+        {
+            _ = MediaLayerTests.MediaShareFolder.Value;
+            Configuration().StoreGlobalConfigurationFor(ExportProfilesConfiguration.CreateDefaultConfiguration());
+            var station = Configuration();
+            var page = (ExportProfilesConfigModel)FormatterServices.GetUninitializedObject(typeof(ExportProfilesConfigModel));
+            typeof(ExportProfilesConfigModel).GetField("_fenterixConfiguration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, station);
+
+            Assert.True(page.IsDefaultProfile(new EMailExportConfigModel(station).EMailExportConfigOptions.DefaultOutputProfile));
+            Assert.False(page.IsDefaultProfile(new OutputProfile { Key = -1, ProfileType = ProfileType.Email }));
         }
 
         /// <summary>
