@@ -32,7 +32,8 @@ namespace VelnoLin.Shell.Dialog
         {
             var viewModel = _optionsDialogViewModelFactory();
             viewModel.Initialize(dialogData, checkboxLabel, isTimerEnabled ? timeout : 0);
-            _optionsDialogFactory().ShowDialog(viewModel);
+            // On the UI thread, whose windows the dialog joins, also when asked from a worker (the folder export's overwrite).
+            Application.Current.Dispatcher.Invoke(() => _optionsDialogFactory().ShowDialog(viewModel));
             return new TimedDialogResult(viewModel.ChosenOption, viewModel.IsChecked);
         }
 
