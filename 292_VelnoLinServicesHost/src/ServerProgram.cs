@@ -20,12 +20,7 @@ namespace VelnoLin.Services.Host
         {
             CreateDatabaseIfNew();
 
-            var configurations = new BootstrapperConfigurationFactory().GetMappings(new ServerRoleRequirement(), new EssentialLayerRequirement());
-            configurations.Add(new ServerProgramConfiguration(ModuleExecutionContext.MainEntryPoint, ModuleExecutionContext.EvvovikUiApi,
-                ModuleExecutionContext.ServerAction, ModuleExecutionContext.AppServices, ModuleExecutionContext.WorkServiceTask));
-            var library = typeof(FenterixBootstrapper).Assembly.Location;
-            _bootstrapper = new FenterixBootstrapper(configurations, Path.GetDirectoryName(library), Path.GetFileName(library),
-                ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Server);
+            _bootstrapper = CreateBootstrapper();
             _bootstrapper.Run();
 
             Hosting = new ServerHosting(_bootstrapper.Container);
@@ -34,6 +29,19 @@ namespace VelnoLin.Services.Host
         }
 
         public ServerHosting Hosting { get; }
+
+        /// <summary>
+        /// The bootstrapper in the server role, with the program's own configuration and the library's modules.
+        /// </summary>
+        public static FenterixBootstrapper CreateBootstrapper()
+        {
+            var configurations = new BootstrapperConfigurationFactory().GetMappings(new ServerRoleRequirement(), new EssentialLayerRequirement());
+            configurations.Add(new ServerProgramConfiguration(ModuleExecutionContext.MainEntryPoint, ModuleExecutionContext.EvvovikUiApi,
+                ModuleExecutionContext.ServerAction, ModuleExecutionContext.AppServices, ModuleExecutionContext.WorkServiceTask));
+            var library = typeof(FenterixBootstrapper).Assembly.Location;
+            return new FenterixBootstrapper(configurations, Path.GetDirectoryName(library), Path.GetFileName(library),
+                ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Server);
+        }
 
         public void Dispose()
         {

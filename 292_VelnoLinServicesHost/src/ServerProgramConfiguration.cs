@@ -42,8 +42,9 @@ namespace VelnoLin.Services.Host
             // The server's notifications go out to the clients connected to its notification hub; registered here, as
             // the essential layer's (legacy, silent) sender comes after the role's configuration.
             container.RegisterSingletonInstance<VelnoLin.Services.NotificationService.Contracts.INotificationSender, NotificationServiceSender>();
-            // The in-process API's notification client (V1/V2 stubs), over the server's sender and receiver.
-            container.RegisterSingletonInstance<INotificationClient, VelnoLin.Services.NotificationService.Legacy.NotificationClient>();
+            // The in-process API's notification client (V1/V2 stubs), over the server's sender and receiver; the V2 and V3
+            // media facades and V3's device registration inform through it.
+            container.Fluent(c => c.RegisterType<VelnoLin.Services.NotificationService.Legacy.NotificationClient>().SetRole<INotificationClient>().SetRole<INotificationSender>().Singleton());
             // The clients' package managers list and download the server's packages through it.
             container.Register<VelnoLin.Common.PackageDeployment.IPackageService, VelnoLin.Common.PackageDeployment.PackageServiceFacade>();
         }

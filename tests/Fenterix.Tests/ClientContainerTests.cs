@@ -223,20 +223,7 @@ namespace Fenterix.Tests
             var bootstrapper = new FenterixBootstrapper(configurations.Select(c => new RegistrationsOf(c, read, registrations)).ToList(),
                 "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), context);
             bootstrapper.Run();
-            // Unity 5's registrations, under the stand-in's, tell what the container holds already (built or given).
-            var container = (global::Unity.IUnityContainer)bootstrapper.Container.Resolve<IUnityContainer>().Resolve(typeof(global::Unity.IUnityContainer), null);
-            foreach (var registration in container.Registrations)
-            {
-                registrations.Add(NameOf(registration.RegisteredType), false);
-                registrations.Add(NameOf(registration.MappedToType), false);
-                // The class that the container is yet to build for a service: its constructor's parameters are followed too.
-                if (registration.MappedToType != registration.RegisteredType && library.GetType(registration.MappedToType.FullName, true) is TypeDefinition built
-                    && (registration.LifetimeManager?.GetValue() ?? global::Unity.Lifetime.LifetimeManager.NoValue) == global::Unity.Lifetime.LifetimeManager.NoValue)
-                {
-                    registrations.AddClass(NameOf(registration.RegisteredType), built);
-                }
-            }
-
+            registrations.Read(bootstrapper.Container, read);
             bootstrapper.Shutdown();
 
             modules = ClientModules(context).Select(module => read.GetType(module.ModuleType.Split(',')[0])).ToList();
@@ -290,13 +277,13 @@ namespace Fenterix.Tests
             }
         }
 
-        private sealed class Service
+        internal sealed class Service
         {
             public string Name;
             public string Via;
         }
 
-        private sealed class Registrations
+        internal sealed class Registrations
         {
             private readonly HashSet<string> _registered = new HashSet<string>();
             private readonly HashSet<string> _given = new HashSet<string>();
@@ -343,6 +330,25 @@ namespace Fenterix.Tests
                 foreach (var role in _built == null ? new TypeReference[0] : roles ? types : types.Where(t => t != type))
                 {
                     AddClass(NameOf(role), _built);
+                }
+            }
+
+            /// <summary>
+            /// Unity 5's registrations, under the stand-in's, tell what the container holds already (built or given).
+            /// </summary>
+            public void Read(QuaraRix fenterix, ModuleDefinition library)
+            {
+                var container = (global::Unity.IUnityContainer)fenterix.Resolve<IUnityContainer>().Resolve(typeof(global::Unity.IUnityContainer), null);
+                foreach (var registration in container.Registrations)
+                {
+                    Add(NameOf(registration.RegisteredType), false);
+                    Add(NameOf(registration.MappedToType), false);
+                    // The class that the container is yet to build for a service: its constructor's parameters are followed too.
+                    if (registration.MappedToType != registration.RegisteredType && library.GetType(registration.MappedToType.FullName, true) is TypeDefinition built
+                        && (registration.LifetimeManager?.GetValue() ?? global::Unity.Lifetime.LifetimeManager.NoValue) == global::Unity.Lifetime.LifetimeManager.NoValue)
+                    {
+                        AddClass(NameOf(registration.RegisteredType), built);
+                    }
                 }
             }
 

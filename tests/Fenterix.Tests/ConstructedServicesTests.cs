@@ -42,11 +42,7 @@ namespace Fenterix.Tests
 
             public Program()
             {
-                Assert.Equal(string.Empty, DataLayerSqliteTests.Database.Value.Error);
-                _ = MediaLayerTests.MediaShareFolder.Value;
-                TestCertificates.EnsureDataEncryptionInstalled();
-                File.Copy(DataLayerSqliteTests.ConfigFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg"), true);
-                StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
+                UseTestDatabase();
                 _bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()),
                     "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Standalone);
                 _bootstrapper.Run();
@@ -55,6 +51,19 @@ namespace Fenterix.Tests
             }
 
             public QuaraRix Container => _bootstrapper.Container;
+
+            /// <summary>
+            /// The SQLite database and media share of the data layer's tests, named beside the test assembly as beside a
+            /// program, the data-encryption certificate and the assembly resolver, for a bootstrapper in this domain.
+            /// </summary>
+            internal static void UseTestDatabase()
+            {
+                Assert.Equal(string.Empty, DataLayerSqliteTests.Database.Value.Error);
+                _ = MediaLayerTests.MediaShareFolder.Value;
+                TestCertificates.EnsureDataEncryptionInstalled();
+                File.Copy(DataLayerSqliteTests.ConfigFile, Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "hibernate.cfg"), true);
+                StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
+            }
 
             public void Dispose()
             {

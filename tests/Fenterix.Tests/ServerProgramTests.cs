@@ -12,6 +12,7 @@ using System.Xml.Linq;
 using Evvovik.RawDataEraser.Client;
 using Evvovik.RawDataEraser.ServiceContracts;
 using Microsoft.Practices.Unity;
+using VelnoLin;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.OrderManagement.Contracts;
@@ -28,6 +29,7 @@ using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Modularity;
+using VelnoLin.Tools.Extensions.WebApi;
 using VelnoLin.Tools.Order;
 using Xunit;
 
@@ -357,6 +359,52 @@ namespace Fenterix.Tests
 
             Assert.Equal(new[] { "Evvovik.DSHub.Notifications.NotificationController" }, registrar.WebApiServiceHostInfos.Select(info => info.ControllerType.FullName));
             Assert.Same(server, container.Resolve<IExecutionContext>());
+        }
+    }
+
+    /// <summary>
+    /// The server program's container as its bootstrapper fills it (ServerProgram.CreateBootstrapper) under its App.config:
+    /// each controller that its hosting serves (those that the facade stubs register with the Web API registrar, and the
+    /// data services') and each WCF service that it hosts finds what its constructor takes registered, and so on down, as
+    /// ClientContainerTests read it with Cecil (they are not built: some hold WPF types).
+    /// </summary>
+    [Collection("SQLite data layer")]
+    public class ServerContainerTests
+    {
+        [Fact]
+        public void EveryControllerAndServiceThatTheServerHostsFindsItsServicesRegistered()
+        {
+            // The database and share of the data layer's tests, named beside the test assembly, for the server's modules.
+            ConstructedServicesTests.Program.UseTestDatabase();
+            var domain = AppDomain.CreateDomain("VelnoLin.Services.Host", null, new AppDomainSetup
+            {
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/VelnoLin.Services.Host/App.config")),
+            });
+            domain.DoCallBack(FindUnregistered);
+            Assert.Empty((string[])domain.GetData("failures"));
+        }
+
+        private static void FindUnregistered()
+        {
+            TestCertificates.EnsureDataEncryptionInstalled();
+            StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
+            var bootstrapper = ServerProgram.CreateBootstrapper();
+            bootstrapper.Run();
+            var container = bootstrapper.Container;
+            var library = Mono.Cecil.ModuleDefinition.ReadModule(typeof(FenterixBootstrapper).Assembly.Location);
+            var registrations = new ClientContainerTests.Registrations();
+            registrations.Read(container, library);
+            // The hosting registers the app services' API explorer, which their entry points list.
+            registrations.Add(typeof(System.Web.Http.Description.IApiExplorer).FullName, true);
+
+            var hosts = container.Resolve<IServiceHostRegistrar>();
+            var hosted = container.Resolve<IWebApiRegistrar>().WebApiServiceHostInfos.Select(info => library.GetType(info.ControllerType.FullName))
+                .Concat(library.Types.Where(type => !type.IsAbstract && ClientContainerTests.BaseTypes(type).Any(t => t.FullName == typeof(DataServiceControllerBase<>).FullName)))
+                .Concat(hosts.ServiceHostInfos.Concat(hosts.StreamingServiceHostInfos).Select(info => library.GetType(info.Metadata.ServiceInterfaceType.FullName)));
+            var failures = hosted.SelectMany(type => registrations.Missing(type, true).Select(service => $"{service.Name}{service.Via} ({type.FullName})")).Distinct().ToArray();
+            bootstrapper.Shutdown();
+            AppDomain.CurrentDomain.SetData("failures", failures);
         }
     }
 }

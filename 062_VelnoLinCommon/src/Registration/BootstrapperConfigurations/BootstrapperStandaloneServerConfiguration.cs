@@ -80,6 +80,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             // The V2 internal and V3 device services are registered side by side under separate
             // interfaces, so consumers of either API version resolve their own implementation.
             container.Register<VelnoLin.Api.DeviceService.V2.Types.IDeviceServiceInternal, VelnoLin.Data.DeviceManagement.DeviceService>();
+            container.Register<VelnoLin.Api.DeviceService.V2.Types.IDeviceService, VelnoLin.Data.DeviceManagement.DeviceService>();
 
             container.Register<VelnoLin.Api.DeviceService.V3.Types.IDeviceService, V3DeviceService>();
 
@@ -123,6 +124,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.Register<IVolumeService, VolumeServiceFacade>();
             // The same facade loads and saves volumes for the app services' media controllers.
             container.Register<IVolumeLoadSaveService, VolumeServiceFacade>();
+            // The media share's volumes for the V3 media controller and the volume loaders.
+            container.Register<IMediaLoaderService, MediaLoaderServiceFacade>();
 
             container.Register<IPackageService, PackageServiceFacade>();
 
