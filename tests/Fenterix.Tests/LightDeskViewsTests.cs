@@ -150,6 +150,27 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The diagnosis panel (155) shows its text snippet buttons, and the finding chosen in its list is the view model's
+        /// selection, which a double click restores and whose edits the view model saves; no binding of the panel writes
+        /// back into a property of the view model that has no setter (WPF throws when such a binding starts).
+        /// </summary>
+        [Fact]
+        public void TheDiagnosisPanelShowsItsSnippetsAndTakesTheChosenFinding()
+        {
+            var view = Load("155_EvvovikPresentationDiagnosis/src/DiagnosisView.xaml");
+            var viewModel = Type("Evvovik.Presentation.Diagnosis.DiagnosisViewModel");
+            var snippets = view.Descendants(XName.Get("ItemsControl", Presentation)).Single();
+            Assert.NotNull(Path((string)snippets.Attribute("ItemsSource")));
+            Assert.Empty(Unbound(snippets, viewModel));
+            var grid = view.Descendants(XName.Get("DataGrid", Presentation)).Single();
+            Assert.Equal("SelectedItem", Path((string)grid.Attribute("SelectedItem")));
+            Assert.NotNull(Property(viewModel, "SelectedItem").SetMethod);
+            var twoWay = grid.Attributes().Concat(view.Descendants(XName.Get("ComboBox", Presentation)).Single().Attributes())
+                .Where(a => a.Name.LocalName.StartsWith("Selected") || a.Value.Contains("Mode=TwoWay")).Select(a => Path(a.Value));
+            Assert.Empty(twoWay.Where(p => Property(viewModel, p).SetMethod == null));
+        }
+
+        /// <summary>
         /// The light desk's view model (which Mono cannot load: it holds WPF types) sets each member of a class type that
         /// its code reads and that only a constructor can set from what its constructor is handed, among them the elements
         /// that its synchronizer makes; it registers its two frame menus with the frame view model factory; the frames and
