@@ -7,7 +7,7 @@ namespace Evvovik.Business.Imaging3D.Contracts
     /// <summary>
     /// The examination 3D workspace: one volume shown in a layout that the user switches.
     /// </summary>
-    public interface IImaging3DWorkspace : ISidexisMediaWorkspaceModel, IViewDirectionProvider, IMediaWorkspacePrototype
+    public interface IImaging3DWorkspace : ISidexisMediaWorkspaceModel, IViewDirectionProvider, IMediaWorkspacePrototype, IViewFocusStateProvider
     {
         /// <summary>
         /// The current layout; null until a volume is shown.
