@@ -18,6 +18,7 @@ using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.Common.Contracts.Tools;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
+using VelnoLin.Presentation.Common.Contracts;
 
 namespace Evvovik.Business.MediaManagement
 {
@@ -66,9 +67,9 @@ namespace Evvovik.Business.MediaManagement
             // enumerating the source twice.
             var mediaList = media as IList<IMediaSummaryContainer> ?? media.ToList();
             var layoutableView = _layoutManager.CurrentWorkspace;
-            // Assumes CurrentWorkspace is set and its view is an IDataTarget; call CanDisplayMedia
+            // Assumes CurrentWorkspace is set and its view model is an IDataTarget; call CanDisplayMedia
             // first or this throws.
-            var dataTarget = (IDataTarget<IMediaSummaryContainer>)layoutableView.View;
+            var dataTarget = GetDataTarget(layoutableView);
 
             // When the target rejects the media, nothing is displayed and IsFocusWithin is left
             // unchanged.
@@ -84,7 +85,18 @@ namespace Evvovik.Business.MediaManagement
         public override bool CanDisplayMedia()
         {
             var currentWorkspace = _layoutManager.CurrentWorkspace;
-            return currentWorkspace != null && currentWorkspace.View is IDataTarget<IMediaSummaryContainer>;
+            return currentWorkspace != null && GetDataTarget(currentWorkspace) != null;
+        }
+
+        /// <summary>
+        /// The view model of the workspace's view (IView&lt;TViewModel&gt;) as a data target, as the gallery's visibility
+        /// controller reads it (the compare desk's view model takes media; no view does).
+        /// </summary>
+        private static IDataTarget<IMediaSummaryContainer> GetDataTarget(LayoutableView layoutableView)
+        {
+            var view = layoutableView.View;
+            var viewInterface = view?.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IView<>));
+            return viewInterface?.GetProperty(nameof(IView<object>.ViewModel)).GetValue(view) as IDataTarget<IMediaSummaryContainer>;
         }
 
         protected override void OnViewActivated(LayoutableView obj)

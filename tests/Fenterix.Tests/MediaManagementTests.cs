@@ -1,12 +1,22 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Evvovik.Business.MediaManagement;
+using Evvovik.Sidexis.Business.Common.Contracts.Tools;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.Hierarchical;
 using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hierarchical;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Data.Dto.Media;
+using VelnoLin.Presentation.Common.Contracts;
+using VelnoLin.Shell.Contracts.Layout;
+using VelnoLin.Tools.Context;
+using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Types;
+using VelnoLin.Api.NotificationService.V1;
+using VelnoLin.Business.PatientManagement.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -61,6 +71,40 @@ namespace Fenterix.Tests
             public bool? IsReimport => null;
             public OutsourcingInfo GetOutsourcingInfo() => null;
             public IPatientInfo TryGetPatient() => null;
+        }
+
+        /// <summary>A work area view whose view model takes media, as the compare desk's does.</summary>
+        private sealed class Desk : IDataTarget<IMediaSummaryContainer>
+        {
+            public readonly List<IMediaSummaryContainer> Offered = new List<IMediaSummaryContainer>();
+            public bool CanAdd(IEnumerable<IMediaSummaryContainer> items) { Offered.AddRange(items); return false; }
+            public void Add(IEnumerable<IMediaSummaryContainer> items) { }
+        }
+
+        private sealed class DeskView : IView<Desk>
+        {
+            public Desk ViewModel { get; set; }
+        }
+
+        /// <summary>
+        /// The media gallery (135) stands beside a screen whose view model takes media (its visibility controller reads
+        /// the view's view model); an item activated in it goes to that view model, where the screen's view is no data
+        /// target.
+        /// </summary>
+        [Fact]
+        public void TheGalleryHandsMediaToTheViewModelOfTheScreenBesideIt()
+        {
+            var desk = new Desk();
+            var shown = new LayoutableView(new DeskView { ViewModel = desk }, ContextCategory.All);
+            var gallery = new MediaGalleryModel(TiltHeadTests.StandIn<IPatientManager>(call => null), null, null, new FenterixEventAggregator(),
+                null, null, TiltHeadTests.StandIn<INotificationClient>(call => null), null,
+                TiltHeadTests.StandIn<ILayoutManager>(call => call.MethodName == "get_CurrentWorkspace" ? shown : null),
+                null, LoggerService.GetInstance(), new TimeoutRunnerFactory());
+            var medium = TiltHeadTests.StandIn<IMediaSummaryContainer>(call => null);
+
+            Assert.True(gallery.CanDisplayMedia());
+            gallery.DisplayMedia(new[] { medium });
+            Assert.Equal(new[] { medium }, desk.Offered);
         }
 
         [Fact]
