@@ -243,8 +243,8 @@ namespace Evvovik.Presentation.MediaWorkspaceNavigation
 						_notifyPropertyChangedListener.Detach(_currentSessionModel);
 					}
 
-					// The list is emptied here and refilled only when UpdateItems runs for the new
-					// session's OpenMediaWorkspaces.
+					// The list is emptied here and refilled with the new session's workspaces (a restored
+					// session comes with its own), then whenever its OpenMediaWorkspaces change.
 					_items.Clear();
 
 					_currentSessionModel = newValue;
@@ -253,6 +253,8 @@ namespace Evvovik.Presentation.MediaWorkspaceNavigation
 					{
 						_notifyPropertyChangedListener.Attach(_currentSessionModel, m => m.OpenMediaWorkspaces, UpdateItems);
 					}
+
+					UpdateItems();
 				});
 		}
 

@@ -1,6 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
+using Evvovik.Presentation.MediaWorkspaceNavigation;
+using Evvovik.Sidexis.Presentation.Common.Contracts.MediaWorkspaceNavigation;
+using VelnoLin.Api.NotificationService.V1;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.Common.Workflow;
@@ -8,6 +12,7 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.MediaSession;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Xunit;
 using static VelnoLin.Business.MediaManagement.Contracts.Events.MediaDisplayEvents;
@@ -98,6 +103,32 @@ namespace Fenterix.Tests
 
             Assert.Equal(new[] { first }, session.OpenMediaWorkspaces);
             Assert.Null(session.CurrentMediaWorkspace);
+        }
+
+        /// <summary>
+        /// The workspace list (162) of a session that becomes current with its workspaces, as a restored one does (its
+        /// workspaces were added before the session manager made it current): the list shows them.
+        /// </summary>
+        [Fact]
+        public void TheWorkspaceListShowsTheWorkspacesOfASessionThatBecomesCurrent()
+        {
+            ModuleResourceDictionaryTests.RegisterPackScheme();
+            IMediaSessionModel current = null;
+            var sessions = TiltHeadTests.StandIn<IMediaSessionManager>(call => call.MethodName == "get_CurrentMediaSession" ? current : null);
+            var events = new FenterixEventAggregator();
+            var list = new MediaWorkspaceNavigationViewModel(events, sessions, new NotifyPropertyChangedListener(), new InlineDispatcher(),
+                TiltHeadTests.StandIn<IMediaWorkspaceNavigationRegistrar>(call => null), new ShowCurrentWorkspaceWorkflow(null, sessions),
+                TiltHeadTests.StandIn<INotificationClient>(call => null));
+            var restored = Session();
+            var first = Workspace(new List<IMediaWorkspaceModel>());
+            var second = Workspace(new List<IMediaWorkspaceModel>());
+            restored.Add(first);
+            restored.Add(second);
+
+            current = restored;
+            events.GetEvent<CurrentMediaSessionChangedEvent>().Publish(new CurrentMediaSessionChangedEventArgs(null, restored, null));
+
+            Assert.Equal(new[] { first, second }, list.Items.Select(item => item.Model));
         }
 
         /// <summary>
