@@ -115,11 +115,11 @@ namespace Fenterix.Tests
             ModuleResourceDictionaryTests.RegisterPackScheme();
             IMediaSessionModel current = null;
             var sessions = TiltHeadTests.StandIn<IMediaSessionManager>(call => call.MethodName == "get_CurrentMediaSession" ? current : null);
+            var restored = Session();
             var events = new FenterixEventAggregator();
             var list = new MediaWorkspaceNavigationViewModel(events, sessions, new NotifyPropertyChangedListener(), new InlineDispatcher(),
                 TiltHeadTests.StandIn<IMediaWorkspaceNavigationRegistrar>(call => null), new ShowCurrentWorkspaceWorkflow(null, sessions),
                 TiltHeadTests.StandIn<INotificationClient>(call => null));
-            var restored = Session();
             var first = Workspace(new List<IMediaWorkspaceModel>());
             var second = Workspace(new List<IMediaWorkspaceModel>());
             restored.Add(first);
@@ -132,9 +132,9 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// 050's session model, for no registered patient. Its current workspace's event (one for the process) is made
-        /// without the test's synchronization context, as the light desk's toolbar test makes it, so that the subscribers
-        /// on the UI thread of whichever test are called at once.
+        /// 050's session model, for no registered patient. The current workspace's and session's events (one each for the
+        /// process) are made without the test's synchronization context, as the light desk's toolbar test makes them, so
+        /// that the subscribers on the UI thread of whichever test are called at once.
         /// </summary>
         private static MediaSessionModel Session()
         {
@@ -142,6 +142,7 @@ namespace Fenterix.Tests
             var context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(null);
             events.GetEvent<CurrentMediaWorkspaceChangedEvent>();
+            events.GetEvent<CurrentMediaSessionChangedEvent>();
             SynchronizationContext.SetSynchronizationContext(context);
             return new MediaSessionModel(null, null, events, TiltHeadTests.StandIn<IPatientRegistrationManager>(call => null));
         }
