@@ -97,6 +97,8 @@ namespace Fenterix.Tests
             });
             domain.SetData(nameof(RestRole), role);
             domain.DoCallBack(callback);
+            // The log that the client's App.config names beside the test assembly goes with the run.
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sidexis4.log"));
             return (string[])domain.GetData("failures");
         }
 

@@ -382,6 +382,8 @@ namespace Fenterix.Tests
                 ConfigurationFile = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/VelnoLin.Services.Host/App.config")),
             });
             domain.DoCallBack(FindUnregistered);
+            // The log that the server's App.config names beside the test assembly goes with the run.
+            File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VelnoLin.Services.Host.log"));
             Assert.Empty((string[])domain.GetData("failures"));
         }
 
