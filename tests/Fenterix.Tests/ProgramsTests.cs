@@ -26,9 +26,12 @@ using Evvovik.Sidexis.PasswordTool.Models.Exceptions;
 using Evvovik.Sidexis.PasswordTool.ViewModels;
 using Microsoft.Practices.Unity;
 using SIDEXISNG;
+using SIDEXISNG.BootstrapperConfiguration;
 using SIDEXISNG.OptMan;
 using SIDEXISNG.OptMan.SpecialNames;
+using VelnoLin;
 using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Container;
 using Evvovik.OptionsManager.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Configuration.AutoPostprocessing;
@@ -126,6 +129,37 @@ namespace Fenterix.Tests
                 File.Delete(Path.Combine(Environment.CurrentDirectory, name + ".ini"));
                 File.Delete(Path.Combine(Environment.CurrentDirectory, name + ".xml"));
             }
+        }
+
+        /// <summary>
+        /// The options manager's start (043), under its own App.config: its configurations build the COM server that it
+        /// runs (Windows' COM, not run here), down to the options manager's class factory and the notification managers
+        /// that the essential configuration's lock manager takes.
+        /// </summary>
+        [Fact]
+        public void TheOptionsManagersContainerBuildsItsComServer()
+        {
+            var domain = AppDomain.CreateDomain("OptionsManager3G", null, new AppDomainSetup
+            {
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/OptionsManager3G/App.config")),
+            });
+            domain.DoCallBack(() =>
+            {
+                StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
+                var bootstrapper = new FenterixBootstrapper(BootstrapperOptionsManagerConfigurationFactory.GetConfiguration(), "DISABLED", "DISABLED",
+                    ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.NonVisual);
+                bootstrapper.Run();
+                try
+                {
+                    AppDomain.CurrentDomain.SetData("built", bootstrapper.Container.Resolve<OutProcComServer>().GetType().Name);
+                }
+                catch (Exception e)
+                {
+                    AppDomain.CurrentDomain.SetData("built", e.Message);
+                }
+            });
+            Assert.Equal(nameof(OutProcComServer), domain.GetData("built"));
         }
 
         /// <summary>

@@ -27,6 +27,7 @@ namespace SIDEXISNG.BootstrapperConfiguration
             // made by earlier ones.
             return new List<IFenterixBootstrapperConfiguration>
             {
+                {new BootstrapperClientRoleConfiguration()},
                 {new BootstrapperEssentialConfiguration()},
                 {new BootstrapperInitializationServiceConfiguration()},
                 {new BootstrapperRestClientConfiguration()},
