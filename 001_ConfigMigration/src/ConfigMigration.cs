@@ -862,6 +862,7 @@ namespace ConfigMigration
                     Logger.Error($"[BlacklistNGMGMXml] The ngmgm.xml '{destinationFile}' could not be found. Blacklisting will not be performed.");
                     return;
                 }
+                FixInvalidCharacterInNGMGMXml(destinationFile);
                 var xmlDocument = new XmlDocument { XmlResolver = null };
                 xmlDocument.Load(destinationFile);
                 XmlNodeList itemNodeList = xmlDocument.SelectNodes("/ITEMS/ITEM");

@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Dynamic;
 using System.Linq;
 using ConfigMigration;
+using ConfigMigration.Contracts;
 using ImpromptuInterface;
 using PreviewImageGenerator;
 using VelnoLin.Business.MediaManagement.Contracts;
@@ -83,6 +84,35 @@ namespace Fenterix.Tests
                 Assert.Equal(AutoPostProcImageType.XI, autoPostprocessing.ImageType);
                 Assert.True(autoPostprocessing.Autopost);
                 Assert.Equal(3, autoPostprocessing.Brightness);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
+        /// ConfigMigration (part 001) takes the blacklisted programs out of the copied ngmgm.xml (the old station's
+        /// program menu), which the old installation writes with its "xml:stylesheet" instruction that XML refuses: the
+        /// migration mends that before it reads the file.
+        /// </summary>
+        [Fact]
+        public void ConfigMigrationTakesTheBlacklistedProgramsOutOfTheOldProgramMenu()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "FenterixConfigMigration", Guid.NewGuid().ToString("N"));
+            var menu = Path.Combine("Media", "1031", "ngmgm.xml");
+            Directory.CreateDirectory(Path.Combine(root, "old", "Media", "1031"));
+            Directory.CreateDirectory(Path.Combine(root, "new"));
+            File.WriteAllText(Path.Combine(root, "old", menu), "<?xml:stylesheet type=\"text/xsl\" href=\"ngmgm.xsl\"?><ITEMS><ITEM><ID>Viewer</ID><CMDLINE>Viewer.exe</CMDLINE></ITEM>" +
+                "<ITEM><ID>Old</ID><CMDLINE>C:\\XG\\OldTool.exe -x</CMDLINE></ITEM></ITEMS>");
+            var loggerService = LoggerService.GetInstance();
+            try
+            {
+                new ConfigMigration.ConfigMigration(loggerService, new Blacklist("oldtool.exe"), new FileFacade(loggerService), new StationConfiguration(), null, null)
+                    .Run(new[] { $"-newsidexispath={Path.Combine(root, "new")}", $"-oldsidexispath={Path.Combine(root, "old")}", "-masterstation=another-station", $"-pdatapath={root}" });
+
+                var items = System.Xml.Linq.XDocument.Load(Path.Combine(root, "new", menu)).Root.Elements("ITEM").Select(item => (string)item.Element("ID"));
+                Assert.Equal(new[] { "Viewer", "ConstancyTest" }, items);
             }
             finally
             {
@@ -253,6 +283,19 @@ namespace Fenterix.Tests
             public SummarySet(IReadOnlyCollection<IMediaSummary> summaries) => Summaries = summaries;
 
             public IReadOnlyCollection<IMediaSummary> Summaries { get; }
+        }
+
+        private sealed class Blacklist : IBlacklistProvider
+        {
+            public Blacklist(params string[] programs) => Programs = programs;
+
+            public IEnumerable<string> Programs { get; }
+
+            public IEnumerable<Guid> Guids { get; } = new Guid[0];
+
+            public void LoadLists()
+            {
+            }
         }
 
         /// <summary>
