@@ -7,6 +7,7 @@ using System.Reflection;
 using System.Dynamic;
 using System.Linq;
 using ConfigMigration;
+using ConfigMigration.Contracts;
 using ImpromptuInterface;
 using PreviewImageGenerator;
 using VelnoLin.Business.MediaManagement.Contracts;
@@ -26,9 +27,12 @@ using Evvovik.Sidexis.PasswordTool.Models.Exceptions;
 using Evvovik.Sidexis.PasswordTool.ViewModels;
 using Microsoft.Practices.Unity;
 using SIDEXISNG;
+using SIDEXISNG.BootstrapperConfiguration;
 using SIDEXISNG.OptMan;
 using SIDEXISNG.OptMan.SpecialNames;
+using VelnoLin;
 using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Container;
 using Evvovik.OptionsManager.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Configuration.AutoPostprocessing;
@@ -88,6 +92,35 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// ConfigMigration (part 001) takes the blacklisted programs out of the copied ngmgm.xml (the old station's
+        /// program menu), which the old installation writes with its "xml:stylesheet" instruction that XML refuses: the
+        /// migration mends that before it reads the file.
+        /// </summary>
+        [Fact]
+        public void ConfigMigrationTakesTheBlacklistedProgramsOutOfTheOldProgramMenu()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "FenterixConfigMigration", Guid.NewGuid().ToString("N"));
+            var menu = Path.Combine("Media", "1031", "ngmgm.xml");
+            Directory.CreateDirectory(Path.Combine(root, "old", "Media", "1031"));
+            Directory.CreateDirectory(Path.Combine(root, "new"));
+            File.WriteAllText(Path.Combine(root, "old", menu), "<?xml:stylesheet type=\"text/xsl\" href=\"ngmgm.xsl\"?><ITEMS><ITEM><ID>Viewer</ID><CMDLINE>Viewer.exe</CMDLINE></ITEM>" +
+                "<ITEM><ID>Old</ID><CMDLINE>C:\\XG\\OldTool.exe -x</CMDLINE></ITEM></ITEMS>");
+            var loggerService = LoggerService.GetInstance();
+            try
+            {
+                new ConfigMigration.ConfigMigration(loggerService, new Blacklist("oldtool.exe"), new FileFacade(loggerService), new StationConfiguration(), null, null)
+                    .Run(new[] { $"-newsidexispath={Path.Combine(root, "new")}", $"-oldsidexispath={Path.Combine(root, "old")}", "-masterstation=another-station", $"-pdatapath={root}" });
+
+                var items = System.Xml.Linq.XDocument.Load(Path.Combine(root, "new", menu)).Root.Elements("ITEM").Select(item => (string)item.Element("ID"));
+                Assert.Equal(new[] { "Viewer", "ConstancyTest" }, items);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
         /// The options manager (part 043), as its COM clients call it: options of an ini file (file/section/key) and of
         /// an xml file (file/xpath) are read and written, a missing one gives the default, and a special name answers.
         /// </summary>
@@ -126,6 +159,37 @@ namespace Fenterix.Tests
                 File.Delete(Path.Combine(Environment.CurrentDirectory, name + ".ini"));
                 File.Delete(Path.Combine(Environment.CurrentDirectory, name + ".xml"));
             }
+        }
+
+        /// <summary>
+        /// The options manager's start (043), under its own App.config: its configurations build the COM server that it
+        /// runs (Windows' COM, not run here), down to the options manager's class factory and the notification managers
+        /// that the essential configuration's lock manager takes.
+        /// </summary>
+        [Fact]
+        public void TheOptionsManagersContainerBuildsItsComServer()
+        {
+            var domain = AppDomain.CreateDomain("OptionsManager3G", null, new AppDomainSetup
+            {
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/OptionsManager3G/App.config")),
+            });
+            domain.DoCallBack(() =>
+            {
+                StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
+                var bootstrapper = new FenterixBootstrapper(BootstrapperOptionsManagerConfigurationFactory.GetConfiguration(), "DISABLED", "DISABLED",
+                    ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.NonVisual);
+                bootstrapper.Run();
+                try
+                {
+                    AppDomain.CurrentDomain.SetData("built", bootstrapper.Container.Resolve<OutProcComServer>().GetType().Name);
+                }
+                catch (Exception e)
+                {
+                    AppDomain.CurrentDomain.SetData("built", e.Message);
+                }
+            });
+            Assert.Equal(nameof(OutProcComServer), domain.GetData("built"));
         }
 
         /// <summary>
@@ -219,6 +283,19 @@ namespace Fenterix.Tests
             public SummarySet(IReadOnlyCollection<IMediaSummary> summaries) => Summaries = summaries;
 
             public IReadOnlyCollection<IMediaSummary> Summaries { get; }
+        }
+
+        private sealed class Blacklist : IBlacklistProvider
+        {
+            public Blacklist(params string[] programs) => Programs = programs;
+
+            public IEnumerable<string> Programs { get; }
+
+            public IEnumerable<Guid> Guids { get; } = new Guid[0];
+
+            public void LoadLists()
+            {
+            }
         }
 
         /// <summary>
