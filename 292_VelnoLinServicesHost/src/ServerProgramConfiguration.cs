@@ -21,7 +21,7 @@ namespace VelnoLin.Services.Host
     /// <summary>
     /// What the server program adds to the configurations of its role and layer: the discovery registrar, the Web API
     /// address resolver and the hosts of the WCF services that the clients name (locking, read-write lock, provisioning,
-    /// notification, package, and the data services that the clients' proxies reach; the maintenance contract has no operation
+    /// notification, package, the media loader (streaming), and the data services that the clients' proxies reach; the maintenance contract has no operation
     /// to serve). Its bootstrapper runs in the Server execution context: the API
     /// configuration loads the facade stubs of that context and the module catalog the server-role modules. The server's
     /// other facade stubs name other contexts; after the modules, this loads the stubs of each of those contexts
@@ -67,6 +67,8 @@ namespace VelnoLin.Services.Host
             hosts.RegisterHost(container.Resolve<IFindingDataService>, "findingDataService", new ServiceMetadata<IFindingDataService>());
             hosts.RegisterHost(container.Resolve<IViewsetDataService>, "viewsetDataService", new ServiceMetadata<IViewsetDataService>());
             hosts.RegisterHost(container.Resolve<VelnoLin.Common.PackageDeployment.IPackageService>, "packageService", new ServiceMetadata<VelnoLin.Common.PackageDeployment.IPackageService>());
+            hosts.RegisterStreamingHost(container.Resolve<VelnoLin.Business.MediaManagement.Contracts.IMediaLoaderService>, "mediaLoaderService",
+                new ServiceMetadata<VelnoLin.Business.MediaManagement.Contracts.IMediaLoaderService>());
         }
 
         public override void InitializeModules(QuaraRix container) =>

@@ -87,6 +87,20 @@ namespace Fenterix.Tests
             Assert.Empty(RunInClientDomain(RestRole.Standalone, FindUnresolved));
         }
 
+        /// <summary>
+        /// The volume loaders that the Evvovik configuration registers in every role as it initializes (read from its
+        /// code), which the loader locator of each media model has the container build (so for a volume that the gallery
+        /// or the light desk opens into the 3D examination), find what they take registered in either role: the media
+        /// loader service in-process in Standalone, the server's through the client's streaming proxy in ClientServer.
+        /// </summary>
+        [Theory]
+        [InlineData(RestRole.Standalone)]
+        [InlineData(RestRole.ClientServer)]
+        public void TheVolumeLoadersFindTheirServicesRegistered(RestRole role)
+        {
+            Assert.Empty(RunInClientDomain(role, FindUnregisteredForTheVolumeLoaders));
+        }
+
         private static string[] RunInClientDomain(RestRole role, CrossAppDomainDelegate callback)
         {
             // Mono does not unload a domain whose threads still run: it ends with the test host.
@@ -173,6 +187,15 @@ namespace Fenterix.Tests
                 .SelectMany(p => registrations.Missing(p.part, p.built).Select(service => new { service, of = $"{service.Name}{service.Via} ({p.part.FullName})" }))
                 .ToList();
             AppDomain.CurrentDomain.SetData("failures", missing.Select(m => m.of).Distinct().ToArray());
+        }
+
+        private static void FindUnregisteredForTheVolumeLoaders()
+        {
+            var registrations = RegisteredByConfigurations((RestRole)AppDomain.CurrentDomain.GetData(nameof(RestRole)), out var library, out _, out _, out _);
+            var loaders = Calls(library.GetType(typeof(BootstrapperEvvovikConfiguration).FullName), method => method.Name == "RegisterVolumeLoader")
+                .Select(call => ((GenericInstanceMethod)call.Operand).GenericArguments[0].Resolve()).ToList();
+            var missing = loaders.SelectMany(loader => registrations.Missing(loader, true).Select(service => $"{service.Name}{service.Via} ({loader.Name})"));
+            AppDomain.CurrentDomain.SetData("failures", (loaders.Count == 0 ? new[] { "no volume loader" } : missing).ToArray());
         }
 
         /// <summary>

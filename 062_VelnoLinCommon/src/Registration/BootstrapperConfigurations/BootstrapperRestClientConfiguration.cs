@@ -49,6 +49,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterClientProxy<IFindingDataService>("findingDataService");
             container.RegisterClientProxy<IViewsetDataService>("viewsetDataService");
             container.RegisterClientProxy<Evvovik.RawDataEraser.ServiceContracts.IRawDataEraserService>("rawDataEraser");
+            // The volume loaders' media loader service: its streamed calls at the endpoint of that name with "Streaming".
+            container.RegisterStreamingClientProxy<IMediaLoaderService>("mediaLoaderService");
         }
     }
 }
