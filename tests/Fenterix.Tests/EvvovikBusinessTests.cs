@@ -102,7 +102,7 @@ namespace Fenterix.Tests
             var screens = new Screens();
             var registration = new PatientRegistrationManager(layer.PatientManager, layer.Locker, new StandardPatientClosable(), layer.Events);
             IWorkflowStep[] steps = null;
-            var manager = new WorkflowManager(() => steps, new InlineDispatcher());
+            var manager = new WorkflowManager(() => steps, new WorkflowTests.InlineDispatcher());
             steps = new IWorkflowStep[]
             {
                 new HomeWorkflowStep(() => screens), new PatientSelectionWorkflowStep(() => screens),
@@ -140,8 +140,8 @@ namespace Fenterix.Tests
         public void ThePhaseBarMarksThePhaseOfTheActiveStep()
         {
             var screens = new Screens();
-            var manager = new WorkflowManager(() => new IWorkflowStep[] { new HomeWorkflowStep(() => screens), new PatientSelectionWorkflowStep(() => screens) }, new InlineDispatcher());
-            var phaseBar = new PhaseBarViewModel(new InlineDispatcher()) { Model = new MainWorkflowPhaseModel(manager) };
+            var manager = new WorkflowManager(() => new IWorkflowStep[] { new HomeWorkflowStep(() => screens), new PatientSelectionWorkflowStep(() => screens) }, new WorkflowTests.InlineDispatcher());
+            var phaseBar = new PhaseBarViewModel(new WorkflowTests.InlineDispatcher()) { Model = new MainWorkflowPhaseModel(manager) };
 
             manager.PerformWorkflowStep<PatientSelectionWorkflowStep>();
             Assert.Equal(MainWorkflowPhases.PATIENTS_PHASE, phaseBar.Phases.Single(item => item.IsActive).Phase);
@@ -161,7 +161,7 @@ namespace Fenterix.Tests
             var screens = new Screens();
             var registration = new PatientRegistrationManager(layer.PatientManager, layer.Locker, new StandardPatientClosable(), layer.Events);
             IWorkflowStep[] steps = null;
-            var manager = new WorkflowManager(() => steps, new InlineDispatcher());
+            var manager = new WorkflowManager(() => steps, new WorkflowTests.InlineDispatcher());
             steps = new IWorkflowStep[] { new PatientRegistrationWorkflowStep(registration, layer.PatientManager), new PatientSelectionWorkflowStep(() => screens) };
             var encoding = Encoding.GetEncoding(1252);
             var lastName = "Sl" + Guid.NewGuid().ToString("N").Substring(0, 12);
@@ -247,13 +247,5 @@ namespace Fenterix.Tests
             public void EndOutput() { }
         }
 
-        private sealed class InlineDispatcher : IUIDispatcherContext
-        {
-            public bool IsDispatchRequired => false;
-            public bool IsUIThread(Thread possibleUiThread) => true;
-            public void BeginInvoke(Action action) => action();
-            public void Invoke(Action action) => action();
-            public void ForceApplicationEvents() { }
-        }
     }
 }

@@ -57,14 +57,6 @@ namespace Fenterix.Tests
             protected override void ContextChanged(object oldValue, object newValue) => ContextChanges.Add(Tuple.Create(oldValue, newValue));
         }
 
-        private sealed class SameThreadDispatcher : IUIDispatcherContext
-        {
-            public bool IsDispatchRequired => false;
-            public bool IsUIThread(Thread possibleUiThread) => true;
-            public void BeginInvoke(Action action) => action();
-            public void Invoke(Action action) => action();
-            public void ForceApplicationEvents() { }
-        }
 
         /// <summary>
         /// Stands for the light desk's workspace over a stored 2D image, which Mono cannot load: it takes what its raster
@@ -162,7 +154,7 @@ namespace Fenterix.Tests
 
             var policy = new ToolbarCollectPolicy();
             var toolbarModel = new ToolbarModel();
-            new WidgetController(policy, new SameThreadDispatcher(), toolbarModel);
+            new WidgetController(policy, new WorkflowTests.InlineDispatcher(), toolbarModel);
 
             policy.UpdateWidgetRequiredCallback(catalog.Get<object>("text", categories => categories.Contains(lightDesk)).ToList(), true);
 

@@ -24,14 +24,6 @@ namespace Fenterix.Tests
     [Collection("SQLite data layer")]
     public class SidexisStepsTests
     {
-        private sealed class InlineDispatcher : IUIDispatcherContext
-        {
-            public bool IsDispatchRequired => false;
-            public bool IsUIThread(Thread possibleUiThread) => true;
-            public void BeginInvoke(Action action) => action();
-            public void Invoke(Action action) => action();
-            public void ForceApplicationEvents() { }
-        }
 
         private sealed class HomeScreen : IHomeWorkflowStepContext
         {
@@ -44,7 +36,7 @@ namespace Fenterix.Tests
         public void GoingHomeShowsTheHomeScreenWithTheOrderOfThePayloadSelected()
         {
             var screen = new HomeScreen();
-            var manager = new WorkflowManager(() => new IWorkflowStep[] { new HomeWorkflowStep(() => screen) }, new InlineDispatcher());
+            var manager = new WorkflowManager(() => new IWorkflowStep[] { new HomeWorkflowStep(() => screen) }, new WorkflowTests.InlineDispatcher());
             var order = Guid.NewGuid();
 
             manager.PerformWorkflowStep<HomeWorkflowStep>();
@@ -73,7 +65,7 @@ namespace Fenterix.Tests
             session.Add(second);
             session.CurrentMediaWorkspace = first;
             var sessions = TiltHeadTests.StandIn<IMediaSessionManager>(call => call.MethodName == "get_CurrentMediaSession" ? session : null);
-            var manager = new WorkflowManager(() => new IWorkflowStep[] { new ExaminationWorkflowStep(sessions, null) }, new InlineDispatcher());
+            var manager = new WorkflowManager(() => new IWorkflowStep[] { new ExaminationWorkflowStep(sessions, null) }, new WorkflowTests.InlineDispatcher());
             var showCurrentWorkspace = new ShowCurrentWorkspaceWorkflow(manager, sessions);
 
             Assert.True(showCurrentWorkspace.TryExecute());
@@ -117,7 +109,7 @@ namespace Fenterix.Tests
             var sessions = TiltHeadTests.StandIn<IMediaSessionManager>(call => call.MethodName == "get_CurrentMediaSession" ? current : null);
             var restored = Session();
             var events = new FenterixEventAggregator();
-            var list = new MediaWorkspaceNavigationViewModel(events, sessions, new NotifyPropertyChangedListener(), new InlineDispatcher(),
+            var list = new MediaWorkspaceNavigationViewModel(events, sessions, new NotifyPropertyChangedListener(), new WorkflowTests.InlineDispatcher(),
                 TiltHeadTests.StandIn<IMediaWorkspaceNavigationRegistrar>(call => null), new ShowCurrentWorkspaceWorkflow(null, sessions),
                 TiltHeadTests.StandIn<INotificationClient>(call => null));
             var first = Workspace(new List<IMediaWorkspaceModel>());
