@@ -104,17 +104,22 @@ namespace Fenterix.Tests
         private static string[] RunInClientDomain(RestRole role, CrossAppDomainDelegate callback)
         {
             // Mono does not unload a domain whose threads still run: it ends with the test host.
-            var domain = AppDomain.CreateDomain("Sidexis4", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/Sidexis4/App.config")),
-            });
+            var domain = ProgramDomain("Sidexis4");
             domain.SetData(nameof(RestRole), role);
             domain.DoCallBack(callback);
             // The log that the client's App.config names beside the test assembly goes with the run.
             File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Sidexis4.log"));
             return (string[])domain.GetData("failures");
         }
+
+        /// <summary>
+        /// A domain of the test run under a program's App.config (build/&lt;program&gt;/App.config), as the program starts.
+        /// </summary>
+        internal static AppDomain ProgramDomain(string program) => AppDomain.CreateDomain(program, null, new AppDomainSetup
+        {
+            ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+            ConfigurationFile = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"../../../../../build/{program}/App.config")),
+        });
 
         private static void FindUnresolved()
         {

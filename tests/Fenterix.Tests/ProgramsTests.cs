@@ -169,11 +169,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheOptionsManagersContainerBuildsItsComServer()
         {
-            var domain = AppDomain.CreateDomain("OptionsManager3G", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/OptionsManager3G/App.config")),
-            });
+            var domain = ClientContainerTests.ProgramDomain("OptionsManager3G");
             domain.DoCallBack(() =>
             {
                 StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();

@@ -403,11 +403,7 @@ namespace Fenterix.Tests
         {
             // The database and share of the data layer's tests, named beside the test assembly, for the server's modules.
             ConstructedServicesTests.Program.UseTestDatabase();
-            var domain = AppDomain.CreateDomain("VelnoLin.Services.Host", null, new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/VelnoLin.Services.Host/App.config")),
-            });
+            var domain = ClientContainerTests.ProgramDomain("VelnoLin.Services.Host");
             domain.DoCallBack(FindUnregistered);
             // The log that the server's App.config names beside the test assembly goes with the run.
             File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "VelnoLin.Services.Host.log"));
