@@ -8,7 +8,8 @@
 // it and a registration without a lifetime keeps the class's, and the class resolved as itself (or as a constructor's
 // parameter) has it too: where the class has no registration of its own under that name, it is registered as itself
 // with the class's lifetime (a registration that the container's checks and list leave out); a mapping to an array is all named registrations of its
-// element type, which Unity 5 resolves itself.
+// element type, which Unity 5 resolves itself. An injection constructor that a registration names belongs to the
+// class that it builds and its name too: a later registration of the class that names no member keeps it.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -58,6 +59,8 @@ namespace Microsoft.Practices.Unity
         private readonly Dictionary<Tuple<Type, string>, global::Unity.Lifetime.LifetimeManager> _lifetimes = new Dictionary<Tuple<Type, string>, global::Unity.Lifetime.LifetimeManager>();
         // The classes and names registered as themselves only for a mapping's lifetime, which Unity 2/3 would not count as registered.
         private readonly HashSet<Tuple<Type, string>> _classesOnly = new HashSet<Tuple<Type, string>>();
+        // The injection constructor of each class and name, as Unity 2/3 keeps it.
+        private readonly Dictionary<Tuple<Type, string>, InjectionMember> _constructors = new Dictionary<Tuple<Type, string>, InjectionMember>();
 
         public UnityContainer() : this(new global::Unity.UnityContainer(), null)
         {
@@ -106,7 +109,8 @@ namespace Microsoft.Practices.Unity
         public IUnityContainer RegisterType(Type from, Type to, string name, LifetimeManager lifetimeManager, params InjectionMember[] injectionMembers)
         {
             name = NoEmpty(name);
-            var members = (injectionMembers ?? new InjectionMember[0]).Select(m => m.ToUnity()).ToArray();
+            injectionMembers = WithClassConstructor(to, name, injectionMembers ?? new InjectionMember[0]);
+            var members = injectionMembers.Select(m => m.ToUnity()).ToArray();
             Keep(lifetimeManager);
             lock (_classesOnly)
             {
@@ -163,6 +167,21 @@ namespace Microsoft.Practices.Unity
             SetLifetime(t, name, (global::Unity.Lifetime.LifetimeManager)LifetimeBridge.ForInstance(lifetime));
             _inner.RegisterInstance(t, name, instance, new ClassLifetime(this, t, name));
             return this;
+        }
+
+        /// <summary>The registration's members; with none, the injection constructor that an earlier one named for the class and name.</summary>
+        private InjectionMember[] WithClassConstructor(Type to, string name, InjectionMember[] injectionMembers)
+        {
+            lock (_constructors)
+            {
+                var constructor = injectionMembers.OfType<InjectionConstructor>().LastOrDefault();
+                if (constructor != null)
+                {
+                    _constructors[Tuple.Create(to, name)] = constructor;
+                }
+
+                return injectionMembers.Length == 0 && _constructors.TryGetValue(Tuple.Create(to, name), out var kept) ? new[] { kept } : injectionMembers;
+            }
         }
 
         private void SetLifetime(Type type, string name, global::Unity.Lifetime.LifetimeManager lifetime)

@@ -4,6 +4,8 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using Evvovik.Business.MediaDisplay.Contracts;
+using Evvovik.Business.MediaDisplay.MediaTemplate;
 using Evvovik.Business.Reporting;
 using Evvovik.ImportModule.Helper;
 using Evvovik.MediaStorage;
@@ -26,6 +28,7 @@ using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Modularity.Contracts;
 using Xunit;
@@ -61,7 +64,8 @@ namespace Fenterix.Tests
         /// service runs them, what they resolve registered by then (issue 65): so the logo views that the business
         /// application's initialization registers find their view models, which the presentation module's registers;
         /// the patient module's HIPAA controller and the print report builders find the Sidexis HIPAA configuration;
-        /// the reporting module's print widgets are built from their id and category.
+        /// the reporting module's print widgets are built from their id and category. A registration's injection
+        /// constructor names types that a constructor of its class takes (issue 72).
         /// </summary>
         [Theory]
         [InlineData(RestRole.Standalone)]
@@ -79,7 +83,9 @@ namespace Fenterix.Tests
         /// interfaces, a singleton mapped to a class is that class's one instance when the class is resolved as itself
         /// (issue 56: as the V2 stub's StartComponents resolves its WorkspaceRegistrar and ViewFilterRegistrar and the
         /// settings explorer module its controller, which Mono cannot build; here the print action locator), and a
-        /// service mapped to an array (the print actions) is all its named registrations.
+        /// service mapped to an array (the print actions) is all its named registrations; a class registered again
+        /// without a constructor keeps the injection constructor that its first registration named (issue 72: the media
+        /// display module's ZoneLayoutTemplate, one instance under both of its roles).
         /// </summary>
         [Fact]
         public void TheClientsRegistrationsResolveAsUnity2Does()
@@ -175,6 +181,13 @@ namespace Fenterix.Tests
                 var helper = container.Resolve<FileImportHelper>();
                 container.RegisterAndResolveSingletonInstance(typeof(FileImportHelper), typeof(FileImportHelper));
                 return container.Resolve<FileImportHelper>() == helper;
+            });
+            Check("one ZoneLayoutTemplate under both of its roles", () =>
+            {
+                // As the media display module's pre-initialization registers it.
+                container.RegisterSingletonInstance<IZoneLayoutTemplate, ZoneLayoutTemplate>(new FenterixInjectionConstructor(typeof(ILoggerService), true));
+                container.Fluent(c => c.RegisterType<ZoneLayoutTemplate>().SetRole<ILightDeskLayoutTemplate>().Singleton());
+                return container.Resolve<ILightDeskLayoutTemplate>() is ZoneLayoutTemplate zones && zones == container.Resolve<IZoneLayoutTemplate>();
             });
             AppDomain.CurrentDomain.SetData("failures", failures.ToArray());
         }
@@ -442,6 +455,10 @@ namespace Fenterix.Tests
                     if (!walked && instruction.OpCode != OpCodes.Ldftn && IsRegistration(called))
                     {
                         Read(instruction);
+                        if (_built != null && HasInjectionMembers(instruction) && !Takes(_built.Resolve(), InjectionConstructorTypes(instruction)))
+                        {
+                            yield return new Service { Name = NameOf(_built), Via = " (no constructor takes its injection constructor's types)" };
+                        }
                     }
                 }
             }
@@ -596,6 +613,17 @@ namespace Fenterix.Tests
 
             return new List<TypeReference>();
         }
+
+        /// <summary>
+        /// Whether a public constructor of a class takes the types that an injection constructor names, in their order
+        /// (the values that it names besides fill the other parameters).
+        /// </summary>
+        private static bool Takes(TypeDefinition type, List<TypeReference> named) => type.Methods.Where(method => method.IsConstructor && !method.IsStatic && method.IsPublic).Any(constructor =>
+        {
+            var taken = 0;
+            constructor.Parameters.ToList().ForEach(parameter => taken += taken < named.Count && NameOf(parameter.ParameterType) == NameOf(named[taken]) ? 1 : 0);
+            return taken == named.Count;
+        });
 
         private static bool IsInjectionMembers(TypeReference type) => type.Name == nameof(FenterixInjectionMember) + "[]";
 
