@@ -299,5 +299,27 @@ namespace Fenterix.Tests
             Assert.IsType<NoSpecificInteraction>(lightDesk.FrameInteraction);
             Assert.False(widget.IsChecked);
         }
+
+        /// <summary>
+        /// A tool that one frame of the light desk refuses (the distance measurement beside a thick slice) goes to each of its
+        /// frames all the same, and the raster frame keeps it: the workspace hands its interaction to the maximized frame
+        /// and to each frame, and the frame's SetInteraction (MediaFrameBase's) neither asks whether it can handle it nor
+        /// throws, but stores it where its Interaction reads it; a frame's view shows its refusal itself. Read with Cecil:
+        /// the workspace model and its frames do not load under Mono.
+        /// </summary>
+        [Fact]
+        public void TheLightDeskHandsAToolToEachFrameAndItsRasterFrameKeepsItBesideAFrameThatRefusesIt()
+        {
+            var desk = ExaminationViewsTests.Library.GetType("Evvovik.Business.MediaDisplay.LightDeskWorkspaceModel");
+            var handed = desk.NestedTypes.SelectMany(t => t.Methods).Where(m => m.Name.Contains("InteractionContextChanged"))
+                .Concat(desk.Methods.Where(m => m.Name == "InteractionContextChanged")).SelectMany(m => m.Body.Instructions);
+            Assert.Equal(2, handed.Count(i => i.Operand is MethodReference m && m.Name == nameof(IInteractionHost.SetInteraction) && m.DeclaringType.Name == nameof(IInteractionHost)));
+
+            var frame = ClientContainerTests.BaseTypes(ExaminationViewsTests.Library.GetType("VelnoLin.Business.MediaManagement.MediaFrame.MediaFrameRasterImageModel")).SelectMany(t => t.Methods).ToList();
+            var set = frame.Single(m => m.Name == nameof(IInteractionHost.SetInteraction)).Body.Instructions;
+            var held = (FieldReference)frame.Single(m => m.Name.EndsWith("IInteractionHost.get_Interaction")).Body.Instructions.Single(i => i.OpCode == OpCodes.Ldfld).Operand;
+            Assert.DoesNotContain(set, i => i.OpCode == OpCodes.Throw || (i.Operand as MethodReference)?.Name == nameof(IInteractionHost.CanHandleInteraction));
+            Assert.Contains(set, i => i.OpCode == OpCodes.Stfld && ((FieldReference)i.Operand).Name == held.Name && i.Previous.OpCode == OpCodes.Ldarg_1);
+        }
     }
 }

@@ -938,13 +938,11 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
         }
 
         /// <summary>
-        /// Null ends the current interaction; any other interaction must be one the frame can handle.
+        /// Null ends the current interaction. The frame keeps an interaction that it cannot handle as
+        /// well: the workspace hands its interaction to every frame, and the view shows the refusal.
         /// </summary>
         public void SetInteraction(IInteraction interaction)
         {
-            if (interaction != null && !CanHandleInteraction(interaction))
-                throw new FenterixNotAllowedException($"The frame {GetType().Name} cannot handle the interaction {interaction.GetType().Name}.");
-
             var oldInteraction = _interaction;
             if (ReferenceEquals(oldInteraction, interaction))
                 return;

@@ -1,3 +1,4 @@
+using System;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
@@ -74,8 +75,8 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
                 e => e.Volume,
                 OnVolumeChanged);
 
-            // The callback fires only when the Task reference changes, so a loader that completes
-            // later is not picked up unless a new or completed task is assigned.
+            // The callback fires only when the Task reference changes; a loader that completes later
+            // hands its volume over itself (OnVolumeLoaderChangedInternal).
             VolumeLoaderProperty = DependencyProperty.Register("VolumeLoader", typeof(Task<IVolumeModelAdapter>), typeof(MediaFrameViewVolProjection),
                 new PropertyMetadata(null, OnVolumeLoaderChangedInternal));
 
@@ -94,6 +95,9 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
             if (me.VolumeLoader == null || me.VolumeLoader.Status != TaskStatus.RanToCompletion)
             {
                 me.Volume = null;
+                // A pending load hands its volume over on the UI thread once it has completed, if it is
+                // still the view's loader then.
+                me.VolumeLoader?.ContinueWith(t => me.Dispatcher.BeginInvoke(new Action(() => { if (t == me.VolumeLoader) me.Volume = t.Result; })), TaskContinuationOptions.OnlyOnRanToCompletion);
             }
             else
             {
