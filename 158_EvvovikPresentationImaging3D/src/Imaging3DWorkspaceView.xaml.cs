@@ -20,7 +20,7 @@ namespace Evvovik.Presentation.Imaging3D
     /// <summary>
     /// Interaction logic for Imaging3DWorkspaceView.xaml
     /// </summary>
-    public partial class Imaging3DWorkspaceView : ContentControl, IImaging3DWorkspaceView
+    public partial class Imaging3DWorkspaceView : ContentControl, IImaging3DWorkspaceView, IRegistrationAware
     {
         private readonly NotifyPropertyChangedListener _viewModelChangedListener;
 
@@ -66,7 +66,7 @@ namespace Evvovik.Presentation.Imaging3D
             Dispatcher.CurrentDispatcher.BeginInvoke((Action) (() => Focus()), DispatcherPriority.Loaded);
         }
 
-        public void OnUnregistered()
+        public void OnUnregistered(bool saveConfiguration)
         {
         }
 

@@ -24,7 +24,7 @@ using Evvovik.Sidexis.Presentation.Common.MediaWorkspace;
 
 namespace Evvovik.Presentation.MediaDisplay
 {
-    public partial class LightDeskWorkspaceView : ILightDeskWorkspaceView
+    public partial class LightDeskWorkspaceView : ILightDeskWorkspaceView, IRegistrationAware
     {
         #region consts
         /// <summary>
@@ -447,7 +447,7 @@ namespace Evvovik.Presentation.MediaDisplay
             }), DispatcherPriority.Loaded);
         }
 
-        public void OnUnregistered()
+        public void OnUnregistered(bool saveConfiguration)
         {
         }
 

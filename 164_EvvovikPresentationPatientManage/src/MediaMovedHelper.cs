@@ -128,12 +128,14 @@ namespace Evvovik.Presentation.PatientManagement
 
         /// <summary>
         /// When no workspace is left, an empty one is opened using the OpenThenCatalog strategy,
-        /// made current and shown. If TryAddMedia fails, the session stays with no workspace.
+        /// made current and shown. If TryAddMedia fails, the session stays with no workspace. When
+        /// the current one was closed and others stay open, the first of them is made current and shown.
         /// </summary>
         private static void GuardAtLeastOneWsOpen(IMediaWorkspaceSelectionStrategies selectionStrategies, ShowCurrentWorkspaceWorkflow showCurrentWorkspaceWorkflow, IMediaSessionModel currentSession)
         {
             if (currentSession.OpenMediaWorkspaces.Any)
             {
+                showCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent();
                 return;
             }
 

@@ -38,7 +38,7 @@ namespace Fenterix.Tests
             var templates = ModuleTemplates("Evvovik.Presentation.Imaging3D.Imaging3DModule").ToDictionary(t => DataType(t), t => t);
 
             // The layouts' own contracts (IGalaxisLayout, ...) that the classes of 131 implement, each the model of the
-            // layout view models that derive from Imaging3DLayoutViewModel<contract> (a ceph template serves both ceph views).
+            // layout view models that derive from Imaging3DLayoutViewModel<contract> (the keyed ceph template serves both ceph views).
             var layouts = Library.Types.Where(t => t.Namespace == "Evvovik.Business.Imaging3D" && t.IsClass)
                 .SelectMany(t => t.Interfaces.Select(i => i.Resolve()))
                 .Where(i => i.Interfaces.Any(b => b.FullName == "Evvovik.Business.Imaging3D.Contracts.IImaging3DLayout"))
@@ -67,6 +67,31 @@ namespace Fenterix.Tests
 
             Assert.Equal(3, layouts.Count);
             Assert.True(missing.Count == 0, string.Join(Environment.NewLine, missing));
+        }
+
+        /// <summary>
+        /// The toolbar's ApPa and Lateral widgets switch the 3D workspace between the two ceph layout view models, and the
+        /// frame views build their scene from their first frame view model only: each layout view model that the factory
+        /// makes has a data template of its own type, so that WPF makes new frame views for a switched layout, which shows
+        /// a template of its type or of a base type (by its key).
+        /// </summary>
+        [Fact]
+        public void EachLayoutViewModelThatTheFactoryMakesHasADataTemplateOfItsOwn()
+        {
+            var templates = ModuleTemplates("Evvovik.Presentation.Imaging3D.Imaging3DModule").ToList();
+            var factory = Library.GetType("Evvovik.Presentation.Imaging3D.Layouts.Imaging3DLayoutViewModelFactory");
+            var made = ClientContainerTests.Calls(factory, m => m.Name == ".ctor" && m.DeclaringType.Name.EndsWith("LayoutViewModel"))
+                .Where(i => i.OpCode == OpCodes.Newobj).Select(i => ((MethodReference)i.Operand).DeclaringType.Resolve()).Distinct().ToList();
+            Assert.Equal(4, made.Count);
+            foreach (var viewModel in made)
+            {
+                var own = templates.SingleOrDefault(t => t.Attribute(Xaml + "Key") == null && DataType(t) == viewModel.FullName);
+                Assert.True(own != null, $"no data template of its own for {viewModel.Name}");
+                var shows = own.Descendants().Select(e => (string)e.Attribute("ContentTemplate")).FirstOrDefault(a => a != null);
+                var key = Regex.Match(shows ?? "", @"^\{StaticResource (\w+)\}$").Groups[1].Value;
+                var shown = key.Length == 0 ? own : templates.Single(t => (string)t.Attribute(Xaml + "Key") == key);
+                Assert.Contains(DataType(shown), ClientContainerTests.BaseTypes(viewModel).Select(t => t.FullName));
+            }
         }
 
         /// <summary>

@@ -150,6 +150,18 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The layout manager (096) calls OnRegistered, where a view takes the keyboard focus for its desk's commands, only
+        /// on views that are IRegistrationAware: the light desk's and the 3D workspace's views are.
+        /// </summary>
+        [Fact]
+        public void TheDesksViewsHearTheirRegistration()
+        {
+            Assert.All(new[] { "Evvovik.Presentation.MediaDisplay.LightDeskWorkspaceView", "Evvovik.Presentation.Imaging3D.Imaging3DWorkspaceView" },
+                view => Assert.Contains(ExaminationViewsTests.Library.GetType(view).Interfaces,
+                    i => i.FullName == "VelnoLin.Shell.Contracts.Layout.IRegistrationAware"));
+        }
+
+        /// <summary>
         /// The diagnosis panel (155) shows its text snippet buttons, and the finding chosen in its list is the view model's
         /// selection, which a double click restores and whose edits the view model saves; no binding of the panel writes
         /// back into a property of the view model that has no setter (WPF throws when such a binding starts).

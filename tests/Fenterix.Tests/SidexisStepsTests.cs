@@ -98,6 +98,37 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// Hiding, erasing or moving the media of the current one of two open workspaces, whose frames cannot be taken out,
+        /// closes it (175's hide and erase workflows, 164's helper for moved media; Mono cannot make media, whose contracts
+        /// hold WPF types, so their code is read): each then has the show workflow take the next, which makes the other
+        /// workspace current and shows it through the examination step, as closing by shortcut does.
+        /// </summary>
+        [Fact]
+        public void ClosingTheCurrentWorkspaceForItsMediaShowsTheOther()
+        {
+            var shown = new List<IMediaWorkspaceModel>();
+            var session = Session();
+            var first = Workspace(shown);
+            var second = Workspace(shown);
+            session.Add(first);
+            session.Add(second);
+            session.CurrentMediaWorkspace = second;
+            var sessions = TiltHeadTests.StandIn<IMediaSessionManager>(call => call.MethodName == "get_CurrentMediaSession" ? session : null);
+            var manager = new WorkflowManager(() => new IWorkflowStep[] { new ExaminationWorkflowStep(sessions, null) }, new WorkflowTests.InlineDispatcher());
+
+            session.Remove(second);
+            new ShowCurrentWorkspaceWorkflow(manager, sessions).TryExecuteNextWhenNoneCurrent();
+
+            Assert.Same(first, session.CurrentMediaWorkspace);
+            Assert.IsType<ExaminationWorkflowStep>(manager.ActiveWorkflowStep);
+            Assert.Equal(new[] { first }, shown);
+            var callers = new[] { "VelnoLin.Shell.HideMediaWorkflow", "VelnoLin.Shell.MediaEraserWorkflow", "Evvovik.Presentation.PatientManagement.MediaMovedHelper" };
+            Assert.All(callers,
+                caller => Assert.NotEmpty(ClientContainerTests.Calls(ExaminationViewsTests.Library.GetType(caller),
+                    m => m.Name == nameof(ShowCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent))));
+        }
+
+        /// <summary>
         /// The workspace list (162) of a session that becomes current with its workspaces, as a restored one does (its
         /// workspaces were added before the session manager made it current): the list shows them.
         /// </summary>

@@ -41,6 +41,20 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace
         }
 
         /// <summary>
+        /// For callers that took a workspace out of the session (hiding, erasing or moving its media): when it was the
+        /// current one and others stay open, the first of them becomes current and is shown, as closing by shortcut does.
+        /// </summary>
+        public void TryExecuteNextWhenNoneCurrent()
+        {
+            var currentSession = _mediaSessionManager.CurrentMediaSession;
+            if (currentSession != null && currentSession.CurrentMediaWorkspace == null && currentSession.OpenMediaWorkspaces.Any)
+            {
+                currentSession.CurrentMediaWorkspace = currentSession.OpenMediaWorkspaces[0];
+                TryExecute();
+            }
+        }
+
+        /// <summary>
         /// An active step is not performed again: the now-current workspace is shown in it.
         /// </summary>
         private bool TryActivate<TStep>() where TStep : IWorkflowStep

@@ -19,6 +19,7 @@ using VelnoLin.Tools.Types;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Shell.Resources.Properties;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaManagement;
+using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 
 namespace VelnoLin.Shell
 {
@@ -31,8 +32,9 @@ namespace VelnoLin.Shell
         private readonly IFenterixEventAggregator _eventAggregator;
         private readonly IViewsetQueryService _viewsetQueryService;
         private readonly ILogger _logger;
+        private readonly ShowCurrentWorkspaceWorkflow _showCurrentWorkspaceWorkflow;
 
-        public HideMediaWorkflow(ILoggerService loggerService, IMediaSessionManager sessionManager, IMediaManagerInternal mediaManager, IDialogService dialogService, INotificationClient notificationClient, IFenterixEventAggregator eventAggregator, IViewsetQueryService viewsetQueryService)
+        public HideMediaWorkflow(ILoggerService loggerService, IMediaSessionManager sessionManager, IMediaManagerInternal mediaManager, IDialogService dialogService, INotificationClient notificationClient, IFenterixEventAggregator eventAggregator, IViewsetQueryService viewsetQueryService, ShowCurrentWorkspaceWorkflow showCurrentWorkspaceWorkflow)
         {
             _sessionManager = sessionManager;
             _mediaManager = mediaManager;
@@ -40,6 +42,7 @@ namespace VelnoLin.Shell
             _notificationClient = notificationClient;
             _eventAggregator = eventAggregator;
             _viewsetQueryService = viewsetQueryService;
+            _showCurrentWorkspaceWorkflow = showCurrentWorkspaceWorkflow;
             _logger = loggerService.GetLogger(GetType());
 
             // Hide notifications also arrive for hides started elsewhere, and they are handled
@@ -228,6 +231,7 @@ namespace VelnoLin.Shell
                 if (closingForMdiQuerys.IsUnobjected())
                 {
                     mediaSession.Remove(workspace);
+                    _showCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent();
                 }
                 else
                 {

@@ -17,6 +17,7 @@ using VelnoLin.Tools.Extensions;
 using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaManagement;
+using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 using VelnoLin.Resources.Properties;
 using VelnoLin.Shell.Resources.Properties;
 using VelnoLin.Tools.Types;
@@ -36,6 +37,7 @@ namespace VelnoLin.Shell
         readonly IFenterixEventAggregator _eventAggregator;
         readonly IViewsetQueryService _viewsetQueryService;
         readonly ILogger _logger;
+        readonly ShowCurrentWorkspaceWorkflow _showCurrentWorkspaceWorkflow;
 
         public MediaEraserWorkflow(
             ILoggerService loggerService, 
@@ -44,7 +46,8 @@ namespace VelnoLin.Shell
             IDialogService dialogService,
             INotificationClient notificationClient,
             IFenterixEventAggregator eventAggregator,
-            IViewsetQueryService viewsetQueryService)
+            IViewsetQueryService viewsetQueryService,
+            ShowCurrentWorkspaceWorkflow showCurrentWorkspaceWorkflow)
         {
             _sessionManager = sessionManager;
             _mediaManager = mediaManager;
@@ -52,6 +55,7 @@ namespace VelnoLin.Shell
             _notificationClient = notificationClient;
             _eventAggregator = eventAggregator;
             _viewsetQueryService = viewsetQueryService;
+            _showCurrentWorkspaceWorkflow = showCurrentWorkspaceWorkflow;
 
             _logger = loggerService.GetLogger(GetType());
 
@@ -254,6 +258,7 @@ namespace VelnoLin.Shell
                         // Closing the workspace is the fallback when its frames cannot be dropped
                         // individually.
                         currentSession.Remove(workspace);
+                        _showCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent();
                     }
                     else
                     {
