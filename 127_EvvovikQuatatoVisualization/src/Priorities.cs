@@ -12,6 +12,18 @@ namespace Evvovik.Quatato.Visualization
     {
       Interactors = new PriorityMap();
       Renderers = new PriorityMap();
+      // A higher priority sorts first (PrioritizedPromotableItem.CompareTo): its renderer is drawn beneath the lower ones
+      // and its interactor is asked before them. Each chain starts at 0: the renderers with the focus point on top, down
+      // to the pictures; the interactors with the one asked last, up to the measurements'.
+      Renderers.InsertNew(typeof(SceneModelFocusPointInteraction), typeof(SceneModelFocusPoint),
+        typeof(SceneModelPointBasedMeasurement2DSlice), typeof(SceneModelLineStrip), typeof(SceneModelFreeHandScene2D), typeof(SceneModelFreeHand3D),
+        typeof(SceneModelSceneRadius), typeof(SceneModelLines<Scene3D, Line3D>), typeof(SceneModelBoundingBox), typeof(SceneModelClippingPlane),
+        typeof(SceneModelVolumeRayCasting), typeof(SceneModelVolume3D), typeof(SceneModelParallelProjectionOffscreen), typeof(SceneModelSplineProjectionOffscreen),
+        typeof(SceneModelVolume2DParallelProjection), typeof(SceneModelVolume2DSplineProjection), typeof(SceneModelBmp));
+      Renderers.GenerateDictionary();
+      Interactors.InsertNew(typeof(SceneModels.SceneModelFocusPointPanoramaJumper), typeof(SceneModelPanInteractor), typeof(SceneModelSelection),
+        typeof(SceneModelClippingPlane), typeof(SceneModelFocusPointInteraction), typeof(SceneModelPointBasedMeasurement2DSlice));
+      Interactors.GenerateDictionary();
     }
   }
 }
