@@ -1,8 +1,20 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Runtime.InteropServices;
+using Evvovik.Business.Export;
+using Evvovik.Sidexis.Business.Common.Contracts.ConfirmMessage;
+using Evvovik.Sidexis.Business.Common.Contracts.Export;
+using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
+using Evvovik.Sidexis.Business.Common.Workflow;
 using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
+using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
+using VelnoLin.Tools.Extensions.Progress.Contracts;
 using VelnoLin.Tools.Messaging.Email;
 using Xunit;
 
@@ -40,5 +52,79 @@ namespace Fenterix.Tests
             Assert.Contains(show, m => m.Name == "Invoke" && m.DeclaringType.FullName == "System.Windows.Threading.Dispatcher");
             Assert.DoesNotContain(show, m => m.Name == "ShowDialog");
         }
+
+        /// <summary>
+        /// The folder export: the step that Sidexis3GApp registers (141) hands the payload of the export screen (156) to the
+        /// worker (128), which asks the locator for the exporter of the chosen format and writes into the folder, for each
+        /// item, the stream that the exporter encodes from the pixels of the item's view as its workspace renders it: the
+        /// workspace (050's MediaWorkspaceBase, or 173's SidexisMediaWorkspaceBase over it) renders with the renderer that
+        /// the render service gives for its frame. Rendering and encoding name WPF's bitmaps, which do not load under Mono:
+        /// the step and the worker run up to them (an item that is not written is reported by its name after the loop),
+        /// the rest is read with Cecil.
+        /// </summary>
+        [Fact]
+        public void TheFolderExportWritesWhatTheFormatsExporterEncodesFromTheWorkspacesRendering()
+        {
+            var asked = new List<object>();
+            var shown = new List<ConfirmMessage>();
+            var worker = new RasterImageExportWorker(TiltHeadTests.StandIn<ILoggerService>(call => TiltHeadTests.StandIn<ILogger>(c => null)),
+                () => TiltHeadTests.StandIn<IProgressSequence>(call => null), TiltHeadTests.StandIn<IConfirmMessageController>(call => { shown.Add((ConfirmMessage)call.Args[0]); return null; }),
+                TiltHeadTests.StandIn<IImporterExporterLocator>(call => { asked.Add(call.Args.Single()); return null; }), null);
+            var manager = new WorkflowManager(() => new IWorkflowStep[] { new RasterImageExportWorkfowStep(worker) }, new WorkflowTests.InlineDispatcher());
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            try
+            {
+                var item = TiltHeadTests.StandIn<IRasterImageExportItem>(call => call.MethodName == "get_FileName" ? "view.png" : null);
+                manager.PerformWorkflowStep<RasterImageExportWorkfowStep, RasterImageExportPayload>(new RasterImageExportPayload(new[] { item }, false, folder, new CodecFileFormat(Guid.NewGuid(), "PNG", "png"), true));
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+            }
+
+            Assert.Equal(new object[] { "png" }, asked);
+            Assert.EndsWith("\nview.png", shown.Single().Messages.Single());
+            Assert.Contains(ExaminationViewsTests.Library.GetType(typeof(Evvovik.Business.Sidexis3GApp.Sidexis3GApp).FullName).Methods.Single(m => m.Name == "ConfigureContainer").Body.Instructions,
+                i => i.Operand is GenericInstanceMethod m && m.GenericArguments.Select(a => a.Name).SequenceEqual(new[] { "IWorkflowStep", "RasterImageExportWorkfowStep" }));
+
+            var write = ExaminationViewsTests.Library.GetType(typeof(RasterImageExportWorker).FullName).NestedTypes.SelectMany(t => t.Methods)
+                .Single(m => m.HasBody && m.Body.Instructions.Any(i => Called(i) == "GetEncodedStream")).Body.Instructions;
+            Assert.InRange(Stored(write.Single(i => Called(i) == "GetEncodedStream")), 0, int.MaxValue);
+            Assert.Equal(Stored(write.Single(i => Called(i) == "GetEncodedStream")), Loaded(write.Single(i => Called(i) == "CopyTo"), 1));
+            var encode = ExaminationViewsTests.Library.GetType("Evvovik.Business.Export.ExportTools").Methods.Single(m => m.Name == "GetEncodedStream").Body.Instructions;
+            var export = encode.Single(i => Called(i) == "Export");
+            var image = encode.Single(i => Called(i) == "ToFenterixRasterImage");
+            Assert.Equal("RenderBitmap", Called(ShellRegionTests.Producer(image, 2)));
+            Assert.Equal(new[] { "get_PixelData", "get_Header" }, new[] { 4, 3 }.Select(depth => Called(ShellRegionTests.Producer(export, depth))));
+            Assert.All(new[] { 4, 3 }, depth => Assert.Equal(Stored(image), Loaded(ShellRegionTests.Producer(export, depth), 0)));
+            Assert.InRange(Stored(image), 0, int.MaxValue);
+            var returned = encode.Last(i => i.OpCode == OpCodes.Ret).Previous;
+            Assert.True(returned == export || Local(returned) == Stored(export));
+            Assert.Contains(ExaminationViewsTests.Library.GetType("VelnoLin.Business.MediaManagement.Contracts.Export.ExportableImageViewInfo").Methods.Single(m => m.Name == "RenderBitmap").Body.Instructions,
+                i => Called(i) == "RenderExportableImageView");
+
+            var workspaces = ExaminationViewsTests.Library.GetTypes()
+                .Where(t => !t.IsAbstract && ClientContainerTests.BaseTypes(t).Any(b => b.FullName == "VelnoLin.Business.MediaManagement.MediaSession.MediaWorkspaceBase")).ToList();
+            Assert.NotEmpty(workspaces);
+            Assert.Empty(workspaces.Where(workspace =>
+            {
+                var render = ClientContainerTests.BaseTypes(workspace).SelectMany(t => t.Methods).First(m => m.Name == "RenderExportableImageView" && m.HasBody).Body.Instructions;
+                var renderer = render.SingleOrDefault(i => Called(i) == "TryGetRenderer" && ((MethodReference)i.Operand).DeclaringType.Name.Contains("RenderService"));
+                return renderer == null || Stored(renderer) < 0 || Stored(renderer) != Loaded(render.Single(i => Called(i) == "Render"), 4);
+            }).Select(workspace => workspace.FullName));
+        }
+
+        private static string Called(Instruction instruction) => (instruction?.Operand as MethodReference)?.Name;
+
+        /// <summary>The local that the instruction after a call stores its result into, or -1.</summary>
+        private static int Stored(Instruction call) => Local(call.Next);
+
+        /// <summary>The local whose value lies the given depth below the top of the stack before the instruction, or -1.</summary>
+        private static int Loaded(Instruction at, int depth) => Local(ShellRegionTests.Producer(at, depth));
+
+        private static int Local(Instruction i) => i?.Operand is VariableDefinition variable ? variable.Index
+            : i == null ? -1
+            : i.OpCode.Code >= Code.Ldloc_0 && i.OpCode.Code <= Code.Ldloc_3 ? i.OpCode.Code - Code.Ldloc_0
+            : i.OpCode.Code >= Code.Stloc_0 && i.OpCode.Code <= Code.Stloc_3 ? i.OpCode.Code - Code.Stloc_0 : -1;
     }
 }

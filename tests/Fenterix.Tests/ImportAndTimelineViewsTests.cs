@@ -4,7 +4,9 @@ using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Evvovik.ImportModule;
 using Mono.Cecil;
+using Mono.Cecil.Cil;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -68,6 +70,31 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// An import started from the volume-or-files dialog of a folder (ImportController, 152): the controller keeps the
+        /// dialog that it shows and the view shown before it (the given one, else the current); the files chosen there come
+        /// back to the controller while the dialog is the current view, and the interaction that they start returns on
+        /// cancel to the view before the dialog, not to the dialog. The controller's dialog and its import settings are WPF
+        /// controls, which do not load under Mono: its code is read with Cecil.
+        /// </summary>
+        [Fact]
+        public void CancellingAnImportStartedFromTheVolumeOrFilesDialogReturnsToTheViewBeforeIt()
+        {
+            var controller = Type(typeof(ImportController).FullName);
+            var kept = Code(controller, nameof(ImportController.ShowVolumeOrMultipleFileSelectionDialog)).Where(i => i.OpCode == OpCodes.Stfld)
+                .ToDictionary(i => ((FieldReference)i.Operand).Name, i => (i.Previous.Operand as MethodReference)?.Name);
+            Assert.Equal("get_CurrentWorkspace", kept["_viewBeforeVolumeOrFilesDialog"]);
+            Assert.Contains("_volumeOrFilesDialog", kept.Keys);
+
+            var dialog = Code(controller, "StartInteraction").SingleOrDefault(i => Field(i) == "_volumeOrFilesDialog");
+            Assert.NotNull(dialog);
+            Assert.Equal("get_CurrentWorkspace", (ShellRegionTests.Producer(dialog.Next, 1)?.Operand as MethodReference)?.Name);
+            var whenShown = dialog.Next.OpCode == OpCodes.Beq || dialog.Next.OpCode == OpCodes.Beq_S ? (Instruction)dialog.Next.Operand
+                : dialog.Next.OpCode == OpCodes.Bne_Un || dialog.Next.OpCode == OpCodes.Bne_Un_S ? dialog.Next.Next : null;
+            Assert.Equal(new[] { "_viewBeforeVolumeOrFilesDialog", "_lastView" }, new[] { Field(whenShown?.Next), Field(whenShown?.Next.Next) });
+            Assert.Equal("_lastView", Field(ShellRegionTests.Producer(Code(controller, nameof(ImportController.CancelItemSelection)).Single(i => (i.Operand as MethodReference)?.Name == "TryRegisterView"), 0)));
+        }
+
+        /// <summary>
         /// The grey scale editor shows its three previews, the histogram, the cut areas' switch, the bone value shift with
         /// its range and the reset, apply and cancel commands; its code hands the window's bounds to the view model.
         /// </summary>
@@ -109,6 +136,10 @@ namespace Fenterix.Tests
         }
 
         private static TypeDefinition Type(string fullName) => Library.GetType(fullName);
+
+        private static Mono.Collections.Generic.Collection<Instruction> Code(TypeDefinition type, string method) => type.Methods.Single(m => m.Name == method).Body.Instructions;
+
+        private static string Field(Instruction instruction) => (instruction?.Operand as FieldReference)?.Name;
 
         /// <summary>The first step of each binding's path in the elements' attributes.</summary>
         private static List<string> Bound(IEnumerable<XElement> elements) =>

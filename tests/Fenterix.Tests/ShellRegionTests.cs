@@ -293,7 +293,7 @@ namespace Fenterix.Tests
         /// The instruction that pushed the value lying the given depth below the top of the stack before the
         /// instruction (straight-line code).
         /// </summary>
-        private static Instruction Producer(Instruction at, int depth)
+        internal static Instruction Producer(Instruction at, int depth)
         {
             for (var i = at.Previous; i != null; i = i.Previous)
             {
