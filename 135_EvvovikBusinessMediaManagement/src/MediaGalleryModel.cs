@@ -89,10 +89,10 @@ namespace Evvovik.Business.MediaManagement
         }
 
         /// <summary>
-        /// The view model of the workspace's view (IView&lt;TViewModel&gt;) as a data target, as the gallery's visibility
-        /// controller reads it (the compare desk's view model takes media; no view does).
+        /// The view model of the workspace's view (IView&lt;TViewModel&gt;) as a data target, which the gallery's visibility
+        /// controller reads too (the compare desk's view model takes media; no view does).
         /// </summary>
-        private static IDataTarget<IMediaSummaryContainer> GetDataTarget(LayoutableView layoutableView)
+        internal static IDataTarget<IMediaSummaryContainer> GetDataTarget(LayoutableView layoutableView)
         {
             var view = layoutableView.View;
             var viewInterface = view?.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IView<>));

@@ -2,9 +2,12 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text.RegularExpressions;
+using System.Threading;
+using System.Threading.Tasks;
 using System.Xml.Linq;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
+using VelnoLin.Presentation.Common;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -200,6 +203,33 @@ namespace Fenterix.Tests
             var made = constructor.Parameters.Select(p => p.ParameterType).OfType<GenericInstanceType>().Where(t => t.Name == "Func`1").Select(t => t.GenericArguments[0].FullName).ToList();
             Assert.Equal(2, made.Count);
             Assert.Empty(made.Except(inModule));
+        }
+
+        /// <summary>
+        /// The light desk's list (the elements that its synchronizer makes) changes on the UI dispatcher that its view model
+        /// takes, also for a frame added on DisplayMediaWorkflowStep's pool thread. The view model does not load under Mono
+        /// (its base holds WPF types): its constructor is read for the synchronizer that it makes with that dispatcher and
+        /// whose collection the list wraps, and a synchronizer so made runs with the test's thread as the UI dispatcher.
+        /// </summary>
+        [Fact]
+        public void TheLightDesksListChangesOnItsDispatcher()
+        {
+            var constructor = Type("Evvovik.Presentation.MediaDisplay.LightDeskWorkspaceViewModel").Resolve().Methods.Single(m => m.IsConstructor && !m.IsStatic);
+            var made = constructor.Body.Instructions.Single(i => i.OpCode == OpCodes.Newobj && ((MethodReference)i.Operand).DeclaringType.Name == "ObservableCollectionSynchronizer`2");
+            var passed = made.Previous.Operand as ParameterDefinition ?? constructor.Parameters.ElementAtOrDefault(made.Previous.OpCode.Code - Code.Ldarg_1);
+            Assert.Equal("IUIDispatcherContext", passed?.ParameterType.Name);
+            var wrapped = constructor.Body.Instructions.Single(i => (i.Operand as FieldReference)?.Name == "<MediaWorkspaceElementViewModels>k__BackingField").Previous.Previous.Previous;
+            Assert.Equal(((FieldReference)made.Next.Operand).Name, ((FieldReference)wrapped.Operand).Name);
+
+            var ui = new ToolsExtensionsTests.TestThreadDispatcher();
+            var synchronizer = new ObservableCollectionSynchronizer<string, string>(model => model.ToUpperInvariant(), null, ui);
+            var threads = new List<Thread>();
+            synchronizer.ObservableCollection.CollectionChanged += (sender, change) => threads.Add(Thread.CurrentThread);
+
+            ui.RunUntil(Task.Run(() => synchronizer.Synchronize(new[] { "a", "b" })));
+
+            Assert.Equal(new[] { "A", "B" }, synchronizer.ObservableCollection);
+            Assert.Equal(new[] { Thread.CurrentThread, Thread.CurrentThread }, threads);
         }
 
         internal static XElement Load(string file) => XDocument.Load(System.IO.Path.Combine(ThemeDictionaryTests.Root, file)).Root;

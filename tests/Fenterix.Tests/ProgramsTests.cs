@@ -175,9 +175,9 @@ namespace Fenterix.Tests
                 StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
                 var bootstrapper = new FenterixBootstrapper(BootstrapperOptionsManagerConfigurationFactory.GetConfiguration(), "DISABLED", "DISABLED",
                     ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.NonVisual);
-                bootstrapper.Run();
                 try
                 {
+                    bootstrapper.Run();
                     AppDomain.CurrentDomain.SetData("built", bootstrapper.Container.Resolve<OutProcComServer>().GetType().Name);
                 }
                 catch (Exception e)

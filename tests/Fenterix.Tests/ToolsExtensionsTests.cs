@@ -130,27 +130,8 @@ namespace Fenterix.Tests
             Assert.Empty(synchronizer.ObservableCollection);
         }
 
-        /// <summary>
-        /// Given the UI dispatcher, the synchronizer changes the collection that the view binds on it, also for a change
-        /// that it receives on another thread (as the light desk's does for a frame added on DisplayMediaWorkflowStep's
-        /// pool thread).
-        /// </summary>
-        [Fact]
-        public void TheSynchronizerChangesItsCollectionOnTheDispatcher()
-        {
-            var ui = new TestThreadDispatcher();
-            var synchronizer = new ObservableCollectionSynchronizer<string, string>(model => model.ToUpperInvariant(), null, ui);
-            var threads = new List<Thread>();
-            synchronizer.ObservableCollection.CollectionChanged += (sender, change) => threads.Add(Thread.CurrentThread);
-
-            ui.RunUntil(Task.Run(() => synchronizer.Synchronize(new[] { "a", "b" })));
-
-            Assert.Equal(new[] { "A", "B" }, synchronizer.ObservableCollection);
-            Assert.Equal(new[] { Thread.CurrentThread, Thread.CurrentThread }, threads);
-        }
-
         /// <summary>The dispatcher of the test's thread: work that another thread invokes waits until the test runs it.</summary>
-        private sealed class TestThreadDispatcher : IUIDispatcherContext
+        internal sealed class TestThreadDispatcher : IUIDispatcherContext
         {
             private readonly Thread _thread = Thread.CurrentThread;
             private readonly BlockingCollection<Action> _queue = new BlockingCollection<Action>();

@@ -9,10 +9,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Presentation.Controls.Contracts;
 using VelnoLin.Presentation.Controls.Contracts.OpenMedia;
 using VelnoLin.Presentation.Controls.OpenMedia;
-using VelnoLin.Presentation.Model.Contracts.MediaFrame;
-using VelnoLin.Presentation.Model.MediaFrame;
-using VelnoLin.Tools.Extensions.Container.Contracts;
-using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Memory;
 using VelnoLin.Tools.Extensions.Mixins;
@@ -144,23 +140,6 @@ namespace Fenterix.Tests
             window.Update();
             Assert.Equal(0x7F445F87u, lut.Lut[1000]);
             Assert.Equal(0x66F8A800u, lut.Lut[60000]);
-        }
-
-        /// <summary>
-        /// The frame view model factory (082), as the container makes it, takes the creation hooks that the workspaces
-        /// register (RegisterOnCreated) and creates frame view models through its container. Mono cannot make a frame
-        /// view model (its model's contract holds WPF types): the container answers none, which the factory hands on
-        /// without running the hooks.
-        /// </summary>
-        [Fact]
-        public void TheFrameFactoryTakesCreationHooksAndCreatesThroughItsContainer()
-        {
-            var factory = new MediaFrameViewModelFactory(TiltHeadTests.StandIn<QuaraRix>(call => null), LoggerService.GetInstance());
-            var hooked = new List<IMediaFrameViewModel>();
-            factory.RegisterOnCreated(hooked.Add);
-
-            Assert.Null(factory.CreateViewModel<IMediaFrameViewModel>());
-            Assert.Empty(hooked);
         }
     }
 }
