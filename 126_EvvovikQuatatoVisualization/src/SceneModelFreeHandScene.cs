@@ -39,9 +39,9 @@ namespace Evvovik.Quatato.Visualization
 
     }
 
-    public class SceneModelFreeHandScene2D : SceneModelFreeHand<Scene2DSlice>
+    public class SceneModelFreeHandScene2D : SceneModelFreeHand<Scene2D>
     {
-        public SceneModelFreeHandScene2D(SceneModelConfig<Scene2DSlice> config, IList<Point3D> points, Pen linePen) : base(config, linePen)
+        public SceneModelFreeHandScene2D(SceneModelConfig<Scene2D> config, IList<Point3D> points, Pen linePen) : base(config, linePen)
         {
             Points = points;
             IsVisible = true;
@@ -51,7 +51,7 @@ namespace Evvovik.Quatato.Visualization
         {
             // Priority is looked up by the exact type, so a subclass still uses this entry. The 3D
             // variant uses GetType() instead.
-            AddRenderer(new RendererPolyLine<Scene2DSlice>(Priorities.Renderers[typeof(SceneModelFreeHandScene2D)], GetPoints, this));
+            AddRenderer(new RendererPolyLine<Scene2D>(Priorities.Renderers[typeof(SceneModelFreeHandScene2D)], GetPoints, this));
         }
 
     }

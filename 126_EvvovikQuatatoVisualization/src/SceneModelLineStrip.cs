@@ -9,7 +9,7 @@ using System;
 
 namespace Evvovik.Quatato.Visualization
 {
-    public partial class SceneModelLineStrip : SceneModelLineBase<Scene2DSlice>, IControlPointCreator, ISceneModelPointBasedMeasurement, ISelectableSceneModel, IHitTestPoint2D
+    public partial class SceneModelLineStrip : SceneModelLineBase<Scene2D>, IControlPointCreator, ISceneModelPointBasedMeasurement, ISelectableSceneModel, IHitTestPoint2D
     {
         private readonly PointBasedMeasurement _measurement;
         private InteractorControlPointCreator _controlPointCreator;
@@ -19,7 +19,7 @@ namespace Evvovik.Quatato.Visualization
         /// Line strip measurement on a 2D slice, built point by point with a control point creator
         /// interactor.
         /// </summary>
-        public SceneModelLineStrip(SceneModelConfig<Scene2DSlice> config, PointBasedMeasurement measurement, Pen linePen)
+        public SceneModelLineStrip(SceneModelConfig<Scene2D> config, PointBasedMeasurement measurement, Pen linePen)
             : base(config, linePen)
         {
             _measurement = measurement;
@@ -113,7 +113,7 @@ namespace Evvovik.Quatato.Visualization
 
         protected override void OnActivate()
         {
-            AddRenderer(new RendererPolyLine<Scene2DSlice>(Priorities.Renderers[GetType()], GetPoints, this));
+            AddRenderer(new RendererPolyLine<Scene2D>(Priorities.Renderers[GetType()], GetPoints, this));
             if (!EnableInteracting)
                 return;
             _selector = new InteractorSelection(new PriorityInfo(10000d), Scene);

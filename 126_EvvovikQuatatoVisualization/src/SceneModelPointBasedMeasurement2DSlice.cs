@@ -15,14 +15,14 @@ namespace Evvovik.Quatato.Visualization
     /// <summary>
     /// This SceneModel visualizes a measurement in a 2D slice scene.
     /// </summary>
-    /// <seealso cref="Evvovik.Quatato.Visualization.SceneModelPointBasedMeasurement{Evvovik.Quatato.Visualization.Scene2DSlice}" />
+    /// <seealso cref="Evvovik.Quatato.Visualization.SceneModelPointBasedMeasurement{Evvovik.Quatato.Visualization.Scene2D}" />
     /// <seealso cref="Evvovik.Quatato.Visualization.IPoint3DList" />
     /// <seealso cref="Evvovik.Quatato.Domain.IPosition3D" />
     /// <seealso cref="Evvovik.Quatato.Visualization.IControlPointCreator" />
     /// <seealso cref="Evvovik.Quatato.Visualization.ISelectableSceneModel" />
     /// <seealso cref="Evvovik.Quatato.Visualization.IHitTestPoint2D" />
     public class SceneModelPointBasedMeasurement2DSlice : 
-        SceneModelPointBasedMeasurement<Scene2DSlice>, 
+        SceneModelPointBasedMeasurement<Scene2D>, 
         IPoint3DList, 
         IPosition3D,
         IControlPointCreator,
@@ -65,7 +65,7 @@ namespace Evvovik.Quatato.Visualization
         /// <param name="config">The configuration.</param>
         /// <param name="measurement">The measurement.</param>
         /// <param name="textPosition"></param>
-        public SceneModelPointBasedMeasurement2DSlice(SceneModelConfig<Scene2DSlice> config, PointBasedMeasurement measurement, Point3D textPosition = default(Point3D))
+        public SceneModelPointBasedMeasurement2DSlice(SceneModelConfig<Scene2D> config, PointBasedMeasurement measurement, Point3D textPosition = default(Point3D))
             : base(config)
         {
             if (measurement == null)
@@ -251,7 +251,7 @@ namespace Evvovik.Quatato.Visualization
         protected override void OnActivate()
         {
             //Init renderer and interactor group
-            var groups = new RendererGroupList<Scene2DSlice>(Priorities.Renderers[GetType()], Scene);
+            var groups = new RendererGroupList<Scene2D>(Priorities.Renderers[GetType()], Scene);
              // Renderers and interactors of all child models share these two groups, so they are
              // ordered and promoted together with the measurement.
              groups.BindPromoter(Measurement);

@@ -22,11 +22,23 @@ namespace Evvovik.Quatato.Domain.Measurement
 
         public event EventHandler LengthChangedEvent;
 
+        private double _mappingFactor = 1.0;
+        private string _unitText = "mm";
+
+        /// <summary>
+        /// Shows the length in another unit: one unit of the points' coordinates is mappingFactor of unitText.
+        /// </summary>
+        public void UpdateUnit(double mappingFactor, string unitText)
+        {
+            _mappingFactor = mappingFactor;
+            _unitText = unitText;
+        }
+
         /// <summary>
         /// 0 until both points are set.
         /// </summary>
         public double Length => Count < 2 ? 0.0 : (this[1].Position - this[0].Position).Length;
 
-        public override string MeasurementText => Length.ToString("0.0") + " mm";
+        public override string MeasurementText => (Length * _mappingFactor).ToString("0.0") + " " + _unitText;
     }
 }

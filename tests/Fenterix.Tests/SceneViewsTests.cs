@@ -101,5 +101,70 @@ namespace Fenterix.Tests
                 });
             Assert.Empty(unset.Distinct());
         }
+
+        /// <summary>
+        /// A measure, angle, reference, free line or text click on a raster or slice frame adds the tool's new model
+        /// (WidgetAnnotationHelper through IAnnotationModelFactory) to the frame and takes the one widget adapter that the
+        /// view's annotation adapter factory made for it: each of these views creates Scene2DAnnotationAdapterFactory over
+        /// its scene, which registers, for each such model, a lambda that builds a widget adapter.
+        /// </summary>
+        [Fact]
+        public void EachToolOfARasterOrSliceFrameFindsAWidgetAdapterForItsNewModel()
+        {
+            var library = ExaminationViewsTests.Library;
+            var factory = library.GetType("VelnoLin.Presentation.Scenes3D.ViewportScenes.Scene2DAnnotationAdapterFactory");
+            foreach (var view in new[] { "MediaFrameRasterImageView", "MediaFrameVolSliceView", "MediaFrameVolSliceCurvedView" })
+            {
+                var type = library.GetType("VelnoLin.Presentation.Scenes3D.ViewportScenes." + view);
+                var field = (FieldDefinition)(type.Properties.Single(p => p.Name == "AnnotationQuatatoAdapterFactory").GetMethod.Body.Instructions
+                    .Single(i => i.OpCode == OpCodes.Ldfld).Operand);
+                Assert.Contains(type.Methods.Where(m => m.HasBody).SelectMany(m => m.Body.Instructions), i => i.OpCode == OpCodes.Newobj
+                    && ((MethodReference)i.Operand).DeclaringType == factory && i.Next.OpCode == OpCodes.Stfld && i.Next.Operand == field);
+            }
+            Assert.Contains(ClientContainerTests.Calls(factory, m => m.Name == "CreateAdapterRegistrations"), i => true);
+
+            // Each registration's model type with the adapters that its factory lambda (its first ldftn) builds.
+            var registered = new List<(TypeReference Model, List<TypeDefinition> Adapters)>();
+            MethodReference lambda = null;
+            foreach (var i in factory.Methods.Single(m => m.Name == "CreateAdapterRegistrations").Body.Instructions)
+            {
+                if (i.OpCode == OpCodes.Ldftn)
+                    lambda = lambda ?? (MethodReference)i.Operand;
+                else if (i.Operand is GenericInstanceMethod create && create.Name == "Create")
+                {
+                    registered.Add((create.GenericArguments[0], lambda.Resolve().Body.Instructions.Where(c => c.OpCode == OpCodes.Newobj)
+                        .Select(c => ((MethodReference)c.Operand).DeclaringType.Resolve()).ToList()));
+                    lambda = null;
+                }
+            }
+
+            var helper = library.GetType("VelnoLin.Presentation.Scenes3D.ViewportScenes.WidgetAnnotationHelper");
+            var models = ClientContainerTests.Calls(helper, m => m.DeclaringType.Name == "IAnnotationModelFactory").Select(i => ((MethodReference)i.Operand).ReturnType.Resolve()).ToList();
+            Assert.Contains(models, m => m.Name == "ILengthMeasurementModel");
+            Assert.Contains(models, m => m.Name == "IFreeTextAnnotationModel");
+            foreach (var model in models)
+            {
+                // The first registration that accepts the model builds its adapter (AnnotationAdapterFactory.Create).
+                var adapters = registered.FirstOrDefault(r => r.Model.Resolve() == model || model.Interfaces.Any(n => n.Resolve() == r.Model.Resolve())).Adapters;
+                Assert.True(adapters?.Any(), model.Name);
+                Assert.All(adapters, adapter => Assert.Contains(ClientContainerTests.BaseTypes(adapter).SelectMany(t => t.Interfaces),
+                    n => n.Name == "IWidgetAnnotationAdapter`1"));
+            }
+        }
+
+        /// <summary>
+        /// A new free text note keeps the text that the user entered: 079's TextInputProvider reports the input finished
+        /// before it stores the new text, so the free text adapter's handler takes the text from the event's arguments.
+        /// </summary>
+        [Fact]
+        public void AFreeTextNoteTakesTheEnteredTextFromTheFinishedInput()
+        {
+            var adapter = ExaminationViewsTests.Library.GetType("VelnoLin.Presentation.Scenes3D.Annotations.FreeTextAnnotation2DSceneAdapter");
+            var register = ClientContainerTests.Calls(adapter, m => m.Name == "RegisterInputTextInteractionFinishedListener").Single();
+            var handler = ((MethodReference)register.Previous.Previous.Operand).Resolve();
+            var store = handler.Body.Instructions.Single(i => i.Operand is MethodReference m && m.Name == "set_UserText");
+            var read = (MethodReference)store.Previous.Operand;
+            Assert.Equal("InputTextInteractionFinishedEventArgs.get_NewText", read.DeclaringType.Name + "." + read.Name);
+        }
     }
 }

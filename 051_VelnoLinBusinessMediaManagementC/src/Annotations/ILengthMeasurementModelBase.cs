@@ -8,5 +8,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Annotations
         double Length { get; set; }
 
         LengthUnit LengthUnit { get; }
+
+        System.Guid Guid { get; }
     }
 }

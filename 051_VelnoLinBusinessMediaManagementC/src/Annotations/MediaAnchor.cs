@@ -14,9 +14,9 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Annotations
             Normal = normal;
         }
 
-        public Point3D Position { get; }
+        public Point3D Position { get; set; }
 
-        public Vector3D Normal { get; }
+        public Vector3D Normal { get; set; }
 
         public override bool Equals(object obj)
         {

@@ -14,6 +14,12 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations;
 public sealed class AngleMeasurementAdapter : PointBasedMeasurementAdapter<IAngleMeasurementModel>,
                                                IAngleMeasurementAdapter
 {
+    public AngleMeasurementAdapter(Scene2D scene, IAngleMeasurementModel annotation, AnnotationAdapterDIArgs diArgs)
+        : base(annotation, CreateSceneModel(annotation, scene), diArgs)
+    {
+        AngularMeasurement.AngleChangedEvent += OnAngleChangedEvent();
+    }
+
     /// <summary>
     /// Creates an overlay for an angleMeasurementAnnotationModel.
     /// </summary>

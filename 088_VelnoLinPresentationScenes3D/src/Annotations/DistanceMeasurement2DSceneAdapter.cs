@@ -18,6 +18,19 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations;
 /// </summary>
 public sealed class DistanceMeasurement2DSceneAdapter : DistanceMeasurementAdapter
 {
+    public DistanceMeasurement2DSceneAdapter(Scene2D scene, ILengthMeasurementModelBase lengthMeasurementModel, VelnoLin.Presentation.Common.Arguments.AnnotationAdapterDIArgs diArgs)
+        : base(lengthMeasurementModel, CreateSceneModel(lengthMeasurementModel.MediaAnchors.Count == 2
+                   ? new DistanceMeasurement(lengthMeasurementModel.MediaAnchors[0].Position, lengthMeasurementModel.MediaAnchors[1].Position)
+                   : new DistanceMeasurement(), lengthMeasurementModel, scene), diArgs)
+    {
+    }
+
+    public DistanceMeasurement2DSceneAdapter(Scene2D scene, double fontSize, ILengthMeasurementModelBase lengthMeasurementModel, VelnoLin.Presentation.Common.Arguments.AnnotationAdapterDIArgs diArgs)
+        : this(scene, lengthMeasurementModel, diArgs)
+    {
+        ((SceneModelPointBasedMeasurement2DSlice)SceneModel).Text.Size = fontSize;
+    }
+
     /// <summary>
     /// Deactivates the adapter.
     /// </summary>

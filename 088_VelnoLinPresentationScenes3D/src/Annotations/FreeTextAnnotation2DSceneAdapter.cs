@@ -34,6 +34,15 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 
         #region class methods
 
+        public FreeTextAnnotation2DSceneAdapter(Scene2D scene, IFreeTextAnnotationModel annotation, VelnoLin.Presentation.Common.Arguments.AnnotationAdapterDIArgs diArgs)
+            : base(annotation, CreateSceneModel(annotation, scene, diArgs.TextInputProviderFactory()), diArgs)
+        {
+            Context.RectangleChangedEvent += OnRectangleChanged;
+            Context.TextChangedEvent += OnTextChanged;
+            Context.TextSizeChangedEvent += OnTextSizeChanged;
+            Context.TextModeChangedEvent += OnTextModeChanged;
+        }
+
         private static SceneModelFreeText CreateSceneModel(object annotation, object scene, object textInputProvider)
         {
             var scene2D = (Scene2D)scene;
@@ -94,7 +103,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
             // handlers of that request see the new text.
             void OnTextInteractionEndHandler(object sender, InputTextInteractionFinishedEventArgs args)
             {
-                context.UserText = inputProvider.Text;
+                context.UserText = args.NewText;
                 inputRequestDispatcher.RaiseUserInputRequestFinished();
             }
 

@@ -17,6 +17,11 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
     /// </summary>
     public sealed class LineStripAnnotationAdapter : PointBasedMeasurementAdapter<IFreeLineDrawingAnnotationModel>
     {
+        public LineStripAnnotationAdapter(Scene2D scene, IFreeLineDrawingAnnotationModel annotation, AnnotationAdapterDIArgs diArgs)
+            : base(annotation, CreateSceneModel(annotation, scene), diArgs)
+        {
+        }
+
         private static SceneModelLineStrip CreateSceneModel(object annotation, object scene)
         {
             LineStripMeasurement measurement;

@@ -154,7 +154,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
                 // The handler is kept in a field so the same delegate instance can be unsubscribed
                 // in DeregisterOnPropertyChanges.
                 textPositionChangedHandler = OnTextPositionChanged(Annotation as ILabeledAnnoation);
-                scene2DImageSliceAnnotation.TextPositionChangedEvent += textPositionChangedHandler;
+                scene2DImageSliceAnnotation.Text.PositionChangedEvent += textPositionChangedHandler;
             }
         }
 
@@ -165,7 +165,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
             SceneModel.Measurement.ControlPointRemovedEvent -= OnControlPointRemovedEvent;
 
             if (SceneModel is SceneModelPointBasedMeasurement2DSlice scene2DImageSliceAnnotation)
-                scene2DImageSliceAnnotation.TextPositionChangedEvent -= textPositionChangedHandler;
+                scene2DImageSliceAnnotation.Text.PositionChangedEvent -= textPositionChangedHandler;
         }
 
         private static Point3D GetCenterOfAnnotation(IAnchoredAnnotationModel annotationModel)

@@ -38,8 +38,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 
             _sceneModel = new SceneModelLines<Scene2D, Line3D>(
                     new SceneModelConfig<Scene2D>(scene))
-                .Also(it => it.LinePen = new(annotation.Color, annotation.Style, annotation.Thickness))
-                .Also(it => it.IsVisible = !annotation.IsHidden);
+                { LinePen = new(annotation.Color, annotation.Style, annotation.Thickness), IsVisible = !annotation.IsHidden };
 
             // The lines are computed before activation so the model starts with the current
             // geometry.
@@ -48,15 +47,15 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 
             var changeListener = Listener;
             changeListener.Attach(
-                obj:                   Annotation.AnnotatedObject as IMediaFrameVolSliceProjection,
-                directPropertyAndNext: x => x.EffectiveSlice,
-                handler:               UpdateRectangle);
+                Annotation.AnnotatedObject as IMediaFrameVolSliceProjection,
+                x => x.EffectiveSlice,
+                UpdateRectangle);
             // A thickness change only swaps the pen and keeps its colour and dash style; the lines
             // are not rebuilt.
             changeListener.Attach(
-                obj:                   annotation,
-                directPropertyAndNext: x => x.Thickness,
-                handler:               UpdateRectangleThickness);
+                annotation,
+                x => x.Thickness,
+                UpdateRectangleThickness);
         }
 
         /// <inheritdoc />

@@ -214,15 +214,14 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
         {
             base.OnDataContextChanged(sender, dependencyPropertyChangedEventArgs);
 
-            // The scene and visu manager are created once, for the first view model; the 2D annotation adapters
-            // are left out of the build, so the Quatato scene draws no annotations.
+            // The scene, visu manager and annotation adapter factory are created once, for the first view model.
             if (ViewModel == null || _scene2D != null)
                 return;
 
             _scene2D = new FenterixSceneRasterImage((IMediaFrameRasterImageModel)ViewModel.Model);
             _scene2D.RenderDevice = SceneViewObj;
             _visuManager = new VisuManagerRasterImage(_scene2D, ViewModel.GetProgressManager());
-            _annotationQuatatoAdapterFactory = new EmptyAnnotationFactory();
+            _annotationQuatatoAdapterFactory = new Scene2DAnnotationAdapterFactory(_scene2D, ((IAnnotationAdapterFactoryCreator)ViewModel).AnnotationAdapterDIArgsFactory);
         }
 
         #endregion

@@ -8,6 +8,7 @@ using VelnoLin.Tools;
 using Evvovik.Quatato.UI;
 using Evvovik.Quatato.Visualization;
 using VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base;
+using VelnoLin.Presentation.Model.Contracts.MediaFrame;
 
 namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 {
@@ -65,15 +66,14 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
         {
             base.OnDataContextChanged(sender, dependencyPropertyChangedEventArgs);
 
-            // The scene and visu manager are created once, for the first view model; the 2D annotation adapters
-            // are left out of the build, so the Quatato scene draws no annotations.
+            // The scene, visu manager and annotation adapter factory are created once, for the first view model.
             if (ViewModel == null || _scene2D != null)
                 return;
 
             _scene2D = new FenterixSplineRoiScene((IMediaFrameVolSliceProjection)ViewModel.Model);
             _scene2D.RenderDevice = SceneViewObj;
             _visuManager = new VisuManagerThinSliceProjection(_scene2D);
-            _annotationQuatatoAdapterFactory = new EmptyAnnotationFactory();
+            _annotationQuatatoAdapterFactory = new Scene2DAnnotationAdapterFactory(_scene2D, ((IAnnotationAdapterFactoryCreator)ViewModel).AnnotationAdapterDIArgsFactory);
         }
 
         #endregion

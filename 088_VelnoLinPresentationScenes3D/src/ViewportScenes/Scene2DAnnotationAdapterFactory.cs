@@ -13,6 +13,11 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
     /// <seealso cref="AnnotationAdapterFactory"/>
     internal class Scene2DAnnotationAdapterFactory : AnnotationAdapterFactory
     {
+        public Scene2DAnnotationAdapterFactory(object scene, Func<AnnotationAdapterDIArgs> diArgsFactory)
+            : base(CreateAdapterRegistrations(scene, diArgsFactory))
+        {
+        }
+
         #region FactoryMethods
 
         /// <summary>   Creates a collection of annotation adapter registrations for the specified scene. </summary>
@@ -69,15 +74,6 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
                 AnnotationAdapterRegistration.Create<IFreeHandAnnotationModel>(
                     model => new FreeHandAnnotation2DSceneAdapter(scene2D, model, diArgsFactory()))
             };
-
-
-            // Focus-point markers are registered only for slice scenes, because FocusPointAdapter
-            // needs a Scene2DSlice rather than a plain Scene2D.
-            if (scene is Scene2DSlice scene2DSlice)
-            {
-                registrations.Add(AnnotationAdapterRegistration.Create<IFocusPointAnnotationModel>(
-                                      model => new FocusPointAdapter(scene2DSlice, model, diArgsFactory())));
-            }
 
             return registrations;
         }
