@@ -31,6 +31,12 @@ using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Patient;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
+using Microsoft.Practices.Unity;
+using VelnoLin.Api.NotificationService.V1;
+using VelnoLin.Data.PatientManagement;
+using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -204,6 +210,60 @@ namespace Fenterix.Tests
 
             Assert.True(processor.Process(new[] { (SToken)entries.Single().Token }).Single().Success);
             Assert.Single(layer.PatientManager.GetPatients(new PatientInfo("Ida", lastName, new DateTime(1985, 4, 3), "P-4711", null), true));
+        }
+
+        /// <summary>
+        /// SLIDA N tokens (new patients from the practice software) through the program's token router, whose N processor
+        /// takes the patient data service, user manager and notification sender from the container: each token's patient
+        /// is inserted with its external card id and sex, and the other stations are told of the new patients.
+        /// </summary>
+        [Fact]
+        public void NewPatientTokensInsertTheirPatients()
+        {
+            var layer = new PatientLayer();
+            var encoding = Encoding.GetEncoding(1252);
+            var lastName = "Sn" + Guid.NewGuid().ToString("N").Substring(0, 12);
+            var cardId = "N-" + lastName.Substring(2, 8);
+            var container = new FenterixContainer(new UnityContainer());
+            container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
+            container.Fluent(c => c.RegisterSingletonInstance(new LegacyPatientDataService(layer.Repository, layer.NotificationManager, layer.SendingManager,
+                LoggerService.GetInstance(), layer.Events)).SetRole<IPatientDataService>());
+            container.Fluent(c => c.RegisterSingletonInstance(layer.UserManager).SetRole<IUserManager>());
+            var stations = new Stations();
+            container.Fluent(c => c.RegisterSingletonInstance(stations).SetRole<INotificationSender>());
+            var tokens = new BinaryTokenParser(encoding, true, new List<byte[]>
+            {
+                SlidaLine(encoding, "N", lastName, "Nina", "01.02.1990", cardId, "W", "", "PVS", "SIDEXIS"),
+                SlidaLine(encoding, "N", lastName, "Otto", "03.04.1991", "", "M", "", "PVS", "SIDEXIS")
+            }, "ws01").Parse().Select(entry => entry.Token);
+            var context = new TokenProcessingContext
+            {
+                Configuration = new SlidaProcessingConfiguration(new SlidaConfiguration { MailboxFile = Path.Combine(Path.GetTempPath(), "slida.dat") }),
+                Logger = new TokenProcessingLogger(LoggerService.GetInstance()),
+                Patient = new TokenProcessingPatient(layer.PatientManager, null, null, () => null),
+                Media = new TokenProcessingMedia(null, null, null, null, null, null),
+                Workflow = new TokenProcessingWorkflow(null, null, null, null, null),
+                Order = new TokenProcessingOrder(null, null, null, null, null),
+                SlidaEncoding = encoding
+            };
+
+            var results = new SlidaTokenProcessor(context, container).Process(tokens).ToList();
+
+            Assert.All(results, result => Assert.True(result.Success, result.Message));
+            var nina = layer.PatientManager.GetPatients(new PatientInfo("Nina", lastName, new DateTime(1990, 2, 1), cardId, null), true).Single();
+            Assert.Equal((cardId, true, Sex.Female), (nina.ExternalPatientId, nina.IsCardIdExternal, nina.Gender));
+            var otto = layer.PatientManager.GetPatients(new PatientInfo("Otto", lastName, new DateTime(1991, 4, 3), null, null), true).Single();
+            Assert.Equal(new[] { nina.Guid, otto.Guid }, ((PatientBulkSaveNotification)stations.Sent.Single()).NewPatientGuids.OrderBy(guid => guid == otto.Guid));
+        }
+
+        /// <summary>
+        /// The other stations, as the notification client tells them.
+        /// </summary>
+        private sealed class Stations : INotificationSender
+        {
+            public readonly List<object> Sent = new List<object>();
+
+            public void Inform(object notification) => Sent.Add(notification);
         }
 
         /// <summary>

@@ -433,6 +433,7 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
 
             var patient = new PatientDto
             {
+                Guid = Guid.NewGuid(),
                 FirstName = patientInfo.FirstName,
                 LastName = patientInfo.LastName,
                 BirthDate = patientInfo.BirthDate,
