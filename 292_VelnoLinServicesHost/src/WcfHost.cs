@@ -28,13 +28,9 @@ namespace VelnoLin.Services.Host
 
             foreach (var service in registrar.StreamingServiceHostInfos)
             {
-                var host = CreateHost(service, baseAddress, bindings);
-                foreach (var binding in streamingBindings)
-                {
-                    host.AddServiceEndpoint(service.Metadata.ServiceInterfaceType, binding, "Streaming");
-                }
-
-                _hosts.Add(host);
+                _hosts.Add(CreateHost(service, baseAddress, bindings));
+                // The streamed calls on a host of their own: Mono's host answers no endpoint below its own address.
+                _hosts.Add(CreateHost(service, new Uri(baseAddress, service.RelativeAddress + "/"), streamingBindings, "Streaming"));
             }
         }
 
@@ -57,9 +53,9 @@ namespace VelnoLin.Services.Host
             }
         }
 
-        private static ServiceHost CreateHost(EndpointConfiguration service, Uri baseAddress, IEnumerable<Binding> bindings)
+        private static ServiceHost CreateHost(EndpointConfiguration service, Uri baseAddress, IEnumerable<Binding> bindings, string relativeAddress = null)
         {
-            var host = new ServiceHost(service.ServiceFacadeFactory(), new Uri(baseAddress, service.RelativeAddress));
+            var host = new ServiceHost(service.ServiceFacadeFactory(), new Uri(baseAddress, relativeAddress ?? service.RelativeAddress));
             // One instance serves every call, as the factory hands it out.
             host.Description.Behaviors.Find<ServiceBehaviorAttribute>().InstanceContextMode = InstanceContextMode.Single;
             // No help page: Mono opens its listener through a transaction flow channel that leaves a completed

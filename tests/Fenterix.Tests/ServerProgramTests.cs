@@ -227,23 +227,33 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The media loader service that the client's volume loaders take, through a streaming proxy as the client registers
-        /// it (its buffered calls at "mediaLoaderService", its streamed ones at "Streaming" below it, which Mono's host does
-        /// not serve): an XG volume's reconstruction parameters, as the Evvovik volume loader reads them.
+        /// it (its buffered calls at "mediaLoaderService", its streamed ones at "Streaming" below it): an XG volume's
+        /// reconstruction parameters and its slices, gzip-compressed on the fly, as the Evvovik volume loader reads them.
         /// </summary>
         [Fact]
-        public void AnXGVolumesParametersComeFromTheHostedMediaLoaderService()
+        public void AnXGVolumeStreamsFromTheHostedMediaLoaderService()
         {
             var folder = Path.Combine(Path.GetTempPath(), "ServerProgramTests-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             try
             {
+                File.WriteAllText(Path.Combine(folder, "desc.xml"), "<FOLDERDESC><BLOBs><BLOB PMNAME=\"2\" FILENAME=\"b.raw\"/><BLOB PMNAME=\"1\" FILENAME=\"a.raw\"/></BLOBs></FOLDERDESC>");
                 File.WriteAllText(Path.Combine(folder, "Properties.xml"), "<PROPERTY_INFORMATION><PROPERTIES><PROPERTY name=\"NGDataDescription\" value=\"&lt;FBPParams/&gt;\"/></PROPERTIES></PROPERTY_INFORMATION>");
+                File.WriteAllBytes(Path.Combine(folder, "a.raw"), new byte[] { 1, 2, 3 });
+                File.WriteAllBytes(Path.Combine(folder, "b.raw"), new byte[] { 4, 5 });
                 var address = _server.Services + "mediaLoaderService";
                 var loader = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<IMediaLoaderService>(),
                     new ServiceEndpoint(ContractDescription.GetContract(typeof(IMediaLoaderService)), new BasicHttpBinding { TransferMode = TransferMode.Streamed }, new EndpointAddress(address + "/Streaming")),
                     new ServiceEndpoint(ContractDescription.GetContract(typeof(IMediaLoaderService)), new BasicHttpBinding(), new EndpointAddress(address)));
 
                 Assert.Equal("<FBPParams/>", loader.GetXGFbpParamsXml(folder));
+                var slices = new MemoryStream();
+                using (var stream = new System.IO.Compression.GZipStream(loader.LoadXGVolume(folder, true), System.IO.Compression.CompressionMode.Decompress))
+                {
+                    stream.CopyTo(slices);
+                }
+
+                Assert.Equal(new byte[] { 1, 2, 3, 4, 5 }, slices.ToArray());
             }
             finally
             {
