@@ -64,9 +64,10 @@ namespace VelnoLin.Services.Host
 
         public void Start()
         {
-            AppServices.Start();
-            _dataServices.Start();
+            // The app services' entry point answers last, once the services beside it are open.
             _services.Open();
+            _dataServices.Start();
+            AppServices.Start();
         }
 
         public void Dispose()
