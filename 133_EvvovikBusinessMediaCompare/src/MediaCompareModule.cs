@@ -44,6 +44,7 @@ namespace Evvovik.Business.MediaCompare
                 OpenMediaCategories.Exam,
                 Resources.FriendlyTypeName,
                 ModuleResources.IconCompareDesk,
+                null,
                 Resources.Tooltip_EnabledViewInCompare,
                 Resources.Tooltip_DisabledViewInCompare,
                 Resources.FriendlyTypeNameWithHyphen);

@@ -150,6 +150,21 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The compare desk's button in the open media control (133's start-up) gets the compare tool tips and hyphenated
+        /// name under the registrar's parameters of those names, not shifted into the icon brush key.
+        /// </summary>
+        [Fact]
+        public void TheCompareDesksOpenMediaButtonGetsItsToolTips()
+        {
+            var startUp = Type("Evvovik.Business.MediaCompare.MediaCompareModule").Resolve().Methods.Single(m => m.Name == "OnStartUp");
+            var call = startUp.Body.Instructions.Single(i => (i.Operand as MethodReference)?.Name == "RegisterWorkspaceInOpenMediaControl");
+            var parameters = ((MethodReference)call.Operand).Parameters;
+            var given = parameters.ToDictionary(p => p.Name, p => (ShellRegionTests.Producer(call, parameters.Count - 1 - p.Index).Operand as MethodReference)?.Name);
+            Assert.Equal(new[] { "get_Tooltip_EnabledViewInCompare", "get_Tooltip_DisabledViewInCompare", "get_FriendlyTypeNameWithHyphen" },
+                new[] { "toolTip", "disabledToolTip", "nameWithHyphen" }.Select(name => given.TryGetValue(name, out var getter) ? getter : null));
+        }
+
+        /// <summary>
         /// The layout manager (096) calls OnRegistered, where a view takes the keyboard focus for its desk's commands, only
         /// on views that are IRegistrationAware: the light desk's and the 3D workspace's views are.
         /// </summary>
