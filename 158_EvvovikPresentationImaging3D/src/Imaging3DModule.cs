@@ -87,6 +87,7 @@ namespace Evvovik.Presentation.Imaging3D
                                                                         OpenMediaCategories.Exam,
                                                                         Resources.ExaminationDeskFriendlyTypeName,
                                                                         UIResources.Icon3DExaminationDesk,
+                                                                        null,
                      Resources.Tooltip_EnabledViewIn3DExamination, Resources.Tooltip_DisabledViewIn3DExamination,
                                                Resources.ExaminationDeskFriendlyTypeNameWithHyphen);
 

@@ -143,6 +143,7 @@ namespace Evvovik.Presentation.MediaDisplay
                                                                    Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace.OpenMediaCategories.Exam,
                                                                    Evvovik.MediaDisplay.Resources.Properties.Resources.LightDeskFriendlyTypeName, 
                                                                    Evvovik.MediaDisplay.Resources.Properties.ModuleResources.IconLightDesk,
+                                                                   null,
                                                                    VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_EnabledViewInLightBox, 
                                                                    VelnoLin.Shell.Resources.Properties.WidgetResources.ToolTip_DisabledViewInLightBox,
                                                                    Evvovik.MediaDisplay.Resources.Properties.Resources.LightDeskFriendlyTypeNameWithHyphen);

@@ -153,17 +153,20 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The compare desk's button in the open media control (133's start-up) gets the compare tool tips and hyphenated
-        /// name under the registrar's parameters of those names, not shifted into the icon brush key.
+        /// Each desk's button in the open media control (its module's registration) gets its tool tips and hyphenated name
+        /// under the registrar's parameters of those names, not shifted into the icon brush key.
         /// </summary>
-        [Fact]
-        public void TheCompareDesksOpenMediaButtonGetsItsToolTips()
+        [Theory]
+        [InlineData("Evvovik.Business.MediaCompare.MediaCompareModule", "Tooltip_EnabledViewInCompare", "Tooltip_DisabledViewInCompare", "FriendlyTypeNameWithHyphen")]
+        [InlineData("Evvovik.Presentation.MediaDisplay.MediaDisplayModule", "ToolTip_EnabledViewInLightBox", "ToolTip_DisabledViewInLightBox", "LightDeskFriendlyTypeNameWithHyphen")]
+        [InlineData("Evvovik.Presentation.Imaging3D.Imaging3DModule", "Tooltip_EnabledViewIn3DExamination", "Tooltip_DisabledViewIn3DExamination", "ExaminationDeskFriendlyTypeNameWithHyphen")]
+        public void EachDesksOpenMediaButtonGetsItsToolTips(string module, string toolTip, string disabledToolTip, string nameWithHyphen)
         {
-            var startUp = Type("Evvovik.Business.MediaCompare.MediaCompareModule").Resolve().Methods.Single(m => m.Name == "OnStartUp");
-            var call = startUp.Body.Instructions.Single(i => (i.Operand as MethodReference)?.Name == "RegisterWorkspaceInOpenMediaControl");
+            var call = Type(module).Resolve().Methods.Where(m => m.HasBody).SelectMany(m => m.Body.Instructions)
+                .Single(i => (i.Operand as MethodReference)?.Name == "RegisterWorkspaceInOpenMediaControl");
             var parameters = ((MethodReference)call.Operand).Parameters;
             var given = parameters.ToDictionary(p => p.Name, p => (ShellRegionTests.Producer(call, parameters.Count - 1 - p.Index).Operand as MethodReference)?.Name);
-            Assert.Equal(new[] { "get_Tooltip_EnabledViewInCompare", "get_Tooltip_DisabledViewInCompare", "get_FriendlyTypeNameWithHyphen" },
+            Assert.Equal(new[] { toolTip, disabledToolTip, nameWithHyphen }.Select(name => "get_" + name),
                 new[] { "toolTip", "disabledToolTip", "nameWithHyphen" }.Select(name => given.TryGetValue(name, out var getter) ? getter : null));
         }
 
