@@ -287,8 +287,8 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
             _logger.Info(string.Format("A new acquisition context is created for order '{0}'. OrderState listener registered.", orderId));
             
             var orderStateChangedNotificationHandle =
-                _notificationReceiver
-                    .RegisterFor<OrderNotification>(orderNotification => OrderStateHandler(orderId, orderNotification));
+                _eventAggregator.GetEvent<OrderStateChangedEvent>()
+                    .Subscribe(orderNotification => OrderStateHandler(orderId, orderNotification), FenterixThreadOption.BackgroundThread, true);
 
             var acquisitionContext = new AcquisitionContext(
                 // UI
@@ -311,9 +311,9 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
         /// Unsubscribes from order notifications before releasing the browser, so no late
         /// notification can reach a disposed controller.
         /// </summary>
-        private void AcquisitionContextDisposeHandler(Guid orderId, IDisposable orderStateChangedNotificationHandle)
+        private void AcquisitionContextDisposeHandler(Guid orderId, IFenterixSubscriptionToken orderStateChangedNotificationHandle)
         {
-            orderStateChangedNotificationHandle.Dispose();
+            _eventAggregator.GetEvent<OrderStateChangedEvent>().Unsubscribe(orderStateChangedNotificationHandle);
             _currentHtmlController.Dispose();
             _currentHtmlController = null;
 
@@ -325,17 +325,13 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
         /// not just this one.
         /// </summary>
         private static object lockObject = new object();
-        private void OrderStateHandler(Guid orderId, OrderNotification orderNotification)
+        private void OrderStateHandler(Guid orderId, OrderStateChangedEventData orderNotification)
         {
             try
             {
                 lock (lockObject)
                 {
-                    // Only updates to this context's own order matter. Creates, deletes, and other
-                    // orders are ignored.
-                    if (orderNotification.OrderNotificationAction != OrderNotificationAction.StateChanged)
-                        return;
-
+                    // Only state changes of this context's own order matter. Other orders are ignored.
                     if (orderNotification.OrderGuid != orderId)
                         return;
 

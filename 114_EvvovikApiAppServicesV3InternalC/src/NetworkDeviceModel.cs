@@ -12,6 +12,7 @@ using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Data.OrderManagement.Contracts;
 using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Order;
 using VelnoLin.Tools.Types;
@@ -29,6 +30,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
     internal class NetworkDeviceModel : DeviceModelBase, IDeviceModelWithView
     {
         private readonly INotificationClient _notificationClient;
+        private readonly IFenterixEventAggregator _eventAggregator;
         private readonly IOrderManager _orderManager;
         private readonly IMediaManager _mediaManager;
         private readonly IMediaBaseDescriptorManager _mediaBaseDescriptorManager;
@@ -47,7 +49,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
         private WebBrowserController _currentHtmlController;
         private ILoggerService _loggerService;
 
-        public NetworkDeviceModel(ILoggerService loggerService, INotificationClient notificationClient, IOrderManager orderManager, IMediaManager mediaManager, IMediaBaseDescriptorManager mediaBaseDescriptorManager, IMediaBaseModelToSummaryHelper mediaBaseModelToSummaryHelper, IWorkflowManager workflowManager, string uid)
+        public NetworkDeviceModel(ILoggerService loggerService, INotificationClient notificationClient, IOrderManager orderManager, IMediaManager mediaManager, IMediaBaseDescriptorManager mediaBaseDescriptorManager, IMediaBaseModelToSummaryHelper mediaBaseModelToSummaryHelper, IWorkflowManager workflowManager, IFenterixEventAggregator eventAggregator, string uid)
         {
             _loggerService = loggerService;
             _notificationClient = notificationClient;
@@ -56,6 +58,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
             _mediaBaseDescriptorManager = mediaBaseDescriptorManager;
             _mediaBaseModelToSummaryHelper = mediaBaseModelToSummaryHelper;
             _workflowManager = workflowManager;
+            _eventAggregator = eventAggregator;
             _uid = uid;
             _logger = loggerService.GetLogger(GetType());
             _supportedMedia = Enumerable.Empty<IMediaBaseDescriptorModel>();
@@ -208,7 +211,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
 
             // The subscription handle is kept in the dispose callback so the listener ends with
             // the context.
-            var orderStateChangedNotificationHandle = _notificationClient.RegisterFor<OrderNotification>(orderNotification => OrderStateHandler(orderId, orderNotification));
+            var orderStateChangedNotificationHandle = _eventAggregator.GetEvent<OrderStateChangedEvent>().Subscribe(orderNotification => OrderStateHandler(orderId, orderNotification), FenterixThreadOption.BackgroundThread, true);
 
             
             var acquisitionContext = new AcquisitionContext(_currentHtmlController.View,
@@ -218,9 +221,9 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
             return acquisitionContext;
         }
 
-        private void AcquisitionContextDisposeHandler(Guid orderId, IDisposable orderStateChangedNotificationHandle)
+        private void AcquisitionContextDisposeHandler(Guid orderId, IFenterixSubscriptionToken orderStateChangedNotificationHandle)
         {
-            orderStateChangedNotificationHandle.Dispose();
+            _eventAggregator.GetEvent<OrderStateChangedEvent>().Unsubscribe(orderStateChangedNotificationHandle);
             // Assumes the context is disposed at most once; a second dispose would fail because
             // the controller is already null.
             _currentHtmlController.Dispose();
@@ -228,16 +231,10 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
             _logger.Info($"AcquisitionContext for order '{orderId}' is disposed. OrderState listener deregistered.");
         }
 
-        private void OrderStateHandler(Guid orderId, OrderNotification orderNotification)
+        private void OrderStateHandler(Guid orderId, OrderStateChangedEventData orderNotification)
         {
             try
             {
-                // Only do something once all clients have finished handling the order update
-                if (orderNotification.OrderNotificationAction != OrderNotificationAction.StateChanged)
-                {
-                    return;
-                }
-
                 // Only do something if the notification belongs to the order of this context
                 if (orderNotification.OrderGuid != orderId)
                 {

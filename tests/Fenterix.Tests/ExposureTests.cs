@@ -1,7 +1,11 @@
 using System;
+using System.Collections.Concurrent;
 using System.Collections.Generic;
 using System.Linq;
 using Evvovik.Exposure.Common.Viewsets;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin.Business.OrderManagement;
 using VelnoLin.Business.DeviceManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Viewset;
 using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
@@ -10,9 +14,16 @@ using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Viewsets;
 using VelnoLin.Data.Management.File;
+using VelnoLin.Data.Management.NHibernate;
+using VelnoLin.Data.OrderManagement;
 using VelnoLin.Data.Services.Base;
 using VelnoLin.Data.Services.Viewsets;
 using VelnoLin.Tools;
+using VelnoLin.Services.NotificationService.Standalone;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Events.Contracts;
+using Order = VelnoLin.Tools.Order;
 using VelnoLin.Tools.Extensions.Logging;
 using Evvovik.Exposure.Client;
 using Evvovik.ImportModule.Device;
@@ -134,6 +145,51 @@ namespace Fenterix.Tests
                 viewsetQueryService.GetViewsetTemplatesForDevice(new Sensor("XRay2D.Intraoral")).Select(template => template.AssociatedMediaDescriptorName));
             Assert.Empty(viewsetQueryService.GetViewsetTemplatesForDevice(new Sensor("XRay2D.Extraoral")));
             Assert.Equal(3, viewsetQueryService.GetViewsetTemplatesForDevice(new Sensor("XRay2D.Intraoral", "xray2d.extraoral")).Count);
+        }
+
+        /// <summary>
+        /// A network X-ray device (019's V5 and 114's V3 model) hears that its order is completed: the server's order data
+        /// service sets the state and publishes the change, the client's order event bridge hands it on as the order state
+        /// event, and the device's acquisition context subscribes its order state handler to that event (the context
+        /// makes a browser, a WPF control, so its code is read from the library).
+        /// </summary>
+        [Fact]
+        public void TheNetworkDevicesHearTheCompletionOfTheirOrderThatTheServerPublishes()
+        {
+            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            Assert.Equal(string.Empty, error);
+            var receiver = new StandaloneNotificationReceiver();
+            var notificationManager = new NotificationManager(new NotificationRegistry(), receiver);
+            var orders = new OrderDataService(new NHibernateDataRepository(torreTix, LoggerService.GetInstance()),
+                notificationManager, new NotificationSendingManager(new StandaloneNotificationSender(receiver)),
+                new OrderHelperDataService(new NHibernateDbQueryProvider(torreTix)), LoggerService.GetInstance());
+            var events = new FenterixEventAggregator();
+            var bridge = new OrderEventBridge(new NotificationReceivingManager(receiver), notificationManager, events, LoggerService.GetInstance());
+            var received = new BlockingCollection<OrderStateChangedEventData>();
+            Action<OrderStateChangedEventData> subscriber = received.Add;
+            events.GetEvent<OrderStateChangedEvent>().Subscribe(subscriber, FenterixThreadOption.PublisherThread, true);
+            bridge.StartAsync(default).Wait();
+
+            var order = orders.Save(new OrderDto { Guid = Guid.NewGuid(), PatientGuid = Guid.NewGuid(), PatientId = 1, PatientLastName = "Net", PatientSex = Sex.Male,
+                PatientBirthDate = new DateTime(1970, 1, 1), State = Order.OrderState.Scheduled, ScanMode = Order.ScanMode.dostandard,
+                ExecutionMode = Order.OrderExecutionMode.Manual, CreationTimeStamp = DateTime.Now });
+            foreach (var state in new[] { Order.OrderState.Accepted, Order.OrderState.InProgress, Order.OrderState.Completed })
+                orders.SetOrderState(order.Guid, state);
+            OrderStateChangedEventData completed;
+            do Assert.True(received.TryTake(out completed, TimeSpan.FromSeconds(60))); while (completed.NewState != Order.OrderState.Completed);
+            Assert.Equal(order.Guid, completed.OrderGuid);
+            bridge.StopAsync(default).Wait();
+            GC.KeepAlive(subscriber);
+
+            foreach (var model in new[] { "Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceModel", "Evvovik.Api.AppServices.V3.Internal.ClientModule.NetworkDeviceModel" })
+            {
+                var context = ExaminationViewsTests.Library.GetType(model).Methods.Single(method => method.Name == "DoCreateContext").Body.Instructions;
+                var subscribe = context.Single(i => (i.Operand as MethodReference)?.Name == "Subscribe");
+                var lambda = subscribe.Previous;
+                while (lambda.OpCode != OpCodes.Ldftn) lambda = lambda.Previous;
+                Assert.Equal(typeof(OrderStateChangedEvent).FullName, context.Select(i => i.Operand).OfType<GenericInstanceMethod>().Single(call => call.Name == "GetEvent").GenericArguments.Single().FullName);
+                Assert.Contains(((MethodReference)lambda.Operand).Resolve().Body.Instructions, i => (i.Operand as MethodReference)?.Name == "OrderStateHandler");
+            }
         }
     }
 }
