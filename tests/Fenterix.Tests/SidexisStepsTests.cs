@@ -8,6 +8,8 @@ using VelnoLin.Api.NotificationService.V1;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.Common.Workflow;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.MediaSession;
 using VelnoLin.Business.PatientManagement.Contracts;
@@ -101,7 +103,8 @@ namespace Fenterix.Tests
         /// Hiding, erasing or moving the media of the current one of two open workspaces, whose frames cannot be taken out,
         /// closes it (175's hide and erase workflows, 164's helper for moved media; Mono cannot make media, whose contracts
         /// hold WPF types, so their code is read): each then has the show workflow take the next, which makes the other
-        /// workspace current and shows it through the examination step, as closing by shortcut does.
+        /// workspace current and shows it through the examination step, as closing by shortcut does; it does so once it
+        /// closed all that it closes (no session Remove follows the call), so as not to show one that it closes next.
         /// </summary>
         [Fact]
         public void ClosingTheCurrentWorkspaceForItsMediaShowsTheOther()
@@ -123,9 +126,28 @@ namespace Fenterix.Tests
             Assert.IsType<ExaminationWorkflowStep>(manager.ActiveWorkflowStep);
             Assert.Equal(new[] { first }, shown);
             var callers = new[] { "VelnoLin.Shell.HideMediaWorkflow", "VelnoLin.Shell.MediaEraserWorkflow", "Evvovik.Presentation.PatientManagement.MediaMovedHelper" };
-            Assert.All(callers,
-                caller => Assert.NotEmpty(ClientContainerTests.Calls(ExaminationViewsTests.Library.GetType(caller),
-                    m => m.Name == nameof(ShowCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent))));
+            Assert.All(callers, caller =>
+            {
+                var calls = ClientContainerTests.Calls(ExaminationViewsTests.Library.GetType(caller), m => m.Name == nameof(ShowCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent)).ToList();
+                Assert.NotEmpty(calls);
+                Assert.DoesNotContain(calls, call => Follows(call).Any(i => i.Operand is MethodReference m && m.Name == "Remove" && m.DeclaringType.Name == nameof(IMediaSessionModel)));
+            });
+        }
+
+        /// <summary>The instructions that can run after the given one in its method (a leave's finally not followed).</summary>
+        private static HashSet<Instruction> Follows(Instruction from)
+        {
+            var seen = new HashSet<Instruction>();
+            var next = new Stack<Instruction>(new[] { from });
+            while (next.Count > 0)
+            {
+                var i = next.Pop();
+                foreach (var target in (i.Operand as Instruction[] ?? new[] { i.Operand as Instruction }).Concat(
+                    i.OpCode.FlowControl == FlowControl.Branch || i.OpCode.FlowControl == FlowControl.Return || i.OpCode.FlowControl == FlowControl.Throw ? new Instruction[0] : new[] { i.Next }))
+                    if (target != null && seen.Add(target))
+                        next.Push(target);
+            }
+            return seen;
         }
 
         /// <summary>

@@ -209,6 +209,7 @@ namespace VelnoLin.Shell
                 if (!affectedFrames.Any())
                 {
                     _logger.WarnFormat("Media that was contained in the media list of a workspace (type {0}) didn't have any frames in that workspace.", workspace.LogicalTypeName);
+                    _showCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent();
                     // This leaves the whole method, so any workspaces still in the list are not
                     // processed.
                     return;
@@ -231,13 +232,14 @@ namespace VelnoLin.Shell
                 if (closingForMdiQuerys.IsUnobjected())
                 {
                     mediaSession.Remove(workspace);
-                    _showCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent();
                 }
                 else
                 {
                     _logger.ErrorFormat("Closing of Workspace {0} which contains deleted media failed. Reason: {1}", workspace, string.Join(",", closingForMdiQuerys));
                 }
             }
+
+            _showCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent();
         }
     }
 }

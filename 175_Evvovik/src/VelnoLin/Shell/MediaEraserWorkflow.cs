@@ -258,7 +258,6 @@ namespace VelnoLin.Shell
                         // Closing the workspace is the fallback when its frames cannot be dropped
                         // individually.
                         currentSession.Remove(workspace);
-                        _showCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent();
                     }
                     else
                     {
@@ -268,6 +267,8 @@ namespace VelnoLin.Shell
                     }
                 }
             }
+
+            _showCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent();
         }
     }
 }
