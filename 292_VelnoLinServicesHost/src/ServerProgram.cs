@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using Evvovik.Sidexis.Business.Common.Contracts.Server;
+using Evvovik.Sidexis.Business.Common.Server;
 using VelnoLin.Common.Registration;
 using VelnoLin.Infrastructure.DatabaseManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
@@ -9,8 +11,8 @@ namespace VelnoLin.Services.Host
 {
     /// <summary>
     /// The server's start: a new SQLite database gets its schema, the bootstrapper runs in the server role with the
-    /// facade stubs of every server execution context and the server-role modules (all in the library), and the hosting
-    /// serves what their registrars collected until it is disposed.
+    /// facade stubs of every server execution context and the server-role modules (all in the library), the hosting
+    /// serves what their registrars collected until it is disposed, and the server migrations that the stubs registered run.
     /// </summary>
     public sealed class ServerProgram : IDisposable
     {
@@ -26,6 +28,8 @@ namespace VelnoLin.Services.Host
             Hosting = new ServerHosting(_bootstrapper.Container);
             _bootstrapper.Configure(Hosting.AppServices);
             Hosting.Start();
+            // The server migrations that the API's server stubs registered call the app services served now.
+            ((ServerMigrationWorker)_bootstrapper.Container.Resolve<IServerMigrationWorker>()).Run();
         }
 
         public ServerHosting Hosting { get; }
@@ -37,7 +41,7 @@ namespace VelnoLin.Services.Host
         {
             var configurations = new BootstrapperConfigurationFactory().GetMappings(new ServerRoleRequirement(), new EssentialLayerRequirement());
             configurations.Add(new ServerProgramConfiguration(ModuleExecutionContext.MainEntryPoint, ModuleExecutionContext.EvvovikUiApi,
-                ModuleExecutionContext.ServerAction, ModuleExecutionContext.AppServices, ModuleExecutionContext.WorkServiceTask));
+                ModuleExecutionContext.ServerAction, ModuleExecutionContext.AppServices, ModuleExecutionContext.WorkServiceTask, ModuleExecutionContext.AppServer, ModuleExecutionContext.AxeosServer));
             var library = typeof(FenterixBootstrapper).Assembly.Location;
             return new FenterixBootstrapper(configurations, Path.GetDirectoryName(library), Path.GetFileName(library),
                 ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Server);

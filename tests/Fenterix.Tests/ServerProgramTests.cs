@@ -74,10 +74,13 @@ namespace Fenterix.Tests
 
             consumer.SetAttributeValue("SecuredAppServicesHttpTransport", "http");
             consumer.SetAttributeValue("SecuredDataServicesHttpTransport", "http");
-            configuration.Save(configurationFile);
             // The URL roots are the configuration's defaults, which the program's configuration keeps.
             var defaults = ServiceConsumerConfiguration.GetInstance();
             AppServices = $"http://localhost:{consumer.Attribute("AppServicesPort").Value}/{defaults.AppServicesUrlRoot}/";
+            configuration.Root.Element("serviceConfiguration").Descendants("add").Single(group => group.Attribute("name").Value == "appServices")
+                .SetAttributeValue("baseUrl", AppServices.TrimEnd('/'));
+            configuration.Save(configurationFile);
+            WriteMigrationPlugin(Path.Combine(_folder, "EO2MigrationModule.dll"));
             Services = $"http://localhost:{consumer.Attribute("DataServicesPort").Value}/{defaults.UrlRoot}/";
 
             TestCertificates.EnsureDataEncryptionInstalled();
@@ -113,6 +116,41 @@ namespace Fenterix.Tests
 
             Dispose();
             throw new InvalidOperationException("The server program did not start.");
+        }
+
+        /// <summary>
+        /// The program's log (its App.config's file appender).
+        /// </summary>
+        public string Log
+        {
+            get
+            {
+                using (var log = new StreamReader(new FileStream(Path.Combine(_folder, "VelnoLin.Services.Host.log"), FileMode.Open, FileAccess.Read, FileShare.ReadWrite)))
+                {
+                    return log.ReadToEnd();
+                }
+            }
+        }
+
+        /// <summary>
+        /// A plug-in beside the program as the API's server stubs look for it ("*Module.dll"): a server migration stub
+        /// that takes its work from the EO2 raw-data migration's.
+        /// </summary>
+        private static void WriteMigrationPlugin(string path)
+        {
+            var assembly = Mono.Cecil.AssemblyDefinition.CreateAssembly(new Mono.Cecil.AssemblyNameDefinition("EO2MigrationModule", new Version(1, 0)), "EO2MigrationModule.dll", Mono.Cecil.ModuleKind.Dll);
+            var module = assembly.MainModule;
+            var stub = new Mono.Cecil.TypeDefinition("EO2Migration", "Stub", Mono.Cecil.TypeAttributes.Public | Mono.Cecil.TypeAttributes.Class,
+                module.Import(typeof(Evvovik.EO2RawDataMigration.ServerMigrationStub)));
+            var constructor = new Mono.Cecil.MethodDefinition(".ctor", Mono.Cecil.MethodAttributes.Public | Mono.Cecil.MethodAttributes.HideBySig
+                | Mono.Cecil.MethodAttributes.SpecialName | Mono.Cecil.MethodAttributes.RTSpecialName, module.TypeSystem.Void);
+            var il = constructor.Body.GetILProcessor();
+            il.Emit(Mono.Cecil.Cil.OpCodes.Ldarg_0);
+            il.Emit(Mono.Cecil.Cil.OpCodes.Call, module.Import(typeof(Evvovik.EO2RawDataMigration.ServerMigrationStub).GetConstructor(Type.EmptyTypes)));
+            il.Emit(Mono.Cecil.Cil.OpCodes.Ret);
+            stub.Methods.Add(constructor);
+            module.Types.Add(stub);
+            assembly.Write(path);
         }
 
         /// <summary>
@@ -363,6 +401,25 @@ namespace Fenterix.Tests
 
             var loaded = orders.GetOrderModel(((IAccessOrderModelKey)order).Key);
             Assert.Equal((patient.Guid, OrderState.Scheduled, descriptor.LogicalName), (loaded.Patient.Guid, loaded.State, loaded.OrderMediaType.LogicalName));
+        }
+
+        /// <summary>
+        /// The server migration of a plug-in beside the program (here one over the EO2 raw-data migration) runs at the
+        /// start, through the API's server stub and the server's migration worker, after the app services that it calls
+        /// serve: its synchronous part starts and reaches them (it asks the V2 device route, which the server does not serve).
+        /// </summary>
+        [Fact]
+        public void APluginsServerMigrationRunsOnceTheAppServicesServe()
+        {
+            for (var waited = 0; waited < 60 && !_server.Log.Contains("Starting async server migration step"); waited++)
+            {
+                Thread.Sleep(500);
+            }
+
+            var log = _server.Log;
+
+            Assert.Contains("Eo2RawDataMigration: sync started", log);
+            Assert.DoesNotContain("Connection refused", log);
         }
 
         private T Proxy<T>(string name) where T : class => new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<T>(),
