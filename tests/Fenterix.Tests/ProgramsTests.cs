@@ -297,7 +297,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// The station's configuration as the server keeps it, in memory: what is stored is loaded again.
         /// </summary>
-        private sealed class StationConfiguration : IFenterixCategorizedConfiguration
+        internal sealed class StationConfiguration : IFenterixCategorizedConfiguration
         {
             private readonly Dictionary<Type, object> _station = new Dictionary<Type, object>();
             private readonly Dictionary<Type, object> _global = new Dictionary<Type, object>();

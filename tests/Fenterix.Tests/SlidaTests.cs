@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using System.Threading;
+using Evvovik.Business.Slida.SidexisExecutionLogic;
 using Evvovik.Galdedor.SlidaCore.FileHandling;
+using Evvovik.Sidexis.Business.Common.Contracts.Configuration.Slida;
 using Evvovik.Sidexis.SlidaCore.Contracts.Exceptions;
 using Evvovik.Sidexis.SlidaCore.Contracts.ProcessingCommon;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon;
@@ -15,7 +18,14 @@ using Evvovik.Sidexis.SlidaCore.TokenProcessors;
 using Evvovik.Sidexis.SlidaCore.TokenProducers;
 using Evvovik.Sidexis.SlidaCore.Tokens;
 using Evvovik.Sidexis.SlidaCore.TokenValidation;
+using Microsoft.Practices.Unity;
+using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Business.UserManagement.Contracts;
+using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -186,6 +196,49 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The station's inbox over its mailbox file: an order (X token) that this station may not take on stays in the
+        /// file for another station, and that rewrite of the file is not taken for new input, so the file is processed
+        /// once, not again and again; what the practice software writes next is processed.
+        /// </summary>
+        [Fact]
+        public void TheInboxHoldsAnOrderOverOnceAndIsNotStartedAgainByItsOwnRewrite()
+        {
+            var order = Line("X", "123", "Müller", "Hans", "24.12.1970", "4711", "M", "N", "PAN", "Kontrolle", "WS09", Today, Now, "PVS", "SIDEXIS");
+            var mailbox = Path.Combine(NewDirectory(), "slida.dat");
+            File.WriteAllBytes(mailbox, order);
+            var configuration = new ProgramsTests.StationConfiguration();
+            configuration.StoreStationSpecificConfigurationFor(new SlidaConfiguration { MailboxFile = mailbox });
+            var container = new FenterixContainer(new UnityContainer());
+            container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
+            container.Fluent(c => c.RegisterSingletonInstance(ApiTests.Unused<IPatientDataService>()).SetRole<IPatientDataService>());
+            container.Fluent(c => c.RegisterSingletonInstance(ApiTests.Unused<IUserManager>()).SetRole<IUserManager>());
+            container.Fluent(c => c.RegisterSingletonInstance(ApiTests.Unused<INotificationSender>()).SetRole<INotificationSender>());
+            var practice = new Practice();
+
+            var next = Line("X", "124", "Müller", "Hans", "24.12.1970", "4711", "M", "N", "PAN", "Kontrolle", "WS09", Today, Now, "PVS", "SIDEXIS");
+
+            using (var inbox = new SlidaInbox(configuration, practice, practice, practice, practice, practice, container))
+            {
+                inbox.Start("WS01");
+                Thread.Sleep(2000);
+                Assert.Equal(new[] { "ExistingOrders" }, practice.Calls.ToArray());
+                Assert.Equal(order, File.ReadAllBytes(mailbox));
+
+                using (var practiceSoftware = new FileStream(mailbox, FileMode.Append))
+                {
+                    practiceSoftware.Write(next, 0, next.Length);
+                }
+                for (var waited = 0; waited < 50 && practice.Calls.Count < 2; waited++)
+                {
+                    Thread.Sleep(100);
+                }
+                Thread.Sleep(1000);
+            }
+
+            Assert.Equal(new[] { "ExistingOrders", "ExistingOrders" }, practice.Calls.ToArray());
+        }
+
+        /// <summary>
         /// One SLIDA token as the practice software writes it: the length of the whole line (two
         /// bytes, little endian), the type, then each field, every one closed by a zero byte, and
         /// a line break.
@@ -277,7 +330,7 @@ namespace Fenterix.Tests
             public Guid FindOrCreateOrderByXtoken(Guid patientGuid, IXToken token) =>
                 FailOrder ? throw new InvalidOperationException("order system down") : Record($"FindOrCreateOrder {patientGuid} {token.OrderNumber}", Order);
             public void ProcessXRayOrder(Guid orderGuid, IXToken token) => Calls.Add("ProcessXRayOrder " + orderGuid);
-            public IList<long> GetAlreadyExistingExternalOrders() => new List<long>();
+            public IList<long> GetAlreadyExistingExternalOrders() => Record("ExistingOrders", new List<long>());
 
             private T Record<T>(string call, T result)
             {

@@ -73,6 +73,7 @@ namespace Evvovik.Business.Slida.SidexisExecutionLogic
                     return;
                 }
 
+                _watcher.EnableRaisingEvents = false;
                 try
                 {
                     _processor.Process();
@@ -82,6 +83,8 @@ namespace Evvovik.Business.Slida.SidexisExecutionLogic
                     _context.Logger.LogError("SLIDA input could not be processed: " + exception.Message);
                 }
 
+                _watcher.EnableRaisingEvents = true;
+
                 _processor.ProcessingInfos.ForEach(_context.Logger.LogInfo);
                 _processor.ProcessingWarnings.ForEach(_context.Logger.LogWarn);
                 _processor.ProcessingErrors.ForEach(_context.Logger.LogError);
@@ -90,7 +93,11 @@ namespace Evvovik.Business.Slida.SidexisExecutionLogic
 
         public void Dispose()
         {
-            _watcher?.Dispose();
+            lock (_processing)
+            {
+                _watcher?.Dispose();
+                _processor = null;
+            }
         }
     }
 }
