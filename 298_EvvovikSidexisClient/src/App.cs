@@ -25,6 +25,7 @@ namespace Evvovik.Sidexis.Client
         [STAThread]
         public static void Main(string[] args)
         {
+            ClientMappings.ApplyUserLanguage();
             // The modules stand in the library beside the program, which the module catalog probes.
             var library = typeof(FenterixBootstrapper).Assembly.Location;
             var role = ClientMappings.Role;

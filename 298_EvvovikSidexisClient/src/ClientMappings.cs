@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using Microsoft.Win32;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Tools.Configuration;
@@ -17,6 +19,18 @@ namespace Evvovik.Sidexis.Client
     public static class ClientMappings
     {
         public static RestRole Role => RestRoleProvider.Role == FenterixRestRoles.Client ? RestRole.ClientServer : RestRole.Standalone;
+
+        /// <summary>
+        /// The user's language as the settings' language page stored it (the LCID under the user's Localize key), taken
+        /// by the program before its shell and resources are made; the page then shows it as the current UI culture.
+        /// </summary>
+        public static void ApplyUserLanguage()
+        {
+            if (Registry.GetValue(Evvovik.Sidexis.Business.Common.Contracts.Constants.USER_SOFTWARE_LOCALIZATION_KEY, "LCID", null) is int lcid)
+            {
+                CultureInfo.DefaultThreadCurrentUICulture = CultureInfo.CurrentUICulture = CultureInfo.GetCultureInfo(lcid);
+            }
+        }
 
         public static ModuleExecutionContext GetExecutionContext(RestRole role) =>
             role == RestRole.ClientServer ? ModuleExecutionContext.Client : ModuleExecutionContext.Standalone;

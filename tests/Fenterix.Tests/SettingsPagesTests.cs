@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -16,6 +17,8 @@ using Evvovik.RawDataEraser.Client;
 using Evvovik.RawDataEraser.Client.ViewInterfaces;
 using Evvovik.RawDataEraser.ServiceContracts;
 using Evvovik.RawDataEraser.ServiceImplementation;
+using Evvovik.Sidexis.Client;
+using Microsoft.Win32;
 using Mono.Cecil;
 using VelnoLin.Business.Model.Configuration;
 using VelnoLin.Business.Model.Contracts.Configuration;
@@ -220,6 +223,33 @@ namespace Fenterix.Tests
             Assert.Equal("OnEdited", (string)editor.Attribute("Binding.SourceUpdated"));
             Assert.All(editor.Elements().SelectMany(e => e.Attributes()).Where(a => a.Value.StartsWith("{Binding")), a => Assert.Contains("NotifyOnSourceUpdated=True", a.Value));
             Assert.NotEmpty(ClientContainerTests.Calls(Library.GetType("Evvovik.Presentation.HomeScreen.ReminderConfigurationView"), m => m.Name == "set_IsModified"));
+        }
+
+        /// <summary>
+        /// The language chosen on the language page and saved there (the user's LCID in the registry) is the client's UI
+        /// language at its next start, which the page then shows as the current one.
+        /// </summary>
+        [Fact]
+        public void TheLanguageSavedOnTheLanguagePageIsTheClientsAtItsNextStart()
+        {
+            var ui = CultureInfo.CurrentUICulture;
+            var defaultUi = CultureInfo.DefaultThreadCurrentUICulture;
+            var chosen = CultureInfo.GetCultureInfo(ui.Name == "fr-FR" ? "de-DE" : "fr-FR");
+            var page = (LanguageSettingsConfigModel)FormatterServices.GetUninitializedObject(typeof(LanguageSettingsConfigModel));
+            typeof(LanguageSettingsConfigModel).GetField("_logger", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, LoggerService.GetInstance().GetLogger("test"));
+            page.SelectedUserLanguage = chosen;
+            try
+            {
+                typeof(LanguageSettingsConfigModel).GetMethod("TrySaveCurrentCulture", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+                ClientMappings.ApplyUserLanguage();
+                Assert.Equal(chosen, CultureInfo.CurrentUICulture);
+            }
+            finally
+            {
+                CultureInfo.CurrentUICulture = ui;
+                CultureInfo.DefaultThreadCurrentUICulture = defaultUi;
+                Registry.CurrentUser.OpenSubKey(@"SOFTWARE\Evvovik\SIDEXIS4\Localize", true)?.DeleteValue("LCID", false);
+            }
         }
 
         private static FenterixCategorizedConfiguration Configuration()
