@@ -1,10 +1,18 @@
+using System;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Evvovik.Business.Reporting;
+using Evvovik.Business.Reporting.Contracts;
+using Evvovik.Presentation.Reporting.Widgets;
+using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
 using Evvovik.Sidexis.Client;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
 using VelnoLin.Common.Registration;
+using VelnoLin.Presentation.Printing.Contracts;
+using VelnoLin.Shell.Widgets.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -90,6 +98,56 @@ namespace Fenterix.Tests
             var finalize = code.SingleOrDefault(i => Called(i) == "FinalizePrintTicketForPrinting");
             Assert.Equal(OpCodes.Ldarg_1, finalize?.Previous.OpCode);
             Assert.DoesNotContain(code.TakeWhile(i => i != finalize), i => i.OpCode.FlowControl == FlowControl.Branch || i.OpCode.FlowControl == FlowControl.Cond_Branch || i.OpCode.FlowControl == FlowControl.Return);
+        }
+
+        /// <summary>
+        /// The print preview (PrintMediaModel.GetSettings) hands the report builders settings in which it sets no title
+        /// format, and the builders title each image's report item (and the single image's report) by the settings'
+        /// formats through the info provider (139), which threw on a missing one: no preview was built. A frame stand-in
+        /// does not load under Mono (its contract holds WPF types): the title is expanded for no frame.
+        /// </summary>
+        [Fact]
+        public void TheReportBuildersExpandTheTitleFormatsOfTheSettingsThatThePreviewBuilds()
+        {
+            var provider = new MediaFrameReportInfoProvider(null, null, null, null);
+            var title = typeof(MediaFrameReportInfoProvider).GetMethod("GetImageTitle", BindingFlags.NonPublic | BindingFlags.Instance);
+            var settings = new ReportBuildSettings();
+            Assert.Equal(string.Empty, title.Invoke(provider, new object[] { null, settings.ReportTitleFormat }));
+            Assert.Equal(string.Empty, title.Invoke(provider, new object[] { null, settings.ImageTitleFormat }));
+        }
+
+        /// <summary>
+        /// The printer settings widget (165) shows the printer's paper sizes and its selected one; the printer makes its
+        /// paper sizes anew on every read (from its driver, 085), so the view model finds the selected one in its list,
+        /// and keeps the list while the printer's sizes stay, by the paper size's equality.
+        /// </summary>
+        [Fact]
+        public void ThePrinterSettingsShowTheSelectedPaperSizeAmongThePrintersPaperSizes()
+        {
+            Action update = null;
+            var widget = TiltHeadTests.StandIn<IPrinterSettingsWidget>(call =>
+            {
+                if (call.MethodName == "set_UpdateWidget")
+                    update = (Action)call.Args[0];
+                return call.MethodName == "get_SupportedPaperSizes" ? new[] { Paper("A4", 827, 1169), Paper("Letter", 850, 1100) }
+                    : call.MethodName == "get_SelectedPaperSize" ? Paper("Letter", 850, 1100) : (object)null;
+            });
+            var viewModel = new PrinterSettingsWidgetViewModel(widget, new WidgetVisualizationInfo());
+            Assert.Equal("Letter", viewModel.SelectedPaperSize?.DisplayName);
+
+            var sizes = viewModel.SupportedPaperSizes;
+            update();
+            Assert.Same(sizes, viewModel.SupportedPaperSizes);
+        }
+
+        /// <summary>
+        /// A paper size as the printer makes it (its constructor is the library's own), in hundredths of an inch.
+        /// </summary>
+        private static PaperSize Paper(string name, int width, int height)
+        {
+            var constructor = typeof(PaperSize).GetConstructors(BindingFlags.NonPublic | BindingFlags.Instance).Single();
+            var types = constructor.GetParameters().Select(p => p.ParameterType).ToList();
+            return (PaperSize)constructor.Invoke(new[] { Activator.CreateInstance(types[0], name, width, height), Activator.CreateInstance(types[1], width - 50d, height - 50d) });
         }
 
         private static string Called(Instruction instruction) => (instruction.Operand as MethodReference)?.Name;

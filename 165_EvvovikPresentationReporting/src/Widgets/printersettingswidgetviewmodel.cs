@@ -32,7 +32,7 @@ namespace Evvovik.Presentation.Reporting.Widgets
 		{
 			// Returns null when the model's paper size is not in the list, which clears the
 			// selection shown.
-			get { return SupportedPaperSizes.FirstOrDefault(i => i.Model == _printerSettingsWidget.SelectedPaperSize); }
+			get { return SupportedPaperSizes.FirstOrDefault(i => i.Model.Equals(_printerSettingsWidget.SelectedPaperSize)); }
 			set
 			{
 				if (SelectedPaperSize == value)
@@ -103,7 +103,7 @@ namespace Evvovik.Presentation.Reporting.Widgets
 		}
 		private bool IsSupportedPaperSizesUpdateRequired()
 		{
-			return SupportedPaperSizes.IsNullOrEmpty() || !_printerSettingsWidget.SupportedPaperSizes.All(i => SupportedPaperSizes.Any(x => x.Model == i));
+			return SupportedPaperSizes.IsNullOrEmpty() || !_printerSettingsWidget.SupportedPaperSizes.All(i => SupportedPaperSizes.Any(x => x.Model.Equals(i)));
 		}
 
 		/// <summary>

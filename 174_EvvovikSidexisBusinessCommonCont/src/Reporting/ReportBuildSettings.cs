@@ -34,9 +34,13 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Reporting
         /// </summary>
         public bool EnsureScales { get; set; }
 
-        public string ReportTitleFormat { get; set; }
+        /// <summary>
+        /// The report's and each image's title, expanded by the report info provider for the image's frame (its
+        /// variables in angle brackets); the frame's title unless the caller sets another.
+        /// </summary>
+        public string ReportTitleFormat { get; set; } = "<TITLE>";
 
-        public string ImageTitleFormat { get; set; }
+        public string ImageTitleFormat { get; set; } = "<TITLE>";
 
         /// <summary>
         /// The region of a workspace to print; null for the bounding box of all its frames.
