@@ -380,7 +380,7 @@ namespace Evvovik.Business.Reporting
             selectedPrinter.PageOrientation = current;
          }
 
-         RaisePropertyChanged(() => selectedPrinter);
+         RaisePropertyChanged(() => SelectedPrinter);
          ReRenderPreview();
       }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Text.RegularExpressions;
@@ -138,6 +139,22 @@ namespace Fenterix.Tests
             var sizes = viewModel.SupportedPaperSizes;
             update();
             Assert.Same(sizes, viewModel.SupportedPaperSizes);
+        }
+
+        /// <summary>
+        /// The preview's model (139) tells of its changes by its properties' names (RaisePropertyChanged(() => Property)):
+        /// the printer settings widget refreshes its paper size and orientation on SelectedPrinter's, which the printer's
+        /// own dialog (OpenPrinterProperties) may change. An expression over a local variable names no property.
+        /// </summary>
+        [Fact]
+        public void ThePreviewsModelTellsOfItsChangesByItsPropertiesNames()
+        {
+            var model = Library.GetType("Evvovik.Business.Reporting.PrintMediaModel");
+            IEnumerable<Instruction> Before(Instruction i) { while ((i = i.Previous) != null) yield return i; }
+            var named = model.Methods.Where(m => m.HasBody).SelectMany(m => m.Body.Instructions).Where(i => Called(i) == "RaisePropertyChanged")
+                .Select(call => Before(call).First(i => i.OpCode == OpCodes.Ldtoken && (i.Operand is FieldReference || i.Operand is MethodReference)).Operand).ToList();
+            Assert.NotEmpty(named);
+            Assert.All(named, member => Assert.Contains(model.Properties, p => p.GetMethod?.Name == (member as MethodReference)?.Name));
         }
 
         /// <summary>
