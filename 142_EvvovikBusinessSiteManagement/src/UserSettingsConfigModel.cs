@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Business.SiteManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts;
+using VelnoLin.Business.UserManagement.Contracts.Events;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Shell.Contracts.Settings;
 using VelnoLin.Shell.Settings;
@@ -144,7 +145,7 @@ namespace Evvovik.Business.SiteManagement
             this._deletedUsers.Clear();
 
             // Published after deletions so listeners see the final user list.
-            _eventAggregator.GetEvent<UserEvents.FenterixUserListChanged>().Publish(null);
+            _eventAggregator.GetEvent<UserListChangedEvent>().Publish(new UserListChangedEventArgs());
         }
 
         public void LoadConfiguration()

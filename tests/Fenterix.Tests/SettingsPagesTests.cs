@@ -90,7 +90,8 @@ namespace Fenterix.Tests
         /// <summary>
         /// A user added on the user page (its view model over the page's model, over the user manager of the database that
         /// the programs create), named and saved, is stored; removed and cancelled (the page reloaded), it is still stored
-        /// after the page's next save (issue 68); removed and saved, it is gone.
+        /// after the page's next save (issue 68); removed and saved, it is gone. The save tells the user list changed under
+        /// the event the patient list's doctor list and the user manager's cache listen to.
         /// </summary>
         [Fact]
         public void AUserAddedOnTheUserPageIsStoredAndRemovedAgain()
@@ -116,8 +117,11 @@ namespace Fenterix.Tests
             var added = page.SelectedUser;
             added.FenterixUser.LastName = "Lovelace";
             Assert.True(model.Content.IsModified);
+            var told = 0;
+            layer.Events.GetEvent<VelnoLin.Business.UserManagement.Contracts.Events.UserListChangedEvent>().Subscribe(_ => told++, VelnoLin.Tools.Extensions.Events.Contracts.FenterixThreadOption.PublisherThread, true);
             model.SaveConfiguration();
             Assert.Equal("Lovelace", new PatientLayer().UserManager.GetUserModel(added.FenterixUser.Guid)?.LastName);
+            Assert.Equal(1, told);
 
             page.SelectedUser = added;
             page.RemoveUserCommand.Execute(null);
