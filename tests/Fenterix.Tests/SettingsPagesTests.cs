@@ -243,6 +243,10 @@ namespace Fenterix.Tests
                 typeof(LanguageSettingsConfigModel).GetMethod("TrySaveCurrentCulture", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
                 ClientMappings.ApplyUserLanguage();
                 Assert.Equal(chosen, CultureInfo.CurrentUICulture);
+                // Sidexis4.exe's Main applies it at the start.
+                var main = ModuleDefinition.ReadModule(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/Sidexis4/bin/Debug/net48/Sidexis4.exe"))
+                    .GetType("Evvovik.Sidexis.Client.App").Methods.Single(method => method.Name == "Main");
+                Assert.Contains(main.Body.Instructions, i => (i.Operand as MethodReference)?.Name == nameof(ClientMappings.ApplyUserLanguage));
             }
             finally
             {
