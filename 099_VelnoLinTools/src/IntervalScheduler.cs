@@ -25,7 +25,7 @@ namespace VelnoLin.Tools
             // Adding initialWait before rounding skips any boundary that falls inside the wait.
             // For example, at 10:15:30 with EveryMinute and 45 seconds, the target is 10:16:15, so
             // the first call comes at 10:17:00, 90 seconds later.
-            var waitTime = IntervalScheduler.TimeSpanTillNextFullInterval(_timeBoundary, DateTime.Now.TimeOfDay + initialWait);
+            var waitTime = initialWait + IntervalScheduler.TimeSpanTillNextFullInterval(_timeBoundary, DateTime.Now.TimeOfDay + initialWait);
             var interval = IntervalScheduler.ToTimeSpan(_timeBoundary);
 
             // The first call lands on a boundary, and later calls repeat at the fixed interval, so

@@ -75,5 +75,31 @@ namespace Fenterix.Tests
                 typeof(BootstrapperEssentialConfiguration), typeof(BootstrapperEvvovikConfiguration), typeof(BootstrapperInitializationServiceConfiguration)
             }, types);
         }
+
+        /// <summary>
+        /// The client's start gives the render service the media models' renderer factory beside the frames' one, so that a
+        /// medium's preview is rendered (read from the code: the factory builds frames, whose types Mono does not load).
+        /// </summary>
+        [Fact]
+        public void ThePresentationsStartGivesTheRenderServiceTheMediasRendererFactory()
+        {
+            Assert.Contains("MediaBaseModelRendererFactory", ResolvedAtStart(typeof(BootstrapperPresentationConfiguration), nameof(FenterixBootstrapperConfigurationBase.InitializeComponents)));
+        }
+
+        /// <summary>
+        /// In the Standalone role the client's start builds the raw data eraser service, whose schedule starts with it, as
+        /// the server's host builds it.
+        /// </summary>
+        [Fact]
+        public void TheStandaloneStartBuildsTheRawDataEraserService()
+        {
+            Assert.Contains("IRawDataEraserService", ResolvedAtStart(typeof(BootstrapperStandaloneServerConfiguration), nameof(FenterixBootstrapperConfigurationBase.InitializeModules)));
+        }
+
+        private static string[] ResolvedAtStart(Type configuration, string stage) =>
+            ModuleDefinition.ReadModule(configuration.Assembly.Location).GetType(configuration.FullName).Methods
+                .Single(method => method.Name == stage).Body.Instructions
+                .Select(instruction => instruction.Operand).OfType<GenericInstanceMethod>().Where(method => method.Name == "Resolve")
+                .Select(method => method.GenericArguments[0].Name).ToArray();
     }
 }

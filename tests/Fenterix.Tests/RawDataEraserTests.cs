@@ -10,8 +10,6 @@ using Evvovik.Api.RawDataEraser.V2;
 using Evvovik.EO2RawDataEraser;
 using Evvovik.RawDataEraser.Client;
 using Evvovik.RawDataEraser.ServiceImplementation;
-using Mono.Cecil;
-using Mono.Cecil.Cil;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.ServerPlugins;
@@ -99,10 +97,7 @@ namespace Fenterix.Tests
         public void TheServiceLoadsThePluginFromTheShareAndThePagesDeleteNowErasesWhatIsPastTheRetention()
         {
             var share = MediaLayerTests.RemovedWhenTheRunEnds(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "fenterix-eraser-" + Guid.NewGuid().ToString("N")));
-            var pluginFolder = System.IO.Path.Combine(share, "Plugins", "EO2");
-            Directory.CreateDirectory(pluginFolder);
-            File.WriteAllText(System.IO.Path.Combine(pluginFolder, "S4_RawDataEraser_EO2.txt"), "");
-            WritePluginAssembly(System.IO.Path.Combine(pluginFolder, "EO2EraserPlugin.dll"));
+            CopyPlugin("EO2RawDataEraser", System.IO.Path.Combine(share, "Plugins", "EO2"));
             Directory.CreateDirectory(System.IO.Path.Combine(share, "Cache"));
             var queue = new QueueRunner();
             try
@@ -139,25 +134,33 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A plug-in assembly as the share holds it: a factory class that names the factory interface itself
-        /// (what the plug-in scan looks for) and takes its work from the EO2 eraser's factory.
+        /// A plug-in folder as its build makes it (build/&lt;Plug-in&gt;/bin): the plug-in's assembly and the file that marks it.
         /// </summary>
-        private static void WritePluginAssembly(string path)
+        internal static void CopyPlugin(string plugin, string folder)
         {
-            var assembly = AssemblyDefinition.CreateAssembly(new AssemblyNameDefinition("EO2EraserPlugin", new Version(1, 0)), "EO2EraserPlugin.dll", ModuleKind.Dll);
-            var module = assembly.MainModule;
-            var factory = new TypeDefinition("EO2EraserPlugin", "Factory", Mono.Cecil.TypeAttributes.Public | Mono.Cecil.TypeAttributes.Class,
-                module.Import(typeof(Eo2RawDataEraserPluginFactory)));
-            factory.Interfaces.Add(module.Import(typeof(IRawDataEraserPluginFactory)));
-            var constructor = new MethodDefinition(".ctor", Mono.Cecil.MethodAttributes.Public | Mono.Cecil.MethodAttributes.HideBySig
-                | Mono.Cecil.MethodAttributes.SpecialName | Mono.Cecil.MethodAttributes.RTSpecialName, module.TypeSystem.Void);
-            var il = constructor.Body.GetILProcessor();
-            il.Emit(OpCodes.Ldarg_0);
-            il.Emit(OpCodes.Call, module.Import(typeof(Eo2RawDataEraserPluginFactory).GetConstructor(Type.EmptyTypes)));
-            il.Emit(OpCodes.Ret);
-            factory.Methods.Add(constructor);
-            module.Types.Add(factory);
-            assembly.Write(path);
+            Directory.CreateDirectory(folder);
+            foreach (var file in Directory.GetFiles(System.IO.Path.Combine(ThemeDictionaryTests.Root, "build", plugin, "bin/Debug/net48")))
+            {
+                File.Copy(file, System.IO.Path.Combine(folder, System.IO.Path.GetFileName(file)));
+            }
+        }
+
+        /// <summary>
+        /// The eraser service's scheduler, started with a delay: the first call comes on the first boundary after the
+        /// delay, never within it.
+        /// </summary>
+        [Fact]
+        public void TheSchedulersFirstCallComesOnTheFirstBoundaryAfterItsDelay()
+        {
+            var called = new ManualResetEventSlim();
+            var scheduler = new IntervalScheduler(TimeBoundary.EverySecond, called.Set);
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+
+            scheduler.Start(TimeSpan.FromSeconds(1.5));
+            Assert.True(called.Wait(TimeSpan.FromSeconds(5)));
+            scheduler.Stop();
+
+            Assert.InRange(watch.Elapsed.TotalSeconds, 1.5, 5);
         }
 
         private sealed class Host : IRawDataEraserContext, IPatientManagerFacade, IMediaSummaryGatewayFacade, IMetadataFacade, ILoggerFacade

@@ -81,6 +81,9 @@ namespace Fenterix.Tests
                 .SetAttributeValue("baseUrl", AppServices.TrimEnd('/'));
             configuration.Save(configurationFile);
             WriteMigrationPlugin(Path.Combine(_folder, "EO2MigrationModule.dll"));
+            // The raw data eraser plug-ins of the tree in the media share's plug-in folder.
+            RawDataEraserTests.CopyPlugin("EO2RawDataEraser", Path.Combine(_folder, "MediaShare", "Plugins", "EO2"));
+            RawDataEraserTests.CopyPlugin("XGRawDataEraser", Path.Combine(_folder, "MediaShare", "Plugins", "XG"));
             Services = $"http://localhost:{consumer.Attribute("DataServicesPort").Value}/{defaults.UrlRoot}/";
 
             TestCertificates.EnsureDataEncryptionInstalled();
@@ -261,6 +264,27 @@ namespace Fenterix.Tests
             var again = new DeleteRawDataViewModel(eraser) { Model = new SettingsPagesTests.PageModel() };
             again.LoadConfiguration();
             Assert.Equal(DeletionInterval.Weekly, again.Frequency);
+        }
+
+        /// <summary>
+        /// The hosted eraser service loads the tree's two eraser plug-ins from the media share, and runs one of them now
+        /// for its category.
+        /// </summary>
+        [Fact]
+        public void TheHostedEraserServiceLoadsBothPluginsAndRunsOneNow()
+        {
+            var eraser = Proxy<IRawDataEraserService>("rawDataEraser");
+
+            var erasers = eraser.GetCurrentSettings().EraserSettings;
+            Assert.Equal(new[] { Guid.Parse("D9FA01A1-57C4-4E53-AE32-D3AF5E7348AE"), Guid.Parse("F57397A9-B004-4149-A608-B46478618599") },
+                erasers.Select(setting => setting.Guid).OrderBy(guid => guid.ToString()));
+            eraser.RunNow(erasers.Single(setting => setting.Guid == Guid.Parse("D9FA01A1-57C4-4E53-AE32-D3AF5E7348AE")).RawDataCategories.Single());
+
+            for (var waited = 0; waited < 60 && !_server.Log.Contains("[Erase] Stopping erase task."); waited++)
+            {
+                Thread.Sleep(500);
+            }
+            Assert.Contains("[Erase] Stopping erase task. '0' datasets were deleted.", _server.Log);
         }
 
         /// <summary>

@@ -18,8 +18,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
     /// <summary>
     /// What displaying media needs: the frames of the media, their view models (each under the name of its frame's
     /// class, which the view model factory resolves) with the volume, mesh and text input adapters that they take,
-    /// and the spline computations of the panorama curves; the renderer factory of the frames, which the render service
-    /// gets (the print preview's reports and the workspaces' exports render frames through it).
+    /// and the spline computations of the panorama curves; the renderer factories of the frames and of the media, which the
+    /// render service gets (the print preview's reports and the workspaces' exports render frames through it, the previews media).
     /// </summary>
     public class BootstrapperPresentationConfiguration : FenterixBootstrapperConfigurationBase
     {
@@ -47,6 +47,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         public override void InitializeComponents(QuaraRix container)
         {
             container.Resolve<IRenderServiceRegistrar>().RegisterRendererFactory(container.Resolve<MediaFrameModelRendererFactory>());
+            container.Resolve<IRenderServiceRegistrar>().RegisterRendererFactory(container.Resolve<MediaBaseModelRendererFactory>());
         }
     }
 }

@@ -150,5 +150,14 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.Register<Evvovik.Api.RawDataEraser.V2.IMetadataFacade, Evvovik.RawDataEraser.ServiceImplementation.Internal.V2.MetadataFacade>();
             container.RegisterSingletonInstance<Evvovik.RawDataEraser.ServiceContracts.IRawDataEraserService, Evvovik.RawDataEraser.ServiceImplementation.RawDataEraserServiceHost>();
         }
+
+        /// <summary>
+        /// Builds the raw data eraser service at the start, as the server's host does, so that its schedule runs; once the
+        /// components have defined the metadata namespaces that its plug-ins look up.
+        /// </summary>
+        public override void InitializeModules(QuaraRix container)
+        {
+            container.Resolve<Evvovik.RawDataEraser.ServiceContracts.IRawDataEraserService>();
+        }
     }
 }
