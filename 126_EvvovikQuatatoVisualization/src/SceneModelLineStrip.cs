@@ -6,10 +6,11 @@ using Evvovik.Quatato.Domain;
 using Evvovik.Quatato.Utilities;
 using VelnoLin.Tools.CppCliLib;
 using System;
+using Evvovik.Quatato.Visualization.SceneModelInterfaces;
 
 namespace Evvovik.Quatato.Visualization
 {
-    public partial class SceneModelLineStrip : SceneModelLineBase<Scene2D>, IControlPointCreator, ISceneModelPointBasedMeasurement, ISelectableSceneModel, IHitTestPoint2D
+    public partial class SceneModelLineStrip : SceneModelLineBase<Scene2D>, IControlPointCreator, ISceneModelPointBasedMeasurement, ISelectableSceneModel, IHitTestPoint2D, ISelectable
     {
         private readonly PointBasedMeasurement _measurement;
         private InteractorControlPointCreator _controlPointCreator;
@@ -35,7 +36,15 @@ namespace Evvovik.Quatato.Visualization
         protected void SelectionControllerSelectionChanged(SelectionController controller)
         {
             IsSelected = controller.IsObjectSelected(Measurement);
+
+            // A strip the user picked in the scene asks its owner to select it.
+            if (IsSelected)
+            {
+                SelectionRequest?.Invoke();
+            }
         }
+
+        public event Action SelectionRequest;
 
         #region IControlPointCreator Members
 
