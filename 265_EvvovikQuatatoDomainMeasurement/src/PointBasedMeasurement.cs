@@ -101,9 +101,10 @@ namespace Evvovik.Quatato.Domain.Measurement
 
         public void RemoveAt(int index)
         {
-            _controlPoints[index].PropertyChanged -= OnControlPointChanged;
+            var controlPoint = _controlPoints[index];
+            controlPoint.PropertyChanged -= OnControlPointChanged;
             _controlPoints.RemoveAt(index);
-            ControlPointRemovedEvent?.Invoke(this, EventArgs.Empty);
+            ControlPointRemovedEvent?.Invoke(this, new ControlPointEventArgs(index, controlPoint));
             GeometryChanged?.Invoke(this, EventArgs.Empty);
         }
 
