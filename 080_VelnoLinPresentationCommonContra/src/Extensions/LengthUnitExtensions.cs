@@ -19,6 +19,13 @@ namespace VelnoLin.Presentation.Common.Contracts.Extensions
                     return BasicResources.MillimeterRef;
                 case LogicalUnit.MillimeterStar:
                     return BasicResources.MillimeterStar;
+                case LogicalUnit.Micrometer:
+                case LogicalUnit.MESO:
+                    // The frame's lengths are in mm: an image of known pixel size, a volume.
+                    return BasicResources.Millimeter;
+                case LogicalUnit.PhysicalUnit:
+                    // Calibrated against a reference measurement.
+                    return BasicResources.MillimeterRef;
                 default:
                     // Any other unit throws, so a new LogicalUnit member needs a case here before
                     // it can be displayed.

@@ -23,6 +23,9 @@ public sealed class DistanceMeasurement2DSceneAdapter : DistanceMeasurementAdapt
                    ? new DistanceMeasurement(lengthMeasurementModel.MediaAnchors[0].Position, lengthMeasurementModel.MediaAnchors[1].Position)
                    : new DistanceMeasurement(), lengthMeasurementModel, scene), diArgs)
     {
+        // The label takes the frame's unit now and whenever it changes (a reference line's calibration).
+        Listener.Attach(Annotation, annotation => annotation.LengthUnit, UpdateUnit);
+        UpdateUnit();
     }
 
     public DistanceMeasurement2DSceneAdapter(Scene2D scene, double fontSize, ILengthMeasurementModelBase lengthMeasurementModel, VelnoLin.Presentation.Common.Arguments.AnnotationAdapterDIArgs diArgs)
