@@ -26,6 +26,8 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
             Guid = lengthMeasurementModel.Guid;
             // Keeps the saved annotation's length and anchors in step with the live measurement.
             LengthMeasurement.LengthChangedEvent += OnLengthChangedEvent();
+            // The length is not stored: a reopened measurement takes it from its anchors.
+            Annotation.Length = LengthMeasurement.Length;
         }
 
         #endregion Constructors
