@@ -4,6 +4,8 @@ using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
+using VelnoLin.Business.MediaManagement.Contracts.Annotations;
+using VelnoLin.Presentation.Common.Contracts.Extensions;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -149,7 +151,28 @@ namespace Fenterix.Tests
                 Assert.True(adapters?.Any(), model.Name);
                 Assert.All(adapters, adapter => Assert.Contains(ClientContainerTests.BaseTypes(adapter).SelectMany(t => t.Interfaces),
                     n => n.Name == "IWidgetAnnotationAdapter`1"));
+                // WidgetAnnotationAdapter's constructor casts the scene model that the adapter builds to ISelectable.
+                var sceneModels = adapters.SelectMany(a => a.Methods).Where(m => m.HasBody).SelectMany(m => m.Body.Instructions)
+                    .Where(i => i.OpCode == OpCodes.Newobj && ((MethodReference)i.Operand).DeclaringType.Scope == library)
+                    .Select(i => ((MethodReference)i.Operand).DeclaringType.Resolve())
+                    .Where(t => ClientContainerTests.BaseTypes(t).SelectMany(b => b.Interfaces).Any(n => n.Name == "ISceneModelInteractive")).ToList();
+                Assert.NotEmpty(sceneModels);
+                Assert.All(sceneModels, sceneModel => Assert.Contains(ClientContainerTests.BaseTypes(sceneModel).SelectMany(t => t.Interfaces),
+                    n => n.FullName == "Evvovik.Quatato.Visualization.SceneModelInterfaces.ISelectable"));
             }
+        }
+
+        /// <summary>
+        /// A length's label and its object browser row name the unit of each LogicalUnit that a frame sets: pixels
+        /// (raster image of unknown pixel size), mm (known pixel size, volume), calibrated mm (after a reference line).
+        /// </summary>
+        [Fact]
+        public void EachLengthUnitThatAFrameSetsHasItsText()
+        {
+            Assert.Equal("px", LogicalUnit.Pixel.ToDisplayText());
+            Assert.Equal("mm", LogicalUnit.Micrometer.ToDisplayText());
+            Assert.Equal("mm", LogicalUnit.MESO.ToDisplayText());
+            Assert.Equal("mm (ref)", LogicalUnit.PhysicalUnit.ToDisplayText());
         }
 
         /// <summary>
