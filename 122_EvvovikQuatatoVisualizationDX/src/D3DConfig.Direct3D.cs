@@ -1,18 +1,23 @@
+using System;
+using System.Runtime.InteropServices;
+
 namespace Evvovik.Quatato.Visualization.DX
 {
     // The Direct3D half of the device configurations. Direct3D is not part of this build: no Direct3D
-    // object or device is created (CreateDevice gives null), resets and state checks report D3D_OK (0), and
-    // no shader model is available (version 0).
+    // object or device is created (CreateDevice hands out an opaque block, made once, in the device's place), resets
+    // and state checks report D3D_OK (0), and no shader model is available (version 0).
 
     public partial class D3DConfig
     {
+        internal static readonly IntPtr OpaqueDevice = Marshal.AllocHGlobal(1);
+
         public virtual void CreateD3D()
         {
         }
 
         public virtual unsafe IDirect3DDevice9* CreateDevice(HWND__* hWnd)
         {
-            return null;
+            return (IDirect3DDevice9*)D3DConfig.OpaqueDevice;
         }
 
         public virtual uint ResetDevice()
@@ -48,7 +53,7 @@ namespace Evvovik.Quatato.Visualization.DX
 
         public virtual unsafe IDirect3DDevice9* CreateDevice(HWND__* hWnd)
         {
-            return null;
+            return (IDirect3DDevice9*)D3DConfig.OpaqueDevice;
         }
 
         public virtual uint ResetDevice()

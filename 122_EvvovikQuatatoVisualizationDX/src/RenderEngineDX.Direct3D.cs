@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 using System.Windows;
+using System.Windows.Interop;
 using System.Windows.Media.Imaging;
 using System.Windows.Media.Media3D;
 using VelnoLin.Tools.CppCliLib;
@@ -10,35 +12,52 @@ using Evvovik.Quatato.Visualization.Rendering;
 
 namespace Evvovik.Quatato.Visualization.DX
 {
-	// The Direct3D half of RenderEngineDX. Direct3D is not part of this build (see D3DConfig.Direct3D.cs): no
-	// back buffer, depth texture or surface is created, a pass is never begun (BeginRendering gives false) and
-	// the draw calls draw nothing. The camera of the last OnSetupCamera is kept, so the conversions between
-	// world and framebuffer coordinates are computed for real.
+	// The Direct3D half of RenderEngineDX. Direct3D is not part of this build (see D3DConfig.Direct3D.cs): the
+	// device is an opaque block, the back buffer surface a block that keeps only its size (made in CreateBackBuffer,
+	// dropped in ReleaseBackBuffer), no depth texture is created, a pass begins once the device exists and the
+	// framebuffer has a size, and the draw calls draw nothing. The camera and framebuffer size of the last
+	// OnSetupCamera are kept, so the conversions between world and framebuffer coordinates are computed for real.
 
 	public partial class RenderEngineDX
 	{
 		private CompiledCamera m_Camera;
+		private Dimension m_CameraFramebuffer;
 
 		/// <summary>
-		/// Sets up the shared device configuration once for the process; without Direct3D the configuration
-		/// creates no device, so <see cref="D3DDevice"/> stays null.
+		/// Sets up the shared device configuration once for the process, on the hidden device window that a zero
+		/// hWnd asks for; <see cref="D3DDevice"/> is the configuration's opaque device. The maximum texture size is a
+		/// Direct3D 9 device's usual one.
 		/// </summary>
 		public static unsafe void InitializeDirect3D(IntPtr hWnd)
 		{
 			if (IsDirect3DInitialized)
 				return;
+			if (hWnd == IntPtr.Zero)
+			{
+				DeviceContainer = new HwndSource(0, 0, 0, 0, 0, "Direct3D device", IntPtr.Zero);
+				hWnd = DeviceContainer.Handle;
+			}
 			s_D3DConfig = new D3DConfig();
 			s_D3DConfig.CreateD3D();
 			s_pDevice = s_D3DConfig.CreateDevice((HWND__*)hWnd.ToPointer());
+			s_maxTextureWidth = 8192;
+			s_maxTextureHeight = 8192;
 			IsDirect3DInitialized = true;
 		}
 
-		void ReleaseBackBuffer(object sender, EventArgs e)
+		unsafe void ReleaseBackBuffer(object sender, EventArgs e)
 		{
+			Marshal.FreeHGlobal((IntPtr)RenderTargets[(int)RenderTargetUsage.BackBuffer]);
+			RenderTargets[(int)RenderTargetUsage.BackBuffer] = null;
 		}
 
-		void CreateBackBuffer(object sender, EventArgs e)
+		/// <summary>The back buffer surface of the framebuffer's size: a block of its width and height.</summary>
+		unsafe void CreateBackBuffer(object sender, EventArgs e)
 		{
+			int* surface = (int*)Marshal.AllocHGlobal(2 * sizeof(int));
+			surface[0] = Device.FramebufferDimension.X;
+			surface[1] = Device.FramebufferDimension.Y;
+			RenderTargets[(int)RenderTargetUsage.BackBuffer] = (IDirect3DSurface9*)surface;
 		}
 
 		void CreateDepthTexture()
@@ -47,23 +66,39 @@ namespace Evvovik.Quatato.Visualization.DX
 
 		unsafe IDirect3DSurface9* GetBackSurface()
 		{
-			return null;
+			return RenderTargets[(int)RenderTargetUsage.BackBuffer];
 		}
 
+		/// <summary>The one surface that there is, the back buffer's.</summary>
 		unsafe IDirect3DSurface9* GetFrontSurface()
 		{
-			return null;
+			return RenderTargets[(int)RenderTargetUsage.BackBuffer];
 		}
 
-		/// <summary>No surface exists without Direct3D: gives null.</summary>
+		/// <summary>Nothing is drawn: a blank Bgr32 96-dpi bitmap of the surface's size (null for no surface).</summary>
 		public static unsafe BitmapSource GetBitmapFromSurface(IDirect3DSurface9* pSurface)
 		{
-			return null;
+			if (pSurface == null)
+				return null;
+			int width = ((int*)pSurface)[0], height = ((int*)pSurface)[1];
+			BitmapSource bitmap = BitmapSource.Create(width, height, 96, 96, System.Windows.Media.PixelFormats.Bgr32, null, new byte[width * height * 4], width * 4);
+			bitmap.Freeze();
+			return bitmap;
 		}
 
-		protected override bool BeginRendering(IRenderEngineLock engineLockToken, bool offscreen)
+		/// <summary>
+		/// Begins a pass once the device exists and the framebuffer has a size, recreating the buffers when that
+		/// size differs from the back buffer's.
+		/// </summary>
+		protected override unsafe bool BeginRendering(IRenderEngineLock engineLockToken, bool offscreen)
 		{
-			return false;
+			Dimension size = Device.FramebufferDimension;
+			if (s_pDevice == null || size.X <= 0 || size.Y <= 0)
+				return false;
+			int* surface = (int*)GetBackSurface();
+			if (surface == null || surface[0] != size.X || surface[1] != size.Y)
+				RecreateBuffers();
+			return true;
 		}
 
 		protected override void FinishRendering(IRenderEngineLock engineLockToken)
@@ -73,15 +108,16 @@ namespace Evvovik.Quatato.Visualization.DX
 		public override void OnSetupCamera(IRenderEngineLock lockToken, CompiledCamera camera)
 		{
 			m_Camera = camera;
+			m_CameraFramebuffer = Device.FramebufferDimension;
 		}
 
 		/// <summary>
 		/// Framebuffer pixel (x, y) and depth (0..1) to world, through the inverse of the camera's
-		/// view-projection transform.
+		/// view-projection transform; the Direct3D viewport is the framebuffer.
 		/// </summary>
 		public override Point3D FramebufferToWorld(Point3D viewportCoord)
 		{
-			Rect vp = m_Camera.ViewPort;
+			Rect vp = new Rect(0, 0, m_CameraFramebuffer.X, m_CameraFramebuffer.Y);
 			Point3D ndc = new Point3D(
 				(viewportCoord.X - vp.X) / vp.Width * 2.0 - 1.0,
 				1.0 - (viewportCoord.Y - vp.Y) / vp.Height * 2.0,
@@ -96,7 +132,7 @@ namespace Evvovik.Quatato.Visualization.DX
 		/// </summary>
 		public override Point3D WorldToFramebuffer(Point3D worldCoord)
 		{
-			Rect vp = m_Camera.ViewPort;
+			Rect vp = new Rect(0, 0, m_CameraFramebuffer.X, m_CameraFramebuffer.Y);
 			Point3D ndc = m_Camera.ViewProjectionTransform.Transform(worldCoord);
 			return new Point3D(
 				vp.X + (ndc.X + 1.0) / 2.0 * vp.Width,

@@ -104,6 +104,10 @@ namespace Evvovik.Quatato.Visualization.DX
 			// engine is constructed.
 			if (s_pDevice == null)
 				throw new InvalidOperationException("Direct3D device is not initialized. InitializeDirect3D must be called once before using instances of RenderEngineDX.");
+			m_OnBeforeDeviceResetHandler = new WeakEventHandler(ReleaseBackBuffer);
+			m_OnAfterDeviceResetHandler = new WeakEventHandler(CreateBackBuffer);
+			OnBeforeDeviceReset += m_OnBeforeDeviceResetHandler;
+			OnAfterDeviceReset += m_OnAfterDeviceResetHandler;
 		}
 
 		/// <summary>
@@ -419,7 +423,7 @@ namespace Evvovik.Quatato.Visualization.DX
 				// This is a UI initiated re-draw request.
 				RenderCore(lockToken, updateImageBuffer: true);
 
-				NotifyRenderingStateChangingDuringExclusiveAccess(lockToken, RenderingStateChangingEventArgs.RenderingState.Idle, m_Scene, now);
+				NotifyRenderingStateChangingDuringExclusiveAccess(lockToken, RenderingStateChangingEventArgs.RenderingState.Finished, m_Scene, now);
 			}
 			catch (Exception exc)
 			{

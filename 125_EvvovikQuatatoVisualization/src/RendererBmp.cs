@@ -64,6 +64,23 @@ namespace Evvovik.Quatato.Visualization
             base.OnRenderDeviceChanged();
         }
 
+        /// <summary>
+        /// Fills the engine's texture through the model's fill action when it is not up to date or the model asks
+        /// for a refresh, and draws it over the model's rectangle.
+        /// </summary>
+        public override void Render()
+        {
+            if (_texture == null)
+                _texture = MyScene.RenderDevice.Engine.CreateTexture2D();
+            if (_textureState == TextureInitializationState.NotUpToDate || _sceneModel.TextureRefreshNeeded)
+            {
+                _texture.SetData(_sceneModel.TextureInfo, _sceneModel.TextureFillAction);
+                _textureState = TextureInitializationState.UpToDate;
+            }
+            var rect = _sceneModel.RenderRectangle;
+            MyScene.RenderDevice.Engine.RenderTexture2D(_texture, rect.P, rect.U, rect.V, _sceneModel.MagFilter, _sceneModel.MinFilter, _sceneModel.MipFilter);
+        }
+
 
         /// <summary>
         /// Subscribes to device-reset events before the engine type is checked, so when the check
