@@ -19,7 +19,8 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The view of each frame template of 088's dictionary takes its data (the image and LUT, the volume's loader,
-        /// the focus point, zoom, display settings (brightness, contrast, gamma, inversion, pseudo colours), interaction, annotations and filters) from a property of that type of
+        /// the focus point, zoom, display settings (brightness, contrast, gamma, inversion, pseudo colours), interaction, annotations and filters, and the
+        /// frame's camera, which the scene renders with) from a property (path) of that type of
         /// the view model that the frame template factory picks the template for, through its style or the template,
         /// and shows a menu over the view model's ContextMenuConfig, which the synchronizing behaviour refreshes.
         /// </summary>
@@ -34,7 +35,7 @@ namespace Fenterix.Tests
                 i => (string)select.SkipWhile(c => c != i).Select(c => c.Operand).OfType<MethodReference>().First(m => m.DeclaringType.Name == "ThemeKeys")
                     .Resolve().Body.Instructions.Single(c => c.OpCode == OpCodes.Ldstr).Operand, i => (TypeReference)i.Operand);
             var data = new[] { "RasterImage", "LUT", "VolumeLoader", "FocusPoint", "Zoom", "Brightness", "Contrast", "Gamma", "ApplyInversion", "ApplyPseudoColors", "Interaction",
-                "Annotations", "Filters" };
+                "Annotations", "Filters", "Camera" };
 
             var item = library.GetType("VelnoLin.Presentation.Common.Contracts.ContextMenu.ContextMenuItem");
             var missing = new List<string>();
@@ -58,7 +59,7 @@ namespace Fenterix.Tests
                              .FirstOrDefault(p => p.Name == name && p.GetMethod.IsPublic)).Where(p => p != null))
                 {
                     var path = LightDeskViewsTests.Path(values.TryGetValue(property.Name, out var value) ? value : null);
-                    if ((path == null ? null : LightDeskViewsTests.Property(viewModel, path))?.PropertyType.FullName != property.PropertyType.FullName)
+                    if (path?.Split('.').Aggregate(viewModel, (t, name) => t == null ? null : PropertyType(t, name))?.FullName != property.PropertyType.FullName)
                         missing.Add($"{viewType.Name}.{property.Name} is not bound to a {property.PropertyType.Name} of {viewModel.Name} ({path ?? "no binding"})");
                 }
 
@@ -74,6 +75,18 @@ namespace Fenterix.Tests
 
             Assert.True(missing.Count == 0, string.Join(System.Environment.NewLine, missing));
         }
+
+        /// <summary>A property's type; that of a generic interface's (IViewModel&lt;TModel&gt;.Model) is the argument that the type's interfaces give.</summary>
+        private static TypeReference PropertyType(TypeReference type, string name)
+        {
+            var propertyType = LightDeskViewsTests.Property(type, name)?.PropertyType;
+            return propertyType is GenericParameter parameter
+                ? Interfaces(type).OfType<GenericInstanceType>().First(i => i.ElementType.FullName == ((TypeReference)parameter.Owner).FullName).GenericArguments[parameter.Position]
+                : propertyType;
+        }
+
+        private static IEnumerable<TypeReference> Interfaces(TypeReference type) =>
+            type.Resolve()?.Interfaces.SelectMany(i => new[] { i }.Concat(Interfaces(i))) ?? Enumerable.Empty<TypeReference>();
 
         /// <summary>
         /// Each view, and each class of the scenes that a view creates (its scene, visu manager, annotation factories),
