@@ -20,6 +20,9 @@ namespace VelnoLin.Presentation.Common.Contracts.ContextMenu
             // Refreshes the item states. SynchronizedItemsBehavior calls this each time the menu
             // opens.
             Children.UpdateVisualChildren();
+            // A shown item's check state is read anew as well.
+            foreach (var item in System.Linq.Enumerable.ToList(Children))
+                item.TriggerUpdate();
         }
     }
 }

@@ -18,6 +18,7 @@ namespace VelnoLin.Presentation.Common.Contracts.ContextMenu
             : base(name, text, command, toolTip, iconResourceKey, categoryKey, isChecked)
         {
             IsCheckedText = isCheckedText;
+            CheckedStateText = isCheckedText;
             // Null when omitted; the checked icon is then left unset rather than copied from
             // iconResourceKey.
             IsCheckedIconResourceKey = isCheckedIconResourceKey;
@@ -30,6 +31,7 @@ namespace VelnoLin.Presentation.Common.Contracts.ContextMenu
             : base(name, text, execute, canExecute, toolTip, iconResourceKey, categoryKey, isChecked, disabledStateToolTip)
         {
             IsCheckedText = isCheckedText;
+            CheckedStateText = isCheckedText;
             IsCheckedIconResourceKey = isCheckedIconResourceKey;
         }
 
@@ -40,6 +42,7 @@ namespace VelnoLin.Presentation.Common.Contracts.ContextMenu
             : base(name, text, items, toolTip, iconResourceKey, categoryKey, isChecked)
         {
             IsCheckedText = isCheckedText;
+            CheckedStateText = isCheckedText;
             IsCheckedIconResourceKey = isCheckedIconResourceKey;
         }
 
