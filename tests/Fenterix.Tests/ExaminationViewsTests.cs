@@ -110,7 +110,7 @@ namespace Fenterix.Tests
             {
                 Assert.Equal("ContentControl", frame.Name.LocalName);
                 var style = templates[0].Parent.Elements(XName.Get("Style", Presentation)).Single(s => (string)frame.Attribute("Style") == $"{{StaticResource {(string)s.Attribute(Xaml + "Key")}}}");
-                var presenter = style.Descendants(XName.Get("ControlTemplate", Presentation)).SingleOrDefault()?.Elements().Single();
+                var presenter = style.Descendants(XName.Get("ControlTemplate", Presentation)).SingleOrDefault()?.Descendants().Single(e => e.Name.LocalName == "ContentPresenter");
                 Assert.Equal("ContentPresenter", presenter?.Name.LocalName);
                 var selection = presenter.Element(XName.Get("Interaction.Behaviors", "clr-namespace:System.Windows.Interactivity;assembly=System.Windows.Interactivity")).Elements().Single();
                 Assert.Equal(behavior.FullName, TypeOf(selection));
