@@ -76,6 +76,29 @@ namespace Fenterix.Tests
             Assert.Equal(Loading("041_EvvovikApiAppServices/src/CommonClientModule/WebView/BrowserHostControl.xaml"), Loading("019_EvvovikApiAppServicesV5InternalC/src/WebView/BrowserHostControl.xaml"));
         }
 
+        /// <summary>
+        /// The viewset template editor, its views and the viewset settings page (issue 85): each string that the exposure's
+        /// client reads from 149's resources, in its code or in its views, has its text, and the new template's name and
+        /// the delete question take the template's number and name.
+        /// </summary>
+        [Fact]
+        public void TheStringsThatTheExposureClientReadsHaveTheirTexts()
+        {
+            var resources = typeof(Evvovik.Exposure.Resources.Properties.Resources);
+            var read = ExaminationViewsTests.Library.GetTypes().Where(t => t.FullName.StartsWith("Evvovik.Exposure.Client.")).SelectMany(t => t.Methods)
+                .Where(m => m.HasBody).SelectMany(m => m.Body.Instructions).Select(i => i.Operand as MethodReference)
+                .Where(m => m != null && m.DeclaringType.FullName == resources.FullName && m.Name.StartsWith("get_") && m.ReturnType.FullName == "System.String")
+                .Select(m => m.Name.Substring(4))
+                .Concat(Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, "147_EvvovikExposureClient/src"), "*.xaml", SearchOption.AllDirectories)
+                    .SelectMany(file => Regex.Matches(File.ReadAllText(file), @"\{x:Static resources:Resources\.(\w+)\}").Cast<Match>().Select(m => m.Groups[1].Value)))
+                .Distinct().ToList();
+
+            Assert.Contains("ViewsetTemplateEditorTextNew", read);
+            Assert.Empty(read.Where(name => string.IsNullOrEmpty((string)resources.GetProperty(name).GetValue(null))));
+            Assert.Contains("7", string.Format(Evvovik.Exposure.Resources.Properties.Resources.ViewsetTemplateEditorDefaultNameFormat, 7));
+            Assert.Contains("Bitewing", string.Format(Evvovik.Exposure.Resources.Properties.Resources.ViewsetTemplateEditorDeleteTemplateMessageFormat, "Bitewing"));
+        }
+
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
 
         /// <summary>
