@@ -99,6 +99,26 @@ namespace Fenterix.Tests
             Assert.Contains("Bitewing", string.Format(Evvovik.Exposure.Resources.Properties.Resources.ViewsetTemplateEditorDeleteTemplateMessageFormat, "Bitewing"));
         }
 
+        /// <summary>
+        /// The exposure's device buttons (issue 85) are enabled as the view model's ShouldBeEnabled says for their device:
+        /// each button runs the acquire command with its device, whose can-execute asks ShouldBeEnabled.
+        /// </summary>
+        [Fact]
+        public void TheDeviceButtonsAreEnabledAsShouldBeEnabledSays()
+        {
+            var button = LightDeskViewsTests.Load("147_EvvovikExposureClient/src/Views/ExposureView.xaml").Descendants(XName.Get("Button", Presentation)).Single();
+            Assert.StartsWith("{Binding DataContext.AcquireCommand,", (string)button.Attribute("Command"));
+            Assert.Equal("{Binding}", (string)button.Attribute("CommandParameter"));
+
+            var viewModel = ExaminationViewsTests.Library.GetType("Evvovik.Exposure.Client.ViewModels.ExposureViewModel");
+            var command = viewModel.Methods.Single(m => m.IsConstructor && !m.IsStatic).Body.Instructions.Single(i => i.OpCode == OpCodes.Stfld && ((FieldReference)i.Operand).Name.Contains("AcquireCommand")).Previous;
+            var constructor = (MethodReference)command.Operand;
+            Assert.Equal(("VelnoLin.Presentation.Common.Commands.FenterixUICommand", 2), (constructor.DeclaringType.FullName, constructor.Parameters.Count));
+            var canExecute = (MethodReference)command.Previous.Previous.Operand;
+            Assert.Equal("System.Boolean", canExecute.ReturnType.FullName);
+            Assert.Contains(canExecute.Resolve().Body.Instructions, i => i.Operand is MethodReference call && call.Name == "ShouldBeEnabled" && call.DeclaringType.FullName == viewModel.FullName);
+        }
+
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
 
         /// <summary>

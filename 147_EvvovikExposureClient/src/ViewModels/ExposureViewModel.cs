@@ -121,7 +121,7 @@ namespace Evvovik.Exposure.Client.ViewModels
             Logger = loggerService.GetLogger(LoggerName);
             ConfirmMessageController = confirmMessageController;
             HelpManager = helpManager;
-            AcquireCommand = new FenterixUICommand(device => Acquire(device as IDeviceModel));
+            AcquireCommand = new FenterixUICommand(device => Acquire(device as IDeviceModel), device => device is IDeviceModel model && ShouldBeEnabled(model));
             // GetDefaultView returns the shared default view of this collection. The grouping
             // added below also applies to every other binding that uses it.
             Devices = CollectionViewSource.GetDefaultView(deviceManager.ExistingDeviceModels);
