@@ -135,6 +135,23 @@ namespace Fenterix.Tests
             Assert.Equal(4, pages.Values.Count(p => p.Elements().Any(e => e.Name.LocalName.EndsWith(".Model"))));
         }
 
+        /// <summary>
+        /// Files dragged onto the client's window from outside (issue 85): the import module hands the application's main
+        /// window to the adapter, which takes the window's drops to the import controller; the shell, that window, allows
+        /// drops (WPF raises no drop on an element that does not).
+        /// </summary>
+        [Fact]
+        public void TheShellAllowsTheFilesDroppedOnItForTheImport()
+        {
+            var adapt = Code(Type(typeof(ImportModule).FullName), "OnPostInitialization").Single(i => (i.Operand as MethodReference)?.Name == "Adapt");
+            Assert.Equal("get_MainWindow", ((MethodReference)ShellRegionTests.Producer(adapt, 2).Operand).Name);
+            Assert.Contains(Code(Type("Evvovik.ImportModule.WpfEnvironmentToImportAdapter"), "Adapt"), i => (i.Operand as MethodReference)?.Name == "add_Drop");
+
+            var shell = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "096_VelnoLinShell/src/VelnoLin/Presentation/Shell/Shell.xaml")).Root;
+            Assert.Equal("Window", shell.Name.LocalName);
+            Assert.Equal("True", (string)shell.Attribute("AllowDrop"));
+        }
+
         private static TypeDefinition Type(string fullName) => Library.GetType(fullName);
 
         private static Mono.Collections.Generic.Collection<Instruction> Code(TypeDefinition type, string method) => type.Methods.Single(m => m.Name == method).Body.Instructions;
