@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Shell.Contracts.Settings;
@@ -167,12 +168,14 @@ namespace Evvovik.Presentation.Export
 
         /// <summary>
         /// Returns true when the profile is the station-specific default of the e-mail or raster
-        /// export, and false otherwise. Profiles are compared by Key only.
+        /// export (the raster export's, with none stored, its first 2D profile), and false otherwise.
+        /// Profiles are compared by Key only.
         /// </summary>
         public bool IsDefaultProfile(Evvovik.Presentation.Export.Configuration.OutputProfile profile)
         {
             var emailConfiguration = _fenterixConfiguration.LoadStationSpecificConfigurationFor<Evvovik.Presentation.Export.EMailExport.EMailExportConfiguration>();
             var rasterConfiguration = _fenterixConfiguration.LoadStationSpecificConfigurationFor<Evvovik.Presentation.Export.RasterImageExport.RasterImageExportConfiguration>();
+            var rasterDefault = rasterConfiguration.DefaultOutputProfile ?? _fenterixConfiguration.LoadGlobalConfigurationFor<ExportProfilesConfiguration>().OutputProfiles.FirstOrDefault(p => p.ProfileType == ProfileType.TwoD);
             if(
                 (
                     (emailConfiguration.DefaultOutputProfile != null)
@@ -181,9 +184,9 @@ namespace Evvovik.Presentation.Export
                 )
                 ||
                 (
-                    (rasterConfiguration.DefaultOutputProfile != null)
+                    (rasterDefault != null)
                     &&
-                    (rasterConfiguration.DefaultOutputProfile.Key == profile.Key)
+                    (rasterDefault.Key == profile.Key)
                 )
               )
             {

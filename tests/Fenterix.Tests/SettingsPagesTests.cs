@@ -72,10 +72,11 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The export profiles page deletes only a profile that is no station's default (its delete command asks the model
-        /// whether the profile is a default one): the e-mail export's default is one, a profile added beside it is not.
+        /// whether the profile is a default one): the e-mail export's default is one, and so is the folder export's, which
+        /// a new station has stored none of (its first 2D profile, issue 85); a profile added beside them is not.
         /// </summary>
         [Fact]
-        public void TheExportProfilesPageKeepsTheEMailExportsDefaultProfile()
+        public void TheExportProfilesPageKeepsTheEMailAndFolderExportsDefaultProfiles()
         {
             _ = MediaLayerTests.MediaShareFolder.Value;
             Configuration().StoreGlobalConfigurationFor(ExportProfilesConfiguration.CreateDefaultConfiguration());
@@ -84,6 +85,7 @@ namespace Fenterix.Tests
             typeof(ExportProfilesConfigModel).GetField("_fenterixConfiguration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, station);
 
             Assert.True(page.IsDefaultProfile(new EMailExportConfigModel(station).EMailExportConfigOptions.DefaultOutputProfile));
+            Assert.True(page.IsDefaultProfile(new RasterImageExportConfigModel(station).DefaultOutputProfile));
             Assert.False(page.IsDefaultProfile(new OutputProfile { Key = -1, ProfileType = ProfileType.Email }));
         }
 
