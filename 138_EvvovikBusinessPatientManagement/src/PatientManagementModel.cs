@@ -15,6 +15,7 @@ using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Contracts;
+using VelnoLin.Fundamentals.Contracts;
 using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.PatientManagement;
@@ -447,7 +448,9 @@ namespace Evvovik.Business.PatientManagement
             editModel.BirthDate.Set(patientInfo.BirthDate);
             editModel.CardId.Set(patientInfo.CardId);
             editModel.IsCardIdExternal.Set(patientInfo.IsCardIdExternal);
-            return _patientManager.CreateOrUpdate(editModel);
+            IPatientModel created = null;
+            StoreUnlessDuplicate(() => created = _patientManager.CreateOrUpdate(editModel));
+            return created;
         }
 
         /// <summary>
@@ -455,7 +458,24 @@ namespace Evvovik.Business.PatientManagement
         /// </summary>
         private void SavePatientModel(IPatientModel patient)
         {
-            _patientManager.SaveOverStoredRecord(_userManager, patient);
+            StoreUnlessDuplicate(() => _patientManager.SaveOverStoredRecord(_userManager, patient));
+        }
+
+        /// <summary>
+        /// Runs a store through the patient manager, whose refusal of a duplicate patient (or of a card id that another
+        /// patient holds) is thrown as the duplicate that the save tells the user of.
+        /// </summary>
+        private static void StoreUnlessDuplicate(Action store)
+        {
+            try
+            {
+                store();
+            }
+            catch (ImpedimentException refused) when (refused.Impediments.Contains(BasicPatientManagementImpediments.PatientDuplicated)
+                || refused.Impediments.Contains(BasicPatientManagementImpediments.PatientCardIdNotUnique))
+            {
+                throw new FenterixDuplicateDataException(Resources.PatientWithSameDataAlreadyExists, refused);
+            }
         }
 
         public IPatientListPresentationItem GetNewPatientListModel()

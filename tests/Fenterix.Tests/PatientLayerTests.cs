@@ -306,6 +306,30 @@ namespace Fenterix.Tests
             Assert.Equal(new[] { "DisableWorkflow", "EnableWorkflow" }, workflow.Received.Select(call => call.Name));
         }
 
+        /// <summary>
+        /// A new patient with the names and birth date of a stored one, saved on the patient screen's model (issue 85): the
+        /// user is told that the patient exists, not that it could not be saved.
+        /// </summary>
+        [Fact]
+        public async Task ANewPatientLikeAStoredOneIsToldAsADuplicate()
+        {
+            var patient = await CreatePatientAsync("Twin-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            var messages = new List<string>();
+            _layer.Events.GetEvent<ConfirmMessageEvent>().Subscribe(message => messages.AddRange(message.Messages), FenterixThreadOption.PublisherThread, true);
+            var model = new PatientManagementModel(null, null, _layer.Events, LoggerService.GetInstance(), _layer.PatientManager,
+                new PatientListModel(null, _layer.UserManager, null, LoggerService.GetInstance()), new ProgramsTests.Calls().ActLike<ILockManager>(), new ProgramsTests.Calls().ActLike<INotificationClient>(),
+                LegacyPatients(), new ProgramsTests.Calls().ActLike<IWorkflowManager>(), new StandardPatientClosable(), new TimeoutRunnerFactory(), new WorkflowTests.InlineDispatcher(), _layer.UserManager);
+
+            model.NewPatientCommand.Execute(null);
+            model.EditPatient.FirstName = patient.FirstName;
+            model.EditPatient.LastName = patient.LastName;
+            model.EditPatient.BirthDate = patient.BirthDate;
+            model.SavePatient();
+
+            // The duplicate's message leads with the log id of the exception.
+            Assert.EndsWith("] " + Evvovik.ImportModule.Resources.Properties.Resources.PatientWithSameDataAlreadyExists, Assert.Single(messages));
+        }
+
         [Fact]
         public async Task AnOrderIsCreatedForAPatientAndItsStateChangesThroughTheOrderManager()
         {
