@@ -258,7 +258,7 @@ namespace Evvovik.Presentation.PatientManagement
             {
                 // The list may have been rebuilt, so the item is found again by patient key. If
                 // that patient is gone, the first entry is selected instead.
-                var item = _patientSelection.PatientListModel.VirtualPatientList.FirstOrDefault(x => x.PatientModel.Key == _originalSelectedItem.PatientModel.Key);
+                var item = _patientSelection.PatientListModel.VirtualPatientList.FirstOrDefault(x => x.PatientModel?.Key == _originalSelectedItem.PatientModel.Key);
                 if (item != null)
                 {
                     _patientSelection.PatientListModel.SelectedItem = item;

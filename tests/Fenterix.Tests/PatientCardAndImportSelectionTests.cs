@@ -139,6 +139,24 @@ namespace Fenterix.Tests
             Assert.Empty(new[] { "Header", "Step", "NextStepLabel", "NextStepCommand", "CancelCommand" }.Except(ExaminationViewsTests.Bound(templates[Namespace + "MoveMediaViewModel"])));
         }
 
+        /// <summary>
+        /// Closing the move dialog (issue 85) selects again the patient selected before it, looked up by its key among the
+        /// list's rows: a row of a page not loaded yet has no patient, and the lookup passes it by (the row's patient is
+        /// checked for null before its key is read) instead of throwing before the dialog closes and the input lock ends.
+        /// The view model holds WPF images, which Mono cannot load: its code is read with Cecil.
+        /// </summary>
+        [Fact]
+        public void ClosingTheMoveDialogPassesByTheRowsNotLoadedYet()
+        {
+            var lookup = Library.GetType("Evvovik.Presentation.PatientManagement.MoveMediaViewModel").Methods.Single(m => m.Name.StartsWith("<HandleClose>")).Body.Instructions;
+            var row = lookup.First(i => (i.Operand as MethodReference)?.Name == "get_PatientModel");
+            Assert.Equal(OpCodes.Ldarg_1, row.Previous.OpCode);
+            var checks = new List<Instruction>();
+            for (var i = row.Next; (i.Operand as MethodReference)?.Name != "get_Key"; i = i.Next)
+                checks.Add(i);
+            Assert.Contains(checks, i => i.OpCode.FlowControl == FlowControl.Cond_Branch);
+        }
+
         /// <summary>The property that a plain binding ({Binding A.B}) ends at, from the type of its data context.</summary>
         private static PropertyDefinition BoundProperty(TypeReference type, string binding)
         {
