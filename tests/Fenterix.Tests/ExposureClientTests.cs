@@ -76,6 +76,49 @@ namespace Fenterix.Tests
             Assert.Equal(Loading("041_EvvovikApiAppServices/src/CommonClientModule/WebView/BrowserHostControl.xaml"), Loading("019_EvvovikApiAppServicesV5InternalC/src/WebView/BrowserHostControl.xaml"));
         }
 
+        /// <summary>
+        /// The viewset template editor, its views and the viewset settings page (issue 85): each string that the exposure's
+        /// client reads from 149's resources, in its code or in its views, has its text, and the new template's name and
+        /// the delete question take the template's number and name.
+        /// </summary>
+        [Fact]
+        public void TheStringsThatTheExposureClientReadsHaveTheirTexts()
+        {
+            var resources = typeof(Evvovik.Exposure.Resources.Properties.Resources);
+            var read = ExaminationViewsTests.Library.GetTypes().Where(t => t.FullName.StartsWith("Evvovik.Exposure.Client.")).SelectMany(t => t.Methods)
+                .Where(m => m.HasBody).SelectMany(m => m.Body.Instructions).Select(i => i.Operand as MethodReference)
+                .Where(m => m != null && m.DeclaringType.FullName == resources.FullName && m.Name.StartsWith("get_") && m.ReturnType.FullName == "System.String")
+                .Select(m => m.Name.Substring(4))
+                .Concat(Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, "147_EvvovikExposureClient/src"), "*.xaml", SearchOption.AllDirectories)
+                    .SelectMany(file => Regex.Matches(File.ReadAllText(file), @"\{x:Static resources:Resources\.(\w+)\}").Cast<Match>().Select(m => m.Groups[1].Value)))
+                .Distinct().ToList();
+
+            Assert.Contains("ViewsetTemplateEditorTextNew", read);
+            Assert.Empty(read.Where(name => string.IsNullOrEmpty((string)resources.GetProperty(name).GetValue(null))));
+            Assert.Contains("7", string.Format(Evvovik.Exposure.Resources.Properties.Resources.ViewsetTemplateEditorDefaultNameFormat, 7));
+            Assert.Contains("Bitewing", string.Format(Evvovik.Exposure.Resources.Properties.Resources.ViewsetTemplateEditorDeleteTemplateMessageFormat, "Bitewing"));
+        }
+
+        /// <summary>
+        /// The exposure's device buttons (issue 85) are enabled as the view model's ShouldBeEnabled says for their device:
+        /// each button runs the acquire command with its device, whose can-execute asks ShouldBeEnabled.
+        /// </summary>
+        [Fact]
+        public void TheDeviceButtonsAreEnabledAsShouldBeEnabledSays()
+        {
+            var button = LightDeskViewsTests.Load("147_EvvovikExposureClient/src/Views/ExposureView.xaml").Descendants(XName.Get("Button", Presentation)).Single();
+            Assert.StartsWith("{Binding DataContext.AcquireCommand,", (string)button.Attribute("Command"));
+            Assert.Equal("{Binding}", (string)button.Attribute("CommandParameter"));
+
+            var viewModel = ExaminationViewsTests.Library.GetType("Evvovik.Exposure.Client.ViewModels.ExposureViewModel");
+            var command = viewModel.Methods.Single(m => m.IsConstructor && !m.IsStatic).Body.Instructions.Single(i => i.OpCode == OpCodes.Stfld && ((FieldReference)i.Operand).Name.Contains("AcquireCommand")).Previous;
+            var constructor = (MethodReference)command.Operand;
+            Assert.Equal(("VelnoLin.Presentation.Common.Commands.FenterixUICommand", 2), (constructor.DeclaringType.FullName, constructor.Parameters.Count));
+            var canExecute = (MethodReference)command.Previous.Previous.Operand;
+            Assert.Equal("System.Boolean", canExecute.ReturnType.FullName);
+            Assert.Contains(canExecute.Resolve().Body.Instructions, i => i.Operand is MethodReference call && call.Name == "ShouldBeEnabled" && call.DeclaringType.FullName == viewModel.FullName);
+        }
+
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
 
         /// <summary>
