@@ -132,10 +132,8 @@ namespace VelnoLin.Services.Host
         private static HttpRequestMessage ToRequest(HttpListenerRequest listenerRequest)
         {
             var request = new HttpRequestMessage(new HttpMethod(listenerRequest.HttpMethod), listenerRequest.Url);
-            if (listenerRequest.HasEntityBody)
-            {
-                request.Content = new StreamContent(listenerRequest.InputStream);
-            }
+            // A request always carries its content, an empty one without a body, as Web API's own hosts give it.
+            request.Content = new StreamContent(listenerRequest.HasEntityBody ? listenerRequest.InputStream : System.IO.Stream.Null);
 
             foreach (var name in listenerRequest.Headers.AllKeys)
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
 using System.Reflection;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Management.NHibernate;
@@ -61,6 +62,33 @@ namespace Fenterix.Tests
         internal static void StopSavingLastMediaDates(LegacyPatientDataService service) =>
             new FenterixEventAggregator().GetEvent<UpdateLastMediaEvent>().Unsubscribe((IFenterixSubscriptionToken)typeof(LegacyPatientDataService)
                 .GetField("_eventSubscriptionToken", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(service));
+
+        /// <summary>
+        /// The patient list's index, as its slider asks the patient data service for it: the patients counted by the first
+        /// letter of their last name (deleted ones only when asked for) and by their year of birth, in the order asked for.
+        /// </summary>
+        [Fact]
+        public void ThePatientListsIndexCountsThePatientsByInitialAndYearOfBirth()
+        {
+            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            Assert.Equal(string.Empty, error);
+            var repository = new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
+            var receiver = new StandaloneNotificationReceiver();
+            var service = new LegacyPatientDataService(repository, new NotificationManager(new NotificationRegistry(), receiver),
+                new NotificationSendingManager(new StandaloneNotificationSender(receiver)), LoggerService.GetInstance(), new FenterixEventAggregator());
+            StopSavingLastMediaDates(service);
+            int Count(System.Collections.Generic.Dictionary<string, int> counts, string key) => counts.TryGetValue(key, out var count) ? count : 0;
+            var (shown, all) = (Count(service.GetInitialLetterCount(false), "Q"), Count(service.GetInitialLetterCount(false, true), "Q"));
+
+            var deleted = NewPatient("Qwirl");
+            deleted.IsDeleted = true;
+            repository.SaveAll(new[] { NewPatient("Quist"), deleted });
+
+            Assert.Equal((shown + 1, all + 2), (service.GetInitialLetterCount(false)["Q"], service.GetInitialLetterCount(true, true)["Q"]));
+            var years = service.GetYearOfBirthCount(true).Keys.ToList();
+            Assert.Contains("1980", years);
+            Assert.Equal(years.OrderByDescending(year => year), years);
+        }
 
         private static PatientDto NewPatient(string lastName) => new PatientDto
         {

@@ -432,6 +432,85 @@ namespace Fenterix.Tests
             Assert.DoesNotContain("Connection refused", log);
         }
 
+        /// <summary>
+        /// The private storage of the app services (V2's route, without the sign-in of V5's over the same store): a stored
+        /// file is listed with its folder, read at its own address and deleted, and then not found; a request without a
+        /// body makes a folder, listed empty.
+        /// </summary>
+        [Fact]
+        public void AFileInThePrivateStorageIsListedReadAndDeletedAndABodilessPutMakesAFolder()
+        {
+            var root = _server.AppServices + "v2/privateStorage/ns" + Guid.NewGuid().ToString("N");
+            using (var client = new HttpClient())
+            {
+                Assert.Equal(HttpStatusCode.OK, client.PutAsync(root + "/dir/a.txt", new StringContent("stored")).Result.StatusCode);
+                var listed = Newtonsoft.Json.JsonConvert.DeserializeObject<Evvovik.Api.AppServices.V2.Types.PrivateStorage.DirectoryList>(client.GetStringAsync(root + "/dir").Result);
+                Assert.Equal("stored", client.GetStringAsync(Assert.Single(listed.Files).GetUrl).Result);
+                Assert.Equal(HttpStatusCode.OK, client.DeleteAsync(root + "/dir/a.txt").Result.StatusCode);
+                Assert.Equal(HttpStatusCode.NotFound, client.GetAsync(root + "/dir/a.txt").Result.StatusCode);
+
+                var folder = root + "/made";
+                Assert.Equal(HttpStatusCode.OK, client.PutAsync(folder, null).Result.StatusCode);
+                Assert.Empty(Newtonsoft.Json.JsonConvert.DeserializeObject<Evvovik.Api.AppServices.V2.Types.PrivateStorage.DirectoryList>(client.GetStringAsync(folder).Result).Files);
+            }
+        }
+
+        /// <summary>
+        /// A network device registered over V3's route without an image gets the network device icon, served at the icon
+        /// address of its listing; an unknown device has no icon.
+        /// </summary>
+        [Fact]
+        public void ANetworkDeviceRegisteredOverV3WithoutAnImageHasTheDefaultIcon()
+        {
+            var uid = "v3-" + Guid.NewGuid().ToString("N");
+            var registration = Newtonsoft.Json.JsonConvert.SerializeObject(new Evvovik.Api.AppServices.V3.Types.Device.DeviceRegistrationInfo
+            {
+                Uid = uid, DisplayName = "V3 sensor", AcquisitionViewUrl = "http://localhost/acquire", DeviceStatusUrl = "http://localhost/status"
+            });
+            using (var client = new HttpClient())
+            {
+                var posted = client.PostAsync(_server.AppServices + "v3/deviceRegistration", new StringContent(registration, System.Text.Encoding.UTF8, "application/json")).Result;
+                Assert.True(posted.IsSuccessStatusCode, posted.Content.ReadAsStringAsync().Result);
+                var icon = client.GetAsync(_server.AppServices + $"v3/deviceRegistration/{uid}/icon").Result;
+                Assert.Equal(HttpStatusCode.OK, icon.StatusCode);
+                Assert.NotEmpty(icon.Content.ReadAsByteArrayAsync().Result);
+                Assert.Equal(HttpStatusCode.NotFound, client.GetAsync(_server.AppServices + "v3/deviceRegistration/unknown/icon").Result.StatusCode);
+            }
+        }
+
+        /// <summary>
+        /// The indication snippets of V3: each of the five lists holds its texts, also for a culture that has none of its own.
+        /// </summary>
+        [Fact]
+        public void TheIndicationSnippetsHoldTheirTexts()
+        {
+            using (var client = new HttpClient())
+            {
+                foreach (var address in new[] { "v3/indication/snippet", "v3/indication/snippet?resourceCulture=de-DE" })
+                {
+                    var snippets = Newtonsoft.Json.Linq.JObject.Parse(client.GetStringAsync(_server.AppServices + address).Result);
+                    var lists = snippets.Properties().Select(list => list.Value).ToList();
+                    Assert.Equal(5, lists.Count);
+                    Assert.All(lists, list => Assert.NotEmpty(list));
+                }
+            }
+        }
+
+        /// <summary>
+        /// The patient list's index over the client's proxy of the hosted patient data service: a saved patient is counted
+        /// under the initial of its last name.
+        /// </summary>
+        [Fact]
+        public void ThePatientListsIndexCountsASavedPatientOverTheHostedService()
+        {
+            var patients = Proxy<ILegacyPatientDataService>("legacyPatientDataService");
+            var before = Proxy<IPatientDataService>("patientDataService").GetInitialLetterCount(false);
+            patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Ida", LastName = "Xylo", BirthDate = new DateTime(1970, 1, 2) });
+
+            var after = Proxy<IPatientDataService>("patientDataService").GetInitialLetterCount(true);
+            Assert.Equal((before.TryGetValue("X", out var count) ? count : 0) + 1, after["X"]);
+        }
+
         private T Proxy<T>(string name) where T : class => new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<T>(),
             new ServiceEndpoint(ContractDescription.GetContract(typeof(T)), new BasicHttpBinding(), new EndpointAddress(new Uri(_server.Services + name))));
 
