@@ -43,7 +43,7 @@ namespace Fenterix.Tests
             var descriptors = new MediaBaseDescriptorManager(new MediaBaseDescriptorDataService(new NHibernateDataRepository(torreTix, logger),
                 new NotificationManager(new NotificationRegistry(), receiver), new NotificationSendingManager(new StandaloneNotificationSender(receiver))), null, logger);
             foreach (var name in new[] { "Viewset.XRay2D.Intraoral.Bitewings", "Viewset.XRay2D.Intraoral.Anteriors" }.Where(name => descriptors.TryGetByLogicalName(name) == null))
-                descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel(name, MediaCategory.Image, MediaClassification.Dental, true, true, null, null, string.Empty));
+                descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel(name, MediaCategory.Scan, MediaClassification.Dental, true, true, null, null, string.Empty));
             var chunks = new ChunkService(new ChunkFileRepository(new VirtualStorage(new MediaShare(), new VirtualStorageLocationProvider(), logger)), logger);
             chunks.SaveViewsetTemplateConfiguration(new ViewsetTemplateConfiguration
             {

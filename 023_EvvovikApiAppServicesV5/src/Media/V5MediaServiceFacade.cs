@@ -541,7 +541,7 @@ namespace Evvovik.Api.AppServices.V5.Media
         [ActionName("RegisterRasterImageMediaDescriptor")]
         public HttpResponseMessage RegisterRasterImageMediaDescriptor(DescriptorRegistrationRequest request)
         {
-            return TryRegisterMediaDescriptor(MediaCategory.Image, request);
+            return TryRegisterMediaDescriptor(MediaCategory.RasterImage, request);
         }
 
         [HttpPost]

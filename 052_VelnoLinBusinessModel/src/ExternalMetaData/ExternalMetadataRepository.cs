@@ -99,7 +99,7 @@ namespace VelnoLin.Business.Model.ExternalMetaData
       {
          // Expects a path under the share. For example, share "D:\Media" and
          // "D:\Media\Metadata\a.txt" give "Metadata\a.txt".
-         return fullPath.Substring(_mediaSharePath.Length).TrimStart('\\');
+         return fullPath.Substring(_mediaSharePath.Length).TrimStart('\\', Path.DirectorySeparatorChar);
       }
 
       /// <summary>
@@ -123,8 +123,8 @@ namespace VelnoLin.Business.Model.ExternalMetaData
 
          metadataRootPath = Path.Combine(_mediaSharePath, metadataRootPath);
          // A trailing separator keeps the prefix match on whole folder names.
-         if (!metadataRootPath.EndsWith("\\"))
-            metadataRootPath += "\\";
+         if (!metadataRootPath.EndsWith(Path.DirectorySeparatorChar.ToString()))
+            metadataRootPath += Path.DirectorySeparatorChar;
 
          return metadataRootPath;
       }

@@ -58,7 +58,7 @@ namespace Evvovik.Api.AppServices.V1.Media
         }
 
         [HttpGet, Route, ActionName("Media")]
-        public HttpResponseMessage Get(string id, string containerHash, string format)
+        public HttpResponseMessage Get(string id, string containerHash, string format = null)
         {
             // Both id and containerHash must parse before the format is looked at; a failure in
             // either is reported without parsing format.

@@ -92,7 +92,7 @@ namespace Evvovik.Api.AppServices.V2.Media
         [Route("patient/{patientId}/media/{mediaId}_{containerHash}")]
         [ActionName("GetMediaOfPatient")]
         public HttpResponseMessage Get(Guid patientId, Guid mediaId, long containerHash,
-                                        [FromUri] MediaFormat format)
+                                        [FromUri] MediaFormat format = MediaFormat.preview)
         {
             // The media must be among the patient's summaries; otherwise the request gets a 404
             // even if the media exists.
@@ -110,7 +110,7 @@ namespace Evvovik.Api.AppServices.V2.Media
         [HttpGet]
         [Route("media/{mediaId}_{containerHash}")]
         [ActionName("GetMedia")]
-        public HttpResponseMessage Get(Guid mediaId, long containerHash, [FromUri] MediaFormat format)
+        public HttpResponseMessage Get(Guid mediaId, long containerHash, [FromUri] MediaFormat format = MediaFormat.preview)
         {
             return DoGet(false, mediaId, containerHash, format);
         }

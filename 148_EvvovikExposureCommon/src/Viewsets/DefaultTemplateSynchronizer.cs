@@ -63,7 +63,7 @@ namespace Evvovik.Exposure.Common.Viewsets
                 // icons.
                 if (mediaDescriptorModel == null)
                 {
-                    mediaDescriptorModel = _mediaBaseDescriptorManager.CreateMediaBaseDescriptorModel(template.AssociatedMediaDescriptorName, MediaCategory.Image, MediaClassification.Dental, true, true,
+                    mediaDescriptorModel = _mediaBaseDescriptorManager.CreateMediaBaseDescriptorModel(template.AssociatedMediaDescriptorName, MediaCategory.Scan, MediaClassification.Dental, true, true,
                        template.DescriptorLocalizations.Select(it => new MediaDescriptorLocalization(CultureInfo.GetCultureInfo(it.Culture), it.ShortName, it.VerboseName)).ToList(),
                        null, string.Empty);
                     _mediaBaseDescriptorManager.SaveMediaBaseDescriptorModel(mediaDescriptorModel);
