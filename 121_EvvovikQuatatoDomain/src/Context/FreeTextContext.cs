@@ -82,7 +82,7 @@ namespace Evvovik.Quatato.Domain.Context
 
     /// <summary>
     /// The state of a free text note in a scene: its rectangle, text, text size and mode, each raising its
-    /// event when it changes. (The note's drawing and the dragging of its corners belong to the Direct3D
+    /// event when it changes. (The note's frame and the dragging of its corners belong to the Direct3D
     /// engine, which is not rebuilt.)
     /// </summary>
     public class FreeTextContext
