@@ -189,5 +189,29 @@ namespace Fenterix.Tests
             var read = (MethodReference)store.Previous.Operand;
             Assert.Equal("InputTextInteractionFinishedEventArgs.get_NewText", read.DeclaringType.Name + "." + read.Name);
         }
+
+        /// <summary>
+        /// A free text note is placed where the click that starts its tool falls and its text is drawn: the scene model's
+        /// StartInteraction (called in the pre-create context) gives an interactor that waits for the click in that context
+        /// an action that sets the note's rectangle, and only then asks for the text; the note activates a label that the
+        /// engine's text renderer draws. (Its renderer priority is checked with the others in QuatatoTests.)
+        /// </summary>
+        [Fact]
+        public void AFreeTextNoteIsPlacedByTheClickThatStartsItAndDrawsItsText()
+        {
+            var note = ExaminationViewsTests.Library.GetType("Evvovik.Quatato.Visualization.SceneModelFreeText");
+            var start = note.Methods.Single(m => m.Name == "StartInteraction").Body.Instructions;
+            Assert.DoesNotContain(start, i => i.Operand is MethodReference m && m.Name == "RequestUserInput");
+            var placer = start.Where(i => i.OpCode == OpCodes.Newobj).Select(i => ((MethodReference)i.Operand).DeclaringType.Resolve())
+                .Single(t => ClientContainerTests.BaseTypes(t).Any(b => b.Name == "Interactor"));
+            Assert.Contains(ClientContainerTests.Calls(placer, m => m.Name == "get_PreCreateObjectContext"), i => true);
+            var click = ((MethodReference)start.Single(i => i.OpCode == OpCodes.Ldftn).Operand).Resolve().Body.Instructions
+                .Where(i => i.Operand is MethodReference).Select(i => ((MethodReference)i.Operand).Resolve()).ToList();
+            var place = click.FindIndex(m => m?.Body?.Instructions.Any(i => i.Operand is MethodReference r && r.Name == "set_Rectangle" && r.DeclaringType.Name == "FreeTextContext") == true);
+            Assert.InRange(place, 0, click.FindIndex(m => m.Name == "RequestUserInput"));
+
+            var activate = note.Methods.Single(m => m.Name == "OnActivate").Body.Instructions;
+            Assert.Contains(activate, i => i.Operand is MethodReference m && m.Name == "Activate" && i.Previous.Operand is FieldReference f && f.FieldType.Name == "SceneModelAnchoredText");
+        }
     }
 }
