@@ -50,7 +50,7 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Annotations
 
         public override string CurrentValue
         {
-            get { return _annotation.Length.ToString("F2") + " " + _annotation.LengthUnit?.LogicalUnit.ToDisplayText(); }
+            get { return (_annotation.Length * (_annotation.LengthUnit?.MappingFactor ?? 1)).ToString("F2") + " " + _annotation.LengthUnit?.LogicalUnit.ToDisplayText(); }
         }
 
         public override IFenterixUICommand ConfirmColorCommand
