@@ -27,8 +27,8 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The menu bar view model offers the global commands that the application registers as it initializes (help,
-        /// window mode, close; not its F1 key command) and the settings explorer's, which its controller registers later,
-        /// in their order, as its model's registered commands change. The commands hold a WPF brush, which stops them under
+        /// window mode, close; not its F1 key command) and the tools area's and the settings explorer's, which their
+        /// controllers register later, in their order, as its model's registered commands change. The commands hold a WPF brush, which stops them under
         /// Mono: what the application and the controller create, and what the view model reads of its model, are read
         /// from the library.
         /// </summary>
@@ -37,9 +37,10 @@ namespace Fenterix.Tests
         {
             var application = Library.GetType(typeof(Sidexis3GApp).FullName);
             var menu = Created(application.Methods.Single(m => m.Name == "RegisterAppStandardCommands"))
-                .Concat(Created(Library.GetType("Evvovik.SettingsExplorer.Client.SettingsExplorerController").Methods.Single(m => m.IsConstructor))).ToList();
+                .Concat(Created(Library.GetType("Evvovik.SettingsExplorer.Client.SettingsExplorerController").Methods.Single(m => m.IsConstructor)))
+                .Concat(Created(Library.GetType("Evvovik.ToolsArea.Client.ToolsAreaController").Methods.Single(m => m.Name == "CreateAndRegisterToolsAreaCommandAndButton"))).ToList();
             var key = Created(application.Methods.Single(m => m.Name == "CreateKeyCommands")).Single();
-            Assert.Equal(new[] { "HelpChoice", "SettingsExplorer", "Sidexis3GWindowModeToggle", "Sidexis3GCloseApp" }, menu.OrderBy(c => int.Parse(c.OrderHint)).Select(c => c.Key));
+            Assert.Equal(new[] { "HelpChoice", "ToolsArea", "SettingsExplorer", "Sidexis3GWindowModeToggle", "Sidexis3GCloseApp" }, menu.OrderBy(c => int.Parse(c.OrderHint)).Select(c => c.Key));
 
             var viewModel = Library.GetType(typeof(MenuBarViewModel).FullName);
             var code = viewModel.NestedTypes.Concat(new[] { viewModel }).SelectMany(t => t.Methods).Where(m => m.HasBody).SelectMany(m => m.Body.Instructions).ToList();
@@ -56,6 +57,48 @@ namespace Fenterix.Tests
             Assert.Equal("System.Guid System.Guid::Empty", (read.Previous.Operand as FieldReference)?.FullName);
             Assert.Contains(handler.Body.Instructions, i => (i.Operand as MethodReference)?.Name == "set_Commands");
             Assert.Contains(viewModel.Methods.Single(m => m.Name == "ModelChanged").Body.Instructions, i => i.OpCode == OpCodes.Call && i.Operand == handler);
+        }
+
+        /// <summary>
+        /// The help item of the menu also offers the about entries that the about dialog registrar collects (the product's,
+        /// a plug-in's through the shell registrar), again as they change; an entry's button hands it to the view model's
+        /// command, which opens the entry's control through the dialog service.
+        /// </summary>
+        [Fact]
+        public void TheMenuOffersTheAboutEntriesAndOpensTheirControlsThroughTheDialogService()
+        {
+            var help = ExaminationViewsTests.ModuleTemplates("Evvovik.Presentation.Sidexis3GApp.Sidexis3GAppPresentationModule")
+                .Single(t => (string)t.Attribute(XName.Get("Key", "http://schemas.microsoft.com/winfx/2006/xaml")) == "Sidexis_HelpMenuBarItem");
+            var about = help.Descendants(XName.Get("ItemsControl", Presentation)).Single(e => ((string)e.Attribute("ItemsSource")).Contains("AboutEntries"));
+            Assert.Equal("{Binding DataContext.AboutEntries, RelativeSource={RelativeSource AncestorType=UserControl}}", (string)about.Attribute("ItemsSource"));
+            Assert.Equal("{Binding DataContext.ShowAboutEntryCommand, RelativeSource={RelativeSource AncestorType=UserControl}}", (string)about.Attribute("Tag"));
+            var button = about.Descendants(XName.Get("Button", Presentation)).Single();
+            Assert.Equal("{Binding Tag, RelativeSource={RelativeSource AncestorType=ItemsControl}}", (string)button.Attribute("Command"));
+            Assert.Equal("{Binding}", (string)button.Attribute("CommandParameter"));
+            Assert.NotNull(Property("VelnoLin.Shell.Contracts.Dialog.DialogRegistration", Bound(button, "Content")));
+
+            var viewModel = Library.GetType(typeof(MenuBarViewModel).FullName);
+            var calls = viewModel.NestedTypes.Concat(new[] { viewModel }).SelectMany(t => t.Methods).Where(m => m.HasBody).SelectMany(m => m.Body.Instructions)
+                .Select(i => (i.Operand as MethodReference)?.FullName).Where(n => n != null).ToList();
+            Assert.Contains("System.Collections.Generic.IEnumerable`1<VelnoLin.Shell.Contracts.Dialog.DialogRegistration> VelnoLin.Shell.Contracts.Dialog.IAboutDialogRegistrar::get_Registrations()",
+                Assert.Single(viewModel.Properties, p => p.Name == "AboutEntries").GetMethod.Body.Instructions.Select(i => (i.Operand as MethodReference)?.FullName));
+            Assert.Contains("System.Void VelnoLin.Shell.Contracts.Dialog.IAboutDialogRegistrar::add_RegistrationsChanged(System.Action)", calls);
+            Assert.Contains(calls, c => c.StartsWith("VelnoLin.Shell.Contracts.Dialog.IDialog VelnoLin.Shell.Contracts.Dialog.IDialogService::CreateModalDialog("));
+            Assert.Contains("System.Windows.UIElement VelnoLin.Shell.Contracts.Dialog.DialogRegistration::get_DialogControl()", calls);
+            Assert.Contains("System.Void VelnoLin.Shell.Contracts.Dialog.IDialog::Show()", calls);
+            Assert.NotNull(Property(viewModel.FullName, "ShowAboutEntryCommand"));
+        }
+
+        /// <summary>
+        /// A menu command (settings, disabled while a patient is open; close) tells its buttons to ask again whether it can
+        /// run whenever WPF suggests a re-query, as the presentation layer's commands do: a patient opened or closed
+        /// enables or disables it without anyone raising its event.
+        /// </summary>
+        [Fact]
+        public void AMenuCommandsButtonsAskAgainAsWpfSuggests()
+        {
+            var add = Library.GetType("VelnoLin.Tools.Commands.FenterixCommand").Events.Single(e => e.Name == "CanExecuteChanged").AddMethod;
+            Assert.Contains(add.Body.Instructions, i => (i.Operand as MethodReference)?.FullName == "System.Void System.Windows.Input.CommandManager::add_RequerySuggested(System.EventHandler)");
         }
 
         /// <summary>
@@ -112,7 +155,7 @@ namespace Fenterix.Tests
                 }
             }
 
-            var help = templates["Sidexis_HelpMenuBarItem"].Descendants(XName.Get("ItemsControl", Presentation)).Single();
+            var help = templates["Sidexis_HelpMenuBarItem"].Descendants(XName.Get("ItemsControl", Presentation)).First();
             Assert.Equal("{Binding DataContext.HelpItems, RelativeSource={RelativeSource AncestorType=UserControl}}", (string)help.Attribute("ItemsSource"));
             Assert.NotNull(Property("Evvovik.Presentation.Sidexis3GApp.MenuBar.MenuBarViewModel", "HelpItems"));
             Assert.Equal("Command", Bound(help, "Tag"));

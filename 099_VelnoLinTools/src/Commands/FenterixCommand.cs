@@ -1,5 +1,6 @@
 using System;
 using System.Windows;
+using System.Windows.Input;
 using System.Windows.Media;
 using VelnoLin.Tools.Commands.Contracts;
 using VelnoLin.Tools.Context;
@@ -22,8 +23,17 @@ namespace VelnoLin.Tools.Commands
             _canExecuteMethod = canExecuteMethod;
         }
 
-        /// <inheritdoc />
-        public event EventHandler CanExecuteChanged;
+        private EventHandler _canExecuteChanged;
+
+        /// <summary>
+        /// Raised on <see cref="RaiseCanExecuteChangedEvent"/> and, as WPF's commands are, whenever WPF suggests a
+        /// re-query (a patient opened or closed by a click or a key), so bound buttons follow the can-execute delegate.
+        /// </summary>
+        public event EventHandler CanExecuteChanged
+        {
+            add { _canExecuteChanged += value; CommandManager.RequerySuggested += value; }
+            remove { _canExecuteChanged -= value; CommandManager.RequerySuggested -= value; }
+        }
 
         /// <inheritdoc />
         public event EventHandler<FenterixValueEventArgs<IFenterixCommandContext>> ExecutedEvent;
@@ -67,7 +77,7 @@ namespace VelnoLin.Tools.Commands
             if (dispatcher != null && !dispatcher.CheckAccess())
                 dispatcher.BeginInvoke(new Action(RaiseCanExecuteChangedEvent));
             else
-                CanExecuteChanged?.Invoke(this, EventArgs.Empty);
+                _canExecuteChanged?.Invoke(this, EventArgs.Empty);
         }
     }
 }
