@@ -31,6 +31,26 @@ namespace Fenterix.Tests
             .SelectMany(method => method.Body.Instructions).Where(i => i.OpCode.FlowControl == FlowControl.Call).ToList();
 
         /// <summary>
+        /// F1 in the settings explorer asks for the explorer's own help: its controller registers the F1 command under the
+        /// id of the view it shows (ISupportsHelp), and the shell's key handler looks the pressed shortcut up under the id
+        /// of a view around the focused element before it looks among the global commands.
+        /// </summary>
+        [Fact]
+        public void AShortcutRegisteredUnderAShownViewsIdRunsWhileThatViewIsShown()
+        {
+            var view = Library.GetType("Evvovik.SettingsExplorer.Client.SettingsExplorerView");
+            Assert.Contains(view.Interfaces, i => i.FullName == "VelnoLin.Shell.Contracts.Help.ISupportsHelp");
+            var register = Library.GetType("Evvovik.SettingsExplorer.Client.SettingsExplorerController").Methods.Single(m => m.Name == "RegisterHelpForSettings")
+                .Body.Instructions.Single(i => (i.Operand as MethodReference)?.Name == "RegisterCommand");
+            Assert.Equal("GetContentId", ((MethodReference)register.Previous.Operand).Name);
+
+            var keyDown = Library.GetType("VelnoLin.Presentation.Shell.Shell").Methods.Single(m => m.Name == "OnPreviewKeyDown").Body.Instructions;
+            var id = keyDown.Single(i => (i.Operand as MethodReference)?.FullName == "System.Guid VelnoLin.Shell.Contracts.Help.ISupportsHelp::GetContentId()");
+            Assert.Equal("GetCommandByShortcut", (id.Next.Operand as MethodReference)?.Name);
+            Assert.True(keyDown.IndexOf(id) < keyDown.IndexOf(keyDown.Single(i => i.OpCode == OpCodes.Ldsfld && ((FieldReference)i.Operand).FullName == "System.Guid System.Guid::Empty")));
+        }
+
+        /// <summary>
         /// Each category that the library hands to a layoutable view (a LayoutableView it constructs, or one that the
         /// layout manager creates), where the class that names the category, or one whose method returns that view,
         /// registers views with the layout manager, has a region in the shell or in a view (a screen's: the Workspace

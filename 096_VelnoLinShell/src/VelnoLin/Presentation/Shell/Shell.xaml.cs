@@ -10,6 +10,7 @@ using System.Windows.Media;
 using VelnoLin.Presentation.Common;
 using VelnoLin.Presentation.Shell.Contracts;
 using VelnoLin.Presentation.Shell.Contracts.Events;
+using VelnoLin.Shell.Contracts.Help;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Shell.Docking;
 using VelnoLin.Tools.Commands;
@@ -107,11 +108,16 @@ namespace VelnoLin.Presentation.Shell
         }
 
         /// <summary>
-        /// Runs the global command registered for the pressed shortcut, if it can run now.
+        /// Runs the command registered for the pressed shortcut, if it can run now: the one of the innermost shown view
+        /// around the focused element that registers commands under its id (ISupportsHelp), else the global one.
         /// </summary>
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            IFenterixCommand command = _commandManager.GetCommandByShortcut(GetShortcutFromKeyEventArgs(e), Guid.Empty);
+            var shortcut = GetShortcutFromKeyEventArgs(e);
+            IFenterixCommand command = null;
+            for (var element = e.OriginalSource as Visual; element != null && command == null; element = VisualTreeHelper.GetParent(element) as Visual)
+                command = element is ISupportsHelp view ? _commandManager.GetCommandByShortcut(shortcut, view.GetContentId()) : null;
+            command = command ?? _commandManager.GetCommandByShortcut(shortcut, Guid.Empty);
             if (command != null && command.CanExecute(null))
             {
                 command.Execute(null);
