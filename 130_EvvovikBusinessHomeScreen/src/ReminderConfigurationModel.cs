@@ -107,7 +107,7 @@ namespace Evvovik.Business.HomeScreen
 
     /// <summary>
     /// Ensures the three keyed reminders exist and carry names in the current language, storing
-    /// only when something changed. No notification is sent here.
+    /// only when something changed, and then informs clients (the home screen shown before this).
     /// </summary>
     public void AddNeededRemindersIfNecessary()
     {
@@ -216,6 +216,7 @@ namespace Evvovik.Business.HomeScreen
         };
         // Save
         _fenterixConfiguration.StoreGlobalConfigurationFor(reminderConfiguration);
+        _notificationClient.Inform(new ReminderUpdatedNotification(_notificationClient.ClientGuid));
       }
     }
 

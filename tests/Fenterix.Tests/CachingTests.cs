@@ -6,8 +6,9 @@ namespace Fenterix.Tests
 {
     public class CachingTests
     {
-        private sealed class Configuration
+        public sealed class Configuration
         {
+            public string Name { get; set; }
         }
 
         [Fact]
@@ -31,15 +32,15 @@ namespace Fenterix.Tests
         public void AValueIsStoredAgainOnlyWhenItsHashChanged()
         {
             var cache = new CachingHelper<object>();
-            var first = new Configuration();
-            var second = new Configuration();
+            var first = new Configuration { Name = "first" };
+            var second = new Configuration { Name = "second" };
 
             Assert.True(cache.SetCacheItem("Global/Legacy", "hash-1", first));
             Assert.False(cache.SetCacheItem("Global/Legacy", "hash-1", second));
-            Assert.Same(first, cache.GetCacheItem<Configuration>("Global/Legacy").ResultValue);
+            Assert.Equal("first", cache.GetCacheItem<Configuration>("Global/Legacy").ResultValue.Name);
 
             Assert.True(cache.SetCacheItem("Global/Legacy", "hash-2", second));
-            Assert.Same(second, cache.GetCacheItem<Configuration>("Global/Legacy").ResultValue);
+            Assert.Equal("second", cache.GetCacheItem<Configuration>("Global/Legacy").ResultValue.Name);
         }
 
         [Fact]

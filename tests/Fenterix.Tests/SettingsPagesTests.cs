@@ -6,6 +6,8 @@ using System.Reflection;
 using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
+using Evvovik.Business.HomeScreen;
+using Evvovik.Business.Sidexis3GApp.Contracts.Settings;
 using Evvovik.Business.SiteManagement;
 using Evvovik.Business.SiteManagement.Contracts;
 using Evvovik.Presentation.Export;
@@ -17,13 +19,18 @@ using Evvovik.RawDataEraser.Client;
 using Evvovik.RawDataEraser.Client.ViewInterfaces;
 using Evvovik.RawDataEraser.ServiceContracts;
 using Evvovik.RawDataEraser.ServiceImplementation;
+using Evvovik.Sidexis.Business.Common.Configuration;
+using Evvovik.Sidexis.Business.Common.Contracts.Configuration.Reminder;
 using Evvovik.Sidexis.Client;
+using Sidexis3G.Settings;
+using VelnoLin.Api.NotificationService.V1;
 using Microsoft.Win32;
 using Mono.Cecil;
 using VelnoLin.Business.Model.Configuration;
 using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Business.SiteManagement.Contracts;
 using VelnoLin.Business.UserManagement.Contracts;
+using VelnoLin.Data.Dto;
 using VelnoLin.Data.Management.File;
 using VelnoLin.Data.Services.Base;
 using VelnoLin.Fundamentals.CachingBehavior;
@@ -227,6 +234,101 @@ namespace Fenterix.Tests
             Assert.Equal("OnEdited", (string)editor.Attribute("Binding.SourceUpdated"));
             Assert.All(editor.Elements().SelectMany(e => e.Attributes()).Where(a => a.Value.StartsWith("{Binding")), a => Assert.Contains("NotifyOnSourceUpdated=True", a.Value));
             Assert.NotEmpty(ClientContainerTests.Calls(Library.GetType("Evvovik.Presentation.HomeScreen.ReminderConfigurationView"), m => m.Name == "set_IsModified"));
+        }
+
+        /// <summary>
+        /// A reminder edited on the reminder page and cancelled (the explorer's Cancel reloads the page) is gone after the
+        /// reload, and the page's next save stores the stored name, not the edit.
+        /// </summary>
+        [Fact]
+        public void AReminderEditCancelledOnItsPageIsGoneAndNotStored()
+        {
+            _ = MediaLayerTests.MediaShareFolder.Value;
+            var (page, _) = ReminderPage();
+            page.ReminderList.Clear();
+            page.AddReminder(new Reminder { Key = "Calibration", Name = "Calibration", ReminderDate = DateTime.Today });
+            page.SaveConfiguration();
+
+            page.ReminderList.Single(r => r.Key == "Calibration").Name = "Edited";
+            typeof(ReminderConfigurationModel).GetMethod("LoadConfiguration", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+            Assert.Equal("Calibration", page.ReminderList.Single(r => r.Key == "Calibration").Name);
+
+            page.SaveConfiguration();
+            Assert.Equal("Calibration", Configuration().LoadGlobalConfigurationFor<ReminderConfiguration>().ReminderCollection.Single(r => r.Key == "Calibration").Name);
+        }
+
+        /// <summary>
+        /// On a first start (no reminder stored) the home screen module's start-up stores the three default reminders and
+        /// tells the clients, whose home screen (shown before) then reads them.
+        /// </summary>
+        [Fact]
+        public void AFirstStartStoresTheDefaultRemindersAndTellsTheHomeScreen()
+        {
+            _ = MediaLayerTests.MediaShareFolder.Value;
+            Configuration().StoreGlobalConfigurationFor(new ReminderConfiguration());
+            var (page, informed) = ReminderPage();
+
+            page.AddNeededRemindersIfNecessary();
+
+            Assert.Equal(new[] { "ConstancyTest", "DataBackup", "MonitorConstancy" },
+                Configuration().LoadGlobalConfigurationFor<ReminderConfiguration>().ReminderCollection.Select(r => r.Key).OrderBy(k => k));
+            Assert.IsType<ReminderUpdatedNotification>(Assert.Single(informed));
+        }
+
+        /// <summary>
+        /// A user edited on the user page (its model writes into the user record that the user manager hands out) and not
+        /// saved is gone when the manager lists the users again.
+        /// </summary>
+        [Fact]
+        public void AnUnsavedUserEditIsGoneWhenTheUsersAreListedAgain()
+        {
+            var layer = new PatientLayer();
+            var role = layer.RoleDataService.GetAll().FirstOrDefault(r => r.RoleName == "Doctor")
+                ?? layer.RoleDataService.Save(new RoleDto { Guid = Guid.NewGuid(), RoleName = "Doctor", IsVisible = true });
+            var stored = layer.UserDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Ada", LastName = "Byron", IsActive = true, IsVisible = true, Roles = new[] { role } });
+
+            layer.UserManager.GetAllUsers().Single(user => user.Guid == stored.Guid).LastName = "Edited";
+
+            Assert.Equal("Byron", layer.UserManager.GetAllUsers().Single(user => user.Guid == stored.Guid).LastName);
+        }
+
+        /// <summary>
+        /// The presentation page's projection box binds CephProjectionType before the layout manager gives the page's
+        /// view model its model; the view model tells of it as the model is set, so the box shows the stored type.
+        /// </summary>
+        [Fact]
+        public void ThePresentationPageShowsTheStoredCephProjection()
+        {
+            var page = new PresentationSettingsConfigViewModel();
+            var told = new System.Collections.Generic.List<string>();
+            page.PropertyChanged += (_, e) => told.Add(e.PropertyName);
+
+            page.Model = TiltHeadTests.StandIn<IPresentationSettingsConfigModel>(call => CephProjectionType.AP);
+
+            Assert.Contains(nameof(page.CephProjectionType), told);
+            Assert.Equal(CephProjectionType.AP, page.CephProjectionType);
+        }
+
+        /// <summary>
+        /// The reminder page's model over a configuration of the share, without the settings section (a WPF type) that its
+        /// constructor adds it to, loaded as its constructor loads it; and what it informs the clients of.
+        /// </summary>
+        private static (ReminderConfigurationModel Page, System.Collections.Generic.List<object> Informed) ReminderPage()
+        {
+            var informed = new System.Collections.Generic.List<object>();
+            var page = (ReminderConfigurationModel)FormatterServices.GetUninitializedObject(typeof(ReminderConfigurationModel));
+            var changed = typeof(VelnoLin.Tools.Types.NotifyPropertyChangedBase).GetField("_propertyChanged", BindingFlags.NonPublic | BindingFlags.Instance);
+            changed.SetValue(page, changed.FieldType.GetProperty("Empty").GetValue(null));
+            typeof(ReminderConfigurationModel).GetField("_fenterixConfiguration", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, Configuration());
+            typeof(ReminderConfigurationModel).GetField("_notificationClient", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page,
+                TiltHeadTests.StandIn<INotificationClient>(call =>
+                {
+                    if (call.MethodName == nameof(INotificationClient.Inform))
+                        informed.Add(call.Args[0]);
+                    return call.MethodName == "get_ClientGuid" ? (object)Guid.Empty : null;
+                }));
+            typeof(ReminderConfigurationModel).GetMethod("LoadConfiguration", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, null);
+            return (page, informed);
         }
 
         /// <summary>

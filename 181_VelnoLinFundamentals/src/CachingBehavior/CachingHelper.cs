@@ -2,12 +2,16 @@ namespace VelnoLin.Fundamentals.CachingBehavior
 {
     using System;
     using System.Collections.Concurrent;
+    using System.IO;
     using System.Linq;
     using System.Runtime.Caching;
+    using System.Runtime.Serialization;
+    using System.Xml.Serialization;
 
     /// <summary>
     /// The cache of one owner: each instance holds its own entries, which stay until they are
-    /// cleared.
+    /// cleared. It keeps a copy of what is set and hands out a copy of it, so an edit of what a
+    /// caller holds (a settings page's) stays out of the cache until it is set again.
     /// </summary>
     public class CachingHelper<TBase> : ICachingHelper<TBase> where TBase : class
     {
@@ -16,7 +20,7 @@ namespace VelnoLin.Fundamentals.CachingBehavior
         public CacheGetResult<T> GetCacheItem<T>(string key) where T : class, TBase
         {
             if (_entries.TryGetValue(key, out var entry) && (entry.Value == null || entry.Value is T))
-                return new CacheGetResult<T>(true, (T)entry.Value);
+                return new CacheGetResult<T>(true, (T)CachingHelper.Copy(entry.Value));
 
             return new CacheGetResult<T>(false, null);
         }
@@ -63,7 +67,7 @@ namespace VelnoLin.Fundamentals.CachingBehavior
         {
             public Entry(object value, string hash)
             {
-                Value = value;
+                Value = CachingHelper.Copy(value);
                 Hash = hash;
             }
 
@@ -75,7 +79,7 @@ namespace VelnoLin.Fundamentals.CachingBehavior
 
     /// <summary>
     /// The process-wide cache for results that may be served for a while: an entry lives for the
-    /// duration it was stored with.
+    /// duration it was stored with. Like the owners' caches it keeps and hands out copies.
     /// </summary>
     public static class CachingHelper
     {
@@ -89,7 +93,7 @@ namespace VelnoLin.Fundamentals.CachingBehavior
         public static T EnforceCacheItem<T>(string key, Func<T> valueFactory, TimeSpan duration, bool slidingExpiration)
         {
             if (Cache.Get(key) is T cached)
-                return cached;
+                return (T)Copy(cached);
 
             var value = valueFactory();
             if (value != null)
@@ -97,10 +101,39 @@ namespace VelnoLin.Fundamentals.CachingBehavior
                 var policy = slidingExpiration
                     ? new CacheItemPolicy { SlidingExpiration = duration }
                     : new CacheItemPolicy { AbsoluteExpiration = DateTimeOffset.Now.Add(duration) };
-                Cache.Set(key, value, policy);
+                Cache.Set(key, Copy(value), policy);
             }
 
             return value;
+        }
+
+        /// <summary>
+        /// A copy written and read by the value's serializer: a data contract (the data services' records, or a list or
+        /// array of them) by the DataContractSerializer, anything else (a configuration) by the XmlSerializer that
+        /// stores it. An empty array holds nothing to edit and may stand as a marker, so it is the value itself.
+        /// </summary>
+        internal static object Copy(object value)
+        {
+            if (value == null || value is Array array && array.Length == 0)
+                return value;
+
+            var type = value.GetType();
+            using (var stream = new MemoryStream())
+            {
+                var item = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : type;
+                if (item.IsDefined(typeof(DataContractAttribute), false))
+                {
+                    var contract = new DataContractSerializer(type);
+                    contract.WriteObject(stream, value);
+                    stream.Position = 0;
+                    return contract.ReadObject(stream);
+                }
+
+                var xml = new XmlSerializer(type);
+                xml.Serialize(stream, value);
+                stream.Position = 0;
+                return xml.Deserialize(stream);
+            }
         }
 
         public static void ClearAllCacheItemsStartingWith(string keyPrefix)

@@ -27,12 +27,13 @@ namespace Sidexis3G.Settings
                 Assertion.NotNull(value, () => value);
 
                 _model = value;
+                // A view binds before its view model gets the model, so it reads the stored type now.
+                RaisePropertyChanged<CephProjectionType>(() => CephProjectionType);
             }
         }
 
         /// <summary>
-        /// Passes straight through to the model and raises no change notification, so bound views
-        /// only see the value they wrote themselves.
+        /// Passes straight through to the model; the Model setter tells of it once the model is set.
         /// </summary>
         public CephProjectionType CephProjectionType
         {
