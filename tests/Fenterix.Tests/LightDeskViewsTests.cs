@@ -171,6 +171,44 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The light desk's open-media widget (160) shows 081's control over its view model's phases: the control's style
+        /// sets its tab templates to those that its theme holds under the control's keys (a phase by its name; its
+        /// workspaces in the panel of its key, each by the workspace template: a button bound to the workspace's members),
+        /// and the control opens the workspace whose button in the selected tab is clicked, before it reports the click.
+        /// </summary>
+        [Fact]
+        public void TheOpenMediaControlOffersEachPhasesWorkspacesAndOpensTheClickedOne()
+        {
+            var widget = Load("160_EvvovikPresentationMediaDisplay/src/Widgets/OpenMediaWidget/OpenMediaWidgetView.xaml").Elements().Single();
+            Assert.Equal("OpenMediaViewModel", Path((string)widget.Attribute("ViewModel")));
+            Assert.Empty(Unbound(widget, Type("Evvovik.Presentation.MediaDisplay.Widgets.OpenMediaWidget.OpenMediaWidgetViewModel")));
+
+            const string controls = "VelnoLin.Presentation.Controls.OpenMedia.";
+            string Key(string value) => Regex.Match(value ?? "", @"OpenMediaControlResourceKeys\.(\w+)\}\}?$").Groups[1].Value;
+            var dictionary = Load("081_VelnoLinPresentationControls/src/Themes/Generic.xaml");
+            var held = dictionary.Elements().Where(e => Key((string)e.Attribute(XName.Get("Key", Xaml))).Length > 0).ToDictionary(e => Key((string)e.Attribute(XName.Get("Key", Xaml))));
+            Assert.Equal(Type(controls + "OpenMediaControlResourceKeys").Resolve().Fields.Select(f => f.Name).OrderBy(n => n), held.Keys.OrderBy(n => n));
+            var style = dictionary.Elements(XName.Get("Style", Presentation)).Single(s => ((string)s.Attribute("TargetType")).EndsWith(":OpenMediaControl}"));
+            var setters = style.Elements(XName.Get("Setter", Presentation)).ToDictionary(s => (string)s.Attribute("Property"), s => Key((string)s.Attribute("Value")));
+            Assert.Equal(new[] { "TabHeaderTemplateKey", "TabContentTemplateKey" }, new[] { setters["TabHeaderTemplate"], setters["TabContentTemplate"] });
+
+            Assert.NotEmpty(Paths(held["TabHeaderTemplateKey"]));
+            Assert.Empty(Unbound(held["TabHeaderTemplateKey"], Type(controls + "OpenMediaPhaseViewModel")));
+            var workspaces = held["TabContentTemplateKey"].Elements().Single();
+            Assert.Equal("NewWorkspaces", Path((string)workspaces.Attribute("ItemsSource")));
+            Assert.Equal(new[] { "TabContentPanelKey", "WorkspaceTemplateKey" }, new[] { Key((string)workspaces.Attribute("ItemsPanel")), Key((string)workspaces.Attribute("ItemTemplate")) });
+            var workspace = Type(controls + "WorkspaceViewModel");
+            var button = held["WorkspaceTemplateKey"].Elements().Single();
+            Assert.Equal(new[] { "Button", "IsEnabled" }, new[] { button.Name.LocalName, Path((string)button.Attribute("IsEnabled")) });
+            Assert.Empty(new[] { "Name", "IconResourceKey", "ToolTip", "DisabledToolTip" }.Except(button.DescendantsAndSelf().SelectMany(e => e.Attributes()).Select(a => Path(a.Value))));
+            Assert.Empty(Unbound(held["WorkspaceTemplateKey"], workspace).Concat(Unbound(button.Descendants(XName.Get("Style", Presentation)).Single(), workspace)));
+
+            var clicked = Type(controls + "OpenMediaControl").Resolve().Methods.Single(m => m.Name == "OnHandleButtonClicked").Body.Instructions
+                .Select(i => i.Operand as MethodReference).Where(m => m != null).Select(m => m.DeclaringType.Name + "." + m.Name).ToList();
+            Assert.InRange(clicked.IndexOf("WorkspaceViewModel.Open"), 0, clicked.IndexOf("UIElement.RaiseEvent"));
+        }
+
+        /// <summary>
         /// The layout manager (096) calls OnRegistered, where a view takes the keyboard focus for its desk's commands, only
         /// on views that are IRegistrationAware: the light desk's and the 3D workspace's views are.
         /// </summary>
@@ -185,7 +223,9 @@ namespace Fenterix.Tests
         /// <summary>
         /// The diagnosis panel (155) shows its text snippet buttons, and the finding chosen in its list is the view model's
         /// selection, which a double click restores and whose edits the view model saves; no binding of the panel writes
-        /// back into a property of the view model that has no setter (WPF throws when such a binding starts).
+        /// back into a property of the view model that has no setter (WPF throws when such a binding starts), nor one of
+        /// its cells into the finding's; a finding's delete button gets the panel's command, and the odontogram shows and
+        /// takes the selected finding's teeth.
         /// </summary>
         [Fact]
         public void TheDiagnosisPanelShowsItsSnippetsAndTakesTheChosenFinding()
@@ -201,6 +241,31 @@ namespace Fenterix.Tests
             var twoWay = grid.Attributes().Concat(view.Descendants(XName.Get("ComboBox", Presentation)).Single().Attributes())
                 .Where(a => a.Name.LocalName.StartsWith("Selected") || a.Value.Contains("Mode=TwoWay")).Select(a => Path(a.Value));
             Assert.Empty(twoWay.Where(p => Property(viewModel, p).SetMethod == null));
+
+            // The cells show and edit a finding: no cell template binds what the finding lacks (but the marker's one-way
+            // Finding.MatchesCurrentXFinding, which no finding model has: a binding error that leaves the marker shown), nor
+            // writes back (a text box's text binds two-way unless told otherwise) into a property of it without a setter.
+            var finding = Type("Evvovik.Presentation.Diagnosis.FindingViewModel");
+            var cells = grid.Descendants(XName.Get("DataTemplate", Presentation)).ToList();
+            Assert.Empty(cells.SelectMany(c => Unbound(c, finding)).Except(new[] { "Finding.MatchesCurrentXFinding" }));
+            var edited = cells.SelectMany(c => c.Descendants(XName.Get("TextBox", Presentation))).Select(t => (string)t.Attribute("Text")).ToList();
+            Assert.NotEmpty(edited);
+            Assert.Empty(edited.Where(b => !Regex.IsMatch(b, @"Mode=One(Way|Time)\b")).Where(b => Property(finding, Path(b)).SetMethod == null));
+
+            // The delete button takes the panel's command from the nearest ancestor of the type that it names: the panel is one.
+            var delete = Regex.Match((string)cells.SelectMany(c => c.Descendants(XName.Get("Button", Presentation))).Single().Attribute("Command"),
+                @"^\{Binding DataContext\.(\w+),\s*RelativeSource=\{RelativeSource FindAncestor,\s*AncestorType=(\w+)\}\}$");
+            Assert.NotNull(Property(viewModel, delete.Groups[1].Value));
+            var panel = new List<string>();
+            for (TypeReference t = Type("Evvovik.Presentation.Diagnosis.DiagnosisView"); t != null; t = t.Scope == ExaminationViewsTests.Library ? t.Resolve().BaseType : null)
+                panel.Add(t.FullName);
+            Assert.Contains("System.Windows.Controls." + delete.Groups[2].Value, panel);
+
+            // The odontogram's teeth are the selected finding's regions, whose change the finding stores.
+            var regions = Path((string)Named(view, "Odontogram").Attribute("SelectedRegions"));
+            Assert.StartsWith("SelectedItem.", regions);
+            Assert.Equal(Property(Type("VelnoLin.Presentation.Controls.Odontogram.Odontogram"), "SelectedRegions").PropertyType.FullName,
+                regions.Split('.').Aggregate(viewModel, (t, p) => Property(t, p)?.PropertyType)?.FullName);
         }
 
         /// <summary>

@@ -156,6 +156,8 @@ namespace VelnoLin.Presentation.Controls.OpenMedia
 			// selected tab's data context, so clicks in the header or in other tabs are ignored.
 			if (parent.DataContext != container.DataContext) return;
 
+			// The clicked workspace's button opens the selected media in it.
+			(buttonBase.DataContext as WorkspaceViewModel)?.Open();
 			var routedEventArgs = new RoutedEventArgs(WorkSpaceSelectedEvent, this);
 			RaiseEvent(routedEventArgs);
 		}

@@ -11,7 +11,7 @@ namespace VelnoLin.Shell.Layout
     /// live in a <see cref="DockableViewConfiguration"/> per view id: restored from the layout when
     /// the view is registered, written to the station-specific layout when it is saved.
     /// </summary>
-    public abstract class DockAbleView : ContentControl, IDockAbleViewCharacteristics, INotifyPropertyChanged
+    public abstract class DockAbleView : UserControl, IDockAbleViewCharacteristics, INotifyPropertyChanged
     {
         private DockableViewConfiguration _config;
 
