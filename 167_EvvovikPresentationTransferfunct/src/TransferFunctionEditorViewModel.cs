@@ -96,6 +96,10 @@ namespace Evvovik.Presentation.Transferfunction
                 // set.
                 CancelCommand = _model == null ? null : new FenterixUICommand(o => _model.Cancel());
                 ConfirmCommand = _model == null ? null : new FenterixUICommand(o => _model.Confirm());
+                // The bone shift's range and value read through the model: the view bound them before it was set.
+                RaisePropertyChanged(() => BoneShiftMinValue);
+                RaisePropertyChanged(() => BoneShiftMaxValue);
+                RaisePropertyChanged(() => BoneValueShift);
                 // Initialisation runs on a worker task, so the presets load after the setter
                 // returns.
                 Task.Factory.StartNew(InitViewModel);

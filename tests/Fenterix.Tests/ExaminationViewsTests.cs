@@ -197,6 +197,47 @@ namespace Fenterix.Tests
             return (tab, view, Library.GetType(TypeOf(shown)), template == null ? null : DataType(template));
         }
 
+        /// <summary>
+        /// The 3D desk's frame menu item "Show inspection window" toggles the panorama inspector's visibility: the Galaxis
+        /// layout's template shows the inspector's view over the inspectable panorama (in its cell, after it) with the
+        /// inspector's view model as its DataContext, and the view shows and hides by that view model's visibility.
+        /// </summary>
+        [Fact]
+        public void TheGalaxisLayoutShowsThePanoramaInspectorOverThePanoramaByItsVisibility()
+        {
+            var layout = Library.GetType("Evvovik.Presentation.Imaging3D.Layouts.GalaxisLayoutViewModel");
+            var cells = ModuleTemplates("Evvovik.Presentation.Imaging3D.Imaging3DModule").Single(t => DataType(t) == layout.FullName).Elements().Single().Elements().ToList();
+            var inspector = cells.Single(e => TypeOf(e) == "Evvovik.Presentation.Imaging3D.PanoramaInspectorView");
+            var panorama = cells.Single(e => (string)e.Attribute("Content") == "{Binding InspectablePanoramaVolume}");
+            string Cell(XElement e) => string.Join(",", new[] { "Grid.Row", "Grid.Column", "Grid.RowSpan", "Grid.ColumnSpan" }.Select(a => (string)e.Attribute(a)));
+            Assert.Equal(Cell(panorama), Cell(inspector));
+            Assert.True(cells.IndexOf(inspector) > cells.IndexOf(panorama));
+            var viewModel = LightDeskViewsTests.Path((string)inspector.Attribute("DataContext"))?.Split('.')
+                .Aggregate((TypeReference)layout, (t, p) => LightDeskViewsTests.Property(t, p)?.PropertyType);
+            Assert.Equal("Evvovik.Presentation.Imaging3D.Contracts.IPanoramaInspectorViewModel", viewModel?.FullName);
+            var view = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "158_EvvovikPresentationImaging3D/src/PanoramaInspectorView.xaml")).Root;
+            Assert.Equal("Visibility", LightDeskViewsTests.Path((string)view.Attribute("Visibility")));
+            Assert.Equal("System.Windows.Visibility", LightDeskViewsTests.Property(viewModel, "Visibility").PropertyType.FullName);
+        }
+
+        /// <summary>
+        /// The transfer function editor's bone-shift slider spans its frame's range: the layout manager sets the view's
+        /// DataContext before the view model's model, through which the range and the shift read, so the slider's
+        /// bindings follow the change that the model's setter tells of for each of them.
+        /// </summary>
+        [Fact]
+        public void TheBoneShiftSliderTakesItsRangeOnceTheEditorsModelIsSet()
+        {
+            var slider = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "167_EvvovikPresentationTransferfunct/src/TransferFunctionEditorView.xaml")).Root
+                .Descendants(XName.Get("Slider", Presentation)).Single();
+            var bindings = new[] { "Minimum", "Maximum", "Value" }.Select(a => (string)slider.Attribute(a)).ToList();
+            Assert.DoesNotContain(bindings, b => b.Contains("OneTime"));
+            var setter = Library.GetType("Evvovik.Presentation.Transferfunction.TransferFunctionEditorViewModel").Methods.Single(m => m.Name == "set_Model").Body.Instructions;
+            var stored = setter.First(i => i.OpCode == OpCodes.Stsfld).Offset;
+            var told = setter.Where(i => i.OpCode == OpCodes.Ldtoken && i.Offset > stored).Select(i => (i.Operand as MethodReference)?.Name);
+            Assert.Empty(bindings.Select(b => "get_" + LightDeskViewsTests.Path(b)).Except(told));
+        }
+
         /// <summary>The full name of the type that a XAML element of a clr-namespace names.</summary>
         private static string TypeOf(XElement element) =>
             element.Name.NamespaceName.StartsWith("clr-namespace:") ? element.Name.NamespaceName.Substring("clr-namespace:".Length).Split(';')[0] + "." + element.Name.LocalName : null;
