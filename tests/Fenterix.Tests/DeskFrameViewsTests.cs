@@ -93,6 +93,8 @@ namespace Fenterix.Tests
                 Assert.Contains(constructor.Body.Instructions, i => (i.Operand as Mono.Cecil.MethodReference)?.Name == "set_CheckedStateText"));
             var refresh = Type("VelnoLin.Presentation.Common.Contracts.ContextMenu.ContextMenuConfig").Resolve().Methods.Single(m => m.Name == "RefreshItems");
             Assert.Contains(refresh.Body.Instructions, i => (i.Operand as Mono.Cecil.MethodReference)?.Name == "TriggerUpdate");
+            // The separator shown between categories has no command, so TriggerUpdate would throw on it: it is passed by.
+            Assert.Contains(refresh.Body.Instructions, i => (i.Operand as Mono.Cecil.MethodReference)?.Name == "get_IsSeparator");
             var triggerUpdate = Type("VelnoLin.Presentation.Common.Contracts.ContextMenu.ContextMenuItem").Resolve().Methods.Single(m => m.Name == "TriggerUpdate");
             Assert.Contains(triggerUpdate.Body.Instructions, i => (i.Operand as string) == "IsChecked");
         }

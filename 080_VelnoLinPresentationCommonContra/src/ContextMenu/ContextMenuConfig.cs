@@ -20,9 +20,10 @@ namespace VelnoLin.Presentation.Common.Contracts.ContextMenu
             // Refreshes the item states. SynchronizedItemsBehavior calls this each time the menu
             // opens.
             Children.UpdateVisualChildren();
-            // A shown item's check state is read anew as well.
+            // A shown item's check state is read anew as well (the separators between categories have no command).
             foreach (var item in System.Linq.Enumerable.ToList(Children))
-                item.TriggerUpdate();
+                if (!item.IsSeparator)
+                    item.TriggerUpdate();
         }
     }
 }
