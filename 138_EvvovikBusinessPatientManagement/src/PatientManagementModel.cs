@@ -15,7 +15,6 @@ using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Contracts;
-using VelnoLin.Fundamentals.Contracts;
 using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Presentation.PatientManagement;
@@ -448,9 +447,10 @@ namespace Evvovik.Business.PatientManagement
             editModel.BirthDate.Set(patientInfo.BirthDate);
             editModel.CardId.Set(patientInfo.CardId);
             editModel.IsCardIdExternal.Set(patientInfo.IsCardIdExternal);
-            IPatientModel created = null;
-            StoreUnlessDuplicate(() => created = _patientManager.CreateOrUpdate(editModel));
-            return created;
+            // The patient manager's check refuses a duplicate patient, or a card id that another holds: the save tells it as the duplicate.
+            if (!_patientManager.CanCreateOrUpdate(editModel, out var impediments) && (impediments.Contains(BasicPatientManagementImpediments.PatientDuplicated) || impediments.Contains(BasicPatientManagementImpediments.PatientCardIdNotUnique)))
+                throw new FenterixDuplicateDataException(Resources.PatientWithSameDataAlreadyExists);
+            return _patientManager.CreateOrUpdate(editModel);
         }
 
         /// <summary>
@@ -458,24 +458,7 @@ namespace Evvovik.Business.PatientManagement
         /// </summary>
         private void SavePatientModel(IPatientModel patient)
         {
-            StoreUnlessDuplicate(() => _patientManager.SaveOverStoredRecord(_userManager, patient));
-        }
-
-        /// <summary>
-        /// Runs a store through the patient manager, whose refusal of a duplicate patient (or of a card id that another
-        /// patient holds) is thrown as the duplicate that the save tells the user of.
-        /// </summary>
-        private static void StoreUnlessDuplicate(Action store)
-        {
-            try
-            {
-                store();
-            }
-            catch (ImpedimentException refused) when (refused.Impediments.Contains(BasicPatientManagementImpediments.PatientDuplicated)
-                || refused.Impediments.Contains(BasicPatientManagementImpediments.PatientCardIdNotUnique))
-            {
-                throw new FenterixDuplicateDataException(Resources.PatientWithSameDataAlreadyExists, refused);
-            }
+            _patientManager.SaveOverStoredRecord(_userManager, patient);
         }
 
         public IPatientListPresentationItem GetNewPatientListModel()
