@@ -224,7 +224,7 @@ namespace Evvovik.Business.VolumeAdjustment
             }
 
             // ToList makes a copy so that views can be unregistered while iterating.
-            foreach (var layoutableView in _layoutManager.GetRegisteredViewsByCategory(ContextCategory.VolumeGeneration)
+            foreach (var layoutableView in _layoutManager.GetRegisteredViewsByCategory(ContextCategory.PanoramaExam)
                 .ToList()
                 .Where(v => v.View is IVolumeAdjustmentScreenView))
             {

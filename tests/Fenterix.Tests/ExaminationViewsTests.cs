@@ -150,6 +150,26 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// Confirming or cancelling the volume adjustment takes its screen away: the screen model's reset looks the screen
+        /// up under the category under which the panorama region editor registers it (Cecil: the category loaded before
+        /// each call).
+        /// </summary>
+        [Fact]
+        public void ConfirmOrCancelUnregistersTheVolumeAdjustmentScreenUnderItsCategory()
+        {
+            object CategoryBefore(string type, string method, string callee)
+            {
+                var call = Library.GetType(type).Methods.Single(m => m.Name == method)
+                    .Body.Instructions.Single(i => i.Operand is MethodReference m && $"{m.DeclaringType.Name}.{m.Name}" == callee);
+                while (call.OpCode.Code != Code.Ldc_I4)
+                    call = call.Previous;
+                return call.Operand;
+            }
+            Assert.Equal(CategoryBefore("Evvovik.Presentation.VolumeAdjustment.PanoramaRegionEditorCapability", "Execute", "LayoutableView..ctor"),
+                CategoryBefore("Evvovik.Business.VolumeAdjustment.VolumeAdjustmentScreenModel", "ResetView", "ILayoutManager.GetRegisteredViewsByCategory"));
+        }
+
+        /// <summary>
         /// The tilt head tab shows the tilt head view over the screen view model's tilt head view model: each ceph
         /// presenter shows a frame that the view model's constructor has the frame factory build from one of the model's
         /// two ceph projections, with the thick slice view's style in 088's theme dictionary, which sets the media frame
