@@ -114,6 +114,25 @@ namespace Fenterix.Tests
             }).Select(workspace => workspace.FullName));
         }
 
+        /// <summary>
+        /// A workspace renders an exported view with a renderer made for a copy of its frame (a frame view of its own,
+        /// with its scene and render device): the render method lets it go once the bitmap is rendered, as 050's
+        /// MediaWorkspaceBase does; 173's override (the light desk's, compare's, 3D's) kept every one. Read with Cecil.
+        /// </summary>
+        [Fact]
+        public void EachWorkspaceDisposesTheRendererOfAnExportedView()
+        {
+            var workspaces = ExaminationViewsTests.Library.GetTypes()
+                .Where(t => !t.IsAbstract && ClientContainerTests.BaseTypes(t).Any(b => b.FullName == "VelnoLin.Business.MediaManagement.MediaSession.MediaWorkspaceBase")).ToList();
+            Assert.NotEmpty(workspaces);
+            Assert.Empty(workspaces.Where(workspace =>
+            {
+                var render = ClientContainerTests.BaseTypes(workspace).SelectMany(t => t.Methods).First(m => m.Name == "RenderExportableImageView" && m.HasBody).Body.Instructions;
+                var renderer = Stored(render.Single(i => Called(i) == "TryGetRenderer"));
+                return !render.Any(i => Called(i) == "Dispose" && Loaded(i, 0) == renderer);
+            }).Select(workspace => workspace.FullName).Distinct());
+        }
+
         private static string Called(Instruction instruction) => (instruction?.Operand as MethodReference)?.Name;
 
         /// <summary>The local that the instruction after a call stores its result into, or -1.</summary>

@@ -285,7 +285,7 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
 
             frame.Adapt(FrameAdaptMode.CropOutsideRoi);
 
-            var renderer = RenderService.TryGetRenderer<IMediaFrameModelRenderer>(frame);
+            using var renderer = RenderService.TryGetRenderer<IMediaFrameModelRenderer>(frame);
             if (renderer != null)
             {
                 double absScale;
