@@ -7,6 +7,7 @@ using System.Runtime.Serialization;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Evvovik.Business.HomeScreen;
+using Evvovik.Business.PatientManagement;
 using Evvovik.Business.Sidexis3GApp.Contracts.Settings;
 using Evvovik.Business.SiteManagement;
 using Evvovik.Business.SiteManagement.Contracts;
@@ -292,6 +293,20 @@ namespace Fenterix.Tests
             layer.UserManager.GetAllUsers().Single(user => user.Guid == stored.Guid).LastName = "Edited";
 
             Assert.Equal("Byron", layer.UserManager.GetAllUsers().Single(user => user.Guid == stored.Guid).LastName);
+        }
+
+        /// <summary>
+        /// The patient card's last-media thresholds, loaded as their model loads them with nothing stored, are the three
+        /// defaults, again when the second load takes them from the cache.
+        /// </summary>
+        [Fact]
+        public void TheLastMediaThresholdsLoadAsTheThreeDefaults()
+        {
+            _ = MediaLayerTests.MediaShareFolder.Value;
+            var model = new LastMediaConfigModel(Configuration());
+            model.LoadConfiguration();
+
+            Assert.Equal(new[] { "#FFCBF288", "#FFF7D281", "#FFE29898" }, model.LastMediaConfigOptions.ThresholdList.Select(t => t.Color));
         }
 
         /// <summary>

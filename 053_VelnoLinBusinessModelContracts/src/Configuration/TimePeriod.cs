@@ -8,6 +8,10 @@ namespace VelnoLin.Business.Model.Contracts.Configuration
     /// </summary>
     public class TimePeriod
     {
+        public TimePeriod()
+        {
+        }
+
         public TimePeriod(int days, int months, int years)
         {
             Days = days;

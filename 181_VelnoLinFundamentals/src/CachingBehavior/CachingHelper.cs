@@ -6,7 +6,6 @@ namespace VelnoLin.Fundamentals.CachingBehavior
     using System.Linq;
     using System.Runtime.Caching;
     using System.Runtime.Serialization;
-    using System.Xml.Serialization;
 
     /// <summary>
     /// The cache of one owner: each instance holds its own entries, which stay until they are
@@ -108,31 +107,21 @@ namespace VelnoLin.Fundamentals.CachingBehavior
         }
 
         /// <summary>
-        /// A copy written and read by the value's serializer: a data contract (the data services' records, or a list or
-        /// array of them) by the DataContractSerializer, anything else (a configuration) by the XmlSerializer that
-        /// stores it. An empty array holds nothing to edit and may stand as a marker, so it is the value itself.
+        /// A copy written and read by the DataContractSerializer (a data contract by its data members, a configuration by
+        /// its public members), which sets a list whole, so one that a constructor fills is not filled twice. An empty
+        /// array holds nothing to edit and may stand as a marker, so it is the value itself.
         /// </summary>
         internal static object Copy(object value)
         {
             if (value == null || value is Array array && array.Length == 0)
                 return value;
 
-            var type = value.GetType();
+            var serializer = new DataContractSerializer(value.GetType());
             using (var stream = new MemoryStream())
             {
-                var item = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : type;
-                if (item.IsDefined(typeof(DataContractAttribute), false))
-                {
-                    var contract = new DataContractSerializer(type);
-                    contract.WriteObject(stream, value);
-                    stream.Position = 0;
-                    return contract.ReadObject(stream);
-                }
-
-                var xml = new XmlSerializer(type);
-                xml.Serialize(stream, value);
+                serializer.WriteObject(stream, value);
                 stream.Position = 0;
-                return xml.Deserialize(stream);
+                return serializer.ReadObject(stream);
             }
         }
 
