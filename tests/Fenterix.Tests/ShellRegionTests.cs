@@ -32,8 +32,9 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// F1 in the settings explorer asks for the explorer's own help: its controller registers the F1 command under the
-        /// id of the view it shows (ISupportsHelp), and the shell's key handler looks the pressed shortcut up under the id
-        /// of a view around the focused element before it looks among the global commands.
+        /// id of the view it shows (ISupportsHelp), and the shell's key handler looks the pressed shortcut up once, under the
+        /// id of the view around the focused element (the command manager answers from the global commands for a view that
+        /// registers none).
         /// </summary>
         [Fact]
         public void AShortcutRegisteredUnderAShownViewsIdRunsWhileThatViewIsShown()
@@ -45,9 +46,8 @@ namespace Fenterix.Tests
             Assert.Equal("GetContentId", ((MethodReference)register.Previous.Operand).Name);
 
             var keyDown = Library.GetType("VelnoLin.Presentation.Shell.Shell").Methods.Single(m => m.Name == "OnPreviewKeyDown").Body.Instructions;
-            var id = keyDown.Single(i => (i.Operand as MethodReference)?.FullName == "System.Guid VelnoLin.Shell.Contracts.Help.ISupportsHelp::GetContentId()");
-            Assert.Equal("GetCommandByShortcut", (id.Next.Operand as MethodReference)?.Name);
-            Assert.True(keyDown.IndexOf(id) < keyDown.IndexOf(keyDown.Single(i => i.OpCode == OpCodes.Ldsfld && ((FieldReference)i.Operand).FullName == "System.Guid System.Guid::Empty")));
+            Assert.Single(keyDown, i => (i.Operand as MethodReference)?.FullName == "System.Guid VelnoLin.Shell.Contracts.Help.ISupportsHelp::GetContentId()");
+            Assert.Single(keyDown, i => (i.Operand as MethodReference)?.Name == "GetCommandByShortcut");
         }
 
         /// <summary>

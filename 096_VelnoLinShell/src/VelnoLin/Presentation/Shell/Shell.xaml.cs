@@ -108,16 +108,16 @@ namespace VelnoLin.Presentation.Shell
         }
 
         /// <summary>
-        /// Runs the command registered for the pressed shortcut, if it can run now: the one of the innermost shown view
-        /// around the focused element that registers commands under its id (ISupportsHelp), else the global one.
+        /// Runs the command registered for the pressed shortcut, if it can run now: the command manager looks it up under
+        /// the id of the innermost shown view around the focused element that registers commands under it (ISupportsHelp),
+        /// else among the global ones.
         /// </summary>
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            var shortcut = GetShortcutFromKeyEventArgs(e);
-            IFenterixCommand command = null;
-            for (var element = e.OriginalSource as Visual; element != null && command == null; element = VisualTreeHelper.GetParent(element) as Visual)
-                command = element is ISupportsHelp view ? _commandManager.GetCommandByShortcut(shortcut, view.GetContentId()) : null;
-            command = command ?? _commandManager.GetCommandByShortcut(shortcut, Guid.Empty);
+            var element = e.OriginalSource as Visual;
+            while (element != null && !(element is ISupportsHelp))
+                element = VisualTreeHelper.GetParent(element) as Visual;
+            IFenterixCommand command = _commandManager.GetCommandByShortcut(GetShortcutFromKeyEventArgs(e), element is ISupportsHelp view ? view.GetContentId() : Guid.Empty);
             if (command != null && command.CanExecute(null))
             {
                 command.Execute(null);
