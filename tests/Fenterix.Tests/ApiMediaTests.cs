@@ -222,13 +222,16 @@ namespace Fenterix.Tests
             /// <summary>
             /// A stored raster image of the patient, its record's data file on the media share.
             /// </summary>
-            public MediaBaseDto Image(PatientDto patient)
+            public MediaBaseDto Image(PatientDto patient, MediaBaseDescriptorDto descriptor = null)
             {
-                var descriptor = new MediaBaseDescriptorDto { LogicalName = "XRay2D.Intraoral-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true };
-                using (var session = TorreTix.GetNewSession())
+                if (descriptor == null)
                 {
-                    session.Save(descriptor);
-                    session.Flush();
+                    descriptor = new MediaBaseDescriptorDto { LogicalName = "XRay2D.Intraoral-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true };
+                    using (var session = TorreTix.GetNewSession())
+                    {
+                        session.Save(descriptor);
+                        session.Flush();
+                    }
                 }
                 var guid = Guid.NewGuid();
                 var image = Media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "bitewing", PatientKey = patient.Key, RootNode = guid });
