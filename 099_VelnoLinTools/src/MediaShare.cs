@@ -1,3 +1,4 @@
+using System.IO;
 using VelnoLin.Infrastructure.Core;
 
 namespace VelnoLin.Tools
@@ -14,8 +15,9 @@ namespace VelnoLin.Tools
 
         internal MediaShare(RepositoryRootSection section)
         {
-            // Falls back to the configured path when no local path is resolved.
-            UncPath = (string)LocalPathInfoProvider.TryGetLocalPath(section.UncPath) ?? section.UncPath;
+            // Falls back to the configured path when no local path is resolved; made full, as a relative one names a folder
+            // in the current one.
+            UncPath = Path.GetFullPath((string)LocalPathInfoProvider.TryGetLocalPath(section.UncPath) ?? section.UncPath);
         }
 
         public string UncPath { get; private set; }

@@ -59,9 +59,11 @@ namespace Fenterix.Tests
         {
             var built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/VelnoLin.Services.Host/bin/Debug/net48"));
             Directory.CreateDirectory(_folder);
-            foreach (var file in Directory.GetFiles(built).Where(file => Path.GetFileName(file) != "Fenterix.db"))
+            foreach (var file in Directory.GetFiles(built, "*", SearchOption.AllDirectories).Where(file => Path.GetFileName(file) != "Fenterix.db"))
             {
-                File.Copy(file, Path.Combine(_folder, Path.GetFileName(file)));
+                var copy = Path.Combine(_folder, file.Substring(built.Length + 1));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
             }
 
             var configurationFile = Path.Combine(_folder, "VelnoLin.Services.Host.exe.config");
@@ -85,6 +87,7 @@ namespace Fenterix.Tests
             RawDataEraserTests.CopyPlugin("EO2RawDataEraser", Path.Combine(_folder, "MediaShare", "Plugins", "EO2"));
             RawDataEraserTests.CopyPlugin("XGRawDataEraser", Path.Combine(_folder, "MediaShare", "Plugins", "XG"));
             Services = $"http://localhost:{consumer.Attribute("DataServicesPort").Value}/{defaults.UrlRoot}/";
+            DataServices = $"http://localhost:{consumer.Attribute("SecuredDataServicesPort").Value}/{defaults.UrlRoot}/";
 
             TestCertificates.EnsureDataEncryptionInstalled();
 
@@ -165,6 +168,11 @@ namespace Fenterix.Tests
         /// The root of the WCF services on the data-services port.
         /// </summary>
         public string Services { get; }
+
+        /// <summary>
+        /// The root of the data services' REST controllers (the clients' data service clients) on the secured data-services port.
+        /// </summary>
+        public string DataServices { get; }
 
         public void Dispose()
         {
@@ -533,6 +541,62 @@ namespace Fenterix.Tests
 
             var after = Proxy<IPatientDataService>("patientDataService").GetInitialLetterCount(true);
             Assert.Equal((before.TryGetValue("X", out var count) ? count : 0) + 1, after["X"]);
+        }
+
+        /// <summary>
+        /// External metadata that V2's metadata route stores for a patient is found, by the patient's guid, through the
+        /// client's proxy of the hosted external metadata repository.
+        /// </summary>
+        [Fact]
+        public void MetadataStoredOverV2IsFoundThroughTheHostedExternalMetadataRepository()
+        {
+            var patient = Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Meta", LastName = "Data", BirthDate = new DateTime(1980, 5, 6) });
+            using (var client = new HttpClient())
+            {
+                var put = client.PutAsync(_server.AppServices + $"v2/Patient/{patient.Guid:D}/metadata/ns/notes/a.txt", new StringContent("noted")).Result;
+                Assert.Equal(HttpStatusCode.OK, put.StatusCode);
+            }
+
+            var repository = Proxy<VelnoLin.Business.Model.Contracts.ExternalMetadata.IExternalMetadataRepository>("externalMetadataRepository");
+            var found = new string[0];
+            // The repository's index follows the share's folder events.
+            for (var waited = 0; waited < 30 && found.Length == 0; waited++)
+            {
+                Thread.Sleep(waited == 0 ? 0 : 500);
+                found = repository.FindAllPathsForTargets(new[] { patient.Guid });
+            }
+
+            Assert.Contains(patient.Guid.ToString("D"), Assert.Single(found), StringComparison.OrdinalIgnoreCase);
+        }
+
+        /// <summary>
+        /// A medium without a stored preview (its record saved over the hosted media data service, as the clients' data
+        /// service client saves it) is served with the default preview by V2's and V1's media routes when the request
+        /// names no format.
+        /// </summary>
+        [Fact]
+        public void AMediaRequestWithoutAFormatGivesThePreview()
+        {
+            var patient = Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Pia", LastName = "Preview", BirthDate = new DateTime(1985, 7, 8) });
+            var descriptors = Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService");
+            var descriptor = descriptors.Save(new MediaBaseDescriptorDto { LogicalName = "Preview-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true });
+            var media = new VelnoLin.Data.MediaManagement.Client.MediaBaseDataServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) },
+                new VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf.ProtobufSerializer(new VelnoLin.Common.Protobuf.ProtobufTypeModelProvider(ProtoBuf.Meta.RuntimeTypeModel.Create())));
+            var guid = Guid.NewGuid();
+            media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "bitewing", PatientKey = patient.Key, RootNode = guid });
+
+            using (var client = new HttpClient())
+            {
+                var listed = Assert.Single(Newtonsoft.Json.Linq.JArray.Parse(client.GetStringAsync(_server.AppServices + $"v2/patient/{patient.Guid:D}/media").Result));
+                var hash = (long)listed["ContainerHash"];
+                foreach (var address in new[] { $"v2/patient/{patient.Guid:D}/media/{guid:D}_{hash}", $"media?id={guid:D}&containerHash={hash}" })
+                {
+                    var answer = client.GetAsync(_server.AppServices + address).Result;
+                    Assert.True(answer.IsSuccessStatusCode, address + ": " + answer.Content.ReadAsStringAsync().Result);
+                    Assert.Equal("image/jpeg", answer.Content.Headers.ContentType.MediaType);
+                    Assert.Equal(new byte[] { 0xFF, 0xD8 }, answer.Content.ReadAsByteArrayAsync().Result.Take(2));
+                }
+            }
         }
 
         private T Proxy<T>(string name) where T : class => new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<T>(),

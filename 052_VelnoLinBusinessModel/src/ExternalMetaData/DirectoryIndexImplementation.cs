@@ -76,7 +76,7 @@ namespace VelnoLin.Business.Model.ExternalMetaData
             while (!_indexedDirs.Any(directoryName => directoryName.Equals(currentDir, StringComparison.InvariantCultureIgnoreCase)))
             {
                 _indexedDirs.Add(currentDir);
-                var directoryParent = new DirectoryInfo(fullDirectoryName).Parent;
+                var directoryParent = new DirectoryInfo(currentDir).Parent;
                 // A null parent means a filesystem root was reached.
                 if (directoryParent == null)
                     return;
