@@ -90,6 +90,38 @@ namespace Fenterix.Tests
             Assert.Equal(years.OrderByDescending(year => year), years);
         }
 
+        /// <summary>
+        /// The row of a patient in the patient list, as its provider asks the patient data service for it to scroll to a
+        /// patient outside the loaded pages: counted in the list that the search text gives, in the order sorted by.
+        /// </summary>
+        [Fact]
+        public void ThePatientListsRowOfAPatientFollowsTheSortAndTheSearchText()
+        {
+            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            Assert.Equal(string.Empty, error);
+            var repository = new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
+            var receiver = new StandaloneNotificationReceiver();
+            var service = new LegacyPatientDataService(repository, new NotificationManager(new NotificationRegistry(), receiver),
+                new NotificationSendingManager(new StandaloneNotificationSender(receiver)), LoggerService.GetInstance(), new FenterixEventAggregator());
+            StopSavingLastMediaDates(service);
+            var search = "Rowid" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var patients = new[] { ("A", "Cleo"), ("B", "Abel"), ("C", "Bert") }.Select(name => new PatientDto
+            {
+                Guid = Guid.NewGuid(), FirstName = name.Item2, LastName = search + name.Item1, BirthDate = new DateTime(1980, 5, 17), EntryDate = DateTime.Now
+            }).ToArray();
+            repository.SaveAll(patients);
+            var patient = patients[1].Guid;
+
+            // The parameters that PatientListDataProvider.GetIndexOfPatientWithPaging gives for a search text.
+            string RowOf(string orderColumn, bool descending) => service.GetPatientRowId(descending, new System.Collections.Generic.Dictionary<string, object>
+            {
+                { "PatientGuid", patient }, { "OrderColumn", orderColumn }, { "SortDirection", descending ? "DESC" : "ASC" },
+                { "TextSearch", search + "%" }, { "DateSearchStart", new DateTime(1753, 1, 1) }, { "DateSearchEnd", DateTime.MaxValue }, { "DoctorId", 0 }
+            }, false)[patient.ToString()];
+
+            Assert.Equal(("1", "2"), (RowOf("LastName", false), RowOf("FirstName", true)));
+        }
+
         private static PatientDto NewPatient(string lastName) => new PatientDto
         {
             Guid = Guid.NewGuid(),
