@@ -18,7 +18,6 @@ using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.Common.Contracts.Tools;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
-using VelnoLin.Presentation.Common.Contracts;
 
 namespace Evvovik.Business.MediaManagement
 {
@@ -69,7 +68,7 @@ namespace Evvovik.Business.MediaManagement
             var layoutableView = _layoutManager.CurrentWorkspace;
             // Assumes CurrentWorkspace is set and its view model is an IDataTarget; call CanDisplayMedia
             // first or this throws.
-            var dataTarget = GetDataTarget(layoutableView);
+            var dataTarget = MediaGalleryVisibilityController.GetDataTarget(layoutableView);
 
             // When the target rejects the media, nothing is displayed and IsFocusWithin is left
             // unchanged.
@@ -85,18 +84,7 @@ namespace Evvovik.Business.MediaManagement
         public override bool CanDisplayMedia()
         {
             var currentWorkspace = _layoutManager.CurrentWorkspace;
-            return currentWorkspace != null && GetDataTarget(currentWorkspace) != null;
-        }
-
-        /// <summary>
-        /// The view model of the workspace's view (IView&lt;TViewModel&gt;) as a data target, which the gallery's visibility
-        /// controller reads too (the compare desk's view model takes media; no view does).
-        /// </summary>
-        internal static IDataTarget<IMediaSummaryContainer> GetDataTarget(LayoutableView layoutableView)
-        {
-            var view = layoutableView.View;
-            var viewInterface = view?.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IView<>));
-            return viewInterface?.GetProperty(nameof(IView<object>.ViewModel)).GetValue(view) as IDataTarget<IMediaSummaryContainer>;
+            return currentWorkspace != null && MediaGalleryVisibilityController.GetDataTarget(currentWorkspace) != null;
         }
 
         protected override void OnViewActivated(LayoutableView obj)

@@ -56,8 +56,23 @@ namespace Evvovik.Business.MediaManagement
 
         protected override bool IsVisible(LayoutableView layoutableView)
         {
-            // A view not implementing IView<>, or whose view model is not an IDataTarget, hides the gallery.
-            var isIDataTarget = MediaGalleryModel.GetDataTarget(layoutableView) != null;
+            // Views not implementing IView<> have no view model to inspect, so the gallery is
+            // hidden and its shortcut removed.
+            var interfaceType = layoutableView.View.GetType().GetInterfaces().FirstOrDefault(i =>
+                                                                i.IsGenericType &&
+                                                                i.GetGenericTypeDefinition() ==
+                                                                typeof(IView<>));
+            if (interfaceType == null)
+            {
+                if (_commandManager.GetRegisteredCommands(Guid.Empty).Any(c => c == _openMediaGalleryCommand))
+                    _commandManager.UnregisterCommand(_openMediaGalleryCommand.Key, Guid.Empty);
+
+                return false;
+            }
+
+            // Calls GetViewModel with the view's own view model type and treats the result as
+            // IDataTarget; a view model that is not one yields null and hides the gallery.
+            var isIDataTarget = this.CallGenericMethod<MediaGalleryVisibilityController, IDataTarget<IMediaSummaryContainer>>(nameof(GetViewModel), new object[] { layoutableView }, interfaceType.GetGenericArguments()) != null;
 
             if (isIDataTarget)
             {
@@ -72,6 +87,22 @@ namespace Evvovik.Business.MediaManagement
                     _commandManager.UnregisterCommand(_openMediaGalleryCommand.Key, Guid.Empty);
             }
             return isIDataTarget;
+        }
+
+        private static TViewModel GetViewModel<TViewModel>(VelnoLin.Shell.Contracts.Layout.LayoutableView layoutableView) where TViewModel : class
+        {
+            return (layoutableView.View as IView<TViewModel>)?.ViewModel;
+        }
+
+        /// <summary>
+        /// The view's view model as a data target, by the lookup of IsVisible (null where the view is no IView&lt;&gt; or its
+        /// view model takes no media): the gallery's model hands the media to it.
+        /// </summary>
+        internal static IDataTarget<IMediaSummaryContainer> GetDataTarget(LayoutableView layoutableView)
+        {
+            var interfaceType = layoutableView.View?.GetType().GetInterfaces().FirstOrDefault(i => i.IsGenericType && i.GetGenericTypeDefinition() == typeof(IView<>));
+            return interfaceType == null ? null : typeof(MediaGalleryVisibilityController).GetMethod(nameof(GetViewModel), System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)
+                .MakeGenericMethod(interfaceType.GetGenericArguments()).Invoke(null, new object[] { layoutableView }) as IDataTarget<IMediaSummaryContainer>;
         }
 
         private void OnOpenCommand()

@@ -4,6 +4,7 @@ using System.Windows;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Presentation.Common.Contracts;
 using VelnoLin.Tools.Callbacks.Contracts;
+using VelnoLin.Tools.Types;
 using Evvovik.Business.MediaDisplay.Contracts;
 
 namespace Evvovik.Presentation.MediaDisplay.Contracts
@@ -11,7 +12,7 @@ namespace Evvovik.Presentation.MediaDisplay.Contracts
     /// <summary>
     /// Contract of the view model LightDeskWorkspaceViewModel, as the modules and views use it.
     /// </summary>
-    public interface ILightDeskWorkspaceViewModel : IViewModel<ILightDeskWorkspaceModel>
+    public interface ILightDeskWorkspaceViewModel : IViewModel<ILightDeskWorkspaceModel>, IDataTarget<IMediaSummaryContainer>
     {
         ILightDeskElementViewModel CurrentElement { get; set; }
 
@@ -26,10 +27,6 @@ namespace Evvovik.Presentation.MediaDisplay.Contracts
         /// Requests of the view model to its view, e.g. to bring an element into sight.
         /// </summary>
         IObservable<IRequest> ViewRequests { get; }
-
-        bool CanAdd(IEnumerable<IMediaSummaryContainer> items);
-
-        void Add(IEnumerable<IMediaSummaryContainer> media);
 
         void Add(IEnumerable<IMediaSummaryContainer> media, Point anchor, bool centeredAnchor);
 

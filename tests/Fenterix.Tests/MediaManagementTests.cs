@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Evvovik.Business.MediaManagement;
+using Evvovik.Presentation.MediaDisplay.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Tools;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
@@ -95,17 +96,45 @@ namespace Fenterix.Tests
         public void TheGalleryHandsMediaToTheViewModelOfTheScreenBesideIt()
         {
             var desk = new Desk();
-            var shown = new LayoutableView(new DeskView { ViewModel = desk }, ContextCategory.All);
-            var gallery = new MediaGalleryModel(TiltHeadTests.StandIn<IPatientManager>(call => null), null, null, new FenterixEventAggregator(),
-                null, null, TiltHeadTests.StandIn<INotificationClient>(call => null), null,
-                TiltHeadTests.StandIn<ILayoutManager>(call => call.MethodName == "get_CurrentWorkspace" ? shown : null),
-                null, LoggerService.GetInstance(), new TimeoutRunnerFactory());
+            var gallery = GalleryBeside(new LayoutableView(new DeskView { ViewModel = desk }, ContextCategory.All));
             var medium = TiltHeadTests.StandIn<IMediaSummaryContainer>(call => null);
 
             Assert.True(gallery.CanDisplayMedia());
             gallery.DisplayMedia(new[] { medium });
             Assert.Equal(new[] { medium }, desk.Offered);
         }
+
+        private sealed class LightDeskView : ILightDeskWorkspaceView
+        {
+            public ILightDeskWorkspaceViewModel ViewModel { get; set; }
+        }
+
+        /// <summary>
+        /// Beside the light desk (160's view of the contract ILightDeskWorkspaceViewModel) the gallery's lookup finds the
+        /// desk's view model as the data target, so the gallery stands there and an item opened from it is offered to the desk.
+        /// </summary>
+        [Fact]
+        public void TheGalleryHandsMediaToTheLightDesk()
+        {
+            var offered = new List<object>();
+            var desk = TiltHeadTests.StandIn<ILightDeskWorkspaceViewModel>(call =>
+            {
+                offered.Add(call.MethodName == nameof(ILightDeskWorkspaceViewModel.CanAdd) ? call.Args[0] : call.MethodName);
+                return false;
+            });
+            var gallery = GalleryBeside(new LayoutableView(new LightDeskView { ViewModel = desk }, ContextCategory.All));
+            var media = new[] { TiltHeadTests.StandIn<IMediaSummaryContainer>(call => null) };
+
+            Assert.True(gallery.CanDisplayMedia());
+            gallery.DisplayMedia(media);
+            Assert.Equal(new object[] { media }, offered);
+        }
+
+        private static MediaGalleryModel GalleryBeside(LayoutableView shown) =>
+            new MediaGalleryModel(TiltHeadTests.StandIn<IPatientManager>(call => null), null, null, new FenterixEventAggregator(),
+                null, null, TiltHeadTests.StandIn<INotificationClient>(call => null), null,
+                TiltHeadTests.StandIn<ILayoutManager>(call => call.MethodName == "get_CurrentWorkspace" ? shown : null),
+                null, LoggerService.GetInstance(), new TimeoutRunnerFactory());
 
         [Fact]
         public void SummariesBecomeOneTreePerRootWithParentsBeforeChildren()
