@@ -104,15 +104,25 @@ namespace Fenterix.Tests
         /// <summary>
         /// The print preview (PrintMediaModel.GetSettings) hands the report builders settings in which it sets no title
         /// format, and the builders title each image's report item (and the single image's report) by the settings'
-        /// formats through the info provider (139), which threw on a missing one: no preview was built. A frame stand-in
-        /// does not load under Mono (its contract holds WPF types): the title is expanded for no frame.
+        /// formats through the info provider (139), which threw on a missing one: no preview was built. The preview's model
+        /// does not load under Mono (it holds an XPS document): the settings are made as GetSettings makes them, a new
+        /// ReportBuildSettings with the title formats that its code sets (a literal, else none). A frame stand-in does not
+        /// load either (its contract holds WPF types): the title is expanded for no frame.
         /// </summary>
         [Fact]
         public void TheReportBuildersExpandTheTitleFormatsOfTheSettingsThatThePreviewBuilds()
         {
             var provider = new MediaFrameReportInfoProvider(null, null, null, null);
             var title = typeof(MediaFrameReportInfoProvider).GetMethod("GetImageTitle", BindingFlags.NonPublic | BindingFlags.Instance);
+            var getSettings = Library.GetType("Evvovik.Business.Reporting.PrintMediaModel").Methods.Single(m => m.Name == "GetSettings").Body.Instructions;
+            var made = getSettings.SkipWhile(i => i.OpCode != OpCodes.Newobj || ((MethodReference)i.Operand).DeclaringType.FullName != typeof(ReportBuildSettings).FullName).ToList();
+            Assert.NotEmpty(made);
             var settings = new ReportBuildSettings();
+            foreach (var set in made.Where(i => Called(i)?.StartsWith("set_") == true && Called(i).EndsWith("TitleFormat")))
+            {
+                typeof(ReportBuildSettings).GetMethod(Called(set)).Invoke(settings, new[] { set.Previous.OpCode == OpCodes.Ldstr ? set.Previous.Operand : null });
+            }
+
             Assert.Equal(string.Empty, title.Invoke(provider, new object[] { null, settings.ReportTitleFormat }));
             Assert.Equal(string.Empty, title.Invoke(provider, new object[] { null, settings.ImageTitleFormat }));
         }

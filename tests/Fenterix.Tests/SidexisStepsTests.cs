@@ -59,15 +59,8 @@ namespace Fenterix.Tests
         [Fact]
         public void TheExaminationStepShowsItsWorkspaceAndWhileActiveTheNewlyCurrentOne()
         {
-            var shown = new List<IMediaWorkspaceModel>();
-            var session = Session();
-            var first = Workspace(shown);
-            var second = Workspace(shown);
-            session.Add(first);
-            session.Add(second);
+            var (shown, session, first, second, sessions, manager) = TwoWorkspacesOverTheExaminationStep();
             session.CurrentMediaWorkspace = first;
-            var sessions = TiltHeadTests.StandIn<IMediaSessionManager>(call => call.MethodName == "get_CurrentMediaSession" ? session : null);
-            var manager = new WorkflowManager(() => new IWorkflowStep[] { new ExaminationWorkflowStep(sessions, null) }, new WorkflowTests.InlineDispatcher());
             var showCurrentWorkspace = new ShowCurrentWorkspaceWorkflow(manager, sessions);
 
             Assert.True(showCurrentWorkspace.TryExecute());
@@ -109,15 +102,8 @@ namespace Fenterix.Tests
         [Fact]
         public void ClosingTheCurrentWorkspaceForItsMediaShowsTheOther()
         {
-            var shown = new List<IMediaWorkspaceModel>();
-            var session = Session();
-            var first = Workspace(shown);
-            var second = Workspace(shown);
-            session.Add(first);
-            session.Add(second);
+            var (shown, session, first, second, sessions, manager) = TwoWorkspacesOverTheExaminationStep();
             session.CurrentMediaWorkspace = second;
-            var sessions = TiltHeadTests.StandIn<IMediaSessionManager>(call => call.MethodName == "get_CurrentMediaSession" ? session : null);
-            var manager = new WorkflowManager(() => new IWorkflowStep[] { new ExaminationWorkflowStep(sessions, null) }, new WorkflowTests.InlineDispatcher());
 
             session.Remove(second);
             new ShowCurrentWorkspaceWorkflow(manager, sessions).TryExecuteNextWhenNoneCurrent();
@@ -132,6 +118,22 @@ namespace Fenterix.Tests
                 Assert.NotEmpty(calls);
                 Assert.DoesNotContain(calls, call => Follows(call).Any(i => i.Operand is MethodReference m && m.Name == "Remove" && m.DeclaringType.Name == nameof(IMediaSessionModel)));
             });
+        }
+
+        /// <summary>
+        /// A session with two open workspaces, whose shows are recorded, and a workflow manager with the examination step over it.
+        /// </summary>
+        private static (List<IMediaWorkspaceModel> shown, MediaSessionModel session, IMediaWorkspaceModelInternal first, IMediaWorkspaceModelInternal second,
+            IMediaSessionManager sessions, WorkflowManager manager) TwoWorkspacesOverTheExaminationStep()
+        {
+            var shown = new List<IMediaWorkspaceModel>();
+            var session = Session();
+            var first = Workspace(shown);
+            var second = Workspace(shown);
+            session.Add(first);
+            session.Add(second);
+            var sessions = TiltHeadTests.StandIn<IMediaSessionManager>(call => call.MethodName == "get_CurrentMediaSession" ? session : null);
+            return (shown, session, first, second, sessions, new WorkflowManager(() => new IWorkflowStep[] { new ExaminationWorkflowStep(sessions, null) }, new WorkflowTests.InlineDispatcher()));
         }
 
         /// <summary>The instructions that can run after the given one in its method (a leave's finally not followed).</summary>
