@@ -12,6 +12,7 @@ using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaManagement;
 using Evvovik.Sidexis.Business.Common.Contracts.PatientManagement;
+using Evvovik.Sidexis.Business.Common.Contracts.Printing;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
 using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
@@ -19,11 +20,14 @@ using Evvovik.Sidexis.Business.Common.Export;
 using Evvovik.Sidexis.Business.Common.Media;
 using Evvovik.Sidexis.Business.Common.MediaFrame;
 using Evvovik.Sidexis.Business.Common.PatientManagement;
+using Evvovik.Sidexis.Business.Common.Printing;
 using Evvovik.Sidexis.Business.Common.Tools;
 using Evvovik.Sidexis.Business.Common.Viewsets;
 using Evvovik.Sidexis.Business.Common.Workflow;
 using Evvovik.Sidexis.Business.KeyboardCommandManager;
 using Evvovik.Sidexis.Business.KeyboardCommandManager.Contracts;
+using Evvovik.Sidexis.Presentation.Common;
+using Evvovik.Sidexis.Presentation.Common.Contracts;
 using Evvovik.Sidexis.Presentation.Common.Contracts.MediaWorkspaceNavigation;
 using Evvovik.Sidexis.Presentation.Common.Contracts.Traybar;
 using Evvovik.Sidexis.Presentation.Common.MediaWorkspceNavigation;
@@ -37,6 +41,7 @@ using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Shell.Docking;
 using VelnoLin.Shell.Layout;
+using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Tools.Base;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Container.Contracts.Extensions;
@@ -101,6 +106,12 @@ namespace Evvovik.Sidexis.Client
             // The tray icon of a V1/V2 plug-in (IViewService.RegisterTrayIcon), which the layout manager creates.
             container.Register<ICommandTraybarItemView, CommandTraybarItemView>();
             container.Register<ICommandTraybarItemViewModel, CommandTraybarItemViewModel>();
+            // The Sidexis widget order, one instance: the rule that the toolbars read and to which a V1/V2 plug-in's widget
+            // registrar adds the order hints of its widgets.
+            container.Fluent(c => c.RegisterType<SidexisWidgetOrderRule>().SetRole<IWidgetOrderRule>().SetRole<ISidexisWidgetOrderRule>().Singleton());
+            // The printer gateway of a V2 plug-in prints a bitmap on a Windows printer and lists the DICOM printers beside them.
+            container.Register<IBitmapPrinter, BitmapPrinter>();
+            container.RegisterSingletonInstance<ISidicomPrintService, SidicomPrintService>();
             // One instance: ConfigureRegionAdapterMappings maps it for the dock hosts.
             container.RegisterSingletonInstance<IDockHostAdapter, DockHostAdapter>();
 

@@ -107,6 +107,20 @@ namespace Fenterix.Tests
             Assert.Empty(RunInClientDomain(role, FindUnregisteredForTheVolumeLoaders));
         }
 
+        /// <summary>
+        /// Every service that the API's facade stubs register in the client's container, from which a plug-in's locator
+        /// hands them out, can be built in each role: what the classes registered for it take is registered, and so on
+        /// down (issue 83: the V1/V2 widget registrar takes the Sidexis widget order rule, the V2 printer gateway the DICOM
+        /// print service and the bitmap printer).
+        /// </summary>
+        [Theory]
+        [InlineData(RestRole.Standalone)]
+        [InlineData(RestRole.ClientServer)]
+        public void EveryServiceThatTheApiRegistersForPlugInsCanBeBuilt(RestRole role)
+        {
+            Assert.Empty(RunInClientDomain(role, FindUnbuildableForPlugIns));
+        }
+
         private static string[] RunInClientDomain(RestRole role, CrossAppDomainDelegate callback)
         {
             // Mono does not unload a domain whose threads still run: it ends with the test host.
@@ -184,13 +198,95 @@ namespace Fenterix.Tests
             });
             Check("one ZoneLayoutTemplate under both of its roles", () =>
             {
-                // As the media display module's pre-initialization registers it.
-                container.RegisterSingletonInstance<IZoneLayoutTemplate, ZoneLayoutTemplate>(new FenterixInjectionConstructor(typeof(ILoggerService), true));
-                container.Fluent(c => c.RegisterType<ZoneLayoutTemplate>().SetRole<ILightDeskLayoutTemplate>().Singleton());
+                // The media display module's pre-initialization registers it, run from its code (Mono cannot run the method: it names WPF views).
+                Replay(library.GetType("Evvovik.Presentation.MediaDisplay.MediaDisplayModule").Methods.Single(m => m.Name == nameof(IFenterixModule.OnPreInitialization)), container);
                 return container.Resolve<ILightDeskLayoutTemplate>() is ZoneLayoutTemplate zones && zones == container.Resolve<IZoneLayoutTemplate>();
             });
             AppDomain.CurrentDomain.SetData("failures", failures.ToArray());
         }
+
+        /// <summary>
+        /// Runs a method's code on the given argument as far as Mono loads what it names: its calls (but those that name a
+        /// type that does not load, WPF's), type tokens, constants, arrays and the delegates of its lambdas, which run so too.
+        /// </summary>
+        private static void Replay(MethodDefinition method, object argument)
+        {
+            var library = typeof(FenterixBootstrapper).Assembly;
+            Type TypeOf(TypeReference type) => type is GenericInstanceType generic
+                ? TypeOf(generic.ElementType).MakeGenericType(generic.GenericArguments.Select(TypeOf).ToArray())
+                : type.Scope == type.Module ? library.GetType(NameOf(type), true) : Type.GetType(type.FullName + ", " + type.Scope.Name, true);
+            var stack = new Stack<object>();
+            for (var i = method.Body.Instructions[0]; i.OpCode.Code != Code.Ret; i = i.Next)
+            {
+                var code = i.OpCode.Code;
+                if (code == Code.Ldarg_1 || code == Code.Ldstr || code == Code.Ldtoken || code == Code.Ldftn || code == Code.Ldsfld || code == Code.Ldarg_0 || code == Code.Ldnull || code >= Code.Ldc_I4_M1 && code <= Code.Ldc_I4_S)
+                {
+                    stack.Push(code == Code.Ldarg_1 ? argument : code == Code.Ldstr ? i.Operand : code == Code.Ldtoken ? TypeOf((TypeReference)i.Operand)
+                        : code == Code.Ldftn ? ((MethodReference)i.Operand).Resolve() : code == Code.Ldc_I4_S ? (int)(sbyte)i.Operand
+                        : code >= Code.Ldc_I4_M1 && code <= Code.Ldc_I4_8 ? (object)(code - Code.Ldc_I4_0) : null);
+                }
+                else if (code == Code.Dup || code == Code.Pop || code == Code.Stsfld || code == Code.Brtrue_S || code == Code.Box || code == Code.Newarr || code == Code.Stelem_Ref)
+                {
+                    var top = stack.Pop();
+                    var value = code == Code.Dup ? top : code == Code.Box ? Convert.ChangeType(top, TypeOf((TypeReference)i.Operand))
+                        : code == Code.Newarr ? Array.CreateInstance(TypeOf((TypeReference)i.Operand), (int)top) : null;
+                    if (code == Code.Stelem_Ref)
+                    {
+                        var index = (int)stack.Pop();
+                        ((Array)stack.Pop()).SetValue(top, index);
+                    }
+
+                    i = code == Code.Brtrue_S && top != null ? ((Instruction)i.Operand).Previous : i;
+                    if (code == Code.Dup)
+                    {
+                        stack.Push(top);
+                    }
+
+                    stack.Push(value);
+                    if (code == Code.Pop || code == Code.Stsfld || code == Code.Brtrue_S || code == Code.Stelem_Ref)
+                    {
+                        stack.Pop();
+                    }
+                }
+                else if (code == Code.Call || code == Code.Callvirt || code == Code.Newobj)
+                {
+                    var called = (MethodReference)i.Operand;
+                    var arguments = called.Parameters.Select(p => stack.Pop()).Reverse().ToArray();
+                    var target = called.HasThis && code != Code.Newobj ? stack.Pop() : null;
+                    object result = null;
+                    try
+                    {
+                        var type = TypeOf(called.DeclaringType);
+                        // A call on what a left-out call would have given is left out too.
+                        result = called.HasThis && code != Code.Newobj && target == null ? null
+                            : called.Name == nameof(Type.GetTypeFromHandle) ? arguments[0]
+                            : code == Code.Newobj && typeof(Delegate).IsAssignableFrom(type)
+                                ? Delegate.CreateDelegate(type, arguments[1], typeof(ClientContainerTests).GetMethod(nameof(ReplayOn), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(type.GetGenericArguments()))
+                            : code == Code.Newobj ? Activator.CreateInstance(type, arguments)
+                            : Method(type.GetMethods().Single(m => m.Name == called.Name && m.GetGenericArguments().Length == ((called as GenericInstanceMethod)?.GenericArguments.Count ?? 0)
+                                    && m.GetParameters().Select(p => p.ParameterType.IsGenericParameter ? "!" : p.ParameterType.Name)
+                                        .SequenceEqual(called.Parameters.Select(p => p.ParameterType is GenericParameter ? "!" : p.ParameterType.Name))))
+                                .Invoke(target, arguments);
+                        MethodInfo Method(MethodInfo found) => called is GenericInstanceMethod generic ? found.MakeGenericMethod(generic.GenericArguments.Select(TypeOf).ToArray()) : found;
+                    }
+                    catch (Exception e) when (e.GetBaseException() is TypeLoadException || e.GetBaseException() is FileNotFoundException)
+                    {
+                    }
+
+                    if (code == Code.Newobj || called.ReturnType.FullName != typeof(void).FullName)
+                    {
+                        stack.Push(result);
+                    }
+                }
+                else if (code != Code.Nop)
+                {
+                    throw new NotSupportedException(i.ToString());
+                }
+            }
+        }
+
+        /// <summary>A lambda of replayed code, run on its argument.</summary>
+        private static void ReplayOn<T>(MethodDefinition lambda, T argument) => Replay(lambda, argument);
 
         private static void FindUnregistered()
         {
@@ -207,6 +303,19 @@ namespace Fenterix.Tests
                 .SelectMany(p => registrations.Missing(p.part, p.built).Select(service => new { service, of = $"{service.Name}{service.Via} ({p.part.FullName})" }))
                 .ToList();
             AppDomain.CurrentDomain.SetData("failures", missing.Select(m => m.of).Distinct().ToArray());
+        }
+
+        private static void FindUnbuildableForPlugIns()
+        {
+            var registrations = RegisteredByConfigurations((RestRole)AppDomain.CurrentDomain.GetData(nameof(RestRole)), out _, out _, out var modules, out var stubs);
+            stubs.Concat(modules).ToList().ForEach(registrations.Read);
+            // What a module hands its container to, to register (148's CommonModuleHelper), registers for it.
+            modules.SelectMany(module => Calls(module, IsHelper)).Select(call => ((MethodReference)call.Operand).DeclaringType.Resolve()).Distinct().ToList().ForEach(registrations.Read);
+            var services = stubs.SelectMany(stub => Calls(stub, method => method is GenericInstanceMethod && (method.Name.StartsWith("Register") || method.Name == "SetRole"))
+                .Select(call => ((GenericInstanceMethod)call.Operand).GenericArguments[0]).Where(type => type.Scope == type.Module && type.Namespace.StartsWith("Evvovik.Api.Common.V") && type.Resolve()?.IsInterface == true)
+                .Select(type => new { type = type.Resolve(), stub })).ToList();
+            var missing = services.SelectMany(s => registrations.Missing(s.type, true).Select(service => $"{service.Name}{service.Via} ({s.type.Name} of {s.stub.Name})"));
+            AppDomain.CurrentDomain.SetData("failures", missing.Distinct().ToArray());
         }
 
         private static void FindUnregisteredForTheVolumeLoaders()
