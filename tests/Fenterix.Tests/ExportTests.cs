@@ -133,6 +133,21 @@ namespace Fenterix.Tests
             }).Select(workspace => workspace.FullName).Distinct());
         }
 
+        /// <summary>
+        /// The plug-in API's frame renderer (117) renders a frame snapshot with a renderer made for it (a frame view of its
+        /// own, with its scene and render device) and lets it go once the bitmap is rendered, as the workspaces' export
+        /// does; it kept every one. Read with Cecil.
+        /// </summary>
+        [Fact]
+        public void ThePlugInApisFrameRendererDisposesTheRendererThatItRendersWith()
+        {
+            var render = ExaminationViewsTests.Library.GetType("Evvovik.Api.Common.V2.Internal.Rendering.MediaFrameRenderer").Methods
+                .Single(m => m.Name == "RenderFenterixFrame").Body.Instructions;
+            var renderer = Stored(render.Single(i => Called(i) == "TryGetRenderer"));
+            Assert.InRange(renderer, 0, int.MaxValue);
+            Assert.Contains(render, i => Called(i) == "Dispose" && Loaded(i, 0) == renderer);
+        }
+
         private static string Called(Instruction instruction) => (instruction?.Operand as MethodReference)?.Name;
 
         /// <summary>The local that the instruction after a call stores its result into, or -1.</summary>

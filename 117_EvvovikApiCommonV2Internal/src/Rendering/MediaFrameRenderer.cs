@@ -76,7 +76,7 @@ namespace Evvovik.Api.Common.V2.Internal.Rendering
         private BitmapSource RenderFenterixFrame(MediaFrameSnapshot frame, IMediaFrameModel frameToRender)
         {
             // A missing renderer becomes NotSupportedException instead of a null result.
-            var renderer = _mediaFrameModelRenderService.TryGetRenderer(frameToRender);
+            using var renderer = _mediaFrameModelRenderService.TryGetRenderer(frameToRender);
             if (renderer == null)
             {
                 throw new NotSupportedException("This frame can not be rendered. Perhaps the media is not supported by the frame type?");
