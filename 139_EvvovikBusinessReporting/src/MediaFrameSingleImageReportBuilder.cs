@@ -18,7 +18,7 @@ namespace Evvovik.Business.Reporting
     /// <summary>
     /// single image report
     /// </summary>
-    public class MediaFrameSingleImageReportBuilder : IReportBuilderInternal<IMediaFrameModel>
+    public class MediaFrameSingleImageReportBuilder : IReportBuilderInternal<IMediaFrameModel>, IDisposable
     {
         private readonly GeneralReportInfoProvider _infoProvider;
         private readonly MediaFrameReportInfoProvider _mediaFrameInfoProvider;
@@ -57,8 +57,9 @@ namespace Evvovik.Business.Reporting
                 if (styleID is ReportStyles && (ReportStyles)styleID == ReportStyles.Dental)
                     Context.UpdateDataFilterParameterAndFrameReferencesHack(mediaFrame);
 
-                // The renderer is taken for the copy, and its disposal belongs to the image
-                // provider.
+                // The renderer is taken for the copy; the one of the previous build (its frame
+                // view) is let go first, and the last one when the preview lets go of the builder.
+                Dispose();
                 _renderer = _renderService.TryGetRenderer(mediaFrame);
                 mediaFrame.ShowCompleteRoi(_uiContext);
 
@@ -102,6 +103,8 @@ namespace Evvovik.Business.Reporting
                 onReportCreationFailed(ex);
             }
         }
+
+        public void Dispose() => _renderer?.Dispose();
 
         public override string ToString()
         {

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Windows;
@@ -20,7 +21,7 @@ namespace Evvovik.Business.Reporting
     /// Builds a printable report from all frames of a media workspace, placing each image at its
     /// position relative to the region of interest.
     /// </summary>
-    public class MediaWorkspaceReportBuilder : IReportBuilderInternal<IMediaWorkspaceModel>
+    public class MediaWorkspaceReportBuilder : IReportBuilderInternal<IMediaWorkspaceModel>, IDisposable
     {
         #region Accessors
 
@@ -37,6 +38,7 @@ namespace Evvovik.Business.Reporting
             Action<Exception> onReportCreationFailed)
         {
             var mediaWorkspace = Context;
+            Dispose();
             // Every failure while preparing the report goes to onReportCreationFailed instead of
             // being thrown to the caller.
             try
@@ -121,6 +123,7 @@ namespace Evvovik.Business.Reporting
                                 })),
                         settings.ImageTitleFormat,
                         settings.ShowFindings)).ToList();
+                _reportItems = reportItems;
 
                 var headerFooterInfo = new DefaultHeaderFooterInfo
                 {
@@ -151,6 +154,11 @@ namespace Evvovik.Business.Reporting
 
         #region Methods
 
+        /// <summary>
+        /// Lets go the image providers of the last report built, and with them their frames' renderers.
+        /// </summary>
+        public void Dispose() => _reportItems?.ForEach(item => item.ImageProvider.Dispose());
+
         public override string ToString()
         {
             return string.Format(
@@ -168,6 +176,7 @@ namespace Evvovik.Business.Reporting
         private readonly IReportService _reportService;
         private readonly IMediaFrameModelRenderService _renderService;
         private readonly ISidexisMediaFrameFactory _frameFactory;
+        private List<ImageReportInfoItem> _reportItems;
     
         public MediaWorkspaceReportBuilder(
             GeneralReportInfoProvider infoProvider,

@@ -432,6 +432,7 @@ namespace Evvovik.Business.Reporting
       {
          _eventAggregator.GetEvent<HipaaConfigurationChangedEvent>().Unsubscribe(OnHipaaConfigChanged);
 
+         (_currentPreviewPrintWorkflowResult?.Builder as IDisposable)?.Dispose();
          _currentPreviewPrintWorkflowResult = null;
       }
    }

@@ -79,6 +79,36 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// Each renderer that the preview's report builders (139) ask for has a frame view of its own (scene, render device)
+        /// that only its disposal cleans up (088's MediaFrameModelRenderer). A builder keeps what it renders its last report
+        /// with (the single image's renderer, the workspace's image providers, which dispose theirs) and lets it go when it
+        /// builds again and when it is disposed; the preview's model disposes its builder when the preview closes
+        /// (CleanupState). Nothing let them go. Read with Cecil.
+        /// </summary>
+        [Fact]
+        public void ThePrintPreviewLetsGoTheRenderersOfItsReportWhenItRebuildsOrCloses()
+        {
+            var builders = Library.Types.Where(t => !t.IsAbstract && t.Interfaces.Any(i => i.Name == "IReportBuilderInternal`1")
+                && ClientContainerTests.Calls(t, m => m.Name == "TryGetRenderer").Any()).ToList();
+            Assert.Equal(new[] { "MediaFrameSingleImageReportBuilder", "MediaWorkspaceReportBuilder" }, builders.Select(b => b.Name).OrderBy(n => n));
+            Assert.All(builders, builder =>
+            {
+                Assert.Contains(builder.Interfaces, i => i.FullName == "System.IDisposable");
+                var dispose = builder.Methods.Single(m => m.Name == "Dispose" && !m.HasParameters);
+                var build = builder.Methods.Single(m => m.Name == "BuildReport").Body.Instructions;
+                Assert.Contains(build, i => Called(i) == "Dispose" && ((MethodReference)i.Operand).DeclaringType.FullName == builder.FullName);
+                var kept = build.Where(i => i.OpCode == OpCodes.Stfld).Select(i => ((FieldReference)i.Operand).Name).ToList();
+                Assert.Contains(dispose.Body.Instructions, i => i.OpCode == OpCodes.Ldfld && kept.Contains(((FieldReference)i.Operand).Name));
+                Assert.NotEmpty(ClientContainerTests.Calls(builder, m => m.Name == "Dispose" && m.DeclaringType.FullName != builder.FullName));
+            });
+
+            var cleanup = Library.GetType("Evvovik.Business.Reporting.PrintMediaModel").Methods.Single(m => m.Name == "CleanupState").Body.Instructions.ToList();
+            var released = cleanup.FindIndex(i => Called(i) == "Dispose" && ((MethodReference)i.Operand).DeclaringType.FullName == "System.IDisposable");
+            Assert.InRange(cleanup.FindIndex(i => Called(i) == "get_Builder"), 0, released);
+            Assert.InRange(released, 0, cleanup.FindIndex(i => i.OpCode == OpCodes.Stfld && ((FieldReference)i.Operand).Name == "_currentPreviewPrintWorkflowResult"));
+        }
+
+        /// <summary>
         /// Printing from the preview (PrintMediaModel, 139) sets the report's orientation on the printer, then has the print
         /// service print with the printer's final ticket, which only FinalizePrintTicketForPrinting sets: setting the
         /// orientation finalizes the ticket with it, whether or not the printer's orientation changes.
