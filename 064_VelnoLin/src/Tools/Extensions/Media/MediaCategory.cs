@@ -17,8 +17,8 @@ namespace VelnoLin.Tools.Extensions.Media
         /// </summary>
         RasterImage, VectorImage, Scan, Volume, VolumeSequence, Extension, Mesh, TextureSequence,Report, VideoSequence
         , Audio, Protocol, Documentation, Blob, Surface, Order, CADCAM
-        // The descriptors of the exposure's viewset templates: the system templates' (image) and those of the editor.
-        , Image, Viewset
+        // The descriptors of the exposure's viewset editor.
+        , Viewset
 
         /// <summary>
         /// Categories that the media manager asks for and that no descriptor here carries: a Cologne ODS medium
