@@ -133,7 +133,7 @@ namespace VelnoLin.Services.Host
         {
             var request = new HttpRequestMessage(new HttpMethod(listenerRequest.HttpMethod), listenerRequest.Url);
             // A request always carries its content, an empty one without a body, as Web API's own hosts give it.
-            request.Content = new StreamContent(listenerRequest.HasEntityBody ? listenerRequest.InputStream : System.IO.Stream.Null);
+            request.Content = new StreamContent(listenerRequest.InputStream);
 
             foreach (var name in listenerRequest.Headers.AllKeys)
             {
