@@ -59,7 +59,8 @@ namespace Fenterix.Tests
         {
             var built = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../build/VelnoLin.Services.Host/bin/Debug/net48"));
             Directory.CreateDirectory(_folder);
-            foreach (var file in Directory.GetFiles(built, "*", SearchOption.AllDirectories).Where(file => Path.GetFileName(file) != "Fenterix.db"))
+            // Not what the program makes when started in its folder: the database and the media share (MediaShare.config's).
+            foreach (var file in Directory.GetFiles(built, "*", SearchOption.AllDirectories).Where(file => Path.GetFileName(file) != "Fenterix.db" && !file.StartsWith(Path.Combine(built, "MediaShare") + Path.DirectorySeparatorChar)))
             {
                 var copy = Path.Combine(_folder, file.Substring(built.Length + 1));
                 Directory.CreateDirectory(Path.GetDirectoryName(copy));
