@@ -150,7 +150,7 @@ namespace Evvovik.Api.AppServices.V2.PrivateStorage
         /// <returns>Absolutpfad gebreit schneidert durch den Filesystignamen.</returns>
         private string GetFullPath(string relativePath)
         {
-            return Path.Combine(_pdataPath, GetRelativePath(relativePath).Replace('\\', Path.DirectorySeparatorChar));
+            return Path.Combine(_pdataPath, GetRelativePath(relativePath));
         }
 
         /// <summary>

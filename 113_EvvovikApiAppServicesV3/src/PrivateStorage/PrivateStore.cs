@@ -119,7 +119,7 @@ namespace Evvovik.Api.AppServices.V3.PrivateStorage
 
         private string GetFullPath(string relativePath)
         {
-            return Path.Combine(_pdataPath, GetRelativePath(relativePath).Replace('\\', Path.DirectorySeparatorChar));
+            return Path.Combine(_pdataPath, GetRelativePath(relativePath));
         }
 
         private void AssertPathIsInsideRoot(string relativePath)
