@@ -96,6 +96,25 @@ namespace Fenterix.Tests
             Assert.Equal(MediaDuplicationType.None, items[3].MediaDuplicationType);
         }
 
+        /// <summary>
+        /// The patient of imported media (a Wrap&amp;Go or DICOM file's name and birth date) on SQLite: the import's model
+        /// factories create the patient when none matches, and the next import of that patient finds it, as the import
+        /// list's match does, instead of creating it again.
+        /// </summary>
+        [Fact]
+        public void AnImportedPatientIsCreatedOnceAndThenMatched()
+        {
+            var layer = new PatientLayer();
+            var info = new PatientImportInfo("Ines", "Import-" + Guid.NewGuid().ToString("N").Substring(0, 8), new DateTime(1975, 2, 3));
+            var factories = new ModelImportFactories(layer.PatientManager, layer.UserManager, null, null, null);
+
+            var created = factories.GetOrCreatePatient(info);
+
+            Assert.Equal(created.Guid, factories.GetOrCreatePatient(info).Guid);
+            Assert.Equal(created.Guid, layer.PatientManager.TryFindPatientForImport(info, out var isAmbiguous)?.Guid);
+            Assert.False(isAmbiguous);
+        }
+
         private static IMediaImportItem Item(string importHash, IPatientModel patient)
         {
             var mediaInfo = new MediaInfo((factory, progress, parent) => throw new InvalidOperationException(), "scan.png", "Image2D.ColorPhoto",
