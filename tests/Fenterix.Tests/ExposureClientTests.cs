@@ -119,6 +119,23 @@ namespace Fenterix.Tests
             Assert.Contains(canExecute.Resolve().Body.Instructions, i => i.Operand is MethodReference call && call.Name == "ShouldBeEnabled" && call.DeclaringType.FullName == viewModel.FullName);
         }
 
+        /// <summary>
+        /// The viewset template editor's New, then Done: Done (EditViewModel.OnAccept) takes a created template only where
+        /// no template of the editor's list carries its name, so the created template joins the list once Done accepted
+        /// it (the return from the creation), not at New.
+        /// </summary>
+        [Fact]
+        public void ANewTemplateJoinsTheEditorsListOnceDoneAcceptsIt()
+        {
+            IEnumerable<MethodReference> Calls(string type, string method) => ExaminationViewsTests.Library.GetType("Evvovik.Exposure.Client.Viewsets.Editor.ViewModels." + type)
+                .Methods.Single(m => m.Name == method).Body.Instructions.Select(i => i.Operand).OfType<MethodReference>();
+            bool AddsTemplate(MethodReference call) => call.Name == "Add" && call.DeclaringType.Name == "Collection`1";
+
+            Assert.Contains(Calls("EditViewModel", "OnAccept"), call => call.Name == "GetNameDuplicates");
+            Assert.DoesNotContain(Calls("AdministrationViewModel", "OnNew"), AddsTemplate);
+            Assert.Contains(Calls("AdministrationViewModel", "HandleModeChanged"), AddsTemplate);
+        }
+
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
 
         /// <summary>

@@ -106,8 +106,6 @@ namespace Evvovik.Exposure.Client.Viewsets.Editor.ViewModels
                 CreationTimeStamp = DateTime.Now,
                 LastUsageTimeStamp = DateTime.Now
             };
-            Templates.Add(_createdTemplate);
-            SelectedTemplate = _createdTemplate;
             EditorViewModel.EditViewModel.CurrentTemplate = _createdTemplate;
             _changeMode?.Invoke(Mode.Creation);
         }
@@ -138,8 +136,9 @@ namespace Evvovik.Exposure.Client.Viewsets.Editor.ViewModels
         }
 
         /// <summary>
-        /// Back from editing: a created template that was cancelled is dropped again, one that was accepted stays; the
-        /// editor lets go of the template.
+        /// Back from editing: a created template joins the list once it was accepted (until then the list holds it not,
+        /// so that the editor's Done finds no other template of its name), one that was cancelled is dropped; the editor
+        /// lets go of the template.
         /// </summary>
         private void HandleModeChanged(object sender, ModeChangedEventArgs e)
         {
@@ -150,13 +149,10 @@ namespace Evvovik.Exposure.Client.Viewsets.Editor.ViewModels
 
             if (Mode.Creation == e.OldValue)
             {
-                if (null == EditorViewModel.EditViewModel.CurrentTemplate)
+                if (null != EditorViewModel.EditViewModel.CurrentTemplate)
                 {
-                    Templates.Remove(_createdTemplate);
-                    SelectedTemplate = Templates.FirstOrDefault();
-                }
-                else
-                {
+                    Templates.Add(_createdTemplate);
+                    SelectedTemplate = _createdTemplate;
                     _isListChanged = true;
                 }
 
