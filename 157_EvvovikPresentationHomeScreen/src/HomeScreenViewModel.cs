@@ -85,6 +85,8 @@ namespace Evvovik.Presentation.HomeScreen
 			{
 				RefreshOpenOrders();
 			}, FenterixThreadOption.UIThread, true);
+			// An order created or deleted (its X button) is told by OrderEvent alone, and changes the list too.
+			_eventAggregator.GetEvent<OrderEvent>().Subscribe(order => RefreshOpenOrders(), FenterixThreadOption.UIThread, true);
 
 			_notificationClient.RegisterFor<ReminderUpdatedNotification>(OnReminderUpdated);
 

@@ -73,6 +73,28 @@ namespace Fenterix.Tests
             Assert.IsType<ReminderUpdatedNotification>(Assert.Single(client.Informed));
         }
 
+        /// <summary>
+        /// The home screen's waiting queue lists the orders again when one is created or deleted (its X button), not only
+        /// when one changes its state: the order event bridge tells of those through OrderEvent, which the view model's
+        /// constructor subscribes to with a handler that reads the open orders again.
+        /// </summary>
+        [Fact]
+        public void TheWaitingQueueFollowsOrdersCreatedAndDeleted()
+        {
+            var library = ExaminationViewsTests.Library;
+            bool GetsOrderEvent(Mono.Cecil.MethodReference m) => m.Name == "GetEvent" && m is Mono.Cecil.GenericInstanceMethod g
+                && g.GenericArguments[0].FullName == "VelnoLin.Business.OrderManagement.Contracts.OrderEvent";
+            Assert.NotEmpty(ClientContainerTests.Calls(library.GetType("VelnoLin.Business.OrderManagement.OrderEventBridge"), GetsOrderEvent));
+
+            var screen = library.GetType("Evvovik.Presentation.HomeScreen.HomeScreenViewModel");
+            // The handler is the method whose delegate is made between the event's lookup and the Subscribe call.
+            var handler = screen.Methods.Single(m => m.IsConstructor).Body.Instructions.Single(i => i.Operand is Mono.Cecil.MethodReference m && GetsOrderEvent(m));
+            while (handler.OpCode != Mono.Cecil.Cil.OpCodes.Ldftn)
+                handler = handler.Next;
+            Assert.Contains(((Mono.Cecil.MethodReference)handler.Operand).Resolve().Body.Instructions,
+                i => i.Operand is Mono.Cecil.MethodReference m && m.Name == "RefreshOpenOrders");
+        }
+
         /// <summary>The export of the raster images in progress: its folder and options, held in memory.</summary>
         private sealed class RasterImageExport : IRasterImageExportModel
         {
