@@ -64,7 +64,7 @@ namespace VelnoLin.Tools.MediaFileIO
                 // Only tags referencing external data
                 if (tag.Type != 2 && tag.Type != 5 && tag.Type != 10) continue;
 
-                if (tag.Count <= 4) continue;
+                if (tag.Count * (tag.Type == 2 ? 1 : 8) <= 4) continue;
 
                 // Write the offsets
                 tag.Offset += newOffsetContraOffset;

@@ -148,6 +148,37 @@ namespace Fenterix.Tests
             Assert.Contains(render, i => Called(i) == "Dispose" && Loaded(i, 0) == renderer);
         }
 
+        /// <summary>
+        /// The folder and e-mail exports' TIFF (153's EvvovikTiffFileExporter, the format of the default profiles) gets its
+        /// supplemental block inserted after the image description's text (103's EvvovikTiffWriter), then its resolution
+        /// written at the offset of its tag: each tag whose values lie outside the directory behind that text moves by the
+        /// block, a RATIONAL (8 bytes a value) as a longer text does. A little-endian TIFF with a description and an X
+        /// resolution behind it.
+        /// </summary>
+        [Fact]
+        public void TheTiffsSupplementalBlockMovesTheResolutionBehindIt()
+        {
+            // The header, the directory at 8 (its two tags, no next one), the description's 5 bytes at 38 and the rational at 44.
+            var tiff = new List<byte> { (byte)'I', (byte)'I', 42, 0, 8, 0, 0, 0, 2, 0 };
+            foreach (var (id, type, offset) in new[] { (270, 2, 38u), (282, 5, 44u) })
+            {
+                tiff.AddRange(BitConverter.GetBytes((ushort)id).Concat(BitConverter.GetBytes((ushort)type)).Concat(BitConverter.GetBytes(type == 2 ? 5u : 1u)).Concat(BitConverter.GetBytes(offset)));
+            }
+            tiff.AddRange(new byte[4].Concat(System.Text.Encoding.ASCII.GetBytes("    \0\0")).Concat(BitConverter.GetBytes(72u)).Concat(BitConverter.GetBytes(1u)));
+            var supplemental = new VelnoLin.Tools.MediaFileIO.Tiff.SupplementalData { SzVersion = System.Text.Encoding.ASCII.GetBytes("STF100\0"), SzExtID = new byte[21], SzTreat = new byte[13],
+                SzAutoCorr = new byte[96], SzXRayParam = new byte[196], SzTakeType = new byte[5], RgchReserved = new byte[32], RgchHeadEnd = new byte[] { 0x0D, 0x0A } };
+
+            var written = VelnoLin.Tools.MediaFileIO.EvvovikTiffWriter.SetTiffSupplemental(tiff.ToArray(), supplemental);
+            var resolution = BitConverter.GetBytes(100u).Concat(BitConverter.GetBytes(1u)).ToArray();
+            Assert.True(VelnoLin.Tools.MediaFileIO.EvvovikTiffWriter.SetExternalTagValue(written, 282, resolution));
+
+            Assert.Equal(44 + 384, (int)BitConverter.ToUInt32(written, 30));
+            Assert.Equal(resolution, written.Skip(44 + 384).Take(8));
+            var read = VelnoLin.Tools.MediaFileIO.EvvovikTiffReader.GetTiffSupplemental(written, written.Length);
+            Assert.Equal(supplemental.SzVersion, read.SzVersion);
+            Assert.Equal(supplemental.SzXRayParam, read.SzXRayParam);
+        }
+
         private static string Called(Instruction instruction) => (instruction?.Operand as MethodReference)?.Name;
 
         /// <summary>The local that the instruction after a call stores its result into, or -1.</summary>
