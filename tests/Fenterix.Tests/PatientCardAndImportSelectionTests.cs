@@ -103,6 +103,20 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The patient screen offers its model's delete and restore of the selected patient on buttons (the model's commands,
+        /// which nothing bound before: a patient could not be deleted from the screen).
+        /// </summary>
+        [Fact]
+        public void ThePatientScreenOffersItsModelsDeleteAndRestore()
+        {
+            var screen = LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/PatientManagementView.xaml");
+            var screenViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientManagementViewModel");
+            var commands = screen.Descendants(XName.Get("Button", Presentation)).Select(b => BoundProperty(screenViewModel, (string)b.Attribute("Command")))
+                .Where(p => p != null).Select(p => p.DeclaringType.Name + "." + p.Name);
+            Assert.Empty(new[] { "IPatientManagementModel.DeletePatientCommand", "IPatientManagementModel.UndeletePatientCommand" }.Except(commands));
+        }
+
+        /// <summary>
         /// The patient screen's New and Edit run the commands of the model that the layout manager hands the screen once its
         /// view holds the view model (the model whose editing the screen shows): the list's view model, which passes them on
         /// from its model, tells them anew when it gets another model.
