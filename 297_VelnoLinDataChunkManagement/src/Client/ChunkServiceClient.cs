@@ -28,8 +28,16 @@ namespace VelnoLin.Data.ChunkManagement.Client
         public byte[] TryLoad(string virtualPath) =>
             Invoke<byte[]>(nameof(TryLoad), virtualPath);
 
-        public void SaveChunk(StorageInfo storageInfo) =>
-            Invoke(nameof(SaveChunk), storageInfo);
+        /// <summary>
+        /// The chunk goes as its path and bytes, from its start as the service reads it (a storage info is a streamed
+        /// WCF message: its path a header, its data the body).
+        /// </summary>
+        public void SaveChunk(StorageInfo storageInfo)
+        {
+            if (storageInfo.Data.CanSeek)
+                storageInfo.Data.Position = 0;
+            Invoke<bool>(nameof(Save), storageInfo.VirtualPath, storageInfo.Data);
+        }
 
         public bool Save(string virtualPath, byte[] data) =>
             Invoke<bool>(nameof(Save), virtualPath, data);

@@ -14,7 +14,8 @@ namespace VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf
     /// Protocol buffers through protobuf-net, with the type model that the provider hands out. The data types carry no
     /// contract attributes: a runtime model learns each type before it is first written or read, with the same field
     /// numbers on every side (its public read-write properties in name order; derived types and the implementations of
-    /// an interface as sub-types numbered from their names).
+    /// an interface as sub-types numbered from their names). A query list keeps its elements in private data members and
+    /// an element's value is any object: query lists go as JSON, which their elements' own converter writes.
     /// </summary>
     public class ProtobufSerializer : ISerializer
     {
@@ -36,6 +37,13 @@ namespace VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf
 
         public void Serialize(Stream stream, object value, Type type)
         {
+            if (value is Query.Contracts.IQueryList)
+            {
+                var json = System.Text.Encoding.UTF8.GetBytes(Newtonsoft.Json.JsonConvert.SerializeObject(value));
+                stream.Write(json, 0, json.Length);
+                return;
+            }
+
             var model = _typeModelProvider.GetDefault();
             Learn(model, type);
             model.Serialize(stream, value);
@@ -43,6 +51,11 @@ namespace VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf
 
         public object Deserialize(Stream stream, Type type)
         {
+            if (typeof(Query.Contracts.IQueryList).IsAssignableFrom(type))
+            {
+                return Newtonsoft.Json.JsonConvert.DeserializeObject(new StreamReader(stream, System.Text.Encoding.UTF8).ReadToEnd(), type);
+            }
+
             var model = _typeModelProvider.GetDefault();
             Learn(model, type);
             return model.Deserialize(stream, null, type);

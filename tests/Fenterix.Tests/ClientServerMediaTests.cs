@@ -1,0 +1,85 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using VelnoLin.Business.MediaManagement;
+using VelnoLin.Business.MediaManagement.Locking;
+using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hierarchical;
+using VelnoLin.Data.ChunkManagement.Client;
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.MediaManagement.Client;
+using VelnoLin.Data.MediaManagement.Contracts;
+using VelnoLin.Data.OrderManagement.Contracts;
+using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Base;
+using VelnoLin.Services.LockingService.Contracts.Service;
+using VelnoLin.Tools.Communication;
+using VelnoLin.Tools.Extensions.Communication.WcfProxy;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Media;
+using Xunit;
+
+namespace Fenterix.Tests
+{
+    /// <summary>
+    /// Media in the ClientServer role, through the server program: what the REST client configuration registers for the
+    /// client (the data service clients on the secured data-services port, the WCF proxies on the data-services port).
+    /// </summary>
+    [Collection(nameof(ServerProgramTests))]
+    public class ClientServerMediaTests : IClassFixture<ServerProgramFixture>
+    {
+        private readonly ServerProgramFixture _server;
+
+        public ClientServerMediaTests(ServerProgramFixture server) => _server = server;
+
+        /// <summary>
+        /// A medium saved from the client as its model saves it (its record, then its file and its preview under the
+        /// virtual path that the chunk service gives it) is summarised by its guid, as the media lock helper and the
+        /// media manager ask the summary gateway for its tree (a search by query list over the media data service),
+        /// its tree is locked through the hosted locking service against another holder, and its preview is loaded back.
+        /// </summary>
+        [Fact]
+        public void AMediumSavedFromTheClientIsSummarisedLockedAndItsPreviewLoaded()
+        {
+            var serializer = new VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf.ProtobufSerializer(new VelnoLin.Common.Protobuf.ProtobufTypeModelProvider(ProtoBuf.Meta.RuntimeTypeModel.Create()));
+            var media = new MediaBaseDataServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) }, serializer);
+            var chunks = new ChunkServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) }, serializer);
+            var patients = Proxy<ILegacyPatientDataService>("legacyPatientDataService");
+            var descriptors = Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService");
+            var patient = patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Cleo", LastName = "Server", BirthDate = new DateTime(1985, 7, 8) });
+            var descriptor = descriptors.Save(new MediaBaseDescriptorDto { LogicalName = "Bitewing-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true });
+            var guid = Guid.NewGuid();
+            var medium = media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "bitewing", PatientKey = patient.Key, RootNode = guid });
+            medium.FilePath = chunks.GetVirtualPath(medium) + ".png";
+            medium.PreviewFilePath = medium.FilePath.Replace(".png", ".preview.jpg");
+            chunks.Save(medium.FilePath, new byte[] { 1, 2, 3 });
+            chunks.Save(medium.PreviewFilePath, new MemoryStream(new byte[] { 0xFF, 0xD8, 9 }));
+            media.Save(medium);
+
+            var logger = LoggerService.GetInstance();
+            var gateway = new MediaSummaryGateway(new VelnoLin.Tools.Extensions.Container.FenterixContainer(new Microsoft.Practices.Unity.UnityContainer()),
+                new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(descriptors, chunks, logger), media,
+                Proxy<IMediaQueryDataService>("mediaQueryDataService"), patients, Proxy<IOrderDataService>("orderDataService"));
+            var summary = Assert.Single(gateway.GetSummarySet(new[] { guid }).Summaries);
+            Assert.Equal((guid, medium.PreviewFilePath), (summary.Guid, summary.PreviewImagePath));
+
+            var locking = Proxy<ILockingService>("lockingService");
+            var helper = new StandardMediaLockHelper(new VelnoLin.Services.LockingService.Client.LockManager(locking), logger, gateway, new MediaSummaryTreeBuilder(null));
+            using (var lease = helper.TryLockMedia(new MediaSummaryTreeBuilder(null).BuildTree(gateway.GetSummarySet(new[] { guid }))))
+            {
+                Assert.True(lease.WasSuccessful);
+                Assert.False(locking.AcquireSafe("other", new[] { guid.ToString() }, "other", false).Single().Success);
+            }
+
+            using (var preview = chunks.LoadAsync(summary.PreviewImagePath, default).Result)
+            {
+                Assert.Equal(new byte[] { 0xFF, 0xD8, 9 }, ((MemoryStream)preview).ToArray());
+            }
+        }
+
+        private T Proxy<T>(string name) where T : class => new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<T>(),
+            new ServiceEndpoint(ContractDescription.GetContract(typeof(T)), new BasicHttpBinding(), new EndpointAddress(new Uri(_server.Services + name))));
+    }
+}
