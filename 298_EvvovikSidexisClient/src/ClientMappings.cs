@@ -36,9 +36,10 @@ namespace Evvovik.Sidexis.Client
             role == RestRole.ClientServer ? ModuleExecutionContext.Client : ModuleExecutionContext.Standalone;
 
         /// <summary>
-        /// The contexts of the API's client facade stubs: V3's (Client), V1's (GuiApp) and V2's (XrayStandalone).
+        /// The contexts of the API's client facade stubs: V3's (Client), V1's (GuiApp), V2's (XrayStandalone) and the
+        /// Planning V3 extension host's (IoCFacadeConsumer), which hands its client modules' about entries to the shell.
         /// </summary>
-        private static readonly ModuleExecutionContext[] ApiClientContexts = { ModuleExecutionContext.Client, ModuleExecutionContext.GuiApp, ModuleExecutionContext.XrayStandalone };
+        private static readonly ModuleExecutionContext[] ApiClientContexts = { ModuleExecutionContext.Client, ModuleExecutionContext.GuiApp, ModuleExecutionContext.XrayStandalone, ModuleExecutionContext.IoCFacadeConsumer };
 
         /// <summary>
         /// The configurations of the role and of the shell layer, then the client's own with the program's arguments.

@@ -296,6 +296,10 @@ namespace Fenterix.Tests
             parts.ForEach(registrations.Read);
             // What a module hands its container to, to register (148's CommonModuleHelper), registers for it.
             modules.SelectMany(module => Calls(module, IsHelper)).Select(call => ((MethodReference)call.Operand).DeclaringType.Resolve()).Distinct().ToList().ForEach(registrations.Read);
+            // The registrars that the stubs register hand a plug-in's configurations to the container before they have
+            // it build what takes them (Planning V3's workspace and export registrars).
+            stubs.SelectMany(stub => Calls(stub, method => method.Name == "RegisterType" && method is GenericInstanceMethod)).Select(call => ((GenericInstanceMethod)call.Operand).GenericArguments[0].Resolve())
+                .Where(type => type?.Name.EndsWith("Registrar") == true).Distinct().ToList().ForEach(registrations.Read);
 
             // The container builds the modules and stubs; the program builds the configurations.
             var missing = parts.Select(part => new { part, built = true })

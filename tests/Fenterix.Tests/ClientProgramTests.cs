@@ -156,7 +156,8 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The client's API configurations, as the client sets them up, load V1's, V2's and V3's client facade stubs in
+        /// The client's API configurations, as the client sets them up, load V1's, V2's and V3's client facade stubs and the
+        /// Planning V3 extension host's (whose client modules register their about entries) in
         /// either role (recorded, not run: V2's merges WPF styles and its closures hold WPF types, which Mono lacks).
         /// V2's search for plug-ins, over the package folder of the client's package manager, finds a plug-in (test data:
         /// an IGenericClientStub in a *Module.dll compiled here), which registers through V2's registrar as its stage does;
@@ -178,7 +179,8 @@ namespace Fenterix.Tests
             const string v2 = "Evvovik.Api.Common.V2.Internal.CommonFenterixClientFacadeStubV2";
             Assert.Subset(new HashSet<string>(container.Stubs), new HashSet<string>
             {
-                "Evvovik.Api.Common.V1.Internal.CommonFenterixClientFacadeStubV1", v2, "Evvovik.Api.AppServices.V3.AppServicesClientFacadeStub"
+                "Evvovik.Api.Common.V1.Internal.CommonFenterixClientFacadeStubV1", v2, "Evvovik.Api.AppServices.V3.AppServicesClientFacadeStub",
+                "Evvovik.Api.Planning.V3.Internal.Framework.PlanningFacadeStub"
             });
 
             container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
