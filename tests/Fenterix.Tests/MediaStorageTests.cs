@@ -2,7 +2,14 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
+using Evvovik.MediaStorage;
+using Evvovik.MediaStorage.Load;
 using Evvovik.MediaStorage.MediaService;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin.Business.MediaManagement.Contracts;
+using VelnoLin.Business.MediaManagement.Contracts.LoadSave;
+using VelnoLin.Business.Model.Contracts.Configuration;
 using VelnoLin.Tools;
 using Xunit;
 
@@ -41,5 +48,35 @@ namespace Fenterix.Tests
                 Directory.Delete(folder, true);
             }
         }
+
+        /// <summary>
+        /// A detail XG volume (file type "XG.Volume.&lt;series&gt;", as the XG media migration names it) is loaded by
+        /// the XG volume loader, which the locator finds by the exact "XG.Volume" and which reads the series from the
+        /// model's file type: the media's load facade (050 MediaBaseLoadFacade) asks the locator for the file type's
+        /// class, its first two parts. MediaBaseModel holds WPF types, so it is read with Cecil (Mono crashes on a
+        /// stand-in of a volume model).
+        /// </summary>
+        [Fact]
+        public void ADetailXGVolumesLoaderIsFoundByItsFileTypesClass()
+        {
+            var locator = new LoaderSaverLocator(new IMediaBaseModelSaver[0], new IMediaBaseModelLoader[0],
+                new IVolumeLoader[] { new EvvovikVolumeLoader(null, null, Configuration()) }, new IVolumeSaver[0]);
+            Assert.Null(locator.GetVolumeLoader("XG.Volume.3"));
+            Assert.IsType<EvvovikVolumeLoader>(locator.GetVolumeLoader("XG.Volume"));
+
+            var load = ExaminationViewsTests.Library.GetType("VelnoLin.Business.MediaManagement.MediaBase.MediaBaseLoadFacade").Methods
+                .Single(m => m.Name == "Load" && m.Parameters.Count == 1 && m.Parameters[0].ParameterType.Name == "IVolumeModel").Body.Instructions;
+            Assert.Equal(new[] { "GetFileFormatClass", "GetVolumeLoader", "Load" },
+                load.Select(i => i.Operand).OfType<MethodReference>().Select(m => m.Name));
+            var formatClass = ExaminationViewsTests.Library.GetType("VelnoLin.Business.MediaManagement.MediaBase.MediaBaseModel").Methods
+                .Single(m => m.Name == "GetFileFormatClass").Body.Instructions;
+            var calls = formatClass.Select(i => i.Operand).OfType<MethodReference>().Select(m => m.DeclaringType.Name + "." + m.Name).ToList();
+            Assert.Contains("String.Split", calls);
+            Assert.Contains(formatClass, i => i.OpCode == OpCodes.Ldc_I4_2 && i.Next.Operand is MethodReference take && take.Name == "Take");
+            Assert.Contains("String.Join", calls);
+        }
+
+        private static IFenterixCategorizedConfiguration Configuration() =>
+            TiltHeadTests.StandIn<IFenterixCategorizedConfiguration>(call => new MediaConfiguration());
     }
 }

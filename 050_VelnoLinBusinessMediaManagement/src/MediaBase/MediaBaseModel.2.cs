@@ -212,7 +212,12 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
             _mediaBaseDataService.Save(MediaBase);
         }
 
-        public static string GetFileFormatClass(IMediaBaseModel mediaBaseModel) => mediaBaseModel.FileType;
+        /// <summary>
+        /// The class of the file type, its first two parts, by which the loaders and savers are found: a detail XG
+        /// volume's file type names its series after it ("XG.Volume.3"), which the XG volume loader reads itself.
+        /// </summary>
+        public static string GetFileFormatClass(IMediaBaseModel mediaBaseModel) =>
+            mediaBaseModel.FileType == null ? null : string.Join(".", mediaBaseModel.FileType.Split('.').Take(2));
 
         #endregion
 
