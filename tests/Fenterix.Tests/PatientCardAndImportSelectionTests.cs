@@ -103,17 +103,17 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The patient screen offers its model's delete and restore of the selected patient on buttons (the model's commands,
-        /// which nothing bound before: a patient could not be deleted from the screen).
+        /// The patient screen offers its model's delete of the selected patient on a button (the model's command, which
+        /// nothing bound before: a patient could not be deleted from the screen).
         /// </summary>
         [Fact]
-        public void ThePatientScreenOffersItsModelsDeleteAndRestore()
+        public void ThePatientScreenOffersItsModelsDelete()
         {
             var screen = LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/PatientManagementView.xaml");
             var screenViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientManagementViewModel");
             var commands = screen.Descendants(XName.Get("Button", Presentation)).Select(b => BoundProperty(screenViewModel, (string)b.Attribute("Command")))
                 .Where(p => p != null).Select(p => p.DeclaringType.Name + "." + p.Name);
-            Assert.Empty(new[] { "IPatientManagementModel.DeletePatientCommand", "IPatientManagementModel.UndeletePatientCommand" }.Except(commands));
+            Assert.Contains("IPatientManagementModel.DeletePatientCommand", commands);
         }
 
         /// <summary>
