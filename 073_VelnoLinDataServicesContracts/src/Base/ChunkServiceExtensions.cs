@@ -79,7 +79,7 @@ namespace VelnoLin.Data.Services.Contracts.Base
             return Task.Run(() => chunkService.Exists(virtualPath), cancellationToken);
         }
 
-        /// <summary>Saves the stream under the virtual path; the stream is read from its current position.</summary>
+        /// <summary>Saves the stream under the virtual path; the stream is read from its start.</summary>
         public static void Save(this IChunkService chunkService, string virtualPath, Stream data)
         {
             chunkService.SaveChunk(new StorageInfo(virtualPath, data));
