@@ -3,6 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Web.Http;
 using System.Web.Http.Description;
+using Microsoft.AspNet.SignalR;
+using VelnoLin.Services.NotificationService.Server;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Extensions.Communication;
@@ -15,12 +17,14 @@ namespace VelnoLin.Services.Host
     /// What the server serves, from what the registrars of its container collected, at the addresses of the
     /// <see cref="ServiceConsumerConfiguration"/> on the configured server name: the Web API controllers of the app
     /// services on the app-services port and on the secured ones, the data services' controllers on the secured
-    /// data-services port, and the WCF services on the data-services port with the configured bindings.
+    /// data-services port, the WCF services on the data-services port with the configured bindings, and the notification
+    /// hub's connections (SignalR) below the plain app services' root.
     /// </summary>
     public sealed class ServerHosting : IDisposable
     {
         private readonly WebApiHost _dataServices;
         private readonly WcfHost _services;
+        private readonly HubListener _notifications;
 
         public ServerHosting(QuaraRix container)
         {
@@ -48,6 +52,10 @@ namespace VelnoLin.Services.Host
             _services = new WcfHost(container.Resolve<IServiceHostRegistrar>(),
                 new Uri(Prefix(configuration.HttpTransport, configuration.Server, configuration.DataServicesPort, configuration.UrlRoot)),
                 bindings.CreateBindingsFromConfiguration("services").ToList(), bindings.CreateBindingsFromConfiguration("streamingservices").ToList());
+
+            // The clients' notification senders and receivers connect to the hub there; a client's push runs on a hub the container builds.
+            GlobalHost.DependencyResolver.Register(typeof(NotificationServiceHub), container.Resolve<NotificationServiceHub>);
+            _notifications = new HubListener(Prefixes[0]);
         }
 
         /// <summary>
@@ -66,6 +74,7 @@ namespace VelnoLin.Services.Host
         {
             // The app services' entry point answers last, once the services beside it are open.
             _services.Open();
+            _notifications.Start();
             _dataServices.Start();
             AppServices.Start();
         }
@@ -73,6 +82,7 @@ namespace VelnoLin.Services.Host
         public void Dispose()
         {
             _services.Dispose();
+            _notifications.Dispose();
             _dataServices.Dispose();
             AppServices.Dispose();
         }

@@ -42,6 +42,8 @@ namespace VelnoLin.Services.Host
             // The server's notifications go out to the clients connected to its notification hub; registered here, as
             // the essential layer's (legacy, silent) sender comes after the role's configuration.
             container.RegisterSingletonInstance<VelnoLin.Services.NotificationService.Contracts.INotificationSender, NotificationServiceSender>();
+            // The hub's store of what the clients push for the V1 notification service's pollers, with the legacy manager's session timeout.
+            container.Fluent(c => c.Register(() => new VelnoLin.Services.NotificationService.Common.NotificationManager(System.TimeSpan.FromSeconds(30))).Singleton());
             // The in-process API's notification client (V1/V2 stubs), over the server's sender and receiver; the V2 and V3
             // media facades and V3's device registration inform through it.
             container.Fluent(c => c.RegisterType<VelnoLin.Services.NotificationService.Legacy.NotificationClient>().SetRole<INotificationClient>().SetRole<INotificationSender>().Singleton());

@@ -123,6 +123,14 @@ namespace Evvovik.Sidexis.Client
                 container.RegisterClientProxy<IPatientDataService>("patientDataService");
                 // The package service of the client package manager, which V2's client facade stub takes.
                 container.RegisterClientProxy<VelnoLin.Common.PackageDeployment.IPackageService>("packageService");
+                // The notification managers send to and receive from the server's notification hub (SignalR), below the app
+                // services' root, in place of the essential layer's silent sender and receiver.
+                var configuration = VelnoLin.Tools.Configuration.ServiceConsumerConfiguration.GetInstance();
+                var hub = $"{configuration.AppServicesHttpTransport}://{configuration.Server}:{configuration.AppServicesPort}/{configuration.AppServicesUrlRoot.Trim('/')}/";
+                container.Fluent(c => c.Register<VelnoLin.Services.NotificationService.Contracts.INotificationSender>(() => new VelnoLin.Services.NotificationService.Client.NotificationSender(
+                    hub, container.Resolve<VelnoLin.Tools.Extensions.Logging.Contracts.ILoggerService>())).Singleton());
+                container.Fluent(c => c.Register<VelnoLin.Services.NotificationService.Contracts.INotificationReceiver>(() => new VelnoLin.Services.NotificationService.Client.NotificationReceiver(
+                    hub, container.Resolve<VelnoLin.Tools.Extensions.Logging.Contracts.ILoggerService>())).Singleton());
             }
 
             // The modules' and the in-process API's (V1/V2) notification client, which polls that notification service

@@ -5,9 +5,9 @@
 // Each such call is delivered, with its method name and arguments, to every client connected to that hub (hubs are
 // told apart by their class name, as a SignalR client names them in CreateHubProxy). A client connects in-process
 // with Clients.Connect(handler) and leaves with Clients.Disconnect(id).
-// What it does not do: there is no HTTP host and no transport (nothing in the code maps SignalR onto OWIN), so the
-// SignalR .NET client cannot reach it; no groups, no caller, no calls from clients to hub methods, no serialization
-// (arguments are handed over as they are).
+// GlobalHost.DependencyResolver.Register(hubType, activator) tells how a hub is built for a client's call.
+// HubListener (HubListener.cs) serves the connections of the SignalR .NET client over HTTP, in place of the OWIN host.
+// What it does not do: no groups, no caller; in-process clients get the arguments as they are (no serialization).
 using System;
 using System.Collections.Concurrent;
 using System.Dynamic;
@@ -25,15 +25,29 @@ namespace Microsoft.AspNet.SignalR
     public static class GlobalHost
     {
         public static ConnectionManager ConnectionManager { get; } = new ConnectionManager();
+
+        public static DefaultDependencyResolver DependencyResolver { get; } = new DefaultDependencyResolver();
+    }
+
+    public class DefaultDependencyResolver
+    {
+        private readonly ConcurrentDictionary<string, Func<object>> _hubs = new ConcurrentDictionary<string, Func<object>>(StringComparer.OrdinalIgnoreCase);
+
+        /// <summary>How a hub of that class is built for each call of a client (hubs only).</summary>
+        public void Register(Type serviceType, Func<object> activator) => _hubs[serviceType.Name] = activator;
+
+        internal Hub GetHub(string hubName) => (Hub)_hubs[hubName]();
     }
 
     public class ConnectionManager
     {
-        private readonly ConcurrentDictionary<string, IHubContext> _hubContexts = new ConcurrentDictionary<string, IHubContext>();
+        private readonly ConcurrentDictionary<string, IHubContext> _hubContexts = new ConcurrentDictionary<string, IHubContext>(StringComparer.OrdinalIgnoreCase);
 
         public IHubContext GetHubContext<THub>() where THub : Hub => GetHubContext(typeof(THub));
 
-        internal IHubContext GetHubContext(Type hubType) => _hubContexts.GetOrAdd(hubType.Name, _ => new HubContext());
+        internal IHubContext GetHubContext(Type hubType) => GetHubContext(hubType.Name);
+
+        internal IHubContext GetHubContext(string hubName) => _hubContexts.GetOrAdd(hubName, _ => new HubContext());
 
         private sealed class HubContext : IHubContext
         {

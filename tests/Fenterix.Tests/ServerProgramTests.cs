@@ -15,18 +15,23 @@ using Microsoft.Practices.Unity;
 using VelnoLin;
 using VelnoLin.Business.MediaManagement.Contracts;
 using VelnoLin.Business.OrderManagement.Contracts;
+using VelnoLin.Business.PatientManagement.Contracts.Events;
+using VelnoLin.Business.PatientManagement.Events;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.OrderManagement.Contracts;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Services.Host;
 using VelnoLin.Services.LockingService.Contracts.Service;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Tools.Communication;
 using VelnoLin.Tools.Configuration;
 using VelnoLin.Tools.Extensions.Communication;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Communication.WcfProxy;
 using VelnoLin.Tools.Extensions.Container.Contracts;
+using VelnoLin.Tools.Extensions.Events.Contracts;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Modularity;
@@ -598,6 +603,35 @@ namespace Fenterix.Tests
                     Assert.Equal(new byte[] { 0xFF, 0xD8 }, answer.Content.ReadAsByteArrayAsync().Result.Take(2));
                 }
             }
+        }
+
+        /// <summary>
+        /// Two clients of the server program, each with the notification sender or receiver that the client program's
+        /// configuration registers in ClientServer (over the server's notification hub, below the app services' root) under
+        /// the notification managers, the second with the patient event bridge: a patient that the first saves over the
+        /// hosted data service (the server tells its clients) and a change that the first client publishes itself (to the
+        /// server, which hands it on) reach the second client's bridge as its events.
+        /// </summary>
+        [Fact]
+        public void ChangesAtOneClientReachTheEventsOfAnotherThroughTheServersNotificationHub()
+        {
+            var logger = LoggerService.GetInstance();
+            var first = new NotificationSendingManager(new VelnoLin.Services.NotificationService.Client.NotificationSender(_server.AppServices, logger));
+            var events = new VelnoLin.Tools.Extensions.Events.FenterixEventAggregator();
+            var created = new System.Collections.Concurrent.BlockingCollection<Guid>();
+            var updated = new System.Collections.Concurrent.BlockingCollection<Guid>();
+            events.GetEvent<PatientCreatedEvent>().Subscribe(args => created.Add(args.PatientGuid), FenterixThreadOption.PublisherThread, true);
+            events.GetEvent<PatientUpdatedEvent>().Subscribe(args => updated.Add(args.PatientGuid), FenterixThreadOption.PublisherThread, true);
+            new PatientEventBridge(new NotificationReceivingManager(new VelnoLin.Services.NotificationService.Client.NotificationReceiver(_server.AppServices, logger)), events, null)
+                .StartAsync().Wait();
+
+            var patient = Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Nora", LastName = "Hub", BirthDate = new DateTime(1980, 1, 2) });
+            Assert.True(created.TryTake(out var createdGuid, TimeSpan.FromSeconds(60)));
+            Assert.Equal(patient.Guid, createdGuid);
+
+            first.PublishNotificationAsync(new PublishCrudNotificationRequest(new VelnoLin.Data.Notifications.Dto.V1.Patients.PatientNotification(null, new PatientCompactDto { Guid = patient.Guid, LastName = "Hub" }), CrudCategory.Update, patient.Guid)).Wait();
+            Assert.True(updated.TryTake(out var updatedGuid, TimeSpan.FromSeconds(60)));
+            Assert.Equal(patient.Guid, updatedGuid);
         }
 
         private T Proxy<T>(string name) where T : class => new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<T>(),
