@@ -132,6 +132,13 @@ namespace Evvovik.Sidexis.Client
                 container.Fluent(c => c.Register<VelnoLin.Services.NotificationService.Contracts.INotificationReceiver>(() => new VelnoLin.Services.NotificationService.Client.NotificationReceiver(
                     hub, container.Resolve<VelnoLin.Tools.Extensions.Logging.Contracts.ILoggerService>())).Singleton());
             }
+            else
+            {
+                // In-process, the notification managers send to and receive from each other (093's standalone pair).
+                container.Fluent(c => c.RegisterType<VelnoLin.Services.NotificationService.Standalone.StandaloneNotificationReceiver>()
+                    .SetRole<VelnoLin.Services.NotificationService.Standalone.StandaloneNotificationReceiver>().SetRole<VelnoLin.Services.NotificationService.Contracts.INotificationReceiver>().Singleton());
+                container.RegisterSingletonInstance<VelnoLin.Services.NotificationService.Contracts.INotificationSender, VelnoLin.Services.NotificationService.Standalone.StandaloneNotificationSender>();
+            }
 
             // The modules' and the in-process API's (V1/V2) notification client, which polls that notification service
             // and sends through it (the SLIDA inbox's patient notifications).

@@ -1,5 +1,8 @@
 using System;
 using System.Collections.Concurrent;
+using System.Linq;
+using Evvovik.Sidexis.Client;
+using Mono.Cecil;
 using System.Threading;
 using Microsoft.AspNet.SignalR;
 using Newtonsoft.Json;
@@ -20,6 +23,21 @@ namespace Fenterix.Tests
     public class NotificationTests
     {
         private static readonly TimeSpan Wait = TimeSpan.FromSeconds(60);
+
+        /// <summary>
+        /// The client in the Standalone role hands its notification managers the standalone pair (the chain above), so
+        /// that what its in-process server publishes reaches its own bridges: the essential layer's pair is silent.
+        /// Read from the configuration's code, whose registrations begin with WPF's application.
+        /// </summary>
+        [Fact]
+        public void TheStandaloneClientsNotificationManagersSendToAndReceiveFromEachOther()
+        {
+            var registered = ClientContainerTests.Calls(ModuleDefinition.ReadModule(typeof(ClientConfiguration).Assembly.Location).GetType(typeof(ClientConfiguration).FullName),
+                method => method is GenericInstanceMethod).SelectMany(call => ((GenericInstanceMethod)call.Operand).GenericArguments).Select(type => type.Name).ToList();
+
+            Assert.Contains(nameof(StandaloneNotificationSender), registered);
+            Assert.Contains(nameof(StandaloneNotificationReceiver), registered);
+        }
 
         /// <summary>
         /// The chain that the data services start: publish through the sending manager, over the
