@@ -53,7 +53,7 @@ namespace Fenterix.Tests
         /// A detail XG volume (file type "XG.Volume.&lt;series&gt;", as the XG media migration names it) is loaded by
         /// the XG volume loader, which the locator finds by the exact "XG.Volume" and which reads the series from the
         /// model's file type: the media's load facade (050 MediaBaseLoadFacade) asks the locator for the file type's
-        /// class, its first two parts. MediaBaseModel holds WPF types, so it is read with Cecil (Mono crashes on a
+        /// class, the file type without its series. MediaBaseModel holds WPF types, so it is read with Cecil (Mono crashes on a
         /// stand-in of a volume model).
         /// </summary>
         [Fact]
@@ -70,10 +70,11 @@ namespace Fenterix.Tests
                 load.Select(i => i.Operand).OfType<MethodReference>().Select(m => m.Name));
             var formatClass = ExaminationViewsTests.Library.GetType("VelnoLin.Business.MediaManagement.MediaBase.MediaBaseModel").Methods
                 .Single(m => m.Name == "GetFileFormatClass").Body.Instructions;
-            var calls = formatClass.Select(i => i.Operand).OfType<MethodReference>().Select(m => m.DeclaringType.Name + "." + m.Name).ToList();
-            Assert.Contains("String.Split", calls);
-            Assert.Contains(formatClass, i => i.OpCode == OpCodes.Ldc_I4_2 && i.Next.Operand is MethodReference take && take.Name == "Take");
-            Assert.Contains("String.Join", calls);
+            var replace = formatClass.Single(i => i.Operand is MethodReference m && m.DeclaringType.Name == "Regex" && m.Name == "Replace");
+            var pattern = (string)formatClass.Last(i => i.Offset < replace.Offset && i.OpCode == OpCodes.Ldstr).Operand;
+            Assert.Equal("XG.Volume", System.Text.RegularExpressions.Regex.Replace("XG.Volume.3", pattern, string.Empty));
+            // A Planning V3 plug-in's loader is registered under its media descriptor's whole name, its media's file type.
+            Assert.Equal("CADCAM.CadCamCase.Cerec", System.Text.RegularExpressions.Regex.Replace("CADCAM.CadCamCase.Cerec", pattern, string.Empty));
         }
 
         private static IFenterixCategorizedConfiguration Configuration() =>

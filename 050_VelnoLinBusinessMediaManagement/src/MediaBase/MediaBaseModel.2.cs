@@ -213,11 +213,12 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
         }
 
         /// <summary>
-        /// The class of the file type, its first two parts, by which the loaders and savers are found: a detail XG
-        /// volume's file type names its series after it ("XG.Volume.3"), which the XG volume loader reads itself.
+        /// The class of the file type, by which the loaders and savers are found: a detail XG volume's file type names its
+        /// series after it ("XG.Volume.3"), which the XG volume loader reads itself; any other file type (a Planning V3
+        /// plug-in's media descriptor name, under which its loader is registered) is its own class.
         /// </summary>
         public static string GetFileFormatClass(IMediaBaseModel mediaBaseModel) =>
-            mediaBaseModel.FileType == null ? null : string.Join(".", mediaBaseModel.FileType.Split('.').Take(2));
+            mediaBaseModel.FileType == null ? null : System.Text.RegularExpressions.Regex.Replace(mediaBaseModel.FileType, @"\.\d+$", string.Empty);
 
         #endregion
 
