@@ -87,6 +87,25 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The frame factory (050) makes a frame by resolving the interface of its kind (TryGetFrameType), as the media
+        /// renderer asks it for a preview's slice frame and the desks for theirs; the presentation configuration registers
+        /// a class under each (read from the code, as Mono does not load the frames).
+        /// </summary>
+        [Fact]
+        public void ThePresentationRegistersAFrameUnderEachKindThatTheFrameFactoryMakes()
+        {
+            var library = ModuleDefinition.ReadModule(typeof(BootstrapperPresentationConfiguration).Assembly.Location);
+            var kinds = library.GetType("VelnoLin.Business.MediaManagement.MediaFrame.MediaFrameFactory").Methods
+                .Where(method => method.Name == "TryGetFrameType" && method.Parameters[0].ParameterType.Name == nameof(Type)).SelectMany(method => method.Body.Instructions)
+                .Select(instruction => instruction.Operand).OfType<TypeReference>().Select(type => type.FullName).Where(name => name.Contains(".IMediaFrame")).Distinct().ToList();
+            var registered = ClientContainerTests.Calls(library.GetType(typeof(BootstrapperPresentationConfiguration).FullName), method => method.Name == "Register")
+                .Select(call => call.Operand).OfType<GenericInstanceMethod>().Select(method => method.GenericArguments[0].FullName);
+
+            Assert.Equal(6, kinds.Count);
+            Assert.Empty(kinds.Except(registered));
+        }
+
+        /// <summary>
         /// In the Standalone role the client's start builds the raw data eraser service, whose schedule starts with it, as
         /// the server's host builds it.
         /// </summary>

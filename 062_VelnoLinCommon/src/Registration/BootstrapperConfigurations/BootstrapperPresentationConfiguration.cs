@@ -16,7 +16,7 @@ using VelnoLin.Tools.Extensions.Rendering;
 namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 {
     /// <summary>
-    /// What displaying media needs: the frames of the media, their view models (each under the name of its frame's
+    /// What displaying media needs: the frames of the media (each under the interface of its kind), their view models (each under the name of its frame's
     /// class, which the view model factory resolves) with the volume, mesh and text input adapters that they take,
     /// and the spline computations of the panorama curves; the renderer factories of the frames and of the media, which the
     /// render service gets (the print preview's reports and the workspaces' exports render frames through it, the previews media).
@@ -26,6 +26,13 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         public override void ConfigureContainer(QuaraRix container)
         {
             container.RegisterSingletonInstance<IMediaFrameFactory, MediaFrameFactory>();
+            // The frame factory resolves a new frame by the interface of its kind.
+            container.Register<IMediaFrameRasterImageModel, MediaFrameRasterImageModel>();
+            container.Register<IMediaFrameVol3DModel, MediaFrameVol3DModel>();
+            container.Register<IMediaFrameVolPanoramaModel, MediaFrameVolPanoramaModel>();
+            container.Register<IMediaFrameVolSliceModel, MediaFrameVolSliceModel>();
+            container.Register<IMediaFrameVolSliceCurvedModel, MediaFrameVolSliceCurvedModel>();
+            container.Register<IMediaFrameVolThickSliceModel, MediaFrameVolThickSliceModel>();
 
             // A factory for each view model that takes one, so that the creation hooks it adds run on its own frames only.
             container.Register<IMediaFrameViewModelFactory, MediaFrameViewModelFactory>();
