@@ -70,13 +70,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ThePatientListsIndexCountsThePatientsByInitialAndYearOfBirth()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
-            Assert.Equal(string.Empty, error);
-            var repository = new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
-            var receiver = new StandaloneNotificationReceiver();
-            var service = new LegacyPatientDataService(repository, new NotificationManager(new NotificationRegistry(), receiver),
-                new NotificationSendingManager(new StandaloneNotificationSender(receiver)), LoggerService.GetInstance(), new FenterixEventAggregator());
-            StopSavingLastMediaDates(service);
+            var (repository, service) = PatientDataService();
             int Count(System.Collections.Generic.Dictionary<string, int> counts, string key) => counts.TryGetValue(key, out var count) ? count : 0;
             var (shown, all) = (Count(service.GetInitialLetterCount(false), "Q"), Count(service.GetInitialLetterCount(false, true), "Q"));
 
@@ -97,13 +91,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ThePatientListsRowOfAPatientFollowsTheSortAndTheSearchText()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
-            Assert.Equal(string.Empty, error);
-            var repository = new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
-            var receiver = new StandaloneNotificationReceiver();
-            var service = new LegacyPatientDataService(repository, new NotificationManager(new NotificationRegistry(), receiver),
-                new NotificationSendingManager(new StandaloneNotificationSender(receiver)), LoggerService.GetInstance(), new FenterixEventAggregator());
-            StopSavingLastMediaDates(service);
+            var (repository, service) = PatientDataService();
             var search = "Rowid" + Guid.NewGuid().ToString("N").Substring(0, 8);
             var patients = new[] { ("A", "Cleo"), ("B", "Abel"), ("C", "Bert") }.Select(name => new PatientDto
             {
@@ -120,6 +108,22 @@ namespace Fenterix.Tests
             }, false)[patient.ToString()];
 
             Assert.Equal(("1", "2"), (RowOf("LastName", false), RowOf("FirstName", true)));
+        }
+
+        /// <summary>
+        /// The patient data service over the test run's SQLite database, with its notifications in-process, as the list's
+        /// index and row queries reach it.
+        /// </summary>
+        private static (NHibernateDataRepository, LegacyPatientDataService) PatientDataService()
+        {
+            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            Assert.Equal(string.Empty, error);
+            var repository = new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
+            var receiver = new StandaloneNotificationReceiver();
+            var service = new LegacyPatientDataService(repository, new NotificationManager(new NotificationRegistry(), receiver),
+                new NotificationSendingManager(new StandaloneNotificationSender(receiver)), LoggerService.GetInstance(), new FenterixEventAggregator());
+            StopSavingLastMediaDates(service);
+            return (repository, service);
         }
 
         private static PatientDto NewPatient(string lastName) => new PatientDto
