@@ -1,12 +1,8 @@
 using System;
 using System.Linq;
 using System.ServiceModel;
-using System.ServiceModel.Description;
 using VelnoLin.Services.ReadWriteLockService.Contracts;
 using VelnoLin.Services.ReadWriteLockService.Contracts.Exceptions;
-using VelnoLin.Tools.Communication;
-using VelnoLin.Tools.Extensions.Communication.WcfProxy;
-using VelnoLin.Tools.Extensions.Logging;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -28,9 +24,7 @@ namespace Fenterix.Tests
         [Fact]
         public void AWriteLockTakenThroughTheHostedLockServiceIsRefusedToAnotherClient()
         {
-            var address = new EndpointAddress(new Uri(_server.Services + "lockService"));
-            var endpoint = new ServiceEndpoint(ContractDescription.GetContract(typeof(ILockService)), new BasicHttpBinding(), address);
-            var locks = new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<ILockService>(), endpoint);
+            var locks = _server.Proxy<ILockService>("lockService");
             var media = Guid.NewGuid();
             locks.Register("first", "first");
             locks.Register("second", "second");

@@ -2,8 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.ServiceModel;
-using System.ServiceModel.Description;
 using VelnoLin.Business.MediaManagement;
 using VelnoLin.Business.MediaManagement.Locking;
 using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hierarchical;
@@ -15,8 +13,6 @@ using VelnoLin.Data.OrderManagement.Contracts;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Services.LockingService.Contracts.Service;
-using VelnoLin.Tools.Communication;
-using VelnoLin.Tools.Extensions.Communication.WcfProxy;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
 using Xunit;
@@ -46,8 +42,8 @@ namespace Fenterix.Tests
             var serializer = new VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf.ProtobufSerializer(new VelnoLin.Common.Protobuf.ProtobufTypeModelProvider(ProtoBuf.Meta.RuntimeTypeModel.Create()));
             var media = new MediaBaseDataServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) }, serializer);
             var chunks = new ChunkServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) }, serializer);
-            var patients = Proxy<ILegacyPatientDataService>("legacyPatientDataService");
-            var descriptors = Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService");
+            var patients = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService");
+            var descriptors = _server.Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService");
             var patient = patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Cleo", LastName = "Server", BirthDate = new DateTime(1985, 7, 8) });
             var descriptor = descriptors.Save(new MediaBaseDescriptorDto { LogicalName = "Bitewing-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true });
             var guid = Guid.NewGuid();
@@ -61,11 +57,11 @@ namespace Fenterix.Tests
             var logger = LoggerService.GetInstance();
             var gateway = new MediaSummaryGateway(new VelnoLin.Tools.Extensions.Container.FenterixContainer(new Microsoft.Practices.Unity.UnityContainer()),
                 new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(descriptors, chunks, logger), media,
-                Proxy<IMediaQueryDataService>("mediaQueryDataService"), patients, Proxy<IOrderDataService>("orderDataService"));
+                _server.Proxy<IMediaQueryDataService>("mediaQueryDataService"), patients, _server.Proxy<IOrderDataService>("orderDataService"));
             var summary = Assert.Single(gateway.GetSummarySet(new[] { guid }).Summaries);
             Assert.Equal((guid, medium.PreviewFilePath), (summary.Guid, summary.PreviewImagePath));
 
-            var locking = Proxy<ILockingService>("lockingService");
+            var locking = _server.Proxy<ILockingService>("lockingService");
             var helper = new StandardMediaLockHelper(new VelnoLin.Services.LockingService.Client.LockManager(locking), logger, gateway, new MediaSummaryTreeBuilder(null));
             using (var lease = helper.TryLockMedia(new MediaSummaryTreeBuilder(null).BuildTree(gateway.GetSummarySet(new[] { guid }))))
             {
@@ -78,8 +74,5 @@ namespace Fenterix.Tests
                 Assert.Equal(new byte[] { 0xFF, 0xD8, 9 }, ((MemoryStream)preview).ToArray());
             }
         }
-
-        private T Proxy<T>(string name) where T : class => new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<T>(),
-            new ServiceEndpoint(ContractDescription.GetContract(typeof(T)), new BasicHttpBinding(), new EndpointAddress(new Uri(_server.Services + name))));
     }
 }

@@ -131,6 +131,12 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The client's proxy of a hosted WCF service, under the name that the clients' endpoints give it.
+        /// </summary>
+        public T Proxy<T>(string name) where T : class => new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<T>(),
+            new ServiceEndpoint(ContractDescription.GetContract(typeof(T)), new BasicHttpBinding(), new EndpointAddress(new Uri(Services + name))));
+
+        /// <summary>
         /// The program's log (its App.config's file appender).
         /// </summary>
         public string Log
@@ -231,7 +237,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ALockTakenThroughTheHostedLockingServiceIsRefusedToASecondHolder()
         {
-            var locking = Proxy<ILockingService>("lockingService");
+            var locking = _server.Proxy<ILockingService>("lockingService");
             var resource = new[] { Guid.NewGuid().ToString() };
 
             Assert.True(locking.AcquireSafe("first", resource, "first", false).Single().Success);
@@ -266,7 +272,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheRawDataEraserPageSavesItsIntervalThroughTheHostedService()
         {
-            var eraser = Proxy<IRawDataEraserService>("rawDataEraser");
+            var eraser = _server.Proxy<IRawDataEraserService>("rawDataEraser");
             var model = new SettingsPagesTests.PageModel();
             var page = new DeleteRawDataViewModel(eraser) { Model = model };
             page.LoadConfiguration();
@@ -287,7 +293,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheHostedEraserServiceLoadsBothPluginsAndRunsOneNow()
         {
-            var eraser = Proxy<IRawDataEraserService>("rawDataEraser");
+            var eraser = _server.Proxy<IRawDataEraserService>("rawDataEraser");
 
             var erasers = eraser.GetCurrentSettings().EraserSettings;
             Assert.Equal(new[] { Guid.Parse("D9FA01A1-57C4-4E53-AE32-D3AF5E7348AE"), Guid.Parse("F57397A9-B004-4149-A608-B46478618599") },
@@ -411,7 +417,7 @@ namespace Fenterix.Tests
             var library = typeof(Evvovik.Api.AppServices.V5.Device.DeviceRegistrationExtensions).Assembly;
             var modelType = library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceModel", true);
             var logger = LoggerService.GetInstance();
-            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, logger);
+            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(_server.Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, logger);
             if (descriptors.TryGetByLogicalName("XRay2D.Intraoral") == null)
             {
                 descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel("XRay2D.Intraoral", MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, "XI", string.Empty));
@@ -435,15 +441,15 @@ namespace Fenterix.Tests
         [Fact]
         public void APatientAndItsOrderAreSavedAndReadOverTheClientsProxiesOfTheHostedDataServices()
         {
-            var patients = Proxy<ILegacyPatientDataService>("legacyPatientDataService");
+            var patients = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService");
             var patient = patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Vera", LastName = "Proxy", BirthDate = new DateTime(1990, 3, 4) });
             Assert.Equal((patient.Key, "Proxy"), (patients.GetByGuid(patient.Guid).Key, patient.LastName));
 
             var logger = LoggerService.GetInstance();
-            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, logger);
+            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(_server.Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, logger);
             var descriptor = descriptors.CreateMediaBaseDescriptorModel("Order-" + Guid.NewGuid().ToString("N"), MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, null, string.Empty);
             descriptors.SaveMediaBaseDescriptorModel(descriptor);
-            var orders = new VelnoLin.Business.OrderManagement.OrderManager(descriptors, null, Proxy<IOrderDataService>("orderDataService"), null, logger);
+            var orders = new VelnoLin.Business.OrderManagement.OrderManager(descriptors, null, _server.Proxy<IOrderDataService>("orderDataService"), null, logger);
             var order = orders.CreateOrderModel(new PatientSnapshot(patient.Key, patient.Guid, patient.FirstName, patient.LastName, patient.BirthDate, patient.Sex), descriptor);
             orders.SaveOrder(order);
 
@@ -541,11 +547,11 @@ namespace Fenterix.Tests
         [Fact]
         public void ThePatientListsIndexCountsASavedPatientOverTheHostedService()
         {
-            var patients = Proxy<ILegacyPatientDataService>("legacyPatientDataService");
-            var before = Proxy<IPatientDataService>("patientDataService").GetInitialLetterCount(false);
+            var patients = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService");
+            var before = _server.Proxy<IPatientDataService>("patientDataService").GetInitialLetterCount(false);
             patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Ida", LastName = "Xylo", BirthDate = new DateTime(1970, 1, 2) });
 
-            var after = Proxy<IPatientDataService>("patientDataService").GetInitialLetterCount(true);
+            var after = _server.Proxy<IPatientDataService>("patientDataService").GetInitialLetterCount(true);
             Assert.Equal((before.TryGetValue("X", out var count) ? count : 0) + 1, after["X"]);
         }
 
@@ -556,14 +562,14 @@ namespace Fenterix.Tests
         [Fact]
         public void MetadataStoredOverV2IsFoundThroughTheHostedExternalMetadataRepository()
         {
-            var patient = Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Meta", LastName = "Data", BirthDate = new DateTime(1980, 5, 6) });
+            var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Meta", LastName = "Data", BirthDate = new DateTime(1980, 5, 6) });
             using (var client = new HttpClient())
             {
                 var put = client.PutAsync(_server.AppServices + $"v2/Patient/{patient.Guid:D}/metadata/ns/notes/a.txt", new StringContent("noted")).Result;
                 Assert.Equal(HttpStatusCode.OK, put.StatusCode);
             }
 
-            var repository = Proxy<VelnoLin.Business.Model.Contracts.ExternalMetadata.IExternalMetadataRepository>("externalMetadataRepository");
+            var repository = _server.Proxy<VelnoLin.Business.Model.Contracts.ExternalMetadata.IExternalMetadataRepository>("externalMetadataRepository");
             var found = new string[0];
             // The repository's index follows the share's folder events.
             for (var waited = 0; waited < 30 && found.Length == 0; waited++)
@@ -583,8 +589,8 @@ namespace Fenterix.Tests
         [Fact]
         public void AMediaRequestWithoutAFormatGivesThePreview()
         {
-            var patient = Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Pia", LastName = "Preview", BirthDate = new DateTime(1985, 7, 8) });
-            var descriptors = Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService");
+            var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Pia", LastName = "Preview", BirthDate = new DateTime(1985, 7, 8) });
+            var descriptors = _server.Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService");
             var descriptor = descriptors.Save(new MediaBaseDescriptorDto { LogicalName = "Preview-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true });
             var media = new VelnoLin.Data.MediaManagement.Client.MediaBaseDataServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) },
                 new VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf.ProtobufSerializer(new VelnoLin.Common.Protobuf.ProtobufTypeModelProvider(ProtoBuf.Meta.RuntimeTypeModel.Create())));
@@ -625,7 +631,7 @@ namespace Fenterix.Tests
             new PatientEventBridge(new NotificationReceivingManager(new VelnoLin.Services.NotificationService.Client.NotificationReceiver(_server.AppServices, logger)), events, null)
                 .StartAsync().Wait();
 
-            var patient = Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Nora", LastName = "Hub", BirthDate = new DateTime(1980, 1, 2) });
+            var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Nora", LastName = "Hub", BirthDate = new DateTime(1980, 1, 2) });
             Assert.True(created.TryTake(out var createdGuid, TimeSpan.FromSeconds(60)));
             Assert.Equal(patient.Guid, createdGuid);
 
@@ -633,9 +639,6 @@ namespace Fenterix.Tests
             Assert.True(updated.TryTake(out var updatedGuid, TimeSpan.FromSeconds(60)));
             Assert.Equal(patient.Guid, updatedGuid);
         }
-
-        private T Proxy<T>(string name) where T : class => new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<T>(),
-            new ServiceEndpoint(ContractDescription.GetContract(typeof(T)), new BasicHttpBinding(), new EndpointAddress(new Uri(_server.Services + name))));
 
         /// <summary>
         /// The facade stubs of the server's other execution contexts come from the library itself, as the API
