@@ -24,8 +24,8 @@ namespace Microsoft.AspNet.SignalR
     {
         private static readonly TimeSpan PollTimeout = TimeSpan.FromSeconds(20);
         private readonly HttpListener _listener = new HttpListener();
-        private readonly ConcurrentDictionary<string, BlockingCollection<JObject>> _connections = new ConcurrentDictionary<string, BlockingCollection<JObject>>();
-        private readonly ConcurrentDictionary<string, List<(string Hub, string Connection)>> _hubConnections = new ConcurrentDictionary<string, List<(string, string)>>();
+        private readonly ConcurrentDictionary<string, (BlockingCollection<JObject> Messages, List<(string Hub, string Connection)> Hubs)> _connections =
+            new ConcurrentDictionary<string, (BlockingCollection<JObject>, List<(string, string)>)>();
 
         /// <param name="url">The address whose "signalr/" the clients reach (a HubConnection's URL), ending with a slash.</param>
         public HubListener(string url)
@@ -73,7 +73,7 @@ namespace Microsoft.AspNet.SignalR
                 var query = context.Request.QueryString;
                 var token = query["connectionToken"];
                 var answer = Answer(context.Request.Url.AbsolutePath.TrimEnd('/').Split('/').Last(), query["transport"], token, query["connectionData"],
-                    token != null && _connections.TryGetValue(token, out var messages) ? messages : null, context.Request);
+                    token != null && _connections.TryGetValue(token, out var connection) ? connection.Messages : null, context.Request);
                 var body = Encoding.UTF8.GetBytes(answer?.ToString(Formatting.None) ?? string.Empty);
                 context.Response.StatusCode = answer == null ? 400 : 200;
                 context.Response.ContentType = "application/json; charset=UTF-8";
@@ -152,17 +152,15 @@ namespace Microsoft.AspNet.SignalR
             var connections = hubs.Select(hub => (hub, GlobalHost.ConnectionManager.GetHubContext(hub).Clients.Connect((method, args) =>
                 messages.Add(new JObject { ["H"] = hub, ["M"] = method, ["A"] = JArray.FromObject(args) })))).ToList();
             var token = Guid.NewGuid().ToString();
-            _connections[token] = messages;
-            _hubConnections[token] = connections;
+            _connections[token] = (messages, connections);
             return token;
         }
 
         private void Disconnect(string token)
         {
-            _connections.TryRemove(token, out _);
-            if (_hubConnections.TryRemove(token, out var connections))
+            if (_connections.TryRemove(token, out var connection))
             {
-                connections.ForEach(connection => GlobalHost.ConnectionManager.GetHubContext(connection.Hub).Clients.Disconnect(connection.Connection));
+                connection.Hubs.ForEach(hub => GlobalHost.ConnectionManager.GetHubContext(hub.Hub).Clients.Disconnect(hub.Connection));
             }
         }
 
