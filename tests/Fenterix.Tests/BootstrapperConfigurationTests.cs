@@ -87,6 +87,23 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// A medium that no renderer takes (a raster image on the server, whose render service holds only the viewset scan
+        /// factory; a surface on the client) keeps its preview: the medium asks the render service whether it can render it
+        /// before it renders, as the render service throws where no factory takes the item (read from the code: the medium
+        /// holds WPF types, which Mono does not load).
+        /// </summary>
+        [Fact]
+        public void AMediumThatNoRendererTakesKeepsItsPreview()
+        {
+            var refresh = ModuleDefinition.ReadModule(typeof(BootstrapperPresentationConfiguration).Assembly.Location).GetType("VelnoLin.Business.MediaManagement.MediaBase.MediaBaseModel")
+                .Methods.Single(method => method.Name == "CreateOrRefreshPreviewImage").Body.Instructions.ToList();
+            var asked = refresh.FindIndex(instruction => (instruction.Operand as MethodReference)?.Name == "CanRender");
+
+            Assert.True(asked >= 0 && refresh[asked + 1].OpCode.FlowControl == Mono.Cecil.Cil.FlowControl.Cond_Branch);
+            Assert.True(refresh.FindIndex(instruction => (instruction.Operand as MethodReference)?.Name == "Render") > asked);
+        }
+
+        /// <summary>
         /// The frame factory (050) makes a frame by resolving the interface of its kind (TryGetFrameType), as the media
         /// renderer asks it for a preview's slice frame and the desks for theirs; the presentation configuration registers
         /// a class under each (read from the code, as Mono does not load the frames).

@@ -561,7 +561,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
 
         public void CreateOrRefreshPreviewImage()
         {
-            var image = _renderService.Render(this, new Size(150, 150));
+            var image = _renderService.CanRender(this) ? _renderService.Render(this, new Size(150, 150)) : null;
             if (image != null)
                 ReplacePreviewImage(image);
         }
