@@ -32,9 +32,8 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// F1 in the settings explorer asks for the explorer's own help: its controller registers the F1 command under the
-        /// id of the view it shows (ISupportsHelp), and the shell's key handler looks the pressed shortcut up once, under the
-        /// id of the view around the focused element (the command manager answers from the global commands for a view that
-        /// registers none).
+        /// id of the view it shows (ISupportsHelp), and the shell's key handler looks the pressed shortcut up under the id
+        /// of the view around the focused element.
         /// </summary>
         [Fact]
         public void AShortcutRegisteredUnderAShownViewsIdRunsWhileThatViewIsShown()
@@ -47,7 +46,32 @@ namespace Fenterix.Tests
 
             var keyDown = Library.GetType("VelnoLin.Presentation.Shell.Shell").Methods.Single(m => m.Name == "OnPreviewKeyDown").Body.Instructions;
             Assert.Single(keyDown, i => (i.Operand as MethodReference)?.FullName == "System.Guid VelnoLin.Shell.Contracts.Help.ISupportsHelp::GetContentId()");
-            Assert.Single(keyDown, i => (i.Operand as MethodReference)?.Name == "GetCommandByShortcut");
+        }
+
+        /// <summary>
+        /// Escape, Ctrl+W and Ctrl+C in a desk: the light desk, compare desk and 3D examination register the cancel, close
+        /// and copy commands under the id of their view, the one that the layout manager shows as its current workspace; the
+        /// shell's key handler looks a shortcut up under that id where no view around the focus registers commands, and
+        /// among the global ones (F1's help) where it finds none there: the command manager answers for a view that
+        /// registers commands from that view's alone.
+        /// </summary>
+        [Fact]
+        public void AShortcutRunsTheShownWorkspacesCommandElseTheGlobalOne()
+        {
+            var register = Method("Evvovik.Sidexis.Business.Common.MediaWorkspace.SidexisMediaWorkspaceBase", "RegisterCommonCommands").Body.Instructions
+                .Where(i => (i.Operand as MethodReference)?.Name == "RegisterCommonCommand").ToList();
+            Assert.Equal(3, register.Count);
+            Assert.All(register, call => Assert.Equal(LayoutableViewType + "::get_Id", ((MethodReference)call.Previous.Operand).DeclaringType.FullName + "::" + ((MethodReference)call.Previous.Operand).Name));
+
+            var keyDown = Method("VelnoLin.Presentation.Shell.Shell", "OnPreviewKeyDown").Body.Instructions;
+            var lookups = keyDown.Where(i => (i.Operand as MethodReference)?.Name == "GetCommandByShortcut").ToList();
+            Assert.Equal(2, lookups.Count);
+            var workspace = keyDown.Single(i => (i.Operand as MethodReference)?.FullName == LayoutableViewType + " " + LayoutManagerType + "::get_CurrentWorkspace()");
+            Assert.Contains(keyDown, i => keyDown.IndexOf(i) > keyDown.IndexOf(workspace) && keyDown.IndexOf(i) < keyDown.IndexOf(lookups[0])
+                && (i.Operand as MethodReference)?.FullName == "System.Guid " + LayoutableViewType + "::get_Id()");
+            Assert.Equal("System.Guid System.Guid::Empty", ((FieldReference)lookups[1].Previous.Operand).FullName);
+            Assert.Equal(OpCodes.Brtrue_S, lookups[0].Next.Next.OpCode);
+            Assert.Same(lookups[1].Next, lookups[0].Next.Next.Operand);
         }
 
         /// <summary>

@@ -110,14 +110,17 @@ namespace VelnoLin.Presentation.Shell
         /// <summary>
         /// Runs the command registered for the pressed shortcut, if it can run now: the command manager looks it up under
         /// the id of the innermost shown view around the focused element that registers commands under it (ISupportsHelp),
-        /// else among the global ones.
+        /// else under the id of the shown workspace (a desk registers its common commands under it), then among the global
+        /// ones (a view that registers commands answers alone, without the global ones).
         /// </summary>
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
             var element = e.OriginalSource as Visual;
             while (element != null && !(element is ISupportsHelp))
                 element = VisualTreeHelper.GetParent(element) as Visual;
-            IFenterixCommand command = _commandManager.GetCommandByShortcut(GetShortcutFromKeyEventArgs(e), element is ISupportsHelp view ? view.GetContentId() : Guid.Empty);
+            var shortcut = GetShortcutFromKeyEventArgs(e);
+            IFenterixCommand command = _commandManager.GetCommandByShortcut(shortcut, element is ISupportsHelp view ? view.GetContentId() : _layoutManager.CurrentWorkspace?.Id ?? Guid.Empty)
+                ?? _commandManager.GetCommandByShortcut(shortcut, Guid.Empty);
             if (command != null && command.CanExecute(null))
             {
                 command.Execute(null);
