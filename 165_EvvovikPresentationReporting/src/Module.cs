@@ -13,6 +13,7 @@ using VelnoLin.Shell.Widgets.Contracts;
 using VelnoLin.Shell.Widgets.Extensions;
 using Evvovik.Sidexis.Business.Common.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Reporting;
+using Evvovik.Sidexis.Business.Common.Contracts.Widgets;
 using Evvovik.Sidexis.Business.Common.Reporting;
 using Evvovik.Sidexis.Presentation.Common.Widget;
 using Evvovik.Presentation.Reporting.Contracts;
@@ -100,10 +101,10 @@ namespace Evvovik.Presentation.Reporting
             container.Register<IPrintMediaModel, PrintMediaModel>();
 
             // single image print - default category
-            container.RegisterCommandWidget<ImagePrintWidget, PrintWidgetViewFactory<ImagePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconPrint.png", null, WidgetResources.ToolTip_EnabledSingleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledSingleImagePrintCommandWidget);
+            container.RegisterCommandWidget<ImagePrintWidget, PrintWidgetViewFactory<ImagePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconPrint.png", null, WidgetResources.ToolTip_EnabledSingleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledSingleImagePrintCommandWidget, id: SidexisWidgetIds.SingleImagePrint);
 
             // workspace print - default category
-            container.RegisterCommandWidget<WorkspacePrintWidget, PrintWidgetViewFactory<WorkspacePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconMultiplePrint.png", null, WidgetResources.ToolTip_EnabledMultipleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledMultipleImagePrintCommandWidget);
+            container.RegisterCommandWidget<WorkspacePrintWidget, PrintWidgetViewFactory<WorkspacePrintWidget>>(ToolbarRegistrationCategory.All, WidgetCategories.Startup, "pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconMultiplePrint.png", null, WidgetResources.ToolTip_EnabledMultipleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledMultipleImagePrintCommandWidget, id: SidexisWidgetIds.MultipleImagePrint);
 
             // print media
             container.RegisterCommandWidget<ZoomInWidget>(ToolbarRegistrationCategory.PrintPreview, WidgetCategories.ViewAssist, UIResources.Icon_ZoomInWidget, null, ReportingResources.ToolTip_EnabledZoomInWidget, ReportingResources.ToolTip_DisabledZoomInWidget);

@@ -227,6 +227,39 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The print buttons and the lowpass filter carry the ids that the V1 API names (SystemBuiltinWidgets, with which a
+        /// plug-in's order delegate compares the order rule's hints), and the Sidexis order rule ranks the print buttons at
+        /// 800 and 900: 165's module registers each with that id (read with Cecil: the module names WPF types), which the
+        /// extension hands to the catalog registration, the widget's id, in place of the widget's class name.
+        /// </summary>
+        [Fact]
+        public void ThePrintButtonsAndTheLowpassFilterCarryTheIdsThatTheApiNamesAndTheOrderRuleRanks()
+        {
+            var types = ModuleDefinition.ReadModule(typeof(WidgetCatalog).Assembly.Location).GetTypes().ToList();
+            var ids = new Dictionary<string, string>();
+            foreach (var call in types.Single(t => t.FullName == "Evvovik.Presentation.Reporting.Module").Methods.Single(m => m.Name == "OnInitialization").Body.Instructions
+                         .Where(i => i.Operand is GenericInstanceMethod m && m.Name == "RegisterCommandWidget" && m.GenericArguments[0].Name.EndsWith("PrintWidget")))
+            {
+                var parameters = ((MethodReference)call.Operand).Parameters.Select(p => p.Name).ToList();
+                Assert.Contains("id", parameters);
+                var id = (FieldReference)ShellRegionTests.Producer(call, parameters.Count - 1 - parameters.IndexOf("id")).Operand;
+                ids[((GenericInstanceMethod)call.Operand).GenericArguments[0].Name] = (string)typeof(WidgetCatalog).Assembly.GetType(id.DeclaringType.FullName).GetField(id.Name).GetValue(null);
+            }
+
+            Assert.Contains(types.Single(t => t.Name == "QuaraRixExtensions" && t.Namespace == "VelnoLin.Shell.Widgets.Extensions").NestedTypes, t => t.Fields.Any(f => f.Name == "id")
+                && t.Methods.Any(m => m.Body.Instructions.Any(i => (i.Operand as FieldReference)?.Name == "id") && m.Body.Instructions.Any(i => (i.Operand as MethodReference)?.Name == nameof(IWidgetCatalogRegistration.RegisterWidget))));
+            Assert.Equal(Evvovik.Api.Common.V1.Shell.SystemBuiltinWidgets.SingleImagePrint, ids["ImagePrintWidget"]);
+            Assert.Equal(Evvovik.Api.Common.V1.Shell.SystemBuiltinWidgets.MultipleImagePrint, ids["WorkspacePrintWidget"]);
+            var hints = new Evvovik.Sidexis.Presentation.Common.SidexisWidgetOrderRule().GetOrderHints().ToDictionary(hint => hint.Item1, hint => hint.Item2);
+            Assert.Equal(800, hints[ids["ImagePrintWidget"]]);
+            Assert.Equal(900, hints[ids["WorkspacePrintWidget"]]);
+
+            var lowpass = new Evvovik.Business.Filters.LowpassFilterCommandWidget(new WidgetCategoryModel()).Id;
+            Assert.Equal(Evvovik.Api.Common.V1.Shell.SystemBuiltinWidgets.ViewFilter_AddLowpass, lowpass);
+            Assert.Equal(2000, hints[lowpass]);
+        }
+
+        /// <summary>
         /// The light desk's module registers for the light desk's toolbar the rotate and reset widgets and one toggle for
         /// each interaction that FenterixWidgetIds names and the library holds (read from its code with Cecil: the module
         /// names WPF types). The distance measurement toggle, as the catalog registration builds it and 173's collect

@@ -48,7 +48,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Widgets
 
         public static readonly string TokenWriter = "TokenWriter";
 
-        public static readonly string ViewFilter_AddLowpass = "ViewFilter_AddLowpass";
+        public static readonly string ViewFilter_AddLowpass = "ViewFilter_AddLowpassFilter";
 
         public static readonly string ViewFilter_AddNoiseReduction = "ViewFilter_AddNoiseReduction";
 

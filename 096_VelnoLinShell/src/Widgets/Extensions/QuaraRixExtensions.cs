@@ -136,9 +136,9 @@ namespace VelnoLin.Shell.Widgets.Extensions
 
         /// <summary>
         /// Command widget with a caller-chosen view factory. The info comes from
-        /// ICommandWidgetVisualizationInfoFactory.Create without a title.
+        /// ICommandWidgetVisualizationInfoFactory.Create without a title. The widget's id is the given one, else its class name.
         /// </summary>
-        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup", string id = null)
             where TCommandWidget : IWidgetModel
             where TCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -146,7 +146,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
             {
                 var visualizationInfo = visualizationInfoFactory.Create(widgetCategory, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
 
-                widgetRegistration.RegisterWidget<TCommandWidget>(typeof(TCommandWidget).Name, widgetCategory, registrationCategories);
+                widgetRegistration.RegisterWidget<TCommandWidget>(id ?? typeof(TCommandWidget).Name, widgetCategory, registrationCategories);
                 container.Register<IWidgetViewFactory, TCommandWidgetViewFactory>(Guid.NewGuid().ToString(), new FenterixInjectionConstructor(GetInjectionValues<TCommandWidgetViewFactory>(visualizationInfo)));
             });
         }
