@@ -16,6 +16,7 @@ namespace VelnoLin.Tools.Context
         /// replaces the one before it and is the current workspace. The plug-ins' workspaces, home screen, home view,
         /// patient list, media selection, light desk, compare desk and import screens, 3D examination, print preview
         /// and file selection, export overview, image and e-mail export, exposure, the V3 API's export view, panorama editor.
+        /// And the related media session: a saved session dragged from the session gallery is dropped on the work area.
         /// </summary>
         public static readonly ContextCategory[] WorkArea =
         {
@@ -23,7 +24,7 @@ namespace VelnoLin.Tools.Context
             ContextCategory.MediaManagement, ContextCategory.All, ContextCategory.Examination3D,
             ContextCategory.Presentation, ContextCategory.Datasheet, ContextCategory.ExportImages,
             ContextCategory.EmailExport, ContextCategory.FrontEnd, ContextCategory.ImageAnalysis,
-            ContextCategory.PanoramaExam
+            ContextCategory.PanoramaExam, ContextCategory.RelatedMediaSession
         };
 
         /// <summary>
