@@ -28,24 +28,30 @@ namespace Fenterix.Tests
     {
         private readonly ServerProgramFixture _server;
 
+        private readonly VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf.ProtobufSerializer _serializer =
+            new VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf.ProtobufSerializer(new VelnoLin.Common.Protobuf.ProtobufTypeModelProvider(ProtoBuf.Meta.RuntimeTypeModel.Create()));
+
         public ClientServerMediaTests(ServerProgramFixture server) => _server = server;
 
         /// <summary>
-        /// A medium saved from the client as its model saves it (its record, then its file and its preview under the
-        /// virtual path that the chunk service gives it) is summarised by its guid, as the media lock helper and the
-        /// media manager ask the summary gateway for its tree (a search by query list over the media data service),
-        /// its tree is locked through the hosted locking service against another holder, and its preview is loaded back.
+        /// A medium of a descriptor with a localization saved from the client as its model saves it (its record, then its
+        /// file and its preview under the virtual path that the chunk service gives it) is loaded back with its
+        /// descriptor's localization (whose back-reference is that descriptor), summarised by its guid, as the media lock
+        /// helper and the media manager ask the summary gateway for its tree (a search by query list over the media data
+        /// service), its tree is locked through the hosted locking service against another holder, and its preview is
+        /// loaded back.
         /// </summary>
         [Fact]
         public void AMediumSavedFromTheClientIsSummarisedLockedAndItsPreviewLoaded()
         {
-            var serializer = new VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf.ProtobufSerializer(new VelnoLin.Common.Protobuf.ProtobufTypeModelProvider(ProtoBuf.Meta.RuntimeTypeModel.Create()));
-            var media = new MediaBaseDataServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) }, serializer);
-            var chunks = new ChunkServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) }, serializer);
+            var media = new MediaBaseDataServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) }, _serializer);
+            var chunks = new ChunkServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) }, _serializer);
             var patients = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService");
             var descriptors = _server.Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService");
             var patient = patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Cleo", LastName = "Server", BirthDate = new DateTime(1985, 7, 8) });
-            var descriptor = descriptors.Save(new MediaBaseDescriptorDto { LogicalName = "Bitewing-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true });
+            var descriptor = new MediaBaseDescriptorDto { LogicalName = "Bitewing-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true };
+            descriptor.Localizations.Add(new MediaBaseDescriptorLocalizationDto { MediaDescriptor = descriptor, CultureCode = "en-US", ShortName = "BW", VerboseName = "Bitewing" });
+            descriptor = descriptors.Save(descriptor);
             var guid = Guid.NewGuid();
             var medium = media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "bitewing", PatientKey = patient.Key, RootNode = guid });
             medium.FilePath = chunks.GetVirtualPath(medium) + ".png";
@@ -53,6 +59,8 @@ namespace Fenterix.Tests
             chunks.Save(medium.FilePath, new byte[] { 1, 2, 3 });
             chunks.Save(medium.PreviewFilePath, new MemoryStream(new byte[] { 0xFF, 0xD8, 9 }));
             media.Save(medium);
+            var loaded = media.GetByGuid(guid).Descriptor;
+            Assert.Same(loaded, Assert.Single(loaded.Localizations, localization => localization.CultureCode == "en-US").MediaDescriptor);
 
             var logger = LoggerService.GetInstance();
             var gateway = new MediaSummaryGateway(new VelnoLin.Tools.Extensions.Container.FenterixContainer(new Microsoft.Practices.Unity.UnityContainer()),

@@ -140,7 +140,7 @@ namespace VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf
             var properties = type.IsInterface ? new PropertyInfo[0] : Members(type).ToArray();
             for (var i = 0; i < properties.Length; i++)
             {
-                metaType.Add(i + 1, properties[i].Name);
+                metaType.AddField(i + 1, properties[i].Name).AsReference = ByReference(properties[i].PropertyType);
             }
 
             foreach (var subType in SubTypes(type))
@@ -161,6 +161,24 @@ namespace VelnoLin.Tools.Extensions.WebApi.Serialization.Protobuf
                     && !p.IsDefined(typeof(IgnoreDataMemberAttribute), true) && !p.IsDefined(typeof(XmlIgnoreAttribute), true)
                     && p.PropertyType != typeof(object) && !typeof(Delegate).IsAssignableFrom(p.PropertyType) && p.PropertyType != typeof(Type))
                 .OrderBy(p => p.Name, StringComparer.Ordinal);
+
+        /// <summary>
+        /// Whether the type (a collection's: its items) goes by reference, as its data contract or its base's says
+        /// (DtoBase's): an object held twice, or held back by what it holds, comes back as one object.
+        /// </summary>
+        private static bool ByReference(Type type)
+        {
+            type = type.IsArray ? type.GetElementType() : type.IsGenericType && typeof(System.Collections.IEnumerable).IsAssignableFrom(type) ? type.GetGenericArguments()[0] : type;
+            for (; type != null; type = type.BaseType)
+            {
+                if (type.GetCustomAttribute<DataContractAttribute>(false)?.IsReference == true)
+                {
+                    return true;
+                }
+            }
+
+            return false;
+        }
 
         /// <summary>
         /// The types of the type's own assembly that derive from it directly, or that implement it (an interface).
