@@ -10,11 +10,14 @@ using VelnoLin.Data.Dto;
 using VelnoLin.Data.MediaManagement.Client;
 using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.OrderManagement.Contracts;
+using VelnoLin.Data.PatientManagement.Client;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Contracts.Base;
 using VelnoLin.Services.LockingService.Contracts.Service;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
+using VelnoLin.Tools.Extensions.Query;
+using VelnoLin.Tools.Extensions.Query.Contracts;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -81,6 +84,40 @@ namespace Fenterix.Tests
             {
                 Assert.Equal(new byte[] { 0xFF, 0xD8, 9 }, ((MemoryStream)preview).ToArray());
             }
+        }
+
+        /// <summary>
+        /// A patient saved without a card id is found by the query that the patient assignment of an import makes for it
+        /// (PatientManager.CreateQuery: its name, and a card id that is null or empty), through the patient data service.
+        /// </summary>
+        [Fact]
+        public void APatientWithoutACardIdIsFoundByAQueryForANullOrEmptyCardId()
+        {
+            var name = "Server-" + Guid.NewGuid().ToString("N");
+            _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Cleo", LastName = name, BirthDate = new DateTime(1985, 7, 8) });
+            var query = new AndQueryList().AddQueryEntry("LastName", name, QueryOperator.Eq)
+                .AddSubQueryList(new OrQueryList().AddQueryEntry("CardId", null, QueryOperator.Eq).AddQueryEntry("CardId", string.Empty, QueryOperator.Eq));
+
+            var patients = new PatientCompactDataServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) }, _serializer).GetPatientsAsync(0, 10, query).Result;
+
+            Assert.Equal(name, Assert.Single(patients).LastName);
+        }
+
+        /// <summary>
+        /// The guids of media are found by their keys, as MediaManager.GetGuidsByKeys asks for them (Key In a chunk of keys).
+        /// </summary>
+        [Fact]
+        public void TheGuidsOfMediaAreFoundByTheirKeys()
+        {
+            var media = new MediaBaseDataServiceClient(new HttpClient { BaseAddress = new Uri(_server.DataServices) }, _serializer);
+            var descriptor = _server.Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService").Save(new MediaBaseDescriptorDto { LogicalName = "Pano-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage });
+            var saved = new[] { Guid.NewGuid(), Guid.NewGuid() }.Select(guid => media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "pano", RootNode = guid })).ToArray();
+
+            var query = new AndQueryList();
+            query.AddQueryEntry("Key", saved.Select(medium => medium.Key), QueryOperator.In);
+            var guids = media.GetGuids(query);
+
+            Assert.Equal(saved.Select(medium => medium.Guid).OrderBy(guid => guid), guids.OrderBy(guid => guid));
         }
     }
 }

@@ -3,6 +3,7 @@ using VelnoLin.Tools.Extensions.Query.Contracts;
 using VelnoLin.Tools.Query.Contracts;
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace VelnoLin.Tools.Extensions.Query.JsonConverters
 {
@@ -52,9 +53,8 @@ namespace VelnoLin.Tools.Extensions.Query.JsonConverters
                                 value = reader.Value;
                             }
 
-                            // "int32 " is matched by substring, so any type name containing "nt32"
-                            // is read as an integer; a JSON null becomes -1.
-                            if (valueType.Contains("nt32"))
+                            // A JSON null becomes -1.
+                            if (valueType.StartsWith("int32 "))
                             {
                                 int? intVal = reader.ReadAsInt32();
                                 value = intVal.GetValueOrDefault(-1);
@@ -80,9 +80,15 @@ namespace VelnoLin.Tools.Extensions.Query.JsonConverters
                             if (valueType.StartsWith("DateTime"))
                                 value = DateTime.Parse(reader.ReadAsString());
 
-                            // A value left null, including a JSON null string, rejects the
-                            // element.
-                            if (value == null)
+                            // An In list, as an array of its items' type.
+                            if (valueType.StartsWith("Array "))
+                            {
+                                reader.Read();
+                                value = serializer.Deserialize(reader, Type.GetType(valueType.Substring(6).Trim()).MakeArrayType());
+                            }
+
+                            // A value left null rejects the element, but for a JSON null.
+                            if (value == null && reader.TokenType != JsonToken.Null)
                                 throw new Exception("No valid type for Fenterix QueryElementJsonNetConverter");
 
                             reader.Read();
@@ -147,6 +153,9 @@ namespace VelnoLin.Tools.Extensions.Query.JsonConverters
 
             else if (element.Value is int)
                 serializer.Serialize(writer, "int32 ");
+
+            else if (element.Value is object[] items)
+                serializer.Serialize(writer, $"Array {items.FirstOrDefault()?.GetType().FullName ?? "System.Object"} ");
 
             else serializer.Serialize(writer, "string ");
             
