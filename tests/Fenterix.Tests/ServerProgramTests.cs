@@ -433,6 +433,23 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// A network device registered through the client's V3 service facade without take types is in the facade's list;
+        /// removed through the facade, as the network device settings page removes it, it is no longer there.
+        /// </summary>
+        [Fact]
+        public void ANetworkDeviceRemovedThroughTheClientsV3FacadeIsNoLongerListed()
+        {
+            var facade = new Evvovik.Api.AppServices.V3.Client.ServiceFacade(new Evvovik.Api.AppServices.V3.Client.AddressHelper(_server.AppServices.TrimEnd('/')));
+            var uid = "v3-" + Guid.NewGuid().ToString("N");
+            facade.RegisterOrUpdateDevice(new Evvovik.Api.AppServices.V3.Types.Device.DeviceRegistrationInfo { Uid = uid, DisplayName = "V3 sensor",
+                AcquisitionViewUrl = "http://localhost/acquire", DeviceStatusUrl = "http://localhost/status" });
+            Assert.Contains(facade.GetDevices(), device => device.Uid == uid);
+
+            facade.UnregisterDevice(uid);
+            Assert.DoesNotContain(facade.GetDevices(), device => device.Uid == uid);
+        }
+
+        /// <summary>
         /// The records that the client's proxies of the hosted legacy patient and order data services carry arrive whole
         /// (PatientDto and OrderDto are data contracts, sent as the operations' parameters): a patient saved over the legacy
         /// patient data service is found by its guid, as the client's media summaries look it up, and the order that the

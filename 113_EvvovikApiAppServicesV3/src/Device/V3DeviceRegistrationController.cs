@@ -36,7 +36,7 @@ namespace Evvovik.Api.AppServices.V3.Device
                     DisplayName = deviceRegistrationDtoInternal.DisplayName,
                     CurrentDeviceState = deviceRegistrationDtoInternal.CurrentDeviceState,
                     ExclusivelyBoundMachineName = deviceRegistrationDtoInternal.ExclusivelyBoundMachineName,
-                    AcceptedTakeTypes = deviceRegistrationDtoInternal.AcceptedTakeTypes.ToArray(),
+                    AcceptedTakeTypes = deviceRegistrationDtoInternal.AcceptedTakeTypes?.ToArray(),
                     AcquisitionViewUrl = new Uri(deviceRegistrationDtoInternal.AcquisitionViewUrl),
                     UseWholeSpaceForAcquisitionView = deviceRegistrationDtoInternal.UseWholeSpaceForAcquisitionView,
                     SettingsViewUrl = deviceRegistrationDtoInternal.SettingsViewUrl == null ? null : new Uri(deviceRegistrationDtoInternal.SettingsViewUrl),

@@ -47,7 +47,7 @@ namespace Evvovik.Api.AppServices.V3.Client {
         public void UnregisterDevice(string deviceUid) {
             WebApiHelper.WebInvoke(_addressHelper.GetCompleteUrl(GetDevicesUrl), "DELETE",
                 new {
-                    deviceUid
+                    deviceId = deviceUid
                 });
         }
 
