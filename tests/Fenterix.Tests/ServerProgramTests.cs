@@ -417,11 +417,7 @@ namespace Fenterix.Tests
             var library = typeof(Evvovik.Api.AppServices.V5.Device.DeviceRegistrationExtensions).Assembly;
             var modelType = library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceModel", true);
             var logger = LoggerService.GetInstance();
-            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(_server.Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, logger);
-            if (descriptors.TryGetByLogicalName("XRay2D.Intraoral") == null)
-            {
-                descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel("XRay2D.Intraoral", MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, "XI", string.Empty));
-            }
+            var descriptors = IntraoralDescriptors();
 
             // The model as the module's container builds it for the manager (the device's uid, the services that its
             // Update and logging use), updated with what the list gives, as the manager's UpdateDevice does.
@@ -430,6 +426,29 @@ namespace Fenterix.Tests
                 listed.DeviceStatusUrl, listed.LastUpdateTime, listed.IconUri, listed.UseWholeSpaceForAcquisitionView, listed.AcceptedTakeTypes, listed.Location, null, listed.ShowInSettings });
             Assert.Equal("Network sensor", device.Name);
             Assert.Equal(new[] { "XRay2D.Intraoral" }, device.GetSupportedMedia().Select(media => media.LogicalName));
+        }
+
+        /// <summary>
+        /// A network device registered through the client's V3 service facade for intraoral takes is listed by it with the
+        /// intraoral code, and the client's V3 network device model (114) updated with that listing, as its manager does,
+        /// offers the device for an order of the intraoral descriptor.
+        /// </summary>
+        [Fact]
+        public void ANetworkDeviceRegisteredOverV3ForIntraoralTakesIsOfferedForAnIntraoralOrder()
+        {
+            var facade = new Evvovik.Api.AppServices.V3.Client.ServiceFacade(new Evvovik.Api.AppServices.V3.Client.AddressHelper(_server.AppServices.TrimEnd('/')));
+            var uid = "v3-" + Guid.NewGuid().ToString("N");
+            facade.RegisterOrUpdateDevice(new Evvovik.Api.AppServices.V3.Types.Device.DeviceRegistrationInfo { Uid = uid, DisplayName = "V3 sensor",
+                AcquisitionViewUrl = "http://localhost/acquire", DeviceStatusUrl = "http://localhost/status", AcceptedTakeTypes = new[] { Evvovik.Api.AppServices.V3.Types.Media.ClassicTakeType.Intraoral } });
+            var listed = facade.GetDevices().Single(device => device.Uid == uid);
+            Assert.Equal(new[] { "XI" }, listed.AcceptedTakeTypes);
+
+            var descriptors = IntraoralDescriptors();
+            var modelType = typeof(Evvovik.Api.AppServices.V3.Client.ServiceFacade).Assembly.GetType("Evvovik.Api.AppServices.V3.Internal.ClientModule.NetworkDeviceModel", true);
+            var model = (VelnoLin.Business.DeviceManagement.Contracts.IDeviceModel)Activator.CreateInstance(modelType, LoggerService.GetInstance(), null, null, null, descriptors, null, null, null, uid);
+            modelType.GetMethod("Update").Invoke(model, new object[] { listed.DisplayName, listed.CurrentDeviceState, listed.AcquisitionViewUrl, listed.SettingsViewUrl,
+                listed.DeviceStatusUrl, listed.LastUpdateTime, listed.IconUri, listed.UseWholeSpaceForAcquisitionView, listed.AcceptedTakeTypes });
+            Assert.True(model.CheckAvailability(TiltHeadTests.StandIn<IOrderModel>(call => descriptors.TryGetByLogicalName("XRay2D.Intraoral"))));
         }
 
         /// <summary>
@@ -447,6 +466,20 @@ namespace Fenterix.Tests
 
             facade.UnregisterDevice(uid);
             Assert.DoesNotContain(facade.GetDevices(), device => device.Uid == uid);
+        }
+
+        /// <summary>
+        /// The client's descriptor manager over the hosted descriptor data service, with the intraoral X-ray descriptor ("XI").
+        /// </summary>
+        private VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager IntraoralDescriptors()
+        {
+            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(_server.Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, LoggerService.GetInstance());
+            if (descriptors.TryGetByLogicalName("XRay2D.Intraoral") == null)
+            {
+                descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel("XRay2D.Intraoral", MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, "XI", string.Empty));
+            }
+
+            return descriptors;
         }
 
         /// <summary>

@@ -128,19 +128,19 @@ namespace Evvovik.Api.AppServices.V5.Device
             switch (classicTakeType)
             {
                 case "XI":
-                    return AppServices.V3.Types.Media.ClassicTakeType.Ceph;
+                    return AppServices.V3.Types.Media.ClassicTakeType.Intraoral;
 
                 case "XV":
                     return AppServices.V3.Types.Media.ClassicTakeType.Volume;
 
                 case "XC":
-                    return AppServices.V3.Types.Media.ClassicTakeType.Unknown;
+                    return AppServices.V3.Types.Media.ClassicTakeType.Ceph;
 
                 case "XP":
                     return AppServices.V3.Types.Media.ClassicTakeType.Pan;
 
-                case "XS":
-                    return AppServices.V3.Types.Media.ClassicTakeType.Intraoral;
+                case "X?":
+                    return AppServices.V3.Types.Media.ClassicTakeType.Unknown;
 
                 default:
                     throw new ArgumentOutOfRangeException("classicTakeType", classicTakeType, null);

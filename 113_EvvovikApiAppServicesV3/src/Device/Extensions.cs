@@ -19,20 +19,20 @@ namespace Evvovik.Api.AppServices.V3.Device
         /// </summary>
         public static string ToClassicTakeType(this ClassicTakeType classicTakeType)
         {
-            // Codes by type: Ceph gives XI, Pan XP, Intraoral XS, Volume XV, Unknown XC. Any
-            // undefined enum value throws.
+            // Codes by type: Ceph gives XC, Pan XP, Intraoral XI, Volume XV, Unknown X? (an X-ray
+            // of no named kind). Any undefined enum value throws.
             switch (classicTakeType)
             {
                 case ClassicTakeType.Ceph:
-                    return "XI";
+                    return "XC";
                 case ClassicTakeType.Pan:
                     return "XP";
                 case ClassicTakeType.Intraoral:
-                    return "XS";
+                    return "XI";
                 case ClassicTakeType.Volume:
                     return "XV";
                 case ClassicTakeType.Unknown:
-                    return "XC";
+                    return "X?";
             }
             throw new ArgumentOutOfRangeException("classicTakeType", classicTakeType, null);
         }
