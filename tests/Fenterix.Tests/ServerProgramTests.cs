@@ -469,6 +469,21 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The V2 client's patient search by card id lists only the patient with that card, of two stored.
+        /// </summary>
+        [Fact]
+        public void TheV2ClientsSearchByCardIdListsOnlyThatPatient()
+        {
+            var patients = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService");
+            var card = "C-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var berg = patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Anna", LastName = "Berg", CardId = card, BirthDate = new DateTime(1975, 2, 3) });
+            patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Lea", LastName = "Lind", BirthDate = new DateTime(1976, 4, 5) });
+
+            var found = new Evvovik.Api.AppServices.V2.Client.ServiceFacade(new Evvovik.Api.AppServices.V2.Client.AddressHelper(_server.AppServices.TrimEnd('/'))).SearchPatient(100, 0, cardId: card);
+            Assert.Equal(berg.Guid, Assert.Single(found.Patients).Id);
+        }
+
+        /// <summary>
         /// The client's descriptor manager over the hosted descriptor data service, with the intraoral X-ray descriptor ("XI").
         /// </summary>
         private VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager IntraoralDescriptors()

@@ -131,7 +131,7 @@ namespace Evvovik.Api.AppServices.V2.Client
                                    LastName = lastName,
                                    DateOfBirth = dateOfBirth.HasValue ? (DateTime?)dateOfBirth.Value : null,
                                    DateOfLastMedia = dateOfLastMedia.HasValue ? (DateTime?)dateOfLastMedia.Value : null,
-                                   CardIdNumber = cardId,
+                                   CardId = cardId,
                                    OrderBy = orderBy
                                };
 
