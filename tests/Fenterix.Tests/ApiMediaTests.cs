@@ -95,6 +95,28 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The media link (Url) of the V5 patient media list names no format: it reaches the medium's route, which serves
+        /// the PNG by default and asks the media manager for the medium's raster image first. (The export then draws it as
+        /// a WPF bitmap: followed through the code.)
+        /// </summary>
+        [Fact]
+        public async Task TheV5PatientMediaLinkReachesTheMedium()
+        {
+            var layer = new MediaLayer();
+            var patient = layer.Patient();
+            var image = layer.Image(patient);
+            var asked = new System.Collections.Generic.List<string>();
+            var server = new V5Server(layer, TiltHeadTests.StandIn<IMediaManager>(call => { asked.Add($"{call.MethodName} {call.Args[0]}"); return null; }));
+
+            using (var client = server.Client())
+            {
+                var listed = JsonConvert.DeserializeObject<MediaInfo[]>(await client.GetStringAsync($"v5/patient/{patient.Guid:D}/media")).Single();
+                await client.GetAsync(listed.Url);
+                Assert.Equal($"GetMediaModel {image.Guid}", asked.FirstOrDefault());
+            }
+        }
+
+        /// <summary>
         /// The first phase of the raster image upload, POST v5/media/rasterimage: the acquisition is kept on the media
         /// share under a new token, and the answer names the address of the second phase with that token. (The second
         /// phase builds an AcquisitionInfoS42, which holds a WPF Vector3D, and a WPF pixel format: followed through the code.)
@@ -250,7 +272,7 @@ namespace Fenterix.Tests
             private readonly HttpConfiguration _config;
             private readonly UserDto _user;
 
-            public V5Server(MediaLayer layer)
+            public V5Server(MediaLayer layer, IMediaManager mediaManager = null)
             {
                 var (container, registrar) = ApiTests.RegisterStub("Evvovik.Api.AppServices.V5.AppServicesServerFacadeStub");
                 layer.Register(container);
@@ -267,7 +289,7 @@ namespace Fenterix.Tests
                 Unused<IPatientManager>(container);
                 Unused<IChunkService>(container);
                 Unused<IExporterLocator>(container);
-                Unused<IMediaManager>(container);
+                container.Fluent(c => c.RegisterSingletonInstance(mediaManager ?? ApiTests.Unused<IMediaManager>()).SetRole<IMediaManager>());
                 Unused<IMediaFactory>(container);
                 Unused<IOrderManager>(container);
                 Unused<VelnoLin.Services.NotificationService.Contracts.INotificationSender>(container);

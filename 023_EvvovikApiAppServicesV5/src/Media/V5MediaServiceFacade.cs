@@ -886,7 +886,7 @@ namespace Evvovik.Api.AppServices.V5.Media
         [HttpGet]
         [Route("patient/{patientId}/media/{mediaGuid}_{containerHash}")]
         [ActionName("GetMediaOfPatient")]
-        public HttpResponseMessage Get(Guid patientId, Guid mediaGuid, long containerHash, MediaFormat format)
+        public HttpResponseMessage Get(Guid patientId, Guid mediaGuid, long containerHash, MediaFormat format = MediaFormat.png)
         {
             // The media must be in the patient's summary set, otherwise NotFound is returned. This
             // keeps one patient's route from serving another patient's media.
