@@ -417,11 +417,7 @@ namespace Fenterix.Tests
             var library = typeof(Evvovik.Api.AppServices.V5.Device.DeviceRegistrationExtensions).Assembly;
             var modelType = library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceModel", true);
             var logger = LoggerService.GetInstance();
-            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(_server.Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, logger);
-            if (descriptors.TryGetByLogicalName("XRay2D.Intraoral") == null)
-            {
-                descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel("XRay2D.Intraoral", MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, "XI", string.Empty));
-            }
+            var descriptors = IntraoralDescriptors();
 
             // The model as the module's container builds it for the manager (the device's uid, the services that its
             // Update and logging use), updated with what the list gives, as the manager's UpdateDevice does.
@@ -430,6 +426,75 @@ namespace Fenterix.Tests
                 listed.DeviceStatusUrl, listed.LastUpdateTime, listed.IconUri, listed.UseWholeSpaceForAcquisitionView, listed.AcceptedTakeTypes, listed.Location, null, listed.ShowInSettings });
             Assert.Equal("Network sensor", device.Name);
             Assert.Equal(new[] { "XRay2D.Intraoral" }, device.GetSupportedMedia().Select(media => media.LogicalName));
+        }
+
+        /// <summary>
+        /// A network device registered through the client's V3 service facade for intraoral takes is listed by it with the
+        /// intraoral code, and the client's V3 network device model (114) updated with that listing, as its manager does,
+        /// offers the device for an order of the intraoral descriptor.
+        /// </summary>
+        [Fact]
+        public void ANetworkDeviceRegisteredOverV3ForIntraoralTakesIsOfferedForAnIntraoralOrder()
+        {
+            var facade = new Evvovik.Api.AppServices.V3.Client.ServiceFacade(new Evvovik.Api.AppServices.V3.Client.AddressHelper(_server.AppServices.TrimEnd('/')));
+            var uid = "v3-" + Guid.NewGuid().ToString("N");
+            facade.RegisterOrUpdateDevice(new Evvovik.Api.AppServices.V3.Types.Device.DeviceRegistrationInfo { Uid = uid, DisplayName = "V3 sensor",
+                AcquisitionViewUrl = "http://localhost/acquire", DeviceStatusUrl = "http://localhost/status", AcceptedTakeTypes = new[] { Evvovik.Api.AppServices.V3.Types.Media.ClassicTakeType.Intraoral } });
+            var listed = facade.GetDevices().Single(device => device.Uid == uid);
+            Assert.Equal(new[] { "XI" }, listed.AcceptedTakeTypes);
+
+            var descriptors = IntraoralDescriptors();
+            var modelType = typeof(Evvovik.Api.AppServices.V3.Client.ServiceFacade).Assembly.GetType("Evvovik.Api.AppServices.V3.Internal.ClientModule.NetworkDeviceModel", true);
+            var model = (VelnoLin.Business.DeviceManagement.Contracts.IDeviceModel)Activator.CreateInstance(modelType, LoggerService.GetInstance(), null, null, null, descriptors, null, null, null, uid);
+            modelType.GetMethod("Update").Invoke(model, new object[] { listed.DisplayName, listed.CurrentDeviceState, listed.AcquisitionViewUrl, listed.SettingsViewUrl,
+                listed.DeviceStatusUrl, listed.LastUpdateTime, listed.IconUri, listed.UseWholeSpaceForAcquisitionView, listed.AcceptedTakeTypes });
+            Assert.True(model.CheckAvailability(TiltHeadTests.StandIn<IOrderModel>(call => descriptors.TryGetByLogicalName("XRay2D.Intraoral"))));
+        }
+
+        /// <summary>
+        /// A network device registered through the client's V3 service facade without take types is in the facade's list;
+        /// removed through the facade, as the network device settings page removes it, it is no longer there.
+        /// </summary>
+        [Fact]
+        public void ANetworkDeviceRemovedThroughTheClientsV3FacadeIsNoLongerListed()
+        {
+            var facade = new Evvovik.Api.AppServices.V3.Client.ServiceFacade(new Evvovik.Api.AppServices.V3.Client.AddressHelper(_server.AppServices.TrimEnd('/')));
+            var uid = "v3-" + Guid.NewGuid().ToString("N");
+            facade.RegisterOrUpdateDevice(new Evvovik.Api.AppServices.V3.Types.Device.DeviceRegistrationInfo { Uid = uid, DisplayName = "V3 sensor",
+                AcquisitionViewUrl = "http://localhost/acquire", DeviceStatusUrl = "http://localhost/status" });
+            Assert.Contains(facade.GetDevices(), device => device.Uid == uid);
+
+            facade.UnregisterDevice(uid);
+            Assert.DoesNotContain(facade.GetDevices(), device => device.Uid == uid);
+        }
+
+        /// <summary>
+        /// The V2 client's patient search by card id lists only the patient with that card, of two stored.
+        /// </summary>
+        [Fact]
+        public void TheV2ClientsSearchByCardIdListsOnlyThatPatient()
+        {
+            var patients = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService");
+            var card = "C-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var berg = patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Anna", LastName = "Berg", CardId = card, BirthDate = new DateTime(1975, 2, 3) });
+            patients.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Lea", LastName = "Lind", BirthDate = new DateTime(1976, 4, 5) });
+
+            var found = new Evvovik.Api.AppServices.V2.Client.ServiceFacade(new Evvovik.Api.AppServices.V2.Client.AddressHelper(_server.AppServices.TrimEnd('/'))).SearchPatient(100, 0, cardId: card);
+            Assert.Equal(berg.Guid, Assert.Single(found.Patients).Id);
+        }
+
+        /// <summary>
+        /// The client's descriptor manager over the hosted descriptor data service, with the intraoral X-ray descriptor ("XI").
+        /// </summary>
+        private VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager IntraoralDescriptors()
+        {
+            var descriptors = new VelnoLin.Business.Model.MediaBaseDescriptor.MediaBaseDescriptorManager(_server.Proxy<IMediaBaseDescriptorDataService>("mediaBaseDescriptorDataService"), null, LoggerService.GetInstance());
+            if (descriptors.TryGetByLogicalName("XRay2D.Intraoral") == null)
+            {
+                descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel("XRay2D.Intraoral", MediaCategory.RasterImage, MediaClassification.Dental, true, true, null, "XI", string.Empty));
+            }
+
+            return descriptors;
         }
 
         /// <summary>
