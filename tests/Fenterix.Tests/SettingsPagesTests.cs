@@ -1,9 +1,11 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Text;
 using System.Text.RegularExpressions;
 using System.Xml.Linq;
 using Evvovik.Business.HomeScreen;
@@ -20,6 +22,7 @@ using Evvovik.RawDataEraser.Client;
 using Evvovik.RawDataEraser.Client.ViewInterfaces;
 using Evvovik.RawDataEraser.ServiceContracts;
 using Evvovik.RawDataEraser.ServiceImplementation;
+using Evvovik.SettingsExplorer.Client;
 using Evvovik.Sidexis.Business.Common.Configuration;
 using Evvovik.Sidexis.Business.Common.Contracts.Configuration.Reminder;
 using Evvovik.Sidexis.Client;
@@ -37,9 +40,13 @@ using VelnoLin.Data.Services.Base;
 using VelnoLin.Fundamentals.CachingBehavior;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Services.NotificationService.Standalone;
+using VelnoLin.Shell.Contracts.Help;
+using VelnoLin.Shell.Contracts.Layout;
 using VelnoLin.Shell.Contracts.Settings;
 using VelnoLin.Shell.Settings;
 using VelnoLin.Tools;
+using VelnoLin.Tools.Context;
+using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.ServerPlugins;
 using Xunit;
@@ -222,6 +229,36 @@ namespace Fenterix.Tests
             Assert.NotEmpty(ClientContainerTests.Calls(module, m => m.Name == "set_Content" && m.DeclaringType.Name == "EMailExportConfigModel"));
             Assert.NotEmpty(ClientContainerTests.Calls(module, m => m.Name == "CreateLayoutableView" && m is GenericInstanceMethod g
                 && g.GenericArguments[0].Name == "IEMailExportConfigView"));
+        }
+
+        /// <summary>
+        /// F1 in the settings explorer shows the help that the shown page registered: a page registers its help under its
+        /// layoutable view's description, the full type name of the view that its content shows, and the explorer's F1
+        /// command asks for that of the selected category's selected content.
+        /// </summary>
+        [Fact]
+        public void F1InTheSettingsExplorerAsksForTheHelpThatTheShownPageRegistered()
+        {
+            var registered = new List<string>();
+            var help = TiltHeadTests.StandIn<IHelpManager>(call => { registered.Add(((LayoutableView)call.Args[0]).Description); return null; });
+            Content Page(Func<object> view) => new Content(() =>
+            {
+                var page = new LayoutableView(view(), ContextCategory.SettingsConfig, help);
+                page.RegisterContextHelp("Help.chm", "Settings");
+                return page.View;
+            }, _ => { }, _ => { });
+            var (station, global) = (Page(() => new StringBuilder()), Page(() => new UriBuilder()));
+            var category = new CategoryViewModel(TiltHeadTests.StandIn<ICategory>(call =>
+                call.MethodName == "get_StationSpecificContent" ? station : call.MethodName == "get_GlobalContent" ? (object)global : null));
+
+            category.LazyInitialize();
+            category.GlobalContentSelected = true;
+
+            Assert.Equal(new[] { typeof(StringBuilder).FullName, typeof(UriBuilder).FullName }, registered);
+            Assert.Equal(typeof(UriBuilder).FullName, category.HelpKey);
+            var f1 = Library.GetType("Evvovik.SettingsExplorer.Client.SettingsExplorerController").NestedTypes.SelectMany(t => t.Methods)
+                .Single(m => m.HasBody && m.Body.Instructions.Any(i => (i.Operand as MethodReference)?.Name == "ShowContextHelpItem"));
+            Assert.Contains(f1.Body.Instructions, i => (i.Operand as MethodReference)?.Name == "get_HelpKey");
         }
 
         /// <summary>

@@ -31,7 +31,7 @@ namespace Fenterix.Tests
             .SelectMany(method => method.Body.Instructions).Where(i => i.OpCode.FlowControl == FlowControl.Call).ToList();
 
         /// <summary>
-        /// F1 in the settings explorer asks for the explorer's own help: its controller registers the F1 command under the
+        /// F1 in the settings explorer runs the explorer's help command: its controller registers the F1 command under the
         /// id of the view it shows (ISupportsHelp), and the shell's key handler looks the pressed shortcut up once, under the
         /// id of the view around the focused element (the command manager answers from the global commands for a view that
         /// registers none).

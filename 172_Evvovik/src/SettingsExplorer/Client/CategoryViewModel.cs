@@ -148,6 +148,15 @@ namespace Evvovik.SettingsExplorer.Client
 
         public IContent SelectedContent { get; private set; }
 
+        /// <summary>
+        /// The key under which the page of the selected content registered its help: its layoutable view's description,
+        /// the full type name of its view. Empty while no content is selected.
+        /// </summary>
+        public string HelpKey
+        {
+            get { return SelectedContent?.View?.GetType().FullName ?? string.Empty; }
+        }
+
         /// <inheritdoc />
         internal ICategory GetCategoryInternal()
         {

@@ -111,10 +111,11 @@ namespace Evvovik.SettingsExplorer.Client
 
         private IFenterixCommand RegisterHelpForSettings(SettingsExplorerView view)
         {
+            // F1 shows the help that the shown page registered, under the key of its layoutable view.
             IFenterixCommand helpF1Command = _commandManager.CreateCommand(
                 "SettingsGlobalHelpF1",
                 ContextCategory.ContentActive,
-                _ => _helpManager.ShowContextHelpItem(view.GetType().Name, ""),
+                _ => _helpManager.ShowContextHelpItem(view.ViewModel.SelectedSection?.SelectedCategory.HelpKey ?? string.Empty, ""),
                 null);
 
             helpF1Command.Shortcuts = new[] { new FenterixCommandShortcut(System.Windows.Input.Key.F1) };
