@@ -49,6 +49,12 @@ namespace VelnoLin.Business.PatientManagement
         /// Sets a patient's values over its stored record through an edit model of that record and stores it.
         /// </summary>
         public static void SaveOverStoredRecord(this Contracts.IPatientManager patientManager, IUserManager userManager, Contracts.IPatientModel patient)
+            => patientManager.CreateOrUpdate(patientManager.GetEditModelOverStoredRecord(userManager, patient));
+
+        /// <summary>
+        /// An edit model of a patient's stored record that holds the patient's values.
+        /// </summary>
+        public static Contracts.IPatientEditModel GetEditModelOverStoredRecord(this Contracts.IPatientManager patientManager, IUserManager userManager, Contracts.IPatientModel patient)
         {
             var editModel = patientManager.GetEditModel(patientManager.TryGetPatient(patient.Guid, true));
             editModel.FirstName.Set(patient.FirstName);
@@ -65,7 +71,7 @@ namespace VelnoLin.Business.PatientManagement
                 editModel.AttendingDoctor.Set(userManager.GetEditModel(patient.AttendingDoctorModel));
             if (patient.PatientImage != null)
                 editModel.PatientImage.Set(patient.PatientImage);
-            patientManager.CreateOrUpdate(editModel);
+            return editModel;
         }
 
         /// <summary>

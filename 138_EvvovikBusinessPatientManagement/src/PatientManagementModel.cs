@@ -447,9 +447,7 @@ namespace Evvovik.Business.PatientManagement
             editModel.BirthDate.Set(patientInfo.BirthDate);
             editModel.CardId.Set(patientInfo.CardId);
             editModel.IsCardIdExternal.Set(patientInfo.IsCardIdExternal);
-            // The patient manager's check refuses a duplicate patient, or a card id that another holds: the save tells it as the duplicate.
-            if (!_patientManager.CanCreateOrUpdate(editModel, out var impediments) && (impediments.Contains(BasicPatientManagementImpediments.PatientDuplicated) || impediments.Contains(BasicPatientManagementImpediments.PatientCardIdNotUnique)))
-                throw new FenterixDuplicateDataException(Resources.PatientWithSameDataAlreadyExists);
+            ThrowIfDuplicate(editModel);
             return _patientManager.CreateOrUpdate(editModel);
         }
 
@@ -458,7 +456,18 @@ namespace Evvovik.Business.PatientManagement
         /// </summary>
         private void SavePatientModel(IPatientModel patient)
         {
-            _patientManager.SaveOverStoredRecord(_userManager, patient);
+            var editModel = _patientManager.GetEditModelOverStoredRecord(_userManager, patient);
+            ThrowIfDuplicate(editModel);
+            _patientManager.CreateOrUpdate(editModel);
+        }
+
+        /// <summary>
+        /// The patient manager's check refuses a duplicate patient, or a card id that another holds: the save tells it as the duplicate.
+        /// </summary>
+        private void ThrowIfDuplicate(IPatientEditModel editModel)
+        {
+            if (!_patientManager.CanCreateOrUpdate(editModel, out var impediments) && (impediments.Contains(BasicPatientManagementImpediments.PatientDuplicated) || impediments.Contains(BasicPatientManagementImpediments.PatientCardIdNotUnique)))
+                throw new FenterixDuplicateDataException(Resources.PatientWithSameDataAlreadyExists);
         }
 
         public IPatientListPresentationItem GetNewPatientListModel()

@@ -279,20 +279,8 @@ namespace Fenterix.Tests
         {
             var patient = await CreatePatientAsync("Edit-" + Guid.NewGuid().ToString("N").Substring(0, 8));
             var workflow = new ProgramsTests.Calls();
-            var locks = new ProgramsTests.Calls();
-            locks.Answers["LockResource"] = args => new ILockLease[] { null };
-            locks.Answers["InvokeInSafeLock"] = args => { ((Action)args[1])(); return null; };
-            var row = new ProgramsTests.Calls();
-            row.Answers["get_PatientModel"] = args => patient;
             var messages = new List<string>();
-            _layer.Events.GetEvent<ConfirmMessageEvent>().Subscribe(message => messages.AddRange(message.Messages), FenterixThreadOption.PublisherThread, true);
-            var model = new PatientManagementModel(null, null, _layer.Events, LoggerService.GetInstance(), _layer.PatientManager,
-                new PatientListModel(null, _layer.UserManager, null, LoggerService.GetInstance()), locks.ActLike<ILockManager>(), new ProgramsTests.Calls().ActLike<INotificationClient>(),
-                LegacyPatients(), workflow.ActLike<IWorkflowManager>(), new StandardPatientClosable(), new TimeoutRunnerFactory(), new WorkflowTests.InlineDispatcher(), _layer.UserManager);
-            // The list's selection handler asks WPF's Application, and a list row WPF's weak event manager, which Mono lacks:
-            // the selected row, which the model asks only for its patient, is set as that handler sets it.
-            typeof(PatientManagementModel).GetField("_selectedPatientItem", BindingFlags.NonPublic | BindingFlags.Instance)
-                .SetValue(model, row.ActLike<IPatientListPresentationItem>());
+            var model = EditingModel(patient, workflow, messages);
 
             // The edit freezes the stored record as the patient model holds it; the save compares the record read again with it.
             model.EditPatientCommand.Execute(null);
@@ -304,6 +292,49 @@ namespace Fenterix.Tests
             Assert.Empty(messages);
             Assert.Equal(lastName, (await _layer.PatientManager.TryGetPatientAsync(patient.Guid, false)).LastName);
             Assert.Equal(new[] { "DisableWorkflow", "EnableWorkflow" }, workflow.Received.Select(call => call.Name));
+        }
+
+        /// <summary>
+        /// A stored patient edited on the patient screen's model into the names and birth date of another (issue 93): the user
+        /// is told that the patient exists, as for a new one, and the record stays as it was.
+        /// </summary>
+        [Fact]
+        public async Task AStoredPatientEditedLikeAnotherIsToldAsADuplicate()
+        {
+            var tag = "Twin-" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            var other = await CreatePatientAsync(tag + "A");
+            var patient = await CreatePatientAsync(tag + "B");
+            var messages = new List<string>();
+            var model = EditingModel(patient, new ProgramsTests.Calls(), messages);
+
+            model.EditPatientCommand.Execute(null);
+            model.EditPatient.LastName = other.LastName;
+            model.SavePatient();
+
+            Assert.EndsWith("] " + Evvovik.ImportModule.Resources.Properties.Resources.PatientWithSameDataAlreadyExists, Assert.Single(messages));
+            Assert.Equal(tag + "B", (await _layer.PatientManager.TryGetPatientAsync(patient.Guid, false)).LastName);
+        }
+
+        /// <summary>
+        /// The patient screen's model with the given patient selected, whose locks are granted; the messages that it shows
+        /// are collected.
+        /// </summary>
+        private PatientManagementModel EditingModel(IPatientModel patient, ProgramsTests.Calls workflow, List<string> messages)
+        {
+            var locks = new ProgramsTests.Calls();
+            locks.Answers["LockResource"] = args => new ILockLease[] { null };
+            locks.Answers["InvokeInSafeLock"] = args => { ((Action)args[1])(); return null; };
+            var row = new ProgramsTests.Calls();
+            row.Answers["get_PatientModel"] = args => patient;
+            _layer.Events.GetEvent<ConfirmMessageEvent>().Subscribe(message => messages.AddRange(message.Messages), FenterixThreadOption.PublisherThread, true);
+            var model = new PatientManagementModel(null, null, _layer.Events, LoggerService.GetInstance(), _layer.PatientManager,
+                new PatientListModel(null, _layer.UserManager, null, LoggerService.GetInstance()), locks.ActLike<ILockManager>(), new ProgramsTests.Calls().ActLike<INotificationClient>(),
+                LegacyPatients(), workflow.ActLike<IWorkflowManager>(), new StandardPatientClosable(), new TimeoutRunnerFactory(), new WorkflowTests.InlineDispatcher(), _layer.UserManager);
+            // The list's selection handler asks WPF's Application, and a list row WPF's weak event manager, which Mono lacks:
+            // the selected row, which the model asks only for its patient, is set as that handler sets it.
+            typeof(PatientManagementModel).GetField("_selectedPatientItem", BindingFlags.NonPublic | BindingFlags.Instance)
+                .SetValue(model, row.ActLike<IPatientListPresentationItem>());
+            return model;
         }
 
         /// <summary>
