@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
+using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 using Evvovik.Sidexis.Presentation.Common.Extensions;
 using VelnoLin.Business.Model.Contracts.Locking;
+using VelnoLin.Shell.Resources.Properties;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -37,6 +39,20 @@ namespace Fenterix.Tests
             // Eleven months round up to a year; whole years count down.
             Assert.Equal("1 year ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2023, 7, 15), today));
             Assert.Equal("2 years ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2022, 6, 15), today));
+        }
+
+        // The print buttons' tool tips, with which 165's Module registers the print widgets, and the name of the open-media
+        // control's examination category.
+        [Fact]
+        public void ThePrintButtonsToolTipsAndTheExaminationCategorysNameComeFromTheirResources()
+        {
+            Assert.Equal(new[] { "Print the image", "No image can be printed", "Print the images of the workspace", "No images can be printed" },
+                new[]
+                {
+                    WidgetResources.ToolTip_EnabledSingleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledSingleImagePrintCommandWidget,
+                    WidgetResources.ToolTip_EnabledMultipleImagePrintCommandWidget, WidgetResources.ToolTip_DisabledMultipleImagePrintCommandWidget,
+                });
+            Assert.Equal("Examination", OpenMediaCategories.Exam.DisplayName);
         }
     }
 }
