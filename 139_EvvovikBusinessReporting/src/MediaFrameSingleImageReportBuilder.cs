@@ -27,6 +27,7 @@ namespace Evvovik.Business.Reporting
         private readonly ISidexisMediaFrameFactory _mediaFrameFactory;
         private readonly IUIDispatcherContext _uiContext;
         private IMediaFrameModelRenderer _renderer;
+        private ImageProvider _imageProvider;
 
         public MediaFrameSingleImageReportBuilder(GeneralReportInfoProvider infoProvider,
 					MediaFrameReportInfoProvider mediaFrameInfoProvider,
@@ -57,9 +58,11 @@ namespace Evvovik.Business.Reporting
                 if (styleID is ReportStyles && (ReportStyles)styleID == ReportStyles.Dental)
                     Context.UpdateDataFilterParameterAndFrameReferencesHack(mediaFrame);
 
-                // The renderer is taken for the copy; the one of the previous build (its frame
-                // view) is let go first, and the last one when the preview lets go of the builder.
+                // The image provider of the previous build (its renderer's frame view) is let go
+                // first, the last one when the preview lets go of the builder.
                 Dispose();
+                // The renderer is taken for the copy, and its disposal belongs to the image
+                // provider.
                 _renderer = _renderService.TryGetRenderer(mediaFrame);
                 mediaFrame.ShowCompleteRoi(_uiContext);
 
@@ -80,6 +83,7 @@ namespace Evvovik.Business.Reporting
                 var imageProvider = new MediaFrameImageProvider(mediaFrame, _renderer, settings.TargetDPI,
                     settings.ScalingMode == ScalingMode.Physical,
                     (mf, bs) => default(System.Windows.Point), () => mediaFrame.TryGetVisualizationInfo().Resolution);
+                _imageProvider = imageProvider;
 
                 var info = _mediaFrameInfoProvider.CreateReportItem(mediaFrame, imageProvider, settings.ReportTitleFormat, settings.ShowFindings);
 				// A single frame, so the patient check cannot fail here.
@@ -104,7 +108,7 @@ namespace Evvovik.Business.Reporting
             }
         }
 
-        public void Dispose() => _renderer?.Dispose();
+        public void Dispose() => _imageProvider?.Dispose();
 
         public override string ToString()
         {

@@ -80,10 +80,10 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// Each renderer that the preview's report builders (139) ask for has a frame view of its own (scene, render device)
-        /// that only its disposal cleans up (088's MediaFrameModelRenderer). A builder keeps what it renders its last report
-        /// with (the single image's renderer, the workspace's image providers, which dispose theirs) and lets it go when it
-        /// builds again and when it is disposed; the preview's model disposes its builder when the preview closes
-        /// (CleanupState). Nothing let them go. Read with Cecil.
+        /// that only its disposal cleans up (088's MediaFrameModelRenderer), which belongs to the image provider that it
+        /// renders for. A builder keeps the image providers of its last report (the single image's, the workspace's report
+        /// items') and disposes them when it builds again and when it is disposed; the preview's model disposes its builder
+        /// when the preview closes (CleanupState). Nothing let them go. Read with Cecil.
         /// </summary>
         [Fact]
         public void ThePrintPreviewLetsGoTheRenderersOfItsReportWhenItRebuildsOrCloses()
@@ -99,7 +99,9 @@ namespace Fenterix.Tests
                 Assert.Contains(build, i => Called(i) == "Dispose" && ((MethodReference)i.Operand).DeclaringType.FullName == builder.FullName);
                 var kept = build.Where(i => i.OpCode == OpCodes.Stfld).Select(i => ((FieldReference)i.Operand).Name).ToList();
                 Assert.Contains(dispose.Body.Instructions, i => i.OpCode == OpCodes.Ldfld && kept.Contains(((FieldReference)i.Operand).Name));
-                Assert.NotEmpty(ClientContainerTests.Calls(builder, m => m.Name == "Dispose" && m.DeclaringType.FullName != builder.FullName));
+                var disposed = ClientContainerTests.Calls(builder, m => m.Name == "Dispose" && m.DeclaringType.FullName != builder.FullName).ToList();
+                Assert.NotEmpty(disposed);
+                Assert.All(disposed, call => Assert.Equal("ImageProvider", ((MethodReference)call.Operand).DeclaringType.Name));
             });
 
             var cleanup = Library.GetType("Evvovik.Business.Reporting.PrintMediaModel").Methods.Single(m => m.Name == "CleanupState").Body.Instructions.ToList();
