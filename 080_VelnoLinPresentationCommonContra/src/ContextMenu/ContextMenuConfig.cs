@@ -1,3 +1,4 @@
+using System.Linq;
 using System.Windows;
 
 namespace VelnoLin.Presentation.Common.Contracts.ContextMenu
@@ -21,9 +22,13 @@ namespace VelnoLin.Presentation.Common.Contracts.ContextMenu
             // opens.
             Children.UpdateVisualChildren();
             // A shown item's check state is read anew as well (the separators between categories have no command).
-            foreach (var item in System.Linq.Enumerable.ToList(Children))
+            foreach (var item in Children.ToList())
+            {
                 if (!item.IsSeparator)
+                {
                     item.TriggerUpdate();
+                }
+            }
         }
     }
 }
