@@ -172,6 +172,10 @@ namespace Fenterix.Tests
                 Assert.NotEmpty(sceneModels);
                 Assert.All(sceneModels, sceneModel => Assert.Contains(ClientContainerTests.BaseTypes(sceneModel).SelectMany(t => t.Interfaces),
                     n => n.FullName == "Evvovik.Quatato.Visualization.SceneModelInterfaces.ISelectable"));
+                // One that the scene's selection selects (a free line, a measurement) asks, when selected, that its annotation be.
+                Assert.All(sceneModels.SelectMany(sceneModel => ClientContainerTests.Calls(sceneModel, m => m.Name == "add_SelectionChanged")),
+                    subscribe => Assert.Contains(((MethodReference)subscribe.Previous.Previous.Operand).Resolve().Body.Instructions,
+                        i => i.Operand is FieldReference f && f.Name == "SelectionRequest"));
             }
         }
 
@@ -186,6 +190,64 @@ namespace Fenterix.Tests
             Assert.Equal("mm", LogicalUnit.Micrometer.ToDisplayText());
             Assert.Equal("mm", LogicalUnit.MESO.ToDisplayText());
             Assert.Equal("mm (ref)", LogicalUnit.PhysicalUnit.ToDisplayText());
+        }
+
+        /// <summary>
+        /// A length's label follows its frame's LengthUnit (a reference line's calibration): the length's model tells a
+        /// change of its frame's LengthUnit as its own, and its 2D adapter applies the unit (UpdateUnit) when made and on
+        /// each change of the model's LengthUnit. The model holds a WPF point and the adapter a scene: read with Cecil.
+        /// </summary>
+        [Fact]
+        public void ALengthsLabelFollowsItsFramesLengthUnit()
+        {
+            var library = ExaminationViewsTests.Library;
+            var subscribe = library.GetType("VelnoLin.Business.MediaManagement.Annotations.LengthMeasurementModelBase").Methods
+                .Single(m => m.Name == "OnAnnotatedObjectChanged").Body.Instructions.Single(i => i.Operand is MethodReference m && m.Name == "add_PropertyChanged");
+            var passOn = ((MethodReference)subscribe.Previous.Previous.Operand).Resolve().Body.Instructions;
+            Assert.Contains(passOn, i => i.Operand is MethodReference m && m.Name == "RaisePropertyChanged" && i.Previous.Operand as string == "LengthUnit");
+
+            var adapter = library.GetType("VelnoLin.Presentation.Scenes3D.Annotations.DistanceMeasurement2DSceneAdapter");
+            var update = adapter.Methods.Single(m => m.Name == "UpdateUnit");
+            var made = adapter.Methods.Single(m => m.IsConstructor && m.Parameters.Count == 3).Body.Instructions;
+            var attach = made.Single(i => i.Operand is MethodReference m && m.Name == "Attach");
+            Assert.Equal(update, ((MethodReference)attach.Previous.Previous.Operand).Resolve());
+            Assert.Contains(made, i => i.Operand is MethodReference m && m.Name == "get_LengthUnit" && i.OpCode == OpCodes.Ldtoken);
+            Assert.Contains(made, i => i.OpCode == OpCodes.Call && i.Operand is MethodReference m && m.Resolve() == update);
+        }
+
+        /// <summary>
+        /// A reopened length shows its length: the model's Length is not stored, so the length's adapter, made over the
+        /// measurement that it builds from the model's anchors, gives the model the measurement's length at once.
+        /// </summary>
+        [Fact]
+        public void AReopenedLengthTakesItsLengthFromItsAnchors()
+        {
+            var adapter = ExaminationViewsTests.Library.GetType("VelnoLin.Presentation.Scenes3D.Annotations.DistanceMeasurement2DSceneAdapter");
+            var made = ClientContainerTests.BaseTypes(adapter).Single(t => t.Name == "DistanceMeasurementAdapter").Methods.Single(m => m.IsConstructor).Body.Instructions;
+            Assert.Contains(made, i => i.Operand is MethodReference m && m.Name == "set_Length" && m.DeclaringType.Name == "ILengthMeasurementModelBase"
+                && i.Previous.Operand is MethodReference read && read.Name == "get_Length" && read.DeclaringType.Name == "DistanceMeasurement");
+        }
+
+        /// <summary>
+        /// A point removed from a length's measurement is told with its ControlPointEventArgs (index and point): the
+        /// length's adapter removes the model's anchor at the index that they carry.
+        /// </summary>
+        [Fact]
+        public void ARemovedPointOfALengthIsToldWithItsIndex()
+        {
+            var library = ExaminationViewsTests.Library;
+            var adapter = library.GetType("VelnoLin.Presentation.Scenes3D.Annotations.DistanceMeasurement2DSceneAdapter");
+            var subscribe = ClientContainerTests.Calls(adapter, m => m.Name == "add_ControlPointRemovedEvent").Single();
+            Assert.Contains(((MethodReference)subscribe.Previous.Previous.Operand).Resolve().Body.Instructions,
+                i => i.OpCode == OpCodes.Castclass && ((TypeReference)i.Operand).Name == "ControlPointEventArgs");
+
+            var measurement = library.GetType("Evvovik.Quatato.Domain.Measurement.DistanceMeasurement");
+            var raised = ClientContainerTests.BaseTypes(measurement).SelectMany(t => t.Methods).Where(m => m.HasBody && !m.IsSpecialName)
+                .Select(m => m.Body.Instructions.SkipWhile(i => !(i.Operand is FieldReference f && f.Name == "ControlPointRemovedEvent"))
+                    .FirstOrDefault(i => i.Operand is MethodReference r && r.Name == "Invoke"))
+                .Where(i => i != null).ToList();
+            Assert.NotEmpty(raised);
+            Assert.All(raised, invoke => Assert.Equal("ControlPointEventArgs", ((MethodReference)invoke.Previous.Operand).DeclaringType.Name));
         }
 
         /// <summary>
