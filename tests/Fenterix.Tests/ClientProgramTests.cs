@@ -11,6 +11,8 @@ using Evvovik.Sidexis.Business.Common.Contracts.CommandLine;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Client;
 using Microsoft.Practices.Unity;
+using System.ServiceModel;
+using VelnoLin;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.Model.Contracts.Events;
@@ -19,6 +21,8 @@ using VelnoLin.Common;
 using VelnoLin.Common.PackageDeployment;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Services.ReadWriteLockService.Contracts;
+using VelnoLin.Services.ReadWriteLockService.Contracts.Exceptions;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Events;
@@ -28,6 +32,7 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Modularity.Contracts;
 using Xunit;
+using BusinessLocking = VelnoLin.Business.Model.Contracts.Locking;
 
 namespace Fenterix.Tests
 {
@@ -281,6 +286,84 @@ namespace Fenterix.Tests
             }
 
             public StoreMTokenMediaResult StoreMTokenMedia(MediaInfo mediaInfo, IPatientModel patientModel) => throw new NotSupportedException();
+        }
+    }
+
+    /// <summary>
+    /// The client program's start in the ClientServer role against the server program, in a domain of its own under the
+    /// client's App.config with the server's addresses: its configurations (ClientMappings) register, then initialize
+    /// their components, as its bootstrapper runs them before the modules' stages, as far as Mono runs them.
+    /// </summary>
+    [Collection(nameof(ServerProgramTests))]
+    public class ClientServerProgramTests : IClassFixture<ServerProgramFixture>
+    {
+        private static QuaraRix _client;
+        private readonly ServerProgramFixture _server;
+
+        public ClientServerProgramTests(ServerProgramFixture server) => _server = server;
+
+        /// <summary>
+        /// The client's start registers its locker with the server's lock service: a write lock that it takes is refused
+        /// to another client.
+        /// </summary>
+        [Fact]
+        public void TheClientsStartRegistersItsLockerSoThatItsLockIsRefusedToAnotherClient()
+        {
+            var media = Guid.NewGuid();
+            var client = StartClient(_server);
+            client.SetData("media", media);
+            client.DoCallBack(() => _client.Resolve<BusinessLocking.ILocker>().AcquireLock(new BusinessLocking.LockRequest((Guid)AppDomain.CurrentDomain.GetData("media"),
+                BusinessLocking.LockLevel.Write)));
+
+            var locks = _server.Proxy<ILockService>("lockService");
+            locks.Register("second", "second");
+            Assert.Throws<FaultException<LockFault>>(() => locks.AcquireLocks("second", new[] { new LockRequest(media, LockLevel.Write, LockType.Media) }));
+        }
+
+        internal static AppDomain StartClient(ServerProgramFixture server)
+        {
+            // Mono does not unload a domain whose threads still run: it ends with the test host.
+            var domain = AppDomain.CreateDomain("Sidexis4", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = server.ClientConfiguration("Sidexis4") });
+            domain.DoCallBack(() =>
+            {
+                StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
+                var bootstrapper = new FenterixBootstrapper(ClientMappings.GetMappings(ClientMappings.Role, new string[0]).Select(configuration => new WithoutWpf(configuration)).ToList(),
+                    "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ClientMappings.GetExecutionContext(ClientMappings.Role));
+                bootstrapper.Run();
+                _client = bootstrapper.Container;
+            });
+            return domain;
+        }
+
+        /// <summary>
+        /// A configuration's registrations and components but where the absence of WPF stops them under Mono (then its
+        /// components, which take its registrations, are left out too).
+        /// </summary>
+        private sealed class WithoutWpf : FenterixBootstrapperConfigurationBase
+        {
+            private readonly IFenterixBootstrapperConfiguration _configuration;
+            private bool _stopped;
+
+            public WithoutWpf(IFenterixBootstrapperConfiguration configuration) => _configuration = configuration;
+
+            public override void ConfigureContainer(QuaraRix container) => Run(() => _configuration.ConfigureContainer(container));
+
+            public override void InitializeComponents(QuaraRix container) => Run(() => _configuration.InitializeComponents(container));
+
+            private void Run(Action part)
+            {
+                try
+                {
+                    if (!_stopped)
+                    {
+                        part();
+                    }
+                }
+                catch (Exception e) when (e is FileNotFoundException missing && missing.FileName.StartsWith("Presentation") || e is TypeLoadException)
+                {
+                    _stopped = true;
+                }
+            }
         }
     }
 }

@@ -11,7 +11,6 @@ using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence;
 using VelnoLin.Business.MediaManagement.Contracts.Viewset;
 using VelnoLin.Business.Model.Contracts.ExternalMetadata;
-using VelnoLin.Business.Model.Contracts.Locking;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Viewsets;
@@ -46,8 +45,6 @@ namespace Fenterix.Tests
                 _bootstrapper = new FenterixBootstrapper(new BootstrapperConfigurationFactory().GetMappings(new ClientRoleRequirement(RestRole.Standalone), new EssentialLayerRequirement()),
                     "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ModuleExecutionContext.Standalone);
                 _bootstrapper.Run();
-                // As the client's start does (108's configuration), before a lock is taken.
-                Container.Resolve<ILocker>().Initialize(nameof(ConstructedServicesTests));
             }
 
             public QuaraRix Container => _bootstrapper.Container;

@@ -59,6 +59,7 @@ namespace Fenterix.Tests
     {
         private readonly string _folder = Path.Combine(Path.GetTempPath(), "ServerProgramTests-" + Guid.NewGuid().ToString("N"));
         private readonly Process _program;
+        private readonly XElement _consumer;
 
         public ServerProgramFixture()
         {
@@ -74,7 +75,7 @@ namespace Fenterix.Tests
 
             var configurationFile = Path.Combine(_folder, "VelnoLin.Services.Host.exe.config");
             var configuration = XDocument.Load(configurationFile);
-            var consumer = configuration.Root.Element("serviceConsumer");
+            var consumer = _consumer = configuration.Root.Element("serviceConsumer");
             foreach (var port in new[] { "AppServicesPort", "SecuredAppServicesPort", "HighSecuredAppServicesPort", "DataServicesPort", "SecuredDataServicesPort" })
             {
                 consumer.SetAttributeValue(port, FreePort());
@@ -135,6 +136,25 @@ namespace Fenterix.Tests
         /// </summary>
         public T Proxy<T>(string name) where T : class => new WcfClientProxyGenerator(LoggerService.GetInstance()).Create(new ServiceMetadata<T>(),
             new ServiceEndpoint(ContractDescription.GetContract(typeof(T)), new BasicHttpBinding(), new EndpointAddress(new Uri(Services + name))));
+
+        /// <summary>
+        /// A client program's App.config (build/&lt;program&gt;) written beside this server program, in the Client role: its
+        /// serviceConsumer names this server's ports and transports, its WCF endpoints this server's services; its log is here.
+        /// </summary>
+        public string ClientConfiguration(string program)
+        {
+            var configuration = XDocument.Load(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, $"../../../../../build/{program}/App.config"));
+            configuration.Root.Element("serviceConsumer").ReplaceAttributes(_consumer.Attributes().Where(attribute => attribute.Name != "FenterixRestRole"), new XAttribute("FenterixRestRole", "Client"));
+            foreach (var endpoint in configuration.Root.Descendants("endpoint"))
+            {
+                endpoint.SetAttributeValue("address", new UriBuilder(endpoint.Attribute("address").Value) { Port = new Uri(Services).Port }.Uri);
+            }
+
+            var file = Path.Combine(_folder, program + "." + Guid.NewGuid().ToString("N") + ".config");
+            configuration.Root.Descendants("appender").Elements("file").Single().SetAttributeValue("value", file + ".log");
+            configuration.Save(file);
+            return file;
+        }
 
         /// <summary>
         /// The program's log (its App.config's file appender).
