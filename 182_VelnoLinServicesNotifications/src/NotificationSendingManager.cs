@@ -25,11 +25,13 @@ namespace VelnoLin.Services.Notifications
         }
 
         /// <summary>
-        /// A notification that the current <see cref="NotificationScope"/> holds back is dropped.
+        /// A notification that the current <see cref="NotificationScope"/> holds back is dropped; one published while the
+        /// scope disables sending is published once it closes.
         /// </summary>
         public Task PublishNotificationAsync(PublishNotificationRequest request, CancellationToken cancellationToken = default)
         {
             if (request == null) throw new ArgumentNullException(nameof(request));
+            if (NotificationScope.Current?.Hold(() => PublishNotificationAsync(request, cancellationToken).ObserveExceptions()) == true) return Task.CompletedTask;
             if (!NotificationScope.IsSendingAllowed(request.Notification.GetType())) return Task.CompletedTask;
 
             var message = new NotificationMessage

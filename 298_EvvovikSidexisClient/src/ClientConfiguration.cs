@@ -115,6 +115,15 @@ namespace Evvovik.Sidexis.Client
             // One instance: ConfigureRegionAdapterMappings maps it for the dock hosts.
             container.RegisterSingletonInstance<IDockHostAdapter, DockHostAdapter>();
 
+            ConfigureServerConnection(container);
+        }
+
+        /// <summary>
+        /// The client's services of its server in its role (no WPF type among them): the server's services that no other
+        /// configuration registers and the notification services.
+        /// </summary>
+        public void ConfigureServerConnection(QuaraRix container)
+        {
             // The server's V1 notification service and patient data service, which the standalone server registers
             // in-process, through their WCF proxies (the server program hosts them under these names).
             if (_role == RestRole.ClientServer)

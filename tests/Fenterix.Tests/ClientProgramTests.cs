@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.ServiceModel;
 using Evvovik.Api.Common.V2;
 using Evvovik.Business.Import.Contracts;
 using Evvovik.ImportModule;
@@ -11,8 +12,9 @@ using Evvovik.Sidexis.Business.Common.Contracts.CommandLine;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Client;
 using Microsoft.Practices.Unity;
-using System.ServiceModel;
 using VelnoLin;
+using VelnoLin.Business.FindingManagement.Contracts;
+using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.Model.Contracts.Events;
@@ -21,6 +23,12 @@ using VelnoLin.Common;
 using VelnoLin.Common.PackageDeployment;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.FindingManagement.Contracts;
+using VelnoLin.Data.Notifications.Dto.V1.Media;
+using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.ReadWriteLockService.Contracts;
 using VelnoLin.Services.ReadWriteLockService.Contracts.Exceptions;
 using VelnoLin.Tools.Extensions.Container;
@@ -297,6 +305,7 @@ namespace Fenterix.Tests
     [Collection(nameof(ServerProgramTests))]
     public class ClientServerProgramTests : IClassFixture<ServerProgramFixture>
     {
+        private static readonly System.Collections.Concurrent.BlockingCollection<Guid> Received = new System.Collections.Concurrent.BlockingCollection<Guid>();
         private static QuaraRix _client;
         private readonly ServerProgramFixture _server;
 
@@ -318,6 +327,66 @@ namespace Fenterix.Tests
             var locks = _server.Proxy<ILockService>("lockService");
             locks.Register("second", "second");
             Assert.Throws<FaultException<LockFault>>(() => locks.AcquireLocks("second", new[] { new LockRequest(media, LockLevel.Write, LockType.Media) }));
+        }
+
+        /// <summary>
+        /// A finding that a client updates over the hosted finding data service (its first save creates it, the next one
+        /// changes it) raises FindingModifiedEvent at another client, through the server's notification hub and the finding
+        /// event bridge that the other client's start joined to it.
+        /// </summary>
+        [Fact]
+        public void AFindingUpdatedAtOneClientIsModifiedAtAnother()
+        {
+            var client = StartClient(_server);
+            client.DoCallBack(() => _client.Resolve<IFenterixEventAggregator>().GetEvent<FindingEvents.FindingModifiedEvent>()
+                .Subscribe(args => Received.Add(args.Dto.Guid), FenterixThreadOption.PublisherThread, true));
+
+            var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Fay", LastName = "Finding", BirthDate = new DateTime(1990, 3, 4) });
+            var findings = _server.Proxy<IFindingDataService>("findingDataService");
+            var finding = findings.Save(new FindingDto { Guid = Guid.NewGuid(), PatientId = patient.Key, Title = "caries" });
+            finding.Title = "caries, filled";
+            findings.Save(finding);
+
+            Assert.Equal(finding.Guid, NextReceived(client));
+        }
+
+        /// <summary>
+        /// A medium that one client hides raises MediaHideEvent at another: the hide notification that the media manager
+        /// publishes while sending is disabled (MediaManager.HideMedia, whose models Mono cannot build: IMediaBaseModel names
+        /// WPF's BitmapSource) goes out through the first client's sending manager once that scope closes, and the other
+        /// client's media event bridge raises the event.
+        /// </summary>
+        [Fact]
+        public void AMediumHiddenAtOneClientIsHiddenAtAnother()
+        {
+            var (medium, patient) = (Guid.NewGuid(), Guid.NewGuid());
+            var first = StartClient(_server);
+            var second = StartClient(_server);
+            second.SetData("patient", patient);
+            // The bridge raises it for the subscribers of the patient's media (the patient screen's and the desks').
+            second.DoCallBack(() => _client.Resolve<IFenterixEventAggregator>().GetEvent<MediaHideEvent>()
+                .Subscribe(args => Received.Add(args.MediaGuids.Single()), FenterixThreadOption.PublisherThread, true, (Guid)AppDomain.CurrentDomain.GetData("patient")));
+
+            first.SetData("hidden", new[] { medium, patient });
+            first.DoCallBack(() =>
+            {
+                var hidden = (Guid[])AppDomain.CurrentDomain.GetData("hidden");
+                using (new NotificationScope(NotificationScopeSelection.DisableSending))
+                {
+                    _client.Resolve<INotificationSendingManager>().PublishNotificationAsync(new PublishUseCaseNotificationRequest(new MediaHideNotification(new[] { hidden[0] }, hidden[1]), "Hide", hidden[1]));
+                }
+            });
+
+            Assert.Equal(medium, NextReceived(second));
+        }
+
+        /// <summary>
+        /// What a client's event handed on next (in its domain), if it came within a minute.
+        /// </summary>
+        private static Guid NextReceived(AppDomain client)
+        {
+            client.DoCallBack(() => AppDomain.CurrentDomain.SetData("received", Received.TryTake(out var received, TimeSpan.FromSeconds(60)) ? received : Guid.Empty));
+            return (Guid)client.GetData("received");
         }
 
         internal static AppDomain StartClient(ServerProgramFixture server)
@@ -346,11 +415,11 @@ namespace Fenterix.Tests
 
             public WithoutWpf(IFenterixBootstrapperConfiguration configuration) => _configuration = configuration;
 
-            public override void ConfigureContainer(QuaraRix container) => Run(() => _configuration.ConfigureContainer(container));
+            public override void ConfigureContainer(QuaraRix container) => Run(container, () => _configuration.ConfigureContainer(container));
 
-            public override void InitializeComponents(QuaraRix container) => Run(() => _configuration.InitializeComponents(container));
+            public override void InitializeComponents(QuaraRix container) => Run(container, () => _configuration.InitializeComponents(container));
 
-            private void Run(Action part)
+            private void Run(QuaraRix container, Action part)
             {
                 try
                 {
@@ -362,6 +431,8 @@ namespace Fenterix.Tests
                 catch (Exception e) when (e is FileNotFoundException missing && missing.FileName.StartsWith("Presentation") || e is TypeLoadException)
                 {
                     _stopped = true;
+                    // The client's own configuration: its connection to its server names no WPF type.
+                    (_configuration as ClientConfiguration)?.ConfigureServerConnection(container);
                 }
             }
         }

@@ -7,7 +7,8 @@ namespace VelnoLin.Services.Notifications.Contract
     {
         Create,
         Update,
-        Modify,
+        /// <summary>The same change as <see cref="Update"/>, under the name that the finding event bridge takes.</summary>
+        Modify = Update,
         Delete
     }
 }

@@ -24,7 +24,7 @@ namespace VelnoLin.Services.Notifications.Contract
         PatientNotifications,
         /// <summary>None.</summary>
         Suppress,
-        /// <summary>None.</summary>
+        /// <summary>None while it is open: what is published in it goes out once it closes.</summary>
         DisableSending
     }
 
@@ -37,6 +37,7 @@ namespace VelnoLin.Services.Notifications.Contract
     {
         private const string PatientNotificationsNamespace = "VelnoLin.Data.Notifications.Dto.V1.Patients";
         private static readonly AsyncLocal<NotificationScope> CurrentScope = new AsyncLocal<NotificationScope>();
+        private readonly List<Action> _held = new List<Action>();
         private bool _isDisposed;
 
         public NotificationScope(NotificationScopeSelection selection = NotificationScopeSelection.All, params Type[] notificationTypes)
@@ -90,12 +91,26 @@ namespace VelnoLin.Services.Notifications.Contract
             }
         }
 
+        /// <summary>
+        /// Holds a send back until this scope closes, if it disables sending.
+        /// </summary>
+        public bool Hold(Action send)
+        {
+            if (Selection != NotificationScopeSelection.DisableSending) return false;
+            lock (_held)
+                _held.Add(send);
+            return true;
+        }
+
         public void Dispose()
         {
             if (_isDisposed) return;
             _isDisposed = true;
             if (CurrentScope.Value == this)
                 CurrentScope.Value = Parent;
+            // Under the scope around this one.
+            lock (_held)
+                _held.ForEach(send => send());
         }
 
         private bool IsListed(Type notificationType) => NotificationTypes.Any(type => type.IsAssignableFrom(notificationType));
