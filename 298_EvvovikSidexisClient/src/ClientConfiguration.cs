@@ -35,6 +35,7 @@ using Evvovik.Sidexis.Presentation.Common.PatientSession;
 using Evvovik.Sidexis.Presentation.Common.Reporting;
 using Evvovik.Sidexis.Presentation.Common.Traybar;
 using VelnoLin.Api.NotificationService.V1;
+using VelnoLin.Common.PackageDeployment;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Data.PatientManagement.Contracts;
@@ -56,7 +57,7 @@ namespace Evvovik.Sidexis.Client
     /// initialize; once they all have, it runs the program's arguments. And the services of the Sidexis business and
     /// presentation parts that the client's modules resolve and no configuration registers (as WELVEZA's configuration
     /// registers them for its program). And the region adapters of the shell's elements, as the preview generator's
-    /// configuration maps them.
+    /// configuration maps them. At its start it takes the server's packages.
     /// </summary>
     public class ClientConfiguration : FenterixBootstrapperConfigurationBase
     {
@@ -164,6 +165,15 @@ namespace Evvovik.Sidexis.Client
             mappings.RegisterMapping(typeof(ContentControl), container.Resolve<FenterixContentControlRegionAdapter>().ToRegionAdapter());
             mappings.RegisterMapping(typeof(ItemsControl), container.Resolve<FenterixItemsControlRegionAdapter>().ToRegionAdapter());
             mappings.RegisterMapping(typeof(Selector), container.Resolve<FenterixSelectorRegionAdapter>().ToRegionAdapter());
+        }
+
+        /// <summary>
+        /// Before the plug-ins load (the API's client stubs load them as the modules initialize), the client takes the
+        /// server's packages into its package folder, where V2's stub looks for them (as WELVEZA's start does).
+        /// </summary>
+        public override void InitializeComponents(QuaraRix container)
+        {
+            container.Resolve<IClientPackageManager>().CheckServerForPackageUpdates();
         }
 
         /// <summary>

@@ -2,7 +2,9 @@ using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
 using System.ServiceModel;
 using Evvovik.Api.Common.V2;
@@ -381,6 +383,50 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// A package placed on the server (V3's package route) lands in the client's package folder at its start, before
+        /// its plug-ins load.
+        /// </summary>
+        [Fact]
+        public void APackagePlacedOnTheServerLandsInTheClientsPackageFolderAtItsStart()
+        {
+            var name = "testpackage" + Guid.NewGuid().ToString("N");
+            var package = new MemoryStream();
+            using (var archive = new ZipArchive(package, ZipArchiveMode.Create, true))
+            {
+                var manifest = ManifestSerialization.SerializeManifest(new ManifestInfo { Version = 1, ProductDescription = "test" });
+                using (var entry = archive.CreateEntry("manifest.xml").Open())
+                {
+                    entry.Write(manifest, 0, manifest.Length);
+                }
+
+                using (var entry = archive.CreateEntry("TestModule.txt").Open())
+                {
+                    entry.WriteByte(7);
+                }
+            }
+
+            using (var http = new HttpClient())
+            {
+                http.PutAsync(_server.AppServices + "v3/package/" + name, new ByteArrayContent(package.ToArray())).Result.EnsureSuccessStatusCode();
+            }
+
+            var client = StartClient(_server);
+            client.DoCallBack(() => AppDomain.CurrentDomain.SetData("packages", _client.Resolve<IClientPackageManager>().GetDeploymentPath()));
+            var folder = Path.Combine((string)client.GetData("packages"), name);
+            try
+            {
+                Assert.Equal(new byte[] { 7 }, File.ReadAllBytes(Path.Combine(folder, "TestModule.txt")));
+            }
+            finally
+            {
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        /// <summary>
         /// What a client's event handed on next (in its domain), if it came within a minute.
         /// </summary>
         private static Guid NextReceived(AppDomain client)
@@ -430,9 +476,15 @@ namespace Fenterix.Tests
                 }
                 catch (Exception e) when (e is FileNotFoundException missing && missing.FileName.StartsWith("Presentation") || e is TypeLoadException)
                 {
-                    _stopped = true;
-                    // The client's own configuration: its connection to its server names no WPF type.
-                    (_configuration as ClientConfiguration)?.ConfigureServerConnection(container);
+                    // The client's own configuration: its connection to its server, which its components take, names no WPF type.
+                    if (_configuration is ClientConfiguration client)
+                    {
+                        client.ConfigureServerConnection(container);
+                    }
+                    else
+                    {
+                        _stopped = true;
+                    }
                 }
             }
         }
