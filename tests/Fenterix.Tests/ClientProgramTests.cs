@@ -2,8 +2,11 @@ using System;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 using System.IO;
+using System.IO.Compression;
 using System.Linq;
+using System.Net.Http;
 using System.Reflection;
+using System.ServiceModel;
 using Evvovik.Api.Common.V2;
 using Evvovik.Business.Import.Contracts;
 using Evvovik.ImportModule;
@@ -11,6 +14,9 @@ using Evvovik.Sidexis.Business.Common.Contracts.CommandLine;
 using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Client;
 using Microsoft.Practices.Unity;
+using VelnoLin;
+using VelnoLin.Business.FindingManagement.Contracts;
+using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
 using VelnoLin.Business.Model.Contracts.Events;
@@ -19,6 +25,14 @@ using VelnoLin.Common;
 using VelnoLin.Common.PackageDeployment;
 using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
+using VelnoLin.Data.Dto;
+using VelnoLin.Data.FindingManagement.Contracts;
+using VelnoLin.Data.Notifications.Dto.V1.Media;
+using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Services.Notifications;
+using VelnoLin.Services.Notifications.Contract;
+using VelnoLin.Services.ReadWriteLockService.Contracts;
+using VelnoLin.Services.ReadWriteLockService.Contracts.Exceptions;
 using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Container.Contracts;
 using VelnoLin.Tools.Extensions.Events;
@@ -28,6 +42,7 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Tools.Extensions.Modularity.Contracts;
 using Xunit;
+using BusinessLocking = VelnoLin.Business.Model.Contracts.Locking;
 
 namespace Fenterix.Tests
 {
@@ -281,6 +296,197 @@ namespace Fenterix.Tests
             }
 
             public StoreMTokenMediaResult StoreMTokenMedia(MediaInfo mediaInfo, IPatientModel patientModel) => throw new NotSupportedException();
+        }
+    }
+
+    /// <summary>
+    /// The client program's start in the ClientServer role against the server program, in a domain of its own under the
+    /// client's App.config with the server's addresses: its configurations (ClientMappings) register, then initialize
+    /// their components, as its bootstrapper runs them before the modules' stages, as far as Mono runs them.
+    /// </summary>
+    [Collection(nameof(ServerProgramTests))]
+    public class ClientServerProgramTests : IClassFixture<ServerProgramFixture>
+    {
+        private static readonly System.Collections.Concurrent.BlockingCollection<Guid> Received = new System.Collections.Concurrent.BlockingCollection<Guid>();
+        private static QuaraRix _client;
+        private readonly ServerProgramFixture _server;
+
+        public ClientServerProgramTests(ServerProgramFixture server) => _server = server;
+
+        /// <summary>
+        /// The client's start registers its locker with the server's lock service: a write lock that it takes is refused
+        /// to another client.
+        /// </summary>
+        [Fact]
+        public void TheClientsStartRegistersItsLockerSoThatItsLockIsRefusedToAnotherClient()
+        {
+            var media = Guid.NewGuid();
+            var client = StartClient(_server);
+            client.SetData("media", media);
+            client.DoCallBack(() => _client.Resolve<BusinessLocking.ILocker>().AcquireLock(new BusinessLocking.LockRequest((Guid)AppDomain.CurrentDomain.GetData("media"),
+                BusinessLocking.LockLevel.Write)));
+
+            var locks = _server.Proxy<ILockService>("lockService");
+            locks.Register("second", "second");
+            Assert.Throws<FaultException<LockFault>>(() => locks.AcquireLocks("second", new[] { new LockRequest(media, LockLevel.Write, LockType.Media) }));
+        }
+
+        /// <summary>
+        /// A finding that a client updates over the hosted finding data service (its first save creates it, the next one
+        /// changes it) raises FindingModifiedEvent at another client, through the server's notification hub and the finding
+        /// event bridge that the other client's start joined to it.
+        /// </summary>
+        [Fact]
+        public void AFindingUpdatedAtOneClientIsModifiedAtAnother()
+        {
+            var client = StartClient(_server);
+            client.DoCallBack(() => _client.Resolve<IFenterixEventAggregator>().GetEvent<FindingEvents.FindingModifiedEvent>()
+                .Subscribe(args => Received.Add(args.Dto.Guid), FenterixThreadOption.PublisherThread, true));
+
+            var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Fay", LastName = "Finding", BirthDate = new DateTime(1990, 3, 4) });
+            var findings = _server.Proxy<IFindingDataService>("findingDataService");
+            var finding = findings.Save(new FindingDto { Guid = Guid.NewGuid(), PatientId = patient.Key, Title = "caries" });
+            finding.Title = "caries, filled";
+            findings.Save(finding);
+
+            Assert.Equal(finding.Guid, NextReceived(client));
+        }
+
+        /// <summary>
+        /// A medium that one client hides raises MediaHideEvent at another: the hide notification that the media manager
+        /// publishes while sending is disabled (MediaManager.HideMedia, whose models Mono cannot build: IMediaBaseModel names
+        /// WPF's BitmapSource) goes out through the first client's sending manager once that scope closes, and the other
+        /// client's media event bridge raises the event.
+        /// </summary>
+        [Fact]
+        public void AMediumHiddenAtOneClientIsHiddenAtAnother()
+        {
+            var (medium, patient) = (Guid.NewGuid(), Guid.NewGuid());
+            var first = StartClient(_server);
+            var second = StartClient(_server);
+            second.SetData("patient", patient);
+            // The bridge raises it for the subscribers of the patient's media (the patient screen's and the desks').
+            second.DoCallBack(() => _client.Resolve<IFenterixEventAggregator>().GetEvent<MediaHideEvent>()
+                .Subscribe(args => Received.Add(args.MediaGuids.Single()), FenterixThreadOption.PublisherThread, true, (Guid)AppDomain.CurrentDomain.GetData("patient")));
+
+            first.SetData("hidden", new[] { medium, patient });
+            first.DoCallBack(() =>
+            {
+                var hidden = (Guid[])AppDomain.CurrentDomain.GetData("hidden");
+                using (new NotificationScope(NotificationScopeSelection.DisableSending))
+                {
+                    _client.Resolve<INotificationSendingManager>().PublishNotificationAsync(new PublishUseCaseNotificationRequest(new MediaHideNotification(new[] { hidden[0] }, hidden[1]), "Hide", hidden[1]));
+                }
+            });
+
+            Assert.Equal(medium, NextReceived(second));
+        }
+
+        /// <summary>
+        /// A package placed on the server (V3's package route) lands in the client's package folder at its start, before
+        /// its plug-ins load.
+        /// </summary>
+        [Fact]
+        public void APackagePlacedOnTheServerLandsInTheClientsPackageFolderAtItsStart()
+        {
+            var name = "testpackage" + Guid.NewGuid().ToString("N");
+            var package = new MemoryStream();
+            using (var archive = new ZipArchive(package, ZipArchiveMode.Create, true))
+            {
+                var manifest = ManifestSerialization.SerializeManifest(new ManifestInfo { Version = 1, ProductDescription = "test" });
+                using (var entry = archive.CreateEntry("manifest.xml").Open())
+                {
+                    entry.Write(manifest, 0, manifest.Length);
+                }
+
+                using (var entry = archive.CreateEntry("TestModule.txt").Open())
+                {
+                    entry.WriteByte(7);
+                }
+            }
+
+            using (var http = new HttpClient())
+            {
+                http.PutAsync(_server.AppServices + "v3/package/" + name, new ByteArrayContent(package.ToArray())).Result.EnsureSuccessStatusCode();
+            }
+
+            var client = StartClient(_server);
+            client.DoCallBack(() => AppDomain.CurrentDomain.SetData("packages", _client.Resolve<IClientPackageManager>().GetDeploymentPath()));
+            var folder = Path.Combine((string)client.GetData("packages"), name);
+            try
+            {
+                Assert.Equal(new byte[] { 7 }, File.ReadAllBytes(Path.Combine(folder, "TestModule.txt")));
+            }
+            finally
+            {
+                if (Directory.Exists(folder))
+                {
+                    Directory.Delete(folder, true);
+                }
+            }
+        }
+
+        /// <summary>
+        /// What a client's event handed on next (in its domain), if it came within a minute.
+        /// </summary>
+        private static Guid NextReceived(AppDomain client)
+        {
+            client.DoCallBack(() => AppDomain.CurrentDomain.SetData("received", Received.TryTake(out var received, TimeSpan.FromSeconds(60)) ? received : Guid.Empty));
+            return (Guid)client.GetData("received");
+        }
+
+        internal static AppDomain StartClient(ServerProgramFixture server)
+        {
+            // Mono does not unload a domain whose threads still run: it ends with the test host.
+            var domain = AppDomain.CreateDomain("Sidexis4", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = server.ClientConfiguration("Sidexis4") });
+            domain.DoCallBack(() =>
+            {
+                StandaloneServerContainerTests.UseAssemblyResolverWithoutEntryAssembly();
+                var bootstrapper = new FenterixBootstrapper(ClientMappings.GetMappings(ClientMappings.Role, new string[0]).Select(configuration => new WithoutWpf(configuration)).ToList(),
+                    "DISABLED", "DISABLED", ModuleFilter.CreateAndConfigureBySection(), ClientMappings.GetExecutionContext(ClientMappings.Role));
+                bootstrapper.Run();
+                _client = bootstrapper.Container;
+            });
+            return domain;
+        }
+
+        /// <summary>
+        /// A configuration's registrations and components but where the absence of WPF stops them under Mono (then its
+        /// components, which take its registrations, are left out too).
+        /// </summary>
+        private sealed class WithoutWpf : FenterixBootstrapperConfigurationBase
+        {
+            private readonly IFenterixBootstrapperConfiguration _configuration;
+            private bool _stopped;
+
+            public WithoutWpf(IFenterixBootstrapperConfiguration configuration) => _configuration = configuration;
+
+            public override void ConfigureContainer(QuaraRix container) => Run(container, () => _configuration.ConfigureContainer(container));
+
+            public override void InitializeComponents(QuaraRix container) => Run(container, () => _configuration.InitializeComponents(container));
+
+            private void Run(QuaraRix container, Action part)
+            {
+                try
+                {
+                    if (!_stopped)
+                    {
+                        part();
+                    }
+                }
+                catch (Exception e) when (e is FileNotFoundException missing && missing.FileName.StartsWith("Presentation") || e is TypeLoadException)
+                {
+                    // The client's own configuration: its connection to its server, which its components take, names no WPF type.
+                    if (_configuration is ClientConfiguration client)
+                    {
+                        client.ConfigureServerConnection(container);
+                    }
+                    else
+                    {
+                        _stopped = true;
+                    }
+                }
+            }
         }
     }
 }
