@@ -107,23 +107,24 @@ namespace Fenterix.Tests
             };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             _program = Process.Start(start);
+            // Serving once the program says so: after its start (the database, the configurations, the modules) and the server
+            // migrations, which run once its services are open; a call made during them waits, under load for long.
+            var serving = new ManualResetEventSlim();
+            _program.OutputDataReceived += (sender, line) =>
+            {
+                if (line.Data?.StartsWith("Press Ctrl+C") == true)
+                {
+                    serving.Set();
+                }
+            };
             _program.BeginOutputReadLine();
             _program.BeginErrorReadLine();
 
-            // Serving once the entry point answers; the start takes a while (the database, the configurations, the modules).
-            using (var client = new HttpClient())
+            for (var waited = 0; !_program.HasExited && waited < 180; waited++)
             {
-                for (var waited = 0; !_program.HasExited && waited < 180; waited++)
+                if (serving.Wait(1000))
                 {
-                    try
-                    {
-                        client.GetAsync(AppServices + "v3").Result.EnsureSuccessStatusCode();
-                        return;
-                    }
-                    catch (AggregateException)
-                    {
-                        Thread.Sleep(1000);
-                    }
+                    return;
                 }
             }
 
