@@ -20,6 +20,7 @@ using VelnoLin.Tools.Extensions.Memory;
 using Evvovik.Business.MediaCompare.Contracts;
 using Evvovik.MediaCompare.Resources.Properties;
 using Evvovik.Presentation.MediaCompare.Contracts;
+using Evvovik.Sidexis.Business.Common.Contracts.Help;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaFrame;
 using Evvovik.Sidexis.Business.Common.MediaWorkspace;
 using Evvovik.Sidexis.Business.Common.Tools;
@@ -204,6 +205,7 @@ namespace Evvovik.Business.MediaCompare
             if (_view == null)
             {
                 _view = _layoutManager.CreateLayoutableView<IMediaCompareView, IMediaCompareViewModel, IMediaCompareModel>(ContextCategory.All, this);
+                _view.RegisterContextHelp(Help.HelpFilename, Resources.FriendlyTypeName, string.Empty);
             }
 
             _layoutManager.RegisterView(_view);

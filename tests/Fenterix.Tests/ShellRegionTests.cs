@@ -51,12 +51,13 @@ namespace Fenterix.Tests
         /// <summary>
         /// Escape, Ctrl+W and Ctrl+C in a desk: the light desk, compare desk and 3D examination register the cancel, close
         /// and copy commands under the id of their view, the one that the layout manager shows as its current workspace; the
-        /// shell's key handler looks a shortcut up under that id where no view around the focus registers commands, and
+        /// shell's key handler looks a shortcut up under that id where the focus lies in that view (its walk up from the
+        /// focused element stops there), so that a key typed into a text field or dialog outside the desk reaches it, and
         /// among the global ones (F1's help) where it finds none there: the command manager answers for a view that
         /// registers commands from that view's alone.
         /// </summary>
         [Fact]
-        public void AShortcutRunsTheShownWorkspacesCommandElseTheGlobalOne()
+        public void AShortcutPressedInTheShownWorkspaceRunsItsCommandElseTheGlobalOne()
         {
             var register = Method("Evvovik.Sidexis.Business.Common.MediaWorkspace.SidexisMediaWorkspaceBase", "RegisterCommonCommands").Body.Instructions
                 .Where(i => (i.Operand as MethodReference)?.Name == "RegisterCommonCommand").ToList();
@@ -69,9 +70,43 @@ namespace Fenterix.Tests
             var workspace = keyDown.Single(i => (i.Operand as MethodReference)?.FullName == LayoutableViewType + " " + LayoutManagerType + "::get_CurrentWorkspace()");
             Assert.Contains(keyDown, i => keyDown.IndexOf(i) > keyDown.IndexOf(workspace) && keyDown.IndexOf(i) < keyDown.IndexOf(lookups[0])
                 && (i.Operand as MethodReference)?.FullName == "System.Guid " + LayoutableViewType + "::get_Id()");
+            var walk = Following(keyDown.Single(i => (i.Operand as MethodReference)?.Name == "GetParent")).TakeWhile(i => i != lookups[0]);
+            Assert.Contains(walk, i => (i.Operand as MethodReference)?.FullName == "System.Object " + LayoutableViewType + "::get_View()");
             Assert.Equal("System.Guid System.Guid::Empty", ((FieldReference)lookups[1].Previous.Operand).FullName);
             Assert.Equal(OpCodes.Brtrue_S, lookups[0].Next.Next.OpCode);
             Assert.Same(lookups[1].Next, lookups[0].Next.Next.Operand);
+        }
+
+        /// <summary>
+        /// F1 in a desk: the global F1 command shows the help registered under the description of the current workspace's
+        /// view; the light desk, compare desk and 3D examination register their view's help where they register its
+        /// common commands.
+        /// </summary>
+        [Fact]
+        public void EachDeskRegistersItsViewsHelpWhereItRegistersItsCommands()
+        {
+            var desks = Types.SelectMany(t => t.Methods).Where(m => m.HasBody && m.Body.Instructions.Any(i => (i.Operand as MethodReference)?.FullName
+                == "System.Void Evvovik.Sidexis.Business.Common.MediaWorkspace.SidexisMediaWorkspaceBase::RegisterCommonCommands(" + LayoutableViewType + ")")).ToList();
+            Assert.Equal(3, desks.Count);
+            Assert.All(desks, desk => Assert.Contains(desk.Body.Instructions, i => (i.Operand as MethodReference)?.Name == "RegisterContextHelp"));
+        }
+
+        /// <summary>
+        /// The main menu's Exit entry publishes AppCloseRequest (CloseApplicationWorkflowStep); the shell answers it by
+        /// telling the session manager (ApplicationExit: it closes the current session) and itself (AppClosingEvent: it
+        /// unregisters its views and fades out), and the program ends once the fade has run.
+        /// </summary>
+        [Fact]
+        public void TheExitEntrysCloseRequestClosesTheSessionAndTheShellAndEndsTheProgram()
+        {
+            const string shellEvents = "VelnoLin.Presentation.Shell.Contracts.Events.ShellEvents/", exit = "VelnoLin.Tools.Extensions.Modularity.ApplicationEvents/ApplicationExit";
+            Assert.True(Publishes(Types.Single(t => t.Name == "CloseApplicationWorkflowStep").Methods.Single(m => m.Name == "Perform" && !m.HasParameters), shellEvents + "AppCloseRequest"));
+            var answer = Assert.Single(Subscribers(shellEvents + "AppCloseRequest"));
+            Assert.True(Publishes(answer, exit) && Publishes(answer, shellEvents + "AppClosingEvent"));
+            Assert.Contains(Subscribers(exit), m => m.DeclaringType.FullName == "VelnoLin.Business.MediaManagement.MediaSession.MediaSessionManager");
+            Assert.Contains(Subscribers(shellEvents + "AppClosingEvent"), m => m == Method("VelnoLin.Presentation.Shell.Shell", "OnApplicationClose"));
+            Assert.Contains(Method("VelnoLin.Presentation.Shell.Shell", "FormFadeOutCompleted").Body.Instructions,
+                i => (i.Operand as MethodReference)?.FullName == "System.Void System.Windows.Application::Shutdown()");
         }
 
         /// <summary>
@@ -180,6 +215,18 @@ namespace Fenterix.Tests
         }
 
         private static MethodDefinition Method(string type, string name) => Types.Single(t => t.FullName == type).Methods.Single(m => m.Name == name);
+
+        private static bool IsGetEvent(Instruction i, string @event) => i.Operand is GenericInstanceMethod g && g.Name == "GetEvent" && g.GenericArguments[0].FullName == @event;
+
+        private static Instruction NextCall(Instruction i) => Following(i).First(n => n.OpCode == OpCodes.Call || n.OpCode == OpCodes.Callvirt);
+
+        private static bool Publishes(MethodDefinition method, string @event) =>
+            method.Body.Instructions.Any(i => IsGetEvent(i, @event) && ((MethodReference)NextCall(i).Operand).Name == "Publish");
+
+        /// <summary>The handlers that the library subscribes to an event: the method whose delegate is made for Subscribe.</summary>
+        private static IEnumerable<MethodDefinition> Subscribers(string @event) => Types.SelectMany(t => t.Methods).Where(m => m.HasBody)
+            .SelectMany(m => m.Body.Instructions).Where(i => IsGetEvent(i, @event) && ((MethodReference)NextCall(i).Operand).Name == "Subscribe")
+            .Select(i => ((MethodReference)Following(i).First(n => n.OpCode == OpCodes.Ldftn).Operand).Resolve());
 
         private static IEnumerable<Instruction> Following(Instruction instruction)
         {

@@ -19,6 +19,7 @@ using VelnoLin.Tools.Context;
 using VelnoLin.Tools.Extensions.Commands.Contracts;
 using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Events.Contracts;
+using VelnoLin.Tools.Extensions.Modularity;
 using VelnoLin.Infrastructure.Core.Assertions;
 using Size = System.Windows.Size;
 
@@ -60,6 +61,7 @@ namespace VelnoLin.Presentation.Shell
 
             InitializeComponent();
 
+            _eventAggregator.GetEvent<ShellEvents.AppCloseRequest>().Subscribe(OnApplicationCloseRequest, FenterixThreadOption.UIThread);
             _eventAggregator.GetEvent<ShellEvents.AppClosingEvent>().Subscribe(OnApplicationClose, FenterixThreadOption.UIThread);
             _eventAggregator.GetEvent<LayoutEvents.ViewRegisteredEvent>().Subscribe(OnViewRegistered, FenterixThreadOption.UIThread);
             _eventAggregator.GetEvent<LayoutEvents.ViewUnregisteredEvent>().Subscribe(OnViewUnregistered, FenterixThreadOption.UIThread);
@@ -110,16 +112,18 @@ namespace VelnoLin.Presentation.Shell
         /// <summary>
         /// Runs the command registered for the pressed shortcut, if it can run now: the command manager looks it up under
         /// the id of the innermost shown view around the focused element that registers commands under it (ISupportsHelp),
-        /// else under the id of the shown workspace (a desk registers its common commands under it), then among the global
-        /// ones (a view that registers commands answers alone, without the global ones).
+        /// else, where the focused element lies in the shown workspace's view, under that workspace's id (a desk registers
+        /// its common commands under it; a key typed into a text field or dialog outside the desk reaches it), then among
+        /// the global ones (a view that registers commands answers alone, without the global ones).
         /// </summary>
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
+            var workspace = _layoutManager.CurrentWorkspace;
             var element = e.OriginalSource as Visual;
-            while (element != null && !(element is ISupportsHelp))
+            while (element != null && !(element is ISupportsHelp) && element != workspace?.View)
                 element = VisualTreeHelper.GetParent(element) as Visual;
             var shortcut = GetShortcutFromKeyEventArgs(e);
-            IFenterixCommand command = _commandManager.GetCommandByShortcut(shortcut, element is ISupportsHelp view ? view.GetContentId() : _layoutManager.CurrentWorkspace?.Id ?? Guid.Empty)
+            IFenterixCommand command = _commandManager.GetCommandByShortcut(shortcut, element is ISupportsHelp view ? view.GetContentId() : element != null ? workspace.Id : Guid.Empty)
                 ?? _commandManager.GetCommandByShortcut(shortcut, Guid.Empty);
             if (command != null && command.CanExecute(null))
             {
@@ -143,6 +147,16 @@ namespace VelnoLin.Presentation.Shell
         }
 
         /// <summary>
+        /// Answers the close request (the main menu's Exit entry): the session manager and the shell are told that the
+        /// application closes.
+        /// </summary>
+        private void OnApplicationCloseRequest(AppCloseEventPayload payload)
+        {
+            _eventAggregator.GetEvent<ApplicationEvents.ApplicationExit>().Publish(string.Empty);
+            _eventAggregator.GetEvent<ShellEvents.AppClosingEvent>().Publish(payload);
+        }
+
+        /// <summary>
         /// Unregisters all views and fades the shell out when the application closes
         /// </summary>
         /// <param name="payload"></param>
@@ -157,6 +171,7 @@ namespace VelnoLin.Presentation.Shell
 
         private void FormFadeOutCompleted(object sender, EventArgs eventArgs)
         {
+            Application.Current.Shutdown();
         }
 
         private void OnToggleWindowMode(bool entering)
