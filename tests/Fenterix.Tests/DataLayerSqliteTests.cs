@@ -76,6 +76,31 @@ namespace Fenterix.Tests
             Assert.True(torreTix.HasChildCollection(typeof(UserDto).FullName));
         }
 
+        /// <summary>
+        /// A relative Data Source, folders and all, names the file from the folder of the hibernate.cfg that holds it (as
+        /// the Standalone client's and the preview generator's name the server program's database), not beside the library.
+        /// </summary>
+        [Fact]
+        public void ARelativeDataSourceNamesTheFileFromTheFolderOfItsConfiguration()
+        {
+            var (torreTix, error) = Database.Value;
+            Assert.Equal(string.Empty, error);
+            var role = new RoleDto { Guid = Guid.NewGuid(), RoleName = "Assistant", IsVisible = true };
+            using (var session = torreTix.GetNewSession())
+            {
+                session.Save(role);
+                session.Flush();
+            }
+            var folder = Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(ConfigFile), "client")).FullName;
+            var config = DatabaseManagementTests.WriteHibernateConfig(HibernateConfigurationLocator.Instance.GetDefaultConfigFilePath(folder),
+                DatabaseDescriptorReaderWriter.SQLiteDriver, "NHibernate.Dialect.SQLiteDialect", "Data Source=../sidexis.db");
+
+            using (var session = new TorreTix(config).GetNewSession())
+            {
+                Assert.Equal("Assistant", session.Query<RoleDto>().Single(r => r.Guid == role.Guid).RoleName);
+            }
+        }
+
         [Fact]
         public void AnOrderKeepsItsEnumsAsTextAndItsParentGuid()
         {

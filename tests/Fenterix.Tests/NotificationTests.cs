@@ -5,16 +5,21 @@ using Evvovik.Sidexis.Client;
 using Mono.Cecil;
 using System.Threading;
 using Microsoft.AspNet.SignalR;
+using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
+using VelnoLin.Common.Registration;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Notifications.Dto.V1.Finding;
+using VelnoLin.Data.Notifications.Dto.V1.Media;
 using VelnoLin.Data.Notifications.Dto.V1.Patients;
+using VelnoLin.Services.NotificationService.Contracts;
 using VelnoLin.Services.NotificationService.Legacy;
 using VelnoLin.Services.NotificationService.Server;
 using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.Notifications.EventBridge;
+using VelnoLin.Tools.Extensions.Container;
 using VelnoLin.Tools.Extensions.Logging;
 using Xunit;
 
@@ -37,6 +42,31 @@ namespace Fenterix.Tests
 
             Assert.Contains(nameof(StandaloneNotificationSender), registered);
             Assert.Contains(nameof(StandaloneNotificationReceiver), registered);
+        }
+
+        /// <summary>
+        /// A descriptor saved with its localizations (each holds its descriptor), as the descriptor data service
+        /// publishes it, goes from the Standalone client's sender to its receiver (the pair its configuration registers)
+        /// in place of ending the process in the data service's async void OnSaved.
+        /// </summary>
+        [Fact]
+        public void ADescriptorWithItsLocalizationsReachesTheStandaloneClientsReceiver()
+        {
+            var container = new FenterixContainer(new UnityContainer());
+            new ClientConfiguration(RestRole.Standalone, new string[0]).ConfigureServerConnection(container);
+            var received = new BlockingCollection<MediaBaseDescriptorChangedNotification>();
+            new NotificationReceivingManager(container.Resolve<INotificationReceiver>()).SubscribeAsync(new CategoryNotificationSubscriptionRequest<MediaBaseDescriptorChangedNotification>(
+                NotificationContext.Global, (sender, args) => received.Add(args.NotificationDto))).Wait();
+            var descriptor = new MediaBaseDescriptorDto { LogicalName = "Bitewing" };
+            foreach (var culture in new[] { "en-US", "de-DE" })
+                descriptor.Localizations.Add(new MediaBaseDescriptorLocalizationDto { MediaDescriptor = descriptor, CultureCode = culture });
+
+            Publish(new NotificationSendingManager(container.Resolve<INotificationSender>()), new PublishUseCaseNotificationRequest(new MediaBaseDescriptorChangedNotification(descriptor)));
+
+            Assert.True(received.TryTake(out var notification, Wait));
+            var dto = notification.MediaBaseDescriptorDto;
+            Assert.Equal(new[] { "en-US", "de-DE" }, dto.Localizations.Select(localization => localization.CultureCode));
+            Assert.All(dto.Localizations, localization => Assert.Same(dto, localization.MediaDescriptor));
         }
 
         /// <summary>

@@ -90,24 +90,19 @@ namespace VelnoLin.Data.Management.NHibernate
                 
                 if (Path.IsPathRooted(uri) == false)
                 {
-                    string fileName;
                     try
                     {
-                        // Only the file name is kept, so any relative folder in the setting is
-                        // dropped and the file always resolves beside this assembly.
-                        fileName = Path.GetFileName(uri);
+                        // A relative path, its folders included, names the file from the folder of
+                        // the configuration file that holds it.
+                        uri = Path.GetFullPath(Path.Combine(Path.GetDirectoryName(Path.GetFullPath(_configFilePath)), uri));
                     }
                     catch (Exception)
                     {
-                        // A path Path.GetFileName rejects makes this method return null, so the
-                        // Lazy caches null and every session call then fails on a null factory.
+                        // A path that Path rejects makes this method return null, so the Lazy
+                        // caches null and every session call then fails on a null factory.
                         return null;
                     }
 
-                    var fullPath = Assembly.GetExecutingAssembly().Location;
-                    var path = Path.GetDirectoryName(fullPath);
-                
-                    uri = Path.Combine(path, fileName);
                     var sqlConnStringBuilder = new SQLiteConnectionStringBuilder();
                     sqlConnStringBuilder.DataSource = uri;
                     dbConnectionString = sqlConnStringBuilder.ConnectionString;

@@ -18,6 +18,8 @@ namespace VelnoLin.Services.NotificationService.Standalone
             _jsonSettings = new JsonSerializerSettings
             {
                 TypeNameHandling = TypeNameHandling.Auto,
+                // As the server's sender: a DTO that holds its parent (a descriptor's localizations) goes once, by reference.
+                PreserveReferencesHandling = PreserveReferencesHandling.Objects,
                 Binder = new JsonBinder()
             };
 
