@@ -7,7 +7,9 @@ using System.Text;
 using System.Threading.Tasks;
 using System.Web.Http;
 using System;
+using Evvovik.Api.AppServices.V3.Types.Helper;
 using Evvovik.Api.AppServices.V5.Types.Media;
+using Evvovik.Exposure.Common.Viewsets;
 using Evvovik.Api.Planning.V3.Runtime.AggregationContexts;
 using Microsoft.Practices.Unity;
 using Newtonsoft.Json;
@@ -19,6 +21,8 @@ using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+using VelnoLin.Business.MediaManagement.Contracts.Viewset;
+using VelnoLin.Business.Model.AnatomicRegion;
 using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hierarchical;
 using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.MediaSummaryContainer;
 using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.MediaSummaryTypes;
@@ -33,6 +37,7 @@ using VelnoLin.Business.UserManagement;
 using VelnoLin.Business.UserManagement.Contracts;
 using VelnoLin.Common;
 using VelnoLin.Data.Dto;
+using VelnoLin.Data.Dto.Viewsets;
 using VelnoLin.Data.FindingManagement;
 using VelnoLin.Data.FindingManagement.Contracts;
 using VelnoLin.Data.Management.File;
@@ -44,6 +49,7 @@ using VelnoLin.Data.PatientManagement;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Data.Services.Base;
 using VelnoLin.Data.Services.Contracts.Base;
+using VelnoLin.Data.Services.Contracts.Viewsets;
 using VelnoLin.Data.UserManagement;
 using VelnoLin.Data.UserManagement.Contracts;
 using VelnoLin.Fundamentals.CachingBehavior;
@@ -59,8 +65,10 @@ using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using VelnoLin.Tools.Extensions.Media;
+using VelnoLin.Tools.Types;
 using VelnoLin.Tools.Extensions.Runtime;
 using Xunit;
+using V3Orientation = Evvovik.Api.AppServices.V3.Types.Media.IntraoralSensorOrientation;
 
 namespace Fenterix.Tests
 {
@@ -142,6 +150,28 @@ namespace Fenterix.Tests
                 var kept = JsonConvert.DeserializeObject<RasterImageAcquisitionInfo>(File.ReadAllText(
                     Path.Combine(layer.Share.UncPath, "AcquisitionDataInProgressV5", token, "header.json")));
                 Assert.Equal((patient, "XRay2D.Intraoral", 2, PixelFormat.Gray8), (kept.Patient.Value, kept.ImageDescriptor, kept.ImageHeader.PixelWidth, kept.ImageHeader.PixelFormat));
+            }
+        }
+
+        /// <summary>
+        /// GET v5/viewset/sensorGuideImage names, for each V5 orientation, the guide that V3 names for its angle (Landscape
+        /// 0°, Portrait 90°, LandscapeRotated 180°, PortraitRotated 270°; V3's OrientationHelper, since V3's viewset
+        /// controller holds a WPF renderer): a right bitewing has a vertical guide at 0° and 180°, a horizontal one at 90° and 270°.
+        /// </summary>
+        [Fact]
+        public async Task TheV5SensorGuideOfEachOrientationIsTheV3GuideOfItsAngle()
+        {
+            var regions = ClassicRegionCollection.SafeDeserialize("16, 46").ToAnatomicRegions(true).ToList();
+            using (var client = new V5Server(new MediaLayer()).Client())
+            {
+                foreach (var (v5, v3) in new[] { (IntraoralSensorOrientation.Landscape, V3Orientation.Zero), (IntraoralSensorOrientation.Portrait, V3Orientation.Ninety),
+                    (IntraoralSensorOrientation.LandscapeRotated, V3Orientation.OneEighty), (IntraoralSensorOrientation.PortraitRotated, V3Orientation.TwoSeventy) })
+                {
+                    var answer = await client.GetAsync($"v5/viewset/sensorGuideImage?orientation={v5}&anatomicRegions=16,46");
+                    Assert.True(answer.StatusCode == HttpStatusCode.OK, await answer.Content.ReadAsStringAsync());
+                    Assert.EndsWith("/V5/viewset/sensorGuideImage/" + SensorGuidanceExtensions.TryGetSensorGuidanceFileName(OrientationHelper.ConvertToDomainType(v3), new ViewsetTemplateConfiguration().SensorHolderSystem, regions),
+                        JsonConvert.DeserializeObject<string>(await answer.Content.ReadAsStringAsync()));
+                }
             }
         }
 
@@ -295,6 +325,10 @@ namespace Fenterix.Tests
                 Unused<VelnoLin.Services.NotificationService.Contracts.INotificationSender>(container);
                 Unused<IVolumeHeaderDataGateway>(container);
                 Unused<IVolumeLoadSaveService>(container);
+                container.Fluent(c => c.RegisterSingletonInstance(TiltHeadTests.StandIn<IViewsetDataService>(call => new ViewsetTemplateConfiguration())).SetRole<IViewsetDataService>());
+                Unused<IViewsetRepository>(container);
+                Unused<IViewsetMutationService>(container);
+                Unused<IMediaDescriptorNameResolver>(container);
                 _config = WebApiHost.CreateConfiguration(container, registrar.WebApiServiceHostInfos.Select(it => it.ControllerType), "/");
 
                 var role = roles.GetUserRoleByName("Doctor") ?? roles.Save(new RoleDto { Guid = Guid.NewGuid(), RoleName = "Doctor", IsVisible = true });

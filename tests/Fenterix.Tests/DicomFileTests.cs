@@ -1,10 +1,18 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Xml.Linq;
 using DicomFileWrapper;
 using DicomWrapper;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
+using VelnoLin.Business.Model.MediaBaseDescriptor;
+using VelnoLin.Data.Dto;
+using VelnoLin.Tools.Extensions.Logging;
+using VelnoLin.Tools.Extensions.Media;
+using VelnoLin.Tools.MediaFileIO;
 using VelnoLin.Tools.MediaFileIO.DicomTagGroups;
 using Xunit;
 
@@ -78,6 +86,30 @@ namespace Fenterix.Tests
                 Assert.Equal(24, reader.GetImageSlices(0, 2, true).Length);
                 Assert.Null(reader.GetImageSlices(2, 1, false));
             }
+        }
+
+        /// <summary>
+        /// The media storage's general DICOM modules (154's DicomModuleWriterGeneral) for the descriptors that the program's
+        /// media carry: a raster image of an OPG and of an intraoral descriptor and a volume get a modality and a SOP Class UID
+        /// from the writer's table and their series numbers, the volume its 3D tags. A medium's contract holds WPF types, which
+        /// Mono lacks: the writer's tables are called, its 3D branch is read.
+        /// </summary>
+        [Fact]
+        public void AnOpgAnIntraoralImageAndAVolumeAreWrittenWithAModalityAndASopClass()
+        {
+            var writer = typeof(DicomWriter).Assembly.GetType("Evvovik.MediaStorage.Tools.DicomModuleWriterGeneral", true);
+            string Call(string name, object argument) => (string)writer.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { argument });
+            string Written(MediaCategory category, MediaClassification classification, string takeType) =>
+                $"{Call("GetDicomModalityForMediaClassification", classification)} {Call("GetDicomSopClassForForMediaClassification", classification)} " +
+                Call("GetSeriesNumberForClassicTakeType", new MediaBaseDescriptorModel(new MediaBaseDescriptorDto { Category = category, Classification = classification,
+                    ClassicTakeType = takeType }, LoggerService.GetInstance()));
+
+            Assert.Equal("DX 1.2.840.10008.5.1.4.1.1.1.1 2", Written(MediaCategory.RasterImage, MediaClassification.ExtraoralXRayOPG, "XP"));
+            Assert.Equal("DX 1.2.840.10008.5.1.4.1.1.1.1 1", Written(MediaCategory.RasterImage, MediaClassification.IntraoralXRay, "XI"));
+            Assert.Equal("DX 1.2.840.10008.5.1.4.1.1.13.1.2 100", Written(MediaCategory.Volume, MediaClassification.ExtraoralXRayVolume, null));
+            var threeD = ExaminationViewsTests.Library.GetType(writer.FullName).Methods.Single(m => m.Name == "SetGeneralSeriesModuleAttributes").Body.Instructions
+                .First(i => i.Operand is MethodReference m && m.Name == "get_Category").Next;
+            Assert.Equal((int)MediaCategory.Volume, threeD.Operand is sbyte value ? value : threeD.OpCode.Code - Code.Ldc_I4_0);
         }
 
         [Fact]

@@ -121,6 +121,22 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The delete check (175's MediaEraserWorkflow.CanDeleteMedia) counts the open workspaces of the tree that the delete
+        /// removes (050's MediaManager.DeleteMedia: GetSubtree(model, GetRoot)), the whole tree from its root, also for a
+        /// projection, whose specialized subtree is itself (media hold WPF types: their code is read).
+        /// </summary>
+        [Fact]
+        public void TheDeleteCheckCountsTheWorkspacesOfTheTreeThatTheDeleteRemoves()
+        {
+            MethodDefinition Method(string type, string name) => ExaminationViewsTests.Library.GetType(type).Methods.Single(m => m.Name == name);
+            var removed = Method("VelnoLin.Business.MediaManagement.MediaManager", "DeleteMedia").Body.Instructions.Where(i => i.OpCode == OpCodes.Ldvirtftn);
+            var checkedTree = Method("VelnoLin.Shell.MediaEraserWorkflow", "CanDeleteMedia").Body.Instructions
+                .Where(i => i.Operand is MethodReference m && m.DeclaringType.Name == "IMediaManagerInternal");
+
+            Assert.Equal(removed.Select(i => ((MethodReference)i.Operand).Name), checkedTree.Select(i => ((MethodReference)i.Operand).Name));
+        }
+
+        /// <summary>
         /// A session with two open workspaces, whose shows are recorded, and a workflow manager with the examination step over it.
         /// </summary>
         private static (List<IMediaWorkspaceModel> shown, MediaSessionModel session, IMediaWorkspaceModelInternal first, IMediaWorkspaceModelInternal second,

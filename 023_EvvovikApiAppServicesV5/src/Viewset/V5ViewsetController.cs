@@ -182,14 +182,12 @@ namespace Evvovik.Api.AppServices.V5.Viewset {
             // Regions come in as a serialized string from the query.
             var classicRegions = ClassicRegionCollection.SafeDeserialize(anatomicRegions).ToAnatomicRegions(true).ToList();
 
-            // Maps the API enum onto the exposure enum; an unmatched value falls back to the
-            // default.
+            // Maps the API enum onto the exposure enum by the orientation's angle (Landscape 0°,
+            // Portrait 90°, LandscapeRotated 180°, PortraitRotated 270°), as V3 maps its angles.
             var sensorOrientation =
                 orientation == IntraoralSensorOrientation.Unknown   ? SensorOrientation.Undefined :
-                orientation == IntraoralSensorOrientation.Landscape ? SensorOrientation.HorizontalLeft :
-                orientation == IntraoralSensorOrientation.Portrait  ? SensorOrientation.VerticalBottom :
                 orientation == IntraoralSensorOrientation.Rotated   ? SensorOrientation.VerticalTop :
-                                                                      default(SensorOrientation);
+                                                                      ((int?)orientation.ToFenterix()).TransformSensorOrientation();
 
             var fileName = Evvovik.Exposure.Common.Viewsets.SensorGuidanceExtensions.TryGetSensorGuidanceFileName(sensorOrientation, sensorHolderSystem, classicRegions);
             // No guide image for this orientation and region set gives 404, with the inputs echoed

@@ -89,7 +89,7 @@ namespace Evvovik.MediaStorage.Tools
 
             // Only 3D media get the patient position, the LUT shape and a frame of reference; the
             // frame of reference reuses the series UID.
-            if (model.MediaDescriptor.Category == MediaCategory.THREED)
+            if (model.MediaDescriptor.Category == MediaCategory.Volume)
             {
                 dicomWriter.SetStringValue(0x18, 0x5100, "HFS"); // Patient Position HFS
                 dicomWriter.SetStringValue(0x2050, 0x0020, "IDENTITY"); // Presentation LUT Shape
@@ -118,7 +118,7 @@ namespace Evvovik.MediaStorage.Tools
             // series.
             var seriesInstanceUid = StudyInstanceUid(baseModel) + "." + GetSeriesNumberForClassicTakeType(baseModel.MediaDescriptor);
 
-            if (baseModel.MediaDescriptor.Category == MediaCategory.THREED)
+            if (baseModel.MediaDescriptor.Category == MediaCategory.Volume)
                 return seriesInstanceUid + "." + baseModel.Id;
 
             return seriesInstanceUid;
@@ -147,7 +147,7 @@ namespace Evvovik.MediaStorage.Tools
         /// </summary>
         private static  string GetSeriesNumberForClassicTakeType(IMediaBaseDescriptorModel descriptor)
         {
-            if (descriptor.Category == MediaCategory.XRAY)
+            if (descriptor.Category == MediaCategory.RasterImage)
             {
                 var type = ClassicTakeTypeHelper.GetType(descriptor.ClassicTakeType);
                 switch (type)
@@ -168,9 +168,9 @@ namespace Evvovik.MediaStorage.Tools
                         return "0";
                 }
             }
-            if (descriptor.Category == MediaCategory.THREED)
+            if (descriptor.Category == MediaCategory.Volume)
                 return "100";
-            if (descriptor.Category == MediaCategory.VIDEO)
+            if (descriptor.Category == MediaCategory.VideoSequence)
                 return "900";
 
             return "0";
@@ -186,12 +186,17 @@ namespace Evvovik.MediaStorage.Tools
                 case MediaClassification.UNDEFINED:
                     return string.Empty;
                 case MediaClassification.XPANORAMIC:
+                case MediaClassification.ExtraoralXRayOPG:
                     return "DX";
                 case MediaClassification.XPARTIAL:
                     return "PX";
                 case MediaClassification.XOPT:
                     return "DX";
                 case MediaClassification.XINTRAORAL:
+                case MediaClassification.IntraoralXRay:
+                case MediaClassification.IntraoralXRayStatus:
+                case MediaClassification.IntraoralXRayBitewing:
+                case MediaClassification.IntraoralXRayEndoSequence:
                     return "DX";
                 case MediaClassification.XDIAGNOSTIX4D:
                     return "DX";
@@ -209,6 +214,7 @@ namespace Evvovik.MediaStorage.Tools
                     return "DX";
                 case MediaClassification.X3D:
                 case MediaClassification.CBVT:
+                case MediaClassification.ExtraoralXRayVolume:
                     return "DX";
                 case MediaClassification.XVISTA:
                     return "DX";
@@ -219,6 +225,8 @@ namespace Evvovik.MediaStorage.Tools
                 case MediaClassification.XOMNILABDUAL:
                     return "DX";
                 case MediaClassification.XSIROSCamCX:
+                case MediaClassification.IntraoralPhoto:
+                case MediaClassification.IntraoralPhotoStatus:
                     return "XC";
                 case MediaClassification.XVistaHERASeries:
                     return "XC";
@@ -264,12 +272,17 @@ namespace Evvovik.MediaStorage.Tools
                 case MediaClassification.UNDEFINED:
                     return string.Empty;
                 case MediaClassification.XPANORAMIC:
+                case MediaClassification.ExtraoralXRayOPG:
                     return DigitalXRayImageStorageForPresentation;
                 case MediaClassification.XPARTIAL:
                     return DigitalXRayImageStorageForPresentation;
                 case MediaClassification.XOPT:
                     return DigitalXRayImageStorageForPresentation;
                 case MediaClassification.XINTRAORAL:
+                case MediaClassification.IntraoralXRay:
+                case MediaClassification.IntraoralXRayStatus:
+                case MediaClassification.IntraoralXRayBitewing:
+                case MediaClassification.IntraoralXRayEndoSequence:
                     return DigitalXRayImageStorageForPresentation;
                 case MediaClassification.XDIAGNOSTIX4D:
                     return DigitalXRayImageStorageForPresentation;
@@ -287,6 +300,7 @@ namespace Evvovik.MediaStorage.Tools
                     return DigitalXRayImageStorageForPresentation;
                 case MediaClassification.X3D:
                 case MediaClassification.CBVT:
+                case MediaClassification.ExtraoralXRayVolume:
                     return XRay3DCraniofacialImageStorage;
                 case MediaClassification.XVISTA:
                     return DigitalXRayImageStorageForPresentation;
@@ -297,6 +311,8 @@ namespace Evvovik.MediaStorage.Tools
                 case MediaClassification.XOMNILABDUAL:
                     return DigitalXRayImageStorageForPresentation;
                 case MediaClassification.XSIROSCamCX:
+                case MediaClassification.IntraoralPhoto:
+                case MediaClassification.IntraoralPhotoStatus:
                     return VLPhotographicImageStorage;
                 case MediaClassification.XVistaHERASeries:
                     return VLPhotographicImageStorage;

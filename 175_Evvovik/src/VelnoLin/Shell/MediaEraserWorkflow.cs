@@ -85,7 +85,7 @@ namespace VelnoLin.Shell
 
             // The check covers the whole deletion root and all its children, not only the given
             // model, because deleting one item removes its dependents too.
-            var mediaList = _mediaManager.GetSpecializedSubtreeRoot(mediaBaseModel).GetSelfAndAllChildrenModels().ToList();
+            var mediaList = _mediaManager.GetRoot(mediaBaseModel).GetSelfAndAllChildrenModels().ToList();
             // With no current session the list is empty, giving a count of 0 and a rejection
             // instead of a null dereference.
             var eligibleWorkspaces = (_sessionManager.CurrentMediaSession?.OpenMediaWorkspaces.Where(openWorkspace => openWorkspace.Media.Intersect(mediaList).Any()).ToList() ?? new List<IMediaWorkspaceModel>());

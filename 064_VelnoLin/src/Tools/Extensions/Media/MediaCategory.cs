@@ -26,7 +26,5 @@ namespace VelnoLin.Tools.Extensions.Media
         /// source of a questionnaire order.
         /// </summary>
         , CologneOds, KViewsetItemFile, Source
-        // The categories by which the DICOM writer of the media storage numbers its series.
-        , XRAY, THREED, VIDEO
     };
 }
