@@ -111,7 +111,7 @@ namespace VelnoLin.Business.MediaManagement
 		{
 			Assertion.NotNull(model, () => model);
 
-			var modelMediaId = GetRoot(model).Guid;
+			var patientGuid = model.RootNode.Patient.Guid;
 			// Hiding starts at the specialized subtree root, so for some media kinds only the
 			// model's own subtree is hidden, not the whole record.
 			var allItemsBelow = GetSubtree(model, GetSpecializedSubtreeRoot);
@@ -121,14 +121,14 @@ namespace VelnoLin.Business.MediaManagement
 				LockLevel.Write,
 				false);
 
-			var notification = new MediaHideNotification(modifiedMediaGuids.ToList(), modelMediaId);
+			var notification = new MediaHideNotification(modifiedMediaGuids.ToList(), patientGuid);
 			using (new NotificationScope(NotificationScopeSelection.DisableSending))
 			{
-				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, "Hide", modelMediaId));
+				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, "Hide", patientGuid));
 			}
 
 			_eventAggregator.GetEvent<MediaHideEvent>()
-				.Publish(new MediaHideEventArgument(modifiedMediaGuids.ToList(), modelMediaId));
+				.Publish(new MediaHideEventArgument(modifiedMediaGuids.ToList(), patientGuid));
 		}
 
 		public void UnHideMedia(IMediaBaseModel model, out IReadOnlyCollection<Guid> modifiedMediaGuids)
@@ -150,15 +150,15 @@ namespace VelnoLin.Business.MediaManagement
 				LockLevel.Write,
 				false);
 
-			var identifyable = model.RootNode as IIdentifyable;
-			var notification = new MediaHideNotification(modifiedMediaGuids.ToList(), identifyable.Guid);
+			var patientGuid = model.RootNode.Patient.Guid;
+			var notification = new MediaHideNotification(modifiedMediaGuids.ToList(), patientGuid);
 			using (new NotificationScope(NotificationScopeSelection.DisableSending))
 			{
-				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, "Show", ((IIdentifyable)model.RootNode).Guid));
+				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, "Show", patientGuid));
 			}
 
 			_eventAggregator.GetEvent<MediaHideEvent>()
-				.Publish(new MediaHideEventArgument(modifiedMediaGuids.ToList(), ((IIdentifyable)model.RootNode).Guid));
+				.Publish(new MediaHideEventArgument(modifiedMediaGuids.ToList(), patientGuid));
 		}
 
 		public void DeleteMedia(IMediaBaseModel model, out IReadOnlyCollection<Guid> modifiedMediaGuids)
@@ -175,15 +175,15 @@ namespace VelnoLin.Business.MediaManagement
 				LockLevel.Write,
 				true);
 
-			var modelRootGuid = GetRoot(model).Guid;
+			var patientGuid = model.RootNode.Patient.Guid;
 
-			var notification = new MediaDeleteNotification(modifiedMediaGuids.ToList(), modelRootGuid, MediaDeleteAction.SoftDelete);
+			var notification = new MediaDeleteNotification(modifiedMediaGuids.ToList(), patientGuid, MediaDeleteAction.SoftDelete);
 			using (new NotificationScope(NotificationScopeSelection.DisableSending))
 			{
-				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, modelRootGuid));
+				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, patientGuid));
 			}
 
-			_eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeletionType.Deleted));
+			_eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(modifiedMediaGuids.ToList(), patientGuid, MediaDeletionType.Deleted));
 		}
 
 		public void RestoreMedia(IMediaBaseModel model, out IReadOnlyCollection<Guid> modifiedMediaGuids)
@@ -198,15 +198,14 @@ namespace VelnoLin.Business.MediaManagement
 				LockLevel.Write,
 				false);
 
-			var notification = new MediaDeleteNotification(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeleteAction.Restore);
+			var patientGuid = ((IIdentifyable)((IMediaBaseModelRoot)GetRoot(model)).Patient).Guid;
+			var notification = new MediaDeleteNotification(modifiedMediaGuids.ToList(), patientGuid, MediaDeleteAction.Restore);
 			using (new NotificationScope(NotificationScopeSelection.DisableSending))
 			{
-				// Unlike delete, which keys the request on the root guid, restore keys it on the
-				// owning patient's guid.
-				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, ((IIdentifyable)((IMediaBaseModelRoot)GetRoot(model)).Patient).Guid));
+				_notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification, patientGuid));
 			}
 
-			_eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(modifiedMediaGuids.ToList(), GetRoot(model).Guid, MediaDeletionType.Restored));
+			_eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(modifiedMediaGuids.ToList(), patientGuid, MediaDeletionType.Restored));
 		}
 
 		/// <summary>

@@ -196,9 +196,9 @@ namespace VelnoLin.Business.MediaManagement
                     var x = medium.RootNode.Patient;
                 }
 
-                // Each patient appears once in the returned list, but the lock requests below
+                // Each medium appears once in the returned list, but the lock requests below
                 // contain one entry per medium, so a patient may be requested several times.
-                var loadedPatients = media.Select(x => x.RootNode.Patient.Guid).Distinct().ToList();
+                var modifiedMedia = media.Select(x => x.Guid).Distinct().ToList();
                 var locks = media.Select(x => new LockRequest(x.RootNode.Patient.Guid, lockLevel)).ToArray();
 
                 using (_locker.Acquire(locks))
@@ -211,7 +211,7 @@ namespace VelnoLin.Business.MediaManagement
                     _cachingStrategy.RemoveModels(media);
                 }
 
-                return loadedPatients;
+                return modifiedMedia;
             }
         }
         #endregion

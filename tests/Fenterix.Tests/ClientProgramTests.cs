@@ -29,6 +29,7 @@ using VelnoLin.Data.Dto;
 using VelnoLin.Data.FindingManagement.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1.Media;
 using VelnoLin.Data.PatientManagement.Contracts;
+using VelnoLin.Fundamentals.Contracts;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.ReadWriteLockService.Contracts;
@@ -329,6 +330,30 @@ namespace Fenterix.Tests
             var locks = _server.Proxy<ILockService>("lockService");
             locks.Register("second", "second");
             Assert.Throws<FaultException<LockFault>>(() => locks.AcquireLocks("second", new[] { new LockRequest(media, LockLevel.Write, LockType.Media) }));
+        }
+
+        /// <summary>
+        /// A patient that one client holds with a write lock is told as locked at another: its patient manager's CanDelete,
+        /// which the patient screen's delete command asks first, answers PatientIsLocked, so nothing is deleted.
+        /// </summary>
+        [Fact]
+        public void APatientWriteLockedAtOneClientCannotBeDeletedAtAnother()
+        {
+            var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Maja", LastName = "Sund", BirthDate = new DateTime(1981, 5, 6) });
+            var (first, second) = (StartClient(_server), StartClient(_server));
+            first.SetData("patient", patient.Guid);
+            first.DoCallBack(() => _client.Resolve<BusinessLocking.ILocker>().AcquireLock(new BusinessLocking.LockRequest((Guid)AppDomain.CurrentDomain.GetData("patient"),
+                BusinessLocking.LockLevel.Write)));
+
+            second.SetData("patient", patient.Guid);
+            second.DoCallBack(() =>
+            {
+                var patients = _client.Resolve<IPatientManager>();
+                var canDelete = patients.CanDelete(patients.TryGetPatient((Guid)AppDomain.CurrentDomain.GetData("patient"), false), out var impediments);
+                AppDomain.CurrentDomain.SetData("impediments", canDelete + ": " + impediments);
+            });
+
+            Assert.Equal("False: " + new ImpedimentSet(new[] { BasicPatientManagementImpediments.PatientIsLocked }), second.GetData("impediments"));
         }
 
         /// <summary>

@@ -121,6 +121,29 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// Hiding, showing, deleting and restoring a medium (050's media manager; its code is read, as Mono cannot make media)
+        /// return the media's own guids, which the hide and erase workflows above match against their workspaces' media and
+        /// frames, and name the root's patient as the patient of the notification, its request and the local event: every
+        /// guid that the four read is a patient's.
+        /// </summary>
+        [Fact]
+        public void HidingOrDeletingAMediumNamesItsMediaAndItsPatient()
+        {
+            var manager = ExaminationViewsTests.Library.GetType("VelnoLin.Business.MediaManagement.MediaManager");
+            var changed = manager.Methods.Single(m => m.Name == "ExecuteOperationWithLock").Body.Instructions
+                .Where(i => i.OpCode == OpCodes.Ldftn).Select(i => ((MethodReference)i.Operand).Resolve()).Single(m => m.ReturnType.Name == nameof(Guid));
+            Assert.Equal(new[] { "get_Guid" }, changed.Body.Instructions.Select(i => (i.Operand as MethodReference)?.Name).Where(name => name != null));
+            Assert.All(new[] { "HideMedia", "UnHideMedia", "DeleteMedia", "RestoreMedia" }, name =>
+                Assert.All(manager.Methods.Single(m => m.Name == name).Body.Instructions.Where(i => (i.Operand as MethodReference)?.Name == "get_Guid"), guid =>
+                {
+                    var read = guid.Previous;
+                    while (!(read.Operand is MethodReference))
+                        read = read.Previous;
+                    Assert.Equal("get_Patient", ((MethodReference)read.Operand).Name);
+                }));
+        }
+
+        /// <summary>
         /// A session with two open workspaces, whose shows are recorded, and a workflow manager with the examination step over it.
         /// </summary>
         private static (List<IMediaWorkspaceModel> shown, MediaSessionModel session, IMediaWorkspaceModelInternal first, IMediaWorkspaceModelInternal second,

@@ -900,7 +900,7 @@ namespace VelnoLin.Business.Model.Locking
             // the per-guid check. A null argument throws here.
             var guidsAsList = guids.ToList();
 
-            var locks = GetHeldLocks(guidsAsList, LockOwnerScope.Mine);
+            var locks = GetHeldLocks(guidsAsList, LockOwnerScope.Others);
 
             // Every guid has to pass. An empty guid list yields true.
             return guidsAsList.All(guid => CheckCanAcquire(guid, level, locks));
@@ -924,8 +924,7 @@ namespace VelnoLin.Business.Model.Locking
         private bool CheckCanAcquire(Guid guid, LockLevel level, IList<ILockInfo2> locks)
         {
             // Locks whose owner matches this lock manager's name are skipped, so the client's own
-            // locks never block it. The held locks come from the current-client scope, so what
-            // counts as "other" depends on what that scope returns.
+            // locks never block it.
             var entries = locks
                 .Where(item => item.InstanceId.Equals(guid) && item.Owner != _lockManager.Name)
                 .ToArray();
