@@ -204,7 +204,11 @@ namespace VelnoLin.Business.PatientManagement
 
         IPatientModel IPatientModelInternal.Clone() => new PatientModel(_dto.Clone(), _patientManager, _userManager);
 
-        public bool Equals(IPatientModel other) => other != null && other.Guid == Guid;
+        /// <summary>
+        /// Another model of the same patient equals this one while it holds the same record, as the registration manager asks
+        /// before it takes an updated or refreshed model of the open patient.
+        /// </summary>
+        public bool Equals(IPatientModel other) => other is PatientModel model ? Equals(model._dto) : other != null && other.Guid == Guid;
 
         /// <summary>
         /// Whether the record holds the same values as this model's record, so that the model still shows it.

@@ -19,8 +19,10 @@ using VelnoLin.Business.FindingManagement.Contracts;
 using VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos;
+using VelnoLin.Business.MediaManagement.Contracts.Events.SessionEvents;
 using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Business.PatientManagement.Contracts.Events;
 using VelnoLin.Common;
 using VelnoLin.Common.PackageDeployment;
 using VelnoLin.Common.Registration;
@@ -333,23 +335,82 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// A finding that a client updates over the hosted finding data service (its first save creates it, the next one
-        /// changes it) raises FindingModifiedEvent at another client, through the server's notification hub and the finding
-        /// event bridge that the other client's start joined to it.
+        /// changes it) raises FindingModifiedEvent at another client, for its subscribers for all patients and for those of
+        /// the finding's patient (as MediaManager subscribes for the open patient), through the server's notification hub
+        /// and the finding event bridge that the other client's start joined to it.
         /// </summary>
         [Fact]
         public void AFindingUpdatedAtOneClientIsModifiedAtAnother()
         {
-            var client = StartClient(_server);
-            client.DoCallBack(() => _client.Resolve<IFenterixEventAggregator>().GetEvent<FindingEvents.FindingModifiedEvent>()
-                .Subscribe(args => Received.Add(args.Dto.Guid), FenterixThreadOption.PublisherThread, true));
-
             var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Fay", LastName = "Finding", BirthDate = new DateTime(1990, 3, 4) });
+            var client = StartClient(_server);
+            client.SetData("patient", patient.Guid);
+            client.DoCallBack(() =>
+            {
+                var modified = _client.Resolve<IFenterixEventAggregator>().GetEvent<FindingEvents.FindingModifiedEvent>();
+                modified.Subscribe(args => Received.Add(args.Dto.Guid), FenterixThreadOption.PublisherThread, true);
+                modified.Subscribe(args => Received.Add(args.PatientGuid.Value), FenterixThreadOption.PublisherThread, true, (Guid)AppDomain.CurrentDomain.GetData("patient"));
+            });
+
             var findings = _server.Proxy<IFindingDataService>("findingDataService");
             var finding = findings.Save(new FindingDto { Guid = Guid.NewGuid(), PatientId = patient.Key, Title = "caries" });
             finding.Title = "caries, filled";
             findings.Save(finding);
 
-            Assert.Equal(finding.Guid, NextReceived(client));
+            Assert.Equal(new[] { finding.Guid, patient.Guid }.OrderBy(guid => guid), new[] { NextReceived(client), NextReceived(client) }.OrderBy(guid => guid));
+        }
+
+        /// <summary>
+        /// A patient that one client renames takes the new name at another client that has it open: that client's
+        /// registration manager hears the update through its subscription for the patient.
+        /// </summary>
+        [Fact]
+        public void APatientRenamedAtOneClientTakesTheNewNameWhereAnotherHasItOpen()
+        {
+            var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Ola", LastName = "Berg", BirthDate = new DateTime(1970, 5, 6), EntryDate = DateTime.Today });
+            var (first, second) = (StartClient(_server), StartClient(_server));
+            first.SetData("patient", patient.Guid);
+            second.SetData("patient", patient.Guid);
+            second.DoCallBack(() =>
+            {
+                _client.Resolve<IFenterixEventAggregator>().GetEvent<PatientRegistrationUpdatedEvent>().Subscribe(args => Received.Add(args.PatientGuid), FenterixThreadOption.PublisherThread, true);
+                _client.Resolve<IPatientRegistrationManager>().RegisterPatient(_client.Resolve<IPatientManager>().TryGetPatient((Guid)AppDomain.CurrentDomain.GetData("patient"), false));
+            });
+
+            first.DoCallBack(() =>
+            {
+                var patients = _client.Resolve<IPatientManager>();
+                var renamed = patients.GetEditModel(patients.TryGetPatient((Guid)AppDomain.CurrentDomain.GetData("patient"), false));
+                renamed.LastName.Set("Bergstrom");
+                patients.CreateOrUpdate(renamed);
+            });
+
+            Assert.Equal(patient.Guid, NextReceived(second));
+            second.DoCallBack(() => AppDomain.CurrentDomain.SetData("name", _client.Resolve<IPatientRegistrationManager>().RegisteredPatient.LastName));
+            Assert.Equal("Bergstrom", second.GetData("name"));
+        }
+
+        /// <summary>
+        /// A session renamed at one client (the title notification as the session gateway tells it) reaches another
+        /// client's subscription for all patients, as its session manager's title handler subscribes (the manager does
+        /// not resolve under Mono: a service that it takes fails to load there).
+        /// </summary>
+        [Fact]
+        public void ASessionRenamedAtOneClientReachesTheSessionManagersTitleHandlerAtAnother()
+        {
+            var (session, patient) = (Guid.NewGuid(), Guid.NewGuid());
+            var (first, second) = (StartClient(_server), StartClient(_server));
+            second.DoCallBack(() => _client.Resolve<IFenterixEventAggregator>().GetEvent<SessionEvents.MediaSessionTitleChangedEvent>()
+                .Subscribe(args => Received.Add(args.SessionGuid)));
+            first.SetData("renamed", new[] { session, patient });
+            first.DoCallBack(() =>
+            {
+                var renamed = (Guid[])AppDomain.CurrentDomain.GetData("renamed");
+                _client.Resolve<INotificationSendingManager>().PublishNotificationAsync(new PublishUseCaseNotificationRequest(
+                    new MediaSessionTitleChangedNotification(Environment.MachineName, renamed[1], renamed[0], "Renamed"), renamed[1]));
+            });
+
+            Assert.Equal(session, NextReceived(second));
         }
 
         /// <summary>

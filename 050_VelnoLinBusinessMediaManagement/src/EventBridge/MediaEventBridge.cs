@@ -277,8 +277,8 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
         }
 
         /// <summary>
-        /// This is the only session event that reaches all handlers. The title change below is
-        /// limited to validated handlers.
+        /// This session event reaches all handlers; the title change below, as the delete does,
+        /// reaches those of the subscription's kind (its patient's, or all patients').
         /// </summary>
         private void OnMediaSessionPersistanceChanged(object sender, NotificationEventArgs<MediaSessionsPersistenceChangedNotification, string> notificationArgs)
         {
@@ -293,7 +293,8 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
             _eventAggregator.GetEvent<SessionEvents.MediaSessionTitleChangedEvent>().Publish(new SessionTitleChangedArgs(
                 notificationArgs.NotificationDto.PatientGuid, notificationArgs.NotificationDto.SessionGuid,
                 notificationArgs.NotificationDto.SendingStationName,
-                notificationArgs.NotificationDto.NewSessionTitle, SelectiveEventTrigger.PatientRelatedNotificationSubscription));
+                notificationArgs.NotificationDto.NewSessionTitle, notificationArgs.SubscribedPatientGuid.HasValue ?
+                    SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription));
         }
 
         private void OnDoseAreaProductChanged(object sender, NotificationEventArgs<DoseAreaProductChangedNotification, string> notificationArgs)

@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using VelnoLin.Services.Notifications.Contract;
 using VelnoLin.Services.Notifications.Contract.EventBridge;
+using VelnoLin.Tools;
+using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Tasks;
 
 namespace VelnoLin.Services.Notifications.EventBridge
@@ -12,7 +15,8 @@ namespace VelnoLin.Services.Notifications.EventBridge
     /// Base of the bridges that publish received notifications as events of the event aggregator.
     /// A mediation joins one event (with its argument type) to one notification type and category
     /// type: while it runs, the subscription that its factory makes for all patients (the factory
-    /// gets null) hands the notifications to the bridge's handler.
+    /// gets null), and one for each patient that the event has subscribers for, hand the
+    /// notifications to the bridge's handler.
     /// </summary>
     public abstract class EventBridgeBase : IEventBridge
     {
@@ -43,15 +47,39 @@ namespace VelnoLin.Services.Notifications.EventBridge
             }
 
             var subscription = await _receivingManager.SubscribeAsync(createSubscriptionRequest(null), cancellationToken).ConfigureAwait(false);
+            // While the event has subscribers for a patient (the tracker tells their count), the mediation also holds a
+            // subscription for that patient, whose notifications the bridge raises for them; the last one gone ends it.
+            var patients = new Dictionary<Guid, Task<IDisposable>>();
+            EventSubscriptionHandlerSync onSubscribers = (patientGuid, count) =>
+            {
+                lock (patients)
+                {
+                    if (patientGuid == Guid.Empty || count > 0 == patients.ContainsKey(patientGuid)) return;
+                    if (count > 0) patients.Add(patientGuid, _receivingManager.SubscribeAsync(createSubscriptionRequest(patientGuid)));
+                    else
+                    {
+                        patients[patientGuid].ContinueWith(held => held.Result.Dispose(), TaskContinuationOptions.OnlyOnRanToCompletion);
+                        patients.Remove(patientGuid);
+                    }
+                }
+            };
+            EventSubscriptionHandlerAsync onSubscribersAsync = (patientGuid, count, _) => { onSubscribers(patientGuid, count); return Task.CompletedTask; };
+            var mediation = new DisposableHandle(() =>
+            {
+                FenterixEventSubscriptionTracker<TEventArgs>.RemoveSubscriptionHandler(this, onSubscribersAsync, onSubscribers);
+                subscription.Dispose();
+                lock (patients) patients.Keys.ToList().ForEach(patientGuid => onSubscribers(patientGuid, 0));
+            });
+            await FenterixEventSubscriptionTracker<TEventArgs>.AddSubscriptionHandlerAsync(this, onSubscribersAsync, onSubscribers, cancellationToken).ConfigureAwait(false);
             lock (_mediations)
             {
                 if (!_mediations.ContainsKey(key))
                 {
-                    _mediations.Add(key, subscription);
+                    _mediations.Add(key, mediation);
                     return;
                 }
             }
-            subscription.Dispose();
+            mediation.Dispose();
         }
 
         protected Task StopMediationAsync<TEvent, TEventArgs, TNotification, TCategory>(CancellationToken cancellationToken)
