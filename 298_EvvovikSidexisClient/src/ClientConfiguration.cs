@@ -150,9 +150,9 @@ namespace Evvovik.Sidexis.Client
                 container.RegisterSingletonInstance<VelnoLin.Services.NotificationService.Contracts.INotificationSender, VelnoLin.Services.NotificationService.Standalone.StandaloneNotificationSender>();
             }
 
-            // The modules' and the in-process API's (V1/V2) notification client, which polls that notification service
-            // and sends through it (the SLIDA inbox's patient notifications).
-            container.Fluent(c => c.RegisterType<VelnoLin.Api.NotificationService.V1.Client.NotificationClient>()
+            // The modules' and the in-process API's (V1/V2) notification client, over those notification sender and receiver
+            // (the SLIDA inbox's patient notifications), as the server's API tells and hears through its own.
+            container.Fluent(c => c.RegisterType<VelnoLin.Services.NotificationService.Legacy.NotificationClient>()
                 .SetRole<INotificationClient>().SetRole<INotificationSender>().Singleton());
         }
 

@@ -308,6 +308,8 @@ namespace Fenterix.Tests
     public class ClientServerProgramTests : IClassFixture<ServerProgramFixture>
     {
         private static readonly System.Collections.Concurrent.BlockingCollection<Guid> Received = new System.Collections.Concurrent.BlockingCollection<Guid>();
+        // What a client's listener hands on where it has no guid to tell (the same in each domain).
+        private static readonly Guid Heard = new Guid("00000000-0000-0000-0000-000000000103");
         private static QuaraRix _client;
         private readonly ServerProgramFixture _server;
 
@@ -424,6 +426,67 @@ namespace Fenterix.Tests
                     Directory.Delete(folder, true);
                 }
             }
+        }
+
+        /// <summary>
+        /// A global setting saved at one client (as the settings pages save it) comes back to both through the server's hub:
+        /// the business event bridge of each raises ConfigurationChangedEvent for it, and neither ends.
+        /// </summary>
+        [Fact]
+        public void AGlobalSettingSavedAtOneClientChangesItAtAnotherAndEndsNeither()
+        {
+            var (first, second) = (StartClient(_server), StartClient(_server));
+            foreach (var client in new[] { first, second })
+            {
+                client.DoCallBack(() => _client.Resolve<IFenterixEventAggregator>().GetEvent<VelnoLin.Business.Model.Contracts.Events.ConfigurationChangedEvent>().Subscribe(args =>
+                    Received.Add(args.ConfigurationStorageType == ConfigurationStorageLocation.Global ? Heard : Guid.NewGuid()), FenterixThreadOption.PublisherThread, true));
+            }
+
+            first.DoCallBack(() => _client.Resolve<VelnoLin.Business.Model.Contracts.Configuration.IFenterixCategorizedConfiguration>()
+                .StoreGlobalConfigurationFor(new ImportLimitConfiguration { MaxNonVolumeItemsCount = new Random().Next(30, 1000) }));
+
+            // The first one raises it itself, then for its notification, which the second one hears.
+            Assert.Equal(new[] { Heard, Heard, Heard }, new[] { NextReceived(first), NextReceived(first), NextReceived(second) });
+        }
+
+        /// <summary>
+        /// What the server's API tells over its V1 notification client reaches a client's listener: a network device
+        /// registered over V3 tells DeviceListUpdatedNotification. (An image stored over V3 tells AcquisitionFinishedNotification
+        /// the same way, but its upload builds an AcquisitionInfoS42, which holds a WPF Vector3D: not under Mono.)
+        /// </summary>
+        [Fact]
+        public void ANetworkDeviceRegisteredOverV3ReachesAClientsDeviceListListener()
+        {
+            var client = StartClient(_server);
+            client.DoCallBack(() => _client.Resolve<VelnoLin.Api.NotificationService.V1.INotificationClient>()
+                .RegisterFor<Evvovik.Api.AppServices.V3.Types.Device.DeviceListUpdatedNotification>(notification => Received.Add(Heard)));
+
+            new Evvovik.Api.AppServices.V3.Client.ServiceFacade(new Evvovik.Api.AppServices.V3.Client.AddressHelper(_server.AppServices.TrimEnd('/'))).RegisterOrUpdateDevice(
+                new Evvovik.Api.AppServices.V3.Types.Device.DeviceRegistrationInfo { Uid = "v3-" + Guid.NewGuid().ToString("N"), DisplayName = "V3 sensor",
+                    AcquisitionViewUrl = "http://localhost/acquire", DeviceStatusUrl = "http://localhost/status" });
+
+            Assert.Equal(Heard, NextReceived(client));
+        }
+
+        /// <summary>
+        /// A session that the session gateway saves at one client (on top of the recent list) reaches the session listeners
+        /// of another (the patient card's, the timeline's). The gateway's render service and the shell's image repository
+        /// cannot load under Mono: it gets neither, as this save uses neither.
+        /// </summary>
+        [Fact]
+        public void ASessionSavedAtOneClientReachesTheSessionListenersOfAnother()
+        {
+            var (first, second) = (StartClient(_server), StartClient(_server));
+            var session = _server.Proxy<VelnoLin.Data.MediaManagement.Contracts.IMediaSessionDataService>("mediaSessionDataService").Save(new MediaSessionDto
+                { Guid = Guid.NewGuid(), PatientGuid = Guid.NewGuid(), Title = "Recall", CreationTimeStamp = DateTime.Now, MediaWorkspaceDtos = new List<MediaWorkspaceDto>() });
+            second.DoCallBack(() => _client.Resolve<VelnoLin.Api.NotificationService.V1.INotificationClient>()
+                .RegisterFor<VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence.MediaSessionsPersistenceChangedNotification>(notification => Received.Add(notification.SessionGuid)));
+
+            first.SetData("session", session.Guid);
+            first.DoCallBack(() => _client.Resolve<IUnityContainer>().Resolve<VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence.IMediaSessionPersistenceGateway>(
+                new ParameterOverride("renderService", null), new ParameterOverride("imageRepoCacheController", null)).PushSessionOnTopOfRecentList((Guid)AppDomain.CurrentDomain.GetData("session")));
+
+            Assert.Equal(session.Guid, NextReceived(second));
         }
 
         /// <summary>

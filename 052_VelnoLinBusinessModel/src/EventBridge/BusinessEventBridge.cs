@@ -96,6 +96,14 @@ namespace VelnoLin.Business.Model.EventBridge
         {
             switch (type)
             {
+                case VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType.Global:
+                    return ConfigurationStorageLocation.Global;
+                case VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType.Station:
+                    return ConfigurationStorageLocation.Station;
+                case VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType.User:
+                    return ConfigurationStorageLocation.User;
+                case VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType.Other:
+                    return ConfigurationStorageLocation.Unknown;
                 case VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType.Device:
                     return ConfigurationStorageLocation.Device;
                 case VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType.UserProfile:

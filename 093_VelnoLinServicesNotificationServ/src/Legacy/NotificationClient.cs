@@ -50,7 +50,8 @@ namespace VelnoLin.Services.NotificationService.Legacy
 		public IDisposable RegisterFor<T>(Action<T> callback)
 		{
 			_logger?.Debug($"RegisterFor<{typeof(T).Name}> triggered with callback {callback?.Method.Name} in type {callback?.Target?.GetType().FullName}...");
-			return _notificationReceiver.RegisterFor(callback);
+			// What the notification managers publish comes in a NotificationMessage: its notification is heard too.
+			return _notificationReceiver.RegisterFor<object>(notification => { if (((notification as VelnoLin.Services.Notifications.NotificationMessage)?.Notification ?? notification) is T received) callback(received); });
 		}
 
 		public event Action CommunicationEstablished;

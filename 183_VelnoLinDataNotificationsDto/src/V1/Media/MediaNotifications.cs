@@ -120,23 +120,18 @@ namespace VelnoLin.Data.Notifications.Dto.V1.Media
         public MediaBaseDescriptorDto MediaBaseDescriptorDto { get; }
     }
 
-    public class MediaSessionsPersistenceChangedNotification
+    /// <summary>
+    /// The session gateway's notification is the one that the session listeners of the clients register for.
+    /// </summary>
+    public class MediaSessionsPersistenceChangedNotification : VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence.MediaSessionsPersistenceChangedNotification
     {
         public MediaSessionsPersistenceChangedNotification(Guid patientGuid, Guid sessionGuid, string sendingStationName, bool affectsAvailableFunctionality)
+            : base(sendingStationName, patientGuid, sessionGuid, affectsAvailableFunctionality)
         {
-            PatientGuid = patientGuid;
-            SessionGuid = sessionGuid;
             SendingStationName = sendingStationName;
-            AffectsAvailableFunctionality = affectsAvailableFunctionality;
         }
 
-        public Guid PatientGuid { get; }
-
-        public Guid SessionGuid { get; }
-
         public string SendingStationName { get; }
-
-        public bool AffectsAvailableFunctionality { get; }
     }
 
     public class MediaSessionTitleChangedNotification
