@@ -51,10 +51,10 @@ namespace Fenterix.Tests
         /// <summary>
         /// Escape, Ctrl+W and Ctrl+C in a desk: the light desk, compare desk and 3D examination register the cancel, close
         /// and copy commands under the id of their view, the one that the layout manager shows as its current workspace; the
-        /// shell's key handler looks a shortcut up under that id where the focus lies in that view (its walk up from the
-        /// focused element stops there), so that a key typed into a text field or dialog outside the desk reaches it, and
-        /// among the global ones (F1's help) where it finds none there: the command manager answers for a view that
-        /// registers commands from that view's alone.
+        /// shell's key handler looks a shortcut up under that id wherever the focus lies (nothing focuses the compare desk's
+        /// view, nor the light desk's with a tool picked), but for a text input (TextBoxBase, PasswordBox: the diagnosis
+        /// panel's cells), where a key typed reaches the field, and among the global ones (F1's help) where it finds none
+        /// there: the command manager answers for a view that registers commands from that view's alone.
         /// </summary>
         [Fact]
         public void AShortcutPressedInTheShownWorkspaceRunsItsCommandElseTheGlobalOne()
@@ -70,8 +70,10 @@ namespace Fenterix.Tests
             var workspace = keyDown.Single(i => (i.Operand as MethodReference)?.FullName == LayoutableViewType + " " + LayoutManagerType + "::get_CurrentWorkspace()");
             Assert.Contains(keyDown, i => keyDown.IndexOf(i) > keyDown.IndexOf(workspace) && keyDown.IndexOf(i) < keyDown.IndexOf(lookups[0])
                 && (i.Operand as MethodReference)?.FullName == "System.Guid " + LayoutableViewType + "::get_Id()");
-            var walk = Following(keyDown.Single(i => (i.Operand as MethodReference)?.Name == "GetParent")).TakeWhile(i => i != lookups[0]);
-            Assert.Contains(walk, i => (i.Operand as MethodReference)?.FullName == "System.Object " + LayoutableViewType + "::get_View()");
+            Assert.DoesNotContain(keyDown, i => (i.Operand as MethodReference)?.FullName == "System.Object " + LayoutableViewType + "::get_View()");
+            var inputs = keyDown.Where(i => (i.Operand as MethodReference)?.FullName == "System.Windows.IInputElement System.Windows.Input.Keyboard::get_FocusedElement()").Select(i => i.Next).ToList();
+            Assert.Equal(new[] { "System.Windows.Controls.Primitives.TextBoxBase", "System.Windows.Controls.PasswordBox" }, inputs.Select(i => ((TypeReference)i.Operand).FullName));
+            Assert.All(inputs, i => Assert.Equal("System.Guid System.Guid::Empty", ((FieldReference)((Instruction)i.Next.Operand).Operand).FullName));
             Assert.Equal("System.Guid System.Guid::Empty", ((FieldReference)lookups[1].Previous.Operand).FullName);
             Assert.Equal(OpCodes.Brtrue_S, lookups[0].Next.Next.OpCode);
             Assert.Same(lookups[1].Next, lookups[0].Next.Next.Operand);

@@ -112,18 +112,18 @@ namespace VelnoLin.Presentation.Shell
         /// <summary>
         /// Runs the command registered for the pressed shortcut, if it can run now: the command manager looks it up under
         /// the id of the innermost shown view around the focused element that registers commands under it (ISupportsHelp),
-        /// else, where the focused element lies in the shown workspace's view, under that workspace's id (a desk registers
-        /// its common commands under it; a key typed into a text field or dialog outside the desk reaches it), then among
-        /// the global ones (a view that registers commands answers alone, without the global ones).
+        /// else, unless the focused element is a text input (TextBoxBase, PasswordBox), under the shown workspace's id (a
+        /// desk registers its common commands under it; a key typed into a text field, such as the diagnosis panel's cells,
+        /// stays there), then among the global ones (a view that registers commands answers alone, without the global ones).
         /// </summary>
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
-            var workspace = _layoutManager.CurrentWorkspace;
             var element = e.OriginalSource as Visual;
-            while (element != null && !(element is ISupportsHelp) && element != workspace?.View)
+            while (element != null && !(element is ISupportsHelp))
                 element = VisualTreeHelper.GetParent(element) as Visual;
             var shortcut = GetShortcutFromKeyEventArgs(e);
-            IFenterixCommand command = _commandManager.GetCommandByShortcut(shortcut, element is ISupportsHelp view ? view.GetContentId() : element != null ? workspace.Id : Guid.Empty)
+            IFenterixCommand command = _commandManager.GetCommandByShortcut(shortcut, element is ISupportsHelp view ? view.GetContentId()
+                : Keyboard.FocusedElement is TextBoxBase || Keyboard.FocusedElement is PasswordBox ? Guid.Empty : _layoutManager.CurrentWorkspace?.Id ?? Guid.Empty)
                 ?? _commandManager.GetCommandByShortcut(shortcut, Guid.Empty);
             if (command != null && command.CanExecute(null))
             {
