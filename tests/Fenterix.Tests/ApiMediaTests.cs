@@ -157,6 +157,7 @@ namespace Fenterix.Tests
         /// GET v5/viewset/sensorGuideImage names, for each V5 orientation, the guide that V3 names for its angle (Landscape
         /// 0°, Portrait 90°, LandscapeRotated 180°, PortraitRotated 270°; V3's OrientationHelper, since V3's viewset
         /// controller holds a WPF renderer): a right bitewing has a vertical guide at 0° and 180°, a horizontal one at 90° and 270°.
+        /// An orientation outside the enum falls back to the default, Undefined, as Unknown does.
         /// </summary>
         [Fact]
         public async Task TheV5SensorGuideOfEachOrientationIsTheV3GuideOfItsAngle()
@@ -172,6 +173,9 @@ namespace Fenterix.Tests
                     Assert.EndsWith("/V5/viewset/sensorGuideImage/" + SensorGuidanceExtensions.TryGetSensorGuidanceFileName(OrientationHelper.ConvertToDomainType(v3), new ViewsetTemplateConfiguration().SensorHolderSystem, regions),
                         JsonConvert.DeserializeObject<string>(await answer.Content.ReadAsStringAsync()));
                 }
+                var unmatched = await client.GetAsync("v5/viewset/sensorGuideImage?orientation=7&anatomicRegions=16,46");
+                var unknown = await client.GetAsync("v5/viewset/sensorGuideImage?orientation=Unknown&anatomicRegions=16,46");
+                Assert.Equal((unknown.StatusCode, await unknown.Content.ReadAsStringAsync()), (unmatched.StatusCode, await unmatched.Content.ReadAsStringAsync()));
             }
         }
 

@@ -90,12 +90,12 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The media storage's general DICOM modules (154's DicomModuleWriterGeneral) for the descriptors that the program's
-        /// media carry: a raster image of an OPG and of an intraoral descriptor and a volume get a modality and a SOP Class UID
-        /// from the writer's table and their series numbers, the volume its 3D tags. A medium's contract holds WPF types, which
-        /// Mono lacks: the writer's tables are called, its 3D branch is read.
+        /// media carry: a raster image of an OPG, a ceph, an intraoral and an extraoral photo descriptor and a volume get a
+        /// modality and a SOP Class UID from the writer's table and their series numbers, the volume its 3D tags. A medium's
+        /// contract holds WPF types, which Mono lacks: the writer's tables are called, its 3D branch is read.
         /// </summary>
         [Fact]
-        public void AnOpgAnIntraoralImageAndAVolumeAreWrittenWithAModalityAndASopClass()
+        public void AnOpgACephAnIntraoralImageAPhotoAndAVolumeAreWrittenWithAModalityAndASopClass()
         {
             var writer = typeof(DicomWriter).Assembly.GetType("Evvovik.MediaStorage.Tools.DicomModuleWriterGeneral", true);
             string Call(string name, object argument) => (string)writer.GetMethod(name, BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, new[] { argument });
@@ -105,7 +105,9 @@ namespace Fenterix.Tests
                     ClassicTakeType = takeType }, LoggerService.GetInstance()));
 
             Assert.Equal("DX 1.2.840.10008.5.1.4.1.1.1.1 2", Written(MediaCategory.RasterImage, MediaClassification.ExtraoralXRayOPG, "XP"));
+            Assert.Equal("DX 1.2.840.10008.5.1.4.1.1.1.1 3", Written(MediaCategory.RasterImage, MediaClassification.ExtraoralXRayCephLateral, "XC"));
             Assert.Equal("DX 1.2.840.10008.5.1.4.1.1.1.1 1", Written(MediaCategory.RasterImage, MediaClassification.IntraoralXRay, "XI"));
+            Assert.Equal("XC 1.2.840.10008.5.1.4.1.1.77.1.4 0", Written(MediaCategory.RasterImage, MediaClassification.ExtraoralPhoto, null));
             Assert.Equal("DX 1.2.840.10008.5.1.4.1.1.13.1.2 100", Written(MediaCategory.Volume, MediaClassification.ExtraoralXRayVolume, null));
             var threeD = ExaminationViewsTests.Library.GetType(writer.FullName).Methods.Single(m => m.Name == "SetGeneralSeriesModuleAttributes").Body.Instructions
                 .First(i => i.Operand is MethodReference m && m.Name == "get_Category").Next;

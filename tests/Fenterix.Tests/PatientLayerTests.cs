@@ -153,10 +153,10 @@ namespace Fenterix.Tests
         }
 
         [Fact]
-        public async Task ThePatientListTakesAPatientCreatedWhileItIsShownIntoItsCountAndPagesInItsSortOrder()
+        public async Task ThePatientListTakesAPatientCreatedOrRenamedWhileItIsShownIntoItsCountAndPagesInItsSortOrder()
         {
             var tag = "Shown" + Guid.NewGuid().ToString("N").Substring(0, 8);
-            await CreatePatientAsync(tag + "A");
+            var a = await CreatePatientAsync(tag + "A");
             await CreatePatientAsync(tag + "C");
             _patientList.FilterInfo = _patientList.ParseSearchText(tag, null, false);
             Assert.Equal(2, await _patientList.GetCountAsync());
@@ -170,6 +170,15 @@ namespace Fenterix.Tests
             Assert.Equal(PatientListViewChangedReason.ItemAdded, viewChanged.Task.Result);
             Assert.Equal(3, await _patientList.GetCountAsync());
             Assert.Equal(new[] { tag + "A", tag + "B", tag + "C" }, (await _patientList.GetRangeAsync(0, 3)).Select(patient => patient.LastName));
+
+            // A, renamed to D, leaves the cached window's first place for its last: the window keeps its start.
+            var modified = new TaskCompletionSource<bool>();
+            _patientList.ViewChanged += (sender, args) => { if (args.Reason == PatientListViewChangedReason.ItemModified) modified.TrySetResult(true); };
+            var rename = _layer.PatientManager.GetEditModel(a);
+            rename.LastName.Set(tag + "D");
+            await _layer.PatientManager.CreateOrUpdateAsync(rename);
+            Assert.Same(modified.Task, await Task.WhenAny(modified.Task, Task.Delay(10000)));
+            Assert.Equal(new[] { tag + "B", tag + "C", tag + "D" }, (await _patientList.GetRangeAsync(0, 3)).Select(patient => patient.LastName));
         }
 
         [Fact]

@@ -183,10 +183,12 @@ namespace Evvovik.Api.AppServices.V5.Viewset {
             var classicRegions = ClassicRegionCollection.SafeDeserialize(anatomicRegions).ToAnatomicRegions(true).ToList();
 
             // Maps the API enum onto the exposure enum by the orientation's angle (Landscape 0°,
-            // Portrait 90°, LandscapeRotated 180°, PortraitRotated 270°), as V3 maps its angles.
+            // Portrait 90°, LandscapeRotated 180°, PortraitRotated 270°), as V3 maps its angles; an
+            // unmatched value falls back to the default.
             var sensorOrientation =
                 orientation == IntraoralSensorOrientation.Unknown   ? SensorOrientation.Undefined :
                 orientation == IntraoralSensorOrientation.Rotated   ? SensorOrientation.VerticalTop :
+                !Enum.IsDefined(typeof(IntraoralSensorOrientation), orientation) ? default(SensorOrientation) :
                                                                       ((int?)orientation.ToFenterix()).TransformSensorOrientation();
 
             var fileName = Evvovik.Exposure.Common.Viewsets.SensorGuidanceExtensions.TryGetSensorGuidanceFileName(sensorOrientation, sensorHolderSystem, classicRegions);

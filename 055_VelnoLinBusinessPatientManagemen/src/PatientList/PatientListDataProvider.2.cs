@@ -138,7 +138,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
                                 // If the item was not in the window before, the window gains one
                                 // entry at its end. Moving the start back by one keeps _dataIndex
                                 // + _data.Length equal to _count.
-                                var wasCached = _data.AsParallel().Any(x => x.Equals(newItemModel));
+                                var wasCached = PatientListDataProviderUtilities.IndexOf(_data, newItemModel) >= 0;
                                 _data = Enumerable.Append(PatientListDataProviderUtilities.Remove(_data.AsParallel().AsOrdered(), oldItemModel), newItemModel).ToArray();
                                 if (!wasCached)
                                 {

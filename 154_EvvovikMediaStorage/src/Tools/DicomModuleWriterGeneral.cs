@@ -187,6 +187,14 @@ namespace Evvovik.MediaStorage.Tools
                     return string.Empty;
                 case MediaClassification.XPANORAMIC:
                 case MediaClassification.ExtraoralXRayOPG:
+                case MediaClassification.ExtraoralXRay:
+                case MediaClassification.ExtraoralXRayCeph:
+                case MediaClassification.ExtraoralXRayCephLateral:
+                case MediaClassification.ExtraoralXRayCephAP:
+                case MediaClassification.ExtraoralXRayCephPA:
+                case MediaClassification.ExtraoralXRayBitewing:
+                case MediaClassification.ExtraoralXRayTMJ:
+                case MediaClassification.ExtraoralXRaySinus:
                     return "DX";
                 case MediaClassification.XPARTIAL:
                     return "PX";
@@ -227,6 +235,9 @@ namespace Evvovik.MediaStorage.Tools
                 case MediaClassification.XSIROSCamCX:
                 case MediaClassification.IntraoralPhoto:
                 case MediaClassification.IntraoralPhotoStatus:
+                case MediaClassification.ExtraoralPhoto:
+                case MediaClassification.ExtraoralPhotoStatus:
+                case MediaClassification.Photo:
                     return "XC";
                 case MediaClassification.XVistaHERASeries:
                     return "XC";
@@ -273,6 +284,14 @@ namespace Evvovik.MediaStorage.Tools
                     return string.Empty;
                 case MediaClassification.XPANORAMIC:
                 case MediaClassification.ExtraoralXRayOPG:
+                case MediaClassification.ExtraoralXRay:
+                case MediaClassification.ExtraoralXRayCeph:
+                case MediaClassification.ExtraoralXRayCephLateral:
+                case MediaClassification.ExtraoralXRayCephAP:
+                case MediaClassification.ExtraoralXRayCephPA:
+                case MediaClassification.ExtraoralXRayBitewing:
+                case MediaClassification.ExtraoralXRayTMJ:
+                case MediaClassification.ExtraoralXRaySinus:
                     return DigitalXRayImageStorageForPresentation;
                 case MediaClassification.XPARTIAL:
                     return DigitalXRayImageStorageForPresentation;
@@ -313,6 +332,9 @@ namespace Evvovik.MediaStorage.Tools
                 case MediaClassification.XSIROSCamCX:
                 case MediaClassification.IntraoralPhoto:
                 case MediaClassification.IntraoralPhotoStatus:
+                case MediaClassification.ExtraoralPhoto:
+                case MediaClassification.ExtraoralPhotoStatus:
+                case MediaClassification.Photo:
                     return VLPhotographicImageStorage;
                 case MediaClassification.XVistaHERASeries:
                     return VLPhotographicImageStorage;
