@@ -125,11 +125,10 @@ namespace Evvovik.Sidexis.Client
         /// </summary>
         public void ConfigureServerConnection(QuaraRix container)
         {
-            // The server's V1 notification service and patient data service, which the standalone server registers
-            // in-process, through their WCF proxies (the server program hosts them under these names).
+            // The server's patient data service, which the standalone server registers in-process, through its WCF proxy
+            // (the server program hosts it under this name).
             if (_role == RestRole.ClientServer)
             {
-                container.RegisterClientProxy<INotificationService>("notificationService");
                 container.RegisterClientProxy<IPatientDataService>("patientDataService");
                 // The package service of the client package manager, which V2's client facade stub takes.
                 container.RegisterClientProxy<VelnoLin.Common.PackageDeployment.IPackageService>("packageService");

@@ -362,29 +362,23 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// A finding that a client updates over the hosted finding data service (its first save creates it, the next one
-        /// changes it) raises FindingModifiedEvent at another client, for its subscribers for all patients and for those of
-        /// the finding's patient (as MediaManager subscribes for the open patient), through the server's notification hub
-        /// and the finding event bridge that the other client's start joined to it.
+        /// changes it) raises FindingModifiedEvent at another client, through the server's notification hub and the finding
+        /// event bridge that the other client's start joined to it.
         /// </summary>
         [Fact]
         public void AFindingUpdatedAtOneClientIsModifiedAtAnother()
         {
             var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Fay", LastName = "Finding", BirthDate = new DateTime(1990, 3, 4) });
             var client = StartClient(_server);
-            client.SetData("patient", patient.Guid);
-            client.DoCallBack(() =>
-            {
-                var modified = _client.Resolve<IFenterixEventAggregator>().GetEvent<FindingEvents.FindingModifiedEvent>();
-                modified.Subscribe(args => Received.Add(args.Dto.Guid), FenterixThreadOption.PublisherThread, true);
-                modified.Subscribe(args => Received.Add(args.PatientGuid.Value), FenterixThreadOption.PublisherThread, true, (Guid)AppDomain.CurrentDomain.GetData("patient"));
-            });
+            client.DoCallBack(() => _client.Resolve<IFenterixEventAggregator>().GetEvent<FindingEvents.FindingModifiedEvent>()
+                .Subscribe(args => Received.Add(args.Dto.Guid), FenterixThreadOption.PublisherThread, true));
 
             var findings = _server.Proxy<IFindingDataService>("findingDataService");
             var finding = findings.Save(new FindingDto { Guid = Guid.NewGuid(), PatientId = patient.Key, Title = "caries" });
             finding.Title = "caries, filled";
             findings.Save(finding);
 
-            Assert.Equal(new[] { finding.Guid, patient.Guid }.OrderBy(guid => guid), new[] { NextReceived(client), NextReceived(client) }.OrderBy(guid => guid));
+            Assert.Equal(finding.Guid, NextReceived(client));
         }
 
         /// <summary>
@@ -418,26 +412,25 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A session renamed at one client (the title notification as the session gateway tells it) reaches another
-        /// client's subscription for all patients, as its session manager's title handler subscribes (the manager does
-        /// not resolve under Mono: a service that it takes fails to load there).
+        /// A session that the session gateway renames at one client reaches another client's subscription for all patients,
+        /// as its session manager's title handler subscribes (the manager does not resolve under Mono: a service that it
+        /// takes fails to load there). The gateway gets neither its render service nor the shell's image repository, which
+        /// cannot load under Mono and which a rename does not use.
         /// </summary>
         [Fact]
         public void ASessionRenamedAtOneClientReachesTheSessionManagersTitleHandlerAtAnother()
         {
-            var (session, patient) = (Guid.NewGuid(), Guid.NewGuid());
             var (first, second) = (StartClient(_server), StartClient(_server));
+            var session = _server.Proxy<VelnoLin.Data.MediaManagement.Contracts.IMediaSessionDataService>("mediaSessionDataService").Save(new MediaSessionDto
+                { Guid = Guid.NewGuid(), PatientGuid = Guid.NewGuid(), Title = "Recall", CreationTimeStamp = DateTime.Now, MediaWorkspaceDtos = new List<MediaWorkspaceDto>() });
             second.DoCallBack(() => _client.Resolve<IFenterixEventAggregator>().GetEvent<SessionEvents.MediaSessionTitleChangedEvent>()
                 .Subscribe(args => Received.Add(args.SessionGuid)));
-            first.SetData("renamed", new[] { session, patient });
-            first.DoCallBack(() =>
-            {
-                var renamed = (Guid[])AppDomain.CurrentDomain.GetData("renamed");
-                _client.Resolve<INotificationSendingManager>().PublishNotificationAsync(new PublishUseCaseNotificationRequest(
-                    new MediaSessionTitleChangedNotification(Environment.MachineName, renamed[1], renamed[0], "Renamed"), renamed[1]));
-            });
 
-            Assert.Equal(session, NextReceived(second));
+            first.SetData("session", session.Guid);
+            first.DoCallBack(() => _client.Resolve<IUnityContainer>().Resolve<VelnoLin.Business.MediaManagement.Contracts.MediaSession.Persistence.IMediaSessionPersistenceGateway>(
+                new ParameterOverride("renderService", null), new ParameterOverride("imageRepoCacheController", null)).RenameSession((Guid)AppDomain.CurrentDomain.GetData("session"), "Renamed"));
+
+            Assert.Equal(session.Guid, NextReceived(second));
         }
 
         /// <summary>

@@ -103,7 +103,7 @@ namespace VelnoLin.Business.Model.EventBridge
                 case VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType.User:
                     return ConfigurationStorageLocation.User;
                 case VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType.Other:
-                    return ConfigurationStorageLocation.Unknown;
+                    return ConfigurationStorageLocation.Other;
                 case VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType.Device:
                     return ConfigurationStorageLocation.Device;
                 case VelnoLin.Data.Notifications.Dto.V1.NotificationEnums.ConfigurationStorageType.UserProfile:
