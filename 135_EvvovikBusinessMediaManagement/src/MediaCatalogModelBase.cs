@@ -112,7 +112,7 @@ namespace Evvovik.Business.MediaManagement
                     UpdateMediaList();
                 });
 
-            notificationClient.RegisterFor<VelnoLin.Business.MediaManagement.MediaBase.MediaChangedNotification>(
+            notificationClient.RegisterFor<VelnoLin.Data.Notifications.Dto.V1.Media.MediaChangedNotification>(
                 n =>
                 {
                     // Changed media for other patients, or when no patient is open, is ignored.

@@ -131,7 +131,7 @@ namespace Evvovik.Business.PatientManagement
                 if (_selectedPatientItem != null) _selectedPatientItem.PropertyChanged += SelectedPatientItemPropertyChanged;
             };
 
-            notificationClient.RegisterFor<PatientNotification>(n => { _patienUpdateRunner.Run(false); });
+            notificationClient.RegisterFor<VelnoLin.Data.Notifications.Dto.V1.Patients.PatientNotification>(n => { _patienUpdateRunner.Run(false); });
             notificationClient.RegisterFor<PatientBulkSaveNotification>(n => { _patienUpdateRunner.Run(false); });
 
             // Keeps CurrentPatient in step with the registered patient. The handler is invoked on

@@ -29,6 +29,7 @@ using VelnoLin.Common.Registration;
 using VelnoLin.Common.Registration.BootstrapperConfigurations;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.FindingManagement.Contracts;
+using VelnoLin.Data.MediaManagement.Contracts;
 using VelnoLin.Data.Notifications.Dto.V1.Media;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Fundamentals.Contracts;
@@ -574,6 +575,66 @@ namespace Fenterix.Tests
 
             Assert.Equal(session.Guid, NextReceived(second));
         }
+
+        /// <summary>
+        /// What one client changes runs another's V1 listeners for the types that its screens' listeners name (read from
+        /// the library, as these WPF-bound models cannot load under Mono): the patient screen's, which re-reads its list,
+        /// for a patient renamed, the timeline's for a finding and a medium changed, the media catalog's for a medium
+        /// changed, V3's settings observer's for a global setting saved.
+        /// </summary>
+        [Fact]
+        public void WhatOneClientChangesRunsTheListenersOfAnothersScreens()
+        {
+            var listeners = new[] { "Evvovik.Business.PatientManagement.PatientManagementModel PatientNotification",
+                "Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineMediaViewModel FindingNotification",
+                "Evvovik.Sidexis.Presentation.Common.MediaTimeline.TimelineMediaViewModel MediaChangedNotification",
+                "Evvovik.Business.MediaManagement.MediaCatalogModelBase MediaChangedNotification",
+                "Evvovik.Api.Planning.V3.Internal.Settings.SystemSettingsObserver ConfigurationChangedNotification" };
+            var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Ivar", LastName = "Lund", BirthDate = new DateTime(1975, 2, 3), EntryDate = DateTime.Today });
+            var (first, second) = (StartClient(_server), StartClient(_server));
+            second.SetData("listened", listeners.Select(listener => listener.Split(' ')).Select(listener => ((Mono.Cecil.GenericInstanceMethod)ClientContainerTests.Calls(ExaminationViewsTests.Library.GetType(listener[0]),
+                method => method is Mono.Cecil.GenericInstanceMethod generic && method.Name == "RegisterFor" && generic.GenericArguments[0].Name == listener[1]).Single().Operand).GenericArguments[0].FullName).ToArray());
+            second.DoCallBack(() =>
+            {
+                var listened = (string[])AppDomain.CurrentDomain.GetData("listened");
+                for (var i = 0; i < listened.Length; i++)
+                {
+                    typeof(ClientServerProgramTests).GetMethod(nameof(Listen), BindingFlags.NonPublic | BindingFlags.Static).MakeGenericMethod(typeof(FenterixModuleBase).Assembly.GetType(listened[i], true))
+                        .Invoke(null, new object[] { new Guid(i + 1, 0, 0, new byte[8]) });
+                }
+            });
+
+            first.SetData("patient", patient.Guid);
+            first.DoCallBack(() =>
+            {
+                var patients = _client.Resolve<IPatientManager>();
+                var renamed = patients.GetEditModel(patients.TryGetPatient((Guid)AppDomain.CurrentDomain.GetData("patient"), false));
+                renamed.LastName.Set("Lunde");
+                patients.CreateOrUpdate(renamed);
+                _client.Resolve<IFindingDataService>().Save(new FindingDto { Guid = Guid.NewGuid(), PatientId = renamed.Key.Value, Title = "caries" });
+                var descriptor = _client.Resolve<IMediaBaseDescriptorDataService>().Save(new MediaBaseDescriptorDto { LogicalName = "Pano-" + Guid.NewGuid().ToString("N"), Category = VelnoLin.Tools.Extensions.Media.MediaCategory.RasterImage });
+                var media = _client.Resolve<IMediaBaseDataService>();
+                var guid = Guid.NewGuid();
+                var medium = media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "pano", PatientKey = renamed.Key, RootNode = guid });
+                medium.Name = "pano, renamed";
+                media.Save(medium);
+                _client.Resolve<VelnoLin.Business.Model.Contracts.Configuration.IFenterixCategorizedConfiguration>()
+                    .StoreGlobalConfigurationFor(new ImportLimitConfiguration { MaxNonVolumeItemsCount = new Random().Next(30, 1000) });
+            });
+
+            var heard = new List<Guid> { NextReceived(second) };
+            while (heard.Last() != Guid.Empty && heard.Distinct().Count() < listeners.Length)
+            {
+                heard.Add(NextReceived(second));
+            }
+
+            Assert.Equal(listeners, heard.Where(tag => tag != Guid.Empty).Distinct().OrderBy(tag => tag).Select(tag => listeners[tag.ToByteArray()[0] - 1]));
+        }
+
+        /// <summary>
+        /// A V1 listener for T at this client that hands on the tag.
+        /// </summary>
+        private static void Listen<T>(Guid tag) => _client.Resolve<VelnoLin.Api.NotificationService.V1.INotificationClient>().RegisterFor<T>(notification => Received.Add(tag));
 
         /// <summary>
         /// What a client's event handed on next (in its domain), if it came within a minute.

@@ -1,6 +1,6 @@
 using System;
 using VelnoLin.Api.NotificationService.V1;
-using VelnoLin.Business.Model.Contracts.Configuration;
+using VelnoLin.Data.Notifications.Dto.V1.Configuration;
 using Evvovik.Api.Planning.V3.Runtime.Settings;
 
 namespace Evvovik.Api.Planning.V3.Internal.Settings

@@ -93,7 +93,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
                     _mediaUpdateRunner.Run(false);
                 });
 
-            notificationClient.RegisterFor<MediaChangedNotification>(
+            notificationClient.RegisterFor<VelnoLin.Data.Notifications.Dto.V1.Media.MediaChangedNotification>(
                 n =>
                 {
                     lock (_mediaGuidsToUpdate)
@@ -123,7 +123,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
                     _mediaUpdateRunner.Run(false);
                 });
 
-            notificationClient.RegisterFor<FindingNotification>(n =>
+            notificationClient.RegisterFor<VelnoLin.Data.Notifications.Dto.V1.Finding.FindingNotification>(n =>
             {
                 // Findings without an associated media cannot be mapped to a timeline entry and
                 // are ignored without triggering the runner.
