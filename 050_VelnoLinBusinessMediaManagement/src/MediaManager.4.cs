@@ -27,6 +27,7 @@ namespace VelnoLin.Business.MediaManagement
 
         private async void HandlePatientRegistrationChanged(PatientRegistrationChangedEventArgs args)
         {
+            OnEvent_PatientRegistrationChanged(this, args);
             // The handler is async void, so an exception from the task is rethrown on the caller's
             // context and is not returned to the event source.
             await Task.Factory.StartNew(() =>

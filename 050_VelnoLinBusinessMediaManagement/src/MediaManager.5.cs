@@ -142,6 +142,7 @@ namespace VelnoLin.Business.MediaManagement
         /// </summary>
         private async Task RegisterForPatientRelatedNotificationsAndEventsAsync(IPatientModel currentPatient)
         {
+            await SubscribeEventsForCurrentPatient(currentPatient).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -302,7 +303,7 @@ namespace VelnoLin.Business.MediaManagement
         /// </summary>
         private async Task DeregisterFromPatientRelatedNotificationsAndEventsAsync(IPatientModel previousPatient)
         {
-            _patientRelatedSubscriptions = null;
+            await UnsubscribeFromCurrentPatientEvents(previousPatient).ConfigureAwait(false);
         }
 
         private void Dispose(bool disposing)

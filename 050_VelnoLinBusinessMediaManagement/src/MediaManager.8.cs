@@ -17,6 +17,8 @@ namespace VelnoLin.Business.MediaManagement
             // The cache is cleared before awaiting, so nothing cached for the previous patient is
             // served while the subscriptions are being switched.
             this.ResetCache();
+            // Taken on the publisher's thread, so the patients are switched one at a time in the order of their events.
+            using var _ = await _patientRelatedSubscriptions.AllocateMutexAsync(default).ConfigureAwait(false);
             await this.DeregisterFromPatientRelatedNotificationsAndEventsAsync(
                 (IPatientModel)args.Previous).ConfigureAwait(false);
 
