@@ -637,5 +637,72 @@ namespace Fenterix.Tests
                 }
             }
         }
+
+        /// <summary>
+        /// A patient's subscriber at one client hears once a medium of the patient hidden at another (as MediaManager.HideMedia
+        /// publishes it) and renamed there (its record saved again over that client's media data service): its media event
+        /// bridge holds a subscription for all patients and one for the patient, and each raises the notification for the
+        /// subscribers of its own kind.
+        /// </summary>
+        [Fact]
+        public void APatientsSubscriberHearsAMediumHiddenAndRenamedAtAnotherClientOnce()
+        {
+            var patient = _server.Proxy<ILegacyPatientDataService>("legacyPatientDataService").Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Ida", LastName = "Lund", BirthDate = new DateTime(1975, 8, 9) });
+            var (first, second) = (StartClient(_server), StartClient(_server));
+            second.SetData("patient", patient.Guid);
+            second.DoCallBack(() =>
+            {
+                var (events, patientGuid) = (_client.Resolve<IFenterixEventAggregator>(), (Guid)AppDomain.CurrentDomain.GetData("patient"));
+                events.GetEvent<MediaHideEvent>().Subscribe(args => Received.Add(args.MediaGuids.Single()), FenterixThreadOption.PublisherThread, true, patientGuid);
+                events.GetEvent<MediaChangedEvent>().Subscribe(args => Received.Add(Heard), FenterixThreadOption.PublisherThread, true, patientGuid);
+            });
+
+            first.SetData("patient", patient.Guid);
+            first.SetData("key", patient.Key);
+            first.DoCallBack(() =>
+            {
+                var (media, patientGuid, guid) = (_client.Resolve<VelnoLin.Data.MediaManagement.Contracts.IMediaBaseDataService>(), (Guid)AppDomain.CurrentDomain.GetData("patient"), Guid.NewGuid());
+                var descriptor = _client.Resolve<VelnoLin.Data.MediaManagement.Contracts.IMediaBaseDescriptorDataService>().Save(new MediaBaseDescriptorDto
+                    { LogicalName = "Pano-" + guid.ToString("N"), Category = VelnoLin.Tools.Extensions.Media.MediaCategory.RasterImage });
+                var medium = media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "pano", PatientKey = (int)AppDomain.CurrentDomain.GetData("key"), RootNode = guid });
+                using (new NotificationScope(NotificationScopeSelection.DisableSending))
+                {
+                    _client.Resolve<INotificationSendingManager>().PublishNotificationAsync(new PublishUseCaseNotificationRequest(new MediaHideNotification(new[] { guid }, patientGuid), "Hide", patientGuid));
+                }
+
+                medium.Name = "pano, left";
+                media.Save(medium);
+                AppDomain.CurrentDomain.SetData("medium", guid);
+            });
+
+            Assert.Equal(new[] { (Guid)first.GetData("medium"), Heard }.OrderBy(guid => guid), new[] { NextReceived(second), NextReceived(second) }.OrderBy(guid => guid));
+            second.DoCallBack(() => AppDomain.CurrentDomain.SetData("more", Received.TryTake(out _, TimeSpan.FromSeconds(2))));
+            Assert.False((bool)second.GetData("more"));
+        }
+
+        /// <summary>
+        /// The subscription for a patient that a client's media event bridge holds while the event has subscribers for the
+        /// patient ends with the last of them: after each round of subscribing and unsubscribing, the client's receiving
+        /// manager holds the subscriptions that it held before.
+        /// </summary>
+        [Fact]
+        public void ABridgesSubscriptionForAPatientEndsWithItsLastSubscriber()
+        {
+            var client = StartClient(_server);
+            client.DoCallBack(() =>
+            {
+                var subscriptions = (System.Collections.ICollection)typeof(NotificationReceivingManager).GetField("_subscriptions", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .GetValue(_client.Resolve<INotificationReceivingManager>());
+                var (hide, patient) = (_client.Resolve<IFenterixEventAggregator>().GetEvent<MediaHideEvent>(), Guid.NewGuid());
+                AppDomain.CurrentDomain.SetData("extra", Enumerable.Range(0, 20).Max(round =>
+                {
+                    var held = subscriptions.Count;
+                    hide.Unsubscribe(hide.Subscribe(args => { }, FenterixThreadOption.PublisherThread, true, patient));
+                    return subscriptions.Count - held;
+                }));
+            });
+
+            Assert.Equal(0, client.GetData("extra"));
+        }
     }
 }

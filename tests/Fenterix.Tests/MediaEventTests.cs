@@ -25,7 +25,8 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The media event bridge turns the hide notification of another station into the media
-        /// manager's hide event for the subscribers of that patient; its own notification is marked
+        /// manager's hide event for the subscribers of that patient (through the subscription for the
+        /// patient that the running bridge takes when they subscribe); its own notification is marked
         /// as not sent from another client, so the media manager skips it.
         /// </summary>
         [Fact]
@@ -41,8 +42,8 @@ namespace Fenterix.Tests
             var mediumGuid = Guid.NewGuid();
             var received = new BlockingCollection<MediaHideEventArgument>();
             Action<MediaHideEventArgument> subscriber = received.Add;
-            aggregator.GetEvent<MediaHideEvent>().Subscribe(subscriber, FenterixThreadOption.PublisherThread, true, patientGuid);
             bridge.StartAsync().Wait();
+            aggregator.GetEvent<MediaHideEvent>().Subscribe(subscriber, FenterixThreadOption.PublisherThread, true, patientGuid);
 
             sender.Inform(new NotificationMessage { Notification = new MediaHideNotification(new[] { mediumGuid }, patientGuid), Category = "Hide", PatientGuid = patientGuid, TrackingId = Guid.NewGuid() });
             Assert.True(received.TryTake(out var foreign, Wait));

@@ -159,10 +159,11 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
 
         private void OnMediaHideNotificationReceived(object sender, NotificationEventArgs<MediaHideNotification, string> notificationArgs)
         {
-            // Hide notifications are always published for validated handlers only, whether or not
-            // a patient subscription exists.
+            // As for the delete, the trigger depends on the subscription: through a patient-scoped
+            // subscription only validated handlers react, otherwise the general ones do.
             _eventAggregator.GetEvent<MediaHideEvent>().Publish(new MediaHideEventArgument(notificationArgs.NotificationDto.MediaList,
-                notificationArgs.NotificationDto.PatientGuid, WasSentFromAnotherClient(notificationArgs.TrackingId), SelectiveEventTrigger.PatientRelatedNotificationSubscription));
+                notificationArgs.NotificationDto.PatientGuid, WasSentFromAnotherClient(notificationArgs.TrackingId), notificationArgs.SubscribedPatientGuid.HasValue ?
+                    SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription));
         }
 
         /// <summary>
@@ -190,7 +191,7 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
         {
             // The trigger depends on the subscription. If the notification arrived through a
             // patient-scoped subscription, only validated handlers react. Otherwise all handlers
-            // do. Other handlers use a fixed trigger instead.
+            // do.
             _eventAggregator.GetEvent<MediaDeletedEvent>().Publish(new MediaDeletedArgument(
                 notificationArgs.NotificationDto.MediaList, notificationArgs.NotificationDto.PatientGuid,
                 ConvertDeletionTypes(notificationArgs.NotificationDto.Action), WasSentFromAnotherClient(notificationArgs.TrackingId),
@@ -211,13 +212,12 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
         private void OnMediaChangedNotificationReceived(object sender, NotificationEventArgs<MediaChangedNotification, string> notificationArgs)
         {
             var mediaChangedNotificationDto = notificationArgs.NotificationDto;
-            // Here the trigger is chosen from the patient guid carried in the notification itself,
-            // not from the subscribed patient. A notification without a patient reaches all
-            // handlers.
+            // As for the delete, the trigger is chosen from the subscription: the patient-scoped one
+            // reaches validated handlers, the one for all patients the general ones.
             _eventAggregator.GetEvent<MediaChangedEvent>().Publish(
                 new MediaChangedEventArgument(mediaChangedNotificationDto.MediaGuid, mediaChangedNotificationDto.PatientGuid,
                     WasSentFromAnotherClient(notificationArgs.TrackingId),
-                    mediaChangedNotificationDto.PatientGuid != null && mediaChangedNotificationDto.PatientGuid.HasValue ?
+                    notificationArgs.SubscribedPatientGuid.HasValue ?
                         SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription, mediaChangedNotificationDto.NewInfoDto));
         }
 
@@ -258,10 +258,11 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
 
         private void OnMediaAddedNotificationReceived(object sender, NotificationEventArgs<MediaAddedNotification, string> notificationEventArgs)
         {
-            // Added media is always restricted to validated handlers.
+            // Added media reaches the handlers of the subscription's kind, as the delete does.
             var tmpEventArgs = new MediaAddedEventArgument(
                 notificationEventArgs.NotificationDto.MediaList, notificationEventArgs.NotificationDto.PatientGuid,
-                WasSentFromAnotherClient(notificationEventArgs.TrackingId), SelectiveEventTrigger.PatientRelatedNotificationSubscription);
+                WasSentFromAnotherClient(notificationEventArgs.TrackingId), notificationEventArgs.SubscribedPatientGuid.HasValue ?
+                    SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription);
 
             _eventAggregator.GetEvent<MediaAddedEvent>().Publish(tmpEventArgs);
         }
@@ -273,7 +274,8 @@ namespace VelnoLin.Business.MediaManagement.EventBridge
                 notificationArgs.NotificationDto.RootMedia,
                 notificationArgs.NotificationDto.PatientGuid,
                 WasSentFromAnotherClient(notificationArgs.TrackingId),
-                SelectiveEventTrigger.PatientRelatedNotificationSubscription));
+                notificationArgs.SubscribedPatientGuid.HasValue ?
+                    SelectiveEventTrigger.PatientRelatedNotificationSubscription : SelectiveEventTrigger.UniversalNotificationSubscription));
         }
 
         /// <summary>

@@ -55,10 +55,13 @@ namespace VelnoLin.Services.Notifications.EventBridge
                 lock (patients)
                 {
                     if (patientGuid == Guid.Empty || count > 0 == patients.ContainsKey(patientGuid)) return;
-                    if (count > 0) patients.Add(patientGuid, _receivingManager.SubscribeAsync(createSubscriptionRequest(patientGuid)));
+                    if (count > 0)
+                    {
+                        patients.Add(patientGuid, _receivingManager.SubscribeAsync(createSubscriptionRequest(patientGuid)));
+                    }
                     else
                     {
-                        patients[patientGuid].ContinueWith(held => held.Result.Dispose(), TaskContinuationOptions.OnlyOnRanToCompletion);
+                        patients[patientGuid].Result.Dispose();
                         patients.Remove(patientGuid);
                     }
                 }
