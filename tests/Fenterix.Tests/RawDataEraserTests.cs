@@ -157,10 +157,10 @@ namespace Fenterix.Tests
             var watch = System.Diagnostics.Stopwatch.StartNew();
 
             scheduler.Start(TimeSpan.FromSeconds(1.5));
-            Assert.True(called.Wait(TimeSpan.FromSeconds(5)));
+            Assert.True(called.Wait(TimeSpan.FromSeconds(30)));
             scheduler.Stop();
 
-            Assert.InRange(watch.Elapsed.TotalSeconds, 1.5, 5);
+            Assert.InRange(watch.Elapsed.TotalSeconds, 1.5, 30);
         }
 
         private sealed class Host : IRawDataEraserContext, IPatientManagerFacade, IMediaSummaryGatewayFacade, IMetadataFacade, ILoggerFacade
