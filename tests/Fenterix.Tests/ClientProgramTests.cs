@@ -605,12 +605,7 @@ namespace Fenterix.Tests
                 renamed.LastName.Set("Lunde");
                 patients.CreateOrUpdate(renamed);
                 _client.Resolve<IFindingDataService>().Save(new FindingDto { Guid = Guid.NewGuid(), PatientId = renamed.Key.Value, Title = "caries" });
-                var descriptor = _client.Resolve<IMediaBaseDescriptorDataService>().Save(new MediaBaseDescriptorDto { LogicalName = "Pano-" + Guid.NewGuid().ToString("N"), Category = VelnoLin.Tools.Extensions.Media.MediaCategory.RasterImage });
-                var media = _client.Resolve<IMediaBaseDataService>();
-                var guid = Guid.NewGuid();
-                var medium = media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "pano", PatientKey = renamed.Key, RootNode = guid });
-                medium.Name = "pano, renamed";
-                media.Save(medium);
+                SaveAndRenameMedium(renamed.Key.Value);
                 _client.Resolve<VelnoLin.Business.Model.Contracts.Configuration.IFenterixCategorizedConfiguration>()
                     .StoreGlobalConfigurationFor(new ImportLimitConfiguration { MaxNonVolumeItemsCount = new Random().Next(30, 1000) });
             });
@@ -622,6 +617,20 @@ namespace Fenterix.Tests
             }
 
             Assert.Equal(listeners, heard.Where(tag => tag != Guid.Empty).Distinct().OrderBy(tag => tag).Select(tag => listeners[tag.ToByteArray()[0] - 1]));
+        }
+
+        /// <summary>
+        /// Saves a medium of the patient over this client's media data service and renames it (its record saved again,
+        /// for which the data service sends the changed notification); answers its guid.
+        /// </summary>
+        private static Guid SaveAndRenameMedium(int patientKey)
+        {
+            var (media, guid) = (_client.Resolve<IMediaBaseDataService>(), Guid.NewGuid());
+            var descriptor = _client.Resolve<IMediaBaseDescriptorDataService>().Save(new MediaBaseDescriptorDto { LogicalName = "Pano-" + guid.ToString("N"), Category = VelnoLin.Tools.Extensions.Media.MediaCategory.RasterImage });
+            var medium = media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "pano", PatientKey = patientKey, RootNode = guid });
+            medium.Name = "pano, renamed";
+            media.Save(medium);
+            return guid;
         }
 
         /// <summary>
@@ -693,8 +702,8 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A patient's subscriber at one client hears once a medium of the patient hidden at another (as MediaManager.HideMedia
-        /// publishes it) and renamed there (its record saved again over that client's media data service): its media event
+        /// A patient's subscriber at one client hears once a medium of the patient renamed at another (its record saved again
+        /// over that client's media data service) and hidden there (as MediaManager.HideMedia publishes it): its media event
         /// bridge holds a subscription for all patients and one for the patient, and each raises the notification for the
         /// subscribers of its own kind.
         /// </summary>
@@ -715,17 +724,12 @@ namespace Fenterix.Tests
             first.SetData("key", patient.Key);
             first.DoCallBack(() =>
             {
-                var (media, patientGuid, guid) = (_client.Resolve<VelnoLin.Data.MediaManagement.Contracts.IMediaBaseDataService>(), (Guid)AppDomain.CurrentDomain.GetData("patient"), Guid.NewGuid());
-                var descriptor = _client.Resolve<VelnoLin.Data.MediaManagement.Contracts.IMediaBaseDescriptorDataService>().Save(new MediaBaseDescriptorDto
-                    { LogicalName = "Pano-" + guid.ToString("N"), Category = VelnoLin.Tools.Extensions.Media.MediaCategory.RasterImage });
-                var medium = media.Save(new MediaBaseDto(descriptor) { Guid = guid, Name = "pano", PatientKey = (int)AppDomain.CurrentDomain.GetData("key"), RootNode = guid });
+                var (patientGuid, guid) = ((Guid)AppDomain.CurrentDomain.GetData("patient"), SaveAndRenameMedium((int)AppDomain.CurrentDomain.GetData("key")));
                 using (new NotificationScope(NotificationScopeSelection.DisableSending))
                 {
                     _client.Resolve<INotificationSendingManager>().PublishNotificationAsync(new PublishUseCaseNotificationRequest(new MediaHideNotification(new[] { guid }, patientGuid), "Hide", patientGuid));
                 }
 
-                medium.Name = "pano, left";
-                media.Save(medium);
                 AppDomain.CurrentDomain.SetData("medium", guid);
             });
 
