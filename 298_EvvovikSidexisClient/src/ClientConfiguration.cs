@@ -129,6 +129,9 @@ namespace Evvovik.Sidexis.Client
             // (the server program hosts it under this name).
             if (_role == RestRole.ClientServer)
             {
+                // The server program's HTTP listener under Mono closes a connection idle for 15 s, so a call sent on one just
+                // then finds it closed (ReceiveFailure): the client lets its idle connections go before that.
+                System.Net.ServicePointManager.MaxServicePointIdleTime = 10000;
                 container.RegisterClientProxy<IPatientDataService>("patientDataService");
                 // The package service of the client package manager, which V2's client facade stub takes.
                 container.RegisterClientProxy<VelnoLin.Common.PackageDeployment.IPackageService>("packageService");

@@ -97,6 +97,8 @@ namespace Fenterix.Tests
             DataServices = $"http://localhost:{consumer.Attribute("SecuredDataServicesPort").Value}/{defaults.UrlRoot}/";
 
             TestCertificates.EnsureDataEncryptionInstalled();
+            // The tests' own HTTP clients, as the client program's: Mono's listener at the server closes a connection idle for 15 s.
+            ServicePointManager.MaxServicePointIdleTime = 10000;
 
             var start = new ProcessStartInfo("mono", "VelnoLin.Services.Host.exe")
             {
