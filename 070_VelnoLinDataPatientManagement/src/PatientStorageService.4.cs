@@ -51,12 +51,16 @@ namespace VelnoLin.Data.PatientManagement
                 return new PatientCompactOperationResultDto(null, BasicPatientManagementImpediments.PatientDuplicated.Identifier);
 
             var wasExistingPatient = false;
+            PatientCompactDto oldPatient = null;
             var persistedPatient = await _dbEntityScopedManipulator.InsertOrUpdateInTransactionScopeAsync(patientDto,
                     existingPatient =>
                     {
                         // A new patient is handed over as the record itself, still without a key; this
                         // flag picks Create or Update for the notification published after the write.
                         wasExistingPatient = !existingPatient.IsNew;
+                        // The stored record is copied before it takes the given values: the notification tells the copy
+                        // as the patient before the change.
+                        if (wasExistingPatient) oldPatient = (PatientCompactDto)ObjectExtensions.DeepClone(existingPatient);
                         // Runs before the write, so any change it makes to the modified state is
                         // stored with the record.
                         PatientModifiedUpdater.UpdatePatientModifiedIfNecessary(wasExistingPatient ? existingPatient : null, patientDto);
@@ -65,7 +69,7 @@ namespace VelnoLin.Data.PatientManagement
                     // The saved record comes first.
                     (persistedPatient, _) =>
                         _notificationSink.PublishNotificationAsync(new PublishCrudNotificationRequest(
-                                new PatientNotification(wasExistingPatient ? persistedPatient : null, persistedPatient),
+                                new PatientNotification(oldPatient, persistedPatient),
                                 wasExistingPatient ? CrudCategory.Update : CrudCategory.Create,
                                 persistedPatient.Guid), cancellationToken),
                     cancellationToken)

@@ -384,7 +384,8 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// A patient that one client renames takes the new name at another client that has it open: that client's
-        /// registration manager hears the update through its subscription for the patient.
+        /// registration manager hears the update through its subscription for the patient, with the record before the save
+        /// as the old one.
         /// </summary>
         [Fact]
         public void APatientRenamedAtOneClientTakesTheNewNameWhereAnotherHasItOpen()
@@ -395,7 +396,11 @@ namespace Fenterix.Tests
             second.SetData("patient", patient.Guid);
             second.DoCallBack(() =>
             {
-                _client.Resolve<IFenterixEventAggregator>().GetEvent<PatientRegistrationUpdatedEvent>().Subscribe(args => Received.Add(args.PatientGuid), FenterixThreadOption.PublisherThread, true);
+                _client.Resolve<IFenterixEventAggregator>().GetEvent<PatientRegistrationUpdatedEvent>().Subscribe(args =>
+                {
+                    AppDomain.CurrentDomain.SetData("change", args.OldModel.LastName + " > " + args.NewModel.LastName);
+                    Received.Add(args.PatientGuid);
+                }, FenterixThreadOption.PublisherThread, true);
                 _client.Resolve<IPatientRegistrationManager>().RegisterPatient(_client.Resolve<IPatientManager>().TryGetPatient((Guid)AppDomain.CurrentDomain.GetData("patient"), false));
             });
 
@@ -410,6 +415,7 @@ namespace Fenterix.Tests
             Assert.Equal(patient.Guid, NextReceived(second));
             second.DoCallBack(() => AppDomain.CurrentDomain.SetData("name", _client.Resolve<IPatientRegistrationManager>().RegisteredPatient.LastName));
             Assert.Equal("Bergstrom", second.GetData("name"));
+            Assert.Equal("Berg > Bergstrom", second.GetData("change"));
         }
 
         /// <summary>

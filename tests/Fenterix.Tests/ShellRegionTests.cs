@@ -53,8 +53,9 @@ namespace Fenterix.Tests
         /// and copy commands under the id of their view, the one that the layout manager shows as its current workspace; the
         /// shell's key handler looks a shortcut up under that id wherever the focus lies (nothing focuses the compare desk's
         /// view, nor the light desk's with a tool picked), but for a text input (TextBoxBase, PasswordBox: the diagnosis
-        /// panel's cells), where a key typed reaches the field, and among the global ones (F1's help) where it finds none
-        /// there: the command manager answers for a view that registers commands from that view's alone.
+        /// panel's cells), where a key typed reaches the field, and for the shell's modal layers (the input lock stands in
+        /// the top-most one over the desk), and among the global ones (F1's help) where it finds none there: the command
+        /// manager answers for a view that registers commands from that view's alone.
         /// </summary>
         [Fact]
         public void AShortcutPressedInTheShownWorkspaceRunsItsCommandElseTheGlobalOne()
@@ -73,7 +74,9 @@ namespace Fenterix.Tests
             Assert.DoesNotContain(keyDown, i => (i.Operand as MethodReference)?.FullName == "System.Object " + LayoutableViewType + "::get_View()");
             var inputs = keyDown.Where(i => (i.Operand as MethodReference)?.FullName == "System.Windows.IInputElement System.Windows.Input.Keyboard::get_FocusedElement()").Select(i => i.Next).ToList();
             Assert.Equal(new[] { "System.Windows.Controls.Primitives.TextBoxBase", "System.Windows.Controls.PasswordBox" }, inputs.Select(i => ((TypeReference)i.Operand).FullName));
-            Assert.All(inputs, i => Assert.Equal("System.Guid System.Guid::Empty", ((FieldReference)((Instruction)i.Next.Operand).Operand).FullName));
+            var layers = keyDown.Where(i => (i.Operand as MethodReference)?.Name == "get_IsKeyboardFocusWithin").ToList();
+            Assert.Equal(new[] { "ModalLayerGrid", "TransparentModalLayerGrid", "TopMostGrid" }, layers.Select(i => ((FieldReference)i.Previous.Operand).Name));
+            Assert.All(inputs.Concat(layers), i => Assert.Equal("System.Guid System.Guid::Empty", ((FieldReference)((Instruction)i.Next.Operand).Operand).FullName));
             Assert.Equal("System.Guid System.Guid::Empty", ((FieldReference)lookups[1].Previous.Operand).FullName);
             Assert.Equal(OpCodes.Brtrue_S, lookups[0].Next.Next.OpCode);
             Assert.Same(lookups[1].Next, lookups[0].Next.Next.Operand);

@@ -112,9 +112,11 @@ namespace VelnoLin.Presentation.Shell
         /// <summary>
         /// Runs the command registered for the pressed shortcut, if it can run now: the command manager looks it up under
         /// the id of the innermost shown view around the focused element that registers commands under it (ISupportsHelp),
-        /// else, unless the focused element is a text input (TextBoxBase, PasswordBox), under the shown workspace's id (a
+        /// else, unless the focused element is a text input (TextBoxBase, PasswordBox) or lies in one of the modal layers (the
+        /// modal, transparent modal and top-most layer, where the input lock stands), under the shown workspace's id (a
         /// desk registers its common commands under it; a key typed into a text field, such as the diagnosis panel's cells,
-        /// stays there), then among the global ones (a view that registers commands answers alone, without the global ones).
+        /// stays there, and a desk's commands do not run under a modal layer), then among the global ones (a view that
+        /// registers commands answers alone, without the global ones).
         /// </summary>
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
@@ -123,7 +125,8 @@ namespace VelnoLin.Presentation.Shell
                 element = VisualTreeHelper.GetParent(element) as Visual;
             var shortcut = GetShortcutFromKeyEventArgs(e);
             IFenterixCommand command = _commandManager.GetCommandByShortcut(shortcut, element is ISupportsHelp view ? view.GetContentId()
-                : Keyboard.FocusedElement is TextBoxBase || Keyboard.FocusedElement is PasswordBox ? Guid.Empty : _layoutManager.CurrentWorkspace?.Id ?? Guid.Empty)
+                : Keyboard.FocusedElement is TextBoxBase || Keyboard.FocusedElement is PasswordBox || ModalLayerGrid.IsKeyboardFocusWithin
+                    || TransparentModalLayerGrid.IsKeyboardFocusWithin || TopMostGrid.IsKeyboardFocusWithin ? Guid.Empty : _layoutManager.CurrentWorkspace?.Id ?? Guid.Empty)
                 ?? _commandManager.GetCommandByShortcut(shortcut, Guid.Empty);
             if (command != null && command.CanExecute(null))
             {
