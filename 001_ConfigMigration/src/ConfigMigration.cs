@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Text;
 using System.Xml;
 using VelnoLin.Business.MediaManagement.Contracts.Configuration.AutoPostprocessing;
 using VelnoLin.Business.Model.Contracts.Configuration;
@@ -760,7 +761,7 @@ namespace ConfigMigration
                     return;
                 }
                 var removedPlugins = new List<Guid>();
-                foreach (XmlNode pluginNode in pluginsNodeList)
+                foreach (XmlNode pluginNode in pluginsNodeList.Cast<XmlNode>().ToList())
                 {
                     XmlNode clsidNode = pluginNode.SelectSingleNode("clsid");
                     if (clsidNode == null)
@@ -773,8 +774,8 @@ namespace ConfigMigration
                     var pluginGuid = Guid.Parse(uppercaseText);
                     foreach (Guid entry in BlacklistProvider.Guids.Where(entry => entry.Equals(pluginGuid)))
                     {
-                        // Removing from the parent while iterating is possible because SelectNodes
-                        // returns a snapshot list.
+                        // Removing from the parent while iterating is possible because the selected
+                        // nodes are copied into a list first.
                         pluginsNode.RemoveChild(pluginNode);
                         removedPlugins.Add(pluginGuid);
                         break; // GUID found in blacklisted entries, so there is no need to continue searching. Jump out.
@@ -873,7 +874,7 @@ namespace ConfigMigration
                     return;
                 }
                 var removedEntries = new List<string>();
-                foreach (XmlNode itemNode in itemNodeList)
+                foreach (XmlNode itemNode in itemNodeList.Cast<XmlNode>().ToList())
                 {
                     XmlNode cmdlineNode = itemNode.SelectSingleNode("CMDLINE");
                     if (cmdlineNode == null)
@@ -1075,16 +1076,18 @@ namespace ConfigMigration
         private void FixInvalidCharacterInNGMGMXml(string filePathNGMGMXml)
         {
             string fileText = string.Empty;
-            // StreamReader detects the encoding, but StreamWriter always writes UTF-8, so a file
-            // in another encoding is re-encoded when the replacement occurs.
-            using (var streamReader = new StreamReader(filePathNGMGMXml))
+            // StreamReader detects a byte order mark; text without one is read byte for byte, and
+            // the file is written back in the encoding it was read with.
+            Encoding fileEncoding;
+            using (var streamReader = new StreamReader(filePathNGMGMXml, Encoding.GetEncoding("iso-8859-1"), true))
             {
                 fileText = streamReader.ReadToEnd();
+                fileEncoding = streamReader.CurrentEncoding;
             }
             string fixedFileText = fileText.Replace("?xml:stylesheet", "?xml-stylesheet");
             if (fileText != fixedFileText)
             {
-                using (var streamWriter = new StreamWriter(filePathNGMGMXml))
+                using (var streamWriter = new StreamWriter(filePathNGMGMXml, false, fileEncoding))
                 {
                     streamWriter.Write(fixedFileText);
                     Logger.Info($"[FixInvalidCharacterInNGMGMXml] Found and replaced invalid character. Saving modified file '{filePathNGMGMXml}'");

@@ -121,6 +121,35 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// An old program menu stored in Latin-1 keeps its umlauts through the migration's mend of its stylesheet
+        /// instruction, and each of its blacklisted programs is taken out.
+        /// </summary>
+        [Fact]
+        public void ConfigMigrationKeepsTheUmlautsOfALatin1ProgramMenu()
+        {
+            var root = Path.Combine(Path.GetTempPath(), "FenterixConfigMigration", Guid.NewGuid().ToString("N"));
+            var menu = Path.Combine("Media", "1031", "ngmgm.xml");
+            Directory.CreateDirectory(Path.Combine(root, "old", "Media", "1031"));
+            Directory.CreateDirectory(Path.Combine(root, "new"));
+            File.WriteAllText(Path.Combine(root, "old", menu), "<?xml version=\"1.0\" encoding=\"ISO-8859-1\"?><?xml:stylesheet type=\"text/xsl\" href=\"ngmgm.xsl\"?><ITEMS>" +
+                "<ITEM><ID>Old</ID><CMDLINE>OldTool.exe</CMDLINE></ITEM><ITEM><ID>R\u00f6ntgenbefund</ID><CMDLINE>Befund.exe</CMDLINE></ITEM>" +
+                "<ITEM><ID>Older</ID><CMDLINE>OlderTool.exe</CMDLINE></ITEM></ITEMS>", System.Text.Encoding.GetEncoding("iso-8859-1"));
+            var loggerService = LoggerService.GetInstance();
+            try
+            {
+                new ConfigMigration.ConfigMigration(loggerService, new Blacklist("oldtool.exe", "oldertool.exe"), new FileFacade(loggerService), new StationConfiguration(), null, null)
+                    .Run(new[] { $"-newsidexispath={Path.Combine(root, "new")}", $"-oldsidexispath={Path.Combine(root, "old")}", "-masterstation=another-station", $"-pdatapath={root}" });
+
+                var items = System.Xml.Linq.XDocument.Load(Path.Combine(root, "new", menu)).Root.Elements("ITEM").Select(item => (string)item.Element("ID"));
+                Assert.Equal(new[] { "R\u00f6ntgenbefund", "ConstancyTest" }, items);
+            }
+            finally
+            {
+                Directory.Delete(root, true);
+            }
+        }
+
+        /// <summary>
         /// The options manager (part 043), as its COM clients call it: options of an ini file (file/section/key) and of
         /// an xml file (file/xpath) are read and written, a missing one gives the default, and a special name answers.
         /// </summary>
