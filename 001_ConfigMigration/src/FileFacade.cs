@@ -98,8 +98,10 @@ namespace ConfigMigration
                     if (! CompareFileDate(file.FullName, temppath))
                         continue;
                     // CopyFile logs its own failures and does not throw, so the file is recorded
-                    // as copied even if the copy failed.
+                    // as copied only if the destination now exists with the source's write time.
                     CopyFile(dir.FullName, destDirName, file.Name);
+                    if (!File.Exists(temppath) || File.GetLastWriteTimeUtc(temppath) != file.LastWriteTimeUtc)
+                        continue;
 
                     // Dictionary.Add throws on a duplicate source path, which the catch below
                     // turns into a logged error that ends this directory.
