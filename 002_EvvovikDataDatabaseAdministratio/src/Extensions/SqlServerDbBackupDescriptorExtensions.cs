@@ -1,3 +1,4 @@
+using System;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using Evvovik.Data.DatabaseAdministration.SqlDbBackup;
 
@@ -7,13 +8,14 @@ namespace Evvovik.Data.DatabaseAdministration.Extensions
     {
         /// <summary>
         /// Builds a SQL login connection string against Master as "server\instance,port". With a
-        /// null port this yields a trailing comma, as in "srv\inst,".
+        /// null port the ",port" part is omitted, as in "srv\inst".
         /// </summary>
         internal static DatabaseDescriptor ToDatabaseDescriptor(this SqlServerDbBackupDescriptor descr)
         {
             // from: https://stackoverflow.com/questions/11374837/sql-server-connection-with-user-name-and-password#11374892
+            var port = Convert.ToString(descr.DbPort);
             return new DatabaseDescriptor(DatabaseSystemName.SqlServer,
-                                          $"Data Source={descr.DbServer}\\{descr.DbSqlServerInstance},{descr.DbPort};Initial Catalog=Master;Integrated Security=false;User Id={descr.DbSqlServerAdminUser};Password={descr.DbSqlServerAdminPassword}");
+                                          $"Data Source={descr.DbServer}\\{descr.DbSqlServerInstance}{(string.IsNullOrEmpty(port) ? "" : "," + port)};Initial Catalog=Master;Integrated Security=false;User Id={descr.DbSqlServerAdminUser};Password={descr.DbSqlServerAdminPassword}");
         }
     }
 }
