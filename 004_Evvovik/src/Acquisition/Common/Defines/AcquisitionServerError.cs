@@ -102,10 +102,12 @@ namespace Evvovik.Acquisition.Common.Defines
     public class AcquisitionServerErrorExt
     {
         /// <summary>
-        /// These are public fields without [DataMember] on a [DataContract] type, so the data
-        /// contract serializer leaves them out.
+        /// These are public fields with [DataMember] on a [DataContract] type, so the data
+        /// contract serializer includes them.
         /// </summary>
+        [DataMember]
         public AcquisitionServerError Error;
+        [DataMember]
         public string ClientId;
     }
 }
