@@ -312,12 +312,12 @@ namespace Evvovik.Acquisition.Common.Defines
         }
 
         /// <summary>
-        /// Returns the live entry. Children are searched only when this node has its own errors,
-        /// because of the early return above.
+        /// Returns the live entry. Children are searched as well, even when this node has no
+        /// errors of its own.
         /// </summary>
         public AcquisitionServerError GetErrorByName(string name)
         {
-            if (_errorList == null || _errorList.Count == 0)
+            if (_errorList == null)
                 return null;
             else
             {
@@ -364,15 +364,18 @@ namespace Evvovik.Acquisition.Common.Defines
                 {
                     lock (_thisLock)
                     {
-                        for (int i = 0; i < _errorList.Count; i++)
+                        bool removed = false;
+                        for (int i = _errorList.Count - 1; i >= 0; i--)
                         {
                             AcquisitionServerError error = _errorList[i];
                             if (error.Name == name)
                             {
                                 RemoveError(i);
-                                return;
+                                removed = true;
                             }
                         }
+                        if (removed)
+                            return;
 
                         for (int i = 0; i < _subStateList.Count; i++)
                         {
@@ -482,11 +485,11 @@ namespace Evvovik.Acquisition.Common.Defines
         }
 
         /// <summary>
-        /// Children are searched only when this node has infos of its own.
+        /// Children are searched as well, even when this node has no infos of its own.
         /// </summary>
         public AcquisitionServerInfo GetInfoByName(string name)
         {
-            if (_infoList == null || _infoList.Count == 0)
+            if (_infoList == null)
                 return null;
             else
             {
