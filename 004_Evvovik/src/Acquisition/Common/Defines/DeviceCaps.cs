@@ -75,11 +75,14 @@ namespace Evvovik.Acquisition.Common.Defines
         }
 
         /// <summary>
-        /// Throws NullReferenceException when TechnologyList was never created, for example on a
+        /// Returns false when TechnologyList was never created, for example on a
         /// default struct with no technology added.
         /// </summary>
         public bool HasTechnology(DEVICE_TECHNOLOGY_DESCRIPTION technology)
         {
+            if (TechnologyList == null)
+                return false;
+
             foreach (var t in TechnologyList)
             {
                 if (t.TechnologyDesc == technology)
