@@ -34,7 +34,7 @@ namespace Evvovik.Acquisition.Common.Defines
         }
 
         /// <summary>
-        /// ServiceProgramList stays null with this constructor, and ToString then throws on it. Add
+        /// ServiceProgramList stays null with this constructor, and ToString then skips it. Add
         /// programs with AddServiceProgram, which creates the list when needed.
         /// </summary>
         public DeviceTechnology(DEVICE_TECHNOLOGY_DESCRIPTION technologyDesc, List<DeviceProgram> programList)
@@ -93,9 +93,12 @@ namespace Evvovik.Acquisition.Common.Defines
 
             string serviceProgramsInfo = "";
 
-            foreach (DeviceProgram serviceProgram in ServiceProgramList)
+            if (ServiceProgramList != null)
             {
-                serviceProgramsInfo += string.Format("{0}\r\n", serviceProgram);
+                foreach (DeviceProgram serviceProgram in ServiceProgramList)
+                {
+                    serviceProgramsInfo += string.Format("{0}\r\n", serviceProgram);
+                }
             }
 
             serviceProgramsInfo += "----------------------";
