@@ -28,7 +28,7 @@ namespace Evvovik.Acquisition.Common.Defines.Media
 		#region fields
 
 		/// <summary>
-		/// Sizes start at -1, which the setters would reject, so a negative size marks a volume
+		/// Sizes start at -1, which the setters accept only as this marker, so a negative size marks a volume
 		/// whose dimensions were never set.
 		/// </summary>
 		private int _volSizeX = -1;
@@ -108,7 +108,7 @@ namespace Evvovik.Acquisition.Common.Defines.Media
 			}
 			set
 			{
-				if (value >= 0)
+				if (value >= 0 || value == -1)
 				{
 					_volSizeX = value;
 				}
@@ -130,7 +130,7 @@ namespace Evvovik.Acquisition.Common.Defines.Media
 			}
 			set
 			{
-				if (value >= 0)
+				if (value >= 0 || value == -1)
 				{
 					_volSizeY = value;
 				}
@@ -152,7 +152,7 @@ namespace Evvovik.Acquisition.Common.Defines.Media
 			}
 			set
 			{
-				if (value >= 0)
+				if (value >= 0 || value == -1)
 				{
 					_volSizeZ = value;
 				}
