@@ -73,6 +73,7 @@ namespace Evvovik.Acquisition.Common.Defines
 		[XmlElement(ElementName = "Sex")]
 		public Sex Sex { get; set; }
 
+		[XmlIgnore]
 		[XmlElement(ElementName = "PatientImage")]
 		public Stream PatientImage { get; set; }
 
