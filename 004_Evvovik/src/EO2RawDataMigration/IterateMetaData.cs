@@ -99,9 +99,9 @@ namespace Evvovik.EO2RawDataMigration
                         deviceInfo.DeviceUid, deviceInfo.Guid, e.Message);
                     logger.Error(msg, e);
                     migrationLogs.Add(msg);
-                    // One failing device stops the sync run and the remaining devices are not
-                    // processed; only this single message is returned to the caller.
-                    return migrationLogs;
+                    // A failing device is logged and skipped; the remaining devices are still
+                    // processed and every message is returned to the caller.
+                    continue;
                 }
             }
 
