@@ -96,7 +96,7 @@ namespace Evvovik.EO2RawDataMigration
                 return false;
             }            
             var binaryDataFound = false;
-            InvokeOnPropertyOfType(metaDataInstance, (byte[] byteArray, PropertyInfo propertyInfo) =>
+            InvokeOnIgnoredPropertyOfType(metaDataInstance, (byte[] byteArray, PropertyInfo propertyInfo) =>
             {
                 var metaDataPathForBlob = GetMetadataPathForBlob(metadataPath, propertyInfo.Name, 0);
                 binaryDataFound = serviceFacade.HasMetadata(entityType, anchorGuid, metadataNamespace, metaDataPathForBlob);
@@ -108,7 +108,7 @@ namespace Evvovik.EO2RawDataMigration
             }
 
             // There could be List<byte[]> in the model
-            InvokeOnPropertyOfType(metaDataInstance, (List<byte[]> byteArrayList, PropertyInfo propertyInfo) =>
+            InvokeOnIgnoredPropertyOfType(metaDataInstance, (List<byte[]> byteArrayList, PropertyInfo propertyInfo) =>
             {
                 var metaDataPathForBlob = GetMetadataPathForBlob(metadataPath, propertyInfo.Name, 0);
                 binaryDataFound = serviceFacade.HasMetadata(entityType, anchorGuid, metadataNamespace, metaDataPathForBlob);
@@ -137,7 +137,7 @@ namespace Evvovik.EO2RawDataMigration
 
             // A missing blob leaves that property as it came from deserialization instead of
             // failing.
-            InvokeOnPropertyOfType(metaDataInstance, (byte[] byteArray, PropertyInfo propertyInfo) =>
+            InvokeOnIgnoredPropertyOfType(metaDataInstance, (byte[] byteArray, PropertyInfo propertyInfo) =>
             {
                 var metaDataPathForBlob = GetMetadataPathForBlob(metadataPath, propertyInfo.Name, 0);
                 var binaryDataStream = serviceFacade.TryLoadMetadata(entityType, anchorGuid, metadataNamespace, metaDataPathForBlob);
@@ -150,7 +150,7 @@ namespace Evvovik.EO2RawDataMigration
             });
 
             // There could be List<byte[]> in the model
-            InvokeOnPropertyOfType(metaDataInstance, (List<byte[]> byteArrayList, PropertyInfo propertyInfo) =>
+            InvokeOnIgnoredPropertyOfType(metaDataInstance, (List<byte[]> byteArrayList, PropertyInfo propertyInfo) =>
             {
                 var list = new List<byte[]>();
                 // Reads consecutive indexes until the first gap, so a missing element cuts off the
@@ -226,6 +226,18 @@ namespace Evvovik.EO2RawDataMigration
                 {
                     del(value, byteArrayProperty);
                 }
+            }
+        }
+
+        /// <summary>
+        /// Visits the same properties as InvokeOnPropertyOfType, including those whose value is null.
+        /// </summary>
+        private static void InvokeOnIgnoredPropertyOfType<T>(object metadata, Action<T, PropertyInfo> del) where T : class
+        {
+            var propterties = metadata.GetType().GetProperties().Where(it => it.PropertyType == typeof(T)).Where(it => it.GetCustomAttributes<XmlIgnoreAttribute>().Any()).ToList();
+            foreach (var byteArrayProperty in propterties)
+            {
+                del(byteArrayProperty.GetValue(metadata) as T, byteArrayProperty);
             }
         }
     }
