@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using Evvovik.Acquisition.Common.Exceptions;
 using Evvovik.Api.Common.V1.CoreServices;
+using Evvovik.Api.Common.V1.Metadata;
+using Evvovik.Api.Common.V1.Settings;
 using Evvovik.EO2RawDataMigration;
+using Evvovik.EO2RawDataMigration.Dto;
 using Xunit;
 using Old = Evvovik.Acquisition.Common.Defines;
 using Current = Evvovik.Acquisition.Common.DefinesCurrent;
@@ -87,8 +90,31 @@ namespace Fenterix.Tests
             Assert.Throws<ItemNotFoundException>(() => Utils.ExtractDeviceUid(device));
         }
 
+        /// <summary>
+        /// A sync pass that stopped after it stored SyncStarted leaves the async pass nothing to do: the state stays for the
+        /// next sync pass.
+        /// </summary>
+        [Fact]
+        public void TheAsyncPassLeavesASyncPassThatNeverEndedAlone()
+        {
+            var settings = new Settings { State = new EO2RawDataMigrationStateDto { State = MigrationStateEnum.SyncStarted } };
+
+            new ServerMigrationStub().MigrateMetadataAsync(new ListLogger(), null, null, TiltHeadTests.StandIn<INamespaceLocator>(call => null), settings, "http://localhost/");
+
+            Assert.Equal(MigrationStateEnum.SyncStarted, settings.State.State);
+        }
+
         private static Old.QualityCheckType Type(Old.QualityCheckType.MainTypeEnum main, Old.HARDWARE_SET_TYPE sub)
             => new Old.QualityCheckType(main, sub);
+
+        private sealed class Settings : ISettingsGateway
+        {
+            public EO2RawDataMigrationStateDto State { get; set; }
+
+            public T TryLoad<T>(string key, SettingsScope scope = SettingsScope.Global) => (T)(object)State;
+
+            public void Save<T>(string key, T value, SettingsScope scope = SettingsScope.Global) => State = (EO2RawDataMigrationStateDto)(object)value;
+        }
 
         private sealed class ListLogger : ILogger
         {

@@ -39,9 +39,9 @@ namespace Evvovik.EO2RawDataMigration
 
             var State = settingsGateway.TryLoad<EO2RawDataMigrationStateDto>(MigrationConfig.ISettingsGatewayKey);
 
-            // A missing state, NotStarted or ErrorDetected lets the sync run; any other saved
+            // A missing state, NotStarted, SyncStarted or ErrorDetected lets the sync run; any other saved
             // state means sync already ran and it returns without work.
-            if (State != null && State.State != MigrationStateEnum.NotStarted && State.State != MigrationStateEnum.ErrorDetected)
+            if (State != null && State.State != MigrationStateEnum.NotStarted && State.State != MigrationStateEnum.ErrorDetected && State.State != MigrationStateEnum.SyncStarted)
             {
                 logger.Info("Exitting sync migration due to state {0}", State);
                 return;
@@ -107,7 +107,7 @@ namespace Evvovik.EO2RawDataMigration
 
         /// <summary>
         /// Async pass over image data; it only runs after a sync that reached a state other than
-        /// NotStarted or ErrorDetected.
+        /// NotStarted, SyncStarted or ErrorDetected.
         /// </summary>
         public void MigrateMetadataAsync(ILogger logger, IDomainModelQueryService domainModelQueryService, INamespaceDefiner namespaceDefiner, INamespaceLocator namespaceLocator, Api.Common.V1.Settings.ISettingsGateway settingsGateway, string appServicesEndpoint)
         {
@@ -123,7 +123,7 @@ namespace Evvovik.EO2RawDataMigration
                 throw new InvalidOperationException("MigrateMetadataAsync called before Sync.");
             }
 
-            // Completed, never started and failed runs all return quietly, so calling this again
+            // Completed, never started, unfinished sync and failed runs all return quietly, so calling this again
             // is harmless.
             if (state.State == MigrationStateEnum.AsyncCompleted)
             {
@@ -135,7 +135,7 @@ namespace Evvovik.EO2RawDataMigration
                 return;
             }
 
-            if (state.State == MigrationStateEnum.ErrorDetected)
+            if (state.State == MigrationStateEnum.ErrorDetected || state.State == MigrationStateEnum.SyncStarted)
             {
                 return;
             }
