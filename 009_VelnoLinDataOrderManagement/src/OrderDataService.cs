@@ -399,17 +399,31 @@ namespace VelnoLin.Data.OrderManagement
         private async void SendOrderNotification(OrderNotificationAction notificationAction, Guid orderGuid,
             Guid patientGuid)
         {
-            var notification = new OrderNotification(notificationAction, orderGuid, patientGuid);
-            await _notificationSendingManager.PublishNotificationAsync(
-                new PublishUseCaseNotificationRequest(notification, patientGuid)).ConfigureAwait(false);
+            try
+            {
+                var notification = new OrderNotification(notificationAction, orderGuid, patientGuid);
+                await _notificationSendingManager.PublishNotificationAsync(
+                    new PublishUseCaseNotificationRequest(notification, patientGuid)).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                this._logger.Error($"Order notification '{notificationAction}' for order '{orderGuid}' could not be published", ex);
+            }
         }
 
         private async void SendOrderStateChangedNotification(Guid orderGuid, Guid patientGuid, OrderState oldState, OrderState newState)
         {
-            var notification = new OrderStateChangedNotification(orderGuid, patientGuid, ConvertOrderState(oldState), ConvertOrderState(newState));
+            try
+            {
+                var notification = new OrderStateChangedNotification(orderGuid, patientGuid, ConvertOrderState(oldState), ConvertOrderState(newState));
 
-            await _notificationSendingManager.PublishNotificationAsync(
-                new PublishUseCaseNotificationRequest(notification, patientGuid)).ConfigureAwait(false);
+                await _notificationSendingManager.PublishNotificationAsync(
+                    new PublishUseCaseNotificationRequest(notification, patientGuid)).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                this._logger.Error($"Order state changed notification for order '{orderGuid}' could not be published", ex);
+            }
         }
         /// <summary>
         /// Gets the values from config - in case of any issues it will return 7

@@ -389,10 +389,17 @@ namespace VelnoLin.Data.PatientManagement
 
         private async void SendPatientNotificationAsync(PatientDto oldDto, PatientDto newDto, CrudCategory category)
         {
-            var notification = new PatientNotification(ToCompactDto(oldDto), ToCompactDto(newDto));
+            try
+            {
+                var notification = new PatientNotification(ToCompactDto(oldDto), ToCompactDto(newDto));
 
-            await _notificationSendingManager.PublishNotificationAsync(
-                new PublishCrudNotificationRequest(notification, category), default(CancellationToken)).ConfigureAwait(false);
+                await _notificationSendingManager.PublishNotificationAsync(
+                    new PublishCrudNotificationRequest(notification, category), default(CancellationToken)).ConfigureAwait(false);
+            }
+            catch (Exception ex)
+            {
+                _logger.Error($"Patient notification '{category}' could not be published", ex);
+            }
         }
 
         /// <summary>
