@@ -100,13 +100,12 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.TestPackage
         public bool IsAccessForbidden(DatabaseDescriptor databaseDescriptor, string databaseName, string databaseVersionNumber)
         {
             var manager = new StationConfigurationManager(databaseDescriptor, databaseName, databaseVersionNumber);
-            manager.TryGetDatabaseFileSharePath(out string path);
+            if (!manager.TryGetDatabaseFileSharePath(out string path))
+            {
+                return true;
+            }
 
-            // The deny rule applies only when CreateDirectory creates the directory here. An
-            // existing directory keeps its own permissions.
-            var fileSecurity = new DirectorySecurity();
-            fileSecurity.AddAccessRule(new FileSystemAccessRule(new NTAccount("AuthenticatedUsers"), FileSystemRights.Write, AccessControlType.Deny));
-            Directory.CreateDirectory(path, fileSecurity);
+            Directory.CreateDirectory(path);
             try
             {
                 // Creating a file with a random name probes write access. The file is closed but
@@ -159,8 +158,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.TestEnvironment.TestPackage
                 new FileShareTestModel(_localFileServerModel, $"{_localSqlServerTestArtefactModel.DatabaseAdministratorUserName}|{_localSqlServerTestArtefactModel.DatabaseAdministratorUserPassword}", "OwnerUpdate"),
                 new FileShareTestModel(_localFileServerModel, $"{_localSqlServerTestArtefactModel.DatabaseAdministratorUserName}|{_localSqlServerTestArtefactModel.DatabaseAdministratorUserPassword}", "OwnerDelete"),
                 //Local SQL standard user login.
-                new FileShareTestModel(_remoteFileServerHandler.RemoteFileServerModel, $"{_localSqlServerTestArtefactModel.DatabaseStandardUserName}|{_remoteSqlServerTestArtefactModel.DatabaseAdministratorUserPassword}", "StandardUserUpdate"),
-                new FileShareTestModel(_remoteFileServerHandler.RemoteFileServerModel, $"{_localSqlServerTestArtefactModel.DatabaseStandardUserName}|{_remoteSqlServerTestArtefactModel.DatabaseAdministratorUserPassword}", "StandardUserDelete"),
+                new FileShareTestModel(_localFileServerModel, $"{_localSqlServerTestArtefactModel.DatabaseStandardUserName}|{_localSqlServerTestArtefactModel.DatabaseStandardUserPassword}", "StandardUserUpdate"),
+                new FileShareTestModel(_localFileServerModel, $"{_localSqlServerTestArtefactModel.DatabaseStandardUserName}|{_localSqlServerTestArtefactModel.DatabaseStandardUserPassword}", "StandardUserDelete"),
             };
 
             // Entries are grouped by package as the inline comments show, so the same machine
