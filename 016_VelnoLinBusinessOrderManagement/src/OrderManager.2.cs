@@ -128,6 +128,7 @@ namespace VelnoLin.Business.OrderManagement
                 null);
             // Imported orders start as Completed instead of Open.
             orderModel.State = OrderState.Completed;
+            orderModel.Order.CreationTimeStamp = creationTimeStamp;
 
             return orderModel;
         }
