@@ -173,6 +173,7 @@ namespace VelnoLin.Business.OrderManagement
             else
             {
                 childOrderModel.Order.AnatomicRegions = orderDto.AnatomicRegions ?? string.Empty;
+                childOrderModel.ClassicRegions.AddRange(orderModel.ClassicRegions);
             }
 
             childOrderModel.Order.ExternalAccessionNumber = orderDto.ExternalAccessionNumber;

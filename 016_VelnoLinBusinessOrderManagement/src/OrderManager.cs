@@ -91,6 +91,7 @@ public sealed class OrderManager : IOrderManager
         patientSnapshot.IsPatientPregnant = patientIsPregnant;
         patientSnapshot.WeekOfPregnancy = weekOfPregnancy;
         var orderModel = CreateOrderModelInternal(patientSnapshot, descriptor, null);
+        orderModel.Order.CreationTimeStamp = creationTimeStamp;
         // Imported orders are marked Completed at once, overriding the Scheduled state every new
         // order starts in.
         orderModel.State = OrderState.Completed;
@@ -135,6 +136,7 @@ public sealed class OrderManager : IOrderManager
         {
             // fallback: keep parent's region CSV
             newOrderModel.Order.AnatomicRegions = om.Order.AnatomicRegions ?? string.Empty;
+            newOrderModel.ClassicRegions.AddRange(orderModel.ClassicRegions);
         }
         newOrderModel.Order.ExternalAccessionNumber = om.Order.ExternalAccessionNumber;
         newOrderModel.Order.ExternalOrderId = om.Order.ExternalOrderId;

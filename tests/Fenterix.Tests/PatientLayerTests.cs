@@ -389,6 +389,30 @@ namespace Fenterix.Tests
             Assert.Throws<FenterixInvalidOperationException>(() => _orderManager.SetOrderState(stored, OrderState.Scheduled));
         }
 
+        /// <summary>
+        /// A child order made without regions of its own keeps its parent's teeth, and an order imported with its original
+        /// creation time keeps that time.
+        /// </summary>
+        [Fact]
+        public async Task AChildOrderWithoutRegionsKeepsItsParentsTeethAndAnImportedOrderItsCreationTime()
+        {
+            var patient = await CreatePatientAsync("Child-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            var descriptor = _descriptorManager.CreateMediaBaseDescriptorModel("IO.Periapical-" + Guid.NewGuid().ToString("N"), MediaCategory.RasterImage,
+                MediaClassification.IntraoralXRayBitewing, true, true, null, null, null);
+            _descriptorManager.SaveMediaBaseDescriptorModel(descriptor);
+            var order = _orderManager.CreateOrderModel(patient, descriptor);
+            order.ClassicRegions.AddRange(new[] { "11", "12" });
+            _orderManager.SaveOrder(order);
+
+            var child = _orderManager.CreateSavedChildOrder(order, null, null);
+
+            Assert.Equal(new[] { "11", "12" }, _orderManager.GetOrderModel(child.Guid).ClassicRegions);
+            var created = new DateTime(2019, 3, 4, 10, 30, 0);
+            var imported = _orderManager.CreateOrderForImportExtended(created, descriptor, patient, patient.LastName, false, 0);
+            _orderManager.ImportOrder(imported);
+            Assert.Equal(created, _orderManager.GetOrderModel(imported.Guid).CreationTimeStamp);
+        }
+
         [Fact]
         public void TheUserManagerListsTheUsersWithTheirRolesAndTheActiveUsersOfARole()
         {
