@@ -173,6 +173,8 @@ namespace VelnoLin.Business.OrderManagement
         private void UpdateOnSettingOrder(OrderDto value)
         {
             _order = value;
+            _indicatingDoctor = null;
+            _radiologyTech = null;
 
             if (_order == null)
                 throw new InvalidDataException($"Tried to set null to {nameof(OrderModel)}.");

@@ -204,6 +204,8 @@ public sealed class OrderModel : IOrderModel, IIdentifyable, IAccessRadiologyTec
     void UpdateOnSettingOrder(OrderDto value)
     {
         _order = value;
+        _indicatingDoctor = null;
+        _radiologyTech = null;
         // A null record is rejected with InvalidDataException.
         if (_order is null)
         {

@@ -413,6 +413,30 @@ namespace Fenterix.Tests
             Assert.Equal(created, _orderManager.GetOrderModel(imported.Guid).CreationTimeStamp);
         }
 
+        /// <summary>
+        /// An order refreshed after another station changed its indicating doctor shows the new doctor.
+        /// </summary>
+        [Fact]
+        public async Task ARefreshedOrderShowsTheIndicatingDoctorStoredSince()
+        {
+            var patient = await CreatePatientAsync("Doctor-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            var descriptor = _descriptorManager.CreateMediaBaseDescriptorModel("IO.Bitewing-" + Guid.NewGuid().ToString("N"), MediaCategory.RasterImage,
+                MediaClassification.IntraoralXRayBitewing, true, true, null, null, null);
+            _descriptorManager.SaveMediaBaseDescriptorModel(descriptor);
+            var first = _layer.UserDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Ines", LastName = "First", IsActive = true, IsVisible = true, Roles = new[] { DoctorRole() } });
+            var second = _layer.UserDataService.Save(new UserDto { Guid = Guid.NewGuid(), FirstName = "Jonas", LastName = "Second", IsActive = true, IsVisible = true, Roles = new[] { DoctorRole() } });
+            var order = _orderManager.CreateOrderModel(patient, descriptor);
+            order.IndicatingDoctor = _layer.UserManager.GetUserModel(first.Guid);
+            _orderManager.SaveOrder(order);
+            var elsewhere = _orderManager.GetOrderModel(order.Guid);
+            elsewhere.IndicatingDoctor = _layer.UserManager.GetUserModel(second.Guid);
+            _orderManager.SaveOrder(elsewhere);
+
+            Assert.True(_orderManager.TryRefreshOrderInternal(order));
+
+            Assert.Equal(second.Guid, order.IndicatingDoctor.Guid);
+        }
+
         [Fact]
         public void TheUserManagerListsTheUsersWithTheirRolesAndTheActiveUsersOfARole()
         {
