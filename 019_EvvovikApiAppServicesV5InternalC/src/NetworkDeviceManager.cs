@@ -183,10 +183,9 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
                     RemoveOldDevices(networkDeviceModels, devices);
                     AddNewOrUpdateExistingDevices(networkDeviceModels, devices);
 
-                    // This query is lazy and reads the pre-sync snapshot, so models added in this
-                    // pass are not included. It is enumerated again by every consumer and by Count
-                    // below.
-                    var networkDeviceSettings = networkDeviceModels.Where(ndm => ndm.ShowInSettings).Select(ndm => ndm.ExtractSettingsInformation());
+                    // This list is read from the device manager after the sync, so models added in
+                    // this pass are included and removed ones are not.
+                    var networkDeviceSettings = _deviceManager.ExistingDeviceModels.OfType<NetworkDeviceModel>().Where(ndm => ndm.ShowInSettings).Select(ndm => ndm.ExtractSettingsInformation()).ToList();
 
                     // The key 5 tags the list as coming from the V5 interface.
                     DeviceRelatedEventRaiser.TriggerNetworkDeviceListChangedEvent(new KeyValuePair<int, IEnumerable<NetworkDeviceSettings>>(5, networkDeviceSettings));
@@ -205,7 +204,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
         /// <summary>
         /// Performs HTTP device retrieval on the device registration endpoint.
         /// </summary>
-        /// <returns>List of RegisteredDeviceInfos, or an empty list if no device was found or an error occurred.</returns>
+        /// <returns>List of RegisteredDeviceInfos, or an empty list if no device was found. Throws if an error occurred.</returns>
         private List<RegisteredDeviceInfo> GetServerDevices()
         {
             var client = new RestSharp.RestClient(new Uri(APPSERVICE_V5_BASE_URL + "/deviceRegistration"))
@@ -236,11 +235,11 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
                 }
 
                 _logger.Warn($"API call to retrieve devices returned with response status {response.ResponseStatus} but contained data in an unexpected format");
-                return new List<RegisteredDeviceInfo>();
+                throw new InvalidOperationException("Device list response contained data in an unexpected format");
             }
             
             _logger.Warn($"API call to retrieve devices returned with response status {response.ResponseStatus} and error message {response.ErrorMessage}");
-            return new List<RegisteredDeviceInfo>();
+            throw new InvalidOperationException($"Device list request failed with response status {response.ResponseStatus}");
         }
 
         private void AddNewOrUpdateExistingDevices(IReadOnlyCollection<NetworkDeviceModel> networkDeviceModels, IEnumerable<RegisteredDeviceInfo> serverDevices)
