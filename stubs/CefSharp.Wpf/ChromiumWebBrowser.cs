@@ -44,7 +44,7 @@ namespace CefSharp.Wpf
         public void Load(string url)
         {
             LoadingStateChanged?.Invoke(this, new LoadingStateChangedEventArgs(false));
-            LoadError?.Invoke(this, new LoadErrorEventArgs());
+            LoadError?.Invoke(this, new LoadErrorEventArgs(_browser.MainFrame, CefErrorCode.Failed));
         }
 
         /// <summary>
@@ -65,6 +65,8 @@ namespace CefSharp.Wpf
 
         private sealed class FrameWithoutEngine : IFrame
         {
+            public bool IsMain => true;
+
             public Task<JavascriptResponse> EvaluateScriptAsync(string script, TimeSpan? timeout = null)
             {
                 return Task.FromResult(new JavascriptResponse { Success = false, Message = "No browser engine in this build: the script was not run." });

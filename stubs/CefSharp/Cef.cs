@@ -72,6 +72,8 @@ namespace CefSharp
 
     public interface IFrame
     {
+        bool IsMain { get; }
+
         Task<JavascriptResponse> EvaluateScriptAsync(string script, TimeSpan? timeout = null);
     }
 
@@ -84,8 +86,23 @@ namespace CefSharp
         public object Result { get; set; }
     }
 
+    public enum CefErrorCode
+    {
+        Failed = -2,
+        Aborted = -3,
+    }
+
     public class LoadErrorEventArgs : EventArgs
     {
+        public LoadErrorEventArgs(IFrame frame, CefErrorCode errorCode)
+        {
+            Frame = frame;
+            ErrorCode = errorCode;
+        }
+
+        public IFrame Frame { get; }
+
+        public CefErrorCode ErrorCode { get; }
     }
 
     public class LoadingStateChangedEventArgs : EventArgs

@@ -96,6 +96,9 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule.WebView
 
         private void OnBrowserOnLoadError(object s, LoadErrorEventArgs e)
         {
+            if (e.ErrorCode == CefErrorCode.Aborted || !e.Frame.IsMain)
+                return;
+
             Dispatcher.Invoke(HandleLoadError);
         }
 
@@ -117,8 +120,10 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule.WebView
 
         private void PreventCopyPasteBubbleUp(KeyEventArgs e)
         {
-            // Throws if the browser is not yet created, since GetBrowser is not null-checked here.
-            var frame = Browser.GetBrowser().MainFrame;
+            // Does nothing if the browser is not yet created.
+            var frame = Browser.GetBrowser()?.MainFrame;
+            if (frame == null)
+                return;
             // Ctrl+V is marked handled only outside text inputs, so pasting into a field still
             // works and the keystroke does not reach the host.
             e.Handled = !frame.ActiveElementAcceptsTextInput();
@@ -131,7 +136,9 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule.WebView
             if (!e.Key.In(Key.Back, Key.Return))
                 return;
 
-            var frame = Browser.GetBrowser().MainFrame;
+            var frame = Browser.GetBrowser()?.MainFrame;
+            if (frame == null)
+                return;
             // Blocks the key outside text fields, where Backspace could navigate back and Return
             // could submit.
             e.Handled = !frame.ActiveElementAcceptsTextInput();           

@@ -49,7 +49,11 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule.WebView
             Browser.SetValue(ChromiumWebBrowser.CanGoForwardProperty, false);
             // Exposes ClientContextExtensions to page JavaScript under the name "sidexis4".
             Browser.RegisterJsObject("sidexis4", new ClientContextExtensions(loggerService), true);
-            Browser.LoadError += (s, e) => Dispatcher.Invoke(HandleLoadError);
+            Browser.LoadError += (s, e) =>
+            {
+                if (e.ErrorCode == CefErrorCode.Aborted || !e.Frame.IsMain) { return; }
+                Dispatcher.Invoke(HandleLoadError);
+            };
             // CefSharp raises these events off the UI thread. Dispatcher.Invoke is needed before
             // the dependency properties that drive the overlays can be set.
             Browser.LoadingStateChanged += (s, e) => Dispatcher.Invoke(() => HandleLoadingStateChanged(e));
@@ -61,7 +65,8 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule.WebView
             // input. They reach the page only while the user is editing text.
             if (!e.Key.In(Key.Back, Key.Return)) { return; }
 
-            var mainFrame = Browser.GetBrowser().MainFrame;
+            var mainFrame = Browser.GetBrowser()?.MainFrame;
+            if (mainFrame == null) { return; }
             e.Handled = !mainFrame.ActiveElementAcceptsTextInput();
         }
 

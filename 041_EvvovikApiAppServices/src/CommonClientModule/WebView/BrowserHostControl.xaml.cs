@@ -108,6 +108,9 @@ namespace Evvovik.Api.AppServices.CommonClientModule.WebView
 
     private void OnBrowserOnLoadError(object s, LoadErrorEventArgs e)
     {
+      if (e.ErrorCode == CefErrorCode.Aborted || !e.Frame.IsMain)
+        return;
+
       Dispatcher.Invoke(HandleLoadError);
     }
 
