@@ -70,8 +70,8 @@ namespace Evvovik.Api.AppServices.V5.Device.Backend
         /// entries.
         /// </summary>
         public IEnumerable<DeviceRegistrationDtoInternal> Devices => _devices.ToList();
-        public IEnumerable<V3DeviceRegistrationDtoInternal> V3Devices => _v3devices.ToList();
-        public IEnumerable<V4DeviceRegistrationDtoInternal> V4Devices => _v4devices.ToList();
+        public IEnumerable<V3DeviceRegistrationDtoInternal> V3Devices { get { lock (_v3devices) { return _v3devices.ToList(); } } }
+        public IEnumerable<V4DeviceRegistrationDtoInternal> V4Devices { get { lock (_v4devices) { return _v4devices.ToList(); } } }
 
         #endregion
 
@@ -128,13 +128,17 @@ namespace Evvovik.Api.AppServices.V5.Device.Backend
 
         public bool RemoveV3(string deviceUId)
         {
-            var device = _v3devices.SingleOrDefault(deviceRegistrationDtoInternal => deviceRegistrationDtoInternal.Uid == deviceUId);
-            if (device == null)
+            V3DeviceRegistrationDtoInternal device;
+            lock (_v3devices)
             {
-                return false;
-            }
+                device = _v3devices.SingleOrDefault(deviceRegistrationDtoInternal => deviceRegistrationDtoInternal.Uid == deviceUId);
+                if (device == null)
+                {
+                    return false;
+                }
 
-            _v3devices.Remove(device);
+                _v3devices.Remove(device);
+            }
             _devicePersistenceGateway.DeleteV3(device);
             // Raising the event makes the V3 list reload from storage after the delete, which also
             // refreshes other subscribers.
@@ -146,13 +150,17 @@ namespace Evvovik.Api.AppServices.V5.Device.Backend
 
         public bool RemoveV4(string deviceUId)
         {
-            var device = _v4devices.SingleOrDefault(deviceRegistrationDtoInternal => deviceRegistrationDtoInternal.Uid == deviceUId);
-            if (device == null)
+            V4DeviceRegistrationDtoInternal device;
+            lock (_v4devices)
             {
-                return false;
-            }
+                device = _v4devices.SingleOrDefault(deviceRegistrationDtoInternal => deviceRegistrationDtoInternal.Uid == deviceUId);
+                if (device == null)
+                {
+                    return false;
+                }
 
-            _v4devices.Remove(device);
+                _v4devices.Remove(device);
+            }
             _devicePersistenceGateway.DeleteV4(device);
             // Same as the V3 path: the V4 list reloads from storage after the delete.
             DeviceRelatedEventRaiser.TriggerV4DeviceListChangedEvent();
