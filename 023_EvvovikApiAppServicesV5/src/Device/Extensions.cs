@@ -169,7 +169,7 @@ namespace Evvovik.Api.AppServices.V5.Device
         {
             var bmpHeader = new byte[] { 0x42, 0x4D };
             var gifHeader = new byte[] { 0x47, 0x49, 0x46, 0x38 };
-            var jpgHeader = new byte[] { 0xFF, 0xD8, 0xFF, 0xE0 };
+            var jpgHeader = new byte[] { 0xFF, 0xD8, 0xFF };
             var pngHeader = new byte[] { 0x89, 0x50, 0x4E, 0x47 };
             // Only the little-endian TIFF header is recognised.
             var tifHeader = new byte[] { 0x49, 0x49, 0x2A, 0x00 };

@@ -45,7 +45,7 @@ namespace Evvovik.Api.AppServices.V3.Device
         {
             var bmp = new byte[] { 0x42, 0x4D };
             var gif = new byte[] { 0x47, 0x49, 0x46, 0x38 };
-            var jpeg = new byte[] { 0xFF, 0xD8, 0xFF, 0xE0 };
+            var jpeg = new byte[] { 0xFF, 0xD8, 0xFF };
             var png = new byte[] { 0x89, 0x50, 0x4E, 0x47 };
             var tif = new byte[] { 0x49, 0x49, 0x2A, 0x00 };
 
