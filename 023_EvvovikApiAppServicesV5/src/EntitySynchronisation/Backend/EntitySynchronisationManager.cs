@@ -423,7 +423,13 @@ namespace Evvovik.Api.AppServices.V5.EntitySynchronisation.Backend
                 {
                     lock (_notificationsLock)
                     {
-                        _bufferedNotifications[clientToNotify.Guid].Clear();
+                        var buffer = _bufferedNotifications[clientToNotify.Guid];
+                        var unsent = buffer.Latest().Where(n => !notifications.Contains(n)).ToList();
+                        buffer.Clear();
+                        foreach (var n in unsent)
+                        {
+                            buffer.Add(n);
+                        }
                     }
                 }
                 clientToNotify.RefreshAfterCallback(feedback?.Succeeded ?? false);
