@@ -2,6 +2,8 @@ using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Evvovik.Api.AppServices.V5.EntitySynchronisation.Backend;
 using System;
 using System.Linq;
+using System.Net;
+using System.Net.Http;
 using System.Threading.Tasks;
 using System.Web.Http;
 using VelnoLin.Fundamentals.Authentication;
@@ -74,11 +76,9 @@ namespace Evvovik.Api.AppServices.V5.EntitySynchronisation
 			}
 			catch (Exception ex)
 			{
-				BadRequest("Invalid Parameters");
 				_logger.Error("Error registering callback", ex);
+				throw new HttpResponseException(Request.CreateErrorResponse(HttpStatusCode.BadRequest, "Invalid Parameters"));
 			}
-
-			return null;
 		}
 
 		/// <summary>
@@ -123,10 +123,8 @@ namespace Evvovik.Api.AppServices.V5.EntitySynchronisation
 			catch (Exception ex)
 			{
 				_logger.Error("Error IsCallbackValid", ex);
-				InternalServerError();
+				throw new HttpResponseException(HttpStatusCode.InternalServerError);
 			}
-
-			return false;
 		}
 	}
 }
