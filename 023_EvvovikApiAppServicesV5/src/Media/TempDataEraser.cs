@@ -30,10 +30,13 @@ namespace Evvovik.Api.AppServices.V5.Media
             while (_isRunning)
             {
                 var now = DateTime.Now;
+                _tmpDirectory.Refresh();
                 if (_tmpDirectory.Exists)
                 {
                     if ((now - itemLastCheck).TotalMinutes > 10)
                     {
+                        try
+                        {
                         //delete single files
                         var filesToRemove = _tmpDirectory
                             .EnumerateDirectories()
@@ -54,6 +57,11 @@ namespace Evvovik.Api.AppServices.V5.Media
                             TryWithSilentLogOnError(dir.Delete, "Could not delete directory: " + dir.FullName);
                         }
 
+                        }
+                        catch (Exception ex)
+                        {
+                            _logger.Warn("Could not clean up temp directory: " + _tmpDirectory.FullName, ex);
+                        }
                         itemLastCheck = now;
                     }
                 }

@@ -35,10 +35,13 @@ namespace Evvovik.Api.AppServices.V2.Media
             {
                 var now = DateTime.Now;
 
+                _tmpDirectory.Refresh();
                 if (_tmpDirectory.Exists)
                 {
                     if ((now - lastEraseTime).TotalMinutes > EraseIntervalMin)
                     {
+                        try
+                        {
                         // Only files one level down, inside subdirectories, are checked; files
                         // directly in the temp directory are never deleted. A file expires when it
                         // was last written more than one hour before this pass.
@@ -61,6 +64,11 @@ namespace Evvovik.Api.AppServices.V2.Media
                             TryAndSwallow(directory.Delete, "Could not delete directory: " + directory.FullName);
                         }
 
+                        }
+                        catch (Exception ex)
+                        {
+                            _logger.Warn("Could not clean up temp directory: " + _tmpDirectory.FullName, ex);
+                        }
                         lastEraseTime = now;
                     }
                 }
