@@ -279,9 +279,9 @@ namespace Evvovik.Api.AppServices.V5.Media
             var container = mediaSummaryContainers.OfType<IComputedRasterImageContainer>().Single(computedRasterImageContainer =>
                 computedRasterImageContainer.RasterImage.Guid == newRasterImageModel.Guid);
 
-            // This assumes the scan's root has a patient. A scan stored under a path only has no
-            // patient, and reading Patient.Guid there throws.
-            return Ok(new RasterImageAcquiredInfo { PatientInfo = _patientConverter.ToAppServiceDto(_patientDataService.GetByGuid(scanModel.RootNode.Patient.Guid), Request), RasterImageSummary = ToMediaInfo(scanModel.RootNode.Patient.Guid, container), ScanGuid = container.TryGetScan().Guid });
+            // A scan stored under a path only has no patient; the patient info is then null.
+            var patientGuid = scanModel.RootNode.Patient?.Guid;
+            return Ok(new RasterImageAcquiredInfo { PatientInfo = patientGuid == null ? null : _patientConverter.ToAppServiceDto(_patientDataService.GetByGuid(patientGuid.Value), Request), RasterImageSummary = ToMediaInfo(patientGuid, container), ScanGuid = container.TryGetScan().Guid });
         }
         [HttpPost]
         [Route("media/volume")]

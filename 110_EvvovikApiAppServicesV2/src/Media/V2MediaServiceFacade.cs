@@ -508,10 +508,12 @@ namespace Evvovik.Api.AppServices.V2.Media
                 .OfType<IComputedRasterImageContainer>()
                 .Single(it => it.RasterImage.Guid == newRasterImageModel.Guid);
 
+            // A scan stored under a path only has no patient; the patient info is then null.
+            var patientGuid = loadedTree.RootNode.Patient?.Guid;
             return Ok(new RasterImageAcquiredInfo
             {
-                PatientInfo = _patientConverter.ToAppServiceDto(_patientDataService.GetByGuid(loadedTree.RootNode.Patient.Guid), Request),
-                RasterImageSummary = ToMediaInfo(loadedTree.RootNode.Patient.Guid, rasterImageContainer),
+                PatientInfo = patientGuid == null ? null : _patientConverter.ToAppServiceDto(_patientDataService.GetByGuid(patientGuid.Value), Request),
+                RasterImageSummary = ToMediaInfo(patientGuid, rasterImageContainer),
                 ScanGuid = rasterImageContainer.TryGetScan().Guid
             });
         }

@@ -312,10 +312,12 @@ namespace Evvovik.Api.AppServices.V3.Media
                         computedRasterImageContainer => computedRasterImageContainer.RasterImage.Guid == newRasterImageModel.Guid
                     );
 
+            // A scan stored under a path only has no patient; the patient info is then null.
+            var patientGuid = scanModel.RootNode.Patient?.Guid;
             return this.Ok(new RasterImageAcquiredInfo
             {
-                PatientInfo = _patientConverter.ToAppServiceDto(_patientDataService.GetByGuid(scanModel.RootNode.Patient.Guid), Request),
-                RasterImageSummary = ToMediaInfo(scanModel.RootNode.Patient.Guid, container),
+                PatientInfo = patientGuid == null ? null : _patientConverter.ToAppServiceDto(_patientDataService.GetByGuid(patientGuid.Value), Request),
+                RasterImageSummary = ToMediaInfo(patientGuid, container),
                 ScanGuid = ((IRasterImageContainer) container).TryGetScan().Guid
             });
         }
