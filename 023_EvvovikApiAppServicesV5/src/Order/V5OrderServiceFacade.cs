@@ -157,9 +157,11 @@ namespace Evvovik.Api.AppServices.V5.Order
                 }
             }
 
-            // Execution mode is always overwritten, even when the client did not intend to change
-            // it.
-            order.ExecutionMode = orderUpdateInfo.ExecutionMode.ToFenterix();
+            // Execution mode is only overwritten when the client supplies one.
+            if (orderUpdateInfo.ExecutionMode != null)
+            {
+                order.ExecutionMode = orderUpdateInfo.ExecutionMode.ToFenterix();
+            }
 
             // A non-null region list replaces all regions. An empty list clears them.
             if (orderUpdateInfo.AnatomicRegions != null)
