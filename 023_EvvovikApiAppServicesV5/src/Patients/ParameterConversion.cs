@@ -42,7 +42,7 @@ namespace Evvovik.Api.AppServices.V5.Patients
                 throw new ArgumentException("Lower limit can't be higher than upper limit");
             }
 
-            return tmpValue >= lowerLimit || !(tmpValue > upperLimit);
+            return tmpValue >= lowerLimit && !(tmpValue > upperLimit);
         }
     }
 }
