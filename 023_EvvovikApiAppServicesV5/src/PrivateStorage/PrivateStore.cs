@@ -26,6 +26,7 @@ namespace Evvovik.Api.AppServices.V5.PrivateStorage
         public Stream TryLoad(string relativePath)
         {
             AssertRelativePathIsInCorrectFormat(relativePath);
+            AssertPathIsInsideRoot(relativePath);
             if (!File.Exists(GetFullPath(relativePath)))
             {
                 return null;
@@ -36,6 +37,7 @@ namespace Evvovik.Api.AppServices.V5.PrivateStorage
         public async Task Save(string relativePath, Stream stream = null)
         {
             AssertRelativePathIsInCorrectFormat(relativePath);
+            AssertPathIsInsideRoot(relativePath);
 
             if (stream == null)
             {
@@ -50,6 +52,7 @@ namespace Evvovik.Api.AppServices.V5.PrivateStorage
         public void Delete(string relativePath)
         {
             AssertRelativePathIsInCorrectFormat(relativePath);
+            AssertPathIsInsideRoot(relativePath);
             var fullPath = GetFullPath(relativePath);
             if (File.Exists(fullPath))
             {
