@@ -588,6 +588,26 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The V2 client stores a file in the private storage again and again, each time over its own request, and reads
+        /// the last content back.
+        /// </summary>
+        [Fact]
+        public void TheV2ClientStoresAFileInThePrivateStorageAgainAndAgain()
+        {
+            var storage = new Evvovik.Api.AppServices.V2.Client.ServiceFacade(new Evvovik.Api.AppServices.V2.Client.AddressHelper(_server.AppServices.TrimEnd('/'))).PrivateStorage;
+            var ns = "ns" + Guid.NewGuid().ToString("N");
+            for (var i = 0; i < 4; i++)
+            {
+                storage.Save(ns, "a.txt", new MemoryStream(System.Text.Encoding.UTF8.GetBytes("stored " + i)));
+            }
+
+            using (var reader = new StreamReader(storage.Get(ns, "a.txt")))
+            {
+                Assert.Equal("stored 3", reader.ReadToEnd());
+            }
+        }
+
+        /// <summary>
         /// A network device registered over V3's route without an image gets the network device icon, served at the icon
         /// address of its listing; an unknown device has no icon.
         /// </summary>

@@ -86,8 +86,8 @@ namespace Evvovik.Api.Common.Client
         /// <param name="paramName"></param>
         public static void UploadStream(string url, Stream inputStream, string method, object urlEncodedParams = null, string paramName = null)
         {
-            // as we are not interested in the response in this case, the return value is ignored
-            UploadStream(WebRequest.CreateHttp(GetCompleteUrl(url, urlEncodedParams, paramName)), inputStream, method);
+            // as we are not interested in the response in this case, the returned response is closed right away
+            UploadStream(WebRequest.CreateHttp(GetCompleteUrl(url, urlEncodedParams, paramName)), inputStream, method).Close();
         }
 
         public static Stream TryDownloadStream(string url)
@@ -138,7 +138,7 @@ namespace Evvovik.Api.Common.Client
                 {
                     rootType = rootType.GetElementType();
                 }
-                if (!HasOnlyTypeNamesFrom(JToken.Parse(responseString), rootType.Assembly))
+                if (rootType.Assembly == typeof(object).Assembly || !HasOnlyTypeNamesFrom(JToken.Parse(responseString), rootType.Assembly))
                 {
                     throw;
                 }
