@@ -230,8 +230,8 @@ namespace Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon
             return string.Equals(_tokenType, other._tokenType);
         }
         /// <summary>
-        /// This is an overload taking an argument, not an override of object.GetHashCode, so hashed
-        /// collections still use reference hashing and ignore Equals(TokenType).
+        /// This is an overload taking an argument, not an override of object.GetHashCode; hashed
+        /// collections use the parameterless override below.
         /// </summary>
         public int GetHashCode(Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.TokenType obj)
         {
@@ -242,6 +242,14 @@ namespace Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon
                 return 0;
             }
             return obj._tokenType.GetHashCode();
+        }
+        public override bool Equals(object obj)
+        {
+            return Equals(obj as Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon.TokenType);
+        }
+        public override int GetHashCode()
+        {
+            return _tokenType.GetHashCode();
         }
         public override string ToString()
         {
