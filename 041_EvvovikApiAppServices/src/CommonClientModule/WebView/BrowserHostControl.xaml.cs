@@ -134,7 +134,11 @@ namespace Evvovik.Api.AppServices.CommonClientModule.WebView
 
     private void PreventCopyPasteBubbleUp(KeyEventArgs e)
     {
-      var mainFrame = Browser.GetBrowser().MainFrame;
+      var mainFrame = Browser.GetBrowser()?.MainFrame;
+      if (mainFrame == null)
+      {
+        return;
+      }
 
       e.Handled = !BrowserHostControlHelpers.ActiveElementAcceptsTextInput(mainFrame);
     }
@@ -146,7 +150,12 @@ namespace Evvovik.Api.AppServices.CommonClientModule.WebView
         return;
       }
 
-      var mainFrame = Browser.GetBrowser().MainFrame;
+      var mainFrame = Browser.GetBrowser()?.MainFrame;
+      if (mainFrame == null)
+      {
+        return;
+      }
+
       e.Handled = !BrowserHostControlHelpers.ActiveElementAcceptsTextInput(mainFrame);
     }
 
