@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -82,11 +83,38 @@ namespace SIDEXISNG
         {
             try
             {
-                var localPrintServer = new LocalPrintServer();
-
                 // Local printers come first and the stored DICOM nodes follow. A printer is
                 // flagged as default by comparing its queue name.
-                var localPrinters = localPrintServer.GetPrintQueues().Select(pq => BuildPrinterFromQueue(pq, localPrintServer.DefaultPrintQueue.Name)).ToList();
+                var localPrinters = new List<Printer>();
+                try
+                {
+                    var localPrintServer = new LocalPrintServer();
+                    string defaultQueueName = null;
+                    try
+                    {
+                        defaultQueueName = localPrintServer.DefaultPrintQueue?.Name;
+                    }
+                    catch (Exception e)
+                    {
+                        _logger.Warn("No default printer available.", e);
+                    }
+
+                    foreach (var pq in localPrintServer.GetPrintQueues())
+                    {
+                        try
+                        {
+                            localPrinters.Add(BuildPrinterFromQueue(pq, defaultQueueName));
+                        }
+                        catch (Exception e)
+                        {
+                            _logger.Warn("A local printer could not be read.", e);
+                        }
+                    }
+                }
+                catch (Exception e)
+                {
+                    _logger.Warn("Printing service seems to be unavailable. Using AvailablePrinters with limited functionality.", e);
+                }
 
                 Printer[] printerNodes = localPrinters.Concat(_dicomNodesCache).ToArray();
 
@@ -116,11 +144,23 @@ namespace SIDEXISNG
         /// <param name="inputXml">The Printer Xml.</param>
         public void SetPrinterXML(string inputXml)
         {
-            // FileMode.Create truncates the file before the input is parsed. If inputXml cannot be
-            // deserialized, the exception propagates and the cache keeps its previous nodes.
+            // The input is parsed before the file is opened. If inputXml cannot be
+            // deserialized, the exception propagates and the file and cache keep their previous nodes.
+            Printer[] filteredNodes = null;
+            if (!string.IsNullOrEmpty(inputXml))
+            {
+                using (var reader = new StringReader(inputXml))
+                {
+                    var readNodes = (Printer[])_serializer.Deserialize(reader);
+                    // Only nodes whose PrinterClass is exactly "DICOM" are stored. Local printers
+                    // are rebuilt from the print server on each GetPrinterXML call.
+                    filteredNodes = readNodes.Where(it => it.PrinterClass == "DICOM").ToArray();
+                }
+            }
+
             using (var writer = File.Open(_dicomFile, FileMode.Create))
             {
-                if (string.IsNullOrEmpty(inputXml))
+                if (filteredNodes == null)
                 {
                     // Null or empty input writes an empty list to the file but leaves the cache
                     // unchanged.
@@ -128,15 +168,8 @@ namespace SIDEXISNG
                     return;
                 }
 
-                using (var reader = new StringReader(inputXml))
-                {
-                    var readNodes = (Printer[])_serializer.Deserialize(reader);
-                    // Only nodes whose PrinterClass is exactly "DICOM" are stored. Local printers
-                    // are rebuilt from the print server on each GetPrinterXML call.
-                    var filteredNodes = readNodes.Where(it => it.PrinterClass == "DICOM").ToArray();
-                    _serializer.Serialize(writer, filteredNodes, _xmlNamespaces);
-                    _dicomNodesCache = filteredNodes;
-                }
+                _serializer.Serialize(writer, filteredNodes, _xmlNamespaces);
+                _dicomNodesCache = filteredNodes;
             }
         }
 
@@ -163,7 +196,7 @@ namespace SIDEXISNG
                 Kind = "0",
                 PrintableArea = new PrintableArea()
                 {
-                    Location = new Point(ExtractSize(pageImageableArea.OriginHeight), ExtractSize(pageImageableArea.OriginWidth))
+                    Location = new Point(ExtractSize(pageImageableArea.OriginWidth), ExtractSize(pageImageableArea.OriginHeight))
                 }
             };
             return paperSize;
