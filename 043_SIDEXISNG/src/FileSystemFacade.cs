@@ -60,14 +60,14 @@ namespace SIDEXISNG {
                 return pluginClsidPath;
             }
 
-            if (Directory.Exists(pluginPath)) {
+            if (Directory.Exists(pluginPath) && File.Exists(Path.Combine(pluginPath, "ident.ini"))) {
                 var iniFile = Path.Combine(pluginPath, "ident.ini");
-                // A requestedName folder without ident.ini throws ArgumentException here; the
+                // A requestedName folder without ident.ini is not accepted; the
                 // Clsid comparison is case-sensitive.
                 using (var stream = new FilePath(iniFile).VerifyReadableStream()) {
                     var actualClsid = stream.LoadIniDocument()
                         .ReadSingleValue("Identification", "Clsid");
-                    if (actualClsid.Equals(clsid)) {
+                    if (clsid.Equals(actualClsid)) {
                         return pluginPath;
                     }
                 }
