@@ -276,9 +276,9 @@ namespace SIDEXISNG.OptMan.SpecialNames
                     externalManufacturerProfile = GetValueFromKey(keyValuePair, "ExternalManufacturerProfile", externalManufacturerProfile);
                 }
 
-                // Enum.Parse ignores case but throws for an empty DICOMDIR or an unknown name, and
-                // the catch below then drops this partner. An unusable ReceiveVolume falls back to
-                // AsExternalRecord.
+                // An empty DICOMDIR gives the enum's default value. Enum.Parse ignores case but
+                // throws for an unknown name, and the catch below then drops this partner. An
+                // unusable ReceiveVolume falls back to AsExternalRecord.
                 var outputItem = new OrderProductionConfigurationItem
                 {
                     IsAccounting = isAccounting.Equals("1"),
@@ -294,7 +294,9 @@ namespace SIDEXISNG.OptMan.SpecialNames
                     WindowClassName = windowClassName,
                     IntegratePatientNameInImageFileName = integratePatientNameInImageFileName.Equals("1"),
 
-                    Slida3DExportFileFormatOption = (Slida3DExportFileFormatOption)Enum.Parse(typeof(Slida3DExportFileFormatOption), dicomDir, true),
+                    Slida3DExportFileFormatOption = dicomDir.IsNullOrEmpty()
+                                                        ? default(Slida3DExportFileFormatOption)
+                                                        : (Slida3DExportFileFormatOption)Enum.Parse(typeof(Slida3DExportFileFormatOption), dicomDir, true),
 
                     ExportFileFormatFacescanObj = faceScanXGAfterParsing.Equals("1"),
 
