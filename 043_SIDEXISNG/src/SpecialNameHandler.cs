@@ -207,8 +207,8 @@ namespace SIDEXISNG
                     }
                     var xpathFragment = keyPath.Substring(filename.Length + 1).TrimStart(new[] { '/' });
                     var xmlDocument = new System.Xml.XmlDocument();
-                    // Failures loading, writing or saving XML are logged and swallowed, so
-                    // SetOption still reports success for them.
+                    // Failures loading, writing or saving XML are logged and rethrown, so
+                    // SetOption reports an error for them.
                     try
                     {
                         this._logger.Debug("Attempt to load xml document...");
@@ -228,6 +228,7 @@ namespace SIDEXISNG
                     catch (Exception e)
                     {
                         _logger.Info("Failed to access xml document!", e);
+                        throw;
                     }
                     finally
                     {

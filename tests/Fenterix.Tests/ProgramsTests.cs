@@ -191,6 +191,25 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The options manager answers an error, not success, for an option of an xml file that it could not write, here
+        /// because the file is missing.
+        /// </summary>
+        [Fact]
+        public void TheOptionsManagerAnswersAnErrorForAnXmlOptionThatItCouldNotWrite()
+        {
+            var loggerService = LoggerService.GetInstance();
+            _ = MediaLayerTests.MediaShareFolder.Value;
+            var container = new FenterixContainer(new UnityContainer());
+            container.Register<IMediaShare, MediaShare>();
+            var repository = new SpecialNameRepository(new MediaShareResolver(container), null, null, null, loggerService, null);
+            var fileSystemFacade = new FileSystemFacade(repository);
+            var specialNameHandler = new SpecialNameHandler(fileSystemFacade, loggerService, repository, new PrinterFactory(loggerService), new SpecialActionRepository(fileSystemFacade, null, loggerService));
+            IOptionsManager optionsManager = new OptionsManager(fileSystemFacade, specialNameHandler, loggerService);
+
+            Assert.Equal(-1, optionsManager.SetOption("missing-" + Guid.NewGuid().ToString("N") + ".xml/CONFIG/SLIDA/PATH", "E:\\Slida"));
+        }
+
+        /// <summary>
         /// The options manager's start (043), under its own App.config: its configurations build the COM server that it
         /// runs (Windows' COM, not run here), down to the options manager's class factory and the notification managers
         /// that the essential configuration's lock manager takes.
