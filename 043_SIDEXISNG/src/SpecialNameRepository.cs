@@ -194,7 +194,7 @@ namespace SIDEXISNG {
 
         public string SiteCurrent {
             // The setter discards the value.
-            get { return ChangeBadChar(_siteManager.LoadConfiguration().Name); }
+            get { return ChangeBadChar(_siteManager.LoadConfiguration()?.Name ?? string.Empty); }
             set { }
         }
 
