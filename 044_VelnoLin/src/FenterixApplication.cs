@@ -89,7 +89,7 @@ namespace VelnoLin
 
             // Bootstrapper is only set by the constructor taking one, so the parameterless
             // constructor leaves it null here.
-            Bootstrapper.Run();
+            Bootstrapper?.Run();
 
             _logger.Debug("-> OnStartup(withArgs).fenterixModuleInitializer");
         }
@@ -111,7 +111,9 @@ namespace VelnoLin
             // when services and the container are torn down.
             Shutdown();
 
-            Bootstrapper.Shutdown();
+            Bootstrapper?.Shutdown();
+
+            base.OnExit(e);
         }
 
         /// <summary>
