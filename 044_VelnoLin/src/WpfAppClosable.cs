@@ -130,6 +130,8 @@ namespace VelnoLin
 				return;
 
 			var mainWindow = Application.Current.MainWindow;
+			if (mainWindow == null)
+				return;
 			var windowHandle = new WindowInteropHelper(mainWindow).Handle;
 			var systemMenu = GetSystemMenu(windowHandle, false);
 
