@@ -15,8 +15,7 @@ namespace VelnoLin.Api.DeviceService.V2.Client
 
             BuildPropertiesList(url, parameterName, elements);
 
-            return "?" + elements.Select(element => element.Item1 + "=" + HttpUtility.UrlEncode(element.Item2))
-                .Aggregate((curr, next) => curr + "&" + next);
+            return "?" + string.Join("&", elements.Select(element => element.Item1 + "=" + HttpUtility.UrlEncode(element.Item2)));
         }
 
         private static void BuildPropertiesList(this object instance, object parameterName, ICollection<Tuple<string, string>> elements)
@@ -63,6 +62,10 @@ namespace VelnoLin.Api.DeviceService.V2.Client
                     else if (value.GetType().IsEnum)
                     {
                         elements.Add(Tuple.Create(name, Enum.GetName(value.GetType(), value)));
+                    }
+                    else if (value is long || value is decimal || value is Guid)
+                    {
+                        elements.Add(Tuple.Create(name, ((IFormattable)value).ToString(null, System.Globalization.CultureInfo.InvariantCulture)));
                     }
                     else
                     {

@@ -14,7 +14,7 @@ namespace Evvovik.Api.Common.Client
         {
             var elements = new List<Tuple<string, string>>();
             BuildPropertiesList(urlEncodedParams, parameterName, elements);
-            return "?" + elements.Select(paramPair => paramPair.Item1 + "=" + HttpUtility.UrlEncode(paramPair.Item2)).Aggregate((curr, next) => curr + "&" + next);
+            return "?" + string.Join("&", elements.Select(paramPair => paramPair.Item1 + "=" + HttpUtility.UrlEncode(paramPair.Item2)));
         }
 
         private static void BuildPropertiesList(this object urlEncodedParams, string parameterName, ICollection<Tuple<string, string>> elements)
@@ -75,6 +75,12 @@ namespace Evvovik.Api.Common.Client
                 if (propertyValue.GetType().IsEnum)
                 {
                     elements.Add(Tuple.Create(newParameterName, Enum.GetName(propertyValue.GetType(), propertyValue)));
+                    continue;
+                }
+
+                if (propertyValue is long || propertyValue is decimal || propertyValue is Guid)
+                {
+                    elements.Add(Tuple.Create(newParameterName, ((IFormattable)propertyValue).ToString(null, CultureInfo.InvariantCulture)));
                     continue;
                 }
 
