@@ -64,7 +64,7 @@ namespace VelnoLin.Api.DeviceService.V2.Client
         {
             var completeUrl = GetCompleteUrl(url, urlEncodedParams, paramName);
 
-            UploadStream(WebRequest.CreateHttp(completeUrl), inputStream, method);
+            UploadStream(WebRequest.CreateHttp(completeUrl), inputStream, method).Close();
         }
 
         public static Stream TryDownloadStream(object url)
@@ -135,12 +135,14 @@ namespace VelnoLin.Api.DeviceService.V2.Client
             }
             catch (JsonSerializationException)
             {
+                // Type names are read only into the expected type T, so each named type must fit
+                // the type declared where it stands, e.g. a kind of the abstract QualityCheckInfo.
                 var settings = new JsonSerializerSettings
                 {
                     TypeNameHandling = TypeNameHandling.All
                 };
 
-                return (T)JsonConvert.DeserializeObject((string)responseString, settings);
+                return JsonConvert.DeserializeObject<T>((string)responseString, settings);
             }
         }
 
