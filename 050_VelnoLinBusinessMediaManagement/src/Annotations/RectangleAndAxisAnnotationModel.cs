@@ -90,7 +90,9 @@ namespace VelnoLin.Business.MediaManagement.Annotations
         {
             // Returning early means repeated calls with the same state do not reassign Thickness
             // and Color or raise their change notifications again.
-            if (highlight == _rectangleHighlighted) return;
+            if (highlight == _rectangleHighlighted
+                && Color == (highlight ? HighlightedRectangleColor : DefaultRectangleColor)
+                && Thickness == (highlight ? 2.5 : 1)) return;
 
             _rectangleHighlighted = highlight;
 
