@@ -6,10 +6,14 @@ using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Threading;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
+using VelnoLin.Business.MediaManagement.Locking;
+using VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hierarchical;
 using VelnoLin.Services.LockingService.Client;
 using VelnoLin.Services.LockingService.Contracts.Client;
 using VelnoLin.Services.LockingService.Contracts.Service;
 using VelnoLin.Services.LockingService.Service;
+using VelnoLin.Tools.Extensions.Logging;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -82,6 +86,33 @@ namespace Fenterix.Tests
                 Assert.Empty(lockManager.LockResource(free, taken));
                 Assert.Equal(new[] { taken }, lockManager.GetLocks(LockQuery.All).Select(acquiredLock => acquiredLock.ResourceGuid));
                 Assert.Throws<LockException>(() => lockManager.InvokeInSafeLock(free, () => { }));
+            }
+            finally
+            {
+                lockManager.Dispose();
+            }
+        }
+
+        /// <summary>
+        /// The media lock helper locks several media tree by tree; where a later medium is held by another station, the
+        /// call fails and the media that it had already locked are let go.
+        /// </summary>
+        [Fact]
+        public void AMediaLockThatFailsOnALaterMediumKeepsNoneOfTheEarlierOnes()
+        {
+            var facade = new LockingServiceFacade(new LockingServiceLogic(TimeSpan.FromMinutes(1)));
+            var lockManager = new LockManager(facade);
+            try
+            {
+                var free = Guid.NewGuid();
+                var taken = Guid.NewGuid();
+                facade.AcquireSafe("other", new[] { taken.ToString("D") }, "other station", false);
+                var helper = new StandardMediaLockHelper(lockManager, LoggerService.GetInstance(), null, null);
+                var trees = new IMediaSummary[] { new MediaManagementTests.Summary(free, free, null), new MediaManagementTests.Summary(taken, taken, null) }
+                    .BuildTree().OrderBy(tree => tree.MediaSummary.Guid == taken);
+
+                Assert.False(helper.TryLockMedia(trees).WasSuccessful);
+                Assert.Equal(new[] { taken }, lockManager.GetLocks(LockQuery.All).Select(acquiredLock => acquiredLock.ResourceGuid));
             }
             finally
             {

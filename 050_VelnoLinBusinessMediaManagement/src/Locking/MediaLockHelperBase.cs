@@ -96,8 +96,8 @@ namespace VelnoLin.Business.MediaManagement.Locking
         {
             var privateLeases = new List<MediaLockHelperLease>();
 
-            // If a later node fails, the leases of earlier nodes in privateLeases are neither
-            // registered nor released, so they stay held.
+            // If a later node fails, the leases of earlier nodes in privateLeases are released
+            // before returning, without being registered.
             foreach (var treeNode in treeNodes.ToList())
             {
                 List<ILockLease> lockResults;
@@ -112,6 +112,7 @@ namespace VelnoLin.Business.MediaManagement.Locking
                     if (_lockManager.GetLocks(LockQuery.All).Where(it2 => mediaIds.Contains(it2.ResourceGuid)).Any(it2 => it2.AcquisitionMode == AcquisitionMode.Safe))
                     {
                         OnForceLockoutFailed();
+                        DisposeLeases(privateLeases, privateLeases.SelectMany(it => it.AbandonLeaseControl()).ToList());
                         return AggregatedMediaLockHelperLease.Failed();
                     }
 
@@ -129,6 +130,7 @@ namespace VelnoLin.Business.MediaManagement.Locking
                 // An empty result counts as failure for the whole call.
                 if (!lockResults.Any())
                 {
+                    DisposeLeases(privateLeases, privateLeases.SelectMany(it => it.AbandonLeaseControl()).ToList());
                     return AggregatedMediaLockHelperLease.Failed();
                 }
 
