@@ -82,6 +82,11 @@ public class MeshModel : MediaBaseModel, IMeshModel
 
     private Rect3D CalculateMeshExtent()
     {
+        if (Vertices.Count == 0)
+        {
+            return Rect3D.Empty;
+        }
+
         var minX = double.MaxValue;
         var minY = double.MaxValue;
         var minZ = double.MaxValue;
@@ -99,8 +104,7 @@ public class MeshModel : MediaBaseModel, IMeshModel
             maxZ = Math.Max(maxZ, vertex.Z);
         }
 
-        // With no vertices, the loop never runs, so this gives MaxValue as the origin and a
-        // negative size, not Rect3D.Empty.
+        // With no vertices, Rect3D.Empty has already been returned above.
         return new Rect3D(minX, minY, minZ, maxX - minX, maxY - minY, maxZ - minZ);
     }
 
