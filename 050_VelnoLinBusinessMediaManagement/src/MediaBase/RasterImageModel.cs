@@ -221,7 +221,7 @@ public sealed class RasterImageModel : MediaBaseModel, IRasterImageModel, IRaste
 
     private void ValidateOrFixLut(IAcquisitionInfo acquisitionInfo)
     {
-        var lut = acquisitionInfo.MediaFrameConfiguration.LUT;
+        var lut = acquisitionInfo?.MediaFrameConfiguration?.LUT;
 
         if (lut is null)
         {
