@@ -94,7 +94,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
         /// </summary>
         public VolumeHeader? Header
         {
-            get { return _volumeHeader.Value; }
+            get { return _volumeHeader; }
         }
 
         public int ChunkCount
@@ -584,7 +584,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
         private static ValueWithFallback<Pose3D> ComputeVolumePoseRelativeToDevice(IAcquisitionInfo acquisitionInfo, VolumeHeader volumeHeader)
         {
             // Without an origin the neutral pose is returned and flagged as a fallback value.
-            if (acquisitionInfo.VolumeSpecific?.SpatialInformation.Origin == null)
+            if (acquisitionInfo?.VolumeSpecific?.SpatialInformation.Origin == null)
             {
                 return new ValueWithFallback<Pose3D>(Pose3D.Neutral, isFallbackValue: true);
             }
