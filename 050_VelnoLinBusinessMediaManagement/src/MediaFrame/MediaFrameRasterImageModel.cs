@@ -431,9 +431,9 @@ public partial class MediaFrameRasterImageModel :
 	public override void OnClosed()
 	{
 		DataFilter = null;
-		// ImageSource is disposed here, after the data filter reference is dropped. OnClosed
-		// expects an image source to be present.
-		ImageSource.Dispose();
+		// ImageSource is disposed here, after the data filter reference is dropped, when one is
+		// present.
+		ImageSource?.Dispose();
 		base.OnClosed();
 	}
 
@@ -718,7 +718,7 @@ public partial class MediaFrameRasterImageModel :
 		lock (Lock)
 			localImageSource = _imageSource;
 
-		if (localImageSource.GetOriginalImageSource() is IDDAwareRasterImageSource ddAwareRasterImageSource)
+		if (localImageSource?.GetOriginalImageSource() is IDDAwareRasterImageSource ddAwareRasterImageSource)
 		{
 			action(ddAwareRasterImageSource);
 		}
