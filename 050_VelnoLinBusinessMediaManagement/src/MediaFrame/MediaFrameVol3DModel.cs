@@ -496,7 +496,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
             // A CAD/CAM case takes precedence; the single surface mesh is costed only when the
             // root holds no case. Each mesh is counted both for loading and for display.
-            if (meshes != null)
+            if (TryRetrieveCadCamCaseFromMediaRoot(media) != null)
             {
                 foreach (var mesh in meshes)
                 {
