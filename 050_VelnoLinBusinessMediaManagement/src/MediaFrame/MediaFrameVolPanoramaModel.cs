@@ -201,7 +201,9 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
                 {
                     // Recentres on the midpoint of the effective spline, parameter 0.5, when the
                     // focus has left the extent.
-                    SetPosition(_effectiveSplineCalculator.CalculateEffectiveSpline().EffectiveSpline.GetPoint(0.5));
+                    var effectiveSpline = _effectiveSplineCalculator.CalculateEffectiveSpline();
+                    if (effectiveSpline != null)
+                        SetPosition(effectiveSpline.EffectiveSpline.GetPoint(0.5));
                 }
                 Zoom = AdaptationHelper.CalculateZoomToShowEntireROIFixed(Roi, Resolution,
                     new Size(Width, Height), Radius);
