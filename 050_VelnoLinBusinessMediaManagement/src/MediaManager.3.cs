@@ -138,8 +138,8 @@ namespace VelnoLin.Business.MediaManagement
 
             try
             {
-                // Requests a Read lock for every distinct Guid in the loaded tree.
-                var lockRequests = guidsToLock.Select(x => new LockRequest(x, LockLevel.Read));
+                // Requests a Write lock for every distinct Guid in the loaded tree.
+                var lockRequests = guidsToLock.Select(x => new LockRequest(x, LockLevel.Write));
                 using (_locker.Acquire(lockRequests))
                 {
                     mediaLoadedProcessor.OnMediaLoaded(mediaBaseModelRoot);
