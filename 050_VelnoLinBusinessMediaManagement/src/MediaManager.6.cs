@@ -38,10 +38,10 @@ namespace VelnoLin.Business.MediaManagement
         /// </summary>
         public async Task OnMediaAnatomicRegionChanged(object sender, AnatomicRegionChangedEventArgs e)
         {
+            // The lookup runs under its own token, which it ends itself; the finally below ends
+            // only taskToken.
+            var mediaModel = await GetCachedMediaAsync(e.MediaGuid, GetTaskToken());
             var taskToken = GetTaskToken();
-            // The lookup ends taskToken before the try below, so the finally ends the same token a
-            // second time.
-            var mediaModel = await GetCachedMediaAsync(e.MediaGuid, taskToken);
 
             try
             {
@@ -91,29 +91,25 @@ namespace VelnoLin.Business.MediaManagement
             var progressStateMachine = GetNotificationProgressStateMachine(taskToken);
             progressStateMachine.AdvanceToStep(-1);
 
-            // GetAllMediaAsync returns null when no media are stored, and the foreach below does
-            // not guard against that.
+            // GetAllMediaAsync returns null when no media are stored; there is nothing to refresh
+            // then. It ends taskToken on each of its returns, so the token is not ended again here.
             var models = await GetAllMediaAsync(taskToken);
 
-            try
+            if (models is null)
+                return;
+
+            foreach (var model in models)
             {
-                foreach (var model in models)
+                try
                 {
-                    try
-                    {
-                        model.RefreshFindingRelatedData();
-                    }
-                    catch (Exception ex)
-                    {
-                        await NotifyIfPopupableException(ex);
-                        Logger?.ErrorMultiline(new[] { "Could not load media", model.LogicalName, model.Key.ToString() }, ex);
-                        _cachingStrategy.Remove(model);
-                    }
+                    model.RefreshFindingRelatedData();
                 }
-            }
-            finally
-            {
-                _operationalTaskToken.EndTask(taskToken.Value);
+                catch (Exception ex)
+                {
+                    await NotifyIfPopupableException(ex);
+                    Logger?.ErrorMultiline(new[] { "Could not load media", model.LogicalName, model.Key.ToString() }, ex);
+                    _cachingStrategy.Remove(model);
+                }
             }
         }
     }
