@@ -39,7 +39,7 @@ namespace VelnoLin.Business.MediaManagement
         /// <summary>
         /// Loads every cached model in full and refreshes its preview. A model that fails to load
         /// is logged and dropped from the cache, and the loop goes on with the rest. When the cache
-        /// is empty it returns at once, so nothing is fetched.
+        /// is empty it ends the task and returns at once, so nothing is fetched.
         /// </summary>
         public async Task LoadEachModelAsync(Guid? taskToken = null)
         {
@@ -48,7 +48,10 @@ namespace VelnoLin.Business.MediaManagement
             InitializeTaskAndThrowIfCanceled(ref taskToken);
 
             if (_cachingStrategy.ModelCount == 0)
+            {
+                _operationalTaskToken.EndTask(taskToken.Value);
                 return;
+            }
 
             var progressStateMachine = GetNotificationProgressStateMachine(taskToken);
             // Step -1 leaves the progress machine in the state it needs before the model builder
@@ -122,10 +125,12 @@ namespace VelnoLin.Business.MediaManagement
                     token,
                     true);
 
-                // This path returns without calling EndTask. Only the cached path below ends the
-                // task itself.
+                // This path ends the task before each of its returns, as the cached path below does.
                 if (mediaBaseDtos.Count == 0)
+                {
+                    _operationalTaskToken.EndTask(token);
                     return null;
+                }
                 
                 OnProgressMaximumReset(this, new ResetProgressEventArgs(FenterixResources.Resources.Loading, Resources.Resources.MediaManagerProgressLoadingModelsFromDto, mediaBaseDtos.Count));
 
@@ -138,6 +143,8 @@ namespace VelnoLin.Business.MediaManagement
                     progressStateMachine.GetProgress(),
                     cancellationToken
                 );
+
+                _operationalTaskToken.EndTask(token);
 
                 return result;
             }
@@ -194,9 +201,12 @@ namespace VelnoLin.Business.MediaManagement
                     if (allMediaBaseDescriptorDtos.Any(x => x.LogicalName.IsMediaLoadableUnsafe(x.Category, Name)))
                         continue;
 
-                    // FirstOrDefault can give null when no descriptor matches the category. The
-                    // next line dereferences the result.
+                    // FirstOrDefault can give null when no descriptor matches the category. Such
+                    // an item counts as needing a load.
                     var mediaDefinition = allMediaBaseDescriptorDtos.FirstOrDefault(x => string.Equals(x.Category.ToString(), mediaBaseDescriptorDto.Category.ToString()));
+
+                    if (mediaDefinition == null)
+                        return true;
 
                     // A descriptor whose logical name differs from its physical name, ignoring
                     // case, counts as needing a load.
