@@ -262,7 +262,7 @@ namespace VelnoLin.Business.MediaManagement
                 _logger.Info($"For the order with id #{orderId}, more than one media id was found: {string.Join(", ", mediaIds.Select(x => x.ToString()))}");
             }
 
-            var mediaId = mediaIds.Single();
+            var mediaId = mediaIds.First();
             return GetMediaModel<IScanModel>(mediaId);
         }
 
