@@ -380,10 +380,10 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
                 }
 
                 // Only one closed event is kept per media tree: if an earlier event already
-                // releases this frame's root, the later frame adds none. This reads RootNode.Guid
-                // directly, so a medium without a root node throws here even though the descendant
-                // lookup above falls back to the medium itself.
-                if (!eventArgs.Any(x => x.MediaGuidsToRelease.Contains(mediumToRemove.RootNode.Guid)))
+                // releases this frame's root, the later frame adds none. A medium without a root
+                // node uses its own Guid, as the descendant lookup above falls back to the medium
+                // itself.
+                if (!eventArgs.Any(x => x.MediaGuidsToRelease.Contains(mediumToRemove.RootNode?.Guid ?? mediumToRemove.Guid)))
                 {
                     eventArgs.Add(new (mediumToRemove.Guid, mediaGuidsToRelease));
                 }
