@@ -156,7 +156,7 @@ namespace VelnoLin.Business.MediaManagement.Processing
 			hitBounds = new Rect();
 
 			// Positions at the edge return no hit, because neighbouring rows and slices are read.
-			if ((yPosition <= 0) || (yPosition >= volumeModel.VoxelCountZ - 2))
+			if ((yPosition <= 0) || (yPosition >= volumeModel.VoxelCountY - 2))
 			{
 				return false;
 			}
@@ -181,9 +181,9 @@ namespace VelnoLin.Business.MediaManagement.Processing
 
 			for (var z = _bottomMargin; z < (volumeModel.VoxelCountZ - _topMargin); z++)
 			{
-				var previousSliceIndex = _volumeSize * (z - 1);
-				var currentSliceIndex = _volumeSize * z;
-				var nextSliceIndex = _volumeSize * (z + 1);
+				var previousSliceIndex = _volumeSize * ((z - 1) % chunkSizeInSlices);
+				var currentSliceIndex = _volumeSize * (z % chunkSizeInSlices);
+				var nextSliceIndex = _volumeSize * ((z + 1) % chunkSizeInSlices);
 
 				for (var x = _leftMargin; x < volumeModel.VoxelCountX - _rightMargin; x++)
 				{
