@@ -50,7 +50,7 @@ namespace VelnoLin.Business.MediaManagement.Processing
                 {
                     continue;
                 }
-                byte[] chunkBuffer = volumeModel.GetChunkBuffer(i);
+                byte[] chunkBuffer = volumeModel.GetChunkBuffer(num7);
                 for (int k = 0; k < num5; k += samplingDensity)
                 {
                     for (int m = 0; m < num2; m += samplingDensity)
