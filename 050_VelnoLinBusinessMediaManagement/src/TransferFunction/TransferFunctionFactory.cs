@@ -142,8 +142,12 @@ public abstract class TransferFunctionFactory
         }
 
         // Picks the first entry whose 50 keV attenuation is within 0.01 of 0.2269. If none
-        // matches, boneParams is null and the next line throws NullReferenceException.
+        // matches, the unmodified copy of the default regions is returned.
         IMaterialInformation boneParams = materialParameters.FirstOrDefault(param => Almost(param.AttenuationAt50KeV, 0.2269));
+        if (boneParams == null)
+        {
+            return newRegionDefinitions;
+        }
         // Normalizes the calibration mean to the 0..1 control-point scale. Example: with 12 bits
         // per voxel, volumeMaxValue is 4095, and a Mean of 1000 gives about 0.244.
         double airMean = (double)boneParams.Mean / volumeMaxValue;
