@@ -156,13 +156,13 @@ namespace VelnoLin.Business.MediaManagement.Viewset
                 })
                 .ToList();
 
-            // Both halves of a swap appear in viewboxPairs, each naming the other, so taking every
-            // second entry is meant to keep one of each two mirrored pairs. The last filter only
+            // Both halves of a swap appear in viewboxPairs, each naming the other, so only the half
+            // whose image moved to a higher position is kept. The last filter only
             // rewrites regions that still match the old viewbox labels, so a region that was
             // edited by hand is kept.
             var undoneAnatomicRegionsForSwappedImages = viewboxPairs
                 .Where(viewboxPairContainer => viewboxPairContainer.Other != null)
-                .Where((viewboxPairContainer, index) => index % 2 == 0)
+                .Where(viewboxPairContainer => viewboxPairContainer.Me.OldViewbox.OrderPosition < viewboxPairContainer.Me.NewViewbox.OrderPosition)
                 .Where(viewboxPairContainer => viewboxPairContainer.Me.Media.ClassicRegions.ToFdiCsv() == viewboxPairContainer.Me.OldViewbox.AnatomicRegion && viewboxPairContainer.Other.Media.ClassicRegions.ToFdiCsv() == viewboxPairContainer.Other.OldViewbox.AnatomicRegion)
                 .ToList();
 
@@ -204,6 +204,13 @@ namespace VelnoLin.Business.MediaManagement.Viewset
                 return;
             }
 
+            // This check runs before the new order is saved and the scan updated, so nothing has
+            // changed when the exception is thrown.
+            if (((ViewsetDto)_viewsetRepository.LoadMetadata(viewsetScan)).ViewBoxes.Any(viewBoxDto => viewBoxDto.AssociatedImageGuid != Guid.Empty))
+            {
+                throw new Exception("Cannot delete a viewset instance that has already images related.");
+            }
+
             IOrderModel viewsetOrder = viewsetScan.TryGetOrderFromTree();
             IOrderModel newOrder = _orderManager.CreateOrderModel(viewsetScan.RootNode.Patient, viewsetOrder.OrderMediaType, OrderExecutionMode.EndSnapshot);
 
@@ -220,13 +227,6 @@ namespace VelnoLin.Business.MediaManagement.Viewset
             _orderManager.SaveOrder(newOrder);
             ((INewMediaBaseModel)viewsetScan).SetOrder(newOrder);
             viewsetScan.Update();
-
-            // This check runs only after the new order has been saved and the scan updated. Those
-            // changes remain when the exception is thrown.
-            if (((ViewsetDto)_viewsetRepository.LoadMetadata(viewsetScan)).ViewBoxes.Any(viewBoxDto => viewBoxDto.AssociatedImageGuid != Guid.Empty))
-            {
-                throw new Exception("Cannot delete a viewset instance that has already images related.");
-            }
 
             _viewsetRepository.DeleteMetadata(viewsetScan);
         }
