@@ -142,13 +142,27 @@ namespace VelnoLin.Business.MediaManagement.Viewset
             return mediaList.Select(linkedMedium => linkedMedium!.RootNode)
                 .Distinct()
                 .Select(descriptor => descriptor?.TryGetOrderFromTree()?.Parent)
-                .Where(parentOrderGuid => parentOrderGuid != null)
+                .Where(parentOrderGuid => parentOrderGuid != null && parentOrderGuid != Guid.Empty)
                 .Select(parentOrderGuid => parentOrderGuid.Value)
                 .Distinct()
-                .Select(orderGuid => _orderManager.GetOrderModel(orderGuid))
-                .Select(TryGetViewsetScanModel)
+                .Select(TryGetOrderModel)
+                .Where(order => order != null)
+                .Select(order => TryGetViewsetScanModel(order!))
                 .Where(scanModel => scanModel != null)
                 .ToList()!;
+        }
+
+        private IOrderModel? TryGetOrderModel(Guid orderGuid)
+        {
+            try
+            {
+                return _orderManager.GetOrderModel(orderGuid);
+            }
+            catch (DrateTo ex)
+            {
+                _logger?.Warn($"The parent order with Guid '{orderGuid}' has not been found in the database.", ex);
+                return null;
+            }
         }
 
         // ReSharper disable once AssignNullToNotNullAttribute
