@@ -13,6 +13,8 @@ using VelnoLin.Business.Model.MediaBaseDescriptor;
 using VelnoLin.Business.OrderManagement.Contracts;
 using VelnoLin.Data.Dto;
 using VelnoLin.Data.Dto.Viewsets;
+using VelnoLin.Data.MediaManagement.Contracts;
+using VelnoLin.Data.Services.Contracts.Viewsets;
 using VelnoLin.Data.Management.File;
 using VelnoLin.Data.Management.NHibernate;
 using VelnoLin.Data.OrderManagement;
@@ -145,6 +147,32 @@ namespace Fenterix.Tests
                 viewsetQueryService.GetViewsetTemplatesForDevice(new Sensor("XRay2D.Intraoral")).Select(template => template.AssociatedMediaDescriptorName));
             Assert.Empty(viewsetQueryService.GetViewsetTemplatesForDevice(new Sensor("XRay2D.Extraoral")));
             Assert.Equal(3, viewsetQueryService.GetViewsetTemplatesForDevice(new Sensor("XRay2D.Intraoral", "xray2d.extraoral")).Count);
+        }
+
+        /// <summary>
+        /// The template editor's save (ViewsetTemplateService) stores templates of a known descriptor with view boxes and a
+        /// size, and refuses a list that holds a template without view boxes: nothing of that list is stored.
+        /// </summary>
+        [Fact]
+        public void TheTemplateEditorsSaveStoresValidTemplatesAndRefusesOneWithoutViewBoxes()
+        {
+            var saved = new List<ViewsetTemplateConfiguration>();
+            var viewsets = TiltHeadTests.StandIn<IViewsetDataService>(call =>
+            {
+                if (call.MethodName == nameof(IViewsetDataService.SaveTemplateConfiguration))
+                    saved.Add((ViewsetTemplateConfiguration)call.Args[0]);
+                return call.MethodName == nameof(IViewsetDataService.GetTemplateConfiguration) ? new ViewsetTemplateConfiguration() : null;
+            });
+            var descriptors = TiltHeadTests.StandIn<IMediaBaseDescriptorDataService>(call => new List<MediaBaseDescriptorDto> { new MediaBaseDescriptorDto { LogicalName = "Viewset.User.Mine" } });
+            var service = new ViewsetTemplateService(descriptors, viewsets);
+            var valid = new ViewsetTemplateDto { AssociatedMediaDescriptorName = "Viewset.User.Mine", TotalSize = new Size { Width = 10, Height = 10 } };
+            valid.ViewBoxes.Add(new ViewBoxDto { MediaDescriptorLogicalName = "XRay2D.Intraoral" });
+            var withoutViewBoxes = new ViewsetTemplateDto { AssociatedMediaDescriptorName = "Viewset.User.Mine", TotalSize = new Size { Width = 10, Height = 10 } };
+
+            service.SaveTemplateConfiguration(new[] { valid });
+            Assert.Throws<ArgumentException>(() => service.SaveTemplateConfiguration(new[] { valid, withoutViewBoxes }));
+
+            Assert.Equal(new[] { valid }, Assert.Single(saved).Templates);
         }
 
         /// <summary>

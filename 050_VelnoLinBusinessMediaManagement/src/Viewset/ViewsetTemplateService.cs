@@ -75,6 +75,9 @@ namespace VelnoLin.Business.MediaManagement.Viewset
                         validationResult.Violations.Add("For a viewbox, there is an associated image specified which is invalid for templates.");
                 }
             }
+
+            if (validationResult.Violations.Any())
+                throw new ArgumentException(string.Join(Environment.NewLine, validationResult.Violations), nameof(viewsetTemplates));
         }
     }
 }
