@@ -55,7 +55,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos
 				left.ExtensionMedia.Concat(right.ExtensionMedia).ToList(),
 				left.AcqisitionInfoPatches.Concat(right.AcqisitionInfoPatches).ToList(),
 				left.Viewsets.Concat(right.Viewsets).ToList(),
-				left.RelevantChunks.Concat(right.RelevantChunks).ToDictionary(key => key.Key, value => value.Value));
+				left.RelevantChunks.Concat(right.RelevantChunks).GroupBy(pair => pair.Key).ToDictionary(group => group.Key, group => group.First().Value));
 
 			return mergedResult;
 		}

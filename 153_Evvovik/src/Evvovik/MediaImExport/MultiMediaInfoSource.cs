@@ -246,10 +246,11 @@ namespace Evvovik.MediaImExport
             {
                 extenInfos = importDataSource.GetExtensionMediaInfosForParent(guid);
                 // Chunks from the scan and from all of its extension entries go into one
-                // dictionary. A key that repeats across these Guids makes ToDictionary throw.
+                // dictionary. A key that repeats across these Guids is taken once.
                 chunks = (new[] { guid }.Concat(extenInfos.Select(it => it.Guid)))
                     .SelectMany(importDataSource.GetChunksForGuid)
-                    .ToDictionary((kvp) => kvp.Key, (kvp) => kvp.Value);
+                    .GroupBy((kvp) => kvp.Key)
+                    .ToDictionary((group) => group.Key, (group) => group.First().Value);
             }
 
             return new MediaLoadResult(ffScan, orderInfos, findingInfos, extenInfos, chunks);

@@ -167,9 +167,9 @@ namespace Evvovik.MediaImExport.FileImport.DicomDir {
             if (importDataSource is not null) {
                 extensionMediaImportInfos = importDataSource.GetExtensionMediaInfosForParent(guid);
                 // Chunks are gathered for the root guid plus every extension media guid under it.
-                // ToDictionary throws if two of these guids report the same chunk key.
+                // A chunk key that two of these guids report is taken once.
                 chunkDictionary = new[] { guid }.Concat(extensionMediaImportInfos.Select(it => it.Guid))
-                    .SelectMany(importDataSource.GetChunksForGuid).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
+                    .SelectMany(importDataSource.GetChunksForGuid).GroupBy(kvp => kvp.Key).ToDictionary(group => group.Key, group => group.First().Value);
             }
             var loadResult = new MediaLoadResult(scan, null, null, extensionMediaImportInfos, chunkDictionary);
             if (volumeFactory is not null) {

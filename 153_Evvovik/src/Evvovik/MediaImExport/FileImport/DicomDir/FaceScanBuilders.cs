@@ -62,9 +62,9 @@ namespace Evvovik.MediaImExport.FileImport.DicomDir {
                 findingImportInfos = IterateGuids().SelectMany(importDataSource.GetFindingImportInfos).ToList();
                 extensionMediaImportInfos = IterateGuids().SelectMany(importDataSource.GetExtensionMediaInfosForParent).ToList();
                 // Chunks are looked up for the four tree nodes and also for every extension media
-                // found above, so this has to run after that list exists. ToDictionary throws if
-                // two sources give the same chunk key.
-                chunkDictionary = IterateGuids().Concat(extensionMediaImportInfos.Select(it => it.Guid)).SelectMany(importDataSource.GetChunksForGuid).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
+                // found above, so this has to run after that list exists. A chunk key that two
+                // sources give is taken once.
+                chunkDictionary = IterateGuids().Concat(extensionMediaImportInfos.Select(it => it.Guid)).SelectMany(importDataSource.GetChunksForGuid).GroupBy(kvp => kvp.Key).ToDictionary(group => group.Key, group => group.First().Value);
 
                 var sfImpex = importDataSource.TryGetMbmImExport(surface.Guid);
                 // Regions are only added when saved data exists for the surface and it has
