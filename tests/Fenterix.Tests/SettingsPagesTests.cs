@@ -25,6 +25,7 @@ using Evvovik.RawDataEraser.ServiceImplementation;
 using Evvovik.SettingsExplorer.Client;
 using Evvovik.Sidexis.Business.Common.Configuration;
 using Evvovik.Sidexis.Business.Common.Contracts.Configuration.Reminder;
+using Evvovik.Sidexis.Business.Common.Contracts.Viewsets;
 using Evvovik.Sidexis.Client;
 using Sidexis3G.Settings;
 using VelnoLin.Api.NotificationService.V1;
@@ -313,6 +314,21 @@ namespace Fenterix.Tests
             Assert.Equal(new[] { "ConstancyTest", "DataBackup", "MonitorConstancy" },
                 Configuration().LoadGlobalConfigurationFor<ReminderConfiguration>().ReminderCollection.Select(r => r.Key).OrderBy(k => k));
             Assert.IsType<ReminderUpdatedNotification>(Assert.Single(informed));
+        }
+
+        /// <summary>
+        /// A global configuration that nobody stored, once loaded (its default then sits in the cache), is still told as
+        /// not stored, so that a start which stores the missing defaults (the export profiles, the legacy interfaces) stores them.
+        /// </summary>
+        [Fact]
+        public void AGlobalConfigurationLoadedButNeverStoredIsToldAsNotStored()
+        {
+            _ = MediaLayerTests.MediaShareFolder.Value;
+            var configuration = Configuration();
+
+            Assert.NotNull(configuration.LoadGlobalConfigurationFor<LastUsedProgramConfiguration>());
+
+            Assert.False(configuration.ExistsGlobalConfigurationFor<LastUsedProgramConfiguration>());
         }
 
         /// <summary>

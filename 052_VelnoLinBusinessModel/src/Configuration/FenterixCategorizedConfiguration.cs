@@ -578,7 +578,9 @@ namespace VelnoLin.Business.Model.Configuration
 
             // SHA-256 gives 32 bytes. Each byte becomes two lowercase hex digits, for example 10
             // becomes "0a", so the result is 64 characters.
-            byte[] hash = _sha256Hash.ComputeHash(bytes);
+            byte[] hash;
+            lock (_sha256Hash)
+                hash = _sha256Hash.ComputeHash(bytes);
 
             StringBuilder hashBuilder = new StringBuilder();
 
@@ -712,16 +714,23 @@ namespace VelnoLin.Business.Model.Configuration
         /// <param name="storageLocation">Storage location of the configuration.</param>
         private async void SendNotification(string typeIdentifier, ConfigurationStorageType storageLocation)
         {
-            //Send a notification --> change to the updated version might have been made!
-            using (var _ = new NotificationScope(NotificationScopeSelection.RootOnly, typeof(ConfigurationChangedNotification)))
+            try
             {
-                // The remote notification is restricted to the root scope for this notification
-                // type. It is awaited before the local event is raised.
-                await _notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(new ConfigurationChangedNotification(typeIdentifier, storageLocation, Environment.MachineName))).ConfigureAwait(false);
+                //Send a notification --> change to the updated version might have been made!
+                using (var _ = new NotificationScope(NotificationScopeSelection.RootOnly, typeof(ConfigurationChangedNotification)))
+                {
+                    // The remote notification is restricted to the root scope for this notification
+                    // type. It is awaited before the local event is raised.
+                    await _notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(new ConfigurationChangedNotification(typeIdentifier, storageLocation, Environment.MachineName))).ConfigureAwait(false);
+                }
+
+                //Also send local notification for responsiveness.
+                _eventAggregator?.GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedArgs(typeIdentifier, ConvertStorageType(storageLocation), Environment.MachineName));
             }
-            
-            //Also send local notification for responsiveness.
-            _eventAggregator?.GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedArgs(typeIdentifier, ConvertStorageType(storageLocation), Environment.MachineName));
+            catch (Exception e)
+            {
+                _logger.Warn($"{nameof(FenterixCategorizedConfiguration)}::{nameof(SendNotification)} failed", e);
+            }
         }
 
         private ConfigurationStorageLocation ConvertStorageType(ConfigurationStorageType type)
@@ -789,8 +798,9 @@ namespace VelnoLin.Business.Model.Configuration
         {
             // Get cached object; return if contained.
             var cachedConfigGetResult = cache.GetCacheItem<T>(path);
-            // A cached null marker answers "does not exist" without a storage call.
-            if (cachedConfigGetResult.ContainsData)
+            // A cached null marker answers "does not exist" without a storage call. The global
+            // cache may hold a default instance, so global checks always ask the chunk service.
+            if (cachedConfigGetResult.ContainsData && cache != _globalConfigCache)
             {
                 if (cachedConfigGetResult.ResultValue == null)
                     return false;
@@ -812,8 +822,9 @@ namespace VelnoLin.Business.Model.Configuration
         {
             var cachedConfigGetResult = cache.GetCacheItem<T>(path);
             // A cached null marker answers "does not exist" without a storage call. A cached value
-            // answers "exists". Only a cache miss asks the chunk service.
-            if (cachedConfigGetResult.ContainsData)
+            // answers "exists". Only a cache miss, or any global check, asks the chunk service,
+            // since the global cache may hold a default instance.
+            if (cachedConfigGetResult.ContainsData && cache != _globalConfigCache)
             {
                 if (cachedConfigGetResult.ResultValue == null)
                     return false;
