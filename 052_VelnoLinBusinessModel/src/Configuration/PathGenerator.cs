@@ -88,7 +88,7 @@ namespace VelnoLin.Business.Model.Configuration
                 _logger.Warn("The type identifier string for versioning '" + typeIdentifier + "' does not match the type name '" + typeName + "'.");
                 
                 // Stops only when a debugger is attached; otherwise execution continues.
-                Debugger.Break();
+                if (Debugger.IsAttached) Debugger.Break();
             }
 
             return GetFileName(typeIdentifier);
