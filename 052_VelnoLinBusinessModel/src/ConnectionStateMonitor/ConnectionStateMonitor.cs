@@ -104,7 +104,7 @@ namespace VelnoLin.Business.Model.ConnectionStateMonitor
 
                 synchronizationEntry = new SynchronizationEntry
                 {
-                    TaskCompletionSource = new TaskCompletionSource<object?>(),
+                    TaskCompletionSource = new TaskCompletionSource<object?>(TaskCreationOptions.RunContinuationsAsynchronously),
                     States = states
                 };
 
