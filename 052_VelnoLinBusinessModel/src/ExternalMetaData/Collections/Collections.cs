@@ -64,9 +64,9 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Collections
             foreach (var s in split)
             {
                 // A path segment that names no public instance property makes GetProperty return
-                // null, so this line throws instead of returning null. An empty path, or a doubled
+                // null, so null is returned from the walk. An empty path, or a doubled
                 // or trailing slash, gives an empty segment with the same result.
-                var child = current.GetType().GetProperty(s).GetValue(current);
+                var child = current.GetType().GetProperty(s)?.GetValue(current);
                 // A null value part way along the path stops the walk here, so null is returned
                 // without evaluating the remaining segments.
                 if (child == null)
