@@ -74,8 +74,7 @@ namespace VelnoLin.Business.Model.ExternalMetaData
                 if (!IsSubdirectoryOfRootPaths(fullDirectoryName))
                     return;
 
-                // This is a plain prefix match, so deleting C:\a\b also removes C:\a\bc and every
-                // folder below C:\a\b.
+                // Deleting C:\a\b removes C:\a\b and every folder below it, but not C:\a\bc.
                 _indexedDirs.RemoveAll(chachedDir => IsSubdirectory(fullDirectoryName, chachedDir));
             }
         }
@@ -115,9 +114,14 @@ namespace VelnoLin.Business.Model.ExternalMetaData
 
         private static bool IsSubdirectory(string parent, string child)
         {
-            // This compares prefixes only. It does not check for a separator, so C:\ab counts as a
-            // child of C:\a.
-            return child.StartsWith(parent, System.StringComparison.InvariantCultureIgnoreCase);
+            // The prefix must end at a separator, so C:\ab does not count as a child of C:\a.
+            var trimmedParent = parent.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            if (!child.StartsWith(trimmedParent, System.StringComparison.InvariantCultureIgnoreCase))
+                return false;
+            if (child.Length == trimmedParent.Length)
+                return true;
+            var next = child[trimmedParent.Length];
+            return next == Path.DirectorySeparatorChar || next == Path.AltDirectorySeparatorChar;
         }
     }
 }
