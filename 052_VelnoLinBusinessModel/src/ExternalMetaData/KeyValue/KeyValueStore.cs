@@ -223,6 +223,9 @@ namespace VelnoLin.Business.Model.ExternalMetaData.KeyValue
             // explicit checks below constrain separators.
             if (((string)value).IndexOfAny(Path.GetInvalidPathChars()) >= 0)
                 throw new Exception($"{parameterName} contains illegal characters: {value}");
+
+            if (Path.IsPathRooted(((string)value).Trim()))
+                throw new Exception($"{parameterName} must not be a rooted path: {value}");
             // Remove this restriction if this method is ever used to store values outside the metadata store.
             // It is not possible to know the store path of an arbitrary file.
 
