@@ -59,8 +59,13 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Metaprogramming
                     return new MetaProperty[0];
                 }
                 
-                // A null collection value throws here, and expansion is deferred until the result
+                // A null collection value yields no entries, and expansion is deferred until the result
                 // is enumerated.
+                if (value == null)
+                {
+                    return new MetaProperty[0];
+                }
+
                 return ((IEnumerable) value).Cast<object>().SelectMany((genericProperty, i) =>
                 {
                     // The element index goes into the path, e.g. prefix "A." with property Items
@@ -73,6 +78,11 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Metaprogramming
             // Nested objects are entered only when their declared type has the attribute, which
             // bounds the recursion.
             if (!propertyInfo.PropertyType.HasAttribute(typeof(ContainsSerializableStreamsAttribute)))
+            {
+                return new MetaProperty[0];
+            }
+
+            if (value == null)
             {
                 return new MetaProperty[0];
             }
