@@ -354,31 +354,33 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Namespace
 
         private object DoLoad(Guid targetGuid, Type targetType, Type metadataType)
         {
-            var contentStream = TryGetStreamAt(targetGuid, targetType, metadataType);
+            using (var contentStream = TryGetStreamAt(targetGuid, targetType, metadataType))
+            {
+                // An empty stream is treated the same as missing metadata, so callers receive null
+                // instead of a deserialization error.
+                if (contentStream.IsNullOrEmpty())
+                    // when no data is stored for what ever reason. ( empty stream from some writing issue )
+                    // we discard and return null instead.
+                    return null;
 
-            // An empty stream is treated the same as missing metadata, so callers receive null
-            // instead of a deserialization error.
-            if (contentStream.IsNullOrEmpty())
-                // when no data is stored for what ever reason. ( empty stream from some writing issue )
-                // we discard and return null instead.
-                return null;
-
-            return DeserializeAndPrepareLazyStreams(contentStream, metadataType);
+                return DeserializeAndPrepareLazyStreams(contentStream, metadataType);
+            }
         }
 
         private async Task<object> DoLoadAsync(Guid targetGuid, Type targetType, Type metadataType, CancellationToken cancellationToken)
         {
-            var contentStream = await TryGetStreamAtAsync(targetGuid, targetType, metadataType, cancellationToken).ConfigureAwait(false);
+            using (var contentStream = await TryGetStreamAtAsync(targetGuid, targetType, metadataType, cancellationToken).ConfigureAwait(false))
+            {
+                // Cancellation is checked once after loading, so a cancelled call never starts
+                // deserializing.
+                cancellationToken.ThrowIfCancellationRequested();
 
-            // Cancellation is checked once after loading, so a cancelled call never starts
-            // deserializing.
-            cancellationToken.ThrowIfCancellationRequested();
-
-            // Only a missing chunk yields null on this path. The stream itself is not checked for
-            // emptiness.
-            return contentStream == null
-                ? null
-                : DeserializeAndPrepareLazyStreams(contentStream, metadataType);
+                // Only a missing chunk yields null on this path. The stream itself is not checked for
+                // emptiness.
+                return contentStream == null
+                    ? null
+                    : DeserializeAndPrepareLazyStreams(contentStream, metadataType);
+            }
         }
 
         private TableDefinition GetTableDefinition(Type targetType, Type metadataType)
