@@ -123,9 +123,12 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Namespace
                 throw new DrateTo("Namespace not defined.");
             }
 
-            // This read happens outside the lock; the entry was added just above and is never
+            // This read takes the lock; the entry was added just above and is never
             // removed.
-            return _namespaces[name];
+            lock (_namespacesLock)
+            {
+                return _namespaces[name];
+            }
         }
         
         /// <summary>
