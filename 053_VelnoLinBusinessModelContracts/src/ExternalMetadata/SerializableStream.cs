@@ -113,7 +113,10 @@ namespace VelnoLin.Business.Model.Contracts.ExternalMetadata
             // value again, loads nothing.
             if (!string.IsNullOrEmpty(_location) && _location != location)
             {
-                DoLoad();
+                if (_value == null)
+                {
+                    DoLoad();
+                }
                 IsModified = true;
             }
 
@@ -132,7 +135,10 @@ namespace VelnoLin.Business.Model.Contracts.ExternalMetadata
             {
                 // Same order as SetLocation: the old content is loaded before the location
                 // changes.
-                await DoLoadAsync().ConfigureAwait(false);
+                if (_value == null)
+                {
+                    await DoLoadAsync().ConfigureAwait(false);
+                }
                 IsModified = true;
             }
 
@@ -157,6 +163,12 @@ namespace VelnoLin.Business.Model.Contracts.ExternalMetadata
         /// <inheritdoc />
         void IXmlSerializable.ReadXml(XmlReader reader)
         {
+            if (reader.IsEmptyElement)
+            {
+                reader.Read();
+                return;
+            }
+
             reader.ReadStartElement();
             // Runs SetLocation rather than assigning the field, so reading into an instance that
             // already has a different location loads its old content first.
