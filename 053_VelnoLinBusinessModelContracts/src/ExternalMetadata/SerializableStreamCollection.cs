@@ -79,7 +79,12 @@ namespace VelnoLin.Business.Model.Contracts.ExternalMetadata
         void IXmlSerializable.ReadXml(XmlReader reader)
         {
             reader.MoveToContent();
+            var isEmptyElement = reader.IsEmptyElement;
             reader.ReadStartElement();
+            if (isEmptyElement)
+            {
+                return;
+            }
             // Reads sibling elements while they are named "SerializableStream"; any other element
             // name ends the loop and is left for ReadEndElement.
             while (reader.Name == "SerializableStream")
