@@ -223,12 +223,12 @@ namespace VelnoLin.Business.Model.Contracts.Locking
 
         /// <summary>
         /// Appends the distinct client names, singular or plural label by count, and a retry hint
-        /// when any blocking lock is Exclusive or Write. Null entries in the list are not filtered
-        /// here, unlike the first overload.
+        /// when any blocking lock is Exclusive or Write. Null entries in the list are skipped
+        /// here, as in the first overload.
         /// </summary>
         private static string ExtendLockFailedMessage(string message, IReadOnlyList<BlockingLockInfo> blockingLockInfos)
         {
-            var blockingClientNames = blockingLockInfos?.Select(blockingLockInfo => blockingLockInfo.ClientName).Distinct().ToList();
+            var blockingClientNames = blockingLockInfos?.Where(blockingLockInfo => blockingLockInfo != null).Select(blockingLockInfo => blockingLockInfo.ClientName).Distinct().ToList();
             if (blockingClientNames != null && blockingClientNames.Any())
             {
                 // Empty client names still count as distinct entries, so an empty name can appear
@@ -236,7 +236,7 @@ namespace VelnoLin.Business.Model.Contracts.Locking
                 message += System.Environment.NewLine + System.Environment.NewLine + (blockingClientNames.Count == 1 ? BasicResources.Station : BasicResources.Stations) + ": " + string.Join(", ", blockingClientNames);
             }
 
-            if (blockingLockInfos != null && blockingLockInfos.Select(blockingLockInfo => blockingLockInfo.Level).Any(lockLevel => lockLevel == LockLevel.Exclusive || lockLevel == LockLevel.Write))
+            if (blockingLockInfos != null && blockingLockInfos.Where(blockingLockInfo => blockingLockInfo != null).Select(blockingLockInfo => blockingLockInfo.Level).Any(lockLevel => lockLevel == LockLevel.Exclusive || lockLevel == LockLevel.Write))
             {
                 message += string.Format(BasicResources.LockFailedInfoMessageInformOnRetry, System.Environment.NewLine);
             }
