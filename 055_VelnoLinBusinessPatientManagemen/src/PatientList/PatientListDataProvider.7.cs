@@ -181,7 +181,10 @@ namespace VelnoLin.Business.PatientManagement.PatientList
 
             // Re-reads the buffer under its new index; if the merge left a gap before offset,
             // fewer than count rows may come back.
-            return _data?.Skip(offset - _dataIndex).Take(count).ToArray();
+            lock (_internalDataAccessLocker)
+            {
+                return _data?.Skip(offset - _dataIndex).Take(count).ToArray();
+            }
         }
     }
 }
