@@ -446,9 +446,9 @@ namespace VelnoLin.Business.PatientManagement
             _logger.Debug("Registering at notifications and events.");
             var notificationReferences = new Stack<IDisposable>();
 
-            notificationReceiver.RegisterFor<Data.PatientManagement.Contracts.PatientNotification>(HandlePatientNotificationAsync);
-            notificationReceiver.RegisterFor<PatientBulkSaveNotification>(HandlePatientBulkSaveNotificationAsync);
-            notificationReceiver.RegisterFor<MediaMovedNotification>(HandleMediaMovedNotificationAsync);
+            notificationReferences.Push(notificationReceiver.RegisterFor<Data.PatientManagement.Contracts.PatientNotification>(HandlePatientNotificationAsync));
+            notificationReferences.Push(notificationReceiver.RegisterFor<PatientBulkSaveNotification>(HandlePatientBulkSaveNotificationAsync));
+            notificationReferences.Push(notificationReceiver.RegisterFor<MediaMovedNotification>(HandleMediaMovedNotificationAsync));
 
             PatientFilter.ShowDeletedDataChanged += HandleShowDeletedDataChangedAsync;
 
@@ -1610,8 +1610,8 @@ namespace VelnoLin.Business.PatientManagement
 
         /// <summary>
         /// Relevant only while deleted patients are shown; otherwise the patient already left the
-        /// list when it was deleted. A cached patient raises Remove; an uncached one only lowers
-        /// Count.
+        /// list when it was deleted. Either way Count drops by one, not below zero; a cached patient
+        /// also raises Remove.
         /// </summary>
         private void HandlePatientPermanentlyDeletedNotification(Data.Dto.PatientDto patient)
         {
@@ -1626,6 +1626,11 @@ namespace VelnoLin.Business.PatientManagement
                 int index = HandleDeletionInCache(patientModel);
                 if (index >= 0)
                 {
+                    if (_count > 0)
+                    {
+                        _count--;
+                    }
+
                     RaiseCollectionChanged(false, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, patientModel, index));
                 }
                 else
