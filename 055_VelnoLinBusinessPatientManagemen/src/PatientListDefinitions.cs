@@ -135,7 +135,7 @@ namespace VelnoLin.Business.PatientManagement
         /// <summary>
         /// Supported column name keys.
         /// </summary>
-        public static IReadOnlyList<string> NamesOfSupportedColumns { get; } = new List<string>() { LastNamePropertyName, FirstNamePropertyName, BirthDatePropertyName, CardIdPropertyName, LatestMediaDatePropertyName };
+        public static IReadOnlyList<string> NamesOfSupportedColumns => new List<string>() { LastNamePropertyName, FirstNamePropertyName, BirthDatePropertyName, CardIdPropertyName, LatestMediaDatePropertyName };
 
         /// <summary> Gets the patient GUID keyword. </summary>
         public static string KeyWordPatientGuid => PATIENT_GUID_KEY_NAME;
