@@ -33,11 +33,15 @@ namespace VelnoLin.Business.PatientManagement
                 MemoryStream patientImageCopy = null;
                 try
                 {
-                    // GetBuffer plus Length limits the view to the written bytes, not the spare
-                    // capacity. The new stream wraps the same array without copying it, starts at
-                    // position 0 whatever the caller's position is, and is not writable. Null or
-                    // Stream.Null passes null to storage.
-                    patientImageCopy = patientImage != null && patientImage != Stream.Null ? new MemoryStream(patientImage.GetBuffer(), 0, (int)patientImage.Length) : null;
+                    // The buffer segment limits the view to the written bytes, not the spare
+                    // capacity. The new stream wraps the same array without copying it when the buffer
+                    // is exposed, else a copy of the bytes; it starts at position 0 whatever the
+                    // caller's position is, and is not writable. Null or Stream.Null passes null to storage.
+                    patientImageCopy = patientImage != null && patientImage != Stream.Null
+                        ? (patientImage.TryGetBuffer(out ArraySegment<byte> segment)
+                            ? new MemoryStream(segment.Array, segment.Offset, segment.Count, false)
+                            : new MemoryStream(patientImage.ToArray(), false))
+                        : null;
 
                     await _patientStorageService.SavePatientImageAsync(patientGuid, patientImageCopy, cancellationToken).ConfigureAwait(false);
                 }

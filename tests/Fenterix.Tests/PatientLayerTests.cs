@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -122,6 +123,27 @@ namespace Fenterix.Tests
 
             var restored = await _layer.PatientManager.UndeletePatientAsync(deleted);
             Assert.False(restored.IsDeleted);
+        }
+
+        /// <summary>
+        /// A patient photo handed to the patient manager as a stream over the bytes of an image file reaches the patient
+        /// storage service with those bytes.
+        /// </summary>
+        [Fact]
+        public async Task APatientPhotoGivenAsAStreamOverItsBytesReachesThePatientStorage()
+        {
+            var photo = new byte[] { 0x89, 0x50, 0x4E, 0x47, 0x0D, 0x0A, 0x1A, 0x0A };
+            byte[] stored = null;
+            var storage = TiltHeadTests.StandIn<IPatientStorageService>(call =>
+            {
+                stored = ((MemoryStream)call.Args[1]).ToArray();
+                return Task.CompletedTask;
+            });
+            var patientManager = new PatientManager(LoggerService.GetInstance(), _layer.Events, null, storage, null, null, null, null, null, null, null);
+
+            await patientManager.SavePatientImageAsync(Guid.NewGuid(), new MemoryStream(photo));
+
+            Assert.Equal(photo, stored);
         }
 
         [Fact]
