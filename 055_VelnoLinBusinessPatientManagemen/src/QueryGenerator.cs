@@ -244,15 +244,9 @@ namespace VelnoLin.Business.PatientManagement
                 return query;
             }
 
-            if (query.QueryType == QueryListType.Or)
-            {
-                query.AddQueryEntry(PatientListDefinitions.AttendingDoctorIdPropertyName, doctorId);
-                return query;
-            }
-
-            // Lists other than Or lists are wrapped in a new And list holding the doctor entry
-            // plus the original list as a sub query. Callers must therefore use the returned list,
-            // not the one passed in.
+            // The list is wrapped in a new And list holding the doctor entry plus the original
+            // list as a sub query. Callers must therefore use the returned list, not the one
+            // passed in.
             var doctorQuery = new AndQueryList();
             doctorQuery.AddQueryEntry(PatientListDefinitions.AttendingDoctorIdPropertyName, doctorId);
             doctorQuery.AddSubQueryList(query);
