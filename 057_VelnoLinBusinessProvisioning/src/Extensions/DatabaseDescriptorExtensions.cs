@@ -10,7 +10,7 @@ namespace VelnoLin.Business.Provisioning.Extensions
 {
     public static class DatabaseDescriptorExtensions
     {
-        public static async Task<(bool IsExpectedInstance, string ServerInstanceName, int? ServerPort, string ActualServerInstanceName, string ActualServerInstanceFqdn)>
+        public static async Task<(bool IsExpectedInstance, string ServerInstanceName, int? ServerPort, string ActualServerInstanceFqdn, string ActualServerInstanceName)>
             CheckForIsExpectedInstanceAsync(this DatabaseDescriptor databaseDescriptor, CancellationToken cancellationToken)
         {
             // The descriptor is validated before any server round trip is made.
