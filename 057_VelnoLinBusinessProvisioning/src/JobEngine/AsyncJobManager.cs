@@ -72,7 +72,8 @@ namespace VelnoLin.Business.Provisioning.JobEngine
                         {
                             // The first failed step ends the job and its own response is returned;
                             // the finally block still reports that response as the job result.
-                            return stepResponse;
+                            response = stepResponse;
+                            return response;
                         }
                     }
                 }
