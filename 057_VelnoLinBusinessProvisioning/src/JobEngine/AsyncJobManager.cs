@@ -55,7 +55,7 @@ namespace VelnoLin.Business.Provisioning.JobEngine
                 {
                     // The step sequence is enumerated here and again by the loop, so a lazily
                     // built sequence is produced twice.
-                    DispatchToUi(() => infoProvider.NotifyWhenJobStarting(asyncSteps.Select(step => step.Descriptor.Key)));
+                    DispatchToUi(() => infoProvider.NotifyWhenJobStarting?.Invoke(asyncSteps.Select(step => step.Descriptor.Key)));
 
                     foreach (AsyncActionStep step in asyncSteps)
                     {
@@ -86,7 +86,7 @@ namespace VelnoLin.Business.Provisioning.JobEngine
             {
                 // This runs on every exit path, including the early return and a caught exception,
                 // so the UI always receives exactly one job-done notice.
-                DispatchToUi(() => infoProvider.NotifyWhenJobDone(response));
+                DispatchToUi(() => infoProvider.NotifyWhenJobDone?.Invoke(response));
             }
 
             return response;

@@ -39,7 +39,8 @@ namespace VelnoLin.Business.Provisioning.JobEngine
                                  {
                                      // The step sequence is enumerated here and again by the loop
                                      // below, so a lazy sequence is walked twice.
-                                     infoProvider2.NotifyWhenJobStarting(from step in asyncSteps select (String)step.Descriptor.Key);
+                                     if (infoProvider2.NotifyWhenJobStarting != null)
+                                         infoProvider2.NotifyWhenJobStarting(from step in asyncSteps select (String)step.Descriptor.Key);
                                  }
                 );
 
@@ -67,7 +68,8 @@ namespace VelnoLin.Business.Provisioning.JobEngine
                 // notification carrying the final response.
                 DispatchToUi(() =>
                                  {
-                                     infoProvider2.NotifyWhenJobDone(response);
+                                     if (infoProvider2.NotifyWhenJobDone != null)
+                                         infoProvider2.NotifyWhenJobDone(response);
                                  });    
             }
         }
