@@ -118,6 +118,10 @@ namespace VelnoLin.Business.Provisioning.Model
                     return UpdateFromFullInstanceNameReturnCode.InvalidFormatOfPort;
                 }
             }
+            else
+            {
+                Port = null;
+            }
 
             var splitServerName = splitServerNameFromInstanceNameParts[0].Trim().Split(new[] {'\\'});
             
