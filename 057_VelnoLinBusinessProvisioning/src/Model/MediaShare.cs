@@ -70,7 +70,7 @@ namespace VelnoLin.Business.Provisioning.Model
             {
                 // Null or empty parts join as extra spaces, and Trim removes those at the ends. A
                 // valid share gives an empty string.
-                return string.Join(" ", new[] { this._errorMessage, this.UncPath.ErrorMessage, this.LocalPath.ErrorMessage }).Trim();
+                return string.Join(" ", new[] { this._errorMessage, this.UncPath == null ? null : this.UncPath.ErrorMessage, this.LocalPath == null ? null : this.LocalPath.ErrorMessage }).Trim();
             }
         }
 
