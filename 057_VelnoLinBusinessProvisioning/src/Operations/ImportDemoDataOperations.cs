@@ -33,9 +33,13 @@ namespace VelnoLin.Business.Provisioning.Operations
 
       int? exitCode;
       string errorMessage;
-      // Embedded double quotes are backslash-escaped so the folder stays one quoted argument; a
-      // null folder yields an empty quoted argument.
+      // Embedded double quotes are backslash-escaped and trailing backslashes are doubled so the
+      // folder stays one quoted argument; a null folder yields an empty quoted argument.
       string demoDataFolder = request.DemoDataFolder?.Replace("\"", "\\\"");
+      if (demoDataFolder != null)
+      {
+        demoDataFolder += new string('\\', demoDataFolder.Length - demoDataFolder.TrimEnd('\\').Length);
+      }
       string argumentString = $"-provmode \"{demoDataFolder}\" /s";
       exitCode = ProcessHandler.StartProcessAndWait(request.SidexisExe, argumentString, out errorMessage);
 
