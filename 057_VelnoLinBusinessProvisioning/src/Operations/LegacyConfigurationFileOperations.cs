@@ -221,10 +221,10 @@ public abstract class LegacyConfigurationFileOperations
             fileContentModified.Replace($"<% {placeholder.Key} %>", placeholder.Value);
         }
 
-        // Output is written only when the replacement changed something and is non-empty, so an
-        // existing file with no placeholders is left untouched; the caller's placeholder check
-        // still reads the output path afterwards.
-        if (fileContentModified.ToString().IsNotNullOrEmpty() == true && fileContentModified.ToString() != fileContent)
+        // Output is written when it does not exist yet, or when the replacement changed something
+        // and is non-empty, so an existing file with no placeholders is left untouched; the
+        // caller's placeholder check still reads the output path afterwards.
+        if (!File.Exists((string) filePathOutput) || (fileContentModified.ToString().IsNotNullOrEmpty() == true && fileContentModified.ToString() != fileContent))
         {
             File.WriteAllText((string) filePathOutput, fileContentModified.ToString());
         }
