@@ -506,11 +506,16 @@ namespace VelnoLin.Business.Provisioning.Operations
 				optimizationMessage = $"Value of '{"SYSTEM\\CurrentControlSet\\services\\LanmanServer\\Parameters\\Size"}' is '{currentLanmanServerSizeValue}'. Will be set to '{DesiredLanManServerSizeValue}'.";
 
 				// Safely and temporarily disable Lanman Server service and dependencies.
-				ProcessHandler.StartProcessAndWait("net.exe", "stop lanman server /Y", null, ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.UseShellExecute, out var stopLanmanServerErrorMessage);
+				ProcessHandler.StartProcessAndWait("net.exe", "stop lanmanserver /Y", null, ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.UseShellExecute, out var stopLanmanServerErrorMessage);
 				if (!string.IsNullOrWhiteSpace(stopLanmanServerErrorMessage))
 				{
 					throw new ProvisioningStepException("Stopping Lanman Server service and dependencies failed. " + stopLanmanServerErrorMessage, new ErrorDescriptor(-102, 1));
 				}
+			}
+
+			if (currentLanmanServerSizeValue == DesiredLanManServerSizeValue)
+			{
+				return optimizationMessage;
 			}
 
 			// Set value to 3
@@ -521,7 +526,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 			}
 
 			// Start Lanman server
-			ProcessHandler.StartProcessAndWait("net.exe", "start lanman server", null, ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.UseShellExecute, out var startLanmanServerErrorMessage);
+			ProcessHandler.StartProcessAndWait("net.exe", "start lanmanserver", null, ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.UseShellExecute, out var startLanmanServerErrorMessage);
 			if (!string.IsNullOrWhiteSpace(startLanmanServerErrorMessage))
 			{
 				throw new ProvisioningStepException("Starting Lanman Server service failed. " + startLanmanServerErrorMessage, new ErrorDescriptor(-102, 1));
