@@ -83,7 +83,7 @@ namespace VelnoLin.Business.Provisioning.Operations
             // share gets it even though the public copy excludes it.
             mediaShareOperations.PopulateSecurePdataFromServerSetupSource(
                 command.ServerSetupSourceDirectory,
-                command.SecureMediaShareMoveBlackList.Except(MediaSharesOperations.ConfigurationFolderName.AsEnumerable()).ToArray(),
+                command.SecureMediaShareMoveBlackList.Except(new[] { MediaSharesOperations.ConfigurationFolderName }).ToArray(),
                 "CopySecurePData.log"
             );
 
