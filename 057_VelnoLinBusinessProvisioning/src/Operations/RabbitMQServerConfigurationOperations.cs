@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Security.Cryptography;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
@@ -245,8 +246,16 @@ namespace VelnoLin.Business.Provisioning.Operations
             // client certificate's whole subject, so this string must match that subject exactly.
             var certificateUserName = @"CN=ImagingSuite[RabbitMQClient],O=ExampleVendor,OU=R&D,L=Sampletown,ST=Sampleland,C=DE";
 
+            // The certificate user logs in with its client certificate, so its password is
+            // random and not kept anywhere.
+            var certificateUserPasswordBytes = new byte[32];
+            using (var rng = RandomNumberGenerator.Create())
+            {
+                rng.GetBytes(certificateUserPasswordBytes);
+            }
+
             var certificateUser = await managementApiClient.CreateUserAsync(new UserInfo(
-                    certificateUserName, "rabbitMqClient", hashed: false))
+                    certificateUserName, Convert.ToBase64String(certificateUserPasswordBytes), hashed: false))
                 .ConfigureAwait(false);
 
             await managementApiClient
