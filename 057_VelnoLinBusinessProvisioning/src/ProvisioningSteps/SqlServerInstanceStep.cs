@@ -58,7 +58,8 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
 
                     // Port settings live in the local registry, so they can only be written when
                     // the target server is this machine. A remote server only gets a hint.
-                    if (string.Equals(Environment.MachineName, request.Server, StringComparison.InvariantCultureIgnoreCase))
+                    bool isLocalServer = string.Equals(Environment.MachineName, request.Server, StringComparison.InvariantCultureIgnoreCase);
+                    if (isLocalServer)
                     {
                         // The instance ID, not the instance name, names the registry key that
                         // holds the IPAll port values.
@@ -76,7 +77,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
                     }
                     else
                     {
-                        hints.Add("Remote SQL Server port adjustment was skipped and should be done manually.");
+                        hints.Add("Remote SQL Server port adjustment and service restart were skipped and should be done manually.");
                     }
 
                     // The instance name goes into the net.exe command line, so only word
@@ -86,18 +87,21 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
                         return Response.CreateErrorResponse(request, "SQL Server instance provisioning failed. {0}", "Invalid instance name.").AppendInfo(hints);
                     }
 
-                    // The instance is stopped and started again so that the port values just
-                    // written take effect. /Y answers yes to stopping dependent services.
-                    ProcessHandler.StartProcessAndWait("net.exe", String.Format("stop MSSQL${0} /Y", request.Instance), null, ProcessHandler.Options.CreateNoWindow, out errorMessage);
-                    if (!string.IsNullOrEmpty(errorMessage))
+                    // On the local machine, the instance is stopped and started again so that the
+                    // port values just written take effect. /Y answers yes to stopping dependent services.
+                    if (isLocalServer)
                     {
-                        return Response.CreateErrorResponse(request, "SQL Server instance provisioning failed. {0}", errorMessage).AppendInfo(hints);
-                    }
+                        ProcessHandler.StartProcessAndWait("net.exe", String.Format("stop MSSQL${0} /Y", request.Instance), null, ProcessHandler.Options.CreateNoWindow, out errorMessage);
+                        if (!string.IsNullOrEmpty(errorMessage))
+                        {
+                            return Response.CreateErrorResponse(request, "SQL Server instance provisioning failed. {0}", errorMessage).AppendInfo(hints);
+                        }
 
-                    ProcessHandler.StartProcessAndWait("net.exe", String.Format("start MSSQL${0}", request.Instance), null, ProcessHandler.Options.CreateNoWindow, out errorMessage);
-                    if (!string.IsNullOrEmpty(errorMessage))
-                    {
-                        return Response.CreateErrorResponse(request, "SQL Server instance provisioning failed. {0}", errorMessage).AppendInfo(hints);
+                        ProcessHandler.StartProcessAndWait("net.exe", String.Format("start MSSQL${0}", request.Instance), null, ProcessHandler.Options.CreateNoWindow, out errorMessage);
+                        if (!string.IsNullOrEmpty(errorMessage))
+                        {
+                            return Response.CreateErrorResponse(request, "SQL Server instance provisioning failed. {0}", errorMessage).AppendInfo(hints);
+                        }
                     }
 
                     // Admin login, then standard login, then sysadmin grants. The first failure
