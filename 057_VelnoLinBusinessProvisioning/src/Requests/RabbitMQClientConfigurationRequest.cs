@@ -8,10 +8,16 @@ namespace VelnoLin.Business.Provisioning.Requests
     using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 
     /// <summary>
-    /// ExePath and ServerName are get-only with no constructor, so they always stay null here.
+    /// ExePath and ServerName are given by the caller that builds this request.
     /// </summary>
     public class RabbitMQClientConfigurationRequest : IActionRequest, IRabbitMQClientConfiguration
     {
+        public RabbitMQClientConfigurationRequest(string exePath, string serverName)
+        {
+            ExePath = exePath;
+            ServerName = serverName;
+        }
+
         public string ExePath { get; }
 
         public string ServerName { get; }
