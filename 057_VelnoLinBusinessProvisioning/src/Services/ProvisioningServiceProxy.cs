@@ -110,13 +110,11 @@ namespace VelnoLin.Business.Provisioning.Services
         /// <param name="versionId">The version identifier.</param>
         public static Response<ProvisioningJobDescriptor> GetServerInitialJob(string dataServicesRootUrl, Guid packageId, Guid versionId)
         {
-            // Unlike the other public methods, this overload has no try/catch. A failed request
-            // assertion, a blank URL or a service fault reaches the caller as an exception rather
-            // than as an error response.
+            // Like the other public methods, a failed request assertion, a blank URL or a service
+            // fault reaches the caller as an error response, via the request overload.
             var request = new GetServerProvisioningJobRequest(packageId, versionId);
-            request.Assert();
 
-            return CreateServiceProxy(dataServicesRootUrl).GetServerInitialJob(request);
+            return GetServerInitialJob(dataServicesRootUrl, request);
         }
 
         /// <summary>
