@@ -2,11 +2,18 @@ using System;
 using System.Data.SQLite;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
+using System.Xml.Linq;
+using VelnoLin.Business.Provisioning.VersionedConfiguration.ConfigFilePool;
+using VelnoLin.Business.Provisioning.VersionedConfiguration.Migration;
+using VelnoLin.Business.Provisioning.VersionedConfiguration.Proxies;
 using VelnoLin.Data.Services;
 using VelnoLin.Infrastructure.DatabaseManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using ProvisioningJobRepository = VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob.ProvisioningJobRepository;
 using VelnoLin.Services.ProvisioningService.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -64,6 +71,33 @@ namespace Fenterix.Tests
             repository.Save(new EnvironmentItem { ProvisioningStatus = 1 }, out saveError);
             Assert.NotEmpty(saveError);
             Assert.Equal("4.3", repository.TryLoad(out loadError).DatabaseVersion);
+        }
+
+        /// <summary>
+        /// The configuration files' migration as the server's provisioning joins it: the rules stand as XSLT files in the
+        /// rule folder, and a file runs those newer than the version it carries, in order; its own version's rule ran already.
+        /// </summary>
+        [Fact]
+        public async Task AConfigurationFileRunsOnlyTheMigrationRulesNewerThanItsVersion()
+        {
+            var logger = LoggerService.GetInstance().GetLogger(typeof(ProvisioningTests));
+            foreach (var version in new[] { "4.2.0", "4.3.0" })
+            {
+                File.WriteAllText(Path.Combine(_folder, version + ".xslt"), $@"<!-- RequiredVersion=""{version}"" -->
+<!-- ApplyToConfigFile=""app.config"" -->
+<xsl:stylesheet version=""1.0"" xmlns:xsl=""http://www.w3.org/1999/XSL/Transform"">
+  <xsl:template match=""@*|node()""><xsl:copy><xsl:apply-templates select=""@*|node()""/></xsl:copy></xsl:template>
+  <xsl:template match=""/configuration""><xsl:copy><xsl:apply-templates select=""@*|node()""/><rule version=""{version}""/></xsl:copy></xsl:template>
+</xsl:stylesheet>");
+            }
+            var engine = await new ConfigFileMigrationEngine(logger, new Version(4, 3, 0)).ConfigureEngineAsync(_folder,
+                new ConfigFileMigrationRuleRepository(logger, new ConfigFileMigrationParameter[0], new Version(4, 3, 0)), CancellationToken.None);
+            var file = new ConfigFileProxyFactory(logger).CreateConfigFileProxy(new ConfigFileDescriptor(_folder, "", "app.config", new Version(4, 0, 0), true),
+                "<!-- S4Version=\"4.2.0\" -->\n<configuration><rule version=\"4.2.0\"/></configuration>");
+
+            var migrated = engine.ExecuteConfigFileMigrationFor(file);
+            Assert.Equal(new Version(4, 3, 0), migrated.ConfigFileMetadata.CurrentS4Version);
+            Assert.Equal(new[] { "4.2.0", "4.3.0" }, XDocument.Parse(migrated.Content).Root.Elements("rule").Select(rule => (string)rule.Attribute("version")));
         }
 
         [Fact]

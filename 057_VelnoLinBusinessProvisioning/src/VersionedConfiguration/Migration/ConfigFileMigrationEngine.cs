@@ -98,11 +98,11 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Migration
 
 			_logger.Info(string.Format("Migrating configuration file {0} from V{1} to V{2}", configFileName, configFileProxy.ConfigFileMetadata.CurrentS4Version, _currentS4Version));
 
-			// Rules are kept when ValidForVersion is greater than or equal to the file's stored
-			// version, so a rule equal to that version runs again. For a file at 2.1 with rules
-			// 2.0, 2.1 and 3.0, the rules 2.1 and 3.0 run, in that order. The upper bound is not
+			// Rules are kept when ValidForVersion is greater than the file's stored version, so
+			// a rule equal to that version does not run again. For a file at 2.1 with rules
+			// 2.0, 2.1 and 3.0, only the rule 3.0 runs. The upper bound is not
 			// _currentS4Version.
-			System.Collections.Generic.IEnumerable<ConfigFileMigrationRule> rules = ruleChain.Where(rule => rule.ValidForVersion >= configFileProxy.ConfigFileMetadata.CurrentS4Version)
+			System.Collections.Generic.IEnumerable<ConfigFileMigrationRule> rules = ruleChain.Where(rule => rule.ValidForVersion > configFileProxy.ConfigFileMetadata.CurrentS4Version)
 																							 .OrderBy(rule => rule.ValidForVersion);
 
 			VelnoLin.Business.Provisioning.VersionedConfiguration.Proxies.ConfigFileProxy migratedConfigurationFile = configFileProxy;
