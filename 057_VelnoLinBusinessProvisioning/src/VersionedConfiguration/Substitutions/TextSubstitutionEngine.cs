@@ -16,6 +16,11 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Substitutions
         /// </summary>
         private readonly IList<TextSubstitutionRule> _textSubstitutionRules;
 
+        /// <summary>
+        /// Generated content per rule, so each generator runs at most once.
+        /// </summary>
+        private readonly Dictionary<TextSubstitutionRule, string> _resolvedContents;
+
         #region .ctor
 
         /// <summary>
@@ -24,6 +29,7 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Substitutions
         public TextSubstitutionEngine()
         {
             _textSubstitutionRules = new List<TextSubstitutionRule>();
+            _resolvedContents = new Dictionary<TextSubstitutionRule, string>();
         }
 
         #endregion
@@ -58,10 +64,10 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Substitutions
                 // An identifier "Port" matches the literal text "{Port}"; the match is ordinal and
                 // case-sensitive.
                 string substitutionPlaceholder = "{" + substitutionRule.Identifier + "}";
-                // Each generator is invoked on every call, so a generator that makes new values
-                // can give different text each time. Text inserted by an earlier rule can itself
+                // Each generator is invoked once and its value is reused, so the text matches the
+                // exported parameters. Text inserted by an earlier rule can itself
                 // be replaced by a later rule.
-                textContent = textContent.Replace(substitutionPlaceholder, substitutionRule.ContentGenerator.Invoke());
+                textContent = textContent.Replace(substitutionPlaceholder, ResolveContent(substitutionRule));
             }
 
             return textContent;
@@ -73,9 +79,19 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Substitutions
         /// <returns></returns>
         public IEnumerable<KeyValuePair<string, string>> ProvideResolvedSubstitutionRules()
         {
-            // Deferred: generators run each time the result is enumerated, so enumerating twice
-            // can yield values that differ from each other and from those written into the text.
-            return _textSubstitutionRules.Select(rule => new KeyValuePair<string, string>(rule.Identifier, rule.ContentGenerator.Invoke()));
+            // Values are generated once per rule and reused, so they match those written into the text.
+            return _textSubstitutionRules.Select(rule => new KeyValuePair<string, string>(rule.Identifier, ResolveContent(rule))).ToList();
+        }
+
+        private string ResolveContent(TextSubstitutionRule rule)
+        {
+            string content;
+            if (!_resolvedContents.TryGetValue(rule, out content))
+            {
+                content = rule.ContentGenerator.Invoke();
+                _resolvedContents[rule] = content;
+            }
+            return content;
         }
         #endregion
     }
