@@ -36,8 +36,8 @@ namespace VelnoLin.Business.SiteManagement
         {
             get
             {
-                // The formatter is built once from the model current at first access and reused
-                // afterwards.
+                // The formatter is built from the model current at first access and reused until
+                // a save drops it.
                 _siteFormatter ??= new SiteFormatter(SiteModel);
                 return _siteFormatter.ParseFormat();
             }
@@ -45,8 +45,7 @@ namespace VelnoLin.Business.SiteManagement
 
         private IChunkService ChunkService => _chunkService();
         /// <summary>
-        /// The configuration is loaded lazily on first use and cached until a synchronous save
-        /// clears it.
+        /// The configuration is loaded lazily on first use and cached until a save clears it.
         /// </summary>
         private ISiteModel SiteModel => _siteModel ??= LoadConfiguration();
 
@@ -105,6 +104,7 @@ namespace VelnoLin.Business.SiteManagement
             // refreshes the remembered logo filename and drops the formatter built from the old
             // model.
             _siteModel = null;
+            _siteFormatter = null;
         }
 
         public async Task SaveConfigurationAsync(ISiteModel siteModel, Stream logoStream,
@@ -121,9 +121,11 @@ namespace VelnoLin.Business.SiteManagement
                 await SaveLogoAsync(logoStream, siteModel.LogoFilename, cancellationToken).ConfigureAwait(false);
             }
 
-            // Unlike the synchronous save, the cached model is kept, so SiteModel, the formatter
-            // and the remembered logo filename still reflect the previous load.
+            // As in the synchronous save, the cached model and formatter are dropped, so the next
+            // SiteModel access reloads from storage and refreshes the remembered logo filename.
             _fenterixConfiguration.StoreGlobalConfigurationFor(siteModel.Configuration);
+            _siteModel = null;
+            _siteFormatter = null;
         }
 
         public bool CheckLogo(Stream logoStream)
