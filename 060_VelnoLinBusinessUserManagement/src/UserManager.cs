@@ -313,7 +313,7 @@ namespace VelnoLin.Business.UserManagement
             }
             else
             {
-                return ToEditModel(singleUserModel.UserDto);
+                return ToEditModel((UserDto)singleUserModel.UserDto);
             }
 
             // These change on import...
@@ -481,8 +481,8 @@ namespace VelnoLin.Business.UserManagement
         }
 
         /// <summary>
-        /// A null argument keeps the current mode: any entry other than null counts as enabled, the
-        /// disabled marker included, since it is a non-null array. True drops the entry so the next
+        /// A null argument keeps the current mode: any entry other than the disabled marker counts as
+        /// enabled, no entry included. True drops the entry so the next
         /// ensureData read reloads it; false stores the disabled marker.
         /// </summary>
         private void ClearUserCache(bool? enable = default)
@@ -491,7 +491,7 @@ namespace VelnoLin.Business.UserManagement
             {
                 if (!enable.HasValue)
                 {
-                    enable = _cachingHelper.GetCacheItem<UserDto[]>(USERS_CACHING_KEY).ResultValue != default;
+                    enable = _cachingHelper.GetCacheItem<UserDto[]>(USERS_CACHING_KEY).ResultValue != DISABLED_USER_CACHE;
                 }
 
                 if (enable == true)
