@@ -94,7 +94,7 @@ namespace VelnoLin.Common.PackageDeployment
         bool lockTaken = false;
         try
         {
-          Monitor.Enter(this, ref lockTaken);
+          Monitor.Enter(_packages, ref lockTaken);
           // Removes the old directory and list entry first, so the replacement starts from an
           // empty directory and the list never holds two entries for one name.
           this.TryDelete(packageName);
@@ -120,7 +120,7 @@ namespace VelnoLin.Common.PackageDeployment
         {
           if (lockTaken)
           {
-            Monitor.Exit(this);
+            Monitor.Exit(_packages);
           }
         }
       }
@@ -202,7 +202,7 @@ namespace VelnoLin.Common.PackageDeployment
     }
 
     /// <summary>
-    /// Rejects null or blank names, invalid path characters, '\', "..", inner spaces and leading or
+    /// Rejects null or blank names, invalid path characters, '\', '/', "..", inner spaces and leading or
     /// trailing dots. This keeps the name to a single folder under the package root. "ct-update_2"
     /// passes and "a..b" fails.
     /// </summary>
@@ -221,6 +221,11 @@ namespace VelnoLin.Common.PackageDeployment
       if (packageName.ToString().Contains("\\"))
       {
         throw new Exception("packageName must not contain '\\'");
+      }
+
+      if (packageName.ToString().Contains("/"))
+      {
+        throw new Exception("packageName must not contain '/'");
       }
 
       if (packageName.ToString().Trim().Contains(".."))
@@ -250,7 +255,7 @@ namespace VelnoLin.Common.PackageDeployment
       bool lockTaken = false;
       try
       {
-        Monitor.Enter(this, ref lockTaken);
+        Monitor.Enter(_packages, ref lockTaken);
         var package = this.TryGetPackageByName(packageName);
         if (package == null)
         {
@@ -269,7 +274,7 @@ namespace VelnoLin.Common.PackageDeployment
       {
         if (lockTaken)
         {
-          Monitor.Exit(this);
+          Monitor.Exit(_packages);
         }
       }
     }
