@@ -89,7 +89,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             base.InitializeComponents(container);
             // The preview cache starts only after base initialization has run.
             container.Resolve<PreviewImageCacheController>().Start();
-            container.Resolve<WpfAppClosable>();
+            container.Resolve<IAppClosable>();
         }
     }
 }
