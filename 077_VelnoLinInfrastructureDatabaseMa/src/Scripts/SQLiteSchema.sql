@@ -277,7 +277,7 @@ create index Patient_CardId on Patient (CardId)
 --#NEXTSTATEMENT#
 create view FenterixQualityCheckSummaryView as
 select qc.QualityCheckId, qc.Guid, qc.CreationDate, qc.Description, qc.IsDeleted, qc.Interval,
-    acceptance.Guid as AcceptanceQualityCheckGuid, (qc.AcceptanceQualityCheckId is null) as IsAcceptance, qc.Comment,
+    acceptance.Guid as AcceptanceQualityCheckGuid, (qc.HardwareSetId is not null) as IsAcceptance, qc.Comment,
     hardwareSet.Guid as HardwareSetGuid, hardwareSet.Name as HardwareSetName, device.Guid as DeviceGuid,
     hardwareSet.HardwareSetType, device.Name as DeviceName, device.Location as DeviceLocation,
     standard.Guid as StandardGuid, standard.Name as StandardName

@@ -118,10 +118,10 @@ namespace VelnoLin.Data.Dto
 		/// <returns>bool</returns>
 		public bool IsAcceptance()
 		{
-			// Returns true exactly when AcceptanceQualityCheckId is null, so a check that refers
-			// to another acceptance check is never itself one. As a method, it is not part of the
+			// Returns true exactly when HardwareSetId is set, whether or not the check refers
+			// to another acceptance check. As a method, it is not part of the
 			// data contract.
-			return AcceptanceQualityCheckId == null;
+			return HardwareSetId != null;
 		}
 	}
 }
