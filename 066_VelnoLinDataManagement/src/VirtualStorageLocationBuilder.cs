@@ -60,9 +60,7 @@ public abstract class VirtualStorageLocationBuilder
         // Path.GetExtension returns an empty string when the path has no extension, which is why
         // that case is handled by appending.
         var mediaFileExtension = Path.GetExtension(mediaFilePath);
-        // Replace substitutes every occurrence of the extension text in the path, not only the
-        // final one. For example, "a.mp4\b.mp4" becomes "a.snapshot.png\b.snapshot.png".
-        return string.IsNullOrWhiteSpace(mediaFileExtension) ? mediaFilePath + ".snapshot.png" : mediaFilePath.Replace(mediaFileExtension, ".snapshot.png");
+        return string.IsNullOrWhiteSpace(mediaFileExtension) ? mediaFilePath + ".snapshot.png" : Path.ChangeExtension(mediaFilePath, ".snapshot.png");
     }
 
     /// <summary>

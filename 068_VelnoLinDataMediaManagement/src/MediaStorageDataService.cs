@@ -84,7 +84,7 @@ namespace VelnoLin.Data.MediaManagement
             if (string.IsNullOrEmpty(mediaExtension))
                 mediaBaseDto.PreviewFilePath = _virtualStorageLocationProvider.GetMediaVirtualStorageLocation(mediaBaseDto) + ".preview.jpg";
             else
-                mediaBaseDto.PreviewFilePath = mediaBaseDto.FilePath.Replace(mediaExtension, ".preview.jpg");
+                mediaBaseDto.PreviewFilePath = Path.ChangeExtension(mediaBaseDto.FilePath, ".preview.jpg");
 
             await _chunkRepository.SaveChunkAsync(mediaBaseDto.PreviewFilePath, previewImageStream, cancellationToken).ConfigureAwait(false);
             // The record is saved only after the preview chunk is written; if the write fails, the

@@ -188,7 +188,7 @@ namespace VelnoLin.Data.MediaManagement
                     {
                         // The preview sits beside the main file: "img7.dcm" becomes
                         // "img7.preview.jpg".
-                        element.PreviewFilePath = element.FilePath.Replace(Path.GetExtension(element.FilePath), ".preview.jpg");
+                        element.PreviewFilePath = Path.ChangeExtension(element.FilePath, ".preview.jpg");
                     }
                 }
 

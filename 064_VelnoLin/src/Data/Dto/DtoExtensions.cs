@@ -83,9 +83,7 @@ namespace VelnoLin.Data.Dto
             var fileExtension = Path.GetExtension(fileWithExtension);
             if (!string.IsNullOrEmpty(fileExtension))
             {
-                // Replace swaps every occurrence of the extension text, not only the trailing one,
-                // so a folder name containing it would also change.
-                return fileWithExtension.Replace(fileExtension, ".snapshot.png");
+                return Path.ChangeExtension(fileWithExtension, ".snapshot.png");
             }
 
             // Without an extension no snapshot path is built, so callers must handle an empty

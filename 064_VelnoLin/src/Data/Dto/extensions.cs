@@ -64,10 +64,7 @@ namespace VelnoLin.Data.Dto
     /// <returns>FilePath with the file extension replaced by '.snapshot.png'.</returns>
     public static string BuildSnapshotPath(this MediaBaseDto mediaBaseDto)
     {
-      var filePath = mediaBaseDto.FilePath;
-      var fileExtension = Path.GetExtension(filePath);
-      
-      return filePath.Replace(fileExtension, ".snapshot.png");
+      return Path.ChangeExtension(mediaBaseDto.FilePath, ".snapshot.png");
     }
 
     #endregion    
