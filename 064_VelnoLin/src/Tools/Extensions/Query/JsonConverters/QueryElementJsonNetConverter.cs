@@ -64,9 +64,14 @@ namespace VelnoLin.Tools.Extensions.Query.JsonConverters
                             {
                                 string enumTypeName = valueType.Replace("Enum ", string.Empty);
                                 // Type.GetType resolves only names it can find from this context;
-                                // the writer stores FullName without the assembly, so enums from
-                                // other assemblies fail here.
+                                // the writer stores FullName without the assembly, so the loaded
+                                // assemblies are searched when that lookup fails.
                                 Type enumType = Type.GetType(enumTypeName);
+
+                                if (enumType == null)
+                                    foreach (var assembly in AppDomain.CurrentDomain.GetAssemblies())
+                                        if ((enumType = assembly.GetType(enumTypeName)) != null)
+                                            break;
 
                                 if (enumType == null)
                                     throw new Exception(valueType);
