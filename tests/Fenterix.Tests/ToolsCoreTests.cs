@@ -152,6 +152,8 @@ namespace Fenterix.Tests
         public class Patient
         {
             public string LastName { get; set; }
+
+            public short Age { get; set; }
         }
 
         [Fact]
@@ -168,6 +170,16 @@ namespace Fenterix.Tests
             Assert.Equal(QueryListType.And, new QueryList().QueryType);
             Assert.Equal(patients, QueryEvaluator.ApplyQuery(patients, everything, compareInfo, System.Globalization.CompareOptions.None));
             Assert.Equal(new[] { "Adler", "Cole" }, QueryEvaluator.ApplyQuery(patients, adlerOrCole, compareInfo, System.Globalization.CompareOptions.None).Select(p => p.LastName));
+        }
+
+        [Fact]
+        public void AGreaterOrLessThanEntryMatchesShortValuesMoreThanOneApart()
+        {
+            var patients = new[] { new Patient { LastName = "Adler", Age = 20 }, new Patient { LastName = "Berg", Age = 40 } };
+            var compareInfo = System.Globalization.CultureInfo.InvariantCulture.CompareInfo;
+
+            Assert.Equal(new[] { "Berg" }, QueryEvaluator.ApplyQuery(patients, new AndQueryList().AddQueryEntry("Age", (short)30, QueryOperator.Gt), compareInfo, System.Globalization.CompareOptions.None).Select(p => p.LastName));
+            Assert.Equal(new[] { "Adler" }, QueryEvaluator.ApplyQuery(patients, new AndQueryList().AddQueryEntry("Age", (short)30, QueryOperator.Lt), compareInfo, System.Globalization.CompareOptions.None).Select(p => p.LastName));
         }
     
         [Fact]

@@ -412,10 +412,10 @@ namespace VelnoLin.Tools.Extensions.Query
                 }
 
                 case QueryOperator.Gt:
-                    return CompareValues(value, parameter) == 1;
+                    return CompareValues(value, parameter) > 0;
 
                 case QueryOperator.Lt:
-                    return CompareValues(value, parameter) == -1;
+                    return CompareValues(value, parameter) < 0;
 
                 case QueryOperator.Ge:
                     return CompareValues(value, parameter) >= 0;
