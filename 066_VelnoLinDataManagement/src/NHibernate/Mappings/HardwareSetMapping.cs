@@ -37,13 +37,13 @@ namespace VelnoLin.Data.Management.NHibernate.Mappings
                 .Cascade.SaveUpdate()
                 .Fetch.Join();
 
-            // Owning side of the link table; Cascade.All also saves and deletes the component rows
-            // themselves, not only the links.
+            // Owning side of the link table; Cascade.SaveUpdate also saves the component rows
+            // themselves, while deleting a set removes only its links.
             HasManyToMany(x => x.Components)
                 .Table("HardwareSetHardwareComponent")
                 .ParentKeyColumn("HardwareSetId")
                 .ChildKeyColumn("HardwareComponentId")
-                .Cascade.All();
+                .Cascade.SaveUpdate();
 
             // Quality checks are loaded by a separate select and follow the set's lifecycle
             // through HardwareSetId.
