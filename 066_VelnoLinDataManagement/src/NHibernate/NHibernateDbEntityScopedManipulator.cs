@@ -193,13 +193,15 @@ namespace VelnoLin.Data.Management.NHibernate
             Func<TEntity, TEntity, Task> executeInTransactionAfterSavingAsyncFunc,
             CancellationToken cancellationToken = default) where TEntity : DtoStandardBase
         {
-            // This method opens no transaction: flushed changes are not rolled back if a later
-            // step fails, and errors are neither logged nor caught, only passed on.
+            // This method runs in a transaction that disposal rolls back unless it was committed;
+            // errors are neither logged nor caught, only passed on.
             ISession session = default;
+            ITransaction transaction = default;
 
             try
             {
                 session = _torreTix.GetNewSession();
+                transaction = session.BeginTransaction(IsolationLevel.ReadCommitted);
                 // Looks up the stored record by Id to decide between insert and update; more than
                 // one match makes SingleOrDefaultAsync throw.
                 var entity = await session.Query<TEntity>().Where(e => e.Guid == givenEntity.Guid)
@@ -227,6 +229,7 @@ namespace VelnoLin.Data.Management.NHibernate
 
                     // A second flush writes whatever the after-saving hook changed.
                     await session.FlushAsync(cancellationToken).ConfigureAwait(false);
+                    await transaction.CommitAsync(cancellationToken).ConfigureAwait(false);
                     return givenEntity;
                 }
 
@@ -244,10 +247,12 @@ namespace VelnoLin.Data.Management.NHibernate
                 await executeInTransactionAfterSavingAsyncFunc(entity, null).ConfigureAwait(false);
 
                 await session.FlushAsync(cancellationToken).ConfigureAwait(false);
+                await transaction.CommitAsync(cancellationToken).ConfigureAwait(false);
                 return entity;
             }
             finally
             {
+                transaction?.Dispose();
                 session?.Dispose();
             }
         }
