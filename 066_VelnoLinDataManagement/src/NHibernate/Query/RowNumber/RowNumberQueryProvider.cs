@@ -145,9 +145,9 @@ namespace VelnoLin.Data.Management.NHibernate.Query.RowNumber
             //Remove the orderby clause.
             sql = endIndex > 0 ? sql.Remove(startIndex, endIndex - startIndex) : sql.Remove(startIndex);
 
-            // Every "select" match is replaced, not only the first, so a subselect inside the
-            // window SQL would also get a row number column.
-            sql = Regex.Replace(sql, "select", "select ROW_NUMBER() OVER(" + orderBy + ") as _RN_,", RegexOptions.IgnoreCase);
+            // Only the first whole-word "select" is replaced, so a subselect inside the window SQL
+            // does not get a row number column.
+            sql = new Regex(@"\bselect\b", RegexOptions.IgnoreCase).Replace(sql, "select ROW_NUMBER() OVER(" + orderBy + ") as _RN_,", 1);
 
             //Extract out where statement of master query.
             var masterSqlWhereStart = masterSql.IndexOf("where", StringComparison.InvariantCultureIgnoreCase);
@@ -160,7 +160,7 @@ namespace VelnoLin.Data.Management.NHibernate.Query.RowNumber
             {
                 // Column expressions are rewritten to outer aliases because the where clause now
                 // runs against the "sub" derived table.
-                masterSqlWhere = masterSqlWhere.Replace(kvp.Key, "sub." + kvp.Value);
+                masterSqlWhere = Regex.Replace(masterSqlWhere, @"(?<!\w)" + Regex.Escape(kvp.Key) + @"(?!\w)", m => "sub." + kvp.Value);
             }
 
             // Without the entity only _RN_ is selected, so the transformer receives one column and
