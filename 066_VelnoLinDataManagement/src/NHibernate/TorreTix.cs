@@ -60,7 +60,7 @@ namespace VelnoLin.Data.Management.NHibernate
                 if (metadata.GetPropertyType(propertyName).IsCollectionType)
                 {
                     // Collection roles are looked up as "Entity.property", e.g. "Patient.Visits".
-                    var collectionMetaData = _sessionFactory.Value.GetCollectionMetadata($"{dtoName}.{propertyName}") as global::NHibernate.Persister.Collection.BasicCollectionPersister;
+                    var collectionMetaData = _sessionFactory.Value.GetCollectionMetadata($"{dtoName}.{propertyName}") as global::NHibernate.Persister.Collection.AbstractCollectionPersister;
                     if (collectionMetaData != null && (collectionMetaData.IsOneToMany || collectionMetaData.IsManyToMany))
                         return true;
                 }
@@ -82,10 +82,9 @@ namespace VelnoLin.Data.Management.NHibernate
             if (isSQLite)
             {
                 var dbConnectionString = configuration.GetProperty("connection.connection_string");
-                // Takes only the text after the first '='. A connection string with more keys than
-                // the data source, or an '=' inside the path, yields a value running past the
-                // path.
-                var uri = dbConnectionString.Split('=')[1];
+                // Takes only the value of the first key, up to the first ';'. An '=' inside the
+                // path yields a value cut short at that '='.
+                var uri = dbConnectionString.Split(';')[0].Split('=')[1];
                 uri = TrimPath(uri);
                 
                 if (Path.IsPathRooted(uri) == false)
