@@ -116,13 +116,20 @@ namespace VelnoLin.Data.FindingManagement
             var category = saveContext.IsNew ? CrudCategory.Create : CrudCategory.Update;
             // With a patient, the Guid also goes into the publish request for the notification
             // topic; without one, the request is built without it and publishing still goes ahead.
-            if (patientInfo != null)
+            try
             {
-                await _notificationSendingManager.PublishNotificationAsync(new PublishCrudNotificationRequest(notification, category, patientInfo.Guid)).ConfigureAwait(false);
+                if (patientInfo != null)
+                {
+                    await _notificationSendingManager.PublishNotificationAsync(new PublishCrudNotificationRequest(notification, category, patientInfo.Guid)).ConfigureAwait(false);
+                }
+                else
+                {
+                    await _notificationSendingManager.PublishNotificationAsync(new PublishCrudNotificationRequest(notification, category)).ConfigureAwait(false);
+                }
             }
-            else
+            catch (Exception ex)
             {
-                await _notificationSendingManager.PublishNotificationAsync(new PublishCrudNotificationRequest(notification, category)).ConfigureAwait(false);
+                System.Diagnostics.Trace.TraceError("Publishing FindingNotification failed: {0}", ex);
             }
         }
 

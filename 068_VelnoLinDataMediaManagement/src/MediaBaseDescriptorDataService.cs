@@ -132,7 +132,14 @@ public sealed class MediaBaseDescriptorDataService : DataServiceBase<MediaBaseDe
 
         // This method is async void, so the save does not wait for the publish, and a failure
         // while publishing is not reported back to the caller of the save.
-        await _notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification), default(System.Threading.CancellationToken))
-            .ConfigureAwait(false);
+        try
+        {
+            await _notificationSendingManager.PublishNotificationAsync(new PublishUseCaseNotificationRequest(notification), default(System.Threading.CancellationToken))
+                .ConfigureAwait(false);
+        }
+        catch (Exception ex)
+        {
+            System.Diagnostics.Trace.TraceError("Publishing MediaBaseDescriptorChangedNotification failed: {0}", ex);
+        }
     }
 }
