@@ -57,9 +57,9 @@ namespace VelnoLin.Data.MediaManagement
             var previewMediaResult = await mediaStorageInfo.TryGetPreviewMediaAsync(cancellationToken).ConfigureAwait(false);
             if (previewMediaResult != null)
             {
-                // Original and preview share the same virtual location and differ only by
-                // extension, so a preview with the original's extension writes to the same path.
-                mediaBaseDto.PreviewFilePath = _virtualStorageLocationProvider.GetMediaVirtualStorageLocation(mediaBaseDto) + previewMediaResult.Extension;
+                // Original and preview share the same virtual location; the preview carries a
+                // ".preview" marker before its extension, so it never writes to the original's path.
+                mediaBaseDto.PreviewFilePath = _virtualStorageLocationProvider.GetMediaVirtualStorageLocation(mediaBaseDto) + ".preview" + previewMediaResult.Extension;
                 await _chunkRepository.SaveChunkAsync(mediaBaseDto.PreviewFilePath, previewMediaResult.Data, cancellationToken).ConfigureAwait(false);
             }
 
