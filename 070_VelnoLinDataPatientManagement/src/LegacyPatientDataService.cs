@@ -93,7 +93,7 @@ namespace VelnoLin.Data.PatientManagement
             var filter = new AndQueryList();
             filter.AddQueryEntry("Key", keys, QueryOperator.In);
 
-            return DataRepository.Search<PatientDto>(filter, 0, 0);
+            return Search(filter, 0, 0, includeDeleted);
         }
         
         public int PostPatientQueryCount(QueryList queryList, bool includeDeleted = false)

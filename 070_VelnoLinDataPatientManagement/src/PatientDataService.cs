@@ -107,9 +107,8 @@ namespace VelnoLin.Data.PatientManagement
 		{
 			var queryList = new AndQueryList();
 			queryList.AddQueryEntry("Key", keys, QueryOperator.In);
-			// includeDeleted is not passed to the repository call, so this search calls the
-			// repository directly rather than going through Search.
-			return DataRepository.Search<PatientDto>(queryList, 0, 0);
+			// Goes through Search so that includeDeleted is applied as the caller asked.
+			return Search(queryList, 0, 0, includeDeleted).ToList();
 		}
 
 		/// <summary>

@@ -85,6 +85,23 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// Patients got by their keys, as the patient API asks for them: a deleted one only when deleted ones are asked for.
+        /// </summary>
+        [Fact]
+        public void PatientsGotByTheirKeysLeaveOutTheDeletedOnesUnlessAskedFor()
+        {
+            var (repository, service) = PatientDataService();
+            var deleted = NewPatient("Keyed");
+            deleted.IsDeleted = true;
+            var patients = new[] { NewPatient("Keyed"), deleted };
+            repository.SaveAll(patients);
+            var keys = patients.Select(patient => patient.Key).ToList();
+
+            Assert.Equal(new[] { patients[0].Guid }, service.GetAllByKey(keys).Select(patient => patient.Guid));
+            Assert.Equal(2, service.GetAllByKey(keys, true).Count);
+        }
+
+        /// <summary>
         /// The row of a patient in the patient list, as its provider asks the patient data service for it to scroll to a
         /// patient outside the loaded pages: counted in the list that the search text gives, in the order sorted by.
         /// </summary>
