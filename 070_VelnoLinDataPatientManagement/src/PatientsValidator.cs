@@ -145,10 +145,9 @@ namespace VelnoLin.Data.PatientManagement
 
 			patients.ForEach(patientDto => queryList.AddQueryEntry(nameof(PatientDto.Guid), patientDto.Guid));
 
-			// The search is capped at the value passed here. With more updates than that, some
-			// existing patients may not come back, and those updates then fail the key and guid
-			// checks.
-			return _legacyPatientDataService.SearchPatients(queryList, 5, 0, true);
+			// The search is capped at the value passed here, which is the number of guids looked
+			// up, so every existing patient can come back.
+			return _legacyPatientDataService.SearchPatients(queryList, patients.Count(), 0, true);
 		}
 
 		private void ValidateGuidNotEmpty(ValidatedPatient validatedPatient)

@@ -56,6 +56,26 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// A batch that changes more than five stored patients is saved whole: each of them is found by its guid.
+        /// </summary>
+        [Fact]
+        public void ABatchChangingSixStoredPatientsIsSavedWhole()
+        {
+            var (repository, service) = PatientDataService();
+            var patients = Enumerable.Range(0, 6).Select(_ => NewPatient("Batch")).ToArray();
+            repository.SaveAll(patients);
+            foreach (var patient in patients)
+            {
+                patient.FirstName = "Bea";
+            }
+
+            var results = service.SaveAll(patients);
+
+            Assert.Empty(results.UnsavedPatients);
+            Assert.Equal(6, results.SavedPatients.Count());
+        }
+
+        /// <summary>
         /// The program's event aggregator is process-wide: subscribed, a patient data service would go on saving the last
         /// media dates of the other tests' patients.
         /// </summary>
