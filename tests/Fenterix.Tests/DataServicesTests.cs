@@ -45,6 +45,18 @@ namespace Fenterix.Tests
             Assert.ThrowsAny<Exception>(() => service.GetUserRoleByName(""));
         }
 
+        /// <summary>
+        /// A key that no row has is a read error, asked for at once or asynchronously.
+        /// </summary>
+        [Fact]
+        public void AKeyThatNoRowHasIsAReadErrorAlsoWhenAskedAsynchronously()
+        {
+            var service = new RoleDataService(Repository());
+
+            Assert.Throws<FenterixReadException>(() => service.GetByKey(int.MaxValue));
+            Assert.Throws<FenterixReadException>(() => service.GetByKeyAsync(int.MaxValue, default).GetAwaiter().GetResult());
+        }
+
         [Fact]
         public void AUserIsFoundByNameAndOneWithoutLastNameAndRolesIsRefusedWithBothViolations()
         {

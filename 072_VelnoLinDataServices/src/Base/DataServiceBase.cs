@@ -66,11 +66,11 @@ namespace VelnoLin.Data.Services.Base
         /// </summary>
         /// <param name="key">Primary Key of the Item</param>
         /// <returns>Item if found; otherwise, null</returns>
-        public Task<TDto> GetByKeyAsync(int key, CancellationToken cancellationToken)
+        public async Task<TDto> GetByKeyAsync(int key, CancellationToken cancellationToken)
         {
             try
             {
-                return DataRepository.LoadAsync<TDto>(key, cancellationToken);
+                return await DataRepository.LoadAsync<TDto>(key, cancellationToken).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -106,11 +106,11 @@ namespace VelnoLin.Data.Services.Base
         /// <param name="pageIndex">Page index</param>
         /// <param name="pageSize">Page size</param>
         /// <returns>List of dto classes</returns>
-        public Task<List<TDto>> GetAllAsync(int pageIndex, int pageSize, CancellationToken cancellationToken)
+        public async Task<List<TDto>> GetAllAsync(int pageIndex, int pageSize, CancellationToken cancellationToken)
         {
             try
             {
-                return DataRepository.GetAllAsync<TDto>(pageIndex, pageSize, cancellationToken);
+                return await DataRepository.GetAllAsync<TDto>(pageIndex, pageSize, cancellationToken).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -353,7 +353,7 @@ namespace VelnoLin.Data.Services.Base
         /// <summary>
         /// Counts items from data source
         /// </summary>
-        protected Task<int> SearchCountAsync(QueryList propertiesToFind, bool includeDeleted, CancellationToken cancellationToken)
+        protected async Task<int> SearchCountAsync(QueryList propertiesToFind, bool includeDeleted, CancellationToken cancellationToken)
         {
             try
             {
@@ -376,7 +376,7 @@ namespace VelnoLin.Data.Services.Base
 
                 // Zero page size and zero page index are passed, as the count takes no paging from
                 // the caller.
-                return DataRepository.SearchCountAsync<TDto>(queryList, 0, 0, cancellationToken);
+                return await DataRepository.SearchCountAsync<TDto>(queryList, 0, 0, cancellationToken).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
