@@ -59,7 +59,7 @@ namespace VelnoLin.Infrastructure.Advanced.CertificateManagement
          {
             errorMessage = string.Empty;
             var x509CertCollection = new X509Certificate2Collection();
-            x509CertCollection.Import(certBytes, password, X509KeyStorageFlags.PersistKeySet);
+            x509CertCollection.Import(certBytes, password, X509KeyStorageFlags.PersistKeySet | X509KeyStorageFlags.MachineKeySet);
 
             var x509Store = new X509Store(StoreName.My, StoreLocation.LocalMachine);
             x509Store.Open(OpenFlags.ReadWrite);
@@ -115,9 +115,9 @@ namespace VelnoLin.Infrastructure.Advanced.CertificateManagement
                return false;
             }
 
-            // Plain ordinal substring match, so the thumbprint must be in the same letter case and
+            // Ordinal substring match that ignores letter case, so the thumbprint must be in the same
             // spacing as netsh prints it or a bound certificate is reported as unbound.
-            return output.Contains(thumbPrint);
+            return output.IndexOf(thumbPrint, StringComparison.OrdinalIgnoreCase) >= 0;
          }
          catch (Exception ex)
          {
