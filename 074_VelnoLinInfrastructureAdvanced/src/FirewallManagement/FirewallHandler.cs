@@ -115,12 +115,13 @@ namespace VelnoLin.Infrastructure.Advanced.FirewallManagement
 
                 INetFwPolicy2 firewallPolicy = ((INetFwPolicy2)Activator.CreateInstance(Type.GetTypeFromProgID("HNetCfg.FwPolicy2")));
 
-                // This query is lazy. The collection is read while the loop below removes entries
-                // from it.
+                // The matching rules are copied into a list first, so the loop below does not read
+                // the collection it removes entries from.
                 var firewallRules = firewallPolicy
                     .Rules
                     .Cast<INetFwRule>()
-                    .Where(rule => string.Equals(firewallRuleName, rule.Name, StringComparison.InvariantCultureIgnoreCase));
+                    .Where(rule => string.Equals(firewallRuleName, rule.Name, StringComparison.InvariantCultureIgnoreCase))
+                    .ToList();
 
                 foreach (var firewallRule in firewallRules)
                 {
