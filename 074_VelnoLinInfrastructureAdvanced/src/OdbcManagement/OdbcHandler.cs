@@ -292,6 +292,7 @@ namespace VelnoLin.Infrastructure.Advanced.OdbcManagement
         if (!keyNotFound && !string.IsNullOrEmpty(errorMessage))
         {
           errorMessage = $"Deleting registry key '{identifier.Registry.DataSourceKey}' failed. {errorMessage} {identifier}";
+          return;
         }
 
         // The collection entry is removed after the data source key.
