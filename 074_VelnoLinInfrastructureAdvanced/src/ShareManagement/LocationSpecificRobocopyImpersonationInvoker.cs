@@ -152,7 +152,7 @@ namespace VelnoLin.Infrastructure.Advanced.ShareManagement
 
             if (!string.IsNullOrEmpty(errorOutput))
             {
-                return;
+                throw new ProvisioningException($"Robocopy exit code ({robocopyExitCode}) indicates an error." + $" " + $"See further details in the according logfile: '{logFileFullName}'");
             }
 
             EvaluateRobocopyExitCode(logFileFullName, robocopyExitCode);
