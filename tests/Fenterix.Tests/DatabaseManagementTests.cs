@@ -100,6 +100,15 @@ namespace Fenterix.Tests
         }
 
         [Fact]
+        public void ADataSourceWithoutAnInstanceKeepsItsServerWhenTheBuilderAddsOne()
+        {
+            var descriptor = new SqlServerDatabaseDescriptorBuilder().WithDataSource("db01,1433").WithServerInstanceName("SQLEXPRESS")
+                .WithMasterDatabaseName().WithUseIntegratedSecurity(true).Build();
+
+            Assert.Equal("db01\\SQLEXPRESS,1433", descriptor.Server);
+        }
+
+        [Fact]
         public void TheProtectorEncryptsOnlyPlainSqlServerPasswordsAndKeepsTheGivenDescriptor()
         {
             var protector = new DatabaseDescriptorProtector(new DataEncryptor(TestCertificates.DataEncryption()));

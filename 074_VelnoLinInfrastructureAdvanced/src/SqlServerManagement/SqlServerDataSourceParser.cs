@@ -16,7 +16,7 @@ namespace VelnoLin.Infrastructure.Advanced.SqlServerManagement
       {
          // Every part is optional. Text before a backslash is the server, text after it up to a
          // comma is the instance, and digits after the comma are the port.
-         _serverNameRegex = new Regex(@"^((?<SERVER_NAME>[^\\]+)\\)?(?<SERVER_INSTANCE>[^,]+)?\s*(,\s*(?<SERVER_PORT>\d+))?$", RegexOptions.Compiled);
+         _serverNameRegex = new Regex(@"^(?<SERVER_NAME>[^\\,]+)?(\\(?<SERVER_INSTANCE>[^,]+))?\s*(,\s*(?<SERVER_PORT>\d+))?$", RegexOptions.Compiled);
       }
 
       /// <summary>
