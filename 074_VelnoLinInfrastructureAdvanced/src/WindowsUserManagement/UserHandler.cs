@@ -169,11 +169,13 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement
             {
                 user = (DirectoryEntry)adContext.Children.Add(username, "user");
                 user.Invoke("SetPassword", new object[] { password });
+                user.CommitChanges();
+                user.RefreshCache();
 
                 if (passwordNeverExpires)
                     SetUserPasswordToNonExpire(user);
 
-                // A single commit creates the account with its password and flags. Unlike
+                // The first commit creates the account with its password, and this one stores the flags. Unlike
                 // CreateOrReplaceUserUsingLocalAd, this method does not explicitly enable the
                 // account.
                 user.CommitChanges();
@@ -373,12 +375,12 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement
 
         /// <summary>
         /// Every child of the machine entry is enumerated on each call. The schema class is matched
-        /// ignoring case, but the user name is matched with ordinal, case-sensitive equality.
+        /// ignoring case, and the user name is matched with ordinal, case-insensitive equality.
         /// </summary>
         private static bool UserExists(object directoryContext, object userName)
             => ((DirectoryEntry)directoryContext).Children.OfType<DirectoryEntry>()
                 .Where(childEntry => string.Compare(childEntry.SchemaClassName, "User", StringComparison.CurrentCultureIgnoreCase) == 0)
-                .Select(userEntry => (string)userEntry.Name).Contains((string)userName);
+                .Select(userEntry => (string)userEntry.Name).Contains((string)userName, StringComparer.OrdinalIgnoreCase);
 
         private static DirectoryEntry GetLocalDirectoryEntryContext()
         {
