@@ -39,6 +39,17 @@ namespace VelnoLin.Infrastructure.Core.Exceptions
         {
         }
 
+#if !NETFRAMEWORK
+        [Obsolete(DiagnosticId = "SYSLIB0051")]
+#endif
+        protected FenterixInvalidValueException(System.Runtime.Serialization.SerializationInfo info, System.Runtime.Serialization.StreamingContext context) :
+            base(info, context)
+        {
+            _valueName = info.GetString("ValueName");
+            _faultedValue = info.GetString("FaultedValue");
+            _hint = info.GetString("Hint");
+        }
+
         public FenterixInvalidValueException(Expression<Func<object>> nameExpression, object faultedValue)
         {
             _valueName = ExpressionHelper.GetName(nameExpression);
