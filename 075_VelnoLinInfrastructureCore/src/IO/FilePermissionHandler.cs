@@ -309,6 +309,21 @@ namespace VelnoLin.Infrastructure.Core.IO
             {
                 Assertion.NotNullOrWhiteSpace((string)filePath, () => (string)filePath);
 
+                if (Directory.Exists((string)filePath))
+                {
+                    var di = new DirectoryInfo((string)filePath);
+                    var directoryAccessControlList = di.GetAccessControl();
+
+                    if (!directoryAccessControlList.AreAccessRulesCanonical)
+                    {
+                        CanonicalizeDacl(directoryAccessControlList);
+                    }
+
+                    directoryAccessControlList.AddAccessRule(new FileSystemAccessRule(SecurityIdentifierConverter.ConvertToAccountName((SecurityIdentifier)securityIdentifier), permission, inheritanceFlags, PropagationFlags.None, accessControlType));
+                    di.SetAccessControl(directoryAccessControlList);
+                    return;
+                }
+
                 var fi = new FileInfo((string)filePath);
                 var accessControlList = (FileSecurity)fi.GetAccessControl();
 
