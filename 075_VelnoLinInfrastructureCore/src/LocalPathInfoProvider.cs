@@ -26,9 +26,10 @@ namespace VelnoLin.Infrastructure.Core
                     return true;
                 }
 
-                // These are substring tests, so a host such as "localhost2" or a path segment
-                // holding the machine name also counts as local.
-                return PathContainsLocalhost(path) || PathContainsLocalIp(path) || PathContainsLocalServername(path);
+                // These are substring tests on the host of a UNC path (or on the whole path
+                // otherwise), so a host such as "localhost2" also counts as local.
+                var hostPart = Uri.TryCreate(path, UriKind.Absolute, out var uncUri) && uncUri.IsUnc ? uncUri.Host : path;
+                return PathContainsLocalhost(hostPart) || PathContainsLocalIp(hostPart) || PathContainsLocalServername(hostPart);
             }
             catch
             {
