@@ -46,7 +46,7 @@ namespace VelnoLin.Infrastructure.Core.PowerShell
 
             // A 32-bit process on 64-bit Windows is redirected to the 32-bit PowerShell; sysnative
             // reaches the 64-bit one instead.
-            var powerShellExe = !Environment.Is64BitProcess
+            var powerShellExe = Environment.Is64BitOperatingSystem && !Environment.Is64BitProcess
                 ? Environment.ExpandEnvironmentVariables(
                     @"%SystemRoot%\sysnative\WindowsPowerShell\v1.0\powershell.exe")
                 : "powershell.exe";
@@ -179,7 +179,8 @@ namespace VelnoLin.Infrastructure.Core.PowerShell
                 return;
 
             Log("Error received: " + e.Data);
-            _errorCollector.Add(e.Data);
+            lock (_errorCollector)
+                _errorCollector.Add(e.Data);
         }
 
         private void Process_OutputDataReceived(object sender, DataReceivedEventArgs e)
@@ -209,8 +210,11 @@ namespace VelnoLin.Infrastructure.Core.PowerShell
                 _currentResult = _resultCollector.ToArray();
                 _resultCollector.Clear();
 
-                _currentErrors = _errorCollector.ToArray();
-                _errorCollector.Clear();
+                lock (_errorCollector)
+                {
+                    _currentErrors = _errorCollector.ToArray();
+                    _errorCollector.Clear();
+                }
             }
             catch (Exception ex)
             {
