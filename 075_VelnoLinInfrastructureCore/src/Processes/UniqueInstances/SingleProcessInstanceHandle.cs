@@ -103,7 +103,12 @@ namespace VelnoLin.Infrastructure.Core.Processes.UniqueInstances
             _disposed = true;
         }
 
-        ~SingleProcessInstanceHandle() => Dispose();
+        ~SingleProcessInstanceHandle()
+        {
+            // The finalizer thread never owns the mutex, so only the kernel handle is closed here.
+            _hasHandle = false;
+            OnDispose();
+        }
 
         #endregion
     }
