@@ -102,6 +102,25 @@ namespace Fenterix.Tests
             return new WeakReference(subscriber);
         }
 
+        private static int _staticHandlerCalls;
+
+        private static void OnStaticEvent(object sender, EventArgs e) => _staticHandlerCalls++;
+
+        [Fact]
+        public void WeakEventCallsAStaticHandlerUntilItIsRemoved()
+        {
+            var weakEvent = new WeakEvent();
+            EventHandler handler = OnStaticEvent;
+
+            weakEvent.AddHandler(handler);
+            weakEvent.RaiseEvent(this, EventArgs.Empty);
+            weakEvent.RaiseEvent(this, EventArgs.Empty);
+            weakEvent.RemoveHandler(handler);
+            weakEvent.RaiseEvent(this, EventArgs.Empty);
+
+            Assert.Equal(2, _staticHandlerCalls);
+        }
+
         [Fact]
         public void SynchronizerMirrorsAddsRemovalsAndMovesKeepingTheViewModelsOfModelsThatStay()
         {

@@ -26,7 +26,7 @@ namespace VelnoLin.Infrastructure.Core.Weak
             {
                 // Only the target is held weakly. Adding the same method on the same target again
                 // is ignored, because both handlers give the same key.
-                var handlerInfo = new WeakEventInvocationInfo(eventHandler.Method, new WeakReference(eventHandler.Target), eventHandler.Target.GetHashCode());
+                var handlerInfo = new WeakEventInvocationInfo(eventHandler.Method, new WeakReference(eventHandler.Target), eventHandler.Target?.GetHashCode() ?? 0);
                 if (!_weakEventHandlerList.ContainsKey(handlerInfo.Key))
                 {
                     _weakEventHandlerList.Add(handlerInfo.Key, handlerInfo);
@@ -45,7 +45,7 @@ namespace VelnoLin.Infrastructure.Core.Weak
             {
                 // Rebuilds the key AddHandler used from the method and target hash. Removing a
                 // handler that was never added changes nothing.
-                var handlerToRemove = WeakEventInvocationInfo.GenerateKey(eventHandler.Method, eventHandler.Target.GetHashCode());
+                var handlerToRemove = WeakEventInvocationInfo.GenerateKey(eventHandler.Method, eventHandler.Target?.GetHashCode() ?? 0);
                 _weakEventHandlerList.Remove(handlerToRemove);
             }
         }
@@ -68,7 +68,7 @@ namespace VelnoLin.Infrastructure.Core.Weak
                     // Reading Target once keeps the subscriber alive until its handler has run, so
                     // it cannot be collected between the null check and the call.
                     var target = current.Reference.Target;
-                    if (target == null)
+                    if (target == null && !current.Method.IsStatic)
                     {
                         referencesToRemove.Add(current);
                     }
