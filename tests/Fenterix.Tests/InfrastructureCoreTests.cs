@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using VelnoLin.Infrastructure.Advanced.OdbcManagement;
 using VelnoLin.Infrastructure.Core;
 using VelnoLin.Infrastructure.Core.IO;
 using VelnoLin.Infrastructure.Core.Processes;
@@ -66,6 +67,15 @@ namespace Fenterix.Tests
 
             Assert.IsType<LocalPathName>(LocationNameFactory.CreateValidLocationName("/srv/media", true));
             Assert.Throws<InvalidLocationNameException>(() => LocationNameFactory.CreateValidLocationName("media", true));
+        }
+
+        [Fact]
+        public void AnOdbcDataSourceWhoseParentRegistryKeyIsMissingDoesNotExist()
+        {
+            var exists = new OdbcHandler().DoesDataSourceExist(new DatasourceIdentifier("Fenterix-" + Guid.NewGuid().ToString("N")), out var errorMessage);
+
+            Assert.False(exists);
+            Assert.Equal(string.Empty, errorMessage);
         }
 
         [Fact]

@@ -305,10 +305,16 @@ namespace VelnoLin.Infrastructure.Core.WindowsRegistry
                 using (var parentKey = OpenKey(parentKeyIdentifier, RegistryKeyPermissionCheck.ReadSubTree,
                     out keyDoesNotExist, out errorMessage))
                 {
-                    // A missing parent key also makes OpenKey return null. In that case the result
-                    // is null ("undetermined") with a message, not false.
+                    // A missing parent key also makes OpenKey return null. In that case the key
+                    // cannot exist either, so the result is false with no message.
                     if (parentKey == null)
                     {
+                        if (keyDoesNotExist)
+                        {
+                            errorMessage = string.Empty;
+                            return false;
+                        }
+
                         errorMessage = string.Format("Opening registry key '{0}\\{1}' in registry view '{2}' failed. {3}",
                             hive, keyPath, view, errorMessage);
                         return null;
@@ -632,7 +638,7 @@ namespace VelnoLin.Infrastructure.Core.WindowsRegistry
         }
 
         /// <summary>
-        /// Writes a string as a registry value in the specified key. Creates the specified parent key if it does not exist yet.
+        /// Writes a string as a registry value in the specified key. The parent key must exist; a missing one is reported through keyDoesNotExist.
         /// </summary>
         /// <param name="hive">The hive that the parent key of the registry value to write is located in.</param>
         /// <param name="view">The registry view of the parent key.</param>
@@ -685,7 +691,7 @@ namespace VelnoLin.Infrastructure.Core.WindowsRegistry
         }
 
         /// <summary>
-        /// Writes a value as a registry value in the specified key. Creates the specified parent key if it does not exist yet.
+        /// Writes a value as a registry value in the specified key. The parent key must exist; a missing one is reported through keyDoesNotExist.
         /// </summary>
         /// <typeparam name="T">The type of the value to write.</typeparam>
         /// <param name="hive">The hive that the parent key of the registry value to write is located in.</param>
