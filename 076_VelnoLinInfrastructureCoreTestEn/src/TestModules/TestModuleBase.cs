@@ -100,9 +100,9 @@ namespace VelnoLin.Infrastructure.Core.TestEnviroment.TestModules
         return string.Empty;
       }
 
-      // Splits on every underscore, so an underscore inside the resource name itself is lost. A
-      // versioned name gives back only the version, e.g. "Mod_Res_v1.0" becomes "v1.0".
-      var splitName = name.Split(new[] { "_" }, StringSplitOptions.None);
+      // Splits only at the first underscore, so only the module prefix is removed, e.g.
+      // "Mod_Res_v1.0" becomes "Res_v1.0".
+      var splitName = name.Split(new[] { "_" }, 2, StringSplitOptions.None);
 
       // Split always returns at least one element, so this index is never negative. A name without
       // an underscore, including whitespace only, comes back unchanged.
