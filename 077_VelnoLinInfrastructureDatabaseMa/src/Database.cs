@@ -237,6 +237,11 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                         .ExecuteScalarAsync(cancellationToken)
                         .ConfigureAwait(false);
 
+                    if (value == null)
+                    {
+                        throw new InvalidOperationException($"Unable to retrieve value. Statement: {statement}.");
+                    }
+
                     // This variant takes no handlers, so a DBNull result always throws and cannot
                     // be replaced with a fallback.
                     if (value == DBNull.Value)
