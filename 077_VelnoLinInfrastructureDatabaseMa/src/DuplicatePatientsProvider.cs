@@ -38,7 +38,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 		{
 			Assertion.NotNull( databaseDescriptor, nameof( databaseDescriptor ) );
 			databaseDescriptor.Assert( DatabaseSystemName.SqlServer );
-			Assertion.IsTrue( maxAmount > 0, "Unexpected maxAmount value. A value > 0 was expected." );
+			Assertion.IsTrue( !maxAmount.HasValue || maxAmount > 0, "Unexpected maxAmount value. A value > 0 was expected." );
 			Assertion.NotNull( cancellationToken, nameof( cancellationToken ) );
 
 			string connectionString = databaseDescriptor.BuildConnectionString();
