@@ -23,7 +23,14 @@ public static class DbHelper
         {
             var conn = (ServerConnection)OpenConnection(connectionString);
 
-            return conn is { IsOpen: true };
+            try
+            {
+                return conn is { IsOpen: true };
+            }
+            finally
+            {
+                conn?.SqlConnectionObject?.Dispose();
+            }
         }
         catch (Exception e)
         {
