@@ -102,9 +102,9 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
 
             var commandHead = new StringBuilder()
                 .AppendLine($"USE [{databaseName.Replace("]", "]]")}];")
-                .AppendLine($"SELECT name FROM sys.database_principals ")
-                .ConditionallyAppendLine(() => !isWindowsLogin, "WHERE name = @UserName")
-                .ConditionallyAppendLine(() => isWindowsLogin, "WHERE name like @UserName");
+                .AppendLine($"SELECT sp.name FROM sys.database_principals dp INNER JOIN sys.server_principals sp ON sp.sid = dp.sid ")
+                .ConditionallyAppendLine(() => !isWindowsLogin, "WHERE dp.name = @UserName")
+                .ConditionallyAppendLine(() => isWindowsLogin, "WHERE dp.name like @UserName");
             var commandText = commandHead.ToString();
 
             var database = new Database<SqlConnection, SqlCommand>();
@@ -208,10 +208,10 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
             }
             catch (Exception thrownOnStatementExecution)
             {
-                // Failures are logged rather than rethrown, so the returned task completes
-                // normally even when the login was not created or altered; callers cannot tell
-                // success from failure by awaiting it.
+                // Failures are logged and then rethrown, so the returned task faults when the
+                // login was not created or altered.
                 LoggingContract.Fatal(thrownOnStatementExecution);
+                throw;
             }
         }
     }
