@@ -56,9 +56,16 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
             // dm_exec_sessions lists sessions across the whole instance, not just one database.
             // Every session opened under the login matches, whichever database it is using.
             var sqlCommand = new StringBuilder()
+                .AppendLine("SET NOCOUNT ON;")
+                .AppendLine("DECLARE @Sessions TABLE (session_id smallint);")
+                .AppendLine("INSERT INTO @Sessions (session_id)")
                 .AppendLine("SELECT session_id")
                 .AppendLine("FROM master.sys.dm_exec_sessions")
-                .AppendLine("WHERE login_name = @LoginName").ToString();
+                .AppendLine("WHERE login_name = @LoginName AND session_id <> @@SPID;")
+                .AppendLine("DECLARE @KillSql nvarchar(max) = N'';")
+                .AppendLine("SELECT @KillSql = @KillSql + N'KILL ' + CAST(session_id AS nvarchar(10)) + N';' FROM @Sessions;")
+                .AppendLine("IF LEN(@KillSql) > 0 EXEC sp_executesql @KillSql;")
+                .AppendLine("SELECT session_id FROM @Sessions;").ToString();
 
             var sqlParameter = new SqlParameter
             {
@@ -77,7 +84,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
                 .QueryAsync(
                     connectionString, 
                     sqlCommand, 
-                    rec => rec.GetInt32(0),
+                    rec => (int)rec.GetInt16(0),
                     cancellationToken, 
                     sqlParameter)
                 .ConfigureAwait(false))
