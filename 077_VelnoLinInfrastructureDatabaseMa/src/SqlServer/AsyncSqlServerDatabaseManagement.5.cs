@@ -91,7 +91,7 @@ public abstract partial class AsyncSqlServerDatabaseManagement
             .ExecuteAsync<SqlParameter>(
                 commandText: new StringBuilder()
                 .AppendLine($"USE [{databaseName.Replace("]", "]]")}];")
-                .AppendLine($"EXEC sp_addsrvrolemember '${userName.Replace("'", "''")}', '${userName.Replace("'", "''")}');")
+                .AppendLine($"ALTER USER [{userName.Replace("]", "]]")}] WITH DEFAULT_SCHEMA = [{schemaNames[0].Replace("]", "]]")}];")
                 .ToString(),
                 connectionString: masterDatabaseDescriptor.BuildConnectionString(),
                 cancellationToken: cancellationToken)
