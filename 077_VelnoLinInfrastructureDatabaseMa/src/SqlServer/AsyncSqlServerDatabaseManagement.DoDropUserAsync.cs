@@ -52,7 +52,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
                     // throws, and the outer catch returns the result as set so far.
                     if (billErrorMsg != null)
                     {
-                        await SetDbOwnerAsync(masterDatabaseDescriptor, userName, ownedDatabases.First(), cancellationToken).ConfigureAwait(false);
+                        await SetDbOwnerAsync(masterDatabaseDescriptor, ownedDatabases.First(), userName, cancellationToken).ConfigureAwait(false);
                         // Reports the user's sessions so the caller can see what blocked the drop.
                         result.ActiveSessionsOfUser = (await DoGetActiveSessionsOfUserAsync(masterDatabaseDescriptor, userName, cancellationToken).ConfigureAwait(false)).Cast<int>().ToList();
                         return result; // early exit, unable to kill associated sessions.
