@@ -373,7 +373,7 @@ GO";
             const string FormatLogin =
                 "use [master];\nCREATE LOGIN [{0}] {1}\r\nGO";
 
-            var quotedLoginName = QuoteName(loginName, '\'');
+            var quotedLoginName = EscapeIdentifier(loginName);
 
             // Windows logins authenticate through Windows and take no password. SQL logins get a
             // password with the expiration and policy checks turned off.
