@@ -184,6 +184,9 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                     return;
                 }
 
+                try
+                {
+
                 // The backup is first copied to the target location when needed. Both the header
                 // read and the RESTORE then use the target path, not the source path.
                 var backupMediaHandler = new BackupMediaHandler(backupControlSet);
@@ -216,8 +219,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 // The finally block returns the database to multi-user mode whether or not RESTORE
                 // throws. If RESTORE throws, the outer catch replaces any message set here. If
                 // RESTORE succeeds, errorMessage reports only the multi-user step.
-                try
-                {
                     _database.Execute(sqlCommand, restoreSql, new List<SqlParameter>
                     {
                         new SqlParameter {ParameterName = "Database", DbType = DbType.String,Size = 255, Value = databaseToRestore},
@@ -230,10 +231,10 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 }
                 finally
                 {
-                    SetToMultiUserMode(databaseDescriptor, databaseToRestore, out errorMessage);
+                    SetToMultiUserMode(databaseDescriptor, databaseToRestore, out var multiUserErrorMessage);
 
-                    if (!string.IsNullOrWhiteSpace(errorMessage))
-                        errorMessage = "Could not set database to multi user mode. Database:'" + databaseToRestore + "'. " + errorMessage;
+                    if (!string.IsNullOrWhiteSpace(multiUserErrorMessage))
+                        errorMessage = "Could not set database to multi user mode. Database:'" + databaseToRestore + "'. " + multiUserErrorMessage;
                 }
             }
             catch (Exception e)
