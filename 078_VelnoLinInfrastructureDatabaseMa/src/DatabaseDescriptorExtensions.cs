@@ -119,9 +119,9 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
         [Obsolete("Please use the async version instead")]
         public static (
             bool IsExpectedInstance,
-            string ExpectedServerName,
-            int? ExpectedPort,
             string ExpectedInstanceName,
+            int? ExpectedPort,
+            string ExpectedServerName,
             string FoundInstanceName
             ) CheckForIsExpectedInstance(this DatabaseDescriptor databaseDescriptor, IDatabaseManagement databaseManagement, out string errorMessage)
         {
@@ -136,9 +136,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
                 ExceptionHelper.ThrowExceptionOnErrorMessage<ProvisioningException>(errorMessage,
                     message => new ProvisioningException(message), "Cannot obtain server instance name from database descriptor '{0}'.", databaseDescriptor);
                 var (rawServerName, serverName, port) = SqlServerDataSourceParser.Parse(databaseDescriptor.Server);
-                // The tuple is filled by position, not by name: the instance name goes into
-                // ExpectedInstanceName, and the server name is compared with the instance name the
-                // server reported.
+                // The parser's second value is the instance name: it goes into ExpectedInstanceName and
+                // is compared with the instance name the server reported.
                 return (IsExpectedInstance: string.Equals(databaseDescriptorInstanceName, serverName, StringComparison.InvariantCultureIgnoreCase),
                     serverName, port, rawServerName, databaseDescriptorInstanceName);
             }
