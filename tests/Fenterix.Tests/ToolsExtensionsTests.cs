@@ -9,6 +9,7 @@ using DicomFileWrapper;
 using VelnoLin.Infrastructure.Core.Exceptions;
 using VelnoLin.Infrastructure.Core.Weak;
 using VelnoLin.Presentation.Common;
+using VelnoLin.Presentation.Common.Commands;
 using VelnoLin.Tools;
 using VelnoLin.Tools.Extensions.Mixins;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
@@ -147,6 +148,18 @@ namespace Fenterix.Tests
 
             synchronizer.Synchronize(null);
             Assert.Empty(synchronizer.ObservableCollection);
+        }
+
+        [Fact]
+        public void ACommandWithoutACanExecutePredicateCanAlwaysExecute()
+        {
+            var executed = new List<int>();
+            var command = new FenterixUICommand<int>(executed.Add, null);
+
+            Assert.True(command.CanExecute(1));
+            command.Execute(2);
+            Assert.Equal(new[] { 2 }, executed);
+            Assert.True(new FenterixUICommand(() => { }, null).CanExecute(null));
         }
 
         /// <summary>The dispatcher of the test's thread: work that another thread invokes waits until the test runs it.</summary>

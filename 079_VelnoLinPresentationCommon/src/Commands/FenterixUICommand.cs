@@ -22,7 +22,7 @@ namespace VelnoLin.Presentation.Common.Commands
         /// <summary>
         /// The parameterless canExecute is likewise wrapped and ignores the parameter.
         /// </summary>
-        public FenterixUICommand(Action executeMethod, Func<bool> canExecute) : base(o => executeMethod(), o=>canExecute())
+        public FenterixUICommand(Action executeMethod, Func<bool> canExecute) : base(o => executeMethod(), canExecute == null ? null : new Func<object, bool>(o => canExecute()))
         {
         }
     }
@@ -40,7 +40,7 @@ namespace VelnoLin.Presentation.Common.Commands
         /// Both delegates are wrapped in lambdas, which call them only when the command executes or
         /// is queried.
         /// </summary>
-        public FenterixUICommand(Action<TParameter> executeMethod, Func<TParameter, bool> canExecuteMethod) : base(o => executeMethod(o), o => canExecuteMethod(o))
+        public FenterixUICommand(Action<TParameter> executeMethod, Func<TParameter, bool> canExecuteMethod) : base(o => executeMethod(o), canExecuteMethod == null ? null : new Func<TParameter, bool>(o => canExecuteMethod(o)))
         {
         }
     }
