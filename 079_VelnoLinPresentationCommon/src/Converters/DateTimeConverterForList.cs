@@ -56,8 +56,8 @@ namespace VelnoLin.Presentation.Common.Converters
                 return DateTime.MaxValue;
             }
 
-            // Parsing uses the current thread culture, not the binding's culture argument.
-            if (!DateTime.TryParse(dateStr, out date))
+            // Parsing uses the binding's culture argument, matching Convert.
+            if (!DateTime.TryParse(dateStr, culture, DateTimeStyles.None, out date))
             {
                 return DateTime.MaxValue;
             }
