@@ -91,12 +91,17 @@ namespace VelnoLin.Presentation.Common.Rendering
 
             renderTargetBitmap = new RenderTargetBitmap(width, height, 96, 96, PixelFormats.Pbgra32);
 
-            // An element with no parent is likely detached; the blank, unfrozen bitmap is returned
-            // as is.
+            // An element with no parent is likely detached; the blank bitmap is frozen and
+            // returned.
             if (checkVisualtree && VisualTreeHelper.GetParent(model) == null)
             {
                 _logger.WarnFormat(
                     "Framework element might have been removed from the visual tree! Rendering is skipped!");
+
+                if (renderTargetBitmap.CanFreeze)
+                {
+                    renderTargetBitmap.Freeze();
+                }
 
                 return;
             }
