@@ -34,9 +34,17 @@ namespace VelnoLin.Presentation.Common.Spline
                     }
                 }
                 else {
-                    // Three or more points are joined by straight lines.
-                    foreach (Point pt in pts) {
-                        seg.Points.Add(pt);
+                    // Three or more points are joined by one curve per pair of neighbours.
+                    int n = pts.Count;
+                    int last = isClosed ? n : n - 1;
+                    for (int i = 0; i < last; i++) {
+                        Point p0 = i == 0 ? (isClosed ? pts[n - 1] : pts[0]) : pts[i - 1];
+                        Point p1 = pts[i];
+                        Point p2 = pts[(i + 1) % n];
+                        Point p3 = i + 2 < n ? pts[i + 2] : (isClosed ? pts[(i + 2) % n] : pts[n - 1]);
+                        double t1 = tensions != null && tensions.Count > 0 ? tensions[i % tensions.Count] : tension;
+                        double t2 = tensions != null && tensions.Count > 0 ? tensions[(i + 1) % tensions.Count] : tension;
+                        Segment(seg.Points, p0, p1, p2, p3, t1, t2, tolerance);
                     }
                 }
             }
