@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
+using System.Windows.Media.Media3D;
 
 namespace VelnoLin.Presentation.Common
 {
@@ -55,13 +56,13 @@ namespace VelnoLin.Presentation.Common
             // stopAtParent is null or never appears.
             while (parentObject != null && parentObject != stopAtParent)
             {
-                // The parent reached here is tested only after the next step up, so the immediate
-                // parent of child is never compared to TParent.
-                parentObject = VisualTreeHelper.GetParent(parentObject);
+                // The parent reached here is tested before the next step up, so the immediate
+                // parent of child is compared to TParent first.
                 parent = parentObject as TParent;
 
                 if (parent != null)
                     break;
+                parentObject = VisualTreeHelper.GetParent(parentObject);
             }
 
             return parent;
@@ -80,14 +81,14 @@ namespace VelnoLin.Presentation.Common
             DependencyObject parentObject = VisualTreeHelper.GetParent(child) ?? LogicalTreeHelper.GetParent(child);
             while (parentObject != null && parentObject != stopAtParent)
             {
-                // This step has the same skip as the visual walk: the first parent is passed over
-                // and never tested against TParent.
-                parentObject = VisualTreeHelper.GetParent(parentObject) ?? LogicalTreeHelper.GetParent(parentObject);
-
+                // This step has the same order as the visual walk: each parent is tested against
+                // TParent before stepping up.
                 parent = parentObject as TParent;
 
                 if (parent != null)
                     break;
+
+                parentObject = (parentObject is Visual || parentObject is Visual3D ? VisualTreeHelper.GetParent(parentObject) : null) ?? LogicalTreeHelper.GetParent(parentObject);
             }
 
             return parent;
