@@ -130,6 +130,14 @@ public class ContextMenuCollection : IEnumerable<ContextMenuItem>, INotifyCollec
 
     public void UpdateVisualChildren()
     {
+        // The visual list is rebuilt on the UI thread only.
+        var uiDispatcher = Application.Current?.Dispatcher;
+        if (uiDispatcher is not null && uiDispatcher.Thread != Thread.CurrentThread)
+        {
+            uiDispatcher.BeginInvoke(() => UpdateVisualChildren());
+            return;
+        }
+
         // Nested collections are rebuilt first, so each level reflects current visibility.
         foreach (var child in _logicalChildren)
             child.Children.UpdateVisualChildren();
