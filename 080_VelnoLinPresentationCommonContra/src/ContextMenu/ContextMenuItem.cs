@@ -105,7 +105,9 @@ namespace VelnoLin.Presentation.Common.Contracts.ContextMenu
         private ContextMenuItem()
         {
             Children = new ContextMenuCollection();
+            _relayCommand = new RelayCommand(_ => { }, _ => true, null);
             _isCheckedCallback = _ => false;
+            _isVisibleCallback = _ => true;
             _isEnabled = true;
         }
 
