@@ -208,7 +208,7 @@ namespace VelnoLin.Presentation.Controls
                 SelectedItem = ItemContainerGenerator.ItemFromContainer(container);
 
             // Every click is saved, in both modes.
-            TryPersistState();
+            TryPersistState(AccordionStateKeeper);
         }
 
         protected override bool IsItemItsOwnContainerOverride(object item)
@@ -269,7 +269,7 @@ namespace VelnoLin.Presentation.Controls
             // The state is saved before the keeper changes, and the new keeper's state is loaded
             // once it is set.
             if (oldValue != null)
-                accordion.TryPersistState();
+                accordion.TryPersistState(oldValue);
 
             if (newValue != null)
                 accordion.TryRestoreState();
@@ -340,7 +340,7 @@ namespace VelnoLin.Presentation.Controls
                 accordion.CalculateExpanderSizes();
         }
 
-        private void TryPersistState()
+        private void TryPersistState(AccordionStateKeeper keeper)
         {
             var accordionState = new AccordionConfiguration();
 
@@ -359,7 +359,7 @@ namespace VelnoLin.Presentation.Controls
             }
 
             // With no keeper set, nothing is saved.
-            AccordionStateKeeper.InvokeOnInstanceIfNotNull(k => k.SaveConfiguration(accordionState));
+            keeper.InvokeOnInstanceIfNotNull(k => k.SaveConfiguration(accordionState));
         }
 
 
@@ -426,8 +426,9 @@ namespace VelnoLin.Presentation.Controls
             }
 
             // Writing SelectedItem back raises OnSelectedItemChanged, which sets IsSelected again
-            // on every container.
-            SelectedItem = savedItem;
+            // on every container. In multiselect mode the restored states are kept as they are.
+            if (!IsMultiselect)
+                SelectedItem = savedItem;
         }
 
         #endregion
