@@ -55,6 +55,12 @@ namespace VelnoLin.Presentation.Controls.Behaviours
                 return;
             }
 
+            // Without a measured width no fraction can be computed; wait for a later load.
+            if (!(this.AssociatedObject.ActualWidth > 0))
+            {
+                return;
+            }
+
             // Runs once only; later resizes do not recompute the columns.
             this.AssociatedObject.Loaded -= this.OnGridLoaded;
 
