@@ -424,6 +424,11 @@ namespace VelnoLin.Presentation.Controls.Behaviours
 		[SuppressMessage("ReSharper", "PossibleMultipleEnumeration")]
 		protected virtual void ValidateAllColumnWidth(GridViewColumn resizedColumn)
 		{
+			if (AssociatedGridView == null)
+			{
+				return;
+			}
+
 			Enter("ID_MODIFY_COLUMN_WIDTH");
 			
 			try
@@ -503,6 +508,12 @@ namespace VelnoLin.Presentation.Controls.Behaviours
 					}
 
 					column.Width = LimitColumnWidth(column, width);
+					return;
+				}
+
+				if (!GetDefaultWidthMultiplier(defaultWidth).HasValue && double.TryParse(defaultWidth, out var fixedWidth))
+				{
+					column.Width = LimitColumnWidth(column, fixedWidth);
 					return;
 				}
 
