@@ -184,6 +184,10 @@ namespace VelnoLin.Presentation.Controls
                 // HasValue is still true. For a faulted task, reading Result throws, wrapped by
                 // reflection, into the catch below.
                 var propInfo = task.GetType().GetProperty(nameof(Task<object>.Result));
+                // A plain Task has no Result to read, so its completion is observed directly; a
+                // faulted or cancelled task throws into the catch below.
+                if (propInfo == null)
+                    task.GetAwaiter().GetResult();
                 Value = propInfo?.GetValue(task);
             }
             catch (Exception e)
