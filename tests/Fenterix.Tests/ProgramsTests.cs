@@ -151,7 +151,8 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The options manager (part 043), as its COM clients call it: options of an ini file (file/section/key) and of
-        /// an xml file (file/xpath) are read and written, a missing one gives the default, and a special name answers.
+        /// an xml file (file/xpath) are read and written, a missing one gives the default, an option of an xml file that it
+        /// could not write (the file is missing) answers an error, not success, and a special name answers.
         /// </summary>
         [Fact]
         public void TheOptionsManagerReadsAndWritesTheOptionsOfIniAndXmlFiles()
@@ -180,6 +181,7 @@ namespace Fenterix.Tests
                 Assert.Equal("C:\\Slida", optionsManager.GetOption(name + ".xml/CONFIG/SLIDA/PATH", "none"));
                 Assert.Equal(0, optionsManager.SetOption(name + ".xml/CONFIG/SLIDA/PATH", "E:\\Slida"));
                 Assert.Equal("E:\\Slida", optionsManager.GetOption(name + ".xml/CONFIG/SLIDA/PATH", "none"));
+                Assert.Equal(-1, optionsManager.SetOption("missing-" + Guid.NewGuid().ToString("N") + ".xml/CONFIG/SLIDA/PATH", "E:\\Slida"));
 
                 Assert.Equal("running", optionsManager.GetOption("OptManProbing", string.Empty));
             }
@@ -188,25 +190,6 @@ namespace Fenterix.Tests
                 File.Delete(Path.Combine(Environment.CurrentDirectory, name + ".ini"));
                 File.Delete(Path.Combine(Environment.CurrentDirectory, name + ".xml"));
             }
-        }
-
-        /// <summary>
-        /// The options manager answers an error, not success, for an option of an xml file that it could not write, here
-        /// because the file is missing.
-        /// </summary>
-        [Fact]
-        public void TheOptionsManagerAnswersAnErrorForAnXmlOptionThatItCouldNotWrite()
-        {
-            var loggerService = LoggerService.GetInstance();
-            _ = MediaLayerTests.MediaShareFolder.Value;
-            var container = new FenterixContainer(new UnityContainer());
-            container.Register<IMediaShare, MediaShare>();
-            var repository = new SpecialNameRepository(new MediaShareResolver(container), null, null, null, loggerService, null);
-            var fileSystemFacade = new FileSystemFacade(repository);
-            var specialNameHandler = new SpecialNameHandler(fileSystemFacade, loggerService, repository, new PrinterFactory(loggerService), new SpecialActionRepository(fileSystemFacade, null, loggerService));
-            IOptionsManager optionsManager = new OptionsManager(fileSystemFacade, specialNameHandler, loggerService);
-
-            Assert.Equal(-1, optionsManager.SetOption("missing-" + Guid.NewGuid().ToString("N") + ".xml/CONFIG/SLIDA/PATH", "E:\\Slida"));
         }
 
         /// <summary>

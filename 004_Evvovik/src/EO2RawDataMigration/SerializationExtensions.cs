@@ -96,11 +96,11 @@ namespace Evvovik.EO2RawDataMigration
                 return false;
             }            
             var binaryDataFound = false;
-            InvokeOnIgnoredPropertyOfType(metaDataInstance, (byte[] byteArray, PropertyInfo propertyInfo) =>
+            InvokeOnPropertyOfType(metaDataInstance, (byte[] byteArray, PropertyInfo propertyInfo) =>
             {
                 var metaDataPathForBlob = GetMetadataPathForBlob(metadataPath, propertyInfo.Name, 0);
                 binaryDataFound = serviceFacade.HasMetadata(entityType, anchorGuid, metadataNamespace, metaDataPathForBlob);
-            });
+            }, includeNullValues: true);
 
             if (binaryDataFound)
             {
@@ -108,11 +108,11 @@ namespace Evvovik.EO2RawDataMigration
             }
 
             // There could be List<byte[]> in the model
-            InvokeOnIgnoredPropertyOfType(metaDataInstance, (List<byte[]> byteArrayList, PropertyInfo propertyInfo) =>
+            InvokeOnPropertyOfType(metaDataInstance, (List<byte[]> byteArrayList, PropertyInfo propertyInfo) =>
             {
                 var metaDataPathForBlob = GetMetadataPathForBlob(metadataPath, propertyInfo.Name, 0);
                 binaryDataFound = serviceFacade.HasMetadata(entityType, anchorGuid, metadataNamespace, metaDataPathForBlob);
-            });
+            }, includeNullValues: true);
 
             return binaryDataFound;
         }
@@ -137,7 +137,7 @@ namespace Evvovik.EO2RawDataMigration
 
             // A missing blob leaves that property as it came from deserialization instead of
             // failing.
-            InvokeOnIgnoredPropertyOfType(metaDataInstance, (byte[] byteArray, PropertyInfo propertyInfo) =>
+            InvokeOnPropertyOfType(metaDataInstance, (byte[] byteArray, PropertyInfo propertyInfo) =>
             {
                 var metaDataPathForBlob = GetMetadataPathForBlob(metadataPath, propertyInfo.Name, 0);
                 var binaryDataStream = serviceFacade.TryLoadMetadata(entityType, anchorGuid, metadataNamespace, metaDataPathForBlob);
@@ -147,10 +147,10 @@ namespace Evvovik.EO2RawDataMigration
                 }
                 var array = binaryDataStream.ToArray();
                 propertyInfo.SetValue(metaDataInstance, array);
-            });
+            }, includeNullValues: true);
 
             // There could be List<byte[]> in the model
-            InvokeOnIgnoredPropertyOfType(metaDataInstance, (List<byte[]> byteArrayList, PropertyInfo propertyInfo) =>
+            InvokeOnPropertyOfType(metaDataInstance, (List<byte[]> byteArrayList, PropertyInfo propertyInfo) =>
             {
                 var list = new List<byte[]>();
                 // Reads consecutive indexes until the first gap, so a missing element cuts off the
@@ -168,7 +168,7 @@ namespace Evvovik.EO2RawDataMigration
                 }
                 // An empty list is set when index 0 is absent, replacing the deserialized value.
                 propertyInfo.SetValue(metaDataInstance, list);
-            });
+            }, includeNullValues: true);
             
             return metaDataInstance;
         }
@@ -213,31 +213,19 @@ namespace Evvovik.EO2RawDataMigration
 
         /// <summary>
         /// Only public properties of exactly type T that carry XmlIgnore are visited, which keeps
-        /// them out of the XML; null values are skipped.
+        /// them out of the XML; null values are skipped unless includeNullValues is set.
         /// </summary>
-        private static void InvokeOnPropertyOfType<T>(object metadata,  Action<T, PropertyInfo> del) where T : class
+        private static void InvokeOnPropertyOfType<T>(object metadata,  Action<T, PropertyInfo> del, bool includeNullValues = false) where T : class
         {
             var type = metadata.GetType();
             var propterties = type.GetProperties().Where(it => it.PropertyType == typeof(T)).Where(it => it.GetCustomAttributes<XmlIgnoreAttribute>().Any()).ToList();
             foreach (var byteArrayProperty in propterties)
             {
                 var value = byteArrayProperty.GetValue(metadata) as T;
-                if (value != null)
+                if (value != null || includeNullValues)
                 {
                     del(value, byteArrayProperty);
                 }
-            }
-        }
-
-        /// <summary>
-        /// Visits the same properties as InvokeOnPropertyOfType, including those whose value is null.
-        /// </summary>
-        private static void InvokeOnIgnoredPropertyOfType<T>(object metadata, Action<T, PropertyInfo> del) where T : class
-        {
-            var propterties = metadata.GetType().GetProperties().Where(it => it.PropertyType == typeof(T)).Where(it => it.GetCustomAttributes<XmlIgnoreAttribute>().Any()).ToList();
-            foreach (var byteArrayProperty in propterties)
-            {
-                del(byteArrayProperty.GetValue(metadata) as T, byteArrayProperty);
             }
         }
     }

@@ -512,8 +512,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 					throw new ProvisioningStepException("Stopping Lanman Server service and dependencies failed. " + stopLanmanServerErrorMessage, new ErrorDescriptor(-102, 1));
 				}
 			}
-
-			if (currentLanmanServerSizeValue == DesiredLanManServerSizeValue)
+			else
 			{
 				return optimizationMessage;
 			}

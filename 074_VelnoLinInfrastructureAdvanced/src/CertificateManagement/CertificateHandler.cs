@@ -115,7 +115,7 @@ namespace VelnoLin.Infrastructure.Advanced.CertificateManagement
                return false;
             }
 
-            // Ordinal substring match that ignores letter case, so the thumbprint must be in the same
+            // Ordinal substring match that ignores letter case, so the thumbprint must have the same
             // spacing as netsh prints it or a bound certificate is reported as unbound.
             return output.IndexOf(thumbPrint, StringComparison.OrdinalIgnoreCase) >= 0;
          }

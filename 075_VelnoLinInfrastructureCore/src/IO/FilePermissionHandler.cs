@@ -309,23 +309,9 @@ namespace VelnoLin.Infrastructure.Core.IO
             {
                 Assertion.NotNullOrWhiteSpace((string)filePath, () => (string)filePath);
 
-                if (Directory.Exists((string)filePath))
-                {
-                    var di = new DirectoryInfo((string)filePath);
-                    var directoryAccessControlList = di.GetAccessControl();
-
-                    if (!directoryAccessControlList.AreAccessRulesCanonical)
-                    {
-                        CanonicalizeDacl(directoryAccessControlList);
-                    }
-
-                    directoryAccessControlList.AddAccessRule(new FileSystemAccessRule(SecurityIdentifierConverter.ConvertToAccountName((SecurityIdentifier)securityIdentifier), permission, inheritanceFlags, PropagationFlags.None, accessControlType));
-                    di.SetAccessControl(directoryAccessControlList);
-                    return;
-                }
-
-                var fi = new FileInfo((string)filePath);
-                var accessControlList = (FileSecurity)fi.GetAccessControl();
+                // A folder takes a DirectorySecurity, which accepts inheritance flags; a file a FileSecurity.
+                var isDirectory = Directory.Exists((string)filePath);
+                var accessControlList = isDirectory ? (FileSystemSecurity)Directory.GetAccessControl((string)filePath) : File.GetAccessControl((string)filePath);
 
                 // Same canonical-order precondition as the WellKnownSidType overload:
                 // AddAccessRule throws on an out-of-order DACL.
@@ -338,7 +324,10 @@ namespace VelnoLin.Infrastructure.Core.IO
 
                 accessControlList.AddAccessRule(accessRule);
 
-                fi.SetAccessControl(accessControlList);
+                if (isDirectory)
+                    Directory.SetAccessControl((string)filePath, (DirectorySecurity)accessControlList);
+                else
+                    File.SetAccessControl((string)filePath, (FileSecurity)accessControlList);
             }
             catch (Exception ex)
             {

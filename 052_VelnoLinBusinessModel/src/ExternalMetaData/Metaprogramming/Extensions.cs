@@ -47,6 +47,12 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Metaprogramming
             {
                 return new[] {MetaProperty.FromPropertyInfo(propertyInfo, target, pathPrefix)};
             }
+
+            // A null collection or nested object yields no entries.
+            if (value == null)
+            {
+                return new MetaProperty[0];
+            }
             
             // A generic enumerable is expanded only when its first generic argument carries
             // ContainsSerializableStreamsAttribute.
@@ -59,13 +65,7 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Metaprogramming
                     return new MetaProperty[0];
                 }
                 
-                // A null collection value yields no entries, and expansion is deferred until the result
-                // is enumerated.
-                if (value == null)
-                {
-                    return new MetaProperty[0];
-                }
-
+                // Expansion is deferred until the result is enumerated.
                 return ((IEnumerable) value).Cast<object>().SelectMany((genericProperty, i) =>
                 {
                     // The element index goes into the path, e.g. prefix "A." with property Items
@@ -78,11 +78,6 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Metaprogramming
             // Nested objects are entered only when their declared type has the attribute, which
             // bounds the recursion.
             if (!propertyInfo.PropertyType.HasAttribute(typeof(ContainsSerializableStreamsAttribute)))
-            {
-                return new MetaProperty[0];
-            }
-
-            if (value == null)
             {
                 return new MetaProperty[0];
             }
