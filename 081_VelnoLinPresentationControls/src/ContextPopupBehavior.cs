@@ -22,6 +22,8 @@ namespace VelnoLin.Presentation.Controls
 
         private readonly Popup _popup;
 
+        private bool _closedByElementPress;
+
         /// <summary>
         /// Creates the instance of <see cref="ContextPopupBehavior"/>
         /// </summary>
@@ -36,6 +38,11 @@ namespace VelnoLin.Presentation.Controls
                 AllowsTransparency = true,
                 PopupAnimation = PopupAnimation.Fade
             };
+
+            // Notes when the popup was closed by a press on the element itself.
+            _popup.Closed += (s, e) => _closedByElementPress = Mouse.LeftButton == MouseButtonState.Pressed
+                && AssociatedObject != null
+                && new Rect(AssociatedObject.RenderSize).Contains(Mouse.GetPosition(AssociatedObject));
         }
 
         /// <summary>
@@ -99,6 +106,12 @@ namespace VelnoLin.Presentation.Controls
         private void OnAssociatedObjectOnPreviewMouseLeftButtonUp(object s, MouseButtonEventArgs e)
         {
             // Toggles popup on left mouse click.
+            if (_closedByElementPress)
+            {
+                _closedByElementPress = false;
+                return;
+            }
+
             _popup.IsOpen = !_popup.IsOpen;
         }
 
