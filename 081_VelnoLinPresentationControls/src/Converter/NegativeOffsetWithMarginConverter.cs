@@ -87,7 +87,7 @@ namespace VelnoLin.Presentation.Controls.Converter
     /// Language information
     /// </param>
     /// <returns>
-    /// Negated difference of input and margin parameter
+    /// Negated sum of input and margin parameter
     /// <para>
     /// Function returns a valid value of <see cref="double"/> type.
     /// </para>
@@ -111,9 +111,9 @@ namespace VelnoLin.Presentation.Controls.Converter
       if (double.TryParse(parameter.ToString(), out var filter) == false)
         filter = 0d;
 
-      // Example: value -12 with parameter 2 gives 14. There is no rounding here, and Convert's
+      // Example: value -12 with parameter 2 gives 10. There is no rounding here, and Convert's
       // rounding means a round trip may not return the original fractional value.
-      return -1 * (val - filter);
+      return -1 * (val + filter);
     }
   }
 }
