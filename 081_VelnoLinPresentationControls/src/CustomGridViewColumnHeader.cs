@@ -54,9 +54,10 @@ namespace VelnoLin.Presentation.Controls
 
             // Writes only when the value changed, so an unclamped drag causes no extra layout
             // pass.
-            if (Column != null && Column.Width != dragDelta)
+            if (Column != null)
             {
-                Column.Width = dragDelta;
+                if (Column.Width != dragDelta)
+                    Column.Width = dragDelta;
             }
             else
             {
