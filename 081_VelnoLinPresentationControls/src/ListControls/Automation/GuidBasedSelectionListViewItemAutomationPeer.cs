@@ -24,6 +24,12 @@ namespace VelnoLin.Presentation.Controls.ListControls.Automation
             _owner = (GuidBasedSelectionListViewItem)_parent.ItemContainerGenerator.ContainerFromItem(owner);
         }
 
+        private GuidBasedSelectionListViewItem GetOwner()
+        {
+            _owner = (GuidBasedSelectionListViewItem)_parent.ItemContainerGenerator.ContainerFromItem(Item);
+            return _owner;
+        }
+
         void ISelectionItemProvider.Select()
         {
             if (!IsEnabled())
@@ -33,7 +39,12 @@ namespace VelnoLin.Presentation.Controls.ListControls.Automation
 
             // Sets the public property so the change flows through the owner's binding and from
             // there to every loaded item.
-            _parent.SelectedGuid = _owner.Guid;
+            var owner = GetOwner();
+            if (owner == null)
+            {
+                throw new ElementNotAvailableException();
+            }
+            _parent.SelectedGuid = owner.Guid;
         }
 
         void ISelectionItemProvider.AddToSelection() => throw new NotSupportedException();
@@ -42,7 +53,12 @@ namespace VelnoLin.Presentation.Controls.ListControls.Automation
         {
             get
             {
-                var selectedGuid = _owner.Guid;
+                var owner = GetOwner();
+                if (owner == null)
+                {
+                    return false;
+                }
+                var selectedGuid = owner.Guid;
                 var providerGuid = _parent.SelectedGuid;
 
                 var modified = selectedGuid.HasValue != providerGuid.HasValue;
