@@ -114,7 +114,10 @@ namespace VelnoLin.Presentation.Controls.ListControls
                 // shares.
                 if (isSelected)
                 {
-                    _owner.InternallySelectedItems.Add(this);
+                    if (!_owner.InternallySelectedItems.Contains(this))
+                    {
+                        _owner.InternallySelectedItems.Add(this);
+                    }
                 }
                 else
                 {
