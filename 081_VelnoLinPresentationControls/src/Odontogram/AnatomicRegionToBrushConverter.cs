@@ -121,6 +121,10 @@ namespace VelnoLin.Presentation.Controls.Odontogram
 				componentResourceKey = SharedResources.Tooth48BrushKey;
 				break;
 			}
+			if (componentResourceKey == null)
+			{
+				return null;
+			}
 			var brush = item.TryFindResource(componentResourceKey) as Brush;
 			return brush;
 		}
