@@ -60,8 +60,8 @@ namespace VelnoLin.Presentation.Controls.Odontogram
         public static readonly DependencyProperty AutoSelectDentitionEnabledProperty = DependencyProperty.Register(AUTO_SELECT_DENTITION_ENABLED_PROPERTY_NAME,typeof(bool),typeof(Odontogram),new PropertyMetadata(false, (d, e) => ((Odontogram)d).PerformAutoSelectDentitionEnabled()));
 
         /// <summary>
-        /// The default collection instance lives in the metadata and is therefore shared by every
-        /// Odontogram that never sets its own SelectedRegions.
+        /// The default collection instance lives in the metadata and is therefore shared, so each
+        /// Odontogram sets its own collection in its constructor.
         /// </summary>
         public static readonly DependencyProperty SelectedRegionsProperty = DependencyPropertyUtil.Register((Odontogram e) => e.SelectedRegions, new ObservableCollection<IAnatomicRegion>(), OnSelectedRegionsChanged);
 
@@ -104,6 +104,8 @@ namespace VelnoLin.Presentation.Controls.Odontogram
             // Synchronisation below only runs in Multiple mode; any other mode disables the link
             // to SelectedRegions.
             SelectionMode = SelectionMode.Multiple;
+
+            SetCurrentValue(SelectedRegionsProperty, new ObservableCollection<IAnatomicRegion>());
 
             // Fills the items before any binding is applied so the first selection sync has teeth
             // to match against.
