@@ -35,6 +35,10 @@ namespace VelnoLin.Presentation.Controls.Odontogram
 
 			double width = constraint.Width;
 			double height = constraint.Height;
+			if (double.IsInfinity(width) && double.IsInfinity(height))
+			{
+				return base.MeasureOverride(constraint);
+			}
 			var calculatedHeight = ((width * RatioY) / RatioX);
 			var calculatedWidth = ((height * RatioX) / RatioY);
 			// With a 100x100 constraint and a ratio of 25 to 72, the calculated height is 288,
