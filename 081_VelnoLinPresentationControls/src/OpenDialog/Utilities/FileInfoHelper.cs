@@ -59,7 +59,7 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
         internal struct Shfileinfo
         {
             public IntPtr hIcon;
-            public IntPtr iIcon;
+            public int iIcon;
             public uint dwAttributes;
 
             [MarshalAs(UnmanagedType.ByValTStr, SizeConst = 260)]
@@ -181,7 +181,7 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
                     else
                     {
                         var img = GetFolderImage(false);
-                        _cache.Add("!!!", img);
+                        _cache["!!!"] = img;
 
                         return img;
                     }
@@ -195,7 +195,7 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
                                           (uint) Marshal.SizeOf(info),
                                           (uint) (Win32.ShgfiIcon | Win32.ShgfiUsefileattributes | Win32.ShgfiSmallicon));
             var img2 = GetImage(info.hIcon);
-            Win32.DestroyIcon(res);
+            Win32.DestroyIcon(info.hIcon);
 
             if (useCache)
             {
@@ -244,7 +244,7 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
                     else
                     {
                         var img = GetFolderImage(false);
-                        _cache.Add("!!!", img);
+                        _cache["!!!"] = img;
 
                         return img;
                     }
@@ -256,7 +256,7 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
                                           (uint) Marshal.SizeOf(info),
                                           (uint) (Win32.ShgfiIcon | Win32.ShgfiUsefileattributes | Win32.ShgfiLargeicon));
             var img2 = GetImage(info.hIcon);
-            Win32.DestroyIcon(res);
+            Win32.DestroyIcon(info.hIcon);
 
             if (useCache)
             {
@@ -319,7 +319,7 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
                     else
                     {
                         var img = GetFolderImage(false);
-                        _cache.Add("!!!", img);
+                        _cache["!!!"] = img;
 
                         return img;
                     }
@@ -332,7 +332,7 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
                                           Win32.ShgfiSysiconindex | Win32.ShgfiUsefileattributes |
                                           Win32.ShgfiSmallicon);
             // ImageList_GetIcon creates a new icon, so it is destroyed once converted.
-            var icon = Win32.ImageList_GetIcon(res, info.iIcon.ToInt32(), Win32.IldTransparent);
+            var icon = Win32.ImageList_GetIcon(res, info.iIcon, Win32.IldTransparent);
             var img2 = GetImage(icon);
             Win32.DestroyIcon(icon);
             Win32.DestroyIcon(res);
