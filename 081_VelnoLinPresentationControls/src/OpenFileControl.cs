@@ -108,8 +108,9 @@ namespace VelnoLin.Presentation.Controls
         public void Launch(Action<bool?> onReady)
         {
             _onReady = onReady;
-            // The handler is added per launch and removed in the tick, so repeated launches never
-            // stack handlers.
+            // The handler is removed before it is added and again in the tick, so repeated launches
+            // never stack handlers.
+            _loadTimer.Tick -= _loadTimer_Tick;
             _loadTimer.Tick += _loadTimer_Tick;
             _loadTimer.Start();
         }
