@@ -194,11 +194,11 @@ public class OpenMediaModel : NotifyPropertyChangedBase, IOpenMediaModel
 
         }
 
-        if (!isArpReportViewerAddedAsDefault)
+        if (!isArpReportViewerAddedAsDefault && !_suitableNewWorkspaces.Any(workspace => workspace.IsPrefered))
         {
-            // Fallback when the selection strategy's workspace is not among the results: the first
-            // workspace in sorted order whose suitability check passes becomes preferred. If none
-            // passes, nothing is preferred.
+            // Fallback when the selection strategy's workspace is not among the results and no
+            // listed workspace is preferred yet: the first workspace in sorted order whose
+            // suitability check passes becomes preferred. If none passes, nothing is preferred.
             results.SkipWhile(mediaWorkspaceSearchResult => !mediaWorkspaceSearchResult.IsSuitable()).Take(1)
                 .ForEach(mediaWorkspaceSearchResult => mediaWorkspaceSearchResult.IsPrefered = true);
         }
