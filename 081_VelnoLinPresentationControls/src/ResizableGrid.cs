@@ -220,7 +220,7 @@ namespace VelnoLin.Presentation.Controls
         /// Runs on MouseLeave. Turns the pinned columns back into star widths in proportion to
         /// their actual size, scaled against the star columns that remain. Example: remaining stars
         /// total 3* over 300 px and a pinned column is 150 px wide, so it becomes 1.5*. If no star
-        /// column remains, the actual total is 0 and the division gives NaN or infinity.
+        /// column remains, each pinned column takes its actual width as its star weight.
         /// </summary>
         private void SplitterOnDragCompleted(object sender, MouseEventArgs mouseEventArgs)
 		{
@@ -230,7 +230,9 @@ namespace VelnoLin.Presentation.Controls
 
 			foreach (int i in _columnsToRestore)
 			{
-				double proportionalWidth = base.ColumnDefinitions[i].ActualWidth / totalStarWidthsActual * totalStarWidths;
+				double proportionalWidth = totalStarWidthsActual > 0
+					? base.ColumnDefinitions[i].ActualWidth / totalStarWidthsActual * totalStarWidths
+					: base.ColumnDefinitions[i].ActualWidth;
 				base.ColumnDefinitions[i].Width = new GridLength(proportionalWidth, GridUnitType.Star);
 			}
 
