@@ -109,9 +109,12 @@ namespace VelnoLin.Presentation.Controls
 
     private static void ShowOnlyFullChildPropertyChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      // Only switching the option on forces a redraw.
+      // Switching the option on forces a redraw; switching it off shows the children it hid.
       if ((bool) e.NewValue)
         ((UniformStackPanel) d).InvalidateVisual();
+      else
+        foreach (UIElement child in ((UniformStackPanel) d).Children)
+          child.ClearValue(VisibilityProperty);
     }
 
     private Size SizeToFullChild(Size finalSize)
