@@ -116,6 +116,7 @@ namespace VelnoLin.Presentation.Controls
             // position cannot carry over into the next drag.
             _mustMoveWindowTop = false;
             _mustMoveWindowLeft = false;
+            Mouse.OverrideCursor = null;
 
             if (_resizeTarget == null) return;
             if (Double.IsNaN(ActualHeight) || Double.IsInfinity(ActualHeight)
@@ -196,10 +197,9 @@ namespace VelnoLin.Presentation.Controls
 
                 if (_mustMoveWindowLeft)
                 {
-                    // Left is set from ActualWidth before Width changes, so during a drag the
-                    // right edge stays at the original Left + Width; the new width only settles on
-                    // the next move.
-                    _resizeTarget.Left = _windowDimensions.Left + _windowDimensions.Width - _resizeTarget.ActualWidth;
+                    // Left is set from the new width as the window's limits clamp it, so during a
+                    // drag the right edge stays at the original Left + Width.
+                    _resizeTarget.Left = _windowDimensions.Left + _windowDimensions.Width - Math.Min(Math.Max(_windowDimensions.Width - (position.X - _mouseClickOrigin.X), _resizeTarget.MinWidth), _resizeTarget.MaxWidth);
                     // Dragging the left edge to the right by dx shrinks the window by dx, e.g.
                     // width 800 dragged 50 right gives 750; clamped at 0 so width is never
                     // negative.
@@ -219,8 +219,8 @@ namespace VelnoLin.Presentation.Controls
                 if (_mustMoveWindowTop)
                 {
                     // Same order as on the left edge: the bottom edge is held at Top + Height
-                    // using the current ActualHeight.
-                    _resizeTarget.Top = _windowDimensions.Top + _windowDimensions.Height - _resizeTarget.ActualHeight;
+                    // using the new height as the window's limits clamp it.
+                    _resizeTarget.Top = _windowDimensions.Top + _windowDimensions.Height - Math.Min(Math.Max(_windowDimensions.Height - (position.Y - _mouseClickOrigin.Y), _resizeTarget.MinHeight), _resizeTarget.MaxHeight);
                     _resizeTarget.Height = Math.Max(_windowDimensions.Height - (position.Y - _mouseClickOrigin.Y), 0);
                 }
                 else if (_mustMoveWindowTop == false)
