@@ -55,6 +55,7 @@ namespace VelnoLin.Presentation.Model.Interaction
         /// <param name="context">The interaction host of this interactor.</param>
         protected Interactor(PriorityInfo priority, IInteractionHost context) : base(priority, context)
         {
+            _timerElapsedHandler = new WeakEventHandler<ElapsedEventArgs>(TimerElapsed);
         }
 
         /// <summary>
