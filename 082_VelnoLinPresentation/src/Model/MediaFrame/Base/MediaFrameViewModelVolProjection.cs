@@ -125,14 +125,16 @@ namespace VelnoLin.Presentation.Model.MediaFrame.Base
 
       if (vol == null)
       {
+        if (VolumeLoader != null && VolumeLoader.Status == TaskStatus.RanToCompletion)
+          ((IDisposable)VolumeLoader.Result).Dispose();
         VolumeLoader = null;
         return;
       }
 
       var loader = VolumeLoader;
-      // Reading Result here never blocks only once the previous load has finished; while it is
-      // still running, this waits on it.
-      var currentAdapter = loader != null && !loader.IsFaulted && !loader.IsCanceled ? loader.Result : null;
+      // Result is read only after the previous load has completed successfully, so this never
+      // blocks or throws.
+      var currentAdapter = loader != null && loader.Status == TaskStatus.RanToCompletion ? loader.Result : null;
       // The existing adapter is reused only when it already wraps this exact volume instance;
       // otherwise a fresh one comes from the factory.
       var volumeAdapter = currentAdapter != null && ReferenceEquals(currentAdapter.Data, vol) ? currentAdapter : _volumeModelAdapterFactory();
@@ -142,6 +144,10 @@ namespace VelnoLin.Presentation.Model.MediaFrame.Base
       var taskCompletionSource = new TaskCompletionSource<IVolumeModelAdapter>();
 
       var task = volumeAdapter.InitializeAsync(vol);
+      // The replaced adapter is released after the new one holds its volume, so a volume with the
+      // same Guid stays loaded.
+      if (currentAdapter != null && !ReferenceEquals(currentAdapter, volumeAdapter))
+        ((IDisposable)currentAdapter).Dispose();
       task.ContinueWith(t =>
       {
         taskCompletionSource.SetResult(volumeAdapter);
