@@ -35,6 +35,6 @@ public class StateMachineBase
         // Execute the handler
         nextTransition.ExecuteHandler(e);
 
-        Console.WriteLine("Transition to: " + ((InteractionState)m_CurrentState).Description);
+        Console.WriteLine("Transition to: " + (m_CurrentState as InteractionState)?.Description);
     }
 }
