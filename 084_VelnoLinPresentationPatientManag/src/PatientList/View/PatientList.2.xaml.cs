@@ -48,7 +48,7 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.View
         /// <summary>
         /// Ends with a null menu when the view model has no acquisition callback, the context menu
         /// resource is missing or the item has no bound patient. The shared menu resource is
-        /// reused, and every call adds another pair of Opened/Closed handlers to it.
+        /// reused, and the Opened/Closed handlers each call adds are detached when the menu closes.
         /// </summary>
         private void ApplyContextMenu(ListViewItem item, out ContextMenu contextMenu)
         {
@@ -93,8 +93,12 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.View
             AcquireContextMenu();
 
             // Any exception from Cancel is swallowed, so closing the menu never throws.
-            menu.Closed += (t, args) =>
+            RoutedEventHandler onClosed = null;
+            RoutedEventHandler onOpened = null;
+            onClosed = (t, args) =>
             {
+                menu.Closed -= onClosed;
+                menu.Opened -= onOpened;
                 try
                 {
                     lock (locker)
@@ -107,11 +111,13 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.View
             };
             // The patient becomes the DataContext only when the menu opens, so the menu's bindings
             // see the patient that was right-clicked.
-            menu.Opened += (t, args) =>
+            onOpened = (t, args) =>
             {
                 lock (locker)
                     menu.DataContext = patient;
             };
+            menu.Closed += onClosed;
+            menu.Opened += onOpened;
 
             // This runs on the right button's PreviewMouseUp, so the item already holds the
             // prepared menu when WPF opens it.
