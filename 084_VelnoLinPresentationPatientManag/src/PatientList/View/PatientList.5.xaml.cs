@@ -32,6 +32,7 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.View
 				// null.
 				this.lvwListView.UpdateLayout();
 				this.lvwListView.ScrollIntoView(this.lvwListView.Items[index]);
+				this.lvwListView.UpdateLayout();
 				var item = (ListViewItem)this.lvwListView.ItemContainerGenerator.ContainerFromIndex(index);
 				if (item is null)
 					return false;
