@@ -68,6 +68,7 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.View
         private void ShowContextMenu()
         {
             var selectedItem = this.lvwListView.SelectedItem as VirtualPatientListViewItem;
+            if (selectedItem == null) return;
             var item = this.lvwListView.ItemContainerGenerator.ContainerFromItem(selectedItem) as ListViewItem;
             // Single throws when no item or several items share the selected Id.
             var patient = this.Items.Single(q => q.Id == selectedItem.Id);
