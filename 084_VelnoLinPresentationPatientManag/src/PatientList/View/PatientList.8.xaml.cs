@@ -126,8 +126,16 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.View
                     break;
                 case Key.Up:
                 case Key.Down:
-                    // Up and Down stop here only when focusing the selected item succeeded.
-                    eventArgs.Handled = await FocusSelectedItemAsync(true).ConfigureAwait(false);
+                    // Up and Down stop here only when focusing the selected item succeeded; while
+                    // that is still pending they go on, because routing cannot wait for the result.
+                    var focusTask = FocusSelectedItemAsync(true);
+                    if (focusTask.IsCompleted)
+                    {
+                        eventArgs.Handled = focusTask.Result;
+                        break;
+                    }
+
+                    _ = await focusTask.ConfigureAwait(false);
                     break;
             }
         }
