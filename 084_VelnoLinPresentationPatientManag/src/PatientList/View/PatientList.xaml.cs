@@ -504,12 +504,12 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.View
 
             var imin = -1;
             
-            // Visible index i maps to position CurrentCacheOffset + i in the collection. Example:
-            // with an offset of 100 and 30 items, indexes 100 through 129 are searched. The loop
-            // stops at the first item whose Guid matches the selection.
+            // Index i is used both for the collection and for the item container, so indexes 0
+            // through Count - 1 are searched. The loop stops at the first item whose Guid matches
+            // the selection.
             for (var i = 0; i < this.ViewModel!.VirtualizedCollection.Count; i++)
             {
-                var vItem = this.ViewModel.VirtualizedCollection[this.ViewModel.CurrentCacheOffset + i];
+                var vItem = this.ViewModel.VirtualizedCollection[i];
                 
                 IIdentifyable? item;
                 
