@@ -154,9 +154,13 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
                     throw new NullReferenceException($"The property {nameof(ViewClassIdentifier)} is null.");
                 }
 
-                // Only a view class that already has an entry gets written. If it has none,
-                // nothing is stored and the change flags stay set.
-                if (_configurationData.Entries.TryGetValue(ViewClassIdentifier, out PatientListViewClassConfigurationEntry classEntry))
+                // A view class that has no entry yet gets a new one before it is written.
+                if (!_configurationData.Entries.TryGetValue(ViewClassIdentifier, out PatientListViewClassConfigurationEntry classEntry))
+                {
+                    classEntry = new PatientListViewClassConfigurationEntry();
+                    _configurationData.Entries[ViewClassIdentifier] = classEntry;
+                }
+
                 {
                     classEntry.SortColumn = SortInfo.Column;
                     classEntry.SortDirection = SortInfo.Direction;
