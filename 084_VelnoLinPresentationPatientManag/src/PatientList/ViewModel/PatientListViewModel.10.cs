@@ -48,7 +48,13 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
                         {
                             // These three reasons all invalidate the loaded data, so the list is
                             // prepared again with the patient filter applied.
-                            await InitiatePrepareForViewOperationAsync(isHidden: false, needApplyPatientFilter: true).ConfigureAwait(false);
+                            try
+                            {
+                                await InitiatePrepareForViewOperationAsync(isHidden: false, needApplyPatientFilter: true).ConfigureAwait(false);
+                            }
+                            catch (OperationCanceledException)
+                            {
+                            }
                         }
                         break;
 
@@ -76,7 +82,13 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
                         {
                             // Only the highlighted patient changed, so the filter is not applied
                             // again. The list scrolls to the active item and centres it.
-                            await InitiatePrepareForViewOperationAsync(true, false, navigationRequestReason: NavigationBehaviourRequestReason.PatientSelectedInMainViewChanged, scrollBehaviour: ScrollBehaviour.NavigateToActiveItemAndCenter).ConfigureAwait(false);
+                            try
+                            {
+                                await InitiatePrepareForViewOperationAsync(true, false, navigationRequestReason: NavigationBehaviourRequestReason.PatientSelectedInMainViewChanged, scrollBehaviour: ScrollBehaviour.NavigateToActiveItemAndCenter).ConfigureAwait(false);
+                            }
+                            catch (OperationCanceledException)
+                            {
+                            }
                         }
                         break;
 
@@ -99,7 +111,13 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
 
                             // On a pure direction change the list does not scroll. Every other
                             // sort change centres the active item.
-                            await InitiatePrepareForViewOperationAsync(true, false, navigationRequestReason: navigationReason, scrollBehaviour: navigationReason == NavigationBehaviourRequestReason.SortDirectionChanged ? ScrollBehaviour.None : ScrollBehaviour.NavigateToActiveItemAndCenter).ConfigureAwait(false);
+                            try
+                            {
+                                await InitiatePrepareForViewOperationAsync(true, false, navigationRequestReason: navigationReason, scrollBehaviour: navigationReason == NavigationBehaviourRequestReason.SortDirectionChanged ? ScrollBehaviour.None : ScrollBehaviour.NavigateToActiveItemAndCenter).ConfigureAwait(false);
+                            }
+                            catch (OperationCanceledException)
+                            {
+                            }
                         }
                         break;
 
