@@ -113,6 +113,7 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
 						catch (Exception)
 						{
 							IsConfiguring = false;
+							throw;
 						}
 					}, 
 					isDebounce ? 500 : 0, cancellationToken).ConfigureAwait(false);
