@@ -78,7 +78,7 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
             // -1 means there is no position to scroll to.
             if (patient == null) return -1;
 
-            var number = await _dataProvider.GetIndexOfItemAsync(SelectedPatient, cancellationToken).ConfigureAwait(false);
+            var number = await _dataProvider.GetIndexOfItemAsync(patient, cancellationToken).ConfigureAwait(false);
             // When the patient already lies inside the visible window, the current offset is
             // returned so the list does not scroll.
             if (number >= ViewportOffset && number < ViewportOffset + ViewportSize) return ViewportOffset;
