@@ -39,9 +39,9 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
 
 				case ScrollBehaviour.BottomLast:
 					int bottom = await this.DataProvider.GetCountAsync(cancellationToken).ConfigureAwait(false);
-					// The last full page counts back from the total, e.g. count 100, offset 0,
-					// size 20 gives 80.
-					this._viewportOffset = bottom - this._viewportOffset - this._viewportSize;
+					// The last full page counts back from the total, e.g. count 100,
+					// size 20 gives 80; a count below the size gives 0.
+					this._viewportOffset = Math.Max(0, bottom - this._viewportSize);
 					break;
 
 				case ScrollBehaviour.TopFirst:
