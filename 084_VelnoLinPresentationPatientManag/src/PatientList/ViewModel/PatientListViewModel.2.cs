@@ -175,6 +175,8 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
                 // always completes inside the configure block.
                 var timerTask = Task.Delay(delay, cts.Token);
 
+                await ApplyPatientView(index, new TaskCompletionSource<bool>(), false).ConfigureAwait(true);
+
                 Task scrolling = null;
                 if (scrollToSelection)
                 {
