@@ -107,7 +107,7 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
       }
 
       var viewMode = ConfigurationViewModel?.ViewMode ?? PatientListViewMode.Portrait;
-      if (viewMode == PatientListViewMode.Portrait && this.SliderData.Any())
+      if (viewMode == PatientListViewMode.Portrait && this.SliderData != null && this.SliderData.Any())
       {
         var viewportOffsetOptions = new HashSet<int>
                               {
