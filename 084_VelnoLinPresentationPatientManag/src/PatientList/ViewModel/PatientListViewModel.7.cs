@@ -58,9 +58,9 @@ public sealed partial class PatientListViewModel : IPatientListViewModel, INotif
 						}
 					catch (ObjectDisposedException)
 						{
-						// Signalling after disposal surfaces as a cancellation, so callers treat
-						// it like an aborted operation.
-						throw new OperationCanceledException("Object was already disposed.");
+						// Signalling after disposal is ignored, since the view model is already
+						// gone and no caller awaits this completion.
+						return;
 						}
 					}
 				}
