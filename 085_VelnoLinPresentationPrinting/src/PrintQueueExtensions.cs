@@ -379,14 +379,15 @@ namespace VelnoLin.Presentation.Printing
     /// </summary>
     /// <param name="paperSize">The paper size.</param>
     /// <param name="pageImageableArea">The page imageable area with the dead area.</param>
-    /// <returns>The size in the 1/96 inch.</returns>
+    /// <returns>The size in hundredth-inch, which <see cref="PaperSize"/> turns into 1/96 inch.</returns>
     private static Size CalculatePrintableArea(object paperSize, object pageImageableArea)
     {
       if (paperSize == null) return Size.Empty;
 
       // The printable width is the paper width minus the left origin taken twice, which treats the
       // right margin as equal to the left. The result is capped at the imageable extent and at
-      // zero. For example, a width of 850 with an origin of 25 gives 800, limited by the extent.
+      // zero; origin and extent, in 1/96 inch, are turned into hundredth-inch first. For example,
+      // a width of 850 with an origin of 24 (25 hundredths) gives 800, limited by the extent.
       // Null input returns Size.Empty, which IsPaperSizeValid rejects.
       if (pageImageableArea == null) return Size.Empty;
 
@@ -396,16 +397,16 @@ namespace VelnoLin.Presentation.Printing
       //       Generic printer returns paper sizes in hundredth-inch
 
       // NOTE: The width of whole paper - width of the far left free space - width of the far right free space
-      var printableWidth = ((DrawingPaperSize) paperSize).Width - ((PageImageableArea) pageImageableArea).OriginWidth * 2d;
+      var printableWidth = ((DrawingPaperSize) paperSize).Width - ((PageImageableArea) pageImageableArea).OriginWidth.ToHundredthsOfInch() * 2d;
 
       // NOTE: The height of whole paper - height of the far top free space - height of the far bottom free space
-      var printableHeight = ((DrawingPaperSize) paperSize).Height - ((PageImageableArea) pageImageableArea).OriginHeight * 2d;
+      var printableHeight = ((DrawingPaperSize) paperSize).Height - ((PageImageableArea) pageImageableArea).OriginHeight.ToHundredthsOfInch() * 2d;
 
       // NOTE: Depending on printer Microsoft XPS Document Writer or HP Universal Print Driver PCL 6 the width, height is in 1/100 inch.
 
       // NOTE: Sizes are always in portrait mode. The orientation is given by current printer ticket.
 
-      return new Size(Math.Max(0d, Math.Min(printableWidth, ((PageImageableArea) pageImageableArea).ExtentWidth)), Math.Max(0d, Math.Min(printableHeight, ((PageImageableArea) pageImageableArea).ExtentHeight)));
+      return new Size(Math.Max(0d, Math.Min(printableWidth, ((PageImageableArea) pageImageableArea).ExtentWidth.ToHundredthsOfInch())), Math.Max(0d, Math.Min(printableHeight, ((PageImageableArea) pageImageableArea).ExtentHeight.ToHundredthsOfInch())));
     }
 
     /// <summary>
