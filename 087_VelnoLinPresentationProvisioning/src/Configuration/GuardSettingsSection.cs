@@ -16,7 +16,7 @@ namespace VelnoLin.Presentation.Provisioning.Configuration
         /// <summary>
         /// Gets the retry period in seconds.
         /// </summary>
-        [ConfigurationProperty("retryPeriodInSeconds")]
+        [ConfigurationProperty("retryPeriodInSeconds", DefaultValue = 90)]
         public int RetryPeriodInSeconds
         {
             get
