@@ -87,7 +87,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 			if (_isDisposed) return;
 			_isDisposed = true;
 			
-			_densityControl.Dispose();
+			_densityControl?.Dispose();
 
 			_inputReference.MouseEnter -= OnInputReferenceOnMouseEnter;
 			_inputReference.MouseLeave -= OnInputReferenceOnMouseLeave;
