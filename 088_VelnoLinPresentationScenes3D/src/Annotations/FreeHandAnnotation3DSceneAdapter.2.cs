@@ -8,7 +8,7 @@ using Evvovik.Quatato.Visualization;
 
 namespace VelnoLin.Presentation.Scenes3D.Annotations
 {
-    public sealed class FreeHandAnnotation3DSceneAdapter : AnnotationAdapter<IFreeHandAnnotationModel>
+    public sealed partial class FreeHandAnnotation3DSceneAdapter : AnnotationAdapter<IFreeHandAnnotationModel>
     {
         private readonly Scene3D _scene;
         private readonly SceneModelFreeHand3D _sceneModel;
