@@ -22,6 +22,9 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
         private readonly Scene _scene;
         private bool _started;
         private Action _measurementFinishedAction;
+        private EventHandler<ControlPointEventArgs> _controlPointAddedHandler;
+        private EventHandler _controlPointRemovedHandler;
+        private EventHandler<Point3D> _textPositionChangedHandler;
 
         protected PointBasedMeasurementAdapter(IAnchoredAnnotationModel annotation, ISceneModelPointBasedMeasurement sceneModel, INotifyPropertyChangedListener listener)
             : base(annotation, listener)
@@ -146,6 +149,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
             // model is disposed. The context returns to select, and the final render removes the
             // drawn measurement.
             SceneModel.Measurement.CreationFinishedEvent -= MeasurementCreationFinishedEvent;
+            _scene.Selection.SelectionChanged -= OnSelectionChanged;
 
             _scene.Selection.RemoveObjectFromSelectables(SceneModel.Measurement);
             _scene.Interaction.Context.Current = InteractionContexts.SelectContext;
@@ -161,26 +165,26 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 
         protected void RegisterOnPropertyChanges(IAnchoredAnnotationModel annotation)
         {
-            SceneModel.Measurement.ControlPointAddedEvent += OnControlPointAddedEvent(annotation);
-            SceneModel.Measurement.ControlPointRemovedEvent += OnControlPointRemovedEvent(annotation);
+            SceneModel.Measurement.ControlPointAddedEvent += _controlPointAddedHandler = OnControlPointAddedEvent(annotation);
+            SceneModel.Measurement.ControlPointRemovedEvent += _controlPointRemovedHandler = OnControlPointRemovedEvent(annotation);
             _scene.Selection.SelectionChanged += OnSelectionChanged;
 
             // Label positions exist only for 2D slice models.
             if (SceneModel is SceneModelPointBasedMeasurement2DSlice sceneModelSlice)
             {
-                sceneModelSlice.Text.PositionChangedEvent += OnTextPositionChanged(annotation as ILabeledAnnoation);
+                sceneModelSlice.Text.PositionChangedEvent += _textPositionChangedHandler = OnTextPositionChanged(annotation as ILabeledAnnoation);
             }
         }
 
         protected virtual void DeregisterOnPropertyChanges(IAnchoredAnnotationModel annotation)
         {
-            SceneModel.Measurement.ControlPointAddedEvent -= OnControlPointAddedEvent(annotation);
-            SceneModel.Measurement.ControlPointRemovedEvent -= OnControlPointRemovedEvent(annotation);
+            SceneModel.Measurement.ControlPointAddedEvent -= _controlPointAddedHandler;
+            SceneModel.Measurement.ControlPointRemovedEvent -= _controlPointRemovedHandler;
             _scene.Selection.SelectionChanged -= OnSelectionChanged;
 
             if (SceneModel is SceneModelPointBasedMeasurement2DSlice sceneModelSlice)
             {
-                sceneModelSlice.Text.PositionChangedEvent -= OnTextPositionChanged(annotation as ILabeledAnnoation);
+                sceneModelSlice.Text.PositionChangedEvent -= _textPositionChangedHandler;
             }
         }
 
