@@ -82,7 +82,7 @@ namespace VelnoLin.Presentation.Scenes3D.DataTypesA10
 
         public Task InitializeAsync(IMeshModel mesh)
         {
-            return new Task(() => { Initialize(mesh); });
+            return Task.Run(() => { Initialize(mesh); });
         }
 
         public bool IsInitialized()
