@@ -96,10 +96,10 @@ namespace VelnoLin.Presentation.Scenes3D.DataTypesA10
     }
 
     /// <summary>
-    /// Blocks until loading finishes. If the load completes on the current synchronization context,
-    /// calling this on that context may never return.
+    /// Blocks until loading finishes. The load is started on a pool thread, so its completion does
+    /// not depend on the calling thread's synchronization context.
     /// </summary>
-    public void Initialize(IVolumeModel volume) => this.InitializeAsync(volume).WaitAndUnwrapException(-1, default(CancellationToken));
+    public void Initialize(IVolumeModel volume) => Task.Run(() => this.InitializeAsync(volume)).WaitAndUnwrapException(-1, default(CancellationToken));
 
     public bool IsInitialized() => this.InternalData != null;
 
@@ -121,8 +121,8 @@ namespace VelnoLin.Presentation.Scenes3D.DataTypesA10
         volScan.VolumeSupplier = (IVolumeSupplier) new VolumeSupplierFENTERIX(this._loggerService, volume);
         Assertion.NotNull((object) volScan, (Expression<Func<object>>) (() => volScan));
         // Captured here so the success continuation sets InternalData on the calling thread's
-        // context. This throws if the thread has no synchronization context.
-        TaskScheduler synchronizationContext = TaskScheduler.FromCurrentSynchronizationContext();
+        // context. Without a synchronization context the default scheduler is used.
+        TaskScheduler synchronizationContext = SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Default;
         Task<SliceImage3DUShortCli> task = volScan.VolumeSupplier.LoadVolume();
         ((Task) task).ContinueWith(t =>
         {
