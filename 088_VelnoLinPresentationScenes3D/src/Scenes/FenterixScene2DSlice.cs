@@ -32,9 +32,9 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
         protected FenterixScene2DSlice(IMediaFrameVolSliceProjection context)
         {
             _context = context;
-            // The subscription is never removed, so the context keeps this scene alive and redraws
-            // it for as long as the context lives.
-            _context.PropertyChanged += OnPropertyChanged;
+            // The subscription is weak, so the context does not keep this scene alive once it is
+            // discarded.
+            PropertyChangedEventManager.AddHandler(_context, OnPropertyChanged, string.Empty);
         }
 
         /// <summary>

@@ -59,7 +59,7 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
             
             // Any property change on the view model re-renders, including changes this scene
             // itself writes back.
-            _context.PropertyChanged += (sender, args) => RenderScene();
+            System.ComponentModel.PropertyChangedEventManager.AddHandler(_context, (sender, args) => RenderScene(), string.Empty);
         }
 
         /// <summary>

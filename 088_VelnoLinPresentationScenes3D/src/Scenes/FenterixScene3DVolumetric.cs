@@ -55,7 +55,7 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
             _context = context;            
             // The handler ignores which property changed, so every notification triggers a full
             // render.
-            _context.PropertyChanged += (sender, args) => RenderScene();
+            System.ComponentModel.PropertyChangedEventManager.AddHandler(_context, (sender, args) => RenderScene(), string.Empty);
         }
 
         /// <summary>

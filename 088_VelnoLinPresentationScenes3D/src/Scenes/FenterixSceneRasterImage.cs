@@ -27,7 +27,7 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
             _context = context;
             // Any property change on the context redraws the scene, so panning or mirroring set
             // elsewhere shows up at once.
-            _context.PropertyChanged += OnContextPropertyChanged;
+            PropertyChangedEventManager.AddHandler(_context, OnContextPropertyChanged, string.Empty);
         }
 
         /// <summary>
