@@ -118,6 +118,9 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
         /// </summary>
         private readonly Grid _annotationGrid = new Grid();
 
+        private readonly Dictionary<IAnnotationModel, UIElement> _annotationWpfViews =
+            new Dictionary<IAnnotationModel, UIElement>();
+
         private readonly Grid _interactionsGrid = new Grid();
         private SceneView _sceneViewObj;
         private ContextMenu _preservedContextMenu;
@@ -387,6 +390,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
             // Only the WPF annotation layer is cleared; Quatato adapters were removed one by one just
             // above.
             mediaFrameView._annotationGrid?.Children.Clear();
+            mediaFrameView._annotationWpfViews.Clear();
             newCollection?.ForEach(mediaFrameView.TryAddAnnotationAdapter);
         }
 
@@ -409,10 +413,14 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
                 case NotifyCollectionChangedAction.Remove:
                     eventArgs.OldItems.OfType<IAnnotationModel>().ForEach(RemoveAnnotationAdapter);
                     break;
-                // A Reset usually carries no OldItems, so nothing may be removed in that case.
-                // Adapters for the cleared items can stay in AnnotationQuatatoAdapters.
+                // A Reset usually carries no OldItems, so all adapters and views are rebuilt
+                // from the current collection.
                 case NotifyCollectionChangedAction.Reset:
-                    eventArgs.OldItems?.OfType<IAnnotationModel>().ForEach(RemoveAnnotationAdapter);
+                    AnnotationQuatatoAdapters.ToList().ForEach(adapter => adapter.Deactivate());
+                    AnnotationQuatatoAdapters.Clear();
+                    _annotationGrid.Children.Clear();
+                    _annotationWpfViews.Clear();
+                    Annotations?.ForEach(TryAddAnnotationAdapter);
                     break;
                 default:
                     break;
@@ -425,6 +433,12 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
         /// <param name="annotationModel"></param>
         protected virtual void RemoveAnnotationAdapter(IAnnotationModel annotationModel)
         {
+            if (_annotationWpfViews.TryGetValue(annotationModel, out var wpfView))
+            {
+                _annotationWpfViews.Remove(annotationModel);
+                _annotationGrid.Children.Remove(wpfView);
+                return;
+            }
             var annotationAdapter =
                 AnnotationQuatatoAdapters.FirstOrDefault(adapter => adapter.Annotation == annotationModel);
             if (annotationAdapter == null)
@@ -600,7 +614,9 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
 
         private void BindInputEvents()
         {
-            _eventQueue = new InputEventQueue(ProcessInputEvent);
+            if (_eventQueue == null)
+                _eventQueue = new InputEventQueue(ProcessInputEvent);
+            InputEvent -= _eventQueue.ProcessEvent;
             InputEvent += _eventQueue.ProcessEvent;
         }
 
@@ -649,13 +665,19 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
         protected virtual void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs dependencyPropertyChangedEventArgs)
         {
             // When DataContext is cleared, input is unhooked, so no event reaches a null view
-            // model. A later DataContext does not re-subscribe; only OnApplyTemplate does that.
+            // model. A later DataContext hooks input up again.
             if (DataContext is null)
             {
                 if (_eventQueue != null)
                     InputEvent -= _eventQueue.ProcessEvent;
 
                 return;
+            }
+
+            if (_eventQueue != null)
+            {
+                InputEvent -= _eventQueue.ProcessEvent;
+                InputEvent += _eventQueue.ProcessEvent;
             }
 
             var model = ((IViewModel<IMediaFrameModel>)ViewModel)?.Model;
@@ -696,6 +718,11 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
                 RenderEngine.RenderingStateChanging -= (EventHandler<RenderingStateChangingEventArgs>)_renderingStateHandler;
 
             DataContextChanged -= OnDataContextChanged;
+
+            if (Annotations is INotifyCollectionChanged annotationsNotifier)
+                annotationsNotifier.CollectionChanged -= OnAnnotationsItemsChanged;
+            if (_eventQueue != null)
+                InputEvent -= _eventQueue.ProcessEvent;
         }
 
         public override string ToString()
@@ -748,7 +775,12 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
 
             // The order sets the z-order: scene at the bottom, annotations above it, interaction
             // editors on top.
-            _wrappingGrid.Children.Add(sceneView);
+            if (_wrappingGrid.Parent is Decorator previousDecorator)
+                previousDecorator.Child = null;
+            _wrappingGrid.Children.Clear();
+
+            if (sceneView != null)
+                _wrappingGrid.Children.Add(sceneView);
             _wrappingGrid.Children.Add(_annotationGrid);
             _wrappingGrid.Children.Add(_interactionsGrid);
 
@@ -782,9 +814,9 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
 
             // Any state other than Starting, including Finished, ends queueing.
             if (eventArgs.State == RenderingStateChangingEventArgs.RenderingState.Starting)
-                _eventQueue.BeginQueueing();
+                _eventQueue?.BeginQueueing();
             else
-                _eventQueue.EndQueueing();
+                _eventQueue?.EndQueueing();
         }
 
 
@@ -987,6 +1019,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
 
             var view = AnnotationWpfAdapterFactory.Create(annotation);
             _annotationGrid.Children.Add(view);
+            _annotationWpfViews[annotation] = view;
         }
 
         /// <summary>
