@@ -101,6 +101,8 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
                 return;
 
             _isHandlingArrangeRequests = true;
+            try
+            {
             // Repeats while either queue was marked dirty by a request arriving during handler
             // calls, so requests added mid-pass are handled in the same arrange pass.
             do
@@ -143,8 +145,11 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
                         });
                 }
             } while (CheckQueuesDirty());
-
-            _isHandlingArrangeRequests = false;
+            }
+            finally
+            {
+                _isHandlingArrangeRequests = false;
+            }
         }
 
         /// <summary>
@@ -152,15 +157,17 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
         /// </summary>
         public void RetriggerDelayedRequests()
         {
+            List<IRequest> predicateQueueCopy;
             lock (this)
             {
                 // Iterates a copy because matched entries are removed from the live list inside
                 // the loop.
-                var predicateQueueCopy = _predicateRequestQueue.ToList();
-                foreach (var request in predicateQueueCopy)
-                    if (OnNewViewRequest(request))
-                        _predicateRequestQueue.Remove(request);
+                predicateQueueCopy = _predicateRequestQueue.ToList();
             }
+            foreach (var request in predicateQueueCopy)
+                if (OnNewViewRequest(request))
+                    lock (this)
+                        _predicateRequestQueue.Remove(request);
         }
 
         private bool CheckQueuesDirty()
@@ -238,7 +245,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
             // Invalidating arrange must run on the UI thread; the queued request then runs in
             // HandleArrangeRequests.
             Dispatch(() => _invalidateArrange());
-            return false;
+            return true;
         }
 
         private void Dispatch(Action action)
