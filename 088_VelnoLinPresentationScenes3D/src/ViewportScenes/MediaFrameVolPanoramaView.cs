@@ -41,7 +41,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 
         #region <<< Member Variables >>>
 
-        private static bool _ignoreFocusPointInCanvasChange;
+        private bool _ignoreFocusPointInCanvasChange;
         private bool _recalculateFocusPoint;
         private Scene2DProjectionSplineRoi _scene;
         private VisuManagerPanorama _visuManager;
@@ -186,9 +186,9 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
             if (fmView == null || !fmView._recalculateFocusPoint || !fmView.IsLoaded)
                 return;
 
-            // The flag is static, so it is shared by every instance of this view; the next
-            // finished render of any instance consumes it and skips its own canvas update.
-            _ignoreFocusPointInCanvasChange = true;
+            // The flag belongs to this instance; its next finished render consumes it and skips
+            // its own canvas update.
+            fmView._ignoreFocusPointInCanvasChange = true;
 
             fmView.SetSplineRoiPosition(fmView.ConvertFocusPointInCanvasToFocusPointRoi());
         }
