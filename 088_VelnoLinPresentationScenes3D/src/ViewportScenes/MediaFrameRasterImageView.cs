@@ -113,7 +113,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 
             // The scene is disposed before the scene view is shut down, and this runs whatever the
             // value of disposing.
-            _scene2D.Dispose();
+            _scene2D?.Dispose();
 
             SceneViewObj.Shutdown();
 

@@ -68,7 +68,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
             // the finalizer path.
             if(disposing)
             {
-                _scene2D.Dispose();
+                _scene2D?.Dispose();
 
                 // The device is reset after the slice scene has released its resources.
                 RenderEngineDX.D3DConfig.ResetDevice();
