@@ -81,9 +81,14 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
             var adapter = _view.AnnotationQuatatoAdapters.OfType<IWidgetAnnotationAdapter<IAnnotationModel>>().Single(annotationAdapter => annotationAdapter.Annotation == annotation);
             // Cancellation can come from the interaction or from the adapter, and both paths go
             // through CancelInteraction.
-            _interactionCanceledHandler = cancledInteraction => CancelInteraction(adapter);
-            interaction.InteractionCanceled += _interactionCanceledHandler;
-            adapter.Start(() => FinishInteraction(interaction), () => CancelInteraction(adapter));
+            Action<Business.MediaManagement.Contracts.Interaction.IInteraction> canceledHandler = cancledInteraction => CancelInteraction(adapter);
+            _interactionCanceledHandler = canceledHandler;
+            interaction.InteractionCanceled += canceledHandler;
+            adapter.Start(() => FinishInteraction(interaction), () =>
+            {
+                interaction.InteractionCanceled -= canceledHandler;
+                CancelInteraction(adapter);
+            });
         }
 
         private void FinishInteraction(Business.MediaManagement.Contracts.Interaction.IInteraction interaction)
