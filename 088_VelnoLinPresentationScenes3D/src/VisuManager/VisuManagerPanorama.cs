@@ -67,6 +67,7 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
             // A null volume leaves the view empty once the old model is gone.
             if (volScan == null)
             {
+                _scene.RenderScene();
                 return;
             }
 
@@ -100,9 +101,9 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
             var max = adjustment.WindowCenter + adjustment.WindowWidth / 2;
 
             // Scales the fractional bounds to 16-bit intensities, e.g. 0.4 becomes 26214. A bound
-            // below 0 or above 1 does not fit a ushort after scaling.
-            TransferFunction.Min = (ushort)(65535 * min);
-            TransferFunction.Max = (ushort)(65535 * max);
+            // below 0 or above 1 would not fit a ushort after scaling, so each is clamped first.
+            TransferFunction.Min = (ushort)(65535 * System.Math.Max(0, System.Math.Min(1, min)));
+            TransferFunction.Max = (ushort)(65535 * System.Math.Max(0, System.Math.Min(1, max)));
             // Out-of-range colours are set only while editing, so values outside the window are
             // marked in colour; outside edit mode they are cleared.
             TransferFunction.OutOfRangeColors = isInEditMode ? new OutOfRangeColors(new ArgbColor(127, 68, 95, 135), new ArgbColor(102, 248, 168, 0)) : null;

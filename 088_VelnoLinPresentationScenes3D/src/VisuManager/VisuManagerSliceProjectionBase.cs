@@ -71,9 +71,9 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
             var min = adjustment.WindowCenter - adjustment.WindowWidth / 2.0;
             var max = adjustment.WindowCenter + adjustment.WindowWidth / 2.0;
 
-            // The ushort cast truncates, so bounds outside 0 to 65535 wrap instead of clamping.
-            TransferFunction.Min = (ushort)(min * MaxGrayValue);
-            TransferFunction.Max = (ushort)(max * MaxGrayValue);
+            // Bounds are clamped to 0..1 first, since a bound outside would wrap in the ushort cast.
+            TransferFunction.Min = (ushort)(Math.Max(0, Math.Min(1, min)) * MaxGrayValue);
+            TransferFunction.Max = (ushort)(Math.Max(0, Math.Min(1, max)) * MaxGrayValue);
             // Edit mode marks values below and above the window with two translucent colours;
             // outside edit mode they are not coloured.
             TransferFunction.OutOfRangeColors = isInEditMode

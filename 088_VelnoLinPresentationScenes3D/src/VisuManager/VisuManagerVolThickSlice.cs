@@ -69,10 +69,10 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
             double low = adjustment.WindowCenter - adjustment.WindowWidth / 2;
             double high = adjustment.WindowCenter + adjustment.WindowWidth / 2;
 
-            // A window reaching below 0 or above 1 gives a product outside the ushort range, and
-            // the cast does not clamp it.
-            TransferFunction.Min = (ushort)(ushort.MaxValue * low);
-            TransferFunction.Max = (ushort)(ushort.MaxValue * high);
+            // A window reaching below 0 or above 1 would give a product outside the ushort range,
+            // so the bounds are clamped to 0..1 first.
+            TransferFunction.Min = (ushort)(ushort.MaxValue * Math.Max(0, Math.Min(1, low)));
+            TransferFunction.Max = (ushort)(ushort.MaxValue * Math.Max(0, Math.Min(1, high)));
             // Out-of-range colors are set only in edit mode, to show the voxels clipped by the
             // window; otherwise they are cleared.
             TransferFunction.OutOfRangeColors = isInEditMode ? new OutOfRangeColors(new ArgbColor(127, 68, 95, 135), new ArgbColor(102, 248, 168, 0)) : null;
