@@ -49,8 +49,12 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
                 _scene.SceneModels.Remove(sceneModelVolume);
             }
 
-            // A null scan only clears the view, and the scene is then not re-rendered here.
-            if (volScan == null) return;
+            // A null scan only clears the view, and the scene is then re-rendered without a volume.
+            if (volScan == null)
+            {
+                _scene.RenderScene();
+                return;
+            }
             if (highPerformance)
             {
                 CreateSceneModel<SceneModelParallelProjectionOffscreen>(volScan);
