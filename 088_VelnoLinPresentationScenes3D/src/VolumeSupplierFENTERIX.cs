@@ -70,6 +70,11 @@ namespace VelnoLin.Presentation.Scenes3D
                     // stays pending and never finishes.
                     if (!_shutdown)
                     {
+                        if (_volData != null)
+                        {
+                            volLoadTask.TrySetResult(_volData);
+                            return volLoadTask.Task;
+                        }
                         try
                         {
                             VolumeModel.Pin(); // we pin the volume to avoid garbage collection
@@ -155,6 +160,7 @@ namespace VelnoLin.Presentation.Scenes3D
             // refer to the pinned chunk memory.
             lock (_shutdownLock)
             {
+                _shutdown = true;
                 if (_volData != null)
                 {
                     _volData.Dispose();
