@@ -216,7 +216,7 @@ namespace VelnoLin.Services.LockingService.Client
 							);
 						}
 					}
-					catch (System.ServiceModel.CommunicationException ex)
+					catch (Exception ex)
 					{
 						_logger.Warn(string.Format("Failed to release or renew lock handles due to: '{0}'", ex.Message), ex);
 						var handles = _handles.ToList();
@@ -319,6 +319,7 @@ namespace VelnoLin.Services.LockingService.Client
 
 				//release successful
 				DoReleaseLocks(acquisitionResults.Where(acquisitionResult => acquisitionResult.Success)
+					.Where(acquisitionResult => _handles.All(lockHandle => lockHandle.ResourceName != acquisitionResult.ResourceName))
 					.Select(acquisitionResult => acquisitionResult.ResourceName).ToArray());
 				return Enumerable.Empty<ILockLease>();
 			}
