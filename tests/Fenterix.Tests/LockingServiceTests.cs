@@ -148,6 +148,33 @@ namespace Fenterix.Tests
             }
         }
 
+        /// <summary>
+        /// A safe lock is safe from its first acquisition, and a request that fails on another station's resource
+        /// leaves the lock that the client already held with it.
+        /// </summary>
+        [Fact]
+        public void AFreshSafeLockCannotBeForcedAndAFailedRequestKeepsTheLocksAlreadyHeld()
+        {
+            var facade = new LockingServiceFacade(new LockingServiceLogic(TimeSpan.FromMinutes(1)));
+            var lockManager = new LockManager(facade);
+            try
+            {
+                var guarded = Guid.NewGuid();
+                Assert.True(facade.AcquireSafe("other", new[] { guarded.ToString("D") }, "other station", false).Single().Success);
+                Assert.Empty(lockManager.LockResourceForceLockout(guarded));
+
+                var held = Guid.NewGuid();
+                var leases = lockManager.LockResource(held).ToList();
+                Assert.Empty(lockManager.LockResource(held, guarded));
+                Assert.Equal(new[] { held }, lockManager.GetLocks(LockQuery.OnlyMine).Select(acquiredLock => acquiredLock.ResourceGuid));
+                lockManager.ReleaseLocks(leases);
+            }
+            finally
+            {
+                lockManager.Dispose();
+            }
+        }
+
         [Fact]
         public void ServiceRefusesConflictsAndLetsUnrenewedLeasesExpire()
         {

@@ -118,9 +118,9 @@ namespace VelnoLin.Services.LockingService.Service
 				// resource is free
 				if (clientInfo == null)
 				{
-					// A fresh acquisition is always stored as Unsafe whatever level was requested;
-					// only a later acquire or renew by the same owner sets the requested level.
-					AddResource(clientId, friendlyName, resourceName, LockLevel.Unsafe);
+					// A fresh acquisition is stored with the requested level; a later acquire or
+					// renew by the same owner may change it.
+					AddResource(clientId, friendlyName, resourceName, lockLevel);
 					acquisitionResult.Add(new AcquisitionResult(resourceName, null));
 				}
 				else
@@ -141,7 +141,7 @@ namespace VelnoLin.Services.LockingService.Service
 							// A forced takeover removes the old entry first, keeping at most one
 							// entry per resource name for TryGetLock.
 							_locks.Remove(clientInfo);
-							AddResource(clientId, friendlyName, resourceName, LockLevel.Unsafe);
+							AddResource(clientId, friendlyName, resourceName, lockLevel);
 							acquisitionResult.Add(new AcquisitionResult(resourceName, null));
 						}
 						else
