@@ -749,6 +749,26 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// A client's notification connection to the server's hub that closes is started again, and again each time
+        /// that it closes after that.
+        /// </summary>
+        [Fact]
+        public void ANotificationConnectionThatClosesTwiceIsStartedAgainEachTime()
+        {
+            var receiver = new VelnoLin.Services.NotificationService.Client.NotificationReceiver(_server.AppServices, LoggerService.GetInstance());
+            var connection = (Microsoft.AspNet.SignalR.Client.HubConnection)typeof(VelnoLin.Services.NotificationService.Client.SignalrProxy)
+                .GetField("HubConnection", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(receiver);
+            for (var close = 0; close < 2; close++)
+            {
+                connection.Stop(TimeSpan.FromSeconds(1));
+                var clock = Stopwatch.StartNew();
+                while (!receiver.IsConnected && clock.Elapsed < TimeSpan.FromSeconds(60))
+                    Thread.Sleep(100);
+                Assert.True(receiver.IsConnected);
+            }
+        }
+
+        /// <summary>
         /// The facade stubs of the server's other execution contexts come from the library itself, as the API
         /// configuration finds its own: the WorkServiceTask stub hands on the DS-Hub notification controller, and the
         /// server's execution context stays the container's.

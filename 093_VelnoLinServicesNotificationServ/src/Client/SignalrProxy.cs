@@ -236,6 +236,7 @@ namespace VelnoLin.Services.NotificationService.Client
                 }
                 await HubConnection.Start();
                 _reconnectRetries = 0;
+                SetupReconnect();
             }
             catch (Exception e)
             {
