@@ -233,6 +233,8 @@ namespace VelnoLin.Shell.Docking
             HasItems = false;
             floatingWindows = new Dictionary<IDockModel, FloatingWindow>();
             items.CollectionChanged += HandleCollectionChanged;
+            Loaded += (sender, args) => { if (!registeredInstances.Contains(this)) registeredInstances.Add(this); };
+            Unloaded += (sender, args) => registeredInstances.Remove(this);
             CloseWindowCommand = new FenterixUICommand(HandleWindowClose);
         }
 
@@ -700,7 +702,7 @@ namespace VelnoLin.Shell.Docking
             // HasCurrentItem is computed before the adorner reference is cleared.
             if (FloatingAdorner != null)
             {
-                AdornerLayer.GetAdornerLayer(this).Remove(FloatingAdorner);
+                Layer?.Remove(FloatingAdorner);
                 FloatingAdorner.Disconnect();
                 HasCurrentItem = Items.Any(x => x.IsContentVisible && !FloatingWindows.Keys.Contains(x));
                 FloatingAdorner = null;
