@@ -88,10 +88,10 @@ namespace VelnoLin.Shell.Docking
     {
       base.OnMouseLeave(args);
       DockModel content = ((ContentControl) this).Content as DockModel;
-      // Only DockModel content is hidden on leave, and only while its content is not visible; the
+      // Only DockModel content is hidden on leave, and only while its content is visible; the
       // second argument is true here and false on click, which appears to select delayed versus
       // immediate hiding.
-      if (this.DockHost == null || content == null || content.IsContentVisible)
+      if (this.DockHost == null || content == null || !content.IsContentVisible)
         return;
       args.Handled = true;
       this.DockHost.HideAutoHiddenView(content, true);
@@ -158,10 +158,21 @@ namespace VelnoLin.Shell.Docking
 
     private void HandleUnloaded(object sender, RoutedEventArgs routedEventArgs)
     {
-      // Paired with the detach in OnApplyTemplate; a later template application reattaches both
-      // handlers.
+      // Paired with the detach in OnApplyTemplate; a later load or template application reattaches
+      // both handlers.
       this.MouseDoubleClick -= new MouseButtonEventHandler(this.HandleMouseDoubleClick);
       this.Unloaded -= new RoutedEventHandler(this.HandleUnloaded);
+      this.Loaded -= new RoutedEventHandler(this.HandleLoaded);
+      this.Loaded += new RoutedEventHandler(this.HandleLoaded);
+    }
+
+    private void HandleLoaded(object sender, RoutedEventArgs routedEventArgs)
+    {
+      this.Loaded -= new RoutedEventHandler(this.HandleLoaded);
+      this.MouseDoubleClick -= new MouseButtonEventHandler(this.HandleMouseDoubleClick);
+      this.Unloaded -= new RoutedEventHandler(this.HandleUnloaded);
+      this.MouseDoubleClick += new MouseButtonEventHandler(this.HandleMouseDoubleClick);
+      this.Unloaded += new RoutedEventHandler(this.HandleUnloaded);
     }
 
     private static void HandleClickEvent(object sender, object args)
