@@ -811,9 +811,9 @@ namespace VelnoLin.Shell.Docking
 
             args.Handled = true;
 
-            // The resize start state is recorded only when CanFloat is true, not CanResize; when
+            // The resize start state is recorded only when CanResize is true; when
             // it is false, later deltas use the default size and point.
-            if (!CanFloat)
+            if (!CanResize)
                 return;
 
             var elm = Content as FrameworkElement;
