@@ -190,7 +190,7 @@ namespace VelnoLin.Shell.Docking
       }
 
       // Resets the local offsets of the template transform, which are set separately from the
-      // storyboard that targets the content host.
+      // storyboard that animates it.
       if (this.Transformation != null)
       {
         this.Transformation.X = 0;
@@ -214,8 +214,8 @@ namespace VelnoLin.Shell.Docking
         return;
       }
 
-      // Starts the transform at the offscreen offset; the storyboard itself animates the content
-      // host's RenderTransform, not this transform.
+      // Starts the transform at the offscreen offset; the storyboard then animates this transform
+      // back to 0.
       this.Transformation.X = x;
       this.Transformation.Y = y;
 
@@ -234,14 +234,14 @@ namespace VelnoLin.Shell.Docking
       // over 70 ms.
       if (x == 0d)
       {
-        Storyboard.SetTargetProperty(yAnimation, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.Y)"));
+        Storyboard.SetTargetProperty(yAnimation, new PropertyPath(TranslateTransform.YProperty));
       }
       else
       {
-        Storyboard.SetTargetProperty(yAnimation, new PropertyPath("(UIElement.RenderTransform).(TranslateTransform.X)"));
+        Storyboard.SetTargetProperty(yAnimation, new PropertyPath(TranslateTransform.XProperty));
       }
 
-      Storyboard.SetTarget(yAnimation, this.ContentHost);
+      Storyboard.SetTarget(yAnimation, this.Transformation);
       this.animation.Completed += this.HandleAnimationCompleted;
       // Passing true makes the storyboard controllable, which the Stop and Remove calls in
       // ClearAnimation need.
@@ -267,7 +267,7 @@ namespace VelnoLin.Shell.Docking
     private void OnSizeChanged()
     {
       // Any slide that is still running is cut short before a new one is built, so only one
-      // storyboard ever targets the content host.
+      // storyboard ever targets the transform.
       this.ClearAnimation();
 
       // Without a FloatingPanel as content there is no dock edge or size to use, so the control
