@@ -237,8 +237,11 @@ public class FloatingWindow : Window
 	protected override void OnLocationChanged(EventArgs e)
 	{
 		base.OnLocationChanged(e);
-		View.FloatingWindowLeft = Left;
-		View.FloatingWindowTop = Top;
+		if (View != null)
+		{
+			View.FloatingWindowLeft = Left;
+			View.FloatingWindowTop = Top;
+		}
 		Opacity = _canDock ? 0.5 : 1.0;
 	}
 
