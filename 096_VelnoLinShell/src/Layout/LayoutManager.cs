@@ -104,11 +104,9 @@ namespace VelnoLin.Shell.Layout
         /// <returns>A LayoutableView</returns>
         public LayoutableView CreateLayoutableView<TModel>(ContextCategory category, TModel model, string description = null) where TModel : class
         {
-            // GetType().GetMethod by name and private flags finds the two-overload-free lookup
-            // only while exactly one non-public instance method is named DoCreateLayoutableView; a
-            // second private overload with that name makes GetMethod throw an
-            // AmbiguousMatchException.
-            MethodInfo method = this.GetType().GetMethod("DoCreateLayoutableView", BindingFlags.Instance | BindingFlags.NonPublic);
+            // The non-public instance methods named DoCreateLayoutableView are filtered to the one
+            // with three generic parameters, so the two-parameter overload is not picked.
+            MethodInfo method = this.GetType().GetMethods(BindingFlags.Instance | BindingFlags.NonPublic).Single(m => m.Name == "DoCreateLayoutableView" && m.GetGenericArguments().Length == 3);
 
             // The runtime type of the model drives the name lookup, not TModel, so model must not
             // be null here or GetType throws a NullReferenceException.
