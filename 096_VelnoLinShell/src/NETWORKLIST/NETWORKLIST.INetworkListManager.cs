@@ -17,6 +17,8 @@ namespace NETWORKLIST
     [TypeIdentifier]
     public interface INetworkListManager
     {
+        void _VtblGap1_4();
+
         /// <summary>
         /// Get the connectivity on the machine
         /// </summary>
