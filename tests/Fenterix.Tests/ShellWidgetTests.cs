@@ -222,6 +222,10 @@ namespace Fenterix.Tests
             Assert.Equal("Printing", viewModel.ToolbarItems.Single().Category.DisplayName);
             Assert.All(oldViewModels, vm => Assert.True(vm.Disposed));
 
+            // Widgets that the toolbar holds stay when they are supplied again beside new ones.
+            toolbarModel.Initialize(new[] { toolbarModel.Widgets.Single(), new UpperCaseWidget("fit", WidgetCategories.ViewAssist) }, false);
+            Assert.Equal(new[] { "ViewAssist", "Printing" }, viewModel.ToolbarItems.Select(item => item.Category.DisplayName));
+
             var unknown = new ToolbarViewModel(Enumerable.Empty<IWidgetViewFactory>(), arbiter);
             Assert.Throws<WidgetViewFactoryNotFoundException>(() => unknown.Model = toolbarModel);
         }

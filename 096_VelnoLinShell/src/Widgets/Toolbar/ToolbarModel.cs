@@ -32,7 +32,8 @@ namespace VelnoLin.Shell.Widgets.Toolbar
         {
             // Only supplied widgets not already held count. Except also drops duplicates, so
             // supplying A, A, B while holding B yields just A.
-            var widgetsToInitialize = GetWidgetsToUpdate(widgets).ToList();
+            var suppliedWidgets = widgets as IList<IWidgetModel> ?? widgets.ToList();
+            var widgetsToInitialize = GetWidgetsToUpdate(suppliedWidgets).ToList();
 
             // Without force, a call that brings nothing new changes nothing and raises no
             // callback.
@@ -41,14 +42,14 @@ namespace VelnoLin.Shell.Widgets.Toolbar
                 return;
             }
 
-            // Old widgets are reset before the list is cleared, while they are still reachable.
-            ResetContextOfAWidgets(Widgets);
+            // Dropped widgets are reset before the list is cleared, while they are still reachable.
+            ResetContextOfAWidgets(Widgets.Except(suppliedWidgets));
 
             _widgets.Clear();
-            // Supplied widgets that were already held are not kept, so after supplying A and B
-            // while holding B, only A remains.
-            _widgets.AddRange(widgetsToInitialize);
-            WidgetsModifiedCallback.InvokeIfNotNull(widgetsToInitialize);
+            // Supplied widgets that were already held are kept, so after supplying A and B
+            // while holding B, both A and B remain.
+            _widgets.AddRange(suppliedWidgets.Distinct());
+            WidgetsModifiedCallback.InvokeIfNotNull(_widgets.ToList());
         }
 
         private void ResetContextOfAWidgets(IEnumerable<IWidgetModel> widgets)
