@@ -26,6 +26,7 @@ namespace VelnoLin.Shell.Widgets.Widget
     {
         private readonly Func<INotifyPropertyChangedListener> _notifyPropertyChangedListenerFactory;
         private INotifyPropertyChangedListener _notifyPropertyChangedListener;
+        private IMediaFrameModel _attachedMediaFrame;
 
         public ResetBrightnessContrastCommandWidget(WidgetCategoryModel category, Func<INotifyPropertyChangedListener> notifyPropertyChangedListenerFactory)
             : base(FenterixWidgetIds.ResetBrightnessContrast, category)
@@ -80,15 +81,28 @@ namespace VelnoLin.Shell.Widgets.Widget
         {
             // Detach from the old frame before attaching to the new one, so the previous frame's
             // changes no longer re-evaluate this command; either workspace may be null.
+            oldValue.InvokeOnInstanceIfNotNull(mediaWorkspaceModel => _notifyPropertyChangedListener.Detach(mediaWorkspaceModel));
+            DetachEvent(_attachedMediaFrame);
             DetachEvent(oldValue
                 .GetValueOrDefault(mediaWorkspaceModel => mediaWorkspaceModel.CurrentMediaFrame));
 
             AttachEvents(newValue
                 .GetValueOrDefault(mediaWorkspaceModel => mediaWorkspaceModel.CurrentMediaFrame));
+
+            newValue.InvokeOnInstanceIfNotNull(mediaWorkspaceModel => _notifyPropertyChangedListener.Attach(
+                mediaWorkspaceModel, () => mediaWorkspaceModel.CurrentMediaFrame, () => OnCurrentMediaFrameChanged(mediaWorkspaceModel)));
+        }
+
+        private void OnCurrentMediaFrameChanged(IMediaWorkspaceModel mediaWorkspaceModel)
+        {
+            DetachEvent(_attachedMediaFrame);
+            AttachEvents(mediaWorkspaceModel.CurrentMediaFrame);
+            NotifyRaiseCanExeuteChanged();
         }
 
         private void AttachEvents(IMediaFrameModel mediaFrameModel)
         {
+            _attachedMediaFrame = mediaFrameModel;
             if (IsAdjustableMediaFrame(mediaFrameModel))
             {
                 // Subscribing to both values keeps the command's availability in step with manual
