@@ -69,9 +69,8 @@ namespace VelnoLin.Shell.Contracts.Workflow
         {
             var oldItems = collection.ToList();
             RemoveItemsWithoutNotifyCollectionChangedToIncreasePerformance(oldItems);
-            // No index is passed, so listeners get a reset-free remove without positions for the
-            // removed items.
-            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, (IList) oldItems));
+            // Listeners get a reset, so bound views reload the whole collection after the removal.
+            OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
             OnPropertyChanged(new PropertyChangedEventArgs(((Expression<Func<int>>) (() => Count)).GetPropertyName()));
         }
 
@@ -160,8 +159,7 @@ namespace VelnoLin.Shell.Contracts.Workflow
         /// <param name="list"></param>
         private void RemoveItemsWithoutNotifyCollectionChangedToIncreasePerformance(IEnumerable<T> list)
         {
-            // Remove drops only the first equal match and skips missing items, yet the event still
-            // reports every requested item as removed.
+            // Remove drops only the first equal match and skips missing items.
             list.ForEach(e => Items.Remove(e));
         }
         #endregion
