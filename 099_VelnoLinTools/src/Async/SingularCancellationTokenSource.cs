@@ -80,6 +80,7 @@ namespace VelnoLin.Tools.Async
                 if (_isDisposed)
                     return;
 
+                CancelAll();
                 _semaphore?.Dispose();
                 _cts?.Dispose();
 
