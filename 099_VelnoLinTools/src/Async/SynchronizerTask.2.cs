@@ -25,7 +25,7 @@ namespace VelnoLin.Tools.Async
         /// <summary>
         /// Attaches <see cref="SynchronizerTask{TResult}"/> to a given <paramref name="task"/>.
         /// </summary>
-        public async void Attach(Task<TResult> task)
+        public void Attach(Task<TResult> task)
         {
             // The lock covers only the check and the flag, never the await, so a second Attach or
             // RunAttached fails fast while the first is still running, and manual completion is
@@ -42,31 +42,35 @@ namespace VelnoLin.Tools.Async
                 _isAttached = true;
             }
 
-            // Because the method is async void, the InvalidOperationException from the checks
-            // above reaches the caller only while still synchronous, before the first await;
-            // exceptions after that never return to the caller.
-            try
+            // The checks above run synchronously, so their InvalidOperationException reaches the
+            // caller; the job's own outcome is passed on to this task by the local function below.
+            Complete();
+
+            async void Complete()
             {
-                // Awaiting rethrows the job's first exception unwrapped, so a cancelled job lands
-                // in the OperationCanceledException branch and this task becomes cancelled rather
-                // than faulted.
-                var result = await task.ConfigureAwait(false);
-                _tcs.SetResult(result);
-            }
-            catch (OperationCanceledException)
-            {
-                _tcs.SetCanceled();
-            }
-            catch (Exception ex)
-            {
-                _tcs.SetException(ex);
+                try
+                {
+                    // Awaiting rethrows the job's first exception unwrapped, so a cancelled job lands
+                    // in the OperationCanceledException branch and this task becomes cancelled rather
+                    // than faulted.
+                    var result = await task.ConfigureAwait(false);
+                    _tcs.SetResult(result);
+                }
+                catch (OperationCanceledException)
+                {
+                    _tcs.SetCanceled();
+                }
+                catch (Exception ex)
+                {
+                    _tcs.SetException(ex);
+                }
             }
         }
 
         /// <summary>
         /// Attaches <see cref="SynchronizerTask{TResult}"/> to a given <paramref name="action"/>.
         /// </summary>
-        public async void RunAttached(Func<Task<TResult>> action)
+        public void RunAttached(Func<Task<TResult>> action)
         {
             lock (_tcs)
             {
@@ -78,20 +82,25 @@ namespace VelnoLin.Tools.Async
                 _isAttached = true;
             }
 
-            try
+            Complete();
+
+            async void Complete()
             {
-                // A factory that throws before returning a task is caught below as well, so its
-                // failure also faults this task instead of escaping.
-                var result = await action.Invoke().ConfigureAwait(false);
-                _tcs.SetResult(result);
-            }
-            catch (OperationCanceledException)
-            {
-                _tcs.SetCanceled();
-            }
-            catch (Exception ex)
-            {
-                _tcs.SetException(ex);
+                try
+                {
+                    // A factory that throws before returning a task is caught below as well, so its
+                    // failure also faults this task instead of escaping.
+                    var result = await action.Invoke().ConfigureAwait(false);
+                    _tcs.SetResult(result);
+                }
+                catch (OperationCanceledException)
+                {
+                    _tcs.SetCanceled();
+                }
+                catch (Exception ex)
+                {
+                    _tcs.SetException(ex);
+                }
             }
         }
 
