@@ -31,7 +31,7 @@ public class SynchronizerTask
     /// <summary>
     /// Attach a task to this synchronizer.
     /// </summary>
-    public async void Attach(Task task)
+    public void Attach(Task task)
     {
         // Locking on the completion source makes the check and the flag update one step, so of two
         // concurrent attach calls only one can pass.
@@ -48,23 +48,28 @@ public class SynchronizerTask
             _isAttached = true;
         }
 
-        try
+        _ = AwaitAttachedAsync();
+
+        async Task AwaitAttachedAsync()
         {
-            // The continuation does not return to the captured context, so finishing the task does
-            // not depend on the caller's context being free.
-            await task.ConfigureAwait(false);
-            _tcs.SetResult(null);
-        }
-        catch (OperationCanceledException)
-        {
-            // This also catches TaskCanceledException, so a cancelled source task shows as
-            // cancelled rather than faulted.
-            _tcs.SetCanceled();
-        }
-        catch (Exception e)
-        {
-            // Awaiting unwraps AggregateException, so only its first inner exception is passed on.
-            _tcs.SetException(e);
+            try
+            {
+                // The continuation does not return to the captured context, so finishing the task does
+                // not depend on the caller's context being free.
+                await task.ConfigureAwait(false);
+                _tcs.SetResult(null);
+            }
+            catch (OperationCanceledException)
+            {
+                // This also catches TaskCanceledException, so a cancelled source task shows as
+                // cancelled rather than faulted.
+                _tcs.SetCanceled();
+            }
+            catch (Exception e)
+            {
+                // Awaiting unwraps AggregateException, so only its first inner exception is passed on.
+                _tcs.SetException(e);
+            }
         }
     }
     
@@ -73,7 +78,7 @@ public class SynchronizerTask
     /// </summary>
     /// <param name="action">The action to attach.</param>
     /// <remarks>It will wait for the action to complete.</remarks>
-    public async void RunAttached(Func<Task> action)
+    public void RunAttached(Func<Task> action)
     {
         lock (_tcs)
         {
@@ -86,20 +91,25 @@ public class SynchronizerTask
             _isAttached = true;
         }
 
-        try
+        _ = RunAttachedAsync();
+
+        async Task RunAttachedAsync()
         {
-            // The action runs after the flag is set, so an exception it throws before returning a
-            // task is caught below and faults this task.
-            await action().ConfigureAwait(false);
-            _tcs.SetResult(null);
-        }
-        catch (OperationCanceledException)
-        {
-            _tcs.SetCanceled();
-        }
-        catch (Exception e)
-        {
-            _tcs.SetException(e);
+            try
+            {
+                // The action runs after the flag is set, so an exception it throws before returning a
+                // task is caught below and faults this task.
+                await action().ConfigureAwait(false);
+                _tcs.SetResult(null);
+            }
+            catch (OperationCanceledException)
+            {
+                _tcs.SetCanceled();
+            }
+            catch (Exception e)
+            {
+                _tcs.SetException(e);
+            }
         }
     }
 
