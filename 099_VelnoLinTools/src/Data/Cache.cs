@@ -164,15 +164,15 @@ namespace VelnoLin.Tools.Data
                 // We want to remove the item accessed the longest time ago (LRU = least recently used)
                 // For this, we need to sort the _lastAccess collection by its values
 
-                List<KeyValuePair<K, DateTime>> accessList = _lastAccess.ToList();
+                List<KeyValuePair<K, DateTime>> accessList = _lastAccess.Where(pair => _cache.ContainsKey(pair.Key)).ToList();
 
                 accessList.Sort((firstPair, nextPair) =>
                 {
                     return firstPair.Value.CompareTo(nextPair.Value);
                 });
 
-                // The oldest key may be one that only got a miss, so an eviction can remove a
-                // timestamp without freeing a cached value.
+                // Only keys that hold a cached value are candidates, so an eviction always
+                // frees a cached value.
                 _cache.Remove(accessList[0].Key);
                 _lastAccess.Remove(accessList[0].Key);
             }
@@ -183,8 +183,11 @@ namespace VelnoLin.Tools.Data
         /// </summary> 
         public void Clear()
         {
-            _cache.Clear();
-            _lastAccess.Clear();
+            lock (_lock)
+            {
+                _cache.Clear();
+                _lastAccess.Clear();
+            }
         }
     }
 }
