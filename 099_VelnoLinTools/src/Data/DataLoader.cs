@@ -116,6 +116,7 @@ namespace VelnoLin.Tools.Data
             // Captured before a restart overwrites _currentTarget, so the event reports the target
             // that actually finished.
             var completedTarget = _currentTarget;
+            var completedToken = _canceletionToken;
 
             if (!_restartRequested)
             {
@@ -134,13 +135,12 @@ namespace VelnoLin.Tools.Data
             // Result is read only when the run neither failed nor was cancelled, because reading
             // it otherwise throws; those cases report null.
             var result = e.Error == null && !e.Cancelled ? e.Result as TResult : null;
-            // After a restart, this reads the new run's token, which is still unset, so a
-            // superseded run reports its cancel flag as false.
+            // The finished run's own token is reported, so a superseded run keeps its cancel flag.
             _runWorkerCompletedHandler(sender, new LoaderWorkCompletedEventArgs<TResult, TParameter>(
                 result,
                 completedTarget,
                 e.Error,
-                _canceletionToken.IsCancelled));
+                completedToken.IsCancelled));
         }
 
         #endregion
