@@ -177,6 +177,9 @@ namespace Fenterix.Tests
                 Assert.Equal(0, optionsManager.SetOption(name + ".ini/Paths/Export", "D:\\Export"));
                 Assert.Equal("D:\\Export", optionsManager.GetOption(name + ".ini/Paths/Export", "none"));
                 Assert.Equal("C:\\Images", optionsManager.GetOption(name + ".ini/Paths/Images", "none"));
+                // A whole section is written as "key=value" lines; only the first '=' splits a line.
+                Assert.Equal(0, optionsManager.SetOption(name + ".ini/Database", "Connection=Data Source=db;Pooling=false"));
+                Assert.Equal("Data Source=db;Pooling=false", optionsManager.GetOption(name + ".ini/Database/Connection", "none"));
 
                 Assert.Equal("C:\\Slida", optionsManager.GetOption(name + ".xml/CONFIG/SLIDA/PATH", "none"));
                 Assert.Equal(0, optionsManager.SetOption(name + ".xml/CONFIG/SLIDA/PATH", "E:\\Slida"));

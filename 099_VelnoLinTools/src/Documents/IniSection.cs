@@ -70,10 +70,10 @@ public sealed class IniSection
     {
         var newEntries = keyValueBlob.Split('\n').Select(keyValue =>
         {
-            var sanitized = keyValue.Split('=');
+            var sanitized = keyValue.Split(new[] { '=' }, 2);
 
-            // A line with no '=' or more than one '=' is skipped, so a value containing '=' is not
-            // loaded here, unlike in Build. An empty blob gives one empty line, which is skipped.
+            // A line with no '=' is skipped. Only the first '=' splits, so a value containing '=' is
+            // loaded here, as in Build. An empty blob gives one empty line, which is skipped.
             if (sanitized.Length != 2)
                 return (KeyValuePair<string, string>?)null;
 
