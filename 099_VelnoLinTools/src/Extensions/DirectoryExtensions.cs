@@ -22,11 +22,15 @@ namespace VelnoLin.Tools.Extensions
             try
             {
                 DirectorySecurity directorySecurity = Directory.GetAccessControl(directory);
-                // Rules are read as SIDs, explicit and inherited alike, but the identity is never
-                // compared with the current user, so any rule for any account counts.
+                // Rules are read as SIDs, explicit and inherited alike, and only rules for the
+                // current user or one of its groups count.
                 AuthorizationRuleCollection rules = directorySecurity.GetAccessRules(true, true, typeof(SecurityIdentifier));
+                WindowsIdentity currentUser = WindowsIdentity.GetCurrent();
                 foreach (FileSystemAccessRule rule in rules)
                 {
+                    if (!rule.IdentityReference.Equals(currentUser.User)
+                        && (currentUser.Groups == null || !currentUser.Groups.Contains(rule.IdentityReference)))
+                        continue;
                     // A rule counts only if it carries every bit of Write; a rule granting part of
                     // Write is skipped.
                     if ((rule.FileSystemRights & FileSystemRights.Write) == FileSystemRights.Write)
