@@ -125,8 +125,7 @@ namespace VelnoLin.Tools.Extensions
             if (methodCallLambda == null)
                 throw new ArgumentNullException(nameof(methodCallLambda));
 
-            // Only the outermost call is used, so in x => x.Trim().ToUpper() just ToUpper is kept
-            // and Trim is lost.
+            // The whole body is kept, so in x => x.Trim().ToUpper() both calls are applied.
             if (!(methodCallLambda.Body is MethodCallExpression methodCallExpression))
                 throw new NotSupportedException($"'{nameof(methodCallLambda)}' is expected to be a {nameof(MethodCallExpression)}.");
 
@@ -134,13 +133,10 @@ namespace VelnoLin.Tools.Extensions
 
             var memberExpression = Expression.PropertyOrField(parameter, memberName);
 
-            // The lambda's own parameter is replaced by the member, but arguments are reused as
-            // written; an argument that refers to that parameter would point at a lambda no longer
-            // present.
-            var callExpression = Expression.Call(
-                memberExpression,
-                methodCallExpression.Method,
-                methodCallExpression.Arguments);
+            // Every use of the lambda's own parameter, including inside arguments, is replaced by
+            // the member.
+            var callExpression = new ParameterReplacer(methodCallLambda.Parameters[0], memberExpression)
+                .Visit(methodCallExpression);
 
             var conditdtionLambdaExression = Expression.Lambda(callExpression, parameter);
 
@@ -207,6 +203,23 @@ namespace VelnoLin.Tools.Extensions
             return Expression.Call(typeof(Queryable), methodName,
                 new Type[] { typeof(TSource), keySelector.ReturnType },
                 sourceExpression, Expression.Quote(keySelector));
+        }
+
+        private sealed class ParameterReplacer : ExpressionVisitor
+        {
+            private readonly ParameterExpression _from;
+            private readonly Expression _to;
+
+            public ParameterReplacer(ParameterExpression from, Expression to)
+            {
+                _from = from;
+                _to = to;
+            }
+
+            protected override Expression VisitParameter(ParameterExpression node)
+            {
+                return node == _from ? _to : base.VisitParameter(node);
+            }
         }
     }
 }
