@@ -36,6 +36,8 @@ namespace Fenterix.Tests
             Assert.Equal("5 days ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2024, 6, 10), today));
             Assert.Equal("a month ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2024, 5, 15), today));
             Assert.Equal("3 months ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2024, 3, 15), today));
+            // Months count from the start day itself, so 31 January is not yet two months before 30 March.
+            Assert.Equal("a month ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2024, 1, 31), new DateTime(2024, 3, 30)));
             // Eleven months round up to a year; whole years count down.
             Assert.Equal("1 year ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2023, 7, 15), today));
             Assert.Equal("2 years ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2022, 6, 15), today));

@@ -14,15 +14,16 @@ namespace VelnoLin.Tools.Extensions
         {
             // Starts at -1 because the loop also counts the start date itself.
             int monthCount = -1;
+            DateTime currentDate = startDate;
 
             // Only dates are compared, so times of day are ignored.
-            while (finishDate.Date >= startDate.Date)
+            while (finishDate.Date >= currentDate.Date)
             {
                 //counting up all the passing months until to reach the date of the end date
                 monthCount++;
-                // Each step adds to the already shifted date, so a month-end start can drift
-                // earlier, as with 31 Jan, 28 Feb, 28 Mar.
-                startDate = startDate.AddMonths(1);
+                // Each step adds to the original start date, so a month-end start does not drift
+                // earlier, as with 31 Jan, 28 Feb, 31 Mar.
+                currentDate = startDate.AddMonths(monthCount + 1);
             }
 
             return monthCount;
