@@ -19,6 +19,7 @@ namespace VelnoLin.Tools.Math3D
 
             up.Normalize();
             w = -lookAtDir;
+            w.Normalize();
 
             u = Vector3D.CrossProduct(up, w);
             u.Normalize();
