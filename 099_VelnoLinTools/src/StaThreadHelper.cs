@@ -1,3 +1,4 @@
+using System.Runtime.ExceptionServices;
 using System.Threading;
 
 namespace VelnoLin.Tools
@@ -11,17 +12,20 @@ namespace VelnoLin.Tools
                 return function();
 
             var res = default(T);
+            ExceptionDispatchInfo error = null;
             var finishEvent = new AutoResetEvent(false);
             // Otherwise a new STA thread runs it and the caller blocks.
             var thre = new Thread(state =>
             {
-                res = function();
-                finishEvent.Set();
+                try { res = function(); }
+                catch (System.Exception ex) { error = ExceptionDispatchInfo.Capture(ex); }
+                finally { finishEvent.Set(); }
             });
             thre.SetApartmentState(ApartmentState.STA);
             thre.Start();
             // Set follows the write to res, so waiting makes res visible here.
             finishEvent.WaitOne();
+            if (error != null) error.Throw();
             return res;
         }
 

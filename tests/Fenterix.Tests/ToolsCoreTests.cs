@@ -68,6 +68,15 @@ namespace Fenterix.Tests
             Assert.Throws<TimeoutException>(() => running.WaitAndUnwrapException(10));
         }
 
+        [Fact]
+        public void AFunctionRunOnAnStaThreadPassesItsExceptionToTheCaller()
+        {
+            // A pool thread is no STA thread, so the function runs on a new one.
+            var call = Task.Run(() => VelnoLin.Tools.StaThreadHelper.StaInvoke<int>(() => throw new InvalidOperationException("lost")));
+
+            Assert.Equal("lost", Assert.Throws<InvalidOperationException>(() => call.WaitAndUnwrapException(10000)).Message);
+        }
+
         private class NumberProvider : IDataProvider<int>
         {
             public int Total { get; set; }
