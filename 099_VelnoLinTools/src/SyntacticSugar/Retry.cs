@@ -41,9 +41,9 @@ namespace VelnoLin.Tools.SyntacticSugar
                     result = action();
 
                     if (isExpectedResultEqual)
-                        isExpectedResult = result.Equals(expectedResult);
+                        isExpectedResult = EqualityComparer<TResult>.Default.Equals(result, expectedResult);
                     else
-                        isExpectedResult = !result.Equals(expectedResult);
+                        isExpectedResult = !EqualityComparer<TResult>.Default.Equals(result, expectedResult);
 
                 }
                 catch (Exception ex)
