@@ -116,7 +116,7 @@ namespace VelnoLin.Tools.TypeMapping
         {
             // No mapper hint is passed, so the target type comes from automatic inference over the
             // record alone.
-            return ((MetaObject)metaObject).TryGetMetaObjectInstanceType().GetMapper();
+            return ((MetaObject)metaObject).GetMetaObjectInstanceType().GetMapper();
         }
 
         /// <summary>
@@ -165,7 +165,7 @@ namespace VelnoLin.Tools.TypeMapping
             if (byMapperProperty != null)
                 return byMapperProperty;
 
-            throw new InvalidOperationException(string.Format("Cannot get instance tye for metaobject {0}, {1}", metaObject.MapIdentifier, metaObject.Version));
+            return null;
         }
 
         /// <summary>
