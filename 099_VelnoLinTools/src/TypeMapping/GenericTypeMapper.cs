@@ -327,7 +327,7 @@ namespace VelnoLin.Tools.TypeMapping
 
             // A registered class map takes precedence over IMappable. Nested mapped classes become
             // MetaObjects recursively.
-            if (FindMaps(fromPropertyType, true, false).FirstOrDefault() != null)
+            if (fromPropertyValue != null && FindMaps(fromPropertyType, true, false).FirstOrDefault() != null)
                 return MapClass(fromPropertyValue, fromPropertyType);
 
             if (fromPropertyValue != null && fromPropertyValue.IsMappable())
@@ -551,8 +551,9 @@ namespace VelnoLin.Tools.TypeMapping
             else
                 genericClassMapTypeMatchPair = FindMaps(propertyValue.GetType()).FirstOrDefault();
 
-            // The recursive Map call re-resolves the type from the record itself.
-            if (genericClassMapTypeMatchPair != null)
+            // The recursive Map call re-resolves the type from the record itself. A null value
+            // skips it and is passed through below.
+            if (genericClassMapTypeMatchPair != null && propertyValue != null)
                 return Map((MetaObject)propertyValue);
 
             // Class mapping to instance failed, either go by IMappable now, or throw exception
