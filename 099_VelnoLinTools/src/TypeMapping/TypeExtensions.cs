@@ -47,7 +47,9 @@ namespace VelnoLin.Tools.TypeMapping
 
             // An enum value is accepted if it is defined in the enum, even when its runtime type
             // is not the enum.
-            if (type.IsEnum && type.IsEnumDefined(instance))
+            if (type.IsEnum
+                && (instance is string || instance.GetType() == type || instance.GetType() == Enum.GetUnderlyingType(type))
+                && type.IsEnumDefined(instance))
             {
                 return true;
             }
