@@ -66,11 +66,11 @@ namespace VelnoLin.Tools.TypeMapping
         public object Map(object from)
         {
             var fromType = from.GetType();
-            // An exact source-type match wins over one whose source type is a subtype.
+            // An exact source-type match wins over one whose source type is a base type.
             var defaultMap = _classMaps.FirstOrDefault(mapping => mapping.Type1 == fromType);
 
             if (defaultMap == null)
-                defaultMap = _classMaps.FirstOrDefault(mapping => fromType.IsAssignableFrom(mapping.Type1));
+                defaultMap = _classMaps.FirstOrDefault(mapping => mapping.Type1.IsAssignableFrom(fromType));
 
             if (defaultMap == null)
                 throw new FenterixInvalidOperationException("No class map found.");
@@ -105,10 +105,9 @@ namespace VelnoLin.Tools.TypeMapping
                 // Converts a nested value only when a map exists between the two property types;
                 // otherwise the value is assigned as is, so the types must already fit.
                 var internalMap = GetMatchingMaps(getter.PropertyType, setter.PropertyType).FirstOrDefault();
-                if (internalMap != null)
+                if (internalMap != null && propertyValueFrom != null)
                 {
-                    // A null nested value still reaches Map, which then fails in the target
-                    // constructor or property getters.
+                    // A null nested value skips Map and is assigned as null.
                     object propertyValueTo = Map(propertyValueFrom, getter.PropertyType, setter.PropertyType, null);
                     setMethod2.Invoke(to, new[] { propertyValueTo });
                 }
