@@ -36,10 +36,11 @@ namespace VelnoLin.Tools.Virtualization
             remove
             {
                 // Removing a handler that was never added leaves the event unchanged, and if it is
-                // already empty Deregister still runs and drops the count below zero.
+                // already empty Deregister does not run, so the count stays balanced.
+                var hadHandlers = PropertyChangedImpl != null;
                 PropertyChangedImpl -= value;
 
-                if (PropertyChangedImpl == null)
+                if (hadHandlers && PropertyChangedImpl == null)
                 {
                     Deregister();
                 }
