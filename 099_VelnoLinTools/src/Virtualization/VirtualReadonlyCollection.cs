@@ -141,10 +141,6 @@ namespace VelnoLin.Tools.Virtualization
 
         public void Refresh()
         {
-            // Send blocks until the reset has run on the UI thread.
-            _synchronizationContext.Send(state => this.ResetData(), null);
-            this.RaiseCollectionChanged();
-
             // Workers still fetching are marked stale, so their results from before the refresh
             // are discarded.
             lock (_threadsFreshnessLock)
@@ -155,6 +151,10 @@ namespace VelnoLin.Tools.Virtualization
                     _threadsFreshness[thread] = false;
                 }
             }
+
+            // Send blocks until the reset has run on the UI thread.
+            _synchronizationContext.Send(state => this.ResetData(), null);
+            this.RaiseCollectionChanged();
         }
 
         public void Insert(int index, TViewModel item)
@@ -283,21 +283,35 @@ namespace VelnoLin.Tools.Virtualization
             Thread.CurrentThread.Priority = ThreadPriority.Lowest;
 
             var pageIndex = ((int[]) args)[0];
-            var result = this.FetchPage(pageIndex);
-            bool needUpadate;
-
-            lock (_threadsFreshnessLock)
+            IList<TModel> result;
+            try
             {
-                needUpadate = _threadsFreshness[threadId];
-                _threadsFreshness.Remove(threadId);
+                result = this.FetchPage(pageIndex);
+            }
+            catch (Exception)
+            {
+                lock (_threadsFreshnessLock)
+                {
+                    _threadsFreshness.Remove(threadId);
+                }
+                _pool.Release();
+                return;
             }
 
             // The slot is released even for stale results, so discarding never leaks a semaphore
             // slot.
             _pool.Release();
-            if (!needUpadate)
-                return;
-            _synchronizationContext.Send(this.LoadPageCompleted, new object[] { pageIndex, result });
+            _synchronizationContext.Send(state =>
+            {
+                bool needUpadate;
+                lock (_threadsFreshnessLock)
+                {
+                    needUpadate = _threadsFreshness[threadId];
+                    _threadsFreshness.Remove(threadId);
+                }
+                if (needUpadate)
+                    this.LoadPageCompleted(state);
+            }, new object[] { pageIndex, result });
         }
 
         void LoadPageCompleted(object args)
@@ -337,19 +351,33 @@ namespace VelnoLin.Tools.Virtualization
                 _threadsFreshness.Add(threadId, true);
             }
 
-            var result = _dataProvider.FetchCount();
-            bool needUpadate;
-
-            lock (_threadsFreshnessLock)
+            int result;
+            try
             {
-                needUpadate = _threadsFreshness[threadId];
-                _threadsFreshness.Remove(threadId);
+                result = _dataProvider.FetchCount();
+            }
+            catch (Exception)
+            {
+                lock (_threadsFreshnessLock)
+                {
+                    _threadsFreshness.Remove(threadId);
+                }
+                _pool.Release();
+                return;
             }
 
             _pool.Release();
-            if (!needUpadate)
-                return;
-            _synchronizationContext.Send(this.LoadCountCompleted, result);
+            _synchronizationContext.Send(state =>
+            {
+                bool needUpadate;
+                lock (_threadsFreshnessLock)
+                {
+                    needUpadate = _threadsFreshness[threadId];
+                    _threadsFreshness.Remove(threadId);
+                }
+                if (needUpadate)
+                    this.LoadCountCompleted(state);
+            }, result);
         }
 
         void LoadCount()
