@@ -69,7 +69,7 @@ public static class WaitHandleExtensions
         var waitTask = handle.GetWaitTask(timeout);
         // An already cancelled token throws before waiting.
         cancellationToken.ThrowIfCancellationRequested();
-        cancellationToken.Register(s => ((TaskCompletionSource<bool>)s!).SetResult(true), cancellationTask);
+        using var registration = cancellationToken.Register(s => ((TaskCompletionSource<bool>)s!).SetResult(true), cancellationTask);
         // Wait for either the signal or the cancellation request.
         var task = await Task.WhenAny(waitTask, cancellationTask.Task).ConfigureAwait(false);
         // Cancellation takes precedence even when the signal arrived at the same time.
