@@ -137,7 +137,7 @@ namespace VelnoLin.Tools.Weak
             var live = _weakRef.Target;
             // A node whose owner has gone never counts as a duplicate, so the callback is added
             // again.
-            if (live != null && live == realDelegate.Target && _methodInfo == realDelegate.Method)
+            if ((live != null || _methodInfo.IsStatic) && live == realDelegate.Target && _methodInfo == realDelegate.Method)
                 add = true;
 
             if (add == false && _previous != null)
@@ -160,7 +160,7 @@ namespace VelnoLin.Tools.Weak
             var live = _weakRef.Target;
             // When the head matches, the rest of the chain is returned and the caller must keep
             // that as the new head.
-            if (live != null && live == realDelegate.Target && _methodInfo == realDelegate.Method)
+            if ((live != null || _methodInfo.IsStatic) && live == realDelegate.Target && _methodInfo == realDelegate.Method)
                 return _previous;
 
             var prevDel = _previous;
@@ -168,7 +168,7 @@ namespace VelnoLin.Tools.Weak
             while (prevDel != null)
             {
                 var target = prevDel._weakRef.Target;
-                if (target != null && target == realDelegate.Target && prevDel._methodInfo == realDelegate.Method)
+                if ((target != null || prevDel._methodInfo.IsStatic) && target == realDelegate.Target && prevDel._methodInfo == realDelegate.Method)
                 {
                     del._previous = prevDel._previous;
                     // The removed node is cut from the chain so it no longer keeps the nodes after
