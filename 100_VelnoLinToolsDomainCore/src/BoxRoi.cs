@@ -84,15 +84,14 @@ namespace VelnoLin.Tools.Domain.Core
 
         public override System.Collections.Generic.IEnumerable<Point3D> GetCornerPoints()
         {
-            // The list holds the eight untransformed corners followed by the same eight passed
-            // through CurrentTransform.Matrix, sixteen points in all.
-            return BoxExtension.GetCornerPoints(this.Box).Concat(Box.GetCornerPoints().Select(p => this.CurrentTransform.Matrix.Transform(p))).ToList();
+            // The list holds the eight corners passed through the final matrix of CurrentTransform.
+            return BoxExtension.GetCornerPoints(this.Box).Select(p => this.CurrentTransform.GetFinalMatrix().Transform(p)).ToList();
         }
 
         public override int GetHashCode()
         {
-            // Hashes the transform as well, while Equals compares only Box.
-            return this.Box.GetHashCode() + this.CurrentTransform.GetFinalMatrix().GetHashCode();
+            // Hashes only Box, matching Equals.
+            return this.Box.GetHashCode();
         }
 
         public override bool Equals(object obj)
