@@ -356,9 +356,9 @@ namespace VelnoLin.Tools.Domain.Core
         {
             var result = new List<Point3D>();
 
-            var splineStart = Spline.GetLength() / 2;
-            var splineEnd = Spline.GetLength() / 2;
-            var heightHalf = Height / 2;
+            var splineStart = -RoiStart;
+            var splineEnd = RoiEnd;
+            var heightHalf = Thickness / 2;
 
             result.Add(new Point3D(-splineStart, -heightHalf, 0));
             result.Add(new Point3D(splineEnd, -heightHalf, 0));
