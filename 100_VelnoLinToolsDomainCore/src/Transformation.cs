@@ -35,9 +35,9 @@ namespace VelnoLin.Tools.Domain.Core
 
         public Transformation Clone()
         {
-            // MemberwiseClone leaves the clone sharing this instance's weak event object and
-            // Parent, so listeners attached to either one are raised by both.
-            Transformation clone = (Transformation)MemberwiseClone();
+            // The clone gets its own weak event object, so listeners attached to either one are
+            // raised only by that one; the clone shares this instance's Parent.
+            Transformation clone = new Transformation { Parent = Parent };
             clone._matrix = new Matrix3D(Matrix.M11, Matrix.M12, Matrix.M13, Matrix.M14, Matrix.M21, Matrix.M22, Matrix.M23, Matrix.M24, Matrix.M31, Matrix.M32, Matrix.M33, Matrix.M34, Matrix.OffsetX, Matrix.OffsetY, Matrix.OffsetZ, Matrix.M44);
             return clone;
         }
