@@ -55,7 +55,7 @@ namespace Fenterix.Tests
         /// view, nor the light desk's with a tool picked), but for a text input (TextBoxBase, PasswordBox: the diagnosis
         /// panel's cells), where a key typed reaches the field, and for the shell's modal layers (the input lock stands in
         /// the top-most one over the desk), and among the global ones (F1's help) where it finds none there: the command
-        /// manager answers for a view that registers commands from that view's alone.
+        /// manager also looks among the global ones for a view that registers commands but none for the shortcut.
         /// </summary>
         [Fact]
         public void AShortcutPressedInTheShownWorkspaceRunsItsCommandElseTheGlobalOne()

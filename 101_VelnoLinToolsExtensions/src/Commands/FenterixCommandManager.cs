@@ -150,11 +150,15 @@ namespace VelnoLin.Tools.Extensions.Commands
 
             // check for command owned by view
             ViewCommandManager viewCommandManager = GetViewCommandManager(associatedViewId);
-            // A view that has its own manager answers alone, even when it has no command for this
-            // shortcut; the global commands are searched only when the view has no manager at all.
+            // A view that has its own manager is searched first; the global commands are searched
+            // when the view has no manager or no command for this shortcut.
             if (viewCommandManager != null)
             {
-                return viewCommandManager.GetCommandByShortcut(shortcut);
+                var viewCommand = viewCommandManager.GetCommandByShortcut(shortcut);
+                if (viewCommand != null)
+                {
+                    return viewCommand;
+                }
             }
 
             // otherwise, check global command

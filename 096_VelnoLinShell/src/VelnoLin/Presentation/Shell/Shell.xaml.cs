@@ -115,8 +115,8 @@ namespace VelnoLin.Presentation.Shell
         /// else, unless the focused element is a text input (TextBoxBase, PasswordBox) or lies in one of the modal layers (the
         /// modal, transparent modal and top-most layer, where the input lock stands), under the shown workspace's id (a
         /// desk registers its common commands under it; a key typed into a text field, such as the diagnosis panel's cells,
-        /// stays there, and a desk's commands do not run under a modal layer), then among the global ones (a view that
-        /// registers commands answers alone, without the global ones).
+        /// stays there, and a desk's commands do not run under a modal layer), then among the global ones (where a view that
+        /// registers commands has none for the shortcut, the command manager already looks there).
         /// </summary>
         private void OnPreviewKeyDown(object sender, KeyEventArgs e)
         {
