@@ -26,7 +26,7 @@ namespace VelnoLin.Tools.Extensions.Communication
             var result = SectionGroup.Bindings.BindingCollections.
                 SelectMany(bindingCollectionElement => bindingCollectionElement.ConfiguredBindings
                     .Where(bindingConfigurationElement => !String.IsNullOrWhiteSpace(bindingConfigurationElement.Name))
-                    .Where(bindingConfigurationElement => bindingConfigurationElement.Name.ToLower().StartsWith(bindingNamePrefix))
+                    .Where(bindingConfigurationElement => bindingConfigurationElement.Name.ToLower().StartsWith(bindingNamePrefix.ToLower()))
                     .Select(bindingElement =>
                     {
                         // Each match yields a fresh binding of its collection's type, configured
