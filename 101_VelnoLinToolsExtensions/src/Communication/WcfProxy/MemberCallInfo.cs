@@ -17,11 +17,13 @@ namespace VelnoLin.Tools.Extensions.Communication.WcfProxy
         public static MemberCallInfo FromInvokeMemberBinder(InvokeMemberBinder source, object[] args)
         {
             var argumentInfos = new List<ArgumentInfo>();
-            // Assumes ArgumentNames has an entry for every argument and args is at least
-            // ArgumentCount long; otherwise indexing throws.
+            // ArgumentNames covers only the trailing named arguments; positional ones get a null name.
+            // Assumes args is at least ArgumentCount long; otherwise indexing throws.
+            var positionalCount = source.CallInfo.ArgumentCount - source.CallInfo.ArgumentNames.Count;
             for (int i = 0; i < source.CallInfo.ArgumentCount; i++)
             {
-                argumentInfos.Add(new ArgumentInfo(source.CallInfo.ArgumentNames[i], args[i]));
+                var name = i < positionalCount ? null : source.CallInfo.ArgumentNames[i - positionalCount];
+                argumentInfos.Add(new ArgumentInfo(name, args[i]));
             }
 
             return new MemberCallInfo(source.Name, source.ReturnType, argumentInfos);
