@@ -35,9 +35,9 @@ namespace VelnoLin.Tools.Extensions.Communication.WcfProxy
                     return _methodCache[methodName];
                 }
 
-                // GetMethod on an interface ignores inherited interfaces and throws
-                // AmbiguousMatchException for overloaded names.
-                MethodInfo methodInfo = currentType.GetMethod(methodName);
+                // GetMethods on an interface ignores inherited interfaces; for overloaded names
+                // the first one found is taken.
+                MethodInfo methodInfo = currentType.GetMethods().FirstOrDefault(m => m.Name == methodName);
                 MethodInvocationInfo invocationInfo;
 
                 if (methodInfo != null)
