@@ -37,6 +37,19 @@ namespace Fenterix.Tests
             public string Text { get; }
         }
 
+        public class Pair
+        {
+            public Pair(string first, string second)
+            {
+                First = first;
+                Second = second;
+            }
+
+            public string First { get; }
+
+            public string Second { get; }
+        }
+
         [Fact]
         public void ARegisteredTypeResolvesWithItsDependenciesAndLifetime()
         {
@@ -78,6 +91,22 @@ namespace Fenterix.Tests
                 var createGreeting = container.Resolve<Func<string, Greeting>>();
 
                 Assert.Equal("hello", createGreeting("hello").Text);
+            }
+        }
+
+        /// <summary>
+        /// A Func whose arguments share a type passes each to the constructor's parameter of that type in turn.
+        /// </summary>
+        [Fact]
+        public void AFuncWithTwoArgumentsOfOneTypePassesEachToItsOwnParameter()
+        {
+            using (var container = new FenterixContainer(new UnityContainer()))
+            {
+                container.Register<Pair>();
+
+                var pair = container.Resolve<Func<string, string, Pair>>()("left", "right");
+
+                Assert.Equal(new[] { "left", "right" }, new[] { pair.First, pair.Second });
             }
         }
 

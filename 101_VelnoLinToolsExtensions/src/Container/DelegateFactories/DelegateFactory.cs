@@ -76,9 +76,8 @@ namespace VelnoLin.Tools.Extensions.Container.DelegateFactories
                 throw new Exception($"The Func type {funcReturnType} cannot be found in the container.");
             }
 
-            // Union drops duplicates, so a Func whose argument types repeat, or include the result
-            // type, yields a shorter type list than its arguments.
-            var funcType = Expression.GetFuncType(funcParameters.Select(parameterInfo => parameterInfo.ParameterType).Union(new[] { returnType }).ToArray());
+            // The argument types are followed by the result type, keeping repeated types.
+            var funcType = Expression.GetFuncType(funcParameters.Select(parameterInfo => parameterInfo.ParameterType).Concat(new[] { returnType }).ToArray());
             var parameterExpressions = funcParameters.Select(parameterInfo => Expression.Parameter(parameterInfo.ParameterType, parameterInfo.Name)).ToList();
 
             var parameterOverrideCtor = typeof(ParameterOverride).GetConstructor(new[] { typeof(string), typeof(object) });
@@ -89,7 +88,7 @@ namespace VelnoLin.Tools.Extensions.Container.DelegateFactories
 
             // Each constructor is reduced to the parameters whose types occur among the Func
             // arguments; names play no part in the match.
-            var ctors = returnType.GetConstructors().Select(constructorInfo => constructorInfo.GetParameters().Intersect(funcParameters, Comparer<ParameterInfo>.Create((a, b) => a.ParameterType == b.ParameterType, info => info.ParameterType.GetHashCode())).ToList());
+            var ctors = returnType.GetConstructors().Select(constructorInfo => constructorInfo.GetParameters().Where((parameterInfo, index) => constructorInfo.GetParameters().Take(index).Count(p => p.ParameterType == parameterInfo.ParameterType) < funcParameters.Count(p => p.ParameterType == parameterInfo.ParameterType)).ToList());
             // A constructor qualifies only when its matched count equals the Func argument count;
             // the first such constructor is used.
             var ctor = ctors.FirstOrDefault(parameterInfos => parameterInfos.Count() == funcParameters.Count());
@@ -99,11 +98,12 @@ namespace VelnoLin.Tools.Extensions.Container.DelegateFactories
             }
 
             // One ParameterOverride per matched constructor parameter, named after that parameter.
-            var parameterOverrides = ctor.Select(param =>
+            var parameterOverrides = ctor.Select((param, index) =>
             {
+                var argument = parameterExpressions.Where(p => p.Type == param.ParameterType).ElementAt(ctor.Take(index).Count(p => p.ParameterType == param.ParameterType));
                 return Expression.Convert(
                     Expression.New(parameterOverrideCtor,
-                        new Expression[] { Expression.Constant(param.Name, typeof(string)) }.Concat(parameterExpressions.Select(parameterExpression => (UnaryExpression)Expression.Convert(parameterExpression, typeof(object))).ToList())),
+                        Expression.Constant(param.Name, typeof(string)), Expression.Convert(argument, typeof(object))),
                     typeof(ResolverOverride));
             }).Cast<Expression>().ToList();
 
