@@ -15,8 +15,8 @@ namespace VelnoLin.Tools.Extensions.Container
     {
         private readonly IUnityContainer _container;
         /// <summary>
-        /// Keyed by concrete runtime type; the dictionary has no locking, so concurrent first
-        /// builds of a type may race.
+        /// Keyed by concrete runtime type; all reads and writes of the dictionary are done
+        /// under a lock on it.
         /// </summary>
         private readonly Dictionary<Type, List<FieldInfo>> _fieldCache = new Dictionary<Type, List<FieldInfo>>();
 
@@ -39,7 +39,9 @@ namespace VelnoLin.Tools.Extensions.Container
             // throw here.
             var type = context.Existing.GetType();
             List<FieldInfo> fields;
-            if (!_fieldCache.TryGetValue(type, out fields))
+            bool cached;
+            lock (_fieldCache) cached = _fieldCache.TryGetValue(type, out fields);
+            if (!cached)
             {
                 fields = new List<FieldInfo>();
 
@@ -55,7 +57,7 @@ namespace VelnoLin.Tools.Extensions.Container
                     currentType = currentType.BaseType;
                 }
 
-                _fieldCache[type] = fields.ToList();
+                lock (_fieldCache) _fieldCache[type] = fields.ToList();
             }
 
             // Each marked field is set through reflection, which also works for readonly fields;
