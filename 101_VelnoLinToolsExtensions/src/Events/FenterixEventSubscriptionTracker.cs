@@ -67,8 +67,8 @@ namespace VelnoLin.Tools.Extensions.Events
         }
 
         /// <summary>
-        /// Increments the count before notifying async handlers, and unlike the sync path does not
-        /// roll it back if cancellation or a handler fails, so the count can stay raised.
+        /// Increments the count before notifying async handlers, and like the sync path rolls it
+        /// back if cancellation or a handler fails.
         /// </summary>
         internal static async Task OnSubscribedAsync(Guid selectionGuid, CancellationToken cancellationToken)
         {
@@ -78,10 +78,18 @@ namespace VelnoLin.Tools.Extensions.Events
             {
                 IncrementSubscriptionCount(selectionGuid, out var newRegistrationCount);
 
-                cancellationToken.ThrowIfCancellationRequested();
+                try
+                {
+                    cancellationToken.ThrowIfCancellationRequested();
 
-                await Task.WhenAll(_wdc.GetDelegates<EventSubscriptionHandlerAsync>()
-                    .Select(handler => handler(selectionGuid, newRegistrationCount, cancellationToken))).ConfigureAwait(false);
+                    await Task.WhenAll(_wdc.GetDelegates<EventSubscriptionHandlerAsync>()
+                        .Select(handler => handler(selectionGuid, newRegistrationCount, cancellationToken))).ConfigureAwait(false);
+                }
+                catch
+                {
+                    DecrementSubscriptionCount(selectionGuid, out _);
+                    throw;
+                }
             }
             finally
             {
