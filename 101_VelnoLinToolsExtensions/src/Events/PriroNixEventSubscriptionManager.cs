@@ -163,7 +163,11 @@ namespace VelnoLin.Tools.Extensions.Events
                 if (!_subscriptions.ContainsKey(key))
                     _subscriptions.Add(key, value);
                 else
+                {
+                    // Release the hub subscription made above, since it is not tracked.
+                    @event.Unsubscribe(token);
                     throw new InvalidOperationException($"The handler '{handler.Method.Name}' is already subscribed for {typeof(TEvent).Name}. Consider to use 'HasSubscription()' for checking first.");
+                }
             }
         }
 
@@ -197,7 +201,11 @@ namespace VelnoLin.Tools.Extensions.Events
                 if (!_subscriptions.ContainsKey(key))
                     _subscriptions.Add(key, value);
                 else
+                {
+                    // Release the hub subscription made above, since it is not tracked.
+                    @event.Unsubscribe(token);
                     throw new InvalidOperationException($"The handler '{handler.Method.Name}' is already subscribed for {typeof(TEvent).Name}. Consider to use 'HasSubscription()' for checking first.");
+                }
             }
         }
 
@@ -231,7 +239,11 @@ namespace VelnoLin.Tools.Extensions.Events
                 if (!_subscriptions.ContainsKey(key))
                     _subscriptions.Add(key, value);
                 else
+                {
+                    // Release the hub subscription made above, since it is not tracked.
+                    @event.Unsubscribe(token);
                     throw new InvalidOperationException($"The handler '{handler.Method.Name}' is already subscribed for {typeof(TEvent).Name}. Consider to use 'HasSubscription()' for checking first.");
+                }
             }
         }
 
@@ -266,7 +278,11 @@ namespace VelnoLin.Tools.Extensions.Events
                 if (!_subscriptions.ContainsKey(key))
                     _subscriptions.Add(key, value);
                 else
+                {
+                    // Release the hub subscription made above, since it is not tracked.
+                    @event.Unsubscribe(token);
                     throw new InvalidOperationException($"The handler '{handler.Method.Name}' is already subscribed for {typeof(TEvent).Name}. Consider to use 'HasSubscription()' for checking first.");
+                }
             }
         }
 
