@@ -217,7 +217,16 @@ namespace VelnoLin.Tools.Extensions.IO
                 }
                 finally
                 {
-                    _bufferedLock.ExitWriteLock();
+                    try
+                    {
+                        // Puts the original back if the new file could not be moved into place.
+                        if (File.Exists(backupFilePath) && !File.Exists(destinationFilePath))
+                            File.Move(backupFilePath, destinationFilePath);
+                    }
+                    finally
+                    {
+                        _bufferedLock.ExitWriteLock();
+                    }
 
                     // This runs after the write lock is released, so retry sleeps while deleting
                     // the backup never block readers.
