@@ -101,8 +101,9 @@ namespace VelnoLin.Presentation.Common
 
         /// <summary>
         /// Searches the compiled ".g.resources" of this assembly for a case-insensitive key match
-        /// and parses that entry as XAML. The result is null when the resources are missing,
-        /// nothing matches, or the XAML root is not an ImageSource.
+        /// and parses that entry as XAML where its name ends in ".xaml", else decodes it as a bitmap.
+        /// The result is null when the resources are missing, nothing matches, or the XAML root is
+        /// not an ImageSource.
         /// </summary>
         public static ImageSource LoadFromResource(string path)
         {
@@ -130,6 +131,11 @@ namespace VelnoLin.Presentation.Common
                     if (value == null)
                     {
                         continue;
+                    }
+
+                    if (!path.EndsWith(".xaml", StringComparison.OrdinalIgnoreCase))
+                    {
+                        return value.ToBitmapImageViaMemoryStream();
                     }
 
                     object img = XamlReader.Load(value);

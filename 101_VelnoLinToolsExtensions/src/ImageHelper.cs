@@ -129,9 +129,14 @@ public abstract class ImageHelper
                     Stream entryStream = entry.Value as Stream;
                     if (entryStream != null)
                     {
-                        // The entry is parsed as XAML; if its root is not an ImageSource, the
-                        // result is null.
-                        return XamlReader.Load(entryStream) as ImageSource;
+                        // A .xaml entry is parsed as XAML; if its root is not an ImageSource, the
+                        // result is null. Any other entry is decoded as a bitmap.
+                        if (path.EndsWith(".xaml", StringComparison.OrdinalIgnoreCase))
+                        {
+                            return XamlReader.Load(entryStream) as ImageSource;
+                        }
+
+                        return entryStream.ToBitmapImageViaMemoryStream();
                     }
                 }
             }
