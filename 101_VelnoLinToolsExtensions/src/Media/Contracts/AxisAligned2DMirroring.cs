@@ -647,7 +647,7 @@ namespace VelnoLin.Tools.Extensions.Media.Contracts
         {
             // The element text must be one of the names written by WriteXml. Empty text gives
             // None, and an unknown name throws ArgumentException from Convert.
-            _value = Convert(reader.ReadString())._value;
+            _value = Convert(reader.ReadElementContentAsString())._value;
         }
 
         /// <summary>
