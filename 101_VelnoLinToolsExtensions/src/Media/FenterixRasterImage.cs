@@ -176,12 +176,11 @@ namespace VelnoLin.Tools.Extensions.Media
             }
 
             var format = Header.Format;
-            // Rounds up to whole bytes, so formats with fewer than 8 bits per pixel step one byte
-            // per pixel here.
-            var bytesPerPixel = (format.BitsPerPixel + 7) / 8;
+            // The column offset is taken from the bit position, so formats with fewer than 8 bits
+            // per pixel address the byte holding the pixel.
             // Rows are Stride bytes apart, which may be more than the pixel bytes in a row. With 3
             // bytes per pixel and stride 12, pixel (2, 1) starts at 2*3 + 1*12 = 18.
-            index = cx * bytesPerPixel + cy * Header.Stride;
+            index = cx * format.BitsPerPixel / 8 + cy * Header.Stride;
             return true;
         }
 
