@@ -113,9 +113,9 @@ namespace VelnoLin.Tools.Extensions.Media {
         /// Sagittal view, flipped vertically (left-right, Y-axis flipped).
         /// </summary>
         public static readonly OrientedRectangle FlippedSagittal = new OrientedRectangle() {
-            P = new Point3D(0d, 0d, 1d),
+            P = new Point3D(0d, 1d, 0d),
             U = new Vector3D(0d, -1d, 0d),
-            V = new Vector3D(0d, 0d, -1d),
+            V = new Vector3D(0d, 0d, 1d),
         };
 
         /// <summary>
