@@ -30,7 +30,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
                                              orderby (g.Key ?? int.MaxValue)
                                              select g)
                 {
-                    var generation = new ModuleLoadGeneration(registration.Key.Value, Logger, _loadPackageSize);
+                    var generation = new ModuleLoadGeneration(registration.Key ?? int.MaxValue, Logger, _loadPackageSize);
                     // The helpers are materialized once, so linking and the root scan below work
                     // on the same instances.
                     var moduleLoadHelpers = (from r in registration select new ModuleLoadHelper(r)).ToList();
@@ -74,6 +74,10 @@ namespace VelnoLin.Tools.Extensions.Modularity
             {
                 CheckDependencies(stage);
             }
+
+            _scheduler = SynchronizationContext.Current != null
+                ? TaskScheduler.FromCurrentSynchronizationContext()
+                : TaskScheduler.Default;
 
             Task.Run(() =>
             {
