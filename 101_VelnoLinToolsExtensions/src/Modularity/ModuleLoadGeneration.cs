@@ -95,6 +95,9 @@ namespace VelnoLin.Tools.Extensions.Modularity
                     CancellationToken.None, TaskCreationOptions.None, scheduler)
                     .ContinueWith(t =>
                     {
+                        if (t.Status == TaskStatus.Faulted)
+                            throw t.Exception;
+
                         initializationSvc.PreInitialize(mcdHandler, container);
                         initializationSvc.Initialize(mcdHandler, container);
                         initializationSvc.PostInitialize(mcdHandler, container);
