@@ -72,10 +72,12 @@ namespace VelnoLin.Tools.Extensions.Runtime
 			// The executing, and thus the executable are different in the case where PRISM is installed as a service on the machine.
 			var executingPath = Path.GetDirectoryName(entryAssembly.Location);
 
-			// The "executingPath" above includes a many levels deeper directory when testing due to the testing tool. This subtracts { .../DLL Path/bin/Debug/ } to get into the base runtime library.
-			executingPath = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(executingPath)));
-			
 			var executableFileName = Path.GetFileName(Assembly.GetEntryAssembly().Location);
+
+			// The "executingPath" above includes a many levels deeper directory when testing due to the testing tool. When the config is not beside this library, this subtracts { .../DLL Path/bin/Debug/ } to get into the base runtime library.
+			if (!File.Exists(executingPath + Path.DirectorySeparatorChar + executableFileName + ".config"))
+				executingPath = Path.GetDirectoryName(Path.GetDirectoryName(Path.GetDirectoryName(executingPath)));
+			
 			// The config name is the entry executable's file name plus ".config", so it comes from
 			// the entry assembly even though the folder comes from this library.
 			var configFile = executingPath + Path.DirectorySeparatorChar + executableFileName + ".config";
@@ -184,9 +186,9 @@ namespace VelnoLin.Tools.Extensions.Runtime
 			var assemblyName = new AssemblyName(((ResolveEventArgs)e).Name);
 			var bindingRedirect = GetBindingRedirect(bindingRedirects, assemblyName);
 
-			// SingleOrDefault throws if two probed files match, which AddAssembly is meant to
-			// prevent.
-			var assembly = assemblies.SingleOrDefault(a =>
+			// Several probed files may match, such as two versions of a signed assembly requested
+			// by simple name; the first one probed is used.
+			var assembly = assemblies.FirstOrDefault(a =>
 			{
 				// A request with no version, such as "Foo", matches on the simple name only.
 				if (assemblyName.Version == null)
