@@ -56,10 +56,16 @@ namespace VelnoLin.Tools.Extensions.Wmi
                     }
                 });
 
-                // Completed is raised for both success and failure, and its arguments are not
-                // inspected, so a failed query still ends with OnCompleted.
+                // Completed is raised for both success and failure, so its status decides
+                // whether the sequence ends with OnCompleted or OnError.
                 var completedStream = objectCompletedStream.Subscribe(getResult =>
                 {
+                    if (getResult.EventArgs.Status != ManagementStatus.NoError)
+                    {
+                        observer.OnError(new ManagementException("WMI query failed with status " + getResult.EventArgs.Status + "."));
+                        return;
+                    }
+
                     observer.OnCompleted();
                 });
 
