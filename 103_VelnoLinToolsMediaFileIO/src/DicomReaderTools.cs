@@ -74,8 +74,8 @@ namespace VelnoLin.Tools.MediaFileIO
                 for (var i = 0; i < pixelData.Length / 1; i++)
                 {
                     var val = (double)pixelData[i];
-                    // The cast to byte does not clamp, so results outside 0..255 do not saturate.
-                    res[i] = (byte)(val * rescaleSlopeValue + rescaleInterceptValue);
+                    // Results outside 0..255 saturate, so a negative intercept gives 0, not a wrapped value.
+                    res[i] = (byte)Math.Max(0, Math.Min(byte.MaxValue, val * rescaleSlopeValue + rescaleInterceptValue));
                 }
             }
             else if (bitsAllocated is 16)
@@ -84,9 +84,8 @@ namespace VelnoLin.Tools.MediaFileIO
                 {
 
                     var val2 = (double)BitConverter.ToUInt16(pixelData, 2 * i);
-                    // The ushort cast does not clamp. Negative or oversized results do not
-                    // saturate to 0 or 65535.
-                    var val = BitConverter.GetBytes((ushort)(val2 * rescaleSlopeValue + rescaleInterceptValue));
+                    // Negative or oversized results saturate to 0 or 65535 before the ushort cast.
+                    var val = BitConverter.GetBytes((ushort)Math.Max(0, Math.Min(ushort.MaxValue, val2 * rescaleSlopeValue + rescaleInterceptValue)));
                     res[2 * i] = val[0];
                     res[(2 * i) + 1] = val[1];
                 }
@@ -213,11 +212,9 @@ namespace VelnoLin.Tools.MediaFileIO
             var rescaleIntercept = dicomImagingGroup.RescaleIntersept;
             if (!rescaleIntercept.HasValue)
                 return false;
-            // A slope of exactly 1 or an intercept of exactly 0 disables rescaling. Either one on
-            // its own is enough, even when the other would change the values.
-            if (rescaleSlope.Value == 1)
-                return false;
-            if (rescaleIntercept.Value == 0)
+            // A slope of exactly 1 together with an intercept of exactly 0 disables rescaling,
+            // since the values would not change.
+            if (rescaleSlope.Value == 1 && rescaleIntercept.Value == 0)
                 return false;
             return IsGrayScale(dicomImagingGroup);
         }

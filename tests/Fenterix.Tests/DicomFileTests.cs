@@ -114,6 +114,26 @@ namespace Fenterix.Tests
             Assert.Equal((int)MediaCategory.Volume, threeD.Operand is sbyte value ? value : threeD.OpCode.Code - Code.Ldc_I4_0);
         }
 
+        /// <summary>
+        /// An imported single frame's pixels for display take its rescale slope and intercept, also where the slope alone
+        /// is 1, and a value that falls below zero stays zero.
+        /// </summary>
+        [Fact]
+        public void PixelsForDisplayAreRescaledByTheInterceptAndStopAtZero()
+        {
+            using (var writer = new DicomFileWriter())
+            {
+                new DicomImagingGroupWrite(writer)
+                {
+                    Rows = 1, Columns = 3, SamplesPerPixel = 1, BitsAllocated = 16, BitsStored = 16,
+                    PhotometricInterpretation = "MONOCHROME2", RescaleSlope = 1, RescaleIntersept = -2
+                };
+                writer.SetPixelDataTagAsWords(new byte[] { 1, 0, 2, 0, 7, 0 });
+                using (var reader = new DicomReader(new System.IO.MemoryStream((byte[])writer.SaveAsBuffer())))
+                    Assert.Equal(new byte[] { 0, 0, 0, 0, 5, 0 }, reader.PixelDataForDisplay(false));
+            }
+        }
+
         [Fact]
         public void TheHeaderLeavesThePixelsOutAndThePrivateTagsCarryIntoANewFile()
         {
