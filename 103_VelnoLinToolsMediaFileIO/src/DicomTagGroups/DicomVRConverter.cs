@@ -96,9 +96,9 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         /// </summary>
         internal static int? ParseDicomIntegerString(this string value)
         {
-            // Only a trailing sign is allowed: leading sign and surrounding whitespace make the
-            // parse fail, so " 12" or "-5" return null.
-            if (value is not null && int.TryParse(value, NumberStyles.AllowTrailingSign, CultureInfo.InvariantCulture, out int intValue))
+            // A leading or trailing sign and surrounding whitespace are allowed, so " 12" and
+            // "-5" parse as integers.
+            if (value is not null && int.TryParse(value, NumberStyles.Integer | NumberStyles.AllowTrailingSign, CultureInfo.InvariantCulture, out int intValue))
                 return intValue;
 
             return null;
