@@ -93,10 +93,10 @@ namespace VelnoLin.Tools.MediaFileIO
             }
 
             // Create new array holding data until end
-            var dataStack = new byte[size - position.MacroPos];
+            var dataStack = new byte[position.MacroPos];
 
             // Copy to this buffer
-            Buffer.BlockCopy(buffer, (int)position.MacroPos, dataStack, 0, (int)(size - position.MacroPos));
+            Buffer.BlockCopy(buffer, (int)(size - position.MacroPos), dataStack, 0, (int)position.MacroPos);
 
             return dataStack;
         }

@@ -179,6 +179,19 @@ namespace Fenterix.Tests
             Assert.Equal(supplemental.SzXRayParam, read.SzXRayParam);
         }
 
+        /// <summary>
+        /// The same export appends the macro block that loading the stored TIFF took from it (154's GetFixedBitmap): the
+        /// bytes from the block's head, which the file's last 4 bytes place that many bytes before its end, to the end.
+        /// </summary>
+        [Fact]
+        public void TheTiffsMacroBlockIsReadFromItsHeadToTheEnd()
+        {
+            var block = System.Text.Encoding.ASCII.GetBytes("SMF100\0").Concat(new byte[21]).Concat(BitConverter.GetBytes(32u)).ToArray();
+            var tiff = new byte[] { (byte)'I', (byte)'I', 42, 0, 8, 0, 0, 0 }.Concat(Enumerable.Repeat((byte)7, 40)).Concat(block).ToArray();
+
+            Assert.Equal(block, VelnoLin.Tools.MediaFileIO.EvvovikTiffReader.GetTiffMacros(tiff, tiff.Length));
+        }
+
         private static string Called(Instruction instruction) => (instruction?.Operand as MethodReference)?.Name;
 
         /// <summary>The local that the instruction after a call stores its result into, or -1.</summary>
