@@ -140,6 +140,14 @@ namespace VelnoLin.Tools.MediaFileIO
 
             bytes = new byte[pixels.Length * 4];
             BitMiracle.LibTiff.Classic.Tiff.IntsToByteArray(pixels, 0, pixels.Length, bytes, 0);
+            // LibTiff packs red in the lowest byte; FreeImage expects blue first, so red and blue
+            // are exchanged in each pixel.
+            for (int i = 0; i < bytes.Length; i += 4)
+            {
+                byte red = bytes[i];
+                bytes[i] = bytes[i + 2];
+                bytes[i + 2] = red;
+            }
             // Stride is 4 * width because each pixel is one packed 32-bit RGBA int from LibTiff.
             temp = new FreeImageBitmap(width, height, 4 * width, 32, FREE_IMAGE_TYPE.FIT_BITMAP, bytes);
 
@@ -325,7 +333,7 @@ namespace VelnoLin.Tools.MediaFileIO
 
         public static string GetTiffTagAsString(this List<FreeImageTiffTag> tiffTags, string key)
         {
-            // Throws when no tag has this key, because Find returns null.
+            // Find gives the default tag when no tag has this key, so the answer is null.
             return tiffTags.Find(t => t.TagKey == key).TagValue;
         }
 

@@ -50,6 +50,34 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// A stored TIFF that FreeImage reads only with an error, such as one with old-style JPEG compression, is read
+        /// again through LibTiff (CommonLoadSaveTools.GetFixedBitmap, 103's FixJpegCompression): its colours keep their
+        /// places in FreeImage's blue, green, red order. An orange pixel of an RGB TIFF.
+        /// </summary>
+        [Fact]
+        public void ATiffReadAgainThroughLibTiffKeepsItsColours()
+        {
+            var file = new MemoryStream();
+            using (var tiff = BitMiracle.LibTiff.Classic.Tiff.ClientOpen("in-memory", "w", file, new BitMiracle.LibTiff.Classic.TiffStream()))
+            {
+                foreach (var (tag, value) in new[] { (BitMiracle.LibTiff.Classic.TiffTag.IMAGEWIDTH, 1), (BitMiracle.LibTiff.Classic.TiffTag.IMAGELENGTH, 1),
+                    (BitMiracle.LibTiff.Classic.TiffTag.BITSPERSAMPLE, 8), (BitMiracle.LibTiff.Classic.TiffTag.SAMPLESPERPIXEL, 3),
+                    (BitMiracle.LibTiff.Classic.TiffTag.PHOTOMETRIC, (int)BitMiracle.LibTiff.Classic.Photometric.RGB), (BitMiracle.LibTiff.Classic.TiffTag.PLANARCONFIG, 1) })
+                    tiff.SetField(tag, value);
+                tiff.WriteScanline(new byte[] { 200, 100, 0 }, 0);
+            }
+
+            using (var bitmap = VelnoLin.Tools.MediaFileIO.FreeImageReader.FixJpegCompression(new MemoryStream(file.ToArray())))
+            {
+                bitmap.ConvertColorDepth(FreeImageAPI.FREE_IMAGE_COLOR_DEPTH.FICD_24_BPP);
+                var pixel = new byte[3];
+                System.Runtime.InteropServices.Marshal.Copy(bitmap.Bits, pixel, 0, 3);
+
+                Assert.Equal(new byte[] { 0, 100, 200 }, pixel);
+            }
+        }
+
+        /// <summary>
         /// A detail XG volume (file type "XG.Volume.&lt;series&gt;", as the XG media migration names it) is loaded by
         /// the XG volume loader, which the locator finds by the exact "XG.Volume" and which reads the series from the
         /// model's file type: the media's load facade (050 MediaBaseLoadFacade) asks the locator for the file type's
