@@ -135,18 +135,18 @@ public static class FreeImageWriter
 
                 break;
 
-            // The signed case parses and stores its values exactly like the unsigned one.
+            // The signed case parses and stores its values like the unsigned one, but as signed values.
             case FreeImageTiffTag.FI_TagType.FreeImage_SRational:
                 string[] strSNums = freeImageTiffTag.TagValue.Split('/');
                 if (strSNums.Length != 2) break;
 
-                if (!uint.TryParse(strSNums[0], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var snum)) break;
-                if (!uint.TryParse(strSNums[1], NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var sdum)) break;
+                if (!int.TryParse(strSNums[0], NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var snum)) break;
+                if (!int.TryParse(strSNums[1], NumberStyles.AllowLeadingSign | NumberStyles.AllowDecimalPoint, CultureInfo.InvariantCulture, out var sdum)) break;
 
-                var sRational = new FIURational(snum, sdum);
+                var sRational = new FIRational(snum, sdum);
 
                 success3 = FreeImage.SetTagLength(tag, 8);
-                success4 = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_RATIONAL);
+                success4 = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_SRATIONAL);
 
                 bytes = new List<byte>(BitConverter.GetBytes(sRational.Numerator)) // start as list for faster adding
                        .Concat(BitConverter.GetBytes(sRational.Denominator)) // combine arrays into one list.
