@@ -60,8 +60,9 @@ namespace VelnoLin.Tools.MediaFileIO
                     var faceIndex = face.Faces[i];
                     // A vertex shared by several faces keeps the texture of the last face that
                     // uses it. Faces without a texture index leave Vt at 0, so they take the first
-                    // texture entry, and an empty texture list then throws.
-                    vertexes[faceIndex.V].TextureMapping = textures[faceIndex.Vt];
+                    // texture entry; with no texture entries the mapping is left unset.
+                    if (textures.Count > 0)
+                        vertexes[faceIndex.V].TextureMapping = textures[faceIndex.Vt];
                 }
             }
 
@@ -133,7 +134,7 @@ namespace VelnoLin.Tools.MediaFileIO
             // Exactly three coordinates are accepted, so an optional w component is rejected.
             if (values.Count != 4) throw new FenterixInvalidOperationException("Wrong vertex format");
 
-            var original = new Vector3D(ToDouble(values[1]), ToDouble(values[2]), ToDouble(values[3]));
+            var original = new Point3D(ToDouble(values[1]), ToDouble(values[2]), ToDouble(values[3]));
             var transformed = transformation.Transform(original);
 
             // Full 4x4 transform including translation, since Transform is applied to a point type
@@ -169,9 +170,9 @@ namespace VelnoLin.Tools.MediaFileIO
 
             for (var i = 0; i < 3; i++)
             {
-                // Removing empty entries turns "3//5" into two parts, so the normal index 5 is
-                // read as the texture index.
-                var faceInfo = values[i + 1].Split(new[] { '/' }, System.StringSplitOptions.RemoveEmptyEntries);
+                // Empty entries are kept, so "3//5" has an empty texture part and the normal index
+                // 5 is not read as the texture index.
+                var faceInfo = values[i + 1].Split(new[] { '/' }, System.StringSplitOptions.None);
 
                 if (faceInfo.Length == 0)
                     throw new FenterixInvalidOperationException("Wrong face format");
@@ -180,7 +181,7 @@ namespace VelnoLin.Tools.MediaFileIO
                 // resolved.
                 face.Faces[i].V = ToInt32(faceInfo[0]) - 1;
 
-                if (faceInfo.Length >= 2)
+                if (faceInfo.Length >= 2 && faceInfo[1].Length > 0)
                     face.Faces[i].Vt = ToInt32(faceInfo[1]) - 1;
             }
 
