@@ -97,8 +97,9 @@ namespace WELVEZA.Business
             {
                 _logger.Debug("[CreateNewPipeAndWaitForProxy] Enter");
 
-                // Aborting the previous waiter before starting a new one means a thread blocked in
-                // WaitForConnection is torn down, so at most one waiter thread is kept in _thread.
+                // Closing the previous stream and aborting the previous waiter before starting a new one
+                // means a thread blocked in WaitForConnection is torn down, so at most one waiter thread is kept in _thread.
+                _namedPipeStream?.Dispose();
                 _thread?.Abort();
 
                 _thread = ThreadHelper.CreateBackgroundThread(new Action(ThreadFunc));
