@@ -102,7 +102,7 @@ namespace WELVEZA
         {
             var viewWithTitle = ContentHolder.Content as IViewWithTitle;
             // Falls back to the resource title when the view is null or does not supply a title.
-            Title = viewWithTitle == null ? Resources.WindowTitle : viewWithTitle.Title;
+            Title = viewWithTitle == null ? global::WELVEZA.Properties.Resources.WindowTitle : viewWithTitle.Title;
             
         }
 
