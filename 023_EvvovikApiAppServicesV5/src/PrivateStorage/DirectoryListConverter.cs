@@ -56,7 +56,7 @@ namespace Evvovik.Api.AppServices.V5.PrivateStorage
         CreationTime = fileInfo.CreationTime,
         Name = fileInfo.Name,
         SizeInBytes = fileInfo.Length,
-        GetUrl = _baseAddress + relativePath + "/" + HttpUtility.UrlEncode(fileInfo.Name)
+        GetUrl = _baseAddress + string.Join("/", relativePath.Split('/').Select(s => System.Uri.EscapeDataString(s))) + "/" + System.Uri.EscapeDataString(fileInfo.Name)
       };
     }
   }

@@ -78,7 +78,7 @@ namespace Evvovik.Api.AppServices.V2.PrivateStorage
                        CreationTime = that.CreationTime,
                        Name = that.Name,
                        SizeInBytes = that.Length,
-                       GetUrl = _baseAddress + relativePath + "/" + HttpUtility.UrlEncode(that.Name)
+                       GetUrl = _baseAddress + string.Join("/", relativePath.Split('/').Select(s => System.Uri.EscapeDataString(s))) + "/" + System.Uri.EscapeDataString(that.Name)
                    };
         }
     }
