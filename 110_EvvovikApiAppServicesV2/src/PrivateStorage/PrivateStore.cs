@@ -122,7 +122,7 @@ namespace Evvovik.Api.AppServices.V2.PrivateStorage
                 return null;
             }
 
-            var directoryInfo = new DirectoryInfo(GetFullPath(relativePath));
+            var directoryInfo = new DirectoryInfo(GetFullPath(relativePath ?? string.Empty));
             if (directoryInfo.Exists)
             {
                 return directoryInfo;

@@ -114,7 +114,7 @@ namespace Evvovik.Api.AppServices.V3.PrivateStorage
 
         private static string GetRelativePath(string relativePath)
         {
-            return Path.Combine(RootPath, relativePath);
+            return Path.Combine(RootPath, relativePath ?? string.Empty);
         }
 
         private string GetFullPath(string relativePath)
