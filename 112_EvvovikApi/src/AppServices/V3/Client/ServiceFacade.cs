@@ -87,6 +87,7 @@ namespace Evvovik.Api.AppServices.V3.Client {
             var stream = WebApiHelper.TryDownloadStream(_addressHelper.GetCompleteUrl(string.Format(UploadPackageUrl, packageName)));
             var result = new MemoryStream();
             stream.CopyTo(result);
+            result.Position = 0;
             return result;
         }
 
