@@ -11,8 +11,7 @@ namespace Evvovik.Api.Common.Client {
             var flatParams = new List<UrlParameter>();
             BuildPropertiesList(url, parameterName, flatParams);
 
-            return "?" + flatParams.Select(element => element.Key + "=" + HttpUtility.UrlEncode(element.Value))
-                                   .Aggregate((curr, next) => curr + "&" + next);
+            return "?" + string.Join("&", flatParams.Select(element => element.Key + "=" + HttpUtility.UrlEncode(element.Value)));
         }
 
         private static void BuildPropertiesList(this object instance, string parameterName, ICollection<UrlParameter> elements) {
@@ -47,6 +46,9 @@ namespace Evvovik.Api.Common.Client {
                     else if (value.GetType()
                                   .IsEnum) {
                         elements.Add(new UrlParameter(paramName, Enum.GetName(value.GetType(), value)));
+                    }
+                    else if (value.GetType().IsPrimitive || value is decimal || value is Guid) {
+                        elements.Add(new UrlParameter(paramName, Convert.ToString(value, CultureInfo.InvariantCulture)));
                     }
                     else {
                         BuildPropertiesList(value, paramName, elements);
