@@ -49,7 +49,8 @@ namespace Evvovik.Api.Common.Client {
 
         public static void UploadStream(string url, Stream inputStream, string method,
             object urlEncodedParams = null, string paramName = null) {
-            UploadStream(WebRequest.CreateHttp(GetCompleteUrl(url, urlEncodedParams, paramName)), inputStream, method);
+            using (UploadStream(WebRequest.CreateHttp(GetCompleteUrl(url, urlEncodedParams, paramName)), inputStream, method)) {
+            }
         }
 
         public static Stream TryDownloadStream(string url) {
