@@ -73,7 +73,7 @@ namespace Evvovik.Api.AppServices.V3.PrivateStorage
                 CreationTime = that.CreationTime,
                 Name = that.Name,
                 SizeInBytes = that.Length,
-                GetUrl = _baseAddress + relativePath + "/" + HttpUtility.UrlEncode(that.Name),
+                GetUrl = _baseAddress + string.Join("/", relativePath.Split('/').Select(s => System.Uri.EscapeDataString(s))) + "/" + System.Uri.EscapeDataString(that.Name),
             };
         }
     }
