@@ -23,6 +23,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
         private readonly IDeviceManager _deviceManager;
         private readonly Func<string, NetworkDeviceModel> _networkDeviceModelFactory;
         private readonly ILogger _logger;
+        private readonly object _updateDevicesLock = new object();
 
         public NetworkDeviceManager(ServiceFacade serviceFacade, IDeviceManager deviceManager, INotificationClient notificationClient, ISettingsManager settingsManager, ILoggerService loggerService, Func<string, NetworkDeviceModel> networkDeviceModelFactory)
         {
@@ -32,7 +33,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
             _logger = loggerService.GetLogger(GetType());
 
             // Every server-side change to the device list triggers a full resync; the handler runs
-            // UpdateDevices directly, so it may overlap with the startup sync.
+            // UpdateDevices directly, which serializes with the startup sync.
             notificationClient.RegisterFor<DeviceListUpdatedNotification>(notification => UpdateDevices());
 
             // register network device settings
@@ -63,6 +64,8 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
 
         private void UpdateDevices()
         {
+            lock (_updateDevicesLock)
+            {
             // Any failure, including a server error, is logged and the local list is left as it
             // was until the next notification.
             try
@@ -81,6 +84,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
             catch (Exception ex)
             {
                 _logger.Error("Could not refresh server device list", ex);
+            }
             }
 
 
