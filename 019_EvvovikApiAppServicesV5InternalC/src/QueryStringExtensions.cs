@@ -17,6 +17,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
 
         private static string ToString(object value)
         {
+            if (value == null) return string.Empty;
             if (value is string stringValue) return stringValue;
             // Invariant culture keeps the decimal point a dot on any locale, e.g. 1.5 stays "1.5",
             // not "1,5".
@@ -24,7 +25,6 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
             if (value is bool boolValue) return boolValue ? "true" : "false";
             if (value is Guid guidValue) return guidValue.ToString("D");
             if (value is int intValue) return intValue.ToString(CultureInfo.InvariantCulture);
-            // A null value throws NullReferenceException here rather than ArgumentException.
             throw new ArgumentException("Unsupported query string type: " + value.GetType().Name, nameof(value));
         }
     }

@@ -25,6 +25,11 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
 
         private static string ToString(object value)
         {
+            if (value == null)
+            {
+                return string.Empty;
+            }
+
             if (value is string)
             {
                 return (string)value;
