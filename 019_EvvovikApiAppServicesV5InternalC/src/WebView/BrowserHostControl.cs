@@ -163,6 +163,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule.WebView
         public void NavigateTo(string url)
         {
             Action navigate = () => Browser.Load(url);
+            Dispatcher.Invoke(() => IsInErrorState = false);
 
             if (Browser.IsBrowserInitialized)
             {

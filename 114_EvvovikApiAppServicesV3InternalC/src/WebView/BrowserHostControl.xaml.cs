@@ -79,7 +79,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule.WebView
         private void HandleLoadingStateChanged(LoadingStateChangedEventArgs e)
         {
             // Once a load has failed, later loading-state changes are ignored. Without this, the
-            // loading overlay would hide the error view. Nothing shown here resets IsInErrorState.
+            // loading overlay would hide the error view. NavigateTo resets IsInErrorState.
             if (IsInErrorState) { return; }
 
             IsLoading = e.IsLoading;
@@ -88,6 +88,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule.WebView
         public void NavigateTo(string url)
         {
             Action navigate = () => Browser.Load(url);
+            Dispatcher.Invoke(() => IsInErrorState = false);
 
             if (Browser.IsBrowserInitialized)
             {

@@ -181,6 +181,7 @@ namespace Evvovik.Api.AppServices.CommonClientModule.WebView
     {
       // Control or Cef might not be initialized yet. Wait before starting navigation
       Action navigate = () => { Browser.Load(url); };
+      Dispatcher.Invoke(() => IsInErrorState = false);
 
       if (Browser.IsBrowserInitialized)
       {
