@@ -26,7 +26,12 @@ namespace Evvovik.Api.Common.V1.Internal.Runtime
 
         private void OnRemoteControlWindowEvent(SidexisRemoteControlWindowMessage evt)
         {
-            foreach (var it in _eventRegistrations)
+            EventRegistration[] registrations;
+            lock (this)
+            {
+                registrations = _eventRegistrations.ToArray();
+            }
+            foreach (var it in registrations)
             {
                 it.Invoke(evt);
             }
@@ -59,7 +64,7 @@ namespace Evvovik.Api.Common.V1.Internal.Runtime
             public void Invoke(SidexisRemoteControlWindowMessage message)
             {
                 // Each callback gets its own new message built from Msg, WParam and LParam.
-                _callback(new RemoteControlWindowMessage(message.Msg, message.WParam, message.LParam));
+                _callback?.Invoke(new RemoteControlWindowMessage(message.Msg, message.WParam, message.LParam));
             }
 
             public void Dispose()
