@@ -80,38 +80,45 @@ namespace Evvovik.Api.Common.V2.Internal.Acquisition
 
             var tempFolder = FolderManager.ProvideUserTempFolder(tempFolderName);
 
-            var dir = new DirectoryInfo(tempFolder);
-            
-            // Every existing file in the temp folder is deleted first, so the folder holds only
-            // this batch when the notification is sent.
-            dir.GetFiles().ToList().ForEach(f => f.Delete());
-
-            var tifTasks = new List<Task>();
-
-            int index = 0;
-            foreach (var bitmap in bitmaps)
+            try
             {
-                // The index follows the enumeration order and starts at 0 on every call, e.g.
-                // "Cam_0.tif", "Cam_1.tif".
-                var filePath = Path.Combine(tempFolder, string.Format("{0}_{1}.tif", fileExt, index++));
-                tifTasks.Add(SaveAsEvvovikTiff(bitmap, imageType, captureDevice, filePath));
-            }
+                var dir = new DirectoryInfo(tempFolder);
 
-            // The notification is sent only after all files are written; if any save fails, no
-            // notification is sent.
-            await Task.WhenAll(tifTasks);
+                // Every existing file in the temp folder is deleted first, so the folder holds only
+                // this batch when the notification is sent.
+                dir.GetFiles().ToList().ForEach(f => f.Delete());
+
+                var tifTasks = new List<Task>();
+
+                int index = 0;
+                foreach (var bitmap in bitmaps)
+                {
+                    // The index follows the enumeration order and starts at 0 on every call, e.g.
+                    // "Cam_0.tif", "Cam_1.tif".
+                    var filePath = Path.Combine(tempFolder, string.Format("{0}_{1}.tif", fileExt, index++));
+                    tifTasks.Add(SaveAsEvvovikTiff(bitmap, imageType, captureDevice, filePath));
+                }
+
+                // The notification is sent only after all files are written; if any save fails, no
+                // notification is sent.
+                await Task.WhenAll(tifTasks);
+            }
+            catch (Exception)
+            {
+                return;
+            }
 
             _notificationClient.Inform(new TempImportFilesAvailableNotification(){FolderPath = tempFolder});
         }
 
         /// <summary>
-        /// The bitmap is passed by ref because a Bgra32 source is replaced by a Bgr24 conversion,
+        /// The bitmap is passed by ref because a non-Bgr24 source is replaced by a Bgr24 conversion,
         /// which matches the Bgr24 format declared in the raster header.
         /// </summary>
         private AcquisitionInfoS42 CreateAcquisitionInfoAndValidateBitmap(RasterImageTypes imageType, string captureDevice, ref BitmapSource bitmap)
         {
             // some capture drivers deliver 32 bit per pixel even with 24 bit pixel formats
-            if (bitmap.Format == System.Windows.Media.PixelFormats.Bgra32)
+            if (bitmap.Format != System.Windows.Media.PixelFormats.Bgr24)
             {
                 var formatedBitmap = new FormatConvertedBitmap();
                 formatedBitmap.BeginInit();
@@ -196,8 +203,7 @@ namespace Evvovik.Api.Common.V2.Internal.Acquisition
             var pixelBuffer = new byte[bitmapSource.PixelHeight*stride];
             bitmapSource.CopyPixels(pixelBuffer, stride, 0);
 
-            // The header always declares Bgr24, so the pixels must already be converted; any
-            // format other than Bgra32 passes through unchanged and would not match it.
+            // The header always declares Bgr24, so the pixels must already be converted to Bgr24.
             var rasterImageHeader = new RasterImageHeader(bitmapSource.PixelWidth, bitmapSource.PixelHeight,
                 System.Windows.Media.PixelFormats.Bgr24, UnitMath.ConvertDpiToPelsPerMeter(bitmapSource.DpiX),
                 UnitMath.ConvertDpiToPelsPerMeter(bitmapSource.DpiY), stride);
