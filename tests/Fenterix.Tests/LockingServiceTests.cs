@@ -175,6 +175,35 @@ namespace Fenterix.Tests
             }
         }
 
+        /// <summary>
+        /// The lockout reaches a plug-in's deprived-lock callbacks (V2 API) past one that ends its own registration, a
+        /// one-shot callback.
+        /// </summary>
+        [Fact]
+        public void ALockoutReachesTheApiCallbacksAfterOneThatEndsItsOwnRegistration()
+        {
+            var facade = new LockingServiceFacade(new LockingServiceLogic(TimeSpan.FromMinutes(1)));
+            var lockManager = new LockManager(facade);
+            var type = typeof(Evvovik.Api.Common.V2.CoreServices.ILockManager).Assembly.GetType("Evvovik.Api.Common.V2.Internal.CoreServices.LockManager", true);
+            var api = (Evvovik.Api.Common.V2.CoreServices.ILockManager) Activator.CreateInstance(type, lockManager);
+            var reached = new ManualResetEventSlim();
+            IDisposable oneShot = null;
+            oneShot = api.RegisterLocksDeprivedCallback(info => oneShot.Dispose());
+            api.RegisterLocksDeprivedCallback(info => reached.Set());
+            try
+            {
+                var resource = Guid.NewGuid();
+                lockManager.LockResource(resource).ToList();
+                Assert.True(facade.AcquireUnsafe("other", new[] { resource.ToString("D") }, "other station", true).Single().Success);
+
+                Assert.True(reached.Wait(TimeSpan.FromSeconds(60)));
+            }
+            finally
+            {
+                lockManager.Dispose();
+            }
+        }
+
         [Fact]
         public void ServiceRefusesConflictsAndLetsUnrenewedLeasesExpire()
         {

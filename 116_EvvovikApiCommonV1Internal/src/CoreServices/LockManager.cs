@@ -31,12 +31,12 @@ namespace Evvovik.Api.Common.V1.Internal.CoreServices
         private void FenterixLockManagerOnHandleLockingOutOld(Guid resource, string clientFriendlyName)
         {
             // Callbacks run under the list lock, so a callback that disposes its own registration
-            // on another thread waits, while one on the same thread would modify the list during
-            // enumeration and throw.
+            // on another thread waits, while one on the same thread removes it from the list; the
+            // loop walks a copy, so the removal does not disturb it.
             lock (_registrations)
             {
                 var info = new DeprivedLocksInfo(resource, clientFriendlyName);
-                foreach (var registration in _registrations)
+                foreach (var registration in _registrations.ToArray())
                 {
                     registration.Invoke(info);
                 }
@@ -79,7 +79,7 @@ namespace Evvovik.Api.Common.V1.Internal.CoreServices
 
             public void Invoke(IDeprivedLocksInfo info)
             {
-                _callback.Invoke(info);
+                _callback?.Invoke(info);
             }
 
             public void Dispose()
