@@ -28,9 +28,14 @@ namespace Evvovik.Api.Common.V2.Internal.Runtime
 
         private void OnRemoteControlWindowEvent(ILegacyMessage evt)
         {
-            // This loop takes no lock, while add and remove lock the source; a callback that
-            // disposes its own registration during dispatch changes the list mid-enumeration.
-            foreach (var eventRegistration in _eventRegistrations)
+            // The list is copied under the same lock that add and remove take, so a callback that
+            // disposes its own registration during dispatch does not change the enumerated copy.
+            EventRegistration[] registrations;
+            lock (this)
+            {
+                registrations = _eventRegistrations.ToArray();
+            }
+            foreach (var eventRegistration in registrations)
             {
                 eventRegistration.Invoke(evt);
             }
@@ -66,7 +71,11 @@ namespace Evvovik.Api.Common.V2.Internal.Runtime
             {
                 // Copies Msg, WParam and LParam into a new API message so callers never see the
                 // legacy type.
-                _callback(new IApiMessage(message.Msg, message.WParam, message.LParam));
+                var callback = _callback;
+                if (callback != null)
+                {
+                    callback(new IApiMessage(message.Msg, message.WParam, message.LParam));
+                }
             }
 
             public void Dispose()
@@ -75,8 +84,8 @@ namespace Evvovik.Api.Common.V2.Internal.Runtime
                 {
                     _legacyRemoteEventSource._eventRegistrations.Remove(this);
                 }
-                // Cleared after removal from the list, so a dispatch that reaches this
-                // registration afterwards would hit a null callback.
+                // Cleared after removal from the list; a dispatch that reaches this
+                // registration afterwards skips the null callback.
                 _callback = null;
             }
         }
