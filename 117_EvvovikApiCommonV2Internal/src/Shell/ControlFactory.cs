@@ -49,7 +49,7 @@ namespace Evvovik.Api.Common.V2.Internal.Shell
             var buttonWidgetView = new ButtonWidgetView
             {
                 ViewModel =
-                    new CommandWidgetViewModel<object>(new WrappingIconWidgetModel(onClick),
+                    new CommandWidgetViewModel<object>(new WrappingIconWidgetModel(() => { }),
                         new CommandWidgetVisualizationInfo {Icon = iconUri.AbsolutePath})
             };
 
