@@ -39,7 +39,7 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
                 // set is never reported back afterwards.
                 if (!currentData.ValuesEquals(_lastData) && !_volumeInfoSyncService.IsSetInProgress)
                 {
-                    _uiDispatcherContext.Invoke(() => _dataChangedCallback(currentData));
+                    _uiDispatcherContext.Invoke(() => _dataChangedCallback?.Invoke(currentData));
                 }
 
                 _lastData = currentData;
@@ -49,7 +49,7 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
         public void Dispose()
         {
             ((IMediaBaseModelInternal) _source).Updated -= OnVolumeUpdated;
-            // Clearing the callback makes a dispatch already queued throw instead of running.
+            // Clearing the callback makes a dispatch already queued do nothing instead of running.
             _dataChangedCallback = null;
         }
     }
