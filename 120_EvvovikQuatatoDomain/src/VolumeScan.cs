@@ -590,7 +590,7 @@ namespace Evvovik.Quatato.Domain {
         var newSupplier = (IVolumeSupplier)dataSupplier;
         // Data is handed over only when the supplier type changes and a volume is already loaded.
         // A same-type replacement transfers nothing, and the old supplier is not released here.
-        if (VolumeSupplier != null &&
+        if (newSupplier != null && VolumeSupplier != null &&
           VolumeSupplier.GetType() != newSupplier.GetType() &&
           VolumeSupplier.GetVolume() != null) {
           newSupplier.TakeOverData(VolumeSupplier);
