@@ -217,6 +217,7 @@ namespace Evvovik.Quatato.Domain
         /// </summary>
         static public void SetUndoSteps(int iUndoSteps)
         {
+            m_iUndoSteps = iUndoSteps;
             // Only the undo stacks are capped; the redo stacks are left unbounded.
             GetInstance(ActionStackType.Undo).m_undoStack.SetMaxSize(iUndoSteps);
             GetInstance(ActionStackType.Navigate).m_undoStack.SetMaxSize(iUndoSteps);
