@@ -84,12 +84,11 @@ namespace Evvovik.Quatato.Domain
         public List<Point3D> GetIntersectionPointsWithPlane(OrientedPlane plane)
         {
             // The four start corners and their three edges each cover all 12 box edges. The
-            // corners are built as if the box were centered on the origin, which matches only
-            // boxes built by the centered constructors.
-            var p0 = new Point3D(-Box.SizeX / 2, -Box.SizeY / 2, -Box.SizeZ / 2);
-            var p3 = new Point3D(-Box.SizeX / 2, Box.SizeY / 2, Box.SizeZ / 2);
-            var p5 = new Point3D(Box.SizeX / 2, -Box.SizeY / 2, Box.SizeZ / 2);
-            var p6 = new Point3D(Box.SizeX / 2, Box.SizeY / 2, -Box.SizeZ / 2);
+            // corners are taken from the box position and size.
+            var p0 = new Point3D(Box.X, Box.Y, Box.Z);
+            var p3 = new Point3D(Box.X, Box.Y + Box.SizeY, Box.Z + Box.SizeZ);
+            var p5 = new Point3D(Box.X + Box.SizeX, Box.Y, Box.Z + Box.SizeZ);
+            var p6 = new Point3D(Box.X + Box.SizeX, Box.Y + Box.SizeY, Box.Z);
 
             var result = new List<Point3D>();
             // A struct's this cannot be captured by a lambda, so a copy is captured.
