@@ -129,7 +129,9 @@ namespace Evvovik.Quatato.Visualization.DX
 		{
 			global::Module1.delete(m_pCurrentTransforms, 220);
 			ReleaseBackBuffer(this, EventArgs.Empty);
+			raise_OnBeforeDeviceReset(this, EventArgs.Empty);
 			s_D3DConfig.ResetDevice();
+			raise_OnAfterDeviceReset(this, EventArgs.Empty);
 		}
 
 		#endregion // Constructors & Destructor
