@@ -461,9 +461,12 @@ namespace Evvovik.Quatato.UI
 
                     DeinitializeEngine();
 
-                    _sizeTimer.Stop();
-                    _sizeTimer.Tick -= _timerTickHandler;
-                    _parentImage.SizeChanged -= ParentImageSizeChanged;
+                    if (_sizeTimer != null)
+                    {
+                        _sizeTimer.Stop();
+                        _sizeTimer.Tick -= _timerTickHandler;
+                        _parentImage.SizeChanged -= ParentImageSizeChanged;
+                    }
 
                     if (_engine != null)
                     {
