@@ -76,10 +76,11 @@ namespace Evvovik.Quatato.Utilities
         public static bool CalculatePlane(Vector3D dirNormal, out Vector3D dirU, out Vector3D dirV)
         {
             // If the normal is parallel to the Y axis, U's cross product is zero and normalising
-            // yields NaN; parallel to X does the same for V. The validity check below catches both
+            // yields NaN, which V then inherits. The validity check below catches this
             // and returns false.
-            Vector3D v = CalculateDirV(dirNormal);
             Vector3D u = CalculateDirU(dirNormal);
+            Vector3D v = Vector3D.CrossProduct(dirNormal, u);
+            v.Normalize();
             if (IsVectorValid(Vector3D.CrossProduct(v, u)))
             {
                 dirV = v;
