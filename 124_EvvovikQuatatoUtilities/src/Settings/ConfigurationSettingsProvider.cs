@@ -158,13 +158,13 @@ namespace Evvovik.Quatato.Utilities.Settings
                     // A value equal to its default is removed from the file rather than stored, so
                     // the file keeps only overrides and a later change to the default still
                     // applies.
-                    if (value.SerializedValue.Equals(value.Property.DefaultValue))
+                    if (object.Equals(value.SerializedValue, value.Property.DefaultValue))
                     {
                         SettingsManager.SetSettingValue(value.Name, null);
                     }
                     else
                     {
-                        SettingsManager.SetSettingValue(value.Name, value.SerializedValue.ToString());
+                        SettingsManager.SetSettingValue(value.Name, value.SerializedValue == null ? null : value.SerializedValue.ToString());
                     }
                     value.IsDirty = false;
                 }
@@ -193,7 +193,7 @@ namespace Evvovik.Quatato.Utilities.Settings
         }
 
         /// <summary>
-        /// Copies settings from the sibling folder with the greatest name into this file's folder,
+        /// Copies settings from the sibling folder with the highest version into this file's folder,
         /// keeping only keys that match a current property.
         /// </summary>
         private void Upgrade(string filePath, SettingsContext context, SettingsPropertyCollection properties)
@@ -201,6 +201,10 @@ namespace Evvovik.Quatato.Utilities.Settings
             string applicationPath = Path.GetDirectoryName(filePath);
 
             DirectoryInfo applicationDirectory = new DirectoryInfo(applicationPath);
+            if (applicationDirectory.Parent == null || !applicationDirectory.Parent.Exists)
+            {
+                return;
+            }
             // The folders compared are the siblings of this file's folder, one per version.
             DirectoryInfo[] directories = applicationDirectory.Parent.GetDirectories();
             if (directories.Length == 0)
@@ -211,9 +215,9 @@ namespace Evvovik.Quatato.Utilities.Settings
             DirectoryInfo recentDirectory = directories[0];
             foreach (DirectoryInfo directory in directories)
             {
-                // Names are compared as strings, not as version numbers, and the current folder is
-                // never picked.
-                if (directory.Name.CompareTo(recentDirectory.Name) > 0 && !directory.FullName.Equals(applicationPath))
+                // Names are compared as version numbers where both parse, else as strings, and the
+                // current folder is never picked, nor kept when it is the first one listed.
+                if ((recentDirectory.FullName.Equals(applicationPath) || CompareVersionNames(directory.Name, recentDirectory.Name) > 0) && !directory.FullName.Equals(applicationPath))
                 {
                     recentDirectory = directory;
                 }
@@ -250,6 +254,17 @@ namespace Evvovik.Quatato.Utilities.Settings
             SettingsManager.Save();
         }
 
+
+        private static int CompareVersionNames(string left, string right)
+        {
+            System.Version leftVersion;
+            System.Version rightVersion;
+            if (System.Version.TryParse(left, out leftVersion) && System.Version.TryParse(right, out rightVersion))
+            {
+                return leftVersion.CompareTo(rightVersion);
+            }
+            return left.CompareTo(right);
+        }
 
         public SettingsPropertyValue GetPreviousVersion(SettingsContext context, SettingsProperty property)
         {
