@@ -91,7 +91,7 @@ namespace Evvovik.Quatato.Utilities.Settings
             }
 
             string directoryPath = Path.GetDirectoryName(configFilePath);
-            if (!Directory.Exists(directoryPath))
+            if (!string.IsNullOrEmpty(directoryPath) && !Directory.Exists(directoryPath))
             {
                 Directory.CreateDirectory(directoryPath);
             }
