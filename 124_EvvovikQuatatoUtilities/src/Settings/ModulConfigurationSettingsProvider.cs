@@ -173,13 +173,13 @@ namespace Evvovik.Quatato.Utilities.Settings {
                 // any kind.
                 if (value.IsDirty && (SettingsPropertyUtil.IsRoamingSettings(value.Property) == isRoaming)) {
                     // A value equal to its default is removed from the file rather than stored,
-                    // keeping files limited to changed settings. A null SerializedValue throws
-                    // here.
-                    if (value.SerializedValue.Equals(value.Property.DefaultValue)){
+                    // keeping files limited to changed settings. A null SerializedValue is removed
+                    // as well.
+                    if (Equals(value.SerializedValue, value.Property.DefaultValue)){
                         SettingsManager.SetSettingValue(value.Name, null);
                     }
                     else {
-                        SettingsManager.SetSettingValue(value.Name, value.SerializedValue.ToString());
+                        SettingsManager.SetSettingValue(value.Name, value.SerializedValue == null ? null : value.SerializedValue.ToString());
                     }
                     // Cleared so the second pass and later saves do not write it again.
                     value.IsDirty = false;
@@ -224,27 +224,30 @@ namespace Evvovik.Quatato.Utilities.Settings {
             var appDir = new DirectoryInfo(applicationVersionDirectoryPath);
             
             // die versionierten Pfade des Anwendungsverzeichnisses
+            if (!appDir.Parent.Exists) return; // no version has saved settings yet == nothing to copy.
             DirectoryInfo[] versionDirs = appDir.Parent.GetDirectories();
             // Parent throws when the version directory has no parent, so this only guards an empty
             // parent folder.
             if (versionDirs.Length == 0) return; // keine Versionierungsordner == kein Kopieren.
-            DirectoryInfo previousVersion = versionDirs[0];
+            DirectoryInfo previousVersion = null;
+            Version previousNumber = null;
+            Version currentNumber = ParseVersion(appDir.Name);
             foreach (DirectoryInfo dir in versionDirs) {
-                // Picks the name that sorts highest by ordinal-culture string comparison,
-                // excluding the current folder; e.g. "1.10" sorts below "1.9", so the choice is
-                // textual, not numeric.
-                if((dir.Name.CompareTo(previousVersion.Name) > 0) 
+                // Picks the numerically highest version below the current one, excluding the
+                // current folder and folders whose names are no version numbers.
+                Version dirNumber = ParseVersion(dir.Name);
+                if((dirNumber != null)
+                    && (currentNumber == null || dirNumber < currentNumber)
+                    && (previousNumber == null || dirNumber > previousNumber)
                     && (!dir.FullName.Equals(applicationVersionDirectoryPath))) { 
                     previousVersion = dir;
+                    previousNumber = dirNumber;
                 }
             }
-            // Also true when the first entry was the current folder and no other name sorted
-            // higher.
-            if (previousVersion.FullName.Equals(applicationVersionDirectoryPath)) return; // keine vorherige Version == kein Kopieren.
+            if (previousVersion == null) return; // keine vorherige Version == kein Kopieren.
             
-            // The previous file is always taken as user.config, not the module's configured file
-            // name.
-            SettingsManager.Load(previousVersion.FullName + @"\user.config", context["GroupName"].ToString());
+            // The previous file is taken under the same configured file name as the current one.
+            SettingsManager.Load(Path.Combine(previousVersion.FullName, Path.GetFileName(filePath)), context["GroupName"].ToString());
             var oldSettings = new Dictionary<string, string>();
             foreach (string settingName in SettingsManager.GetAllSettingNames()) {
                 // Add throws if the group lists a setting name twice.
@@ -317,6 +320,15 @@ namespace Evvovik.Quatato.Utilities.Settings {
 
         protected virtual string ModulSettingsConfigurationSectionName {
             get { return "EvvovikSettingsFileName"; }
+        }
+
+        private static Version ParseVersion(string name) {
+            try {
+                return new Version(name);
+            }
+            catch (Exception) {
+                return null;
+            }
         }
 
         protected string GetConfigDir(string configFilePath) {
