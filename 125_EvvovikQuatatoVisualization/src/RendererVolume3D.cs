@@ -139,8 +139,11 @@ namespace Evvovik.Quatato.Visualization
         /// </summary>
         private unsafe void ActivateRenderSettings([MarshalAs(UnmanagedType.U1)] bool isSurfaceEnabled)
         {
-            // Dereferences the native renderer without a null check, so a surface change must not
-            // arrive before it exists.
+            // Does nothing until the native renderer exists.
+            if (m_pDXRenderer == null)
+            {
+                return;
+            }
             m_pDXRenderer.GetTechnique();
 
             VolumeRenderingTechniqueBase* pSelectedTechnique;
