@@ -211,10 +211,8 @@ namespace Evvovik.Quatato.Visualization
             // The first renderer is taken to be the RendererMesh added in OnActivate, so this
             // works only after activation.
             var renderer = m_Renderers[0] as RendererMesh;
-            var transformedPoint = Scene.CanvasPixelToFramebuffer(point);
-            // The point is stored in framebuffer coordinates, while the renderer gets the raw
-            // canvas point.
-            m_currentPoint = transformedPoint;
+            // The point is stored as the raw canvas point, the same point the renderer gets.
+            m_currentPoint = point;
             renderer.DoXRay(point, (float)m_radius);
         }
 
