@@ -137,9 +137,9 @@ namespace Evvovik.Quatato.Visualization
                 if (firstObject == null)
                     firstObject = selectable;
 
-                // A hit at the current layer is taken only if its target is already selected.
+                // The hit at the current layer is taken.
                 // Otherwise the loop continues.
-                if (layerCount == _currentLayer && _selectionController.IsObjectSelected(selectable.TargetDomainObject))
+                if (layerCount == _currentLayer)
                 {
                     SelectObject(selectable.TargetDomainObject);
                     return;
