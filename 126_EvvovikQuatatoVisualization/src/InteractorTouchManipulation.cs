@@ -132,7 +132,8 @@ namespace Evvovik.Quatato.Visualization
             // Up
             if (e.Action == TouchEvent.TouchAction.Up)
             {
-                SourceElement.ReleaseTouchCapture(args.TouchDevice);
+                if (SourceElement != null)
+                    SourceElement.ReleaseTouchCapture(args.TouchDevice);
             }
 
             // Complete?
