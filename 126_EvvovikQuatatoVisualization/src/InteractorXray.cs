@@ -69,7 +69,7 @@ namespace Evvovik.Quatato.Visualization
         private void Hover(MouseEvent e)
         {
             // Hover runs in both states, but it only x-rays when the radius is positive.
-            if (_xrayable.Radius <= 0)
+            if (_xrayable == null || _xrayable.Radius <= 0)
                 return;
 
             _xrayable.DoXray(new System.Windows.Point(e.X, e.Y));
