@@ -231,6 +231,7 @@ namespace Evvovik.Quatato.Visualization
     {
         private readonly SceneModelAnchoredText _anchoredText;
         private readonly SceneModelConfigFactory<Scene> _configFactory;
+        private InteractorGroup _interactorGroup;
         /// <summary>
         /// Builds the child models in the constructor, all from one config factory, so each child
         /// gets the next config in order.
@@ -271,8 +272,7 @@ namespace Evvovik.Quatato.Visualization
 
             _anchoredText = new SceneModelAnchoredText(_configFactory.GetNext(), this) { IsVisible = false };
 
-            // Subscribed but never removed in Dispose, so the scene keeps a reference to this
-            // model.
+            // Removed again in Dispose.
             Scene.Selection.SelectionChanged += SelectionControllerSelectionChanged;
             IsVisible = true;
         }
@@ -286,6 +286,9 @@ namespace Evvovik.Quatato.Visualization
             base.Dispose(disposing);
             if (!disposing)
                 return;
+            Measurement.ControlPointAddedEvent -= Measurement_ControlPointAddedEvent;
+            Measurement.ControlPointRemovedEvent -= Measurement_ControlPointRemovedEvent;
+            Scene.Selection.SelectionChanged -= SelectionControllerSelectionChanged;
             Line.Dispose();
             _anchoredText.Dispose();
 
@@ -302,6 +305,7 @@ namespace Evvovik.Quatato.Visualization
             // one unit with this model.
             var rendererGroup = new RendererGroupList<Scene3D>(RendererPriority,Scene);
             var interactorGroup = new InteractorGroup(new PriorityInfo(1), Scene);
+            _interactorGroup = interactorGroup;
 
             // Children are given their target groups before they are activated.
             _anchoredText.TargetRendererGroup = rendererGroup;
@@ -370,7 +374,7 @@ namespace Evvovik.Quatato.Visualization
         private void Measurement_ControlPointAddedEvent(object sender, ControlPointEventArgs e)
         {
             // The new point takes its render mode from the current setting. When active it joins
-            // only the renderer group, not the interactor group.
+            // the renderer group and the interactor group.
             var newPoint = new SceneModelPoint(_configFactory.GetNext(), Measurement[e.AddedIndex], p => true);
             newPoint.ControlRenderMode = ControlRenderMode;
             PointList.Add(newPoint);
@@ -378,15 +382,16 @@ namespace Evvovik.Quatato.Visualization
             if (IsActive)
             {
                 newPoint.TargetRendererGroup = (RendererGroupList)m_Renderers[0];
+                newPoint.TargetInteractorGroup = _interactorGroup;
                 newPoint.Activate();
             }          
         }
 
         private void Measurement_ControlPointRemovedEvent(object sender, System.EventArgs e)
         {
-            // Removal is ignored while fewer than two points remain. Otherwise the last point
+            // Removal is ignored when no point model remains. Otherwise the last point
             // model is dropped, whichever control point was removed.
-            if (Measurement.Count >= 2)
+            if (PointList.Count > 0)
             {
                 var removeIndex = PointList.Count - 1;
                 PointList[removeIndex].Deactivate();

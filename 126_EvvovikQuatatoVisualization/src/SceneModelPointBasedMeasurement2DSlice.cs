@@ -236,6 +236,9 @@ namespace Evvovik.Quatato.Visualization
                 return;
             }
 
+            Measurement.ControlPointAddedEvent -= MeasurementControlPointAddedEvent;
+            Measurement.ControlPointRemovedEvent -= MeasurementControlPointRemovedEvent;
+            Measurement.CreationFinishedEvent -= MeasurementCreationFinishedEvent;
             Scene.Selection.SelectionChanged -=  SelectionControllerSelectionChanged;
             Line.Dispose();
             _sceneModelAnchoredText.Dispose();
