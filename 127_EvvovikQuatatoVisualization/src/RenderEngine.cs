@@ -436,7 +436,11 @@ namespace Evvovik.Quatato.Visualization
         
         if (dispatcherOperation == null)
           dispatcherOperation = dispatcher.BeginInvoke(jobToDo);
-      } while (dispatcherOperation.Wait(TimeSpan.FromMilliseconds(5)) != DispatcherOperationStatus.Completed);
+      } while (dispatcherOperation.Wait(TimeSpan.FromMilliseconds(5)) != DispatcherOperationStatus.Completed &&
+               dispatcherOperation.Status != DispatcherOperationStatus.Aborted);
+
+      if (dispatcherOperation.Status == DispatcherOperationStatus.Aborted)
+        return default(T);
 
       return (T)dispatcherOperation.Result;
 
