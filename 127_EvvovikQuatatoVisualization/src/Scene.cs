@@ -713,6 +713,7 @@ namespace Evvovik.Quatato.Visualization
                     if (value is IInteractionDevice)
                     {
                         _Interaction.InteractionDevice = (IInteractionDevice)value;
+                        ((IInteractionDevice)value).InputEvent -= _Interaction.FilterAndQueueEvent;
                         ((IInteractionDevice)value).InputEvent += _Interaction.FilterAndQueueEvent;
                     }
                 }
@@ -811,7 +812,7 @@ namespace Evvovik.Quatato.Visualization
         public override string ToString()
         {
             return string.Format("Scene (Panning:{0}, Resolution:{1}, CanvasResolution:{2}, SceneRadius:{3}, ZoomFactor:{4}), CurrentCanvasDimension:{5}, RendertimeCanvasDimension:{6}, FrameBufferDimension:{7}",
-                Panning, Resolution, CanvasResolution, SceneExtent.Radius, ZoomFactor, RenderDevice != null ? RenderDevice.CurrentCanvasDimension : Size.Empty, RenderDevice != null ? RenderDevice.RendertimeCanvasDimension : Size.Empty, RenderDevice != null ? RenderDevice.FramebufferDimension : new Dimension(0, 0));
+                Panning, RenderDevice != null ? Resolution : double.NaN, CanvasResolution, SceneExtent.Radius, ZoomFactor, RenderDevice != null ? RenderDevice.CurrentCanvasDimension : Size.Empty, RenderDevice != null ? RenderDevice.RendertimeCanvasDimension : Size.Empty, RenderDevice != null ? RenderDevice.FramebufferDimension : new Dimension(0, 0));
         }
         #endregion Rendering, Input
 
