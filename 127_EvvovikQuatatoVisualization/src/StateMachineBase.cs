@@ -36,9 +36,10 @@ namespace Evvovik.Quatato.Visualization
             {
                 m_CurrentState = transition.NextState;
 
-                // The cast assumes every state reached here is an InteractionState; any other
-                // State type throws InvalidCastException.
-                Console.WriteLine("Transition to: " + ((InteractionState)(object)m_CurrentState).Description);
+                // InteractionState targets are logged by their description; any other
+                // State type is logged by its string form.
+                InteractionState interactionState = (object)m_CurrentState as InteractionState;
+                Console.WriteLine("Transition to: " + (interactionState != null ? interactionState.Description : Convert.ToString(m_CurrentState)));
             }
         }
     }
