@@ -1016,7 +1016,7 @@ namespace Evvovik.Api.AppServices.V5.Media
             }
 
             var imageProcessingHints = ((AcquisitionInfoS42)acquisitionInfoSource.RawAcquisitionInfo).ImageProcessingHints;
-            displayInfo.ImageProcessingHints = imageProcessingHints.ToAppServiceDto();
+            displayInfo.ImageProcessingHints = imageProcessingHints?.ToAppServiceDto();
 
             // This casts nullable values to double, so a null High, Low, Optimum or Value throws
             // InvalidOperationException.

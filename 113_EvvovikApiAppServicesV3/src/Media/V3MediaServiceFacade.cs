@@ -616,6 +616,8 @@ namespace Evvovik.Api.AppServices.V3.Media
                 throw this.LockedException();
             }
 
+            try
+            {
             rasterImageModel.Load();
             // Only the fields that are supplied change. A null Rotation or a null AnatomicRegions
             // keeps the stored value.
@@ -629,16 +631,20 @@ namespace Evvovik.Api.AppServices.V3.Media
             rasterImageModel.ClassicRegions = VelnoLin.Tools.Types.ClassicRegionCollection.Build(AnatomicRegionFilter.FilterAnatomicRegions(updateInfo.AnatomicRegions.AnatomicRegions));
             }
 
-            // The lease is disposed only after a successful save. A LockException during the save
-            // is reported as Locked.
+            // The lease is disposed when the update ends, whether it succeeded or not. A
+            // LockException during the save is reported as Locked.
             try
             {
                 rasterImageModel.RootNode.SaveTree();
-                lease.Dispose();
             }
             catch(LockException e)
             {
                 throw this.LockedException();
+            }
+            }
+            finally
+            {
+                lease.Dispose();
             }
         }
 
@@ -661,6 +667,8 @@ namespace Evvovik.Api.AppServices.V3.Media
             {
                 throw this.LockedException();
             }
+            try
+            {
             // The stride must match the width and the pixel format for the byte array given. No
             // palette is passed, so indexed formats are not covered here.
             var bitmap = BitmapSource.Create(
@@ -677,11 +685,15 @@ namespace Evvovik.Api.AppServices.V3.Media
             try
             {
                 scanModel.RootNode.SaveTree();
-                lease.Dispose();
             }
             catch (LockException e)
             {
                 throw this.LockedException();
+            }
+            }
+            finally
+            {
+                lease.Dispose();
             }
         }
 
@@ -703,16 +715,22 @@ namespace Evvovik.Api.AppServices.V3.Media
             {
                 throw this.LockedException();
             }
+            try
+            {
             scanModel.CreateOrRefreshPreviewImage();
 
             try
             {
                 scanModel.RootNode.SaveTree();
-                lease.Dispose();
             }
             catch (LockException e)
             {
                 throw this.LockedException();
+            }
+            }
+            finally
+            {
+                lease.Dispose();
             }
         }
 
@@ -914,11 +932,11 @@ namespace Evvovik.Api.AppServices.V3.Media
                     $"No non legacy acquisition info for media with GUID {mediaId} was found.");
             }
 
-            // The raw info is assumed to be AcquisitionInfoS42 and to carry hints. The null check
-            // above covers only a missing source.
+            // The raw info is assumed to be AcquisitionInfoS42. Missing hints leave the result's
+            // hints null.
             ImageProcessingHintsS42 imageProcessingHints = ((AcquisitionInfoS42) acquisitionInfoSource.RawAcquisitionInfo).ImageProcessingHints;
 
-            result.ImageProcessingHints = imageProcessingHints.ToAppServiceDto();
+            result.ImageProcessingHints = imageProcessingHints?.ToAppServiceDto();
 
             // The casts to double throw if any meter value is null, even when the meter info
             // itself is present.
