@@ -301,6 +301,15 @@ namespace VelnoLin.Tools.Virtualization
             // The slot is released even for stale results, so discarding never leaks a semaphore
             // slot.
             _pool.Release();
+            SendIfFresh(threadId, this.LoadPageCompleted, new object[] { pageIndex, result });
+        }
+
+        /// <summary>
+        /// Runs a worker's completion on the UI thread unless a refresh marked the worker stale. The
+        /// freshness is read there too, so it is serialised with ResetData.
+        /// </summary>
+        void SendIfFresh(int threadId, SendOrPostCallback completed, object result)
+        {
             _synchronizationContext.Send(state =>
             {
                 bool needUpadate;
@@ -310,8 +319,8 @@ namespace VelnoLin.Tools.Virtualization
                     _threadsFreshness.Remove(threadId);
                 }
                 if (needUpadate)
-                    this.LoadPageCompleted(state);
-            }, new object[] { pageIndex, result });
+                    completed(state);
+            }, result);
         }
 
         void LoadPageCompleted(object args)
@@ -367,17 +376,7 @@ namespace VelnoLin.Tools.Virtualization
             }
 
             _pool.Release();
-            _synchronizationContext.Send(state =>
-            {
-                bool needUpadate;
-                lock (_threadsFreshnessLock)
-                {
-                    needUpadate = _threadsFreshness[threadId];
-                    _threadsFreshness.Remove(threadId);
-                }
-                if (needUpadate)
-                    this.LoadCountCompleted(state);
-            }, result);
+            SendIfFresh(threadId, this.LoadCountCompleted, result);
         }
 
         void LoadCount()

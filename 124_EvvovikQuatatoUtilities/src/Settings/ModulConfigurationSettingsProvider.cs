@@ -323,12 +323,8 @@ namespace Evvovik.Quatato.Utilities.Settings {
         }
 
         private static Version ParseVersion(string name) {
-            try {
-                return new Version(name);
-            }
-            catch (Exception) {
-                return null;
-            }
+            Version version;
+            return Version.TryParse(name, out version) ? version : null;
         }
 
         protected string GetConfigDir(string configFilePath) {
