@@ -42,8 +42,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A command widget that works on text contexts only, and on none that is empty: its check reads its Context, as
-        /// 129's filter widgets (Relief, Sharpen, ...) read their frame's filters there (a frame Mono cannot make).
+        /// A command widget that works on text contexts only, and on none that is empty: its check reads its Context.
         /// </summary>
         private sealed class UpperCaseWidget : CommandWidgetModelBase<object>
         {

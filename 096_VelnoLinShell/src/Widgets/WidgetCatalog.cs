@@ -18,7 +18,7 @@ namespace VelnoLin.Shell.Widgets
         /// <summary>
         /// Returns a clone of each widget working on TContext whose categories the comparer
         /// accepts, in the order of registration. A clone is given the context and keeps it only if
-        /// it is ready for it (129's filter widgets read their Context in the check); else it stays
+        /// it is ready for it (a check may read its Context); else it stays
         /// without context.
         /// </summary>
         public IEnumerable<IWidgetModel<TContext>> Get<TContext>(TContext context, Func<IEnumerable<IRegistrationCategory>, bool> registrationCategoryComparer)
