@@ -21,7 +21,7 @@ namespace Evvovik.Business.Filters
 
         public override bool IsReadyForContext(IMediaFrameModel context)
         {
-            return base.IsReadyForContext(context) && Context.Filters != null;
+            return base.IsReadyForContext(context) && context.Filters != null;
         }
 
         /// <summary>
