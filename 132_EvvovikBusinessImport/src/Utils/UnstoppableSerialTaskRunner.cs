@@ -76,7 +76,20 @@ namespace Evvovik.Business.Import.Utils
 					{
 						// The finished callback runs on the WPF dispatcher thread. If this fails,
 						// the user is informed and the application shuts down with exit code 2.
-						Application.Current.Dispatcher.BeginInvoke(new Action(() => action.Value(t.Result)));
+						Application.Current.Dispatcher.BeginInvoke(new Action(() =>
+						{
+							try
+							{
+								action.Value(t.Result);
+							}
+							catch (Exception dispatchedEx)
+							{
+								_eventAggregator.GetEvent<ConfirmMessageEvent>().Publish(new ConfirmMessage(Resources.ImportObservedException, null));
+								_logger.Error(dispatchedEx.Message, dispatchedEx);
+								// we are exiting, there is nothing to recover from this.
+								Application.Current.Shutdown(2);
+							}
+						}));
 					}
 					catch (Exception ex)
 					{
