@@ -139,6 +139,14 @@ namespace Evvovik.Business.MediaDisplay
                         LightDeskWorkspaceView = null;
                     }
                 }
+                else if (!registrationCancelled)
+                {
+                    // Clears the flag so that a later call to Show is not blocked.
+                    lock (Lock)
+                    {
+                        IsLayoutTableViewInRegistration = false;
+                    }
+                }
 
                 // Nothing was registered yet, so there is nothing to undo and the exception is
                 // rethrown as is.
