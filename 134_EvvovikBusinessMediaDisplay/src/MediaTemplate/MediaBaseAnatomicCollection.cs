@@ -37,6 +37,11 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
                 _withoutAnatomicRegion.Add(item);
             }
 
+            if (item.MediaRoot.ClassicRegions == null)
+            {
+                return;
+            }
+
             // Needs ClassicRegions to be non-null here, even when empty.
             foreach (var region in item.MediaRoot.ClassicRegions)
             {
