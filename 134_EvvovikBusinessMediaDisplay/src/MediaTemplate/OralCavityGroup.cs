@@ -180,10 +180,12 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
 
         private void Add(IMediaFrameModel item)
         {
-            // An item with no regions goes to the unassigned list. For a null region collection,
-            // the foreach below depends on IsNullOrEmpty and the shape of ClassicRegions.
+            // An item with no regions goes to the unassigned list. A null region collection has
+            // nothing further to store.
             if (item.MediaRoot.ClassicRegions.IsNullOrEmpty() && !_withoutAnatomicRegion.Contains(item))
                 _withoutAnatomicRegion.Add(item);
+            if (item.MediaRoot.ClassicRegions == null)
+                return;
             foreach (var region in item.MediaRoot.ClassicRegions)
             {
                 List<IMediaFrameModel> list;
