@@ -67,8 +67,8 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
                 photos,
                 anatomicRegionGroups,
                 itemsDefaultLayout,
-                volumes,
-                exposures);
+                exposures,
+                volumes);
             _logger.Debug("Zone count: " + zonesCount);
 
             // With no zones, no frames are expected at all. Every frame lands in some bucket, and
@@ -258,7 +258,7 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
             _logger.Debug("Start to optimize space");
             // Frames already in the top row are removed from the bottom row so a frame belonging
             // to both rows is laid out only once, in the top row.
-            cavityBottom.RemoveAll(cavityTop.Contains);
+            cavityBottom.RemoveAll(frame => frame != null && cavityTop.Contains(frame));
             var emptyColumns = new List<int>();
             // Only columns that exist in both rows are checked, so trailing empty columns of the
             // longer row are kept.
@@ -359,8 +359,8 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
                 photos,
                 anatomicRegionGroups,
                 itemsDefaultLayout, 
-                volumes,
-                exposures);
+                exposures,
+                volumes);
             _logger.Debug("Zone count: " + postZoneCount);
 
             if (postZoneCount < 1)
