@@ -91,11 +91,6 @@ namespace Evvovik.Business.MediaManagement
         {
             base.OnViewActivated(obj);
 
-            // On a 64-bit operating system workspace changes neither clear nor refresh the gallery
-            // list.
-            if(Environment.Is64BitOperatingSystem)
-                return;
-
             // Entering media selection empties the gallery; entering examination requests an
             // immediate reload, which only happens if the list was marked dirty.
             if (_workflowManager.ActiveWorkflowStep is MediaSelectionWorkflowStep)

@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using Evvovik.Business.MediaManagement;
 using Evvovik.Presentation.MediaDisplay.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Tools;
+using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.Hierarchical;
@@ -135,6 +137,27 @@ namespace Fenterix.Tests
                 null, null, TiltHeadTests.StandIn<INotificationClient>(call => null), null,
                 TiltHeadTests.StandIn<ILayoutManager>(call => call.MethodName == "get_CurrentWorkspace" ? shown : null),
                 null, LoggerService.GetInstance(), new TimeoutRunnerFactory());
+
+        /// <summary>
+        /// Entering the examination reloads the gallery's list where media changed meanwhile (media insourced while no
+        /// patient is open, so the list stays marked changed), on a 64-bit system too.
+        /// </summary>
+        [Fact]
+        public void EnteringTheExaminationReloadsAChangedGallery()
+        {
+            var handlers = new List<Delegate>();
+            var examination = new ExaminationWorkflowStep(null, null);
+            var gallery = new MediaGalleryModel(TiltHeadTests.StandIn<IPatientManager>(call => null), null, null, new FenterixEventAggregator(),
+                null, null, TiltHeadTests.StandIn<INotificationClient>(call => { handlers.Add((Delegate)call.Args[0]); return null; }),
+                TiltHeadTests.StandIn<IWorkflowManager>(call => examination), null, null, LoggerService.GetInstance(), new TimeoutRunnerFactory());
+            var loads = new SemaphoreSlim(0);
+            gallery.MediaSummaryListChanged += () => loads.Release();
+
+            handlers[0].DynamicInvoke(new object[] { null });
+            Assert.True(loads.Wait(5000));
+            new FenterixEventAggregator().GetEvent<LayoutEvents.WorkspaceChangedEvent>().Publish(new LayoutableView(new DeskView(), ContextCategory.All));
+            Assert.True(loads.Wait(5000));
+        }
 
         [Fact]
         public void SummariesBecomeOneTreePerRootWithParentsBeforeChildren()
