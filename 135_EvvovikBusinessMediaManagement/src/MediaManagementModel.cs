@@ -72,9 +72,6 @@ namespace Evvovik.Business.MediaManagement
         {
             base.OnViewActivated(obj);
 
-            if (Environment.Is64BitOperatingSystem)
-                return;
-
             // An examination step empties the summary set, and a media selection step reloads the
             // items.
             if (_workflowManager.ActiveWorkflowStep is ExaminationWorkflowStep)
