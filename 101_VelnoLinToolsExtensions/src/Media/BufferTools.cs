@@ -19,11 +19,19 @@ namespace VelnoLin.Tools.Extensions.Media
         /// <param name="position">The position at which to marshal the structure from the provided byte buffer.</param>
         public static TStruct PtrToStructure<TStruct>(this byte[] buffer, int position)
         {
-            // The buffer must be pinned by the caller; otherwise the collector may move it and the
-            // address becomes invalid before the read.
-            var ptr = Marshal.UnsafeAddrOfPinnedArrayElement(buffer, position);
+            // The buffer is pinned for the read, so the collector cannot move it while its address
+            // is in use.
+            var handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            try
+            {
+                var ptr = Marshal.UnsafeAddrOfPinnedArrayElement(buffer, position);
 
-            return (TStruct)Marshal.PtrToStructure(ptr, typeof(TStruct));
+                return (TStruct)Marshal.PtrToStructure(ptr, typeof(TStruct));
+            }
+            finally
+            {
+                handle.Free();
+            }
         }
 
         /// <summary>

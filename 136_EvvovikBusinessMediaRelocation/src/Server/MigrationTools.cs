@@ -56,7 +56,15 @@ namespace Evvovik.Business.MediaRelocation.Server
             // The caller must ensure position plus the size of TStruct stays within the buffer,
             // since nothing here checks the bounds. With Pack = 1 and no padding, MacroHead spans
             // 7 + 2 + 2 + 15 + 2 = 28 bytes and MacroItem spans 2 + 32 + 4 + 4 = 42 bytes.
-            return (TStruct)Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(buffer, position), typeof(TStruct));
+            var handle = GCHandle.Alloc(buffer, GCHandleType.Pinned);
+            try
+            {
+                return (TStruct)Marshal.PtrToStructure(Marshal.UnsafeAddrOfPinnedArrayElement(buffer, position), typeof(TStruct));
+            }
+            finally
+            {
+                handle.Free();
+            }
         }
 
         /// <summary>
