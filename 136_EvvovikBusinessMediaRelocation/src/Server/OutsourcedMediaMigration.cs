@@ -240,7 +240,7 @@ namespace Evvovik.Business.MediaRelocation.Server {
             var path = GetDirectoryWithoutExtension(GetAbsoluteMediaFolderPath(scanDto));
 
             if (string.IsNullOrEmpty(path)) {
-                result.AppendWarning("EmendVolumeScanTreeGuids - Patient: {0} - Scan: id {1} filepath not found", scanDto.Key);
+                result.AppendWarning("EmendVolumeScanTreeGuids - Patient: {0} - Scan: id {1} filepath not found", scanDto.PatientKey, scanDto.Key);
                 return result;
             }
 
