@@ -50,6 +50,8 @@ namespace Evvovik.Business.MediaWorkspaceNavigation
                 return;
             }
 
+            try
+            {
             var session = _mediaSessionManager.CurrentMediaSession;
             var patient = _patientManager.CurrentPatientModel;
 
@@ -62,7 +64,6 @@ namespace Evvovik.Business.MediaWorkspaceNavigation
             {
                 _mediaSessionPersistenceGateway.SaveSessionAs(session, patient, session.Title, true);
                 CurrentSessionSaved();
-                locker.Exit();
                 // Makes WPF query CanExecute again, so command state follows the save.
                 CommandManager.InvalidateRequerySuggested();
                 return;
@@ -84,7 +85,12 @@ namespace Evvovik.Business.MediaWorkspaceNavigation
                 CurrentSessionSaved();
                 CommandManager.InvalidateRequerySuggested();
             }
-            locker.Exit();
+            }
+            finally
+            {
+                if (obtainedLock)
+                    locker.Exit();
+            }
         }
     }
 }
