@@ -405,6 +405,9 @@ namespace Evvovik.Business.Sidexis3GApp
 
         private void OnProgress( IProgressToken progress )
         {
+            if( progress == null )
+                return;
+
             lock( _progressMessages )
             {
                 _progressMessages.Add( new ProgressMessageData( progress, ProgressMessageType.ProgressChanged ) );
