@@ -86,10 +86,11 @@ namespace Evvovik.Business.SiteManagement
             set
             {
                 // The previous stream is closed even when the new one is rejected, in which case
-                // the field still refers to that closed stream.
+                // the field is left empty.
                 if (_transientLogo != null)
                 {
                     _transientLogo.Close();
+                    _transientLogo = null;
                 }
 
                 // Runs for null as well; LoadConfiguration assigns null, so the result of checking
