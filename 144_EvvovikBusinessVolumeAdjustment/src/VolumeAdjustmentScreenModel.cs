@@ -45,6 +45,7 @@ namespace Evvovik.Business.VolumeAdjustment
         private bool _toolbarLayoutableViewRegistred;
         private LayoutableView _restoreView;
         private IFenterixSubscriptionToken _onViewActivatedToken;
+        private IFenterixSubscriptionToken _onViewRegisteredToken;
         private IWorkflowManager _workflowManager;
         private ILockManager _lockManager;
         private LayoutableView _bottomDockView;
@@ -69,12 +70,11 @@ namespace Evvovik.Business.VolumeAdjustment
             _workflowManager = workflowManager;
             _restoreView = _layoutManager
                 .GetValueOrDefault(layout => layout.CurrentWorkspace, null);
-            // The token of this subscription is overwritten right below, so the Unsubscribe in
-            // ResetView receives the ViewRegisteredEvent token.
+            // Each subscription keeps its own token so that ResetView can unsubscribe both.
             _onViewActivatedToken = _eventAggregator
                 .GetEvent<LayoutEvents.WorkspaceChangedEvent>()
                 .Subscribe((obj)=> OnViewActivated(obj), FenterixThreadOption.UIThread);
-            _onViewActivatedToken = _eventAggregator
+            _onViewRegisteredToken = _eventAggregator
                 .GetEvent<LayoutEvents.ViewRegisteredEvent>()
                 .Subscribe((obj)=> OnViewActivated(obj), FenterixThreadOption.UIThread);
             PanoramaCurveEditorModel = new PanoramaCurveEditorModel(mediaFrameFactory,
@@ -209,6 +209,12 @@ namespace Evvovik.Business.VolumeAdjustment
             // Leaving by switching workspace must not restore the previous view over the new one.
             _restoreView = null;
             ResetView();
+            if (_processingToken != null)
+            {
+                _processingToken.OnCancellation();
+            }
+
+            _processingToken = null;
         }
 
         /// <summary>
@@ -234,8 +240,12 @@ namespace Evvovik.Business.VolumeAdjustment
             _eventAggregator
                 .GetEvent<LayoutEvents.WorkspaceChangedEvent>()
                 .Unsubscribe(_onViewActivatedToken as FenterixSubscriptionToken);
+            _eventAggregator
+                .GetEvent<LayoutEvents.ViewRegisteredEvent>()
+                .Unsubscribe(_onViewRegisteredToken as FenterixSubscriptionToken);
 
             _onViewActivatedToken = null;
+            _onViewRegisteredToken = null;
             if (_restoreView != null)
             //sometimes we want to put back a the corresponding view 
             {
