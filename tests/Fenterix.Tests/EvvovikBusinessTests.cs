@@ -13,6 +13,7 @@ using Evvovik.Sidexis.SlidaCore.TokenProducers;
 using Evvovik.Sidexis.SlidaCore.Tokens;
 using Evvovik.Sidexis.SlidaCore.TokenValidation;
 using Evvovik.Business.MediaRelocation.Server;
+using Evvovik.DirectoryMonitoring.InteractiveFileImport.Utils;
 using Evvovik.Business.Sidexis3GApp.WorkspaceNavigation;
 using Evvovik.Presentation.Sidexis3GApp.WorkspaceNavigation;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
@@ -36,6 +37,7 @@ using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Data.PatientManagement;
 using VelnoLin.Data.PatientManagement.Contracts;
 using VelnoLin.Tools.Extensions.Container;
+using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Logging.Contracts;
 using Xunit;
 
@@ -92,6 +94,26 @@ namespace Fenterix.Tests
             }
             Assert.Throws<FenterixReadException>(() => service.Migrate(Guid.NewGuid()));
             Assert.Throws<FenterixInvalidArgumentException>(() => service.Migrate(Guid.Empty));
+        }
+
+        /// <summary>
+        /// The interactive import's gather runner: files added after a cancel, while the cancelled gather still runs, are
+        /// gathered with a token that is not cancelled.
+        /// </summary>
+        [Fact]
+        public void FilesAddedAfterACancelAreGatheredWithALiveToken()
+        {
+            var runner = new CancelableSignallingTaskRunner(new FenterixEventAggregator(), LoggerService.GetInstance());
+            var release = new ManualResetEventSlim();
+            var gathered = new ManualResetEventSlim();
+            var cancelled = true;
+            runner.AddAndExecute(_ => { release.Wait(); return null; });
+            runner.CancelAll();
+            runner.AddAndExecute(token => { cancelled = ((CancellationToken)token).IsCancellationRequested; gathered.Set(); return null; });
+            release.Set();
+
+            Assert.True(gathered.Wait(5000));
+            Assert.False(cancelled);
         }
 
         /// <summary>

@@ -41,8 +41,8 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport.Utils
             {
                 if (_runningTask == null)
                 {
-                    // A new token source is made only when starting from idle, so queued tasks
-                    // share the current source and one Cancel reaches all of them.
+                    // A new token source is made when starting from idle or after a cancel, so queued
+                    // tasks share the current source and one Cancel reaches all of them.
                     _cancellationTokenSource = new CancellationTokenSource();
                     _runningTask = BuildTask(function);
                     _eventAggregator.GetEvent<TaskRunnerStateChanged>().Publish(true);
@@ -51,6 +51,8 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport.Utils
                 }
                 else
                 {
+                    if (_cancellationTokenSource.IsCancellationRequested)
+                        _cancellationTokenSource = new CancellationTokenSource();
                     _delayedTasks.Add(BuildTask(function));
                 }
             }
