@@ -196,12 +196,12 @@ namespace Evvovik.Exposure.Client
 				_staticLock.EnterWriteLock();
 				try
 				{
-					if (_showSensorGuidance)
+					if (value == _showSensorGuidance)
 					{
 						return;
 					}
 
-					_showSensorGuidance = true;
+					_showSensorGuidance = value;
 					if (_configContent != null)
 					{
 						_configContent.IsModified = true;
@@ -384,7 +384,7 @@ namespace Evvovik.Exposure.Client
 						? MaximumExposureCountdownInSeconds
 						: templateConfig.ExposureCountdownInSeconds;
 				_lastValidExposureCountdownInSeconds = _exposureCountdownInSeconds.Value;
-				_showSensorGuidance = DEFAULT_SHOW_SENSOR_GUIDANCE;
+				_showSensorGuidance = templateConfig.ShowGuidanceImage;
 				_sensorHolderSystem = templateConfig.SensorHolderSystem;
 			}
 			catch
