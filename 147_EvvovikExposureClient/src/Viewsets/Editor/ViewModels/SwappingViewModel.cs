@@ -190,12 +190,17 @@ namespace Evvovik.Exposure.Client.Viewsets.Editor.ViewModels
                         null, null);
                 });
 
-                // Continuations run whether or not the save task faulted, so the dialog always
-                // closes and input is always unlocked; an exception from the save is not observed
-                // here.
+                // Continuations run whether or not the save task faulted, so input is always
+                // unlocked; an exception from the save is logged and the dialog stays open.
                 saveTask
                     .ContinueWith(task =>
                     {
+                        if (task.IsFaulted)
+                        {
+                            _logger?.Error("An exception occurred while saving the made changes. See exception for details.", task.Exception);
+                            return;
+                        }
+
                         _closeDialog.Invoke(Disposable);
                     })
                     .ContinueWith(task =>
