@@ -27,6 +27,13 @@ namespace Evvovik.Exposure.Client.__General
             textBox.LostKeyboardFocus += HandleShowing;
             textBox.GotKeyboardFocus += HandleHiding;
             textBox.IsVisibleChanged += HandleIsVisibleChanged;
+            textBox.TextChanged += HandleTextChanged;
+        }
+
+        private static void HandleTextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (sender is TextBox textBox && !textBox.IsKeyboardFocusWithin)
+                PerformGhostTextHandling(textBox, true);
         }
 
         private static void HideGhostText(UIElement textBox)
@@ -48,6 +55,7 @@ namespace Evvovik.Exposure.Client.__General
         }
         private static void ShowGhostText(TextBox textBox)
         {
+            HideGhostText(textBox);
             var layer = AdornerLayer.GetAdornerLayer(textBox);
             // No adorner layer exists before the box is in a tree under an AdornerDecorator, so
             // the hint is then silently skipped.
