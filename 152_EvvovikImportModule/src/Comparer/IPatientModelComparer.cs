@@ -15,9 +15,10 @@ namespace Evvovik.ImportModule.Comparer
       Assert.AssertNotNull(x);
       Assert.AssertNotNull(y);
 
-      // Equality compares hash codes of the joined strings, so two different patients whose
-      // strings collide also count as equal.
-      return GetHashCode(x) == GetHashCode(y);
+      // Equality compares first name, last name and birth date (day only) directly.
+      return x.FirstName == y.FirstName
+        && x.LastName == y.LastName
+        && x.BirthDate.GetValueOrDefault().Date == y.BirthDate.GetValueOrDefault().Date;
     }
 
     public int GetHashCode(IPatientModel obj)
