@@ -15,8 +15,9 @@ namespace Evvovik.ImportModule.Comparer
       Assert.AssertNotNull(x);
       Assert.AssertNotNull(y);
 
-      // Equality rests on the string hash, so hash collisions are taken as matches.
-      return GetHashCode(x) == GetHashCode(y);
+      // Equality compares the same key string that the hash is built from.
+      return (x.FirstName + "|" + x.LastName + "|" + x.BirthDate.GetValueOrDefault().Date)
+        == (y.FirstName + "|" + y.LastName + "|" + y.BirthDate.GetValueOrDefault().Date);
     }
 
     public int GetHashCode(PatientImportInfo obj)
