@@ -65,7 +65,7 @@ namespace Evvovik.ImportModule.InternalWorkflow
             _mediaItemsObservers = new List<IObserver<IEnumerable<IMediaImportItem>>>();
 
             // The third-party importer is optional, so the field stays null when no implementation
-            // is registered. OpenFolderAsVolume dereferences it without checking.
+            // is registered. OpenFolderAsVolume restores the previous workflow when gathering fails.
             if (container.IsTypeRegistered<IThirdPartyImporter>())
                 _thirdPartyImporter = container.Resolve<IThirdPartyImporter>();
 
@@ -221,16 +221,24 @@ namespace Evvovik.ImportModule.InternalWorkflow
             // Input stays locked until the volume has been gathered. The lock is released on the
             // worker thread before continuing.
             var screenLock = _userInputController.LockWithProgress();
-            // If GatherThirdPartyVolume throws, screenLock is never disposed and the workflow
-            // stays disabled.
+            // If gathering fails, screenLock is disposed and the previous workflow is restored.
             ThreadPool.QueueUserWorkItem(_ =>
             {
-                foreach (var mediaInfo in _thirdPartyImporter.GatherThirdPartyVolume(selectedItems.ToArray()))
+                try
                 {
-                    // Each gathered media info becomes a self-contained item.
-                    var mediaImportItem = new MediaImportItemSlim(mediaInfo) {IsSelfContained = true};
+                    foreach (var mediaInfo in _thirdPartyImporter.GatherThirdPartyVolume(selectedItems.ToArray()))
+                    {
+                        // Each gathered media info becomes a self-contained item.
+                        var mediaImportItem = new MediaImportItemSlim(mediaInfo) {IsSelfContained = true};
 
-                    _mediaImportItems.Add(mediaImportItem);
+                        _mediaImportItems.Add(mediaImportItem);
+                    }
+                }
+                catch (Exception)
+                {
+                    screenLock.Dispose();
+                    RestorePreviousWorkflow();
+                    return;
                 }
 
                 screenLock.Dispose();
@@ -346,8 +354,13 @@ namespace Evvovik.ImportModule.InternalWorkflow
 
             retrieveTask.ContinueWith(result =>
             {
-                // If evaluation faulted, Result throws inside the continuation, so the error is
-                // never surfaced and the workflow stays disabled.
+                // If evaluation faulted, the workflow is enabled again and nothing is loaded.
+                if (result.Exception != null)
+                {
+                    _workflowManager.EnableWorkflow();
+                    return;
+                }
+
                 _mediaImportItems = retrieveTask.Result.ToList();
 
                 ProceedAfterMediaItemsLoaded();
