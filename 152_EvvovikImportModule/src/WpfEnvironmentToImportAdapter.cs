@@ -94,6 +94,16 @@ namespace Evvovik.ImportModule
          else if (Clipboard.ContainsFileDropList())
          {
             List<string> fileNames = GetFileDropListTyped().ToList();
+            FileSelectionValidationResult validationResult = _fileSelectionValidator.Validate(fileNames);
+            if (!validationResult.IsValidFileSelection)
+            {
+               _confirmMessageController.Show(
+                  new ConfirmMessage(
+                     new[] { FileImportHelper.BuildMessageFromFileSelectionValidationResult(validationResult) },
+                     Resources.Properties.Resources.InvalidSelection));
+               return;
+            }
+
             // Counts directories before flattening, since after flattening only files remain and
             // the folder origin is lost.
             int containsDirectory = fileNames?.Count(x => x.IsAccessibleDirectory()) ?? 0;
@@ -132,8 +142,8 @@ namespace Evvovik.ImportModule
       }
 
       /// <summary>
-      /// Also called by WPF to refresh the paste command state, so an invalid file list shows its
-      /// message during that query, not only when pasting.
+      /// Also called by WPF to refresh the paste command state, so file lists are validated and an
+      /// invalid one reported only when pasting.
       /// </summary>
       private static bool CanAddFromClipboard(ImportController controller)
       {
@@ -149,18 +159,7 @@ namespace Evvovik.ImportModule
 
          if (Clipboard.ContainsFileDropList())
          {
-            List<string> fileNames = GetFileDropListTyped().ToList();
-
-            FileSelectionValidationResult validationResult = _fileSelectionValidator.Validate(fileNames);
-            if (validationResult.IsValidFileSelection)
-            {
-               return true;
-            }
-
-            _confirmMessageController.Show(
-               new ConfirmMessage(
-                  new[] { FileImportHelper.BuildMessageFromFileSelectionValidationResult(validationResult) },
-                  Resources.Properties.Resources.InvalidSelection));
+            return true;
          }
 
          return false;
@@ -204,9 +203,8 @@ namespace Evvovik.ImportModule
          {
             _importWarningViewModel.Message =
                FileImportHelper.BuildMessageFromFileSelectionValidationResult(validationResult);
-            // Assumes the adorner exists, so this depends on ContentRendered having already found
-            // LayoutRoot.
-            _importWarningAdorner.InvalidateVisual();
+            // The adorner exists only once ContentRendered has found LayoutRoot.
+            _importWarningAdorner?.InvalidateVisual();
             e.Effects = DragDropEffects.None;
          }
          else
