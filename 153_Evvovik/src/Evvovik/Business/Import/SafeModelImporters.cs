@@ -187,6 +187,8 @@ namespace Evvovik.Business.Import
                 if (!string.IsNullOrEmpty(extensionMediaInfo.OriginalPreviewFilePath))
                 {
                     createdDto.PreviewFilePath = GetFixedMediaPath(createdDto, extensionMediaInfo.OriginalPreviewFilePath);
+                    if (string.Equals(createdDto.PreviewFilePath, createdDto.FilePath, StringComparison.OrdinalIgnoreCase))
+                        createdDto.PreviewFilePath = _chunkService.GetVirtualPath(createdDto) + ".preview" + Path.GetExtension(extensionMediaInfo.OriginalPreviewFilePath);
                     _chunkService.Save(createdDto.PreviewFilePath, extensionMediaInfo.PreviewFileContent);
                 }
                 _mediaBaseDataService.Save(createdDto);
