@@ -38,7 +38,7 @@ namespace Evvovik.MediaImExport.FileExport
 		/// </summary>
 		/// <param name="pixelData">The pixel data.</param>
 		/// <param name="rasterImageHeader">The bitmap header.</param>
-		/// <param name="formatKey">The file format (use one of the guids in GetSupportedFileFormats).</param>
+		/// <param name="formatKey">The file format (use one of the extensions in GetSupportedFileFormats).</param>
 		/// <param name="mediaBaseModel">Not used for bitmap images.</param>
 		/// <param name="anonymize">if set to <c>true</c> the patient data must be anonymized (e.g. birthdate).</param>
 		/// <returns>A stream containing the exported data.</returns>
