@@ -106,15 +106,14 @@ namespace Evvovik.MediaImExport.FileImport
 
             foreach (var element in vXml.Root.Elements("COMPOSITE"))
             {
-                // Unlike the scan parser, this reads the name attribute with no null check, so a
-                // COMPOSITE without a name throws.
-                var vName = element.Attribute("name").Value;
+                // Like the scan parser, a COMPOSITE without a name is skipped.
+                var vName = (string)element.Attribute("name");
 
                 if (!vName.IsNullOrEmpty() && (vName.Equals("Volume_000")))
                 {
                     foreach (var compositeElement in element.XPathSelectElements("COMPOSITES/COMPOSITE"))
                     {
-                        vName = compositeElement.Attribute("name").Value;
+                        vName = (string)compositeElement.Attribute("name");
                         if (!vName.IsNullOrEmpty())
                         {
                             var volumeComposite = new LegacyMetadataComposite
@@ -128,7 +127,7 @@ namespace Evvovik.MediaImExport.FileImport
 
                     foreach (var element1 in element.XPathSelectElements("COMPONENTS/COMPONENT"))
                     {
-                        vName = element1.Attribute("name").Value;
+                        vName = (string)element1.Attribute("name");
                         // Only components named Volume contribute properties. Their properties go
                         // to CnProps, not to a component list.
                         if (vName.IsNullOrEmpty() || (!vName.Equals("Volume")))

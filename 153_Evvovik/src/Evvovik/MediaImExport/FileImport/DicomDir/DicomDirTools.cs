@@ -273,9 +273,8 @@ namespace Evvovik.MediaImExport.FileImport.DicomDir
             }
 
             // Main volume means a component named "volume" (any case) whose grandparent is named
-            // exactly "Volume_000". A missing name attribute on either element throws
-            // NullReferenceException.
-            if (volumeElement.Attribute("name").Value.CompareTo("Volume_000") == 0 && componentElementCandidate.Attribute("name").Value.ToLower().CompareTo("volume") == 0)
+            // exactly "Volume_000". A missing name attribute on either element means no main volume.
+            if (((string)volumeElement.Attribute("name"))?.CompareTo("Volume_000") == 0 && ((string)componentElementCandidate.Attribute("name"))?.ToLower().CompareTo("volume") == 0)
             {
                 return true;
             }
