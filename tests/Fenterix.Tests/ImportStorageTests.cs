@@ -1,10 +1,13 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using System.Threading.Tasks;
+using System.Xml.Linq;
 using Evvovik.Business.Import;
 using Evvovik.Business.Import.Contracts;
+using Evvovik.MediaImExport.FileImport;
 using Evvovik.MediaStorage;
 using Evvovik.MediaStorage.MediaService;
 using Evvovik.MediaStorage.RawInfo;
@@ -32,6 +35,7 @@ using VelnoLin.Tools.Extensions.Events;
 using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.MediaFileIO;
+using VelnoLin.Tools.MediaFileIO.Tiff;
 using Xunit;
 
 namespace Fenterix.Tests
@@ -113,6 +117,24 @@ namespace Fenterix.Tests
             Assert.Equal(created.Guid, factories.GetOrCreatePatient(info).Guid);
             Assert.Equal(created.Guid, layer.PatientManager.TryFindPatientForImport(info, out var isAmbiguous)?.Guid);
             Assert.False(isAmbiguous);
+        }
+
+        /// <summary>
+        /// A TIFF's patient from its device plugin data, whose birth date names a day that its month lacks: the patient is
+        /// read without that date, instead of the gathering of the file throwing.
+        /// </summary>
+        [Fact]
+        public void ATiffPatientsBirthDateOnADayItsMonthLacksIsLeftOut()
+        {
+            var pluginData = new XElement("DEVICEPLUGIN", new XElement("IMAGEDESCRIPTION",
+                new XElement("PATIENT", new XAttribute("lastname", "Doe"), new XAttribute("birthdate", "2001-02-30"))));
+            var privateTag = new XElement("EXTENSION", new XElement("DEVICEPLUGINDATA", new XAttribute("data", pluginData.ToString())));
+
+            var info = TiffDataHelpers.GetPatientInfo(new List<FreeImageTiffTag>
+                { new FreeImageTiffTag(0, "EvvovikPrivateTag", FreeImageTiffTag.FI_TagType.FreeImage_ASCII, privateTag.ToString()) });
+
+            Assert.Equal("Doe", info?.LastName);
+            Assert.Null(info?.BirthDate);
         }
 
         private static IMediaImportItem Item(string importHash, IPatientModel patient)

@@ -144,7 +144,7 @@ namespace Evvovik.MediaImExport.FileImport
 
         /// <summary>
         /// Accepts only "yyyy-MM-dd" with exactly 4-2-2 digits, for example "1985-03-07"; a year
-        /// must lie strictly between 1900 and the current year.
+        /// must lie after 1900 and no later than the current year.
         /// </summary>
         private static DateTime? TryBuildDateTime(string? serializedDate)
         {
@@ -159,9 +159,8 @@ namespace Evvovik.MediaImExport.FileImport
                 if (int.TryParse(dateParts[0], NumberStyles.Integer, CultureInfo.InvariantCulture, out int year) && int.TryParse(dateParts[1], NumberStyles.Integer, CultureInfo.InvariantCulture, out int month) &&
                     int.TryParse(dateParts[2], NumberStyles.Integer, CultureInfo.InvariantCulture, out int day))
                 {
-                    // The day is checked only against 1..31, so "2001-02-30" passes here and the
-                    // DateTime constructor throws ArgumentOutOfRangeException.
-                    if (year > 1900 && year < DateTime.Now.Year && month > 0 && month <= 12 && day > 0 && day <= 31)
+                    // The day is checked against the length of its month, so "2001-02-30" yields null.
+                    if (year > 1900 && year <= DateTime.Now.Year && month > 0 && month <= 12 && day > 0 && day <= DateTime.DaysInMonth(year, month))
                     {
                         return new DateTime(year, month, day);
                     }
