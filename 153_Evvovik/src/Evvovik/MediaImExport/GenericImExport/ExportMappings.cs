@@ -86,15 +86,15 @@ namespace Evvovik.MediaImExport.GenericImExport
         }
 
         /// <summary>
-        /// AssociatedMediaBaseModel and ResponsibleDoctor are dereferenced here, so a finding
-        /// without either throws NullReferenceException.
+        /// AssociatedMediaBaseModel is dereferenced here, so a finding without it throws
+        /// NullReferenceException; a finding without ResponsibleDoctor exports an empty doctor Guid.
         /// </summary>
         internal static FindingImExport ToGenx(IFindingModel findingModel)
         {
             return new FindingImExport
             {
                 AssociatedMedia = findingModel.AssociatedMediaBaseModel.Guid,
-                ResponsibleDoctor = findingModel.ResponsibleDoctor.Guid,
+                ResponsibleDoctor = findingModel.ResponsibleDoctor?.Guid ?? default,
                 CreationTimeStamp = findingModel.CreationTimeStamp,
                 AnatomicRegions = findingModel.ClassicRegions.Serialize(),
                 Description = findingModel.Description,
