@@ -209,6 +209,11 @@ namespace Fenterix.Tests
         /// </summary>
         public string DataServices { get; }
 
+        /// <summary>
+        /// The media share that the program's MediaShare.config names, in its folder.
+        /// </summary>
+        public string MediaShareFolder => Path.Combine(_folder, "MediaShare");
+
         public void Dispose()
         {
             if (!_program.HasExited)
@@ -338,7 +343,7 @@ namespace Fenterix.Tests
         [Fact]
         public void AnXGVolumeStreamsFromTheHostedMediaLoaderService()
         {
-            var folder = Path.Combine(Path.GetTempPath(), "ServerProgramTests-" + Guid.NewGuid().ToString("N"));
+            var folder = Path.Combine(_server.MediaShareFolder, "xgvolume-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(folder);
             try
             {

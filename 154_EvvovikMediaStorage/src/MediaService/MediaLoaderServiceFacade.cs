@@ -52,6 +52,8 @@ namespace Evvovik.MediaStorage.MediaService
        
         public Stream LoadXGVolume(string volumePath, bool compress)
         {
+            if (!IsInsideFolder(_mediaShare.UncPath, volumePath))
+                throw new ArgumentException("The path does not refer to a file inside the media share.", "volumePath");
             var sliceFiles = ServerSideXGVolumeProcessing.ParseDescXml(volumePath);
             var isCompressed = ServerSideXGVolumeProcessing.IsCompressed(sliceFiles.First());
 
@@ -66,6 +68,8 @@ namespace Evvovik.MediaStorage.MediaService
 
         public string GetXGFbpParamsXml(string volumePath)
         {
+            if (!IsInsideFolder(_mediaShare.UncPath, volumePath))
+                throw new ArgumentException("The path does not refer to a file inside the media share.", "volumePath");
             return ServerSideXGVolumeProcessing.GetFbpParamsXml(volumePath);
         }
     }
