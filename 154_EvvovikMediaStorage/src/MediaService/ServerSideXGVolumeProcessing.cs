@@ -28,7 +28,7 @@ namespace Evvovik.MediaStorage.MediaService
         public static string GetFbpParamsXml(string volumePath)
         {
             var doc = XDocument.Load(Path.Combine(volumePath, "Properties.xml"));
-            var headerQuery = doc.XPathSelectElement("/PROPERTY_INFORMATION/PROPERTIES/PROPERTY[@name='NGDataDescription']") ?? new XElement(string.Empty);
+            var headerQuery = doc.XPathSelectElement("/PROPERTY_INFORMATION/PROPERTIES/PROPERTY[@name='NGDataDescription']") ?? new XElement("PROPERTY");
             return (string)headerQuery.Attribute("value");
         }
 
