@@ -106,9 +106,8 @@ namespace Evvovik.MediaStorage.MediaService
                                             .Where(item => item.Attribute("DBRefID") != null);
                     if (elements.Any())
                     {
-                        // Uses the first attribute of the element, which is not necessarily
-                        // DBRefID, so attribute order in the stored XML matters.
-                        string compositeValue = elements.First().Attributes().First().Value;
+                        // Uses the DBRefID attribute of the element, whatever its position.
+                        string compositeValue = elements.First().Attribute("DBRefID").Value;
                         if (!compositeValue.IsNullOrEmpty() && compositeValue != "0")
                         {
                             // zero-pad (if needed)
