@@ -116,7 +116,7 @@ namespace Evvovik.MediaStorage
             // between them. Any other shape, such as a time without seconds, yields null instead
             // of throwing.
             if (!DateTime.TryParseExact(takedate + " " + taketime, "yyyy-MM-dd HH:mm:ss",
-                NumberFormatInfo.InvariantInfo, DateTimeStyles.None, out aqDateTime))
+                CultureInfo.InvariantCulture, DateTimeStyles.None, out aqDateTime))
             {
                 return null;
             }

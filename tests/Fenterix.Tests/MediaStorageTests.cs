@@ -50,6 +50,25 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// A device plug-in's take date and time are read in the Gregorian calendar also where the machine's culture uses another.
+        /// </summary>
+        [Fact]
+        public void ADevicePluginsTakeDateIsReadInTheGregorianCalendar()
+        {
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("th-TH");
+            try
+            {
+                var data = new NgDevicePluginData("<DEVICEPLUGIN><IMAGEDESCRIPTION><IMAGE takedate=\"2020-05-17\" taketime=\"10:30:00\"/></IMAGEDESCRIPTION></DEVICEPLUGIN>");
+                Assert.Equal(new DateTime(2020, 5, 17, 10, 30, 0), data.ParseAcquisitionDateTime());
+            }
+            finally
+            {
+                System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+            }
+        }
+
+        /// <summary>
         /// A stored TIFF that FreeImage reads only with an error, such as one with old-style JPEG compression, is read
         /// again through LibTiff (CommonLoadSaveTools.GetFixedBitmap, 103's FixJpegCompression): its colours keep their
         /// places in FreeImage's blue, green, red order. An orange pixel of an RGB TIFF.

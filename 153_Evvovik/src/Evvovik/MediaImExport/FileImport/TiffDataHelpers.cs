@@ -80,7 +80,7 @@ namespace Evvovik.MediaImExport.FileImport
 
                     // A parsed year of 1880 is treated as "no birth date" and skipped, so the
                     // plugin data can still supply one.
-                    if (DateTime.TryParseExact(splits[2], "yyyy:MM:dd", NumberFormatInfo.InvariantInfo, DateTimeStyles.None, out var birthdateParsed) && birthdateParsed.Year != 1880)
+                    if (DateTime.TryParseExact(splits[2], "yyyy:MM:dd", CultureInfo.InvariantCulture, DateTimeStyles.None, out var birthdateParsed) && birthdateParsed.Year != 1880)
                     {
                         birthdate = birthdateParsed;
                     }
@@ -107,7 +107,7 @@ namespace Evvovik.MediaImExport.FileImport
         public static DateTime? GetCreationDateFromTag(List<FreeImageTiffTag> tiffTags)
         {
             var value = FreeImageReader.GetTiffTagAsString(tiffTags, "DateTime");
-            if (value != null && DateTime.TryParseExact(value, "yyyy:MM:dd HH:mm:ss", NumberFormatInfo.InvariantInfo, DateTimeStyles.None, out var dateTime))
+            if (value != null && DateTime.TryParseExact(value, "yyyy:MM:dd HH:mm:ss", CultureInfo.InvariantCulture, DateTimeStyles.None, out var dateTime))
             {
                 return dateTime;
             }
