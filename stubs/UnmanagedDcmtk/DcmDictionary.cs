@@ -24,7 +24,7 @@ namespace UnmanagedDcmtk
 00041511 UI ReferencedSOPInstanceUIDInFile|00080005 CS SpecificCharacterSet|00080008 CS ImageType|00080016 UI SOPClassUID
 00080018 UI SOPInstanceUID|00080020 DA StudyDate|00080021 DA SeriesDate|00080022 DA AcquisitionDate|00080023 DA ContentDate
 0008002A DT AcquisitionDateTime|00080030 TM StudyTime|00080032 TM AcquisitionTime|00080033 TM ContentTime
-00080050 SH AccessionNumber|00080060 CS Modality|00080070 LO Manufacturer|00080080 LO InstitutionName
+00080050 SH AccessionNumber|00080060 CS Modality|00080068 CS PresentationIntentType|00080070 LO Manufacturer|00080080 LO InstitutionName
 00080090 PN ReferringPhysicianName|00080100 SH CodeValue|00080102 SH CodingSchemeDesignator|00080104 LO CodeMeaning
 00081030 LO StudyDescription|0008103E LO SeriesDescription|00081010 SH StationName|00081090 LO ManufacturerModelName
 00081115 SQ ReferencedSeriesSequence|00082111 ST DerivationDescription|00082218 SQ AnatomicRegionSequence

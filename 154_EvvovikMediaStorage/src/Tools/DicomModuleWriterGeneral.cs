@@ -103,7 +103,7 @@ namespace Evvovik.MediaStorage.Tools
                 // images and non-raster models leave the tag unset.
                 if (rasterImageModel != null && rasterImageModel
                         .GetDefaultSourceInstance().RasterImage.Header.Format != PixelFormats.Bgr24)
-                    dicomWriter.SetStringValue(0x08, 0x0104, "FOR PRESENTATION"); //converted to grayScale
+                    dicomWriter.SetStringValue(0x08, 0x0068, "FOR PRESENTATION"); //converted to grayScale
             }
             dicomWriter.DicomMediaInfo.AcquisitionDateTime = model.CreationTimeStamp;
 
