@@ -205,7 +205,7 @@ namespace Evvovik.MediaStorage.Tools
                 CreateDicomTag("CodeMeaning", anatomicRegionCodeMeaning),
             };
 
-            dicomWriter.SetDcmSequence(0x0008, 0x2228, 0, keyValues.ToArray());
+            dicomWriter.SetDcmSequence(0x0008, 0x2218, 0, keyValues.ToArray());
         }
 
         /// <summary>
@@ -488,7 +488,7 @@ namespace Evvovik.MediaStorage.Tools
                 CreateDicomTag("CodeMeaning", primaryAnatomicRegionCodeMeaning),
             };
 
-            dicomWriter.SetDcmSequence(0x0008, 0x2240, 0, keyValues.ToArray());
+            dicomWriter.SetDcmSequence(0x0008, 0x2228, 0, keyValues.ToArray());
         }
 
         private static DicomTag CreateDicomTag(string key, string value)
