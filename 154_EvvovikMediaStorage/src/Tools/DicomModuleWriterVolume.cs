@@ -37,7 +37,7 @@ namespace Evvovik.MediaStorage.Tools
         public static void CreateStandardDicomModules(this DicomWriter dicomWriter, IVolumeModel volumeModel, Dictionary<string, string> dicomTags = null)
         {
             // The functional groups are written before the image pixel tags. Rows and columns here
-            // come from the X and Y voxel counts, cast to ushort.
+            // come from the Y and X voxel counts, cast to ushort.
             dicomWriter.CreateGeneralDicomModules(volumeModel);
             dicomWriter.SetSharedFunctionalGroup(volumeModel, dicomTags);
             dicomWriter.SetPerFrameFunctionalGroup(volumeModel);
@@ -46,8 +46,8 @@ namespace Evvovik.MediaStorage.Tools
             dicomWriter.DicomImaging.PixelRepresentation = 0; // unsigned pixel representation
             dicomWriter.DicomImaging.SamplesPerPixel = 1;
             dicomWriter.DicomImaging.PhotometricInterpretation = "MONOCHROME2"; // black = min, white = max
-            dicomWriter.DicomImaging.Rows = (ushort)volumeModel.VoxelCountX;
-            dicomWriter.DicomImaging.Columns = (ushort)volumeModel.VoxelCountY;
+            dicomWriter.DicomImaging.Rows = (ushort)volumeModel.VoxelCountY;
+            dicomWriter.DicomImaging.Columns = (ushort)volumeModel.VoxelCountX;
             dicomWriter.DicomImaging.NumberOfFrames = (ushort)volumeModel.VoxelCountZ;
             dicomWriter.DicomImaging.BitsAllocated = (ushort)volumeModel.BitsPerVoxel;
             dicomWriter.DicomImaging.BitsStored = (ushort)volumeModel.DataBitsPerVoxel;
