@@ -294,7 +294,7 @@ public class DiagnosisViewModel : ViewModelBase, IDiagnosisViewModel
     private bool CanDeleteFinding(FindingViewModel wrapper)
     {
         // Only saved findings owned by the currently chosen doctor may be deleted.
-        return wrapper != null && !wrapper.Finding.IsTransient && wrapper.Finding.ResponsibleDoctor.Guid == _selectedDoctor.Guid ;
+        return wrapper != null && !wrapper.Finding.IsTransient && wrapper.Finding.ResponsibleDoctor != null && wrapper.Finding.ResponsibleDoctor.Guid == _selectedDoctor.Guid ;
     }
 
     private void DoDeleteFinding(FindingViewModel wrapper)
