@@ -115,9 +115,12 @@ namespace Evvovik.Presentation.Export.EMailExport
         /// </summary>
         public void ShowExport()
         {
-            // Unlike UpdateFromSettings this does not check for a null profile, so a missing
-            // default profile throws here.
-            Anonymize = _emailExportConfigModel.EMailExportConfigOptions.DefaultOutputProfile.Anonymize;
+            // Like UpdateFromSettings, a missing default profile leaves the current value untouched.
+            var profile = _emailExportConfigModel.EMailExportConfigOptions.DefaultOutputProfile;
+            if (profile != null)
+            {
+                Anonymize = profile.Anonymize;
+            }
 
             _emailExportView =
               _layoutManager.CreateLayoutableView<IEMailExportView, IEMailExportViewModel, IEMailExportModel>(
