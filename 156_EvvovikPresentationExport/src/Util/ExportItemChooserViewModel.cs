@@ -120,10 +120,13 @@ namespace Evvovik.Presentation.Export.Util
 
                     // Handlers may have been removed or collected, in which case nothing is
                     // invoked.
-                    if (_loadingFinishedHandlers != null)
+                    Dispatch(() =>
                     {
-                        _loadingFinishedHandlers.InvokeSafe();
-                    }
+                        if (_loadingFinishedHandlers != null)
+                        {
+                            _loadingFinishedHandlers.InvokeSafe();
+                        }
+                    });
                     
                 });
 
