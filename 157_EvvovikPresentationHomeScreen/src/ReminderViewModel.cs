@@ -106,6 +106,8 @@ namespace Evvovik.Presentation.HomeScreen
 
                 RaisePropertyChanged(() => Date);
                 RaisePropertyChanged(() => DateColor);
+                RaisePropertyChanged(() => LastExecutionDate);
+                RaisePropertyChanged(() => Done);
 
                 // Indicate other open viewmodels that this was updated.
                 _notificationClient.Inform(new ReminderUpdatedNotification(_notificationClient.ClientGuid));
