@@ -98,7 +98,12 @@ namespace Evvovik.Presentation.Imaging3D
         private void ExecuteToggleCurrentFrameMaximizeCommand()
         {
             // This compares the maximized model frame against the current frame's model, so
-            // CurrentMediaFrame must not be null here.
+            // nothing is done while there is no current frame.
+            if (CurrentMediaFrame == null)
+            {
+                return;
+            }
+
             if (Model.MaximizedFrame == CurrentMediaFrame.Model)
             {
                 RequestDemaximizeFrame();
@@ -172,7 +177,7 @@ namespace Evvovik.Presentation.Imaging3D
                 // Returning early when the model already holds this frame stops the assignment and
                 // the property-changed notification from echoing back through the model listener,
                 // which would set the layout frame again.
-                if (Model.CurrentMediaFrame == Layout.CurrentMediaFrame.Model)
+                if (Layout.CurrentMediaFrame == null || Model.CurrentMediaFrame == Layout.CurrentMediaFrame.Model)
                 {
                     return;
                 }
@@ -213,6 +218,11 @@ namespace Evvovik.Presentation.Imaging3D
 
         public void RequestMaximizeFrame()
         {
+            if (CurrentMediaFrame == null)
+            {
+                return;
+            }
+
             Model.MaximizeFrame(CurrentMediaFrame.Model);
         }
 
