@@ -260,10 +260,9 @@ namespace Evvovik.Presentation.Imaging3D.Tools.Behaviors
                             // In this layout the inspector is hidden while a view is maximized.
                             // Its earlier visibility is saved only on the first maximize, so a
                             // repeated request cannot overwrite the saved state with false. This
-                            // step dereferences GroupController without a null check, unlike the
-                            // call below.
+                            // step is skipped when no group controller is bound.
                             var vmGalaxis = vm as IGalaxisLayoutViewModel;
-                            if (vmGalaxis != null)
+                            if (vmGalaxis != null && GroupController != null)
                             {
                                 if (!GroupController.InspectorVisibleState.HasValue)
                                 {
@@ -344,12 +343,12 @@ namespace Evvovik.Presentation.Imaging3D.Tools.Behaviors
         {
             var layout = AssociatedObject.DataContext as IGalaxisLayoutViewModel;
 
-            if (GroupController.InspectorVisibleState != null && layout != null)
+            if (GroupController != null && GroupController.InspectorVisibleState != null && layout != null)
             {
                 layout.InspectablePanoramaVolume.IsInspectorVisible = GroupController.InspectorVisibleState.Value;
             }
 
-            GroupController.InspectorVisibleState = null;
+            if (GroupController != null) GroupController.InspectorVisibleState = null;
 
             FullSizeContentControl.Content = null;
             FullSizeItemsGrid.Children.Clear();
