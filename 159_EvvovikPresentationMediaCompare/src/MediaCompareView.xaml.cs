@@ -286,7 +286,7 @@ namespace Evvovik.Presentation.MediaCompare
 
             // The count is posted at Render priority so it runs after the children added above
             // have been handled.
-            Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() => { ViewModel.ElementsVisible = FramesContainer.Children.Count; }));
+            Dispatcher.BeginInvoke(DispatcherPriority.Render, new Action(() => { var viewModel = ViewModel; if (viewModel != null) { viewModel.ElementsVisible = FramesContainer.Children.Count; } }));
         }
 
         private void ContentPresenterMouseDown(object sender, MouseButtonEventArgs e)
