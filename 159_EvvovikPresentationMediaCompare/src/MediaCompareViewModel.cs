@@ -97,9 +97,8 @@ namespace Evvovik.Presentation.MediaCompare
             // thread, where CurrentMediaFrame and the bound collection are updated.
             _eventAggregator.GetEvent<CurrentMediaFrameChangedEvent>().Subscribe(arg => UpdateCurrentMediaFrame(), FenterixThreadOption.UIThread);
 
-            // The CanExecute predicate dereferences CurrentMediaFrame, so it expects a current
-            // frame to exist whenever the command is queried.
-            RemoveSelectedMeasurementCommand = new FenterixUICommand<ObviRixContextUICommandArg<IMediaCompareViewModel>>(ExecuteRemoveMeasurement, p => CurrentMediaFrame.Model.Annotations.OfType<ILengthMeasurementModelBase>().Any(x => x.IsSelected));
+            // The CanExecute predicate reports false while there is no current frame.
+            RemoveSelectedMeasurementCommand = new FenterixUICommand<ObviRixContextUICommandArg<IMediaCompareViewModel>>(ExecuteRemoveMeasurement, p => CurrentMediaFrame != null && CurrentMediaFrame.Model.Annotations.OfType<ILengthMeasurementModelBase>().Any(x => x.IsSelected));
 
             PrintFrameCommand = new FenterixUICommand(() => { PrintWorkflow.Start(Model); });
             NextFrameCommand = new FenterixUICommand(OnNextFrame);
