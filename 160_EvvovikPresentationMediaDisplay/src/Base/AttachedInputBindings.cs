@@ -10,7 +10,7 @@ namespace Evvovik.Presentation.MediaDisplay.Base
    {
       public static readonly DependencyProperty InputBindingsProperty =
          DependencyProperty.RegisterAttached("InputBindings", typeof (InputBindingCollection), typeof (AttachedInputBindings),
-                                             new FrameworkPropertyMetadata(new InputBindingCollection(),
+                                             new FrameworkPropertyMetadata(null,
                                                                            (sender, e) =>
                                                                            {
                                                                               var element = sender as UIElement;
@@ -34,7 +34,13 @@ namespace Evvovik.Presentation.MediaDisplay.Base
 
       public static InputBindingCollection GetInputBindings(UIElement element)
       {
-         return (InputBindingCollection) element.GetValue(InputBindingsProperty);
+         var inputBindings = (InputBindingCollection) element.GetValue(InputBindingsProperty);
+         if (inputBindings == null)
+         {
+            inputBindings = new InputBindingCollection();
+            element.SetValue(InputBindingsProperty, inputBindings);
+         }
+         return inputBindings;
       }
 
       public static void SetInputBindings(UIElement element, InputBindingCollection inputBindings)
