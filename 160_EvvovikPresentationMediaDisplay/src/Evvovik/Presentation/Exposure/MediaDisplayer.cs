@@ -135,9 +135,11 @@ namespace Evvovik.Presentation.Exposure
             if (proposedWorkspaceType == null)
                 return null;
 
-            // First throws InvalidOperationException when no catalog entry has this
-            // LogicalTypeName. That ends the whole call, so later examinations are not displayed.
-            var prototype = _mediaWorkspaceManager.MediaWorkspaceCatalog.First(candidate => candidate.LogicalTypeName == proposedWorkspaceType);
+            // When no catalog entry has this LogicalTypeName, null is returned and the
+            // remaining examinations are still displayed.
+            var prototype = _mediaWorkspaceManager.MediaWorkspaceCatalog.FirstOrDefault(candidate => candidate.LogicalTypeName == proposedWorkspaceType);
+            if (prototype == null)
+                return null;
 
             return prototype.AsSelection();
         }
