@@ -237,11 +237,14 @@ namespace Evvovik.Presentation.MediaDisplay.FrameCrop
                      Math.Max(0, -offsetX),
                      Math.Max(0, -offsetY), Math.Max(0, deltaW), Math.Max(0, deltaH));
 
-               // With an infinite MaxPadding the upper clamp in OnDragChanged never binds, so only
-               // the zero padding floor limits placeholder drags.
+               // MaxPadding is the full border extent, so the upper clamp in OnDragChanged keeps the
+               // placeholder at least MinimumSize.
                _currentOperation = new OperationInfo(
                   null,
-                  null, _cropBoxBorder.Padding, new Size(Double.PositiveInfinity, Double.PositiveInfinity),
+                  null, _cropBoxBorder.Padding,
+                  new Size(
+                     placeholderViewModel.Width + _cropBoxBorder.Padding.Left + _cropBoxBorder.Padding.Right,
+                     placeholderViewModel.Height + _cropBoxBorder.Padding.Top + _cropBoxBorder.Padding.Bottom),
                   placeholderViewModel);
 
                _completeImagePanel.Children.Clear();
@@ -378,6 +381,7 @@ namespace Evvovik.Presentation.MediaDisplay.FrameCrop
          {
             // Something went wrong
             p = new Thickness(50, 50, 50, 50);
+            _cropBoxBorder.Padding = p;
             mp = new Size(1000, 1000);
          }
          _currentOperation = new OperationInfo(viewModel, viewport, p, mp, null);
@@ -387,6 +391,8 @@ namespace Evvovik.Presentation.MediaDisplay.FrameCrop
       private void OnDragChanged(object sender, DragDeltaEventArgs e)
       {
          var origin = e.OriginalSource as Thumb;
+         if (this._currentOperation == null)
+            return;
 
          // Each thumb changes only its own side. That side's padding stays at or above 0, and the
          // opposite padding plus MinimumSize may not exceed MaxPadding. For example, a width bound
@@ -456,6 +462,9 @@ namespace Evvovik.Presentation.MediaDisplay.FrameCrop
 
          e.Handled = true;
 
+         if (this._currentOperation == null)
+            return;
+
          // Left and top are positive when cropped inward. Right and bottom are negated so they are
          // positive when grown outward. For example, right padding going from 100 to 40 gives
          // p.Right 60.
@@ -497,6 +506,7 @@ namespace Evvovik.Presentation.MediaDisplay.FrameCrop
          if (origin.DataContext is PlaceholderViewModel)
          {
             _completeImagePanel.Children.Clear();
+            _completeImagePanel.Children.Add(_completeImage);
          }
          this._completeImagePanel.Margin = new Thickness(0);
       }
