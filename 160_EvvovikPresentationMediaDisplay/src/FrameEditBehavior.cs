@@ -20,7 +20,7 @@ namespace Evvovik.Presentation.MediaDisplay
         /// </summary>
         public static readonly DependencyProperty IsEditableProperty =
             DependencyProperty.RegisterAttached(
-                nameof(IsEditable), 
+                "IsEditable", 
                 typeof(bool), 
                 typeof(FrameEditBehavior),
                 new UIPropertyMetadata(false));
@@ -52,7 +52,7 @@ namespace Evvovik.Presentation.MediaDisplay
         {
             base.OnAttached();
             // There is no adorner layer before the element is in a visual tree with a decorator
-            // above it. In that case no adorners are made, and the adorner fields stay null.
+            // above it. In that case the adorners are made once the element is loaded.
             AdornerLayer adornerLayer = AdornerLayer.GetAdornerLayer(this.AssociatedObject);
             if (adornerLayer != null)
             {
@@ -64,6 +64,16 @@ namespace Evvovik.Presentation.MediaDisplay
                 this.BindToIsEditable(_cropAdorner);
                 adornerLayer.Add(_cropAdorner);
             }
+            else
+            {
+                this.AssociatedObject.Loaded += this.OnAssociatedObjectLoaded;
+            }
+        }
+
+        private void OnAssociatedObjectLoaded(object sender, RoutedEventArgs e)
+        {
+            this.AssociatedObject.Loaded -= this.OnAssociatedObjectLoaded;
+            this.OnAttached();
         }
 
         /// <summary>
@@ -72,13 +82,21 @@ namespace Evvovik.Presentation.MediaDisplay
         protected override void OnDetaching()
         {
             base.OnDetaching();
+            this.AssociatedObject.Loaded -= this.OnAssociatedObjectLoaded;
             var adornerLayer = AdornerLayer.GetAdornerLayer(this.AssociatedObject);
             if (adornerLayer != null)
             {
                 // Remove is called only when a layer exists; the fields are null when attaching
                 // found no layer.
-                adornerLayer.Remove(_cropAdorner);
-                adornerLayer.Remove(_scaleAdorner);
+                if (_cropAdorner != null)
+                {
+                    adornerLayer.Remove(_cropAdorner);
+                }
+
+                if (_scaleAdorner != null)
+                {
+                    adornerLayer.Remove(_scaleAdorner);
+                }
             }
 
             if (_cropAdorner != null)
@@ -108,7 +126,7 @@ namespace Evvovik.Presentation.MediaDisplay
                                               Mode = BindingMode.OneWay,
                                               Converter = _booleanToVisibilityConverter
                                           };
-            adorner.SetBinding(VisibilityProperty, bindingToIsEditable);
+            adorner.SetBinding(UIElement.VisibilityProperty, bindingToIsEditable);
         }
     }
 }
