@@ -277,9 +277,9 @@ namespace Evvovik.Presentation.MediaDisplay
             // isInside stays true only when no frame reports IsMouseOver.
             while (isInside && MediaFrameList.Items.Count > idx)
             {
-                var item = (ListBoxItem) MediaFrameList.ItemContainerGenerator.ContainerFromIndex(idx);
+                var item = MediaFrameList.ItemContainerGenerator.ContainerFromIndex(idx) as ListBoxItem;
 
-                if (item.IsMouseOver)
+                if (item != null && item.IsMouseOver)
                 {
                     if (MediaFrameList.SelectedItem != item.DataContext)
                     {
@@ -309,7 +309,7 @@ namespace Evvovik.Presentation.MediaDisplay
         {
             // Focus() needed for hotkeys in combination with documentviews of exposure to work
             // this is a workaround.
-            ViewModel.CurrentElement = ((ListBox) sender).SelectedItem as ILightDeskElementViewModel;
+            if (ViewModel != null) ViewModel.CurrentElement = ((ListBox) sender).SelectedItem as ILightDeskElementViewModel;
             Focus();
         }
 
