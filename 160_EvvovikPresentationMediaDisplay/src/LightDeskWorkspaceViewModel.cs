@@ -224,6 +224,7 @@ namespace Evvovik.Presentation.MediaDisplay
             set
             {
                 ILightDeskElementViewModel previous;
+                if (HasMaximizedFrame && value is ILightDeskMediaFrameViewModel) return;
                 lock (CurrentElementViewModelLock)
                 {
                     if (_currentElementViewModel == value) return;
