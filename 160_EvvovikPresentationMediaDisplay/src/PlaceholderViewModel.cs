@@ -204,9 +204,12 @@ namespace Evvovik.Presentation.MediaDisplay
             NotifyPropertyChangedListener.AttachPassThrough(newModel, model => model.X, this, me => me.X);
             NotifyPropertyChangedListener.AttachPassThrough(newModel, model => model.Y, this, me => me.Y);
 
-            // If the host medium does not exist, ViewsetScan keeps whatever value it already had.
+            // If the host medium does not exist, ViewsetScan is cleared.
             if (!MediaManager.DoesMediumExist(Model.ViewsetHostModelGuid))
+            {
+                ViewsetScan = null;
                 return;
+            }
 
             // The 'as' cast gives null when the medium is not a scan, which makes CanResumeViewset
             // false.
