@@ -88,7 +88,11 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.MediaFrames
         {
             base.Refresh(propertyName);
             RaisePropertyChanged(() => Opacity);
+            RaisePropertyChanged(() => OpacityRange);
+            RaisePropertyChanged(() => OpacityVisibility);
             RaisePropertyChanged(() => BoneValueShift);
+            RaisePropertyChanged(() => BoneValueShiftRange);
+            RaisePropertyChanged(() => BoneValueShiftVisibility);
         }
     }
 }
