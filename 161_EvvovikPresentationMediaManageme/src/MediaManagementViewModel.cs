@@ -400,7 +400,7 @@ namespace Evvovik.Presentation.MediaManagement
             return Model != null
                 && TimelineViewModel.Current.SelectedItems != null
                 && TimelineViewModel.Current.SelectedItems.Any()
-                && Model.OpenMediaModel.SuitableNewWorkspaces.Any(i => i.IsPrefered);
+                && (ShowPatientSessions || Model.OpenMediaModel.SuitableNewWorkspaces.Any(i => i.IsPrefered));
         }
 
         private WorkspaceViewModel GetDefaultWorkspace()
