@@ -43,9 +43,9 @@ namespace Evvovik.Presentation.MediaManagement
                 return;
             }
 
-            // Only a negative count selects software rendering. For example, from 0 one remove
-            // gives -1, which means SoftwareOnly, and a later add gives 0, which means Default.
-            RenderOptions.ProcessRenderMode = _switchCounter < 0
+            // A count of zero or less selects software rendering. For example, from 0 one add
+            // gives 1, which means Default, and a later remove gives 0, which means SoftwareOnly.
+            RenderOptions.ProcessRenderMode = _switchCounter <= 0
                 ? RenderMode.SoftwareOnly
                 : RenderMode.Default;
         }
