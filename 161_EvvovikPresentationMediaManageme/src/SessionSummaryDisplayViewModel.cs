@@ -154,14 +154,14 @@ namespace Evvovik.Presentation.MediaManagement
                 }
 
                 // Counts are per workspace type, e.g. three workspaces of type A and one of B give
-                // two entries, 3 and 1. Two types mapped to the same icon Uri make Add throw.
+                // two entries, 3 and 1. Types mapped to the same icon Uri share one summed entry.
                 var groupBy = MediaSessionSummary.Workspaces.GroupBy(
-                        x => x.WorkspaceType);
+                        x => MediaSessionIconRegistrar.GetIconForWorkspaceTypeOrDefault(x.WorkspaceType));
 
 
                 foreach (var group in groupBy)
                 {
-                    workSpaces.Add(MediaSessionIconRegistrar.GetIconForWorkspaceTypeOrDefault(group.Key), group.Count());
+                    workSpaces.Add(group.Key, group.Count());
                 }
 
                 return workSpaces;
