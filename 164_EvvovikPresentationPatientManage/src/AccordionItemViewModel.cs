@@ -117,8 +117,8 @@ namespace Evvovik.Presentation.PatientManagement
                 this.OnCreateOrder,
                 _ => true);
 
-            // The handler is attached to a pool that can outlive this item and is never detached
-            // here, so the pool keeps this view model alive while it exists.
+            // The pool can outlive this item, but its event holds the handler's target (this item)
+            // only weakly, so the pool does not keep this view model alive.
             this._mediaLockPool.LocksUpdated += (sender, eventArgs) => this.UpdateLockState();
             // Media must already be assigned, since the preview path and descriptor are read from
             // it. When no preview image is returned, the large descriptor icon is used instead.
