@@ -18,9 +18,16 @@ namespace Evvovik.Presentation.PatientManagement
 
         protected override List<AutomationPeer> GetChildrenCore()
         {
-            // Keeps the base children and appends the visual ones after them.
-            var children = base.GetChildrenCore();
-            children.AddRange(this.GetChildPeers(this.Owner));
+            // Keeps the base children and appends the visual ones not already listed after them.
+            var children = base.GetChildrenCore() ?? new List<AutomationPeer>();
+            foreach (var peer in this.GetChildPeers(this.Owner))
+            {
+                if (!children.Contains(peer))
+                {
+                    children.Add(peer);
+                }
+            }
+
             return children;
         }
 
