@@ -279,8 +279,8 @@ namespace Evvovik.Presentation.PatientManagement
         }
 
         /// <summary>
-        /// Clearing the busy flag ends the loop in DoNextSearch, since cancellation alone is not
-        /// checked by the worker.
+        /// Clearing the busy flag ends the loop in DoNextSearch, since cancellation is only
+        /// checked by the worker before the loop starts.
         /// </summary>
         public void StopSearchAction()
         {
@@ -314,8 +314,14 @@ namespace Evvovik.Presentation.PatientManagement
         /// </summary>
         private void WorkerDoWork(object sender, DoWorkEventArgs e)
         {
+            var worker = (BackgroundWorker)sender;
             _workerIsBusy = true;
             Thread.Sleep(Settings.Default.SearchPatientsElapseTime);
+            if (worker.CancellationPending)
+            {
+                e.Cancel = true;
+                return;
+            }
             DoNextSearch();
         }
 
