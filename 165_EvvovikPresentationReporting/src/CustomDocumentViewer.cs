@@ -89,7 +89,11 @@ namespace Evvovik.Presentation.Reporting
         protected override void OnPrintCommand()
         {
             // Prevent exception downstream when Execute() is invoked.
-            if (PrintCommand.CanExecute(null))
+            if (PrintCommand == null)
+            {
+                base.OnPrintCommand();
+            }
+            else if (PrintCommand.CanExecute(null))
             {
                 PrintCommand.Execute(null);
             }
