@@ -59,6 +59,9 @@ namespace Evvovik.Presentation.Sidexis3GApp.Behavior
         /// </summary>
         private static void IsEnabledChanged(OdontogramChangeSaturationBehavior odontogramChangeSaturationBehavior, bool b, bool newValue)
         {
+            if (odontogramChangeSaturationBehavior.AssociatedObject == null)
+                return;
+
             if (!newValue)
             {
                 odontogramChangeSaturationBehavior.AssociatedObject.Effect = null;
@@ -102,6 +105,8 @@ namespace Evvovik.Presentation.Sidexis3GApp.Behavior
             AssociatedObject.MouseEnter += OnMouseEnter;
             AssociatedObject.Checked += OnCheckStatusChanged;
             AssociatedObject.Unchecked += OnCheckStatusChanged;
+            if (IsEnabled)
+                IsEnabledChanged(this, false, true);
         }
 
         protected override void OnDetaching()
