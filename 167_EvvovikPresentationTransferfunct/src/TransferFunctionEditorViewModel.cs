@@ -96,6 +96,7 @@ namespace Evvovik.Presentation.Transferfunction
                 // set.
                 CancelCommand = _model == null ? null : new FenterixUICommand(o => _model.Cancel());
                 ConfirmCommand = _model == null ? null : new FenterixUICommand(o => _model.Confirm());
+                _dispatcherContext.BeginInvoke(() => _transferFunctions.Clear());
                 // The bone shift's range and value read through the model: the view bound them before it was set.
                 RaisePropertyChanged(() => BoneShiftMinValue);
                 RaisePropertyChanged(() => BoneShiftMaxValue);
@@ -141,6 +142,7 @@ namespace Evvovik.Presentation.Transferfunction
 
         private void InitViewModel()
         {
+            var currentModel = Model;
             Perspective3DViewModel.Model = Model == null ? null : Model.MediaFramePerspective3D;
 
             var tfs = Model.GetValueOrDefault(i => i.TransferFunctionModels, null);
@@ -172,7 +174,10 @@ namespace Evvovik.Presentation.Transferfunction
 
                         _dispatcherContext.BeginInvoke(() =>
                         {
-                            _transferFunctions.Add(new TransferFunctionViewModel(localtf, preview));
+                            if (ReferenceEquals(_model, currentModel))
+                            {
+                                _transferFunctions.Add(new TransferFunctionViewModel(localtf, preview));
+                            }
                         });
                     }
                 }, CancellationToken.None, TaskCreationOptions.None, CustomTaskSchedulers.BelowNormalPriorityScheduler);
