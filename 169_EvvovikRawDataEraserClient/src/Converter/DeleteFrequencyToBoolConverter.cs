@@ -35,8 +35,11 @@ namespace Evvovik.RawDataEraser.Client.Converter
 		{
 			var encodedName = parameter as string;
 
-			// Only called when a button is checked, so returning the parameter's member selects
-			// it.
+			// An unchecked button leaves the value alone; a checked one selects the parameter's
+			// member.
+			if (false.Equals(value))
+				return Binding.DoNothing;
+
 			if (encodedName != null)
 				return Enum.Parse(targetType, encodedName);
 
