@@ -110,9 +110,9 @@ namespace Evvovik.SettingsExplorer.Client
                 _categories.Add(new CategoryViewModel(it));
             }
 
-            // Reorders by reference identity against the sorted source. This needs exactly one
+            // Reorders by DisplayName against the sorted source. This needs exactly one
             // view model per source category.
-            _categories.OrderByExample(source, (a, b) => a.GetCategoryInternal() == b);
+            _categories.OrderByExample(source, (a, b) => a.GetCategoryInternal().DisplayName == b.DisplayName);
         }
     }
 }
