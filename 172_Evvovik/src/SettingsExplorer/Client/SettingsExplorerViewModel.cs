@@ -107,7 +107,7 @@ namespace Evvovik.SettingsExplorer.Client
         {
             // A category switch caused by synchronization must not save anything. A switch made by
             // the user commits valid pending edits first.
-            if (!_isSynchronizing)
+            if (!_isSynchronizing && IsValidToSave())
             {
                 SaveUnmodifiedContent();
             }
@@ -132,7 +132,7 @@ namespace Evvovik.SettingsExplorer.Client
         private void SynchronizeSections()
         {
             // This must be set before anything else. The SelectedSection setter is a no-op while
-            // it is true, so the assignments below do not change the selection.
+            // it is true, so the selection below is assigned through the backing field.
             _isSynchronizing = true;
             var previousSelectedSection = SelectedSection != null ? SelectedSection.GetSectionInternal().Key : string.Empty;
             // The name of an EmptyCategory placeholder is not remembered, so the section falls
@@ -173,7 +173,7 @@ namespace Evvovik.SettingsExplorer.Client
             // at the end.
             _sections.OrderByExample(sections, (a, b) => a.GetSectionInternal() == b);
 
-            SelectedSection = _sections.FirstOrDefault(it => it.GetSectionInternal().Key == previousSelectedSection);
+            _selectedSection = _sections.FirstOrDefault(it => it.GetSectionInternal().Key == previousSelectedSection);
 
             if (SelectedSection != null && SelectedSection.Categories.Any())
             {
@@ -185,10 +185,17 @@ namespace Evvovik.SettingsExplorer.Client
                 // If the previous section is gone or has no categories, this prefers the first
                 // section that has categories, then any section. It stays null when there are
                 // none.
-                SelectedSection = _sections.FirstOrDefault(it => it.Categories.Any()) ?? _sections.FirstOrDefault();
+                _selectedSection = _sections.FirstOrDefault(it => it.Categories.Any()) ?? _sections.FirstOrDefault();
+
+                if (_selectedSection != null)
+                {
+                    _selectedSection.SelectedCategory = _selectedSection.Categories.FirstOrDefault();
+                }
             }
 
             _isSynchronizing = false;
+
+            RaisePropertyChanged(() => SelectedSection);
         }
 
         private bool CanCancel()
