@@ -236,7 +236,7 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
             // Error-free frames that were left out because their media is deleted or hidden are
             // reported as MediaDeleted. The success flag is true only if at least one
             // frame was added.
-            if (validFrames.Any(item => item.MediaRoot.IsDeleted || (item.MediaRoot.IsHidden && !MediaFilter.ShowDeletedData)))
+            if (validFrames.Any(item => item.MediaRoot != null && (item.MediaRoot.IsDeleted || (item.MediaRoot.IsHidden && !MediaFilter.ShowDeletedData))))
             {
                 return new WorkspaceRestorationResult(invalidFrames.Any(),
                       IEnumerableExtensions.AsEnumerable(WorkspaceRestorationIssue.MediaDeleted));
