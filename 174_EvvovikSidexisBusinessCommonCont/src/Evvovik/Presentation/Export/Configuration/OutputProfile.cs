@@ -31,7 +31,7 @@ namespace Evvovik.Presentation.Export.Configuration
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return Key.GetHashCode();
         }
 
         public override string ToString()
