@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Threading;
 using Evvovik.Presentation.MediaWorkspaceNavigation;
 using Evvovik.Sidexis.Presentation.Common.Contracts.MediaWorkspaceNavigation;
@@ -8,12 +9,16 @@ using VelnoLin.Api.NotificationService.V1;
 using Evvovik.Sidexis.Business.Common.Contracts.MediaWorkspace;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using Evvovik.Sidexis.Business.Common.Workflow;
+using ImpromptuInterface;
 using Mono.Cecil;
 using Mono.Cecil.Cil;
+using VelnoLin.Business.MediaManagement.Contracts.Locking;
+using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.MediaSession;
 using VelnoLin.Business.PatientManagement.Contracts;
 using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Extensions.Logging;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
 using VelnoLin.Tools.Extensions.Threading.Contracts;
 using Xunit;
@@ -70,6 +75,33 @@ namespace Fenterix.Tests
             session.CurrentMediaWorkspace = second;
             Assert.True(showCurrentWorkspace.TryExecute());
             Assert.Equal(new[] { first, second }, shown);
+        }
+
+        /// <summary>
+        /// Media that cannot be locked are not shown, and the display step still releases the thread that waits for it
+        /// (the media displayer after an acquisition).
+        /// </summary>
+        [Fact]
+        public void TheDisplayStepReleasesItsWaiterWhenTheMediaCannotBeLocked()
+        {
+            var locks = new ProgramsTests.Calls();
+            locks.Answers["TryLockMedia"] = args => new Unlocked();
+            var payload = new DisplayMediaPayload(new IMediaSummaryContainer[0]);
+
+            new DisplayMediaWorkflowStep(LoggerService.GetInstance(), null, null, null, null, null, null, null, locks.ActLike<IMediaLockHelper>(), null, null)
+                .Perform(payload);
+
+            var signalled = (ManualResetEvent)typeof(DisplayPayload).GetField("_waitEvent", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(payload);
+            Assert.True(signalled.WaitOne(TimeSpan.FromSeconds(10)));
+        }
+
+        private sealed class Unlocked : IAggregatedMediaLockHelperLease
+        {
+            public bool WasSuccessful => false;
+            public IReadOnlyCollection<IMediaLockHelperLease> Leases => null;
+            public void Dispose()
+            {
+            }
         }
 
         /// <summary>

@@ -83,7 +83,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Workflow
             System.Threading.ThreadPool.QueueUserWorkItem( o =>
             {
                 // Locks the root summaries of all requested media; if the lease fails, nothing is
-                // shown and Signal is never called.
+                // shown and the payload is signalled.
                 using (var lease = _mediaLockHelper.TryLockMedia(displayPayload.MediaToDisplay.Select(it => it.ContainerContext.ContextRoot), true))
                 {
                     if (lease.WasSuccessful)
@@ -93,18 +93,21 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Workflow
                         var mediaSummaryContainers = GetUpdatedMediaSummaryContainers(displayPayload.MediaToDisplay.ToList());
                         // Re-checks ownership after locking, because media may have moved to
                         // another patient since CanPerform ran.
-                        if (!VerifyMediaPatientAssignment(_patientManager.CurrentPatientModel.Guid, mediaSummaryContainers))
+                        var currentPatient = _patientManager.CurrentPatientModel;
+                        if (currentPatient == null || !VerifyMediaPatientAssignment(currentPatient.Guid, mediaSummaryContainers))
                         {
                             _confirmMessageController.Show(new VelnoLin.Business.Model.Contracts.Events.ConfirmMessage(Resources.Warning_MediaHasMoved));
+                            displayPayload.Signal();
                             return;
                         }
                         using (_userInputController.LockWithProgress())
                         {
                             var accessibleMedia = _mediaRelocationWorkflow.TryMakeMediaAccessible(mediaSummaryContainers);
                             // A null result means the media could not be made accessible; the step
-                            // stops without signalling the payload.
+                            // signals the payload and stops.
                             if (accessibleMedia == null)
                             {
+                                displayPayload.Signal();
                                 return;
                             }
                             var accessibleRootSummaries = accessibleMedia.Select(it => it.ContainerContext.ContextRoot).ToList();
@@ -113,6 +116,11 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Workflow
                             // those locked at the start.
                             using (var lock2 = _mediaLockHelper.TryLockMedia(accessibleRootSummaries))
                             {
+                                if (!lock2.WasSuccessful)
+                                {
+                                    displayPayload.Signal();
+                                    return;
+                                }
                                 try
                                 {
                                     AddPayloadToSession(displayPayload, accessibleMedia);
@@ -127,6 +135,10 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Workflow
                                 displayPayload.Signal();
                             }
                         }
+                    }
+                    else
+                    {
+                        displayPayload.Signal();
                     }
                 }
             });
