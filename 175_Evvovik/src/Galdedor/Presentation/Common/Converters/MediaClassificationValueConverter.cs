@@ -73,7 +73,7 @@ namespace Evvovik.Galdedor.Presentation.Common.Converters
                         return BasicResources.AllClassificationCategories;
                     }
 
-                    if (value == resource.Value)
+                    if (stringValue == (resource.Value as string))
                     {
                         return resource.Key;
                     }
