@@ -42,7 +42,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
         public event EventHandler<ImageItemInteractionEventArgs> ImageMouseDownEvent = (e, o) => { };
         public event EventHandler<ImageItemHoverEventArgs> ShowMediaSummaryEvent = (e, o) => { };
         public event EventHandler<FenterixItemSelectionChangedArgs<ITimelineItemViewModelBase>> FixMediaSummaryEvent = (e, o) => { };
-        public event Action HideMediaSummaryEvent;
+        public event Action HideMediaSummaryEvent = () => { };
 
         public event Action ItemMouseEnterEvent = () => { };
         public event Action ItemMouseLeaveEvent = () => { };
