@@ -19,9 +19,8 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
         /// <returns>Index in a children collection, which depends on a parameters.</returns>
         internal static int GetFrontStartingIndex(int childrenCount, int selectedIndex, int frontItemsCount, Position position)
         {
-            // An index past the end, including IndexOf's -1 only when Count is below -1, which
-            // never happens, falls back to the first item.
-            if (selectedIndex > childrenCount) return 0;
+            // An index outside the collection, including IndexOf's -1, falls back to the first item.
+            if (selectedIndex < 0 || selectedIndex >= childrenCount) return 0;
 
             if (position == Position.Left) return selectedIndex;
 
@@ -41,7 +40,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
         /// <returns>Ending index in a front list of items, which depends on a parameters.</returns>
         internal static int GetFrontEndingIndex(int childrenCount, int selectedIndex, int frontItemsCount, Position position)
         {
-            if (selectedIndex > childrenCount) return childrenCount - 1;
+            if (selectedIndex < 0 || selectedIndex >= childrenCount) return childrenCount - 1;
 
             if (position == Position.Left)
             {
@@ -99,11 +98,15 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
         }
 
         /// <summary>
-        /// Any running animation on these properties still overrides these local values until it is
-        /// replaced.
+        /// Removes any running animation on these properties so that these local values take effect.
         /// </summary>
         private static void SetLayoutWithoutAnimation(ImagePresenterControl target, double toX, double toY, double toZ, double toAngle)
         {
+            target.TranslateTransformation.BeginAnimation(TranslateTransform3D.OffsetXProperty, null);
+            target.TranslateTransformation.BeginAnimation(TranslateTransform3D.OffsetYProperty, null);
+            target.TranslateTransformation.BeginAnimation(TranslateTransform3D.OffsetZProperty, null);
+            target.RotateTransformation.BeginAnimation(RotateTransform3D.RotationProperty, null);
+
             target.TranslateTransformation.OffsetX = toX;
             target.TranslateTransformation.OffsetY = toY;
             target.TranslateTransformation.OffsetZ = toZ;
