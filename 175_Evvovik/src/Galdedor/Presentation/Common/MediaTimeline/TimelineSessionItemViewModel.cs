@@ -58,10 +58,9 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
         {
             _mediaSessionIconRegistrar = mediaSessionIconRegistrar;
             _mediaSessionSummary = mediaSessionSummary;
-            // The counter is static, so every new item resets it to zero for all items; keys
-            // handed out before a rebuild can repeat afterwards, e.g. two items built in one
-            // refresh get keys 0 and 1 in the order their Key is first read.
-            _keyCounter = 0;
+            // The counter is static and shared by all items, so keys keep counting up across
+            // rebuilds, e.g. two items built in one refresh get consecutive keys in the order
+            // their Key is first read.
             // -1 marks the key as not yet assigned; Key assigns it lazily on first read, so the
             // order of reads, not of construction, decides the number.
             _key = -1;
@@ -106,9 +105,12 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
                 //add the different icons and count the amount
                 foreach (var group in MediaSessionSummary.Workspaces.GroupBy(x => x.WorkspaceType))
                 {
-                    // Add throws if two workspace types map to the same icon Uri, for example when
-                    // both fall back to the default icon.
-                    dict.Add(MediaSessionIconRegistrar.GetIconForWorkspaceTypeOrDefault(group.Key), group.Count());
+                    // Counts are summed if two workspace types map to the same icon Uri, for example
+                    // when both fall back to the default icon.
+                    Uri icon = MediaSessionIconRegistrar.GetIconForWorkspaceTypeOrDefault(group.Key);
+                    int count;
+                    dict.TryGetValue(icon, out count);
+                    dict[icon] = count + group.Count();
                 }
 
                 return dict;
