@@ -51,7 +51,7 @@ namespace Evvovik.Sidexis.Presentation.Common
                     if (Command is RoutedCommand routedCommand)
                     {
                         // The object is a routed command
-                        ExecuteRoutedCommand(routedCommand, parameter);
+                        ExecuteRoutedCommand(routedCommand, CommandParameter ?? parameter);
                     }
                     else
                     {
