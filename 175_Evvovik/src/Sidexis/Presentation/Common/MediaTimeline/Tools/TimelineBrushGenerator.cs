@@ -226,9 +226,9 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline.Tools
 		{
 			get
 			{
-				// Created once and cached with no thread check, so later use from another
-				// dispatcher thread reuses a Path made on the first thread.
-				if (_previewedPath == null)
+				// Cached per dispatcher thread like the off-screen controls, so a Path is only
+				// reused on the thread that created it.
+				if (_previewedPath == null || Thread.CurrentThread != _previewedPath.Dispatcher.Thread)
 				{
 					_previewedPath = GeneratePath(Application.Current.Resources["Sidexis_ColorBrush_StyleColor16"] as Brush);
 				}
@@ -247,7 +247,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline.Tools
 		{
 			get
 			{
-				if (_selectedPath == null)
+				if (_selectedPath == null || Thread.CurrentThread != _selectedPath.Dispatcher.Thread)
 				{
 					_selectedPath = GeneratePath(Application.Current.Resources["Sidexis_ColorBrush_StyleColor13"] as Brush);
 				}
