@@ -174,7 +174,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
 
       #region IPanableFrameHost
 
-      CurrentFramePanCommand = new FenterixUICommand<Vector>(delta => Model.PanCurrentMediaFrame(delta), delta => Model.CurrentMediaFrame != null);
+      CurrentFramePanCommand = new FenterixUICommand<Vector>(delta => Model.PanCurrentMediaFrame(delta), delta => Model?.CurrentMediaFrame != null);
 
       #endregion IPanableFrameHost
 
@@ -182,7 +182,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
 
       // Only slice projections can be scrolled, so the command stays disabled for every other
       // frame type.
-      CurrentFrameScrollCommand = new FenterixUICommand<double>(d => Model.ScrollCurrentMediaFrame(d), d => Model.CurrentMediaFrame is IMediaFrameVolSliceProjection);
+      CurrentFrameScrollCommand = new FenterixUICommand<double>(d => Model.ScrollCurrentMediaFrame(d), d => Model?.CurrentMediaFrame is IMediaFrameVolSliceProjection);
 
       #endregion IScrollableFrameHost
     }
