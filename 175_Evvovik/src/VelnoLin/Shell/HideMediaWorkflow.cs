@@ -191,9 +191,12 @@ namespace VelnoLin.Shell
             // Reuses the sequence if it is already an array, so it is not enumerated again for
             // each workspace.
             var mediaGuidsArray = mediaGuids as Guid[] ?? mediaGuids.ToArray();
-            // There is no null check here, so this relies on a current session existing when the
-            // notification arrives.
+            // Without a current session there are no open workspaces to clear.
             var mediaSession = _sessionManager.CurrentMediaSession;
+            if (mediaSession == null)
+            {
+                return;
+            }
 
             // The list is built before the loop because the loop removes workspaces from the
             // session.
@@ -209,10 +212,9 @@ namespace VelnoLin.Shell
                 if (!affectedFrames.Any())
                 {
                     _logger.WarnFormat("Media that was contained in the media list of a workspace (type {0}) didn't have any frames in that workspace.", workspace.LogicalTypeName);
-                    _showCurrentWorkspaceWorkflow.TryExecuteNextWhenNoneCurrent();
-                    // This leaves the whole method, so any workspaces still in the list are not
+                    // This skips only this workspace, so any workspaces still in the list are
                     // processed.
-                    return;
+                    continue;
                 }
 
                 var deletionForFramesQuerys = workspace.CanRemoveQuery(affectedFrames).ToList();

@@ -218,6 +218,11 @@ namespace VelnoLin.Shell
             // frame.
             var mediaGuidsArray = mediaGuids as Guid[] ?? mediaGuids.ToArray();
             var currentSession = _sessionManager.CurrentMediaSession;
+            if (currentSession == null)
+            {
+                return;
+            }
+
             // ToList snapshots the workspaces so that currentSession.Remove below does not modify
             // the collection being enumerated.
             foreach (var workspace in currentSession.OpenMediaWorkspaces.Where(w => w.Media.Any(m => mediaGuidsArray.Contains(m.Guid))).ToList())
