@@ -113,7 +113,7 @@ namespace VelnoLin.Shell
                 var options = new[] { ok, cancel }.ToList();
 
                 var option = _dialogService.ShowOptionsDialog(new OptionsDialogData(BasicResources.HideMediaTitle, BasicResources.HideMediaDescription, options));
-                if (option == cancel)
+                if (option != ok)
                 {
                     return;
                 }
@@ -163,7 +163,7 @@ namespace VelnoLin.Shell
             var options = new[] { ok, cancel }.ToList();
 
             var option = _dialogService.ShowOptionsDialog(new OptionsDialogData(WidgetResources.MediaRestoreDialog_RestoreMedia, WidgetResources.MediaRestoreDialog_QuestionRestoreMedia, options));
-            if (option == cancel)
+            if (option != ok)
             {
                 return;
             }

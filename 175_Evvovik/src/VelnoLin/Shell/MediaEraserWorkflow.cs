@@ -128,9 +128,9 @@ namespace VelnoLin.Shell
                 var optYes = new Option(BasicResources.Yes, new Uri(@"pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconApply.png"));
                 var optNo = new Option(BasicResources.No, new Uri(@"pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconCancel.png"));
                 var dlgResult = _dialogService.ShowOptionsDialog(new OptionsDialogData(BasicResources.DeleteMediaTitle, BasicResources.DeleteMediaDescription, new[] { optYes, optNo }.ToList()));
-                // Only an explicit No cancels; any other dialog result, including one that matches
-                // neither option, continues with the deletion.
-                if (dlgResult == optNo)
+                // Only an explicit Yes continues with the deletion; any other dialog result,
+                // including one that matches neither option, cancels.
+                if (dlgResult != optYes)
                 {
                     return;
                 }
@@ -179,8 +179,8 @@ namespace VelnoLin.Shell
             var optYes = new Option(BasicResources.Yes, new Uri(@"pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconApply.png"));
             var optNo = new Option(BasicResources.No, new Uri(@"pack://application:,,,/Fenterix;component/VelnoLin.Resources/Icons/IconCancel.png"));
             var dlgResult = _dialogService.ShowOptionsDialog(new OptionsDialogData(WidgetResources.MediaRestoreDialog_RestoreMedia, WidgetResources.MediaRestoreDialog_QuestionRestoreMedia, new[] { optYes, optNo }.ToList()));
-            // As with deletion, only an explicit No cancels the restore.
-            if (dlgResult == optNo)
+            // As with deletion, only an explicit Yes continues with the restore.
+            if (dlgResult != optYes)
             {
                 return;
             }
