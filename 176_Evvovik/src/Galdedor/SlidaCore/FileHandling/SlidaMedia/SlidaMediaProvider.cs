@@ -42,7 +42,7 @@ namespace Evvovik.Galdedor.SlidaCore.FileHandling.SlidaMedia
                     File.Delete(mediaInfo.MediaFullPathAndName);
                     return;
                 case MediaExistenceInfo.MediaIsDirectory:
-                    Directory.Delete(mediaInfo.MediaFullPathAndName);
+                    Directory.Delete(mediaInfo.MediaFullPathAndName, true);
                     return;
                 default:
                     throw new ArgumentOutOfRangeException("mediaInfo", mediaInfo, null);
