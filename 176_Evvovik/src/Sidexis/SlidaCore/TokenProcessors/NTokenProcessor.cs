@@ -277,8 +277,8 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
 
             nearestMatchingPatients = allPatientsWithTokens
             .Where(pt =>
-                    pt.Patient.FirstName == patientFromDb.FirstName
-                    && pt.Patient.LastName == patientFromDb.LastName
+                    string.Equals(pt.Patient.FirstName, patientFromDb.FirstName, StringComparison.CurrentCultureIgnoreCase)
+                    && string.Equals(pt.Patient.LastName, patientFromDb.LastName, StringComparison.CurrentCultureIgnoreCase)
                     && pt.Patient.BirthDate == patientFromDb.BirthDate)
             .ToList();
 
@@ -301,8 +301,8 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
             // First throws if nothing matches. It is only called with database patients that were
             // found from these same tokens.
             patientWithToken = allPatientsWithTokens.First(
-                pt => pt.Patient.FirstName == patientFromDb.FirstName
-                      && pt.Patient.LastName == patientFromDb.LastName
+                pt => string.Equals(pt.Patient.FirstName, patientFromDb.FirstName, StringComparison.CurrentCultureIgnoreCase)
+                      && string.Equals(pt.Patient.LastName, patientFromDb.LastName, StringComparison.CurrentCultureIgnoreCase)
                       && pt.Patient.BirthDate == patientFromDb.BirthDate);
             Thread.CurrentThread.CurrentCulture = originalCultureInfo;
             return patientWithToken;
@@ -313,7 +313,8 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
             // A token's external ID may match either field of the stored patient. A stored patient
             // whose InternalCardId equals the token's ID counts as the same person.
             var patient = allUpdatedPatients.FirstOrDefault(p => p.ExternalPatientId == patientForUpdate.ExternalPatientId || p.InternalCardId == patientForUpdate.ExternalPatientId);
-            return patient ?? allUpdatedPatients.FirstOrDefault(p => p.FirstName == patientForUpdate.FirstName && p.LastName == patientForUpdate.LastName && p.BirthDate == patientForUpdate.BirthDate);
+            var germanCulture = CultureInfo.GetCultureInfo("de-DE");
+            return patient ?? allUpdatedPatients.FirstOrDefault(p => string.Compare(p.FirstName, patientForUpdate.FirstName, germanCulture, CompareOptions.IgnoreCase) == 0 && string.Compare(p.LastName, patientForUpdate.LastName, germanCulture, CompareOptions.IgnoreCase) == 0 && p.BirthDate == patientForUpdate.BirthDate);
         }
 
         /// <summary>
