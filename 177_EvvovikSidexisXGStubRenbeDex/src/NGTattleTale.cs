@@ -25,6 +25,7 @@ namespace Evvovik.SidexisXGStub.RenbeDex
         private static Dictionary<int, ITattleTale> _tattleTaleList;
         private int _cookie;
         private bool _disposed;
+        private bool _ownsLogin;
 
         public NGTattleTale(string applicationID, string dataPath, ILogger logger)
         {
@@ -52,6 +53,7 @@ namespace Evvovik.SidexisXGStub.RenbeDex
                 int hresult = _tattleTaleServer.Login(applicationID, ref nativeTattleTale, ref _cookie);
                 if (hresult != 0)
                     throw new FenterixCreateException($"Login on NGTattleTale server failed with error: 0x{hresult:X08}");
+                _ownsLogin = true;
 
                 var tattleTale = (ITattleTale)nativeTattleTale;
                 // Added before Initialize, so if Initialize fails, Dispose can still find and
@@ -89,6 +91,10 @@ namespace Evvovik.SidexisXGStub.RenbeDex
 
                 if (hresult != 0)
                     throw new FenterixCreateException($"NGTattleTale: Set datapath {dataPath} failed with error: 0x{hresult:X08}");
+            }
+            else
+            {
+                _cookie = _tattleTaleList.First(pair => pair.Value.ApplicationID == applicationID).Key;
             }
         }
 
@@ -161,7 +167,9 @@ namespace Evvovik.SidexisXGStub.RenbeDex
             // Check to see if Dispose has already been called.
             if (!_disposed)
             {
-                _tattleTaleList.TryGetValue(_cookie, out ITattleTale tattleTale);
+                ITattleTale tattleTale = null;
+                if (_ownsLogin)
+                    _tattleTaleList.TryGetValue(_cookie, out tattleTale);
 
                 // If disposing equals true, dispose all managed
                 // and unmanaged resources.
@@ -170,7 +178,7 @@ namespace Evvovik.SidexisXGStub.RenbeDex
                     try
                     {
                         // NGTattleTale-Objekt für ComObject-Cleanup verfügbar machen
-                        if (_tattleTaleServer != null)
+                        if (_tattleTaleServer != null && _ownsLogin)
                         {
                             _tattleTaleServer.Logout(_cookie);                            
                         }
