@@ -29,8 +29,8 @@ namespace Evvovik.SidexisXGStub.RenbeDex
 
         public static string UnmaskXml(string input)
         {
-            // Reverses the mapping, walking the entries in the same order.
-            return _tokens.Aggregate(input, (current, token) => current.Replace(token.Value, token.Key));
+            // Reverses the mapping, walking the entries in the opposite order.
+            return _tokens.Reverse().Aggregate(input, (current, token) => current.Replace(token.Value, token.Key));
         }
         public static string EnsurePostfixBackSlash(this string path)
         {
