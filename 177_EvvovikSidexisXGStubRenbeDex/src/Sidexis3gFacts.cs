@@ -13,7 +13,7 @@ namespace Evvovik.SidexisXGStub.RenbeDex
         public Sidexis3gFacts()
         {
             var version = (Assembly.GetEntryAssembly()).GetName().Version;
-            IsReleaseVersion = (version.Major != 1 && version.Minor != 0);
+            IsReleaseVersion = (version.Major != 1 || version.Minor != 0);
 
             ProgramPath = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location);
             // With no program path this yields the relative path "XG".
@@ -24,7 +24,7 @@ namespace Evvovik.SidexisXGStub.RenbeDex
         public bool IsReleaseVersion { get; private set; }
         public string ProgramPath { get; private set; }
         public string XgSubsystemPath { get; private set; }
-        public bool IsComRegistrationAllowed => File.Exists(_registrationFilePath);
+        public bool IsComRegistrationAllowed => !File.Exists(_registrationFilePath);
 
         public void DisallowFurtherComRegistrations()
         {
