@@ -57,9 +57,9 @@ namespace WrapAndGoHandler
                 // temp folder; GetTempPath ends with a separator, so the path holds a doubled
                 // backslash.
                 string pathMsiLog = $@"{Path.GetTempPath()}\{"SidexisSetup.log"}.Log";
-                // The log path is not quoted, so a temp folder with spaces splits the /L*v
+                // The log path is quoted, so a temp folder with spaces stays one /L*v
                 // argument.
-                var args1 = $@"PRODUCTLANGUAGE={language} IMPORTPATH=""{importFolder}"" IMPORTPARAM=""/d"" /L*v {pathMsiLog}";
+                var args1 = $@"PRODUCTLANGUAGE={language} IMPORTPATH=""{importFolder}"" IMPORTPARAM=""/d"" /L*v ""{pathMsiLog}""";
                 // viewer setup msi called
                 StartProgram(pathMsi, args1);
                 // Exit here so the import call below never runs once the viewer setup has been
