@@ -193,10 +193,11 @@ namespace Fenterix.Tests
             try
             {
                 var resource = Guid.NewGuid();
-                lockManager.LockResource(resource).ToList();
+                var leases = lockManager.LockResource(resource).ToList();
                 Assert.True(facade.AcquireUnsafe("other", new[] { resource.ToString("D") }, "other station", true).Single().Success);
 
                 Assert.True(reached.Wait(TimeSpan.FromSeconds(60)));
+                GC.KeepAlive(leases);
             }
             finally
             {
