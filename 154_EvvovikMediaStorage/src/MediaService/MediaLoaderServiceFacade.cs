@@ -26,8 +26,7 @@ namespace Evvovik.MediaStorage.MediaService
         {
             string fileName = virtualPath;
             string filePath = Path.Combine(_mediaShare.UncPath, fileName);
-            if (!IsInsideFolder(_mediaShare.UncPath, filePath))
-                throw new ArgumentException("The path does not refer to a file inside the media share.", "virtualPath");
+            EnsureInsideMediaShare(filePath, "virtualPath");
             StreamedDcmReader stream = new StreamedDcmReader(filePath);
             if (compress)
             {
@@ -35,6 +34,15 @@ namespace Evvovik.MediaStorage.MediaService
                 return compressionStream;
             }
             return stream;
+        }
+
+        /// <summary>
+        /// Throws unless the path refers to a file inside the media share.
+        /// </summary>
+        private void EnsureInsideMediaShare(string path, string paramName)
+        {
+            if (!IsInsideFolder(_mediaShare.UncPath, path))
+                throw new ArgumentException("The path does not refer to a file inside the media share.", paramName);
         }
 
         private static bool IsInsideFolder(string basePath, string filePath)
@@ -52,8 +60,7 @@ namespace Evvovik.MediaStorage.MediaService
        
         public Stream LoadXGVolume(string volumePath, bool compress)
         {
-            if (!IsInsideFolder(_mediaShare.UncPath, volumePath))
-                throw new ArgumentException("The path does not refer to a file inside the media share.", "volumePath");
+            EnsureInsideMediaShare(volumePath, "volumePath");
             var sliceFiles = ServerSideXGVolumeProcessing.ParseDescXml(volumePath);
             var isCompressed = ServerSideXGVolumeProcessing.IsCompressed(sliceFiles.First());
 
@@ -68,8 +75,7 @@ namespace Evvovik.MediaStorage.MediaService
 
         public string GetXGFbpParamsXml(string volumePath)
         {
-            if (!IsInsideFolder(_mediaShare.UncPath, volumePath))
-                throw new ArgumentException("The path does not refer to a file inside the media share.", "volumePath");
+            EnsureInsideMediaShare(volumePath, "volumePath");
             return ServerSideXGVolumeProcessing.GetFbpParamsXml(volumePath);
         }
     }

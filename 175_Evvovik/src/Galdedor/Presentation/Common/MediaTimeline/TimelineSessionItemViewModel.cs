@@ -102,15 +102,11 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
                     return dict;
                 }
 
-                //add the different icons and count the amount
-                foreach (var group in MediaSessionSummary.Workspaces.GroupBy(x => x.WorkspaceType))
+                //add the different icons and count the amount; workspace types that map to the same
+                //icon Uri, for example when both fall back to the default icon, share one entry
+                foreach (var group in MediaSessionSummary.Workspaces.GroupBy(x => MediaSessionIconRegistrar.GetIconForWorkspaceTypeOrDefault(x.WorkspaceType)))
                 {
-                    // Counts are summed if two workspace types map to the same icon Uri, for example
-                    // when both fall back to the default icon.
-                    Uri icon = MediaSessionIconRegistrar.GetIconForWorkspaceTypeOrDefault(group.Key);
-                    int count;
-                    dict.TryGetValue(icon, out count);
-                    dict[icon] = count + group.Count();
+                    dict.Add(group.Key, group.Count());
                 }
 
                 return dict;
