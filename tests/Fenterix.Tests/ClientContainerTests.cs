@@ -61,11 +61,11 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The client's modules in each role find, stage by stage in the order in which the module initialization
-        /// service runs them, what they resolve registered by then (issue 65): so the logo views that the business
+        /// service runs them, what they resolve registered by then: so the logo views that the business
         /// application's initialization registers find their view models, which the presentation module's registers;
         /// the patient module's HIPAA controller and the print report builders find the Sidexis HIPAA configuration;
         /// the reporting module's print widgets are built from their id and category. A registration's injection
-        /// constructor names types that a constructor of its class takes (issue 72).
+        /// constructor names types that a constructor of its class takes.
         /// </summary>
         [Theory]
         [InlineData(RestRole.Standalone)]
@@ -76,15 +76,15 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The client's configurations and modules' registrations resolve as under Unity 2/3, which they rely on
-        /// (issue 37): the import module's registration of IExporterLocator as itself keeps its mapping, a singleton
+        /// The client's configurations and modules' registrations resolve as under Unity 2/3, which they rely on:
+        /// the import module's registration of IExporterLocator as itself keeps its mapping, a singleton
         /// that it registers again without a lifetime (as it does ImportController, which Mono cannot build, to add
         /// IFileImportList) stays one instance, the ExportableImageViewProvider singleton is one under both of its
         /// interfaces, a singleton mapped to a class is that class's one instance when the class is resolved as itself
-        /// (issue 56: as the V2 stub's StartComponents resolves its WorkspaceRegistrar and ViewFilterRegistrar and the
+        /// (as the V2 stub's StartComponents resolves its WorkspaceRegistrar and ViewFilterRegistrar and the
         /// settings explorer module its controller, which Mono cannot build; here the print action locator), and a
         /// service mapped to an array (the print actions) is all its named registrations; a class registered again
-        /// without a constructor keeps the injection constructor that its first registration named (issue 72: the media
+        /// without a constructor keeps the injection constructor that its first registration named (the media
         /// display module's ZoneLayoutTemplate, one instance under both of its roles).
         /// </summary>
         [Fact]
@@ -110,7 +110,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// Every service that the API's facade stubs register in the client's container, from which a plug-in's locator
         /// hands them out, can be built in each role: what the classes registered for it take is registered, and so on
-        /// down (issue 83: the V1/V2 widget registrar takes the Sidexis widget order rule, the V2 printer gateway the DICOM
+        /// down (the V1/V2 widget registrar takes the Sidexis widget order rule, the V2 printer gateway the DICOM
         /// print service and the bitmap printer).
         /// </summary>
         [Theory]

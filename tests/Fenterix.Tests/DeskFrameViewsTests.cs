@@ -6,7 +6,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The desks' frames (issue 86): the light desk's frame and placeholder buttons and a placeholder's resume, the frame
+    /// The desks' frames: the light desk's frame and placeholder buttons and a placeholder's resume, the frame
     /// menus' toggle items, the compare and 3D desks' mark of the current frame, the volume adjustment's labels. WPF does
     /// not load under Mono: the views are read as XML against their view models (Cecil), as LightDeskViewsTests does.
     /// </summary>

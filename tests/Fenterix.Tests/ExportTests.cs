@@ -25,7 +25,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// The Outlook interop interfaces that MapiEmailService calls declare only the members used, with their DispIds:
         /// each is a dispatch interface, so that a call binds by its DispId and not by the vtable slot of its place in
-        /// the declaration (issue 42).
+        /// the declaration.
         /// </summary>
         [Fact]
         public void TheOutlookInteropInterfacesBindByDispId()

@@ -13,7 +13,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The exposure's client side (issue 55). The settings manager, the settings adapter and the tools area's registrar
+    /// The exposure's client side. The settings manager, the settings adapter and the tools area's registrar
     /// hold WPF types (Mono does not even load the settings manager, whose icon overload takes an ImageSource), so the
     /// module stages that reach them are read from the library, and the views from their XAML.
     /// </summary>
@@ -48,7 +48,7 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The exposure's device selection lists the devices, each a button on the acquire command, and the orders, each
-        /// with its media type and age (issue 68), the new-order and continuing entries by their names; the viewset view shows its items through the item view, placed as the
+        /// with its media type and age, the new-order and continuing entries by their names; the viewset view shows its items through the item view, placed as the
         /// item view models say; 041's network device settings list the devices with their settings command; 019's
         /// browser host shows its loading view as 041's.
         /// Each binds nothing that its view model lacks.
@@ -77,7 +77,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The viewset template editor, its views and the viewset settings page (issue 85): each string that the exposure's
+        /// The viewset template editor, its views and the viewset settings page: each string that the exposure's
         /// client reads from 149's resources, in its code or in its views, has its text, and the new template's name and
         /// the delete question take the template's number and name.
         /// </summary>
@@ -100,7 +100,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The exposure's device buttons (issue 85) are enabled as the view model's ShouldBeEnabled says for their device:
+        /// The exposure's device buttons are enabled as the view model's ShouldBeEnabled says for their device:
         /// each button runs the acquire command with its device, whose can-execute asks ShouldBeEnabled.
         /// </summary>
         [Fact]

@@ -136,7 +136,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// Files dragged onto the client's window from outside (issue 85): the import module hands the application's main
+        /// Files dragged onto the client's window from outside: the import module hands the application's main
         /// window to the adapter, which takes the window's drops to the import controller; the shell, that window, allows
         /// drops (WPF raises no drop on an element that does not).
         /// </summary>

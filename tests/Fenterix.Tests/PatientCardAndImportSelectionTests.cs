@@ -154,7 +154,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// Closing the move dialog (issue 85) selects again the patient selected before it, looked up by its key among the
+        /// Closing the move dialog selects again the patient selected before it, looked up by its key among the
         /// list's rows: a row of a page not loaded yet has no patient, and the lookup passes it by (the row's patient is
         /// checked for null before its key is read) instead of throwing before the dialog closes and the input lock ends.
         /// The view model holds WPF images, which Mono cannot load: its code is read with Cecil.

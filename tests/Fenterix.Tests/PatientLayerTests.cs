@@ -326,7 +326,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A stored patient edited on the patient screen's model into the names and birth date of another (issue 93): the user
+        /// A stored patient edited on the patient screen's model into the names and birth date of another: the user
         /// is told that the patient exists, as for a new one, and the record stays as it was.
         /// </summary>
         [Fact]
@@ -369,7 +369,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A new patient with the names and birth date of a stored one, saved on the patient screen's model (issue 85): the
+        /// A new patient with the names and birth date of a stored one, saved on the patient screen's model: the
         /// user is told that the patient exists, not that it could not be saved.
         /// </summary>
         [Fact]

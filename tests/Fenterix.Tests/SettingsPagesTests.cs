@@ -89,7 +89,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// The export profiles page deletes only a profile that is no station's default (its delete command asks the model
         /// whether the profile is a default one): the e-mail export's default is one, and so is the folder export's, which
-        /// a new station has stored none of (its first 2D profile, issue 85); a profile added beside them is not.
+        /// a new station has stored none of (its first 2D profile); a profile added beside them is not.
         /// </summary>
         [Fact]
         public void TheExportProfilesPageKeepsTheEMailAndFolderExportsDefaultProfiles()
@@ -108,7 +108,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// A user added on the user page (its view model over the page's model, over the user manager of the database that
         /// the programs create), named and saved, is stored; removed and cancelled (the page reloaded), it is still stored
-        /// after the page's next save (issue 68); removed and saved, it is gone. The save tells the user list changed under
+        /// after the page's next save; removed and saved, it is gone. The save tells the user list changed under
         /// the event the patient list's doctor list and the user manager's cache listen to.
         /// </summary>
         [Fact]
