@@ -14,9 +14,7 @@ namespace XgNetDeployProvider
             // The package name is appended without quoting, so a name containing spaces becomes
             // several arguments.
             var targetParameter = XgNetDeployParameter.App.ToParameterString() + " " + updatePacketName;
-            var xgNetDeployParameter                    = xgNetDeployImmediateAutoUpdateParameters.ToParameterString() + " " + targetParameter;
-
-            return xgNetDeployParameter;
+            return xgNetDeployImmediateAutoUpdateParameters.ToParameterString() + " " + targetParameter;
         }
 
         /// <summary>

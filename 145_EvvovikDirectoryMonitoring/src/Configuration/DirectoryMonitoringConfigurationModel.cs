@@ -46,8 +46,7 @@ namespace Evvovik.DirectoryMonitoring.Configuration
         {
             // Every importer extension gets a "*" wildcard prefix except DICOMDIR, a fixed file
             // name; duplicates across importers are removed before sorting.
-            var fileExtensions = _importerExporterLocator.Importers.SelectMany(i => i.GetSupportedFileExtensions()).Distinct().Select(s => (s == "DICOMDIR" ? s : "*" + s)).OrderBy(s => s);
-            return fileExtensions;
+            return _importerExporterLocator.Importers.SelectMany(i => i.GetSupportedFileExtensions()).Distinct().Select(s => (s == "DICOMDIR" ? s : "*" + s)).OrderBy(s => s);
         }
 
         public DirectoryMonitorConfiguration CreateMonitorConfiguration(IEnumerable<DirectoryMonitorConfiguration> monitors)

@@ -44,8 +44,7 @@ namespace Evvovik.EO2RawDataEraser
 
         public EraserDescription GetDescription()
         {
-            var eraserDescription = EraserDescriptionHelpers.EraserPluginDescription;
-            return eraserDescription;
+            return EraserDescriptionHelpers.EraserPluginDescription;
         }
 
         public void Erase(IList<CategoryEraseParameters> parameters)

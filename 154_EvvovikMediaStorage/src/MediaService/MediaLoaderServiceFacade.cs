@@ -30,8 +30,7 @@ namespace Evvovik.MediaStorage.MediaService
             StreamedDcmReader stream = new StreamedDcmReader(filePath);
             if (compress)
             {
-                var compressionStream = new GZipOnTheFlyCompressionStream(stream);
-                return compressionStream;
+                return new GZipOnTheFlyCompressionStream(stream);
             }
             return stream;
         }
@@ -67,8 +66,7 @@ namespace Evvovik.MediaStorage.MediaService
             var stream = new MultiFileStream(sliceFiles, isCompressed);
             if (compress)
             {
-                var compressionStream = new GZipOnTheFlyCompressionStream(stream);
-                return compressionStream;
+                return new GZipOnTheFlyCompressionStream(stream);
             }
             return stream;
         }

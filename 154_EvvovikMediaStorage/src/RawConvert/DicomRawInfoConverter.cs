@@ -64,8 +64,7 @@ namespace Evvovik.MediaStorage.RawConvert
 
             var lutTable = ConvertDcmtkXMLLutToLUTTable(dicomHeaderReader.DicomImaging.VOILUTSequence);
 
-            var mediaFrameConfiguration = RawInfoToAcquisitionInfoConverter.ExtractMediaFrameConfiguration(parts.NgPostProcessing, false, brightnessAndContrast.Item1, brightnessAndContrast.Item2, lutTable);
-            return mediaFrameConfiguration;
+            return RawInfoToAcquisitionInfoConverter.ExtractMediaFrameConfiguration(parts.NgPostProcessing, false, brightnessAndContrast.Item1, brightnessAndContrast.Item2, lutTable);
         }
 
         /// <summary>

@@ -153,8 +153,7 @@ namespace Evvovik.MediaImExport
             string firstName, lastName;
             DecomposeDicomPatient(dicomReader.DicomPatient.PatientsName, out firstName, out lastName);
             var birthDateTime = dicomReader.PatientsBirthDateTime();
-            var patientInfo = new PatientImportInfo(firstName, lastName, birthDateTime);
-            return patientInfo;
+            return new PatientImportInfo(firstName, lastName, birthDateTime);
         }
 
         internal static Stream CreatePreviewImage(byte[] pixelData, RasterImageHeader rasterImageHeader)

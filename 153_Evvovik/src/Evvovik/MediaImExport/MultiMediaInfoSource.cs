@@ -97,9 +97,7 @@ namespace Evvovik.MediaImExport
                             return tryGetCodecResultImportInfo;
 
                         var panInfos = it.Select(x => x.MediaInfo).ToList();
-                        var procedure = TryGetFfp(importDataSource, panInfos);
-
-                        return procedure;
+                        return TryGetFfp(importDataSource, panInfos);
                     })
                     .Where(it => it != null)
                     .ToList();

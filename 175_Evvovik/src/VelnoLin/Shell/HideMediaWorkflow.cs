@@ -100,8 +100,7 @@ namespace VelnoLin.Shell
                 return Enumerable.Empty<QueryObjection>();
             }
 
-            IEnumerable<QueryObjection> queryObjections = new QueryRejection(WidgetResources.MediaEraser_MediaNotHidden).AsEnumerable<QueryObjection>();
-            return queryObjections;
+            return new QueryRejection(WidgetResources.MediaEraser_MediaNotHidden).AsEnumerable<QueryObjection>();
         }
 
         public void HideMedia(IMediaBaseModel mediaBaseModel, bool suppressUserMessage = false)

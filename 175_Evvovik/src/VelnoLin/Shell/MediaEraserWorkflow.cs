@@ -110,9 +110,7 @@ namespace VelnoLin.Shell
             if (mediaBaseModel.IsDeleted)
                 return Enumerable.Empty<QueryObjection>();
 
-            var result = new QueryRejection(WidgetResources.MediaEraser_MediaNotDeleted).AsEnumerable();
-            
-            return result;
+            return new QueryRejection(WidgetResources.MediaEraser_MediaNotDeleted).AsEnumerable();
         }
 
         /// <summary>

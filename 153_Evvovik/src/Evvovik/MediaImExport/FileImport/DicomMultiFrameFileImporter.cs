@@ -162,8 +162,7 @@ namespace Evvovik.MediaImExport.FileImport
                 volumeHeader.BitsPerVoxel == 8 ? PixelFormats.Gray8 : PixelFormats.Gray16, null, null);
 
             var stream = CommonImportExportTools.CreatePreviewImage(middleSlice, rih);
-            var previewImageImportInfo = new PreviewImageImportInfo(".png", stream);
-            return previewImageImportInfo;
+            return new PreviewImageImportInfo(".png", stream);
         }
 
         /// <summary>

@@ -57,8 +57,7 @@ namespace Evvovik.MediaImExport.FileImport
 
         public Tuple<MediaInfo, ImportDataSource> GetMediaInfo(IStreamProvider streamProvider, SeriesPathsHolder seriesPathsHolder, ImportDataSource importDataSource)
         {
-            Tuple<MediaInfo, ImportDataSource> info = DoGetMediaInfo(streamProvider, seriesPathsHolder, importDataSource);
-            return info;
+            return DoGetMediaInfo(streamProvider, seriesPathsHolder, importDataSource);
         }
 
         private Tuple<MediaInfo, ImportDataSource> DoGetMediaInfo(IStreamProvider streamProvider, SeriesPathsHolder seriesPathsHolder, ImportDataSource importDataSource)

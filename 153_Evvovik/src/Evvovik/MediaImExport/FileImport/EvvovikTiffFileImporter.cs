@@ -47,9 +47,7 @@ namespace Evvovik.MediaImExport.FileImport
                 return null;
             }
 
-            var mediaInfoSource = new SingleMediaInfoSource(mediaInfo);
-
-            return mediaInfoSource;
+            return new SingleMediaInfoSource(mediaInfo);
         }
 
         private static MediaInfo GetMediaInfo(IStreamProvider streamProvider)
@@ -152,9 +150,7 @@ namespace Evvovik.MediaImExport.FileImport
                 var orders = CommonImportExportTools.GetOrders(ConvertTools.GetNgProperties(tags), newImage);
 
                 // im Fall einer TIf-Datei gibt es nur ein Image => dieses wird direkt zurückgegeben
-                var importResult = new MediaLoadResult(newImage, orders, new FindingImportInfo[0], null, null);
-
-                return importResult;
+                return new MediaLoadResult(newImage, orders, new FindingImportInfo[0], null, null);
             }
         }
 

@@ -64,9 +64,7 @@ namespace Evvovik.MediaImExport.FileImport
                         var orders = CommonImportExportTools.GetOrders(ConvertTools.GetNgProperties(tiffTags), image);
 
                         // im Fall einer TIf-Datei gibt es nur ein Image => dieses wird direkt zurückgegeben
-                        var importResult = new MediaLoadResult(image, orders, new FindingImportInfo[0], null, null);
-
-                        return importResult;
+                        return new MediaLoadResult(image, orders, new FindingImportInfo[0], null, null);
                     },
                     streamProvider.Filepath,
                     descriptor,

@@ -61,8 +61,7 @@ namespace Evvovik.MediaImExport.GenericImExport
             if (medicalDataUid == null)
                 throw new InvalidDataException("GENX BLOBs missing");
             string medicalDataSeriesUid = DicomDirTools.GUIDtoUID(medicalDataUid);
-            var paths = seriesPathsHolder.GetAllPathsBySeries(medicalDataSeriesUid);
-            return paths;
+            return seriesPathsHolder.GetAllPathsBySeries(medicalDataSeriesUid);
         }
 
         private static IDictionary<string, byte[]> LoadBuffers(IList<string> paths,

@@ -86,8 +86,7 @@ namespace Evvovik.MediaImExport.GenericImExport
                 // stops the export before any files are read.
                 string genx = Serialize(genxData);
                 var fileList = BuildFileContents(descriptorModels, paths, extensionModels, sequence);
-                var dto = new GenericImExportDto(genx, fileList);
-                return dto;
+                return new GenericImExportDto(genx, fileList);
             }
         }
 
@@ -105,8 +104,7 @@ namespace Evvovik.MediaImExport.GenericImExport
         private static IReadOnlyCollection<IMediaBaseDescriptorModel> CollectDescriptors(
             IEnumerable<IMediaBaseModel> mediaBaseModels)
         {
-            var descriptors = mediaBaseModels.Select(it => it.MediaDescriptor).Distinct().ToList();
-            return descriptors;
+            return mediaBaseModels.Select(it => it.MediaDescriptor).Distinct().ToList();
         }
 
         private static IReadOnlyCollection<IExtensionMediaModel> CollectExtensionMediaModels(
@@ -128,8 +126,7 @@ namespace Evvovik.MediaImExport.GenericImExport
 
             var allUsers = _userManager.GetAllUsers().Where(it => userGuids.Contains(it.Guid));
 
-            var users = allUsers.ToList();
-            return users;
+            return allUsers.ToList();
         }
 
         /// <summary>
@@ -157,8 +154,7 @@ namespace Evvovik.MediaImExport.GenericImExport
                     throw new FenterixInvalidDataException("The given data cannot be serialized", ex);
                 }
             }
-            string contents = encoding.GetString(memStream.ToArray());
-            return contents;
+            return encoding.GetString(memStream.ToArray());
         }
 
         /// <summary>

@@ -64,8 +64,7 @@ namespace Evvovik.Galdedor.SlidaCore.FileHandling
             {
                 try
                 {
-                    var result = OpenFileExclusive();
-                    return result;
+                    return OpenFileExclusive();
                 }
                 catch (Exception)
                 {

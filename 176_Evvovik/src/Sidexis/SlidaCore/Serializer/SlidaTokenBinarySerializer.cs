@@ -46,8 +46,7 @@ namespace Evvovik.Sidexis.SlidaCore.Serializer
                 throw new ArgumentNullException("source");
             }
 
-            var result = _binaryDeSerializationContext.ProptocolUnWrapper.UnWrap<T>(source);
-            return result;
+            return _binaryDeSerializationContext.ProptocolUnWrapper.UnWrap<T>(source);
         }
 
         /// <summary>

@@ -408,9 +408,7 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
             // EntryDate is set in local time, and only for newly inserted patients.
             patientsToCreate.ForEach(p => p.Patient.EntryDate = DateTime.Now);
 
-            var insertResult = _patientDataService.SaveAll(patientsToCreate.Select(pt => pt.Patient));
-
-            return insertResult;
+            return _patientDataService.SaveAll(patientsToCreate.Select(pt => pt.Patient));
         }
 
         private IEnumerable<PatientWithToken> CreatePatientsWithTokens(

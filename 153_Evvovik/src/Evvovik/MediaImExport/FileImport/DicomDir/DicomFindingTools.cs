@@ -36,8 +36,7 @@ namespace Evvovik.MediaImExport.FileImport.DicomDir
 
             var doctor = new UserImportInfo { Degree = "Dr.", FirstName = string.Empty, LastName = referringPhysiciansName };
 
-            var findingList = diagnosisList.Select(it => CreateFinding(it.Item1, it.Item2, doctor, mediaBaseModelGuid)).ToList();
-            return findingList;
+            return diagnosisList.Select(it => CreateFinding(it.Item1, it.Item2, doctor, mediaBaseModelGuid)).ToList();
         }
 
         private static List<Tuple<string, string>>? GetFromFallback(string fallBackComment)

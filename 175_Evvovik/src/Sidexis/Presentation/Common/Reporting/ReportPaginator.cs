@@ -373,9 +373,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting
             var content = _reportDocument.Header;
             // Every call creates a new control. A null CreateInstance throws
             // NullReferenceException.
-            var ctrl = content.CreateInstance();
-
-            return ctrl;
+            return content.CreateInstance();
         }
 
         /// <summary>
@@ -385,9 +383,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting
         private FrameworkElement CreateFooterVisual()
         {
             var content = _reportDocument.Footer;
-            var ctrl = content.CreateInstance();
-
-            return ctrl;
+            return content.CreateInstance();
         }
 
         /// <summary>
