@@ -215,17 +215,17 @@ namespace Evvovik.Business.MediaDisplay
 
        private IEnumerable<TreeNode<LightDeskMediaData>> PerformSwapUpdate(TreeNode<LightDeskMediaData> viewsetContainer, ExpandedViewset expandedViewset)
        {
-           var dictionary = viewsetContainer.GetLeaves().ToDictionary(leaf => (int)leaf.Data.AdditionalData[KeyAdditionalDataOrderPosition]);
+           var leaves = viewsetContainer.GetLeaves().ToDictionary(leaf => (int)leaf.Data.AdditionalData[KeyAdditionalDataOrderPosition]);
 
            IList<TreeNode<LightDeskMediaData>> swapLeaves;
-           var computedUpdate = GetUpdateTranspositions(viewsetContainer, expandedViewset, dictionary, out swapLeaves);
+           var computedUpdate = GetUpdateTranspositions(viewsetContainer, expandedViewset, leaves, out swapLeaves);
            var permutation = CalculatePermutation(expandedViewset, computedUpdate);
            // Only real moves are kept: identities (key equal to value) and positions without a
            // leaf are dropped.
-           var permutatinWithoutIdentities = permutation.Where(transposition => !(transposition.Key == transposition.Value)).Where(transposition => dictionary.ContainsKey(transposition.Key));
+           var permutatinWithoutIdentities = permutation.Where(transposition => !(transposition.Key == transposition.Value)).Where(transposition => leaves.ContainsKey(transposition.Key));
 
-           var swapData = CreateSwapUpdateData(expandedViewset, dictionary, permutatinWithoutIdentities);
-           ExecuteSwapUpdate(LayoutConstraints, dictionary, swapData);
+           var swapData = CreateSwapUpdateData(expandedViewset, leaves, permutatinWithoutIdentities);
+           ExecuteSwapUpdate(LayoutConstraints, leaves, swapData);
 
            return swapLeaves;
         }

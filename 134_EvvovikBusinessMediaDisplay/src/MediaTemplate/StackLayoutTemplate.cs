@@ -53,17 +53,17 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
 
                 // Largest scale that keeps this frame inside the workspace from its offset; the
                 // smallest over all frames is kept.
-                var k1 = (workspaceSize.Width - xOffset) / frame.Width;
-                var k2 = (workspaceSize.Height - xOffset) / frame.Height;
+                var widthFitRatio = (workspaceSize.Width - xOffset) / frame.Width;
+                var heightFitRatio = (workspaceSize.Height - xOffset) / frame.Height;
 
-                adaptRatio = Math.Min(adaptRatio, Math.Min(k1, k2));
+                adaptRatio = Math.Min(adaptRatio, Math.Min(widthFitRatio, heightFitRatio));
 
                 // Scale needed for this frame to reach the 140x140 minimum in both sides; the
                 // largest over all frames is kept.
-                var k3 = _minimumSize.Width / frame.Width;
-                var k4 = _minimumSize.Height / frame.Height;
+                var minimumWidthRatio = _minimumSize.Width / frame.Width;
+                var minimumHeightRatio = _minimumSize.Height / frame.Height;
 
-                minAdaptRatio = Math.Max(minAdaptRatio, Math.Max(k3, k4));
+                minAdaptRatio = Math.Max(minAdaptRatio, Math.Max(minimumWidthRatio, minimumHeightRatio));
 
                 offset++;
             }

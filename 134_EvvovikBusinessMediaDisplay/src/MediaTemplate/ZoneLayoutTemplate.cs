@@ -50,12 +50,12 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
             var anatomicRegionGroups = new MediaBaseAnatomicCollection();
             var exposures = new List<IMediaFrameModel>();
             var volumes = new List<IMediaFrameModel>();
-            var list1 = list.ToList();
+            var frameList = list.ToList();
             var constraintList = constraints as IList<LayoutConstraint> ?? constraints.ToList();
             var placeholderList = placeholders as IList<IPlaceholderModel> ?? placeholders.ToList();
 
             int zonesCount = ClassifyFrames(
-                list1,
+                frameList,
                 placeholderList,
                 constraintList,
                 framesWithLayoutConstraints,
@@ -75,7 +75,7 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
             // each non-empty bucket adds at least one zone.
             if (zonesCount == 0)
             {
-                Assertion.IsTrue(list1.Count == 0, "Each frame is expected to be assigned to a zone");
+                Assertion.IsTrue(frameList.Count == 0, "Each frame is expected to be assigned to a zone");
                 return;
             }
 
@@ -83,7 +83,7 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
             // frames. Frames with layout constraints are excluded because their size comes from
             // the constraint box.
             var zerosizeItems = new HashSet<IMediaFrameModel>(
-                    list1.Except(framesWithLayoutConstraints)
+                    frameList.Except(framesWithLayoutConstraints)
                         .Where(frame => frame.Width.AlmostEqual(0) || frame.Height.AlmostEqual(0)));
             
             _logger.Debug("Items sorted by time");
@@ -194,7 +194,7 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
 
             // The second pass rearranges the rows and packs exposures and volumes using the sizes
             // just adapted.
-            PostAdaptionLayout(list1, placeholderList, constraintList, size);
+            PostAdaptionLayout(frameList, placeholderList, constraintList, size);
         }
 
         private void LayoutFramesWithConstraints(
