@@ -97,9 +97,7 @@ namespace Evvovik.EO2RawDataEraser
                                                                  break;
                                                              }
 
-                                                             var array = ToArray(stream);
-
-                                                             result.Add(array);
+                                                             result.Add(ToArray(stream));
 
                                                              indexInList++;
                                                          }
