@@ -14,7 +14,7 @@ namespace Evvovik.ImportModule.Converter
     {
       // Both value and parameter must be ImportItemIssues; null or another type throws on the
       // cast.
-      var val = (ImportItemIssues) value;
+      var issues = (ImportItemIssues) value;
       var param = (ImportItemIssues) parameter;
 
       // The parameter names which message row this element represents; only the highest-priority
@@ -23,7 +23,7 @@ namespace Evvovik.ImportModule.Converter
       {
       case ImportItemIssues.NoIssue:
         // The no-issue row also shows when only the duplicate hint bit is set.
-        switch (val)
+        switch (issues)
         {
         case ImportItemIssues.NoIssue:
         case ImportItemIssues.ShowDuplicateHint:
@@ -32,21 +32,21 @@ namespace Evvovik.ImportModule.Converter
           return Visibility.Collapsed;
         }
       case ImportItemIssues.InvalidFileFormat:
-        return val.HasFlag(ImportItemIssues.InvalidFileFormat) ? Visibility.Visible : Visibility.Collapsed;
+        return issues.HasFlag(ImportItemIssues.InvalidFileFormat) ? Visibility.Visible : Visibility.Collapsed;
       case ImportItemIssues.VolumeIn32BitContext:
-        return !val.HasFlag(ImportItemIssues.InvalidFileFormat) && val.HasFlag(ImportItemIssues.VolumeIn32BitContext)
+        return !issues.HasFlag(ImportItemIssues.InvalidFileFormat) && issues.HasFlag(ImportItemIssues.VolumeIn32BitContext)
           ? Visibility.Visible
           : Visibility.Collapsed;
       case ImportItemIssues.HasDifferentOriginalPatient:
-        return !val.HasFlag(ImportItemIssues.InvalidFileFormat) && !val.HasFlag(ImportItemIssues.VolumeIn32BitContext) && val.HasFlag(ImportItemIssues.HasDifferentOriginalPatient)
+        return !issues.HasFlag(ImportItemIssues.InvalidFileFormat) && !issues.HasFlag(ImportItemIssues.VolumeIn32BitContext) && issues.HasFlag(ImportItemIssues.HasDifferentOriginalPatient)
           ? Visibility.Visible
           : Visibility.Collapsed;
       case ImportItemIssues.IsDuplicate:
-        return !val.HasFlag(ImportItemIssues.InvalidFileFormat) && !val.HasFlag(ImportItemIssues.VolumeIn32BitContext) && !val.HasFlag(ImportItemIssues.HasDifferentOriginalPatient) && val.HasFlag(ImportItemIssues.IsDuplicate)
+        return !issues.HasFlag(ImportItemIssues.InvalidFileFormat) && !issues.HasFlag(ImportItemIssues.VolumeIn32BitContext) && !issues.HasFlag(ImportItemIssues.HasDifferentOriginalPatient) && issues.HasFlag(ImportItemIssues.IsDuplicate)
           ? Visibility.Visible
           : Visibility.Collapsed;
       case ImportItemIssues.IsThirdPartyVolume:
-        return !val.HasFlag(ImportItemIssues.InvalidFileFormat) && !val.HasFlag(ImportItemIssues.VolumeIn32BitContext) && !val.HasFlag(ImportItemIssues.HasDifferentOriginalPatient) && !val.HasFlag(ImportItemIssues.IsDuplicate) && val.HasFlag(ImportItemIssues.IsThirdPartyVolume)
+        return !issues.HasFlag(ImportItemIssues.InvalidFileFormat) && !issues.HasFlag(ImportItemIssues.VolumeIn32BitContext) && !issues.HasFlag(ImportItemIssues.HasDifferentOriginalPatient) && !issues.HasFlag(ImportItemIssues.IsDuplicate) && issues.HasFlag(ImportItemIssues.IsThirdPartyVolume)
           ? Visibility.Visible
           : Visibility.Collapsed;
       // Parameters such as ShowDuplicateHint have no row of their own.

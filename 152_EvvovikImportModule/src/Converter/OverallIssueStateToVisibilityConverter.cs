@@ -12,9 +12,9 @@ namespace Evvovik.ImportModule.Converter
   {
     public object Convert([CanBeNull] object value, Type targetType, object parameter, CultureInfo culture)
     {
-      var val = (ImportItemIssues) value;
+      var issues = (ImportItemIssues) value;
       // Unlike the per-row converter, the duplicate hint alone already hides this element.
-      return val == ImportItemIssues.NoIssue ? Visibility.Visible : Visibility.Collapsed;
+      return issues == ImportItemIssues.NoIssue ? Visibility.Visible : Visibility.Collapsed;
     }
 
     public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)

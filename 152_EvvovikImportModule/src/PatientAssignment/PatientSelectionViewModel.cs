@@ -379,17 +379,17 @@ namespace Evvovik.ImportModule.PatientAssignment
             }
         }
 
-        private void DoCreatePatient(object obj)
+        private void DoCreatePatient(object patientToPrefill)
         {
             // Any argument other than a PatientImportInfo, including null, opens an empty editor;
             // otherwise names and birth date are prefilled.
-            if (!(obj is PatientImportInfo))
+            if (!(patientToPrefill is PatientImportInfo))
             {
                 PatientEditorViewModel.ClearPatientData();
             }
             else
             {
-                var patientImportInfo = (PatientImportInfo)obj;
+                var patientImportInfo = (PatientImportInfo)patientToPrefill;
 
                 PatientEditorViewModel.LastName = patientImportInfo.LastName;
                 PatientEditorViewModel.FirstName = patientImportInfo.FirstName;
