@@ -44,18 +44,18 @@ namespace Evvovik.MediaStorage
 
             if (generalAq.ExposureTime.HasValue)
             {
-                var dapElem = elements.ProvideExposureTimeElement(generalAq.ExposureTime.Value);
-                doseValues.InsertOrUpdateValueByTag(dapElem);
+                var exposureTimeElem = elements.ProvideExposureTimeElement(generalAq.ExposureTime.Value);
+                doseValues.InsertOrUpdateValueByTag(exposureTimeElem);
             }
             if (generalAq.XRayTubeVoltage.HasValue)
             {
-                var dapElem = elements.ProvideKvpElement(generalAq.XRayTubeVoltage.Value);
-                doseValues.InsertOrUpdateValueByTag(dapElem);
+                var kvpElem = elements.ProvideKvpElement(generalAq.XRayTubeVoltage.Value);
+                doseValues.InsertOrUpdateValueByTag(kvpElem);
             }
             if (generalAq.XRayTubeCurrent.HasValue)
             {
-                var dapElem = elements.ProvideXRayTubeCurrentElement(generalAq.XRayTubeCurrent.Value);
-                doseValues.InsertOrUpdateValueByTag(dapElem);
+                var tubeCurrentElem = elements.ProvideXRayTubeCurrentElement(generalAq.XRayTubeCurrent.Value);
+                doseValues.InsertOrUpdateValueByTag(tubeCurrentElem);
             }
             // The XML is returned on one line without indentation.
             return doseValues.ToString(SaveOptions.DisableFormatting | SaveOptions.OmitDuplicateNamespaces);

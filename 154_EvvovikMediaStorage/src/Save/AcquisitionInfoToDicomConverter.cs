@@ -302,8 +302,8 @@ namespace Evvovik.MediaStorage.Save
 
         private static string Find(AcquisitionRawInfo acquisitionRawInfo, string key)
         {
-            var val = acquisitionRawInfo.AcquisitionData.Find(ad => ad.Item1 == key);
-            string value = val != null ? val.Item2 : string.Empty;
+            var entry = acquisitionRawInfo.AcquisitionData.Find(ad => ad.Item1 == key);
+            string value = entry != null ? entry.Item2 : string.Empty;
             // Falls back to RadiologyTech when IndicatingDoctor is missing or empty; the fallback
             // itself is not chained further.
             if (string.IsNullOrEmpty(value) && key == "IndicatingDoctor")
