@@ -94,9 +94,9 @@ namespace Evvovik.Business.Reporting
 			{
 				// At physical size the image keeps its size, so space counts as enough only when
 				// the last measured area is strictly larger in both directions.
-				var tmp = _availableSize.Width > finalSize.Width && _availableSize.Height > finalSize.Height;
-				IsEnoughSpaceInXDirection = tmp;
-				IsEnoughSpaceInYDirection = tmp;
+				var isEnoughSpace = _availableSize.Width > finalSize.Width && _availableSize.Height > finalSize.Height;
+				IsEnoughSpaceInXDirection = isEnoughSpace;
+				IsEnoughSpaceInYDirection = isEnoughSpace;
 			}
 
 			// Converts the layout size in device-independent units (96 per inch) into target

@@ -508,13 +508,13 @@ namespace Evvovik.Presentation.MediaDisplay
             }
             var model = Model;
             scanModel = model?.TryGetViewsetScanModel(frame?.Model);
-            var temp = scanModel;
+            var viewsetScanModel = scanModel;
 
             // A swap needs a viewset scan model for the frame, and no other open light desk may
             // have the same viewset opened.
-            return temp != null
+            return viewsetScanModel != null
                 && !MediaSessionManager.CurrentMediaSession.OpenMediaWorkspaces.OfType<ILightDeskWorkspaceModel>().
-                        Where(lightDesk => lightDesk != model).Any(lightDesk => lightDesk.IsViewsetOpened(temp));
+                        Where(lightDesk => lightDesk != model).Any(lightDesk => lightDesk.IsViewsetOpened(viewsetScanModel));
         }
 
         private void CleanUpSwapping()

@@ -59,9 +59,9 @@ namespace WrapAndGoHandler
                 string pathMsiLog = $@"{Path.GetTempPath()}\{"SidexisSetup.log"}.Log";
                 // The log path is quoted, so a temp folder with spaces stays one /L*v
                 // argument.
-                var args1 = $@"PRODUCTLANGUAGE={language} IMPORTPATH=""{importFolder}"" IMPORTPARAM=""/d"" /L*v ""{pathMsiLog}""";
+                var setupArguments = $@"PRODUCTLANGUAGE={language} IMPORTPATH=""{importFolder}"" IMPORTPARAM=""/d"" /L*v ""{pathMsiLog}""";
                 // viewer setup msi called
-                StartProgram(pathMsi, args1);
+                StartProgram(pathMsi, setupArguments);
                 // Exit here so the import call below never runs once the viewer setup has been
                 // started.
                 Environment.Exit(0);
@@ -69,9 +69,9 @@ namespace WrapAndGoHandler
             // the registry exists, then the registry will be found sidexis.exe
             // Execution import function
             string programFullPath = $"{sidexisInstallLocation}\\{sidexisName}";
-            string args2 = $@"""{importFolder}"" /d";
+            string importArguments = $@"""{importFolder}"" /d";
             // import SCed via the executive
-            StartProgram(programFullPath, args2);
+            StartProgram(programFullPath, importArguments);
         }
 
         // 多行帮助文档

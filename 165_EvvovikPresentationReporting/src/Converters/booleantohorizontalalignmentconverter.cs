@@ -20,10 +20,10 @@ namespace Evvovik.Presentation.Reporting.Converters
 				return HorizontalAlignment.Left;
 			}
 
-			var flag = (bool)value;
+			var booleanValue = (bool)value;
 			var list = castParameter.ToList();
 
-			if (flag)
+			if (booleanValue)
 			{
 				// True maps to the first listed alignment, or Left when the list is empty.
 				return list.Any() ? list.First() : HorizontalAlignment.Left;

@@ -21,10 +21,10 @@ namespace Evvovik.Presentation.Reporting.Converters
 				return VerticalAlignment.Top;
 			}
 
-			var flag = (bool)value;
+			var booleanValue = (bool)value;
 			var list = castParameter.ToList();
 
-			if (flag)
+			if (booleanValue)
 			{
 				return list.Any() ? list.First() : VerticalAlignment.Top;
 			}

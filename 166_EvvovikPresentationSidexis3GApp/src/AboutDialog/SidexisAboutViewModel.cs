@@ -77,20 +77,20 @@ namespace Evvovik.Presentation.Sidexis3GApp.AboutDialog
             return string.Empty;
         }
 
-        private void HandleHyperlinkCommand(object obj)
+        private void HandleHyperlinkCommand(object link)
         {
-            if (obj == null)
+            if (link == null)
                 return;
 
             // Null or empty targets are ignored instead of being passed to Process.Start.
-            if (string.IsNullOrEmpty(obj.ToString()))
+            if (string.IsNullOrEmpty(link.ToString()))
                 return;
 
             try
             {
                 // Any failure to start the link, such as no default browser, is swallowed so the
                 // dialog stays open.
-                Process.Start(obj.ToString());
+                Process.Start(link.ToString());
             }
             catch // no default browser
             { }

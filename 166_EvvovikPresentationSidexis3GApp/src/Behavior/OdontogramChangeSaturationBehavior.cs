@@ -57,7 +57,7 @@ namespace Evvovik.Presentation.Sidexis3GApp.Behavior
         /// Turning the behaviour off removes any effect; turning it on applies the factor for the
         /// current check state at once.
         /// </summary>
-        private static void IsEnabledChanged(OdontogramChangeSaturationBehavior odontogramChangeSaturationBehavior, bool b, bool newValue)
+        private static void IsEnabledChanged(OdontogramChangeSaturationBehavior odontogramChangeSaturationBehavior, bool oldValue, bool newValue)
         {
             if (odontogramChangeSaturationBehavior.AssociatedObject == null)
                 return;

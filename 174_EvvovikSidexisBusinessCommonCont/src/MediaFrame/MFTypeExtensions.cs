@@ -153,10 +153,10 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.MediaFrame
         /// </summary>
         public static MFType GetMFType(this IMediaFrameModel model)
         {
-            IMediaFrameVolProjection model2 = model as IMediaFrameVolProjection;
-            if (model2 != null)
+            IMediaFrameVolProjection volumeProjection = model as IMediaFrameVolProjection;
+            if (volumeProjection != null)
             {
-                VolumeProjectionType projectionType = model2.ProjectionType;
+                VolumeProjectionType projectionType = volumeProjection.ProjectionType;
                 switch (projectionType)
                 {
                     case VolumeProjectionType.Panorama:

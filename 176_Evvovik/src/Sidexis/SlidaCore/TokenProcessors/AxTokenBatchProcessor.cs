@@ -328,10 +328,10 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
             }
             try
             {
-                Guid guid1 = _processingContext.Patient.GetPatientGuid(aToken.IdData);
-                Guid guid2 = _processingContext.Patient.GetPatientGuid(lastATokenWithImageNo.IdData);
+                Guid aTokenPatientGuid = _processingContext.Patient.GetPatientGuid(aToken.IdData);
+                Guid lastATokenPatientGuid = _processingContext.Patient.GetPatientGuid(lastATokenWithImageNo.IdData);
 
-                return guid1 == guid2;
+                return aTokenPatientGuid == lastATokenPatientGuid;
             }
             catch (Exception)
             {
@@ -346,9 +346,9 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
         {
             try
             {
-                Guid guid1 = _processingContext.Patient.GetPatientGuid(xToken.IdData);
-                Guid guid2 = _processingContext.Patient.GetPatientGuid(aToken.IdData);
-                return guid1 == guid2;
+                Guid xTokenPatientGuid = _processingContext.Patient.GetPatientGuid(xToken.IdData);
+                Guid aTokenPatientGuid = _processingContext.Patient.GetPatientGuid(aToken.IdData);
+                return xTokenPatientGuid == aTokenPatientGuid;
             }
             catch (Exception)
             {

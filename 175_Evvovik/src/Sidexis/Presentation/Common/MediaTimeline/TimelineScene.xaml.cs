@@ -1482,9 +1482,9 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaTimeline
                 _timelineMarkDictionary.Clear();
             }
 
-            var tmp = Viewport.Children.Where(visual3D => !_constantViewportItems.Contains(visual3D) && !visual3D.Equals(Carpet) &&
+            var visualsToRemove = Viewport.Children.Where(visual3D => !_constantViewportItems.Contains(visual3D) && !visual3D.Equals(Carpet) &&
                                                           !visual3D.Equals(_currentCoverflowsContainer) && !visual3D.Equals(Light));
-            foreach (var visual3D in tmp)
+            foreach (var visual3D in visualsToRemove)
             {
                 _listWithObjectsToRemove.Add(visual3D);
             }
