@@ -41,7 +41,7 @@ namespace Evvovik.Business.MediaDisplay
             var models = media
                 .Where(summary => summary.Value?.Info != null && Guid.Empty != summary.Value.Info.Guid && !(summary.Value is IViewsetContainer))
                 .ToDictionary(summary => summary.Key, summary => summary.Value);
-            if (!((MediaWorkspaceBase)this).CanAdd(models.Values))
+            if (!CanAdd(models.Values))
             {
                 throw new FenterixInvalidDataException($"The provided data cannot be added to the workspace ({LogicalTypeName}): {string.Join(", ", models)}");
             }

@@ -120,7 +120,7 @@ namespace Evvovik.Business.VolumeAdjustment
                     oldPanoramaRegion.SplineRoiOffset);
 
             var splinenFocusPoint = MediaFramePanoramaModel.FocusPoint.RoiPosition;
-            ((IMediaFrameSplineRoiFocusPoint)MediaFramePanoramaModel).SetRoiPosition(new System.Windows.Media.Media3D.Point3D(splinenFocusPoint.X,
+            MediaFramePanoramaModel.SetRoiPosition(new System.Windows.Media.Media3D.Point3D(splinenFocusPoint.X,
                 splinenFocusPoint.Y,
                 z));
         }

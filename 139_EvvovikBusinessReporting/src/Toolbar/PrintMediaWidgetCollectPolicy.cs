@@ -28,7 +28,7 @@ namespace Evvovik.Business.Reporting.Toolbar
 
             // A view that is not an IPrintMediaView yields null, so the collect is skipped and the
             // last context is kept.
-            _eventAggregator.GetEvent<LayoutEvents.WorkspaceChangedEvent>().Subscribe(v => CollectWidgets((v.View as IPrintMediaView).GetValueOrDefault(i => ((IViewModel<IPrintMediaModel>)((IView<IPrintMediaViewModel>)i).ViewModel).Model, null)), FenterixThreadOption.PublisherThread);
+            _eventAggregator.GetEvent<LayoutEvents.WorkspaceChangedEvent>().Subscribe(v => CollectWidgets((v.View as IPrintMediaView).GetValueOrDefault(i => i.ViewModel.Model, null)), FenterixThreadOption.PublisherThread);
             // Dynamic binding makes TContext the runtime type of the stored context rather than
             // object.
             _eventAggregator.GetEvent<WidgetEvents.RefreshCollectWidgets>().Subscribe(v => { CollectWidgets((dynamic) _lastKnowContext); }, FenterixThreadOption.PublisherThread);

@@ -339,7 +339,7 @@ namespace Evvovik.Sidexis.Business.Common.MediaWorkspace
 
             if (isCurrentFrame)
             {
-                CurrentMediaFrame = (IMediaFrameModel)newFrame;
+                CurrentMediaFrame = newFrame;
             }
 
             return newFrame;
