@@ -236,7 +236,7 @@ namespace Evvovik.MediaImExport.FileImport.DicomDir {
                         volume.Mixin().Set(metadataVolume);
                     }
                     var orders = CommonImportExportTools.GetOrders(dicomReader.ImageXml().GetNgProperties(), volume);
-                    var findings = DicomFindingTools.GetFindings(dicomReader, ((IIdentifyable)volume).Guid);
+                    var findings = DicomFindingTools.GetFindings(dicomReader, volume.Guid);
                     // Orders and findings from the DICOM itself go into the result first;
                     // TryApplyGenxData then adds the GenX-only data to the same result.
                     var loadResult = new MediaLoadResult(result, orders, findings, null, null);
@@ -253,13 +253,13 @@ namespace Evvovik.MediaImExport.FileImport.DicomDir {
         /// </summary>
         private static void TryApplyGenxData(ImportDataSource importDataSource, IScanModel scan, IVolumeModel volumeModel, MediaLoadResult loadResult) {
             if (importDataSource is not null) {
-                var findingImportInfos = new[] { ((IIdentifyable)scan).Guid, ((IIdentifyable)volumeModel).Guid }.SelectMany(importDataSource.GetFindingImportInfos).ToList();
-                var extensionMediaImportInfos = new[] { ((IIdentifyable)scan).Guid, ((IIdentifyable)volumeModel).Guid }.SelectMany(importDataSource.GetExtensionMediaInfosForParent).ToList();
+                var findingImportInfos = new[] { scan.Guid, volumeModel.Guid }.SelectMany(importDataSource.GetFindingImportInfos).ToList();
+                var extensionMediaImportInfos = new[] { scan.Guid, volumeModel.Guid }.SelectMany(importDataSource.GetExtensionMediaInfosForParent).ToList();
                 // This dictionary also throws on duplicate chunk keys across the scan, the volume
                 // and the extension media.
-                var chunkDictionary = new[] { ((IIdentifyable)scan).Guid, ((IIdentifyable)volumeModel).Guid }.Concat(extensionMediaImportInfos.Select(it => it.Guid))
+                var chunkDictionary = new[] { scan.Guid, volumeModel.Guid }.Concat(extensionMediaImportInfos.Select(it => it.Guid))
                     .SelectMany(importDataSource.GetChunksForGuid).ToDictionary(kvp => kvp.Key, kvp => kvp.Value);
-                var volumeMbm = importDataSource.TryGetMbmImExport(((IIdentifyable)volumeModel).Guid);
+                var volumeMbm = importDataSource.TryGetMbmImExport(volumeModel.Guid);
                 if (volumeMbm is not null && volumeMbm.AnatomicRegions != null) {
                     volumeModel.ClassicRegions.AddRange(volumeMbm.AnatomicRegions);
                 }
