@@ -345,7 +345,7 @@ namespace Evvovik.Presentation.MediaDisplay.FrameCrop
                ? panning / originalResolution
                : new Vector();
 
-            var visPos = ((Visual)viewport).TransformToVisual(AdornedElement).Transform(new Point());
+            var visPos = viewport.TransformToVisual(AdornedElement).Transform(new Point());
             var l = visPos.X + o.X - v.X;
             var u = visPos.Y + o.Y + v.Y;
             // r and b are how far the image reaches past the right and bottom edges. For example,

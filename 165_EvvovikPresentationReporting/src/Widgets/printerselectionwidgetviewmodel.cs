@@ -63,7 +63,7 @@ namespace Evvovik.Presentation.Reporting.Widgets
 		}
 		public string Id
 		{
-			get { return ((IWidgetModel)_printerSelectionWidget).Id; }
+			get { return _printerSelectionWidget.Id; }
 		}
 		public string Group { get; private set; }
 

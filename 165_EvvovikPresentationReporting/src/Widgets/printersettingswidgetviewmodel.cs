@@ -80,7 +80,7 @@ namespace Evvovik.Presentation.Reporting.Widgets
 		}
 		public string Id
 		{
-			get { return ((IWidgetModel)_printerSettingsWidget).Id; }
+			get { return _printerSettingsWidget.Id; }
 		}
 		public string Group { get; private set; }
 

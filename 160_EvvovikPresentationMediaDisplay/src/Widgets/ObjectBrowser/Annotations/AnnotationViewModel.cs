@@ -23,7 +23,7 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Annotations
         {
             _annotation = annotation;
             _annotationSelected = annotationSelected;
-            ((INotifyPropertyChanged)_annotation).PropertyChanged += (s, e) =>
+            _annotation.PropertyChanged += (s, e) =>
             {
                 // The model's property name is passed on but ignored by the base, which raises all
                 // mirrored properties for any change.

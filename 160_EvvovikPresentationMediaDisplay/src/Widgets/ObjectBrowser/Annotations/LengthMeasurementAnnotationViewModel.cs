@@ -28,7 +28,7 @@ namespace Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Annotations
             : base(annotation, removeAnnotation, annotationSelected)
         {
             _annotation = annotation;
-            ((INotifyPropertyChanged)_annotation).PropertyChanged += (s, e) =>
+            _annotation.PropertyChanged += (s, e) =>
             {
                 RaisePropertyChanged(() => CurrentValue);
             };
