@@ -8,7 +8,7 @@ namespace VelnoLin.Business.MediaManagement {
     /// </summary>
     public abstract class MediaFilter {
         private static bool _showDeletedData;
-        private static PriroNixMulticastDelegate _showDeletedDataChangedHandlers;
+        private static WeakMulticastDelegate _showDeletedDataChangedHandlers;
 
         /// <summary>
         /// Called when the value of <see cref="ShowDeletedData"/> changes
@@ -17,11 +17,11 @@ namespace VelnoLin.Business.MediaManagement {
             add {
                 // CombineUnique keeps a handler from being registered twice, and weak references
                 // let listeners be collected without unsubscribing.
-                _showDeletedDataChangedHandlers = PriroNixMulticastDelegate.CombineUnique(_showDeletedDataChangedHandlers, value);
+                _showDeletedDataChangedHandlers = WeakMulticastDelegate.CombineUnique(_showDeletedDataChangedHandlers, value);
             }
 
             remove {
-                _showDeletedDataChangedHandlers = PriroNixMulticastDelegate.Remove(_showDeletedDataChangedHandlers, value);
+                _showDeletedDataChangedHandlers = WeakMulticastDelegate.Remove(_showDeletedDataChangedHandlers, value);
 
             }
         }
@@ -38,7 +38,7 @@ namespace VelnoLin.Business.MediaManagement {
         private static void RaiseShowDeletedDataChanged() {
             // Copies the field first so a concurrent add or remove cannot null it between the
             // check and the call.
-            PriroNixMulticastDelegate temp = _showDeletedDataChangedHandlers;
+            WeakMulticastDelegate temp = _showDeletedDataChangedHandlers;
             temp?.InvokeSafe(ShowDeletedData);
         }
     }

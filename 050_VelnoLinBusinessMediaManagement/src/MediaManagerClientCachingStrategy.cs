@@ -23,7 +23,7 @@ namespace VelnoLin.Business.MediaManagement
         /// background sweep, happen under this lock.
         /// </summary>
         private readonly object _lock;
-        private readonly Dictionary<Guid, Infrastructure.Core.Weak.PriroNixReference<IMediaBaseModel>> _weakLeases ;
+        private readonly Dictionary<Guid, Infrastructure.Core.Weak.FenterixWeakReference<IMediaBaseModel>> _weakLeases ;
         private readonly List<StrongLeaseContainer<IMediaBaseModel>> _strongLeases;
         private readonly ILocker _locker;
         private readonly ILogger _logger;
@@ -45,7 +45,7 @@ namespace VelnoLin.Business.MediaManagement
         public MediaManagerClientCachingStrategy(ILocker locker, ILoggerService loggerService)
         {
             _lock = new object();
-            _weakLeases = new Dictionary<Guid, Infrastructure.Core.Weak.PriroNixReference<IMediaBaseModel>>();
+            _weakLeases = new Dictionary<Guid, Infrastructure.Core.Weak.FenterixWeakReference<IMediaBaseModel>>();
             _strongLeases = new List<StrongLeaseContainer<IMediaBaseModel>>();
             _locker = locker;
             // A background thread sweeps the cache every 5 seconds until Dispose clears
@@ -142,7 +142,7 @@ namespace VelnoLin.Business.MediaManagement
                     _locker.AcquireLock(lockInfo);
                     _lockRequests.Add(lockInfo);
 
-                    _weakLeases[model.Guid] = new Infrastructure.Core.Weak.PriroNixReference<IMediaBaseModel>(model);
+                    _weakLeases[model.Guid] = new Infrastructure.Core.Weak.FenterixWeakReference<IMediaBaseModel>(model);
                     // The strong lease keeps the new model reachable for the 20 second window.
                     // Without it, the weak reference alone could let the model be collected
                     // straight away.
@@ -234,13 +234,13 @@ namespace VelnoLin.Business.MediaManagement
         }
 
         /// <summary>
-        /// Indicates whether or not the <see cref="PriroNixReference{T}"/> target is valid.
+        /// Indicates whether or not the <see cref="FenterixWeakReference{T}"/> target is valid.
         /// </summary>
         /// <typeparam name="T">A <see cref="WeakReference"/> of any type.</typeparam>
-        /// <param name="priroNixReference">A <see cref="PriroNixReference{T}"/> instance.</param>
-        /// <returns> True if the <see cref="PriroNixReference{T}"/> target is not null: otherwise false.</returns>
-        private static bool IsValid<T>([CanBeNull] Infrastructure.Core.Weak.PriroNixReference<T> priroNixReference) where T : class 
-            => (priroNixReference?.Target is null) is false;
+        /// <param name="weakReference">A <see cref="FenterixWeakReference{T}"/> instance.</param>
+        /// <returns> True if the <see cref="FenterixWeakReference{T}"/> target is not null: otherwise false.</returns>
+        private static bool IsValid<T>([CanBeNull] Infrastructure.Core.Weak.FenterixWeakReference<T> weakReference) where T : class 
+            => (weakReference?.Target is null) is false;
 
         private static bool IsStrongLeaseIdentifiedByAndContainedInIdList(StrongLeaseContainer<IMediaBaseModel> strongLeaseContainer, ICollection<Guid> guids)
             => strongLeaseContainer?.Data is { } model && guids.Contains(model.Guid);
@@ -254,17 +254,17 @@ namespace VelnoLin.Business.MediaManagement
         private static bool IsStrongLeaseNotContainedInIdList(StrongLeaseContainer<IMediaBaseModel> strongLeaseContainer, IReadOnlyList<Guid> idList)
             => strongLeaseContainer?.Data is { } model && idList.Contains(model.Guid) is false;
 
-        private static bool IsTargetIdentifiedByAndContainedInIdList(Infrastructure.Core.Weak.PriroNixReference<IMediaBaseModel> priroNixReference, ICollection<Guid> guids)
-            => priroNixReference?.Target is { } model && guids.Contains(model.Guid);
+        private static bool IsTargetIdentifiedByAndContainedInIdList(Infrastructure.Core.Weak.FenterixWeakReference<IMediaBaseModel> weakReference, ICollection<Guid> guids)
+            => weakReference?.Target is { } model && guids.Contains(model.Guid);
 
         /// <summary>
-        /// Indicates whether or not the <paramref name="priroNixReference"/> is contained within the given <paramref name="idList"/>.
+        /// Indicates whether or not the <paramref name="weakReference"/> is contained within the given <paramref name="idList"/>.
         /// </summary>
-        /// <param name="priroNixReference">A weak reference instance.</param>
+        /// <param name="weakReference">A weak reference instance.</param>
         /// <param name="idList">A collection of media base model guids.</param>
         /// <returns>True if the weak reference holds a model whose guid is not contained in the list: otherwise false.</returns>
-        private static bool IsTargetNotContainedInIdList(Infrastructure.Core.Weak.PriroNixReference<IMediaBaseModel> priroNixReference, IReadOnlyList<Guid> idList)
-            => priroNixReference?.Target is { } model && idList.Contains(model.Guid) is false;
+        private static bool IsTargetNotContainedInIdList(Infrastructure.Core.Weak.FenterixWeakReference<IMediaBaseModel> weakReference, IReadOnlyList<Guid> idList)
+            => weakReference?.Target is { } model && idList.Contains(model.Guid) is false;
 
         /// <summary>
         /// Performs the execution logic for <see cref="IDisposable"/>.
@@ -328,7 +328,7 @@ namespace VelnoLin.Business.MediaManagement
         /// </summary>
         /// <param name="strongLeaseSelector">A predicate selecting the strong leases to remove.</param>
         /// <param name="weakLeaseSelector">A <see cref="Func{T,TResult}"/> selecting the weak leases to remove.</param>
-        private void Remove(Predicate<StrongLeaseContainer<IMediaBaseModel>> strongLeaseSelector, Func<Infrastructure.Core.Weak.PriroNixReference<IMediaBaseModel>, bool> weakLeaseSelector)
+        private void Remove(Predicate<StrongLeaseContainer<IMediaBaseModel>> strongLeaseSelector, Func<Infrastructure.Core.Weak.FenterixWeakReference<IMediaBaseModel>, bool> weakLeaseSelector)
         {
             // Strong leases are dropped first, so a removed model is no longer held by this cache
             // once its weak entry goes.

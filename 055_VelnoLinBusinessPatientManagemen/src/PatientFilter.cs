@@ -11,13 +11,13 @@ namespace VelnoLin.Business.PatientManagement
     {
         private static bool _showDeletedData;
 
-        private static VelnoLin.Tools.Weak.PriroNixMulticastDelegate _showDeletedDataChanged;
+        private static VelnoLin.Tools.Weak.WeakMulticastDelegate _showDeletedDataChanged;
 
         public static event Action<bool> ShowDeletedDataChanged
         {
-            add => _showDeletedDataChanged = VelnoLin.Tools.Weak.PriroNixMulticastDelegateOfType<VelnoLin.Tools.Weak.PriroNixMulticastDelegate>.CombineUnique(
+            add => _showDeletedDataChanged = VelnoLin.Tools.Weak.WeakMulticastDelegateOfType<VelnoLin.Tools.Weak.WeakMulticastDelegate>.CombineUnique(
                 _showDeletedDataChanged, value);
-            remove => _showDeletedDataChanged = VelnoLin.Tools.Weak.PriroNixMulticastDelegateOfType<VelnoLin.Tools.Weak.PriroNixMulticastDelegate>.Remove(
+            remove => _showDeletedDataChanged = VelnoLin.Tools.Weak.WeakMulticastDelegateOfType<VelnoLin.Tools.Weak.WeakMulticastDelegate>.Remove(
                 _showDeletedDataChanged, value);
         }
 

@@ -12,7 +12,7 @@ namespace Evvovik.Quatato.Visualization
 	public class PositionChangeAction : ActionBase
 	{
 		#region Fields
-		protected readonly PriroNixReference<IPosition3D> _target;
+		protected readonly FenterixWeakReference<IPosition3D> _target;
 		protected Point3D m_DoPosition;
 		protected Point3D m_UndoPosition;
 		#endregion
@@ -21,7 +21,7 @@ namespace Evvovik.Quatato.Visualization
 
 		public PositionChangeAction(IPosition3D target, Point3D newPos)
 		{
-			_target = new PriroNixReference<IPosition3D>(target);
+			_target = new FenterixWeakReference<IPosition3D>(target);
 			m_DoPosition = newPos;
 		    // 2D slice focus points go on the Rof stack; every other target goes on the Crop
 		    // stack.

@@ -31,8 +31,8 @@ namespace Evvovik.Quatato.Visualization
         /// Weak references let a scene be collected while it is still listed. Dead entries are only
         /// pruned when VisibleSceneList is read.
         /// </summary>
-        private static readonly List<PriroNixReference<Scene>> _VisibleSceneList
-            = new List<PriroNixReference<Scene>>();
+        private static readonly List<FenterixWeakReference<Scene>> _VisibleSceneList
+            = new List<FenterixWeakReference<Scene>>();
 
         private readonly WeakEventHandler<RenderingStateChangingEventArgs> _renderingStateHandler;
 
@@ -101,7 +101,7 @@ namespace Evvovik.Quatato.Visualization
 
             // Every scene registers itself. No shown code removes it other than pruning after
             // collection.
-            _VisibleSceneList.Add(new PriroNixReference<Scene>(this));
+            _VisibleSceneList.Add(new FenterixWeakReference<Scene>(this));
 
             ToleranceMargin = 5;
             ZoomRange = Range.Of(0.0, 10.0);
@@ -622,7 +622,7 @@ namespace Evvovik.Quatato.Visualization
             get
             {
                 var list = new List<Scene>();
-                List<PriroNixReference<Scene>> removeList = null;
+                List<FenterixWeakReference<Scene>> removeList = null;
 
                 foreach (var fenterix in _VisibleSceneList)
                 {
@@ -638,7 +638,7 @@ namespace Evvovik.Quatato.Visualization
                         Console.WriteLine("Removing broken weak reference");
                         if (removeList == null)
                         {
-                            removeList = new List<PriroNixReference<Scene>>();
+                            removeList = new List<FenterixWeakReference<Scene>>();
                         }
 
                         removeList.Add(fenterix);

@@ -46,7 +46,7 @@ namespace Evvovik.Business.MediaWorkspaceNavigation
             // Callbacks are keyed by workspace instance. The same workspace set under two keys
             // keeps only the last callback.
             _callbacks[value] = System.Tuple.Create(value, callback);
-            value.PropertyChanged += new PropertyChangedEventHandler(PriroNixEventHandler<CallbackWorkspaceDictionary<TKey>, PropertyChangedEventArgs>.Create(
+            value.PropertyChanged += new PropertyChangedEventHandler(WeakEventHandler<CallbackWorkspaceDictionary<TKey>, PropertyChangedEventArgs>.Create(
                 new System.EventHandler<PropertyChangedEventArgs>(MediaCollectionChangedCallback),
                 wh => value.PropertyChanged -= new PropertyChangedEventHandler(wh.Handler)).Handler);
         }
@@ -55,7 +55,7 @@ namespace Evvovik.Business.MediaWorkspaceNavigation
         {
             if (_workspaces.ContainsKey(key))
             {
-                _workspaces[key].PropertyChanged -= new PropertyChangedEventHandler(PriroNixEventHandler<CallbackWorkspaceDictionary<TKey>, PropertyChangedEventArgs>.Create(
+                _workspaces[key].PropertyChanged -= new PropertyChangedEventHandler(WeakEventHandler<CallbackWorkspaceDictionary<TKey>, PropertyChangedEventArgs>.Create(
                     new System.EventHandler<PropertyChangedEventArgs>(MediaCollectionChangedCallback)).Handler);
                 _callbacks.Remove(_workspaces[key]); 
             }

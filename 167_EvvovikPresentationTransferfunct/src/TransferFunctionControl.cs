@@ -41,7 +41,7 @@ namespace Evvovik.Presentation.Transferfunction
         /// back to that object and not to the container. It is held weakly and checked with IsAlive
         /// before use.
         /// </summary>
-        private readonly Dictionary<TransferFunctionEditor.TransferFunctionItemContainer, PriroNixReference<DependencyObject>> _containerMapping = new Dictionary<TransferFunctionEditor.TransferFunctionItemContainer, PriroNixReference<DependencyObject>>();
+        private readonly Dictionary<TransferFunctionEditor.TransferFunctionItemContainer, FenterixWeakReference<DependencyObject>> _containerMapping = new Dictionary<TransferFunctionEditor.TransferFunctionItemContainer, FenterixWeakReference<DependencyObject>>();
         private readonly LinearGradientBrush _polygonBrush;
         private bool _dragSegment;
         private Polygon _transferPolygon;
@@ -420,7 +420,7 @@ namespace Evvovik.Presentation.Transferfunction
         {
             if (!_containerMapping.ContainsKey(contentPresenter))
             {
-                _containerMapping.Add(contentPresenter, new PriroNixReference<DependencyObject>(obj));
+                _containerMapping.Add(contentPresenter, new FenterixWeakReference<DependencyObject>(obj));
             }
         }
 

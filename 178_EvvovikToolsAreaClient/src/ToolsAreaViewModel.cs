@@ -18,7 +18,7 @@ namespace Evvovik.ToolsArea.Client {
         /// <summary>
         /// Starts with a no-op handler so Invoke is safe when nobody has subscribed.
         /// </summary>
-        private PriroNixMulticastDelegate _closeRequest = PriroNixMulticastDelegate.CombineUnique(null, new Action(() => { }));
+        private WeakMulticastDelegate _closeRequest = WeakMulticastDelegate.CombineUnique(null, new Action(() => { }));
 
         public ToolsAreaViewModel(IEnumerable<ToolSectionInfo> sections, IEnumerable<ToolInfo> tools)
         {
@@ -44,11 +44,11 @@ namespace Evvovik.ToolsArea.Client {
             {
                 // Weak, unique combining: adding the same handler twice keeps one entry, and
                 // subscribers are not kept alive by this view model.
-                _closeRequest = PriroNixMulticastDelegate.CombineUnique(_closeRequest, value);
+                _closeRequest = WeakMulticastDelegate.CombineUnique(_closeRequest, value);
             }
             remove
             {
-                _closeRequest = PriroNixMulticastDelegate.Remove(_closeRequest, value);
+                _closeRequest = WeakMulticastDelegate.Remove(_closeRequest, value);
             }
         }
 

@@ -9,17 +9,17 @@ namespace VelnoLin.Business.MediaManagement.Interaction
         /// <summary>
         /// Seeded with an empty handler so the list is non-null from construction onward.
         /// </summary>
-        private PriroNixMulticastDelegate _rotateAroundAxisHandlers = PriroNixMulticastDelegate.CombineUnique(null, new Action<AxisRotationRequest>(axisRotationRequest => { }));
+        private WeakMulticastDelegate _rotateAroundAxisHandlers = WeakMulticastDelegate.CombineUnique(null, new Action<AxisRotationRequest>(axisRotationRequest => { }));
         private EndoInteractionModeEnum _endoInteractionMode;
 
         /// <summary>
-        /// Subscribers are held through PriroNixMulticastDelegate; CombineUnique is used on add, so
+        /// Subscribers are held through WeakMulticastDelegate; CombineUnique is used on add, so
         /// adding the same handler again is meant to be ignored.
         /// </summary>
         public event Action<AxisRotationRequest> PerformInteraction
         {
-            add => _rotateAroundAxisHandlers = PriroNixMulticastDelegate.CombineUnique(_rotateAroundAxisHandlers, value);
-            remove => _rotateAroundAxisHandlers = PriroNixMulticastDelegate.Remove(_rotateAroundAxisHandlers, value);
+            add => _rotateAroundAxisHandlers = WeakMulticastDelegate.CombineUnique(_rotateAroundAxisHandlers, value);
+            remove => _rotateAroundAxisHandlers = WeakMulticastDelegate.Remove(_rotateAroundAxisHandlers, value);
         }
 
         /// <summary>

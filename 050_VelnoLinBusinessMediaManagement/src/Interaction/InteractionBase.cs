@@ -5,7 +5,7 @@ using VelnoLin.Tools.Weak;
 namespace VelnoLin.Business.MediaManagement.Interaction
 {
     /// <summary>
-    /// Gives every tool started, finished and cancelled events held in PriroNixMulticastDelegate
+    /// Gives every tool started, finished and cancelled events held in WeakMulticastDelegate
     /// lists.
     /// </summary>
     public abstract class InteractionBase : IInteraction
@@ -13,29 +13,29 @@ namespace VelnoLin.Business.MediaManagement.Interaction
         /// <summary>
         /// Each list is seeded with an empty handler, so the lists start out non-null.
         /// </summary>
-        private PriroNixMulticastDelegate _interactionFinishedHandlers = PriroNixMulticastDelegate.CombineUnique(null, new Action<IInteraction>(interaction => { }));
-        private PriroNixMulticastDelegate _interactionStartedHandlers = PriroNixMulticastDelegate.CombineUnique(null, new Action<IInteraction>(interaction => { }));
-        private PriroNixMulticastDelegate _interactionCanceledHandlers = PriroNixMulticastDelegate.CombineUnique(null, new Action<IInteraction>(interaction => { }));
+        private WeakMulticastDelegate _interactionFinishedHandlers = WeakMulticastDelegate.CombineUnique(null, new Action<IInteraction>(interaction => { }));
+        private WeakMulticastDelegate _interactionStartedHandlers = WeakMulticastDelegate.CombineUnique(null, new Action<IInteraction>(interaction => { }));
+        private WeakMulticastDelegate _interactionCanceledHandlers = WeakMulticastDelegate.CombineUnique(null, new Action<IInteraction>(interaction => { }));
 
         /// <summary>
         /// Add uses CombineUnique, so adding the same handler twice is meant to leave one entry.
         /// </summary>
         public event Action<IInteraction> InteractionFinished
         {
-            add => _interactionFinishedHandlers = PriroNixMulticastDelegate.CombineUnique(_interactionFinishedHandlers, value);
-            remove => _interactionFinishedHandlers = PriroNixMulticastDelegate.Remove(_interactionFinishedHandlers, value);
+            add => _interactionFinishedHandlers = WeakMulticastDelegate.CombineUnique(_interactionFinishedHandlers, value);
+            remove => _interactionFinishedHandlers = WeakMulticastDelegate.Remove(_interactionFinishedHandlers, value);
         }
 
         public event Action<IInteraction> InteractionStarted
         {
-            add => _interactionStartedHandlers = PriroNixMulticastDelegate.CombineUnique(_interactionStartedHandlers, value);
-            remove => _interactionStartedHandlers = PriroNixMulticastDelegate.Remove(_interactionStartedHandlers, value);
+            add => _interactionStartedHandlers = WeakMulticastDelegate.CombineUnique(_interactionStartedHandlers, value);
+            remove => _interactionStartedHandlers = WeakMulticastDelegate.Remove(_interactionStartedHandlers, value);
         }
 
         public event Action<IInteraction> InteractionCanceled
         {
-            add => _interactionCanceledHandlers = PriroNixMulticastDelegate.CombineUnique(_interactionCanceledHandlers, value);
-            remove => _interactionCanceledHandlers = PriroNixMulticastDelegate.Remove(_interactionCanceledHandlers, value);
+            add => _interactionCanceledHandlers = WeakMulticastDelegate.CombineUnique(_interactionCanceledHandlers, value);
+            remove => _interactionCanceledHandlers = WeakMulticastDelegate.Remove(_interactionCanceledHandlers, value);
         }
 
         /// <summary>

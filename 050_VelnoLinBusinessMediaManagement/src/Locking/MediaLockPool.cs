@@ -20,12 +20,12 @@ namespace VelnoLin.Business.MediaManagement.Locking
         /// <summary>
         /// Starts with a no-op handler so the delegate is never null at the first combine.
         /// </summary>
-        private PriroNixMulticastDelegate _locksUpdated = PriroNixMulticastDelegate.CombineUnique(null, new Action<object, EventArgs>((s, e) => { }));
+        private WeakMulticastDelegate _locksUpdated = WeakMulticastDelegate.CombineUnique(null, new Action<object, EventArgs>((s, e) => { }));
 
         public event EventHandler LocksUpdated
         {
-            add { _locksUpdated = PriroNixMulticastDelegate.CombineUnique(_locksUpdated, value); }
-            remove { _locksUpdated = PriroNixMulticastDelegate.Remove(_locksUpdated, value); }
+            add { _locksUpdated = WeakMulticastDelegate.CombineUnique(_locksUpdated, value); }
+            remove { _locksUpdated = WeakMulticastDelegate.Remove(_locksUpdated, value); }
         }
 
         public MediaLockPool(ILockManager lockManager)

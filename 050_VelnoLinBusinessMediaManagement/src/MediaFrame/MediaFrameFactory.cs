@@ -38,7 +38,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         private readonly QuaraRix _container;
         private readonly ILogger _logger;
 
-        private readonly Dictionary<Type, PriroNixReference<IMediaFrameModel>> _mediaPrototypes;
+        private readonly Dictionary<Type, FenterixWeakReference<IMediaFrameModel>> _mediaPrototypes;
 
         readonly Type[] AvailableMediaFrameInterfaces;
         readonly HashSet<Type> _mediaFrameInterfaces;
@@ -419,13 +419,13 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
                     if (result == null)
                     {
                         result = CreateNew(requestedType);
-                        _mediaPrototypes[requestedType] = new PriroNixReference<IMediaFrameModel>(result);
+                        _mediaPrototypes[requestedType] = new FenterixWeakReference<IMediaFrameModel>(result);
                     }
                 }
                 else
                 {
                     result = CreateNew(requestedType);
-                    _mediaPrototypes.Add(requestedType, new PriroNixReference<IMediaFrameModel>(result));
+                    _mediaPrototypes.Add(requestedType, new FenterixWeakReference<IMediaFrameModel>(result));
                 }
             }
             return result;
@@ -460,7 +460,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         {
             _container = container;
             _logger = container.Resolve<ILoggerService>().GetLogger(GetType());
-            _mediaPrototypes = new Dictionary<Type, PriroNixReference<IMediaFrameModel>>();
+            _mediaPrototypes = new Dictionary<Type, FenterixWeakReference<IMediaFrameModel>>();
 
             // Frame interfaces are listed with their full names because they come from namespaces
             // other than the ones imported above.

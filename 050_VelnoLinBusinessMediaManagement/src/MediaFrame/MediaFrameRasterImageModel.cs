@@ -49,7 +49,7 @@ public partial class MediaFrameRasterImageModel :
 
 	private const string FrameMapKey = "VelnoLin.Business.Model.MediaFrame.MediaFrameRasterImageModel";
 
-	private readonly PriroNixEventHandler<MediaFrameRasterImageModel, PropertyChangedEventArgs> _propertyChangedHandler;
+	private readonly WeakEventHandler<MediaFrameRasterImageModel, PropertyChangedEventArgs> _propertyChangedHandler;
 
 	private readonly IFenterixEventAggregator _eventAggregator;
 
@@ -65,7 +65,7 @@ public partial class MediaFrameRasterImageModel :
 		: base(diArgs, new BoxRoiFocusPoint())
 	{
 		_eventAggregator = diArgs.EventAggregator;
-		_propertyChangedHandler = PriroNixEventHandler<MediaFrameRasterImageModel, PropertyChangedEventArgs>.Create(OnRasterImagePropertyChanged, UnregisterPropertyChangedHandler);
+		_propertyChangedHandler = WeakEventHandler<MediaFrameRasterImageModel, PropertyChangedEventArgs>.Create(OnRasterImagePropertyChanged, UnregisterPropertyChangedHandler);
 	}
 
 	#region @pr Section
@@ -622,7 +622,7 @@ public partial class MediaFrameRasterImageModel :
 		return result;
 	}
 
-	private void UnregisterPropertyChangedHandler(PriroNixEventHandler<MediaFrameRasterImageModel, PropertyChangedEventArgs> weakEventHandler)
+	private void UnregisterPropertyChangedHandler(WeakEventHandler<MediaFrameRasterImageModel, PropertyChangedEventArgs> weakEventHandler)
 	{
 		_imageSource.ParentModel.PropertyChanged -= weakEventHandler.Handler;
 	}

@@ -75,14 +75,14 @@ namespace VelnoLin.Business.Model.Locking
             // A weak handler is used so the lock manager's events do not keep this locker alive.
             // The handler methods publish through the event aggregator, which is not null-checked
             // there.
-            PriroNixEventHandler<Locker, EventArgs>.Create
+            WeakEventHandler<Locker, EventArgs>.Create
             (
                 new EventHandler<EventArgs>(OnLocalLocksChanged),
                 x => _lockManager.LocalLocksChanged += x,
                 x => _lockManager.LocalLocksChanged -= x                
             );
             
-            PriroNixEventHandler<Locker, EventArgs>.Create
+            WeakEventHandler<Locker, EventArgs>.Create
             (
                 new EventHandler<EventArgs>(OnIsRegisteredChanged),
                 x => _lockManager.IsRegisteredChanged += x,

@@ -7,11 +7,11 @@ namespace VelnoLin.Infrastructure.Core.Weak
 {
     public class WeakList<T> : ICollection<T>
     {
-        private readonly List<PriroNixReference<T>> _innerList;
+        private readonly List<FenterixWeakReference<T>> _innerList;
 
         public WeakList()
         {
-            _innerList = new List<PriroNixReference<T>>();
+            _innerList = new List<FenterixWeakReference<T>>();
         }
 
         public IEnumerator<T> GetEnumerator()
@@ -27,7 +27,7 @@ namespace VelnoLin.Infrastructure.Core.Weak
 
         public void Add(T item)
         {
-            _innerList.Add(new PriroNixReference<T>(item));
+            _innerList.Add(new FenterixWeakReference<T>(item));
         }
 
         public void Clear()
@@ -61,6 +61,6 @@ namespace VelnoLin.Infrastructure.Core.Weak
         /// Rebuilt on each call and drops null targets, so Count can fall between calls without
         /// removals, and an added null is never seen.
         /// </summary>
-        private List<T> UnpackedInnerList => _innerList.Select(priroNixReference => priroNixReference.Target).ToList().Where(target => target != null).ToList();
+        private List<T> UnpackedInnerList => _innerList.Select(weakReference => weakReference.Target).ToList().Where(target => target != null).ToList();
     }
 }

@@ -24,7 +24,7 @@ namespace VelnoLin.Presentation.Common.Commands
         /// Seeded with a no-op handler so the field is never null at start; the null checks when
         /// raising still cover a Remove that leaves nothing.
         /// </summary>
-        private PriroNixMulticastDelegate _internalCanExceuteChanged = PriroNixMulticastDelegate.CombineUnique(null, new Action<object, EventArgs>((s, e) => { }));
+        private WeakMulticastDelegate _internalCanExceuteChanged = WeakMulticastDelegate.CombineUnique(null, new Action<object, EventArgs>((s, e) => { }));
 
         #endregion
 
@@ -45,7 +45,7 @@ namespace VelnoLin.Presentation.Common.Commands
         #region IFenterixUICommand<TParam> members
 
         /// <summary>
-        /// Is kept internally as a PriroNixMulticastDelegate which lives on even after the receiver is garbage collected. As all registered handlers have to be manually removed then.
+        /// Is kept internally as a WeakMulticastDelegate which lives on even after the receiver is garbage collected. As all registered handlers have to be manually removed then.
         /// </summary>
         /// <seealso cref="ICommand.CanExecuteChanged" />
         public event EventHandler CanExecuteChanged
@@ -54,14 +54,14 @@ namespace VelnoLin.Presentation.Common.Commands
             {
                 // CombineUnique keeps a handler from being stored twice when the same delegate is
                 // added more than once.
-                _internalCanExceuteChanged = PriroNixMulticastDelegate.CombineUnique(_internalCanExceuteChanged, value); 
+                _internalCanExceuteChanged = WeakMulticastDelegate.CombineUnique(_internalCanExceuteChanged, value); 
                 // Handlers are also hooked to the WPF requery cycle, so they fire both on explicit
                 // raises and whenever CommandManager suggests a requery; removal must undo both.
                 CommandManager.RequerySuggested += value;
             }
             remove
             {
-                _internalCanExceuteChanged = PriroNixMulticastDelegate.Remove(_internalCanExceuteChanged, value);
+                _internalCanExceuteChanged = WeakMulticastDelegate.Remove(_internalCanExceuteChanged, value);
                 CommandManager.RequerySuggested -= value;
             }
         }

@@ -14,7 +14,7 @@ public class TextInputProvider : ITextInputProvider
     private readonly IDialogService _dialogService;
     private string _popupCaption;
     private string _text;
-    private PriroNixMulticastDelegate _interactionFinishedDelegates;
+    private WeakMulticastDelegate _interactionFinishedDelegates;
     private Action _onCancel;
     private IDialog _activeDialog;
     
@@ -57,7 +57,7 @@ public class TextInputProvider : ITextInputProvider
     /// <inheritdoc cref="ITextInputProvider.RegisterInputTextInteractionFinishedListener"/>
     public void RegisterInputTextInteractionFinishedListener(InputTextInteractionFinishedEventHandler inputTextInteractionFinishedListener)
     {
-        _interactionFinishedDelegates = PriroNixMulticastDelegate.CombineUnique(_interactionFinishedDelegates, inputTextInteractionFinishedListener);
+        _interactionFinishedDelegates = WeakMulticastDelegate.CombineUnique(_interactionFinishedDelegates, inputTextInteractionFinishedListener);
     }
 
     /// <summary>

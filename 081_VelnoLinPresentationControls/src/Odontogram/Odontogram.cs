@@ -168,14 +168,14 @@ namespace VelnoLin.Presentation.Controls.Odontogram
         {
             if (oldValue != null)
             {
-                oldValue.CollectionChanged -= PriroNixEventHandler<Odontogram, System.Collections.Specialized.NotifyCollectionChangedEventArgs>.Create(target.SelectedAnatomicRegionsCollectionChanged).Handler;
+                oldValue.CollectionChanged -= WeakEventHandler<Odontogram, System.Collections.Specialized.NotifyCollectionChangedEventArgs>.Create(target.SelectedAnatomicRegionsCollectionChanged).Handler;
             }
 
             if (newValue != null)
             {
                 // The weak handler also detaches itself from newValue when the target is
                 // collected, so a long-lived collection does not keep the control alive.
-                newValue.CollectionChanged += PriroNixEventHandler<Odontogram, System.Collections.Specialized.NotifyCollectionChangedEventArgs>.Create(target.SelectedAnatomicRegionsCollectionChanged, wh => newValue.CollectionChanged -= wh.Handler).Handler;
+                newValue.CollectionChanged += WeakEventHandler<Odontogram, System.Collections.Specialized.NotifyCollectionChangedEventArgs>.Create(target.SelectedAnatomicRegionsCollectionChanged, wh => newValue.CollectionChanged -= wh.Handler).Handler;
             }
 
             target.PerformAutoSelectDentitionEnabled();

@@ -25,11 +25,11 @@ namespace VelnoLin.Shell.Settings
 			{
 				// CombineUnique is used, so adding the same handler twice does not make it run
 				// twice per change.
-				_categoriesChangedHandlers = PriroNixMulticastDelegate.CombineUnique(_categoriesChangedHandlers, value);
+				_categoriesChangedHandlers = WeakMulticastDelegate.CombineUnique(_categoriesChangedHandlers, value);
 			}
 			remove
 			{
-				_categoriesChangedHandlers = PriroNixMulticastDelegate.Remove(_categoriesChangedHandlers, value);
+				_categoriesChangedHandlers = WeakMulticastDelegate.Remove(_categoriesChangedHandlers, value);
 			}
 		}
 
@@ -221,7 +221,7 @@ namespace VelnoLin.Shell.Settings
 
 		private IList<ICategory> _categories;
 
-		private PriroNixMulticastDelegate? _categoriesChangedHandlers;
+		private WeakMulticastDelegate? _categoriesChangedHandlers;
 
 		#endregion fields
 	}

@@ -10,7 +10,7 @@ namespace VelnoLin.Tools.Weak
     /// Multicast holder for property-change handlers, built on the weak multicast base; raising
     /// goes through InvokeSafe so one failing handler is handled by the base.
     /// </summary>
-    public class FenterixPropertyChangedMulticastDelegate : PriroNixMulticastDelegateOfType<FenterixPropertyChangedMulticastDelegate>
+    public class FenterixPropertyChangedMulticastDelegate : WeakMulticastDelegateOfType<FenterixPropertyChangedMulticastDelegate>
     {
         public FenterixPropertyChangedMulticastDelegate(Delegate realDelegate) : base(realDelegate)
         {

@@ -42,7 +42,7 @@ namespace VelnoLin.Tools.Extensions.Debugging
 
             lock (_sync)
             {
-                _instances.Add(new RegisteredDebugInstance(new PriroNixReference<object>(instance), mustBeDestroyedWhenPatientIsRegistered, displayHint));
+                _instances.Add(new RegisteredDebugInstance(new FenterixWeakReference<object>(instance), mustBeDestroyedWhenPatientIsRegistered, displayHint));
             }
 
             InstancesChanged?.Invoke();

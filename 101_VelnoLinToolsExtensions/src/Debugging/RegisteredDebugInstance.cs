@@ -11,7 +11,7 @@ namespace VelnoLin.Tools.Extensions.Debugging
         /// <summary>
         /// Internal so only this assembly creates entries; values are fixed after construction.
         /// </summary>
-        internal RegisteredDebugInstance(PriroNixReference<object> instance, bool mustBeDestroyedWhenPatientIsRegistered, string userHint)
+        internal RegisteredDebugInstance(FenterixWeakReference<object> instance, bool mustBeDestroyedWhenPatientIsRegistered, string userHint)
         {
             Instance = instance;
             MustBeDestroyedWhenPatientIsRegistered = mustBeDestroyedWhenPatientIsRegistered;
@@ -21,7 +21,7 @@ namespace VelnoLin.Tools.Extensions.Debugging
         /// <summary>
         /// May no longer resolve once the object has been collected.
         /// </summary>
-        public PriroNixReference<object> Instance { get; private set; } 
+        public FenterixWeakReference<object> Instance { get; private set; } 
         public bool MustBeDestroyedWhenPatientIsRegistered
         { 
             get; 

@@ -25,7 +25,7 @@ namespace VelnoLin.Tools.Extensions.NotifyPropertyChanged
 
     public NotifyPropertyChangedInfo(INotifyPropertyChanged source, String propertyName, Action handler)
     {
-      Source = new PriroNixReference<INotifyPropertyChanged>(source);
+      Source = new FenterixWeakReference<INotifyPropertyChanged>(source);
       PropertyName = propertyName;
       Handler = handler;
     }
@@ -34,7 +34,7 @@ namespace VelnoLin.Tools.Extensions.NotifyPropertyChanged
 
     #region Public Properties
 
-    public PriroNixReference<INotifyPropertyChanged> Source { get; private set; }
+    public FenterixWeakReference<INotifyPropertyChanged> Source { get; private set; }
     public String PropertyName { get; private set; }
     public Action Handler { get; private set; }
 

@@ -35,12 +35,12 @@ namespace Evvovik.Presentation.Export.RasterImageExport
         private string _exportDirectory;
         private bool _anonymize;
         private CodecFileFormat _exportFormat;
-        private PriroNixMulticastDelegate _exportFinishedHandlers;
+        private WeakMulticastDelegate _exportFinishedHandlers;
 
         public event Action ExportFinished
         {
-            add { _exportFinishedHandlers = PriroNixMulticastDelegate.CombineUnique(_exportFinishedHandlers, value); }
-            remove { _exportFinishedHandlers = PriroNixMulticastDelegate.Remove(_exportFinishedHandlers, value); }
+            add { _exportFinishedHandlers = WeakMulticastDelegate.CombineUnique(_exportFinishedHandlers, value); }
+            remove { _exportFinishedHandlers = WeakMulticastDelegate.Remove(_exportFinishedHandlers, value); }
         }
 
         public RasterImageExportModel(

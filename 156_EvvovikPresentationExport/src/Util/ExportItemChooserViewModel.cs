@@ -30,14 +30,14 @@ namespace Evvovik.Presentation.Export.Util
         private readonly Func<IProgressSequence> _progressSequenceFactory;
         private readonly IExportableImageViewProvider _exportableImageViewProvider;
         private readonly IWorkflowManager _workflowManager;
-        private PriroNixMulticastDelegate _loadingFinishedHandlers;
+        private WeakMulticastDelegate _loadingFinishedHandlers;
 
         public event Action LoadingFinished
         {
             // CombineUnique means subscribing the same handler twice still makes one call per
             // raise.
-            add { _loadingFinishedHandlers = PriroNixMulticastDelegate.CombineUnique(_loadingFinishedHandlers, value); }
-            remove { _loadingFinishedHandlers = PriroNixMulticastDelegate.Remove(_loadingFinishedHandlers, value); }
+            add { _loadingFinishedHandlers = WeakMulticastDelegate.CombineUnique(_loadingFinishedHandlers, value); }
+            remove { _loadingFinishedHandlers = WeakMulticastDelegate.Remove(_loadingFinishedHandlers, value); }
         }
 
         public ExportItemChooserViewModel(IExportOptions exportOptions, Func<IProgressSequence> progressSequenceFactory, INotifyPropertyChangedListener notifyPropertyChangedListener, IExportableImageViewProvider exportableImageViewProvider, IWorkflowManager workflowManager)

@@ -178,7 +178,7 @@ namespace Evvovik.Sidexis.Business.Common.Tools
             // A weak handler is used so the member's event does not keep this synchronizer alive;
             // the second delegate detaches it once the target is collected.
             toSync.PropertyChanged += new PropertyChangedEventHandler(
-                PriroNixEventHandler<PropertySynchronizer<T>, PropertyChangedEventArgs>.Create(
+                WeakEventHandler<PropertySynchronizer<T>, PropertyChangedEventArgs>.Create(
                     OnFramePropertyChanged,
                     wh => toSync.PropertyChanged -= new PropertyChangedEventHandler(wh.Handler)).Handler);
             _syncGroup.Add(toSync);
@@ -200,7 +200,7 @@ namespace Evvovik.Sidexis.Business.Common.Tools
 
             // A fresh weak handler is created here to detach the one added in Add.
             toSync.PropertyChanged -= new PropertyChangedEventHandler(
-                PriroNixEventHandler<PropertySynchronizer<T>, PropertyChangedEventArgs>.Create(OnFramePropertyChanged).Handler);
+                WeakEventHandler<PropertySynchronizer<T>, PropertyChangedEventArgs>.Create(OnFramePropertyChanged).Handler);
 
             _syncGroup.Remove(toSync);
 

@@ -12,8 +12,8 @@ namespace Evvovik.Sidexis.Business.Common.Viewsets
         /// </summary>
         public event Action<ViewsetChangedPayload> Changed
         {
-            add { _changed = PriroNixMulticastDelegateOfType<PriroNixMulticastDelegate>.CombineUnique(_changed, value); }
-            remove { _changed = PriroNixMulticastDelegateOfType<PriroNixMulticastDelegate>.Remove(_changed, value); }
+            add { _changed = WeakMulticastDelegateOfType<WeakMulticastDelegate>.CombineUnique(_changed, value); }
+            remove { _changed = WeakMulticastDelegateOfType<WeakMulticastDelegate>.Remove(_changed, value); }
         }
 
         public void Signal(ViewsetChangedPayload payload)
@@ -25,7 +25,7 @@ namespace Evvovik.Sidexis.Business.Common.Viewsets
         /// Seeded with an empty handler so Signal never sees a null delegate before anyone
         /// subscribes.
         /// </summary>
-        private PriroNixMulticastDelegate _changed =
-            PriroNixMulticastDelegateOfType<PriroNixMulticastDelegate>.CombineUnique(null, new Action(() => { }));
+        private WeakMulticastDelegate _changed =
+            WeakMulticastDelegateOfType<WeakMulticastDelegate>.CombineUnique(null, new Action(() => { }));
     }
 }

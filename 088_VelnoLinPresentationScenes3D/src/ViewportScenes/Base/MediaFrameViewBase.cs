@@ -125,7 +125,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
         private SceneView _sceneViewObj;
         private ContextMenu _preservedContextMenu;
 
-        private PriroNixEventHandler<MediaFrameViewBase, RenderingStateChangingEventArgs> _renderingStateHandler;
+        private WeakEventHandler<MediaFrameViewBase, RenderingStateChangingEventArgs> _renderingStateHandler;
 
         // thread access safe
         private InputEventQueue _eventQueue;
@@ -989,7 +989,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
             // A weak handler is used so the static RenderingStateChanging event does not keep
             // disposed views alive.
             _renderingStateHandler =
-                PriroNixEventHandler<MediaFrameViewBase, RenderingStateChangingEventArgs>.Create(
+                WeakEventHandler<MediaFrameViewBase, RenderingStateChangingEventArgs>.Create(
                     OnRenderingStateChanged,
                     h => RenderEngine.RenderingStateChanging += (EventHandler<RenderingStateChangingEventArgs>)h,
                     h => RenderEngine.RenderingStateChanging -= (EventHandler<RenderingStateChangingEventArgs>)h);

@@ -29,7 +29,7 @@ namespace Evvovik.SettingsExplorer.Client
         /// Starts with a no-op handler so that closing works even when nobody has subscribed to
         /// CloseRequest.
         /// </summary>
-        private PriroNixMulticastDelegate _closeRequest = PriroNixMulticastDelegate.CombineUnique(null, new Action(() => { }));
+        private WeakMulticastDelegate _closeRequest = WeakMulticastDelegate.CombineUnique(null, new Action(() => { }));
 
         public SettingsExplorerViewModel(IFenterixEventAggregator fenterixEventAggregator,
                                          ISettingsManager settingsManager,
@@ -57,8 +57,8 @@ namespace Evvovik.SettingsExplorer.Client
 
         public event Action CloseRequest
         {
-            add { _closeRequest = PriroNixMulticastDelegate.CombineUnique(_closeRequest, value); }
-            remove { _closeRequest = PriroNixMulticastDelegate.Remove(_closeRequest, value); }
+            add { _closeRequest = WeakMulticastDelegate.CombineUnique(_closeRequest, value); }
+            remove { _closeRequest = WeakMulticastDelegate.Remove(_closeRequest, value); }
         }
 
         public bool IsDefaultCancelButton

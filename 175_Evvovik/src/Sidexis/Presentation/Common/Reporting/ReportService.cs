@@ -16,7 +16,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting
         /// Paginators are cached per pair of report type and style. Weak references let an unused
         /// paginator be collected, and a dead entry is removed and rebuilt on the next request.
         /// </summary>
-        private Dictionary<Tuple<object, object>, PriroNixReference<ReportPaginator>> _cachedPaginators = new Dictionary<Tuple<object, object>, PriroNixReference<ReportPaginator>>();
+        private Dictionary<Tuple<object, object>, FenterixWeakReference<ReportPaginator>> _cachedPaginators = new Dictionary<Tuple<object, object>, FenterixWeakReference<ReportPaginator>>();
 
         #region Constructor
 
@@ -47,7 +47,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting
             // the same entry. Null ids are valid key items.
             var templateReference = Tuple.Create(reportTypeID, styleID);
 
-            PriroNixReference<ReportPaginator> paginatorReference;
+            FenterixWeakReference<ReportPaginator> paginatorReference;
             ReportPaginator paginator = null;
             // Try to get paginator from cache
             if (_cachedPaginators.TryGetValue(templateReference, out paginatorReference))
@@ -67,7 +67,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting
                 // The lambda reads ReferencePaperHeight each time it is called, so later changes
                 // to the document's value are picked up.
                 paginator = new ReportPaginator(document, new ReportScaling(() => document.ReferencePaperHeight));
-                _cachedPaginators.Add(templateReference, new PriroNixReference<ReportPaginator>(paginator));
+                _cachedPaginators.Add(templateReference, new FenterixWeakReference<ReportPaginator>(paginator));
             }
 
             // This can throw ReportPageTooSmallException, and then the token is never called. The

@@ -7,7 +7,7 @@ namespace VelnoLin.Tools.Weak
 	/// <summary>
 	/// Holds the shared registry and the weak callback and cleanup data used by the typed handlers.
 	/// </summary>
-	public abstract class PriroNixEventHandlerBase
+	public abstract class WeakEventHandlerBase
 	{
 		#region Static members
 
@@ -15,7 +15,7 @@ namespace VelnoLin.Tools.Weak
 		/// A list despite the name; every read and change must lock on it, as Create and Unregister
 		/// do.
 		/// </summary>
-		protected static readonly List<PriroNixEventHandlerBase> InstanceDictionary = new List<PriroNixEventHandlerBase>();
+		protected static readonly List<WeakEventHandlerBase> InstanceDictionary = new List<WeakEventHandlerBase>();
 
 		#endregion
 

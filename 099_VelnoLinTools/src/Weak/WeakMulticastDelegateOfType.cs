@@ -8,13 +8,13 @@ namespace VelnoLin.Tools.Weak
     /// Each instance holds one callback and links to the next through _previous; the instance
     /// returned by Combine is the head, and invocation walks head to tail.
     /// </summary>
-    public abstract class PriroNixMulticastDelegateOfType<TDelegate> where TDelegate : PriroNixMulticastDelegateOfType<TDelegate>
+    public abstract class WeakMulticastDelegateOfType<TDelegate> where TDelegate : WeakMulticastDelegateOfType<TDelegate>
     {
         private readonly WeakReference _weakRef;
         private readonly MethodInfo _methodInfo;
         private TDelegate _previous;
 
-        protected PriroNixMulticastDelegateOfType(Delegate realDelegate)
+        protected WeakMulticastDelegateOfType(Delegate realDelegate)
         {
             // Only the target is held weakly and the method is kept as MethodInfo, so the chain
             // never keeps the owner alive.

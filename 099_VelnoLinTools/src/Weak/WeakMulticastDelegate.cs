@@ -3,9 +3,9 @@ namespace VelnoLin.Tools.Weak
 	/// <summary>
 	/// Passes itself as the type argument so the base class can refer to this derived type.
 	/// </summary>
-	public class PriroNixMulticastDelegate : PriroNixMulticastDelegateOfType<PriroNixMulticastDelegate>
+	public class WeakMulticastDelegate : WeakMulticastDelegateOfType<WeakMulticastDelegate>
 	{
-		public PriroNixMulticastDelegate(System.Delegate realDelegate)
+		public WeakMulticastDelegate(System.Delegate realDelegate)
 			: base(realDelegate)
 		{
 		}

@@ -11,7 +11,7 @@ namespace VelnoLin.Tools.Weak
 	/// shared per callback method and target through the static registry.
 	/// </summary>
 	[DebuggerNonUserCode]
-	public sealed class PriroNixEventHandler<TTarget, TEventArgs> : PriroNixEventHandlerBase 
+	public sealed class WeakEventHandler<TTarget, TEventArgs> : WeakEventHandlerBase 
 		where TTarget : class 
 		where TEventArgs : EventArgs
 	{
@@ -25,8 +25,8 @@ namespace VelnoLin.Tools.Weak
 		private delegate void OpenDelegate(TTarget @this, object sender, TEventArgs args);
 		private delegate void OpenStaticDelegate(object sender, TEventArgs args);
 
-		private PriroNixEventHandler(EventHandler<TEventArgs> callback,
-			Action<PriroNixEventHandler<TTarget, TEventArgs>> register, Action<PriroNixEventHandler<TTarget, TEventArgs>> unregister)
+		private WeakEventHandler(EventHandler<TEventArgs> callback,
+			Action<WeakEventHandler<TTarget, TEventArgs>> register, Action<WeakEventHandler<TTarget, TEventArgs>> unregister)
 		{
 			Assertion.IsTrue(callback != null, "Callback cannot be null");
 			Assertion.IsTrue(register != null, "Register action cannot be null");
@@ -48,38 +48,38 @@ namespace VelnoLin.Tools.Weak
 			register(this);
 		}
 
-		public static implicit operator EventHandler<TEventArgs>(PriroNixEventHandler<TTarget, TEventArgs> weakEventHandler)
+		public static implicit operator EventHandler<TEventArgs>(WeakEventHandler<TTarget, TEventArgs> weakEventHandler)
 		{
 			return weakEventHandler.Handler;
 		}
 
-		public static PriroNixEventHandler<TTarget, TEventArgs> Create(EventHandler<TEventArgs> callback)
+		public static WeakEventHandler<TTarget, TEventArgs> Create(EventHandler<TEventArgs> callback)
 		{
 			return Create(callback, weh => { }, weh => { });
 		}
 
-		public static PriroNixEventHandler<TTarget, TEventArgs> Create(EventHandler<TEventArgs> callback, Action<PriroNixEventHandler<TTarget, TEventArgs>> unregister)
+		public static WeakEventHandler<TTarget, TEventArgs> Create(EventHandler<TEventArgs> callback, Action<WeakEventHandler<TTarget, TEventArgs>> unregister)
 		{
 			return Create(callback, weh => { }, unregister);
 		}
 
-		public static PriroNixEventHandler<TTarget, TEventArgs> Create(EventHandler<TEventArgs> callback, Action<PriroNixEventHandler<TTarget, TEventArgs>> register, Action<PriroNixEventHandler<TTarget, TEventArgs>> unregister)
+		public static WeakEventHandler<TTarget, TEventArgs> Create(EventHandler<TEventArgs> callback, Action<WeakEventHandler<TTarget, TEventArgs>> register, Action<WeakEventHandler<TTarget, TEventArgs>> unregister)
 		{
-			PriroNixEventHandlerBase priroNixEventHandlerBase;
+			WeakEventHandlerBase weakEventHandlerBase;
 			lock (InstanceDictionary)
 			{
 				// A matching method and live target returns the existing handler, and the register
 				// and unregister passed this time are ignored.
-				priroNixEventHandlerBase = InstanceDictionary.FirstOrDefault(handler => handler.CallbackMethod == callback.Method && handler.TargetReference.Target == callback.Target);
-				if (priroNixEventHandlerBase == null)
+				weakEventHandlerBase = InstanceDictionary.FirstOrDefault(handler => handler.CallbackMethod == callback.Method && handler.TargetReference.Target == callback.Target);
+				if (weakEventHandlerBase == null)
 				{
-					priroNixEventHandlerBase = new PriroNixEventHandler<TTarget, TEventArgs>(callback, register, unregister);
-					InstanceDictionary.Add(priroNixEventHandlerBase);
+					weakEventHandlerBase = new WeakEventHandler<TTarget, TEventArgs>(callback, register, unregister);
+					InstanceDictionary.Add(weakEventHandlerBase);
 				}
 				// Pruning runs on every creation, so each call is linear in the registry size.
 				InstanceDictionary.Where(item => item.TargetReference.Target == null).ToList().ForEach(item => item.Unregister());
 			}
-			return (PriroNixEventHandler<TTarget, TEventArgs>)priroNixEventHandlerBase;
+			return (WeakEventHandler<TTarget, TEventArgs>)weakEventHandlerBase;
 		}
 
 		[DebuggerNonUserCode]
@@ -113,7 +113,7 @@ namespace VelnoLin.Tools.Weak
 				return;
 			}
 			// For a static cleanup method the target is null, which CreateDelegate accepts.
-			var cleanupAction = (Action<PriroNixEventHandler<TTarget, TEventArgs>>)Delegate.CreateDelegate(typeof(Action<PriroNixEventHandler<TTarget, TEventArgs>>), cleanupTarget, CleanupMethod, true);
+			var cleanupAction = (Action<WeakEventHandler<TTarget, TEventArgs>>)Delegate.CreateDelegate(typeof(Action<WeakEventHandler<TTarget, TEventArgs>>), cleanupTarget, CleanupMethod, true);
 			if (cleanupAction != null)
 			{
 				cleanupAction(this);

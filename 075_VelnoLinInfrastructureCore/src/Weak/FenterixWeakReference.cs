@@ -6,16 +6,16 @@ namespace VelnoLin.Infrastructure.Core.Weak;
 /// Provides a <see cref="WeakReference"/> to a specified object instance.
 /// </summary>
 /// <typeparam name="T">The type of object referenced.</typeparam>
-public class PriroNixReference<T> : WeakReference
+public class FenterixWeakReference<T> : WeakReference
 {
     /// <inheritdoc />
-    public PriroNixReference(T obj)
+    public FenterixWeakReference(T obj)
         : base(obj)
     {
     }
 
     /// <summary>
-    /// Gets a strongly-typed instance of the underlying <see cref="WeakReference.Target"/> of this <see cref="PriroNixReference{T}"/>.
+    /// Gets a strongly-typed instance of the underlying <see cref="WeakReference.Target"/> of this <see cref="FenterixWeakReference{T}"/>.
     /// </summary>
     public new T Target => (T)base.Target;
 }

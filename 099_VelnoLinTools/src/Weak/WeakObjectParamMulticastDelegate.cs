@@ -3,12 +3,12 @@ using System.Reflection;
 
 namespace VelnoLin.Tools.Weak
 {
-    public class PriroNixObjectParamMulticastDelegate
+    public class WeakObjectParamMulticastDelegate
     {
         private readonly WeakReference _targetReference;
         private readonly MethodInfo _method;
 
-        public PriroNixObjectParamMulticastDelegate(Action<object> callback)
+        public WeakObjectParamMulticastDelegate(Action<object> callback)
         {
             _method = callback.Method;
             // The weak reference tracks resurrection, so a target that is finalized but still
