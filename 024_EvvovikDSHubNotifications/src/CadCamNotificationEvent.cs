@@ -5,7 +5,7 @@ namespace Evvovik.DSHub.Notifications
     /// <summary>
     /// Event type that carries each received notification through the event aggregator.
     /// </summary>
-    public class CadCamNotificationEvent : ValraRix<CadCamNotification>
+    public class CadCamNotificationEvent : FenterixEvent<CadCamNotification>
     {
     }
 }

@@ -5,7 +5,7 @@ namespace Evvovik.Business.HomeScreen.Contracts
     /// <summary>
     /// Published with the reminder as payload whenever that reminder has run.
     /// </summary>
-    public class ReminderExecutedEvent : ValraRix<IReminderModel>
+    public class ReminderExecutedEvent : FenterixEvent<IReminderModel>
     {
     }
 }

@@ -5,7 +5,7 @@ namespace VelnoLin.Business.DeviceManagement.Contracts
     /// <summary>
     /// Is sent when a device was registered with the device manager; the payload is the device.
     /// </summary>
-    public class DeviceRegisteredEvent : ValraRix<IDeviceModel>
+    public class DeviceRegisteredEvent : FenterixEvent<IDeviceModel>
     {
     }
 }

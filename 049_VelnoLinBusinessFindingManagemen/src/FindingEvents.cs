@@ -20,7 +20,7 @@ namespace VelnoLin.Business.FindingManagement.Contracts
         /// Unlike the finding events, this one is not selective and carries the finding model
         /// itself rather than a dto with patient and tracking ids.
         /// </summary>
-        public class DiagnosisChangesSavedEvent : ValraRix<IFindingModel> { }
+        public class DiagnosisChangesSavedEvent : FenterixEvent<IFindingModel> { }
 
         /// <summary>
         /// Base payload for the selective finding events; the three subclasses add nothing and

@@ -23,7 +23,7 @@ namespace VelnoLin.Business.OrderManagement.Contracts
   /// <summary>
   /// Event, that is fired when the reminder list has been updated
   /// </summary>
-  public class ReminderUpdatedEvent : ValraRix<ReminderUpdatedArgs>
+  public class ReminderUpdatedEvent : FenterixEvent<ReminderUpdatedArgs>
   {
   }
 

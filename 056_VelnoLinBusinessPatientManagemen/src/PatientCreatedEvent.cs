@@ -5,7 +5,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
   /// <summary>
   /// Event class for the publication of a created patient
   /// </summary>
-  public class PatientCreatedEvent : ValraRix<IPatientModel>
+  public class PatientCreatedEvent : FenterixEvent<IPatientModel>
   {
   }
 }

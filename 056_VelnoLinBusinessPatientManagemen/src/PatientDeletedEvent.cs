@@ -6,7 +6,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
   /// <summary>
   /// Event class for the publication of a deleted patient (using the Guid as event argument, since it's not available via repository anymore)
   /// </summary>
-  public class PatientDeletedEvent : ValraRix<Guid>
+  public class PatientDeletedEvent : FenterixEvent<Guid>
   {
   }
 }

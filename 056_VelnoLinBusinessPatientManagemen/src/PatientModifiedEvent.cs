@@ -5,7 +5,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
   /// <summary>
   /// Event class for the publication of a modified patient demography
   /// </summary>
-  public class PatientModifiedEvent : ValraRix<IPatientModel>
+  public class PatientModifiedEvent : FenterixEvent<IPatientModel>
   {
   }
 }

@@ -6,7 +6,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
   /// <summary>
   /// Event class for the publication of a permanently deleted patient
   /// </summary>
-  public class PatientPermanentlyDeletedEvent : ValraRix<Guid>
+  public class PatientPermanentlyDeletedEvent : FenterixEvent<Guid>
   {
   }
 }

@@ -6,7 +6,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
   /// <summary>
   /// Carries a value-change payload over IPatientModel, unlike the single-model patient events.
   /// </summary>
-  public class PatientRegistrationChangedEvent : ValraRix<FenterixValueChangedEventArgs<IPatientModel>>
+  public class PatientRegistrationChangedEvent : FenterixEvent<FenterixValueChangedEventArgs<IPatientModel>>
   {
   }
 }

@@ -5,7 +5,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts
   /// <summary>
   /// Event class for the publication of a saved patient
   /// </summary>
-  public class PatientSavedEvent : ValraRix<IPatientModel>
+  public class PatientSavedEvent : FenterixEvent<IPatientModel>
   {
   }
 }

@@ -10,24 +10,24 @@ namespace Evvovik.Sidexis.Business.Common.Contracts
     /// </summary>
     public class CommonEvents
     {
-        public class ExposureCreatedEvent : ValraRix<IMediaBaseModel>
+        public class ExposureCreatedEvent : FenterixEvent<IMediaBaseModel>
         {
         }
 
-        public class SettingsOpenedEvent : ValraRix<object>
+        public class SettingsOpenedEvent : FenterixEvent<object>
         {
         }
 
-        public class HelpOpenedEvent : ValraRix<object>
+        public class HelpOpenedEvent : FenterixEvent<object>
         {
         }
 
-        public class PatientCreatedEvent : ValraRix<IPatientModel>
+        public class PatientCreatedEvent : FenterixEvent<IPatientModel>
         {
 
         }
 
-        public class PatientUpdatedEvent : ValraRix<UpdatedPatient>
+        public class PatientUpdatedEvent : FenterixEvent<UpdatedPatient>
         {
 
         }

@@ -8,7 +8,7 @@ namespace Fenterix.Tests
 {
     public class EventBackboneTests
     {
-        public class TextPublishedEvent : ValraRix<string>
+        public class TextPublishedEvent : FenterixEvent<string>
         {
         }
 

@@ -3,7 +3,7 @@ using VelnoLin.Tools.Extensions.Events;
 
 namespace VelnoLin.Business.MediaManagement.Contracts.Events
 {
-    public class AnatomicRegionChangedEvent : ValraRix<AnatomicRegionChangedEventArgs>
+    public class AnatomicRegionChangedEvent : FenterixEvent<AnatomicRegionChangedEventArgs>
     {
     }
 

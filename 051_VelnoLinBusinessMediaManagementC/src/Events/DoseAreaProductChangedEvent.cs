@@ -6,7 +6,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
     /// <summary>
     /// Occurs when [dose area product changed].
     /// </summary>
-    public class DoseAreaProductChangedEvent : ValraRix<DoseAreaProductChangedEventArgs>
+    public class DoseAreaProductChangedEvent : FenterixEvent<DoseAreaProductChangedEventArgs>
     {
     }
 }

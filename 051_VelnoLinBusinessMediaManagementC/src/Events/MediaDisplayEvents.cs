@@ -15,7 +15,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
         /// <summary>
         /// Occurs when [current media workspace changed].
         /// </summary>
-        public class CurrentMediaWorkspaceChangedEvent : ValraRix<CurrentMediaWorkspaceChangedEventArgs>
+        public class CurrentMediaWorkspaceChangedEvent : FenterixEvent<CurrentMediaWorkspaceChangedEventArgs>
         {
         }
 
@@ -32,7 +32,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
             }
         }
 
-        public class MediaWorkspaceClosedEvent : ValraRix<MediaWorkspaceClosedEventArgs>
+        public class MediaWorkspaceClosedEvent : FenterixEvent<MediaWorkspaceClosedEventArgs>
         {
         }
 
@@ -57,7 +57,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
         /// <summary>
         /// Occurs when [current media frame changed].
         /// </summary>
-        public class CurrentMediaFrameChangedEvent : ValraRix<CurrentMediaFrameChangedEventArgs>
+        public class CurrentMediaFrameChangedEvent : FenterixEvent<CurrentMediaFrameChangedEventArgs>
         {
         }
 
@@ -78,21 +78,21 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
         /// <summary>
         /// Occurs when [selected media frames changed].
         /// </summary>
-        public class SelectedMediaFramesChangedEvent : ValraRix<FenterixValueEventArgs<IMediaWorkspaceModel>>
+        public class SelectedMediaFramesChangedEvent : FenterixEvent<FenterixValueEventArgs<IMediaWorkspaceModel>>
         {
         }
 
         /// <summary>
         /// Occurs when [media frame projection changed].
         /// </summary>
-        public class MediaFrameProjectionChangedEvent : ValraRix<CurrentMediaFrameChangedEventArgs>
+        public class MediaFrameProjectionChangedEvent : FenterixEvent<CurrentMediaFrameChangedEventArgs>
         {
         }
 
         /// <summary>
         /// Occurs when [current media session changed].
         /// </summary>
-        public class CurrentMediaSessionChangedEvent : ValraRix<CurrentMediaSessionChangedEventArgs>
+        public class CurrentMediaSessionChangedEvent : FenterixEvent<CurrentMediaSessionChangedEventArgs>
         {
         }
 

@@ -9,7 +9,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
     /// </summary>
     public class MediaFrameEvents
     {
-        public class MediaFrameClosedEvent : ValraRix<MediaFrameClosedEventArgs>
+        public class MediaFrameClosedEvent : FenterixEvent<MediaFrameClosedEventArgs>
         {
         }
 
@@ -39,7 +39,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
         /// <summary>
         /// Raised if all viewsets near target frame can be removed from memory.
         /// </summary>
-        public class ViewsetReadyToBeRemovedEvent : ValraRix<ViewsetReadyToBeRemovedEventArgs>
+        public class ViewsetReadyToBeRemovedEvent : FenterixEvent<ViewsetReadyToBeRemovedEventArgs>
         {
         }
 
@@ -59,7 +59,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
         /// <summary>
         /// Media Frame rotated event
         /// </summary>
-        public class MediaFrameRotatedEvent : ValraRix<MediaFrameChangedEventArgs>
+        public class MediaFrameRotatedEvent : FenterixEvent<MediaFrameChangedEventArgs>
         {
         }
 
@@ -67,7 +67,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
         /// Shares MediaFrameChangedEventArgs with the rotated event, so handlers get only the media
         /// Guid and not the kind of change.
         /// </summary>
-        public class MediaFrameMirroredEvent : ValraRix<MediaFrameChangedEventArgs>
+        public class MediaFrameMirroredEvent : FenterixEvent<MediaFrameChangedEventArgs>
         {
         }
 

@@ -5,7 +5,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
 {
     public class MediaFramePropertyChangedEvents
     {
-        public class MediaFramePropertyChangedEvent : ValraRix<MediaFramePropertyChangedEventEventArgs>
+        public class MediaFramePropertyChangedEvent : FenterixEvent<MediaFramePropertyChangedEventEventArgs>
         {
         }
 

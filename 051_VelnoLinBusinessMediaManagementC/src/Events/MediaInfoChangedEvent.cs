@@ -7,7 +7,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
     /// <summary>
     /// Occurs when the information of a media has changed.
     /// </summary>
-    public class MediaInfoChangedEvent : ValraRix<MediaInfoChangedEventArgs>
+    public class MediaInfoChangedEvent : FenterixEvent<MediaInfoChangedEventArgs>
     {
     }
 

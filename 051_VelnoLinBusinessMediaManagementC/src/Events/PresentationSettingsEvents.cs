@@ -11,7 +11,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events
         /// <summary>
         /// Event that is raised after the focus point line thickness has changed
         /// </summary>
-        public class FocusPointLineThicknessChangedEvent : ValraRix<FocusPointLineThicknessChangedEventArgs>
+        public class FocusPointLineThicknessChangedEvent : FenterixEvent<FocusPointLineThicknessChangedEventArgs>
         {
         }
 

@@ -5,7 +5,7 @@ namespace VelnoLin.Business.Model.Contracts.Events
     /// <summary>
     /// Is sent when a configuration changed.
     /// </summary>
-    public class ConfigurationChangedEvent : ValraRix<ConfigurationChangedArgs>
+    public class ConfigurationChangedEvent : FenterixEvent<ConfigurationChangedArgs>
     {
     }
 

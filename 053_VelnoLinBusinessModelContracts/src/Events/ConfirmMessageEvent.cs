@@ -5,7 +5,7 @@ namespace VelnoLin.Business.Model.Contracts.Events
     /// <summary>
     /// Is sent when a confirm message should be displayed.
     /// </summary>
-    public class ConfirmMessageEvent : ValraRix<ConfirmMessage>
+    public class ConfirmMessageEvent : FenterixEvent<ConfirmMessage>
     {
     }
 }

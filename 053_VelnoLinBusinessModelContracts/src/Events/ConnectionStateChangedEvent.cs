@@ -5,7 +5,7 @@ namespace VelnoLin.Business.Model.Contracts.Events
     /// <summary>
     /// Is sent when the connection state has changed.
     /// </summary>
-    public class ConnectionStateChangedEvent : ValraRix<ConnectionStateChangedEventArgument>
+    public class ConnectionStateChangedEvent : FenterixEvent<ConnectionStateChangedEventArgument>
     {
     }
 }

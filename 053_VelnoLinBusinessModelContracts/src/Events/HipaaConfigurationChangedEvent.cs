@@ -6,7 +6,7 @@ namespace VelnoLin.Business.Model.Contracts.Events
     /// <summary>
     /// Is sent when the <see cref="HipaaConfiguration"/>s changed.
     /// </summary>
-    public class HipaaConfigurationChangedEvent : ValraRix<HipaaConfigurationChangedEventArgs>
+    public class HipaaConfigurationChangedEvent : FenterixEvent<HipaaConfigurationChangedEventArgs>
     {
     }
 

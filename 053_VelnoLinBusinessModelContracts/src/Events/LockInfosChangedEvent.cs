@@ -5,7 +5,7 @@ namespace VelnoLin.Business.Model.Contracts.Events
     /// <summary>
     /// The LockInfosChangedEvent is fired when any lock information is changed.  For example: LockerStateChanged, LockChanged.
     /// </summary>
-    public class LockInfosChangedEvent : ValraRix<LockInfosChangedEventArgs>
+    public class LockInfosChangedEvent : FenterixEvent<LockInfosChangedEventArgs>
     {
     }
 

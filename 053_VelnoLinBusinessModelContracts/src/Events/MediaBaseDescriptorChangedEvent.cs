@@ -8,7 +8,7 @@ namespace VelnoLin.Business.Model.Contracts.Events
     /// <summary>
     /// Defines the <see cref="FenterixPresentationEvent"/> to inform about a change at one <see cref="IMediaBaseDescriptorModel"/>.
     /// </summary>
-    public class MediaBaseDescriptorChangedEvent : ValraRix<MediaBaseDescriptorChangedArgs>
+    public class MediaBaseDescriptorChangedEvent : FenterixEvent<MediaBaseDescriptorChangedArgs>
     {
     }
     /// <summary>

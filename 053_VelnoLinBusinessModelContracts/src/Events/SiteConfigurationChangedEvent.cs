@@ -5,7 +5,7 @@ namespace VelnoLin.Business.Model.Contracts.Events
     /// <summary>
     /// Is sent when a site manager has changed the configurations of a site.
     /// </summary>
-    public class SiteConfigurationChangedEvent : ValraRix<ConfigurationChangedArgs>
+    public class SiteConfigurationChangedEvent : FenterixEvent<ConfigurationChangedArgs>
     {
     }
 }

@@ -6,7 +6,7 @@ namespace VelnoLin.Business.Model.Contracts.Events
     /// <summary>
     /// Is sent when the station's user idle state has changed.
     /// </summary>
-    public class UserIdleStateChangedEvent : ValraRix<UserIdleStateChangedEventArgs>
+    public class UserIdleStateChangedEvent : FenterixEvent<UserIdleStateChangedEventArgs>
     {
     }
 

@@ -5,7 +5,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts.Events
     /// <summary>
     /// Raised once for a batch of patient changes.
     /// </summary>
-    public class PatientBulkChangeEvent : ValraRix<PatientBulkChangeEventArgs>
+    public class PatientBulkChangeEvent : FenterixEvent<PatientBulkChangeEventArgs>
     {
     }
 }

@@ -6,7 +6,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts.Events
     /// <summary>
     /// Raised when a different patient becomes registered.
     /// </summary>
-    public class PatientRegistrationChangedEvent : ValraRix<PatientRegistrationChangedEventArgs>
+    public class PatientRegistrationChangedEvent : FenterixEvent<PatientRegistrationChangedEventArgs>
     {
     }
 }

@@ -5,7 +5,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts.Events
     /// <summary>
     /// Raised when the registered patient's data is updated.
     /// </summary>
-    public class PatientRegistrationUpdatedEvent : ValraRix<PatientRegistrationUpdatedEventArgs>
+    public class PatientRegistrationUpdatedEvent : FenterixEvent<PatientRegistrationUpdatedEventArgs>
     {
     }
 }

@@ -6,7 +6,7 @@ namespace VelnoLin.Business.UserManagement.Contracts.Events
     /// Published to announce that the user list changed. It carries no data, so subscribers must
     /// reload the list themselves.
     /// </summary>
-    public class UserListChangedEvent : ValraRix<UserListChangedEventArgs>
+    public class UserListChangedEvent : FenterixEvent<UserListChangedEventArgs>
     {
     }
 

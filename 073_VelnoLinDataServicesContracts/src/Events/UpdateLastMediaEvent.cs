@@ -6,7 +6,7 @@ namespace VelnoLin.Data.Services.Contracts.Events
 	/// <summary>
 	/// Payload-only event; subscribers receive a LastMediaUpdateArgs per update.
 	/// </summary>
-	public class UpdateLastMediaEvent : ValraRix<LastMediaUpdateArgs>
+	public class UpdateLastMediaEvent : FenterixEvent<LastMediaUpdateArgs>
 	{
 	}
 

@@ -5,7 +5,7 @@ namespace VelnoLin.Tools.Extensions.Events
     using VelnoLin.Tools.Properties;
 
     /// <summary>
-    /// An abstract class that all fenterix events will derive from <see cref="ValraRix{HelpTopic}"/>.
+    /// An abstract class that all fenterix events will derive from <see cref="FenterixEvent{HelpTopic}"/>.
     /// This implementation maps prism events and delegats the implementation and abstracts it away.
     /// </summary>
     public abstract class FenterixEventBase : IFenterixEventBase

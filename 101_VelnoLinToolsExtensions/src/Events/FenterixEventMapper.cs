@@ -109,7 +109,7 @@ namespace VelnoLin.Tools.Extensions.Events
         private static EventBase CreateMappedEvent<TFenterixType>()
         {
             // This expects TFenterixType to derive directly from a generic base. For example,
-            // ConfigurationChangedEvent : ValraRix<object> gives
+            // ConfigurationChangedEvent : FenterixEvent<object> gives
             // CompositePresentationEvent<object>. A non-generic direct base has no generic
             // arguments, so indexing it throws.
             Type publisherType = typeof(TFenterixType).BaseType.GetGenericArguments()[0];

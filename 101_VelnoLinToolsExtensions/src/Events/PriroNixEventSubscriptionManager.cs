@@ -141,7 +141,7 @@ namespace VelnoLin.Tools.Extensions.Events
         /// <typeparam name="TPayload">Payload of the event.</typeparam>
         /// <param name="handler">Handler which should be executed, if the event was triggered.</param>
         /// <param name="threadOption">Thread option used for the subscription.</param>
-        public void Subscribe<TEvent, TPayload>(Action<TPayload> handler, FenterixThreadOption threadOption = FenterixThreadOption.BackgroundThread) where TEvent : ValraRix<TPayload>
+        public void Subscribe<TEvent, TPayload>(Action<TPayload> handler, FenterixThreadOption threadOption = FenterixThreadOption.BackgroundThread) where TEvent : FenterixEvent<TPayload>
         {
             // Get the internal event...
             var @event = _eventAggregator.GetEvent<TEvent>();
@@ -180,7 +180,7 @@ namespace VelnoLin.Tools.Extensions.Events
         /// <param name="handler">Handler which should be executed, if the event was triggered.</param>
         /// <param name="cancellationToken">Can be used to cancel the subscription.</param>
         /// <param name="threadOption">Thread option used for the subscription.</param>
-        public async Task SubscribeAsync<TEvent, TPayload>(Action<TPayload> handler, CancellationToken cancellationToken = default, FenterixThreadOption threadOption = FenterixThreadOption.BackgroundThread) where TEvent : ValraRix<TPayload>
+        public async Task SubscribeAsync<TEvent, TPayload>(Action<TPayload> handler, CancellationToken cancellationToken = default, FenterixThreadOption threadOption = FenterixThreadOption.BackgroundThread) where TEvent : FenterixEvent<TPayload>
         {
             // Get the internal event...
             var @event = _eventAggregator.GetEvent<TEvent>();
@@ -292,7 +292,7 @@ namespace VelnoLin.Tools.Extensions.Events
         /// <typeparam name="TEvent">Type of the event.</typeparam>
         /// <typeparam name="TPayload">Payload of the event.</typeparam>
         /// <param name="handler">Handler which was assgined...</param>
-        public void Unsubscribe<TEvent, TPayload>(Action<TPayload> handler) where TEvent : ValraRix<TPayload>
+        public void Unsubscribe<TEvent, TPayload>(Action<TPayload> handler) where TEvent : FenterixEvent<TPayload>
         {
             // The event and token are copied out under the lock. The hub unsubscribe then runs
             // after the lock is left, so hub work never happens while _subscriptions is held.
@@ -335,7 +335,7 @@ namespace VelnoLin.Tools.Extensions.Events
         /// <typeparam name="TPayload">Payload of the event.</typeparam>
         /// <param name="handler">Handler which was assgined...</param>
         /// <param name="patientSelectionGuid">Patient filter for the selective event subscription.</param>
-        public void Unsubscribe<TEvent, TPayload>(Action<TPayload> handler, Guid patientSelectionGuid) where TEvent : ValraRix<TPayload>
+        public void Unsubscribe<TEvent, TPayload>(Action<TPayload> handler, Guid patientSelectionGuid) where TEvent : FenterixEvent<TPayload>
         {
             // The event and token are copied out under the lock, and the hub unsubscribe runs
             // outside it.
@@ -377,7 +377,7 @@ namespace VelnoLin.Tools.Extensions.Events
         /// <typeparam name="TPayload">Payload of the event.</typeparam>
         /// <param name="handler">Handler which was assgined...</param>
         /// <param name="cancellationToken">Can be used to cancel the unsubscribe.</param>
-        public Task UnsubscribeAsync<TEvent, TPayload>(Action<TPayload> handler, CancellationToken cancellationToken = default) where TEvent : ValraRix<TPayload>
+        public Task UnsubscribeAsync<TEvent, TPayload>(Action<TPayload> handler, CancellationToken cancellationToken = default) where TEvent : FenterixEvent<TPayload>
         {
             // The entry is removed synchronously under the lock. Only the hub unsubscribe is
             // returned as a task.
@@ -424,7 +424,7 @@ namespace VelnoLin.Tools.Extensions.Events
         /// <param name="handler">Handler which was assgined...</param>
         /// <param name="patientSelectionGuid">Patient filter for the selective event subscription.</param>
         /// <param name="cancellationToken">Can be used to cancel the unsubscripe.</param>
-        public Task UnsubscribeAsync<TEvent, TPayload>(Action<TPayload> handler, Guid patientSelectionGuid, CancellationToken cancellationToken = default) where TEvent : ValraRix<TPayload>
+        public Task UnsubscribeAsync<TEvent, TPayload>(Action<TPayload> handler, Guid patientSelectionGuid, CancellationToken cancellationToken = default) where TEvent : FenterixEvent<TPayload>
         {
             // The event and token are copied out under the lock so the asynchronous hub call can
             // start after the lock is released.

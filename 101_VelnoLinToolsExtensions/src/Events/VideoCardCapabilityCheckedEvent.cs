@@ -5,5 +5,5 @@ namespace VelnoLin.Tools.Extensions.Events
     /// <summary>
     /// Payload is the video card check result; subscribers adapt display behaviour from it.
     /// </summary>
-    public class VideoCardCapabilityCheckedEvent : ValraRix<VideoCardCapabilityCheckedEventArgs> { }
+    public class VideoCardCapabilityCheckedEvent : FenterixEvent<VideoCardCapabilityCheckedEventArgs> { }
 }

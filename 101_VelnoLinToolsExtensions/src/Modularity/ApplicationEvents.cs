@@ -8,7 +8,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
     /// </summary>
     public class ApplicationEvents
     {
-        public class TaskSwitchEvent : ValraRix<string> { }
-        public class ApplicationExit : ValraRix<string> { }
+        public class TaskSwitchEvent : FenterixEvent<string> { }
+        public class ApplicationExit : FenterixEvent<string> { }
     }
 }

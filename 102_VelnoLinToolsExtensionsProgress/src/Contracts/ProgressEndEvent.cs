@@ -4,5 +4,5 @@ using VelnoLin.Tools.Extensions.Events;
 namespace VelnoLin.Tools.Extensions.Progress.Contracts
 {
 	/// <summary>Base event type for ending a task.</summary>
-	public class ProgressEndEvent : ValraRix<IProgressToken> { }
+	public class ProgressEndEvent : FenterixEvent<IProgressToken> { }
 }

@@ -4,5 +4,5 @@ using VelnoLin.Tools.Extensions.Events;
 namespace VelnoLin.Tools.Extensions.Progress.Contracts
 {
 	/// <summary>Base event type for progress points on a task.</summary>
-	public class ProgressEvent : ValraRix<IProgressToken> { }
+	public class ProgressEvent : FenterixEvent<IProgressToken> { }
 }

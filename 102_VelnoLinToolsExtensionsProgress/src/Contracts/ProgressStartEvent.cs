@@ -4,5 +4,5 @@ using VelnoLin.Tools.Extensions.Events;
 namespace VelnoLin.Tools.Extensions.Progress.Contracts
 {
 	/// <summary>Base event type for starting a task.</summary>
-	public class ProgressStartEvent : ValraRix<IProgressToken> { }
+	public class ProgressStartEvent : FenterixEvent<IProgressToken> { }
 }

@@ -9,7 +9,7 @@ namespace Evvovik.Sidexis.Business.Common.Reporting
         /// <summary>
         /// Carries the preview result to subscribers through the event aggregator.
         /// </summary>
-        public class PrintPreviewEvent : ValraRix<PreviewPrintWorkflowResult>
+        public class PrintPreviewEvent : FenterixEvent<PreviewPrintWorkflowResult>
         {
         }
 

@@ -11,14 +11,14 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Events
         /// Event suppressed if available DirectDental devices have been detected during the acquisition.
         /// Listener will not be hold anymore, so AllowContentHolding NOT needed!
         /// </summary>
-        public class DirectDentalDevicesAvailableEvent : ValraRix<object>
+        public class DirectDentalDevicesAvailableEvent : FenterixEvent<object>
         {
 
         }
         /// <summary>
         /// Event emitted to integrate the available DirectDental devices to the UI
         /// </summary>
-        public class DirectDentalIntegrateAvailableDevicesEvent : ValraRix<object>
+        public class DirectDentalIntegrateAvailableDevicesEvent : FenterixEvent<object>
         {
 
         }

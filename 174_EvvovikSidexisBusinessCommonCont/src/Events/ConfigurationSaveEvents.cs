@@ -11,7 +11,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Events
         /// <summary>
         /// Is triggered when the order modul config is saved.
         /// </summary>
-        public class OrderConfigModelSaveEvent : ValraRix<object>
+        public class OrderConfigModelSaveEvent : FenterixEvent<object>
         {
 
         }
@@ -19,7 +19,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Events
         /// <summary>
         /// Is triggered when the order production modul config is saved.
         /// </summary>
-        public class OrderProductionConfigModelSaveEvent : ValraRix<object>
+        public class OrderProductionConfigModelSaveEvent : FenterixEvent<object>
         {
 
         }
@@ -27,7 +27,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Events
         /// <summary>
         /// Is triggered when the HIPAA configuration is changed.
         /// </summary>
-        public class HipaaConfigurationChangedEvent : ValraRix<IHipaaConfiguration>
+        public class HipaaConfigurationChangedEvent : FenterixEvent<IHipaaConfiguration>
         {
 
         }

@@ -29,7 +29,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents
     /// <summary>
     /// Files for an import were put into a temporary folder.
     /// </summary>
-    public class TempImportFilesAvailableEvent : ValraRix<TempImportPath>
+    public class TempImportFilesAvailableEvent : FenterixEvent<TempImportPath>
     {
     }
 

@@ -24,7 +24,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents
     /// <summary>
     /// Media were moved from one patient to another.
     /// </summary>
-    public class MediaMovedEvent : ValraRix<MediaMovedArgument>
+    public class MediaMovedEvent : FenterixEvent<MediaMovedArgument>
     {
     }
 

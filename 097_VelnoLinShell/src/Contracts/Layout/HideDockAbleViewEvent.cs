@@ -2,5 +2,5 @@ using VelnoLin.Tools.Extensions.Events;
 
 namespace VelnoLin.Shell.Contracts.Layout
 {
-    public class HideDockAbleViewEvent: ValraRix<IDockAbleViewCharacteristics> {}
+    public class HideDockAbleViewEvent: FenterixEvent<IDockAbleViewCharacteristics> {}
 }

@@ -10,44 +10,44 @@ namespace VelnoLin.Shell.Contracts.Layout
     {
         #region Nested Classes 
 
-        public class WorkspaceChangedEvent : ValraRix<LayoutableView>
+        public class WorkspaceChangedEvent : FenterixEvent<LayoutableView>
         {
         }
 
-        public class PreviewWorkspaceChangedEvent : ValraRix<LayoutableView>
+        public class PreviewWorkspaceChangedEvent : FenterixEvent<LayoutableView>
         {
         }
 
 
-        public class PreviewViewRegisteredEvent : ValraRix<LayoutableView>
+        public class PreviewViewRegisteredEvent : FenterixEvent<LayoutableView>
         {
         }
 
-        public class ViewRegisteredEvent : ValraRix<LayoutableView>
+        public class ViewRegisteredEvent : FenterixEvent<LayoutableView>
         {
         }
 
-        public class PreviewViewUnregisteredEvent : ValraRix<LayoutableView>
+        public class PreviewViewUnregisteredEvent : FenterixEvent<LayoutableView>
         {
         }
 
-        public class ViewUnregisteredEvent : ValraRix<LayoutableView>
+        public class ViewUnregisteredEvent : FenterixEvent<LayoutableView>
         {
         }
 
-        public class PreviewUiControlViewRegisteredEvent : ValraRix<LayoutableChildView>
+        public class PreviewUiControlViewRegisteredEvent : FenterixEvent<LayoutableChildView>
         {
         }
 
-        public class UiControlViewRegisteredEvent : ValraRix<LayoutableChildView>
+        public class UiControlViewRegisteredEvent : FenterixEvent<LayoutableChildView>
         {
         }
 
-        public class PreviewUiControlViewUnregisteredEvent : ValraRix<LayoutableChildView>
+        public class PreviewUiControlViewUnregisteredEvent : FenterixEvent<LayoutableChildView>
         {
         }
 
-        public class UiControlViewUnregisteredEvent : ValraRix<LayoutableChildView>
+        public class UiControlViewUnregisteredEvent : FenterixEvent<LayoutableChildView>
         {
         }
 
@@ -59,7 +59,7 @@ namespace VelnoLin.Shell.Contracts.Layout
             public bool IsLocked;
         }
 
-        public class LockToolbarsEvent : ValraRix<LockToolbarsEventArguments>
+        public class LockToolbarsEvent : FenterixEvent<LockToolbarsEventArguments>
         {
         }
 

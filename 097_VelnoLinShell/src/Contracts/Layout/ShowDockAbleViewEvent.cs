@@ -2,7 +2,7 @@ using VelnoLin.Tools.Extensions.Events;
 
 namespace VelnoLin.Shell.Contracts.Layout
 {
-    public class ShowDockAbleViewEvent : ValraRix<IDockAbleViewCharacteristics>
+    public class ShowDockAbleViewEvent : FenterixEvent<IDockAbleViewCharacteristics>
     {
     }
 }

@@ -1,7 +1,7 @@
 namespace VelnoLin.Tools.Extensions.Events.Contracts
 {
     /// <remarks/>
-    public class ConfigurationChangedEvent : ValraRix<object>
+    public class ConfigurationChangedEvent : FenterixEvent<object>
     {
     }
 }

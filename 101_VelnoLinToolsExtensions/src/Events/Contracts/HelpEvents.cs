@@ -5,17 +5,17 @@ namespace VelnoLin.Tools.Extensions.Events.Contracts
     public class HelpEvents
     {
         /// <remarks/>
-        public class HelpRegisteredEvent : ValraRix<object>
+        public class HelpRegisteredEvent : FenterixEvent<object>
         {
         }
 
         /// <remarks/>
-        public class GlobalHelpListChangedEvent : ValraRix<object>
+        public class GlobalHelpListChangedEvent : FenterixEvent<object>
         {
         }
 
         /// <remarks/>
-        public class HelpUnRegisteredEvent : ValraRix<object>
+        public class HelpUnRegisteredEvent : FenterixEvent<object>
         {
         }
     }

@@ -11,7 +11,7 @@ namespace VelnoLin.Tools.Extensions.License.Contracts
         /// <summary>
         /// Published whenever a license is checked
         /// </summary>
-        public class CheckLicenseEvent : ValraRix<string>
+        public class CheckLicenseEvent : FenterixEvent<string>
         {
         }
     }

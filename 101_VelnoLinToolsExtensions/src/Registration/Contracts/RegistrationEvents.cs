@@ -10,7 +10,7 @@ namespace VelnoLin.Tools.Extensions.Registration.Contracts
         /// <summary>
         /// The payload is a string passed to subscribers.
         /// </summary>
-        public class CheckRegistrationEvent : ValraRix<string>
+        public class CheckRegistrationEvent : FenterixEvent<string>
         {
         }
     }

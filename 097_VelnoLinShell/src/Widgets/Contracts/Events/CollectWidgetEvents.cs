@@ -7,7 +7,7 @@ namespace VelnoLin.Shell.Widgets.Contracts.Events
         /// <summary>
         /// Carries an untyped payload; published when collected widgets should be refreshed.
         /// </summary>
-        public class RefreshCollectWidgets : ValraRix<object>
+        public class RefreshCollectWidgets : FenterixEvent<object>
         {
         }
     }

@@ -5,7 +5,7 @@ namespace Evvovik.Business.Import.Contracts
     /// <summary>
     /// Published with true when a gathering of import items starts and with false when none is left running.
     /// </summary>
-    public class TaskRunnerStateChanged : ValraRix<bool>
+    public class TaskRunnerStateChanged : FenterixEvent<bool>
     {
     }
 }

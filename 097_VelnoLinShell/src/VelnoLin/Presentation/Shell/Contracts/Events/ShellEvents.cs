@@ -13,11 +13,11 @@ namespace VelnoLin.Presentation.Shell.Contracts.Events
         /// Published to ask for the application to close; AppClosingEvent signals that closing is
         /// under way.
         /// </summary>
-        public class AppCloseRequest : ValraRix<AppCloseEventPayload>
+        public class AppCloseRequest : FenterixEvent<AppCloseEventPayload>
         {
         }
 
-        public class AppClosingEvent : ValraRix<AppCloseEventPayload>
+        public class AppClosingEvent : FenterixEvent<AppCloseEventPayload>
         {
         }
 
@@ -28,7 +28,7 @@ namespace VelnoLin.Presentation.Shell.Contracts.Events
         /// <summary>
         /// The bool payload carries the new window mode.
         /// </summary>
-        public class WindowModeChangeEvent : ValraRix<bool>
+        public class WindowModeChangeEvent : FenterixEvent<bool>
         {
         }
 

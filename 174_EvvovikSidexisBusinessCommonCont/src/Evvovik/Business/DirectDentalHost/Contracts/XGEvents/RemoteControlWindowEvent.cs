@@ -6,7 +6,7 @@ namespace Evvovik.Business.DirectDentalHost.Contracts.XGEvents
 	/// <summary>
 	/// This is a presentation event that carries a RemoteControlWindowMessage to its subscribers.
 	/// </summary>
-	public class RemoteControlWindowEvent : ValraRix<RemoteControlWindowMessage>
+	public class RemoteControlWindowEvent : FenterixEvent<RemoteControlWindowMessage>
 	{
 	}
 }

@@ -5,7 +5,7 @@ namespace Evvovik.Business.Import.Contracts.Events
     /// <summary>
     /// Published when the patient selection of an import is cancelled.
     /// </summary>
-    public class CancelPatientSelectionEvent : ValraRix<bool>
+    public class CancelPatientSelectionEvent : FenterixEvent<bool>
     {
     }
 }

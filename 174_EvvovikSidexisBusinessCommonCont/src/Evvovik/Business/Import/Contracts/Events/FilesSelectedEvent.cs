@@ -6,7 +6,7 @@ namespace Evvovik.Business.Import.Contracts.Events
     /// <summary>
     /// Published with the paths of the files chosen for import (folders already resolved into their files).
     /// </summary>
-    public class FilesSelectedEvent : ValraRix<List<string>>
+    public class FilesSelectedEvent : FenterixEvent<List<string>>
     {
     }
 }

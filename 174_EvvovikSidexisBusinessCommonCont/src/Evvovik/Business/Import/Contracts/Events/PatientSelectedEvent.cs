@@ -6,7 +6,7 @@ namespace Evvovik.Business.Import.Contracts.Events
     /// <summary>
     /// Published with the patient chosen on the patient selection of an import.
     /// </summary>
-    public class PatientSelectedEvent : ValraRix<IPatientModel>
+    public class PatientSelectedEvent : FenterixEvent<IPatientModel>
     {
     }
 }

@@ -6,7 +6,7 @@ namespace Evvovik.Business.Import.Contracts.Events
     /// <summary>
     /// Published to open the file dialog of the import.
     /// </summary>
-    public class RaiseFileSelectionDialogEvent : ValraRix<RaiseFileSelectionDialogEventArgs>
+    public class RaiseFileSelectionDialogEvent : FenterixEvent<RaiseFileSelectionDialogEventArgs>
     {
     }
 

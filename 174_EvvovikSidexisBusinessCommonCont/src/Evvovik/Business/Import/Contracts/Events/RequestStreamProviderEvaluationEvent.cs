@@ -8,7 +8,7 @@ namespace Evvovik.Business.Import.Contracts.Events
     /// <summary>
     /// Published with stream providers whose import items are to be gathered, and the method that gathers them.
     /// </summary>
-    public class RequestStreamProviderEvaluationEvent : ValraRix<StreamProviderEvaluationEventArgs>
+    public class RequestStreamProviderEvaluationEvent : FenterixEvent<StreamProviderEvaluationEventArgs>
     {
     }
 

@@ -6,7 +6,7 @@ namespace Evvovik.Business.Import.Contracts.Events
     /// <summary>
     /// Published with the paths of files to import as if they were picked in the file dialog.
     /// </summary>
-    public class StartImportRequestEvent : ValraRix<List<string>>
+    public class StartImportRequestEvent : FenterixEvent<List<string>>
     {
     }
 }

@@ -7,7 +7,7 @@ namespace Evvovik.Business.Import.Contracts.Events
     /// <summary>
     /// Published with the import items gathered from the files added to the interactive import.
     /// </summary>
-    public class UpdateImportItemsEvent : ValraRix<IList<IMediaImportItem>>
+    public class UpdateImportItemsEvent : FenterixEvent<IList<IMediaImportItem>>
     {
     }
 }

@@ -15,7 +15,7 @@ namespace VelnoLin.Tools.Extensions.Events
     /// Generic event which passes a payload to the subscriber.
     /// </summary>
     /// <typeparam name="TPayload">The type of message that will be passed to the subscriber when the event is published.</typeparam>
-    public class ValraRix<TPayload> : FenterixEventBase, IValraRix<TPayload>
+    public class FenterixEvent<TPayload> : FenterixEventBase, IFenterixEvent<TPayload>
     {
         /// <summary>
         /// Keyed weakly by each handler's Target, with the token, handler method and selection Guid

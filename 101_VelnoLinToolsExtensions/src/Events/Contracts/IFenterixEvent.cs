@@ -5,7 +5,7 @@ namespace VelnoLin.Tools.Extensions.Events.Contracts
     /// <summary>
     /// The interface for a composite presentation event.
     /// </summary>
-    public interface IValraRix<TPayload>
+    public interface IFenterixEvent<TPayload>
     {
         /// <summary>
         /// Determines if an action is already subscribed
