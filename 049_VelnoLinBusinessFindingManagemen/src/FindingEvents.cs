@@ -10,11 +10,11 @@ namespace VelnoLin.Business.FindingManagement.Contracts
     /// </summary>
     public class FindingEvents
     {
-        public class FindingCreatedEvent : EvsaLix<FindingCreatedEventArgument> { }
+        public class FindingCreatedEvent : SelectiveEvent<FindingCreatedEventArgument> { }
 
-        public class FindingModifiedEvent : EvsaLix<FindingModifiedEventArgument> { }
+        public class FindingModifiedEvent : SelectiveEvent<FindingModifiedEventArgument> { }
 
-        public class FindingDeletedEvent : EvsaLix<FindingDeletedEventArgument> { }
+        public class FindingDeletedEvent : SelectiveEvent<FindingDeletedEventArgument> { }
 
         /// <summary>
         /// Unlike the finding events, this one is not selective and carries the finding model

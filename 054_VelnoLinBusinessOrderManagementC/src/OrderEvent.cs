@@ -9,14 +9,14 @@ namespace VelnoLin.Business.OrderManagement.Contracts
   /// <summary>
   /// Event, that is fired when an order is created, deleted or modified
   /// </summary>
-  public class OrderEvent : EvsaLix<OrderEventData>
+  public class OrderEvent : SelectiveEvent<OrderEventData>
   {
   }
 
   /// <summary>
   /// Event, that is fired, when an order changes its state
   /// </summary>
-  public class OrderStateChangedEvent : EvsaLix<OrderStateChangedEventData>
+  public class OrderStateChangedEvent : SelectiveEvent<OrderStateChangedEventData>
   {
   }
 

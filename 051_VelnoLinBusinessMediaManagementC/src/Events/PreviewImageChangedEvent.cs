@@ -7,7 +7,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts
     /// The preview image of a medium was created or changed (told by the preview image cache
     /// controller).
     /// </summary>
-    public class PreviewImageChangedEvent : EvsaLix<PreviewImageChangedArgs>
+    public class PreviewImageChangedEvent : SelectiveEvent<PreviewImageChangedArgs>
     {
     }
 

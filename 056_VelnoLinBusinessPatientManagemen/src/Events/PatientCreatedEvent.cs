@@ -5,7 +5,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts.Events
     /// <summary>
     /// Raised after a patient is created.
     /// </summary>
-    public class PatientCreatedEvent : EvsaLix<PatientCreatedEventArgs>
+    public class PatientCreatedEvent : SelectiveEvent<PatientCreatedEventArgs>
     {
     }
 }

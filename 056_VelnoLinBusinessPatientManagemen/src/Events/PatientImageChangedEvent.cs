@@ -5,7 +5,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts.Events
     /// <summary>
     /// Raised when a patient's image changes.
     /// </summary>
-    public class PatientImageChangedEvent : EvsaLix<PatientImageChangedEventArgs>
+    public class PatientImageChangedEvent : SelectiveEvent<PatientImageChangedEventArgs>
     {
     }
 }

@@ -5,7 +5,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts.Events
     /// <summary>
     /// Raised when a patient is removed.
     /// </summary>
-    public class PatientRemovedEvent : EvsaLix<PatientRemovedEventArgs>
+    public class PatientRemovedEvent : SelectiveEvent<PatientRemovedEventArgs>
     {
     }
 }

@@ -5,7 +5,7 @@ namespace VelnoLin.Business.PatientManagement.Contracts.Events
     /// <summary>
     /// Raised after a patient record changes.
     /// </summary>
-    public class PatientUpdatedEvent : EvsaLix<PatientUpdatedEventArgs>
+    public class PatientUpdatedEvent : SelectiveEvent<PatientUpdatedEventArgs>
     {
     }
 }

@@ -218,7 +218,7 @@ namespace VelnoLin.Tools.Extensions.Events
         /// <param name="handler">Handler which should be executed, if the event was triggered.</param>
         /// <param name="patientSelectionGuid">Patient filter for the selective event subscription.</param>
         /// <param name="threadOption">Thread option used for the subscription.</param>
-        public void Subscribe<TEvent, TPayload>(Action<TPayload> handler, Guid patientSelectionGuid, FenterixThreadOption threadOption = FenterixThreadOption.BackgroundThread) where TEvent : EvsaLix<TPayload> where TPayload : ISelectiveEventPayload
+        public void Subscribe<TEvent, TPayload>(Action<TPayload> handler, Guid patientSelectionGuid, FenterixThreadOption threadOption = FenterixThreadOption.BackgroundThread) where TEvent : SelectiveEvent<TPayload> where TPayload : ISelectiveEventPayload
         {
             // Get the internal event...
             var @event = _eventAggregator.GetEvent<TEvent>();
@@ -257,7 +257,7 @@ namespace VelnoLin.Tools.Extensions.Events
         /// <param name="patientSelectionGuid">Patient filter for the selective event subscription.</param>
         /// <param name="cancellationToken">Can be used to cancel the subscription.</param>
         /// <param name="threadOption">Thread option used for the subscription.</param>
-        public async Task SubscribeAsync<TEvent, TPayload>(Action<TPayload> handler, Guid patientSelectionGuid, CancellationToken cancellationToken = default, FenterixThreadOption threadOption = FenterixThreadOption.BackgroundThread) where TEvent : EvsaLix<TPayload> where TPayload : ISelectiveEventPayload
+        public async Task SubscribeAsync<TEvent, TPayload>(Action<TPayload> handler, Guid patientSelectionGuid, CancellationToken cancellationToken = default, FenterixThreadOption threadOption = FenterixThreadOption.BackgroundThread) where TEvent : SelectiveEvent<TPayload> where TPayload : ISelectiveEventPayload
         {
             // Get the internal event...
             var @event = _eventAggregator.GetEvent<TEvent>();

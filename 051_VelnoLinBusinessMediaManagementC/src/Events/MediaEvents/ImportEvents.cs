@@ -8,21 +8,21 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents
     /// <summary>
     /// Media were imported for a patient (told by the import event bridge).
     /// </summary>
-    public class MediaImportedEvent : EvsaLix<MediaImportInfo>
+    public class MediaImportedEvent : SelectiveEvent<MediaImportInfo>
     {
     }
 
     /// <summary>
     /// An acquisition was completed and its media stored.
     /// </summary>
-    public class AcquisitionCompletedEvent : EvsaLix<MediaAcquisitionInfo>
+    public class AcquisitionCompletedEvent : SelectiveEvent<MediaAcquisitionInfo>
     {
     }
 
     /// <summary>
     /// An exposure was created; carries the media that count for billing.
     /// </summary>
-    public class ExposureCreatedEvent : EvsaLix<ExposureCreatedInfo>
+    public class ExposureCreatedEvent : SelectiveEvent<ExposureCreatedInfo>
     {
     }
 

@@ -10,14 +10,14 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents
     /// Media were hidden or shown again; raised by the media manager on this station and, through
     /// the media event bridge, on the others.
     /// </summary>
-    public class MediaHideEvent : EvsaLix<MediaHideEventArgument>
+    public class MediaHideEvent : SelectiveEvent<MediaHideEventArgument>
     {
     }
 
     /// <summary>
     /// Media were deleted or restored.
     /// </summary>
-    public class MediaDeletedEvent : EvsaLix<MediaDeletedArgument>
+    public class MediaDeletedEvent : SelectiveEvent<MediaDeletedArgument>
     {
     }
 
@@ -31,21 +31,21 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events.MediaEvents
     /// <summary>
     /// The info (name and the like) of a medium changed.
     /// </summary>
-    public class MediaChangedEvent : EvsaLix<MediaChangedEventArgument>
+    public class MediaChangedEvent : SelectiveEvent<MediaChangedEventArgument>
     {
     }
 
     /// <summary>
     /// Media were added to a patient.
     /// </summary>
-    public class MediaAddedEvent : EvsaLix<MediaAddedEventArgument>
+    public class MediaAddedEvent : SelectiveEvent<MediaAddedEventArgument>
     {
     }
 
     /// <summary>
     /// A medium was insourced for a patient.
     /// </summary>
-    public class MediaInsourcedEvent : EvsaLix<MediaInsourcedEventArgument>
+    public class MediaInsourcedEvent : SelectiveEvent<MediaInsourcedEventArgument>
     {
     }
 

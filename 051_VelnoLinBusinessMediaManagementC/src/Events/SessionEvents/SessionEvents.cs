@@ -12,14 +12,14 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Events.SessionEvents
         /// <summary>
         /// A media session was saved, renamed as a copy or deleted.
         /// </summary>
-        public class MediaSessionPersistanceChangedEvent : EvsaLix<SessionPersistanceChangedArgs>
+        public class MediaSessionPersistanceChangedEvent : SelectiveEvent<SessionPersistanceChangedArgs>
         {
         }
 
         /// <summary>
         /// The title of a media session changed.
         /// </summary>
-        public class MediaSessionTitleChangedEvent : EvsaLix<SessionTitleChangedArgs>
+        public class MediaSessionTitleChangedEvent : SelectiveEvent<SessionTitleChangedArgs>
         {
         }
     }

@@ -11,7 +11,7 @@ namespace VelnoLin.Tools.Extensions.Events
     /// or take general notifications; the payload's EventTrigger decides which kind of subscriber
     /// sees it.
     /// </summary>
-    public class EvsaLix<TPayload> : FenterixEvent<TPayload> where TPayload : ISelectiveEventPayload
+    public class SelectiveEvent<TPayload> : FenterixEvent<TPayload> where TPayload : ISelectiveEventPayload
     {
 
         #region Commom
