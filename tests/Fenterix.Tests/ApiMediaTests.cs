@@ -226,13 +226,13 @@ namespace Fenterix.Tests
             public MediaLayer()
             {
                 _ = MediaLayerTests.MediaShareFolder.Value;
-                var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+                var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
                 Assert.Equal(string.Empty, error);
-                TorreTix = torreTix;
+                SessionFactory = sessionFactory;
                 NotificationManager = new NotificationManager(new NotificationRegistry(), Receiver);
                 SendingManager = new NotificationSendingManager(new StandaloneNotificationSender(Receiver));
-                Repository = new NHibernateDataRepository(torreTix, Logger);
-                QueryProvider = new NHibernateDbQueryProvider(torreTix);
+                Repository = new NHibernateDataRepository(sessionFactory, Logger);
+                QueryProvider = new NHibernateDbQueryProvider(sessionFactory);
                 Chunks = new ChunkService(new ChunkFileRepository(new VirtualStorage(Share, new VirtualStorageLocationProvider(), Logger)), Logger);
                 Media = new MediaBaseDataService(QueryProvider, Repository, SendingManager, EventAggregator);
                 Patients = new LegacyPatientDataService(Repository, NotificationManager, SendingManager, Logger, EventAggregator);
@@ -246,7 +246,7 @@ namespace Fenterix.Tests
             public StandaloneNotificationReceiver Receiver { get; } = new StandaloneNotificationReceiver();
             public FenterixEventAggregator EventAggregator { get; } = new FenterixEventAggregator();
             public MediaShare Share { get; } = new MediaShare();
-            public TorreTix TorreTix { get; }
+            public NHibernateSessionFactory SessionFactory { get; }
             public NotificationManager NotificationManager { get; }
             public NotificationSendingManager SendingManager { get; }
             public NHibernateDataRepository Repository { get; }
@@ -283,7 +283,7 @@ namespace Fenterix.Tests
                 if (descriptor == null)
                 {
                     descriptor = new MediaBaseDescriptorDto { LogicalName = "XRay2D.Intraoral-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage, IsDisplayable = true };
-                    using (var session = TorreTix.GetNewSession())
+                    using (var session = SessionFactory.GetNewSession())
                     {
                         session.Save(descriptor);
                         session.Flush();

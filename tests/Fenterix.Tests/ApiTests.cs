@@ -47,9 +47,9 @@ namespace Fenterix.Tests
         [Fact]
         public async Task APatientCreatedThroughTheV2PatientRouteIsReadBackFromTheDatabase()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
-            var repository = new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
+            var repository = new NHibernateDataRepository(sessionFactory, LoggerService.GetInstance());
             var (container, registrar) = RegisterStub("Evvovik.Api.AppServices.V2.AppServicesServerFacadeStub");
             var receiver = new StandaloneNotificationReceiver();
             container.Fluent(c => c.RegisterSingletonInstance(new LegacyPatientDataService(repository, new NotificationManager(new NotificationRegistry(), receiver),

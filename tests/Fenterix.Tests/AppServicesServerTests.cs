@@ -21,9 +21,9 @@ namespace Fenterix.Tests
         [InlineData("Evvovik.Api.AppServices.V5.UsersAndRoles.V5UsersAndRolesController")]
         public void TheUserListLeavesInactiveUsersOutAndMapsOnlyKnownRoleNames(string controllerName)
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
-            var repository = new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
+            var repository = new NHibernateDataRepository(sessionFactory, LoggerService.GetInstance());
             var roles = new RoleDataService(repository);
             var users = new UserDataService(repository);
             var doctor = roles.GetUserRoleByName("Doctor") ?? roles.Save(new RoleDto { Guid = Guid.NewGuid(), RoleName = "Doctor", IsVisible = true });

@@ -21,17 +21,17 @@ namespace Fenterix.Tests
 {
     /// <summary>
     /// The data layer on SQLite, as the server builds it: hibernate.cfg, the schema from the 066 mappings run as a
-    /// script through the SQLite database management, and TorreTix with the configuration unprotector.
+    /// script through the SQLite database management, and NHibernateSessionFactory with the configuration unprotector.
     /// </summary>
     [Collection("SQLite data layer")]
     public class DataLayerSqliteTests
     {
-        // TorreTix keeps one pooled SQLite connection for the process, so all tests share one database file.
-        internal static readonly Lazy<(TorreTix TorreTix, string Error)> Database = new Lazy<(TorreTix, string)>(CreateDatabase);
+        // NHibernateSessionFactory keeps one pooled SQLite connection for the process, so all tests share one database file.
+        internal static readonly Lazy<(NHibernateSessionFactory SessionFactory, string Error)> Database = new Lazy<(NHibernateSessionFactory, string)>(CreateDatabase);
 
         internal static string ConfigFile { get; private set; }
 
-        private static (TorreTix, string) CreateDatabase()
+        private static (NHibernateSessionFactory, string) CreateDatabase()
         {
             var folder = MediaLayerTests.RemovedWhenTheRunEnds(Path.Combine(Path.GetTempPath(), "fenterix-data-" + Guid.NewGuid().ToString("N")));
             Directory.CreateDirectory(folder);
@@ -46,18 +46,18 @@ namespace Fenterix.Tests
 
             var unprotector = new ConfigurationUnprotector(new DatabaseDescriptorReaderWriter(),
                 new DatabaseDescriptorProtector(new DataEncryptor(TestCertificates.DataEncryption())));
-            return (new TorreTix(config, unprotector), error);
+            return (new NHibernateSessionFactory(config, unprotector), error);
         }
 
         [Fact]
         public void AUserWithItsRoleIsSavedAndReadBack()
         {
-            var (torreTix, error) = Database.Value;
+            var (sessionFactory, error) = Database.Value;
             Assert.Equal(string.Empty, error);
             var role = new RoleDto { Guid = Guid.NewGuid(), RoleName = "Dentist", IsVisible = true };
             var user = new UserDto { Guid = Guid.NewGuid(), FirstName = "Ada", LastName = "Kern", IsActive = true, IsVisible = true, Roles = new[] { role } };
 
-            using (var session = torreTix.GetNewSession())
+            using (var session = sessionFactory.GetNewSession())
             using (var transaction = session.BeginTransaction())
             {
                 session.Save(role);
@@ -65,15 +65,15 @@ namespace Fenterix.Tests
                 transaction.Commit();
             }
 
-            using (var session = torreTix.GetNewSession())
+            using (var session = sessionFactory.GetNewSession())
             {
                 var stored = session.Query<UserDto>().Single(u => u.Guid == user.Guid);
                 Assert.Equal(("Ada", "Kern", false), (stored.FirstName, stored.LastName, stored.IsDeleted));
                 Assert.Equal("Dentist", stored.Roles.Single().RoleName);
                 Assert.True(stored.Key > 0);
             }
-            Assert.Equal("FenterixUser", torreTix.GetTableName(typeof(UserDto).FullName));
-            Assert.True(torreTix.HasChildCollection(typeof(UserDto).FullName));
+            Assert.Equal("FenterixUser", sessionFactory.GetTableName(typeof(UserDto).FullName));
+            Assert.True(sessionFactory.HasChildCollection(typeof(UserDto).FullName));
         }
 
         /// <summary>
@@ -83,10 +83,10 @@ namespace Fenterix.Tests
         [Fact]
         public void ARelativeDataSourceNamesTheFileFromTheFolderOfItsConfiguration()
         {
-            var (torreTix, error) = Database.Value;
+            var (sessionFactory, error) = Database.Value;
             Assert.Equal(string.Empty, error);
             var role = new RoleDto { Guid = Guid.NewGuid(), RoleName = "Assistant", IsVisible = true };
-            using (var session = torreTix.GetNewSession())
+            using (var session = sessionFactory.GetNewSession())
             {
                 session.Save(role);
                 session.Flush();
@@ -95,7 +95,7 @@ namespace Fenterix.Tests
             var config = DatabaseManagementTests.WriteHibernateConfig(HibernateConfigurationLocator.Instance.GetDefaultConfigFilePath(folder),
                 DatabaseDescriptorReaderWriter.SQLiteDriver, "NHibernate.Dialect.SQLiteDialect", "Data Source=../sidexis.db");
 
-            using (var session = new TorreTix(config).GetNewSession())
+            using (var session = new NHibernateSessionFactory(config).GetNewSession())
             {
                 Assert.Equal("Assistant", session.Query<RoleDto>().Single(r => r.Guid == role.Guid).RoleName);
             }
@@ -104,7 +104,7 @@ namespace Fenterix.Tests
         [Fact]
         public void AnOrderKeepsItsEnumsAsTextAndItsParentGuid()
         {
-            var (torreTix, error) = Database.Value;
+            var (sessionFactory, error) = Database.Value;
             Assert.Equal(string.Empty, error);
             var parent = Guid.NewGuid();
             var order = new OrderDto
@@ -114,13 +114,13 @@ namespace Fenterix.Tests
                 ExecutionMode = OrderExecutionMode.AutoAccept, CreationTimeStamp = new DateTime(2024, 1, 2, 3, 4, 5), Parent = parent
             };
 
-            using (var session = torreTix.GetNewSession())
+            using (var session = sessionFactory.GetNewSession())
             {
                 session.Save(order);
                 session.Flush();
             }
 
-            using (var session = torreTix.GetNewSession())
+            using (var session = sessionFactory.GetNewSession())
             {
                 var stored = session.Query<OrderDto>().Single(o => o.Guid == order.Guid);
                 Assert.Equal((OrderState.Accepted, ScanMode.dooem, OrderExecutionMode.AutoAccept, Sex.Female, parent),

@@ -26,9 +26,9 @@ namespace Fenterix.Tests
     {
         private static NHibernateDataRepository Repository()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
-            return new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
+            return new NHibernateDataRepository(sessionFactory, LoggerService.GetInstance());
         }
 
         [Fact]
@@ -77,10 +77,10 @@ namespace Fenterix.Tests
         [Fact]
         public void OpenOrdersOfAPatientLeaveOutOtherStatesOutdatedOrdersAndChildrenAndANewOrderStartsScheduled()
         {
-            var (torreTix, _) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, _) = DataLayerSqliteTests.Database.Value;
             var receiver = new StandaloneNotificationReceiver();
             var service = new OrderDataService(Repository(), new NotificationManager(new NotificationRegistry(), receiver),
-                new NotificationSendingManager(new StandaloneNotificationSender(receiver)), new OrderHelperDataService(new NHibernateDbQueryProvider(torreTix)),
+                new NotificationSendingManager(new StandaloneNotificationSender(receiver)), new OrderHelperDataService(new NHibernateDbQueryProvider(sessionFactory)),
                 LoggerService.GetInstance());
             var patientId = new Random().Next(1000, int.MaxValue);
             OrderDto Save(OrderState state, int ageInDays, Guid? parent = null) => service.Save(new OrderDto

@@ -19,9 +19,9 @@ namespace Fenterix.Tests
 
         public DeviceLayerTests()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
-            _deviceService = new DeviceService(new DeviceServiceRepositoryFactory(new NHibernateDataRepository(torreTix, LoggerService.GetInstance())));
+            _deviceService = new DeviceService(new DeviceServiceRepositoryFactory(new NHibernateDataRepository(sessionFactory, LoggerService.GetInstance())));
         }
 
         [Fact]

@@ -56,7 +56,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheMigrationServiceMarksAnOutsourcedMediaTreeAsBackOnTheShare()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
             var now = new DateTime(2023, 5, 6, 7, 8, 9);
             var descriptor = new MediaBaseDescriptorDto
@@ -72,7 +72,7 @@ namespace Fenterix.Tests
             var rootGuid = Guid.NewGuid();
             var root = Outsourced(rootGuid, null);
             var child = Outsourced(rootGuid, rootGuid);
-            using (var session = torreTix.GetNewSession())
+            using (var session = sessionFactory.GetNewSession())
             using (var transaction = session.BeginTransaction())
             {
                 session.Save(descriptor);
@@ -81,10 +81,10 @@ namespace Fenterix.Tests
                 transaction.Commit();
             }
 
-            var service = new OutsourcedMediaMigrationDataService(torreTix, System.IO.Path.GetTempPath(), LoggerService.GetInstance());
+            var service = new OutsourcedMediaMigrationDataService(sessionFactory, System.IO.Path.GetTempPath(), LoggerService.GetInstance());
             service.Migrate(rootGuid);
 
-            using (var session = torreTix.GetNewSession())
+            using (var session = sessionFactory.GetNewSession())
             {
                 var tree = session.QueryOver<MediaBaseDto>().Where(m => m.RootNode == rootGuid).List();
                 Assert.Equal(2, tree.Count);
@@ -199,7 +199,7 @@ namespace Fenterix.Tests
             byte[] Start(string station) => SlidaLine(encoding, "S", lastName, "Ida", "03.04.1985", "P-4711", station,
                 written.ToString("dd.MM.yyyy"), written.ToString("HH:mm:ss"), "PVS", "SIDEXIS");
             File.WriteAllBytes(mailbox, Start("WS01").Concat(Start("WS02")).ToArray());
-            var repository = new NHibernateDataRepository(DataLayerSqliteTests.Database.Value.TorreTix, LoggerService.GetInstance());
+            var repository = new NHibernateDataRepository(DataLayerSqliteTests.Database.Value.SessionFactory, LoggerService.GetInstance());
             var media = new TokenProcessingMedia(new MediaQueryDataService(repository), null, null, null, null, null);
             var context = new TokenProcessingContext
             {

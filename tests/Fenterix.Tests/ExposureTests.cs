@@ -184,13 +184,13 @@ namespace Fenterix.Tests
         [Fact]
         public void TheNetworkDevicesHearTheCompletionOfTheirOrderThatTheServerPublishes()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
             var receiver = new StandaloneNotificationReceiver();
             var notificationManager = new NotificationManager(new NotificationRegistry(), receiver);
-            var orders = new OrderDataService(new NHibernateDataRepository(torreTix, LoggerService.GetInstance()),
+            var orders = new OrderDataService(new NHibernateDataRepository(sessionFactory, LoggerService.GetInstance()),
                 notificationManager, new NotificationSendingManager(new StandaloneNotificationSender(receiver)),
-                new OrderHelperDataService(new NHibernateDbQueryProvider(torreTix)), LoggerService.GetInstance());
+                new OrderHelperDataService(new NHibernateDbQueryProvider(sessionFactory)), LoggerService.GetInstance());
             var events = new FenterixEventAggregator();
             var bridge = new OrderEventBridge(new NotificationReceivingManager(receiver), notificationManager, events, LoggerService.GetInstance());
             var received = new BlockingCollection<OrderStateChangedEventData>();

@@ -55,15 +55,15 @@ namespace Fenterix.Tests
         [Fact]
         public async Task TheDuplicateCheckRefusesStoredMediaAndRepeatsWithinTheImport()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
             var logger = LoggerService.GetInstance();
             var eventAggregator = new FenterixEventAggregator();
             var receiver = new StandaloneNotificationReceiver();
             var notificationManager = new NotificationManager(new NotificationRegistry(), receiver);
             var sendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
-            var repository = new NHibernateDataRepository(torreTix, logger);
-            var queryProvider = new NHibernateDbQueryProvider(torreTix);
+            var repository = new NHibernateDataRepository(sessionFactory, logger);
+            var queryProvider = new NHibernateDbQueryProvider(sessionFactory);
             var container = new FenterixContainer(new UnityContainer());
             var userManager = new UserManager(container, new UserDataService(repository), new RoleDataService(repository), eventAggregator,
                 new CachingHelper<Array>(), notificationManager);
@@ -74,7 +74,7 @@ namespace Fenterix.Tests
             var mediaBaseDataService = new MediaBaseDataService(queryProvider, repository, sendingManager, eventAggregator);
             PatientManager patientManager = null;
             patientManager = new PatientManager(logger, eventAggregator, new PatientCompactDataService(queryProvider),
-                new PatientStorageService(null, queryProvider, new NHibernateDbEntityScopedManipulator(logger, torreTix), null, sendingManager, null),
+                new PatientStorageService(null, queryProvider, new NHibernateDbEntityScopedManipulator(logger, sessionFactory), null, sendingManager, null),
                 new PatientModelFactory(() => patientManager, userManager), new PatientLegacyModelFactory(() => patientManager, userManager), userManager,
                 new MediaQueryDataService(repository), mediaBaseDataService, new MediaSessionDataService(repository, queryProvider), locker);
             var mediaManager = new MediaManager(container, patientManager, locker, new MediaManagerClientCachingStrategy(locker, logger), mediaBaseDataService,
@@ -87,7 +87,7 @@ namespace Fenterix.Tests
             editModel.BirthDate.Set(new DateTime(1975, 2, 3));
             var patient = await ((IPatientManager)patientManager).CreateOrUpdateAsync(editModel);
             var storedHash = "stored-" + Guid.NewGuid().ToString("N");
-            StoreImage(torreTix, mediaBaseDataService, patient, storedHash);
+            StoreImage(sessionFactory, mediaBaseDataService, patient, storedHash);
 
             var newHash = "new-" + Guid.NewGuid().ToString("N");
             var items = new[] { Item(storedHash, patient), Item(newHash, patient), Item(newHash, patient), Item(newHash, null) };
@@ -144,10 +144,10 @@ namespace Fenterix.Tests
             return new MediaImportItemSlim(mediaInfo) { AssignedPatient = patient, IsSelfContained = true };
         }
 
-        private static void StoreImage(TorreTix torreTix, MediaBaseDataService media, IPatientModel patient, string importHash)
+        private static void StoreImage(NHibernateSessionFactory sessionFactory, MediaBaseDataService media, IPatientModel patient, string importHash)
         {
             var descriptor = new MediaBaseDescriptorDto { LogicalName = "Image2D.Import-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage };
-            using (var session = torreTix.GetNewSession())
+            using (var session = sessionFactory.GetNewSession())
             {
                 session.Save(descriptor);
                 session.Flush();

@@ -87,10 +87,10 @@ namespace Fenterix.Tests
         [Fact]
         public void AClientSavesAndFindsARoleThroughTheServersRoleDataService()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
             var serializer = new ProtobufSerializer(new ProtobufTypeModelProvider(RuntimeTypeModel.Create()));
-            var service = new RoleDataService(new NHibernateDataRepository(torreTix, LoggerService.GetInstance()));
+            var service = new RoleDataService(new NHibernateDataRepository(sessionFactory, LoggerService.GetInstance()));
 
             // The server's own Web API configuration, whose container builds the controller.
             var container = new FenterixContainer(new UnityContainer());

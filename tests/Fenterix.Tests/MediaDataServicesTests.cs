@@ -18,9 +18,9 @@ namespace Fenterix.Tests
         [Fact]
         public void TheFramesOfAWorkspaceAreFoundByItsKeyAndAKeyBelowOneIsRefused()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
-            var repository = new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
+            var repository = new NHibernateDataRepository(sessionFactory, LoggerService.GetInstance());
             var now = new DateTime(2024, 3, 4, 5, 6, 7);
             var frame = new MediaFrameDto { Guid = Guid.NewGuid(), Title = "left", FrameTypeQualifiedName = "Frame" };
             var workspace = new MediaWorkspaceDto
@@ -34,7 +34,7 @@ namespace Fenterix.Tests
                 MediaFrameDtos = new[] { new MediaFrameDto { Guid = Guid.NewGuid(), Title = "right", FrameTypeQualifiedName = "Frame" } }.ToList()
             };
 
-            using (var session = torreTix.GetNewSession())
+            using (var session = sessionFactory.GetNewSession())
             using (var transaction = session.BeginTransaction())
             {
                 session.Save(workspace);

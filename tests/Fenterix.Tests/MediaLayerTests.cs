@@ -62,21 +62,21 @@ namespace Fenterix.Tests
             public Layer()
             {
                 _ = MediaShareFolder.Value;
-                var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+                var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
                 Assert.Equal(string.Empty, error);
-                TorreTix = torreTix;
+                SessionFactory = sessionFactory;
                 Share = new MediaShare();
                 var locationProvider = new VirtualStorageLocationProvider();
                 ChunkRepository = new ChunkFileRepository(new VirtualStorage(Share, locationProvider, LoggerService.GetInstance()));
                 Chunks = new ChunkService(ChunkRepository, LoggerService.GetInstance());
-                var repository = new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
+                var repository = new NHibernateDataRepository(sessionFactory, LoggerService.GetInstance());
                 var eventAggregator = new FenterixEventAggregator();
-                Media = new MediaBaseDataService(new NHibernateDbQueryProvider(torreTix), repository,
+                Media = new MediaBaseDataService(new NHibernateDbQueryProvider(sessionFactory), repository,
                     new NotificationSendingManager(new StandaloneNotificationSender(new StandaloneNotificationReceiver())), eventAggregator);
                 Move = new MoveMediaDataService(locationProvider, repository, ChunkRepository, LoggerService.GetInstance(), eventAggregator);
             }
 
-            public TorreTix TorreTix { get; }
+            public NHibernateSessionFactory SessionFactory { get; }
             public MediaShare Share { get; }
             public ChunkFileRepository ChunkRepository { get; }
             public ChunkService Chunks { get; }
@@ -86,7 +86,7 @@ namespace Fenterix.Tests
             public PatientDto Patient(string lastName)
             {
                 var patient = new PatientDto { Guid = Guid.NewGuid(), FirstName = "Ada", LastName = lastName, Sex = Sex.Female, EntryDate = DateTime.Now };
-                using (var session = TorreTix.GetNewSession())
+                using (var session = SessionFactory.GetNewSession())
                 {
                     session.Save(patient);
                     session.Flush();
@@ -101,7 +101,7 @@ namespace Fenterix.Tests
             public MediaBaseDto Image(PatientDto patient, byte[] data, MediaBaseDto root = null)
             {
                 var descriptor = new MediaBaseDescriptorDto { LogicalName = "XRay2D.Intraoral-" + Guid.NewGuid().ToString("N"), Category = MediaCategory.RasterImage };
-                using (var session = TorreTix.GetNewSession())
+                using (var session = SessionFactory.GetNewSession())
                 {
                     session.Save(descriptor);
                     session.Flush();

@@ -29,7 +29,7 @@ namespace Fenterix.Tests
         [Fact]
         public void SaveWithoutNotificationStoresThePatientAndTellsNoOneWhileSaveTells()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
             var receiver = new StandaloneNotificationReceiver();
             var sendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
@@ -37,7 +37,7 @@ namespace Fenterix.Tests
             var created = new BlockingCollection<string>();
             receivingManager.SubscribeAsync(new CrudNotificationSubscriptionRequest<PatientNotification>(
                 (sender, args) => created.Add(args.NotificationDto.NewPatient.LastName), new[] { CrudCategory.Create })).Wait();
-            IPatientDataService service = new LegacyPatientDataService(new NHibernateDataRepository(torreTix, LoggerService.GetInstance()),
+            IPatientDataService service = new LegacyPatientDataService(new NHibernateDataRepository(sessionFactory, LoggerService.GetInstance()),
                 new NotificationManager(new NotificationRegistry(), receiver), sendingManager, LoggerService.GetInstance(), new FenterixEventAggregator());
 
             try
@@ -153,9 +153,9 @@ namespace Fenterix.Tests
         /// </summary>
         private static (NHibernateDataRepository, LegacyPatientDataService) PatientDataService()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
-            var repository = new NHibernateDataRepository(torreTix, LoggerService.GetInstance());
+            var repository = new NHibernateDataRepository(sessionFactory, LoggerService.GetInstance());
             var receiver = new StandaloneNotificationReceiver();
             var service = new LegacyPatientDataService(repository, new NotificationManager(new NotificationRegistry(), receiver),
                 new NotificationSendingManager(new StandaloneNotificationSender(receiver)), LoggerService.GetInstance(), new FenterixEventAggregator());

@@ -247,7 +247,7 @@ namespace Fenterix.Tests
 
         private static void StorePatient(string lastName, int? attendingDoctorId, string externalPatientId = null)
         {
-            using (var session = DataLayerSqliteTests.Database.Value.TorreTix.GetNewSession())
+            using (var session = DataLayerSqliteTests.Database.Value.SessionFactory.GetNewSession())
             {
                 session.Save(new PatientDto { Guid = Guid.NewGuid(), FirstName = "Greta", LastName = lastName, Sex = Sex.Female, EntryDate = DateTime.Now, AttendingDoctorId = attendingDoctorId,
                     ExternalPatientId = externalPatientId });
@@ -498,14 +498,14 @@ namespace Fenterix.Tests
 
         public PatientLayer()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
             var logger = LoggerService.GetInstance();
             var receiver = new StandaloneNotificationReceiver();
             NotificationManager = new NotificationManager(new NotificationRegistry(), receiver);
             SendingManager = new NotificationSendingManager(new StandaloneNotificationSender(receiver));
-            Repository = new NHibernateDataRepository(torreTix, logger);
-            QueryProvider = new NHibernateDbQueryProvider(torreTix);
+            Repository = new NHibernateDataRepository(sessionFactory, logger);
+            QueryProvider = new NHibernateDbQueryProvider(sessionFactory);
 
             var container = new FenterixContainer(new UnityContainer());
             UserDataService = new UserDataService(Repository);
@@ -519,7 +519,7 @@ namespace Fenterix.Tests
                 lockService, logger, Events);
             Locker.Initialize(nameof(PatientLayer));
 
-            var storageService = new PatientStorageService(null, QueryProvider, new NHibernateDbEntityScopedManipulator(logger, torreTix), null, SendingManager, null);
+            var storageService = new PatientStorageService(null, QueryProvider, new NHibernateDbEntityScopedManipulator(logger, sessionFactory), null, SendingManager, null);
             PatientManager patientManager = null;
             patientManager = new PatientManager(logger, Events, new PatientCompactDataService(QueryProvider), storageService,
                 new PatientModelFactory(() => patientManager, UserManager), new PatientLegacyModelFactory(() => patientManager, UserManager), UserManager,

@@ -23,7 +23,7 @@ namespace Fenterix.Tests
         [Fact]
         public async System.Threading.Tasks.Task ThePatientListPagesCountsAndFindsTheIndexOfPatientsOfAQueryInItsOrder()
         {
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
             var lastName = "Lorenz-" + Guid.NewGuid().ToString("N");
             var patients = new[] { "Clara", "Anna", "Bert" }.Select(firstName => new PatientDto
@@ -31,12 +31,12 @@ namespace Fenterix.Tests
                 Guid = Guid.NewGuid(), FirstName = firstName, LastName = lastName, Sex = Sex.Female,
                 BirthDate = new DateTime(1975, 3, 4), EntryDate = new DateTime(2024, 1, 2), CardId = "K-" + firstName
             }).ToList();
-            using (var session = torreTix.GetNewSession())
+            using (var session = sessionFactory.GetNewSession())
             {
                 patients.ForEach(p => session.Save(p));
                 session.Flush();
             }
-            var service = new PatientCompactDataService(new NHibernateDbQueryProvider(torreTix));
+            var service = new PatientCompactDataService(new NHibernateDbQueryProvider(sessionFactory));
             var query = new QueryList();
             query.AddQueryEntry(nameof(PatientCompactDto.LastName), lastName, QueryOperator.Eq);
             query.AddOrderByEntry(nameof(PatientCompactDto.FirstName), QueryOrderType.Ascending);

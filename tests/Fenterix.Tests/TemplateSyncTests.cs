@@ -36,11 +36,11 @@ namespace Fenterix.Tests
         public void TheSyncReplacesStoredSystemTemplatesWithTheDefaultsAndKeepsTheUsersOwn()
         {
             _ = MediaLayerTests.MediaShareFolder.Value;
-            var (torreTix, error) = DataLayerSqliteTests.Database.Value;
+            var (sessionFactory, error) = DataLayerSqliteTests.Database.Value;
             Assert.Equal(string.Empty, error);
             var logger = LoggerService.GetInstance();
             var receiver = new StandaloneNotificationReceiver();
-            var descriptors = new MediaBaseDescriptorManager(new MediaBaseDescriptorDataService(new NHibernateDataRepository(torreTix, logger),
+            var descriptors = new MediaBaseDescriptorManager(new MediaBaseDescriptorDataService(new NHibernateDataRepository(sessionFactory, logger),
                 new NotificationManager(new NotificationRegistry(), receiver), new NotificationSendingManager(new StandaloneNotificationSender(receiver))), null, logger);
             foreach (var name in new[] { "Viewset.XRay2D.Intraoral.Bitewings", "Viewset.XRay2D.Intraoral.Anteriors" }.Where(name => descriptors.TryGetByLogicalName(name) == null))
                 descriptors.SaveMediaBaseDescriptorModel(descriptors.CreateMediaBaseDescriptorModel(name, MediaCategory.Scan, MediaClassification.Dental, true, true, null, null, string.Empty));

@@ -11,11 +11,11 @@ namespace VelnoLin.Data.Management.ActiveClients;
 public class ActiveClientsStorageService : IActiveClientsStorageService
 {
     /// <summary> Initializes a new instance of the <see cref="ActiveClientsStorageService"/> class. </summary>
-    /// <param name="torreTix">The client session factory.</param>
+    /// <param name="sessionFactory">The client session factory.</param>
     /// <param name="loggerService">The <see cref="ILoggerService"/> to retrieve the <see cref="ILogger"></see>.</param>
-    public ActiveClientsStorageService(ITorreTix torreTix, ILoggerService loggerService)
+    public ActiveClientsStorageService(INHibernateSessionFactory sessionFactory, ILoggerService loggerService)
     {
-        _sessionFactory = torreTix;
+        _sessionFactory = sessionFactory;
         // The logger may stay null when no logger service is given, so every use below goes
         // through the null-conditional operator.
         _logger = loggerService?.GetLogger(typeof(ActiveClientsStorageService));
@@ -206,7 +206,7 @@ public class ActiveClientsStorageService : IActiveClientsStorageService
         }
     }
 
-    private readonly ITorreTix _sessionFactory;
+    private readonly INHibernateSessionFactory _sessionFactory;
 
     private readonly ILogger _logger;
 }

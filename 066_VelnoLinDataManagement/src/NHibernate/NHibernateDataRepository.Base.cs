@@ -33,7 +33,7 @@ namespace VelnoLin.Data.Management.NHibernate
 			public TResult Value { get; set; }
 		}
 
-		private readonly ITorreTix _sessionFactory;
+		private readonly INHibernateSessionFactory _sessionFactory;
 
 		/// <summary>
 		/// The transaction context of the call whose delegate is running, if any: repository calls from within the
@@ -42,7 +42,7 @@ namespace VelnoLin.Data.Management.NHibernate
 		private static readonly AsyncLocal<TransactionContext> _transactionContext = new AsyncLocal<TransactionContext>();
 		private readonly ILogger _logger;
 
-		public NHibernateDataRepository(ITorreTix sessionFactory, ILoggerService loggerService)
+		public NHibernateDataRepository(INHibernateSessionFactory sessionFactory, ILoggerService loggerService)
 		{
 			_sessionFactory = sessionFactory;
 			_logger = loggerService.GetLogger(GetType());

@@ -19,16 +19,16 @@ namespace VelnoLin.Data.Management.NHibernate
     public class NHibernateDbEntityScopedManipulator : IDbEntityScopedManipulator
     {
         private readonly ILogger _logger;
-        private readonly ITorreTix _torreTix;
+        private readonly INHibernateSessionFactory _sessionFactory;
 
         ///<summary>Constructor for DI.</summary>
-        public NHibernateDbEntityScopedManipulator(ILoggerService loggerService, ITorreTix torreTix)
+        public NHibernateDbEntityScopedManipulator(ILoggerService loggerService, INHibernateSessionFactory sessionFactory)
         {
             // Both dependencies are checked before any field is set, so a failed check leaves no
             // half-built instance.
             Assertion.NotNull(loggerService, nameof(loggerService));
-            Assertion.NotNull(torreTix, nameof(torreTix));
-            _torreTix = torreTix;
+            Assertion.NotNull(sessionFactory, nameof(sessionFactory));
+            _sessionFactory = sessionFactory;
             _logger = loggerService.GetLogger(GetType());
         }
 
@@ -43,7 +43,7 @@ namespace VelnoLin.Data.Management.NHibernate
 
             try
             {
-                session = _torreTix.GetNewSession();
+                session = _sessionFactory.GetNewSession();
                 // The entity is loaded and modified before the transaction begins, so the read and
                 // the change run outside it; only the caller work, flush and commit are covered by
                 // rollback.
@@ -104,7 +104,7 @@ namespace VelnoLin.Data.Management.NHibernate
 
             try
             {
-                session = _torreTix.GetNewSession();
+                session = _sessionFactory.GetNewSession();
                 var entity = await retrieveAsyncFunc(new NHibernateContextualDbQueryableProvider(session))
                     .ConfigureAwait(false);
                 var modifiedEntity = modificationFunc(entity);
@@ -147,7 +147,7 @@ namespace VelnoLin.Data.Management.NHibernate
 
             try
             {
-                session = _torreTix.GetNewSession();
+                session = _sessionFactory.GetNewSession();
                 // Unlike the overload above, this one opens the transaction first, so retrieval
                 // and modification run inside it.
                 var transaction = session.BeginTransaction(IsolationLevel.ReadCommitted);
@@ -200,7 +200,7 @@ namespace VelnoLin.Data.Management.NHibernate
 
             try
             {
-                session = _torreTix.GetNewSession();
+                session = _sessionFactory.GetNewSession();
                 transaction = session.BeginTransaction(IsolationLevel.ReadCommitted);
                 // Looks up the stored record by Id to decide between insert and update; more than
                 // one match makes SingleOrDefaultAsync throw.
@@ -268,7 +268,7 @@ namespace VelnoLin.Data.Management.NHibernate
 
             try
             {
-                session = _torreTix.GetNewSession();
+                session = _sessionFactory.GetNewSession();
                 // The record is loaded before the transaction begins; the caller work below
                 // receives it together with a manipulator bound to the same session, which
                 // performs the deletion.

@@ -17,16 +17,16 @@ namespace VelnoLin.Data.Management.NHibernate
     /// </summary>
     public partial class NHibernateDbQueryProvider : IDbQueryProvider
     {
-        private readonly ITorreTix _torreTix;
+        private readonly INHibernateSessionFactory _sessionFactory;
 
         /// <summary>
         /// Creator of NHibernateDbQueryProvider implementation of IDbQueryProvider.
         /// </summary>
-        /// <param name="torreTix"><see cref="ITorreTix"/></param>
-        public NHibernateDbQueryProvider(ITorreTix torreTix)
+        /// <param name="sessionFactory"><see cref="INHibernateSessionFactory"/></param>
+        public NHibernateDbQueryProvider(INHibernateSessionFactory sessionFactory)
         {
             // A null factory fails here rather than on the first query.
-            _torreTix = torreTix ?? throw new ArgumentNullException(nameof(torreTix));
+            _sessionFactory = sessionFactory ?? throw new ArgumentNullException(nameof(sessionFactory));
         }
 
         /// <inheritdoc />
@@ -34,7 +34,7 @@ namespace VelnoLin.Data.Management.NHibernate
         {
             // Each call opens its own stateless session, so entities returned are not tracked and
             // no state is shared between calls.
-            using (var session = _torreTix.GetNewStatelessSession())
+            using (var session = _sessionFactory.GetNewStatelessSession())
             {
                 // The query is executed inside the using block, so queryFunc must materialize its
                 // result; an IQueryable returned unevaluated would be enumerated after the session
@@ -46,7 +46,7 @@ namespace VelnoLin.Data.Management.NHibernate
         /// <inheritdoc />
         public async Task<TResult> QueryAsync<TEntity, TResult>(Func<IQueryable<TEntity>, Task<TResult>> queryableTransformation, bool continueOnCapturedContext) where TEntity : DtoBase
         {
-            using (var session = _torreTix.GetNewStatelessSession())
+            using (var session = _sessionFactory.GetNewStatelessSession())
             {
                 // The await must stay inside the using block: the session is disposed only after
                 // the returned task completes, so the query runs while the session is still open.
@@ -58,7 +58,7 @@ namespace VelnoLin.Data.Management.NHibernate
         /// <inheritdoc />
         public async Task<TEntity> QueryAsync<TEntity>(Func<IQueryable<TEntity>, Task<TEntity>> queryableTransformation, bool continueOnCapturedContext) where TEntity : DtoBase
         {
-            using (var session = _torreTix.GetNewStatelessSession())
+            using (var session = _sessionFactory.GetNewStatelessSession())
             {
                 var result = await queryableTransformation(session.Query<TEntity>()).ConfigureAwait(continueOnCapturedContext);
                 return result;
@@ -69,7 +69,7 @@ namespace VelnoLin.Data.Management.NHibernate
         public async Task<IEnumerable<IRowNumberEntity<TEntity>>> QueryRowNumberAsync<TEntity>(Func<IQueryable<TEntity>, IOrderedQueryable<TEntity>> windowQuery,
             Expression<Func<TEntity, bool>> windowFilter, bool includeEntity, CancellationToken cancellationToken = default) where TEntity : DtoBase
         {
-            using (var session = _torreTix.GetNewStatelessSession())
+            using (var session = _sessionFactory.GetNewStatelessSession())
             {
                 return await RowNumberQueryProvider.QueryRowNumberAsync<TEntity, TEntity>(session, windowQuery, windowFilter, includeEntity, cancellationToken).ConfigureAwait(false);
             }

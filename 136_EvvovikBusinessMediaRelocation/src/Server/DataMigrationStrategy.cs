@@ -10,12 +10,12 @@ namespace Evvovik.Business.MediaRelocation.Server
     {
         private readonly NHibernateDataRepository _sidexisRepository;
 
-        internal DataMigrationStrategy(ITorreTix torreTix, ILoggerService loggerService)
+        internal DataMigrationStrategy(INHibernateSessionFactory sessionFactory, ILoggerService loggerService)
         {
             // A null session factory leaves the repository null, so callers must check
             // SidexisRepository before use.
-            if (torreTix != null)
-                _sidexisRepository = new NHibernateDataRepository(torreTix, loggerService);
+            if (sessionFactory != null)
+                _sidexisRepository = new NHibernateDataRepository(sessionFactory, loggerService);
 
             // The logger is named after the runtime type, so subclasses log under their own name.
             Logger = loggerService.GetLogger(GetType());

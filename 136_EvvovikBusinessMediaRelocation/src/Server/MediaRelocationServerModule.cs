@@ -38,7 +38,7 @@ namespace Evvovik.Business.MediaRelocation.Server
             // The service is created and registered as a singleton before the host is registered,
             // because the host factory below resolves it from the container.
             container.RegisterSingletonInstance<IOutsourcedMediaMigrationDataService>(
-                new OutsourcedMediaMigrationDataService(container.Resolve<ITorreTix>(), mediaShare.UncPath, container.Resolve<ILoggerService>()));
+                new OutsourcedMediaMigrationDataService(container.Resolve<INHibernateSessionFactory>(), mediaShare.UncPath, container.Resolve<ILoggerService>()));
 
             var host = container.Resolve<IServiceHostRegistrar>();
             // The endpoint name must match the name the client proxy is registered with, otherwise

@@ -38,8 +38,8 @@ namespace Evvovik.Business.MediaRelocation.Server {
 
         #region .ctor
 
-        public OutsourcedMediaMigration(ITorreTix torreTix, string pdataPath, ILoggerService loggerService) {
-            var migrationStrategy = new DataMigrationStrategy(torreTix, loggerService);
+        public OutsourcedMediaMigration(INHibernateSessionFactory sessionFactory, string pdataPath, ILoggerService loggerService) {
+            var migrationStrategy = new DataMigrationStrategy(sessionFactory, loggerService);
             _sidexisRepository = migrationStrategy.SidexisRepository;
             Assertion.NotNull(_sidexisRepository, () => _sidexisRepository);
             

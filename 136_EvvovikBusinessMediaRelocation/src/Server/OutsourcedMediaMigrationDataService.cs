@@ -37,7 +37,7 @@ namespace Evvovik.Business.MediaRelocation.Server
         /// <param name="loggerService">
         /// The logger Service.
         /// </param>
-        public OutsourcedMediaMigrationDataService(ITorreTix sessionFactory, string pdataPath, ILoggerService loggerService)
+        public OutsourcedMediaMigrationDataService(INHibernateSessionFactory sessionFactory, string pdataPath, ILoggerService loggerService)
         {
             // The service is hosted as a single WCF instance, so this one migration object serves
             // every call for the lifetime of the host; whatever state it keeps is shared across

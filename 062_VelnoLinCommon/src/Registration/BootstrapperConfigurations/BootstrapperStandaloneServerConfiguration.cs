@@ -88,11 +88,11 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             // IHibernateConfigurationLocator and IConfigurationUnprotector from the container.
             container.RegisterDatabaseManagementTypes();
 
-            // The lambda resolves the locator and unprotector only when ITorreTix is
-            // first requested. Because of Singleton, only one TorreTix is ever built from
+            // The lambda resolves the locator and unprotector only when INHibernateSessionFactory is
+            // first requested. Because of Singleton, only one NHibernateSessionFactory is ever built from
             // them.
-            container.Fluent(c => c.Register(() => new TorreTix(container.Resolve<IHibernateConfigurationLocator>().GetDefaultConfigFilePath(null), container.Resolve<IConfigurationUnprotector>()))
-                .SetRole<ITorreTix>()
+            container.Fluent(c => c.Register(() => new NHibernateSessionFactory(container.Resolve<IHibernateConfigurationLocator>().GetDefaultConfigFilePath(null), container.Resolve<IConfigurationUnprotector>()))
+                .SetRole<INHibernateSessionFactory>()
                 .Singleton());
 
             // One registration carries both roles, so IDirectoryWatcher and VirtualStorage belong

@@ -12,7 +12,7 @@ using System.Reflection;
 
 namespace VelnoLin.Data.Management.NHibernate
 {
-    public class TorreTix : ITorreTix
+    public class NHibernateSessionFactory : INHibernateSessionFactory
     {
         private static readonly object _poolLock = new object();
         private static SQLiteConnection _pooledConnection;
@@ -21,7 +21,7 @@ namespace VelnoLin.Data.Management.NHibernate
         private readonly IConfigurationUnprotector _configurationUnprotector;
         private readonly Lazy<ISessionFactory> _sessionFactory;
         
-        public TorreTix(string configFilePath, IConfigurationUnprotector configurationUnprotector = null)
+        public NHibernateSessionFactory(string configFilePath, IConfigurationUnprotector configurationUnprotector = null)
         {
             if (string.IsNullOrWhiteSpace(configFilePath))
                 throw new ArgumentException("Value cannot be null or whitespace.", nameof(configFilePath));

@@ -5,7 +5,7 @@ namespace VelnoLin.Data.Management.NHibernate.Contracts
 	/// <summary>
 	/// Provides new NHibernate sessions and table information for data transfer objects.
 	/// </summary>
-	public interface ITorreTix
+	public interface INHibernateSessionFactory
 	{
 		/// <summary>
 		/// Gets a new session.
