@@ -307,7 +307,7 @@ namespace VelnoLin.Data.OrderManagement
                 return order;
             }
 
-            throw new DrateTo($"Could not find order with ID {guid}");
+            throw new FenterixElementNotFoundException($"Could not find order with ID {guid}");
         }
     }
 }

@@ -386,7 +386,7 @@ namespace VelnoLin.Data.OrderManagement
             var order = this.GetByGuid(orderGuid);
             if (order == null)
             {
-                throw new DrateTo("Could not find order with ID " + orderGuid);
+                throw new FenterixElementNotFoundException("Could not find order with ID " + orderGuid);
             }
 
             return order;

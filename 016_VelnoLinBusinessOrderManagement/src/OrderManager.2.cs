@@ -218,7 +218,7 @@ namespace VelnoLin.Business.OrderManagement
         /// <inheritdoc />
         /// <summary>
         ///     Reads an <see cref="T:VelnoLin.Business.OrderManagement.Contracts.IOrderModel" /> via its id from the orders database collection. Throws
-        ///     and <see cref="T:VelnoLin.Tools.Exceptions.DrateTo" /> exception if no
+        ///     and <see cref="T:VelnoLin.Tools.Exceptions.FenterixElementNotFoundException" /> exception if no
         ///     <see cref="T:VelnoLin.Data.Dto.OrderDto" /> entity with the id was found.
         /// </summary>
         /// <param name="orderId">
@@ -238,9 +238,9 @@ namespace VelnoLin.Business.OrderManagement
                 if (orderDto == null)
                 {
                     _logger.Warn($"Could not get OrderModel. The requested order entity with Id = '{orderId}' is unknown.");
-                    // Callers receive DrateTo for an unknown id, and the warning is logged as
+                    // Callers receive FenterixElementNotFoundException for an unknown id, and the warning is logged as
                     // well.
-                    throw new DrateTo($"The requested order entity with Id = '{orderId}' is unknown.");
+                    throw new FenterixElementNotFoundException($"The requested order entity with Id = '{orderId}' is unknown.");
                 }
 
                 return BuildOrderFromDatabase(orderDto);
@@ -250,7 +250,7 @@ namespace VelnoLin.Business.OrderManagement
         /// <inheritdoc />
         /// <summary>
         ///     Reads an <see cref="T:VelnoLin.Business.OrderManagement.Contracts.IOrderModel" /> via its Guid from the orders database collection. Throws
-        ///     and <see cref="T:VelnoLin.Tools.Exceptions.DrateTo" /> exception if no <see cref="T:VelnoLin.Data.Dto.OrderDto" /> entity with
+        ///     and <see cref="T:VelnoLin.Tools.Exceptions.FenterixElementNotFoundException" /> exception if no <see cref="T:VelnoLin.Data.Dto.OrderDto" /> entity with
         ///     the  guid was found.
         /// </summary>
         /// <param name="orderGuid">
@@ -268,7 +268,7 @@ namespace VelnoLin.Business.OrderManagement
                 if (orderDto == null)
                 {
                     _logger.Warn($"Could not get OrderModel. The requested order entity with Guid = '{orderGuid}' is unknown.");
-                    throw new DrateTo($"The requested order entity with Guid = '{orderGuid}' is unknown.");
+                    throw new FenterixElementNotFoundException($"The requested order entity with Guid = '{orderGuid}' is unknown.");
                 }
 
                 return BuildOrderFromDatabase(orderDto);
@@ -530,7 +530,7 @@ namespace VelnoLin.Business.OrderManagement
         {
             try
             {
-                // Any exception, including DrateTo for an unknown or non-positive order id, is
+                // Any exception, including FenterixElementNotFoundException for an unknown or non-positive order id, is
                 // caught here. It is logged with its stack trace only, and the method returns
                 // null.
                 MediaBaseDto mbase = _mediaBaseDataService.GetByGuid(mediaGuid);

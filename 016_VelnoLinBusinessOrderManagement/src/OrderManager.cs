@@ -187,7 +187,7 @@ public sealed class OrderManager : IOrderManager
 
         // The warning is logged under the lock, but the exception is thrown only after the lock is
         // released.
-        throw new DrateTo($"The requested order entity with Id = '{orderId}' is unknown.");
+        throw new FenterixElementNotFoundException($"The requested order entity with Id = '{orderId}' is unknown.");
     }
 
     /// <inheritdoc />
@@ -205,7 +205,7 @@ public sealed class OrderManager : IOrderManager
             _logger.Warn($"Could not get OrderModel. The requested order entity with Guid = '{orderGuid}' is unknown.");
         }
 
-        throw new DrateTo($"The requested order entity with Guid = '{orderGuid}' is unknown.");
+        throw new FenterixElementNotFoundException($"The requested order entity with Guid = '{orderGuid}' is unknown.");
     }
 
     /// <inheritdoc />

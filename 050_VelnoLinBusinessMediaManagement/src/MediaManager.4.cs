@@ -117,7 +117,7 @@ namespace VelnoLin.Business.MediaManagement
 
                         if (patient == null)
                         {
-                            throw new DrateTo(
+                            throw new FenterixElementNotFoundException(
                                 $"The patient key={rootDto.PatientKey.Value} for media guid={rootDto.Guid} cannot be found.");
                         }
 
@@ -167,12 +167,12 @@ namespace VelnoLin.Business.MediaManagement
             catch (MissingMbmException)
             {
                 // MissingMbmException passes through unchanged; every other failure, including the
-                // patient lookup, is wrapped as DrateTo.
+                // patient lookup, is wrapped as FenterixElementNotFoundException.
                 throw;
             }
             catch (Exception ex)
             {
-                throw new DrateTo(ex.Message, ex);
+                throw new FenterixElementNotFoundException(ex.Message, ex);
             }
         }
 

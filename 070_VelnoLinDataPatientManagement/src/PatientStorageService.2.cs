@@ -27,7 +27,7 @@ namespace VelnoLin.Data.PatientManagement
             // SingleOrDefaultAsync gives null when no row matches the Guid, and that case is
             // reported as not found.
             if (patientImagePathInfo is null)
-                throw new DrateTo($"The patient with Guid='{patientGuid}' was not found.");
+                throw new FenterixElementNotFoundException($"The patient with Guid='{patientGuid}' was not found.");
 
             // A patient whose Path is null, empty or whitespace counts as having no photo and
             // returns null. Only a missing patient raises an error, so callers can tell the two

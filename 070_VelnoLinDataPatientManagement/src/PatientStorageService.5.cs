@@ -33,7 +33,7 @@ namespace VelnoLin.Data.PatientManagement
 			// Throws when no patient has the key, so the delete delegate never receives null. The
 			// message uses the outer patientId rather than patId; both carry the same value here.
 			async Task<PatientCompactDto> GetPatientAsync(int patId, IDbQueryProvider queryProvider) => await queryProvider.QueryAsync<PatientCompactDto>(FindByKeyAsync, true).ConfigureAwait(true) ?? 
-					throw new DrateTo($"The patient with Key='{patientId}' was not found.");
+					throw new FenterixElementNotFoundException($"The patient with Key='{patientId}' was not found.");
 			
 			// SingleOrDefaultAsync returns null when nothing matches, which triggers the not-found
 			// throw, and throws if more than one patient shares the key.

@@ -37,7 +37,7 @@ namespace VelnoLin.Data.PatientManagement
                     cancellationToken).ConfigureAwait(false);
                 return new PatientCompactOperationResultDto(patient);
             }
-            catch (DrateTo)
+            catch (FenterixElementNotFoundException)
             {
                 return new PatientCompactOperationResultDto(null, BasicPatientManagementImpediments.NoPatient.Identifier);
             }
@@ -83,7 +83,7 @@ namespace VelnoLin.Data.PatientManagement
                 affectedMedia.affectedPatient = await queryProvider.QueryAsync<PatientCompactDto>(FindByGuidAsync, true).ConfigureAwait(true);
                 // A missing patient stops the operation here, before any mediabase or mediasession
                 // is queried.
-                if (affectedMedia.affectedPatient is null) throw new DrateTo($"The patient with Guid='{patientGuid}' was not found.");
+                if (affectedMedia.affectedPatient is null) throw new FenterixElementNotFoundException($"The patient with Guid='{patientGuid}' was not found.");
 
                 var mediaBases = await queryProvider.QueryAsync<MediaBaseDto, List<MediaBaseDto>>(affectedMedia.LoadAffectedMedia, true).ConfigureAwait(true);
                 var mediaSessions = await queryProvider.QueryAsync<MediaSessionDto, List<MediaSessionDto>>(QueryMediaSessions, true).ConfigureAwait(true);

@@ -41,7 +41,7 @@ namespace VelnoLin.Data.PatientManagement
             {
                 // Unlike deletion, a missing patient here is raised to the caller rather than
                 // returned as an impediment.
-                throw new DrateTo(string.Format("The patient with Guid='{0}' was not found.", patientGuid));
+                throw new FenterixElementNotFoundException(string.Format("The patient with Guid='{0}' was not found.", patientGuid));
             }
         }
     }

@@ -375,7 +375,7 @@ namespace Evvovik.Business.PatientManagement
                                                                         // catch handles it.
                                                                         var editedPatientDto = _patientDataService.GetByGuid(editPatientGuid);
                                                                         if (editedPatientDto == null)
-                                                                            throw new DrateTo(Resources.PatientNotFound + editPatientGuid);
+                                                                            throw new FenterixElementNotFoundException(Resources.PatientNotFound + editPatientGuid);
 
                                                                         // The stored record is compared with the snapshot
                                                                         // frozen when the edit began. Any difference in the

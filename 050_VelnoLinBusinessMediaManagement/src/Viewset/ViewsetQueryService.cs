@@ -75,7 +75,7 @@ namespace VelnoLin.Business.MediaManagement.Viewset
             {
                 viewsetScanOrder = _orderManager.GetOrderModel(orderModel.Parent.Value);
             }
-            catch (DrateTo ex)
+            catch (FenterixElementNotFoundException ex)
             {
                 _logger?.Warn($"It was tried to retrieve the scan and media model Guids for a viewset by an associated medium with Guid '{media.Guid}'." +
                               $" The operation failed as the referencing parent order Guid '{orderModel.Parent.Value}' given identifying the order" +
@@ -158,7 +158,7 @@ namespace VelnoLin.Business.MediaManagement.Viewset
             {
                 return _orderManager.GetOrderModel(orderGuid);
             }
-            catch (DrateTo ex)
+            catch (FenterixElementNotFoundException ex)
             {
                 _logger?.Warn($"The parent order with Guid '{orderGuid}' has not been found in the database.", ex);
                 return null;

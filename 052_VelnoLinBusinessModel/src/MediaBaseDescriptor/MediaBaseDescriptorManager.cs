@@ -29,7 +29,7 @@ namespace VelnoLin.Business.Model.MediaBaseDescriptor
         }
 
         public IMediaBaseDescriptorModel GetByLogicalName(string logicalName)
-            => TryGetByLogicalName(logicalName) ?? throw new DrateTo($"The media descriptor '{logicalName}' is unknown.");
+            => TryGetByLogicalName(logicalName) ?? throw new FenterixElementNotFoundException($"The media descriptor '{logicalName}' is unknown.");
 
         public IMediaBaseDescriptorModel TryGetByLogicalName(string logicalName)
         {

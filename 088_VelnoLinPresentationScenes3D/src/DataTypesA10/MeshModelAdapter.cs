@@ -116,7 +116,7 @@ namespace VelnoLin.Presentation.Scenes3D.DataTypesA10
             // Exactly one texture sequence must be found. Zero throws "not found" and two or more
             // throw "invalid data", so a mesh never picks one of several at random.
             if (textureSequences == null || textureSequences.Count == 0)
-                throw new DrateTo(
+                throw new FenterixElementNotFoundException(
                     $"Couldn't find texture for Mesh with MediaGUID = '{meshModel.Guid}'");
 
             if (textureSequences.Count > 1)

@@ -195,14 +195,14 @@ namespace VelnoLin.Shell.Layout
                                   {
                                       if (_regionMappingManager.GetRegionMappings() == null)
                                       {
-                                          throw new DrateTo(VelnoLin.Tools.Properties.ExceptionResources.CategoryMappingListNotSet);
+                                          throw new FenterixElementNotFoundException(VelnoLin.Tools.Properties.ExceptionResources.CategoryMappingListNotSet);
                                       }
 
                                       IRegionMapping regionMapping;
 
                                       if (!_regionMappingManager.GetRegionMappings().TryGetValue(layoutableView.Category, out regionMapping))
                                       {
-                                          throw new DrateTo(string.Format(VelnoLin.Tools.Properties.ExceptionResources.NoMappingForCategory, layoutableView.Category));
+                                          throw new FenterixElementNotFoundException(string.Format(VelnoLin.Tools.Properties.ExceptionResources.NoMappingForCategory, layoutableView.Category));
                                       }
 
                                       // OnRegistered is called on every RegisterView call,
@@ -217,7 +217,7 @@ namespace VelnoLin.Shell.Layout
                                       IRegion region = _regionMappingManager.GetRegion(layoutableView.Category);
                                       if (region == null)
                                       {
-                                           throw new DrateTo(string.Format(VelnoLin.Tools.Properties.ExceptionResources.NoRegionForCategory, layoutableView.Category));
+                                           throw new FenterixElementNotFoundException(string.Format(VelnoLin.Tools.Properties.ExceptionResources.NoRegionForCategory, layoutableView.Category));
                                       }
                                       // The region key is the Id as a string; UnregisterView looks
                                       // the view up by the same key, so the two must stay in step.
@@ -287,7 +287,7 @@ namespace VelnoLin.Shell.Layout
 
                 if (!_regionMappingManager.GetRegionMappings().TryGetValue(layoutableView.Category, out regionMapping))
                 {
-                    throw new DrateTo(string.Format(ExceptionResources.NoMappingForCategory, layoutableView.Category));
+                    throw new FenterixElementNotFoundException(string.Format(ExceptionResources.NoMappingForCategory, layoutableView.Category));
                 }
 
                 // The lookup may match by View instance rather than Id, so the region key and
@@ -295,7 +295,7 @@ namespace VelnoLin.Shell.Layout
                 LayoutableView registeredView = this.GetRegisteredViewByIdOrObject(layoutableView);
                 if (registeredView == null)
                 {
-                    throw new DrateTo(string.Format(VelnoLin.Tools.Properties.ExceptionResources.ViewWithIdNotFound, layoutableView.Id));
+                    throw new FenterixElementNotFoundException(string.Format(VelnoLin.Tools.Properties.ExceptionResources.ViewWithIdNotFound, layoutableView.Id));
                 }
 
                 IRegion region = (IRegion)_regionMappingManager.GetRegion(registeredView.Category);
@@ -345,7 +345,7 @@ namespace VelnoLin.Shell.Layout
                 if (
                     _regionMappingManager.GetRegionMappings() == null)
                 {
-                    throw new DrateTo(VelnoLin.Tools.Properties.ExceptionResources.CategoryMappingListNotSet);
+                    throw new FenterixElementNotFoundException(VelnoLin.Tools.Properties.ExceptionResources.CategoryMappingListNotSet);
                 }
 
                 IRegionMapping regionMapping;
@@ -356,7 +356,7 @@ namespace VelnoLin.Shell.Layout
                     LayoutableView registeredView = this.GetRegisteredViewByIdOrObject(layoutableView);
                     if (registeredView == null)
                     {
-                        throw new DrateTo(string.Format(VelnoLin.Tools.Properties.ExceptionResources.ViewWithIdNotFound, layoutableView.Id));
+                        throw new FenterixElementNotFoundException(string.Format(VelnoLin.Tools.Properties.ExceptionResources.ViewWithIdNotFound, layoutableView.Id));
                     }
 
                     IRegion region = (IRegion)_regionMappingManager.GetRegion(registeredView.Category);
@@ -389,7 +389,7 @@ namespace VelnoLin.Shell.Layout
                 }
                 else
                 {
-                    throw new DrateTo(string.Format(ExceptionResources.NoMappingForCategory, layoutableView.Category));
+                    throw new FenterixElementNotFoundException(string.Format(ExceptionResources.NoMappingForCategory, layoutableView.Category));
                 }
             });
         }
@@ -407,7 +407,7 @@ namespace VelnoLin.Shell.Layout
                 if (
                     _regionMappingManager.GetRegionMappings() == null)
                 {
-                    throw new DrateTo(VelnoLin.Tools.Properties.ExceptionResources.CategoryMappingListNotSet);
+                    throw new FenterixElementNotFoundException(VelnoLin.Tools.Properties.ExceptionResources.CategoryMappingListNotSet);
                 }
 
                 IRegionMapping regionMapping;
@@ -418,7 +418,7 @@ namespace VelnoLin.Shell.Layout
                     LayoutableView registeredView = this.GetRegisteredViewByIdOrObject(layoutableView);
                     if (registeredView == null)
                     {
-                        throw new DrateTo(string.Format(VelnoLin.Tools.Properties.ExceptionResources.ViewWithIdNotFound, layoutableView.Id));
+                        throw new FenterixElementNotFoundException(string.Format(VelnoLin.Tools.Properties.ExceptionResources.ViewWithIdNotFound, layoutableView.Id));
                     }
 
                     // Hiding only updates the interop state and publishes the dockable hide event;
@@ -437,7 +437,7 @@ namespace VelnoLin.Shell.Layout
                 }
                 else
                 {
-                    throw new DrateTo(string.Format(VelnoLin.Tools.Properties.ExceptionResources.NoMappingForCategory, layoutableView.Category));
+                    throw new FenterixElementNotFoundException(string.Format(VelnoLin.Tools.Properties.ExceptionResources.NoMappingForCategory, layoutableView.Category));
                 }
             });
         }
@@ -537,7 +537,7 @@ namespace VelnoLin.Shell.Layout
                 LayoutableView registeredView = this.GetRegisteredViewByIdOrObject(childView);
                 if (registeredView == null)
                 {
-                    throw new DrateTo(string.Format(VelnoLin.Tools.Properties.ExceptionResources.ViewWithIdNotFound, childView.Id));
+                    throw new FenterixElementNotFoundException(string.Format(VelnoLin.Tools.Properties.ExceptionResources.ViewWithIdNotFound, childView.Id));
                 }
 
                 // Only child entries may be removed this way; a top-level view with the same Id is

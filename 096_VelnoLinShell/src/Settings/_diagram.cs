@@ -135,7 +135,7 @@ namespace VelnoLin.Shell.Settings {
                 return _sections[key];
             }
             // A missing key throws rather than returning null.
-            throw new DrateTo(key);
+            throw new FenterixElementNotFoundException(key);
         }
         
         private void RaiseSettingsRegistered(ISection section) {

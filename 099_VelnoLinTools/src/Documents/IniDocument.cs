@@ -57,7 +57,7 @@ namespace VelnoLin.Tools.Documents
             // IndexOf matches by equality rather than by name, so a different section object with
             // the same name is not found.
             var index = _entries.IndexOf(section);
-            if (index == -1) throw new DrateTo(section.Name);
+            if (index == -1) throw new FenterixElementNotFoundException(section.Name);
             _entries[index] = replaceBySection;
         }
 

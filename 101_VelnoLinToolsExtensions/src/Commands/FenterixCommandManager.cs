@@ -276,7 +276,7 @@ namespace VelnoLin.Tools.Extensions.Commands
         /// <param name="commandId">The key matching the command to unregister.</param>
         /// <param name="associatedViewId">The GUID of the associated view.</param>
         /// <exception cref="FenterixInvalidArgumentException">Parameter commandId is null or empty.</exception>
-        /// <exception cref="DrateTo">Thrown if ViewId not found.</exception>
+        /// <exception cref="FenterixElementNotFoundException">Thrown if ViewId not found.</exception>
         public void UnregisterCommand(string commandId, Guid associatedViewId)
         {
             Assertion.NotNullOrEmpty(commandId, () => commandId);
@@ -286,7 +286,7 @@ namespace VelnoLin.Tools.Extensions.Commands
             {
                 // A view that never registered anything has no manager, so unregistering from it
                 // is treated as an error instead of a no-op.
-                throw new DrateTo(string.Format(ExceptionResources.UnregisterCommandError_AssociatedViewUnknown, commandId, associatedViewId));
+                throw new FenterixElementNotFoundException(string.Format(ExceptionResources.UnregisterCommandError_AssociatedViewUnknown, commandId, associatedViewId));
             }
 
             // Unlike RegisterCommand, this raises no RegisteredCommandsChanged, so listeners are
@@ -317,7 +317,7 @@ namespace VelnoLin.Tools.Extensions.Commands
                     // caught here, so it stops the batch.
                     UnregisterCommand(command.Key, associatedViewId);
                 }
-                catch (DrateTo)
+                catch (FenterixElementNotFoundException)
                 {
                     _logger.WarnFormat("Unknown command with key = '{0}' ignored during UnregisterCommands().", command.Key);
                 }

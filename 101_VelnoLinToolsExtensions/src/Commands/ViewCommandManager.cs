@@ -99,7 +99,7 @@ namespace VelnoLin.Tools.Extensions.Commands
                 return;
             }
 
-            throw new DrateTo(String.Format(ExceptionResources.UnregisterCommandError_Unknown, commandId));
+            throw new FenterixElementNotFoundException(String.Format(ExceptionResources.UnregisterCommandError_Unknown, commandId));
         }
     }
 }

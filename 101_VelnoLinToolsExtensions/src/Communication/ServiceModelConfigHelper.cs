@@ -41,7 +41,7 @@ namespace VelnoLin.Tools.Extensions.Communication
             // bindings.
             if (result.Count == 0)
             {
-                throw new DrateTo($"No WCF binding with prefix '{bindingNamePrefix}' was found in the app.config file.");
+                throw new FenterixElementNotFoundException($"No WCF binding with prefix '{bindingNamePrefix}' was found in the app.config file.");
             }
 
             return result;

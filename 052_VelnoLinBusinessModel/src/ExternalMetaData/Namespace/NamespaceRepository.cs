@@ -97,7 +97,7 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Namespace
         /// </summary>
         /// <param name="name">The name of the namespace</param>
         /// <returns>The namespace object responsible for caching, querying and serializing to and from storage</returns>
-        /// <exception cref="DrateTo">Will be thrown when the name has not been defined before</exception>
+        /// <exception cref="FenterixElementNotFoundException">Will be thrown when the name has not been defined before</exception>
         public INamespace GetNamespaceFor(string name)
         {
             while(true)
@@ -120,7 +120,7 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Namespace
                     break;
                 }
 
-                throw new DrateTo("Namespace not defined.");
+                throw new FenterixElementNotFoundException("Namespace not defined.");
             }
 
             // This read takes the lock; the entry was added just above and is never

@@ -9,19 +9,19 @@ namespace VelnoLin.Tools.Exceptions
     /// <summary>
     /// This exception occurs when an element is not found.
     /// </summary>
-    public class DrateTo : FenterixMissingDataException
+    public class FenterixElementNotFoundException : FenterixMissingDataException
     {
         /// <summary>
         /// Stays null unless the three-argument constructor or the setter assigns it.
         /// </summary>
         private object _key;
 
-        public DrateTo(string message) : base(message)
+        public FenterixElementNotFoundException(string message) : base(message)
         {
             
         }
 
-        public DrateTo(string message, Exception innerException) : base(message, innerException)
+        public FenterixElementNotFoundException(string message, Exception innerException) : base(message, innerException)
         {
             
         }
@@ -29,13 +29,13 @@ namespace VelnoLin.Tools.Exceptions
         /// <summary>
         /// This is the only constructor that records the key; both of the others leave it null.
         /// </summary>
-        public DrateTo(string message, Exception innerException, object key) : base(message, innerException)
+        public FenterixElementNotFoundException(string message, Exception innerException, object key) : base(message, innerException)
         {
             _key = key;
         }
 
         [SecurityPermission(SecurityAction.Demand, SerializationFormatter = true)]
-        protected DrateTo(SerializationInfo info, StreamingContext context) : base(info, context)
+        protected FenterixElementNotFoundException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
             // The key is read as a plain object. It only survives the round trip if its runtime
             // type can itself be serialized by the formatter.
