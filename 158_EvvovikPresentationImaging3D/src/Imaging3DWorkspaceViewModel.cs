@@ -66,7 +66,7 @@ namespace Evvovik.Presentation.Imaging3D
                     ExecuteToggleCurrentFrameMaximizeCommand,
                     () => true);
 
-            RemoveSelectedMeasurementCommand = new FenterixUICommand<ObviRixContextUICommandArg<SidexisMediaWorkspaceViewModelBase<IImaging3DWorkspace>>>(
+            RemoveSelectedMeasurementCommand = new FenterixUICommand<FenterixContextUICommandArg<SidexisMediaWorkspaceViewModelBase<IImaging3DWorkspace>>>(
                     ExecuteRemoveMeasurement,
                     CanExecuteRemoveMeasurement);
 

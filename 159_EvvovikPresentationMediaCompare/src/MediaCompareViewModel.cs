@@ -98,7 +98,7 @@ namespace Evvovik.Presentation.MediaCompare
             _eventAggregator.GetEvent<CurrentMediaFrameChangedEvent>().Subscribe(arg => UpdateCurrentMediaFrame(), FenterixThreadOption.UIThread);
 
             // The CanExecute predicate reports false while there is no current frame.
-            RemoveSelectedMeasurementCommand = new FenterixUICommand<ObviRixContextUICommandArg<IMediaCompareViewModel>>(ExecuteRemoveMeasurement, p => CurrentMediaFrame != null && CurrentMediaFrame.Model.Annotations.OfType<ILengthMeasurementModelBase>().Any(x => x.IsSelected));
+            RemoveSelectedMeasurementCommand = new FenterixUICommand<FenterixContextUICommandArg<IMediaCompareViewModel>>(ExecuteRemoveMeasurement, p => CurrentMediaFrame != null && CurrentMediaFrame.Model.Annotations.OfType<ILengthMeasurementModelBase>().Any(x => x.IsSelected));
 
             PrintFrameCommand = new FenterixUICommand(() => { PrintWorkflow.Start(Model); });
             NextFrameCommand = new FenterixUICommand(OnNextFrame);
@@ -362,7 +362,7 @@ namespace Evvovik.Presentation.MediaCompare
             return union;
         }
 
-        private void ExecuteRemoveMeasurement(ObviRixContextUICommandArg<IMediaCompareViewModel> obj)
+        private void ExecuteRemoveMeasurement(FenterixContextUICommandArg<IMediaCompareViewModel> obj)
         {
             // First throws when nothing is selected, so this relies on the command's CanExecute
             // having found a selected length measurement.

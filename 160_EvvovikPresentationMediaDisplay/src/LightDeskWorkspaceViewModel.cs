@@ -70,7 +70,7 @@ namespace Evvovik.Presentation.MediaDisplay
     {
         private readonly CachedObservable<IRequest> _viewRequests = new CachedObservable<IRequest>();
 
-        private readonly FenterixUICommand<ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel, MFType>>
+        private readonly FenterixUICommand<FenterixContextUICommandArg<ILightDeskMediaFrameViewModel, MFType>>
             _changeMediaViewCommand;
 
         private readonly ObservableCollectionSynchronizer<object, ILightDeskElementViewModel>
@@ -113,7 +113,7 @@ namespace Evvovik.Presentation.MediaDisplay
             ViewboxRenderStrategy = viewboxRenderStrategy;
             ViewsetMutationService = viewsetMutationService;
             _changeMediaViewCommand =
-                new FenterixUICommand<ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel, MFType>>(
+                new FenterixUICommand<FenterixContextUICommandArg<ILightDeskMediaFrameViewModel, MFType>>(
                     arg => ExecuteChangeView((IMediaFrameViewModelVolProjection)arg.SourceContext.InnerViewModel, arg.Parameter),
                     arg => CanExecuteChangeView((IMediaFrameViewModelVolProjection)arg.SourceContext.InnerViewModel, arg.Parameter));
             PrintFrameCommand = new FenterixUICommand(OnPrintFrame);
@@ -121,18 +121,18 @@ namespace Evvovik.Presentation.MediaDisplay
             CurrentFrameToggleMaximizeCommand = new FenterixUICommand(ExecuteToggleCurrentFrameMaximizeCommand,
                 CanExecuteToggleCurrentFrameMaximizeCommand);
             // Acts on whichever frame is current when the command runs.
-            CurrentFrameMaximizeCommand = new FenterixUICommand(() => ExecuteMaximizeSpecificFrame(new ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel>(CurrentMediaFrame)),
-                    () => CanExecuteMaximizeSpecificFrame(new ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel>(CurrentMediaFrame)));
-            CurrentFrameCloseCommand = new FenterixUICommand(() => ExecuteCloseSpecificFrame(new ObviRixContextUICommandArg<ILightDeskElementViewModel>(CurrentMediaFrame)),
+            CurrentFrameMaximizeCommand = new FenterixUICommand(() => ExecuteMaximizeSpecificFrame(new FenterixContextUICommandArg<ILightDeskMediaFrameViewModel>(CurrentMediaFrame)),
+                    () => CanExecuteMaximizeSpecificFrame(new FenterixContextUICommandArg<ILightDeskMediaFrameViewModel>(CurrentMediaFrame)));
+            CurrentFrameCloseCommand = new FenterixUICommand(() => ExecuteCloseSpecificFrame(new FenterixContextUICommandArg<ILightDeskElementViewModel>(CurrentMediaFrame)),
                     CanExecuteOnCurrentFrame);
             // Scaling is disabled while a frame is maximized.
             CurrentFrameScaleCommand = new FenterixUICommand<double>(ExecuteCurrentElementScale, arg => CanExecuteOnCurrentElement() && !HasMaximizedFrame);
-            SpecificFrameMaximizeCommand = new FenterixUICommand<ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel>>(
+            SpecificFrameMaximizeCommand = new FenterixUICommand<FenterixContextUICommandArg<ILightDeskMediaFrameViewModel>>(
                 ExecuteMaximizeSpecificFrame, CanExecuteMaximizeSpecificFrame);
             MaximizedFrameDemaximizeCommand =
                 new FenterixUICommand(ExecuteResetMaximizedFrame, CanExecuteResetMaximizedFrame);
             CurrentFrameRotateCommand = new FenterixUICommand<double>(RotateCurrentFrame, CanRotateCurrentFrame);
-            SpecificFrameCloseCommand = new FenterixUICommand<ObviRixContextUICommandArg<ILightDeskElementViewModel>>(
+            SpecificFrameCloseCommand = new FenterixUICommand<FenterixContextUICommandArg<ILightDeskElementViewModel>>(
                 ExecuteCloseSpecificFrame, CanExecuteCloseSpecificFrame);
 
             _propertyListener = new VelnoLin.Tools.Extensions.NotifyPropertyChanged.NotifyPropertyChangedTalkThroughListener();
@@ -297,10 +297,10 @@ namespace Evvovik.Presentation.MediaDisplay
 
         public IFenterixUICommand NextFrameCommand { get; private set; }
         public IFenterixUICommand PrintFrameCommand { get; private set; }
-        public IFenterixUICommand<ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel>> SpecificFrameMaximizeCommand { get; }
+        public IFenterixUICommand<FenterixContextUICommandArg<ILightDeskMediaFrameViewModel>> SpecificFrameMaximizeCommand { get; }
         public IFenterixUICommand MaximizedFrameDemaximizeCommand { get; }
         public IFenterixUICommand CurrentFrameToggleMaximizeCommand { get; private set; }
-        public IFenterixUICommand<ObviRixContextUICommandArg<ILightDeskElementViewModel>> SpecificFrameCloseCommand { get; }
+        public IFenterixUICommand<FenterixContextUICommandArg<ILightDeskElementViewModel>> SpecificFrameCloseCommand { get; }
 
         #region ILightDeskWorkspaceViewModel Members
 
@@ -346,7 +346,7 @@ namespace Evvovik.Presentation.MediaDisplay
         /// <summary>
         /// Maximizing is always allowed. A null frame is ignored at execution time.
         /// </summary>
-        private static bool CanExecuteMaximizeSpecificFrame(ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel> e)
+        private static bool CanExecuteMaximizeSpecificFrame(FenterixContextUICommandArg<ILightDeskMediaFrameViewModel> e)
         {
             return true;
         }
@@ -417,7 +417,7 @@ namespace Evvovik.Presentation.MediaDisplay
             });
         }
 
-        private bool CanExecuteCloseSpecificFrame(ObviRixContextUICommandArg<ILightDeskElementViewModel> e)
+        private bool CanExecuteCloseSpecificFrame(FenterixContextUICommandArg<ILightDeskElementViewModel> e)
         {
             var placeholderToRemove = e.SourceContext as PlaceholderViewModel;
 
@@ -476,7 +476,7 @@ namespace Evvovik.Presentation.MediaDisplay
             if (MaximizedFrame == CurrentMediaFrame)
                 return CanExecuteResetMaximizedFrame();
 
-            return CanExecuteMaximizeSpecificFrame(new ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel>(CurrentMediaFrame));
+            return CanExecuteMaximizeSpecificFrame(new FenterixContextUICommandArg<ILightDeskMediaFrameViewModel>(CurrentMediaFrame));
 
         }
 
@@ -650,7 +650,7 @@ namespace Evvovik.Presentation.MediaDisplay
             }
         }
 
-        private void ExecuteCloseSpecificFrame(ObviRixContextUICommandArg<ILightDeskElementViewModel> e)
+        private void ExecuteCloseSpecificFrame(FenterixContextUICommandArg<ILightDeskElementViewModel> e)
         {
             // a maximized frame gets closed
             if (MaximizedFrame != null)
@@ -690,7 +690,7 @@ namespace Evvovik.Presentation.MediaDisplay
         }
 
         private void ExecuteMaximizeSpecificFrame(
-            ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel> e)
+            FenterixContextUICommandArg<ILightDeskMediaFrameViewModel> e)
         {
             var frameViewModel = e.SourceContext;
 
@@ -730,7 +730,7 @@ namespace Evvovik.Presentation.MediaDisplay
             else
             {
                 ExecuteMaximizeSpecificFrame(
-                    new ObviRixContextUICommandArg<ILightDeskMediaFrameViewModel>(
+                    new FenterixContextUICommandArg<ILightDeskMediaFrameViewModel>(
                         CurrentMediaFrame));
             }
         }

@@ -148,10 +148,10 @@ namespace VelnoLin.Presentation.Common.Commands
             {
                 // The two-argument form is checked first; the constructor is expected to take
                 // (dataContext, parameter) in that order.
-                if (IsAssignableToGenericType(args[0], typeof(ObviRixContextUICommandArg<,>)))
+                if (IsAssignableToGenericType(args[0], typeof(FenterixContextUICommandArg<,>)))
                     // parameter has 2 arguments
                     parameter = Activator.CreateInstance(args[0], new object[] { dataContext, parameter });
-                else if (IsAssignableToGenericType(args[0], typeof(ObviRixContextUICommandArg<>)))
+                else if (IsAssignableToGenericType(args[0], typeof(FenterixContextUICommandArg<>)))
                     // parameter only has one argument (source context)
                     parameter = Activator.CreateInstance(args[0], new[] { dataContext });
             }

@@ -422,7 +422,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
 
     #region AnnotationCommands
 
-    protected bool CanExecuteRemoveMeasurement(ObviRixContextUICommandArg<SidexisMediaWorkspaceViewModelBase<TModel>> arguments)
+    protected bool CanExecuteRemoveMeasurement(FenterixContextUICommandArg<SidexisMediaWorkspaceViewModelBase<TModel>> arguments)
     {
       var annotations = Model?.CurrentMediaFrame?.Annotations;
       // The comparison with true turns a null result into false when there is no model, frame or
@@ -442,7 +442,7 @@ namespace Evvovik.Sidexis.Presentation.Common.MediaWorkspace
         Resources.MoveMediaDisabledContextMenuTooltip));
     }
 
-    protected void ExecuteRemoveMeasurement(ObviRixContextUICommandArg<SidexisMediaWorkspaceViewModelBase<TModel>> arguments)
+    protected void ExecuteRemoveMeasurement(FenterixContextUICommandArg<SidexisMediaWorkspaceViewModelBase<TModel>> arguments)
     {
       var frame = Model?.CurrentMediaFrame;
       // First runs only when there is a current frame. CanExecuteRemoveMeasurement has to confirm

@@ -5,7 +5,7 @@ namespace VelnoLin.Presentation.Common.Contracts.Commands
     /// <summary>
     /// UI command arg with source context.
     /// </summary>
-    public class ObviRixContextUICommandArg<TSourceContext> : IFenterixUICommandArg
+    public class FenterixContextUICommandArg<TSourceContext> : IFenterixUICommandArg
     {
         /// <summary>
         /// Readonly and assigned only in the constructor, so the context stays fixed for the
@@ -14,9 +14,9 @@ namespace VelnoLin.Presentation.Common.Contracts.Commands
         private readonly TSourceContext _context;
 
         /// <summary>
-        /// Instantiate a new ObviRixContextUICommandArg.
+        /// Instantiate a new FenterixContextUICommandArg.
         /// </summary>
-        public ObviRixContextUICommandArg(TSourceContext context)
+        public FenterixContextUICommandArg(TSourceContext context)
         {
             _context = context;
         }
@@ -30,7 +30,7 @@ namespace VelnoLin.Presentation.Common.Contracts.Commands
     /// <summary>
     /// UI command arg with source context and parameter.
     /// </summary>
-    public class ObviRixContextUICommandArg<TSourceContext, TParam> : ObviRixContextUICommandArg<TSourceContext>
+    public class FenterixContextUICommandArg<TSourceContext, TParam> : FenterixContextUICommandArg<TSourceContext>
     {
         /// <summary>
         /// Adds a fixed parameter next to the context. Code that only knows the base type can still
@@ -39,9 +39,9 @@ namespace VelnoLin.Presentation.Common.Contracts.Commands
         private readonly TParam _parameter;
 
         /// <summary>
-        /// Instantiate a new ObviRixContextUICommandArg.
+        /// Instantiate a new FenterixContextUICommandArg.
         /// </summary>
-        public ObviRixContextUICommandArg(TSourceContext context, TParam parameter) 
+        public FenterixContextUICommandArg(TSourceContext context, TParam parameter) 
             : base(context)
         {
             _parameter = parameter;
