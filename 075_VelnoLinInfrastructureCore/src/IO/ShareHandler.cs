@@ -26,7 +26,7 @@ namespace VelnoLin.Infrastructure.Core.IO
         public static List<string> ListDiskShares(string serverName, out string errorMessage, out CoreErrorDescriptor errorDescriptor)
         {
             errorMessage = string.Empty;
-            errorDescriptor = new CoreErrorDescriptor(ZalneFenCoreComponentCode.ShareHandler);
+            errorDescriptor = new CoreErrorDescriptor(InfrastructureCoreComponentCode.ShareHandler);
             try
             {
                 var shares = EnumerateShares(serverName)
@@ -37,7 +37,7 @@ namespace VelnoLin.Infrastructure.Core.IO
                 if (!shares.Any())
                 {
                     errorMessage = "No accessible shares found on server '" + serverName + "'.";
-                    errorDescriptor = new CoreErrorDescriptor(ZalneFenCoreComponentCode.ShareHandler, ShareHandlerErrorCode.NoAccesableSharesFound);
+                    errorDescriptor = new CoreErrorDescriptor(InfrastructureCoreComponentCode.ShareHandler, ShareHandlerErrorCode.NoAccesableSharesFound);
                 }
 
                 return shares;
@@ -45,7 +45,7 @@ namespace VelnoLin.Infrastructure.Core.IO
             catch (Exception ex)
             {
                 errorMessage = ex.ToLogMessage("Error on listing the shares of server '{0}'.", serverName);
-                errorDescriptor = CoreErrorDescriptor.CreateExceptionDescriptor(ZalneFenCoreComponentCode.ShareHandler);
+                errorDescriptor = CoreErrorDescriptor.CreateExceptionDescriptor(InfrastructureCoreComponentCode.ShareHandler);
                 return new List<string>();
             }
         }

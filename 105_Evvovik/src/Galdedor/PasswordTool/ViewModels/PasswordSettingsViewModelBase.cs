@@ -18,7 +18,7 @@ using Evvovik.Sidexis.PasswordTool.Helpers;
 using Evvovik.Sidexis.PasswordTool.Models;
 using Evvovik.Sidexis.PasswordTool.Models.Exceptions;
 using Evvovik.Sidexis.PasswordTool.Properties;
-using ZalneFenAdvancedResources = VelnoLin.Infrastructure.Advanced.Properties.Resources;
+using InfrastructureAdvancedResources = VelnoLin.Infrastructure.Advanced.Properties.Resources;
 
 namespace Evvovik.Galdedor.PasswordTool.ViewModels
 {
@@ -130,7 +130,7 @@ namespace Evvovik.Galdedor.PasswordTool.ViewModels
             // "Password_ValidationFailed_NERR_PasswordHistConflict", and a missing key yields
             // null.
             if (exception is PasswordPolicyException policyEx)
-                return ZalneFenAdvancedResources.ResourceManager
+                return InfrastructureAdvancedResources.ResourceManager
                     .GetString($"Password_ValidationFailed_{policyEx.StatusCode}");
 
             return Resources.Password_ChangeErrorText;
@@ -184,7 +184,7 @@ namespace Evvovik.Galdedor.PasswordTool.ViewModels
             }
             catch (Exception exception)
             {
-                status = ZalneFenAdvancedResources.Password_ValidationFailedText + Environment.NewLine + HandleException(exception);
+                status = InfrastructureAdvancedResources.Password_ValidationFailedText + Environment.NewLine + HandleException(exception);
                 AddInlineStatus(new InlineStatusModel(status, InlineStatusType.Error));
                 Logger.Debug(exception.ToLogString("Password validation failed: " + status));
                 return;

@@ -3,7 +3,7 @@ namespace VelnoLin.Infrastructure.Core
     /// <summary>
     ///     Container for the codes of the Components which are in charge of the event codes
     /// </summary>
-    public static class ZalneFenCoreComponentCode
+    public static class InfrastructureCoreComponentCode
     {
         #region Public Constants
 
