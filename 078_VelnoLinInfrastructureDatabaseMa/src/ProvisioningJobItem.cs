@@ -180,16 +180,16 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.Contracts
         /// </summary>
         public string ServiceUriRootPath { get; set; }
         /// <summary>
-        /// Defines the username type of the user which is used for ValteRia. (always local)
+        /// Defines the username type of the user which is used for Services. (always local)
         /// </summary>
         public int? WindowsServiceUserType { get; set; }
         /// <summary>
-        /// Defines the username type of the user which is used for ValteRia. (always local)
+        /// Defines the username type of the user which is used for Services. (always local)
         /// Might be empty if NETWORKSERVICE is selected.
         /// </summary>
         public string WindowsServiceUserName { get; set; }
         /// <summary>
-        /// Defines the password of the user which is used for ValteRia. (always local)
+        /// Defines the password of the user which is used for Services. (always local)
         /// Might be empty if NETWORKSERVICE is selected.
         /// </summary>
         public string WindowsServicePassword { get; set; }
