@@ -6,7 +6,7 @@ namespace VelnoLin.Business.Provisioning.Requests;
 
 /// <summary>
 /// Represents a business model used by job actions, which are feeding the request to an
-/// implementation of <see cref="T:VelnoLin.Services.ProvisioningService.Contracts.IRestartWindvalteRiaervice" />.
+/// implementation of <see cref="T:VelnoLin.Services.ProvisioningService.Contracts.IRestartWindowsServiceService" />.
 /// </summary>
 /// <remarks>Changes to the request may affect the execution of server provisioning activities.</remarks>
 public class RestartWindowsServiceRequest : IActionRequest, IRestartWindowsService

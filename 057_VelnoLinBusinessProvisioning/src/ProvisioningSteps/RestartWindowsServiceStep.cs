@@ -11,7 +11,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Restarts a windows service
     /// </summary>
-    public class RestartWindvalteRiatep : IActionStep
+    public class RestartWindowsServiceStep : IActionStep
     {
         /// <summary>
         /// Restarts a windows service

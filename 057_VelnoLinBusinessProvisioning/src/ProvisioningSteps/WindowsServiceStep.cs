@@ -12,7 +12,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
     /// <summary>
     /// Job step for Windows service installation
     /// </summary>
-    public class WindvalteRiatep : IActionStep
+    public class WindowsServiceStep : IActionStep
     {
         /// <inheritdoc/>
         public Response Execute(IActionRequest inputRequest)
