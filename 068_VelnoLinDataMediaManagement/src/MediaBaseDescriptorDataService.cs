@@ -79,14 +79,14 @@ public sealed class MediaBaseDescriptorDataService : DataServiceBase<MediaBaseDe
     /// </summary>
     /// <param name="guid">The guid of the DTO</param>
     /// <returns>Dto with specified guid</returns>
-    /// <exception cref="ElbeRo">
+    /// <exception cref="FenterixNotSupportedException">
     /// MediaBaseDescriptors are logically named but do not have a guid.
     /// To get a MediaBaseDescriptors please use GetByLogicalName().
     /// </exception>
     public override MediaBaseDescriptorDto GetByGuid(Guid guid)
     {
         // Descriptors are looked up by logical name, so a lookup by guid always throws.
-        throw new ElbeRo();
+        throw new FenterixNotSupportedException();
     }
 
     /// <summary>

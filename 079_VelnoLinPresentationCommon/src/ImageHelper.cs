@@ -158,7 +158,7 @@ namespace VelnoLin.Presentation.Common
         {
             if (colorFormat != PixelColorFormat.Rgb24)
             {
-                throw new ElbeRo();
+                throw new FenterixNotSupportedException();
             }
 
             //Pixel Format must be 32bit for use as WritableBitmap BackBuffer

@@ -175,18 +175,18 @@ namespace VelnoLin.Presentation.Scenes3D
         }
 
         /// <inheritdoc/>
-        public string GetRelativePathToExternalData() => throw new ElbeRo();
+        public string GetRelativePathToExternalData() => throw new FenterixNotSupportedException();
 
         /// <inheritdoc/>
-        public string GetVolumeFileExtension() => throw new ElbeRo();
+        public string GetVolumeFileExtension() => throw new FenterixNotSupportedException();
 
         /// <inheritdoc/>
-        public void SaveVolume(string target) => throw new ElbeRo();
+        public void SaveVolume(string target) => throw new FenterixNotSupportedException();
 
         /// <inheritdoc/>
-        public void SetRelativePathToExternalData(string path) => throw new ElbeRo();
+        public void SetRelativePathToExternalData(string path) => throw new FenterixNotSupportedException();
 
         /// <inheritdoc/>
-        public void TakeOverData(IVolumeSupplier supplierToTakeDataFrom) => throw new ElbeRo();
+        public void TakeOverData(IVolumeSupplier supplierToTakeDataFrom) => throw new FenterixNotSupportedException();
     }
 }

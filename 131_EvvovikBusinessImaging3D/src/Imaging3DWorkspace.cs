@@ -274,7 +274,7 @@ namespace Evvovik.Business.Imaging3D
 
         public override void Remove(IEnumerable<IMediaFrameModel> frames)
         {
-            throw new ElbeRo();
+            throw new FenterixNotSupportedException();
         }
 
         public IMediaWorkspaceModelInternal GetInstance()

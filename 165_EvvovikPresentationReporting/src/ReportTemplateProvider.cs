@@ -123,9 +123,9 @@ namespace Evvovik.Presentation.Reporting
             // Only ReportTypes and ReportStyles values are accepted. Null ids fail these checks as
             // well.
             if (typeId is ReportTypes == false)
-                throw new ElbeRo($"Report for type {typeId} not found!");
+                throw new FenterixNotSupportedException($"Report for type {typeId} not found!");
             if (styleId is ReportStyles == false)
-                throw new ElbeRo($"Unsupported style {styleId}");
+                throw new FenterixNotSupportedException($"Unsupported style {styleId}");
 
             return GetTemplate((ReportTypes)typeId, (ReportStyles)styleId);
         }

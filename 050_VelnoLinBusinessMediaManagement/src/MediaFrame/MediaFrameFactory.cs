@@ -173,7 +173,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
             {
                 _logger.Error("Cannot determine media frame type for media category " + mediaBaseModelType.Name +
                               ", volume projection hint: " + volumeProjectionHint);
-                throw new ElbeRo(string.Format("Cannot determine media frame type for media category {0}  and volume projection hint {1}",
+                throw new FenterixNotSupportedException(string.Format("Cannot determine media frame type for media category {0}  and volume projection hint {1}",
                     mediaBaseModelType.Name, volumeProjectionHint));
             }
             return t;
@@ -220,13 +220,13 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         {
             // Resolves the frame through the container by calling CallResolve with mediaFrameType
             // as its generic argument. CallResolve logs and returns null on any resolve failure,
-            // so a failed resolve is turned into ElbeRo here instead of
+            // so a failed resolve is turned into FenterixNotSupportedException here instead of
             // surfacing the container exception.
             IMediaFrameModel result = this.CallGenericMethod<MediaFrameFactory, IMediaFrameModel>(this.GetMethodName(i => i.CallResolve<IMediaFrameModel>()), new[] { mediaFrameType });
             if (result == null)
             {
                 _logger.Error("MediaFrameFactory: Cannot construct new media frame for type " + mediaFrameType);
-                throw new ElbeRo(string.Format("MediaFrameType {0} is not supported.", mediaFrameType));
+                throw new FenterixNotSupportedException(string.Format("MediaFrameType {0} is not supported.", mediaFrameType));
             }
             
             return result;
@@ -271,7 +271,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         }
 
         /// <summary>
-        /// Throws ElbeRo when no frame type exists for the media and hint, or
+        /// Throws FenterixNotSupportedException when no frame type exists for the media and hint, or
         /// when the chosen frame rejects the media. MediaRoot is only set after Accepts has passed.
         /// </summary>
         public IMediaFrameModel CreateNewAndSetMedia(IMediaBaseModel media, VolumeProjectionType? volumeProjectionSceneHint = null)
@@ -282,7 +282,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
                 _logger.Error("Selected media frame type " + frame +
                               "for " + media.MediaDescriptor.Category + ", hint: " + volumeProjectionSceneHint +
                               " does not accept the media.");
-                throw new ElbeRo(
+                throw new FenterixNotSupportedException(
                     string.Format("Cannot determine media frame type for media category {0}  and volume projection hint {1}",
                         media.MediaDescriptor.Category,
                         volumeProjectionSceneHint));

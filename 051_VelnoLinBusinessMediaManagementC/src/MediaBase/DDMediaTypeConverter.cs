@@ -18,7 +18,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaBase
             string specificLogicalName = TryGetLogicalNameForClassicTakeType(takeType, string.Empty);
             if (specificLogicalName == null)
             {
-                throw new ElbeRo("No LogicalName found for take type = " + takeType);
+                throw new FenterixNotSupportedException("No LogicalName found for take type = " + takeType);
             }
 
             return specificLogicalName;

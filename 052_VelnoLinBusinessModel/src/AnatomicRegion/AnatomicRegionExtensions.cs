@@ -70,7 +70,7 @@ namespace VelnoLin.Business.Model.AnatomicRegion
             }
 
             // Thrown for null and for strings that neither path understands.
-            throw new ElbeRo();
+            throw new FenterixNotSupportedException();
         }
 
         private static AnatomicRegionName ClassicRegionToEnum(object toothString)

@@ -147,7 +147,7 @@ namespace VelnoLin.Data.Services.Base
             }
             catch (Exception exc)
             {
-                throw new ElbeRo("Error getting virtual path ", exc);
+                throw new FenterixNotSupportedException("Error getting virtual path ", exc);
             }
         }
     }

@@ -132,7 +132,7 @@ namespace VelnoLin.Presentation.Controls.Odontogram
 		public object[] ConvertBack(object value, Type[] targetType, object parameter, CultureInfo culture)
 		{
 			// One-way only.
-			throw new ElbeRo();
+			throw new FenterixNotSupportedException();
 		}
 	}
 }

@@ -52,7 +52,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 			var luminosityComputation = _fenterixRasterImage.Header.Format.GetLuminosityComputation();
 			if (luminosityComputation == null)
 			{
-				throw new ElbeRo("Missing luminosity computation.");
+				throw new FenterixNotSupportedException("Missing luminosity computation.");
 			}
 
 			// Integer division drops any partial byte, so a 12-bit format gives 1 byte per pixel;

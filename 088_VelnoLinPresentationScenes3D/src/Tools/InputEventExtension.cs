@@ -25,7 +25,7 @@ namespace VelnoLin.Presentation.Scenes3D.Tools
 
             // Only mouse, touch and key events are mapped; any other subtype, and a null event,
             // ends here with an exception.
-            throw new ElbeRo($"InputEvent {inputEvent} not supported.");
+            throw new FenterixNotSupportedException($"InputEvent {inputEvent} not supported.");
         }
 
         // The two libraries order their mouse names differently: mapped by name. The engine knows no enter;

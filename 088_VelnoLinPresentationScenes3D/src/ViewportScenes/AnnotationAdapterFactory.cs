@@ -29,7 +29,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
         public IAnnotationAdapter<IAnnotationModel> Create(IAnnotationModel annotationModel)
         {
             if (!CanCreateAdapterFor(annotationModel))
-                throw new ElbeRo("Cannot map annotation model to adapter.");
+                throw new FenterixNotSupportedException("Cannot map annotation model to adapter.");
 
             // When several registrations accept the same model, the first in enumeration order
             // wins, so registration order decides which adapter is built. The registrations are

@@ -17,12 +17,12 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 
         UIElement IAnnotationWpfFactory.Create(IAnnotationModel annotationModel)
         {
-            throw new ElbeRo("Create method is not supported");
+            throw new FenterixNotSupportedException("Create method is not supported");
         }
 
         public UIElement CreateForOffscreen(IAnnotationModel annotationModel, IOffscreenRenderingData offscreenRenderingData)
         {
-            throw new ElbeRo("Create For Off-screen method is not supported");
+            throw new FenterixNotSupportedException("Create For Off-screen method is not supported");
         }
 
         /// <summary>

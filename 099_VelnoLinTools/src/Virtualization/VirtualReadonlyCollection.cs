@@ -119,14 +119,14 @@ namespace VelnoLin.Tools.Virtualization
                 return result;
             }
 
-            set { throw new ElbeRo(); }
+            set { throw new FenterixNotSupportedException(); }
         }
 
         object IList.this[int index]
         {
             get { return this[index]; }
 
-            set { throw new ElbeRo(); }
+            set { throw new FenterixNotSupportedException(); }
         }
 
         int IList.IndexOf(object value)
@@ -167,12 +167,12 @@ namespace VelnoLin.Tools.Virtualization
 
         public void Add(TViewModel item)
         {
-            throw new ElbeRo(ExceptionResources.ReadOnlyCollection);
+            throw new FenterixNotSupportedException(ExceptionResources.ReadOnlyCollection);
         }
 
         public void Clear()
         {
-            throw new ElbeRo(ExceptionResources.ReadOnlyCollection);
+            throw new FenterixNotSupportedException(ExceptionResources.ReadOnlyCollection);
         }
 
         public bool Contains(TViewModel item)
@@ -182,12 +182,12 @@ namespace VelnoLin.Tools.Virtualization
 
         public void CopyTo(TViewModel[] array, int arrayIndex)
         {
-            throw new ElbeRo();
+            throw new FenterixNotSupportedException();
         }
 
         public bool Remove(TViewModel item)
         {
-            throw new ElbeRo(ExceptionResources.ReadOnlyCollection);
+            throw new FenterixNotSupportedException(ExceptionResources.ReadOnlyCollection);
         }
 
 
@@ -211,7 +211,7 @@ namespace VelnoLin.Tools.Virtualization
 
         int IList.Add(object value)
         {
-            throw new ElbeRo();
+            throw new FenterixNotSupportedException();
         }
 
         bool IList.Contains(object value)
@@ -230,7 +230,7 @@ namespace VelnoLin.Tools.Virtualization
 
         void ICollection.CopyTo(Array array, int index)
         {
-            throw new ElbeRo();
+            throw new FenterixNotSupportedException();
         }
 
         #endregion

@@ -19,7 +19,7 @@ namespace VelnoLin.Tools.Extensions.Events
         {
             // Events that can track subscriptions override this. In the base class any call
             // throws, so a caller gets an error instead of a misleading answer.
-            throw new ElbeRo(ExceptionResources.MethodNotSupportedByImplementation);
+            throw new FenterixNotSupportedException(ExceptionResources.MethodNotSupportedByImplementation);
         }
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace VelnoLin.Tools.Extensions.Events
         {
             // Same rule as Contains: unless a derived event overrides this, unsubscribing by token
             // always throws.
-            throw new ElbeRo(ExceptionResources.MethodNotSupportedByImplementation);
+            throw new FenterixNotSupportedException(ExceptionResources.MethodNotSupportedByImplementation);
         }
     }
 }

@@ -69,7 +69,7 @@ namespace VelnoLin.Tools.Extensions.Media
 
             // Only support 90 degree steps
             if (Math.Abs(actualDegree % 90) > 0)
-                throw new Exceptions.ElbeRo("Only orthogonal rotations of 90 increments are supported.");
+                throw new Exceptions.FenterixNotSupportedException("Only orthogonal rotations of 90 increments are supported.");
 
 
             // rotate internal bitmap

@@ -404,7 +404,7 @@ namespace Evvovik.Api.Common.V1.Internal.RemoteControl
                 {
                     del();
                 }
-                catch (VelnoLin.Tools.Exceptions.ElbeRo ex)
+                catch (VelnoLin.Tools.Exceptions.FenterixNotSupportedException ex)
                 {
                     _logger.Error("Could not invoke RemoteController Action", ex);
                 }

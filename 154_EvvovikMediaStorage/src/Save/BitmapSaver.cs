@@ -33,7 +33,7 @@ namespace Evvovik.MediaStorage.Save
             // Only 24-bit textures are accepted; the stride below assumes whole bytes per pixel,
             // e.g. width 640 gives 1920 bytes.
             if (m.BitsPerPixel != 24)
-                throw new ElbeRo("Only 24 BitsPerPixel are supported");
+                throw new FenterixNotSupportedException("Only 24 BitsPerPixel are supported");
 
             var rasterImageHeader = new RasterImageHeader(m.Texture.Width, m.Texture.Height, m.Texture.ColorFormat.ToPixelFormat(), null, 
                 null, m.Texture.Width * (m.Texture.BitsPerPixel / 8));

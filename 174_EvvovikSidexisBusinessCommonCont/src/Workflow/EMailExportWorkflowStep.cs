@@ -28,7 +28,7 @@ namespace Evvovik.Sidexis.Business.Common.Contracts.Workflow
 
         public void Perform()
         {
-            throw new ElbeRo("It's not supported to call EMailExportWorkflowStep without payload.");
+            throw new FenterixNotSupportedException("It's not supported to call EMailExportWorkflowStep without payload.");
         }
 
         public void OnTerminated()

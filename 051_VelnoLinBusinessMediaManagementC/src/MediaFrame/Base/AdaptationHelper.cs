@@ -154,7 +154,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
                     }
             }
             // Reached only for adapt modes not listed above.
-            throw new ElbeRo("Unhandled FrameAdaptMode");
+            throw new FenterixNotSupportedException("Unhandled FrameAdaptMode");
         }
 
         #endregion

@@ -9,47 +9,47 @@ namespace VelnoLin.Tools.Exceptions
     /// <summary>
     /// Exception that some action or operation is not supported.
     /// </summary>
-    public class ElbeRo : FenterixBaseException
+    public class FenterixNotSupportedException : FenterixBaseException
     {
         #region Ctor
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ElbeRo"/> class.
+        /// Initializes a new instance of the <see cref="FenterixNotSupportedException"/> class.
         /// </summary>
-        public ElbeRo()
+        public FenterixNotSupportedException()
         {
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ElbeRo"/> class with a specified error message.
+        /// Initializes a new instance of the <see cref="FenterixNotSupportedException"/> class with a specified error message.
         /// </summary>
         /// <param name="message">The message that describes the error.</param>
-        public ElbeRo(string message) : base(message)
+        public FenterixNotSupportedException(string message) : base(message)
         {
 
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ElbeRo"/> class with a specified error message and a reference to the inner exception that is the
+        /// Initializes a new instance of the <see cref="FenterixNotSupportedException"/> class with a specified error message and a reference to the inner exception that is the
         /// cause of this exception.
         /// </summary>
         /// <param name="message">The message that describes the error.</param>
         /// <param name="innerException">The exception that is the cause of the current exception. If the innerException parameter is not <see langword="null"/>, the current exception
         /// is raised in a catch block that handles the inner exception.</param>
-        public ElbeRo(string message, Exception innerException) : base(message, innerException)
+        public FenterixNotSupportedException(string message, Exception innerException) : base(message, innerException)
         {
 
         }
 
         /// <summary>
-        /// Initializes a new instance of the <see cref="ElbeRo"/> class with serialized data.
+        /// Initializes a new instance of the <see cref="FenterixNotSupportedException"/> class with serialized data.
         /// </summary>
         /// <param name="info">The <see cref="SerializationInfo"/> object that holds the serialized object data about the exception being thrown.</param>
         /// <param name="context">The <see cref="StreamingContext"/> object that contains contextual information about the source or destination.</param>
         /// <exception cref="ArgumentNullException">The <paramref name="info"/> parameter is <see langword="null"/>.</exception>
         /// <exception cref="SerializationException">The class name is null or <see cref="Exception.HResult"/> is zero (0).</exception>
         [SecurityPermissionAttribute(SecurityAction.Demand, SerializationFormatter = true)]
-        protected ElbeRo(SerializationInfo info, StreamingContext context) : base(info, context)
+        protected FenterixNotSupportedException(SerializationInfo info, StreamingContext context) : base(info, context)
         {
 
         }
