@@ -13,7 +13,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The views of the 3D examination (158) and of the volume adjustment's tilt head and panorama curve steps (168). WPF does not load
+    /// The views of the 3D examination (Evvovik.Presentation.Imaging3D) and of the volume adjustment's tilt head and panorama curve steps (Evvovik.Presentation.VolumeAdjustment). WPF does not load
     /// under Mono: the views and dictionaries are read as XML, the view models and layouts with Cecil.
     /// </summary>
     public class ExaminationViewsTests
@@ -27,17 +27,17 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The workspace's view shows its view model's layout; the 3D module's dictionary (the page that its URI names in
-        /// the library) has a data template for the layout view model of each layout of 131, which shows each of its
+        /// the library) has a data template for the layout view model of each layout of Evvovik.Business.Imaging3D, which shows each of its
         /// frames and binds nothing that the view model lacks.
         /// </summary>
         [Fact]
-        public void EachLayoutOf131HasADataTemplateThatShowsItsFrames()
+        public void EachImaging3DLayoutHasADataTemplateThatShowsItsFrames()
         {
             Assert.Equal("{Binding Layout}", (string)XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "158_EvvovikPresentationImaging3D/src/Imaging3DWorkspaceView.xaml")).Root.Attribute("Content"));
 
             var templates = ModuleTemplates("Evvovik.Presentation.Imaging3D.Imaging3DModule").ToDictionary(t => DataType(t), t => t);
 
-            // The layouts' own contracts (IGalaxisLayout, ...) that the classes of 131 implement, each the model of the
+            // The layouts' own contracts (IGalaxisLayout, ...) that the classes of Evvovik.Business.Imaging3D implement, each the model of the
             // layout view models that derive from Imaging3DLayoutViewModel<contract> (the keyed ceph template serves both ceph views).
             var layouts = Library.Types.Where(t => t.Namespace == "Evvovik.Business.Imaging3D" && t.IsClass)
                 .SelectMany(t => t.Interfaces.Select(i => i.Resolve()))
@@ -96,7 +96,7 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// A press on a frame of a 3D layout makes it the layout's current frame: each element of the layout templates that
-        /// shows a frame takes the frames' style, whose template attaches 158's selection behaviour to the presenter of
+        /// shows a frame takes the frames' style, whose template attaches Evvovik.Presentation.Imaging3D's selection behaviour to the presenter of
         /// the frame (whose DataContext is its content, the frame) with the layout, the DataContext of the element.
         /// </summary>
         [Fact]
@@ -172,7 +172,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// The tilt head tab shows the tilt head view over the screen view model's tilt head view model: each ceph
         /// presenter shows a frame that the view model's constructor has the frame factory build from one of the model's
-        /// two ceph projections, with the thick slice view's style in 088's theme dictionary, which sets the media frame
+        /// two ceph projections, with the thick slice view's style in VelnoLin.Presentation.Scenes3D's theme dictionary, which sets the media frame
         /// template (the thick slice view has no default style); the rotation control's angle is bound, and all that the
         /// view binds the view model has.
         /// </summary>
