@@ -124,7 +124,7 @@ namespace Fenterix.Tests
             Assert.Contains(compare.Descendants(XName.Get("TextBlock", Presentation)), t => (string)t.Attribute("Text") == "{Binding Content.Title, RelativeSource={RelativeSource TemplatedParent}}");
         }
 
-        /// <summary>The volume adjustment's two tabs and its grid switch show their labels, which load from 014's resources.</summary>
+        /// <summary>The volume adjustment's two tabs and its grid switch show their labels, which load from Evvovik.VolumeAdjustment.Resources.</summary>
         [Fact]
         public void TheVolumeAdjustmentsTabsAndGridSwitchAreLabelled()
         {

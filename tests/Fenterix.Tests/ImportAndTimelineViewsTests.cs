@@ -12,7 +12,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The views of the import (152), of its grey scale editor (151) and the labels of the media timeline (175). WPF does
+    /// The views of the import (Evvovik.ImportModule), of its grey scale editor (Evvovik.GrayScaleEditor) and the labels of the media timeline (Evvovik.Sidexis.Presentation.Common.MediaTimeline). WPF does
     /// not load under Mono: the views are read as XML, their view models and classes with Cecil (as ExaminationViewsTests).
     /// </summary>
     public class ImportAndTimelineViewsTests
@@ -70,7 +70,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// An import started from the volume-or-files dialog of a folder (ImportController, 152): the controller keeps the
+        /// An import started from the volume-or-files dialog of a folder (Evvovik.ImportModule.ImportController): the controller keeps the
         /// dialog that it shows and the view shown before it (the given one, else the current); the files chosen there come
         /// back to the controller while the dialog is the current view, and the interaction that they start returns on
         /// cancel to the view before the dialog, not to the dialog. The controller's dialog and its import settings are WPF

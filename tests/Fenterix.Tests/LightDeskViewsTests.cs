@@ -13,8 +13,8 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The light desk's view (160) and view model, the toolbars' template (096), the workspace list (162), the object
-    /// browser (160) and the compare desk's frame container (159). WPF does not load under Mono: the views and
+    /// The light desk's view (Evvovik.Presentation.MediaDisplay) and view model, the toolbars' template (VelnoLin.Shell), the workspace list (Evvovik.Presentation.MediaWorkspaceNavigation), the object
+    /// browser (Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser) and the compare desk's frame container (Evvovik.Presentation.MediaCompare). WPF does not load under Mono: the views and
     /// dictionaries are read as XML, their view models with Cecil (ExaminationViewsTests' helpers).
     /// </summary>
     public class LightDeskViewsTests
@@ -171,7 +171,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The light desk's open-media widget (160) shows 081's control over its view model's phases: the control's style
+        /// The light desk's open-media widget (Evvovik.Presentation.MediaDisplay.Widgets.OpenMediaWidget) shows VelnoLin.Presentation.Controls.OpenMedia.OpenMediaControl over its view model's phases: the control's style
         /// sets its tab templates to those that its theme holds under the control's keys (a phase by its name; its
         /// workspaces in the panel of its key, each by the workspace template: a button bound to the workspace's members),
         /// and the control opens the workspace whose button in the selected tab is clicked, before it reports the click.
@@ -209,7 +209,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The layout manager (096) calls OnRegistered, where a view takes the keyboard focus for its desk's commands, only
+        /// The layout manager (VelnoLin.Shell.Layout) calls OnRegistered, where a view takes the keyboard focus for its desk's commands, only
         /// on views that are IRegistrationAware: the light desk's and the 3D workspace's views are.
         /// </summary>
         [Fact]
@@ -221,7 +221,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The diagnosis panel (155) shows its text snippet buttons, and the finding chosen in its list is the view model's
+        /// The diagnosis panel (Evvovik.Presentation.Diagnosis) shows its text snippet buttons, and the finding chosen in its list is the view model's
         /// selection, which a double click restores and whose edits the view model saves; no binding of the panel writes
         /// back into a property of the view model that has no setter (WPF throws when such a binding starts), nor one of
         /// its cells into the finding's; a finding's delete button gets the panel's command, and the odontogram shows and

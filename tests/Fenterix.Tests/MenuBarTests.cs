@@ -15,7 +15,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The main menu (166's menu bar, in the company logo's popup) and a plug-in's tray icon (175's command tray item).
+    /// The main menu (Evvovik.Presentation.Sidexis3GApp's menu bar, in the company logo's popup) and a plug-in's tray icon (Evvovik.Sidexis.Presentation.Common.Traybar's command tray item).
     /// WPF does not load under Mono, nor the commands (they hold a WPF brush): the views and the module's dictionary are
     /// read as XML, the code and registrations with Cecil.
     /// </summary>

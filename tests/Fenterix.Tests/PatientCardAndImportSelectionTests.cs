@@ -11,8 +11,8 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The patient screen's card and open buttons (164), the patient model's own save (055) and the import's patient selection
-    /// (152): the patient model runs on the SQLite database of <see cref="DataLayerSqliteTests"/>; the views, and the import's
+    /// The patient screen's card and open buttons (Evvovik.Presentation.PatientManagement), the patient model's own save (VelnoLin.Business.PatientManagement) and the import's patient selection
+    /// (Evvovik.ImportModule): the patient model runs on the SQLite database of <see cref="DataLayerSqliteTests"/>; the views, and the import's
     /// classes that Mono cannot load, are read as XML and with Cecil, as <see cref="ExaminationViewsTests"/> reads them.
     /// </summary>
     [Collection("SQLite data layer")]

@@ -19,7 +19,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// Printing from the light desk: the print button's menu (165) and the change frame type button's (160), the print
+    /// Printing from the light desk: the print button's menu (Evvovik.Presentation.Reporting) and the change frame type button's (Evvovik.Presentation.MediaDisplay), the print
     /// preview's renderer of a frame and the ticket that the print service prints with. WPF and System.Printing do not
     /// load under Mono: the dictionaries are read as XML, the code with Cecil.
     /// </summary>
@@ -33,7 +33,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// The views that the modules' widget view factories create get their style in the module's dictionary: a menu
         /// of their own (a resource that is not shared) over their view model's items, each by its text and command. The
-        /// print view opens it on a click; the frame type view by ContextMenuOnLeftClickProperties (160).
+        /// print view opens it on a click; the frame type view by Evvovik.Presentation.MediaDisplay.Widgets.ContextMenuOnLeftClickProperties.
         /// </summary>
         [Theory]
         [InlineData("Evvovik.Presentation.Reporting.Module", "Evvovik.Presentation.Reporting.Widgets.PrintWidgetView", "Evvovik.Presentation.Reporting.PrintWidgetViewModel`1", null)]
@@ -60,8 +60,8 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The report builders of the print preview (139) ask the client's render services (IMediaFrameModelRenderService
-        /// over 062's RenderService) for a frame's IMediaFrameModelRenderer: a configuration of the client registers with
+        /// The report builders of the print preview (Evvovik.Business.Reporting) ask the client's render services (IMediaFrameModelRenderService
+        /// over the RenderService that VelnoLin.Common.Registration registers) for a frame's IMediaFrameModelRenderer: a configuration of the client registers with
         /// the render service a factory whose renderer of a frame is one, and which gets the fields that it reads through
         /// its constructor.
         /// </summary>
@@ -79,8 +79,8 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// Each renderer that the preview's report builders (139) ask for has a frame view of its own (scene, render device)
-        /// that only its disposal cleans up (088's MediaFrameModelRenderer), which belongs to the image provider that it
+        /// Each renderer that the preview's report builders (Evvovik.Business.Reporting) ask for has a frame view of its own (scene, render device)
+        /// that only its disposal cleans up (VelnoLin.Presentation.Scenes3D.Rendering.MediaFrameModelRenderer), which belongs to the image provider that it
         /// renders for. A builder keeps the image providers of its last report (the single image's, the workspace's report
         /// items') and disposes them when it builds again and when it is disposed; the preview's model disposes its builder
         /// when the preview closes (CleanupState). Nothing let them go. Read with Cecil.
@@ -111,7 +111,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// Printing from the preview (PrintMediaModel, 139) sets the report's orientation on the printer, then has the print
+        /// Printing from the preview (Evvovik.Business.Reporting.PrintMediaModel) sets the report's orientation on the printer, then has the print
         /// service print with the printer's final ticket, which only FinalizePrintTicketForPrinting sets: setting the
         /// orientation finalizes the ticket with it, whether or not the printer's orientation changes.
         /// </summary>
@@ -136,7 +136,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// The print preview (PrintMediaModel.GetSettings) hands the report builders settings in which it sets no title
         /// format, and the builders title each image's report item (and the single image's report) by the settings'
-        /// formats through the info provider (139), which threw on a missing one: no preview was built. The preview's model
+        /// formats through the info provider (Evvovik.Business.Reporting.MediaFrameReportInfoProvider), which threw on a missing one: no preview was built. The preview's model
         /// does not load under Mono (it holds an XPS document): the settings are made as GetSettings makes them, a new
         /// ReportBuildSettings with the title formats that its code sets (a literal, else none). A frame stand-in does not
         /// load either (its contract holds WPF types): the title is expanded for no frame.
@@ -160,8 +160,8 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The printer settings widget (165) shows the printer's paper sizes and its selected one; the printer makes its
-        /// paper sizes anew on every read (from its driver, 085), so the view model finds the selected one in its list,
+        /// The printer settings widget (Evvovik.Presentation.Reporting.Widgets) shows the printer's paper sizes and its selected one; the printer makes its
+        /// paper sizes anew on every read (from its driver, VelnoLin.Presentation.Printing.Printer), so the view model finds the selected one in its list,
         /// and keeps the list while the printer's sizes stay, by the paper size's equality.
         /// </summary>
         [Fact]
@@ -184,7 +184,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The preview's model (139) tells of its changes by its properties' names (RaisePropertyChanged(() => Property)):
+        /// The preview's model (Evvovik.Business.Reporting.PrintMediaModel) tells of its changes by its properties' names (RaisePropertyChanged(() => Property)):
         /// the printer settings widget refreshes its paper size and orientation on SelectedPrinter's, which the printer's
         /// own dialog (OpenPrinterProperties) may change. An expression over a local variable names no property.
         /// </summary>

@@ -9,7 +9,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The report templates that ReportTemplateProvider (165) loads for the report service: each URI names a page of the
+    /// The report templates that ReportTemplateProvider (Evvovik.Presentation.Reporting) loads for the report service: each URI names a page of the
     /// library (Fenterix.csproj names it so), of the kind that the provider casts it to, and each binding of the page names
     /// a property of what the report service and its paginator hand it. WPF does not load under Mono: the provider's URIs
     /// are read with Cecil, the pages as XML.

@@ -43,7 +43,7 @@ namespace Fenterix.Tests
             Assert.Equal("2 years ago", TimePeriodLocalizer.GetPeriodUntilNow(new DateTime(2022, 6, 15), today));
         }
 
-        // The print buttons' tool tips, with which 165's Module registers the print widgets, and the name of the open-media
+        // The print buttons' tool tips, with which Evvovik.Presentation.Reporting.Module registers the print widgets, and the name of the open-media
         // control's examination category.
         [Fact]
         public void ThePrintButtonsToolTipsAndTheExaminationCategorysNameComeFromTheirResources()

@@ -11,8 +11,8 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The frame views of 088's viewport scenes (raster image, slice, curved slice, thick slice, panorama). WPF does not
-    /// load under Mono: their code is read with Cecil, 088's dictionary as XML.
+    /// The frame views of VelnoLin.Presentation.Scenes3D.ViewportScenes (raster image, slice, curved slice, thick slice, panorama). WPF does not
+    /// load under Mono: their code is read with Cecil, VelnoLin.Presentation.Scenes3D's dictionary as XML.
     /// </summary>
     public class SceneViewsTests
     {
@@ -20,7 +20,7 @@ namespace Fenterix.Tests
         private static readonly XNamespace Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
 
         /// <summary>
-        /// The view of each frame template of 088's dictionary takes its data (the image and LUT, the volume's loader,
+        /// The view of each frame template of VelnoLin.Presentation.Scenes3D's dictionary takes its data (the image and LUT, the volume's loader,
         /// the focus point, zoom, display settings (brightness, contrast, gamma, inversion, pseudo colours), interaction, annotations and filters, and the
         /// frame's camera, which the scene renders with) from a property (path) of that type of
         /// the view model that the frame template factory picks the template for, through its style or the template,
@@ -251,7 +251,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A new free text note keeps the text that the user entered: 079's TextInputProvider reports the input finished
+        /// A new free text note keeps the text that the user entered: VelnoLin.Presentation.Common.Text.TextInputProvider reports the input finished
         /// before it stores the new text, so the free text adapter's handler takes the text from the event's arguments.
         /// </summary>
         [Fact]

@@ -232,7 +232,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// The print buttons and the lowpass filter carry the ids that the V1 API names (SystemBuiltinWidgets, with which a
         /// plug-in's order delegate compares the order rule's hints), and the Sidexis order rule ranks the print buttons at
-        /// 800 and 900: 165's module registers each with that id (read with Cecil: the module names WPF types), which the
+        /// 800 and 900: Evvovik.Presentation.Reporting.Module registers each with that id (read with Cecil: the module names WPF types), which the
         /// extension hands to the catalog registration, the widget's id, in place of the widget's class name.
         /// </summary>
         [Fact]
@@ -265,7 +265,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// The light desk's module registers for the light desk's toolbar the rotate and reset widgets and one toggle for
         /// each interaction that FenterixWidgetIds names and the library holds (read from its code with Cecil: the module
-        /// names WPF types). The distance measurement toggle, as the catalog registration builds it and 173's collect
+        /// names WPF types). The distance measurement toggle, as the catalog registration builds it and Evvovik.Sidexis.Business.Common's collect
         /// policy collects it for the light desk's toolbar when a workspace becomes the current one (the workspace handed
         /// on as the host of its frames' interaction), sets its interaction, and a second toggle ends it. The light desk's
         /// workspace model and its raster frames do not load under Mono (MediaWorkspaceBase and MediaFrameBase name
@@ -305,7 +305,7 @@ namespace Fenterix.Tests
             container.Register<INotifyPropertyChangedListener, NotifyPropertyChangedListener>();
             var catalog = new WidgetCatalog();
             new WidgetCatalogRegistration(container, catalog).RegisterWidget<ToggleDistanceMeasurementCommandWidget>(nameof(ToggleDistanceMeasurementCommandWidget), WidgetCategories.MeasurementTools, new[] { ToolbarRegistrationCategory.LightDesk });
-            // The light desk's toolbar collects its widgets when a workspace becomes the current one, through 173's collect
+            // The light desk's toolbar collects its widgets when a workspace becomes the current one, through Evvovik.Sidexis.Business.Common's collect
             // policy with the light desk's toolbar (LightDeskWidgetCollectPolicy, whose workspace class Mono cannot load).
             var lightDesk = new LightDesk();
             var eventAggregator = new FenterixEventAggregator();

@@ -11,7 +11,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The volume adjustment's tilt head view model (168) over a model that stands for a volume's: the model and the
+    /// The volume adjustment's tilt head view model (Evvovik.Presentation.VolumeAdjustment) over a model that stands for a volume's: the model and the
     /// services are transparent proxies. Mono cannot make the frames and projections (their contracts hold WPF types),
     /// so the model has none; ExaminationViewsTests reads which frames the view model builds and the view shows.
     /// </summary>
