@@ -104,7 +104,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The frame factory (050) makes a frame by resolving the interface of its kind (TryGetFrameType), as the media
+        /// The frame factory (VelnoLin.Business.MediaManagement.MediaFrame) makes a frame by resolving the interface of its kind (TryGetFrameType), as the media
         /// renderer asks it for a preview's slice frame and the desks for theirs; the presentation configuration registers
         /// a class under each (read from the code, as Mono does not load the frames).
         /// </summary>

@@ -294,7 +294,7 @@ namespace Fenterix.Tests
             var registrations = RegisteredByConfigurations(role, out var library, out var configurations, out var modules, out var stubs);
             var parts = modules.Concat(stubs).ToList();
             parts.ForEach(registrations.Read);
-            // What a module hands its container to, to register (148's CommonModuleHelper), registers for it.
+            // What a module hands its container to, to register (Evvovik.Exposure.Common.CommonModuleHelper), registers for it.
             modules.SelectMany(module => Calls(module, IsHelper)).Select(call => ((MethodReference)call.Operand).DeclaringType.Resolve()).Distinct().ToList().ForEach(registrations.Read);
             // The registrars that the stubs register hand a plug-in's configurations to the container before they have
             // it build what takes them (Planning V3's workspace and export registrars).
@@ -313,7 +313,7 @@ namespace Fenterix.Tests
         {
             var registrations = RegisteredByConfigurations((RestRole)AppDomain.CurrentDomain.GetData(nameof(RestRole)), out _, out _, out var modules, out var stubs);
             stubs.Concat(modules).ToList().ForEach(registrations.Read);
-            // What a module hands its container to, to register (148's CommonModuleHelper), registers for it.
+            // What a module hands its container to, to register (Evvovik.Exposure.Common.CommonModuleHelper), registers for it.
             modules.SelectMany(module => Calls(module, IsHelper)).Select(call => ((MethodReference)call.Operand).DeclaringType.Resolve()).Distinct().ToList().ForEach(registrations.Read);
             var services = stubs.SelectMany(stub => Calls(stub, method => method is GenericInstanceMethod && (method.Name.StartsWith("Register") || method.Name == "SetRole"))
                 .Select(call => ((GenericInstanceMethod)call.Operand).GenericArguments[0]).Where(type => type.Scope == type.Module && type.Namespace.StartsWith("Evvovik.Api.Common.V") && type.Resolve()?.IsInterface == true)
@@ -391,7 +391,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A helper that a module hands its container to, to register (148's CommonModuleHelper).
+        /// A helper that a module hands its container to, to register (Evvovik.Exposure.Common.CommonModuleHelper).
         /// </summary>
         private static bool IsHelper(MethodReference method) => !method.HasThis && method.DeclaringType.Scope == method.Module && method.Parameters.Any(p => p.ParameterType.Name == nameof(QuaraRix))
             && !method.Resolve().CustomAttributes.Any(attribute => attribute.AttributeType.Name == nameof(System.Runtime.CompilerServices.ExtensionAttribute));

@@ -89,7 +89,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The media storage's general DICOM modules (154's DicomModuleWriterGeneral) for the descriptors that the program's
+        /// The media storage's general DICOM modules (Evvovik.MediaStorage.Tools.DicomModuleWriterGeneral) for the descriptors that the program's
         /// media carry: a raster image of an OPG, a ceph, an intraoral and an extraoral photo descriptor and a volume get a
         /// modality and a SOP Class UID from the writer's table and their series numbers, the volume its 3D tags. A medium's
         /// contract holds WPF types, which Mono lacks: the writer's tables are called, its 3D branch is read.

@@ -54,10 +54,10 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The folder export: the step that Sidexis3GApp registers (141) hands the payload of the export screen (156) to the
-        /// worker (128), which asks the locator for the exporter of the chosen format and writes into the folder, for each
+        /// The folder export: the step that Sidexis3GApp registers hands the payload of the export screen (Evvovik.Presentation.Export) to the
+        /// worker (Evvovik.Business.Export), which asks the locator for the exporter of the chosen format and writes into the folder, for each
         /// item, the stream that the exporter encodes from the pixels of the item's view as its workspace renders it: the
-        /// workspace (050's MediaWorkspaceBase, or 173's SidexisMediaWorkspaceBase over it) renders with the renderer that
+        /// workspace (VelnoLin.Business.MediaManagement.MediaSession.MediaWorkspaceBase, or Evvovik.Sidexis.Business.Common.MediaWorkspace.SidexisMediaWorkspaceBase over it) renders with the renderer that
         /// the render service gives for its frame. Rendering and encoding name WPF's bitmaps, which do not load under Mono:
         /// the step and the worker run up to them (an item that is not written is reported by its name after the loop),
         /// the rest is read with Cecil.
@@ -116,8 +116,8 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// A workspace renders an exported view with a renderer made for a copy of its frame (a frame view of its own,
-        /// with its scene and render device): the render method lets it go once the bitmap is rendered, as 050's
-        /// MediaWorkspaceBase does; 173's override (the light desk's, compare's, 3D's) kept every one. Read with Cecil.
+        /// with its scene and render device): the render method lets it go once the bitmap is rendered, as
+        /// MediaWorkspaceBase does; SidexisMediaWorkspaceBase's override (the light desk's, compare's, 3D's) kept every one. Read with Cecil.
         /// </summary>
         [Fact]
         public void EachWorkspaceDisposesTheRendererOfAnExportedView()
@@ -134,7 +134,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The plug-in API's frame renderer (117) renders a frame snapshot with a renderer made for it (a frame view of its
+        /// The plug-in API's frame renderer (Evvovik.Api.Common.V2.Internal.Rendering) renders a frame snapshot with a renderer made for it (a frame view of its
         /// own, with its scene and render device) and lets it go once the bitmap is rendered, as the workspaces' export
         /// does; it kept every one. Read with Cecil.
         /// </summary>
@@ -149,8 +149,8 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The folder and e-mail exports' TIFF (153's EvvovikTiffFileExporter, the format of the default profiles) gets its
-        /// supplemental block inserted after the image description's text (103's EvvovikTiffWriter), then its resolution
+        /// The folder and e-mail exports' TIFF (Evvovik.MediaImExport.FileExport.EvvovikTiffFileExporter, the format of the default profiles) gets its
+        /// supplemental block inserted after the image description's text (VelnoLin.Tools.MediaFileIO.EvvovikTiffWriter), then its resolution
         /// written at the offset of its tag: each tag whose values lie outside the directory behind that text moves by the
         /// block, a RATIONAL (8 bytes a value) as a longer text does. A little-endian TIFF with a description and an X
         /// resolution behind it.
@@ -180,7 +180,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The same export appends the macro block that loading the stored TIFF took from it (154's GetFixedBitmap): the
+        /// The same export appends the macro block that loading the stored TIFF took from it (Evvovik.MediaStorage.CommonLoadSaveTools.GetFixedBitmap): the
         /// bytes from the block's head, which the file's last 4 bytes place that many bytes before its end, to the end.
         /// </summary>
         [Fact]

@@ -90,7 +90,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The media gallery (135) stands beside a screen whose view model takes media (its visibility controller reads
+        /// The media gallery (Evvovik.Business.MediaManagement) stands beside a screen whose view model takes media (its visibility controller reads
         /// the view's view model); an item activated in it goes to that view model, where the screen's view is no data
         /// target.
         /// </summary>
@@ -112,7 +112,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// Beside the light desk (160's view of the contract ILightDeskWorkspaceViewModel) the gallery's lookup finds the
+        /// Beside the light desk (Evvovik.Presentation.MediaDisplay's view of the contract ILightDeskWorkspaceViewModel) the gallery's lookup finds the
         /// desk's view model as the data target, so the gallery stands there and an item opened from it is offered to the desk.
         /// </summary>
         [Fact]

@@ -70,7 +70,7 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// A stored TIFF that FreeImage reads only with an error, such as one with old-style JPEG compression, is read
-        /// again through LibTiff (CommonLoadSaveTools.GetFixedBitmap, 103's FixJpegCompression): its colours keep their
+        /// again through LibTiff (CommonLoadSaveTools.GetFixedBitmap, VelnoLin.Tools.MediaFileIO.FreeImageReader.FixJpegCompression): its colours keep their
         /// places in FreeImage's blue, green, red order. An orange pixel of an RGB TIFF.
         /// </summary>
         [Fact]
@@ -99,7 +99,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// A detail XG volume (file type "XG.Volume.&lt;series&gt;", as the XG media migration names it) is loaded by
         /// the XG volume loader, which the locator finds by the exact "XG.Volume" and which reads the series from the
-        /// model's file type: the media's load facade (050 MediaBaseLoadFacade) asks the locator for the file type's
+        /// model's file type: the media's load facade (VelnoLin.Business.MediaManagement.MediaBase.MediaBaseLoadFacade) asks the locator for the file type's
         /// class, the file type without its series. MediaBaseModel holds WPF types, so it is read with Cecil (Mono crashes on a
         /// stand-in of a volume model).
         /// </summary>

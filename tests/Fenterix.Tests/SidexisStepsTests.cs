@@ -57,7 +57,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The examination step of 174 over the workflow manager, as DisplayMediaWorkflowStep and the workspace list
+        /// The examination step of Evvovik.Sidexis.Business.Common.Contracts.Workflow over the workflow manager, as DisplayMediaWorkflowStep and the workspace list
         /// reach it through ShowCurrentWorkspaceWorkflow: performing it shows the session's workspace, and while it is
         /// active, each later call shows the workspace that is current then.
         /// </summary>
@@ -126,7 +126,7 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// Hiding, erasing or moving the media of the current one of two open workspaces, whose frames cannot be taken out,
-        /// closes it (175's hide and erase workflows, 164's helper for moved media; Mono cannot make media, whose contracts
+        /// closes it (VelnoLin.Shell's hide and erase workflows, Evvovik.Presentation.PatientManagement's helper for moved media; Mono cannot make media, whose contracts
         /// hold WPF types, so their code is read): each then has the show workflow take the next, which makes the other
         /// workspace current and shows it through the examination step, as closing by shortcut does; it does so once it
         /// closed all that it closes (no session Remove follows the call), so as not to show one that it closes next.
@@ -153,8 +153,8 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The delete check (175's MediaEraserWorkflow.CanDeleteMedia) counts the open workspaces of the tree that the delete
-        /// removes (050's MediaManager.DeleteMedia: GetSubtree(model, GetRoot)), the whole tree from its root, also for a
+        /// The delete check (VelnoLin.Shell.MediaEraserWorkflow.CanDeleteMedia) counts the open workspaces of the tree that the delete
+        /// removes (VelnoLin.Business.MediaManagement.MediaManager.DeleteMedia: GetSubtree(model, GetRoot)), the whole tree from its root, also for a
         /// projection, whose specialized subtree is itself (media hold WPF types: their code is read).
         /// </summary>
         [Fact]
@@ -169,7 +169,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// Hiding, showing, deleting and restoring a medium (050's media manager; its code is read, as Mono cannot make media)
+        /// Hiding, showing, deleting and restoring a medium (VelnoLin.Business.MediaManagement.MediaManager; its code is read, as Mono cannot make media)
         /// return the media's own guids, which the hide and erase workflows above match against their workspaces' media and
         /// frames, and name the root's patient as the patient of the notification, its request and the local event: every
         /// guid that the four read is a patient's.
@@ -224,7 +224,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The workspace list (162) of a session that becomes current with its workspaces, as a restored one does (its
+        /// The workspace list (Evvovik.Presentation.MediaWorkspaceNavigation) of a session that becomes current with its workspaces, as a restored one does (its
         /// workspaces were added before the session manager made it current): the list shows them.
         /// </summary>
         [Fact]
@@ -250,7 +250,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// 050's session model, for no registered patient. The current workspace's and session's events (one each for the
+        /// VelnoLin.Business.MediaManagement's session model, for no registered patient. The current workspace's and session's events (one each for the
         /// process) are made without the test's synchronization context, as the light desk's toolbar test makes them, so
         /// that the subscribers on the UI thread of whichever test are called at once.
         /// </summary>
