@@ -20,7 +20,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The data layer on SQLite, as the server builds it: hibernate.cfg, the schema from the 066 mappings run as a
+    /// The data layer on SQLite, as the server builds it: hibernate.cfg, the schema from the VelnoLin.Data.Management mappings run as a
     /// script through the SQLite database management, and NHibernateSessionFactory with the configuration unprotector.
     /// </summary>
     [Collection("SQLite data layer")]

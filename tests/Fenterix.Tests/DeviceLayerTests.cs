@@ -9,7 +9,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The device service (063) as the standalone server configuration registers it, on the SQLite database of
+    /// The device service (VelnoLin.Data.DeviceManagement) as the standalone server configuration registers it, on the SQLite database of
     /// <see cref="DataLayerSqliteTests"/>: devices and their hardware sets stored and read back, deleted and restored.
     /// </summary>
     [Collection("SQLite data layer")]

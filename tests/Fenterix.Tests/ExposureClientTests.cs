@@ -49,8 +49,8 @@ namespace Fenterix.Tests
         /// <summary>
         /// The exposure's device selection lists the devices, each a button on the acquire command, and the orders, each
         /// with its media type and age, the new-order and continuing entries by their names; the viewset view shows its items through the item view, placed as the
-        /// item view models say; 041's network device settings list the devices with their settings command; 019's
-        /// browser host shows its loading view as 041's.
+        /// item view models say; Evvovik.Api.AppServices.CommonClientModule's network device settings list the devices with their settings command; Evvovik.Api.AppServices.V5.Internal.ClientModule's
+        /// browser host shows its loading view as CommonClientModule's.
         /// Each binds nothing that its view model lacks.
         /// </summary>
         [Fact]
@@ -65,7 +65,7 @@ namespace Fenterix.Tests
                 "Evvovik.Api.AppServices.CommonTypes.NetworkDeviceSettings", "Devices", "ShowUrl", "DisplayName", "IconUri"));
             Assert.Empty(failures);
             // Each order source that the order box lists (the new-order entry first) has its template, none its class name or
-            // nothing; the entries named by 149's resources read their names.
+            // nothing; the entries named by Evvovik.Exposure.Resources read their names.
             var templates = LightDeskViewsTests.Load("147_EvvovikExposureClient/src/Views/ExposureView.xaml").Descendants(XName.Get("DataTemplate", Presentation)).Where(t => t.Attribute("DataType") != null).ToList();
             Assert.Empty(ExaminationViewsTests.Library.Types.Where(t => !t.IsAbstract && t.Interfaces.Any(i => i.Name == "IScheduledOrderSource")).Select(t => t.FullName).Except(templates.Select(ExaminationViewsTests.DataType)));
             foreach (var name in templates.Elements().Select(e => Regex.Match((string)e.Attribute("Text") ?? "", @"^\{x:Static resources:Resources\.(\w+)\}$")).Where(m => m.Success))
@@ -78,7 +78,7 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// The viewset template editor, its views and the viewset settings page: each string that the exposure's
-        /// client reads from 149's resources, in its code or in its views, has its text, and the new template's name and
+        /// client reads from Evvovik.Exposure.Resources, in its code or in its views, has its text, and the new template's name and
         /// the delete question take the template's number and name.
         /// </summary>
         [Fact]

@@ -176,7 +176,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// A network X-ray device (019's V5 and 114's V3 model) hears that its order is completed: the server's order data
+        /// A network X-ray device (the V5 and the V3 client module's model) hears that its order is completed: the server's order data
         /// service sets the state and publishes the change, the client's order event bridge hands it on as the order state
         /// event, and the device's acquisition context subscribes its order state handler to that event (the context
         /// makes a browser, a WPF control, so its code is read from the library).

@@ -25,7 +25,7 @@ using Xunit;
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The database management of 077/078 on SQLite and the bootstrapper configurations of 062.
+    /// The database management of VelnoLin.Infrastructure.DatabaseManagement on SQLite and the bootstrapper configurations of VelnoLin.Common.Registration.
     /// </summary>
     public class InfrastructureLayerTests : IDisposable
     {

@@ -50,7 +50,7 @@ namespace Fenterix.Tests
     public class ProgramsTests
     {
         /// <summary>
-        /// ConfigMigration (part 001) on a station that is not the master: the old installation's ini files and language
+        /// ConfigMigration on a station that is not the master: the old installation's ini files and language
         /// folder are copied into the new one, and the SLIDA input and auto post-processing settings of the copied files
         /// are stored as the station's configuration.
         /// </summary>
@@ -92,7 +92,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// ConfigMigration (part 001) takes the blacklisted programs out of the copied ngmgm.xml (the old station's
+        /// ConfigMigration takes the blacklisted programs out of the copied ngmgm.xml (the old station's
         /// program menu), which the old installation writes with its "xml:stylesheet" instruction that XML refuses: the
         /// migration mends that before it reads the file.
         /// </summary>
@@ -150,7 +150,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The options manager (part 043), as its COM clients call it: options of an ini file (file/section/key) and of
+        /// The options manager (OptionsManager3G), as its COM clients call it: options of an ini file (file/section/key) and of
         /// an xml file (file/xpath) are read and written, a missing one gives the default, an option of an xml file that it
         /// could not write (the file is missing) answers an error, not success, and a special name answers.
         /// </summary>
@@ -196,7 +196,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The options manager's start (043), under its own App.config: its configurations build the COM server that it
+        /// The options manager's start (OptionsManager3G), under its own App.config: its configurations build the COM server that it
         /// runs (Windows' COM, not run here), down to the options manager's class factory and the notification managers
         /// that the essential configuration's lock manager takes.
         /// </summary>
@@ -223,7 +223,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The password tool (105): the administrator password must not be empty nor a standard password, must hold a
+        /// The password tool (PasswordTool): the administrator password must not be empty nor a standard password, must hold a
         /// lower-case and an upper-case letter, a digit and another sign in at least eight characters, and may be at
         /// most 255 long.
         /// </summary>
@@ -261,7 +261,7 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
-        /// The preview image generator (106) goes through all patients' media and loads only the volumes, raster images
+        /// The preview image generator (PreviewImageGenerator) goes through all patients' media and loads only the volumes, raster images
         /// and surfaces that have no preview and are not outsourced.
         /// </summary>
         [Fact]

@@ -419,7 +419,7 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// A network device registers over V5's device registration route of the server program and is in the list that
-        /// the route gives the client's network device manager (019; not loaded here: it holds a WPF field). The take
+        /// the route gives the client's network device manager (Evvovik.Api.AppServices.V5.Internal.ClientModule; not loaded here: it holds a WPF field). The take
         /// types that the device accepts arrive as its model's supported media: the descriptor of the logical name that
         /// each take type maps to (DDMediaTypeConverter, "XI" to "XRay2D.Intraoral"), over the client's proxy of the
         /// hosted descriptor data service.
@@ -458,7 +458,7 @@ namespace Fenterix.Tests
 
         /// <summary>
         /// A network device registered through the client's V3 service facade for intraoral takes is listed by it with the
-        /// intraoral code, and the client's V3 network device model (114) updated with that listing, as its manager does,
+        /// intraoral code, and the client's V3 network device model (Evvovik.Api.AppServices.V3.Internal.ClientModule) updated with that listing, as its manager does,
         /// offers the device for an order of the intraoral descriptor.
         /// </summary>
         [Fact]
@@ -529,7 +529,7 @@ namespace Fenterix.Tests
         /// The records that the client's proxies of the hosted legacy patient and order data services carry arrive whole
         /// (PatientDto and OrderDto are data contracts, sent as the operations' parameters): a patient saved over the legacy
         /// patient data service is found by its guid, as the client's media summaries look it up, and the order that the
-        /// client's order manager (016) creates for it and saves over the order data service is read back with its patient.
+        /// client's order manager (VelnoLin.Business.OrderManagement) creates for it and saves over the order data service is read back with its patient.
         /// </summary>
         [Fact]
         public void APatientAndItsOrderAreSavedAndReadOverTheClientsProxiesOfTheHostedDataServices()
