@@ -141,7 +141,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             )).SetRole<ILegacyNotificationManager>().Singleton());
 
             // The raw data eraser service in-process, with the facades of its plug-ins' context, as the server's eraser
-            // module (171) registers them.
+            // module (Evvovik.RawDataEraser.ServiceImplementation) registers them.
             container.Fluent(c => c.Register(() => new Evvovik.RawDataEraser.ServiceImplementation.Internal.V2.LoggerFacade(
                 container.Resolve<ILoggerService>().GetLogger("RawDataEraserContext"))).SetRole<Evvovik.Api.RawDataEraser.V2.ILoggerFacade>());
             container.Register<Evvovik.Api.RawDataEraser.V2.IPatientManagerFacade, Evvovik.RawDataEraser.ServiceImplementation.Internal.V2.PatientManagerFacade>();
