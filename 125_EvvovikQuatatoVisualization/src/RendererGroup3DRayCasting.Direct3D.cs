@@ -2,7 +2,7 @@ using Evvovik.Quatato.Visualization.DX;
 
 namespace Evvovik.Quatato.Visualization
 {
-    // The Direct3D half of RendererGroup3DRayCasting. Direct3D is not part of this build (see 122's
+    // The Direct3D half of RendererGroup3DRayCasting. Direct3D is not part of this build (see Evvovik.Quatato.Visualization.DX's
     // D3DConfig.Direct3D.cs): the geometry buffer pass draws nothing, the line effect is the group's depth map
     // effect, which holds no native effect here (a null effect), and the effect is the only unmanaged resource.
 

@@ -2,7 +2,7 @@ using System.Windows;
 
 namespace Evvovik.Quatato.Visualization
 {
-    // The Direct3D half of RendererMesh. Direct3D is not part of this build (see 122's D3DConfig.Direct3D.cs): the
+    // The Direct3D half of RendererMesh. Direct3D is not part of this build (see Evvovik.Quatato.Visualization.DX's D3DConfig.Direct3D.cs): the
     // x-ray hole is a parameter set of the effect's technique; here the renderer keeps where and how large the
     // hole is, and nothing is drawn.
 
