@@ -146,7 +146,7 @@ namespace Evvovik.Sidexis.Client
             }
             else
             {
-                // In-process, the notification managers send to and receive from each other (093's standalone pair).
+                // In-process, the notification managers send to and receive from each other (VelnoLin.Services.NotificationService.Standalone's pair).
                 container.Fluent(c => c.RegisterType<VelnoLin.Services.NotificationService.Standalone.StandaloneNotificationReceiver>()
                     .SetRole<VelnoLin.Services.NotificationService.Standalone.StandaloneNotificationReceiver>().SetRole<VelnoLin.Services.NotificationService.Contracts.INotificationReceiver>().Singleton());
                 container.RegisterSingletonInstance<VelnoLin.Services.NotificationService.Contracts.INotificationSender, VelnoLin.Services.NotificationService.Standalone.StandaloneNotificationSender>();
