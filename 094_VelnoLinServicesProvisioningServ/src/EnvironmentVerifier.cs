@@ -159,16 +159,16 @@ namespace VelnoLin.Services.ProvisioningService.Business
                     return outcome;
                 }
 
-                var request2 = new GetServerProvisioningJobRequest(request.PackageId, request.VersionId);
+                var serverJobsRequest = new GetServerProvisioningJobRequest(request.PackageId, request.VersionId);
 
-                var response2 = ProvisioningAdministrator.GetServerInitialJobs(databaseDescriptor, request2);
+                var serverJobsResponse = ProvisioningAdministrator.GetServerInitialJobs(databaseDescriptor, serverJobsRequest);
 
-                if (!response2.Succeeded || (response2.Result == null))
+                if (!serverJobsResponse.Succeeded || (serverJobsResponse.Result == null))
                 {
                     // Copying the inner response first keeps its errors and messages, then Result
                     // and ErrorDescriptor are overwritten so the outcome always reports failure
                     // with this method's code.
-                    outcome.CopyFrom(response2);
+                    outcome.CopyFrom(serverJobsResponse);
                     outcome.Result = false;
                     outcome.ErrorDescriptor = new ErrorDescriptor(-200, 4);
 
@@ -179,19 +179,19 @@ namespace VelnoLin.Services.ProvisioningService.Business
                 // Exactly one server initial job is required; zero or several entries fail with
                 // the same code 4 as a failed lookup, so the count in the message is the only way
                 // to tell them apart.
-                if (response2.Result.Count != 1)
+                if (serverJobsResponse.Result.Count != 1)
                 {
                     outcome.Result = false;
                     outcome.ErrorDescriptor = new ErrorDescriptor(-200, 4);
 
                     outcome.AppendError(String.Format("Verifying the server provisioning status failed. Found '{0}' server job entries.",
-                                                      response2.Result.Count));
+                                                      serverJobsResponse.Result.Count));
                     return outcome;
                 }
 
                 // Safe only because the count was checked to be exactly one just above; Single
                 // throws otherwise.
-                var serverJob = response2.Result.Single();
+                var serverJob = serverJobsResponse.Result.Single();
 
                 if (serverJob.JobStatus != JobStatus.SuccessfullyDone)
                 {
@@ -202,13 +202,13 @@ namespace VelnoLin.Services.ProvisioningService.Business
                     return outcome;
                 }
 
-                var request3 = new GetClientProvisioningJobRequest(request.PackageId, request.VersionId,
+                var clientJobRequest = new GetClientProvisioningJobRequest(request.PackageId, request.VersionId,
                                                                    request.ClientName);
 
-                var response3 = ProvisioningAdministrator.GetClientInitialJob(databaseDescriptor, request3);
-                if (!response3.Succeeded || (response3.Result == null))
+                var clientJobResponse = ProvisioningAdministrator.GetClientInitialJob(databaseDescriptor, clientJobRequest);
+                if (!clientJobResponse.Succeeded || (clientJobResponse.Result == null))
                 {
-                    outcome.CopyFrom(response3);
+                    outcome.CopyFrom(clientJobResponse);
                     outcome.Result = false;
                     outcome.ErrorDescriptor = new ErrorDescriptor(-200, 6);
 
@@ -218,7 +218,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                     return outcome;
                 }
 
-                var clientJob = response3.Result;
+                var clientJob = clientJobResponse.Result;
 
                 if (clientJob.JobStatus != JobStatus.SuccessfullyDone)
                 {

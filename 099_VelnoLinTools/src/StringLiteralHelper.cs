@@ -20,11 +20,11 @@ namespace VelnoLin.Tools
             foreach (FieldInfo field in fields)
                 if (field.IsLiteral && !field.IsInitOnly && field.FieldType == typeof(string))
                 {
-                    var val = (string) field.GetValue(null);
+                    var value = (string) field.GetValue(null);
                     // Each distinct value appears once.
-                    if (!output.Contains(val))
+                    if (!output.Contains(value))
                         if (filter == null || filter(field))
-                            output.Add(val);
+                            output.Add(value);
                 }
 
             return output.ToArray();

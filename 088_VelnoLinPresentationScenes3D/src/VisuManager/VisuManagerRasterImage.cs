@@ -73,7 +73,7 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
 			if (image != null)
 			{
 				var internalFormat = FindSuitableFormat(((RasterImageHeader) image.Header).Format);
-				var obj = new SceneModelBmp(new SceneModelConfig<Scene2D>(_scene),
+				var bitmapModel = new SceneModelBmp(new SceneModelConfig<Scene2D>(_scene),
 					new Evvovik.Quatato.Utilities.RasterImageHeader(image.Header.PixelWidth, image.Header.PixelHeight, internalFormat,
 						((RasterImageHeader) image.Header).PhysicalPixelSizeX, ((RasterImageHeader) image.Header).PhysicalPixelSizeY),
 					delegate(TextureHandle texHandle)
@@ -86,17 +86,17 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
 				// The display values are derived from the same settings used in OnBCGIPChanged, so
 				// a new image matches the current adjustments.
 				var exec = new BCGIExecutor(Brightness, Contrast, Gamma, ApplyInversion);
-				obj.BrightnessShift = exec.VisOffset;
-					obj.ContrastFactor = exec.VisGradient;
-					obj.Gamma = exec.VisGammaExponent;
-					obj.ApplyInversion = exec.ApplyInversion;
-				obj.ApplyPseudoColors = ApplyPseudoColors;
-				obj.LUT = LUT;
-				obj.FilterFunction = FilterFunction;
-				obj.MagFilter = TextureFilterType.Point;
-				obj.MinFilter = TextureFilterType.Linear;
-				obj.MipFilter = TextureFilterType.None;
-				obj.Activate();
+				bitmapModel.BrightnessShift = exec.VisOffset;
+					bitmapModel.ContrastFactor = exec.VisGradient;
+					bitmapModel.Gamma = exec.VisGammaExponent;
+					bitmapModel.ApplyInversion = exec.ApplyInversion;
+				bitmapModel.ApplyPseudoColors = ApplyPseudoColors;
+				bitmapModel.LUT = LUT;
+				bitmapModel.FilterFunction = FilterFunction;
+				bitmapModel.MagFilter = TextureFilterType.Point;
+				bitmapModel.MinFilter = TextureFilterType.Linear;
+				bitmapModel.MipFilter = TextureFilterType.None;
+				bitmapModel.Activate();
 			}
 			_scene.RenderScene();
 		}
@@ -172,16 +172,16 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
 					PixelFormat pixelFormat = ((RasterImageHeader) ((IFenterixRasterImage) srcImage).Header).Format;
 					// Bytes per pixel, rounded up to whole bytes. Gray16 gives (16+7)/8 = 2 and
 					// Bgr24 gives 3.
-					int num = (pixelFormat.BitsPerPixel + 7) / 8;
-					int num2 = srcRect.Width * num;
-					int num3 = srcRect.X * num;
+					int bytesPerPixel = (pixelFormat.BitsPerPixel + 7) / 8;
+					int rowByteCount = srcRect.Width * bytesPerPixel;
+					int rowStartOffset = srcRect.X * bytesPerPixel;
 					// Row by row, because source and destination strides may differ, or the
 					// rectangle may be only a tile of the image.
 					for (int i = 0; i < srcRect.Height; i++)
 					{
 						Marshal.Copy(((IFenterixRasterImage) srcImage).PixelData,
-							num3 + (srcRect.Y + i) * srcBufferStride,
-							IntPtr.Add(dstBuffer, i * dstBufferStride), num2);
+							rowStartOffset + (srcRect.Y + i) * srcBufferStride,
+							IntPtr.Add(dstBuffer, i * dstBufferStride), rowByteCount);
 					}
 				}
 			}
@@ -225,9 +225,9 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
 		private readonly SceneModelPanInteractor _sceneModelPanInteractor;
 		private readonly IFilterProgressManager _filterProgressManager;
 
-		private void FilterFunction(QuatatoFilterData obj)
+		private void FilterFunction(QuatatoFilterData filterData)
 		{
-			ApplyFilter(obj);
+			ApplyFilter(filterData);
 			// Progress is reported only after ApplyFilter has returned.
 			_filterProgressManager.OnFilterApplied();
 		}

@@ -241,15 +241,15 @@ namespace VelnoLin.Shell.Docking
         /// <summary>
         /// Enables the control unless the command parameter is the lock flag set to true.
         /// </summary>
-        /// <param name="obj"></param>
-        private void OnLockToolbar(object obj)
+        /// <param name="commandParameter"></param>
+        private void OnLockToolbar(object commandParameter)
         {
             // Anything that is not a bool counts as false, which leaves the control enabled.
             var parameterbool = false;
 
-            if (obj is bool)
+            if (commandParameter is bool)
             {
-                parameterbool = (bool)obj;
+                parameterbool = (bool)commandParameter;
             }
 
             var newValue = !parameterbool;
@@ -887,9 +887,9 @@ namespace VelnoLin.Shell.Docking
             HandleSizeChanged(this, args);
         }
 
-        private void HandleWindowClose(object obj)
+        private void HandleWindowClose(object commandParameter)
         {
-            var model = obj as IDockModel;
+            var model = commandParameter as IDockModel;
             if (model == null) return;
             // Models without a floating window are ignored. The model is removed from the
             // dictionary before the window closes, so HasCurrentItem is computed without it.
@@ -1050,10 +1050,10 @@ namespace VelnoLin.Shell.Docking
             {
                 // Another item may still be docked, so it is redisplayed in the docked slot before
                 // this item opens as an auto-hide overlay without animation.
-                IDockModel model1 = Items.FirstOrDefault(x => x.IsDocked);
-                if (model1 != null)
+                IDockModel dockedModel = Items.FirstOrDefault(x => x.IsDocked);
+                if (dockedModel != null)
                 {
-                    ShowDockedView(model1);
+                    ShowDockedView(dockedModel);
                 }
                 ShowAutoHiddenView(item, false);
             }

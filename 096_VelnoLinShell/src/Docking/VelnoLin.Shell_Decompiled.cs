@@ -96,10 +96,10 @@ public class FloatingWindow : Window
 	public override void OnApplyTemplate()
 	{
 		base.OnApplyTemplate();
-		double? val = TryFindResource("UIControls_ScrollBarHeightAndWidth") as double?;
-		if (val.HasValue)
+		double? scrollBarSize = TryFindResource("UIControls_ScrollBarHeightAndWidth") as double?;
+		if (scrollBarSize.HasValue)
 		{
-			ScrollBarWidth = val.Value;
+			ScrollBarWidth = scrollBarSize.Value;
 		}
 		ButtonBase closeButton = GetTemplateChild("PART_CloseButton") as ButtonBase;
 		CloseButton = closeButton ?? new Button();
@@ -270,17 +270,17 @@ public class FloatingWindow : Window
 			ResizeMode = ResizeMode.CanResizeWithGrip;
 		}
 		this.Opacity = 1.0;
-		DockModel val = DataContext as DockModel;
-		if (!_canDock || val == null)
+		DockModel dockModel = DataContext as DockModel;
+		if (!_canDock || dockModel == null)
 		{
 			return;
 		}
 		// Dropping on a dock host marks the view Docked, then closes through the command so the
 		// host can take it back.
-		val.View.CurrentState = DockAbleViewState.Docked;
-		if (CloseCommand != null && CloseCommand.CanExecute(val))
+		dockModel.View.CurrentState = DockAbleViewState.Docked;
+		if (CloseCommand != null && CloseCommand.CanExecute(dockModel))
 		{
-			CloseCommand.Execute(val);
+			CloseCommand.Execute(dockModel);
 		}
 	}
 
@@ -295,13 +295,12 @@ public class FloatingWindow : Window
 		// last value. OnLocationChanged shows it as 0.5 opacity.
 		_canDock = View is IDockAbleViewCharacteristics && this.DockHost.CanDockWindow(DataContext as DockModel);
 		args.Handled = true;
-		Point val = PointToScreen(args.GetPosition(this));
+		Point screenPoint = PointToScreen(args.GetPosition(this));
 		// Moves by the screen delta since the last event, then stores the new point so the deltas
 		// do not add up twice.
-		Left = Left + val.X - _dragPoint.X;
-		double num = Top + val.Y - _dragPoint.Y;
-		Top = WindowTools.CoerceWindowTop(this, num);
-		_dragPoint = val;
+		Left = Left + screenPoint.X - _dragPoint.X;
+		Top = WindowTools.CoerceWindowTop(this, Top + screenPoint.Y - _dragPoint.Y);
+		_dragPoint = screenPoint;
 	}
 
 	protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo)
@@ -353,14 +352,14 @@ public class FloatingWindow : Window
 		{
 			return;
 		}
-		DockModel val = DataContext as DockModel;
+		DockModel dockModel = DataContext as DockModel;
 		_initialized = true;
 		WindowTools.MoveWindowIntoView(this);
 		View.FloatingWindowLeft = Left;
 		View.FloatingWindowTop = Top;
-		if (val != null)
+		if (dockModel != null)
 		{
-			val.RefreshState();
+			dockModel.RefreshState();
 		}
 	}
 

@@ -48,15 +48,15 @@ public class AsyncDelayedSingularExecutor : IDisposable
     {
         get
         {
-            var temp = _actionGuid;
+            var actionGuid = _actionGuid;
 
-            if (temp is null)
+            if (actionGuid is null)
                 return false;
 
             // Guid.Empty marks a job that is scheduled but still in its delay. A running job
             // carries a fresh non-empty Guid, so IsExecuting is true in both phases and IsWaiting
             // only in the first.
-            if (temp is Guid gu && gu == Guid.Empty)
+            if (actionGuid is Guid gu && gu == Guid.Empty)
                 return true;
 
             return false;

@@ -91,11 +91,11 @@ namespace VelnoLin.Tools.TypeMapping
 
         public IGenericClassMapBuilder<T> List<TProp, TOld>(System.Linq.Expressions.Expression<Func<T, IEnumerable<TProp>>> propertyExpression, Func<TProp, bool> predicate = null, Action<T, TProp> addAction = null, Action<T> beforeAddAction = null, bool enableGenericAddWhenList = true, string versionedName = null, Func<TOld, TProp> elementValueConverter = null)
         {
-            var list = propertyExpression.GetPropertyInfo();
+            var propertyInfo = propertyExpression.GetPropertyInfo();
 
             // Every optional delegate stays null when it is not supplied, so a null entry means
             // the default behaviour applies.
-            _listProperties.Add(new PropertyListMapping(list, typeof(TProp), typeof(TOld), versionedName, enableGenericAddWhenList, predicate == null ? null : 
+            _listProperties.Add(new PropertyListMapping(propertyInfo, typeof(TProp), typeof(TOld), versionedName, enableGenericAddWhenList, predicate == null ? null : 
                     (object instance) => predicate((TProp) instance),
                 beforeAddAction == null ? null :
                     (object instance) => beforeAddAction((T) instance),

@@ -98,8 +98,8 @@ namespace VelnoLin.Tools.TypeMapping
 
             foreach (var (getter, setter) in internalMaps)
             {
-                var setMethod2 = setter.GetPropertySetter();
-                if (setMethod2 == null)
+                var setMethod = setter.GetPropertySetter();
+                if (setMethod == null)
                     throw new FenterixInvalidOperationException("No setter was specified for property: " + setter);
                 object propertyValueFrom = getter.GetValue(from, null);
                 // Converts a nested value only when a map exists between the two property types;
@@ -109,11 +109,11 @@ namespace VelnoLin.Tools.TypeMapping
                 {
                     // A null nested value skips Map and is assigned as null.
                     object propertyValueTo = Map(propertyValueFrom, getter.PropertyType, setter.PropertyType, null);
-                    setMethod2.Invoke(to, new[] { propertyValueTo });
+                    setMethod.Invoke(to, new[] { propertyValueTo });
                 }
                 else
                 {
-                    setMethod2.Invoke(to, new[] { propertyValueFrom });
+                    setMethod.Invoke(to, new[] { propertyValueFrom });
                 }
             }
 

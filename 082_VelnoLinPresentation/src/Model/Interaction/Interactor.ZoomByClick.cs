@@ -91,8 +91,8 @@ namespace VelnoLin.Presentation.Model.Interaction
         /// <summary>
         /// Zoom out to initial value and panning.
         /// </summary>
-        /// <param name="obj"></param>
-        private void ZoomOutToBase(MouseEvent obj)
+        /// <param name="mouseEvent"></param>
+        private void ZoomOutToBase(MouseEvent mouseEvent)
         {
             // Assigned directly rather than undoing the steps, so the pointer-dependent panning
             // from the zoom-ins cancels out exactly.

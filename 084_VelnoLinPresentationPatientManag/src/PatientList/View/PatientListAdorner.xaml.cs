@@ -391,14 +391,14 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.View
 				sliderData = new PatientSliderData[0];
 			}
 			double sum = sliderData.Sum((PatientSliderData entry) => entry.GroupCount);
-			double num = 0.0;
+			double cumulativeCount = 0.0;
 			_sliderData.Clear();
 			foreach (PatientSliderData patientSliderData in sliderData)
 			{
-				double num3 = (double)patientSliderData.GroupCount + num;
-				double item = num3 / sum;
-				num = num3;
-				_sliderData.Add((patientSliderData.GroupKey, item));
+				double groupEndCount = (double)patientSliderData.GroupCount + cumulativeCount;
+				double endFraction = groupEndCount / sum;
+				cumulativeCount = groupEndCount;
+				_sliderData.Add((patientSliderData.GroupKey, endFraction));
 			}
 		}
 

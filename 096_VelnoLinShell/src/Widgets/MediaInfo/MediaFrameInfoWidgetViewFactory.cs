@@ -72,12 +72,12 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
         {
             try
             {
-                IWidgetView temp = null;
+                IWidgetView view = null;
                 // The view and view model are built on the UI thread because a WPF control must be
                 // created on the thread that will own it.
                 _dispatcherContext.Invoke(() =>
                 {
-                    temp = new MediaFrameInfoWidgetView
+                    view = new MediaFrameInfoWidgetView
                     {
                         ViewModel = new MediaFrameInfoWidgetViewModel(_dispatcherContext,
                                                                       _notifyPropertyChangedTalkThroughListenerFactory.Create(),
@@ -95,13 +95,13 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
                 });
                 // Guards against the dispatcher call returning without having run the delegate,
                 // which would leave no view.
-                if (temp == null)
+                if (view == null)
                 {
                     // Thrown inside the try so it is wrapped like any other creation failure
                     // below.
                     throw new InvalidOperationException();
                 }
-                return temp;
+                return view;
             }
             catch (Exception e)
             {

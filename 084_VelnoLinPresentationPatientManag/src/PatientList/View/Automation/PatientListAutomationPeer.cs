@@ -90,43 +90,43 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.View.Automation
                 switch (patientListCommandDto.Command)
                 {
                     case PatientListCommandId.SelectPatientByIndex:
-                        var p1 = this.GetParameter<SelectPatientByIndexCommandParameterDto>(ref value);
-                        ((PatientList) _owner).SelectPatientAsync(p1.Index, p1.ScrollToSelection, default(CancellationToken)).Wait();
+                        var byIndex = this.GetParameter<SelectPatientByIndexCommandParameterDto>(ref value);
+                        ((PatientList) _owner).SelectPatientAsync(byIndex.Index, byIndex.ScrollToSelection, default(CancellationToken)).Wait();
                         return;
 
                     case PatientListCommandId.SelectPatientByGuid:
-                        var p2 = this.GetParameter<SelectPatientByGuidCommandParameterDto>(ref value);
+                        var byGuid = this.GetParameter<SelectPatientByGuidCommandParameterDto>(ref value);
 
-                        var patient2 = ((PatientList) _owner).ViewModel.DataProvider.GetItemByGuidAsync(p2.Guid, default(CancellationToken)).Result;
+                        var patientByGuid = ((PatientList) _owner).ViewModel.DataProvider.GetItemByGuidAsync(byGuid.Guid, default(CancellationToken)).Result;
 
-                        if (patient2 == null)
+                        if (patientByGuid == null)
                             return;
 
                         // A patient that exists but is hidden by the current search text or
                         // dentist filter is not selected, and the command returns without any
                         // error.
-                        if (!((PatientList) _owner).ViewModel.DataProvider.IsPartOfView(patient2))
+                        if (!((PatientList) _owner).ViewModel.DataProvider.IsPartOfView(patientByGuid))
                             return;
 
-                        ((PatientList) _owner).SelectPatientAsync(patient2, false, p2.ScrollToSelection, default(CancellationToken)).Wait();
+                        ((PatientList) _owner).SelectPatientAsync(patientByGuid, false, byGuid.ScrollToSelection, default(CancellationToken)).Wait();
                         return;
 
                     case PatientListCommandId.SelectPatientByData:
-                        var p3 = this.GetParameter<SelectPatientByDataCommandParameterDto>(ref value);
+                        var byData = this.GetParameter<SelectPatientByDataCommandParameterDto>(ref value);
 
                         var query       = new AndQueryList();
 
-                        AddQueryParameter("Guid", p3.Patient.Guid, ref query);
-                        AddQueryParameter("FirstName", p3.Patient.FirstName, ref query);
-                        AddQueryParameter("LastName", p3.Patient.LastName, ref query);
-                        AddQueryParameter("CardId", p3.Patient.CardId, ref query);
-                        AddQueryParameter("BirthDate", p3.Patient.BirthDate, ref query);
-                        AddQueryParameter("LatestMediaDate", p3.Patient.LatestMediaDate, ref query);
-                        AddQueryParameter("IsDeleted", p3.Patient.IsDeleted, ref query);
-                        AddQueryParameter("IsCardIdExternal", p3.Patient.IsCardIdExternal, ref query);
+                        AddQueryParameter("Guid", byData.Patient.Guid, ref query);
+                        AddQueryParameter("FirstName", byData.Patient.FirstName, ref query);
+                        AddQueryParameter("LastName", byData.Patient.LastName, ref query);
+                        AddQueryParameter("CardId", byData.Patient.CardId, ref query);
+                        AddQueryParameter("BirthDate", byData.Patient.BirthDate, ref query);
+                        AddQueryParameter("LatestMediaDate", byData.Patient.LatestMediaDate, ref query);
+                        AddQueryParameter("IsDeleted", byData.Patient.IsDeleted, ref query);
+                        AddQueryParameter("IsCardIdExternal", byData.Patient.IsCardIdExternal, ref query);
                         // A dentist that matches no doctor gives a null Id, which adds no
                         // condition, so the search then ignores the dentist.
-                        AddQueryParameter("AttendingDoctorId", GetAttendingDoctorId(p3.Patient.Dentist, ref value), ref query);
+                        AddQueryParameter("AttendingDoctorId", GetAttendingDoctorId(byData.Patient.Dentist, ref value), ref query);
 
                         // The query is limited to one result and only the first match is used, so
                         // when several patients match the given fields the choice depends on the
@@ -139,28 +139,28 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.View.Automation
                         // The found item is loaded again by its Guid so that selection works on
                         // the same kind of object as the select-by-Guid command, and it is checked
                         // against the current view before it is selected.
-                        var patient3 = ((PatientList) _owner).ViewModel.DataProvider.GetItemByGuidAsync(foundPatient.Guid, default(CancellationToken)).Result;
+                        var patientByData = ((PatientList) _owner).ViewModel.DataProvider.GetItemByGuidAsync(foundPatient.Guid, default(CancellationToken)).Result;
 
-                        if (patient3 == null)
+                        if (patientByData == null)
                             return;
 
-                        if (!((PatientList) _owner).ViewModel.DataProvider.IsPartOfView(patient3))
+                        if (!((PatientList) _owner).ViewModel.DataProvider.IsPartOfView(patientByData))
                             return;
 
-                        ((PatientList) _owner).SelectPatientAsync(patient3, false, p3.ScrollToSelection, default(CancellationToken)).Wait();
+                        ((PatientList) _owner).SelectPatientAsync(patientByData, false, byData.ScrollToSelection, default(CancellationToken)).Wait();
                         return;
 
                     case PatientListCommandId.SetSort:
-                        var p4 = this.GetParameter<SetSortCommandParameterDto>(ref value);
-                        ((PatientList) _owner).ViewModel.SortColumn = p4.Column;
-                        ((PatientList) _owner).ViewModel.SortDirection = p4.Direction;
+                        var sort = this.GetParameter<SetSortCommandParameterDto>(ref value);
+                        ((PatientList) _owner).ViewModel.SortColumn = sort.Column;
+                        ((PatientList) _owner).ViewModel.SortDirection = sort.Direction;
                         return;
 
                     case PatientListCommandId.SetConstraint:
-                        var p5 = this.GetParameter<SetConstraintCommandParameterDto>(ref value);
+                        var constraint = this.GetParameter<SetConstraintCommandParameterDto>(ref value);
 
-                        ((PatientList) _owner).ViewModel.SearchText = p5.Text;
-                        ((PatientList) _owner).ViewModel.AttendingDoctor = GetAttendingDoctorGuid(p5.Dentist, ref value);
+                        ((PatientList) _owner).ViewModel.SearchText = constraint.Text;
+                        ((PatientList) _owner).ViewModel.AttendingDoctor = GetAttendingDoctorGuid(constraint.Dentist, ref value);
 
                         return;
 
