@@ -355,8 +355,7 @@ namespace VelnoLin.Presentation.PatientManagement
       foreach (var coverflowItem in _coverflowItemsToUse)
       {
         double scale = System.Math.Abs(coverflowItem.RelativeSize);
-        double scale1 = scale;
-        coverflowItem.RenderTransform = new ScaleTransform(scale, scale1);
+        coverflowItem.RenderTransform = new ScaleTransform(scale, scale);
       }
     }
 
