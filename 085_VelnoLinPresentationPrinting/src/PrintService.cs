@@ -78,7 +78,7 @@ namespace VelnoLin.Presentation.Printing
 
           // Matching is by name against the freshly loaded list, so only a known queue becomes
           // current; an unknown or null value falls back to the default printer.
-          _currentPrinter = _availablePrinters.FirstOrDefault((Func<Printer, bool>) (printer => (string) printer.Name == (string) value?.Name)) ?? _defaultPrinter;
+          _currentPrinter = _availablePrinters.FirstOrDefault((Func<Printer, bool>) (printer => printer.Name == value?.Name)) ?? _defaultPrinter;
         }
       }
     }
@@ -153,7 +153,7 @@ namespace VelnoLin.Presentation.Printing
         printer.PageOrientation = printerConfiguration.PageOrientation;
         // The stored paper size is applied only if this printer still supports a size with that
         // name; otherwise the printer keeps its own page size.
-        printer.PageSize = printer.SupportedPaperSizes.FirstOrDefault((Func<PaperSize, bool>) (i => (string) i.Name == printerConfiguration.PaperSizeName)) ?? printer.PageSize;
+        printer.PageSize = printer.SupportedPaperSizes.FirstOrDefault((Func<PaperSize, bool>) (i => i.Name == printerConfiguration.PaperSizeName)) ?? printer.PageSize;
       }
       else
         printer = (Printer) defaultPrinter;
@@ -171,14 +171,14 @@ namespace VelnoLin.Presentation.Printing
       Assertion.NotNull((object) xpsDocument, () => (object) xpsDocument);
       Assertion.NotNull((object) printer, () => (object) printer);
 
-      var documentSequence = (FixedDocumentSequence) xpsDocument.GetFixedDocumentSequence();
-      var writer = PrintQueue.CreateXpsDocumentWriter((PrintQueue) printer.PrintQueue);
+      var documentSequence = xpsDocument.GetFixedDocumentSequence();
+      var writer = PrintQueue.CreateXpsDocumentWriter(printer.PrintQueue);
       // The writer is created before this check, so an empty sequence returns without writing
       // anything.
       if (documentSequence == null)
         return;
 
-      var printTicket = (PrintTicket) printer.FinalPrintTicket;
+      var printTicket = printer.FinalPrintTicket;
       // The same ticket goes on the sequence and into Write, so the job's settings match the
       // chosen orientation and paper size.
       documentSequence.PrintTicket = printTicket;

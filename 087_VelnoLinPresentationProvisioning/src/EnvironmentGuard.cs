@@ -160,7 +160,7 @@ namespace VelnoLin.Presentation.Provisioning
                 var targetVersionSettingsProvider = new TargetVersionSettingsProvider();
                 _logger.Info(targetVersionSettingsProvider.ToLogMessage());
 
-                return (TargetVersionSettings)targetVersionSettingsProvider.GetSettings();
+                return targetVersionSettingsProvider.GetSettings();
             }
             catch (Exception ex)
             {

@@ -235,17 +235,17 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 
         private void OnTextChanged(object sender, (string oldText, string newText) args)
         {
-            ((IFreeTextAnnotationModel)Annotation).Text = args.newText;
+            Annotation.Text = args.newText;
         }
 
         private void OnTextSizeChanged(object sender, (double oldTextSize, double newTextSize) args)
         {
-            ((IFreeTextAnnotationModel)Annotation).TextSize = args.newTextSize;
+            Annotation.TextSize = args.newTextSize;
         }
 
         private void OnTextModeChanged(object sender, (FreeTextMode oldTextMode, FreeTextMode newTextMode) args)
         {
-            ((IFreeTextAnnotationModel)Annotation).TextModeValue = (int)args.newTextMode;
+            Annotation.TextModeValue = (int)args.newTextMode;
         }
 
         #endregion event handler
@@ -265,7 +265,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
                 var p = Context.CenterProjection;
                 var ray = new SimpleRay3D(p, dir);
 
-                ((IMediaFrameModel)Annotation.AnnotatedObject).SetDisplayFocus(ray);
+                Annotation.AnnotatedObject.SetDisplayFocus(ray);
             }
             else
             {
@@ -285,7 +285,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
                     if (!SceneModel.IsModelVisibleOnPlane(slice.P, slice.Normal))
                     {
                         var ray = new SimpleRay3D(p, worldDir);
-                        ((IMediaFrameModel)Annotation.AnnotatedObject).SetDisplayFocus(ray);
+                        Annotation.AnnotatedObject.SetDisplayFocus(ray);
                     }
                 }
             }

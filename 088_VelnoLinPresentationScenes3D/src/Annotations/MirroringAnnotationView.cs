@@ -184,7 +184,7 @@ public class MirroringAnnotationView : Control
         });
         grid.ColumnDefinitions.Add(new ColumnDefinition
         {
-            Width = new GridLength(((IconAnnotationItem)((MirroringAnnotationViewModel)viewModel).VerticalIcon).Icon.PixelWidth * 0.5 * scaling)
+            Width = new GridLength(((MirroringAnnotationViewModel)viewModel).VerticalIcon.Icon.PixelWidth * 0.5 * scaling)
         });
 
         var horizontalIcon = new Viewbox

@@ -85,7 +85,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
             var rectangle = _annotation.Rectangle;
             // Rectangle.U and V are scaled by twice the frame Radius, so with Radius 50 and unit
             // U, V the outline is 100 by 100 around P.
-            var annotationSize = ((IMediaFrameModel)Annotation.AnnotatedObject).Radius;
+            var annotationSize = Annotation.AnnotatedObject.Radius;
             var vectorU = rectangle.U * (annotationSize * 2);
             var vectorV = rectangle.V * (annotationSize * 2);
             var point = rectangle.P;
@@ -115,7 +115,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
             normal = Vector3D.CrossProduct(normal, _annotation.Rectangle.V);
             normal.Normalize();
 
-            var axisLength = ((IMediaFrameModel)Annotation.AnnotatedObject).Radius;
+            var axisLength = Annotation.AnnotatedObject.Radius;
             // The axis runs Radius back and Radius forward along the normal, so it is centred on
             // AxisPosition with length 2 * Radius.
             var start = axistStart - normal * axisLength;

@@ -23,7 +23,7 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
         /// <summary>
         /// The cast throws if the focus point's region is not a RegionOfInterest.
         /// </summary>
-        public override RegionOfInterest RegionOfInterest => (RegionOfInterest)_context.FocusPoint.Roi;
+        public override RegionOfInterest RegionOfInterest => _context.FocusPoint.Roi;
         /// <summary>
         /// The clipping plane counts as active only while the current interaction is a clipping
         /// interaction.

@@ -22,7 +22,7 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
         /// <summary>
         /// The cast throws if the focus point's region is not a RegionOfInterest.
         /// </summary>
-        public override RegionOfInterest RegionOfInterest => (RegionOfInterest)_context.FocusPoint.Roi;
+        public override RegionOfInterest RegionOfInterest => _context.FocusPoint.Roi;
         public override bool IsClippingPlaneActive => _context.Interaction is Clipping3DInteraction;
         public override System.Windows. Media.Media3D.Vector3D Rotation{ get => _context.Rotation; set => _context.Rotation = value; }
         public override Vector Panning

@@ -41,7 +41,7 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
             set => _context.Panning = value;
         }
 
-        public override VelnoLin.Tools.Domain.Core.RegionOfInterest RegionOfInterest => (VelnoLin.Tools.Domain.Core.RegionOfInterest)_context.FocusPoint.Roi;
+        public override VelnoLin.Tools.Domain.Core.RegionOfInterest RegionOfInterest => _context.FocusPoint.Roi;
 
         public override void BoundedPan(Vector delta)
         {

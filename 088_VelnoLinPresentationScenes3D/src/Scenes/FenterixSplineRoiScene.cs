@@ -62,7 +62,7 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
             // clamped.
             if (!RegionOfInterest.IsRoiPointInside(position)) return;
 
-            FocusPoint = (ISplineRoiFocusPoint)FocusPoint.ChangeRoiPosition(position);
+            FocusPoint = FocusPoint.ChangeRoiPosition(position);
         }
     }
 }

@@ -110,7 +110,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 
         public void SetFocusPointInCanvas(Point focusPointInCanvas)
         {
-            var roi = (SplineDefinedRoi) _scene.RegionOfInterest;
+            var roi = _scene.RegionOfInterest;
 
             Point3D focusPointPatient = _scene.CanvasToPatient(focusPointInCanvas);
             // Canvas positions outside the ROI are ignored: X must lie strictly between RoiStart
@@ -141,7 +141,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
             // The ROI surface only needs recomputing when its normal offset changed by more than
             // 0.001; moves along the curve or in depth leave it as is.
             if (!FloatingPointExtensions.AlmostEqual(oldPos.Y, newFocusPoint.RoiPosition.Y, 0.001))
-                ((SplineDefinedRoi) FocusPoint.Roi).Update();
+                FocusPoint.Roi.Update();
 
             // A different ROI means a new image, so the loading state is shown, except in
             // high-performance mode.
@@ -149,8 +149,8 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
                 IsVolumeLoading = true;
 
             //update ROI position and offset
-            _scene.RegionOfInterest = (SplineDefinedRoi) FocusPoint.Roi;
-            ((SplineDefinedRoi) _scene.RegionOfInterest).RoiOffsetNormal = FocusPoint.RoiPosition.Y;
+            _scene.RegionOfInterest = FocusPoint.Roi;
+            _scene.RegionOfInterest.RoiOffsetNormal = FocusPoint.RoiPosition.Y;
             _scene.RenderScene();
         }
 
@@ -228,7 +228,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
             if (_scene == null)
             {
                 _scene = new FenterixSceneSplineRoiProjection(ViewModel.Model as IMediaFrameSplineRoiFocusPoint);
-                _scene.RegionOfInterest = (SplineDefinedRoi)FocusPoint.Roi;
+                _scene.RegionOfInterest = FocusPoint.Roi;
                 _scene.RenderDevice = (IRenderDevice)SceneViewObj;
 
                 _annotationWpfAdapterFactory = new PanoramaWpfAnnotationFactory(_scene, this, new NotifyPropertyChangedListenerFactory());

@@ -121,13 +121,13 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
         {
             // SingleOrDefault yields null when no projection model is in the scene and throws when
             // there are two or more.
-            var modelVol = ((Scene2DSlice)_scene).SceneModels.OfType<SceneModelVolume2DParallelProjection>().SingleOrDefault();
+            var modelVol = _scene.SceneModels.OfType<SceneModelVolume2DParallelProjection>().SingleOrDefault();
             modelVol?.CancelAsynchronousRendering();
         }
 
         protected override void OnFinishedRendering(System.TimeSpan logicalTime)
         {
-            var modelVol = ((Scene2DSlice)_scene).SceneModels.OfType<SceneModelVolume2DParallelProjection>().SingleOrDefault();
+            var modelVol = _scene.SceneModels.OfType<SceneModelVolume2DParallelProjection>().SingleOrDefault();
 
             // Frames finished before the projection image is fully calculated are not passed on to
             // the base class.

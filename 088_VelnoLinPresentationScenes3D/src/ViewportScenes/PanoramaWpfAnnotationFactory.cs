@@ -105,7 +105,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
             // Registration order decides the winner: the first registration that accepts the model
             // builds the element, even when later ones would also accept it. The check above
             // guarantees First finds a match, so it never throws on an empty sequence here.
-            return (UIElement)this._adapterRegistrations.First(annotationWpfRegistration => annotationWpfRegistration.CanCreateAdapterFor(annotationModel)).Create(annotationModel);
+            return this._adapterRegistrations.First(annotationWpfRegistration => annotationWpfRegistration.CanCreateAdapterFor(annotationModel)).Create(annotationModel);
         }
 
         /// <summary>
@@ -132,7 +132,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
 
             // Searches only the offscreen registrations, which are separate from the on-screen
             // ones, so a model can be supported in one mode and not in the other.
-            return (UIElement)this._offscreenAdapterRegistrations
+            return this._offscreenAdapterRegistrations
                 .First(annotationWpfRegistration => annotationWpfRegistration.CanCreateAdapterFor(annotationModel)).CreateForOffscreenRendering(annotationModel, offscreenRenderingData);
         }
 

@@ -27,7 +27,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes
     AnnotationWpfRegistration.Create<IOrientationAnnotationModel>(
      annotationModel => new OrientationAnnotationView { DataContext = new OrientationAnnotationViewModel(annotationModel) }
      ,
-     model => ((IOrientationAnnotationModel)model).DataItems.Count() == 1 && !((IOrientationAnnotationModel)model).IsBurnedIn && !((IMediaFrameModel)model.AnnotatedObject).MediaRoot.ShouldLRMarkerBeRemoved()
+     model => ((IOrientationAnnotationModel)model).DataItems.Count() == 1 && !((IOrientationAnnotationModel)model).IsBurnedIn && !model.AnnotatedObject.MediaRoot.ShouldLRMarkerBeRemoved()
     ),
 
     AnnotationWpfRegistration.Create<IMirroringAnnotationModel>(

@@ -72,10 +72,10 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
 			}
 			if (image != null)
 			{
-				var internalFormat = FindSuitableFormat(((RasterImageHeader) image.Header).Format);
+				var internalFormat = FindSuitableFormat(image.Header.Format);
 				var bitmapModel = new SceneModelBmp(new SceneModelConfig<Scene2D>(_scene),
 					new Evvovik.Quatato.Utilities.RasterImageHeader(image.Header.PixelWidth, image.Header.PixelHeight, internalFormat,
-						((RasterImageHeader) image.Header).PhysicalPixelSizeX, ((RasterImageHeader) image.Header).PhysicalPixelSizeY),
+						image.Header.PhysicalPixelSizeX, image.Header.PhysicalPixelSizeY),
 					delegate(TextureHandle texHandle)
 					{
 						// This runs per texture, with the rectangle and buffer that texture handle
@@ -152,24 +152,24 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
 		private static void FillImage(object srcImage, Int32Rect srcRect, PixelFormat dstFormat, IntPtr dstBuffer,
 			int dstBufferStride)
 		{
-			int srcBufferStride = ((RasterImageHeader) ((IFenterixRasterImage) srcImage).Header).Stride;
+			int srcBufferStride = ((IFenterixRasterImage) srcImage).Header.Stride;
 			// Formats with no branch here leave the destination untouched. FindSuitableFormat only
 			// ever changes the format from Bgr24 to Bgr32.
-			if (((RasterImageHeader) ((IFenterixRasterImage) srcImage).Header).Format == dstFormat)
+			if (((IFenterixRasterImage) srcImage).Header.Format == dstFormat)
 			{
 				if (srcRect.X == 0 && srcRect.Y == 0 &&
-				    srcRect.Width == ((RasterImageHeader) ((IFenterixRasterImage) srcImage).Header).PixelWidth &&
+				    srcRect.Width == ((IFenterixRasterImage) srcImage).Header.PixelWidth &&
 				    srcRect.Height == ((IFenterixRasterImage) srcImage).Header.PixelHeight &&
 				    dstBufferStride == srcBufferStride)
 				{
 					// The whole buffer goes in one copy only when the rectangle covers the image
 					// and both strides match, so the byte count is height times stride. For
 					// example, 512 rows of stride 1024 copy 524288 bytes.
-					Marshal.Copy(((IFenterixRasterImage) srcImage).PixelData, 0, dstBuffer, ((RasterImageHeader) ((IFenterixRasterImage) srcImage).Header).PixelHeight*dstBufferStride);
+					Marshal.Copy(((IFenterixRasterImage) srcImage).PixelData, 0, dstBuffer, ((IFenterixRasterImage) srcImage).Header.PixelHeight*dstBufferStride);
 				}
 				else
 				{
-					PixelFormat pixelFormat = ((RasterImageHeader) ((IFenterixRasterImage) srcImage).Header).Format;
+					PixelFormat pixelFormat = ((IFenterixRasterImage) srcImage).Header.Format;
 					// Bytes per pixel, rounded up to whole bytes. Gray16 gives (16+7)/8 = 2 and
 					// Bgr24 gives 3.
 					int bytesPerPixel = (pixelFormat.BitsPerPixel + 7) / 8;
@@ -185,7 +185,7 @@ namespace VelnoLin.Presentation.Scenes3D.VisuManager
 					}
 				}
 			}
-			else if (((RasterImageHeader) ((IFenterixRasterImage) srcImage).Header).Format == PixelFormats.Bgr24 &&
+			else if (((IFenterixRasterImage) srcImage).Header.Format == PixelFormats.Bgr24 &&
 			         dstFormat == PixelFormats.Bgr32)
 			{
 				Stopwatch stopwatch = new Stopwatch();

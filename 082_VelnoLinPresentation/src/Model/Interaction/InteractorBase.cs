@@ -59,12 +59,12 @@ namespace VelnoLin.Presentation.Model.Interaction
         /// <summary>
         /// Gets the <see cref="InteractionController"/> currently in use.
         /// </summary>
-        protected virtual InteractionController Controller => Parent.Controller as InteractionController;
+        protected virtual InteractionController Controller => Parent.Controller;
 
         /// <summary>
         /// Gets the <see cref="SelectionController"/> implemented in terms of the <see cref="Controller"/>.
         /// </summary>
-        protected virtual SelectionController? SelectionController => Parent.SelectionController as SelectionController;
+        protected virtual SelectionController? SelectionController => Parent.SelectionController;
 
         /// <summary>
         /// Disposes this instance.

@@ -39,7 +39,7 @@ namespace VelnoLin.Presentation.Model.Interaction
     /// The controller is always taken from the parent, so a group whose _parent is null throws here
     /// when it adds an Interactor.
     /// </summary>
-    protected override InteractionController Controller => (InteractionController)_parent.Controller;
+    protected override InteractionController Controller => _parent.Controller;
 
     #endregion // Properties.
 

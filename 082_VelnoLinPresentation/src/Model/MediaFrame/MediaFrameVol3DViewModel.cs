@@ -119,8 +119,8 @@ namespace VelnoLin.Presentation.Model.MediaFrame
             // and all of this is skipped when the model is null.
             InitCadCamMeshesCase();
             InitMeshAdapter();
-            var model = (Model as IMediaFrameVol3DModel);
-            TransferFunction = (ITransferFunctionModel)model.TransferFunction;
+            var model = Model;
+            TransferFunction = model.TransferFunction;
             // Writing the model's own value back into the model keeps the bone value shift
             // unchanged.
             BoneValueShift = Model.BoneValueShift;
@@ -150,7 +150,7 @@ namespace VelnoLin.Presentation.Model.MediaFrame
 
         private void InitCadCamMeshesCase()
         {
-            CadCamMeshesCase = (IMeshesCaseAnnotationModel) Model.CadCamMeshesCase;
+            CadCamMeshesCase = Model.CadCamMeshesCase;
         }
 
         private void InitMeshAdapter()

@@ -522,7 +522,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
 
         private void Initalize()
         {
-            Logger = (ILogger)LoggerService.GetInstance().GetLogger(GetType());
+            Logger = LoggerService.GetInstance().GetLogger(GetType());
             Loaded += PreserveContextMenu; // dirty hack for styles removing the context menu at some point
 
             InitializeRenderEngine();
@@ -1117,7 +1117,7 @@ namespace VelnoLin.Presentation.Scenes3D.ViewportScenes.Base
             // The handler unhooks itself, so the menu is captured once, at the first load, before
             // styles can replace it.
             Loaded -= PreserveContextMenu; // only do it on startup not on every load event
-            _preservedContextMenu = (ContextMenu)ContextMenu;
+            _preservedContextMenu = ContextMenu;
         }
 
         #endregion

@@ -83,7 +83,7 @@ public abstract class MediaFrameViewVolSliceProjection : MediaFrameViewVolProjec
 
         var roiBoundingBox = new Rect();
         var projectedRoiBoundingBox = new Rect();
-        ((Scene) Scene).CalculateProjectedRoiBoundingBox(out roiBoundingBox, out projectedRoiBoundingBox, matrix);
+        Scene.CalculateProjectedRoiBoundingBox(out roiBoundingBox, out projectedRoiBoundingBox, matrix);
 
         // Editing starts only when a widget annotation interaction is active and the click falls
         // inside the projected ROI box; the base handler runs in every case.
@@ -119,7 +119,7 @@ public abstract class MediaFrameViewVolSliceProjection : MediaFrameViewVolProjec
             ((IDataAdapter<IVolumeModel>) newVolumeAdapter).Data.Id)
             return;
 
-        ((VisuManagerVolumeProjection) VisuManagerVolumeProjection).SetVolume(volumeScan);
+        VisuManagerVolumeProjection.SetVolume(volumeScan);
 
         // Runs after SetVolume so the initial LUT applies to the newly set scan.
         SetInitialLut();
