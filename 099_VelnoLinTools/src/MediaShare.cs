@@ -17,7 +17,7 @@ namespace VelnoLin.Tools
         {
             // Falls back to the configured path when no local path is resolved; made full, as a relative one names a folder
             // in the current one.
-            UncPath = Path.GetFullPath((string)LocalPathInfoProvider.TryGetLocalPath(section.UncPath) ?? section.UncPath);
+            UncPath = Path.GetFullPath(LocalPathInfoProvider.TryGetLocalPath(section.UncPath) ?? section.UncPath);
         }
 
         public string UncPath { get; private set; }

@@ -11,7 +11,7 @@ namespace VelnoLin.Tools
         internal SecureMediaShare(RepositoryRootSection section)
         {
             // Falls back to the configured path when no local path is resolved.
-            UncPath = (string)LocalPathInfoProvider.TryGetLocalPath(section.SecUncPath) ?? section.SecUncPath;
+            UncPath = LocalPathInfoProvider.TryGetLocalPath(section.SecUncPath) ?? section.SecUncPath;
         }
 
         public string UncPath { get; private set; }

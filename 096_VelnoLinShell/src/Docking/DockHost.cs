@@ -518,7 +518,7 @@ namespace VelnoLin.Shell.Docking
                 DataContext = item,
                 ShowInTaskbar = false,
                 Content = item.View,
-                Title = (string) item.View.ViewTitle,
+                Title = item.View.ViewTitle,
                 Owner = Window.GetWindow(this),
                 HeaderTemplate = DockItemHeaderTemplate,
                 WindowStartupLocation = WindowStartupLocation.Manual

@@ -47,7 +47,7 @@ namespace VelnoLin.Shell.Docking
       ButtonBase buttonBase = this.GetTemplateChild("PART_PinButton") as ButtonBase;
       // Falls back to a detached Button when the template has no pin part, so PinButton is never
       // null and the pin check in OnClicked can never match.
-      this.PinButton = (ButtonBase) (buttonBase ?? ((ButtonBase) new Button()));
+      this.PinButton = buttonBase ?? ((ButtonBase) new Button());
       ((Control) this).MouseDoubleClick -= new MouseButtonEventHandler(this.HandleMouseDoubleClick);
       ((FrameworkElement) this).Unloaded -= new RoutedEventHandler(this.HandleUnloaded);
       ((Control) this).MouseDoubleClick += new MouseButtonEventHandler(this.HandleMouseDoubleClick);
@@ -134,7 +134,7 @@ namespace VelnoLin.Shell.Docking
       IDockModel content = ((ContentControl) this).Content as IDockModel;
       if (content == null || this.DockHost == null)
         return;
-      IDockAbleViewCharacteristics viewCharacteristics = content.View as IDockAbleViewCharacteristics;
+      IDockAbleViewCharacteristics viewCharacteristics = content.View;
       if (viewCharacteristics != null)
       {
         // Floating views ignore double clicks.
@@ -192,7 +192,7 @@ namespace VelnoLin.Shell.Docking
       IDockModel content = ((ContentControl) this).Content as IDockModel;
       if (content == null || this.DockHost == null)
         return;
-      IDockAbleViewCharacteristics view = content.View as IDockAbleViewCharacteristics;
+      IDockAbleViewCharacteristics view = content.View;
       if (view != null && view.CurrentState == DockAbleViewState.AutoHidden)
       {
         view.CurrentState = DockAbleViewState.Docked;

@@ -166,7 +166,7 @@ namespace VelnoLin.Shell.Help
             // get helpfile from passed item
             // ReSharper disable once PossibleNullReferenceException
             string helpFile = ((HelpItem)helpItem).HelpFile.Invoke();
-            string onlineHelpUrl = (string)((HelpItem)helpItem).OnlineHelpUrl;
+            string onlineHelpUrl = ((HelpItem)helpItem).OnlineHelpUrl;
 
             // Waits for the shared-help settings to load. Without this wait,
             // _locallySharedHelpFileConfiguration can still be null on first use and the next line

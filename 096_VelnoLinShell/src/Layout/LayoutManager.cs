@@ -255,7 +255,7 @@ namespace VelnoLin.Shell.Layout
                 {
                     // Unlike RegisterView, a missing region is not checked here, so a null region
                     // reaches ActivateView and fails there with a NullReferenceException.
-                    IRegion region = (IRegion)_regionMappingManager.GetRegion(layoutableView.Category);
+                    IRegion region = _regionMappingManager.GetRegion(layoutableView.Category);
                     this.ActivateView(region, layoutableView);
                     return;
                 }
@@ -298,7 +298,7 @@ namespace VelnoLin.Shell.Layout
                     throw new FenterixElementNotFoundException(string.Format(VelnoLin.Tools.Properties.ExceptionResources.ViewWithIdNotFound, layoutableView.Id));
                 }
 
-                IRegion region = (IRegion)_regionMappingManager.GetRegion(registeredView.Category);
+                IRegion region = _regionMappingManager.GetRegion(registeredView.Category);
 
                 // OnUnregistered always receives true here, so unregistering a single view always
                 // asks it to save its configuration.
@@ -359,7 +359,7 @@ namespace VelnoLin.Shell.Layout
                         throw new FenterixElementNotFoundException(string.Format(VelnoLin.Tools.Properties.ExceptionResources.ViewWithIdNotFound, layoutableView.Id));
                     }
 
-                    IRegion region = (IRegion)_regionMappingManager.GetRegion(registeredView.Category);
+                    IRegion region = _regionMappingManager.GetRegion(registeredView.Category);
                     // A registered view that is no longer in its region is silently ignored,
                     // without activation or the show event.
                     if (!region.Views.Contains(registeredView.View))

@@ -25,7 +25,7 @@ namespace VelnoLin.Tools.Configuration
             // and caches that entry under this type name so later lookups hit directly.
             if (!_moduleConfigurations.TryGetValue(module.GetType().FullName, out var fenterixConfigValue))
             {
-                foreach (var configValue in _moduleConfigurations.Values.Where(o => ((string) o.ConfigDllPath).Equals(module.GetType().Assembly.Location)))
+                foreach (var configValue in _moduleConfigurations.Values.Where(o => o.ConfigDllPath.Equals(module.GetType().Assembly.Location)))
                 {
                     fenterixConfigValue = configValue;
                     _moduleConfigurations.Add(module.GetType().FullName, configValue);

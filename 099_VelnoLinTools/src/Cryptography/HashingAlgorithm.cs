@@ -47,7 +47,7 @@ namespace VelnoLin.Tools.Cryptography
             using (Stream inputStream = new BufferedStream(File.OpenRead(fullFilePath), 4 * 1024 * 1024))
             {
                 // Disposing the buffered stream also closes the file handle.
-                string hashValue = (string)ComputeHash(inputStream, hashAlgorithm);
+                string hashValue = ComputeHash(inputStream, hashAlgorithm);
 
                 return hashValue;
             }
@@ -71,7 +71,7 @@ namespace VelnoLin.Tools.Cryptography
             string hashValue;
             using (MemoryStream inputStream = new MemoryStream(arrInputBytes))
             {
-                hashValue = (string)ComputeHash(inputStream, hashAlgorithm);
+                hashValue = ComputeHash(inputStream, hashAlgorithm);
             }
 
             return hashValue;
@@ -95,7 +95,7 @@ namespace VelnoLin.Tools.Cryptography
             // the bytes 41 00, not the ASCII byte alone. Results differ from hashes of UTF-8 text.
             using (MemoryStream inputStream = new MemoryStream(Encoding.Unicode.GetBytes(inputText)))
             {
-                hashValue = (string)ComputeHash(inputStream, hashAlgorithm);
+                hashValue = ComputeHash(inputStream, hashAlgorithm);
             }
             
             return hashValue;
@@ -210,7 +210,7 @@ namespace VelnoLin.Tools.Cryptography
                         int index = (bytes[i] ^ (int)crc) & 0xff;
                         // Dividing by 0x100 is a right shift by eight; the table entry for the low
                         // byte is XORed into the upper 24 bits.
-                        crc = (uint)((crc & 0xffffff00) / 0x100) & 0x00ffffff ^ Crc32Table[index];
+                        crc = ((crc & 0xffffff00) / 0x100) & 0x00ffffff ^ Crc32Table[index];
                     }
                 }
 

@@ -39,7 +39,7 @@ namespace VelnoLin.Tools.Exceptions
         {
             // The key is read as a plain object. It only survives the round trip if its runtime
             // type can itself be serialized by the formatter.
-            _key = (object)info.GetValue("Key", typeof(object));
+            _key = info.GetValue("Key", typeof(object));
         }
 
         public object Key

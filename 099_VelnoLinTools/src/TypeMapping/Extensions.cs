@@ -77,7 +77,7 @@ namespace VelnoLin.Tools.TypeMapping
         {
             // The instance's own type supplies the mapper. The result is cast to MetaObject, so
             // the mapper is expected to return one when mapping from an instance.
-            return (MetaObject)instance.GetInstanceMapper().Map(instance);
+            return instance.GetInstanceMapper().Map(instance);
         }
 
         /// <summary>

@@ -304,7 +304,7 @@ namespace VelnoLin.Tools.TypeMapping
                     // Null elements are dropped by OfType, and the remaining elements are filtered
                     // by the list predicate before mapping. A null list itself makes the cast
                     // throw.
-                    foreach (var listValue in ((System.Collections.IEnumerable)listMap.GetValue(from)).OfType<object>().Where(element => listMap.Predicate(element)))
+                    foreach (var listValue in listMap.GetValue(from).OfType<object>().Where(element => listMap.Predicate(element)))
                         to.AddElementToListProperty(listMap.VersionedName, classMap.MapIdentification.FixedMapIdentifier, classMap.MapIdentification.Version, MapValueToMeta(listValue));
                 }
 

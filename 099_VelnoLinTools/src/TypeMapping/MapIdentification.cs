@@ -42,10 +42,10 @@ namespace VelnoLin.Tools.TypeMapping
             // A stored identifier for the generic RangeWithDefault over double is an
             // assembly-qualified name, so it is mapped to the fixed C#-style name that such a map
             // uses; without this it would never match.
-            if (((string)((MetaObject)metaObject).MapIdentifier).StartsWith("VelnoLin.Tools.Types.RangeWithDefault`1[[System.Double")) return "VelnoLin.Tools.Types.RangeWithDefault<double>";
+            if (((MetaObject)metaObject).MapIdentifier.StartsWith("VelnoLin.Tools.Types.RangeWithDefault`1[[System.Double")) return "VelnoLin.Tools.Types.RangeWithDefault<double>";
             // Keeps only the text before the first comma, dropping assembly details, e.g. "A.B,
             // Asm, Version=1" gives "A.B". An identifier without a comma is returned whole.
-            return ((string)((MetaObject)metaObject).MapIdentifier).Split(new[] { ',' }).First();
+            return ((MetaObject)metaObject).MapIdentifier.Split(new[] { ',' }).First();
         }
     }
 }

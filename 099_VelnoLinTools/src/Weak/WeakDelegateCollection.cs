@@ -319,7 +319,7 @@ namespace VelnoLin.Tools.Weak
                 // Dead references are skipped. OrderBy is a stable sort, so entries with equal
                 // Order keep their insertion order. For example, orders 1, 0, 1 added as A, B, C
                 // come back as B, A, C.
-                WeakReference<Entry>[] arr = (WeakReference<Entry>[]) _entries.ToArray();
+                WeakReference<Entry>[] arr = _entries.ToArray();
 
                 for (var i = 0; i < arr.Length; i++)
                     if (arr[i].TryGetTarget(out Entry entry))
@@ -362,7 +362,7 @@ namespace VelnoLin.Tools.Weak
 
             lock (entries)
             {
-                WeakReference<Entry>[] arr = (WeakReference<Entry>[]) _entries.ToArray();
+                WeakReference<Entry>[] arr = _entries.ToArray();
 
                 for (var i = 0; i < arr.Length; i++)
                     if (arr[i].TryGetTarget(out Entry entry))

@@ -56,7 +56,7 @@ namespace VelnoLin.Tools.Weak
 
             do
             {
-                var del = saveDelegate as TDelegate;
+                var del = saveDelegate;
                 var delTarget = del._weakRef.Target;
 
                 // Static methods have no target, so a null target only means a dead owner for
@@ -88,7 +88,7 @@ namespace VelnoLin.Tools.Weak
 
             do
             {
-                var del = (saveDelegate as TDelegate);
+                var del = saveDelegate;
                 var delTarget = del._weakRef.Target;
 
                 if (delTarget != null || del._methodInfo.IsStatic)

@@ -42,7 +42,7 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
             {
                 // The header is cast to RasterImageHeader; a different header type throws here.
                 RasterImageHeader rasterImageHeaderType =
-                    (RasterImageHeader) _mediaFrameRasterImageModel.ImageSource.RasterImage.Header;
+                    _mediaFrameRasterImageModel.ImageSource.RasterImage.Header;
 
                 var bitsPerPixel = rasterImageHeaderType.Format.BitsPerPixel;
 

@@ -322,7 +322,7 @@ namespace VelnoLin.Presentation.Shell
 
             // The client area of the main window limits the layout root.
             Size size = default(Size);
-            if (WindowTools.GetClientSize((Window)Application.Current.MainWindow, out size))
+            if (WindowTools.GetClientSize(Application.Current.MainWindow, out size))
             {
                 LayoutRoot.MaxWidth = size.Width;
                 LayoutRoot.MaxHeight = size.Height;
