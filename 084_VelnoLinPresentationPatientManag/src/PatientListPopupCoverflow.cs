@@ -233,10 +233,9 @@ namespace VelnoLin.Presentation.PatientManagement
       }
       else
       {
-        var emptyContent = string.Empty;
         // Out-of-range slots are filled with hidden placeholders, so the list always holds exactly
         // five entries, as AddItemsToCanvas requires.
-        _coverflowItemsToUse.Add(new PatientListPopupCoverflowItem(emptyContent, 0, 0) {Visibility = Visibility.Hidden});
+        _coverflowItemsToUse.Add(new PatientListPopupCoverflowItem(string.Empty, 0, 0) {Visibility = Visibility.Hidden});
       }
     }
 

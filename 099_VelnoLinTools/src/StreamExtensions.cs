@@ -91,9 +91,7 @@ public static class StreamExtensions
 
 		// ToBitmapImage disposes memoryStream; the using above disposes it again, which
 		// MemoryStream tolerates.
-		var bitmapImage = ToBitmapImage(memoryStream);
-
-		return bitmapImage;
+		return ToBitmapImage(memoryStream);
 	}
 
 	/// <summary>

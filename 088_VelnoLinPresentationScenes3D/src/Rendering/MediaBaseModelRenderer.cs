@@ -69,8 +69,7 @@ namespace VelnoLin.Presentation.Scenes3D.Rendering
                 }
 
                 // The out value is discarded; only the bitmap is returned.
-                var publicBitmapSource = renderer.Render(sizeLimit, VisualScaling.Default, null, out var _);
-                return publicBitmapSource;
+                return renderer.Render(sizeLimit, VisualScaling.Default, null, out var _);
             }
             finally
             {

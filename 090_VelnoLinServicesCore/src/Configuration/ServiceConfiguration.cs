@@ -37,9 +37,7 @@ namespace VelnoLin.Services.Core.Configuration
             {
                 // A missing serviceGroups element yields an empty collection, so callers see an
                 // empty list rather than null.
-                ServiceGroupCollection serviceGroupCollection = (ServiceGroupCollection)base["serviceGroups"] ??
-                                                                new ServiceGroupCollection();
-                return serviceGroupCollection;
+                return (ServiceGroupCollection)base["serviceGroups"] ?? new ServiceGroupCollection();
             }
         }
 

@@ -53,8 +53,7 @@ namespace VelnoLin.Shell.UserInput
         /// </summary>
         public IDisposable LockWithNotActivatableMainWindow()
         {
-            var lockHandle = Lock(null, true);
-            return lockHandle;
+            return Lock(null, true);
         }
 
         public IDisposable LockWithProgress()

@@ -246,8 +246,7 @@ namespace VelnoLin.Tools.Async
         {
             // The allocated source is handed back as the IDisposable, so its owner must dispose
             // it.
-            var cts = await _singularCts.AllocateAsync().ConfigureAwait(false);
-            return cts;
+            return await _singularCts.AllocateAsync().ConfigureAwait(false);
         }
 
         /// <summary>

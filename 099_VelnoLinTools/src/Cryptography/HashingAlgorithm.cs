@@ -47,9 +47,7 @@ namespace VelnoLin.Tools.Cryptography
             using (Stream inputStream = new BufferedStream(File.OpenRead(fullFilePath), 4 * 1024 * 1024))
             {
                 // Disposing the buffered stream also closes the file handle.
-                string hashValue = ComputeHash(inputStream, hashAlgorithm);
-
-                return hashValue;
+                return ComputeHash(inputStream, hashAlgorithm);
             }
         }
 

@@ -26,13 +26,11 @@ namespace VelnoLin.Tools.Math3D
 
             v = Vector3D.CrossProduct(w, u);
 
-            var matrix = new Matrix3D(
+            return new Matrix3D(
                 u.X, v.X, w.X, 0,
                 u.Y, v.Y, w.Y, 0,
                 u.Z, v.Z, w.Z, 0,
                 -Vector3D.DotProduct(u, cameraPosition), -Vector3D.DotProduct(v, cameraPosition), -Vector3D.DotProduct(w, cameraPosition), 1);
-
-            return matrix;
         }
 
         public static Matrix3D CreatePerspectiveProjectionMatrix(int framebufferWidth, int framebufferHeight, double fovRad, double nearPlane, double farPlane, Vector viewportShift)
