@@ -281,7 +281,7 @@ namespace VelnoLin.Presentation.Provisioning
         {
             // Component code -200 is required only for error code 6; error code 7 alone is enough,
             // whatever the component, because && binds tighter than ||.
-            return response.ErrorDescriptor.ComponentCode == -200 && response.ErrorDescriptor.ErrorCode == 6 || (response.ErrorDescriptor.ErrorCode == 7);
+            return response.ErrorDescriptor.ComponentCode == ServicesProvisioningBusinessComponentCode.EnvironmentVerifier && response.ErrorDescriptor.ErrorCode == EnvironmentVerifierErrorCode.CompleteClientProvisioningWizardFirst || (response.ErrorDescriptor.ErrorCode == EnvironmentVerifierErrorCode.UnacceptableClientProvisioningStatus);
         }
     }
 }

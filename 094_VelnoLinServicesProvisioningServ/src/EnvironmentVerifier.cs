@@ -111,7 +111,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                     // server job lookup or count, 5 server job status, 6 client job lookup, 7
                     // client job status. Callers may depend on these numbers, so keep them stable
                     // when reordering checks.
-                    outcome.ErrorDescriptor = new ErrorDescriptor(-200, 1);
+                    outcome.ErrorDescriptor = new ErrorDescriptor(ServicesProvisioningBusinessComponentCode.EnvironmentVerifier, EnvironmentVerifierErrorCode.LoadingEnvironmentItemFailed);
                     outcome.AppendError(String.Format("Verifying the environment failed. {0}", errorMessage));
                     return outcome;
                 }
@@ -130,7 +130,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                     if (environmentStatusDescriptor.DatabaseVersion != request.ExpectedDatabaseVersion)
                     {
                         outcome.Result = false;
-                        outcome.ErrorDescriptor = new ErrorDescriptor(-200, 2);
+                        outcome.ErrorDescriptor = new ErrorDescriptor(ServicesProvisioningBusinessComponentCode.EnvironmentVerifier, EnvironmentVerifierErrorCode.UnacceptableDatabaseVersion);
                         outcome.AppendError(
                             String.Format(
                                           "Verifying the environment failed. Unacceptable database version: '{0}'. Expected: '{1}'.",
@@ -152,7 +152,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                     && (environmentStatusDescriptor.MigrationStatus != MigrationStatus.DoneWithErrors))
                 {
                     outcome.Result = false;
-                    outcome.ErrorDescriptor = new ErrorDescriptor(-200, 3);
+                    outcome.ErrorDescriptor = new ErrorDescriptor(ServicesProvisioningBusinessComponentCode.EnvironmentVerifier, EnvironmentVerifierErrorCode.UnacceptableMigrationStatus);
                     outcome.AppendError(
                         String.Format("Verifying the environment failed. Unacceptable migration status: '{0}'.",
                                       environmentItem.MigrationStatus));
@@ -170,7 +170,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                     // with this method's code.
                     outcome.CopyFrom(serverJobsResponse);
                     outcome.Result = false;
-                    outcome.ErrorDescriptor = new ErrorDescriptor(-200, 4);
+                    outcome.ErrorDescriptor = new ErrorDescriptor(ServicesProvisioningBusinessComponentCode.EnvironmentVerifier, EnvironmentVerifierErrorCode.CompleteServerProvisioningWizardFirst);
 
                     outcome.AppendError("Verifying the server provisioning status failed. Complete the Server Provisioning Wizard first.");
                     return outcome;
@@ -182,7 +182,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                 if (serverJobsResponse.Result.Count != 1)
                 {
                     outcome.Result = false;
-                    outcome.ErrorDescriptor = new ErrorDescriptor(-200, 4);
+                    outcome.ErrorDescriptor = new ErrorDescriptor(ServicesProvisioningBusinessComponentCode.EnvironmentVerifier, EnvironmentVerifierErrorCode.CompleteServerProvisioningWizardFirst);
 
                     outcome.AppendError(String.Format("Verifying the server provisioning status failed. Found '{0}' server job entries.",
                                                       serverJobsResponse.Result.Count));
@@ -196,7 +196,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                 if (serverJob.JobStatus != JobStatus.SuccessfullyDone)
                 {
                     outcome.Result = false;
-                    outcome.ErrorDescriptor = new ErrorDescriptor(-200, 5);
+                    outcome.ErrorDescriptor = new ErrorDescriptor(ServicesProvisioningBusinessComponentCode.EnvironmentVerifier, EnvironmentVerifierErrorCode.UnacceptableServerProvisioningStatus);
 
                     outcome.AppendError("The server provisioning status '{0}' is not acceptable. Complete the Server Provisioning Wizard first.", serverJob.JobStatus);
                     return outcome;
@@ -210,7 +210,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                 {
                     outcome.CopyFrom(clientJobResponse);
                     outcome.Result = false;
-                    outcome.ErrorDescriptor = new ErrorDescriptor(-200, 6);
+                    outcome.ErrorDescriptor = new ErrorDescriptor(ServicesProvisioningBusinessComponentCode.EnvironmentVerifier, EnvironmentVerifierErrorCode.CompleteClientProvisioningWizardFirst);
 
                     outcome.AppendError(
                         "Verifying the provisioning status of client '{0}' failed. Complete the Client Provisioning Wizard first.",
@@ -223,7 +223,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                 if (clientJob.JobStatus != JobStatus.SuccessfullyDone)
                 {
                     outcome.Result = false;
-                    outcome.ErrorDescriptor = new ErrorDescriptor(-200, 7);
+                    outcome.ErrorDescriptor = new ErrorDescriptor(ServicesProvisioningBusinessComponentCode.EnvironmentVerifier, EnvironmentVerifierErrorCode.UnacceptableClientProvisioningStatus);
 
                     outcome.AppendError("The provisioning status '{0}' of client '{1}' is not acceptable. Complete the Client Provisioning Wizard first.", clientJob.JobStatus, request.ClientName );
                     return outcome;
@@ -238,7 +238,7 @@ namespace VelnoLin.Services.ProvisioningService.Business
                 // Any exception, including a failed Assert on the inputs or the loaded item, is
                 // turned into a failed response with the -200 exception descriptor rather than
                 // being rethrown.
-                return Response<bool>.CreateErrorResponse(exception, ErrorDescriptor.ExceptionDescriptor(-200), "Error on verifying the environment.");
+                return Response<bool>.CreateErrorResponse(exception, ErrorDescriptor.ExceptionDescriptor(ServicesProvisioningBusinessComponentCode.EnvironmentVerifier), "Error on verifying the environment.");
             }
         }
 
