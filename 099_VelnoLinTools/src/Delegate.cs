@@ -121,27 +121,27 @@ public static class PropertyChangedEventHandlerExtensions
 
         // The body must be a member access on a captured constant, as in "() => this.Name" inside
         // the owning class. A chain like "() => a.B.C" fails the second check.
-        var octoBody = propertyExpression.Body as MemberExpression;
+        var body = propertyExpression.Body as MemberExpression;
 
-        if (octoBody == null)
+        if (body == null)
         {
             throw new ArgumentException("'propertyExpression' should be a member expression");
         }
 
-        var octoExpression = octoBody.Expression as ConstantExpression;
+        var ownerExpression = body.Expression as ConstantExpression;
 
-        if (octoExpression == null)
+        if (ownerExpression == null)
         {
             throw new ArgumentException("'propertyExpression' body should be a constant expression");
         }
 
         // Evaluates the captured constant to recover the owning object, which becomes the event
         // sender.
-        var octoParentObject = Expression.Lambda(octoExpression).Compile().DynamicInvoke();
+        var sender = Expression.Lambda(ownerExpression).Compile().DynamicInvoke();
 
         // Member.Name is used, so fields and properties both give their plain name.
-        var octoArgs = new PropertyChangedEventArgs(octoBody.Member.Name);
+        var args = new PropertyChangedEventArgs(body.Member.Name);
 
-        handler(octoParentObject, octoArgs);
+        handler(sender, args);
     }
 }

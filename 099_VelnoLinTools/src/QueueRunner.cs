@@ -21,11 +21,11 @@ namespace VelnoLin.Tools
         public void Start(string name)
         {
             _isRunning = true;
-            Thread thr;
-            thr = new Thread(WorkerLoop) { Name = name };
-            thr.Priority = ThreadPriority.BelowNormal;
-            thr.Start();
-            _currentWorkerThread = thr;
+            Thread thread;
+            thread = new Thread(WorkerLoop) { Name = name };
+            thread.Priority = ThreadPriority.BelowNormal;
+            thread.Start();
+            _currentWorkerThread = thread;
         }
 
         public void TriggerShutdown()

@@ -11,22 +11,22 @@ namespace VelnoLin.Tools
             if (Thread.CurrentThread.GetApartmentState() == ApartmentState.STA)
                 return function();
 
-            var res = default(T);
+            var result = default(T);
             ExceptionDispatchInfo error = null;
             var finishEvent = new AutoResetEvent(false);
             // Otherwise a new STA thread runs it and the caller blocks.
-            var thre = new Thread(state =>
+            var thread = new Thread(state =>
             {
-                try { res = function(); }
+                try { result = function(); }
                 catch (System.Exception ex) { error = ExceptionDispatchInfo.Capture(ex); }
                 finally { finishEvent.Set(); }
             });
-            thre.SetApartmentState(ApartmentState.STA);
-            thre.Start();
-            // Set follows the write to res, so waiting makes res visible here.
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+            // Set follows the write to result, so waiting makes result visible here.
             finishEvent.WaitOne();
             if (error != null) error.Throw();
-            return res;
+            return result;
         }
 
         public static void StaInvoke(System.Action action)

@@ -50,7 +50,7 @@ public class LegacyNotificationManager : ILegacyNotificationManager
         {
             // -- Remove timed out sessions.
 
-            _sessions.RemoveAll(tmp => tmp.HasExpired);
+            _sessions.RemoveAll(session => session.HasExpired);
 
             // -- Add notification to each active sessions.
 

@@ -204,17 +204,17 @@ public class FloatingWindow : Window
 			{
 				dockAbleView.CurrentState = DockAbleViewState.Docked;
 			}
-			ICommand d = CloseCommand;
-			if (d == null)
+			ICommand closeCommand = CloseCommand;
+			if (closeCommand == null)
 			{
 				e.Handled = true;
 				Close();
 				return;
 			}
-			if (d.CanExecute(DataContext))
+			if (closeCommand.CanExecute(DataContext))
 			{
 				e.Handled = true;
-				d.Execute(this.DataContext);
+				closeCommand.Execute(this.DataContext);
 				return;
 			}
 		}

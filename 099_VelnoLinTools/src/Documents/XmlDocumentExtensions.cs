@@ -101,24 +101,24 @@ namespace VelnoLin.Tools.Documents
                     }
                     else
                     {
-                        string val;
-                        string fred;
-                        node.SplitOnce("[", out val, out fred);
+                        string elementName;
+                        string predicate;
+                        node.SplitOnce("[", out elementName, out predicate);
 
                         // Returning null here and below means a bracketed step other than
                         // [@name='value'] is not created.
-                        if (string.IsNullOrEmpty(val) || string.IsNullOrEmpty(fred) || !fred.EndsWith("]"))
+                        if (string.IsNullOrEmpty(elementName) || string.IsNullOrEmpty(predicate) || !predicate.EndsWith("]"))
                             return null;
 
-                        fred = fred.Substring(0, fred.Length - 1); //remove last ]
-                        if (!fred.StartsWith("@"))
+                        predicate = predicate.Substring(0, predicate.Length - 1); //remove last ]
+                        if (!predicate.StartsWith("@"))
                             return null;
 
                         string att;
                         string attValue;
                         // Splits "@fred='George'" after dropping "@" into "fred" and "George'",
                         // the closing quote being stripped next.
-                        fred.Substring(1).SplitOnce("='", out att, out attValue);
+                        predicate.Substring(1).SplitOnce("='", out att, out attValue);
 
                         if (string.IsNullOrEmpty(att) || string.IsNullOrEmpty(attValue) || !attValue.EndsWith("'"))
                             return null;
@@ -129,7 +129,7 @@ namespace VelnoLin.Tools.Documents
 
                         // The predicate's attribute is added to the new element so the same path
                         // matches it on the next call.
-                        nreg = doc.CreateNode(XmlNodeType.Element, val, string.Empty);
+                        nreg = doc.CreateNode(XmlNodeType.Element, elementName, string.Empty);
                         prev.AppendChild(nreg);
                         nreg.Attributes.Append(attribute);
                     }

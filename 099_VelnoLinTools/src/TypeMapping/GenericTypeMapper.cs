@@ -520,8 +520,8 @@ namespace VelnoLin.Tools.TypeMapping
         {
             // A nested MetaObject is resolved to its instance type through this mapper. If no map
             // matches, the type is null, and the null-type branch below hands it to IMappable.
-            var propertyValueType = (propertyValue is MetaObject obj) 
-                ? obj.TryGetMetaObjectInstanceType(this) 
+            var propertyValueType = (propertyValue is MetaObject metaObject) 
+                ? metaObject.TryGetMetaObjectInstanceType(this) 
                 : propertyValue.GetType();
 
             return MapValueFromMeta(propertyValueType, propertyValue);
