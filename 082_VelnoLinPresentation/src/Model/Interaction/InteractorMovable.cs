@@ -16,8 +16,8 @@ namespace VelnoLin.Presentation.Model.Interaction
         /// <summary>
         /// Null when no bounds were given; the value is stored but not consulted here.
         /// </summary>
-        private readonly Func<IEnumerable<Point>> em;
-        protected Func<IEnumerable<Point>> BoundsFunc => em;
+        private readonly Func<IEnumerable<Point>> _boundsFunc;
+        protected Func<IEnumerable<Point>> BoundsFunc => _boundsFunc;
 
         /// <summary>Constructor of InteractorMovable object</summary>
         /// <param name="priority">Initial priority</param>
@@ -34,7 +34,7 @@ namespace VelnoLin.Presentation.Model.Interaction
             Func<IEnumerable<Point>> boundsFunc = null )
             :base( priority, frame, idleCursor, hoverCursor, startCursor, moveCursor )
         {
-            em = boundsFunc;
+            _boundsFunc = boundsFunc;
         }
 
         /// <inheritdoc />
