@@ -1,95 +1,147 @@
+using VelnoLin.Tools.Exceptions;
+using VelnoLin.Tools.Extensions;
 using System;
 using System.Collections.Generic;
-using VelnoLin.Tools.Exceptions;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Reflection;
 
 namespace VelnoLin.Tools.TypeMapping
 {
-    public class ClassMapBase
+    public class TypeMapper
     {
-        protected readonly List<Tuple<PropertyInfo, PropertyInfo>> _properties;
-        protected readonly List<Action<object, object>> _actions;
+        private readonly List<ClassMapBase> _classMaps;
 
-        protected ClassMapBase(Type type1, Type type2)
+        public TypeMapper()
         {
-            Type1 = type1;
-            Type2 = type2;
-            _properties = new List<Tuple<PropertyInfo, PropertyInfo>>();
-            _actions = new List<Action<object, object>>();
-            // Without a Ctor call, the target is made through its parameterless constructor.
-            CtorFunction = from => Activator.CreateInstance(type2, true);
-        }
-
-        internal Type Type1 { get; private set; }
-        internal Type Type2 { get; private set; }
-        internal IEnumerable<Tuple<PropertyInfo, PropertyInfo>> Properties => _properties;
-        internal IEnumerable<Action<object, object>> Actions => _actions;
-        internal Func<object, object> CtorFunction { get; set; }
-
-
-        /// <summary>
-        /// Appends this map's property pairs to the given map with source and target swapped.
-        /// Actions and the constructor function are not copied.
-        /// </summary>
-        protected void Revert(ClassMapBase plainCopy)
-        {
-            plainCopy._properties.AddRange(_properties.Select(propertyInfo => new Tuple<PropertyInfo, PropertyInfo>(propertyInfo.Item2, propertyInfo.Item1)).ToList());
-        }
-    }
-
-    public class ClassMap<T1, T2> : ClassMapBase
-    {
-        private readonly TypeMapper _typeMapper;
-
-        public ClassMap(TypeMapper typeMapper)
-            : base(typeof(T1), typeof(T2))
-        {
-            _typeMapper = typeMapper;
-        }
-
-        // Associe une propriété de T1 à une propriété de T2 ; sans seconde expression, la propriété de même nom est utilisée.
-        public ClassMap<T1, T2> Prop<TProp>(Expression<Func<T1, TProp>> propertyExpression1, Expression<Func<T2, TProp>> propertyExpression2 = null)
-        {
-            var propertyInfo1 = ExpressionExtensions.GetPropertyInfo(propertyExpression1);
-            // Without a second expression, the T2 property with the same name is used, whether
-            // public or non-public.
-            var propertyInfo2 = propertyExpression2 != null ? ExpressionExtensions.GetPropertyInfo(propertyExpression2) : 
-                typeof(T2)?.GetProperty(propertyInfo1.Name, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public);
-            // A missing counterpart fails at definition time, so copying never meets a
-            // half-defined pair.
-            if (propertyInfo2 == null)
-                throw new FenterixInvalidOperationException("Property not found.");
-            _properties.Add(new Tuple<PropertyInfo, PropertyInfo>(propertyInfo1, propertyInfo2));
-            return this;
-        }
-
-        public ClassMap<T1, T2> Action(Action<T1, T2> func)
-        {
-            // The casts run only when the action is invoked, so a wrong object type fails at copy
-            // time.
-            _actions.Add((from, to) => func((T1)from, (T2)to));
-            return this;
-        }
-
-        public ClassMap<T1, T2> Ctor(Func<T1, T2> ctor)
-        {
-            // A later call replaces any earlier constructor function.
-            CtorFunction = (i) => ctor((T1)i);
-            return this;
+            _classMaps = new List<ClassMapBase>();
         }
 
         /// <summary>
-        ///     We inverse la classe d'enregitrement. mapping de type2 vers type1
+        /// Define a mapping between two types.
         /// </summary>
-        public ClassMap<T2, T1> Revert()
+        public ClassMap<TFtom, TTo> DefineMap<TFtom, TTo>()
         {
-            // The reversed map carries only the swapped property pairs. Actions and the
-            // constructor must be defined again.
-            var plainCopy = _typeMapper.DefineMap<T2, T1>();
-            Revert(plainCopy);
-            return plainCopy;
+            var mapping = new ClassMap<TFtom, TTo>(this);
+            _classMaps.Add(mapping);
+
+            return mapping;
+        }
+
+        /// <summary>
+        /// Define a mapping between two types.
+        /// </summary>
+        public ClassMap<T, T> DefineMap<T>()
+        {
+            return DefineMap<T, T>();
+        }
+
+        /// <summary>
+        /// Map an object to a new object.
+        /// </summary>
+        public T2 Map<T1, T2>(T1 from, T2 to = default(T2))
+        {
+            var resultTypeTo = to == null ? typeof(T2) : to.GetType();
+            return (T2)Map(from, from.GetType(), resultTypeTo, to);
+        }
+
+        /// <summary>
+        /// Map an object to a new object.
+        /// </summary>
+        public T Map<T>(object from)
+        {
+            return (T)Map(from, from.GetType(), typeof(T), null);
+        }
+
+        /// <summary>
+        /// Map an object on top of an existing object.
+        /// </summary>
+        public object Map(object from, object to)
+        {
+            return Map(from, from.GetType(), to.GetType(), to);
+        }
+
+        /// <summary>
+        /// Map an object to a new object.
+        /// </summary>
+        public object Map(object from)
+        {
+            var fromType = from.GetType();
+            // An exact source-type match wins over one whose source type is a base type.
+            var defaultMap = _classMaps.FirstOrDefault(mapping => mapping.Type1 == fromType);
+
+            if (defaultMap == null)
+                defaultMap = _classMaps.FirstOrDefault(mapping => mapping.Type1.IsAssignableFrom(fromType));
+
+            if (defaultMap == null)
+                throw new FenterixInvalidOperationException("No class map found.");
+
+            return Map(from, fromType, defaultMap.Type2, null);
+        }
+
+        private object Map(object from, Type fromType, Type toType, object to)
+        {
+            var applicableMaps = GetMatchingMaps(fromType, toType).ToList();
+
+            if (!applicableMaps.Any())
+                throw new FenterixInvalidOperationException("No class map found.");
+
+            // Only the first matching map's constructor runs, so when several maps apply, the
+            // exact map picks the target type.
+            if (to == null)
+                to = applicableMaps.First().CtorFunction((from));
+
+            // Properties from every applicable map are copied, so base-type maps add to the exact
+            // one; a property named twice is set twice, last write winning.
+            var internalMaps = applicableMaps
+                .SelectMany(x => x.Properties)
+                .ToList();
+
+            foreach (var (getter, setter) in internalMaps)
+            {
+                var setMethod = setter.GetPropertySetter();
+                if (setMethod == null)
+                    throw new FenterixInvalidOperationException("No setter was specified for property: " + setter);
+                object propertyValueFrom = getter.GetValue(from, null);
+                // Converts a nested value only when a map exists between the two property types;
+                // otherwise the value is assigned as is, so the types must already fit.
+                var internalMap = GetMatchingMaps(getter.PropertyType, setter.PropertyType).FirstOrDefault();
+                if (internalMap != null && propertyValueFrom != null)
+                {
+                    // A null nested value skips Map and is assigned as null.
+                    object propertyValueTo = Map(propertyValueFrom, getter.PropertyType, setter.PropertyType, null);
+                    setMethod.Invoke(to, new[] { propertyValueTo });
+                }
+                else
+                {
+                    setMethod.Invoke(to, new[] { propertyValueFrom });
+                }
+            }
+
+            // Custom actions run after all property copies, so they can overwrite copied values.
+            applicableMaps
+                .SelectMany(x => x.Actions)
+                .ForEach(action => action(from, to));
+            return to;
+        }
+
+        private IEnumerable<ClassMapBase> GetMatchingMaps(Type fromType, Type toType)
+        {
+            // The exact type pair is placed first so that its constructor is the one used.
+            var defaultClassMap =
+                _classMaps.FirstOrDefault(
+                    mapping => mapping.Type1 == fromType && mapping.Type2 == toType);
+
+            var applicableMaps = _classMaps
+                .Where(
+                    mapping =>
+                        mapping.Type2.IsAssignableFrom(toType)
+                        && mapping.Type1.IsAssignableFrom(fromType)
+                        && mapping != defaultClassMap)
+                .ToList();
+            if (defaultClassMap != null)
+                return new[] { defaultClassMap }.Concat(applicableMaps).ToList();
+
+            return applicableMaps;
         }
     }
 }
