@@ -1,147 +1,176 @@
-using System;
 using System.ComponentModel;
 using System.Runtime.CompilerServices;
-using VelnoLin.Business.Model.Contracts.Configuration;
 
 namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
 {
-    /// <summary>
-    /// Display settings of one patient list column. Every property setter except IsChanged raises
-    /// IsChanged, so the owner can tell whether anything needs saving.
-    /// </summary>
-    public class PatientListGridColumnConfigurationViewModel : INotifyPropertyChanged
+    public sealed class PatientListGridColumnConfigurationViewModel : INotifyPropertyChanged
     {
-        private double? _width;
+        #region Variables
+
         private string _id;
-        private string _localizedName;
+        private int _index;
         private bool _shouldBeVisible;
         private bool _canBeVisible;
-        private bool _isVisible;
-        private int _index;
+        private double? _width;
+
         private bool _isChanged;
 
-        public string Id
-        {
-            get => _id;
-            set
-            {
-                // Assigning the value it already holds neither marks the column changed nor raises
-                // PropertyChanged.
-                if (_id != value)
-                {
-                    _isChanged = true;
-                    _id = value;
-                    NotifyPropertyChanged();
-                }
-            }
-        }
+        #endregion
 
-        public int Index
-        {
-            get => _index;
-            set
-            {
+        #region Properties
+
+        public string Id { get => _id; set { if (_id != value) { _id = value; NotifyPropertyChanged(nameof(Id)); } } }
+        
+        public int Index 
+        { 
+            get => _index; 
+            
+            set 
+            { 
                 if (_index != value)
                 {
-                    _isChanged = true;
                     _index = value;
-                    NotifyPropertyChanged();
-                }
-            }
-        }
-
-        public double? Width
-        {
-            get => _width;
-            set
-            {
-                if (_width != value)
-                {
                     _isChanged = true;
-                    _width = value;
-                    NotifyPropertyChanged();
+
+                    NotifyPropertyChanged(nameof(Index)); 
                 }
-            }
+            } 
         }
 
         /// <summary>
-        /// The user's choice, which is what gets saved. CanBeVisible holds the privacy permission
-        /// and is set apart from it.
+        /// A column is shown only when the user wants it and it is allowed; both flags must be
+        /// true.
         /// </summary>
-        public bool ShouldBeVisible
+        public bool IsVisible
         {
-            get => _shouldBeVisible;
-            set
+            get
             {
-                if (_shouldBeVisible != value)
+                if (_shouldBeVisible)
                 {
-                    _isChanged = true;
-                    _shouldBeVisible = value;
-                    NotifyPropertyChanged();
+                    return _canBeVisible;
                 }
+
+                return false;
             }
         }
 
-        /// <summary>
-        /// Set by the privacy rules and not saved. Changing it still marks the column changed, so a
-        /// different privacy setting can make HasChanges true.
-        /// </summary>
-        public bool CanBeVisible
-        {
-            get => _canBeVisible;
-            set
+        public bool CanBeVisible 
+        { 
+            get => _canBeVisible; 
+            
+            // Unlike user-facing setters this does not mark the configuration as changed, because
+            // availability is not a user edit.
+            internal set 
             {
                 if (_canBeVisible != value)
                 {
-                    _isChanged = true;
+                    // The old IsVisible is captured before the field changes so IsVisible is
+                    // announced only when the combined result actually flips; for example, with
+                    // ShouldBeVisible false, toggling this raises no IsVisible change.
+                    var visibility = IsVisible;
+
                     _canBeVisible = value;
-                    NotifyPropertyChanged();
+                    NotifyPropertyChanged(nameof(CanBeVisible));
+
+                    if(visibility != IsVisible)
+                    {
+                        NotifyPropertyChanged(nameof(IsVisible));
+                    }
                 }
-            }
+            } 
         }
 
-        public bool IsVisible
-        {
-            get => _isVisible;
-            set
+        public bool ShouldBeVisible
+        { 
+            get => _shouldBeVisible;
+
+            set 
             {
-                if (_isVisible != value)
+                if(_shouldBeVisible != value)
                 {
+                    var visibility = IsVisible;
+
+                    _shouldBeVisible = value;
+                    // User choices of visibility, order and width set the flag directly without
+                    // raising IsChanged, so bindings on IsChanged see only changes made through
+                    // its own setter.
                     _isChanged = true;
-                    _isVisible = value;
-                    NotifyPropertyChanged();
+                    NotifyPropertyChanged(nameof(ShouldBeVisible));
+
+                    if (visibility != IsVisible)
+                    {
+                        NotifyPropertyChanged(nameof(IsVisible));
+                    }
                 }
             }
         }
 
-        /// <summary>
-        /// Setting this raises no other flag. It is used to clear the dirty state after a load or
-        /// save.
-        /// </summary>
-        public bool IsChanged
-        {
-            get => _isChanged;
-            set
-            {
-                if (_isChanged != value)
+        public double? Width 
+        { 
+            get => _width;
+
+            set 
+            { 
+                // Equals on the nullable compares null and value together, so null to null is no
+                // change while null to a width is one.
+                if(!_width.Equals(value))
+                {
+                    _width = value;
+                    _isChanged = true;
+                    NotifyPropertyChanged(nameof(Width));
+                }
+            } 
+        }
+
+        public bool IsChanged 
+        
+        { 
+            get => _isChanged; 
+            
+            // Typically used to reset the flag to false after settings are stored or loaded.
+            internal set 
+            { 
+                if(!_isChanged.Equals(value)) 
                 {
                     _isChanged = value;
-                    NotifyPropertyChanged();
-                }
-            }
+                    NotifyPropertyChanged(nameof(IsChanged));
+                } 
+            } 
         }
 
-        /// <summary>
-        /// Not tracked: changing it does not mark the column changed and raises no notification.
-        /// </summary>
-        public bool StickyInArchive { get; set; }
+        #endregion
+
+        #region Event
 
         public event PropertyChangedEventHandler PropertyChanged;
 
-        private void NotifyPropertyChanged([CallerMemberName] String propertyName = "")
+        #endregion
+
+        #region Constructors
+
+        public PatientListGridColumnConfigurationViewModel()
         {
-            PropertyChangedEventHandler handler = PropertyChanged;
-            if (handler != null) { handler(this, new PropertyChangedEventArgs(propertyName)); }
+            // Columns start allowed but not wanted, so IsVisible is false until ShouldBeVisible is
+            // set.
+            this._canBeVisible = true;
         }
+
+        #endregion
+
+        #region Private methods
+
+        private void NotifyPropertyChanged([CallerMemberName] string propertyName = null)
+        {
+            var handler = PropertyChanged;
+
+            if (handler == null)
+            {
+                return;
+            }
+
+            handler(this, new PropertyChangedEventArgs(propertyName));
+        }
+
+        #endregion
     }
 }
