@@ -50,9 +50,9 @@ public abstract class ImageHelper
                 stream.Position = 0;
             }
 
-            byte[] array = new byte[32768];
-            int num;
-            while ((num = stream.Read(array, 0, array.Length)) > 0)
+            byte[] buffer = new byte[32768];
+            int bytesRead;
+            while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) > 0)
             {
                 // Cancellation is checked after each chunk of up to 32768 bytes, so a cancelled
                 // copy stops within one chunk and the partial data is dropped.
@@ -61,14 +61,12 @@ public abstract class ImageHelper
                     return null;
                 }
 
-                memoryStream.Write(array, 0, num);
+                memoryStream.Write(buffer, 0, bytesRead);
             }
 
             // Without this rewind the decoder would start reading at the end of the copied data.
             memoryStream.Position = 0;
-            BitmapImage result = memoryStream.ToBitmapImage();
-
-            return result;
+            return memoryStream.ToBitmapImage();
         }
     }
 

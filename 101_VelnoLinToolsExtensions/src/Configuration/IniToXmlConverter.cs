@@ -95,11 +95,11 @@ namespace VelnoLin.Tools.Extensions.Configuration
                     string line = GetToken(strSect, delimiter, lineIndex);
                     while (line.Length > 0)
                     {
-                        char[] d2 = new char[1];
-                        d2[0] = '=';
+                        char[] nameValueSeparator = new char[1];
+                        nameValueSeparator[0] = '=';
                         // Only the first '=' splits name from value, so "key=a=b" gives name "key"
                         // and value "a=b".
-                        string name = GetToken(line, d2, 0);
+                        string name = GetToken(line, nameValueSeparator, 0);
 
                         string value;
                         // A line with no '=' or nothing after it, such as "key" or "key=", gets an
@@ -109,11 +109,11 @@ namespace VelnoLin.Tools.Extensions.Configuration
                         else
                             value = line.Substring(name.Length + 1);
 
-                        XmlElement s1 = xmlDoc.CreateElement("setting");
-                        s1.SetAttribute("name", name);
-                        s1.SetAttribute("value", value);
+                        XmlElement settingElement = xmlDoc.CreateElement("setting");
+                        settingElement.SetAttribute("name", name);
+                        settingElement.SetAttribute("value", value);
 
-                        xmlSect.AppendChild(s1);
+                        xmlSect.AppendChild(settingElement);
 
                         line = GetToken(strSect, delimiter, ++lineIndex);
                     }
@@ -138,13 +138,13 @@ namespace VelnoLin.Tools.Extensions.Configuration
         /// </summary>
         private static string GetToken(object strText, object delimiter, int intIndex)
         {
-            string string1 = string.Empty;
-            string[] params1 = ((string)strText).Split((char[])delimiter);
+            string token = string.Empty;
+            string[] tokens = ((string)strText).Split((char[])delimiter);
 
-            if (params1.GetUpperBound(0) >= intIndex)
-                string1 = params1[intIndex];
+            if (tokens.GetUpperBound(0) >= intIndex)
+                token = tokens[intIndex];
 
-            return string1;
+            return token;
         }
 
         [DllImport("kernel32.dll", EntryPoint = "GetPrivateProfileSectionNamesA")]

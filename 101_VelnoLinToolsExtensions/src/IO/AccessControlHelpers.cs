@@ -54,11 +54,11 @@ namespace VelnoLin.Tools.Extensions.IO
             // Only the user SID and group SIDs of the process identity are checked; rules for
             // other principals are ignored.
             var currentIdentity = WindowsIdentity.GetCurrent();
-            bool flag = currentIdentity.User == ((AuthorizationRule) rule).IdentityReference;
-            bool result = false;
+            bool isCurrentUser = currentIdentity.User == ((AuthorizationRule) rule).IdentityReference;
+            bool isInCurrentGroups = false;
             if (currentIdentity.Groups != null)
-                result = currentIdentity.Groups.Contains(((AuthorizationRule) rule).IdentityReference);
-            return flag | result;
+                isInCurrentGroups = currentIdentity.Groups.Contains(((AuthorizationRule) rule).IdentityReference);
+            return isCurrentUser | isInCurrentGroups;
         }
 
         /// <summary>

@@ -41,20 +41,20 @@ namespace VelnoLin.Tools.Extensions.Log4Net
 		{
 			// A missing option falls back to PData; a name is matched case-insensitively, and an
 			// unknown name makes Enum.Parse throw.
-			var t = (string) Option;
-			object option = t == null
+			var optionName = Option;
+			object option = optionName == null
 				? (object) MediaShareOption.PData
-				: Enum.Parse(typeof(MediaShareOption), t, true);
-			string str;
+				: Enum.Parse(typeof(MediaShareOption), optionName, true);
+			string path;
 			if (!(option is MediaShareOption mediaShareOption))
 				throw new ArgumentException("Option");
 			if (mediaShareOption == MediaShareOption.PData)
-				str = _mediaSharePath;
+				path = _mediaSharePath;
 			else if (mediaShareOption == MediaShareOption.SecurePData)
-				str = _secureMediaSharePath;
+				path = _secureMediaSharePath;
 			else
 				throw new ArgumentException("Option");
-			writer.Write(str);
+			writer.Write(path);
 		}
 	}
 }

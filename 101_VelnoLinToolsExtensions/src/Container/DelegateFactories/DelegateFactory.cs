@@ -59,7 +59,7 @@ namespace VelnoLin.Tools.Extensions.Container.DelegateFactories
 
         private Delegate GetDelegate(Type delegateType)
         {
-            var container = (IUnityContainer)_extensionContext.Container;
+            var container = _extensionContext.Container;
             var method = delegateType.GetMethod("Invoke");
             var funcParameters = method.GetParameters();
             var funcReturnType = method.ReturnType;
@@ -107,13 +107,13 @@ namespace VelnoLin.Tools.Extensions.Container.DelegateFactories
                     typeof(ResolverOverride));
             }).Cast<Expression>().ToList();
 
-            var method1 = typeof(IUnityContainer).GetMethod("Resolve", new[] { typeof(Type), typeof(string), typeof(ResolverOverride[]) });
+            var resolveMethod = typeof(IUnityContainer).GetMethod("Resolve", new[] { typeof(Type), typeof(string), typeof(ResolverOverride[]) });
             var containerConst = Expression.Constant(container);
             // A null name resolves the default, unnamed registration of the mapped type.
-            var call = Expression.Call(containerConst, method1, new Expression[] { Expression.Constant(returnType, typeof(Type)), Expression.Constant(null, typeof(string)), Expression.NewArrayInit(typeof(ResolverOverride), parameterOverrides) });
+            var call = Expression.Call(containerConst, resolveMethod, new Expression[] { Expression.Constant(returnType, typeof(Type)), Expression.Constant(null, typeof(string)), Expression.NewArrayInit(typeof(ResolverOverride), parameterOverrides) });
             var convert = Expression.Convert(call, returnType);
 
-            var @delegate = (Delegate)Expression.Lambda(funcType, convert, parameterExpressions).Compile();
+            var @delegate = Expression.Lambda(funcType, convert, parameterExpressions).Compile();
             // Rebinds the compiled lambda to the exact delegate type that was requested.
             return Delegate.CreateDelegate(delegateType, @delegate, "Invoke");
 
