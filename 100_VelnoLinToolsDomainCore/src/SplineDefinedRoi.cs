@@ -287,7 +287,7 @@ namespace VelnoLin.Tools.Domain.Core
             // MemberwiseClone also copies the instance number and modification count. The
             // transform and spline are replaced so the clone shares neither with the original.
             var result = (SplineDefinedRoi) MemberwiseClone();
-            result.CurrentTransform = (Transformation) CurrentTransform.Clone();
+            result.CurrentTransform = CurrentTransform.Clone();
             var controlPoints = new List<Point3D>(Spline.ControlPoints.Count);
             using (var cpEn = Spline.ControlPoints.GetEnumerator())
                 while (cpEn.MoveNext())

@@ -184,8 +184,7 @@ namespace VelnoLin.Tools.Extensions.Logging
 
             if (defaultFileAppender != null)
             {
-                var directoryName = Path.GetDirectoryName(defaultFileAppender.File);
-                return directoryName;
+                return Path.GetDirectoryName(defaultFileAppender.File);
             }
 
             return null;

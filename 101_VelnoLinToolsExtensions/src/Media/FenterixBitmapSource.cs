@@ -21,18 +21,18 @@ namespace VelnoLin.Tools.Extensions.Media
         {
             // A missing physical size falls back to 1 mm per pixel for the DPI only; the
             // properties below still keep null.
-            var nPhysicalSizeXmmPerPixel = ((RasterImageHeader) rasterImage.Header).PhysicalPixelSizeX;
+            var nPhysicalSizeXmmPerPixel = rasterImage.Header.PhysicalPixelSizeX;
             var nDpiX = UnitMath.ConvertMmPerPixelToDpi(nPhysicalSizeXmmPerPixel ?? 1);
-            var nPhysicalSizeYmmPerPixel = ((RasterImageHeader) rasterImage.Header).PhysicalPixelSizeY;
+            var nPhysicalSizeYmmPerPixel = rasterImage.Header.PhysicalPixelSizeY;
             var nDpiY = UnitMath.ConvertMmPerPixelToDpi(nPhysicalSizeYmmPerPixel ?? 1);
             // The raw nullable values are kept rather than the fallback, so wrappers made from
             // this one can tell "unknown" apart from 1 mm.
-            PhysicalPixelSizeX = ((RasterImageHeader) rasterImage.Header).PhysicalPixelSizeX;
-            PhysicalPixelSizeY = ((RasterImageHeader) rasterImage.Header).PhysicalPixelSizeY;
+            PhysicalPixelSizeX = rasterImage.Header.PhysicalPixelSizeX;
+            PhysicalPixelSizeY = rasterImage.Header.PhysicalPixelSizeY;
 
             // The header's stride has to match PixelData's layout, otherwise Create throws or
             // reads rows at the wrong offsets.
-            _internalBitmap = Create(((RasterImageHeader) rasterImage.Header).PixelWidth, ((RasterImageHeader) rasterImage.Header).PixelHeight, nDpiX, nDpiY, ((RasterImageHeader) rasterImage.Header).Format, null, rasterImage.PixelData, ((RasterImageHeader) rasterImage.Header).Stride);
+            _internalBitmap = Create(rasterImage.Header.PixelWidth, rasterImage.Header.PixelHeight, nDpiX, nDpiY, rasterImage.Header.Format, null, rasterImage.PixelData, rasterImage.Header.Stride);
             AttachToInternalBitmapEvents();
         }
 
@@ -127,7 +127,7 @@ namespace VelnoLin.Tools.Extensions.Media
         {
             return
                 new FenterixBitmapSource(
-                    ((BitmapSource) _internalBitmap.Clone()).FlipHorizontal(),
+                    _internalBitmap.Clone().FlipHorizontal(),
                     PhysicalPixelSizeX,
                     PhysicalPixelSizeY);
         }
@@ -136,7 +136,7 @@ namespace VelnoLin.Tools.Extensions.Media
         {
             return
                 new FenterixBitmapSource(
-                    ((BitmapSource) _internalBitmap.Clone()).FlipVertical(),
+                    _internalBitmap.Clone().FlipVertical(),
                     PhysicalPixelSizeX,
                     PhysicalPixelSizeY);
         }
@@ -145,7 +145,7 @@ namespace VelnoLin.Tools.Extensions.Media
         {
             return
                 new FenterixBitmapSource(
-                    (BitmapSource) ((BitmapSource) _internalBitmap.Clone()).FlipHorizontalAndVertical(),
+                    _internalBitmap.Clone().FlipHorizontalAndVertical(),
                     PhysicalPixelSizeX,
                     PhysicalPixelSizeY);
         }
@@ -174,7 +174,7 @@ namespace VelnoLin.Tools.Extensions.Media
         {
             return
                 new FenterixBitmapSource(
-                    ((BitmapSource) _internalBitmap.Clone()).LimitSize(sizeLimit),
+                    _internalBitmap.Clone().LimitSize(sizeLimit),
                     PhysicalPixelSizeX,
                     PhysicalPixelSizeY);
         }
@@ -319,7 +319,7 @@ namespace VelnoLin.Tools.Extensions.Media
         /// </summary>
         protected override Freezable CreateInstanceCore()
         {
-            return new FenterixBitmapSource((BitmapSource)_internalBitmap.Clone(), PhysicalPixelSizeX, PhysicalPixelSizeY);
+            return new FenterixBitmapSource(_internalBitmap.Clone(), PhysicalPixelSizeX, PhysicalPixelSizeY);
         }
         #endregion
 

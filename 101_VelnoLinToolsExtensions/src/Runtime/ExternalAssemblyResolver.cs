@@ -156,8 +156,7 @@ namespace VelnoLin.Tools.Extensions.Runtime
 		private static BindingRedirect GetBindingRedirect(IList<BindingRedirect> bindingRedirects, object assemblyName)
 		{
 			var assemblyNameObj = (AssemblyName)assemblyName;
-			var bindingRedirect = bindingRedirects.FirstOrDefault(redirect => redirect.AssemblyName == assemblyNameObj.Name);
-			return bindingRedirect;
+			return bindingRedirects.FirstOrDefault(redirect => redirect.AssemblyName == assemblyNameObj.Name);
 		}
 
 		private static bool MeetsProcessorArchitecture(object assembly)
@@ -167,8 +166,7 @@ namespace VelnoLin.Tools.Extensions.Runtime
 			var path = ((ProbedAssembly)assembly).FileName.ToLowerInvariant().Split(new[] { "\\" }, StringSplitOptions.RemoveEmptyEntries);
 			// A 64-bit process skips files under an "x86" folder and a 32-bit process skips files
 			// under "x64"; files under neither always pass.
-			var valid = Environment.Is64BitProcess ? !path.Contains("x86") : !path.Contains("x64");
-			return valid;
+			return Environment.Is64BitProcess ? !path.Contains("x86") : !path.Contains("x64");
 		}
 
 		private static IEnumerable<ProbedAssembly> ProbeDirectory(object soupPath)
@@ -330,7 +328,7 @@ namespace VelnoLin.Tools.Extensions.Runtime
 				Version fromVersion = null;
 				Version toVersion = null;
 
-				var items = ((string)oldVersion.Value).Split(new[] { '-' });
+				var items = oldVersion.Value.Split(new[] { '-' });
 				if (items.Length == 2)
 				{
 					fromVersion = Version.Parse(items[0]);
@@ -346,7 +344,7 @@ namespace VelnoLin.Tools.Extensions.Runtime
 					throw new InvalidOperationException("The value of oldVersion attribute must be of the form 1.2.3.4 or 1.0.0.0-3.0.3.0");
 				}
 
-				var bindingRedirect = new BindingRedirect((string)nameAttribute.Value, publicKeyAttribute.Value, cultureName, fromVersion, toVersion, Version.Parse(newVersion.Value));
+				var bindingRedirect = new BindingRedirect(nameAttribute.Value, publicKeyAttribute.Value, cultureName, fromVersion, toVersion, Version.Parse(newVersion.Value));
 
 				_bindingRedirects.Add(bindingRedirect);
 			}

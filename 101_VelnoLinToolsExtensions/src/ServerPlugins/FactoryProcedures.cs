@@ -39,8 +39,7 @@ namespace VelnoLin.Tools.Extensions.ServerPlugins
             // Provide again on the one shared plugin instance.
             var factory = new Func<object>(() => factoryMethod.Invoke(factoryInstance, new[] { contextFactory() }));
 
-            var entry = new FactoryEntry(factoryType, factoryGuid, factory);
-            return entry;
+            return new FactoryEntry(factoryType, factoryGuid, factory);
         }
 
         private static Guid GetGuid(object factoryInstance, Type factoryInterface)

@@ -17,7 +17,7 @@ public abstract class ExecutionContextTransferHeaderHelper
         var transferManager = (IExecutionContextTransferManager)ExecutionContextTransferManager.Instance;
 
         // Perform common execution context assignment cycle
-        var data = (byte[])transferManager.CaptureValues();
+        var data = transferManager.CaptureValues();
         if (data is not null && data.Any())
         {
             request.Headers.Add(HeaderName, Convert.ToBase64String(data));
@@ -34,7 +34,7 @@ public abstract class ExecutionContextTransferHeaderHelper
         var transferManager = (IExecutionContextTransferManager)ExecutionContextTransferManager.Instance;
 
         // Perform common execution context assignment cycle
-        var oldData = (byte[])transferManager.CaptureValues();
+        var oldData = transferManager.CaptureValues();
         transferManager.ClearValues();
 
         if (request.Headers.TryGetValue(HeaderName, out var data))

@@ -21,7 +21,7 @@ namespace VelnoLin.Tools.Extensions.ExecutionContextTransfer.WCF
             var transferManager = (IExecutionContextTransferManager)ExecutionContextTransferManager.Instance;
 
             // Perform common execution context assignment cycle
-            var oldData = (byte[])transferManager.CaptureValues();
+            var oldData = transferManager.CaptureValues();
             transferManager.ClearValues();
 
             // De-serializer the local-storage data from the optional message header
