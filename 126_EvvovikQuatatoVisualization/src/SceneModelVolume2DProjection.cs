@@ -40,7 +40,7 @@ namespace Evvovik.Quatato.Visualization
             // of 32768 gives 0.5.
             var shiftedLowerBound = relativeProjectionLutLowerCutoff / 65536.0;
             var shiftedUpperBound = dataProperties.MaxGrayValue / 65536.0;
-            var tf = new TFModelProjectionGamma(shiftedLowerBound, shiftedUpperBound, 4.0);
+            var tf = new TFModelProjectionGamma(shiftedLowerBound, shiftedUpperBound, ProjectionLutGamma);
             tf.Update();
             return tf;
         }

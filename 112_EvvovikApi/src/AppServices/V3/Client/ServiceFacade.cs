@@ -133,7 +133,7 @@ namespace Evvovik.Api.AppServices.V3.Client {
 
         public PatientInfo CreatePatient(PatientInfoCreate patientInfoCreate) {
             return WebApiHelper.WebInvoke<PatientInfoCreate, PatientInfo>(patientInfoCreate,
-                _addressHelper.GetCompleteUrl("v3/patient"), "PUT");
+                _addressHelper.GetCompleteUrl(CreatePatientUrl), "PUT");
         }
 
         public PatientList SearchPatient(int pageSize, int pageIndex, string firstName = null, string lastName = null, DateTime? dateOfBirth = null, DateTime? dateOfLastMedia = null, string cardId = null, string orderBy = null, SearchOrder orderDirection = SearchOrder.Ascending, SearchMode searchMode = SearchMode.All) {
@@ -150,7 +150,7 @@ namespace Evvovik.Api.AppServices.V3.Client {
                 CardId = cardId,
                 OrderBy = orderBy
             };
-            return WebApiHelper.WebInvoke<PatientList>(_addressHelper.GetCompleteUrl("v3/patient"), urlEncodedParams: urlEncodedParams);
+            return WebApiHelper.WebInvoke<PatientList>(_addressHelper.GetCompleteUrl(SearchPatientUrl), urlEncodedParams: urlEncodedParams);
         }
 
         public IEnumerable<MediaInfo> GetMediaForPatient(PatientInfo patient) {
