@@ -9,8 +9,7 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         {
             get
             {
-                ushort? spp = DicomVRConverter.ParseDicomUnsignedShortString(_dcmAccess.GetTag(0x28, 0x02));
-                return spp;
+                return DicomVRConverter.ParseDicomUnsignedShortString(_dcmAccess.GetTag(0x28, 0x02));
             }
         }
 
@@ -18,8 +17,7 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         {
             get
             {
-                string t = (string)_dcmAccess.GetTag(0x28, 0x04);
-                return t;
+                return _dcmAccess.GetTag(0x28, 0x04);
             }
         }
 
@@ -29,8 +27,7 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         {
             get
             {
-                ushort? rows = DicomVRConverter.ParseDicomUnsignedShortString(_dcmAccess.GetTag(0x28, 0x10));
-                return rows;
+                return DicomVRConverter.ParseDicomUnsignedShortString(_dcmAccess.GetTag(0x28, 0x10));
             }
         }
 
@@ -38,8 +35,7 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         {
             get
             {
-                ushort? cols = DicomVRConverter.ParseDicomUnsignedShortString(_dcmAccess.GetTag(0x28, 0x11));
-                return cols;
+                return DicomVRConverter.ParseDicomUnsignedShortString(_dcmAccess.GetTag(0x28, 0x11));
             }
         }
 
@@ -47,7 +43,7 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         {
             get
             {
-                return DicomVRConverter.ParseVec2D((string)_dcmAccess.GetTag(0x28, 0x30));
+                return DicomVRConverter.ParseVec2D(_dcmAccess.GetTag(0x28, 0x30));
             }
         }
 
@@ -57,7 +53,7 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
             {
                 // This reads from group 0x18, not 0x28, even though it sits in the imaging
                 // wrapper.
-                return DicomVRConverter.ParseVec2D((string)_dcmAccess.GetTag(0x18, 0x1164));
+                return DicomVRConverter.ParseVec2D(_dcmAccess.GetTag(0x18, 0x1164));
             }
         }
 
@@ -105,7 +101,7 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         /// <summary>
         /// Returns the sequence as a string from the reader, not as parsed items.
         /// </summary>
-        public string SharedFunctionalGroupSequence => (string)_dcmAccess.GetSequenceTag(0x5200, 0x9229);
+        public string SharedFunctionalGroupSequence => _dcmAccess.GetSequenceTag(0x5200, 0x9229);
 
         public string VOILUTSequence => _dcmAccess.GetSequenceTag(0x28, 0x3010);
 

@@ -8,12 +8,12 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         /// <summary>
         ///  (0x0002, 0x0012),	"Implementation Class UID"	 Uniquely identifies the implementation which wrote this file and its content.
         /// </summary>
-        public string ImplementationClassUID => (string)_dcmAccess.GetTag(0x2, 0x12);
+        public string ImplementationClassUID => _dcmAccess.GetTag(0x2, 0x12);
 
         /// <summary>
         /// (0x0002, 0x0013),	"Implementation Version Name" A string that identifies the implementation version of the SOP Class implementation.
         /// </summary>
-        public string ImplementationVersionName => (string)_dcmAccess.GetTag(0x2, 0x13);
+        public string ImplementationVersionName => _dcmAccess.GetTag(0x2, 0x13);
 
         /// <summary>
         /// Both properties read group 0x0002, the file meta information, not the dataset groups.

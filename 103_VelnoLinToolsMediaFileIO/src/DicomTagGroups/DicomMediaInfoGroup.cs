@@ -19,20 +19,20 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
 
         public string Modality => _dcmAccess.GetTag(0x8, 0x60);
 
-        public string Manufacturer => (string)_dcmAccess.GetTag(0x8, 0x70);
+        public string Manufacturer => _dcmAccess.GetTag(0x8, 0x70);
 
         public string ReferringPhysiciansName => _dcmAccess.GetTag(0x8, 0x90);
 
-        public string StationName => (string)_dcmAccess.GetTag(0x8, 0x1010);
+        public string StationName => _dcmAccess.GetTag(0x8, 0x1010);
 
-        public string DerivationDescription => (string)_dcmAccess.GetTag(0x8, 0x2111);
+        public string DerivationDescription => _dcmAccess.GetTag(0x8, 0x2111);
 
         public string PrimaryAnatomicStructureSequence => _dcmAccess.GetSequenceTag(0x8, 0x2228);
 
         /// <summary>
         /// Series number comes from group 0x20 and is returned unparsed as text.
         /// </summary>
-        public string SeriesNumber => (string)_dcmAccess.GetTag(0x20, 0x11);
+        public string SeriesNumber => _dcmAccess.GetTag(0x20, 0x11);
 
         public DicomMediaInfoGroup(DicomFileWrapper.DicomFileReader dcmAccess)
         {

@@ -8,7 +8,7 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         public string PatientsName        {
                                             get
                                             {
-                                                return (string)_dcmAccess.GetTag(0x10, 0x10);
+                                                return _dcmAccess.GetTag(0x10, 0x10);
                                             }
         }
 

@@ -25,7 +25,7 @@ namespace VelnoLin.Tools.MediaFileIO.DicomTagGroups
         /// </summary>
         public string DeviceSerialNumber => _dcmAccess.GetTag(0x18, 0x1000);
 
-        public string SoftwareVersions => (string)_dcmAccess.GetTag(0x18, 0x1020);
+        public string SoftwareVersions => _dcmAccess.GetTag(0x18, 0x1020);
 
         /// <summary>
         /// (0x18, 0x1150)  "Exposure Time"	     Duration of X-ray exposure [msec]
