@@ -37,8 +37,8 @@ namespace VelnoLin.Tools.MediaFileIO
                 // all zero.
                 for (var i = 0; i < input.Length; i += 2)
                 {
-                    var val = BitConverter.ToUInt16(input, i);
-                    var invVal = BitConverter.GetBytes((ushort)(65535 - val));
+                    var sample = BitConverter.ToUInt16(input, i);
+                    var invVal = BitConverter.GetBytes((ushort)(65535 - sample));
                     res[i] = invVal[0];
                     res[i + 1] = invVal[1];
                 }
@@ -57,9 +57,9 @@ namespace VelnoLin.Tools.MediaFileIO
             {
                 // Example: 0x0FFF becomes 0xFFF0. Any bits above bit 11 are pushed past bit 15 and
                 // dropped when only the low two bytes are kept.
-                var val = BitConverter.GetBytes((BitConverter.ToUInt16(scaled, 2 * i)) << 4);
-                result[2 * i] = val[0];
-                result[(2 * i) + 1] = val[1];
+                var shiftedBytes = BitConverter.GetBytes((BitConverter.ToUInt16(scaled, 2 * i)) << 4);
+                result[2 * i] = shiftedBytes[0];
+                result[(2 * i) + 1] = shiftedBytes[1];
             }
 
             return result;
@@ -73,9 +73,9 @@ namespace VelnoLin.Tools.MediaFileIO
             {
                 for (var i = 0; i < pixelData.Length / 1; i++)
                 {
-                    var val = (double)pixelData[i];
+                    var sample = (double)pixelData[i];
                     // Results outside 0..255 saturate, so a negative intercept gives 0, not a wrapped value.
-                    res[i] = (byte)Math.Max(0, Math.Min(byte.MaxValue, val * rescaleSlopeValue + rescaleInterceptValue));
+                    res[i] = (byte)Math.Max(0, Math.Min(byte.MaxValue, sample * rescaleSlopeValue + rescaleInterceptValue));
                 }
             }
             else if (bitsAllocated is 16)
@@ -83,11 +83,11 @@ namespace VelnoLin.Tools.MediaFileIO
                 for (var i = 0; i < pixelData.Length / 2; i++)
                 {
 
-                    var val2 = (double)BitConverter.ToUInt16(pixelData, 2 * i);
+                    var sample = (double)BitConverter.ToUInt16(pixelData, 2 * i);
                     // Negative or oversized results saturate to 0 or 65535 before the ushort cast.
-                    var val = BitConverter.GetBytes((ushort)Math.Max(0, Math.Min(ushort.MaxValue, val2 * rescaleSlopeValue + rescaleInterceptValue)));
-                    res[2 * i] = val[0];
-                    res[(2 * i) + 1] = val[1];
+                    var scaledBytes = BitConverter.GetBytes((ushort)Math.Max(0, Math.Min(ushort.MaxValue, sample * rescaleSlopeValue + rescaleInterceptValue)));
+                    res[2 * i] = scaledBytes[0];
+                    res[(2 * i) + 1] = scaledBytes[1];
                 }
             }
 
@@ -174,7 +174,7 @@ namespace VelnoLin.Tools.MediaFileIO
                     {
                         var processVal = BitConverter.ToUInt16(pixelData, 2 * i);
                         // The result is truncated, not rounded. The 8-bit path rounds instead.
-                        var windowedVal = (byte[])BitConverter.GetBytes((ushort)windowingFunc(processVal));
+                        var windowedVal = BitConverter.GetBytes((ushort)windowingFunc(processVal));
                         res[2 * i] = windowedVal[0];
                         res[(2 * i) + 1] = windowedVal[1];
                     }

@@ -84,8 +84,7 @@ namespace VelnoLin.Tools.MediaFileIO
         public static ImageOrientation GetOrientation(this FreeImageBitmap bitmap)
         {
             // Returns 0 when the tag is absent, which becomes Undefined.
-            var value = bitmap.GetTiffTagAsScalarType<short>("Orientation");
-            return OrientationCodeToEnum(value);
+            return OrientationCodeToEnum(bitmap.GetTiffTagAsScalarType<short>("Orientation"));
         }
 
         /// <summary>
@@ -345,7 +344,7 @@ namespace VelnoLin.Tools.MediaFileIO
             {
                 if (bitmap.Metadata.List != null)
                 {
-                    models = ((ImageMetadata)bitmap.Metadata).List;
+                    models = bitmap.Metadata.List;
                 }
             }
 

@@ -58,57 +58,57 @@ public static class FreeImageWriter
         // single failure stops the tag from being added.
         var tag = FreeImage.CreateTag();
 
-        var success8 = FreeImage.SetTagKey(tag, freeImageTiffTag.TagKey);
+        var keySet = FreeImage.SetTagKey(tag, freeImageTiffTag.TagKey);
 
         // The count is 1 for every numeric type; only the text case sets it again to the byte
         // length.
-        var success1 = FreeImage.SetTagCount(tag, 1);
-        var success2 = FreeImage.SetTagID(tag, freeImageTiffTag.TagID);
+        var countSet = FreeImage.SetTagCount(tag, 1);
+        var idSet = FreeImage.SetTagID(tag, freeImageTiffTag.TagID);
 
         byte[] bytes = null;
-        bool success3 = false;
-        bool success4 = false;
+        bool lengthSet = false;
+        bool typeSet = false;
 
         switch (freeImageTiffTag.TagType)
         {
             case FreeImageTiffTag.FI_TagType.FreeImage_Byte:
-                success3 = FreeImage.SetTagLength(tag, 1);
+                lengthSet = FreeImage.SetTagLength(tag, 1);
                 byte byt = byte.Parse(freeImageTiffTag.TagValue);
-                success4 = FreeImage.SetTagType(tag, ((byte)byt).GetType() == typeof(byte) ? FREE_IMAGE_MDTYPE.FIDT_BYTE : FREE_IMAGE_MDTYPE.FIDT_SBYTE);
+                typeSet = FreeImage.SetTagType(tag, byt.GetType() == typeof(byte) ? FREE_IMAGE_MDTYPE.FIDT_BYTE : FREE_IMAGE_MDTYPE.FIDT_SBYTE);
                 bytes = BitConverter.GetBytes(byt);
                 break;
 
             case FreeImageTiffTag.FI_TagType.FreeImage_SByte:
-                success3 = FreeImage.SetTagLength(tag, 2);
+                lengthSet = FreeImage.SetTagLength(tag, 2);
                 sbyte sbyt = sbyte.Parse(freeImageTiffTag.TagValue);
-                success4 = FreeImage.SetTagType(tag, ((sbyte)sbyt).GetType() == typeof(byte) ? FREE_IMAGE_MDTYPE.FIDT_BYTE : FREE_IMAGE_MDTYPE.FIDT_SBYTE);
+                typeSet = FreeImage.SetTagType(tag, sbyt.GetType() == typeof(byte) ? FREE_IMAGE_MDTYPE.FIDT_BYTE : FREE_IMAGE_MDTYPE.FIDT_SBYTE);
                 bytes = BitConverter.GetBytes(sbyt);
                 break;
 
             case FreeImageTiffTag.FI_TagType.FreeImage_Short:
-                success3 = FreeImage.SetTagLength(tag, 2);
+                lengthSet = FreeImage.SetTagLength(tag, 2);
                 ushort sht = ushort.Parse(freeImageTiffTag.TagValue);
-                success4 = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_SHORT);
+                typeSet = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_SHORT);
                 bytes = BitConverter.GetBytes(sht);
                 break;
 
             case FreeImageTiffTag.FI_TagType.FreeImage_SShort:
-                success3 = FreeImage.SetTagLength(tag, 2);
+                lengthSet = FreeImage.SetTagLength(tag, 2);
                 short ssht = short.Parse(freeImageTiffTag.TagValue);
-                success4 = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_SSHORT);
+                typeSet = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_SSHORT);
                 bytes = BitConverter.GetBytes(ssht);
                 break;
 
             case FreeImageTiffTag.FI_TagType.FreeImage_Long:
-                success3 = FreeImage.SetTagLength(tag, 4);
-                success4 = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_LONG);
+                lengthSet = FreeImage.SetTagLength(tag, 4);
+                typeSet = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_LONG);
                 uint lon = uint.Parse(freeImageTiffTag.TagValue);
                 bytes = BitConverter.GetBytes(lon);
                 break;
 
             case FreeImageTiffTag.FI_TagType.FreeImage_SLong:
-                success3 = FreeImage.SetTagLength(tag, 4);
-                success4 = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_SLONG);
+                lengthSet = FreeImage.SetTagLength(tag, 4);
+                typeSet = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_SLONG);
                 int slon = int.Parse(freeImageTiffTag.TagValue);
                 bytes = BitConverter.GetBytes(slon);
                 break;
@@ -124,8 +124,8 @@ public static class FreeImageWriter
 
                 var rational = new FIURational(num, dum);
 
-                success3 = FreeImage.SetTagLength(tag, 8);
-                success4 = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_RATIONAL);
+                lengthSet = FreeImage.SetTagLength(tag, 8);
+                typeSet = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_RATIONAL);
 
                 // Eight bytes are written: the numerator first, then the denominator, each as a
                 // 4-byte value in machine byte order.
@@ -145,8 +145,8 @@ public static class FreeImageWriter
 
                 var sRational = new FIRational(snum, sdum);
 
-                success3 = FreeImage.SetTagLength(tag, 8);
-                success4 = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_SRATIONAL);
+                lengthSet = FreeImage.SetTagLength(tag, 8);
+                typeSet = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_SRATIONAL);
 
                 bytes = new List<byte>(BitConverter.GetBytes(sRational.Numerator)) // start as list for faster adding
                        .Concat(BitConverter.GetBytes(sRational.Denominator)) // combine arrays into one list.
@@ -159,9 +159,9 @@ public static class FreeImageWriter
                 // 4.
                 byte[] valueBytes = new byte[System.Convert.ToInt32(EncodingHelper.GetCurrentEncoding().GetByteCount(freeImageTiffTag.TagValue) + 1)];
 
-                success3 = FreeImage.SetTagLength(tag, System.Convert.ToUInt32(EncodingHelper.GetCurrentEncoding().GetByteCount(freeImageTiffTag.TagValue) + 1));
-                success1 = FreeImage.SetTagCount(tag, System.Convert.ToUInt32(EncodingHelper.GetCurrentEncoding().GetByteCount(freeImageTiffTag.TagValue) + 1));
-                success4 = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_ASCII);
+                lengthSet = FreeImage.SetTagLength(tag, System.Convert.ToUInt32(EncodingHelper.GetCurrentEncoding().GetByteCount(freeImageTiffTag.TagValue) + 1));
+                countSet = FreeImage.SetTagCount(tag, System.Convert.ToUInt32(EncodingHelper.GetCurrentEncoding().GetByteCount(freeImageTiffTag.TagValue) + 1));
+                typeSet = FreeImage.SetTagType(tag, FREE_IMAGE_MDTYPE.FIDT_ASCII);
 
                 Buffer.BlockCopy(EncodingHelper.GetCurrentEncoding().GetBytes(freeImageTiffTag.TagValue), 0, valueBytes, 0, System.Convert.ToInt32(EncodingHelper.GetCurrentEncoding().GetByteCount(freeImageTiffTag.TagValue)));
 
@@ -170,18 +170,18 @@ public static class FreeImageWriter
         }
 
         // A null byte array means parsing failed, and SetTagValue is never called in that case.
-        var success7 = bytes != null && FreeImage.SetTagValue(tag, bytes);
+        var valueSet = bytes != null && FreeImage.SetTagValue(tag, bytes);
 
-        if (success1 &&
-            success2 &&
-            success3 &&
-            success4 &&
-            success7 &&
-            success8)
+        if (countSet &&
+            idSet &&
+            lengthSet &&
+            typeSet &&
+            valueSet &&
+            keySet)
         {
             // Tags are added to the main EXIF model. When AddTag returns false, the method returns
             // false.
-            var md = (bitmap.Metadata as ImageMetadata);
+            var md = bitmap.Metadata;
 
             if (md.AddTag(new MetadataTag(tag, FREE_IMAGE_MDMODEL.FIMD_EXIF_MAIN)))
             {

@@ -12,15 +12,15 @@ namespace VelnoLin.Tools.MediaFileIO
 		public static MemoryStream LoadIntoMemoryStream(this Stream inputStream)
 		{
 			MemoryStream memoryStream = new MemoryStream(100000);
-			byte[] array = new byte[100000];
+			byte[] buffer = new byte[100000];
 			int count;
 			while (true)
 			{
-				if ((count = inputStream.Read(array, 0, array.Length)) <= 0)
+				if ((count = inputStream.Read(buffer, 0, buffer.Length)) <= 0)
 				{
 					break;
 				}
-				memoryStream.Write(array, 0, count);
+				memoryStream.Write(buffer, 0, count);
 			}
 			inputStream.Close();
 			inputStream.Dispose();

@@ -124,19 +124,19 @@ namespace VelnoLin.Tools.MediaFileIO
 		{
 			if (!softwareString.IsNullOrEmpty())
 			{
-				string[] array = softwareString.Split('|');
-				if (array.Length >= 2)
+				string[] fields = softwareString.Split('|');
+				if (fields.Length >= 2)
 				{
-					Logo = array[0];
-					Version = array[1];
+					Logo = fields[0];
+					Version = fields[1];
 					// For "SIDEXIS|4.3.2" State, Origin, Compression, CompressionParam and AOState
 					// are empty and Label is "0".
-					State = ((array.Length > 2) ? array[2] : string.Empty);
-					Origin = ((array.Length > 3) ? array[3] : string.Empty);
-					Compression = ((array.Length > 4) ? array[4] : string.Empty);
-					CompressionParam = ((array.Length > 5) ? array[5] : string.Empty);
-					AOState = ((array.Length > 6) ? array[6] : string.Empty);
-					Label = ((array.Length > 7) ? array[7] : "0");
+					State = ((fields.Length > 2) ? fields[2] : string.Empty);
+					Origin = ((fields.Length > 3) ? fields[3] : string.Empty);
+					Compression = ((fields.Length > 4) ? fields[4] : string.Empty);
+					CompressionParam = ((fields.Length > 5) ? fields[5] : string.Empty);
+					AOState = ((fields.Length > 6) ? fields[6] : string.Empty);
+					Label = ((fields.Length > 7) ? fields[7] : "0");
 				}
 			}
 		}
@@ -202,10 +202,10 @@ namespace VelnoLin.Tools.MediaFileIO
 			}
 			if (!(Compression == "."))
 			{
-				string text = Compression.ToUpper();
-				if (!(text == "JPG"))
+				string upperCompression = Compression.ToUpper();
+				if (!(upperCompression == "JPG"))
 				{
-					return text == "JPEG";
+					return upperCompression == "JPEG";
 				}
 			}
 			return true;
