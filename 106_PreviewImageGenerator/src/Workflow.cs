@@ -93,17 +93,17 @@ namespace PreviewImageGenerator
 
             _logger.Info("Finished fetching media GUIDs. Count: " + typedSummaries.Count);
 
-            var counter = typedSummaries.Count;
-            var counter2 = 0;
+            var totalCount = typedSummaries.Count;
+            var processedCount = 0;
             foreach (var summary in typedSummaries)
             {
-                counter2++;
+                processedCount++;
 
                 try
                 {
-                    // Progress is counter2 / counter as a whole percent; for example item 3 of 12
+                    // Progress is processedCount / totalCount as a whole percent; for example item 3 of 12
                     // logs "25 %".
-                    _logger.Info($"Processing media {summary.Id} - {((double)counter2 / (double)counter).ToString("P0")}");
+                    _logger.Info($"Processing media {summary.Id} - {((double)processedCount / (double)totalCount).ToString("P0")}");
 
                     // Checks run cheapest first so locking and loading happen only for media that
                     // can still get a preview.

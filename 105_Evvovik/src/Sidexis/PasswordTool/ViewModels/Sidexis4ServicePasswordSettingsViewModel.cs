@@ -306,7 +306,7 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
             var elements = doc.GetElementsByTagName("RepositoryRoot");
             // Only the first RepositoryRoot element is read. If the element or either attribute is
             // missing, this throws, and CanSetPassword treats that as blocking.
-            remoteRepositoryPath = ((XmlNode)elements[0]).Attributes.GetNamedItem("uncPath").InnerText;
+            remoteRepositoryPath = elements[0].Attributes.GetNamedItem("uncPath").InnerText;
             remoteSecRepositoryPath = elements[0].Attributes.GetNamedItem("secUncPath").InnerText;
 
             // PDATA counts as remote if either the primary or the secondary repository path is not
@@ -383,7 +383,7 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
                     // RetryHandler repeats the whole lambda, so on a retry the RKB service logon
                     // is configured again even if only SidexisRestService failed. A service that
                     // does not exist is skipped.
-                    string error = null, error2 = null;
+                    string error = null, restServiceError = null;
 
                     if (ServiceHandler.DoesWindowsServiceExist(StaticResources.RkbServiceName))
                     {
@@ -402,11 +402,11 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
                         return;
                     }
 
-                    ServiceHandler.ConfigureServiceLogonUser("SidexisRestService", "sidexis4service", password, out error2);
+                    ServiceHandler.ConfigureServiceLogonUser("SidexisRestService", "sidexis4service", password, out restServiceError);
 
-                    if (!string.IsNullOrWhiteSpace(error2))
+                    if (!string.IsNullOrWhiteSpace(restServiceError))
                     {
-                        throw new Exception($"Could not change the password of the logon user of the windows service SidexisRestService. Error: {error2}");
+                        throw new Exception($"Could not change the password of the logon user of the windows service SidexisRestService. Error: {restServiceError}");
                     }
 
                     Logger.Debug($"The password of the logon user of the windows service SidexisRestService changed successfully.");
@@ -607,16 +607,16 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
             {
                 RetryHandler.Retry(StaticResources.NumberOfRetryAttempts, StaticResources.RetryAttemptsDelay, StaticResources.RetryAttemptsDelayFactor, () =>
                 {
-                    string error = null, error2 = null;
+                    string error = null, restServiceError = null;
 
                     // SidexisRestService is started before the optional RKB service, the reverse
                     // of the stop order in StopServices. The start call itself gets
                     // CancellationToken.None, so only the retry loop sees cancellationToken.
-                    ServiceHandler.StartService("SidexisRestService", StaticResources.StartStopServiceTimeout, CancellationToken.None, out error2);
+                    ServiceHandler.StartService("SidexisRestService", StaticResources.StartStopServiceTimeout, CancellationToken.None, out restServiceError);
 
-                    if (!string.IsNullOrWhiteSpace(error2) || !ServiceHandler.IsWindowsServiceRunning("SidexisRestService"))
+                    if (!string.IsNullOrWhiteSpace(restServiceError) || !ServiceHandler.IsWindowsServiceRunning("SidexisRestService"))
                     {
-                        throw new ServiceOperationException($"Could not start windows service SidexisRestService. Error: {error2}");
+                        throw new ServiceOperationException($"Could not start windows service SidexisRestService. Error: {restServiceError}");
                     }
 
                     Logger.Debug("Service SidexisRestService started");
@@ -653,7 +653,7 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
             {
                 RetryHandler.Retry(StaticResources.NumberOfRetryAttempts, StaticResources.RetryAttemptsDelay, StaticResources.RetryAttemptsDelayFactor, () =>
                 {
-                    string error = null, error2 = null;
+                    string error = null, restServiceError = null;
 
                     // The RKB service is optional and is stopped only if it exists.
                     // SidexisRestService is stopped unconditionally, and a service still running
@@ -670,11 +670,11 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
                         Logger.Debug($"Windows service {StaticResources.RkbServiceName} stopped");
                     }
 
-                    ServiceHandler.StopService("SidexisRestService", StaticResources.StartStopServiceTimeout, CancellationToken.None, out error2);
+                    ServiceHandler.StopService("SidexisRestService", StaticResources.StartStopServiceTimeout, CancellationToken.None, out restServiceError);
 
-                    if (!string.IsNullOrWhiteSpace(error2) || ServiceHandler.IsWindowsServiceRunning("SidexisRestService"))
+                    if (!string.IsNullOrWhiteSpace(restServiceError) || ServiceHandler.IsWindowsServiceRunning("SidexisRestService"))
                     {
-                        throw new Exception($"Could not stop windows service SidexisRestService. Error: {error2}");
+                        throw new Exception($"Could not stop windows service SidexisRestService. Error: {restServiceError}");
                     }
 
                     Logger.Debug($"Windows service SidexisRestService stopped");
