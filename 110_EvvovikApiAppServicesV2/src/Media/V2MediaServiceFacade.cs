@@ -406,8 +406,7 @@ namespace Evvovik.Api.AppServices.V2.Media
                     return null;
                 }
 
-                var patientModel = _patientManager.TryGetPatient(patient.Value, false);
-                return patientModel;
+                return _patientManager.TryGetPatient(patient.Value, false);
             }
 
             return null;
@@ -593,10 +592,10 @@ namespace Evvovik.Api.AppServices.V2.Media
             var scanModel = _mediaFactory.CreateMediaModel<IScanModel>(scanModelDescriptor.LogicalName);
             var volumeModel = _mediaFactory.CreateMediaModel<IVolumeModel>(volumeModelDescriptor.LogicalName);
 
-            var scanModel2 = _mediaFactory.CreateMediaModel<IScanModel>(scanMediaBaseDescriptor.LogicalName);
+            var innerScanModel = _mediaFactory.CreateMediaModel<IScanModel>(scanMediaBaseDescriptor.LogicalName);
 
-            scanModel.AddChild(scanModel2);
-            scanModel2.AddChild(volumeModel);
+            scanModel.AddChild(innerScanModel);
+            innerScanModel.AddChild(volumeModel);
 
             var newAcquisitionInfo = new AcquisitionInfoS42();
             info.GeneralAcquisitionInfo.MapValuesTo(newAcquisitionInfo);
@@ -739,7 +738,7 @@ namespace Evvovik.Api.AppServices.V2.Media
             var rasterImageModel = ToMediaModel(mediaSummaryContainer);
 
             var rasterImageFileExporter = (IRasterImageFileExporter)_exporterLocator.GetExporter(fileFormatKey);
-            var rasterImage = (IFenterixRasterImage)rasterImageModel.GetDefaultSourceInstance().RasterImage;
+            var rasterImage = rasterImageModel.GetDefaultSourceInstance().RasterImage;
 
             var stream = rasterImageFileExporter.Export(rasterImage.PixelData, rasterImage.Header,
                                                         fileFormatKey, rasterImageModel, true);

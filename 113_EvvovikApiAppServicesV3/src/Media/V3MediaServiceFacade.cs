@@ -128,12 +128,12 @@ namespace Evvovik.Api.AppServices.V3.Media
 
             var imageData = await this.ReadBinaryContent();
 
-            var scanDescriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(info.ImageDescriptor);
+            var imageDescriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(info.ImageDescriptor);
             // The raster image model is created from the ImageDescriptor's logical name, while the
             // scan model uses ScanDescriptor. Both descriptors must resolve through the manager.
-            var rasterImageModel = _mediaFactory.CreateMediaModel<IRasterImageModel>(scanDescriptorModel.LogicalName);
-            var scanDescriptorModel2 = _mediaBaseDescriptorManager.GetByLogicalName(info.ScanDescriptor);
-            var scanModel = _mediaFactory.CreateMediaModel<IScanModel>(scanDescriptorModel2.LogicalName);
+            var rasterImageModel = _mediaFactory.CreateMediaModel<IRasterImageModel>(imageDescriptorModel.LogicalName);
+            var scanDescriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(info.ScanDescriptor);
+            var scanModel = _mediaFactory.CreateMediaModel<IScanModel>(scanDescriptorModel.LogicalName);
             ((INewMediaBaseModel) scanModel).AddChild(rasterImageModel);
             var acquisitionInfo = new AcquisitionInfoS42();
             info.GeneralAcquisitionInfo.MapValuesTo(acquisitionInfo);
@@ -160,9 +160,9 @@ namespace Evvovik.Api.AppServices.V3.Media
             }
 
             // The child order is created with the scan's root and the ImageDescriptor descriptor
-            // (scanDescriptorModel). It is null when info.OrderId is null. Setting state on a null
+            // (imageDescriptorModel). It is null when info.OrderId is null. Setting state on a null
             // order only logs a warning through TrySetOrderModel.
-            var order = CreateChildOrderForMedia(info.OrderId, scanModel.RootNode, scanDescriptorModel,  anatomicRegions);
+            var order = CreateChildOrderForMedia(info.OrderId, scanModel.RootNode, imageDescriptorModel,  anatomicRegions);
             // The order moves through Accepted and then InProgress before the tree is saved.
             // Completed is set only after the saved media can be read back as a summary.
             TrySetOrderModel(order, OrderState.Accepted);
@@ -405,8 +405,8 @@ namespace Evvovik.Api.AppServices.V3.Media
             // queue runs this delegate.
             var volumeData = await this.ReadBinaryContent();
 
-            var scanMediaBaseDescriptor2 = _mediaBaseDescriptorManager.GetByLogicalName("Scan");
-            var actionModel = _mediaFactory.CreateMediaModel<IScanModel>(scanMediaBaseDescriptor2.LogicalName);
+            var outerScanDescriptor = _mediaBaseDescriptorManager.GetByLogicalName("Scan");
+            var actionModel = _mediaFactory.CreateMediaModel<IScanModel>(outerScanDescriptor.LogicalName);
             var volumeModel = _mediaFactory.CreateMediaModel<IVolumeModel>(volumeModelDescriptor.LogicalName);
             var scanModel = _mediaFactory.CreateMediaModel<IScanModel>(scanMediaBaseDescriptor.LogicalName);
 
@@ -428,7 +428,7 @@ namespace Evvovik.Api.AppServices.V3.Media
 
             // The order is linked to the outer root using the generic "Scan" descriptor. No order
             // state changes are made for volumes.
-            CreateChildOrderForMedia(info.OrderId, actionModel.RootNode, scanMediaBaseDescriptor2,  anatomicRegions);
+            CreateChildOrderForMedia(info.OrderId, actionModel.RootNode, outerScanDescriptor,  anatomicRegions);
 
             volumeModel.RootNode.SaveTree();
 
@@ -531,7 +531,7 @@ namespace Evvovik.Api.AppServices.V3.Media
 
             var content = File.ReadAllBytes(infoFile);
             var contentAsString = Encoding.UTF8.GetString(content);
-            return (T)(JsonConvert.DeserializeObject<T>(contentAsString));
+            return JsonConvert.DeserializeObject<T>(contentAsString);
         }
 
         /// <summary>
@@ -545,8 +545,7 @@ namespace Evvovik.Api.AppServices.V3.Media
             var infoFile = GetTempAcquisitionInfoFileName(tmpGuid);
             Directory.CreateDirectory(tmpDir);
 
-            var data2 = JsonConvert.SerializeObject(data);
-            File.WriteAllBytes(infoFile, Encoding.UTF8.GetBytes(data2));
+            File.WriteAllBytes(infoFile, Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(data)));
             return tmpGuid;
         }
 
