@@ -77,21 +77,21 @@ namespace Evvovik.Api.Common.V1.Internal.RemoteControl
                        return;
                    }
 
-                   var p = currentMediaWorkspace.MediaFrames.ToList();
-                   if (!p.Any())
+                   var frames = currentMediaWorkspace.MediaFrames.ToList();
+                   if (!frames.Any())
                    {
                        return;
                    }
 
                    // A current frame not in the list gives IndexOf -1, so the cycle starts at the
                    // first frame; past the last it wraps to index 0.
-                   var idx = p.IndexOf(currentMediaWorkspace.CurrentMediaFrame) + 1;
-                   if (idx >= p.Count)
+                   var idx = frames.IndexOf(currentMediaWorkspace.CurrentMediaFrame) + 1;
+                   if (idx >= frames.Count)
                    {
                        idx = 0;
                    }
-                   var name = p[idx];
-                   currentMediaWorkspace.CurrentMediaFrame = name;
+                   var nextFrame = frames[idx];
+                   currentMediaWorkspace.CurrentMediaFrame = nextFrame;
                });
         }
 
