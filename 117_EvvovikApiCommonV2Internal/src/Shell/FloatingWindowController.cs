@@ -13,7 +13,7 @@ namespace Evvovik.Api.Common.V2.Internal.Shell
     /// </summary>
     internal class FloatingWindowController : IFloatingWindowController, IDisposable
     {
-        private const ContextCategory FloatingWindowContextCategory = (ContextCategory)1042;
+        private const ContextCategory FloatingWindowContextCategory = ContextCategory.UiStaticMessage;
 
         private readonly ILayoutManager _layoutManager;
         private readonly LayoutableView _layoutableView;
