@@ -136,8 +136,7 @@ namespace Evvovik.Api.AppServices.V2.Metadata
                 throw this.BadRequestException("metadataPath is not given.");
             }
 
-            var content = _keyValueStore.TryLoad(anchorGuid, metadataNamespace, metadataPath);
-            return content;
+            return _keyValueStore.TryLoad(anchorGuid, metadataNamespace, metadataPath);
         }
 
         /// <summary>

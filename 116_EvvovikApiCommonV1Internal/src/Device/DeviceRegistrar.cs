@@ -84,8 +84,7 @@ namespace Evvovik.Api.Common.V1.Internal.Device
 
         public override IMediaBaseDescriptorModel GetDefaultMedia()
         {
-            var descriptor = _mediaBaseDescriptorManager.GetByLogicalName(_deviceRegistration.DefaultMediaDescriptorLogicalName);
-            return descriptor;
+            return _mediaBaseDescriptorManager.GetByLogicalName(_deviceRegistration.DefaultMediaDescriptorLogicalName);
         }
 
         /// <summary>

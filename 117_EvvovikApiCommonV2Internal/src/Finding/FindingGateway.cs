@@ -29,8 +29,7 @@ namespace Evvovik.Api.Common.V2.Internal.Finding
             // called, not on every enumeration.
             var iMediaBaseModel = _mediaManager.GetMediaModel<IMediaBaseModel>(mediaGuid);
             var findingOfMedia = _findingManager.GetFindingsOfMedia(iMediaBaseModel);
-            var enumerable = findingOfMedia.Select(CreateApiFinding).ToList();
-            return enumerable;
+            return findingOfMedia.Select(CreateApiFinding).ToList();
         }
 
         private Point3D? GetFindingPosition(IFindingModel findingModel)

@@ -57,8 +57,7 @@ namespace Evvovik.Api.Common.V2.Internal.MediaSession
             var frames = fenterixWorkspace.MediaFrames.Select(f =>
                 new FrameInWorkspace(_mediaFrameSnapshotConverter.ToApi(f), new System.Windows.Point(f.X, f.Y))).ToList();
                         
-            var workspaceSnapshot = new MediaWorkspaceSnapshot(fenterixWorkspace.Guid, frames);
-            return workspaceSnapshot;
+            return new MediaWorkspaceSnapshot(fenterixWorkspace.Guid, frames);
         }
     }
 }

@@ -28,7 +28,7 @@ namespace Evvovik.Api.Common.V2.Internal.ToolsArea
                 typeof(T).FullName,
                 toolInfo.SectionKey,
                 toolInfo.DisplayName,
-                () => (T)toolInfo.ViewFactory(),
+                () => toolInfo.ViewFactory(),
                 view => toolInfo.CloseView(view),
                 toolInfo.Icon,
                 toolInfo.OrderHint));            

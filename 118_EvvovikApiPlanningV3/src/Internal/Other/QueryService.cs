@@ -106,9 +106,7 @@ namespace Evvovik.Api.Planning.V3.Internal.Other
                     // media too, so the filter below narrows it to the exact guid.
                     var mediaSummary = _mediaSummaryGateway.GetSummarySet(mediaGuid);
 
-                    var media = DoGetExtensionMedia<TMedia>(mediaSummary, it => it.Info.Guid == mediaGuid).FirstOrDefault();
-
-                    return media;
+                    return DoGetExtensionMedia<TMedia>(mediaSummary, it => it.Info.Guid == mediaGuid).FirstOrDefault();
         }
 
         public IEnumerable<ExtensionMediaInfo> GetExtensionMediaByParent<TMedia>(Guid parentGuid)
@@ -117,17 +115,13 @@ namespace Evvovik.Api.Planning.V3.Internal.Other
 
                     // Keeps only extension media whose anchor is the given parent, such as
                     // extensions attached to one volume.
-                    var media = DoGetExtensionMedia<TMedia>(mediaSummary, it => it.Anchor.Guid == parentGuid);
-
-                    return media;
+                    return DoGetExtensionMedia<TMedia>(mediaSummary, it => it.Anchor.Guid == parentGuid);
         }
 
         public IEnumerable<ExtensionMediaInfo> GetExtensionMediaByPatient<TMedia>(Guid patientGuid)
         {
                     var mediaSummary = _mediaSummaryGateway.GetSummarySetByPatientGuid(patientGuid);
-                    var media = DoGetExtensionMedia<TMedia>(mediaSummary);
-
-                    return media;
+                    return DoGetExtensionMedia<TMedia>(mediaSummary);
         }
 
         /// <summary>
