@@ -193,8 +193,7 @@ namespace Evvovik.Quatato.Visualization.DX
 		{
 			// With Bgr32, only the SetData overload taking an ITransferFuncLutProvider<uint>
 			// passes the format check. The ushort and byte overloads throw.
-			Texture2D texture = new Texture2DDX(TextureFormatType.Bgr32);
-			return texture;
+			return new Texture2DDX(TextureFormatType.Bgr32);
 		}
 
 		/// <summary>
@@ -367,8 +366,7 @@ namespace Evvovik.Quatato.Visualization.DX
 		protected static RenderFont RenderFontCreator(Typeface typeface, int size)
 		{
 			s_Logger.Info("Creating font " + typeface.FontFamily.Source + " Size: " + size);
-			RenderFontDX font = new RenderFontDX(typeface, size);
-			return font;
+			return new RenderFontDX(typeface, size);
 		}
 
 
@@ -626,7 +624,7 @@ namespace Evvovik.Quatato.Visualization.DX
 		protected static void raise_OnBeforeDeviceReset(object value0, EventArgs value1)
 		{
 			//readonly copy
-			EventHandler temp = (EventHandler)OnBeforeDeviceReset;
+			EventHandler temp = OnBeforeDeviceReset;
 			if (temp != null)
 			{
 				temp(value0, value1);
@@ -635,7 +633,7 @@ namespace Evvovik.Quatato.Visualization.DX
 		protected static void raise_OnAfterDeviceReset(object value0, EventArgs value1)
 		{
 			//readonly copy
-			EventHandler temp = (EventHandler)OnAfterDeviceReset;
+			EventHandler temp = OnAfterDeviceReset;
 			if (temp != null)
 			{
 				temp(value0, value1);

@@ -100,8 +100,8 @@ namespace Evvovik.Quatato.Visualization.DX
             #region Guard: Enqueue RenderEngine only once 
             // Checks against a snapshot; another thread can still enqueue the same engine between
             // this check and the Enqueue below.
-            var array = m_RenderQueue.ToArray();
-            foreach (QuatatoStrongBox<RenderEngine> element in array.Where(element => element.Value == engine))
+            var queuedEngines = m_RenderQueue.ToArray();
+            foreach (QuatatoStrongBox<RenderEngine> element in queuedEngines.Where(element => element.Value == engine))
             {
                 string sceneToString = engine.Scene.ToString();
                 s_Logger.DebugFormat("Discarding '{0}' which is already in renderqueue ({1} elements).", sceneToString, m_RenderQueue.Count);
@@ -244,8 +244,8 @@ namespace Evvovik.Quatato.Visualization.DX
                     m_RenderThread.Abort();
 
 
-                    var waitFor1000Ms2 = TimeSpan.FromSeconds(2);
-                    if (!m_RenderThread.Join(waitFor1000Ms2))
+                    var waitFor2000Ms = TimeSpan.FromSeconds(2);
+                    if (!m_RenderThread.Join(waitFor2000Ms))
                     {
                         s_Logger.Warn("RenderLoop final shutdown failed.");
                     }
