@@ -121,11 +121,11 @@ namespace Evvovik.Quatato.Utilities
                                  M44 = 1
                              };
 
-            // Multiply(matrix, matrix2) applies the rotation first and then the translation, so
+            // Multiply(matrix, translation) applies the rotation first and then the translation, so
             // local (0,0,0) maps to P.
-            var matrix2 = new Matrix3D {OffsetX = orientedPlaneP.X, OffsetY = orientedPlaneP.Y, OffsetZ = orientedPlaneP.Z};
+            var translation = new Matrix3D {OffsetX = orientedPlaneP.X, OffsetY = orientedPlaneP.Y, OffsetZ = orientedPlaneP.Z};
 
-            return Matrix3D.Multiply(matrix, matrix2);
+            return Matrix3D.Multiply(matrix, translation);
         }
     }
 

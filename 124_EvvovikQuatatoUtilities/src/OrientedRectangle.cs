@@ -73,9 +73,9 @@ namespace Evvovik.Quatato.Utilities
                              };
 
             // Applied after the rotation, so local (0,0,0) lands at P.
-            var matrix2 = new Matrix3D { OffsetX = orientedPlaneP.X, OffsetY = orientedPlaneP.Y, OffsetZ = orientedPlaneP.Z };
+            var translation = new Matrix3D { OffsetX = orientedPlaneP.X, OffsetY = orientedPlaneP.Y, OffsetZ = orientedPlaneP.Z };
 
-            return Matrix3D.Multiply(matrix, matrix2);
+            return Matrix3D.Multiply(matrix, translation);
         }
 
         public Vector3D Normal()
