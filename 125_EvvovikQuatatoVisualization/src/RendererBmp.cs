@@ -100,7 +100,7 @@ namespace Evvovik.Quatato.Visualization
                 throw new System.Exception("RendererBmp requires a RenderEngineDX");
             }
 
-            IDirect3DDevice9*  pDevice = (IDirect3DDevice9*)RenderEngineDX.D3DDevice;
+            IDirect3DDevice9*  pDevice = RenderEngineDX.D3DDevice;
             _device = pDevice;
             // Cleared first so that a failed effect load leaves no stale technique pointer.
             _currentTechnique = (BrightnessContrastTechnique*)null;

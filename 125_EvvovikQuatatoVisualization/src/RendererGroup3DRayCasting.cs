@@ -94,13 +94,13 @@ namespace Evvovik.Quatato.Visualization
                     if (renderEngine == null)
                     { throw new Exception("RendererGroupRayCasting requires a RenderEngineDX"); }
                     renderEngine.RenderingLines = new RenderLinesDelegate(RenderLines);
-                    m_device = (IDirect3DDevice9*)(RenderEngineDX.D3DDevice);
+                    m_device = RenderEngineDX.D3DDevice;
                     m_currentTechnique = null;
-                    Effect availableEffectVariable1 = new Effect((IDirect3DDevice9*)m_device, "DephtMap.fx");
-                    m_Effect = availableEffectVariable1;
-                    DepthMapTechnique* availableDepthMapTechniqueVariable2 = availableEffectVariable1.dop();
-                    m_currentTechnique = availableDepthMapTechniqueVariable2;
-                    this.m_Effect.CurrentTechnique = ((TechniqueBase*)availableDepthMapTechniqueVariable2);
+                    Effect effect = new Effect(m_device, "DephtMap.fx");
+                    m_Effect = effect;
+                    DepthMapTechnique* depthMapTechnique = effect.dop();
+                    m_currentTechnique = depthMapTechnique;
+                    this.m_Effect.CurrentTechnique = ((TechniqueBase*)depthMapTechnique);
                     return;
                 }
             }

@@ -39,7 +39,7 @@ namespace Evvovik.Quatato.Visualization
                     // so any other engine is rejected here.
                     throw new InvalidOperationException("RendererVolume3D requires a RenderEngineDX");
                 }
-                m_pDevice = (IDirect3DDevice9*)RenderEngineDX.D3DDevice;
+                m_pDevice = RenderEngineDX.D3DDevice;
                 m_SceneModel = sceneModel;
                 // Removed again in DisposeManaged; a renderer that is not disposed stays reachable
                 // from the scene model through this handler.
