@@ -48,20 +48,20 @@ namespace Evvovik.Quatato.Visualization
 
             // The pan context has its own state pair, so the left button pans there without
             // conflicting with the middle-button states above.
-            InteractionState idle2 = CreateState(System.Windows.Input.Cursors.ScrollAll, InteractorResponse.CursorChange);
-            InteractionState panning2 = CreateState(System.Windows.Input.Cursors.ScrollAll, InteractorResponse.Responsible);
+            InteractionState panContextIdle = CreateState(System.Windows.Input.Cursors.ScrollAll, InteractorResponse.CursorChange);
+            InteractionState panContextPanning = CreateState(System.Windows.Input.Cursors.ScrollAll, InteractorResponse.Responsible);
 
-            SetInitialState(InteractionContexts.PanContext, idle2);
+            SetInitialState(InteractionContexts.PanContext, panContextIdle);
 
-            CreateTransition<MouseEvent>(idle2, panning2,
+            CreateTransition<MouseEvent>(panContextIdle, panContextPanning,
                 e => e.Type == MouseEventType.MouseDown && e.Button == MouseButtonType.Left,
                 ToPanning);
 
-            CreateTransition<MouseEvent>(panning2, panning2,
+            CreateTransition<MouseEvent>(panContextPanning, panContextPanning,
                 e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.Left,
                 Panning);
 
-            CreateTransition<MouseEvent>(panning2, idle2,
+            CreateTransition<MouseEvent>(panContextPanning, panContextIdle,
                 e => e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Left,
                 PanningToIdle);
         }

@@ -88,31 +88,31 @@ namespace Evvovik.Quatato.Visualization
                 var u = transform.Transform(viewRectOnVolume.U);
                 var v = transform.Transform(viewRectOnVolume.V);
 
-                var image3 = volumeProcessing.ComputeSlice(p, u, v, resVector);
+                var centreSlice = volumeProcessing.ComputeSlice(p, u, v, resVector);
                 if (averageThreeSlices)
                 {
                     var normal = viewRectOnVolume.Normal();
                     // Neighbour slices are spaced one smallest voxel edge apart along the view
                     // normal. For voxel size (0.2, 0.2, 0.3) the offset is 0.2.
                     var distOfSlices = System.Math.Min(Volume.VoxelSize.Z, System.Math.Min(Volume.VoxelSize.Y, Volume.VoxelSize.X));
-                    var p2 = transform.Transform(viewRectOnVolume.P + normal * distOfSlices);
-                    var image2 = volumeProcessing.ComputeSlice(p2, u, v, resVector);
-                    var p3 = transform.Transform(viewRectOnVolume.P - normal * distOfSlices);
-                    var image4 = volumeProcessing.ComputeSlice(p3, u, v, resVector);
+                    var nextP = transform.Transform(viewRectOnVolume.P + normal * distOfSlices);
+                    var nextSlice = volumeProcessing.ComputeSlice(nextP, u, v, resVector);
+                    var previousP = transform.Transform(viewRectOnVolume.P - normal * distOfSlices);
+                    var previousSlice = volumeProcessing.ComputeSlice(previousP, u, v, resVector);
 
                     // The three slice objects are pinned with GCHandles while ComputeAverage works
                     // on them, and averaging is skipped unless all three handles are allocated.
-                    var handle = GCHandle.Alloc(image2);
-                    var handle2 = GCHandle.Alloc(image4);
-                    GCHandle handle3 = new GCHandle();
+                    var nextHandle = GCHandle.Alloc(nextSlice);
+                    var previousHandle = GCHandle.Alloc(previousSlice);
+                    GCHandle centreHandle = new GCHandle();
                     try
                     {
-                        handle3 = GCHandle.Alloc(image3);
-                        if (handle3.IsAllocated && handle.IsAllocated && handle2.IsAllocated)
+                        centreHandle = GCHandle.Alloc(centreSlice);
+                        if (centreHandle.IsAllocated && nextHandle.IsAllocated && previousHandle.IsAllocated)
                         {
-                            // The average is written into image3, the centre slice, which is the
+                            // The average is written into the centre slice, which is the
                             // image that gets filtered and cached.
-                            PostProcessing.SliceUtils.ComputeAverage(image3, image2, image4);
+                            PostProcessing.SliceUtils.ComputeAverage(centreSlice, nextSlice, previousSlice);
                         }
                         else
                         {
@@ -127,18 +127,18 @@ namespace Evvovik.Quatato.Visualization
                     }
                     finally
                     {
-                        if (handle3.IsAllocated)
+                        if (centreHandle.IsAllocated)
                         {
-                            handle3.Free();
+                            centreHandle.Free();
                         }
                     }
-                    if (handle.IsAllocated)
+                    if (nextHandle.IsAllocated)
                     {
-                        handle.Free();
+                        nextHandle.Free();
                     }
-                    if (handle2.IsAllocated)
+                    if (previousHandle.IsAllocated)
                     {
-                        handle2.Free();
+                        previousHandle.Free();
                     }
                 }
                 // The optional filter works in place on the slice's pixel buffer as 16-bit grey,
@@ -146,15 +146,15 @@ namespace Evvovik.Quatato.Visualization
                 if (FilterFunction != null)
                 {
                     var filterData = new QuatatoFilterData(
-                        image3.ImageDataPtr,
+                        centreSlice.ImageDataPtr,
                         (uint)Volume.DataProperties.MaxGrayValue,
-                        image3.Stride,
-                        image3.Width,
-                        image3.Height,
+                        centreSlice.Stride,
+                        centreSlice.Width,
+                        centreSlice.Height,
                         System.Windows.Media.PixelFormats.Gray16);
                     FilterFunction(filterData);
                 }
-                _volumeSlice = image3;
+                _volumeSlice = centreSlice;
 
                 // The state is stored only after a successful rebuild, so the next call compares
                 // against the image that is actually cached.

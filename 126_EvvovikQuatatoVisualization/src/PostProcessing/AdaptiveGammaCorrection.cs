@@ -57,28 +57,28 @@ namespace Evvovik.Quatato.Visualization.PostProcessing
             {
                 iHistoSum += histo[j];
             }
-            double iBound1 = 0.1d;
-            double iBound2 = 1.0d;
+            double iLowerBound = 0.1d;
+            double iUpperBound = 1.0d;
             int iIt = 0;
             // Higher gamma darkens normalised values. An average above the target raises the lower
             // bound, and an average below it lowers the upper bound. The loop runs at most 20
             // steps and stops early once within 0.0025 of the target.
             while (iIt++ < 20)
             {
-                gamma = (iBound1 + iBound2) / 2.0;
+                gamma = (iLowerBound + iUpperBound) / 2.0;
                 double iAvgBrightness = 0.0;
                 for (int j = 10; j <= h; j++)
                 {
-                    double d4 = j / (double)iMaxVal;
-                    if (d4 < 0.0)
+                    double dNormalized = j / (double)iMaxVal;
+                    if (dNormalized < 0.0)
                     {
-                        d4 = 0.0;
+                        dNormalized = 0.0;
                     }
-                    if (d4 > 1.0)
+                    if (dNormalized > 1.0)
                     {
-                        d4 = 1.0;
+                        dNormalized = 1.0;
                     }
-                    iAvgBrightness += (Math.Pow(d4, gamma) * histo[j]);
+                    iAvgBrightness += (Math.Pow(dNormalized, gamma) * histo[j]);
                 }
                 // If no pixels fall in 10..h, iHistoSum is 0 and the average becomes NaN.
                 iAvgBrightness /= iHistoSum;
@@ -86,11 +86,11 @@ namespace Evvovik.Quatato.Visualization.PostProcessing
                 double dHalf = 0.25d;
                 if (iAvgBrightness > dHalf)
                 {
-                    iBound1 = gamma;
+                    iLowerBound = gamma;
                 }
                 if (iAvgBrightness < dHalf)
                 {
-                    iBound2 = gamma;
+                    iUpperBound = gamma;
                 }
                 if (Math.Abs(iAvgBrightness - dHalf) < 0.0025)
                 {
@@ -198,8 +198,8 @@ namespace Evvovik.Quatato.Visualization.PostProcessing
                 int idx = imageData[i];
                 // Inputs above maxInputValue are clamped to the last LUT entry, which is full
                 // output.
-                int idx2 = Math.Min(maxInputValue, idx);
-                imageData[i] = ushortLut[idx2];
+                int clampedIdx = Math.Min(maxInputValue, idx);
+                imageData[i] = ushortLut[clampedIdx];
             }
         }
 

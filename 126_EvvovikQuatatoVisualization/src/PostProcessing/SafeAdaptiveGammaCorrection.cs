@@ -49,32 +49,32 @@ namespace Evvovik.Quatato.Visualization.PostProcessing
             {
                 iHistoSum += histo[j];
             }
-            double iBound1 = 0.1d;
-            double iBound2 = 1.0d;
+            double iLowerBound = 0.1d;
+            double iUpperBound = 1.0d;
 
             // Bisection between 0.1 and 1.0 toward TargetAvgBrightness, the same rule as the
             // unsafe version.
             for (int iIt = 0; iIt < MaxIterations; iIt++)
             {
-                gamma = (iBound1 + iBound2) / 2.0;
+                gamma = (iLowerBound + iUpperBound) / 2.0;
                 double iAvgBrightness = 0.0;
                 for (int j = 10; j <= h; j++)
                 {
-                    double d4 = j / (double)iMaxVal;
-                    d4 = Math.Max(0.0, Math.Min(1.0, d4));
+                    double dNormalized = j / (double)iMaxVal;
+                    dNormalized = Math.Max(0.0, Math.Min(1.0, dNormalized));
 
-                    iAvgBrightness += (Math.Pow(d4, gamma) * histo[j]);
+                    iAvgBrightness += (Math.Pow(dNormalized, gamma) * histo[j]);
                 }
                 iAvgBrightness /= iHistoSum;
 
                 if (iAvgBrightness > TargetAvgBrightness)
                 {
-                    iBound1 = gamma;
+                    iLowerBound = gamma;
                 }
 
                 if (iAvgBrightness < TargetAvgBrightness)
                 {
-                    iBound2 = gamma;
+                    iUpperBound = gamma;
                 }
 
                 if (Math.Abs(iAvgBrightness - TargetAvgBrightness) < 0.0025)
@@ -205,8 +205,8 @@ namespace Evvovik.Quatato.Visualization.PostProcessing
             {
                 int idx = image.Data[i];
                 // Values above the maximum share the top LUT entry.
-                int idx2 = Math.Min(maxInputValue, idx);
-                image.Data[i] = ushortLut[idx2];
+                int clampedIdx = Math.Min(maxInputValue, idx);
+                image.Data[i] = ushortLut[clampedIdx];
             }
         }
 
