@@ -56,14 +56,12 @@ namespace Evvovik.Quatato.Visualization
         {
             // Each pixel of mouse motion moves the focus point by 0.3 units; a 10 px drag moves it
             // 3.
-            var diffX = 0.3 * (me.X - _lastPos.X);
-            return diffX;
+            return 0.3 * (me.X - _lastPos.X);
         }
 
         private double PositionsDifferenceY(MouseEvent me)
         {
-            var diffY = 0.3 * (me.Y - _lastPos.Y);
-            return diffY;
+            return 0.3 * (me.Y - _lastPos.Y);
         }
 
         private void MoveFocusPoint(double diffX, double diffY)

@@ -154,9 +154,7 @@ namespace Evvovik.Quatato.Visualization
 
             var clampedBounds = rawBounds.MoveWithinBounds(offset, canvasBounds);
 
-            var movedGuiNewPos = reference + (clampedBounds.TopLeft - rawBounds.TopLeft);
-
-            return movedGuiNewPos;
+            return reference + (clampedBounds.TopLeft - rawBounds.TopLeft);
         }
 
         protected virtual void SetStartPosition(Point pos)

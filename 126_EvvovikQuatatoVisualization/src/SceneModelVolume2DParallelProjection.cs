@@ -186,8 +186,7 @@ namespace Evvovik.Quatato.Visualization
 			ForceSynchronousProjectionImageGeneration = false;
 
 			Visualization.SceneModels.ParallelProjectionData taskData = CreateProjectionData();
-			var t = ComputeProjection(taskData);
-			Resume(taskData, t);
+			Resume(taskData, ComputeProjection(taskData));
 			ImageCalculationCompleted = true;
 			return m_Image;
 		}

@@ -348,9 +348,7 @@ namespace Evvovik.Quatato.Visualization
 	    {
 	        // Result is capped at 1. Example: roiAR 2 and canvasAR 1.5 give min(2 / 1, 1.5 / 2) =
 	        // 0.75; roiAR 0.5 and canvasAR 1 give min(0.5, 2) = 0.5.
-	        var zoomFactor = Math.Min(1, Math.Min(roiAR/Math.Min(1, canvasAR), Math.Max(1, canvasAR)/roiAR));
-
-	        return zoomFactor;
+	        return Math.Min(1, Math.Min(roiAR/Math.Min(1, canvasAR), Math.Max(1, canvasAR)/roiAR));
 	    }
 
         
@@ -400,8 +398,7 @@ namespace Evvovik.Quatato.Visualization
                 return new Point3D(double.NaN, double.NaN, double.NaN);
             }
 
-            var projCoord = _renderDevice.CanvasPixelToWorld(viewportCoord, _renderDevice.CurrentDimensions, depth);
-            return projCoord;
+            return _renderDevice.CanvasPixelToWorld(viewportCoord, _renderDevice.CurrentDimensions, depth);
         }
 
         public virtual Point3D CanvasPixelToProjection(Point viewportCoord)
