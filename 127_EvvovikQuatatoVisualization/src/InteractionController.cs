@@ -270,24 +270,24 @@ namespace Evvovik.Quatato.Visualization
 		  }
 		}
 
-		foreach (var obj in this.GetSortedFlatListOfLeaves())
+		foreach (var leaf in this.GetSortedFlatListOfLeaves())
 		{
 		  // Don't process again if this is the selected interactor in CachedInteractor.
-		  if (interactor != obj)
+		  if (interactor != leaf)
 		  {
-			obj.ProcessEvent(e);
+			leaf.ProcessEvent(e);
 
 			// CursorChange sets the cursor but the search goes on; a later interactor can override
 			// it.
-			if (obj.Response != InteractorResponse.NoInterest)
+			if (leaf.Response != InteractorResponse.NoInterest)
 			{
-			  m_Cursor = obj.Cursor;
-			  m_Response = obj.Response;
+			  m_Cursor = leaf.Cursor;
+			  m_Response = leaf.Response;
 
-			  if (obj.Response == InteractorResponse.Responsible)
+			  if (leaf.Response == InteractorResponse.Responsible)
 			  {
 				// Stop the loop as soon as we find a responsible interactor.
-				m_CachedInteractor = obj;
+				m_CachedInteractor = leaf;
 				break;
 			  }
 			}
@@ -326,15 +326,15 @@ namespace Evvovik.Quatato.Visualization
 	  m_Response = InteractorResponse.NoInterest;
 	  m_Cursor = System.Windows.Input.Cursors.Arrow;
 
-	  foreach (var obj in this.GetFlatListOfLeaves())
+	  foreach (var leaf in this.GetFlatListOfLeaves())
 	  {
-		obj.SetInteractionContextInternal(context);
+		leaf.SetInteractionContextInternal(context);
 
-		if ((obj.Response == InteractorResponse.CursorChange && m_Response == InteractorResponse.NoInterest) ||
-			(obj.Response == InteractorResponse.Responsible && m_Response != InteractorResponse.Responsible))
+		if ((leaf.Response == InteractorResponse.CursorChange && m_Response == InteractorResponse.NoInterest) ||
+			(leaf.Response == InteractorResponse.Responsible && m_Response != InteractorResponse.Responsible))
 		{
-		  m_Response = obj.Response;
-		  m_Cursor = obj.Cursor;
+		  m_Response = leaf.Response;
+		  m_Cursor = leaf.Cursor;
 		}
 	  }
 

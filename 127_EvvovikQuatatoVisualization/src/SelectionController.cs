@@ -50,9 +50,9 @@ namespace Evvovik.Quatato.Visualization
                 {
                     while (m_SelectedObjects.Count > 1)
                     {
-                        var obj = m_SelectedObjects.First<object>();
+                        var firstSelected = m_SelectedObjects.First<object>();
                         m_SelectedObjects.Clear();
-                        SelectObject(obj);
+                        SelectObject(firstSelected);
                     }
                 }
 
