@@ -20,9 +20,7 @@ namespace Evvovik.Business.Filters
         {
             // The parameter object is ignored; every call returns a new CLAHEFilter with no
             // settings, so filters from this factory always compare equal.
-            var meaBranchesFilter = new CLAHEFilter();
-            
-            return meaBranchesFilter;
+            return new CLAHEFilter();
         }
     }
 }

@@ -20,9 +20,7 @@ namespace Evvovik.Business.Filters
         {
             // The parameter object is ignored; each call returns a fresh LowPassFilter, and all
             // such filters compare equal because the filter has no settings.
-            var meaBranchesFilter = new LowPassFilter();
-            
-            return meaBranchesFilter;
+            return new LowPassFilter();
         }
     }
 }

@@ -20,9 +20,7 @@ namespace Evvovik.Business.Filters
         {
             // The parameter object is ignored; each call returns a fresh MedianFilter, and all
             // such filters compare equal because the filter has no settings.
-            var unsharpFilter = new MedianFilter();
-            
-            return unsharpFilter;
+            return new MedianFilter();
         }
     }
 }

@@ -20,9 +20,7 @@ namespace Evvovik.Business.Filters
         {
             // The parameter object is ignored; each call returns a fresh ReliefFilter, and all
             // instances compare equal since it has no settings.
-            var reliefFilter = new ReliefFilter();
-
-            return reliefFilter;
+            return new ReliefFilter();
         }
     }
 }

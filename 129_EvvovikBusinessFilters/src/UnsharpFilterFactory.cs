@@ -26,9 +26,7 @@ namespace Evvovik.Business.Filters
                 return null;
             }
 
-            var unsharpFilter = new UnsharpFilter(unsharpFilterParameters);
-
-            return unsharpFilter;
+            return new UnsharpFilter(unsharpFilterParameters);
         }
     }
 }

@@ -267,8 +267,7 @@ namespace Evvovik.Business.Imaging3D
             InitializeAnnotations();
             // The inspector is rebuilt from the first frame whose media root is a volume. First
             // throws if no frame has one.
-            var tempModel = frames.Select(it => it.MediaRoot).OfType<IVolumeModel>().First();
-            InitializePanoramaInspector(tempModel);
+            InitializePanoramaInspector(frames.Select(it => it.MediaRoot).OfType<IVolumeModel>().First());
             // Copies the panorama's current view transformation so the rebuilt inspector shows the
             // same view as the restored panorama.
             PanoramaInspector.CustomVolumeViewTransformation = PanoramaVolume.EffectiveVolumeViewTransformation;

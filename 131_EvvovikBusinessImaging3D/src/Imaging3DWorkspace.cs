@@ -542,9 +542,7 @@ namespace Evvovik.Business.Imaging3D
 
             // If a child of the volume was chosen, its parent volume is used; null when the parent
             // is no volume.
-            var retrieved = mediaModels[0].ParentNode as IVolumeModel;
-
-            return retrieved;
+            return mediaModels[0].ParentNode as IVolumeModel;
         }
 
         public static IVolumeModel TryRetrieveVolumeDirectly(IEnumerable<IMediaBaseModel> media)

@@ -352,8 +352,7 @@ namespace Evvovik.Business.Import
         {
             var mediaItemArray = mediaImportItems.ToArray();
             _duplicateChecker.PerformCompleteCheck(mediaItemArray);
-            var result = new DuplicationSortResult(mediaItemArray.Where(it => it.MediaDuplicationType == MediaDuplicationType.None).ToList(), mediaItemArray.Where(it => it.MediaDuplicationType != MediaDuplicationType.None).ToList());
-            return result;
+            return new DuplicationSortResult(mediaItemArray.Where(it => it.MediaDuplicationType == MediaDuplicationType.None).ToList(), mediaItemArray.Where(it => it.MediaDuplicationType != MediaDuplicationType.None).ToList());
         }
 
         private class DuplicationSortResult
