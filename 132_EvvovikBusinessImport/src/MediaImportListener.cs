@@ -105,7 +105,7 @@ namespace Evvovik.Business.Import
 
                 // Keeps only user-selectable containers that hold at least one summary whose Guid
                 // was part of this import, so older media in the same tree are not shown.
-                medias = medias.Where(it => it.IsSelectableByUser()).Where(it => it.GetContainingSummaries().Select(it2 => it2.Guid).Intersect(importInfo.ImportedMedia).Any()).ToList();
+                medias = medias.Where(it => it.IsSelectableByUser()).Where(it => it.GetContainingSummaries().Select(summary => summary.Guid).Intersect(importInfo.ImportedMedia).Any()).ToList();
 
                 foreach (var mediaSummaryContainer in medias)
                 {
@@ -177,20 +177,20 @@ namespace Evvovik.Business.Import
                 // Without the dialog, media of the open patient are preferred; otherwise the
                 // patient of the first container is used, so media of only one patient are
                 // displayed.
-                IEnumerable<IMediaSummaryContainer> media2 = Enumerable.Empty<IMediaSummaryContainer>();
+                IEnumerable<IMediaSummaryContainer> mediaToDisplay = Enumerable.Empty<IMediaSummaryContainer>();
                 if (_patientManager.CurrentPatientModel != null)
                 {
-                    media2 = media.Where(m => m.Info.PatientGuid == _patientManager.CurrentPatientModel.Guid);
+                    mediaToDisplay = media.Where(m => m.Info.PatientGuid == _patientManager.CurrentPatientModel.Guid);
                 }
 
-                if (!media2.Any())
+                if (!mediaToDisplay.Any())
                 {
                     // media is non-empty here because of the check at the top, so First() cannot
                     // throw.
-                    media2 = media.Where(m => m.Info.PatientGuid == media.First().Info.PatientGuid);
+                    mediaToDisplay = media.Where(m => m.Info.PatientGuid == media.First().Info.PatientGuid);
                 }
 
-                DisplayMedia(media2);
+                DisplayMedia(mediaToDisplay);
             }
         }
 
