@@ -303,9 +303,7 @@ namespace Evvovik.Api.AppServices.V2.Media
                 }
             }
 
-            var data = await this.ReadBinaryContent();
-
-            var imageData = data;
+            var imageData = await this.ReadBinaryContent();
 
             var mediaBaseDescriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(info.ImageDescriptor);
             // The raster model is created before its scan parent so it can be attached as the
@@ -443,9 +441,7 @@ namespace Evvovik.Api.AppServices.V2.Media
         {
             var info = GetTmpAcquisitionData<RasterImageAttachInfo>(token);
 
-            var data = await this.ReadBinaryContent();
-
-            var imageData = data;
+            var imageData = await this.ReadBinaryContent();
 
             var foundMediaModel = _mediaManager.GetMediaModel<IScanModel>(scanGuid);
             var loadedTree = _mediaManager.LoadTree(foundMediaModel);
@@ -584,9 +580,7 @@ namespace Evvovik.Api.AppServices.V2.Media
 
             // The request body is read inside the queued work, after the queue accepts the job,
             // not before enqueueing.
-            var data = await this.ReadBinaryContent();
-
-            var imageData = data;
+            var imageData = await this.ReadBinaryContent();
 
             var scanModelDescriptor = _mediaBaseDescriptorManager.GetByLogicalName("Scan");
             var scanModel = _mediaFactory.CreateMediaModel<IScanModel>(scanModelDescriptor.LogicalName);
