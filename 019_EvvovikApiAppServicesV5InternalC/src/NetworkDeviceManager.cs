@@ -74,7 +74,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
             DeviceRelatedEvents.OnRequestAvailableNetworkDevices += OnRequestAvailableNetworkDevices;
         }
 
-        private void OnRequestAvailableNetworkDevices(object o, EventArgs eventArgs)
+        private void OnRequestAvailableNetworkDevices(object sender, EventArgs eventArgs)
         {
             UpdateDevices();
         }

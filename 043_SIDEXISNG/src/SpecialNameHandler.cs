@@ -88,9 +88,9 @@ namespace SIDEXISNG
             return GetSpecialName(option);
         }
 
-        private bool IsWriteableSpecialName(string str)
+        private bool IsWriteableSpecialName(string specialName)
         {
-            return this._specialNameSetter.ContainsKey(str);
+            return this._specialNameSetter.ContainsKey(specialName);
         }
 
         private bool IsReadableSpecialName(string specialName)

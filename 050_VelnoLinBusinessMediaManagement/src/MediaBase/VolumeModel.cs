@@ -560,7 +560,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
 
         private static PanoramaRegion BuildBasicPanoramacurve(VolumeHeader header)
         {
-            var points2 = new List<Point3D>
+            var points = new List<Point3D>
                 {
                     new Point3D(-53.5, 31.84, 0),
                     new Point3D(-48.73, 16.94, 0),
@@ -578,7 +578,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
                     new Point3D(48.73, 16.94, 0),
                     new Point3D(53.5, 31.84, 0),
                 };
-            return new PanoramaRegion(new Vector3D(0, 0, 1), 30, header.VoxelSizeZ * header.VoxelCountZ, new FenterixSpline(points2));
+            return new PanoramaRegion(new Vector3D(0, 0, 1), 30, header.VoxelSizeZ * header.VoxelCountZ, new FenterixSpline(points));
         }
 
         private static ValueWithFallback<Pose3D> ComputeVolumePoseRelativeToDevice(IAcquisitionInfo acquisitionInfo, VolumeHeader volumeHeader)

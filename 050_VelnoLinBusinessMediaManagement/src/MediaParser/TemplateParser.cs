@@ -99,19 +99,19 @@ namespace VelnoLin.Business.MediaManagement.MediaParser
         private Templates Parse(XmlDocument doc)
         {
             var templates = new Templates();
-            var list = doc.DocumentElement;
-            if (list != null)
+            var root = doc.DocumentElement;
+            if (root != null)
             {
                 IList<IMediaWorkspaceTemplate> lightdeskTemplates = new List<IMediaWorkspaceTemplate>();
                 IList<IZoneTemplate> zoneTemplates = new List<IZoneTemplate>();
-                foreach (XmlNode node in list.ChildNodes)
+                foreach (XmlNode node in root.ChildNodes)
                 {
                     // The checks are independent ifs, not else-ifs. The names cannot both match,
                     // so each node is added at most once.
                     if (node.Name.Equals("MediaWorkspaceTemplate"))
                     {
-                        var IMediaWorkspaceTemplate = GetLightdeskFromNode(node);
-                        lightdeskTemplates.Add(IMediaWorkspaceTemplate);
+                        var lightdeskTemplate = GetLightdeskFromNode(node);
+                        lightdeskTemplates.Add(lightdeskTemplate);
                     }
                     if (node.Name.Equals("ZoneTemplate"))
                     {
@@ -123,7 +123,7 @@ namespace VelnoLin.Business.MediaManagement.MediaParser
                 templates.ZoneTemplates = zoneTemplates;
                 // The root's Attributes collection is never null for an element, so no guard is
                 // needed before GetNamedItem.
-                var attr = (XmlAttribute)list.Attributes.GetNamedItem("createTimeStamp");
+                var attr = (XmlAttribute)root.Attributes.GetNamedItem("createTimeStamp");
                 if (attr != null)
                 {
                     // Invariant culture keeps the parse independent of the machine locale. A
@@ -660,32 +660,32 @@ namespace VelnoLin.Business.MediaManagement.MediaParser
                     // around the numbers are accepted by Double.Parse's default style. Fewer
                     // components than needed throw IndexOutOfRangeException, and any extra
                     // components are ignored.
-                    string[] array = value.Split(new[] { "," }, StringSplitOptions.None);
-                    slice.Panning = new Vector(Double.Parse(array[0], CultureInfo.InvariantCulture), Double.Parse(array[1], CultureInfo.InvariantCulture));
+                    string[] components = value.Split(new[] { "," }, StringSplitOptions.None);
+                    slice.Panning = new Vector(Double.Parse(components[0], CultureInfo.InvariantCulture), Double.Parse(components[1], CultureInfo.InvariantCulture));
                 }
                 attribute = (XmlAttribute)node.Attributes.GetNamedItem("vector2");
 
                 if (attribute != null)
                 {
                     string value = attribute.Value;
-                    string[] array = value.Split(new[] { "," }, StringSplitOptions.None);
-                    vector2 = new Vector3D(Double.Parse(array[0], CultureInfo.InvariantCulture), Double.Parse(array[1], CultureInfo.InvariantCulture), Double.Parse(array[2], CultureInfo.InvariantCulture));
+                    string[] components = value.Split(new[] { "," }, StringSplitOptions.None);
+                    vector2 = new Vector3D(Double.Parse(components[0], CultureInfo.InvariantCulture), Double.Parse(components[1], CultureInfo.InvariantCulture), Double.Parse(components[2], CultureInfo.InvariantCulture));
                 }
                 attribute = (XmlAttribute)node.Attributes.GetNamedItem("vector1");
 
                 if (attribute != null)
                 {
                     string value = attribute.Value;
-                    string[] array = value.Split(new[] { "," }, StringSplitOptions.None);
-                    vector1 = new Vector3D(Double.Parse(array[0], CultureInfo.InvariantCulture), Double.Parse(array[1], CultureInfo.InvariantCulture), Double.Parse(array[2], CultureInfo.InvariantCulture));
+                    string[] components = value.Split(new[] { "," }, StringSplitOptions.None);
+                    vector1 = new Vector3D(Double.Parse(components[0], CultureInfo.InvariantCulture), Double.Parse(components[1], CultureInfo.InvariantCulture), Double.Parse(components[2], CultureInfo.InvariantCulture));
                 }
                 attribute = (XmlAttribute)node.Attributes.GetNamedItem("position");
 
                 if (attribute != null)
                 {
                     string value = attribute.Value;
-                    string[] array = value.Split(new[] { "," }, StringSplitOptions.None);
-                    position = new Point3D(Double.Parse(array[0], CultureInfo.InvariantCulture), Double.Parse(array[1], CultureInfo.InvariantCulture), Double.Parse(array[2], CultureInfo.InvariantCulture));
+                    string[] components = value.Split(new[] { "," }, StringSplitOptions.None);
+                    position = new Point3D(Double.Parse(components[0], CultureInfo.InvariantCulture), Double.Parse(components[1], CultureInfo.InvariantCulture), Double.Parse(components[2], CultureInfo.InvariantCulture));
                 }
                 // P is position, U is vector1 and V is vector2. For example, position "0,0,0",
                 // vector1 "1,0,0" and vector2 "0,1,0" gives P=(0,0,0), U=(1,0,0), V=(0,1,0).
@@ -721,8 +721,8 @@ namespace VelnoLin.Business.MediaManagement.MediaParser
                 if (attribute != null)
                 {
                     var value = attribute.Value;
-                    string[] array = value.Split(new[] { "," }, StringSplitOptions.None);
-                    perspective.Panning = new Vector(Double.Parse(array[0], CultureInfo.InvariantCulture), Double.Parse(array[1], CultureInfo.InvariantCulture));
+                    string[] components = value.Split(new[] { "," }, StringSplitOptions.None);
+                    perspective.Panning = new Vector(Double.Parse(components[0], CultureInfo.InvariantCulture), Double.Parse(components[1], CultureInfo.InvariantCulture));
                 }
                 // This repeats the outer check on node.Attributes and is always true at this
                 // point.
@@ -733,26 +733,26 @@ namespace VelnoLin.Business.MediaManagement.MediaParser
                     if (attribute != null)
                     {
                         string value = attribute.Value;
-                        string[] array = value.Split(new[] { "," }, StringSplitOptions.None);
-                        perspective.CameraUpDirection = new Vector3D(Double.Parse(array[0], CultureInfo.InvariantCulture), Double.Parse(array[1], CultureInfo.InvariantCulture), Double.Parse(array[2], CultureInfo.InvariantCulture));
+                        string[] components = value.Split(new[] { "," }, StringSplitOptions.None);
+                        perspective.CameraUpDirection = new Vector3D(Double.Parse(components[0], CultureInfo.InvariantCulture), Double.Parse(components[1], CultureInfo.InvariantCulture), Double.Parse(components[2], CultureInfo.InvariantCulture));
                     }
                     attribute = (XmlAttribute)node.Attributes.GetNamedItem("cameraPosition");
 
                     if (attribute != null)
                     {
                         string value = attribute.Value;
-                        string[] array = value.Split(new[] { "," }, StringSplitOptions.None);
+                        string[] components = value.Split(new[] { "," }, StringSplitOptions.None);
                         // cameraPosition is stored as a Vector3D, not a Point3D, so it uses the
                         // same three-component format as the direction vectors.
-                        perspective.CameraPosition = new Vector3D(Double.Parse(array[0], CultureInfo.InvariantCulture), Double.Parse(array[1], CultureInfo.InvariantCulture), Double.Parse(array[2], CultureInfo.InvariantCulture));
+                        perspective.CameraPosition = new Vector3D(Double.Parse(components[0], CultureInfo.InvariantCulture), Double.Parse(components[1], CultureInfo.InvariantCulture), Double.Parse(components[2], CultureInfo.InvariantCulture));
                     }
                     attribute = (XmlAttribute)node.Attributes.GetNamedItem("cameraDirection");
 
                     if (attribute != null)
                     {
                         string value = attribute.Value;
-                        string[] array = value.Split(new[] { "," }, StringSplitOptions.None);
-                        perspective.CameraDirection = new Vector3D(Double.Parse(array[0], CultureInfo.InvariantCulture), Double.Parse(array[1], CultureInfo.InvariantCulture), Double.Parse(array[2], CultureInfo.InvariantCulture));
+                        string[] components = value.Split(new[] { "," }, StringSplitOptions.None);
+                        perspective.CameraDirection = new Vector3D(Double.Parse(components[0], CultureInfo.InvariantCulture), Double.Parse(components[1], CultureInfo.InvariantCulture), Double.Parse(components[2], CultureInfo.InvariantCulture));
                     }
                     attribute = (XmlAttribute)node.Attributes.GetNamedItem("maximized");
 
@@ -801,8 +801,8 @@ namespace VelnoLin.Business.MediaManagement.MediaParser
                 if (attribute != null)
                 {
                     var value = attribute.Value;
-                    string[] array = value.Split(new[] { "," }, StringSplitOptions.None);
-                    rasterImage.Panning = new Vector(Double.Parse(array[0], CultureInfo.InvariantCulture), Double.Parse(array[1], CultureInfo.InvariantCulture));
+                    string[] components = value.Split(new[] { "," }, StringSplitOptions.None);
+                    rasterImage.Panning = new Vector(Double.Parse(components[0], CultureInfo.InvariantCulture), Double.Parse(components[1], CultureInfo.InvariantCulture));
                 }
             }
             return rasterImage;

@@ -69,7 +69,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
         /// <summary>
         /// Any change of registration closes the session, because a session belongs to one patient.
         /// </summary>
-        private void OnPatientRegistrationEvent(PatientRegistrationChangedEventArgs obj)
+        private void OnPatientRegistrationEvent(PatientRegistrationChangedEventArgs args)
         {
             CloseCurrentMediaSession();
         }

@@ -17,28 +17,28 @@ namespace VelnoLin.Business.MediaManagement.Processing
         public static uint[] CreateHistogram(this IVolumeModel volumeModel, int samplingDensity)
         {
             Assertion.NotNull(volumeModel, () => volumeModel);
-            int num = volumeModel.VoxelCountX;
-            int num2 = volumeModel.VoxelCountY;
+            int voxelCountX = volumeModel.VoxelCountX;
+            int voxelCountY = volumeModel.VoxelCountY;
             int voxelCountZ = volumeModel.VoxelCountZ;
-            int num3 = volumeModel.ChunkCount;
-            ArgumentAssert.InRange(0, Math.Min(num, Math.Min(num2, voxelCountZ)), samplingDensity, "Provided sampling density exceeds smallest dimension");
+            int chunkCount = volumeModel.ChunkCount;
+            ArgumentAssert.InRange(0, Math.Min(voxelCountX, Math.Min(voxelCountY, voxelCountZ)), samplingDensity, "Provided sampling density exceeds smallest dimension");
             // This is slices per chunk using integer division, so any remainder slices fall
             // outside every chunk walk.
-            int num5 = voxelCountZ / volumeModel.ChunkCount;
-            int num6 = 1;
+            int slicesPerChunk = voxelCountZ / volumeModel.ChunkCount;
+            int bytesPerSample = 1;
             if (volumeModel.BitsPerVoxel <= 8)
             {
-                num6 = 1;
+                bytesPerSample = 1;
             }
             else
             {
-                num6 = 2;
+                bytesPerSample = 2;
             }
-            uint[] array = new uint[256];
-            int num7 = 0;
+            uint[] histogram = new uint[256];
+            int chunkIndex = 0;
             for (int i = 0; i < voxelCountZ; i += samplingDensity)
             {
-                if (num7 >= num3)
+                if (chunkIndex >= chunkCount)
                 {
                     break;
                 }
@@ -46,71 +46,71 @@ namespace VelnoLin.Business.MediaManagement.Processing
                 // buffer is fetched once and its slices are walked by k instead. For example, with
                 // 100 slices in 4 chunks (25 each) and density 10, i=0 reads a chunk, i=10 and
                 // i=20 are skipped, and i=30 reads the next one.
-                if (i < num7 * num5)
+                if (i < chunkIndex * slicesPerChunk)
                 {
                     continue;
                 }
-                byte[] chunkBuffer = volumeModel.GetChunkBuffer(num7);
-                for (int k = 0; k < num5; k += samplingDensity)
+                byte[] chunkBuffer = volumeModel.GetChunkBuffer(chunkIndex);
+                for (int k = 0; k < slicesPerChunk; k += samplingDensity)
                 {
-                    for (int m = 0; m < num2; m += samplingDensity)
+                    for (int m = 0; m < voxelCountY; m += samplingDensity)
                     {
-                        for (int l = 0; l < num; l += samplingDensity)
+                        for (int l = 0; l < voxelCountX; l += samplingDensity)
                         {
-                            switch (num6)
+                            switch (bytesPerSample)
                             {
                             case 1:
-                                array[chunkBuffer[l + (m * num + k * num * num2)]]++;
+                                histogram[chunkBuffer[l + (m * voxelCountX + k * voxelCountX * voxelCountY)]]++;
                                 break;
                             case 2:
                                 // A 16-bit sample is read at twice the voxel offset and shifted
                                 // right by 4, which maps the 12-bit range onto 256 bins. For
                                 // example, 4095 >> 4 = 255 and 16 >> 4 = 1.
-                                array[BitConverter.ToUInt16(chunkBuffer, (l + (m * num + k * num * num2)) * num6) >> 4]++;
+                                histogram[BitConverter.ToUInt16(chunkBuffer, (l + (m * voxelCountX + k * voxelCountX * voxelCountY)) * bytesPerSample) >> 4]++;
                                 break;
                             }
                         }
                     }
                 }
-                // Stopping at num3 bounds the number of chunk reads even when i is still below
+                // Stopping at chunkCount bounds the number of chunk reads even when i is still below
                 // voxelCountZ.
-                num7++;
+                chunkIndex++;
             }
-            return array;
+            return histogram;
         }
 
         public static byte[] GetVoxel(this IVolumeModel volumeModel, Triangle voxelIndex)
         {
-            int num = volumeModel.VoxelCountZ / volumeModel.ChunkCount;
-            int num2 = voxelIndex.Z / num;
+            int slicesPerChunk = volumeModel.VoxelCountZ / volumeModel.ChunkCount;
+            int chunkIndex = voxelIndex.Z / slicesPerChunk;
             // This is the byte offset inside the chunk, using slice-in-chunk, row and column. For
-            // example, with 4x3 voxels, 2 bytes each, and Z%num=1, Y=2, X=3, the offset is (12 +
+            // example, with 4x3 voxels, 2 bytes each, and Z%slicesPerChunk=1, Y=2, X=3, the offset is (12 +
             // 8) * 2 + 6 = 46.
-            int sourceIndex = (voxelIndex.Z % num * volumeModel.VoxelCountX * volumeModel.VoxelCountY + voxelIndex.Y * volumeModel.VoxelCountX) * volumeModel.BytesPerVoxel + voxelIndex.X * volumeModel.BytesPerVoxel;
-            byte[] array = new byte[volumeModel.BytesPerVoxel];
-            Array.Copy(volumeModel.GetChunkBuffer(num2), sourceIndex, array, 0, volumeModel.BytesPerVoxel);
-            return array;
+            int sourceIndex = (voxelIndex.Z % slicesPerChunk * volumeModel.VoxelCountX * volumeModel.VoxelCountY + voxelIndex.Y * volumeModel.VoxelCountX) * volumeModel.BytesPerVoxel + voxelIndex.X * volumeModel.BytesPerVoxel;
+            byte[] voxel = new byte[volumeModel.BytesPerVoxel];
+            Array.Copy(volumeModel.GetChunkBuffer(chunkIndex), sourceIndex, voxel, 0, volumeModel.BytesPerVoxel);
+            return voxel;
         }
 
         public static Triangle GetVoxelIndex(this IVolumeModel volumeModel, double x, double y, double z)
         {
             // Voxel coordinates are measured from the volume centre, so x = 0 maps to VoxelCountX
             // / 2.
-            double num = x / volumeModel.VoxelSizeX + (double)volumeModel.VoxelCountX / 2.0;
-            double num5 = y / volumeModel.VoxelSizeY + (double)volumeModel.VoxelCountY / 2.0;
-            double num6 = z / volumeModel.VoxelSizeZ + (double)volumeModel.VoxelCountZ / 2.0;
+            double voxelX = x / volumeModel.VoxelSizeX + (double)volumeModel.VoxelCountX / 2.0;
+            double voxelY = y / volumeModel.VoxelSizeY + (double)volumeModel.VoxelCountY / 2.0;
+            double voxelZ = z / volumeModel.VoxelSizeZ + (double)volumeModel.VoxelCountZ / 2.0;
             // A position exactly on the far face would index one past the end, so it is clamped to
             // the last voxel instead of rejected. For example, with 512 voxels a value of 512.0
             // becomes 511. The int cast truncates toward zero, so values between -1 and 0 also
             // land on voxel 0.
-            int num4 = num.AlmostEqual((float)volumeModel.VoxelCountX) ? (volumeModel.VoxelCountX - 1) : (int)num;
-            int num7 = num5.AlmostEqual((float)volumeModel.VoxelCountY) ? (volumeModel.VoxelCountY - 1) : (int)num5;
-            int num8 = num6.AlmostEqual((float)volumeModel.VoxelCountZ) ? (volumeModel.VoxelCountZ - 1) : (int)num6;
-            if (num4 < 0 || num4 >= volumeModel.VoxelCountX || num7 < 0 || num7 >= volumeModel.VoxelCountY || num8 < 0 || num8 >= volumeModel.VoxelCountZ)
+            int indexX = voxelX.AlmostEqual((float)volumeModel.VoxelCountX) ? (volumeModel.VoxelCountX - 1) : (int)voxelX;
+            int indexY = voxelY.AlmostEqual((float)volumeModel.VoxelCountY) ? (volumeModel.VoxelCountY - 1) : (int)voxelY;
+            int indexZ = voxelZ.AlmostEqual((float)volumeModel.VoxelCountZ) ? (volumeModel.VoxelCountZ - 1) : (int)voxelZ;
+            if (indexX < 0 || indexX >= volumeModel.VoxelCountX || indexY < 0 || indexY >= volumeModel.VoxelCountY || indexZ < 0 || indexZ >= volumeModel.VoxelCountZ)
             {
                 throw new FenterixInvalidArgumentException("Position is outside volume extent : " + x + ", " + y + ", , " + z);
             }
-            return new Triangle(num4, num7, num8);
+            return new Triangle(indexX, indexY, indexZ);
         }
 
         public static List<Point3D> GetIntersectionPointsWithPlane(this IVolumeModel volume, OrientedPlane plane)

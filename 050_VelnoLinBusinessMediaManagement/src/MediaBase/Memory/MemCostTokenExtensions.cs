@@ -17,43 +17,43 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.Memory
 		/// </summary>
 		public static ulong CalculateTotalMemCost(this IEnumerable<MemCostToken> tokenCollection)
 		{
-			ulong num = 0uL;
-			ulong num2 = 0uL;
-			ulong num3 = 0uL;
-			ulong num4 = 0uL;
-			HashSet<IMediaBaseModel> hashSet = new HashSet<IMediaBaseModel>();
+			ulong permanentCost = 0uL;
+			ulong maxTemporaryLoadCost = 0uL;
+			ulong maxTemporaryDisplayCost = 0uL;
+			ulong maxTemporaryOtherCost = 0uL;
+			HashSet<IMediaBaseModel> countedMedia = new HashSet<IMediaBaseModel>();
 			// Example: load A (perm 10, temp 5), load A again, display (perm 2, temp 8) gives 12 +
 			// max(5, 8) = 20.
-			foreach (MemCostToken item in tokenCollection)
+			foreach (MemCostToken token in tokenCollection)
 			{
-				if (item is LoadMediaMemCostToken)
+				if (token is LoadMediaMemCostToken)
 				{
-					IMediaBaseModel media = ((LoadMediaMemCostToken)item).Media;
+					IMediaBaseModel media = ((LoadMediaMemCostToken)token).Media;
 					// A repeated load token for the same media is skipped entirely, so its
 					// permanent and temporary costs are not counted twice.
-					if (!hashSet.Contains(media))
+					if (!countedMedia.Contains(media))
 					{
-						hashSet.Add(media);
-						num += item.PermanentMemCost;
-						num2 = Math.Max(num2, item.TemporaryMemCost);
+						countedMedia.Add(media);
+						permanentCost += token.PermanentMemCost;
+						maxTemporaryLoadCost = Math.Max(maxTemporaryLoadCost, token.TemporaryMemCost);
 					}
 				}
-				else if (item is DisplayMediaMemCostToken)
+				else if (token is DisplayMediaMemCostToken)
 				{
-					num += item.PermanentMemCost;
-					num3 = Math.Max(num3, item.TemporaryMemCost);
+					permanentCost += token.PermanentMemCost;
+					maxTemporaryDisplayCost = Math.Max(maxTemporaryDisplayCost, token.TemporaryMemCost);
 				}
 				else
 				{
-					num += item.PermanentMemCost;
-					num4 = Math.Max(num4, item.TemporaryMemCost);
+					permanentCost += token.PermanentMemCost;
+					maxTemporaryOtherCost = Math.Max(maxTemporaryOtherCost, token.TemporaryMemCost);
 				}
-				StaticLogger.DebugFormat("Totalling memory cost: Token {0}, perm cost: {1}, temp load cost: {2}, temp display cost: {3}, temp other cost: {4}", item, num, num2, num3, num4);
+				StaticLogger.DebugFormat("Totalling memory cost: Token {0}, perm cost: {1}, temp load cost: {2}, temp display cost: {3}, temp other cost: {4}", token, permanentCost, maxTemporaryLoadCost, maxTemporaryDisplayCost, maxTemporaryOtherCost);
 			}
 			// Returns 0 for an empty collection; the addition is unchecked and wraps on overflow.
-			ulong num5 = num + Math.Max(num2, Math.Max(num3, num4));
-			StaticLogger.DebugFormat("Resulting memory cost: {0}", num5);
-			return num5;
+			ulong totalCost = permanentCost + Math.Max(maxTemporaryLoadCost, Math.Max(maxTemporaryDisplayCost, maxTemporaryOtherCost));
+			StaticLogger.DebugFormat("Resulting memory cost: {0}", totalCost);
+			return totalCost;
 		}
 
 		static MemCostTokenExtensions()

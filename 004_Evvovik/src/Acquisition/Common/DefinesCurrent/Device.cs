@@ -583,16 +583,16 @@ namespace Evvovik.Acquisition.Common.DefinesCurrent
         /// <returns>True if objects are equal else false</returns>
         public override bool Equals(object obj)
         {
-            HardwareSet h2 = obj as HardwareSet;
+            HardwareSet compareTo = obj as HardwareSet;
 
-            if (h2 == null)
+            if (compareTo == null)
             {
                 return false;
             }
 
             // Equal sets need the same components in the same order. The same components in a
             // different order do not count as equal.
-            return Type == h2.Type && Name == h2.Name && HardwareComponents.SequenceEqual(h2.HardwareComponents);
+            return Type == compareTo.Type && Name == compareTo.Name && HardwareComponents.SequenceEqual(compareTo.HardwareComponents);
         }
 
         /// <summary>
@@ -726,15 +726,15 @@ namespace Evvovik.Acquisition.Common.DefinesCurrent
         /// <returns>True if objects are equal, else false</returns>
         public override bool Equals(object obj)
         {
-            HardwareComponent h2 = obj as HardwareComponent;
+            HardwareComponent compareTo = obj as HardwareComponent;
 
-            if (h2 == null)
+            if (compareTo == null)
             {
                 return false;
             }
 
             // Ordinal comparison of Name and SerialNumber. Two nulls count as equal.
-            return Type == h2.Type && Name == h2.Name && SerialNumber == h2.SerialNumber;
+            return Type == compareTo.Type && Name == compareTo.Name && SerialNumber == compareTo.SerialNumber;
         }
 
         /// <summary>

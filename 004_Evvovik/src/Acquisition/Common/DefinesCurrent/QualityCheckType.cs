@@ -70,17 +70,17 @@ namespace Evvovik.Acquisition.Common.DefinesCurrent
                 return false;
             }
 
-            QualityCheckType qc2 = obj as QualityCheckType;
-            if (qc2 == null)
+            QualityCheckType qc = obj as QualityCheckType;
+            if (qc == null)
             {
                 return false;
             }
 
             // Equality ignores Version and Interval, so checks that differ only in interval count
             // as equal.
-            if (qc2.CheckType == this.CheckType
-               && qc2.MainType == this.MainType
-               && qc2.SubType == this.SubType)
+            if (qc.CheckType == this.CheckType
+               && qc.MainType == this.MainType
+               && qc.SubType == this.SubType)
             {
                 return true;
             }

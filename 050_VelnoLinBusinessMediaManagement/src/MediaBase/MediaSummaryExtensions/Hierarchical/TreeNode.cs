@@ -42,7 +42,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hie
         /// </summary>
         public override string ToString()
         {
-            string str = this.MediaSummary.GetType().Name;
+            string output = this.MediaSummary.GetType().Name;
             // Children is null until SetChildren is called, so this loop throws on such a node.
             foreach (var child in this.Children)
             {
@@ -52,10 +52,10 @@ namespace VelnoLin.Business.MediaManagement.MediaBase.MediaSummaryExtensions.Hie
                 for (int i = 0; i < childLines.Length; i++)
                 {
                     string line = childLines[i];
-                    str += "\r\n\t" + line;
+                    output += "\r\n\t" + line;
                 }
             }
-            return str;
+            return output;
         }
     }
 }

@@ -53,14 +53,14 @@ namespace Evvovik.Acquisition.Common.Defines.Sidexis
         {
             // There is no line break after IsAcceptance, so the separator line follows that value
             // directly on the same line.
-            string str = "\r\nReport Id:  {0}\r\n" +
+            string format = "\r\nReport Id:  {0}\r\n" +
                                        "Name:  {1}\r\n" +
                                        "Modality:  {2}\r\n" +
                                        "CheckType:  {3}\r\n" +
                                        "Intervall:  {4}\r\n" +
                                        "IsAcceptance:  {5}" +
                                        "--------------------------------";
-            return string.Format(str, this.Id, this.Name, this.Modality, this.CheckType,
+            return string.Format(format, this.Id, this.Name, this.Modality, this.CheckType,
                 this.Intervall, this.IsAcceptance);
         }
     }
