@@ -1341,15 +1341,13 @@ namespace ConfigMigration
             string allKeyValuePairs = ReadCompleteSectionWithDefault(documentSifileDbIni, partnerName, string.Empty);
             // A missing partner section yields an empty string, which gives one empty line, so all
             // the defaults stay in place.
-            List<string> keyValuePairs = allKeyValuePairs.Split('\n').ToList();
-            return keyValuePairs;
+            return allKeyValuePairs.Split('\n').ToList();
         }
 
 
         private static SiFileDbPartnerSettings GetPartnerSettingsWithDefaultValues(string partnerName, string mailboxFileName)
         {
-            var partnerSettings = new SiFileDbPartnerSettings(partnerName, mailboxFileName);
-            return partnerSettings;
+            return new SiFileDbPartnerSettings(partnerName, mailboxFileName);
         }
 
 

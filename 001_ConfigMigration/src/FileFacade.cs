@@ -198,9 +198,7 @@ namespace ConfigMigration
             // already copied.
             var isCreateTimeDiffers = sourceInfo.CreationTime > destinfo.CreationTime;
             var isLastWriteTimeDiffers = sourceInfo.LastWriteTime > destinfo.LastWriteTime;
-            var result = isCreateTimeDiffers || isLastWriteTimeDiffers;
-
-            return result;
+            return isCreateTimeDiffers || isLastWriteTimeDiffers;
         }
         
         #endregion

@@ -237,8 +237,7 @@ public sealed class OrderManager : IOrderManager
     {
         lock (_lock)
         {
-            var result = _orderDataService.GetAlreadyExistingExternalOrderIds(orderIds);
-            return result;
+            return _orderDataService.GetAlreadyExistingExternalOrderIds(orderIds);
         }
     }
 

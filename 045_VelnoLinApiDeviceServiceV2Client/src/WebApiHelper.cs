@@ -92,9 +92,7 @@ namespace VelnoLin.Api.DeviceService.V2.Client
         {
             var response = UploadStream(request, inputStream, method);
 
-            var result = GetObjectOrDefaultFromResponse<T>(response);
-
-            return result;
+            return GetObjectOrDefaultFromResponse<T>(response);
         }
 
         private static WebResponse UploadStream(object request, object inputStream, object method)
@@ -182,9 +180,7 @@ namespace VelnoLin.Api.DeviceService.V2.Client
                 ? string.Empty
                 : UrlEncoder.ToQueryString(urlEncodedParams, (string)paramName);
 
-            var completeUrl = (string)url + encodedParamsString;
-
-            return completeUrl;
+            return (string)url + encodedParamsString;
         }
 
         public class Nothing

@@ -233,8 +233,7 @@ namespace Evvovik.EO2RawDataMigration
                             // skips its children.
                             try
                             {
-                                var ql = qualityCheck;
-                                ProcessQualityCheckInfo(qualityCheckGateway, ql, fenterixFacade, qualityCheckInfoGateway);
+                                ProcessQualityCheckInfo(qualityCheckGateway, qualityCheck, fenterixFacade, qualityCheckInfoGateway);
                                 var children = qualityCheck.Children;
                                 if (children == null) continue;
                                 foreach (var qualityCheckChild in children.Where(x => x != null))

@@ -176,11 +176,9 @@ namespace Evvovik.EO2RawDataMigration
 	        // original order.
 	        if(old.RawDataCorrected != null)
 	        {
-                byte[] item;
                 foreach (byte[] roItem in old.RawDataCorrected)
                 {
-                    item = roItem;
-                t.AddCorrectedRawData(item);
+                t.AddCorrectedRawData(roItem);
 		        }
 	        }
 

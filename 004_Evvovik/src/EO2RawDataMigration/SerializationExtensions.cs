@@ -145,8 +145,7 @@ namespace Evvovik.EO2RawDataMigration
                 {
                     return;
                 }
-                var array = binaryDataStream.ToArray();
-                propertyInfo.SetValue(metaDataInstance, array);
+                propertyInfo.SetValue(metaDataInstance, binaryDataStream.ToArray());
             }, includeNullValues: true);
 
             // There could be List<byte[]> in the model
@@ -163,8 +162,7 @@ namespace Evvovik.EO2RawDataMigration
                     {
                         break;
                     }
-                    var array = binaryDataStream.ToArray();
-                    list.Add(array);
+                    list.Add(binaryDataStream.ToArray());
                 }
                 // An empty list is set when index 0 is absent, replacing the deserialized value.
                 propertyInfo.SetValue(metaDataInstance, list);

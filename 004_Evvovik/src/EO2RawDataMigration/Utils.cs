@@ -41,9 +41,7 @@ namespace Evvovik.EO2RawDataMigration
         public static string ExtractDeviceUid(Device device)
         {
 
-            string deviceUid = string.Format("{0}_{1}", device.SerialNumber, ConvertDeviceTypeIntoPluginGuid(device.DeviceType));
-
-            return deviceUid;
+            return string.Format("{0}_{1}", device.SerialNumber, ConvertDeviceTypeIntoPluginGuid(device.DeviceType));
         }
 
         /// <summary>

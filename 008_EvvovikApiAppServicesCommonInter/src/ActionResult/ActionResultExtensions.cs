@@ -11,9 +11,7 @@ namespace Evvovik.Api.AppServices.Common.Internal.ActionResult
         /// </summary>
         public static IHttpActionResult NotFound(this ApiController controller, string message)
         {
-            var actionResult = new ActionResult(message, controller.Request, HttpStatusCode.NotFound);
-
-            return actionResult;
+            return new ActionResult(message, controller.Request, HttpStatusCode.NotFound);
         }
 
         /// <summary>
@@ -21,9 +19,7 @@ namespace Evvovik.Api.AppServices.Common.Internal.ActionResult
         /// </summary>
         public static IHttpActionResult InternalServerError(this ApiController controller, string message)
         {
-            var actionResult = new ActionResult(message, controller.Request, HttpStatusCode.InternalServerError);
-
-            return actionResult;
+            return new ActionResult(message, controller.Request, HttpStatusCode.InternalServerError);
         }
     }
 }

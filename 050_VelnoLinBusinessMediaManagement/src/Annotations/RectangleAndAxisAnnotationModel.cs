@@ -121,8 +121,7 @@ namespace VelnoLin.Business.MediaManagement.Annotations
             // plane point (0,0,0) and normal (0,0,1) give a distance of 5 and a projection of
             // (0,0,0). A normal of (0,0,2) would give (0,0,-15) instead.
             var distance = Vector3D.DotProduct(pointOnPerpendicularPlane - positionOnCurrentPlane, sliceNormal);
-            var projection = pointOnPerpendicularPlane - distance * sliceNormal;
-            return projection;
+            return pointOnPerpendicularPlane - distance * sliceNormal;
         }
 
         [MapperInitialization]

@@ -582,9 +582,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
 
             OnAfterToDto();
 
-            var ret = new MediaWorkspacePersistenceBag(workspaceDto, mappedMetadata, _persistedFrames);
-
-            return ret;
+            return new MediaWorkspacePersistenceBag(workspaceDto, mappedMetadata, _persistedFrames);
         }
 
         public virtual IEnumerable<ISessionPersistenceAware> GetPersistenceObjects()

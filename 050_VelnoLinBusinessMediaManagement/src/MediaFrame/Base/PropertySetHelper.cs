@@ -92,8 +92,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
             var lambda = (LambdaExpression)property;
 
             var memberExpression = (MemberExpression)lambda.Body;
-            var propertyInfo = (PropertyInfo)memberExpression.Member;
-            return propertyInfo;
+            return (PropertyInfo)memberExpression.Member;
         }
 
         #endregion

@@ -127,8 +127,7 @@ namespace Evvovik.Acquisition.Common.Defines
                 // in RemoveErrorByName, but State stays failure.
                 if (subState.State == State.failure)
                 {
-                    IEnumerable<AcquisitionServerError> e = subState.GetErrorList().ConvertAll<AcquisitionServerError>(x => new AcquisitionServerError(subState.Name, x));
-                    _errorList.AddRange(e);
+                    _errorList.AddRange(subState.GetErrorList().ConvertAll<AcquisitionServerError>(x => new AcquisitionServerError(subState.Name, x)));
                     State = State.failure;
                 }
                 // A copy is stored, so changing subState after the call does not affect the tree.

@@ -100,8 +100,7 @@ namespace Evvovik.Acquisition.Common.Defines
 
         public override string ToString()
         {
-            string result = string.Format("Port name: {0} | Value: {1}", Name, Value);
-            return result;
+            return string.Format("Port name: {0} | Value: {1}", Name, Value);
         }
     }
 }

@@ -104,9 +104,7 @@ namespace Evvovik.Acquisition.Common.Defines
                 UnicodeEncoding encoding = new UnicodeEncoding();
                 byte[] message = encoding.GetBytes(completeStringForHash);
                 SHA1Managed hashString = new SHA1Managed();
-                byte[] hashValue = hashString.ComputeHash(message);
-
-                return hashValue;
+                return hashString.ComputeHash(message);
             }
             catch (Exception)
             {

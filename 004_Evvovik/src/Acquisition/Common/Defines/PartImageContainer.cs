@@ -164,8 +164,7 @@ namespace Evvovik.Acquisition.Common.Defines
 		{
 			// Start 0.25 and end 0.75 give a width of 0.5. The result is negative if Start is
 			// greater than End.
-			double width = RelativeXEnd - RelativeXStart;
-			return width;
+			return RelativeXEnd - RelativeXStart;
 		}
 	}
 }

@@ -169,8 +169,7 @@ namespace Evvovik.Acquisition.Common.Defines
         {
             // Placeholders {0} to {14} must stay in step with the argument list; reordering or
             // removing an argument shifts every later label.
-            string res = string.Format("GWImageNo: {0}\r\nGWRoi: \r\n{1}\r\nGW:\r\n{2}\r\nSlicePosX: {3}\r\nSlicePosY: {4}\r\nSlicePosZ: {5}\r\nContrastROI1:\r\n{6}\r\nContrastROI2:\r\n{7}\r\nLow Contrast:\r\n{8}\r\nMTF10_ROI:\r\n{9}\r\nMTF10QualityParam:\r\n{10}\r\nSNR_ROI:\r\n{11}\r\nSNRQualityParam:\r\n{12}\r\nLengthMeasurementQualityParam:\r\n{13}\r\nDoseMeasurementQualityParam:\r\n{14}\r\n", CheckProjImageNo, ProjImageRoi, ProjImageQualityParam, SlicePosX, SlicePosY, SlicePosZ, ContrastROI1, ContrastROI2, ContrastQualityParam, MTF10_ROI, MTF10QualityParam, SNR_ROI, SNRQualityParam, LengthMeasurementQualityParam, DoseMeasurementQualityParam);
-            return res;
+            return string.Format("GWImageNo: {0}\r\nGWRoi: \r\n{1}\r\nGW:\r\n{2}\r\nSlicePosX: {3}\r\nSlicePosY: {4}\r\nSlicePosZ: {5}\r\nContrastROI1:\r\n{6}\r\nContrastROI2:\r\n{7}\r\nLow Contrast:\r\n{8}\r\nMTF10_ROI:\r\n{9}\r\nMTF10QualityParam:\r\n{10}\r\nSNR_ROI:\r\n{11}\r\nSNRQualityParam:\r\n{12}\r\nLengthMeasurementQualityParam:\r\n{13}\r\nDoseMeasurementQualityParam:\r\n{14}\r\n", CheckProjImageNo, ProjImageRoi, ProjImageQualityParam, SlicePosX, SlicePosY, SlicePosZ, ContrastROI1, ContrastROI2, ContrastQualityParam, MTF10_ROI, MTF10QualityParam, SNR_ROI, SNRQualityParam, LengthMeasurementQualityParam, DoseMeasurementQualityParam);
         }
 
         /// <summary>
@@ -181,8 +180,7 @@ namespace Evvovik.Acquisition.Common.Defines
         {
             // Only the four gray-value, contrast, MTF10 and SNR parameters are included. ROIs,
             // slice positions, length and dose are left out.
-            string res = string.Format("GW:\r\n{0}\r\nLow Contrast:\r\n{1}\r\nMTF10:\r\n{2}\r\nSNR:\r\n{3}", ProjImageQualityParam, ContrastQualityParam, MTF10QualityParam, SNRQualityParam);
-            return res;
+            return string.Format("GW:\r\n{0}\r\nLow Contrast:\r\n{1}\r\nMTF10:\r\n{2}\r\nSNR:\r\n{3}", ProjImageQualityParam, ContrastQualityParam, MTF10QualityParam, SNRQualityParam);
         }
     }
 }

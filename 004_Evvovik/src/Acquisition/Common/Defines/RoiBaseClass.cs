@@ -65,8 +65,7 @@ namespace Evvovik.Acquisition.Common.Defines
         {
             // Every line ends with CRLF, so this text can be nested inside the parent result's
             // ToString without extra separators.
-            string res = string.Format("XPosMM: {0}\r\nYPosMM: {1}\r\nWidthMM: {2}\r\nHeightMM: {3}\r\n", XPosMM, YPosMM, WidthMM, HeightMM);
-            return res;
+            return string.Format("XPosMM: {0}\r\nYPosMM: {1}\r\nWidthMM: {2}\r\nHeightMM: {3}\r\n", XPosMM, YPosMM, WidthMM, HeightMM);
         }
     }
 }

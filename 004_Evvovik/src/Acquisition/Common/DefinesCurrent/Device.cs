@@ -213,9 +213,7 @@ namespace Evvovik.Acquisition.Common.DefinesCurrent
 
                 // Only Guid, IpAddress, ports, Name and Location go into the dump. The other
                 // fields never appear in it.
-                string dump = string.Format("Dump:         \r\nGuid:      {0}\r\nIpAddress: {1}\r\nPorts:     \r\n{2}Name:      {3}\r\nLocation:  {4}\r\n---------------------------------", Guid, IpAddress, ports, Name, Location);
-
-                return dump;
+                return string.Format("Dump:         \r\nGuid:      {0}\r\nIpAddress: {1}\r\nPorts:     \r\n{2}Name:      {3}\r\nLocation:  {4}\r\n---------------------------------", Guid, IpAddress, ports, Name, Location);
             }
             catch (Exception)
             {
@@ -663,9 +661,7 @@ namespace Evvovik.Acquisition.Common.DefinesCurrent
                 System.Security.Cryptography.SHA1Managed sha1 = new System.Security.Cryptography.SHA1Managed();
                 // The result is a 20-byte SHA-1 digest. A set with none of the four component
                 // types hashes the empty string.
-                byte[] hashBytes = sha1.ComputeHash(bytes);
-
-                return hashBytes;
+                return sha1.ComputeHash(bytes);
             }
             catch (Exception)
             {

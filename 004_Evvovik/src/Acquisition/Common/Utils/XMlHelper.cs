@@ -42,8 +42,7 @@ namespace Evvovik.Acquisition.Common.Utils
             XmlSerializer ser = new XmlSerializer(typeof(T));
             using (FileStream fileStream = File.OpenRead(filePath))
             {
-                T obj =  (T)ser.Deserialize(fileStream);
-                return obj;
+                return (T)ser.Deserialize(fileStream);
             }
         }
 
@@ -89,9 +88,7 @@ namespace Evvovik.Acquisition.Common.Utils
 
                 try
                 {
-                    T result = (T)serializer.Deserialize(ms);
-
-                    return result;
+                    return (T)serializer.Deserialize(ms);
                 }
                 catch (InvalidOperationException)
                 {
@@ -275,9 +272,7 @@ namespace Evvovik.Acquisition.Common.Utils
 
             using (XmlReader xmlReader = new XmlNodeReader(xmlDoc))
             {
-                T result = (T)serializer.Deserialize(xmlReader);
-
-                return result;
+                return (T)serializer.Deserialize(xmlReader);
             }
 
         }
@@ -298,9 +293,7 @@ namespace Evvovik.Acquisition.Common.Utils
 
             using (XmlReader xmlReader = xmlDoc.CreateReader())
             {
-                T result = (T)serializer.Deserialize(xmlReader);
-
-                return result;
+                return (T)serializer.Deserialize(xmlReader);
             }
 
         }
