@@ -103,12 +103,12 @@ namespace VelnoLin.Api.DeviceService.V2.Client
             ((WebRequest)request).ContentLength = ((Stream)inputStream).Length;
             ((WebRequest)request).Method = (string)method;
 
-            using (var contentStream = (Stream)((WebRequest)request).GetRequestStream())
+            using (var contentStream = ((WebRequest)request).GetRequestStream())
             {
                 ((Stream)inputStream).CopyTo(contentStream);
                 contentStream.Dispose();
 
-                response = (WebResponse)((WebRequest)request).GetResponse();
+                response = ((WebRequest)request).GetResponse();
             }
 
             return response;
@@ -154,9 +154,9 @@ namespace VelnoLin.Api.DeviceService.V2.Client
 
                 if (responseContentType != null)
                 {
-                    var contentType = new ContentType((string)responseContentType);
+                    var contentType = new ContentType(responseContentType);
                     encoding = contentType.CharSet != null
-                        ? Encoding.GetEncoding((string)contentType.CharSet)
+                        ? Encoding.GetEncoding(contentType.CharSet)
                         : Encoding.UTF8;
                 }
                 else
@@ -164,9 +164,9 @@ namespace VelnoLin.Api.DeviceService.V2.Client
                     encoding = Encoding.UTF8;
                 }
 
-                using (var read = new StreamReader((Stream)((WebResponse)response).GetResponseStream(), encoding))
+                using (var read = new StreamReader(((WebResponse)response).GetResponseStream(), encoding))
                 {
-                    return (string)((TextReader)read).ReadToEnd();
+                    return ((TextReader)read).ReadToEnd();
                 }
             }
 
@@ -178,7 +178,7 @@ namespace VelnoLin.Api.DeviceService.V2.Client
         {
             var encodedParamsString = urlEncodedParams == null
                 ? string.Empty
-                : UrlEncoder.ToQueryString(urlEncodedParams, (string)paramName);
+                : UrlEncoder.ToQueryString(urlEncodedParams, paramName);
 
             return (string)url + encodedParamsString;
         }

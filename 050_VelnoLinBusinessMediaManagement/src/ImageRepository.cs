@@ -196,7 +196,7 @@ public class ImageRepository : IImageRepository, IImageRepoCacheController
                 await _chunkService.LoadAsync(previewPath, ct).ConfigureAwait(false);
             var memoryStream = await loadedStream.ToMemoryStreamAsync().ConfigureAwait(false);
 
-            var loadedBitmapImage = (BitmapImage)memoryStream.ToBitmapImage();
+            var loadedBitmapImage = memoryStream.ToBitmapImage();
 
             // Failures return null below and are never cached, so the next request for that path
             // tries the chunk store again.
@@ -232,7 +232,7 @@ public class ImageRepository : IImageRepository, IImageRepoCacheController
         try
         {
             using var memoryStream = new MemoryStream(iconData);
-            var bitMapImage = (BitmapImage)memoryStream.ToBitmapImage();
+            var bitMapImage = memoryStream.ToBitmapImage();
             // Add throws on a duplicate key. This relies on the caller's lock and the cache miss
             // just checked.
             if (!big) _descriptorIconCache.Add(logicalName, bitMapImage);

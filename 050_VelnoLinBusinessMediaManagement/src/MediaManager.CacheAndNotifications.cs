@@ -166,7 +166,7 @@ namespace VelnoLin.Business.MediaManagement
             // after the lock is released.
             lock (_lock)
             {
-                medium = (IMediaBaseModel)_cachingStrategy.TryGetCachedModel(anatomicRegionChangedEventArgs.MediaGuid);
+                medium = _cachingStrategy.TryGetCachedModel(anatomicRegionChangedEventArgs.MediaGuid);
             }
 
             // A medium that is not cached has nothing to update; the change from the other station

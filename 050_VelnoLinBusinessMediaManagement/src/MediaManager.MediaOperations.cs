@@ -221,11 +221,11 @@ namespace VelnoLin.Business.MediaManagement
 				{
 					if (!string.Equals(model.MediaDescriptor.LogicalName, "Panorama"))
 					{
-						return (IMediaBaseModel)GetRoot(model);
+						return GetRoot(model);
 					}
 					else if (IsIOdtModel(model))
 					{
-						return (IMediaBaseModel)GetRoot(model);
+						return GetRoot(model);
 					}
 				}
 			}

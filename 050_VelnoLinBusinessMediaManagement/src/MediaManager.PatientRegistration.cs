@@ -20,7 +20,7 @@ namespace VelnoLin.Business.MediaManagement
             // Taken on the publisher's thread, so the patients are switched one at a time in the order of their events.
             using var _ = await _patientRelatedSubscriptions.AllocateMutexAsync(default).ConfigureAwait(false);
             await this.DeregisterFromPatientRelatedNotificationsAndEventsAsync(
-                (IPatientModel)args.Previous).ConfigureAwait(false);
+                args.Previous).ConfigureAwait(false);
 
             // Runs only after deregistration completes, so the handlers for the old and the new
             // patient are never registered together.

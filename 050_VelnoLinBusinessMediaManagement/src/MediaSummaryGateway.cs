@@ -205,7 +205,7 @@ public sealed class MediaSummaryGateway : IMediaSummaryGateway
                 mediaDtosDescriptorModelPatientOrderContainer.MediaDto.RootNode,
                 mediaDtosDescriptorModelPatientOrderContainer.MediaDto.Parent,
                 mediaDtosDescriptorModelPatientOrderContainer.Order?.Guid,
-                (string)mediaDtosDescriptorModelPatientOrderContainer.MediaDto.Name,
+                mediaDtosDescriptorModelPatientOrderContainer.MediaDto.Name,
                 mediaDtosDescriptorModelPatientOrderContainer.MediaDto.IsInitial,
                 mediaDtosDescriptorModelPatientOrderContainer.MediaDto.CreationTimeStamp,
                 mediaDtosDescriptorModelPatientOrderContainer.MediaDto.InsertionTimeStamp,

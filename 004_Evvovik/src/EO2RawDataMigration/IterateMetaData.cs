@@ -125,7 +125,7 @@ namespace Evvovik.EO2RawDataMigration
             var branchGuids = domainModelQueryService.GetAllPatientGuids();
             // This enumerates every patient's media once just for the count, then again in the
             // loop below, so each GetAllMediaGuids call happens twice per patient.
-            _logger.Info("Eo2RawDataMigration: Media count is {0}.", branchGuids.Sum(x => (long)domainModelQueryService.GetAllMediaGuids(x).LongCount()));
+            _logger.Info("Eo2RawDataMigration: Media count is {0}.", branchGuids.Sum(x => domainModelQueryService.GetAllMediaGuids(x).LongCount()));
 
             foreach (var branchGuid in branchGuids)
             {

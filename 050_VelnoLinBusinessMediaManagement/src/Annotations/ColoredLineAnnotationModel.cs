@@ -20,7 +20,7 @@ namespace VelnoLin.Business.MediaManagement.Annotations
         {
             // Cloned before freezing because the shared DashStyles.Solid instance cannot be
             // changed, and the clone keeps this model's style separate from it.
-            _style = (DashStyle) DashStyles.Solid.Clone();
+            _style = DashStyles.Solid.Clone();
             _style.Freeze();
         }
 
@@ -44,7 +44,7 @@ namespace VelnoLin.Business.MediaManagement.Annotations
                 {
                     // Keeps a frozen private copy, so later changes made through the caller's
                     // instance never reach this model. Null is stored as is.
-                    _style = (DashStyle) value.Clone();
+                    _style = value.Clone();
                     _style.Freeze();
                 }
 

@@ -88,7 +88,7 @@ public sealed class RasterImageModel : MediaBaseModel, IRasterImageModel, IRaste
                 return null;
             }
 
-            return (AutoCorrModel)autoCorr;
+            return autoCorr;
         }
     }
 
@@ -97,7 +97,7 @@ public sealed class RasterImageModel : MediaBaseModel, IRasterImageModel, IRaste
     public override string DefaultFileType => "DICOM.SingleFrame";
 
     public IFilteredRasterImageSource GetDefaultSourceInstance() =>
-        (IFilteredRasterImageSource)_filterPluginInstance.BuildFilterableImageSource(this);
+        _filterPluginInstance.BuildFilterableImageSource(this);
 
     public void Import(byte[] pixelData, RasterImageHeader header, IAcquisitionInfoSource? acquisitionInfoSource,
         bool? isImport)

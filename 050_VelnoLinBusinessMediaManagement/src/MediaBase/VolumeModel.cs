@@ -207,7 +207,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
                 Assertion.NotNull(value, () => value);
                 // A clone is stored so later changes to the caller's object do not alter this
                 // model.
-                _panoramaCurve = (PanoramaRegion)value.Clone();
+                _panoramaCurve = value.Clone();
                 RaisePropertyChanged(nameof(PanoramaCurve));
             }
         }
@@ -310,7 +310,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
                 }
                 // Stored metadata wins when present; otherwise it is derived from the slices and
                 // persisted so the next load finds it.
-                var volumeContainer = (VolumeMetadataContainer)_volumeMetadataGateway.TryLoadVolumeMetadataContainer(Guid);
+                var volumeContainer = _volumeMetadataGateway.TryLoadVolumeMetadataContainer(Guid);
                 if (volumeContainer != null)
                 {
                     LoadDerivedMetadata(volumeContainer, volumeHeader);
@@ -482,7 +482,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
             MaterialInformation =
                 acquisitionInfoSource?.AcquisitionInfo.VolumeSpecific?.MaterialInformation;
 
-            var volumeContainer = (VolumeMetadataContainer)_volumeMetadataGateway.LoadVolumeMetadataContainer(Guid);
+            var volumeContainer = _volumeMetadataGateway.LoadVolumeMetadataContainer(Guid);
             LoadDerivedMetadata(volumeContainer, volumeHeader: null);
             AssertModelIsValid();
         }

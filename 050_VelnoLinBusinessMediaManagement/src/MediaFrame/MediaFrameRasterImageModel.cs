@@ -178,11 +178,11 @@ public partial class MediaFrameRasterImageModel :
 
 			if (ImageSource.RasterImage is not null)
 			{
-				var imageHeader = (RasterImageHeader)ImageSource.RasterImage.Header;
+				var imageHeader = ImageSource.RasterImage.Header;
 				// When no physical pixel size is known, the scale is 1 and the extent is measured
 				// in pixels.
-				var pixelScaleX = (double?)imageHeader.PhysicalPixelSizeX ?? 1;
-				var pixelScaleY = (double?)imageHeader.PhysicalPixelSizeY ?? 1;
+				var pixelScaleX = imageHeader.PhysicalPixelSizeX ?? 1;
+				var pixelScaleY = imageHeader.PhysicalPixelSizeY ?? 1;
 				var height = pixelScaleY * imageHeader.PixelHeight;
 				var width = pixelScaleX * imageHeader.PixelWidth;
 				// Depth equals width, giving a cube-like extent centred on the origin for a flat
@@ -225,7 +225,7 @@ public partial class MediaFrameRasterImageModel :
 		var boxRelativeFocusPointRoi = FocusPoint.Roi.Box;
 		var rotationTransform = new RotateTransform3D(new AxisAngleRotation3D(new Vector3D(0, 0, 1), degrees));
 		var rotatedBoxRelativeFocusPointRoi = rotationTransform.TransformBounds(boxRelativeFocusPointRoi);
-		FocusPoint = FocusPoint.ChangeRegionOfInterest(rotatedBoxRelativeFocusPointRoi, null) as IBoxRoiFocusPoint;
+		FocusPoint = FocusPoint.ChangeRegionOfInterest(rotatedBoxRelativeFocusPointRoi, null);
 		// FrameRotation is persisted by map version 2, kept normalised by FitDegrees.
 		FrameRotation = MirroringAndRotationDefinitions.FitDegrees(FrameRotation + degrees);
 	}
@@ -474,7 +474,7 @@ public partial class MediaFrameRasterImageModel :
 
 				var imageSourceInstance = mediaRasterImageModel.GetDefaultSourceInstance();
 
-				IFenterixRasterImage imageSource = UpdateImageSource((IFilteredRasterImageSource)imageSourceInstance);
+				IFenterixRasterImage imageSource = UpdateImageSource(imageSourceInstance);
 
 				UpdateImageRelatedProperties(imageSource);
 
@@ -503,7 +503,7 @@ public partial class MediaFrameRasterImageModel :
 
 	private static void DefineMapV1()
 	{
-		((GenericTypeMapper)MetaDataMapper).DefineMap<MediaFrameRasterImageModel>(1, FrameMapKey, true).Action((i, meta) =>
+		MetaDataMapper.DefineMap<MediaFrameRasterImageModel>(1, FrameMapKey, true).Action((i, meta) =>
 		{
 			// Version 1 writes the filter as a nested meta object. On read, the object is mapped
 			// into the existing DataFilter instance rather than creating a new one.
@@ -522,7 +522,7 @@ public partial class MediaFrameRasterImageModel :
 
 	private static void DefineMapV2()
 	{
-		((GenericTypeMapper)MetaDataMapper).DefineMap<MediaFrameRasterImageModel>(2, FrameMapKey, false)
+		MetaDataMapper.DefineMap<MediaFrameRasterImageModel>(2, FrameMapKey, false)
 			.Prop<double, double>(frame => frame.FrameRotation, null, null, null)
 			.Action((i, meta) =>
 		{

@@ -577,7 +577,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
         public void SetRoiPosition(Point3D roiPosition)
         {
-            FocusPoint = (IBoxRoiFocusPoint)FocusPoint.ChangeRoiPosition(roiPosition);
+            FocusPoint = FocusPoint.ChangeRoiPosition(roiPosition);
         }
 
         /// <summary>
@@ -690,7 +690,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
             UpdateBoneReferenceValue(newVolume.EffectiveGrayscaleAdjustment.BoneReferenceValue);
 
             // The focus region is reset to the new volume's extent and patient pose.
-            FocusPoint = (IBoxRoiFocusPoint)FocusPoint.ChangeRegionOfInterest(newVolume.Extent, newVolume.PatientPoseRelativeToDevice);
+            FocusPoint = FocusPoint.ChangeRegionOfInterest(newVolume.Extent, newVolume.PatientPoseRelativeToDevice);
         }
 
         protected override void OnMediaRootChanged(IMediaBaseModel old, IMediaBaseModel newValue)
@@ -807,7 +807,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
                     // The focus region follows the combined extent; the pose is null when no
                     // volume is loaded.
-                    FocusPoint = (IBoxRoiFocusPoint)FocusPoint.ChangeRegionOfInterest(Extent, Volume?.PatientPoseRelativeToDevice);
+                    FocusPoint = FocusPoint.ChangeRegionOfInterest(Extent, Volume?.PatientPoseRelativeToDevice);
                 }
             }
         }

@@ -48,8 +48,8 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         public void SetRoiPosition(Point3D roiPosition)
         {
             // The changed focus point is stored back through the setter. A null FocusPoint throws
-            // here, and a result that is not a box ROI throws InvalidCastException.
-            FocusPoint = (IBoxRoiFocusPoint)FocusPoint.ChangeRoiPosition(roiPosition);
+            // here.
+            FocusPoint = FocusPoint.ChangeRoiPosition(roiPosition);
         }
 
         #endregion
@@ -88,7 +88,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
 
             // Refits the box to the new volume's extent and patient pose, only after the base
             // class has handled the change.
-            FocusPoint = (IBoxRoiFocusPoint)FocusPoint.ChangeRegionOfInterest(newVolume.Extent, newVolume.PatientPoseRelativeToDevice);
+            FocusPoint = FocusPoint.ChangeRegionOfInterest(newVolume.Extent, newVolume.PatientPoseRelativeToDevice);
         }
 
         #endregion

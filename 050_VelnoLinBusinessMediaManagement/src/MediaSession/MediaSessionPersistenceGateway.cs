@@ -219,7 +219,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
                     _logger.Debug(string.Format("SaveSessionAsAnonymous: Anonymous session with guid {0} was saved on another station as a named session. Creating a new anonymous session with guid {1}.", sessionGuid, copiedSession.Dto.Guid));
                 }
 
-                var sessionToPersist = copiedSession ?? (MediaSessionPersistenceBag)sessionModelInternal.ToDto();
+                var sessionToPersist = copiedSession ?? sessionModelInternal.ToDto();
                 sessionToPersist.Dto.PatientGuid = patientGuid;
 
                 // An empty session is not stored unless saveEmptySessions is set. No cleanup or
@@ -298,7 +298,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
             // The hash is made of workspace metadata in order, then all frame metadata, then the
             // current workspace GUID. Changing this order or content makes every stored hash
             // compare unequal.
-            var sessionToPersist = (MediaSessionPersistenceBag)((IMediaSessionModelInternal)session).ToDto();
+            var sessionToPersist = ((IMediaSessionModelInternal)session).ToDto();
             var allMetadata =
               sessionToPersist.Workspaces.Select(mediaWorkspacePersistenceBag => mediaWorkspacePersistenceBag.Metadata)
                   .Concat(sessionToPersist.Workspaces.SelectMany(
@@ -473,7 +473,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
                 // reproduces it by applying the same map.
                 sessionSerializationHash = ComputeSerializationHash(sessionModelInternal);
 
-                var sessionToPersist = (MediaSessionPersistenceBag)sessionModelInternal.ToDto();
+                var sessionToPersist = sessionModelInternal.ToDto();
                 sessionToPersist.Dto.PatientGuid = patientGuid;
                 // The key is zeroed so the persisted copy is not tied to the source session's
                 // record.
@@ -516,7 +516,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
             _logger.Debug(string.Format("Saving session with Guid '{0}': Save a new session or overwrite existing (no copy).", sessionModelInternal.Guid));
 
             sessionSerializationHash = ComputeSerializationHash(sessionModelInternal);
-            var sessionToPersist = (MediaSessionPersistenceBag)sessionModelInternal.ToDto();
+            var sessionToPersist = sessionModelInternal.ToDto();
             sessionToPersist.Dto.PatientGuid = patientGuid;
             return sessionToPersist;
         }

@@ -69,9 +69,7 @@ namespace VelnoLin.Business.MediaManagement.MediaSession
                 throw new FenterixInvalidOperationException();
             }
 
-            // The cast throws InvalidCastException if a prototype's instance does not implement
-            // IMediaWorkspaceModelInternal.
-            return (IMediaWorkspaceModelInternal)prototype.GetInstance();
+            return prototype.GetInstance();
         }
 
         /// <inheritdoc />

@@ -40,9 +40,9 @@ namespace VelnoLin.Business.MediaManagement.Rendering
 		public BCGIPProcessor(IFenterixRasterImage image, double brightness, double contrast, double gamma, bool applyInversion, bool applyPseudoColors)
 		{
 			_image = image;
-			// PixelData is cast to a byte array for every format, so 16-bit grey samples are read
+			// PixelData is a byte array for every format, so 16-bit grey samples are read
 			// as pairs of bytes from it.
-			_sourcePixels = (byte[]) _image.PixelData;
+			_sourcePixels = _image.PixelData;
 			// The executor is built once here and shared by every channel of every pixel in
 			// Process.
 			_bcgi = new BCGIExecutor(brightness, contrast, gamma, applyInversion);

@@ -154,7 +154,7 @@ namespace VelnoLin.Business.MediaManagement.Rendering
 			// ones, so an unchanged frame is not updated again.
 			if (dataFilter.DataFilterParameters != dataFilter.DataFilter.FilterParameters) dataFilter.UpdateDataFilterParameters(dataFilter.DataFilter.FilterParameters);
 			// A copy is returned so later processing does not alter the frame's own raster image.
-			return (IFenterixRasterImage) frame.ImageSource.RasterImage.Copy();
+			return frame.ImageSource.RasterImage.Copy();
 		}
 	}
 }

@@ -50,7 +50,7 @@ namespace VelnoLin.Business.MediaManagement.Viewset
         {
             AssertStaticViewsetUpdatePreconditions(newViewsetDto.ViewBoxes, viewsetScan.RootNode.Patient.Guid);
 
-            var alreadyExecutedViewsetDto = (ViewsetDto)_viewsetRepository.LoadMetadata(viewsetScan);
+            var alreadyExecutedViewsetDto = _viewsetRepository.LoadMetadata(viewsetScan);
             var oldViewboxes = GetNonEmptyViewboxes(alreadyExecutedViewsetDto);
             var newViewboxes = GetNonEmptyViewboxes(newViewsetDto);
 
@@ -206,7 +206,7 @@ namespace VelnoLin.Business.MediaManagement.Viewset
 
             // This check runs before the new order is saved and the scan updated, so nothing has
             // changed when the exception is thrown.
-            if (((ViewsetDto)_viewsetRepository.LoadMetadata(viewsetScan)).ViewBoxes.Any(viewBoxDto => viewBoxDto.AssociatedImageGuid != Guid.Empty))
+            if (_viewsetRepository.LoadMetadata(viewsetScan).ViewBoxes.Any(viewBoxDto => viewBoxDto.AssociatedImageGuid != Guid.Empty))
             {
                 throw new Exception("Cannot delete a viewset instance that has already images related.");
             }

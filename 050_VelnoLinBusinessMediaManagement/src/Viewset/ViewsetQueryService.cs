@@ -40,7 +40,7 @@ namespace VelnoLin.Business.MediaManagement.Viewset
         /// <inheritdoc />
         public bool IsMediaPartOfViewset(Guid mediaGuid)
         {
-            var media = (IMediaBaseModelRoot)_mediaManager.GetMediaModel<MediaBaseModel>(mediaGuid).RootNode;
+            var media = _mediaManager.GetMediaModel<MediaBaseModel>(mediaGuid).RootNode;
             return IsMediaPartOfViewset(media);
         }
 

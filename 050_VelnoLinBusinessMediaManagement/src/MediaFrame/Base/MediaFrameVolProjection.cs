@@ -235,7 +235,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
             {
                 // After restore the focus point is re-expressed in the volume's current patient
                 // pose so it stays consistent with the loaded data.
-                FocusPoint = (IFenterixFocusPoint)FocusPoint.ChangeViewTransformation(EffectiveVolumeViewTransformation);
+                FocusPoint = FocusPoint.ChangeViewTransformation(EffectiveVolumeViewTransformation);
             }
         }
         
