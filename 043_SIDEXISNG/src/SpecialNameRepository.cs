@@ -204,7 +204,7 @@ namespace SIDEXISNG {
                 // Always returns a SITES root; it holds one SITE element when a configuration was
                 // loaded and stays empty otherwise, e.g. <SITES />.
                 var doc = new XmlDocument();
-                var rootNode = (XmlElement)doc.CreateElement("SITES");
+                var rootNode = doc.CreateElement("SITES");
                 doc.AppendChild(rootNode);
 
                 if (configurationData != null) {

@@ -73,7 +73,7 @@ namespace Evvovik.Acquisition.Common.Defines
             {
                 // The default termination state is 2, not 0. It applies when the element is
                 // missing.
-                this.TerminationStateLong = 2;
+                this.TerminationStateLong = (long)P2K_TAKE_TERMINATION_STATE.P2K_TERMINATION_ERROR;
                 this.XrayDuration = 0;
                 this.TotalDose = 0;
                 this.DoseAreaProductLong = 0;
