@@ -396,7 +396,7 @@ namespace VelnoLin.Business.UserManagement
 
         private UserDto GetDefaultUserDto()
         {
-            var dto = new UserDto
+            return new UserDto
             {
                 FirstName = string.Empty,
                 LastName = string.Empty,
@@ -405,8 +405,6 @@ namespace VelnoLin.Business.UserManagement
                 IsVisible = true,
                 Guid = Guid.NewGuid()
             };
-
-            return dto;
         }
         private IUserModel ToModel(UserDto user)
         {

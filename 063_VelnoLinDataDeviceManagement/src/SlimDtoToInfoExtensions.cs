@@ -16,13 +16,11 @@ namespace VelnoLin.Data.DeviceManagement
         {
             context = context.Continue(Route.Device);
 
-            var info = new DeviceInfo(deviceDto.Guid, deviceDto.DeviceUid, deviceDto.DeviceType,
+            return new DeviceInfo(deviceDto.Guid, deviceDto.DeviceUid, deviceDto.DeviceType,
                 deviceDto.IsDeleted,
                 context.Matches(new[] {Route.Device})
                     ? context.Repository.LoadHardwareSets(deviceDto, includeDeleted).Select(hardwareSetDto => hardwareSetDto.Map(context, includeDeleted)).ToList()
                     : new List<HardwareSetInfo>());
-
-            return info;
         }
 
         internal static HardwareSetInfo Map(this HardwareSetSlimDto hardwareSetDto, MapContext context, bool includeDeleted = false)
@@ -31,7 +29,7 @@ namespace VelnoLin.Data.DeviceManagement
             // from the root including this record.
             context = context.Continue(Route.HwSet);
 
-            var info = new HardwareSetInfo(hardwareSetDto.Guid, hardwareSetDto.Name, hardwareSetDto.IsDeleted,
+            return new HardwareSetInfo(hardwareSetDto.Guid, hardwareSetDto.Name, hardwareSetDto.IsDeleted,
                 context.Matches(new[] { Route.HwSet }, new[] { Route.HwComp, Route.HwSet }, new[] { Route.QualityInfo, Route.HwSet })
                     ? context.Repository.TryLoadDevice(hardwareSetDto, includeDeleted)?.Map(context, includeDeleted)
                     : null,
@@ -41,19 +39,15 @@ namespace VelnoLin.Data.DeviceManagement
                 context.Matches(new[] { Route.HwSet }, new[] { Route.Device, Route.HwSet }, new[] { Route.HwComp, Route.HwSet })
                     ? context.Repository.LoadQualityChecks(hardwareSetDto, includeDeleted).Select(qualityCheckDto => qualityCheckDto.Map(context, includeDeleted)).Cast<AcceptanceQualityCheckInfo>().ToList()
                     : new List<AcceptanceQualityCheckInfo>());
-
-            return info;
         }
 
         internal static HardwareComponentInfo Map(this HardwareComponentSlimDto hardwareComponentDto, MapContext context, bool includeDeleted = false)
         {
             context = context.Continue(Route.HwComp);
 
-            var info = new HardwareComponentInfo(hardwareComponentDto.Guid, hardwareComponentDto.Name, hardwareComponentDto.SerialNumber, hardwareComponentDto.ComponentType,
+            return new HardwareComponentInfo(hardwareComponentDto.Guid, hardwareComponentDto.Name, hardwareComponentDto.SerialNumber, hardwareComponentDto.ComponentType,
                 hardwareComponentDto.IsDeleted,
                 context.Matches(new[] { Route.HwComp }) ? context.Repository.LoadHardwareSets(hardwareComponentDto, includeDeleted).Select(hardwareSetDto => hardwareSetDto.Map(context, includeDeleted)).ToList() : new List<HardwareSetInfo>());
-            
-            return info;
         }
 
         internal static QualityCheckInfo Map(this QualityCheckSlimDto qualityCheckDto, MapContext context, bool includeDeleted = false)
@@ -64,23 +58,21 @@ namespace VelnoLin.Data.DeviceManagement
             // checks pointing back to a parent.
             if (qualityCheckDto.IsAcceptance())
             {
-                var info = new AcceptanceQualityCheckInfo(qualityCheckDto.Guid, qualityCheckDto.CreationDate, qualityCheckDto.Description, qualityCheckDto.IsDeleted,
+                return new AcceptanceQualityCheckInfo(qualityCheckDto.Guid, qualityCheckDto.CreationDate, qualityCheckDto.Description, qualityCheckDto.IsDeleted,
                     context.Repository.TryLoadHardwareSet(qualityCheckDto, includeDeleted)?.Map(context, includeDeleted),
                     context.Matches(new[] { Route.Device, Route.HwSet, Route.QualityInfo }, new[] { Route.HwSet, Route.QualityInfo }, new[] { Route.QualityInfo })
                         ? context.Repository.LoadChildren(qualityCheckDto, includeDeleted).Select(checkDto => checkDto.Map(context, includeDeleted)).Cast<ConstancyQualityCheckInfo>().ToList()
                         : new List<ConstancyQualityCheckInfo>(),
                     context.Repository.LoadMedia(qualityCheckDto, includeDeleted).Select(Map).ToList()
                 );
-                return info;
             }
             else
             {
-                var info = new ConstancyQualityCheckInfo(qualityCheckDto.Guid, qualityCheckDto.CreationDate, qualityCheckDto.Description, qualityCheckDto.IsDeleted,
+                return new ConstancyQualityCheckInfo(qualityCheckDto.Guid, qualityCheckDto.CreationDate, qualityCheckDto.Description, qualityCheckDto.IsDeleted,
                     context.Matches(new[] { Route.Device, Route.HwSet, Route.QualityInfo, Route.QualityInfo }, new[] { Route.HwSet, Route.QualityInfo, Route.QualityInfo }, new[] { Route.QualityInfo, Route.QualityInfo }, new[] { Route.QualityInfo })
                         ? context.Repository.TryLoadParent(qualityCheckDto, includeDeleted)?.Map(context, includeDeleted) as AcceptanceQualityCheckInfo
                         : null,
                     context.Repository.LoadMedia(qualityCheckDto, includeDeleted).Select(Map).ToList());
-                return info;
             }
         }
 

@@ -160,8 +160,7 @@ public static class IQueryableAsyncExtensions
         var source = await sourceFuture;
         // transformFunc runs after the await, outside any query. An exception it throws faults the
         // returned task instead of propagating synchronously to the caller.
-        var target = transformFunc(source);
-        return target;
+        return transformFunc(source);
     }
 
     /// <summary>

@@ -300,9 +300,7 @@ namespace VelnoLin.Data.MediaManagement
             var query = new AndQueryList();
             query.AddQueryEntry("RootNode", mediaRootGuids, QueryOperator.In);
 
-            var roots = base.Search(query, 0, 0);
-
-            return roots;
+            return base.Search(query, 0, 0);
         }
 
         private PatientDto TryGetPatientData(int? oldPatientKey)

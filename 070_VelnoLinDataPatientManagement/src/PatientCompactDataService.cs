@@ -67,8 +67,7 @@ namespace VelnoLin.Data.PatientManagement
         {
             // The count applies the filter only; ordering has no effect on the number of rows, so
             // it is left out.
-            int resultCount = await _dbQueryProvider.QueryAsync<PatientCompactDto, int>(queryable => queryable.Where(query).CountAsync(cancellationToken), false).ConfigureAwait(false);
-            return resultCount;
+            return await _dbQueryProvider.QueryAsync<PatientCompactDto, int>(queryable => queryable.Where(query).CountAsync(cancellationToken), false).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -86,8 +85,7 @@ namespace VelnoLin.Data.PatientManagement
             Assertion.IsTrue(fromIndex >= 0, "The fromIndex must not be negative.");
             Assertion.IsTrue(pageSize >= 0, "The pageSize must not be negative.");
 
-            var patients = await this._dbQueryProvider.QueryAsync<PatientCompactDto, List<PatientCompactDto>>(queryable => queryable.Where(query).OrderBy(query).Skip(fromIndex).Take(pageSize).ToListAsync(cancellationToken), false).ConfigureAwait(false);
-            return patients;
+            return await this._dbQueryProvider.QueryAsync<PatientCompactDto, List<PatientCompactDto>>(queryable => queryable.Where(query).OrderBy(query).Skip(fromIndex).Take(pageSize).ToListAsync(cancellationToken), false).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -105,8 +103,7 @@ namespace VelnoLin.Data.PatientManagement
 
             // The projection to Guid comes after ordering so that the page matches the one
             // GetPatientsAsync would return for the same arguments.
-            var resultGuids = await this._dbQueryProvider.QueryAsync<PatientCompactDto, List<Guid>>(queryable => queryable.Where(query).OrderBy(query).Select(patient => patient.Guid).Skip(fromIndex).Take(pageSize).ToListAsync(cancellationToken), false).ConfigureAwait(false);
-            return resultGuids;
+            return await this._dbQueryProvider.QueryAsync<PatientCompactDto, List<Guid>>(queryable => queryable.Where(query).OrderBy(query).Select(patient => patient.Guid).Skip(fromIndex).Take(pageSize).ToListAsync(cancellationToken), false).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -126,8 +123,7 @@ namespace VelnoLin.Data.PatientManagement
             }
 
             // alternatively, we could use window function row_index(), but here is nice so far to see the demo of LINQ -> SQL translation.
-            var patient = await this._dbQueryProvider.QueryAsync<PatientCompactDto>(queryable => queryable.Where(query).OrderBy(query).Skip(index).Take(1).SingleOrDefaultAsync(cancellationToken), false).ConfigureAwait(false);
-            return patient;
+            return await this._dbQueryProvider.QueryAsync<PatientCompactDto>(queryable => queryable.Where(query).OrderBy(query).Skip(index).Take(1).SingleOrDefaultAsync(cancellationToken), false).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -147,7 +143,7 @@ namespace VelnoLin.Data.PatientManagement
 
             if (columnType == typeof(DateTime))
             {
-                var results = await this._dbQueryProvider.QueryAsync<PatientCompactDto, List<PatientSliderData>>(queryable =>
+                return await this._dbQueryProvider.QueryAsync<PatientCompactDto, List<PatientSliderData>>(queryable =>
                 {
                     var letterGrp = queryable
                                         .Where(query)
@@ -162,12 +158,10 @@ namespace VelnoLin.Data.PatientManagement
                         })
                         .ToListAsync(cancellationToken);
                 }, false).ConfigureAwait(false);
-
-                return results;
             }
             else if (columnType == typeof(DateTime?))
             {
-                var results = await this._dbQueryProvider.QueryAsync<PatientCompactDto, List<PatientSliderData>>(queryable =>
+                return await this._dbQueryProvider.QueryAsync<PatientCompactDto, List<PatientSliderData>>(queryable =>
                 {
                     var letterGrp = queryable
                                         .Where(query)
@@ -182,12 +176,10 @@ namespace VelnoLin.Data.PatientManagement
                         })
                         .ToListAsync(cancellationToken);
                 }, false).ConfigureAwait(false);
-
-                return results;
             }
             else if (columnType == typeof(string))
             {
-                var results = await this._dbQueryProvider.QueryAsync<PatientCompactDto, List<PatientSliderData>>(queryable =>
+                return await this._dbQueryProvider.QueryAsync<PatientCompactDto, List<PatientSliderData>>(queryable =>
                 {
                     var letterGrp = queryable
                                         .Where(query)
@@ -202,8 +194,6 @@ namespace VelnoLin.Data.PatientManagement
                         })
                         .ToListAsync(cancellationToken);
                 }, false).ConfigureAwait(false);
-
-                return results;
             }
 
             throw new NotSupportedException($"Slider data is not supported for type '{columnType}'.");
@@ -219,8 +209,7 @@ namespace VelnoLin.Data.PatientManagement
         {
             // SingleOrDefaultAsync returns null when no row matches and throws when more than one
             // row shares the key.
-            var foundPatient = await this._dbQueryProvider.QueryAsync<PatientCompactDto>(queryable => queryable.SingleOrDefaultAsync(patient => patient.Key == patientKey, cancellationToken), false).ConfigureAwait(false);
-            return foundPatient;
+            return await this._dbQueryProvider.QueryAsync<PatientCompactDto>(queryable => queryable.SingleOrDefaultAsync(patient => patient.Key == patientKey, cancellationToken), false).ConfigureAwait(false);
         }
 
         /// <summary>
@@ -232,8 +221,7 @@ namespace VelnoLin.Data.PatientManagement
         async public Task<PatientCompactDto> TryGetPatientAsync(Guid patientGuid, CancellationToken cancellationToken = default)
         {
             // As with the key lookup, a missing Guid gives null and a duplicated Guid throws.
-            var foundPatient = await this._dbQueryProvider.QueryAsync<PatientCompactDto>(queryable => queryable.SingleOrDefaultAsync(patient => patient.Guid == patientGuid, cancellationToken), false).ConfigureAwait(false);
-            return foundPatient;
+            return await this._dbQueryProvider.QueryAsync<PatientCompactDto>(queryable => queryable.SingleOrDefaultAsync(patient => patient.Guid == patientGuid, cancellationToken), false).ConfigureAwait(false);
         }
     }
 }

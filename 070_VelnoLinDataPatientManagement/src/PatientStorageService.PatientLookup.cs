@@ -21,15 +21,13 @@ public partial class PatientStorageService : IPatientStorageService
         // Only Key, LastName and PicturePath are projected, so the other members of the returned
         // PatientDto keep their defaults. SingleOrDefault yields null when no patient matches the
         // Guid, and it throws if more than one matches.
-        var result = await _dbQueryProvider.QueryAsync<PatientDto, PatientDto>(queryable =>
+        // Returns null for an unknown Guid, so callers must check for it.
+        return await _dbQueryProvider.QueryAsync<PatientDto, PatientDto>(queryable =>
             queryable.SingleOrDefaultAsync(pat => pat.Guid == patientGuid, pat => new PatientDto
             {
                 Key = pat.Key,
                 LastName = pat.LastName,
                 PicturePath = pat.PicturePath
             }, cancellationToken), false).ConfigureAwait(false);
-
-        // Returns null for an unknown Guid, so callers must check for it.
-        return result;
     }
 }

@@ -62,13 +62,11 @@ public partial class PatientStorageService : IPatientStorageService
     {
         // SingleOrDefault returns null for an unknown GUID and throws if the GUID matches more
         // than one patient.
-        var pathInfo =
+        return
             await _dbQueryProvider
                 .QueryAsync<PatientDto, PatientImagePathInfoDto>(q => q
                     .SingleOrDefaultAsync(pat => pat.Guid == patientGuid, pat => new PatientImagePathInfoDto { Path = pat.PicturePath }, cancellationToken), false)
                 .ConfigureAwait(false);
-
-        return pathInfo;
     }
 
     /// <inheritdoc />

@@ -89,8 +89,7 @@ namespace VelnoLin.Data.Management.NHibernate
 				criteria.SetMaxResults(pageSize);
 			}
 
-			var result = (await criteria.ListAsync<TDto>(cancellationToken).ConfigureAwait(false))?.ToList();
-			return result;
+			return (await criteria.ListAsync<TDto>(cancellationToken).ConfigureAwait(false))?.ToList();
 		}
 
 		public async Task<TDto> InsertAsync<TDto>(TDto item, CancellationToken cancellationToken) where TDto : DtoBase
@@ -497,8 +496,7 @@ namespace VelnoLin.Data.Management.NHibernate
 
 		internal bool HasChildCollection<TDto>()
 		{
-			var persistentClass = _sessionFactory.HasChildCollection(typeof(TDto).FullName);
-			return persistentClass;
+			return _sessionFactory.HasChildCollection(typeof(TDto).FullName);
 		}
 
 		internal IQuery GetNamedQuery(string queryName, IDictionary<string, object> parameterList, bool includeDeleted, ISession session)

@@ -50,8 +50,7 @@ namespace VelnoLin.Data.Management.NHibernate
             {
                 // The await must stay inside the using block: the session is disposed only after
                 // the returned task completes, so the query runs while the session is still open.
-                var result = await queryableTransformation(session.Query<TEntity>()).ConfigureAwait(continueOnCapturedContext);
-                return result;
+                return await queryableTransformation(session.Query<TEntity>()).ConfigureAwait(continueOnCapturedContext);
             }
         }
 
@@ -60,8 +59,7 @@ namespace VelnoLin.Data.Management.NHibernate
         {
             using (var session = _sessionFactory.GetNewStatelessSession())
             {
-                var result = await queryableTransformation(session.Query<TEntity>()).ConfigureAwait(continueOnCapturedContext);
-                return result;
+                return await queryableTransformation(session.Query<TEntity>()).ConfigureAwait(continueOnCapturedContext);
             }
         }
 
