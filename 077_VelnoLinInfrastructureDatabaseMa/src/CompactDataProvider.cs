@@ -52,15 +52,13 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
           new SqlCeParameter {ParameterName = "GroupKey", SqlDbType = SqlDbType.Int, Value = groupKey}
         };
 
-        var configurationItems = _database.Query(databaseDescriptor.BuildConnectionString(),
+        return _database.Query(databaseDescriptor.BuildConnectionString(),
           selectStatement, parameters, ro => new ConfigurationItem
           {
             GroupKey = (ConfigurationGroupKey) ro["ConfigGroupKey"],
             Key = (string) ro["ConfigKey"],
             Value = (string) ro["ConfigValue"]
           });
-
-        return configurationItems;
       }
       catch (Exception ex)
       {

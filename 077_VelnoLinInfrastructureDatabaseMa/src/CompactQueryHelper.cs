@@ -26,7 +26,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             // The direct casts require the column types to match exactly: int columns must be
             // 32-bit integers and flags must be bit, since unboxing to a different numeric type
             // throws.
-            var item = new ProvisioningJobItem
+            return new ProvisioningJobItem
                 {
                     Id = (Guid) r["Id"],
                     PackageId = (Guid) r["PackageId"],
@@ -108,7 +108,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                     PluginConfigurationMigrationStatus = (int) r["PluginConfigurationMigrationStatus"],
                     StationConfigurationMigrationStatus = (int) r["StationConfigurationMigrationStatus"]
                 };
-            return item;
         }
 
         /// <summary>
@@ -122,7 +121,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
         public List<SqlParameterDescriptor> GetParameterDescriptorsFrom(ProvisioningJobItem item)
         {
             // Id must stay in this list, since the update statement filters on @Id.
-            var sqlParameterDescriptors = new List<SqlParameterDescriptor>
+            return new List<SqlParameterDescriptor>
                 {
                     new SqlParameterDescriptor {DbType = SqlDbType.UniqueIdentifier, Name = "Id", Value = item.Id},
                     new SqlParameterDescriptor
@@ -333,7 +332,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                             Value = item.StationConfigurationMigrationStatus
                         }
                 };
-            return sqlParameterDescriptors;
         }
 
         /// <summary>

@@ -26,11 +26,10 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 return databaseDescriptor;
 
             // A new descriptor is returned, so the caller's object keeps its plain password.
-            var encryptedDbDescriptor = new DatabaseDescriptor(databaseDescriptor)
+            return new DatabaseDescriptor(databaseDescriptor)
             {
                 Password = _dataEncryptor.Encrypt(databaseDescriptor.Password)
             };
-            return encryptedDbDescriptor;
         }
 
         public DatabaseDescriptor Unprotect(DatabaseDescriptor databaseDescriptor)
@@ -53,11 +52,10 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             }
 
             // The new descriptor leaves the loaded one still holding the encrypted value.
-            var unprotectedDbDescriptor = new DatabaseDescriptor(databaseDescriptor)
+            return new DatabaseDescriptor(databaseDescriptor)
             {
                 Password = _dataEncryptor.Decrypt(databaseDescriptor.Password)
             };
-            return unprotectedDbDescriptor;
         }
     }
 }

@@ -58,9 +58,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             // The returned messages are the server's output from running the script, passed back
             // to the caller unchanged.
-            var messages = await AsyncSqlServerDatabaseManagement.ExecuteSqlScriptAsync(databaseDescriptor.BuildConnectionString(), script, cancellationToken).ConfigureAwait(false);
-
-            return messages;
+            return await AsyncSqlServerDatabaseManagement.ExecuteSqlScriptAsync(databaseDescriptor.BuildConnectionString(), script, cancellationToken).ConfigureAwait(false);
         }
 
         private async Task<string> GetScriptFileFullNameAsync(DatabaseDescriptor databaseDescriptor, CancellationToken cancellationToken)
@@ -69,9 +67,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
             var scriptFileName = useLegacyScript ? DuplicatePatientsLegacySchemaFixScriptName : DuplicatePatientsNewerSchemaFixScriptName;
 
-            var scriptFileFullName = Path.Combine(this._duplicatePatientsScriptFolder, scriptFileName);
-
-            return scriptFileFullName;
+            return Path.Combine(this._duplicatePatientsScriptFolder, scriptFileName);
         }
 
         private async Task<bool> UseLegacyRepairScriptAsync(DatabaseDescriptor databaseDescriptor, CancellationToken cancellationToken)
@@ -89,9 +85,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             // The legacy script is chosen only when the schema version is strictly below the first
             // version with patient card ids; a database at exactly that version gets the newer
             // script.
-            var useLegacyScript = dbSchemaVersion < DuplicatePatientsProvider.dbSchemaMinVersionWithPatientCardId;
-
-            return useLegacyScript;
+            return dbSchemaVersion < DuplicatePatientsProvider.dbSchemaMinVersionWithPatientCardId;
         }
     }
 }

@@ -125,7 +125,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             // Guids are passed as their own type, with DbType.String; the two times with DbType.DateTime, so that
             // they are stored in the form that reading a DATETIME column parses. The
             // non-nullable members are passed without a DBNull fallback.
-            var result = new List<SQLiteParameterDescriptor>
+            // Return result list
+            return new List<SQLiteParameterDescriptor>
             {
                 new SQLiteParameterDescriptor() {DbType = DbType.String, Name = "Id", Value = item.Id },
                 new SQLiteParameterDescriptor() {DbType = DbType.String, Name = "PackageId", Value = item.PackageId },
@@ -183,9 +184,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 new SQLiteParameterDescriptor() {DbType = DbType.Int64, Name = "PluginConfigurationMigrationStatus", Value = item.PluginConfigurationMigrationStatus },
                 new SQLiteParameterDescriptor() {DbType = DbType.Int64, Name = "StationConfigurationMigrationStatus", Value = item.StationConfigurationMigrationStatus }
             };
-
-            // Return result list
-            return result;
         }
 
         /// <summary>

@@ -87,7 +87,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
         /// </summary>
         public List<SqlParameterDescriptor> GetParameterDescriptorsFrom(ProvisioningJobItem item)
         {
-            var descs = new List<SqlParameterDescriptor>
+            return new List<SqlParameterDescriptor>
             {
                  new SqlParameterDescriptor { DbType = SqlDbType.UniqueIdentifier, Name = "Id", Value = item.Id },
                  new SqlParameterDescriptor { DbType = SqlDbType.UniqueIdentifier, Name = "PackageId", Value = item.PackageId },
@@ -141,8 +141,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                  new SqlParameterDescriptor { DbType = SqlDbType.Int, Name = "PluginConfigurationMigrationStatus", Value = item.PluginConfigurationMigrationStatus},
                  new SqlParameterDescriptor { DbType = SqlDbType.Int, Name = "StationConfigurationMigrationStatus", Value = item.StationConfigurationMigrationStatus }
             };
-
-            return descs;
         }
 
         public void BuildUpdateJobItemQuery(IList<SqlParameterDescriptor> parameterDescriptors, out string statement, out List<SqlParameter> sqlParameters)

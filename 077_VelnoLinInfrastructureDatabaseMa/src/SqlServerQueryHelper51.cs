@@ -22,7 +22,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             // Nullable columns map DBNull to null; Id, PackageId, VersionId, StartedAt,
             // IsContinuation, JobType, TargetType, Target, JobStatus and the three migration
             // statuses are cast directly, so a DBNull there throws InvalidCastException.
-            var item = new ProvisioningJobItem
+            // The returned item holds stored credentials as plain strings, exactly as read.
+            return new ProvisioningJobItem
             {
                 Id = (Guid)r["Id"],
                 PackageId = (Guid)r["PackageId"],
@@ -75,8 +76,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 StationConfigurationMigrationStatus = (int)r["StationConfigurationMigrationStatus"],
 
             };
-            // The returned item holds stored credentials as plain strings, exactly as read.
-            return item;
         }
 
         /// <summary>

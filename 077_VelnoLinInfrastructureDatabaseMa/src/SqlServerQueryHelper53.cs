@@ -24,7 +24,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             // DbSqlServerIsIntegratedSecurityAvailable is always false and AppServiceUriSslPort
             // always takes the base default because neither is read from this row. Any added
             // column needs its own DBNull check if it can be empty.
-            var it = new ProvisioningJobItem
+            // A fresh item is built per call, so no state is shared between rows.
+            return new ProvisioningJobItem
             {
                 Id = (Guid)r["Id"],
                 PackageId = (Guid)r["PackageId"],
@@ -78,8 +79,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 PluginConfigurationMigrationStatus = (int)r["PluginConfigurationMigrationStatus"],
                 StationConfigurationMigrationStatus = (int)r["StationConfigurationMigrationStatus"]
             };
-            // A fresh item is built per call, so no state is shared between rows.
-            return it;
         }
 
         /// <summary>

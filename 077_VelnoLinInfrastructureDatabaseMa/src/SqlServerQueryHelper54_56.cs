@@ -23,7 +23,8 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             // short-circuits before the cast. So null and false read the same, and the property
             // stays non-nullable. AppServiceUriSslPort is not read from the row and always takes
             // the base default.
-            var it = new ProvisioningJobItem
+            // Each call returns a new item with no shared state across rows.
+            return new ProvisioningJobItem
             {
                 Id = (Guid)r["Id"],
                 PackageId = (Guid)r["PackageId"],
@@ -77,8 +78,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 PluginConfigurationMigrationStatus = (int)r["PluginConfigurationMigrationStatus"],
                 StationConfigurationMigrationStatus = (int)r["StationConfigurationMigrationStatus"]
             };
-            // Each call returns a new item with no shared state across rows.
-            return it;
         }
 
         /// <summary>

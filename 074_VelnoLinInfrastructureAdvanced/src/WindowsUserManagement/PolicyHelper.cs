@@ -219,10 +219,8 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement
             {
                 // The struct is copied out of bufPtr before returning, so the returned value does
                 // not depend on that buffer.
-                USER_MODALS_INFO_0 umiTemp = (USER_MODALS_INFO_0)Marshal.PtrToStructure(bufPtr,
+                return (USER_MODALS_INFO_0)Marshal.PtrToStructure(bufPtr,
                     typeof(USER_MODALS_INFO_0));
-
-                return umiTemp;
             }
             else
             {

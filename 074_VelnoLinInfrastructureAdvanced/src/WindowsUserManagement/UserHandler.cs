@@ -385,8 +385,7 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement
         private static DirectoryEntry GetLocalDirectoryEntryContext()
         {
             var machineWinNt = "WinNT://" + Environment.MachineName + ",computer";
-            var context = new DirectoryEntry(machineWinNt);
-            return context;
+            return new DirectoryEntry(machineWinNt);
         }
 
         [Obsolete()]

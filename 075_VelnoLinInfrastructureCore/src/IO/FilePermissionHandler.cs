@@ -74,9 +74,7 @@ namespace VelnoLin.Infrastructure.Core.IO
                    .Any(a => (a.FileSystemRights & permission) != 0);
 
                 // A deny wins over any allow, matching how Windows evaluates access.
-                var hasPermission = allowed && !denied;
-
-                return hasPermission;
+                return allowed && !denied;
             }
             catch (Exception ex)
             {

@@ -110,7 +110,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
         // empty nullables become DBNull.Value, so the column is written as SQL NULL. Non-nullable
         // members such as Id, StartedAt, the port and migration status fields are always sent as
         // they are.
-        List<SqlParameterDescriptor> sqlParameterDescriptors = new List<SqlParameterDescriptor>()
+        return new List<SqlParameterDescriptor>()
       {
             new SqlParameterDescriptor() { DbType = SqlDbType.UniqueIdentifier, Name = "Id", Value = item.Id },
             new SqlParameterDescriptor() { DbType = SqlDbType.UniqueIdentifier, Name = "PackageId", Value = item.PackageId },
@@ -168,8 +168,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
             new SqlParameterDescriptor() { DbType = SqlDbType.Int, Name = "PluginConfigurationMigrationStatus", Value = item.PluginConfigurationMigrationStatus },
             new SqlParameterDescriptor() { DbType = SqlDbType.Int, Name = "StationConfigurationMigrationStatus", Value = item.StationConfigurationMigrationStatus },
             new SqlParameterDescriptor() { DbType = SqlDbType.NVarChar, Name = "SecurePDataPath", Value = item.SecurePDataPath ?? (object)DBNull.Value } };
-
-        return sqlParameterDescriptors;
     }
 
     /// <summary>

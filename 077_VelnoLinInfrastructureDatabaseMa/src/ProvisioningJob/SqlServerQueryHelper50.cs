@@ -23,7 +23,11 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
             // Product, package, version and tenant never come from the row; every item read
             // through this helper is stamped with the fixed Sidexis 4 package and the Sidexis400
             // version, whatever the row held.
-            var item = new ProvisioningJobItem
+            // Port settings, the service host name, RabbitMqServerName and SecurePDataPath are
+            // never read from the row. The ports and host name come from the base class defaults
+            // at read time, so changing those defaults changes every item read through this
+            // layout, including jobs stored earlier.
+            return new ProvisioningJobItem
             {
                 Id = (Guid)r[name: "Id"],
                 PackageId = SidexisProductInformation.Sidexis4PackageId,
@@ -159,12 +163,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
                     (int)r[name: "StationConfigurationMigrationStatus"],
                 SecurePDataPath = null
             };
-
-            // Port settings, the service host name, RabbitMqServerName and SecurePDataPath are
-            // never read from the row. The ports and host name come from the base class defaults
-            // at read time, so changing those defaults changes every item read through this
-            // layout, including jobs stored earlier.
-            return item;
         }
 
         /// <summary>

@@ -24,7 +24,10 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
             // Unboxing casts such as (int) and (Guid) need the exact stored type. A bigint or
             // smallint column read as int, or a time column read into anything but TimeSpan,
             // throws here rather than converting.
-            var item = new ProvisioningJobItem
+            // Four service ports are never read from the row; they always take the base class
+            // defaults. RabbitMqServerName and SecurePDataPath are always null. Writing to those
+            // columns has no effect on the item built here.
+            return new ProvisioningJobItem
             {
                 Id = (Guid)r["Id"],
                 PackageId = (Guid)r["PackageId"],
@@ -79,11 +82,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
                 StationConfigurationMigrationStatus = (int)r["StationConfigurationMigrationStatus"],
                 SecurePDataPath = null
             };
-
-            // Four service ports are never read from the row; they always take the base class
-            // defaults. RabbitMqServerName and SecurePDataPath are always null. Writing to those
-            // columns has no effect on the item built here.
-            return item;
         }
 
         /// <summary>

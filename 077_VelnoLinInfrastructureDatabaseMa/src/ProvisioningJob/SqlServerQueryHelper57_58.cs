@@ -22,7 +22,10 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
         {
             // Nullable columns are compared with DBNull.Value before the cast, because casting
             // DBNull to string or to a nullable value type throws rather than giving null.
-            var instance = new ProvisioningJobItem
+            // The port settings from the newer schema are never read from the record. They always
+            // get the defaults from the base class, and the RabbitMQ server name and the secure
+            // pdata path are always null.
+            return new ProvisioningJobItem
             {
                 Id = (Guid)r["Id"],
                 PackageId = (Guid)r["PackageId"],
@@ -81,10 +84,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
                 StationConfigurationMigrationStatus = (int)r["StationConfigurationMigrationStatus"],
                 SecurePDataPath = null
             };
-            // The port settings from the newer schema are never read from the record. They always
-            // get the defaults from the base class, and the RabbitMQ server name and the secure
-            // pdata path are always null.
-            return instance;
         }
 
         /// <summary>

@@ -18,8 +18,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlBackupFiles
             // A full analysis needs 16384 bytes, so any shorter file fails here even when its type
             // could still be detected.
             var headerBytes = await LoadSqlBackupFileHeaderBytesAsync(fullFileName, 16384, cancellationToken);
-            var info = SqlServerBackupFileHeaderParser.ParseBackupFile(headerBytes,cancellationToken);
-            return info;
+            return SqlServerBackupFileHeaderParser.ParseBackupFile(headerBytes,cancellationToken);
         }
 
         public async Task<SqlServerBackupFileType> AnalyzeSqlServerBackupFileTypeAsync(string fullFileName, CancellationToken cancellationToken)
@@ -28,8 +27,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlBackupFiles
             // Only the type header size is read, so this works on files too short for the full
             // analysis.
             var headerBytes =await LoadSqlBackupFileHeaderBytesAsync(fullFileName, SqlServerBackupFileHeaderParser.SqlServerBackupTypeHeaderSize, cancellationToken);
-            var type = SqlServerBackupFileHeaderParser.ParseBackupFileType(headerBytes);
-            return type;
+            return SqlServerBackupFileHeaderParser.ParseBackupFileType(headerBytes);
         }
 
         /// <summary>

@@ -101,9 +101,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlBackupFiles
 
             int versionStartIndex = msciIndex + 172;
 
-            short internalVersion = BitConverter.ToInt16(headerBytes, versionStartIndex);
-
-            return internalVersion;
+            return BitConverter.ToInt16(headerBytes, versionStartIndex);
         }
 
         /// <summary>

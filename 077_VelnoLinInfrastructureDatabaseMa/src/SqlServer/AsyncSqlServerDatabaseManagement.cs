@@ -549,9 +549,7 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
 
             // Owner lookup matches the database's owner_sid against the principals inside that
             // database. The result is null when no principal there has that sid.
-            var owner = (string?)await ExecuteScalarAsync(masterDatabaseDescriptor, string.Format(sql, databaseName.Replace("]", "]]")), cancellationToken, new SqlParameter("databaseName", databaseName));
-
-            return owner;
+            return (string?)await ExecuteScalarAsync(masterDatabaseDescriptor, string.Format(sql, databaseName.Replace("]", "]]")), cancellationToken, new SqlParameter("databaseName", databaseName));
         }
 
         /// <summary>
@@ -641,9 +639,7 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
             var existsRes = await ExecuteScalarAsync(databaseDescriptor, sqlQuery, cancellationToken, new SqlParameter("db_name", databaseToVerify)).ConfigureAwait(false);
             // A missing row gives null, so the check is true only when the select produced a
             // value.
-            var result = existsRes is not null && existsRes is not DBNull;
-
-            return result;
+            return existsRes is not null && existsRes is not DBNull;
         }
 
         /// <summary>
@@ -668,9 +664,7 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
             var dbQuery = await ExecuteScalarAsync(databaseDescriptor, sqlQuery, cancellationToken).ConfigureAwait(false);
 
             // Only an int equal to 1, meaning at least one row was read, counts as true.
-            var output = dbQuery is int value && value == 1;
-
-            return output;
+            return dbQuery is int value && value == 1;
         }
 
         /// <summary>

@@ -100,13 +100,11 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
         {
             var integratedUserName = masterDatabaseDescriptor.ConnectionString.ExtractWindowsIntegratedUsername();
             // An unknown result, no server or no login, is treated as not having the role.
-            var result = await DoesUserHaveSqlServerRoleAsync(
+            return await DoesUserHaveSqlServerRoleAsync(
                 masterDatabaseDescriptor,
                 integratedUserName,
                 expectedServerRoleDescriptor,
                 cancellationToken).ConfigureAwait(false) ?? false;
-
-            return result;
         }
 
         /// <summary>
@@ -490,8 +488,7 @@ IF EXISTS(Select * from sys.sysusers where name = '{escapedUserName}')
                 cancellationToken).ConfigureAwait(false);
 
             // Yields an empty list when the login has no sessions.
-            var result = records.Select(SessionId).ToList();
-            return result;
+            return records.Select(SessionId).ToList();
         }
 
         private static async Task<ICollection<string>> DoGetOwnedDbSchemasOfUserAsync(
@@ -518,8 +515,7 @@ IF EXISTS(Select * from sys.sysusers where name = '{escapedUserName}')
                 sql,
                 cancellationToken).ConfigureAwait(false);
 
-            var result = records.Select(SchemaName).ToList();
-            return result;
+            return records.Select(SchemaName).ToList();
 
             string SchemaName(IDataRecord record) => record["schema_name"].ToString();
         }
@@ -582,8 +578,7 @@ IF EXISTS(Select * from sys.sysusers where name = '{escapedUserName}')
 
         private static bool IsWindowsLogin(string accountName)
         {
-            var result = accountName.IsWindowsLogin() || accountName.IsWindowsAccount() || accountName.Contains(Path.DirectorySeparatorChar);
-            return result;
+            return accountName.IsWindowsLogin() || accountName.IsWindowsAccount() || accountName.Contains(Path.DirectorySeparatorChar);
         }
 
         private static SqlServerDatabaseRoleNames DatabaseRoleNamesSelector(IDataRecord record)

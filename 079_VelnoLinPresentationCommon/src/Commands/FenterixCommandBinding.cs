@@ -94,8 +94,7 @@ namespace VelnoLin.Presentation.Common.Commands
             if (baseType == null || !baseType.IsGenericType)
                 return false;
 
-            var result =  IsAssignableToGenericType(baseType, genericType, out foundType);
-            return result;
+            return IsAssignableToGenericType(baseType, genericType, out foundType);
         }
 
         private void OnCanExecute(object sender, CanExecuteRoutedEventArgs e)

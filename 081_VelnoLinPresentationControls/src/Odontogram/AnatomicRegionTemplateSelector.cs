@@ -42,8 +42,7 @@ namespace VelnoLin.Presentation.Controls.Odontogram
 				key = SharedResources.OdontogramLeftBottomItemTemplateKey;
 			}
 			// Returns null when the key is not found.
-			var result = element.TryFindResource(key) as DataTemplate;
-			return result;
+			return element.TryFindResource(key) as DataTemplate;
 		}
 	}
 }

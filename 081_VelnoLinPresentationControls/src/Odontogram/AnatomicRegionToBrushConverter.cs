@@ -125,8 +125,7 @@ namespace VelnoLin.Presentation.Controls.Odontogram
 			{
 				return null;
 			}
-			var brush = item.TryFindResource(componentResourceKey) as Brush;
-			return brush;
+			return item.TryFindResource(componentResourceKey) as Brush;
 		}
 
 		public object[] ConvertBack(object value, Type[] targetType, object parameter, CultureInfo culture)

@@ -29,8 +29,7 @@ namespace VelnoLin.Presentation.Controls.Odontogram
 			{
 				return -1;
 			}
-			int index = int.Parse(name.Substring(6, 1));
-			return index;
+			return int.Parse(name.Substring(6, 1));
 		}
 	}
 }
