@@ -181,10 +181,10 @@ namespace VelnoLin.Business.UserManagement
         public Task<IUserModel> GetUserModelAsync(Guid guid, CancellationToken cancellationToken = default) => Task.Run(() => GetUserModel(guid), cancellationToken).WaitAsync(cancellationToken: cancellationToken);
 
         /// <inheritdoc/>
-        public IList<IUserModel> GetUserModelsByRoleName(RoleNames roleName) => ToModels(GetAllUsersCached(true).Where(userDto => userDto.Roles.Any(roleDto => (string)roleDto.RoleName == roleName.ToString())));
+        public IList<IUserModel> GetUserModelsByRoleName(RoleNames roleName) => ToModels(GetAllUsersCached(true).Where(userDto => userDto.Roles.Any(roleDto => roleDto.RoleName == roleName.ToString())));
 
         /// <inheritdoc/>
-        public IList<IUserModel> GetActiveUserModelsByRoleName(RoleNames roleName) => ToModels(GetAllUsersCached(true).Where(userDto => userDto.IsActive && userDto.Roles.Any(roleDto => (string)roleDto.RoleName == roleName.ToString())));
+        public IList<IUserModel> GetActiveUserModelsByRoleName(RoleNames roleName) => ToModels(GetAllUsersCached(true).Where(userDto => userDto.IsActive && userDto.Roles.Any(roleDto => roleDto.RoleName == roleName.ToString())));
 
         /// <inheritdoc/>
         public Task<IList<IUserModel>> GetActiveUserModelsByRoleNameAsync(RoleNames roleName)
@@ -253,7 +253,7 @@ namespace VelnoLin.Business.UserManagement
                 // Only UserModel instances wrapping a UserDto are accepted; other implementations
                 // throw InvalidCastException.
                 var model = (UserModel)userModel;
-                var userDto = (UserDto)model.UserDto;
+                var userDto = model.UserDto;
 
                 // Keep the DTO returned by the data service so the model reflects the stored
                 // version.
@@ -293,7 +293,7 @@ namespace VelnoLin.Business.UserManagement
             }
             else
             {
-                return ToEditModel((UserDto)userModel.UserDto);
+                return ToEditModel(userModel.UserDto);
             }
         }
 
@@ -313,7 +313,7 @@ namespace VelnoLin.Business.UserManagement
             }
             else
             {
-                return ToEditModel((UserDto)singleUserModel.UserDto);
+                return ToEditModel(singleUserModel.UserDto);
             }
 
             // These change on import...
@@ -424,7 +424,7 @@ namespace VelnoLin.Business.UserManagement
 
         private IList<IUserModel> ToModels(IEnumerable<UserDto> users) => users.Select(ToModel).ToList();
 
-        private RoleDto GetUserRoleByName(string name) => GetAllRolesCached().FirstOrDefault(role => (string)role.RoleName == name);
+        private RoleDto GetUserRoleByName(string name) => GetAllRolesCached().FirstOrDefault(role => role.RoleName == name);
 
         private RoleDto[] GetAllRolesCached()
         {
@@ -437,7 +437,7 @@ namespace VelnoLin.Business.UserManagement
                 {
                     // The cast requires the role data service to return a List<RoleDto>; anything
                     // else throws.
-                    roles = ((List<RoleDto>)_roleDataService.GetAll()).ToArray();
+                    roles = _roleDataService.GetAll().ToArray();
                     _cachingHelper.SetCacheItem<RoleDto[]>(ROLES_CACHING_KEY, roles);
                 }
                 else

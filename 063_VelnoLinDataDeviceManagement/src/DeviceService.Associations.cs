@@ -108,7 +108,7 @@ namespace VelnoLin.Data.DeviceManagement
         {
             return _specializedRepository.GetAll<QualityCheckSlimDto>(includeDeleted).Select(qualityCheckDto =>
             {
-                return (QualityCheckInfo) qualityCheckDto.Map(MapContext.Start(_specializedRepository), includeDeleted);
+                return qualityCheckDto.Map(MapContext.Start(_specializedRepository), includeDeleted);
             }).ToArray();
         }
 

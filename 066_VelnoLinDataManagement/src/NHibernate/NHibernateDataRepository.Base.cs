@@ -174,7 +174,7 @@ namespace VelnoLin.Data.Management.NHibernate
 			{
 				// Merge returns the persistent instance, which can differ from the item passed in;
 				// callers should use the returned object.
-				return await session.MergeAsync(item, cancellationToken) as TDto;
+				return await session.MergeAsync(item, cancellationToken);
 			}, cancellationToken);
 		}
 

@@ -54,7 +54,7 @@ namespace VelnoLin.Data.Management.NHibernate
         {
             // An unknown name gives null metadata and throws on the loop below, unlike
             // GetTableName, which returns an empty string.
-            var metadata = _sessionFactory.Value.GetClassMetadata(dtoName) as global::NHibernate.Metadata.IClassMetadata;
+            var metadata = _sessionFactory.Value.GetClassMetadata(dtoName);
             foreach (var propertyName in metadata.PropertyNames)
             {
                 if (metadata.GetPropertyType(propertyName).IsCollectionType)

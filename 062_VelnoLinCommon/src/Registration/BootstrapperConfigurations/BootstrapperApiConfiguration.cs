@@ -69,7 +69,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         {
             // Module names are compared without the file extension, so "X.Api.Y.dll" matches
             // "X.Api.Y".
-            var moduleFilterConfiguration = (ModuleFilterConfiguration)((ModuleFilter)moduleFilter).GetConfiguration();
+            var moduleFilterConfiguration = ((ModuleFilter)moduleFilter).GetConfiguration();
 
             switch (moduleFilterConfiguration.ModuleFilterMode)
             {
@@ -126,9 +126,9 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
                             false,
                             Path.GetFileName(this.GetType().Assembly.Location),
                             typeof(FenterixFacadeContextAttribute))).Where(facade =>
-                            ShallApiBeLoaded(((LoadedTypeDefinition)facade.TypeDefinition).Assembly.FileName, executionContext.ModuleFilter) && ((CustomAttributeArgument[])facade.MatchAttribute.ConstructorArguments[0].Value).Any(customAttributeArgument =>
+                            ShallApiBeLoaded(facade.TypeDefinition.Assembly.FileName, executionContext.ModuleFilter) && ((CustomAttributeArgument[])facade.MatchAttribute.ConstructorArguments[0].Value).Any(customAttributeArgument =>
                                                      executionContext.ExecutionContext == (ModuleExecutionContext)Enum.Parse(typeof(ModuleExecutionContext), customAttributeArgument.Value.ToString())))
-                        .Select(facade => ((LoadedTypeDefinition)facade.TypeDefinition).LoadReflectedType()).Where(type => !type.IsAbstract).ToList()
+                        .Select(facade => facade.TypeDefinition.LoadReflectedType()).Where(type => !type.IsAbstract).ToList()
                         .Select(type => (FenterixFacadeStub)container.Resolve(type)).ToList();
 
                 _facadeStubs.AddRange(facadeTypes);

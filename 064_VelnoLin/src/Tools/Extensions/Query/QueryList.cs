@@ -147,7 +147,7 @@ namespace VelnoLin.Tools.Extensions.Query
                 return this;
             }
 
-            this._subQueryLists.Remove((QueryList)subQuery);
+            this._subQueryLists.Remove(subQuery);
 
             return this;
         }
