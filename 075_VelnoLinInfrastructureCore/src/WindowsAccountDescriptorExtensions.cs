@@ -69,12 +69,12 @@ public static class WindowsAccountDescriptorExtensions
                 return SecurityIdentifierConverter.ConvertToSecurityIdentifier(windowsAccountDescriptor.WellKnownSidType);
 
             case WindowsAccountType.AccountName:
-                return (SecurityIdentifier)SecurityIdentifierConverter.ConvertAccountNameToSecurityIdentifier(windowsAccountDescriptor.AccountName);
+                return SecurityIdentifierConverter.ConvertAccountNameToSecurityIdentifier(windowsAccountDescriptor.AccountName);
 
             case WindowsAccountType.SecurityIdentifier:
                 // The stored value is cast directly; a value that is not a SecurityIdentifier
                 // makes the cast throw.
-                return (SecurityIdentifier)windowsAccountDescriptor.SecurityIdentifier;
+                return windowsAccountDescriptor.SecurityIdentifier;
 
             default:
                 throw new ArgumentOutOfRangeException($"Account type: '{windowsAccountDescriptor.AccountType}'.");

@@ -21,7 +21,7 @@ namespace VelnoLin.Infrastructure.Core.TestEnviroment
         {
             // Create always builds the base type itself, so a derived Initialize is never reached
             // through this method; the cast changes nothing.
-            var facade = (TestEnvironmentFacadeBase)new TestEnvironmentFacadeBase();
+            var facade = new TestEnvironmentFacadeBase();
             // Initialize runs after construction so setup stays out of the constructor; here it
             // does nothing.
             facade.Initialize();

@@ -64,7 +64,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
             // default-namespaced NHibernate elements finds nothing and every lookup below returns
             // null.
             namespaceManager.AddNamespace("h", "urn:nhibernate-configuration-2.2");
-            var connectionDriverElement = (XmlNode)document.SelectSingleNode("/h:hibernate-configuration/h:session-factory/h:property[@name='connection.driver_class']", namespaceManager);
+            var connectionDriverElement = document.SelectSingleNode("/h:hibernate-configuration/h:session-factory/h:property[@name='connection.driver_class']", namespaceManager);
             if (connectionDriverElement == null)
             {
                 throw new ConfigurationErrorsException("Unable to find element '/h:hibernate-configuration/h:session-factory/h:property[@name='connection.driver_class']' with namespace 'urn:nhibernate-configuration-2.2' in Hibernate configuration file '" + filePath + "'.");
@@ -130,7 +130,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
                 throw new ConfigurationErrorsException("Unable to find element '/h:hibernate-configuration/h:session-factory/h:property[@name='dialect']' with namespace 'urn:nhibernate-configuration-2.2' in Hibernate configuration file '" + filePath + "'.");
             }
 
-            var connectionDriverElement = (XmlNode)document.SelectSingleNode("/h:hibernate-configuration/h:session-factory/h:property[@name='connection.driver_class']", namespaceManager);
+            var connectionDriverElement = document.SelectSingleNode("/h:hibernate-configuration/h:session-factory/h:property[@name='connection.driver_class']", namespaceManager);
             if (connectionDriverElement == null)
             {
                 throw new ConfigurationErrorsException("Unable to find element '/h:hibernate-configuration/h:session-factory/h:property[@name='connection.driver_class']' with namespace 'urn:nhibernate-configuration-2.2' in Hibernate configuration file '" + filePath + "'.");

@@ -37,7 +37,7 @@ namespace VelnoLin.Presentation.Common
 
         public static object GetEscapeCommandParameter(DependencyObject element)
         {
-            return (object)element.GetValue(EscapeCommandParameterProperty);
+            return element.GetValue(EscapeCommandParameterProperty);
         }
 
         public static void SetEscapeCommand(DependencyObject element, System.Windows.Input.ICommand value)
@@ -61,7 +61,7 @@ namespace VelnoLin.Presentation.Common
 
         public static object GetEnterCommandParameter(DependencyObject element)
         {
-            return (object)element.GetValue(EnterCommandParameterProperty);
+            return element.GetValue(EnterCommandParameterProperty);
         }
 
         public static void SetEnterCommand(DependencyObject element, System.Windows.Input.ICommand value)

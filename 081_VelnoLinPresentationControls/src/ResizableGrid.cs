@@ -271,7 +271,7 @@ namespace VelnoLin.Presentation.Controls
 							it1.Width = new GridLength(it1.Width.Value * 10000000 + i, GridUnitType.Star);
 						}
 					}
-					addCellDefinitionToBase((T)it);
+					addCellDefinitionToBase(it);
 					if (i + 1 < sourceCellDefinitions.Count)
 						addCellDefinitionToBase(createEmptyCellDefinition(GridLength.Auto));
 				});

@@ -214,7 +214,7 @@ namespace VelnoLin.Infrastructure.Advanced.ShareManagement
                 return null;
             }
 
-            var impersonationUserCredentials = (UserCredentials)_impersonationUserCredentials;
+            var impersonationUserCredentials = _impersonationUserCredentials;
             _logger.Info($"Calling robocopy with impersonation credentials '{impersonationUserCredentials}'.");
             return impersonationUserCredentials;
         }

@@ -77,7 +77,7 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement
             if (userEntry != null)
                 infoMessage = $"User {userEntry.Name} already exists. User will be resetted!";
             else
-                userEntry = (DirectoryEntry)GetLocalDirectoryEntryContext().Children.Add(username, "user");
+                userEntry = GetLocalDirectoryEntryContext().Children.Add(username, "user");
 
                 try
                 {
@@ -167,7 +167,7 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement
                 
             try
             {
-                user = (DirectoryEntry)adContext.Children.Add(username, "user");
+                user = adContext.Children.Add(username, "user");
                 user.Invoke("SetPassword", new object[] { password });
                 user.CommitChanges();
                 user.RefreshCache();
@@ -289,7 +289,7 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement
                 // The existence check runs first so that an unknown name yields null with an empty
                 // errorMessage, which callers read as not found rather than as an error.
                 if (UserExists(directoryContext, sUserName))
-                    result = (DirectoryEntry)directoryContext.Children.Find(sUserName, "user");
+                    result = directoryContext.Children.Find(sUserName, "user");
                 else
                     result = null;
             }
@@ -380,7 +380,7 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement
         private static bool UserExists(object directoryContext, object userName)
             => ((DirectoryEntry)directoryContext).Children.OfType<DirectoryEntry>()
                 .Where(childEntry => string.Compare(childEntry.SchemaClassName, "User", StringComparison.CurrentCultureIgnoreCase) == 0)
-                .Select(userEntry => (string)userEntry.Name).Contains((string)userName, StringComparer.OrdinalIgnoreCase);
+                .Select(userEntry => userEntry.Name).Contains((string)userName, StringComparer.OrdinalIgnoreCase);
 
         private static DirectoryEntry GetLocalDirectoryEntryContext()
         {
@@ -394,7 +394,7 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement
 
         private static void SetUserPasswordToNonExpire(object userEntry)
         {
-            var userFlags = (PropertyValueCollection)((DirectoryEntry)userEntry).Properties["UserFlags"];
+            var userFlags = ((DirectoryEntry)userEntry).Properties["UserFlags"];
 
             // A missing or null UserFlags value leaves the entry untouched instead of throwing on
             // the int cast.
@@ -409,7 +409,7 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement
 
         private static void EnableAdUserAccount(object userEntry)
         {
-            var usrFlags = (PropertyValueCollection)((DirectoryEntry)userEntry).Properties["UserFlags"];
+            var usrFlags = ((DirectoryEntry)userEntry).Properties["UserFlags"];
 		
             if (usrFlags == null || usrFlags.Value == null)
                 return;

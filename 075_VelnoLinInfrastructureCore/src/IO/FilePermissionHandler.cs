@@ -397,7 +397,7 @@ namespace VelnoLin.Infrastructure.Core.IO
                 var accountSecurityIdentifier = SecurityIdentifierConverter.ConvertToAccount((SecurityIdentifier)securityIdentifier);
 
                 var fi = new FileInfo((string)filePath);
-                var accessControlList = (FileSecurity)fi.GetAccessControl();
+                var accessControlList = fi.GetAccessControl();
 
                 // Removing rules also requires a canonical DACL, so the order is repaired before
                 // any ModifyAccessRule call.

@@ -30,7 +30,7 @@ namespace VelnoLin.Infrastructure.Core.TestEnviroment.Settings
         private TestModuleSettings()
         {
             // resole module name.
-            this.ModuleName = ((TestModuleElement)TestConfigurationManager.TestEnvironmentSection.TestModule).Name;
+            this.ModuleName = TestConfigurationManager.TestEnvironmentSection.TestModule.Name;
             // A blank module name is rejected because it would otherwise make the log folder
             // resolve to the shared TestModules parent folder.
             if (String.IsNullOrWhiteSpace(this.ModuleName))

@@ -21,7 +21,7 @@ public static class DbHelper
     {
         try
         {
-            var conn = (ServerConnection)OpenConnection(connectionString);
+            var conn = OpenConnection(connectionString);
 
             try
             {

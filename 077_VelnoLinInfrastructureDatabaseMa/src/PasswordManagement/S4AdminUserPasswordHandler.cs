@@ -22,7 +22,7 @@ public abstract class S4AdminUserPasswordHandler
             throw new ArgumentException($@"The password's length must not exceed {S4AdminPasswordMaxLength}.");
         }
 
-        var cmd = ((SqlConnection)connection.SqlConnectionObject).CreateCommand();
+        var cmd = connection.SqlConnectionObject.CreateCommand();
         cmd.CommandType = CommandType.Text;
         cmd.CommandText = "UPDATE FenterixUser SET Password=@Password WHERE Guid=@Guid";
         cmd.Parameters.Add("Password", SqlDbType.NVarChar, S4AdminPasswordMaxLength).Value = password;

@@ -57,7 +57,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
             item.DbSqlServerWindowsAdmins = r["DbSqlServerWindowsAdmins"] == DBNull.Value ? null : (string) r["DbSqlServerWindowsAdmins"];
             item.DbSqlServerWindowsStandardUsers = r["DbSqlServerWindowsStandardUsers"] == DBNull.Value ? null : (string)r["DbSqlServerWindowsStandardUsers"];
             // A SQL time column reads as TimeSpan, e.g. 02:30:00 for a backup at half past two.
-            item.DbBackupTime = (TimeSpan?)(r["DbBackupTime"] != DBNull.Value ? (TimeSpan)r["DbBackupTime"] : (TimeSpan?)null);
+            item.DbBackupTime = r["DbBackupTime"] != DBNull.Value ? (TimeSpan)r["DbBackupTime"] : (TimeSpan?)null;
             item.DbBackupIntervallHours = r["DbBackupIntervallHours"] != DBNull.Value ? (int)r["DbBackupIntervallHours"] : (int?)null;
             item.DbBackupRetentionDays = r["DbBackupRetentionDays"] != DBNull.Value ? (int)r["DbBackupRetentionDays"] : (int?)null;
 

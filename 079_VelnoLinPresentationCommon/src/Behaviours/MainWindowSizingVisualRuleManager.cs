@@ -149,7 +149,7 @@ namespace VelnoLin.Presentation.Common.Behaviours
                     ? new Size(content.ActualWidth, content.ActualHeight)
                     : new Size(Application.Current.MainWindow.Width, Application.Current.MainWindow.Height);
 
-                var visualRule = (IVisualRule?)GetVisualRule((DependencyObject)dependencyObject);
+                var visualRule = GetVisualRule((DependencyObject)dependencyObject);
 
                 if (visualRule is not null)
                 {
@@ -192,7 +192,7 @@ namespace VelnoLin.Presentation.Common.Behaviours
                     continue;
                 }
 
-                var visualRule = (IVisualRule?)GetVisualRule(visitor);
+                var visualRule = GetVisualRule(visitor);
 
                 if (visualRule is not null)
                 {

@@ -167,7 +167,7 @@ namespace VelnoLin.Presentation.Common.Commands
 
                 for (int i = 0; i < gesture.Keys.Length; i++)
                 {
-                    if (ModifierKeysConverter.IsDefinedModifierKeys(((ModifierKeys[])gesture.Modifiers)[i]) == false)
+                    if (ModifierKeysConverter.IsDefinedModifierKeys(gesture.Modifiers[i]) == false)
                         return false;
 
                     if (FenterixKeyGestureConverter.IsDefinedKey(gesture.Keys[i]) == false)

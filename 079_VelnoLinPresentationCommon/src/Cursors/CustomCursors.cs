@@ -240,7 +240,7 @@ namespace VelnoLin.Presentation.Common.Cursors
             try
             {
                 // load from resource
-                StreamResourceInfo streamResourceInfo = Application.GetResourceStream(new Uri((string)("/" + typeof(CustomCursors).Assembly.GetName().Name + ";component/" + location), UriKind.Relative));
+                StreamResourceInfo streamResourceInfo = Application.GetResourceStream(new Uri("/" + typeof(CustomCursors).Assembly.GetName().Name + ";component/" + location, UriKind.Relative));
 
                 // A null result is handled the same way as an exception and falls through to the
                 // fallback below.
@@ -248,7 +248,7 @@ namespace VelnoLin.Presentation.Common.Cursors
                 {
                     // The stream comes from a .cur file, so a file in any other format throws here
                     // and ends in the catch.
-                    cursor = new Cursor((Stream)streamResourceInfo.Stream);
+                    cursor = new Cursor(streamResourceInfo.Stream);
                 }
             }
             catch (Exception e)

@@ -352,7 +352,7 @@ namespace VelnoLin.Presentation.Controls.Behaviours
 			try
 			{
 				var column = (GridViewColumn)sender;
-				var columns = (GridViewColumnCollection)AssociatedGridView.Columns;
+				var columns = AssociatedGridView.Columns;
 
 				if (GetVisible(column))
 				{
@@ -405,7 +405,7 @@ namespace VelnoLin.Presentation.Controls.Behaviours
 
 			try
 			{
-				foreach (GridViewColumn column in ((GridView)AssociatedGridView).Columns)
+				foreach (GridViewColumn column in AssociatedGridView.Columns)
 				{
 					// Clearing CurrentWidth turns every column back to its default, star or auto
 					// sizing in the validation pass that follows.
@@ -483,7 +483,7 @@ namespace VelnoLin.Presentation.Controls.Behaviours
 
 				if (currentWidth.HasValue)
 				{
-					column.Width = (double)currentWidth.Value;
+					column.Width = currentWidth.Value;
 					return;
 				}
 
@@ -562,7 +562,7 @@ namespace VelnoLin.Presentation.Controls.Behaviours
 			{
 				double width = 0;
 
-				var defaultWidth = (string)GetDefaultWidth(column);
+				var defaultWidth = GetDefaultWidth(column);
 				var currentWidth = GetCurrentWidth(column);
 
 				if (currentWidth.HasValue)

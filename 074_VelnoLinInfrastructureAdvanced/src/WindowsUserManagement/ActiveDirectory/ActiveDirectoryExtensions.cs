@@ -12,7 +12,7 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsUserManagement.ActiveDirectory
         {
             // The new entry is not saved yet. The caller must commit it, for example through
             // SetUserPassword, before it exists on the machine.
-            return (DirectoryEntry)((DirectoryEntry)activeDirectoryContext).Children.Add((string)userName, "User");
+            return ((DirectoryEntry)activeDirectoryContext).Children.Add((string)userName, "User");
         }
 
         internal static void AddUserToLocalGroup(this object userGroup, object user)

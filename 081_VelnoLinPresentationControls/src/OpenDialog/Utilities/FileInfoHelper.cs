@@ -193,7 +193,7 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
             // FileAttributeNormal without opening the file, so the path need not exist here.
             var res = Win32.SHGetFileInfo(filename, Win32.FileAttributeNormal, ref info,
                                           (uint) Marshal.SizeOf(info),
-                                          (uint) (Win32.ShgfiIcon | Win32.ShgfiUsefileattributes | Win32.ShgfiSmallicon));
+                                          Win32.ShgfiIcon | Win32.ShgfiUsefileattributes | Win32.ShgfiSmallicon);
             var img2 = GetImage(info.hIcon);
             Win32.DestroyIcon(info.hIcon);
 
@@ -254,7 +254,7 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
             info = new Shfileinfo();
             var res = Win32.SHGetFileInfo(filename, Win32.FileAttributeNormal, ref info,
                                           (uint) Marshal.SizeOf(info),
-                                          (uint) (Win32.ShgfiIcon | Win32.ShgfiUsefileattributes | Win32.ShgfiLargeicon));
+                                          Win32.ShgfiIcon | Win32.ShgfiUsefileattributes | Win32.ShgfiLargeicon);
             var img2 = GetImage(info.hIcon);
             Win32.DestroyIcon(info.hIcon);
 
