@@ -69,9 +69,9 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
                 if (environmentItem != null)
                 {
-                    // We use here the '2' migration status
+                    // We use here the Started migration status
                     // which means the migration process already started.
-                    return 2 == environmentItem.MigrationStatus;
+                    return (int)MigrationStatus.Started == environmentItem.MigrationStatus;
                 }
             }
             catch (Exception)

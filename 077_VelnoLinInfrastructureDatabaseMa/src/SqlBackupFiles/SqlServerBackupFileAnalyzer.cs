@@ -17,7 +17,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlBackupFiles
         {
             // A full analysis needs 16384 bytes, so any shorter file fails here even when its type
             // could still be detected.
-            var headerBytes = await LoadSqlBackupFileHeaderBytesAsync(fullFileName, 16384, cancellationToken);
+            var headerBytes = await LoadSqlBackupFileHeaderBytesAsync(fullFileName, SqlServerBackupFileHeaderParser.SqlBackupFileHeaderSize, cancellationToken);
             return SqlServerBackupFileHeaderParser.ParseBackupFile(headerBytes,cancellationToken);
         }
 

@@ -123,8 +123,8 @@ namespace VelnoLin.Presentation.Common.Commands
         }
         internal static bool IsDefinedKey(Key key)
         {
-            // A key is accepted only if its numeric value is between 0 and 171 inclusive.
-            if ((int)key < 0 || (int)key > 171)
+            // A key is accepted only if it lies between Key.None (0) and Key.OemClear (171) inclusive.
+            if (key < Key.None || key > Key.OemClear)
                 return false;
             return true;
         }
