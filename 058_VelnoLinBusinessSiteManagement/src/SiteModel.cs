@@ -24,7 +24,7 @@ namespace VelnoLin.Business.SiteManagement
         
         private SiteFormatter _siteFormatter;
         
-        private readonly SiteConfigurationModel ai;
+        private readonly SiteConfigurationModel _configuration;
 
         /// <summary>
         /// All four arguments are required; a null throws ArgumentNullException before any state is
@@ -51,19 +51,19 @@ namespace VelnoLin.Business.SiteManagement
                 throw new ArgumentNullException(@"chunkService");
             }
 
-            ai = siteConfigurationModel ?? throw new ArgumentNullException(@"siteConfigurationModel");
+            _configuration = siteConfigurationModel ?? throw new ArgumentNullException(@"siteConfigurationModel");
 
-            string s = pathGenerator.GetGlobalPath<SiteConfigurationModel>();
+            string globalConfigurationFile = pathGenerator.GetGlobalPath<SiteConfigurationModel>();
 
             // Logo files are resolved in the directory that holds the global site configuration,
             // not in the configuration file's own path.
-            _globalConfigurationPath = Path.GetDirectoryName(s);
+            _globalConfigurationPath = Path.GetDirectoryName(globalConfigurationFile);
 
-            Guid? o = this.Configuration.DefaultUserGuid;
+            Guid? defaultUserGuid = this.Configuration.DefaultUserGuid;
 
             // A null or empty default user is filled with the first active administrator in the
             // order GetAllUsers returns. If there is none, the value is left as it was.
-            if (o == null || o == Guid.Empty)
+            if (defaultUserGuid == null || defaultUserGuid == Guid.Empty)
             {
                 foreach (IUserModel user in userManager.GetAllUsers())
                 {
@@ -246,7 +246,7 @@ namespace VelnoLin.Business.SiteManagement
             set => Configuration.DefaultUserGuid = value;
         }
 
-        public SiteConfigurationModel Configuration => ai;
+        public SiteConfigurationModel Configuration => _configuration;
 
         public string SerialNumber
         {

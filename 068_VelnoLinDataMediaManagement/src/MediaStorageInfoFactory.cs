@@ -12,14 +12,13 @@ namespace VelnoLin.Data.MediaManagement
         /// </summary>
         public IMediaStorageInfo Create(MediaBaseDto mediaBaseDto, Stream mediaContent, string mediaExtension, Stream? previewMediaContent, string previewMediaExtension)
         {
-            var mediaBaseDto1 = mediaBaseDto;
             var originalMedia = new MediaData(mediaContent, mediaExtension);
 
             // No preview stream means no preview, so the container's preview getter completes with
             // null.
             MediaData? previewMedia = previewMediaContent is null ? null : new MediaData(previewMediaContent, previewMediaExtension);
 
-            return new MediaStorageInfo(mediaBaseDto1, originalMedia, previewMedia);
+            return new MediaStorageInfo(mediaBaseDto, originalMedia, previewMedia);
         }
     }
 }

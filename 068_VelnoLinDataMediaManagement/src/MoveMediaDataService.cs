@@ -412,16 +412,16 @@ namespace VelnoLin.Data.MediaManagement
         {
             IList<MediaBaseDto> mediaBaseDtos = new List<MediaBaseDto>();
             
-            var drOrder = base.DataRepository.Load<OrderDto>(orderId);
+            var order = base.DataRepository.Load<OrderDto>(orderId);
             
             var searchRequestAll = new OrQueryList();
             // The Or query matches the sibling orders (same parent) and the parent order itself.
-            searchRequestAll.AddQueryEntry("Parent", drOrder.Parent);
-            searchRequestAll.AddQueryEntry("Guid", drOrder.Parent);
+            searchRequestAll.AddQueryEntry("Parent", order.Parent);
+            searchRequestAll.AddQueryEntry("Guid", order.Parent);
 
-            var listDr = base.DataRepository.Search<OrderDto>(searchRequestAll, 0, 0).Select(x => x.Key).ToList();
+            var relatedOrderKeys = base.DataRepository.Search<OrderDto>(searchRequestAll, 0, 0).Select(x => x.Key).ToList();
 
-            foreach (var orderIdEntry in listDr)
+            foreach (var orderIdEntry in relatedOrderKeys)
             {
                 var searchRequest = new AndQueryList();
                 searchRequest.AddQueryEntry("OrderId", orderIdEntry);
@@ -434,12 +434,12 @@ namespace VelnoLin.Data.MediaManagement
 
         private void UpdateLatestMediaDates(int sourcePatientKey, int targetPatientKey, DateTime? maximumDateInMovedMedia)
         {
-            var drSourcePatint = base.DataRepository.Load<PatientDto>(sourcePatientKey);
-            var drTargetPatient = base.DataRepository.Load<PatientDto>(targetPatientKey);
+            var sourcePatient = base.DataRepository.Load<PatientDto>(sourcePatientKey);
+            var targetPatient = base.DataRepository.Load<PatientDto>(targetPatientKey);
 
             // The target's date is only ever moved forward. CompareTo against a null maximum
             // returns a positive value, so no event is published when no date is known.
-            if (drTargetPatient.LatestMediaDate == null || drTargetPatient.LatestMediaDate.Value.CompareTo(maximumDateInMovedMedia) < 0)
+            if (targetPatient.LatestMediaDate == null || targetPatient.LatestMediaDate.Value.CompareTo(maximumDateInMovedMedia) < 0)
             {
                 _eventAggregator.GetEvent<UpdateLastMediaEvent>().Publish(new LastMediaUpdateArgs(
                     patientId: targetPatientKey,
@@ -449,7 +449,7 @@ namespace VelnoLin.Data.MediaManagement
             // Update latest available media for patient where data was moved from
 
             var searchRequest = new AndQueryList();
-            searchRequest.AddQueryEntry("PatientKey", drSourcePatint.Key);
+            searchRequest.AddQueryEntry("PatientKey", sourcePatient.Key);
             searchRequest.AddOrderByEntry("CreationTimeStamp", QueryOrderType.Descending);
 
             // The source patient's latest date is worked out again from the media left to it. The
@@ -457,7 +457,7 @@ namespace VelnoLin.Data.MediaManagement
             // records already moved away. It is null if no media remain.
             var latestMedia = base.DataRepository.Search<MediaBaseDto>(searchRequest, 1, 0).FirstOrDefault()?.CreationTimeStamp;
 
-            var updateLatestMediaArgs = new LastMediaUpdateArgs(drSourcePatint.Key, latestMedia);
+            var updateLatestMediaArgs = new LastMediaUpdateArgs(sourcePatient.Key, latestMedia);
 
             _eventAggregator.GetEvent<UpdateLastMediaEvent>().Publish(updateLatestMediaArgs);
 

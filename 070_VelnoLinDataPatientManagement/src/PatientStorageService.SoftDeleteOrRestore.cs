@@ -114,11 +114,11 @@ namespace VelnoLin.Data.PatientManagement
 
                 // The patient goes through the same delete or undelete branch as its media, so the
                 // whole set is always marked together.
-                var modifiedDevices = softDelete ? modifiedPatient.MarkAsDeleted(deleteTime) : modifiedPatient.MarkAsUnDeleted();
+                var markedPatient = softDelete ? modifiedPatient.MarkAsDeleted(deleteTime) : modifiedPatient.MarkAsUnDeleted();
                 var modifiedMediaBases = softDelete ? mediaBases.MarkAsDeleted(deleteTime) : mediaBases.MarkAsUnDeleted();
                 var modifiedMediaSessions = softDelete ? mediaSession.MarkAsDeleted(deleteTime) : mediaSession.MarkAsUnDeleted();
 
-                return (affectedPatient, modifiedDevices, modifiedMediaBases, modifiedMediaSessions);
+                return (affectedPatient, markedPatient, modifiedMediaBases, modifiedMediaSessions);
             }
         }
     }

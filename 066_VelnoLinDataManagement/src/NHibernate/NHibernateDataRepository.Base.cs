@@ -612,10 +612,10 @@ namespace VelnoLin.Data.Management.NHibernate
 
 			// Runs a separate query for the maximum coalesced value so rows where every ordered
 			// column is null can be given a constant that sorts after all real values.
-			var maxecc = DetachedCriteria.For(typeof(TDto));
-			maxecc.SetProjection(Projections.Max(projectionsObject));
+			var maxCriteria = DetachedCriteria.For(typeof(TDto));
+			maxCriteria.SetProjection(Projections.Max(projectionsObject));
 
-			var maxString = this.GetElementsForDetachedCriteria<string>(maxecc).FirstOrDefault();
+			var maxString = this.GetElementsForDetachedCriteria<string>(maxCriteria).FirstOrDefault();
 
 			// Append the last character to the maximum value so the fallback sorts after every element.
 			if (maxString.IsNotNullOrWhiteSpace())

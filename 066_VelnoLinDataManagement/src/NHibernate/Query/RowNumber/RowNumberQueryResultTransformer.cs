@@ -55,26 +55,26 @@ namespace VelnoLin.Data.Management.NHibernate.Query.RowNumber
         public object TransformTuple(object[] tuple, string[] aliases)
         {
             // One column means only the row number was selected, so no entity is built.
-            var thisObject = tuple.Length <= 1 ? default(TEntity) : System.Activator.CreateInstance<TEntity>();
+            var entity = tuple.Length <= 1 ? default(TEntity) : System.Activator.CreateInstance<TEntity>();
 
             for (var i = 1; i < tuple.Length; i++)
             {
                 // Every returned alias must be mapped in the constructor, or the dictionary lookup
                 // throws.
-                var value = _columns[aliases[i]];
-                var t = tuple[i];
+                var property = _columns[aliases[i]];
+                var columnValue = tuple[i];
 
                 // Values whose type does not fit the property, including nulls, are skipped and
                 // the property keeps its default.
-                if (value.PropertyType.IsAssignableFrom(t?.GetType()))
+                if (property.PropertyType.IsAssignableFrom(columnValue?.GetType()))
                 {
-                    value.SetValue(thisObject, tuple[i], null);
+                    property.SetValue(entity, tuple[i], null);
                     continue;
                 }
             }
 
             // The cast needs the database to return ROW_NUMBER as a 64-bit integer.
-            return new RowNumberEntity<TEntity>((long)tuple[0], thisObject);
+            return new RowNumberEntity<TEntity>((long)tuple[0], entity);
         }
     }
 }
