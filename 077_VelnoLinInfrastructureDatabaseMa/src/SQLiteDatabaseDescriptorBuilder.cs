@@ -15,17 +15,17 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
         /// </summary>
         public DatabaseDescriptor Build()
         {
-            var d = new DatabaseDescriptor();
+            var descriptor = new DatabaseDescriptor();
 
-            d.DatabaseSystem = DatabaseSystemName.SQLite;
+            descriptor.DatabaseSystem = DatabaseSystemName.SQLite;
             // For SQLite the data source, usually the database file path, is kept in Server.
-            d.Server =_dataSource;
+            descriptor.Server =_dataSource;
 
             // Assert runs on every Build, so a missing data source fails here rather than when the
             // descriptor is used.
-            d.Assert();
+            descriptor.Assert();
 
-            return d;
+            return descriptor;
         }
 
         /// <summary>

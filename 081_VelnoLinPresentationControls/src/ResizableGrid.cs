@@ -254,21 +254,21 @@ namespace VelnoLin.Presentation.Controls
 			{
 				sourceCellDefinitions.ForEach((it, i) =>
 				{
-					var it1 = it as ColumnDefinition;
-					var it2 = it as RowDefinition;
-                    if (it2 != null && it2.Height.IsStar && it2.Height.Value < 100 )
+					var columnDefinition = it as ColumnDefinition;
+					var rowDefinition = it as RowDefinition;
+                    if (rowDefinition != null && rowDefinition.Height.IsStar && rowDefinition.Height.Value < 100 )
                     {
 						// Small star weights are scaled by 10,000,000 and the index is added so
 						// each weight is distinct, e.g. 1* at index 2 becomes 10000002*. Values of
 						// 100 or more are left as they are, so a second rebuild does not scale
 						// them again.
-						it2.Height = new GridLength(it2.Height.Value * 10000000 + i, GridUnitType.Star);
+						rowDefinition.Height = new GridLength(rowDefinition.Height.Value * 10000000 + i, GridUnitType.Star);
 					}
-					else if (it1 != null && it1.Width.IsStar)
+					else if (columnDefinition != null && columnDefinition.Width.IsStar)
 					{
-						if (it1.Width.Value < 100)
+						if (columnDefinition.Width.Value < 100)
 						{
-							it1.Width = new GridLength(it1.Width.Value * 10000000 + i, GridUnitType.Star);
+							columnDefinition.Width = new GridLength(columnDefinition.Width.Value * 10000000 + i, GridUnitType.Star);
 						}
 					}
 					addCellDefinitionToBase(it);

@@ -20,78 +20,78 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob
     /// </summary>
     public ProvisioningJobItem GetProvisioningJobItemFrom(IDataRecord r)
     {
-      ProvisioningJobItem t = new ProvisioningJobItem();
+      ProvisioningJobItem item = new ProvisioningJobItem();
       // Columns read without a DBNull check (Id, PackageId, VersionId, StartedAt, IsContinuation,
       // JobType, TargetType, Target, JobStatus) throw InvalidCastException if the row holds NULL,
       // so these columns must be non-null in the stored data.
-      t.Id = (Guid)r["Id"];
-      t.PackageId = (Guid)r["PackageId"];
+      item.Id = (Guid)r["Id"];
+      item.PackageId = (Guid)r["PackageId"];
       // A NULL column becomes a null reference for strings and an empty nullable for value types,
       // mirroring the DBNull.Value written by GetParameterDescriptorsFrom.
-      t.Package = r["Package"] == DBNull.Value ? default : (string)r["Package"];
-      t.VersionId = (Guid)r["VersionId"];
-      t.Version = r["Version"] == DBNull.Value ? default : (string)r["Version"];
-      t.Tenant = r["Tenant"] == DBNull.Value ? default : (string)r["Tenant"];
-      t.StartedAt = (DateTime)r["StartedAt"];
-      t.IsContinuation = (bool)r["IsContinuation"];
-      t.JobType = (int)r["JobType"];
-      t.TargetType = (int)r["TargetType"];
-      t.Target = (string)r["Target"];
-      t.JobStatus = (int)r["JobStatus"];
-      t.DbServer = r["DbServer"] == DBNull.Value ? default : (string)r["DbServer"];
-      t.DbSqlServerInstance = r["DbSqlServerInstance"] == DBNull.Value ? default : (string)r["DbSqlServerInstance"];
-      t.DbPort = r["DbPort"] == DBNull.Value ? default(int?) : (int)r["DbPort"];
-      t.DbSqlServerAuthenticationMode = r["DbSqlServerAuthenticationMode"] == DBNull.Value ? default(int?) : (int)r["DbSqlServerAuthenticationMode"];
-      t.DbSqlServerNetworkProtocol = r["DbSqlServerNetworkProtocol"] == DBNull.Value ? default(int?) : (int)r["DbSqlServerNetworkProtocol"];
-      t.DbSqlServerBrowserIsActive = r["DbSqlServerBrowserIsActive"] == DBNull.Value ? default(bool?) : (bool)r["DbSqlServerBrowserIsActive"];
-      t.DbSqlServerAdminUser = r["DbSqlServerAdminUser"] == DBNull.Value ? default : (string)r["DbSqlServerAdminUser"];
-      t.DbSqlServerAdminPassword = r["DbSqlServerAdminPassword"] == DBNull.Value ? default : (string)r["DbSqlServerAdminPassword"];
-      t.DbSqlServerStandardUser = r["DbSqlServerStandardUser"] == DBNull.Value ? default : (string)r["DbSqlServerStandardUser"];
-      t.DbSqlServerStandardPassword = r["DbSqlServerStandardPassword"] == DBNull.Value ? default : (string)r["DbSqlServerStandardPassword"];
+      item.Package = r["Package"] == DBNull.Value ? default : (string)r["Package"];
+      item.VersionId = (Guid)r["VersionId"];
+      item.Version = r["Version"] == DBNull.Value ? default : (string)r["Version"];
+      item.Tenant = r["Tenant"] == DBNull.Value ? default : (string)r["Tenant"];
+      item.StartedAt = (DateTime)r["StartedAt"];
+      item.IsContinuation = (bool)r["IsContinuation"];
+      item.JobType = (int)r["JobType"];
+      item.TargetType = (int)r["TargetType"];
+      item.Target = (string)r["Target"];
+      item.JobStatus = (int)r["JobStatus"];
+      item.DbServer = r["DbServer"] == DBNull.Value ? default : (string)r["DbServer"];
+      item.DbSqlServerInstance = r["DbSqlServerInstance"] == DBNull.Value ? default : (string)r["DbSqlServerInstance"];
+      item.DbPort = r["DbPort"] == DBNull.Value ? default(int?) : (int)r["DbPort"];
+      item.DbSqlServerAuthenticationMode = r["DbSqlServerAuthenticationMode"] == DBNull.Value ? default(int?) : (int)r["DbSqlServerAuthenticationMode"];
+      item.DbSqlServerNetworkProtocol = r["DbSqlServerNetworkProtocol"] == DBNull.Value ? default(int?) : (int)r["DbSqlServerNetworkProtocol"];
+      item.DbSqlServerBrowserIsActive = r["DbSqlServerBrowserIsActive"] == DBNull.Value ? default(bool?) : (bool)r["DbSqlServerBrowserIsActive"];
+      item.DbSqlServerAdminUser = r["DbSqlServerAdminUser"] == DBNull.Value ? default : (string)r["DbSqlServerAdminUser"];
+      item.DbSqlServerAdminPassword = r["DbSqlServerAdminPassword"] == DBNull.Value ? default : (string)r["DbSqlServerAdminPassword"];
+      item.DbSqlServerStandardUser = r["DbSqlServerStandardUser"] == DBNull.Value ? default : (string)r["DbSqlServerStandardUser"];
+      item.DbSqlServerStandardPassword = r["DbSqlServerStandardPassword"] == DBNull.Value ? default : (string)r["DbSqlServerStandardPassword"];
       // Unlike the other bit columns, this one is read without a null check, so a NULL here throws
       // rather than mapping to false.
-      t.DbSqlServerIsIntegratedSecurityAvailable = (bool)r["DbSqlServerIsIntegratedSecurityAvailable"];
-      t.DbSqlServerSeedUser = r["DbSqlServerSeedUser"] == DBNull.Value ? default : (string)r["DbSqlServerSeedUser"];
-      t.DbSqlServerSeedPassword = r["DbSqlServerSeedPassword"] == DBNull.Value ? default : (string)r["DbSqlServerSeedPassword"];
-      t.DbSqlServerWindowsAdmins = r["DbSqlServerWindowsAdmins"] == DBNull.Value ? default : (string)r["DbSqlServerWindowsAdmins"];
-      t.DbSqlServerWindowsStandardUsers = r["DbSqlServerWindowsStandardUsers"] == DBNull.Value ? default : (string)r["DbSqlServerWindowsStandardUsers"];
-      t.DbBackupShare = r["DbBackupShare"] == DBNull.Value ? default : (string)r["DbBackupShare"];
+      item.DbSqlServerIsIntegratedSecurityAvailable = (bool)r["DbSqlServerIsIntegratedSecurityAvailable"];
+      item.DbSqlServerSeedUser = r["DbSqlServerSeedUser"] == DBNull.Value ? default : (string)r["DbSqlServerSeedUser"];
+      item.DbSqlServerSeedPassword = r["DbSqlServerSeedPassword"] == DBNull.Value ? default : (string)r["DbSqlServerSeedPassword"];
+      item.DbSqlServerWindowsAdmins = r["DbSqlServerWindowsAdmins"] == DBNull.Value ? default : (string)r["DbSqlServerWindowsAdmins"];
+      item.DbSqlServerWindowsStandardUsers = r["DbSqlServerWindowsStandardUsers"] == DBNull.Value ? default : (string)r["DbSqlServerWindowsStandardUsers"];
+      item.DbBackupShare = r["DbBackupShare"] == DBNull.Value ? default : (string)r["DbBackupShare"];
       // The time column comes back as TimeSpan, matching the SqlDbType.Time parameter used when
       // writing.
-      t.DbBackupTime = r["DbBackupTime"] == DBNull.Value ? default(TimeSpan?) : (TimeSpan)r["DbBackupTime"];
-      t.DbBackupIntervallHours = r["DbBackupIntervallHours"] == DBNull.Value ? default(int?) : (int)r["DbBackupIntervallHours"];
-      t.DbBackupRetentionDays = r["DbBackupRetentionDays"] == DBNull.Value ? default(int?) : (int)r["DbBackupRetentionDays"];
-      t.ServiceHostType = r["ServiceHostType"] == DBNull.Value ? default(int?) : (int)r["ServiceHostType"];
-      t.ServiceUriHostName = r["ServiceUriHostName"] == DBNull.Value ? default : (string)r["ServiceUriHostName"];
-      t.ServiceUriScheme = r["ServiceUriScheme"] == DBNull.Value ? default : (string)r["ServiceUriScheme"];
-      t.ServiceUriPort = r["ServiceUriPort"] == DBNull.Value ? default(int?) : (int)r["ServiceUriPort"];
-      t.ServiceUriSslPort = r["ServiceUriSslPort"] == DBNull.Value ? default(int?) : (int)r["ServiceUriSslPort"];
-      t.AppServiceUriSslPort = r["AppServiceUriSslPort"] == DBNull.Value ? default(int?) : (int)r["AppServiceUriSslPort"];
+      item.DbBackupTime = r["DbBackupTime"] == DBNull.Value ? default(TimeSpan?) : (TimeSpan)r["DbBackupTime"];
+      item.DbBackupIntervallHours = r["DbBackupIntervallHours"] == DBNull.Value ? default(int?) : (int)r["DbBackupIntervallHours"];
+      item.DbBackupRetentionDays = r["DbBackupRetentionDays"] == DBNull.Value ? default(int?) : (int)r["DbBackupRetentionDays"];
+      item.ServiceHostType = r["ServiceHostType"] == DBNull.Value ? default(int?) : (int)r["ServiceHostType"];
+      item.ServiceUriHostName = r["ServiceUriHostName"] == DBNull.Value ? default : (string)r["ServiceUriHostName"];
+      item.ServiceUriScheme = r["ServiceUriScheme"] == DBNull.Value ? default : (string)r["ServiceUriScheme"];
+      item.ServiceUriPort = r["ServiceUriPort"] == DBNull.Value ? default(int?) : (int)r["ServiceUriPort"];
+      item.ServiceUriSslPort = r["ServiceUriSslPort"] == DBNull.Value ? default(int?) : (int)r["ServiceUriSslPort"];
+      item.AppServiceUriSslPort = r["AppServiceUriSslPort"] == DBNull.Value ? default(int?) : (int)r["AppServiceUriSslPort"];
       // The three port fields below have no null check and map to non-nullable ints; a NULL in any
       // of them makes the cast throw.
-      t.SecuredDataServicesPort = (int)r["SecuredDataServicesPort"];
-      t.HighSecuredAppServicesPort = (int)r["HighSecuredAppServicesPort"];
-      t.RabbitMqServicePort = (int)r["RabbitMqServicePort"];
-      t.RabbitMqServerName = r["RabbitMqServerName"] == DBNull.Value ? default : (string)r["RabbitMqServerName"];
-      t.ServiceUriHostHeader = r["ServiceUriHostHeader"] == DBNull.Value ? default : (string)r["ServiceUriHostHeader"];
-      t.ServiceUriRootPath = r["ServiceUriRootPath"] == DBNull.Value ? default : (string)r["ServiceUriRootPath"];
-      t.WindowsServiceUserType = r["WindowsServiceUserType"] == DBNull.Value ? default(int?) : (int)r["WindowsServiceUserType"];
-      t.WindowsServiceUserName = r["WindowsServiceUserName"] == DBNull.Value ? default : (string)r["WindowsServiceUserName"];
-      t.WindowsServicePassword = r["WindowsServicePassword"] == DBNull.Value ? default : (string)r["WindowsServicePassword"];
-      t.PdataPath = r["PdataPath"] == DBNull.Value ? default : (string)r["PdataPath"];
-      t.PdataShareIsOnNas = r["PdataShareIsOnNas"] == DBNull.Value ? default(bool?) : (bool)r["PdataShareIsOnNas"];
-      t.PdataShareUsers = r["PdataShareUsers"] == DBNull.Value ? default : (string)r["PdataShareUsers"];
-      t.DeploymentPath = r["DeploymentPath"] == DBNull.Value ? default : (string)r["DeploymentPath"];
-      t.DeploymentShareIsOnNas = r["DeploymentShareIsOnNas"] == DBNull.Value ? default(bool?) : (bool)r["DeploymentShareIsOnNas"];
-      t.DeploymentShareUsers = r["DeploymentShareUsers"] == DBNull.Value ? default : (string)r["DeploymentShareUsers"];
+      item.SecuredDataServicesPort = (int)r["SecuredDataServicesPort"];
+      item.HighSecuredAppServicesPort = (int)r["HighSecuredAppServicesPort"];
+      item.RabbitMqServicePort = (int)r["RabbitMqServicePort"];
+      item.RabbitMqServerName = r["RabbitMqServerName"] == DBNull.Value ? default : (string)r["RabbitMqServerName"];
+      item.ServiceUriHostHeader = r["ServiceUriHostHeader"] == DBNull.Value ? default : (string)r["ServiceUriHostHeader"];
+      item.ServiceUriRootPath = r["ServiceUriRootPath"] == DBNull.Value ? default : (string)r["ServiceUriRootPath"];
+      item.WindowsServiceUserType = r["WindowsServiceUserType"] == DBNull.Value ? default(int?) : (int)r["WindowsServiceUserType"];
+      item.WindowsServiceUserName = r["WindowsServiceUserName"] == DBNull.Value ? default : (string)r["WindowsServiceUserName"];
+      item.WindowsServicePassword = r["WindowsServicePassword"] == DBNull.Value ? default : (string)r["WindowsServicePassword"];
+      item.PdataPath = r["PdataPath"] == DBNull.Value ? default : (string)r["PdataPath"];
+      item.PdataShareIsOnNas = r["PdataShareIsOnNas"] == DBNull.Value ? default(bool?) : (bool)r["PdataShareIsOnNas"];
+      item.PdataShareUsers = r["PdataShareUsers"] == DBNull.Value ? default : (string)r["PdataShareUsers"];
+      item.DeploymentPath = r["DeploymentPath"] == DBNull.Value ? default : (string)r["DeploymentPath"];
+      item.DeploymentShareIsOnNas = r["DeploymentShareIsOnNas"] == DBNull.Value ? default(bool?) : (bool)r["DeploymentShareIsOnNas"];
+      item.DeploymentShareUsers = r["DeploymentShareUsers"] == DBNull.Value ? default : (string)r["DeploymentShareUsers"];
       // The migration status fields are likewise required. A NULL value is not mapped to a default
       // and throws instead.
-      t.GlobalConfigurationMigrationStatus = (int)r["GlobalConfigurationMigrationStatus"];
-      t.PluginConfigurationMigrationStatus = (int)r["PluginConfigurationMigrationStatus"];
-      t.StationConfigurationMigrationStatus = (int)r["StationConfigurationMigrationStatus"];
-      t.SecurePDataPath = r["SecurePDataPath"] == DBNull.Value ? default : (string)r["SecurePDataPath"];
+      item.GlobalConfigurationMigrationStatus = (int)r["GlobalConfigurationMigrationStatus"];
+      item.PluginConfigurationMigrationStatus = (int)r["PluginConfigurationMigrationStatus"];
+      item.StationConfigurationMigrationStatus = (int)r["StationConfigurationMigrationStatus"];
+      item.SecurePDataPath = r["SecurePDataPath"] == DBNull.Value ? default : (string)r["SecurePDataPath"];
 
-      return t;
+      return item;
     }
 
     

@@ -15,8 +15,8 @@ namespace VelnoLin.Presentation.Controls.Behaviours
   {
     private AdornerLayer? _layer;
     private HostingAdorner? _host;
-    private FrameworkElement? fe;
-    public FrameworkElement? Content { get => fe; set => fe = value; }
+    private FrameworkElement? _content;
+    public FrameworkElement? Content { get => _content; set => _content = value; }
 
     protected override void OnAttached()
     {

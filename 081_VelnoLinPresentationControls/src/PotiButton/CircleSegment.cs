@@ -177,22 +177,22 @@ namespace VelnoLin.Presentation.Controls.PotiButton
             // Range is made symmetric around DefaultValue using the larger half; e.g. Min 0,
             // Default 20, Max 100 gives 80 on each side, span -60 to 100.
             var maximumSegment = Maximum - DefaultValue;
-            var minimumswSegment = DefaultValue - Minimum;
-            if (maximumSegment > minimumswSegment)
+            var minimumSegment = DefaultValue - Minimum;
+            if (maximumSegment > minimumSegment)
             {
-                minimumswSegment = DefaultValue - maximumSegment;
+                minimumSegment = DefaultValue - maximumSegment;
                 maximumSegment = DefaultValue + maximumSegment;
             }
             else
             {
-                maximumSegment = DefaultValue + minimumswSegment;
-                minimumswSegment = DefaultValue - minimumswSegment;
+                maximumSegment = DefaultValue + minimumSegment;
+                minimumSegment = DefaultValue - minimumSegment;
             }
 
             // A span of almost zero (Minimum, Default and Maximum all equal) keeps the previous
             // Angle and skips the redraw, so no division by a zero range reaches the angle
             // calculation.
-            if (Math.Abs(maximumSegment - minimumswSegment) < 0.001)
+            if (Math.Abs(maximumSegment - minimumSegment) < 0.001)
             {
                 return;
             }

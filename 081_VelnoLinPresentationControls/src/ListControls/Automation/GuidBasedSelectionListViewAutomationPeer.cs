@@ -41,12 +41,12 @@ namespace VelnoLin.Presentation.Controls.ListControls.Automation
         public GuidBasedSelectionListViewAutomationPeer(GuidBasedSelectionListView owner)
             : base((ListView)owner)
         {
-            object obj = owner.View;
+            object view = owner.View;
             // The view's peer factory is reached by reflection over public and non-public instance
             // methods; if the view is null or has no such method, the peer stays null and no view
             // layout is exposed.
-            object obj2 = ((obj != null) ? obj.GetType().GetMethod("GetAutomationPeer", global::System.Reflection.BindingFlags.Instance | global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.NonPublic)?.Invoke(owner.View, new object[1] { owner }) : null);
-            base.ViewAutomationPeer = (IViewAutomationPeer)obj2;
+            object viewAutomationPeer = ((view != null) ? view.GetType().GetMethod("GetAutomationPeer", global::System.Reflection.BindingFlags.Instance | global::System.Reflection.BindingFlags.Public | global::System.Reflection.BindingFlags.NonPublic)?.Invoke(owner.View, new object[1] { owner }) : null);
+            base.ViewAutomationPeer = (IViewAutomationPeer)viewAutomationPeer;
         }
 
         /// <summary>
@@ -69,31 +69,31 @@ namespace VelnoLin.Presentation.Controls.ListControls.Automation
         /// </summary>
         IRawElementProviderSimple[] ISelectionProvider.GetSelection()
         {
-            global::System.Collections.Generic.List<GuidBasedSelectionListViewItem> list = new global::System.Collections.Generic.List<GuidBasedSelectionListViewItem>();
+            global::System.Collections.Generic.List<GuidBasedSelectionListViewItem> selectedItems = new global::System.Collections.Generic.List<GuidBasedSelectionListViewItem>();
             GuidBasedSelectionListView guidBasedSelectionListView = (GuidBasedSelectionListView)base.Owner;
             // The owner's selection collection is locked only while copying, so peers are built
             // from a snapshot and the lock is not held during peer creation.
             lock (guidBasedSelectionListView.InternallySelectedItems)
             {
-                list.AddRange(guidBasedSelectionListView.InternallySelectedItems);
+                selectedItems.AddRange(guidBasedSelectionListView.InternallySelectedItems);
             }
             // An empty selection yields null rather than an empty array.
-            if (list.Count <= 0)
+            if (selectedItems.Count <= 0)
             {
                 return null;
             }
-            global::System.Collections.Generic.List<IRawElementProviderSimple> list2 = new global::System.Collections.Generic.List<IRawElementProviderSimple>();
-            foreach (GuidBasedSelectionListViewItem item in list)
+            global::System.Collections.Generic.List<IRawElementProviderSimple> selectionProviders = new global::System.Collections.Generic.List<IRawElementProviderSimple>();
+            foreach (GuidBasedSelectionListViewItem item in selectedItems)
             {
                 // Peers are looked up by each selected item's content, not by the container; items
                 // whose peer is not a selector item peer are left out of the result.
                 SelectorItemAutomationPeer selectorItemAutomationPeer = base.FindOrCreateItemAutomationPeer(item.Content) as SelectorItemAutomationPeer;
                 if (selectorItemAutomationPeer != null)
                 {
-                    list2.Add(ProviderFromPeer(selectorItemAutomationPeer));
+                    selectionProviders.Add(ProviderFromPeer(selectorItemAutomationPeer));
                 }
             }
-            return list2.ToArray();
+            return selectionProviders.ToArray();
         }
     }
 }

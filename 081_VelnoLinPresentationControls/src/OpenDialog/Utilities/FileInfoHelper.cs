@@ -194,7 +194,7 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
             var res = Win32.SHGetFileInfo(filename, Win32.FileAttributeNormal, ref info,
                                           (uint) Marshal.SizeOf(info),
                                           Win32.ShgfiIcon | Win32.ShgfiUsefileattributes | Win32.ShgfiSmallicon);
-            var img2 = GetImage(info.hIcon);
+            var iconImage = GetImage(info.hIcon);
             Win32.DestroyIcon(info.hIcon);
 
             if (useCache)
@@ -204,15 +204,15 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
                 // per extension, e.g. every ".txt".
                 if (ext == ".exe" || ext == ".ico" || ext == string.Empty || ShortcutHelper.IsShortcut(filename))
                 {
-                    _cache.Add(filename, img2);
+                    _cache.Add(filename, iconImage);
                 }
                 else
                 {
-                    _cache.Add(ext, img2);
+                    _cache.Add(ext, iconImage);
                 }
             }
 
-            return img2;
+            return iconImage;
         }
 
         /// <summary>
@@ -255,22 +255,22 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
             var res = Win32.SHGetFileInfo(filename, Win32.FileAttributeNormal, ref info,
                                           (uint) Marshal.SizeOf(info),
                                           Win32.ShgfiIcon | Win32.ShgfiUsefileattributes | Win32.ShgfiLargeicon);
-            var img2 = GetImage(info.hIcon);
+            var iconImage = GetImage(info.hIcon);
             Win32.DestroyIcon(info.hIcon);
 
             if (useCache)
             {
                 if (ext == ".exe" || ext == ".ico" || ext == string.Empty || ShortcutHelper.IsShortcut(filename))
                 {
-                    _cache.Add(filename, img2);
+                    _cache.Add(filename, iconImage);
                 }
                 else
                 {
-                    _cache.Add(ext, img2);
+                    _cache.Add(ext, iconImage);
                 }
             }
 
-            return img2;
+            return iconImage;
         }
 
         /// <summary>
@@ -327,29 +327,29 @@ namespace VelnoLin.Presentation.Controls.OpenDialog.Utilities
             }
 
             info = new Shfileinfo();
-            var res = Win32.SHGetFileInfo(filename, Win32.FileAttributeNormal, ref info,
+            var systemImageList = Win32.SHGetFileInfo(filename, Win32.FileAttributeNormal, ref info,
                                           (uint) Marshal.SizeOf(info),
                                           Win32.ShgfiSysiconindex | Win32.ShgfiUsefileattributes |
                                           Win32.ShgfiSmallicon);
             // ImageList_GetIcon creates a new icon, so it is destroyed once converted.
-            var icon = Win32.ImageList_GetIcon(res, info.iIcon, Win32.IldTransparent);
-            var img2 = GetImage(icon);
+            var icon = Win32.ImageList_GetIcon(systemImageList, info.iIcon, Win32.IldTransparent);
+            var iconImage = GetImage(icon);
             Win32.DestroyIcon(icon);
-            Win32.DestroyIcon(res);
+            Win32.DestroyIcon(systemImageList);
 
             if (useCache)
             {
                 if (ext == ".exe" || ext == ".ico" || ext == string.Empty || ShortcutHelper.IsShortcut(filename))
                 {
-                    _cache.Add(filename, img2);
+                    _cache.Add(filename, iconImage);
                 }
                 else
                 {
-                    _cache.Add(ext, img2);
+                    _cache.Add(ext, iconImage);
                 }
             }
 
-            return img2;
+            return iconImage;
         }
 
         /// <summary>
