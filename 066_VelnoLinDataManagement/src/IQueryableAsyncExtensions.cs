@@ -180,12 +180,12 @@ public static class IQueryableAsyncExtensions
         // existence check, so the provider tests a single key column instead of loading a whole
         // mapped entity. IQueryable is covariant, so this branch matches any DtoBase-derived
         // TSource, not only DtoBase itself.
-        if (source is IQueryable<DtoBase> source1)
+        if (source is IQueryable<DtoBase> dtoSource)
         {
             // Projecting to Key does not change the answer, since a row exists in the projection
             // exactly when it exists in the source. It only narrows what the provider has to
             // translate and fetch.
-            return LinqExtensionMethods.AnyAsync(source1.Select(entity => entity.Key), cancellationToken);
+            return LinqExtensionMethods.AnyAsync(dtoSource.Select(entity => entity.Key), cancellationToken);
         }
 
         // Element types that do not derive from DtoBase go straight to the NHibernate AnyAsync

@@ -509,24 +509,24 @@ namespace VelnoLin.Infrastructure.DatabaseManagement
 
                 var masterConnectionString = databaseDescriptor.BuildConnectionString();
 
-                var sql0 = string.Format(
+                var dropDatabaseSql = string.Format(
                     "IF EXISTS (SELECT * FROM master.sys.databases WHERE name = N'{0}') DROP DATABASE {1}",
                     QuoteLiteral(database), QuoteIdentifier(database));
 
                 // ALTER DATABASE accepts only an identifier, so the statement is built as dynamic
                 // SQL with QUOTENAME around the parameter. It runs only when the database exists,
                 // so deleting a missing database does not fail here.
-                var sql1 =
+                var singleUserSql =
                     "DECLARE @Sql nvarchar(max) = N'ALTER DATABASE ' + QUOTENAME(@Database) + N' SET SINGLE_USER WITH ROLLBACK IMMEDIATE'; IF DB_ID(@Database) IS NOT NULL EXECUTE(@Sql)";
 
                 // Single-user mode is set before the drop so open connections are rolled back and
                 // cannot block DROP DATABASE.
-                _database.Execute(masterConnectionString, sql1, new List<SqlParameter>
+                _database.Execute(masterConnectionString, singleUserSql, new List<SqlParameter>
                 {
                     new SqlParameter {ParameterName = "Database", DbType = DbType.String, Size = 255, Value = database}
                 });
 
-                _database.Execute(masterConnectionString, sql0);
+                _database.Execute(masterConnectionString, dropDatabaseSql);
             }
             catch (Exception e)
             {

@@ -115,24 +115,24 @@ namespace VelnoLin.Infrastructure.Advanced.WindowsInstallerManagement
                     .Append("-");
 
                 // Last 12-chars, but continue with the pair inversions
-                var substring1 = registryKey.Substring(20, 12);
+                var packedTail = registryKey.Substring(20, 12);
 
                 // Mirrors the pair swaps in ConvertFromGuid, so packing a GUID and then unpacking
                 // it gives the same GUID back. For example, a packed tail "21436587A9CB" becomes
                 // "123456789ABC".
                 clearStringGuid
-                    .Append(substring1[1])
-                    .Append(substring1[0])
-                    .Append(substring1[3])
-                    .Append(substring1[2])
-                    .Append(substring1[5])
-                    .Append(substring1[4])
-                    .Append(substring1[7])
-                    .Append(substring1[6])
-                    .Append(substring1[9])
-                    .Append(substring1[8])
-                    .Append(substring1[11])
-                    .Append(substring1[10]);
+                    .Append(packedTail[1])
+                    .Append(packedTail[0])
+                    .Append(packedTail[3])
+                    .Append(packedTail[2])
+                    .Append(packedTail[5])
+                    .Append(packedTail[4])
+                    .Append(packedTail[7])
+                    .Append(packedTail[6])
+                    .Append(packedTail[9])
+                    .Append(packedTail[8])
+                    .Append(packedTail[11])
+                    .Append(packedTail[10]);
 
                 // Construct a GUID
                 reversedGuid = new Guid(clearStringGuid.ToString());

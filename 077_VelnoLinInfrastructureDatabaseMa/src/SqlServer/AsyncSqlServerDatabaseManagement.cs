@@ -488,9 +488,9 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
         {
             #region sql definition
 
-            const string innerDefinition1 = "USE [{0}]; ALTER AUTHORIZATION ON SCHEMA::[{1}] TO [{2}];";
+            const string schemaAuthorizationSql = "USE [{0}]; ALTER AUTHORIZATION ON SCHEMA::[{1}] TO [{2}];";
 
-            const string innerDefinition2 = "USE [{0}]; ALTER ROLE [db_owner] ADD MEMBER [{1}];";
+            const string addDbOwnerSql = "USE [{0}]; ALTER ROLE [db_owner] ADD MEMBER [{1}];";
 
             #endregion
 
@@ -505,14 +505,14 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
             // of individual schemas.
             if (schemaNames is null || schemaNames.Length == 0)
             {
-                await ExecuteNonQueryAsync(masterDatabaseDescriptor, string.Format(innerDefinition2, escapedDatabaseName, escapedUserName), cancellationToken).ConfigureAwait(false);
+                await ExecuteNonQueryAsync(masterDatabaseDescriptor, string.Format(addDbOwnerSql, escapedDatabaseName, escapedUserName), cancellationToken).ConfigureAwait(false);
 
                 return;
             }
 
             foreach (var schemaName in schemaNames)
             {
-                var query = string.Format(innerDefinition1, escapedDatabaseName, schemaName.Replace("]", "]]"), escapedUserName);
+                var query = string.Format(schemaAuthorizationSql, escapedDatabaseName, schemaName.Replace("]", "]]"), escapedUserName);
 
                 await ExecuteNonQueryAsync(masterDatabaseDescriptor, query, cancellationToken).ConfigureAwait(false);
             }
