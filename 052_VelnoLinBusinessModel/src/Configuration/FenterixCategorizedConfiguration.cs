@@ -638,7 +638,7 @@ namespace VelnoLin.Business.Model.Configuration
                 _globalConfigCache.ClearAllCacheItemsContaining(eventArgs.ConfigurationType);
 
             //We also need to reload the config since managers don't seem to do that as we expect them to.
-            if (((string) eventArgs.ConfigurationType) == "HipaaConfiguration")
+            if (eventArgs.ConfigurationType == "HipaaConfiguration")
             {
                 // This reload refills the global cache and hands the fresh value to listeners of
                 // the dedicated Hipaa event.
@@ -647,7 +647,7 @@ namespace VelnoLin.Business.Model.Configuration
                     .GetEvent<HipaaConfigurationChangedEvent>()
                     .Publish(new HipaaConfigurationChangedEventArgs(hipaaConfig));
             }
-            if (((string) eventArgs.ConfigurationType) == "SiteConfigurationModel")
+            if (eventArgs.ConfigurationType == "SiteConfigurationModel")
             {
                 // The original event arguments are passed on unchanged.
                 _eventAggregator.GetEvent<SiteConfigurationChangedEvent>().Publish(eventArgs);

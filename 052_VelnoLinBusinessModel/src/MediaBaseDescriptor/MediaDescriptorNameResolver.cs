@@ -24,7 +24,7 @@ namespace VelnoLin.Business.Model.MediaBaseDescriptor
             {
                 // An explicit culture is tried first; a null or empty result falls through to the
                 // fallback chain below.
-                description = (string)DoTranslateProperty(descriptor, property, culture);
+                description = DoTranslateProperty(descriptor, property, culture);
             }
             if (description.IsNullOrEmpty())
             {

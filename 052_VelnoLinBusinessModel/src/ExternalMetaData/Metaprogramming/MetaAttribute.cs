@@ -18,7 +18,7 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Metaprogramming
             // Attribute.TypeId normally varies per attribute type. A fixed string gives every
             // MetaAttribute, including subclasses, the same TypeId, which affects code that keys
             // attributes by TypeId.
-            get { return (string)"MetaAttributeValue"; }
+            get { return "MetaAttributeValue"; }
         }
     }
 }

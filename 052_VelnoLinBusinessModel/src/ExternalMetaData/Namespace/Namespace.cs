@@ -446,7 +446,7 @@ namespace VelnoLin.Business.Model.ExternalMetaData.Namespace
                 // The existence check and the load are separate calls, so the chunk can still
                 // disappear between them.
                 if (_chunkService.Exists(virtualPath))
-                    return (Stream) _chunkService.Load(virtualPath);
+                    return _chunkService.Load(virtualPath);
                 else
                     return null;
             }
