@@ -45,7 +45,7 @@ namespace VelnoLin.Business.PatientManagement
                 dto = tryGetPatientResult;
                 // A clone is wrapped so the old model keeps the state before the edit, while dto
                 // itself is changed below; the update event later carries both.
-                patientModel = _patientModelFactory.GetModel((PatientCompactDto)dto.Clone());
+                patientModel = _patientModelFactory.GetModel(dto.Clone());
             }
             else
             {

@@ -46,7 +46,7 @@ namespace VelnoLin.Business.PatientManagement
             // with an empty first Impediment argument and the storage message.
             if (result.Impediments?.Any() == true) throw new ImpedimentException("Cannot delete patient.", new ImpedimentSet(result.Impediments.Select(i => (Impediment)i).ToArray()));
 
-            var deletedPatient = _patientModelFactory.GetModel((PatientCompactDto)result.ResultValue);
+            var deletedPatient = _patientModelFactory.GetModel(result.ResultValue);
 
             _eventAggregator.GetEvent<PatientUpdatedEvent>()
                 .Publish(new PatientUpdatedEventArgs(patient.Guid, deletedPatient, patient, SelectiveEventTrigger.Manual));
