@@ -40,7 +40,7 @@ namespace VelnoLin.Business.Provisioning.JobEngine
                                      // The step sequence is enumerated here and again by the loop
                                      // below, so a lazy sequence is walked twice.
                                      if (infoProvider2.NotifyWhenJobStarting != null)
-                                         infoProvider2.NotifyWhenJobStarting(from step in asyncSteps select (String)step.Descriptor.Key);
+                                         infoProvider2.NotifyWhenJobStarting(from step in asyncSteps select step.Descriptor.Key);
                                  }
                 );
 

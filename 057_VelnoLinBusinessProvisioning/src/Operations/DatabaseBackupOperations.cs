@@ -20,9 +20,8 @@ namespace VelnoLin.Business.Provisioning.Operations
 
             var sourceDatabaseDescriptor = databaseBackup.MasterDatabaseDescriptor;
             // The backup source is named by BackupDatabaseName, while the connection uses the
-            // master descriptor. TargetLocation must be a TransferLocationDescriptor, or null is
-            // passed.
-            var backupControlSet = new BackupControlSet(new SourceDatabaseDescriptor(databaseBackup.BackupDatabaseName), databaseBackup.SourceLocation, databaseBackup.TargetLocation as TransferLocationDescriptor, false);
+            // master descriptor.
+            var backupControlSet = new BackupControlSet(new SourceDatabaseDescriptor(databaseBackup.BackupDatabaseName), databaseBackup.SourceLocation, databaseBackup.TargetLocation, false);
             cancellationToken.ThrowIfCancellationRequested();
             var transferLocationDescriptor = new SqlServerDatabaseManagement().Backup(sourceDatabaseDescriptor, backupControlSet, databaseBackup.BackupDatabaseName, out var errorMessage);
 

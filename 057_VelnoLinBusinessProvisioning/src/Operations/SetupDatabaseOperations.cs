@@ -34,7 +34,7 @@ public abstract class SetupDatabaseOperations
         cancellationToken.ThrowIfCancellationRequested();
 
         // retrieve the master database descriptor
-        var masterDescriptor = (DatabaseDescriptor)setupDatabase.MasterDatabaseDescriptor;
+        var masterDescriptor = setupDatabase.MasterDatabaseDescriptor;
 
         // Assigned later from the drop step and combined with the setup results before returning.
         IReadOnlyCollection<UserModificationResult> userModificationResults = null;

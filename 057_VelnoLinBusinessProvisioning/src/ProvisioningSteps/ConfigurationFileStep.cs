@@ -33,7 +33,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
             {
                 // Any exception, including a failed cast with a null request, becomes an error
                 // response rather than propagating.
-                resultConfiguration = (Response)Response.CreateErrorResponse(e, currentStep, $"Error on configuration file provisioning.");
+                resultConfiguration = Response.CreateErrorResponse(e, currentStep, $"Error on configuration file provisioning.");
             }
 
             return resultConfiguration;

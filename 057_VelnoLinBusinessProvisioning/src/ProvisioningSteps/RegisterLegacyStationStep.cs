@@ -81,7 +81,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         {
             // The error message is checked before the flag, so a failed lookup is reported as such
             // and not as a wrong instance.
-            var (isExpectedInstance, expectedInstance, _, currentMachine, currentInstance) = ((DatabaseDescriptor)request.DatabaseDescriptor).CheckForIsExpectedInstance((IDatabaseManagement)databaseManagement, out var errorMessage);
+            var (isExpectedInstance, expectedInstance, _, currentMachine, currentInstance) = request.DatabaseDescriptor.CheckForIsExpectedInstance((IDatabaseManagement)databaseManagement, out var errorMessage);
 
             if (!string.IsNullOrWhiteSpace(errorMessage))
                 throw new ProvisioningException("Register legacy station failed. Checking whether is " +

@@ -192,7 +192,7 @@ namespace VelnoLin.Business.Provisioning.Services
                 // The service result is cast to the non-generic Response. If the returned object
                 // is not a Response, the cast throws, and the catch turns that into an error
                 // response as well.
-                response = (Response)CreateServiceProxy(dataServicesRootUrl).SaveProvisioningJobDescriptor(request);
+                response = CreateServiceProxy(dataServicesRootUrl).SaveProvisioningJobDescriptor(request);
             }
             catch (Exception ex)
             {
@@ -255,7 +255,7 @@ namespace VelnoLin.Business.Provisioning.Services
             {
                 request.Assert();
 
-                response = (Response)CreateServiceProxy(dataServicesRootUrl).DeleteProvisioningJobDescriptor(request);
+                response = CreateServiceProxy(dataServicesRootUrl).DeleteProvisioningJobDescriptor(request);
             }
             catch (Exception ex)
             {
@@ -297,7 +297,7 @@ namespace VelnoLin.Business.Provisioning.Services
             {
                 request.Assert();
 
-                response = (Response)CreateServiceProxy(dataServicesRootUrl).RegisterLegacyStation(request);
+                response = CreateServiceProxy(dataServicesRootUrl).RegisterLegacyStation(request);
             }
             catch (Exception ex)
             {
@@ -315,7 +315,7 @@ namespace VelnoLin.Business.Provisioning.Services
             {
                 request.Assert();
 
-                response = (Response)CreateServiceProxy(dataServicesRootUrl).UnregisterLegacyStation(request);
+                response = CreateServiceProxy(dataServicesRootUrl).UnregisterLegacyStation(request);
             }
             catch (Exception ex)
             {
