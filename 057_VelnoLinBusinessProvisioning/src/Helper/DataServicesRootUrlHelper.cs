@@ -7,6 +7,7 @@ namespace VelnoLin.Business.Provisioning.Helper
 
     using Microsoft.Win32;
 
+    using VelnoLin.Business.Provisioning.TransitionSteps;
     using VelnoLin.Infrastructure.Core.WindowsRegistry;
     using VelnoLin.Services.Core;
 
@@ -36,7 +37,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 if (!string.IsNullOrEmpty(registryReadError))
                 {
                     return Response<string>.CreateErrorResponse(
-                        new ErrorDescriptor(-103, 3),
+                        new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.RetrieveClientPrerequisitesStep, RetrieveClientPrerequisitesErrorCode.ReadDeploymentShareFromRegistryFailed),
                         logMessages,
                         @"Retrieving deployment share from registry failed. {0}",
                         registryReadError);
@@ -45,7 +46,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 if (keyUnknown || valueUnknown)
                 {
                     return Response<string>.CreateErrorResponse(
-                        new ErrorDescriptor(-103, 4),
+                        new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.RetrieveClientPrerequisitesStep, RetrieveClientPrerequisitesErrorCode.DeploymentShareKeyNotFound),
                         logMessages,
                         @"Cannot find deployment share key in registry.");
                 }
@@ -58,7 +59,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 if (!File.Exists(serviceDiscoveryFile))
                 {
                     return Response<string>.CreateErrorResponse(
-                        new ErrorDescriptor(-103, 5),
+                        new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.RetrieveClientPrerequisitesStep, RetrieveClientPrerequisitesErrorCode.CannotFindServiceDiscoveryFile),
                         logMessages,
                         @"Unable to find service discovery file '{0}'.",
                         serviceDiscoveryFile);
@@ -87,7 +88,7 @@ namespace VelnoLin.Business.Provisioning.Helper
             {
                 return Response<string>.CreateErrorResponse(
                     ex,
-                    ErrorDescriptor.ExceptionDescriptor(-103),
+                    ErrorDescriptor.ExceptionDescriptor(FenterixBusinessProvisioningComponentCode.RetrieveClientPrerequisitesStep),
                     logMessages,
                     @"Error on getting data services root URL.");
             }

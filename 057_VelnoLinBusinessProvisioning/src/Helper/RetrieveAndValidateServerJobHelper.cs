@@ -68,7 +68,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)getEnvironmentInfoResult,
                     request,
-                    _errorHelper.GetErrorDescriptor(6),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.RetrieveEnvironmentInfoFailed),
                     logMessages: logMessages,
                     failureMessage: "Unable to retrieve environment info.");
             }
@@ -92,7 +92,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(7),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.RetrieveServerJobDataFailed),
                     logMessages: logMessages,
                     failureMessage: $"Unable to retrieve server provisioning job data by calling the provisioning service.");
             }
@@ -111,7 +111,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages,
                     "Unexpected version '{0}' found in server provisoning job data. Please run the Server Provisioning Wizard.",
                     new object[] { responseData.ServerProvisioningJobDescriptor.VersionId });
@@ -124,7 +124,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages,
                     "Server provisioning job has no yet been completed successfully. Job status: '{0}'. Please run the Server Provisioning Wizard.",
                     new object[] { responseData.ServerProvisioningJobDescriptor.JobStatus });
@@ -137,7 +137,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages: logMessages,
                     failureMessage: $"Invalid server provisioning job data found: Application server is not set.");
             }
@@ -147,7 +147,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages: logMessages,
                     failureMessage: $"Invalid server provisioning job data found: Media share (PDATA) is not set.");
             }
@@ -157,7 +157,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages: logMessages,
                     failureMessage: $"Invalid server provisioning job data found: Database server is not set.");
             }
@@ -167,7 +167,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages: logMessages,
                     failureMessage: $"Invalid server provisioning job data found: SQL Server instance is not set.");
             }
@@ -179,7 +179,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages: logMessages,
                     failureMessage: $"Invalid server provisioning job data found: Port of SQL Server instance is not set.");
             }
@@ -189,7 +189,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages: logMessages,
                     failureMessage: $"Invalid server provisioning job data found: Admin login for SQL Server instance is not set.");
             }
@@ -201,7 +201,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages: logMessages,
                     failureMessage: $"Invalid server provisioning job data found: Password of admin login for SQL Server instance is not set.");
             }
@@ -211,7 +211,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages: logMessages,
                     failureMessage: $"Invalid server provisioning job data found: Standard login for SQL Server instance is not set.");
             }
@@ -221,7 +221,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(
                     (IBaseResponse)retrieveServerJobDataFromProvisioningServiceResponse,
                     request,
-                    _errorHelper.GetErrorDescriptor(8),
+                    _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromServerJobFailed),
                     logMessages: logMessages,
                     failureMessage: $"Invalid server provisioning job data found: Password of standard login for SQL Server instance is not set.");
             }

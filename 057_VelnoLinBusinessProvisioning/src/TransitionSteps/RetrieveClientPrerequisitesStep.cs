@@ -32,7 +32,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
         {
             // Error code -103 is shared by every descriptor this step produces, including the
             // registry and exception paths below.
-            _errorHelper = new ErrorDescriptorHelper(-103);
+            _errorHelper = new ErrorDescriptorHelper(FenterixBusinessProvisioningComponentCode.RetrieveClientPrerequisitesStep);
             _logger = logger ?? throw new ArgumentNullException(nameof(logger));
         }
 
@@ -102,7 +102,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                 // Guid.Empty is rejected.
                 if (responseData.ClientProvisioningJobDescriptor != null && responseData.ClientProvisioningJobDescriptor.Id == Guid.Empty)
                 {
-                    return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(request, _errorHelper.GetErrorDescriptor(11), logMessages, "Invalid empty client job id '{0}' found in database.", responseData.ClientProvisioningJobDescriptor.Id);
+                    return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(request, _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.UpdateFromClientJobFailed), logMessages, "Invalid empty client job id '{0}' found in database.", responseData.ClientProvisioningJobDescriptor.Id);
                 }
 
                 // 3. Get migration status from provisioning service
@@ -114,7 +114,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
 
                 if (!checkMigrationStatusResponse.Succeeded || checkMigrationStatusResponse.Result == null)
                 {
-                    return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(checkMigrationStatusResponse, request, _errorHelper.GetErrorDescriptor(9), logMessages, "Getting environment status descriptor from provisioning service failed.");
+                    return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(checkMigrationStatusResponse, request, _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.RetrieveMigrationStatusFailed), logMessages, "Getting environment status descriptor from provisioning service failed.");
                 }
 
                 logMessages.Add($"Probing: The provisioning service returned the migration status. Migration status: '{checkMigrationStatusResponse.Result.MigrationStatus}'.");
@@ -123,7 +123,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                 // stops the step with error 10.
                 if (checkMigrationStatusResponse.Result.MigrationStatus != MigrationStatus.SuccessfullyDone && checkMigrationStatusResponse.Result.MigrationStatus != MigrationStatus.DoneWithErrors)
                 {
-                    return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(request, _errorHelper.GetErrorDescriptor(10), logMessages, "Client provisioning cannot run. XG migration on server level is required but not yet successfully done. Migration status: '{0}'.", checkMigrationStatusResponse.Result.MigrationStatus);
+                    return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(request, _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.ServerMigrationRequired), logMessages, "Client provisioning cannot run. XG migration on server level is required but not yet successfully done. Migration status: '{0}'.", checkMigrationStatusResponse.Result.MigrationStatus);
                 }
                 // Assigned only after the status check, so it holds one of the two accepted
                 // values.
@@ -135,7 +135,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                 // XG install and is accepted.
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
-                    return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(request, _errorHelper.GetErrorDescriptor(12), logMessages, "Determining SIDEXIS XG version failed. {0}", errorMessage);
+                    return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(request, _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.DetermineXgVersionFailed), logMessages, "Determining SIDEXIS XG version failed. {0}", errorMessage);
                 }
 
                 logMessages.Add("Probing: XG version: '" + (xgVersion == null ? "None" : xgVersion.Version) + "'.");
@@ -145,7 +145,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                 MsiProduct s4Version = VersionManager.FindS4Version(out errorMessage);
                 if (!string.IsNullOrEmpty(errorMessage))
                 {
-                    return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(request, _errorHelper.GetErrorDescriptor(13), logMessages, "Determining SIDEXIS 4 version failed. {0}", errorMessage);
+                    return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(request, _errorHelper.GetErrorDescriptor(RetrieveClientPrerequisitesErrorCode.DetermineS4VersionFailed), logMessages, "Determining SIDEXIS 4 version failed. {0}", errorMessage);
                 }
 
                 logMessages.Add("Probing: Current SIDEXIS 4 version: '" + (s4Version == null ? "None" : s4Version.Version) + "'.");
@@ -158,7 +158,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
             }
             catch (Exception ex)
             {
-                return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(ex, request, ErrorDescriptor.ExceptionDescriptor(-103), logMessages, "Error on retrieving prerequisites for client provisioning.");
+                return Response<RetrieveClientPrerequisitesResponseData>.CreateErrorResponse(ex, request, ErrorDescriptor.ExceptionDescriptor(FenterixBusinessProvisioningComponentCode.RetrieveClientPrerequisitesStep), logMessages, "Error on retrieving prerequisites for client provisioning.");
             }
         }
 
@@ -180,7 +180,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                 string s4Product = RegistryHandler.ReadStringValue(RegistryHive.LocalMachine, RegistryView.Registry64, "SOFTWARE\\Evvovik\\SIDEXIS4\\Provisioning\\PreviousProductId", out var notFound, out var suppressed, out var error);
                 if (!string.IsNullOrEmpty(error))
                 {
-                    return Response.CreateErrorResponse(new ErrorDescriptor(-103, 1), logMessages, "Retrieving previous SIDEXIS 4 version from registry failed. {0}", error);
+                    return Response.CreateErrorResponse(new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.RetrieveClientPrerequisitesStep, RetrieveClientPrerequisitesErrorCode.ReadPreviousVersionFromRegistryFailed), logMessages, "Retrieving previous SIDEXIS 4 version from registry failed. {0}", error);
                 }
 
                 if (notFound || suppressed)
@@ -194,7 +194,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
                     previousVersion = GuidConverter.ConvertFrom(s4Product, out error);
                     if (!string.IsNullOrEmpty(error))
                     {
-                        return Response.CreateErrorResponse(new ErrorDescriptor(-103, 2), logMessages, "Previous SIDEXIS 4 version found in registry is not a valid guid. {0}", error);
+                        return Response.CreateErrorResponse(new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.RetrieveClientPrerequisitesStep, RetrieveClientPrerequisitesErrorCode.PreviousVersionInvalidValue), logMessages, "Previous SIDEXIS 4 version found in registry is not a valid guid. {0}", error);
                     }
 
                     logMessages.Add(string.Format("Probing: Previous SIDEXIS 4 version found in registry: '{0}'.", previousVersion));
@@ -205,7 +205,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
             }
             catch (Exception ex)
             {
-                return Response.CreateErrorResponse(ex, ErrorDescriptor.ExceptionDescriptor(-103), logMessages, "Error on checking prerequisites in registry.");
+                return Response.CreateErrorResponse(ex, ErrorDescriptor.ExceptionDescriptor(FenterixBusinessProvisioningComponentCode.RetrieveClientPrerequisitesStep), logMessages, "Error on checking prerequisites in registry.");
             }
         }
     }
