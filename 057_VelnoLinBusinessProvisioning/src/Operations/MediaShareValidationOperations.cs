@@ -82,7 +82,7 @@ namespace VelnoLin.Business.Provisioning.Operations
             {
                 throw new MediaShareValidationException(
                     $"Cannot validate local media share folder '{mediaShare.LocalPath}'. No folder specified.",
-                    new ErrorDescriptor(-101, 1));
+                    new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.MediaShareValidationStep, MediaShareValidationErrorCode.ShareNotSpecified));
             }
 
             // check whether the drive is a fixed drive Type
@@ -95,8 +95,8 @@ namespace VelnoLin.Business.Provisioning.Operations
                 throw new MediaShareValidationException(
                     $"Cannot validate drive type for local media share folder '{mediaShare.LocalPath}'. {retrivingError}.",
                     new ErrorDescriptor(
-                        -101,
-                        3));
+                        FenterixBusinessProvisioningComponentCode.MediaShareValidationStep,
+                        MediaShareValidationErrorCode.ShareNotOnFixedDrive));
                 
             }
 
@@ -104,7 +104,7 @@ namespace VelnoLin.Business.Provisioning.Operations
             {
                 throw new MediaShareValidationException(
                     $"Local media share folder '{mediaShare.LocalPath}' is not located on a fixed drive.",
-                    new ErrorDescriptor(-101, 3));
+                    new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.MediaShareValidationStep, MediaShareValidationErrorCode.ShareNotOnFixedDrive));
             }
 
             bool folderExists = FolderHandler.ReliableExists(mediaShare.LocalPath, out retrivingError);
@@ -112,7 +112,7 @@ namespace VelnoLin.Business.Provisioning.Operations
             {
                 throw new MediaShareValidationException(
                     $"Cannot reliably check whether local media share folder '{mediaShare.LocalPath}' exists. {retrivingError}",
-                    new ErrorDescriptor(-101, 2));
+                    new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.MediaShareValidationStep, MediaShareValidationErrorCode.ShareNotAccessible));
             }
 
             double freeSpace = DriveHandler.GetAvailableFreeSpace(mediaShare.LocalPath.ToString(), out retrivingError);
@@ -120,14 +120,14 @@ namespace VelnoLin.Business.Provisioning.Operations
             {
                 throw new MediaShareValidationException(
                     $"Cannot validate local media share folder '{mediaShare.LocalPath}'. Getting available free space failed. {retrivingError}",
-                    new ErrorDescriptor(-101, 4));
+                    new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.MediaShareValidationStep, MediaShareValidationErrorCode.FreeSpaceValidationFailed));
             }
 
             if (freeSpace < requiredFreeDiskSpace)
             {
                 throw new MediaShareValidationException(
                     $"Available free disk space '{freeSpace}' on local media share folder '{mediaShare.LocalPath}' is less than the required free space '{requiredFreeDiskSpace}'.",
-                    new ErrorDescriptor(-101, 5));
+                    new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.MediaShareValidationStep, MediaShareValidationErrorCode.NotEnoughFreeSpace));
             }
 
             if (folderExists)
@@ -139,7 +139,7 @@ namespace VelnoLin.Business.Provisioning.Operations
                 {
                     throw new MediaShareValidationException(
                         $"Cannot reliably check whether CEREC folder '{cerecPath}' exists. {retrivingError}",
-                        new ErrorDescriptor(-101, 6));
+                        new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.MediaShareValidationStep, MediaShareValidationErrorCode.CerecVerificationFailed));
                 }
             }
         }
@@ -177,7 +177,7 @@ namespace VelnoLin.Business.Provisioning.Operations
             {
                 throw new MediaShareValidationException(
                     $"Media share '{shareItem.MediaShare.UncPath}' and Secure Media Share '{secureShareItem.MediaShare.UncPath}' cannot be located on the same path..",
-                    new ErrorDescriptor(-101, 7));
+                    new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.MediaShareValidationStep, MediaShareValidationErrorCode.PublicAndSecureMediaSharesMustNotPointToTheSameLocation));
             }
         }
         /// <summary>
@@ -209,8 +209,8 @@ namespace VelnoLin.Business.Provisioning.Operations
                 throw new MediaShareValidationException(
                     $"Public Media share '{shareItem.MediaShare.UncPath}' contains security relevant content.",
                     new ErrorDescriptor(
-                        -101,
-                        8));
+                        FenterixBusinessProvisioningComponentCode.MediaShareValidationStep,
+                        MediaShareValidationErrorCode.PublicMediaShareMustNotContainSecurityRelevantData));
             }
         }
 
@@ -232,7 +232,7 @@ namespace VelnoLin.Business.Provisioning.Operations
             {
                 throw new MediaShareValidationException(
                     $"Remote media share '{mediaShare.UncPath}' does not exists or you don't have sufficient rights to access it.",
-                    new ErrorDescriptor(-101, 2));
+                    new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.MediaShareValidationStep, MediaShareValidationErrorCode.ShareNotAccessible));
             }
 
             cerecFolderFound = Directory.EnumerateDirectories(mediaShare.UncPath.ToString(), "CEREC", SearchOption.TopDirectoryOnly).Any();
@@ -278,7 +278,7 @@ namespace VelnoLin.Business.Provisioning.Operations
             {
                 throw new MediaShareValidationException(
                     $"Media share '{secureShareItem.MediaShare}' does not contain mandatory Secure Media Share content.",
-                    new ErrorDescriptor(-101, 9));
+                    new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.MediaShareValidationStep, MediaShareValidationErrorCode.ExistingSecureMediaShareHasMissingMandatoryData));
             }
         }
 

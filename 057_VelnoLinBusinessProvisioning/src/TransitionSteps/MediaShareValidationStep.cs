@@ -58,7 +58,7 @@ namespace VelnoLin.Business.Provisioning.TransitionSteps
 			{
 				// Any unexpected exception is reported under descriptor -101 with the generic
 				// message.
-				return Response<MediaShareValidationResponseData>.CreateErrorResponse(ex, request, ErrorDescriptor.ExceptionDescriptor(-101), "Error on validating media share.");
+				return Response<MediaShareValidationResponseData>.CreateErrorResponse(ex, request, ErrorDescriptor.ExceptionDescriptor(FenterixBusinessProvisioningComponentCode.MediaShareValidationStep), "Error on validating media share.");
 			}
         }
 	}
