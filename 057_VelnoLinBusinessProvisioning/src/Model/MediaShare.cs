@@ -17,7 +17,7 @@ namespace VelnoLin.Business.Provisioning.Model
         /// <summary>
         /// The error type used for all error descriptors of a media share.
         /// </summary>
-        private const int MediaShareErrorType = -104;
+        private const int MediaShareErrorType = FenterixBusinessProvisioningComponentCode.MediaShare;
 
         /// <summary>
         /// Backing field.

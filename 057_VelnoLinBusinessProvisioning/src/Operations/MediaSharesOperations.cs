@@ -68,7 +68,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 			{
 				// The current working directory is included because a relative source path is
 				// resolved against it.
-				throw new MediaShareValidationException($"Source directory does not exist. Current working directory: '{Directory.GetCurrentDirectory()}'.", new ErrorDescriptor(-102, 4));
+				throw new MediaShareValidationException($"Source directory does not exist. Current working directory: '{Directory.GetCurrentDirectory()}'.", new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.PopulateMediaShareStep, PopulateMediaShareErrorCode.ServerSetupSourceDoesNotExist));
 			}
 		}
 
@@ -338,7 +338,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 			}
 			catch (Exception exception)
 			{
-				throw new ProvisioningStepException(exception.ToLogMessage("Error on renaming existing siconst template directory '{0}' to '{1}' for archiving.", fullSiConstTemplateDirectoryName, newFullSiConstTemplateDirectoryName), new ErrorDescriptor(-102, 5));
+				throw new ProvisioningStepException(exception.ToLogMessage("Error on renaming existing siconst template directory '{0}' to '{1}' for archiving.", fullSiConstTemplateDirectoryName, newFullSiConstTemplateDirectoryName), new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.PopulateMediaShareStep, PopulateMediaShareErrorCode.RenameSiconstDirectory));
 			}
 
 			_logger.Info($"Existing siconst template directory '" + fullSiConstTemplateDirectoryName + "' renamed to '" + newFullSiConstTemplateDirectoryName + "' for archiving.");
@@ -489,7 +489,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 			// only logged, and the service is then left untouched.
 			if (!string.IsNullOrEmpty(registryErrorMessage) || parentKeyNotFound)
 			{
-				throw new ProvisioningStepException($"Error on reading Lanman Server size parameter '{"SYSTEM\\CurrentControlSet\\services\\LanmanServer\\Parameters\\Size"}' from registry. Parent key not found: '{parentKeyNotFound}'. Value not found: '{valueNotFound}'. {registryErrorMessage}", new ErrorDescriptor(-102, 2));
+				throw new ProvisioningStepException($"Error on reading Lanman Server size parameter '{"SYSTEM\\CurrentControlSet\\services\\LanmanServer\\Parameters\\Size"}' from registry. Parent key not found: '{parentKeyNotFound}'. Value not found: '{valueNotFound}'. {registryErrorMessage}", new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.PopulateMediaShareStep, PopulateMediaShareErrorCode.ReadLanmanServerSizeParameterError));
 			}
 
 			if (valueNotFound || !currentLanmanServerSizeValue.HasValue)
@@ -509,7 +509,7 @@ namespace VelnoLin.Business.Provisioning.Operations
 				ProcessHandler.StartProcessAndWait("net.exe", "stop lanmanserver /Y", null, ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.UseShellExecute, out var stopLanmanServerErrorMessage);
 				if (!string.IsNullOrWhiteSpace(stopLanmanServerErrorMessage))
 				{
-					throw new ProvisioningStepException("Stopping Lanman Server service and dependencies failed. " + stopLanmanServerErrorMessage, new ErrorDescriptor(-102, 1));
+					throw new ProvisioningStepException("Stopping Lanman Server service and dependencies failed. " + stopLanmanServerErrorMessage, new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.PopulateMediaShareStep, PopulateMediaShareErrorCode.CouldNotStartOrStopLanmanServerService));
 				}
 			}
 			else
@@ -521,14 +521,14 @@ namespace VelnoLin.Business.Provisioning.Operations
 			RegistryHandler.WriteValue(RegistryHive.LocalMachine, RegistryView.Default, "SYSTEM\\CurrentControlSet\\services\\LanmanServer\\Parameters\\Size", DesiredLanManServerSizeValue, out var writeErrorOccured, out var writeErrorMessage);
 			if (!string.IsNullOrWhiteSpace(writeErrorMessage))
 			{
-				throw new ProvisioningStepException("Error on writing Lanman Server size parameter '" + "SYSTEM\\CurrentControlSet\\services\\LanmanServer\\Parameters\\Size" + "' in registry. " + writeErrorMessage, new ErrorDescriptor(-102, 3));
+				throw new ProvisioningStepException("Error on writing Lanman Server size parameter '" + "SYSTEM\\CurrentControlSet\\services\\LanmanServer\\Parameters\\Size" + "' in registry. " + writeErrorMessage, new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.PopulateMediaShareStep, PopulateMediaShareErrorCode.WriteLanmanServerSizeParameterError));
 			}
 
 			// Start Lanman server
 			ProcessHandler.StartProcessAndWait("net.exe", "start lanmanserver", null, ProcessHandler.Options.CreateNoWindow | ProcessHandler.Options.UseShellExecute, out var startLanmanServerErrorMessage);
 			if (!string.IsNullOrWhiteSpace(startLanmanServerErrorMessage))
 			{
-				throw new ProvisioningStepException("Starting Lanman Server service failed. " + startLanmanServerErrorMessage, new ErrorDescriptor(-102, 1));
+				throw new ProvisioningStepException("Starting Lanman Server service failed. " + startLanmanServerErrorMessage, new ErrorDescriptor(FenterixBusinessProvisioningComponentCode.PopulateMediaShareStep, PopulateMediaShareErrorCode.CouldNotStartOrStopLanmanServerService));
 			}
 
 			return optimizationMessage;
