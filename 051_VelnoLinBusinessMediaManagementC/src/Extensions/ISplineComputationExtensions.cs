@@ -53,9 +53,9 @@ namespace VelnoLin.Business.MediaManagement.Contracts.Extensions
             Point3D[] pieceOfSpline = new Point3D[end - start];
             for (int i = 0; i < pieceOfSpline.Length; i++)
             {
-                int index1 = start + i;
+                int pointIndex = start + i;
                 // SampledNormals must have at least as many entries as SampledPoints.
-                pieceOfSpline[i] = points[index1] + normals[index1] * roiPos.Y;
+                pieceOfSpline[i] = points[pointIndex] + normals[pointIndex] * roiPos.Y;
             }
 
             List<Point3D> freehandAnnotationPoints = pieceOfSpline

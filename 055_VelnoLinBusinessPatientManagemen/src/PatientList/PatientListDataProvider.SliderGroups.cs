@@ -125,9 +125,9 @@ namespace VelnoLin.Business.PatientManagement.PatientList
         /// <summary>
         /// The range is inclusive at both ends, so from 10 to 19 gives a length of 10.
         /// </summary>
-        private static int GetRangeLength(ref RequestRange o)
+        private static int GetRangeLength(ref RequestRange range)
         {
-            return o.requestedTo - o.requestedFrom + 1;
+            return range.requestedTo - range.requestedFrom + 1;
         }
 
         #endregion

@@ -86,7 +86,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
                         // against that.
                         var r0 = roiWidth / roiHeight;
                         // Crop
-                        var frameState1 = FrameState.Undefined;
+                        var croppedState = FrameState.Undefined;
                         var shrinkedSize = new Size();
                         // A frame wider than the ROI aspect is trimmed in width. Example: 200x100
                         // frame and ROI ratio 1 give newWidth 100 and diff 100, so the centered
@@ -99,7 +99,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
                             var margin = new System.Windows.Thickness(factors.Item1 * diff, 0, factors.Item3 * diff, 0);
                             // keepViewConstant is false, so zoom and panning come from the zoom
                             // step below rather than from Crop.
-                            frameState1 = Crop(infoRequestState, infoRequestResult, margin, false);
+                            croppedState = Crop(infoRequestState, infoRequestResult, margin, false);
                             shrinkedSize = new Size(newWidth, infoResult.Size.Height);
                         }
                         else
@@ -109,7 +109,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
                             var newHeight = infoResult.Size.Width / r0;
                             var diff = infoResult.Size.Height - newHeight;
                             var margin = new System.Windows.Thickness(0, factors.Item2 * diff, 0, factors.Item4 * diff);
-                            frameState1 = Crop(infoRequestState, infoRequestResult, margin, false);
+                            croppedState = Crop(infoRequestState, infoRequestResult, margin, false);
                             shrinkedSize = new Size(infoResult.Size.Width, newHeight);
 
                         }
@@ -118,7 +118,7 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
                         var z0 = CalculateZoomToShowEntireROIFixed(infoResult.Roi, infoResult.Resolution, shrinkedSize, infoResult.Radius);
                         // Panning is reset to zero because the zoom is computed to show the whole
                         // ROI from the center.
-                        return new FrameState(frameState1.Size, frameState1.Position, z0, new Vector(0, 0));
+                        return new FrameState(croppedState.Size, croppedState.Position, z0, new Vector(0, 0));
                     }
                 case FrameAdaptMode.ZoomToFitRoi:
                     {
