@@ -29,7 +29,7 @@ namespace VelnoLin.Business.Provisioning.JobEngine
 
         private static void DoExecuteJob(IEnumerable<AsyncActionStep> asyncSteps, Object infoProvider)
         {
-            var infoProvider2 = (IJobExecutionProcessInfoProvider) infoProvider;
+            var processInfoProvider = (IJobExecutionProcessInfoProvider) infoProvider;
 
             var response = new Response {Succeeded = true};
 
@@ -39,8 +39,8 @@ namespace VelnoLin.Business.Provisioning.JobEngine
                                  {
                                      // The step sequence is enumerated here and again by the loop
                                      // below, so a lazy sequence is walked twice.
-                                     if (infoProvider2.NotifyWhenJobStarting != null)
-                                         infoProvider2.NotifyWhenJobStarting(from step in asyncSteps select step.Descriptor.Key);
+                                     if (processInfoProvider.NotifyWhenJobStarting != null)
+                                         processInfoProvider.NotifyWhenJobStarting(from step in asyncSteps select step.Descriptor.Key);
                                  }
                 );
 
@@ -50,7 +50,7 @@ namespace VelnoLin.Business.Provisioning.JobEngine
                     var step = asyncStep.Step;
                     var acquireRequest = asyncStep.AcquireRequest;
 
-                    var stepResponse = DoExecuteActionStep(descriptor, step, acquireRequest, infoProvider2.NotifyWhenActionStepStarting, infoProvider2.NotifyWhenActionStepDone);
+                    var stepResponse = DoExecuteActionStep(descriptor, step, acquireRequest, processInfoProvider.NotifyWhenActionStepStarting, processInfoProvider.NotifyWhenActionStepDone);
 
                     // Overwritten on each step, so after the loop it holds the result of the last
                     // step that ran.
@@ -68,8 +68,8 @@ namespace VelnoLin.Business.Provisioning.JobEngine
                 // notification carrying the final response.
                 DispatchToUi(() =>
                                  {
-                                     if (infoProvider2.NotifyWhenJobDone != null)
-                                         infoProvider2.NotifyWhenJobDone(response);
+                                     if (processInfoProvider.NotifyWhenJobDone != null)
+                                         processInfoProvider.NotifyWhenJobDone(response);
                                  });    
             }
         }

@@ -259,8 +259,8 @@ namespace VelnoLin.Business.Provisioning.Operations
         /// </summary>
         private static async Task CheckForIsExpectedInstanceAsync(object masterDatabaseDescriptor, CancellationToken cancellationToken)
         {
-            DatabaseDescriptor masterDatabaseDescriptor1 = (DatabaseDescriptor)masterDatabaseDescriptor;
-            (bool isExpectedInstance, string expectedInstanceName, int? databasePort, string server, string actualInstanceName) = await masterDatabaseDescriptor1.CheckForIsExpectedInstanceAsync(cancellationToken).ConfigureAwait(false);
+            DatabaseDescriptor masterDescriptor = (DatabaseDescriptor)masterDatabaseDescriptor;
+            (bool isExpectedInstance, string expectedInstanceName, int? databasePort, string server, string actualInstanceName) = await masterDescriptor.CheckForIsExpectedInstanceAsync(cancellationToken).ConfigureAwait(false);
 
             if (!isExpectedInstance)
                 throw new ProvisioningException(string.Concat("Populating database failed. The specified master database descriptor '" + string.Format("{0}", masterDatabaseDescriptor) + "' " + "points on the '", server, @"\", actualInstanceName, "' instance. Expected instance '", server, @"\", expectedInstanceName, "'."));
