@@ -41,8 +41,7 @@ namespace VelnoLin.Business.PatientManagement
             var key = editModel.Key;
             if (key.HasValue)
             {
-                var tryGetPatientResult = await _patientCompactDataService.TryGetPatientAsync(key.Value, cancellationToken).ConfigureAwait(false);
-                dto = tryGetPatientResult;
+                dto = await _patientCompactDataService.TryGetPatientAsync(key.Value, cancellationToken).ConfigureAwait(false);
                 // A clone is wrapped so the old model keeps the state before the edit, while dto
                 // itself is changed below; the update event later carries both.
                 patientModel = _patientModelFactory.GetModel(dto.Clone());

@@ -81,8 +81,6 @@ public sealed partial class PatientManager : IPatientManager
 
         // Materialised here so the returned sequence is fixed and does not query again when
         // enumerated.
-        var patients = (await _patientCompactDataService.GetPatientGuidsAsync(0, int.MaxValue, queryList, cancellationToken).ConfigureAwait(false)).ToArray();
-
-        return patients;
+        return (await _patientCompactDataService.GetPatientGuidsAsync(0, int.MaxValue, queryList, cancellationToken).ConfigureAwait(false)).ToArray();
     }
 }

@@ -273,8 +273,7 @@ namespace VelnoLin.Business.PatientManagement
             // Regex.Escape leaves '%' and '_' as they are, so they can be turned into ".*" and "."
             // afterwards. The pattern is anchored only at the start, so "Mü%er" becomes "^Mü.*er"
             // and matches any text beginning that way.
-            var regexSearchText = "^" + Regex.Escape(searchText).Replace("%", ".*").Replace("_", ".");
-            return regexSearchText;
+            return "^" + Regex.Escape(searchText).Replace("%", ".*").Replace("_", ".");
         }
 
         #endregion

@@ -607,14 +607,12 @@ namespace VelnoLin.Business.Model.Locking
 
             // The result is lazy and is enumerated by the callers' ToList, before the exception is
             // created.
-            var result = blockingLockInfos.Select(
+            return blockingLockInfos.Select(
                 lockInfo =>
                     new BlockingLockInfo(
                         lockInfo.InstanceId,
                         lockInfo.Owner,
                         lockInfo.Level.ToLockLevel()));
-
-            return result;
         }
 
         private static string CreateLockLevelInformationSubtext(IEnumerable<HiddenLockRequest> guidsAndLockLevels, Guid guid)

@@ -45,8 +45,7 @@ namespace VelnoLin.Business.Model.MediaBaseDescriptor
 
         private MediaBaseDescriptorLocalizationDto CreateLocalizationDto(MediaDescriptorLocalization localization, CultureInfo culture)
         {
-            var localizationDto = new MediaBaseDescriptorLocalizationDto { MediaDescriptor = MediaBaseDescriptor, CultureCode = culture.Name, ShortName = localization.ShortName, VerboseName = localization.VerboseName };
-            return localizationDto;
+            return new MediaBaseDescriptorLocalizationDto { MediaDescriptor = MediaBaseDescriptor, CultureCode = culture.Name, ShortName = localization.ShortName, VerboseName = localization.VerboseName };
         }
         private MediaBaseDescriptorLocalizationDto CreateLocalizationDto(MediaDescriptorLocalization localization)
         {

@@ -127,12 +127,11 @@ namespace VelnoLin.Business.MediaManagement.Contracts.ImportExport.ImportInfos
 
             // The object initializer runs after the constructor, so it overrides the IsValidMedia
             // = true set there.
-            var mi = new MediaInfo(p, filepath, null, null, 0, string.Empty, null, null)
+            return new MediaInfo(p, filepath, null, null, 0, string.Empty, null, null)
             {
                 IsValidMedia = false,
                 ErrorMessage = errorMessage
             };
-            return mi;
         }
     }
 
