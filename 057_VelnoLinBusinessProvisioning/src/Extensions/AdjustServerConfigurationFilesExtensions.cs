@@ -16,7 +16,7 @@ namespace VelnoLin.Business.Provisioning.Extensions
             // Builds one rule per server setting; the rule name is the enum member name of
             // ServerConfigSubstitutionIdentifiers, so renaming a member changes which placeholder
             // it fills.
-            var textSubstitutionRuleSet = new TextSubstitutionRuleSet()
+            return new TextSubstitutionRuleSet()
                 .AddSubstitutionRule(ServerConfigSubstitutionIdentifiers.CurrentS4Version, serverConfig.CurrentS4Version.ToString())
                 .AddSubstitutionRule(ServerConfigSubstitutionIdentifiers.DatabasePort, serverConfig.DatabasePort.ToString(CultureInfo.InvariantCulture))
                 .AddSubstitutionRule(ServerConfigSubstitutionIdentifiers.MachineName, Environment.MachineName)
@@ -36,8 +36,6 @@ namespace VelnoLin.Business.Provisioning.Extensions
                 .AddSubstitutionRule(ServerConfigSubstitutionIdentifiers.SqlServerName, serverConfig.SqlServerName)
                 .AddSubstitutionRule(ServerConfigSubstitutionIdentifiers.SqlConnectionString, serverConfig.SqlConnectionString)
                 .AddSubstitutionRule(ServerConfigSubstitutionIdentifiers.SqlAdminConnectionString, serverConfig.SqlAdminConnectionString);
-
-            return textSubstitutionRuleSet;
         }
     }
 }

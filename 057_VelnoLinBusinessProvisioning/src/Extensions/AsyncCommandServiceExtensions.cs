@@ -53,9 +53,7 @@ namespace VelnoLin.Business.Provisioning.Extensions
 
             // The cast matches the parameter order service, command, token, and a Task return from
             // ExecuteAsync.
-            var compiledMethodCallLambda = (Func<IAsyncCommandService, ICommand, CancellationToken, Task>)lambdaExpression.Compile();
-
-            return compiledMethodCallLambda;
+            return (Func<IAsyncCommandService, ICommand, CancellationToken, Task>)lambdaExpression.Compile();
         }
 
 
@@ -89,9 +87,7 @@ namespace VelnoLin.Business.Provisioning.Extensions
 
             var lambdaExpression = Expression.Lambda(methodCallExpression, false, expressParameterExpressions);
 
-            var compiledMethodCallLambda = (Func<ICommand, CancellationToken, Task>)lambdaExpression.Compile();
-
-            return compiledMethodCallLambda;
+            return (Func<ICommand, CancellationToken, Task>)lambdaExpression.Compile();
         }
     }
 

@@ -43,8 +43,7 @@ namespace VelnoLin.Business.Provisioning.Extensions
                     throw new ArgumentOutOfRangeException();
             }
 
-            var shareCredentialDescriptor=new ShareCredentialDescriptor {WindowsAccountDescriptor = descriptor, FileSystemRights = shareCredentialDto.FileSystemRights};
-            return shareCredentialDescriptor;
+            return new ShareCredentialDescriptor {WindowsAccountDescriptor = descriptor, FileSystemRights = shareCredentialDto.FileSystemRights};
         }
 
         /// <summary>
@@ -76,8 +75,7 @@ namespace VelnoLin.Business.Provisioning.Extensions
                     throw new ArgumentOutOfRangeException();
             }
 
-            var shareCredentialDto = new ShareCredentialDto { WindowsAccountType = windowsAccountType, WindowsAccountInfo = windowsAccountInfo, FileSystemRights = shareCredentialDescriptor.FileSystemRights};
-            return shareCredentialDto;
+            return new ShareCredentialDto { WindowsAccountType = windowsAccountType, WindowsAccountInfo = windowsAccountInfo, FileSystemRights = shareCredentialDescriptor.FileSystemRights};
         }
     }
 }

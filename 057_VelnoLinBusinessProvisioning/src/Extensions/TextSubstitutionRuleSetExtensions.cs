@@ -16,8 +16,7 @@ namespace VelnoLin.Business.Provisioning.Extensions
             var identifierAsString=typeof(ClientConfigSubstitutionIdentifiers).GetEnumName(
                 clientConfigSubstitutionIdentifier);
             var substitutionGeneratorFor=textSubstitutionRuleSet.GetSubstitutionGeneratorFor(identifierAsString);
-            var valueFor=substitutionGeneratorFor();
-            return valueFor;
+            return substitutionGeneratorFor();
         }
 
         /// <summary>

@@ -26,8 +26,7 @@ namespace VelnoLin.Business.Provisioning.Helper
                 // Cleared first so the out parameter is assigned on every path and an empty
                 // message means success.
                 errorMessage = string.Empty;
-                var assembly = Assembly.Load(request.CertificateAssembly);
-                return assembly;
+                return Assembly.Load(request.CertificateAssembly);
             }
             catch (Exception exception)
             {

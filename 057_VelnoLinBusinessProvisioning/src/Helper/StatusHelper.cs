@@ -174,10 +174,9 @@ namespace VelnoLin.Business.Provisioning.Helper
 
         private static Response<EnvironmentDescriptor> GetEnvironmentInfo(bool serviceStarted, object dataServicesRootUrl, object installLocation)
         {
-            var environmentInfoResponse = serviceStarted
+            return serviceStarted
                 ? ProvisioningServiceProxy.GetEnvironmentInfo((string)dataServicesRootUrl)
                 : new EnvironmentVerifier((string)installLocation).GetEnvironmentInfo();
-            return environmentInfoResponse;
         }
 
         private static string GetEnvironmentInfoLog(Response<EnvironmentDescriptor> environmentInfoResponse)

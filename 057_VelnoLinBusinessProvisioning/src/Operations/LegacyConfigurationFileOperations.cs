@@ -143,11 +143,10 @@ public abstract class LegacyConfigurationFileOperations
         // SpecialFolderOption.Create makes the common application data folder exist if it is
         // missing before the path is combined.
         var evvovikPath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData, Environment.SpecialFolderOption.Create), "Evvovik", "Log", "Sidexis4");
-        var placeholders = new Dictionary<string, string>
+        return new Dictionary<string, string>
         {
             { "EvvovikPath", evvovikPath },
         };
-        return placeholders;
     }
 
     private static void BuildXabIniIfNotExisting(object request)

@@ -19,11 +19,9 @@ namespace VelnoLin.Business.Provisioning.RabbitMq
         /// <inheritdoc />
         public override async Task<IReadOnlyList<User>> GetUsersAsync(CancellationToken cancellationToken = default)
         {
-            var httpClient = this;
-            var users = await httpClient.GetAsync<IReadOnlyList<UserV38>>("users", cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
+            var users = await GetAsync<IReadOnlyList<UserV38>>("users", cancellationToken).ConfigureAwait(continueOnCapturedContext: false);
             // Each v3.8 record becomes a version-neutral User, collected into a new list.
-            var usersVersionAgnostic = users.Select(ToUser).ToList();
-            return usersVersionAgnostic;
+            return users.Select(ToUser).ToList();
         }
 
         /// <inheritdoc />
@@ -32,10 +30,8 @@ namespace VelnoLin.Business.Provisioning.RabbitMq
             // Rejects a null name before any request is sent.
             Ensure.ArgumentNotNull(userName, nameof(userName));
 
-            var httpClient = this;
-            var userV38 = await httpClient.GetAsync<UserV38>("users/" + userName, cancellationToken);
-            var user = ToUser(userV38);
-            return user;
+            var userV38 = await GetAsync<UserV38>("users/" + userName, cancellationToken);
+            return ToUser(userV38);
         }
 
         private static User ToUser(UserV38 userV38)

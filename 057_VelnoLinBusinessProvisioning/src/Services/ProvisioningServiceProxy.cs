@@ -48,9 +48,8 @@ namespace VelnoLin.Business.Provisioning.Services
             }
             catch (Exception ex)
             {
-                var response = Response<EnvironmentDescriptor>.CreateErrorResponse(ex, "Error on retrieving environment info. Provisioning Service URL: '{0}'.",
+                return Response<EnvironmentDescriptor>.CreateErrorResponse(ex, "Error on retrieving environment info. Provisioning Service URL: '{0}'.",
                     dataServicesRootUrl);
-                return response;
             }
         }
 
@@ -96,9 +95,8 @@ namespace VelnoLin.Business.Provisioning.Services
             {
                 // The flag is logged next to the URL, so an error raised while reading the
                 // configuration can be told apart from one caused by a bad explicit URL.
-                var response = Response<EnvironmentStatusDescriptor>.CreateErrorResponse(exception, request, "Error on retrieving environment status descriptor. Provisioning Service URL: '{0}'. Read URL from configuration: '{1}'.",
+                return Response<EnvironmentStatusDescriptor>.CreateErrorResponse(exception, request, "Error on retrieving environment status descriptor. Provisioning Service URL: '{0}'. Read URL from configuration: '{1}'.",
                     dataServicesRootUrl, readUrlFromConfiguration);
-                return response;
             }
         }
 
@@ -132,9 +130,8 @@ namespace VelnoLin.Business.Provisioning.Services
             }
             catch (Exception exception)
             {
-                var response = Response<ProvisioningJobDescriptor>.CreateErrorResponse(exception, request, "Error on retrieving server provisioning job data. Provisioning Service URL: '{0}'.",
+                return Response<ProvisioningJobDescriptor>.CreateErrorResponse(exception, request, "Error on retrieving server provisioning job data. Provisioning Service URL: '{0}'.",
                     dataServicesRootUrl);
-                return response;
             }
         }
 
@@ -155,8 +152,7 @@ namespace VelnoLin.Business.Provisioning.Services
             }
             catch (Exception exception)
             {
-                var response = Response<ProvisioningJobDescriptor>.CreateErrorResponse(exception, request, "Error on retrieving server provisioning job data. Base Provisioning Service URL");
-                return response;
+                return Response<ProvisioningJobDescriptor>.CreateErrorResponse(exception, request, "Error on retrieving server provisioning job data. Base Provisioning Service URL");
             }
         }
 
@@ -175,9 +171,8 @@ namespace VelnoLin.Business.Provisioning.Services
             }
             catch (Exception exception)
             {
-                var response = Response<ProvisioningJobDescriptor>.CreateErrorResponse(exception, request, "Error on retrieving client provisioning job data. Provisioning Service URL: '{0}'.",
+                return Response<ProvisioningJobDescriptor>.CreateErrorResponse(exception, request, "Error on retrieving client provisioning job data. Provisioning Service URL: '{0}'.",
                     dataServicesRootUrl);
-                return response;
             }
         }
 
@@ -230,15 +225,12 @@ namespace VelnoLin.Business.Provisioning.Services
 
                 IProvisioningService provisioningService = wcfClientProxyGenerator.Create(new ServiceMetadata<IProvisioningService>(null), serviceEndpoint);
 
-                Response response = provisioningService.SaveEnvironmentStatusDescriptor(request);
-
-                return response;
+                return provisioningService.SaveEnvironmentStatusDescriptor(request);
             }
             catch (Exception exception)
             {
-                var response = Response.CreateErrorResponse(exception, request, "Error on saving the environment status descriptor. Provisioning Service URL: '{0}'. Read URL from configuration: '{1}'.", 
+                return Response.CreateErrorResponse(exception, request, "Error on saving the environment status descriptor. Provisioning Service URL: '{0}'. Read URL from configuration: '{1}'.", 
                     dataServicesRootUrl, readUrlFromConfiguration);
-                return response;
             }
         }
 
@@ -278,9 +270,8 @@ namespace VelnoLin.Business.Provisioning.Services
             }
             catch (Exception ex)
             {
-                var response = Response<LegacyDataDescriptor>.CreateErrorResponse(ex, "Error on get legacy data. Provisioning Service URL: '{0}'.",
+                return Response<LegacyDataDescriptor>.CreateErrorResponse(ex, "Error on get legacy data. Provisioning Service URL: '{0}'.",
                     dataServicesRootUrl);
-                return response;
             }
         }
 
@@ -340,8 +331,7 @@ namespace VelnoLin.Business.Provisioning.Services
             // A new generator is created on every call using the shared logger instance. Proxies
             // are never cached, so each public call builds its own channel.
             var wcfClientProxyGenerator = new WcfClientProxyGenerator(LoggerService.GetInstance());
-            var provisioningService = wcfClientProxyGenerator.Create(new ServiceMetadata<IProvisioningService>(null), serviceEndpoint);
-            return provisioningService;
+            return wcfClientProxyGenerator.Create(new ServiceMetadata<IProvisioningService>(null), serviceEndpoint);
         }
 
         /// <summary>
@@ -354,8 +344,7 @@ namespace VelnoLin.Business.Provisioning.Services
 
             var wcfClientProxyGenerator = new WcfClientProxyGenerator(LoggerService.GetInstance());
 
-            var provisioningService = wcfClientProxyGenerator.Create(new ServiceMetadata<IProvisioningService>(null), serviceEndpoint);
-            return provisioningService;
+            return wcfClientProxyGenerator.Create(new ServiceMetadata<IProvisioningService>(null), serviceEndpoint);
         }
         #endregion
     }

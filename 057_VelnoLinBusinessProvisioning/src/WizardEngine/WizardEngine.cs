@@ -56,9 +56,7 @@ namespace VelnoLin.Business.Provisioning.WizardEngine
         {
             var firstStepPrototype = _wizardStepRegistrar.GetNext(WizardStepDescriptor.Initial.Key);
 
-            var response = await ExecuteStep(firstStepPrototype.Descriptor.Key);
-
-            return response;
+            return await ExecuteStep(firstStepPrototype.Descriptor.Key);
         }
 
         /// <summary>
@@ -117,9 +115,7 @@ namespace VelnoLin.Business.Provisioning.WizardEngine
             // view model rather than the one captured before.
             var executionContext = ProvideExecutionContext();
             var stateDataFunc = nextStepPrototype.AcquireStateData(executionContext);
-            var response = await nextStepPrototype.EnterStep(executionContext, stateDataFunc, currentStepDescriptor);
-
-            return response;
+            return await nextStepPrototype.EnterStep(executionContext, stateDataFunc, currentStepDescriptor);
         }
 
         /// <summary>
@@ -167,9 +163,7 @@ namespace VelnoLin.Business.Provisioning.WizardEngine
 
             var executionContext = ProvideExecutionContext();
             var stateDataFunc = previousStepPrototype.AcquireStateData(executionContext);
-            var response = await previousStepPrototype.EnterStep(executionContext, stateDataFunc, currentStepDescriptor);
-
-            return response;
+            return await previousStepPrototype.EnterStep(executionContext, stateDataFunc, currentStepDescriptor);
         }
 
         /// <summary>
@@ -216,8 +210,7 @@ namespace VelnoLin.Business.Provisioning.WizardEngine
             var viewModelFactory = wizardStepPrototype.ViewModelFactory;
             // The factory receives a context that still holds the view model displayed before this
             // one.
-            var viewModel = viewModelFactory(ProvideExecutionContext());
-            return viewModel;
+            return viewModelFactory(ProvideExecutionContext());
         }
 
         private void DisplayStepVerbosed(IWizardStepViewModel stepViewModel, WizardStepPrototype<WizardStepExecutionContext<TWizardStateData>> wizardStepPrototype)
@@ -243,7 +236,7 @@ namespace VelnoLin.Business.Provisioning.WizardEngine
         /// </summary>
         private WizardStepExecutionContext<TWizardStateData> ProvideExecutionContext()
         {
-            var rv = new WizardStepExecutionContext<TWizardStateData>(
+            return new WizardStepExecutionContext<TWizardStateData>(
                 _logger,
                 _dialogService,
                 _currentlyDisplayedViewModel,
@@ -251,7 +244,6 @@ namespace VelnoLin.Business.Provisioning.WizardEngine
                 _wizardStepController,
                 _wizardStateData,
                 _transitionStepProvider);
-            return rv;
         }
 
         /// <summary>
@@ -282,9 +274,7 @@ namespace VelnoLin.Business.Provisioning.WizardEngine
 
             try
             {
-                var response = await stepPrototype.EnterStep(executionContext, stateDataFunc, _currentWizardStepDescriptor);
-
-                return response;
+                return await stepPrototype.EnterStep(executionContext, stateDataFunc, _currentWizardStepDescriptor);
             }
             finally
             {

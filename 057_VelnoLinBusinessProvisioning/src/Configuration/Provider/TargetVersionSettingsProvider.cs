@@ -73,7 +73,7 @@ namespace VelnoLin.Business.Provisioning.Configuration.Provider
 
             // Both IDs are converted here, after the text checks, so an empty ID is reported only
             // when the other fields are present.
-            var result = new TargetVersionSettings
+            return new TargetVersionSettings
             {
                 PackageId       = ConvertToGuid(_targetPackageId, "package"),
                 Package         = _targetPackage,
@@ -82,8 +82,6 @@ namespace VelnoLin.Business.Provisioning.Configuration.Provider
                 Tenant          = _targetTenant,
                 DatabaseVersion = _targetDbVersion
             };
-
-            return result;
         }
 
         private readonly string _targetPackageId;

@@ -19,13 +19,11 @@ namespace VelnoLin.Business.Provisioning.Configuration.Provider
         /// </summary>
         public VersionInfoSettings GetSettings()
         {
-            var config = new VersionInfoSettings
+            return new VersionInfoSettings
             {
                 TargetVersionDescriptorSettings = _targetVersionSettingsProvider.GetSettings(),
                 SupportedVersionDescriptorSettings = GetSupportedVersionDescriptorSettings()
             };
-
-            return config;
         }
 
         /// <summary>

@@ -51,8 +51,7 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.ConfigFileBackup
         /// </summary>
         public string GetBackupPathAndFileName(string backupFileName)
         {
-            var fileNameAndPath = Path.Combine(_backupDirectory, backupFileName);
-            return fileNameAndPath;
+            return Path.Combine(_backupDirectory, backupFileName);
         }
 
         private Task InitializeBackupDirectoryAsync(CancellationToken cancellationToken)

@@ -40,8 +40,7 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.DefaultConfigura
         public async Task<string> GetSubstitutedDefaultConfigFileContentAsync(string configFileName, CancellationToken cancellationToken)
         {
             var configFileContent = await ProvideConfigFileContentAsync(configFileName, cancellationToken).ConfigureAwait(false);
-            var substitutedConfigFileContent = SubstituteConfigFileContent(configFileContent);
-            return substitutedConfigFileContent;
+            return SubstituteConfigFileContent(configFileContent);
         }
 
         public string SubstituteConfigFileContent(string configFileContent)
@@ -78,9 +77,7 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.DefaultConfigura
 
             cancellationToken.ThrowIfCancellationRequested();
             var configFileContentTask = templateConfigFilePath.ReadAllTextAsync(Encoding.UTF8, cancellationToken).ConfigureAwait(false);
-            var configFileContent = await configFileContentTask;
-
-            return configFileContent;
+            return await configFileContentTask;
         }
     }
 }

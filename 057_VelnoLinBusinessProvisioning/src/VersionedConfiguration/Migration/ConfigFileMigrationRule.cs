@@ -52,8 +52,7 @@ namespace VelnoLin.Business.Provisioning.VersionedConfiguration.Migration
                 // the output is read back.
                 memoryStream.Position = 0;
 
-                string migratedText = (new StreamReader(memoryStream)).ReadToEnd();
-                return migratedText;
+                return (new StreamReader(memoryStream)).ReadToEnd();
             }
         }
     }
