@@ -1,5 +1,5 @@
 // A plain stand-in for "Backup", a WPF library of icons and images that one page of this tree names
-// (155_EvvovikPresentationDiagnosis/DiagnosisView.xaml: an IconPresenter and the Image, ImageSource and Icon markup
+// (src/Evvovik/Presentation/Diagnosis/DiagnosisView.xaml: an IconPresenter and the Image, ImageSource and Icon markup
 // extensions). Neither the library nor its art is in this tree: every image it gives is a blank placeholder of
 // 16 x 16 pixels, handed out as an ImageSource where the target takes one and as an Image element elsewhere (for
 // content). The IconPresenter shows nothing (the page keeps it collapsed).

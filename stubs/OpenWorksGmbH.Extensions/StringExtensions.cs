@@ -1,6 +1,6 @@
-// A stand-in for the OpenWorksGmbH.Extensions library, written from its one caller in this tree (001_ConfigMigration).
+// A stand-in for the OpenWorksGmbH.Extensions library, written from its one caller in this tree (build/ConfigMigration).
 // It does the work for real. Only IsNotNullOrWhiteSpace is here: the caller's IsNotNullOrEmpty on a string binds to
-// the project's own IEnumerableExtensions.IsNotNullOrEmpty (099_VelnoLinTools), which does the same for a string.
+// the project's own IEnumerableExtensions.IsNotNullOrEmpty (src), which does the same for a string.
 namespace OpenWorksGmbH.Extensions
 {
     public static class StringExtensions

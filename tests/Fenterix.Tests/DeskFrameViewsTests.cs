@@ -34,7 +34,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ALightDeskFrameClosesMaximizesAndRestoresFromItsButtons()
         {
-            var view = LightDeskViewsTests.Load("160_EvvovikPresentationMediaDisplay/src/LightDeskWorkspaceView.xaml");
+            var view = LightDeskViewsTests.Load("src/Evvovik/Presentation/MediaDisplay/LightDeskWorkspaceView.xaml");
             Assert.Equal(new[] { "FrameCloseCommand", "FrameMaximizeCommand", "FrameRestoreNormalCommand" }, Raised(Template(view, "LightDeskMediaFrameViewModel")));
             Assert.Equal(new[] { "FrameCloseCommand" }, Raised(Template(view, "PlaceholderViewModel")));
 
@@ -62,7 +62,7 @@ namespace Fenterix.Tests
         [Fact]
         public void AViewsetPlaceholderResumesOnADoubleClick()
         {
-            var placeholder = Template(LightDeskViewsTests.Load("160_EvvovikPresentationMediaDisplay/src/LightDeskWorkspaceView.xaml"), "PlaceholderViewModel");
+            var placeholder = Template(LightDeskViewsTests.Load("src/Evvovik/Presentation/MediaDisplay/LightDeskWorkspaceView.xaml"), "PlaceholderViewModel");
             var viewModel = Type(LightDesk + "PlaceholderViewModel");
             var doubleClick = placeholder.Descendants(XName.Get("MouseBinding", Presentation)).Single();
             Assert.Equal("LeftDoubleClick", (string)doubleClick.Attribute("MouseAction"));
@@ -81,7 +81,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ACheckedToggleItemShowsItsCheckedTextAndStateWhenTheMenuOpens()
         {
-            var itemStyle = LightDeskViewsTests.Load("088_VelnoLinPresentationScenes3D/src/Themes/Generic.xaml").Descendants(XName.Get("ContextMenu.ItemContainerStyle", Presentation)).Single();
+            var itemStyle = LightDeskViewsTests.Load("src/VelnoLin/Presentation/Scenes3D/Themes/Generic.xaml").Descendants(XName.Get("ContextMenu.ItemContainerStyle", Presentation)).Single();
             var checkedTrigger = itemStyle.Descendants(XName.Get("DataTrigger", Presentation)).Single(t => LightDeskViewsTests.Path((string)t.Attribute("Binding")) == "IsChecked");
             Assert.Equal("True", (string)checkedTrigger.Attribute("Value"));
             Assert.Equal("Header=CheckedStateText", string.Join(",", checkedTrigger.Elements().Select(s => $"{(string)s.Attribute("Property")}={LightDeskViewsTests.Path((string)s.Attribute("Value"))}")));
@@ -106,8 +106,8 @@ namespace Fenterix.Tests
         [Fact]
         public void TheCompareAnd3DDesksMarkTheirCurrentFrame()
         {
-            var compare = LightDeskViewsTests.Load("159_EvvovikPresentationMediaCompare/src/Themes/Generic.xaml");
-            var imaging = LightDeskViewsTests.Load("158_EvvovikPresentationImaging3D/src/Resources/ModuleResourceDictionary.xaml");
+            var compare = LightDeskViewsTests.Load("src/Evvovik/Presentation/MediaCompare/Themes/Generic.xaml");
+            var imaging = LightDeskViewsTests.Load("src/Evvovik/Presentation/Imaging3D/Resources/ModuleResourceDictionary.xaml");
             foreach (var (dictionary, converter, viewModel) in new[]
             {
                 (compare, "DataEqualityToVisibilityConverter", "Evvovik.Presentation.MediaCompare.MediaCompareViewModel"),
@@ -128,10 +128,10 @@ namespace Fenterix.Tests
         [Fact]
         public void TheVolumeAdjustmentsTabsAndGridSwitchAreLabelled()
         {
-            var screen = LightDeskViewsTests.Load("168_EvvovikPresentationVolumeAdjustm/src/VolumeAdjustmentScreenView.xaml");
+            var screen = LightDeskViewsTests.Load("src/Evvovik/Presentation/VolumeAdjustment/VolumeAdjustmentScreenView.xaml");
             Assert.Equal(new[] { "{x:Static resources:Resources.TiltHeadEditor_TabHeader}", "{x:Static resources:Resources.PanRegionEditor_TabHeader}" },
                 screen.Descendants(XName.Get("TabItem", Presentation)).Select(t => (string)t.Attribute("Header")));
-            var gridSwitch = LightDeskViewsTests.Named(LightDeskViewsTests.Load("168_EvvovikPresentationVolumeAdjustm/src/VolumeAdjustmentToolbarView.xaml"), "GridSwitch");
+            var gridSwitch = LightDeskViewsTests.Named(LightDeskViewsTests.Load("src/Evvovik/Presentation/VolumeAdjustment/VolumeAdjustmentToolbarView.xaml"), "GridSwitch");
             Assert.Equal(new[] { "{x:Static resources:Resources.GridSwitchOff}", "{x:Static resources:Resources.GridSwitchOn}" },
                 gridSwitch.Descendants(XName.Get("Setter", Presentation)).Where(s => (string)s.Attribute("Property") == "Content").Select(s => (string)s.Attribute("Value")));
             Assert.Equal(new[] { "Tilt Head Position", "Panorama", "Grid Off", "Grid On" },

@@ -19,7 +19,7 @@ namespace Fenterix.Tests
     public class ExaminationViewsTests
     {
         private const string Presentation = "http://schemas.microsoft.com/winfx/2006/xaml/presentation";
-        private const string VolumeAdjustment = "168_EvvovikPresentationVolumeAdjustm/src";
+        private const string VolumeAdjustment = "src/Evvovik/Presentation/VolumeAdjustment";
         private static readonly XNamespace Xaml = "http://schemas.microsoft.com/winfx/2006/xaml";
         private const string FrameViewModel = "VelnoLin.Presentation.Model.Contracts.MediaFrame.IMediaFrameViewModel";
 
@@ -33,7 +33,7 @@ namespace Fenterix.Tests
         [Fact]
         public void EachImaging3DLayoutHasADataTemplateThatShowsItsFrames()
         {
-            Assert.Equal("{Binding Layout}", (string)XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "158_EvvovikPresentationImaging3D/src/Imaging3DWorkspaceView.xaml")).Root.Attribute("Content"));
+            Assert.Equal("{Binding Layout}", (string)XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "src/Evvovik/Presentation/Imaging3D/Imaging3DWorkspaceView.xaml")).Root.Attribute("Content"));
 
             var templates = ModuleTemplates("Evvovik.Presentation.Imaging3D.Imaging3DModule").ToDictionary(t => DataType(t), t => t);
 
@@ -235,7 +235,7 @@ namespace Fenterix.Tests
             var viewModel = LightDeskViewsTests.Path((string)inspector.Attribute("DataContext"))?.Split('.')
                 .Aggregate((TypeReference)layout, (t, p) => LightDeskViewsTests.Property(t, p)?.PropertyType);
             Assert.Equal("Evvovik.Presentation.Imaging3D.Contracts.IPanoramaInspectorViewModel", viewModel?.FullName);
-            var view = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "158_EvvovikPresentationImaging3D/src/PanoramaInspectorView.xaml")).Root;
+            var view = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "src/Evvovik/Presentation/Imaging3D/PanoramaInspectorView.xaml")).Root;
             Assert.Equal("Visibility", LightDeskViewsTests.Path((string)view.Attribute("Visibility")));
             Assert.Equal("System.Windows.Visibility", LightDeskViewsTests.Property(viewModel, "Visibility").PropertyType.FullName);
         }
@@ -248,7 +248,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheBoneShiftSliderTakesItsRangeOnceTheEditorsModelIsSet()
         {
-            var slider = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "167_EvvovikPresentationTransferfunct/src/TransferFunctionEditorView.xaml")).Root
+            var slider = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "src/Evvovik/Presentation/Transferfunction/TransferFunctionEditorView.xaml")).Root
                 .Descendants(XName.Get("Slider", Presentation)).Single();
             var bindings = new[] { "Minimum", "Maximum", "Value" }.Select(a => (string)slider.Attribute(a)).ToList();
             Assert.DoesNotContain(bindings, b => b.Contains("OneTime"));

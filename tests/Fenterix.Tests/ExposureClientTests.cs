@@ -57,23 +57,23 @@ namespace Fenterix.Tests
         public void TheExposureAndDeviceViewsBindTheirViewModels()
         {
             var failures = new List<string>();
-            failures.AddRange(Unbound("147_EvvovikExposureClient/src/Views/ExposureView.xaml", "Evvovik.Exposure.Client.ViewModels.ExposureViewModel",
+            failures.AddRange(Unbound("src/Evvovik/Exposure/Client/Views/ExposureView.xaml", "Evvovik.Exposure.Client.ViewModels.ExposureViewModel",
                 "VelnoLin.Business.DeviceManagement.Contracts.IDeviceModel|Evvovik.Exposure.Client.OrderSource.AmbientOrderSource", "Devices", "AcquireCommand", "Orders", "SelectedOrder", "IsSelectedOrderChangeable", "MediaTypeName", "DeltaTime"));
-            failures.AddRange(Unbound("148_EvvovikExposureCommon/src/Viewsets/ViewsetView.xaml", "Evvovik.Exposure.Common.Viewsets.Interfaces.IRenderingViewModel",
+            failures.AddRange(Unbound("src/Evvovik/Exposure/Common/Viewsets/ViewsetView.xaml", "Evvovik.Exposure.Common.Viewsets.Interfaces.IRenderingViewModel",
                 "Evvovik.Exposure.Common.Viewsets.Interfaces.IRenderingItemViewModel", "ViewsetItems", "VisualSize", "VisualFrame", "ZIndex"));
-            failures.AddRange(Unbound("041_EvvovikApiAppServices/src/Common/Views/CommonNetworkDeviceSettingsView.xaml", "Evvovik.Api.AppServices.CommonClientModule.Views.CommonNetworkDeviceViewModel",
+            failures.AddRange(Unbound("src/Evvovik/Api/AppServices/Common/Views/CommonNetworkDeviceSettingsView.xaml", "Evvovik.Api.AppServices.CommonClientModule.Views.CommonNetworkDeviceViewModel",
                 "Evvovik.Api.AppServices.CommonTypes.NetworkDeviceSettings", "Devices", "ShowUrl", "DisplayName", "IconUri"));
             Assert.Empty(failures);
             // Each order source that the order box lists (the new-order entry first) has its template, none its class name or
             // nothing; the entries named by Evvovik.Exposure.Resources read their names.
-            var templates = LightDeskViewsTests.Load("147_EvvovikExposureClient/src/Views/ExposureView.xaml").Descendants(XName.Get("DataTemplate", Presentation)).Where(t => t.Attribute("DataType") != null).ToList();
+            var templates = LightDeskViewsTests.Load("src/Evvovik/Exposure/Client/Views/ExposureView.xaml").Descendants(XName.Get("DataTemplate", Presentation)).Where(t => t.Attribute("DataType") != null).ToList();
             Assert.Empty(ExaminationViewsTests.Library.Types.Where(t => !t.IsAbstract && t.Interfaces.Any(i => i.Name == "IScheduledOrderSource")).Select(t => t.FullName).Except(templates.Select(ExaminationViewsTests.DataType)));
             foreach (var name in templates.Elements().Select(e => Regex.Match((string)e.Attribute("Text") ?? "", @"^\{x:Static resources:Resources\.(\w+)\}$")).Where(m => m.Success))
                 Assert.NotEmpty((string)typeof(Evvovik.Exposure.Resources.Properties.Resources).GetProperty(name.Groups[1].Value).GetValue(null));
 
-            Assert.Single(LightDeskViewsTests.Load("148_EvvovikExposureCommon/src/Viewsets/ViewsetView.xaml").Descendants(XName.Get("DataTemplate", Presentation)).Elements(), e => e.Name.LocalName == "ViewsetItemView");
+            Assert.Single(LightDeskViewsTests.Load("src/Evvovik/Exposure/Common/Viewsets/ViewsetView.xaml").Descendants(XName.Get("DataTemplate", Presentation)).Elements(), e => e.Name.LocalName == "ViewsetItemView");
             string Loading(string view) => (string)LightDeskViewsTests.Load(view).Descendants().Single(e => e.Name.LocalName == "LoadingView").Attribute("Visibility");
-            Assert.Equal(Loading("041_EvvovikApiAppServices/src/CommonClientModule/WebView/BrowserHostControl.xaml"), Loading("019_EvvovikApiAppServicesV5InternalC/src/WebView/BrowserHostControl.xaml"));
+            Assert.Equal(Loading("src/Evvovik/Api/AppServices/CommonClientModule/WebView/BrowserHostControl.xaml"), Loading("src/Evvovik/Api/AppServices/V5/Internal/ClientModule/WebView/BrowserHostControl.xaml"));
         }
 
         /// <summary>
@@ -89,7 +89,7 @@ namespace Fenterix.Tests
                 .Where(m => m.HasBody).SelectMany(m => m.Body.Instructions).Select(i => i.Operand as MethodReference)
                 .Where(m => m != null && m.DeclaringType.FullName == resources.FullName && m.Name.StartsWith("get_") && m.ReturnType.FullName == "System.String")
                 .Select(m => m.Name.Substring(4))
-                .Concat(Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, "147_EvvovikExposureClient/src"), "*.xaml", SearchOption.AllDirectories)
+                .Concat(Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, "src/Evvovik/Exposure/Client"), "*.xaml", SearchOption.AllDirectories)
                     .SelectMany(file => Regex.Matches(File.ReadAllText(file), @"\{x:Static resources:Resources\.(\w+)\}").Cast<Match>().Select(m => m.Groups[1].Value)))
                 .Distinct().ToList();
 
@@ -106,7 +106,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheDeviceButtonsAreEnabledAsShouldBeEnabledSays()
         {
-            var button = LightDeskViewsTests.Load("147_EvvovikExposureClient/src/Views/ExposureView.xaml").Descendants(XName.Get("Button", Presentation)).Single();
+            var button = LightDeskViewsTests.Load("src/Evvovik/Exposure/Client/Views/ExposureView.xaml").Descendants(XName.Get("Button", Presentation)).Single();
             Assert.StartsWith("{Binding DataContext.AcquireCommand,", (string)button.Attribute("Command"));
             Assert.Equal("{Binding}", (string)button.Attribute("CommandParameter"));
 

@@ -30,11 +30,11 @@ namespace Fenterix.Tests
         [Fact]
         public void TheImportViewBindsItsCommandsSelectionDetailsAndWarnings()
         {
-            var view = LightDeskViewsTests.Load("152_EvvovikImportModule/src/ImportView.xaml");
+            var view = LightDeskViewsTests.Load("src/Evvovik/ImportModule/ImportView.xaml");
             var columns = view.Descendants(XName.Get("DataGrid.Columns", Presentation)).SelectMany(c => c.DescendantsAndSelf()).ToList();
             var viewModel = Type("Evvovik.ImportModule.ImportViewModel");
             var item = Type("Evvovik.ImportModule.MediaImport.MediaImportItemViewModel");
-            var details = LightDeskViewsTests.Load("152_EvvovikImportModule/src/ImportItemDetails.xaml").DescendantsAndSelf().ToList();
+            var details = LightDeskViewsTests.Load("src/Evvovik/ImportModule/ImportItemDetails.xaml").DescendantsAndSelf().ToList();
 
             Assert.Empty(Missing(view.DescendantsAndSelf().Except(columns), viewModel).Concat(Missing(columns, item)).Concat(Missing(details, item)));
             Assert.Empty(new[] { "ImportCommand", "CancelCommand", "SelectMoreItemsCommand", "ImportLimitationWarningText", "LimitationWarningTextVisibility", "MaximumNumberOfFilesReachedText" }
@@ -54,7 +54,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheFolderDialogShowsItsCapabilityThroughItsConvertersAndOffersItsChoices()
         {
-            var view = LightDeskViewsTests.Load("152_EvvovikImportModule/src/VolumeOrMultipleFileSelectionDialog.xaml");
+            var view = LightDeskViewsTests.Load("src/Evvovik/ImportModule/VolumeOrMultipleFileSelectionDialog.xaml");
             var elements = view.DescendantsAndSelf().ToList();
             Assert.Empty(Missing(elements, Type("Evvovik.ImportModule.VolumeOrMultipleFileSelectionViewModel")));
             Assert.Empty(new[] { "OpenFolderAsVolumeCommand", "OpenFolderAsMultipleFilesCommand", "AbortSelectionCommand" }.Except(Bound(elements)));
@@ -101,7 +101,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheGreyScaleEditorShowsItsViewModel()
         {
-            var elements = LightDeskViewsTests.Load("151_EvvovikGrayScaleEditor/src/Views/GrayScaleEditorView.xaml").DescendantsAndSelf().ToList();
+            var elements = LightDeskViewsTests.Load("src/Evvovik/GrayScaleEditor/Views/GrayScaleEditorView.xaml").DescendantsAndSelf().ToList();
             Assert.Empty(Missing(elements, Type("Evvovik.GrayScaleEditor.ViewModels.GrayScaleEditorViewModel")));
             Assert.Empty(new[] { "PreviewImageLeft", "PreviewImageMiddle", "PreviewImageRight", "HistogramImage", "ShowCutAreas", "BoneValueShift", "BoneValueShiftRange", "Apply", "Cancel", "Reset" }
                 .Except(Bound(elements)));
@@ -116,7 +116,7 @@ namespace Fenterix.Tests
         [Fact]
         public void EachTimelineItemHoldsVisualsAsItsContentAndItsModelInTheBase()
         {
-            var pages = Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, "175_Evvovik/src/Sidexis/Presentation/Common/MediaTimeline"), "*.xaml", SearchOption.AllDirectories)
+            var pages = Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, "src/Evvovik/Sidexis/Presentation/Common/MediaTimeline"), "*.xaml", SearchOption.AllDirectories)
                 .Select(XDocument.Load).Select(x => x.Root)
                 .Where(root => Derives(Type((string)root.Attribute(XName.Get("Class", Xaml))), "Evvovik.Sidexis.Presentation.Common.MediaTimeline.ImagePresenterControlBase"))
                 .ToDictionary(root => ((string)root.Attribute(XName.Get("Class", Xaml))).Split('.').Last());
@@ -147,7 +147,7 @@ namespace Fenterix.Tests
             Assert.Equal("get_MainWindow", ((MethodReference)ShellRegionTests.Producer(adapt, 2).Operand).Name);
             Assert.Contains(Code(Type("Evvovik.ImportModule.WpfEnvironmentToImportAdapter"), "Adapt"), i => (i.Operand as MethodReference)?.Name == "add_Drop");
 
-            var shell = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "096_VelnoLinShell/src/VelnoLin/Presentation/Shell/Shell.xaml")).Root;
+            var shell = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "src/VelnoLin/Presentation/Shell/Shell.xaml")).Root;
             Assert.Equal("Window", shell.Name.LocalName);
             Assert.Equal("True", (string)shell.Attribute("AllowDrop"));
         }

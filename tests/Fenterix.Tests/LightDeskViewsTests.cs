@@ -31,7 +31,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheLightDeskListShowsTheElementsAndEachHandlerOfTheViewIsWired()
         {
-            var view = Load("160_EvvovikPresentationMediaDisplay/src/LightDeskWorkspaceView.xaml");
+            var view = Load("src/Evvovik/Presentation/MediaDisplay/LightDeskWorkspaceView.xaml");
             var list = Named(view, "MediaFrameList");
             var viewModel = Type("Evvovik.Presentation.MediaDisplay.LightDeskWorkspaceViewModel");
             Assert.Equal("MediaWorkspaceElementViewModels", Path((string)list.Attribute("ItemsSource")));
@@ -78,7 +78,7 @@ namespace Fenterix.Tests
         [Fact]
         public void AToolbarSectionShowsItsCategoryAndTheViewsOfItsWidgets()
         {
-            var style = Load("096_VelnoLinShell/src/Themes/Generic.xaml").Elements(XName.Get("Style", Presentation))
+            var style = Load("src/VelnoLin/Shell/Themes/Generic.xaml").Elements(XName.Get("Style", Presentation))
                 .Single(s => ((string)s.Attribute("TargetType")).EndsWith(":ToolbarView}"));
             var accordion = style.Descendants().Single(e => (string)e.Attribute(XName.Get("Name", Xaml)) == "PART_Accordion");
             var item = Type("VelnoLin.Shell.Widgets.WidgetToolbarItemViewModel");
@@ -97,7 +97,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheWorkspaceListShowsTheWorkspacesAndTheChosenOne()
         {
-            var list = Named(Load("162_EvvovikPresentationMediaWorkspac/src/MediaWorkspaceNavigationView.xaml"), "Workspaces");
+            var list = Named(Load("src/Evvovik/Presentation/MediaWorkspaceNavigation/MediaWorkspaceNavigationView.xaml"), "Workspaces");
             var viewModel = Type("Evvovik.Presentation.MediaWorkspaceNavigation.MediaWorkspaceNavigationViewModel");
             Assert.Equal("Items", Path((string)list.Attribute("ItemsSource")));
             Assert.Equal("SelectedItem", Path((string)list.Attribute("SelectedItem")));
@@ -116,7 +116,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheObjectBrowserShowsTheSelectedFramesAnnotationsAndFilters()
         {
-            const string folder = "160_EvvovikPresentationMediaDisplay/src/Widgets/ObjectBrowser/";
+            const string folder = "src/Evvovik/Presentation/MediaDisplay/Widgets/ObjectBrowser/";
             var view = Load(folder + "Widget/ObjectBrowserWidgetView.xaml");
             var viewModel = Type("Evvovik.Presentation.MediaDisplay.Widgets.ObjectBrowser.Widget.ObjectBrowserWidgetViewModel");
             var shown = new Dictionary<string, string>();
@@ -145,7 +145,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheCompareFramesContainerHasAButtonThatClosesIt()
         {
-            var style = Load("159_EvvovikPresentationMediaCompare/src/Themes/Generic.xaml").Elements(XName.Get("Style", Presentation))
+            var style = Load("src/Evvovik/Presentation/MediaCompare/Themes/Generic.xaml").Elements(XName.Get("Style", Presentation))
                 .Single(s => ((string)s.Attribute("TargetType")).EndsWith(":CompareItemContainer}"));
             var button = style.Descendants(XName.Get("ControlTemplate", Presentation)).Single().Descendants(XName.Get("Button", Presentation)).Single();
             Assert.Equal("{TemplateBinding CloseCommand}", (string)button.Attribute("Command"));
@@ -179,13 +179,13 @@ namespace Fenterix.Tests
         [Fact]
         public void TheOpenMediaControlOffersEachPhasesWorkspacesAndOpensTheClickedOne()
         {
-            var widget = Load("160_EvvovikPresentationMediaDisplay/src/Widgets/OpenMediaWidget/OpenMediaWidgetView.xaml").Elements().Single();
+            var widget = Load("src/Evvovik/Presentation/MediaDisplay/Widgets/OpenMediaWidget/OpenMediaWidgetView.xaml").Elements().Single();
             Assert.Equal("OpenMediaViewModel", Path((string)widget.Attribute("ViewModel")));
             Assert.Empty(Unbound(widget, Type("Evvovik.Presentation.MediaDisplay.Widgets.OpenMediaWidget.OpenMediaWidgetViewModel")));
 
             const string controls = "VelnoLin.Presentation.Controls.OpenMedia.";
             string Key(string value) => Regex.Match(value ?? "", @"OpenMediaControlResourceKeys\.(\w+)\}\}?$").Groups[1].Value;
-            var dictionary = Load("081_VelnoLinPresentationControls/src/Themes/Generic.xaml");
+            var dictionary = Load("src/VelnoLin/Presentation/Controls/Themes/Generic.xaml");
             var held = dictionary.Elements().Where(e => Key((string)e.Attribute(XName.Get("Key", Xaml))).Length > 0).ToDictionary(e => Key((string)e.Attribute(XName.Get("Key", Xaml))));
             Assert.Equal(Type(controls + "OpenMediaControlResourceKeys").Resolve().Fields.Select(f => f.Name).OrderBy(n => n), held.Keys.OrderBy(n => n));
             var style = dictionary.Elements(XName.Get("Style", Presentation)).Single(s => ((string)s.Attribute("TargetType")).EndsWith(":OpenMediaControl}"));
@@ -230,7 +230,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheDiagnosisPanelShowsItsSnippetsAndTakesTheChosenFinding()
         {
-            var view = Load("155_EvvovikPresentationDiagnosis/src/DiagnosisView.xaml");
+            var view = Load("src/Evvovik/Presentation/Diagnosis/DiagnosisView.xaml");
             var viewModel = Type("Evvovik.Presentation.Diagnosis.DiagnosisViewModel");
             var snippets = view.Descendants(XName.Get("ItemsControl", Presentation)).Single();
             Assert.NotNull(Path((string)snippets.Attribute("ItemsSource")));

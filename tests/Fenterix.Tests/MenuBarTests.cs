@@ -129,7 +129,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheMenuViewListsItsCommandsThroughTheTemplatesOfTheModulesDictionary()
         {
-            var view = LightDeskViewsTests.Load("166_EvvovikPresentationSidexis3GApp/src/MenuBar/MenuBarView.xaml").Descendants(XName.Get("ItemsControl", Presentation)).Single();
+            var view = LightDeskViewsTests.Load("src/Evvovik/Presentation/Sidexis3GApp/MenuBar/MenuBarView.xaml").Descendants(XName.Get("ItemsControl", Presentation)).Single();
             Assert.Equal("Commands", Bound(view, "ItemsSource"));
             Assert.NotNull(Property("Evvovik.Presentation.Sidexis3GApp.MenuBar.MenuBarViewModel", "Commands"));
             Assert.Equal("CommandButtonTemplateSelector", view.Descendants().Single(e => e.Parent.Name.LocalName == "ItemsControl.ItemTemplateSelector").Name.LocalName);
@@ -190,7 +190,7 @@ namespace Fenterix.Tests
                 Assert.Empty(parameters.Where(p => !registrations.Any(r => r.Contains(p))));
             }
 
-            var view = LightDeskViewsTests.Load("175_Evvovik/src/Sidexis/Presentation/Common/Traybar/CommandTraybarItemView.xaml");
+            var view = LightDeskViewsTests.Load("src/Evvovik/Sidexis/Presentation/Common/Traybar/CommandTraybarItemView.xaml");
             Assert.Equal(new[] { "Command", "Content" }, new[] { Bound(view, "Command"), Bound(view, "Content") });
             Assert.Empty(view.Attributes().Select(a => Regex.Match(a.Value, @"^\{Binding (\w+)\}$").Groups[1].Value)
                 .Where(p => p.Length > 0 && Property("Evvovik.Sidexis.Presentation.Common.Traybar.CommandTraybarItemViewModel", p) == null));

@@ -42,7 +42,7 @@ namespace Fenterix.Tests
         [Fact]
         public void TheDoctorBoxOfTheImportsPatientSelectionFiltersTheListByTheDoctor()
         {
-            var screen = LightDeskViewsTests.Load("152_EvvovikImportModule/src/PatientAssignment/PatientSelectionScreen.xaml");
+            var screen = LightDeskViewsTests.Load("src/Evvovik/ImportModule/PatientAssignment/PatientSelectionScreen.xaml");
             var box = screen.Descendants().Single(e => e.Name.LocalName == "PatientSearchControl");
             var doctor = BoundProperty(Library.GetType("Evvovik.ImportModule.PatientAssignment.PatientSelectionViewModel"), (string)box.Attribute("SelectedDoctor"));
 
@@ -87,7 +87,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ThePatientScreenShowsTheCardOfItsCardViewModelAndOffersItsOpenCommands()
         {
-            var screen = LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/PatientManagementView.xaml");
+            var screen = LightDeskViewsTests.Load("src/Evvovik/Presentation/PatientManagement/PatientManagementView.xaml");
             var screenViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientManagementViewModel");
             Assert.Empty(new[] { "OpenMediaSelectionPhaseCommand", "OpenAcquisitionPhaseCommand" }.Except(screen.Descendants(XName.Get("Button", Presentation))
                 .Select(b => Regex.Match((string)b.Attribute("Command") ?? "", @"^\{Binding (\w+)\}$").Groups[1].Value)));
@@ -95,7 +95,7 @@ namespace Fenterix.Tests
             var card = screen.Descendants().Single(e => (string)e.Attribute(XName.Get("Name", "http://schemas.microsoft.com/winfx/2006/xaml")) == "Front");
             Assert.Equal("Evvovik.Presentation.PatientManagement.Contracts.IPatientCardViewModel", BoundProperty(screenViewModel, (string)card.Attribute("DataContext"))?.PropertyType.FullName);
 
-            var cardBound = ExaminationViewsTests.Bound(LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/PatientCardView.xaml"));
+            var cardBound = ExaminationViewsTests.Bound(LightDeskViewsTests.Load("src/Evvovik/Presentation/PatientManagement/PatientCardView.xaml"));
             var cardViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientCardViewModel");
             Assert.Empty(new[] { "LastName", "FirstName", "DisplayId", "Birthday", "Birthplace", "InsuranceNumber", "AttendingDoctor", "EntryDate", "LatestMediaDate",
                 "PatientImage", "LatestPreviewImages", "RestoreLastSessionPreviewImage", "LastSessionName", "LastSessionDate", "RestoreLastSessionVisibility" }.Except(cardBound));
@@ -109,7 +109,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ThePatientScreenOffersItsModelsDelete()
         {
-            var screen = LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/PatientManagementView.xaml");
+            var screen = LightDeskViewsTests.Load("src/Evvovik/Presentation/PatientManagement/PatientManagementView.xaml");
             var screenViewModel = Library.GetType("Evvovik.Presentation.PatientManagement.PatientManagementViewModel");
             var commands = screen.Descendants(XName.Get("Button", Presentation)).Select(b => BoundProperty(screenViewModel, (string)b.Attribute("Command")))
                 .Where(p => p != null).Select(p => p.DeclaringType.Name + "." + p.Name);
@@ -124,7 +124,7 @@ namespace Fenterix.Tests
         [Fact]
         public void ThePatientScreensNewAndEditRunTheCommandsOfTheModelThatTheScreenIsHanded()
         {
-            var screen = LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/PatientManagementView.xaml");
+            var screen = LightDeskViewsTests.Load("src/Evvovik/Presentation/PatientManagement/PatientManagementView.xaml");
             var commands = screen.Descendants(XName.Get("Button", Presentation)).Select(b => LightDeskViewsTests.Path((string)b.Attribute("Command")))
                 .Where(p => p != null && p.StartsWith("PatientListViewModel.")).Select(p => p.Substring("PatientListViewModel.".Length)).ToList();
             Assert.Equal(new[] { "NewCommand", "EditCommand" }, commands);
@@ -143,7 +143,7 @@ namespace Fenterix.Tests
         public void TheMoveMediaDialogShowsEachStepWithItsNextAndCancelButtons()
         {
             const string Namespace = "Evvovik.Presentation.PatientManagement.";
-            var style = LightDeskViewsTests.Load("164_EvvovikPresentationPatientManage/src/Themes/Generic.xaml").Elements()
+            var style = LightDeskViewsTests.Load("src/Evvovik/Presentation/PatientManagement/Themes/Generic.xaml").Elements()
                 .Single(e => ExaminationViewsTests.TypeNamed(e, "TargetType") == Namespace + "MoveMediaView");
             var templates = style.Descendants(XName.Get("DataTemplate", Presentation)).Where(t => t.Attribute("DataType") != null).ToDictionary(ExaminationViewsTests.DataType);
 

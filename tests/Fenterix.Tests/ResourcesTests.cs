@@ -10,7 +10,7 @@ namespace Fenterix.Tests
 {
     public class ResourcesTests
     {
-        // BasicResources.Designer.cs sits at the top of 089_VelnoLinResourcesProperties/src, not in a folder
+        // BasicResources.Designer.cs sits at the top of src/VelnoLin/Resources/Properties, not in a folder
         // named after its namespace VelnoLin.Resources.Properties: its .resx is found under the class's name.
         [Fact]
         public void LockFailedMessageIsBuiltFromTheBasicResources()

@@ -30,7 +30,7 @@ namespace Fenterix.Tests
         public void EachFrameViewIsBoundToItsViewModelsDataAndMenu()
         {
             var library = ExaminationViewsTests.Library;
-            var dictionary = LightDeskViewsTests.Load("088_VelnoLinPresentationScenes3D/src/Themes/Generic.xaml");
+            var dictionary = LightDeskViewsTests.Load("src/VelnoLin/Presentation/Scenes3D/Themes/Generic.xaml");
             var styles = dictionary.Elements(XName.Get("Style", Presentation)).ToList();
             var select = library.GetType("VelnoLin.Presentation.Scenes3D.Tools.MediaFrameTemplateFactory").Methods.Single(m => m.Name == "SelectTemplate").Body.Instructions;
             var viewModels = select.Where(i => i.OpCode == OpCodes.Isinst && i.Next.OpCode == OpCodes.Ldnull).ToDictionary(

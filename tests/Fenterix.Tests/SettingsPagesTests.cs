@@ -198,13 +198,13 @@ namespace Fenterix.Tests
         {
             var pages = new (string View, string ViewModel, string[] Bound)[]
             {
-                ("156_EvvovikPresentationExport/src/EMailExport/EMailExportOptionsView.xaml", "Evvovik.Presentation.Export.EMailExport.EMailExportOptionsViewModel", new[] { "Anonymize" }),
-                ("156_EvvovikPresentationExport/src/ExportProfilesConfigView.xaml", "Evvovik.Presentation.Export.ExportProfilesConfigViewModel",
+                ("src/Evvovik/Presentation/Export/EMailExport/EMailExportOptionsView.xaml", "Evvovik.Presentation.Export.EMailExport.EMailExportOptionsViewModel", new[] { "Anonymize" }),
+                ("src/Evvovik/Presentation/Export/ExportProfilesConfigView.xaml", "Evvovik.Presentation.Export.ExportProfilesConfigViewModel",
                     new[] { "ProfileList", "SelectedProfile", "ProfileTypes", "SelectedProfileType", "ProfileName", "ExportFormats", "SelectedExportFormat", "Anonymize",
                         "AddOutputProfileCommand", "DeleteOutputProfileCommand" }),
-                ("015_EvvovikPresentationSiteManagemen/src/UserSettingsConfigView.xaml", "Evvovik.Presentation.SiteManagement.UserSettingsConfigViewModel",
+                ("src/Evvovik/Presentation/SiteManagement/UserSettingsConfigView.xaml", "Evvovik.Presentation.SiteManagement.UserSettingsConfigViewModel",
                     new[] { "SelectedUser", "AddUserCommand", "RemoveUserCommand" }),
-                ("169_EvvovikRawDataEraserClient/src/DeleteRawDataView.xaml", "Evvovik.RawDataEraser.Client.DeleteRawDataViewModel",
+                ("src/Evvovik/RawDataEraser/Client/DeleteRawDataView.xaml", "Evvovik.RawDataEraser.Client.DeleteRawDataViewModel",
                     new[] { "Frequency", "Categories", "TimeOfDayHour", "TimeOfDayMinute", "DayOfInterval", "GlobalInfoString" }),
             };
             foreach (var (view, viewModel, expected) in pages)
@@ -219,7 +219,7 @@ namespace Fenterix.Tests
                 Assert.Empty(bound.Where(p => ClientContainerTests.BaseTypes(type).All(t => t.Properties.All(q => q.Name != p))));
             }
 
-            var template = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "169_EvvovikRawDataEraserClient/src/DeleteRawDataView.xaml"))
+            var template = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "src/Evvovik/RawDataEraser/Client/DeleteRawDataView.xaml"))
                 .Descendants(XName.Get("DataTemplate", Presentation)).Single().ToString();
             Assert.Contains("{Binding IsEnabled", template);
             Assert.Contains("{Binding EffectivePeroidInDays", template);
@@ -269,7 +269,7 @@ namespace Fenterix.Tests
         [Fact]
         public void AReminderEditedInPlaceMarksThePageModified()
         {
-            var page = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "157_EvvovikPresentationHomeScreen/src/ReminderConfigurationView.xaml"));
+            var page = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "src/Evvovik/Presentation/HomeScreen/ReminderConfigurationView.xaml"));
             var editor = page.Descendants().Single(e => (string)e.Attribute("DataContext") == "{Binding SelectedReminder}");
 
             Assert.Equal("OnEdited", (string)editor.Attribute("Binding.SourceUpdated"));

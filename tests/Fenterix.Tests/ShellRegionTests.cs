@@ -192,7 +192,7 @@ namespace Fenterix.Tests
                     .Single(i => i.OpCode == OpCodes.Call && ((MethodReference)i.Operand).Name == ".ctor"), 3)));
             Assert.Contains("MediaCompareToolbarVisibilityController", toolbars.Keys);
             Assert.Empty(toolbars.Where(toolbar => ContextCategories.WorkArea.Contains(toolbar.Value)));
-            var shell = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "096_VelnoLinShell/src/VelnoLin/Presentation/Shell/Shell.xaml"));
+            var shell = XDocument.Load(Path.Combine(ThemeDictionaryTests.Root, "src/VelnoLin/Presentation/Shell/Shell.xaml"));
             var docks = toolbars.Values.Select(toolbar => shell.Descendants().Single(element => element.Attributes()
                 .Any(attribute => attribute.Name.LocalName == "RegionManager.RegionName" && attribute.Value == toolbar.ToString())).Parent).Distinct();
             Assert.Equal("DockPanel", Assert.Single(docks).Name.LocalName);
@@ -242,8 +242,7 @@ namespace Fenterix.Tests
         }
 
         private static IEnumerable<(string File, string Type, string Region)> RegionElements() =>
-            Directory.GetDirectories(ThemeDictionaryTests.Root).Where(part => Directory.Exists(Path.Combine(part, "src")))
-                .SelectMany(part => Directory.GetFiles(Path.Combine(part, "src"), "*.xaml", SearchOption.AllDirectories))
+            Directory.GetFiles(Path.Combine(ThemeDictionaryTests.Root, "src"), "*.xaml", SearchOption.AllDirectories)
                 .SelectMany(file => XDocument.Load(file).Descendants().SelectMany(element => element.Attributes()
                     .Where(attribute => attribute.Name.LocalName == "RegionManager.RegionName")
                     .Select(attribute => (file.Substring(ThemeDictionaryTests.Root.Length + 1), TypeName(element.Name), attribute.Value))));
