@@ -17,7 +17,7 @@ namespace Fenterix.Tests
     /// The client's layout manager places a registered view in the region that its category names (RegionMappingManager
     /// files each region under the category that its name parses to); the bootstrapper creates the regions that the
     /// shell's elements name through the adapters that ClientConfiguration maps. WPF does not load under Mono, so the
-    /// categories are read from the library with Cecil, and the region names from the parts' XAML.
+    /// categories are read from the library with Cecil, and the region names from the library's XAML.
     /// </summary>
     public class ShellRegionTests
     {

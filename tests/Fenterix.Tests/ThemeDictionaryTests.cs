@@ -12,7 +12,7 @@ namespace Fenterix.Tests
 {
     /// <summary>
     /// A control that sets its own default style key gets its template from the style keyed by its type in the library's
-    /// theme dictionary (Themes/Generic.xaml, which the assembly's ThemeInfo names on Windows, and the parts' dictionaries
+    /// theme dictionary (Themes/Generic.xaml, which the assembly's ThemeInfo names on Windows, and the namespaces' dictionaries
     /// that it merges); the media frame selectors read their data templates from VelnoLin.Presentation.Scenes3D's dictionary under the ThemeKeys keys. WPF
     /// does not load under Mono: the controls and the template parts that their code looks up are read from the library
     /// with Cecil (WPF's bases from its reference assemblies), the styles from the dictionaries' XAML.
