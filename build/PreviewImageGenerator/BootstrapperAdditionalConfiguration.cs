@@ -16,7 +16,7 @@ namespace PreviewImageGenerator
     /// </summary>
     public class BootstrapperAdditionalConfiguration : FenterixBootstrapperConfigurationBase
     {
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             // The dock host adapter is a singleton because ConfigureRegionAdapterMappings resolves
             // the same instance for DockHost regions.
@@ -36,7 +36,7 @@ namespace PreviewImageGenerator
         /// Each WPF control type used as a region host needs a mapping, or region creation for that
         /// type fails.
         /// </summary>
-        public override void ConfigureRegionAdapterMappings(QuaraRix container, IFenterixRegionAdapterMappings mappings)
+        public override void ConfigureRegionAdapterMappings(IFenterixContainer container, IFenterixRegionAdapterMappings mappings)
         {
             var dockHostAdapter = container.Resolve<IDockHostAdapter>();
             mappings.RegisterMapping(typeof(DockHost), dockHostAdapter.ToRegionAdapter());

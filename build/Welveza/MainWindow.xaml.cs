@@ -26,11 +26,11 @@ namespace WELVEZA
     /// </summary>
     public partial class MainWindow : Window, IShell, IViewConductor, IClosable
     {
-        private readonly VelnoLin.Tools.Extensions.Container.Contracts.QuaraRix _container;
+        private readonly VelnoLin.Tools.Extensions.Container.Contracts.IFenterixContainer _container;
         private readonly IAppClosable _appClosable;
         private readonly Func<WelvezaModel> _lazyWelvezaModel;
 
-        public MainWindow(VelnoLin.Tools.Extensions.Container.Contracts.QuaraRix container, IAppClosable appClosable, Func<WelvezaModel> lazyWelvezaModel)
+        public MainWindow(VelnoLin.Tools.Extensions.Container.Contracts.IFenterixContainer container, IAppClosable appClosable, Func<WelvezaModel> lazyWelvezaModel)
         {
             _container = container;
             _appClosable = appClosable;

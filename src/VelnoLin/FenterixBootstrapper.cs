@@ -96,7 +96,7 @@ namespace VelnoLin
         /// <summary>
         /// Valid only once the Unity container exists, meaning after Run has created it.
         /// </summary>
-        public QuaraRix Container => _unityBootstrapperAdapter.FenterixContainer;
+        public IFenterixContainer Container => _unityBootstrapperAdapter.FenterixContainer;
 
         public ILogger Logger => _unityBootstrapperAdapter.FenterixLogger;
 

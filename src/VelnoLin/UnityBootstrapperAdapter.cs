@@ -31,7 +31,7 @@ namespace VelnoLin
 
         private readonly ModuleFilter       _moduleFilter;
         private readonly ModuleProbingResult _moduleProbingResult;
-        private QuaraRix             _fenterixContainer;
+        private IFenterixContainer             _fenterixContainer;
 
         public UnityBootstrapperAdapter(ILoggerService loggerService, FenterixBootstrapper fenterixBootstrapper, ModuleFilter moduleFilter)
         {
@@ -46,7 +46,7 @@ namespace VelnoLin
         /// Wrapped on first use; Container must exist first, so reading this before Run depends on
         /// the base class.
         /// </summary>
-        public QuaraRix FenterixContainer => _fenterixContainer ?? (_fenterixContainer = new FenterixContainer(Container));
+        public IFenterixContainer FenterixContainer => _fenterixContainer ?? (_fenterixContainer = new FenterixContainer(Container));
 
         public ILogger FenterixLogger { get; private set; }
 

@@ -214,7 +214,7 @@ namespace Fenterix.Tests
             Assert.Equal((image.Guid, image.Descriptor.LogicalName, patient.Guid), (media.Guid, media.DescriptorLogicalName, media.PatientGuid));
         }
 
-        private static void Unused<T>(QuaraRix container) where T : class =>
+        private static void Unused<T>(IFenterixContainer container) where T : class =>
             container.Fluent(c => c.RegisterSingletonInstance(ApiTests.Unused<T>()).SetRole<T>());
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace Fenterix.Tests
             /// <summary>
             /// The media services that the media routes and the planning host resolve.
             /// </summary>
-            public void Register(QuaraRix container)
+            public void Register(IFenterixContainer container)
             {
                 var descriptors = new MediaBaseDescriptorManager(new MediaBaseDescriptorDataService(Repository, NotificationManager, SendingManager), null, Logger);
                 container.Fluent(c => c.RegisterSingletonInstance(Media).SetRole<IMediaBaseDataService>());

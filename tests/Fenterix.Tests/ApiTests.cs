@@ -134,7 +134,7 @@ namespace Fenterix.Tests
         /// A container with the registrars and services that the server's stubs resolve while they register, after
         /// the stub of the given type registered its components.
         /// </summary>
-        internal static (QuaraRix Container, WebApiRegistrar Registrar) RegisterStub(string stubTypeName)
+        internal static (IFenterixContainer Container, WebApiRegistrar Registrar) RegisterStub(string stubTypeName)
         {
             var container = new FenterixContainer(new UnityContainer());
             var registrar = new WebApiRegistrar();

@@ -52,11 +52,11 @@ namespace Fenterix.Tests
             var call = (GenericInstanceMethod)ClientContainerTests.Calls(ModuleDefinition.ReadModule(library.Location).GetType(typeof(BootstrapperPresentationConfiguration).FullName),
                 method => method is GenericInstanceMethod generic && generic.GenericArguments.Any(type => type.Name == nameof(MediaFrameViewModelFactory))).Single().Operand;
             var container = new FenterixContainer(new UnityContainer());
-            container.RegisterSingletonInstance<QuaraRix>(container);
+            container.RegisterSingletonInstance<IFenterixContainer>(container);
             container.RegisterSingletonInstance<ILoggerService>(LoggerService.GetInstance());
 
             // The call as made: no name, no injection members.
-            var register = typeof(QuaraRix).GetMethods().Single(method => method.Name == call.Name && method.GetGenericArguments().Length == call.GenericArguments.Count
+            var register = typeof(IFenterixContainer).GetMethods().Single(method => method.Name == call.Name && method.GetGenericArguments().Length == call.GenericArguments.Count
                 && method.GetParameters().Select(parameter => parameter.ParameterType.Name).SequenceEqual(call.Parameters.Select(parameter => parameter.ParameterType.Name)));
             register.MakeGenericMethod(call.GenericArguments.Select(type => library.GetType(type.FullName, true)).ToArray())
                 .Invoke(container, register.GetParameters().Select(parameter => (object)Array.CreateInstance(parameter.ParameterType.GetElementType(), 0)).ToArray());

@@ -350,7 +350,7 @@ namespace Fenterix.Tests
             foreach (var module in catalog.CompleteListWithDependencies(catalog.Modules).Cast<FenterixModuleInfo>())
             {
                 var type = library.GetType(module.ModuleType.Split(',')[0]);
-                Action<QuaraRix> Stage(string name) => container => stages.Add((type, name));
+                Action<IFenterixContainer> Stage(string name) => container => stages.Add((type, name));
                 service.RegisterForStage(null, module.ModuleName, module.LoadOrder, module.IsLegacy, module.DependsOn, null, Stage(nameof(IFenterixModule.OnPreInitialization)),
                     Stage(nameof(IFenterixModule.OnInitialization)), Stage(nameof(IFenterixModule.OnPostInitialization)), Stage(nameof(IFenterixModule.OnStartUp)));
             }
@@ -393,7 +393,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// A helper that a module hands its container to, to register (Evvovik.Exposure.Common.CommonModuleHelper).
         /// </summary>
-        private static bool IsHelper(MethodReference method) => !method.HasThis && method.DeclaringType.Scope == method.Module && method.Parameters.Any(p => p.ParameterType.Name == nameof(QuaraRix))
+        private static bool IsHelper(MethodReference method) => !method.HasThis && method.DeclaringType.Scope == method.Module && method.Parameters.Any(p => p.ParameterType.Name == nameof(IFenterixContainer))
             && !method.Resolve().CustomAttributes.Any(attribute => attribute.AttributeType.Name == nameof(System.Runtime.CompilerServices.ExtensionAttribute));
 
         /// <summary>The modules of the client's catalog (the library's) in the context, in their order.</summary>
@@ -420,7 +420,7 @@ namespace Fenterix.Tests
                 _registrations = registrations;
             }
 
-            public override void ConfigureContainer(QuaraRix container)
+            public override void ConfigureContainer(IFenterixContainer container)
             {
                 try
                 {
@@ -472,7 +472,7 @@ namespace Fenterix.Tests
                 var method = (MethodReference)call.Operand;
                 var roles = method.Name == "SetRole" || method.Name == "AddToRoles";
                 var given = method is GenericInstanceMethod && !roles && method.Parameters.Any(parameter =>
-                        parameter.ParameterType.Name != nameof(String) && parameter.ParameterType.Name != nameof(QuaraRix) && !IsInjectionMembers(parameter.ParameterType));
+                        parameter.ParameterType.Name != nameof(String) && parameter.ParameterType.Name != nameof(IFenterixContainer) && !IsInjectionMembers(parameter.ParameterType));
                 var types = (method as GenericInstanceMethod)?.GenericArguments.ToList() ?? TypeArguments(call);
                 types.ForEach(type => Add(NameOf(type), given));
                 // RegisterType<T>().SetRole<TRole>(), Register<TRole, T>(), RegisterAndResolveSingletonInstance(typeof(T), typeof(TRole), ...)
@@ -492,7 +492,7 @@ namespace Fenterix.Tests
             /// <summary>
             /// Unity 5's registrations, under the stand-in's, tell what the container holds already (built or given).
             /// </summary>
-            public void Read(QuaraRix fenterix, ModuleDefinition library)
+            public void Read(IFenterixContainer fenterix, ModuleDefinition library)
             {
                 var container = (global::Unity.IUnityContainer)fenterix.Resolve<IUnityContainer>().Resolve(typeof(global::Unity.IUnityContainer), null);
                 foreach (var registration in container.Registrations)
@@ -557,7 +557,7 @@ namespace Fenterix.Tests
                     var walked = definition?.HasBody == true && (own.Contains(definition.DeclaringType) || IsHelper(called) && own.Add(definition.DeclaringType));
                     var services = walked ? Run(definition, own, optional, run)
                         : instruction.OpCode == OpCodes.Ldftn ? new Service[0]
-                        : called.DeclaringType.FullName == typeof(VelnoLin.Shell.Widgets.Extensions.QuaraRixExtensions).FullName && called is GenericInstanceMethod widget ? Widget(widget.GenericArguments[0], called.Module)
+                        : called.DeclaringType.FullName == typeof(VelnoLin.Shell.Widgets.Extensions.FenterixContainerExtensions).FullName && called is GenericInstanceMethod widget ? Widget(widget.GenericArguments[0], called.Module)
                         : IsResolve(called) ? ResolvedBy(instruction).Where(t => !optional.Contains(NameOf(t))).SelectMany(t => Missing(t, new HashSet<string>(), ""))
                         : new Service[0];
                     foreach (var service in services)

@@ -245,7 +245,7 @@ namespace Fenterix.Tests
         /// <summary>
         /// Records the facade stubs that the API configurations resolve and hands each a stub that does nothing.
         /// </summary>
-        private sealed class StubRecordingContainer : FenterixContainer, QuaraRix
+        private sealed class StubRecordingContainer : FenterixContainer, IFenterixContainer
         {
             public StubRecordingContainer()
                 : base(new UnityContainer())
@@ -268,11 +268,11 @@ namespace Fenterix.Tests
 
         private sealed class NoStub : FenterixFacadeStub
         {
-            public override void RegisterComponents(QuaraRix container)
+            public override void RegisterComponents(IFenterixContainer container)
             {
             }
 
-            public override void InitializeFacadeConsumers(QuaraRix container)
+            public override void InitializeFacadeConsumers(IFenterixContainer container)
             {
             }
         }
@@ -314,7 +314,7 @@ namespace Fenterix.Tests
         private static readonly System.Collections.Concurrent.BlockingCollection<Guid> Received = new System.Collections.Concurrent.BlockingCollection<Guid>();
         // What a client's listener hands on where it has no guid to tell (the same in each domain).
         private static readonly Guid Heard = new Guid("00000000-0000-0000-0000-000000000103");
-        private static QuaraRix _client;
+        private static IFenterixContainer _client;
         private readonly ServerProgramFixture _server;
 
         public ClientServerProgramTests(ServerProgramFixture server) => _server = server;
@@ -679,11 +679,11 @@ namespace Fenterix.Tests
 
             public WithoutWpf(IFenterixBootstrapperConfiguration configuration) => _configuration = configuration;
 
-            public override void ConfigureContainer(QuaraRix container) => Run(container, () => _configuration.ConfigureContainer(container));
+            public override void ConfigureContainer(IFenterixContainer container) => Run(container, () => _configuration.ConfigureContainer(container));
 
-            public override void InitializeComponents(QuaraRix container) => Run(container, () => _configuration.InitializeComponents(container));
+            public override void InitializeComponents(IFenterixContainer container) => Run(container, () => _configuration.InitializeComponents(container));
 
-            private void Run(QuaraRix container, Action part)
+            private void Run(IFenterixContainer container, Action part)
             {
                 try
                 {

@@ -47,7 +47,7 @@ namespace Fenterix.Tests
                 _bootstrapper.Run();
             }
 
-            public QuaraRix Container => _bootstrapper.Container;
+            public IFenterixContainer Container => _bootstrapper.Container;
 
             /// <summary>
             /// The SQLite database and media share of the data layer's tests, named beside the test assembly as beside a

@@ -25,13 +25,13 @@ namespace Fenterix.Tests
     {
         private string Name => GetType().Name;
 
-        public override void OnPreInitialization(QuaraRix container) => ModuleInitializationTests.Log.Add(Name + ".PreInitialization");
+        public override void OnPreInitialization(IFenterixContainer container) => ModuleInitializationTests.Log.Add(Name + ".PreInitialization");
 
-        public override void OnInitialization(QuaraRix container) => ModuleInitializationTests.Log.Add(Name + ".Initialization");
+        public override void OnInitialization(IFenterixContainer container) => ModuleInitializationTests.Log.Add(Name + ".Initialization");
 
-        public override void OnPostInitialization(QuaraRix container) => ModuleInitializationTests.Log.Add(Name + ".PostInitialization");
+        public override void OnPostInitialization(IFenterixContainer container) => ModuleInitializationTests.Log.Add(Name + ".PostInitialization");
 
-        public override void OnStartUp(QuaraRix container) => ModuleInitializationTests.Log.Add(Name + ".StartUp");
+        public override void OnStartUp(IFenterixContainer container) => ModuleInitializationTests.Log.Add(Name + ".StartUp");
     }
 
     // Listed before the module it depends on, which must still run first.
@@ -48,7 +48,7 @@ namespace Fenterix.Tests
     [FenterixModule(ModuleName = "Init.Broken", IncludeInRoles = "ServerOnly")]
     public class BrokenModule : LoggingTestModule
     {
-        public override void OnInitialization(QuaraRix container) => throw new InvalidOperationException("no data");
+        public override void OnInitialization(IFenterixContainer container) => throw new InvalidOperationException("no data");
     }
 
     [FenterixModule(ModuleName = "Init.AfterBroken", IncludeInRoles = "ServerOnly", DependsOn = new[] { "Init.Broken" })]
@@ -80,7 +80,7 @@ namespace Fenterix.Tests
         /// As the bootstrapper does: the catalog of a modules folder, and Prism's module manager that hands the
         /// modules to the module initializer, where they register their stages with the initialization service.
         /// </summary>
-        private static ModuleInitializationService LoadModules(ModuleExecutionContext context, out FenterixModuleInitializer initializer, out QuaraRix container)
+        private static ModuleInitializationService LoadModules(ModuleExecutionContext context, out FenterixModuleInitializer initializer, out IFenterixContainer container)
         {
             Log.Clear();
             var unity = new UnityContainer();

@@ -249,7 +249,7 @@ namespace Fenterix.Tests
                 ids[((GenericInstanceMethod)call.Operand).GenericArguments[0].Name] = (string)typeof(WidgetCatalog).Assembly.GetType(id.DeclaringType.FullName).GetField(id.Name).GetValue(null);
             }
 
-            Assert.Contains(types.Single(t => t.Name == "QuaraRixExtensions" && t.Namespace == "VelnoLin.Shell.Widgets.Extensions").NestedTypes, t => t.Fields.Any(f => f.Name == "id")
+            Assert.Contains(types.Single(t => t.Name == "FenterixContainerExtensions" && t.Namespace == "VelnoLin.Shell.Widgets.Extensions").NestedTypes, t => t.Fields.Any(f => f.Name == "id")
                 && t.Methods.Any(m => m.Body.Instructions.Any(i => (i.Operand as FieldReference)?.Name == "id") && m.Body.Instructions.Any(i => (i.Operand as MethodReference)?.Name == nameof(IWidgetCatalogRegistration.RegisterWidget))));
             Assert.Equal(Evvovik.Api.Common.V1.Shell.SystemBuiltinWidgets.SingleImagePrint, ids["ImagePrintWidget"]);
             Assert.Equal(Evvovik.Api.Common.V1.Shell.SystemBuiltinWidgets.MultipleImagePrint, ids["WorkspacePrintWidget"]);

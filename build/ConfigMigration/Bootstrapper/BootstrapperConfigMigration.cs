@@ -13,7 +13,7 @@ namespace ConfigMigration.Bootstrapper
     /// </summary>
     public class BootstrapperConfigMigration : FenterixBootstrapperConfigurationBase
     {
-        public override void ConfigureContainer( QuaraRix container )
+        public override void ConfigureContainer( IFenterixContainer container )
         {
             container.Register<IBlacklistProvider, BlacklistProvider>();
             container.Register<IFileFacade, FileFacade>();

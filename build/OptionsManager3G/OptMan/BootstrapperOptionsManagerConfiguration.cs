@@ -23,7 +23,7 @@ namespace SIDEXISNG.OptMan
         /// Method providing the dependent container configurations.
         /// </summary>
         /// <param name="container">Container to configure.</param>
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             container.Register<IMediaShare, MediaShare>();
             container.Register<MediaShareResolver>();

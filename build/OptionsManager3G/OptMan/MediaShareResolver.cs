@@ -5,10 +5,10 @@ namespace SIDEXISNG.OptMan
 {
     public class MediaShareResolver
     {
-        private QuaraRix _container;
+        private IFenterixContainer _container;
         private IMediaShare _mediaShare;
 
-        public MediaShareResolver(QuaraRix container)
+        public MediaShareResolver(IFenterixContainer container)
         {
             _container = container;
         }

@@ -79,7 +79,7 @@ namespace WELVEZA.BootstrapperConfigurations
     private object _notificationReceivingManager;
     private object _notificationSendingManager;
 
-    public override void ConfigureContainer(QuaraRix container)
+    public override void ConfigureContainer(IFenterixContainer container)
     {
       container.Fluent(x => x.RegisterSingletonInstance(Application.Current).SetRole<Application>());
       container.Fluent(x => x.RegisterType<VelnoLin.WpfAppClosable>().Singleton().SetRole<IPatientClosable>());
@@ -150,7 +150,7 @@ namespace WELVEZA.BootstrapperConfigurations
       container.Register<IRegNoLicenseController, RegNoLicenseController>();
     }
 
-    private static void RegisterNotificationAndEventSystem(QuaraRix container)
+    private static void RegisterNotificationAndEventSystem(IFenterixContainer container)
     {
       // All four notification services are singletons. Start-up initialization therefore acts on
       // the same instances that every other consumer resolves.
@@ -160,7 +160,7 @@ namespace WELVEZA.BootstrapperConfigurations
       container.RegisterSingletonInstance<INotificationReceivingManager, RabbitMqNotificationReceivingManager>();
     }
 
-    public override void InitializeComponents(QuaraRix container)
+    public override void InitializeComponents(IFenterixContainer container)
     {
       // Resolves the closable at start-up so its singleton instance is created before anything
       // else uses it.
@@ -176,7 +176,7 @@ namespace WELVEZA.BootstrapperConfigurations
           .WaitAndUnwrapException(Timeout.Infinite, CancellationToken.None);
     }
 
-    public override void ConfigureRegionAdapterMappings(QuaraRix container, IFenterixRegionAdapterMappings mappings)
+    public override void ConfigureRegionAdapterMappings(IFenterixContainer container, IFenterixRegionAdapterMappings mappings)
     {
       // The adapter instances come from the container, so each adapter's own dependencies are
       // resolved there.
@@ -186,7 +186,7 @@ namespace WELVEZA.BootstrapperConfigurations
       mappings.RegisterMapping(typeof(FenterixContentControl), container.Resolve<FenterixContentControlRegionAdapter>().ToRegionAdapter());
     }
 
-    private async Task InitializeNotificationManagersAsync(QuaraRix container)
+    private async Task InitializeNotificationManagersAsync(IFenterixContainer container)
     {
       var logger = container.Resolve<ILoggerService>().GetLogger(this.GetType());
       this._notificationManager = container.Resolve<INotificationManager>();

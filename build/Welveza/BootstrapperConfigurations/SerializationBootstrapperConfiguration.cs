@@ -10,25 +10,25 @@ namespace WELVEZA.BootstrapperConfigurations;
 /// </summary>
 internal class SerializationBootstrapperConfiguration : IFenterixBootstrapperConfiguration
 {
-    public void ConfigureContainer(QuaraRix container)
+    public void ConfigureContainer(IFenterixContainer container)
     {
         // Registering own protobuf TypeModel implementation
         container.Register<TypeModel, FenterixProtobufTypeModel>();
     }
 
-    public void ConfigureRegionAdapterMappings(QuaraRix container, IFenterixRegionAdapterMappings mappings)
+    public void ConfigureRegionAdapterMappings(IFenterixContainer container, IFenterixRegionAdapterMappings mappings)
     {
     }
 
-    public void InitializeComponents(QuaraRix container)
+    public void InitializeComponents(IFenterixContainer container)
     {
     }
 
-    public void InitializeModules(QuaraRix container)
+    public void InitializeModules(IFenterixContainer container)
     {
     }
 
-    public Task InitializeModulesAsync(QuaraRix container, TaskScheduler taskScheduler)
+    public Task InitializeModulesAsync(IFenterixContainer container, TaskScheduler taskScheduler)
     {
         // Returns an already completed task so the bootstrapper can await this step without it
         // doing any asynchronous work.

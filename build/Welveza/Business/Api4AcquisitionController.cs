@@ -37,8 +37,8 @@ namespace WELVEZA.Business
         [NotNull] private readonly Action _cancelRequest;
         [NotNull] private readonly HtmlDeviceViewDisplay _viewWrapper;
 
-        private PriroNixEventSubscriptionManager _globalEventSubscriptions;
-        private PriroNixEventSubscriptionManager _patientRelatedEventSubscriptions;
+        private WeakEventSubscriptionManager _globalEventSubscriptions;
+        private WeakEventSubscriptionManager _patientRelatedEventSubscriptions;
 
         private AcquisitionContext _currentAcquisitionContext;
 
@@ -199,7 +199,7 @@ namespace WELVEZA.Business
         {
             if (_patientRelatedEventSubscriptions == null)
             {
-                _patientRelatedEventSubscriptions = new PriroNixEventSubscriptionManager(this, _eventAggregator);
+                _patientRelatedEventSubscriptions = new WeakEventSubscriptionManager(this, _eventAggregator);
             }
 
             if (_patientRelatedEventSubscriptions.HasSubscription<AcquisitionCompletedEvent, MediaAcquisitionInfo>(OnAcquisitionCompleted))
@@ -220,7 +220,7 @@ namespace WELVEZA.Business
         {
             if (_globalEventSubscriptions == null)
             {
-                _globalEventSubscriptions = new PriroNixEventSubscriptionManager(this, _eventAggregator);
+                _globalEventSubscriptions = new WeakEventSubscriptionManager(this, _eventAggregator);
             }
 
             if (_globalEventSubscriptions.HasSubscription<OrderStateChangedEvent, OrderStateChangedEventData>(OnOrderStateChanged))

@@ -39,7 +39,7 @@ internal class Eo2AcquisitionController : IAcquisitionController
         private readonly CustomDeviceViewDisplay _viewWrapper;
         private readonly IFenterixEventAggregator _eventAggregator;
         private readonly ILogger _logger;
-        private PriroNixEventSubscriptionManager? _patientRelatedEventSubscriptions;
+        private WeakEventSubscriptionManager? _patientRelatedEventSubscriptions;
         private AcquisitionContext? _currentAcquisitionContext;
 
         public Eo2AcquisitionController([NotNull] IMediaManager mediaManager, [NotNull] IDeviceModel device, [NotNull] IOrderModel orderModel, [NotNull] IPatientModel patientModel, [NotNull] IViewConductor viewConductor, [NotNull] FinishCallback onFinished, [NotNull] Action cancelRequest, [NotNull] IFenterixEventAggregator eventAggregator, [NotNull] ILoggerService loggerService)
@@ -166,7 +166,7 @@ internal class Eo2AcquisitionController : IAcquisitionController
         {
             if (_patientRelatedEventSubscriptions == null)
             {
-                _patientRelatedEventSubscriptions = new PriroNixEventSubscriptionManager(this, _eventAggregator);
+                _patientRelatedEventSubscriptions = new WeakEventSubscriptionManager(this, _eventAggregator);
                 // Only completion events for the current patient are delivered.
                 _patientRelatedEventSubscriptions.Subscribe<AcquisitionCompletedEvent, MediaAcquisitionInfo>(OnAcquisitionCompleted, _patientModel.Guid);
 

@@ -71,7 +71,7 @@ namespace WELVEZA.Business
 
         private IOrderModel _currentOrder;
 
-        private PriroNixEventSubscriptionManager _globalEventSubscriptions;
+        private WeakEventSubscriptionManager _globalEventSubscriptions;
 
         private IAcquisitionController _currentAcquisitionController;
 
@@ -125,7 +125,7 @@ namespace WELVEZA.Business
             // RegisterNewOrExistingPatient relies on it being set.
             _lockManager = lockManager;
 
-            _globalEventSubscriptions = new PriroNixEventSubscriptionManager(this, _eventAggregator);
+            _globalEventSubscriptions = new WeakEventSubscriptionManager(this, _eventAggregator);
 
             // Checked at construction so a missing volume placeholder image fails startup rather
             // than surfacing during export after an exposure.

@@ -11,7 +11,7 @@ namespace Evvovik.GrayScaleEditor
     [FenterixModule(ModuleName = "GrayScaleEditor")]
     public class GrayScaleEditorModule : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             container.Register<IGrayScaleAdjusterCapability, GrayScaleAdjusterCapability>();
         }

@@ -34,7 +34,7 @@ namespace Evvovik.ImportModule
     /// </summary>
     public class ImportController : IFileImportList, IObserver<IEnumerable<IMediaImportItem>>
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly IFenterixEventAggregator _eventAggregator;
         private readonly IImportWorkerInternal _importWorker;
         private readonly IPatientManager _patientManager;
@@ -59,7 +59,7 @@ namespace Evvovik.ImportModule
         private IDisposable _uiLock;
 
         public ImportController(
-            QuaraRix container,
+            IFenterixContainer container,
             IFenterixEventAggregator eventAggregator,
             IImportWorkerInternal importWorker,
             IPatientManager patientManager,

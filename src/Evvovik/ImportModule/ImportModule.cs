@@ -45,7 +45,7 @@ namespace Evvovik.ImportModule
 
         #region Methods
 
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // Singletons here are shared by the workflow handler, controller and import helper
             // resolved later in start-up.
@@ -63,7 +63,7 @@ namespace Evvovik.ImportModule
             container.RegisterSingletonInstance<ImportController>();
         }
 
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             //can't be resolved in pre-initialisation!
             container.Resolve<IInternalWorkflowHandler>();
@@ -97,7 +97,7 @@ namespace Evvovik.ImportModule
             _importController.CanDragDropToList = newState;
         }
 
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             _importController = container.Resolve<ImportController>();
 
@@ -110,7 +110,7 @@ namespace Evvovik.ImportModule
             deviceManager.RegisterDevice(importDevice);
         }
 
-        public override void OnPostInitialization(QuaraRix container)
+        public override void OnPostInitialization(IFenterixContainer container)
         {
             // ImportController is registered again here so that it also resolves as
             // IFileImportList, which the command-line interpreter below needs.

@@ -34,23 +34,23 @@ namespace VelnoLin.Common
         /// <summary>
         /// Registration part of the container on the server side.
         /// </summary>
-        public abstract void RegisterComponents(QuaraRix container);
+        public abstract void RegisterComponents(IFenterixContainer container);
 
         /// <summary>
         /// Registration part of the container on the server side.
         /// </summary>
-        public virtual Task RegisterComponentsAsync(QuaraRix container) =>
+        public virtual Task RegisterComponentsAsync(IFenterixContainer container) =>
             Task.Run(() => RegisterComponents(container));
 
         /// <summary>
         /// Initialization part of the container on the client side.
         /// </summary>
-        public abstract void InitializeFacadeConsumers(QuaraRix container);
+        public abstract void InitializeFacadeConsumers(IFenterixContainer container);
 
         /// <summary>
         /// Initialization part of the container on the client side.
         /// </summary>
-        public virtual Task InitializeFacadeConsumersAsync(QuaraRix container, TaskScheduler taskScheduler) =>
+        public virtual Task InitializeFacadeConsumersAsync(IFenterixContainer container, TaskScheduler taskScheduler) =>
             Task.Factory.StartNew(() => InitializeFacadeConsumers(container), CancellationToken.None, TaskCreationOptions.None, taskScheduler ?? TaskScheduler.Default);
     }
 }

@@ -12,7 +12,7 @@ namespace Evvovik.Business.Export
     [FenterixModule(ModuleName = "Business.Export")]
     public class ExportModule : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // The workers are registered before initialization so that other modules can resolve
             // them.
@@ -21,7 +21,7 @@ namespace Evvovik.Business.Export
             container.Register<IMapiEmailService, MapiEmailService>();
         }
 
-        public override void OnPostInitialization(QuaraRix container)
+        public override void OnPostInitialization(IFenterixContainer container)
         {
             // Shortcut registration waits for post-initialization, when the workflow and command
             // managers registered by other modules can be resolved.

@@ -18,7 +18,7 @@ namespace Evvovik.Business.Filters
     public class Module : FenterixModuleBase
     {
         /// <inheritdoc />
-        public override void OnInitialization([NotNull] QuaraRix container)
+        public override void OnInitialization([NotNull] IFenterixContainer container)
         {
             // Filters are registered first, then the factories that create them, then the toolbar
             // widgets that use them.
@@ -29,7 +29,7 @@ namespace Evvovik.Business.Filters
         
         
         /// <inheritdoc />
-        public override void OnStartUp([NotNull] QuaraRix container)
+        public override void OnStartUp([NotNull] IFenterixContainer container)
         {
             base.OnStartUp(container);
             // Runs the median filter once on a tiny 4×1 grey image so the native filter code is
@@ -73,7 +73,7 @@ namespace Evvovik.Business.Filters
             }
         }
 
-        private static void RegisterFilter(QuaraRix container)
+        private static void RegisterFilter(IFenterixContainer container)
         {
             // Each filter is registered under its type name, so the names act as lookup keys and
             // must stay unique.
@@ -85,7 +85,7 @@ namespace Evvovik.Business.Filters
             container.Register<IFenterixViewFilter, UnsharpFilter>(typeof(UnsharpFilter).Name);
         }
 
-        private static void RegisterFilterFactories(QuaraRix container)
+        private static void RegisterFilterFactories(IFenterixContainer container)
         {
             // Factories get random keys, so they can only be resolved as a collection; the DAK
             // filter has no factory here.
@@ -96,7 +96,7 @@ namespace Evvovik.Business.Filters
             container.Register<IFenterixFilterFactory<IFenterixViewFilter>, LowPassFilterFactory>(Guid.NewGuid().ToString());
         }
 
-        private static void RegisterWidgets(QuaraRix container)
+        private static void RegisterWidgets(IFenterixContainer container)
         {
             // All six buttons share the group key, so they appear together in the same toolbar
             // group.

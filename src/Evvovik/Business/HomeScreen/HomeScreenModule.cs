@@ -19,7 +19,7 @@ namespace Evvovik.Business.HomeScreen
   public class HomeScreenModule : FenterixModuleBase
   {
     /// <inheritdoc />
-    public override void OnPreInitialization(QuaraRix container)
+    public override void OnPreInitialization(IFenterixContainer container)
     {
       // The reminder model is registered before anything that may resolve it, since OnStartUp
       // resolves it to seed the default reminders.
@@ -35,7 +35,7 @@ namespace Evvovik.Business.HomeScreen
     /// Runs after pre-initialization, so the reminder model and its settings section exist before
     /// the defaults are added.
     /// </summary>
-    public override void OnStartUp(QuaraRix container)
+    public override void OnStartUp(IFenterixContainer container)
     {
       // Create reminder if not exists.
       container.Resolve<IReminderConfigurationModel>().AddNeededRemindersIfNecessary();

@@ -11,7 +11,7 @@ namespace Evvovik.Business.Import
 		/// Registrations happen before any resolve so that OnInitialization can build singletons
 		/// with their dependencies.
 		/// </summary>
-		public override void OnPreInitialization(QuaraRix container)
+		public override void OnPreInitialization(IFenterixContainer container)
 		{
 			container.Register<IMediaImportItemProcessor, MediaImportItemProcessor>();
 			container.Register<Contracts.IDuplicateChecker, DuplicateChecker>();
@@ -24,7 +24,7 @@ namespace Evvovik.Business.Import
 			container.RegisterAndResolveSingletonInstance(typeof(ImportWorker), typeof(Contracts.IImportWorker), typeof(Contracts.IImportWorkerInternal));
 		}
 
-		public override void OnInitialization(QuaraRix container)
+		public override void OnInitialization(IFenterixContainer container)
 		{
 			// Resolving the listener creates the singleton at startup rather than on first use.
 			container.Resolve<MediaImportListener>();

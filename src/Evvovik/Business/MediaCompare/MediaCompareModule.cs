@@ -17,12 +17,12 @@ namespace Evvovik.Business.MediaCompare
     [FenterixModule(ModuleName = "Business.MediaCompare")]
     public class MediaCompareModule : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             container.Register<IMediaCompareModel, MediaCompareModel>();
         }
  
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             base.OnStartUp(container);
 

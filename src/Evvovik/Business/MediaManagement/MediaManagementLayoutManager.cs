@@ -14,13 +14,13 @@ namespace Evvovik.Business.MediaManagement
     /// </summary>
     public sealed class MediaManagementLayoutManager
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly IUIDispatcherContext _dispatcherContext;
         private readonly IHelpManager _helpManager;
 
         public ILayoutManager LayoutManager { get; }
 
-        public MediaManagementLayoutManager(QuaraRix container,
+        public MediaManagementLayoutManager(IFenterixContainer container,
                                             ILayoutManager layoutManager,
                                             IUIDispatcherContext dispatcherContext,
                                             IHelpManager helpManager)

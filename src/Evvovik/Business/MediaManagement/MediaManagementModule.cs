@@ -14,7 +14,7 @@ namespace Evvovik.Business.MediaManagement
     [FenterixModule(ModuleName = "Business.MediaManagement")]
     public class MediaManagementModule : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             container.RegisterSingletonInstance<IMediaSelectionWorkflowStepContext, MediaManagementModel>();
             container.RegisterSingletonInstance<IMediaGalleryModel, MediaGalleryModel>();
@@ -24,14 +24,14 @@ namespace Evvovik.Business.MediaManagement
             container.RegisterSingletonInstance<MediaManagementLayoutManager>();
         }
 
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             // This registers and resolves the model in one call, so the model is built during
             // initialization rather than on first use.
             container.RegisterAndResolveSingletonInstance(typeof(MediaManagementModel), typeof(IMediaManagementModel));
         }
 
-        public override void OnPostInitialization(QuaraRix container)
+        public override void OnPostInitialization(IFenterixContainer container)
         {
             // These objects are resolved only to create the singletons now; the returned instances
             // are discarded.

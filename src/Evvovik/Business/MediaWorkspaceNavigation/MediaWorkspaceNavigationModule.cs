@@ -20,7 +20,7 @@ namespace Evvovik.Business.MediaWorkspaceNavigation
     [FenterixModule(ModuleName = "Business.MediaWorkspaceNavigation")]
     public class MediaWorkspaceNavigationModule : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // One model instance is shared by the controller and the view created from it.
             container.RegisterSingletonInstance<IMediaWorkspaceNavigationModel, MediaWorkspaceNavigationModel>();
@@ -38,11 +38,11 @@ namespace Evvovik.Business.MediaWorkspaceNavigation
                     }));
         }
 
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
         }
 
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             // Resolving at startup builds the singletons eagerly. The controller then creates its
             // commands and shortcuts before the user can trigger them.

@@ -66,7 +66,7 @@ namespace Evvovik.Business.Sidexis3GApp
 
         private IFenterixEventAggregator _eventAggregator;
         private ILayoutManager      _layoutManager;
-        private QuaraRix       _container;
+        private IFenterixContainer       _container;
         private IFenterixCommandManager  _commandManager;
         private Thread              _thread;
 
@@ -135,7 +135,7 @@ namespace Evvovik.Business.Sidexis3GApp
         /// The shared managers are resolved in this first phase so that the later phases and the
         /// lazily built views can use them.
         /// </summary>
-        public override void OnPreInitialization( QuaraRix container )
+        public override void OnPreInitialization( IFenterixContainer container )
         {
             // Cache container reference
             _container = container;
@@ -160,7 +160,7 @@ namespace Evvovik.Business.Sidexis3GApp
 
 
 
-        public override void OnInitialization( QuaraRix container )
+        public override void OnInitialization( IFenterixContainer container )
         {
             _confirmMessageController = container.Resolve<IConfirmMessageController>();
             _regionMappingManager     = _container.Resolve<IRegionMappingManager>();
@@ -204,7 +204,7 @@ namespace Evvovik.Business.Sidexis3GApp
 
 
 
-        public override void OnPostInitialization( QuaraRix container )
+        public override void OnPostInitialization( IFenterixContainer container )
         {
             _helpManager.RegisterGlobalHelpItem( Help.HelpFilename, Evvovik.Sidexis3GApp.Resources.Properties.Resources.HelpTitle );
             _helpManager.RegisterGlobalHelpItem( QuickGuide.QuickGuideFilename, Evvovik.Sidexis3GApp.Resources.Properties.Resources.QuickGuideTitle );
@@ -214,7 +214,7 @@ namespace Evvovik.Business.Sidexis3GApp
 
 
 
-        public override void OnStartUp( QuaraRix container )
+        public override void OnStartUp( IFenterixContainer container )
         {
             // Trigger registration multiple page service function to load settings on startup for all interested plugins
             container.Resolve<IPresentationSettingsConfigModel>();
@@ -613,7 +613,7 @@ namespace Evvovik.Business.Sidexis3GApp
 
         #region Registration of common stuff
 
-        private void RegisterAppStandardCommands( QuaraRix container )
+        private void RegisterAppStandardCommands( IFenterixContainer container )
         {
             IFenterixCommandManager commandManager = container.Resolve<IFenterixCommandManager>();
             CloseApplicationWorkflow closeApplicationWorkflow = container.Resolve<CloseApplicationWorkflow>();

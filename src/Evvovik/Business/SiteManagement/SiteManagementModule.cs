@@ -21,7 +21,7 @@ namespace Evvovik.Business.SiteManagement
     {
         private ISection _generalSection;
 
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             var settingsManager = container.Resolve<ISettingsManager>();
             // Created during pre-initialization so the section exists before the page models that
@@ -37,7 +37,7 @@ namespace Evvovik.Business.SiteManagement
             container.Teardown(settingsManager);
         }
 
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             // The section object is passed in directly, while the other constructor arguments are
             // resolved by type from the container.
@@ -54,7 +54,7 @@ namespace Evvovik.Business.SiteManagement
             container.Register<IUserSettingsConfigViewModel, UserSettingsConfigViewModel>();
         }
 
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             // Resolving the singletons runs their constructors, and that is what adds each page to
             // the settings section.

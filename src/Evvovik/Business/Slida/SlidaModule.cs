@@ -14,7 +14,7 @@ namespace Evvovik.Business.Slida
     [FenterixModule(ModuleName = "Business.Slida")]
     public class SlidaModule : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             container.RegisterSingletonInstance<ITokenProcessingLogger, TokenProcessingLogger>();
             container.RegisterSingletonInstance<ITokenProcessingMedia, TokenProcessingMedia>();
@@ -24,7 +24,7 @@ namespace Evvovik.Business.Slida
             container.RegisterSingletonInstance<SlidaInbox, SlidaInbox>();
         }
 
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             container.Resolve<SlidaInbox>().Start(Environment.MachineName);
         }

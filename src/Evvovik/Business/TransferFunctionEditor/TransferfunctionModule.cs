@@ -15,7 +15,7 @@ namespace Evvovik.Business.TransferfunctionEditor
     public class TransferfunctionModule : FenterixModuleBase
     {
         /// <inheritdoc />
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // Plain registration, so each call to the frame factory makes its own frame for a
             // preview.

@@ -16,7 +16,7 @@ namespace Evvovik.Business.VolumeAdjustment
     [FenterixModule(ModuleName = "Business.VolumeAdjustment")]
     public class VolumeAdjustmentModule : FenterixModuleBase
     {
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             // A single factory instance is shared by the whole container.
             container.RegisterSingletonInstance<IVolumeAdjustmentScreenModelFactory, VolumeAdjustmentScreenModelFactory>();

@@ -14,7 +14,7 @@ namespace Evvovik.DSHub.Notifications
     [FenterixFacadeContext(ModuleExecutionContext.WorkServiceTask)]
     internal class FacadeStub : FenterixFacadeStub
     {
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             var webApiRegistrar = container.Resolve<IWebApiRegistrar>();
             var webApiMetadata = container.Resolve<IWebApiMetadata>();
@@ -25,7 +25,7 @@ namespace Evvovik.DSHub.Notifications
             RegisterApiControllers(container, apiControllers, webApiRegistrar);
         }
 
-        private static void RegisterApiControllers(QuaraRix container, IEnumerable<TypeInfo> apiControllers,
+        private static void RegisterApiControllers(IFenterixContainer container, IEnumerable<TypeInfo> apiControllers,
             IWebApiRegistrar webApiRegistrar)
         {
             foreach (var apiController in apiControllers)
@@ -57,14 +57,14 @@ namespace Evvovik.DSHub.Notifications
                 webApiMetadata.AddDtoMetadata(type, DeserializationBehavior.InitializeNullArrays, false);
         }
 
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
         }
 
         /// <summary>
         /// No consumers to start; completes immediately.
         /// </summary>
-        public override Task InitializeFacadeConsumersAsync(QuaraRix container, TaskScheduler taskScheduler)
+        public override Task InitializeFacadeConsumersAsync(IFenterixContainer container, TaskScheduler taskScheduler)
         {
             return Task.CompletedTask;
         }

@@ -19,7 +19,7 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport
 
         public override Uri ModuleResourceDictionaryUri => _moduleResourceUri;
 
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             container.Register<IImportView, ImportView>();
             container.Register<IImportViewModel, ImportViewModel>();
@@ -28,14 +28,14 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport
             container.RegisterSingletonInstance<ISelectFilesModel, SelectFilesModel>();
         }
 
-        public override void OnPostInitialization(QuaraRix container)
+        public override void OnPostInitialization(IFenterixContainer container)
         {
             // Registered after initialization so one instance serves both IImportModel and
             // IFileImportList.
             container.RegisterAndResolveSingletonInstance(typeof(ImportModel), typeof(IImportModel), typeof(IFileImportList));
         }
 
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             // Both are resolved at start-up so the singleton model exists before any file is
             // handed to it.

@@ -22,7 +22,7 @@ namespace Evvovik.Exposure.Client
     [FenterixModule(ModuleName = "Evvovik.Exposure.Client")]
     public class ExposureClientModule : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             container.Fluent(c => c.RegisterType<ExposureWorkflowStepContext>()
                 .SetRole<IDeviceSelectionWorkflowStepContext>()
@@ -40,7 +40,7 @@ namespace Evvovik.Exposure.Client
             container.Register<ViewsetEditorAdapter>();
         }
 
-        public override void OnPostInitialization(QuaraRix container)
+        public override void OnPostInitialization(IFenterixContainer container)
         {
             CommonModuleHelper.OnPostInitialize(container);
             container.Resolve<SettingsAdapter>().RegisterConfigurationSettings();

@@ -24,7 +24,7 @@ namespace Evvovik.Exposure.Common
         /// OnPreInitialize-Hook - all services within the VelnoLin.Container will be registered after this method invokes
         /// </summary>
         /// <param name="container"></param>
-        public static void OnPreInitialize(QuaraRix container)
+        public static void OnPreInitialize(IFenterixContainer container)
         {
             // These registrations must happen here, before the container builds its services, or
             // the Resolve calls in OnPostInitialize would find nothing.
@@ -37,7 +37,7 @@ namespace Evvovik.Exposure.Common
         /// OnPostInitialize-Hook - all services within the VelnoLin.Container have been registered before invoking this method
         /// </summary>
         /// <param name="container"></param>
-        public static void OnPostInitialize(QuaraRix container)
+        public static void OnPostInitialize(IFenterixContainer container)
         {
             // Runs after registration so both the render service and the factory registered above
             // can be resolved.

@@ -11,7 +11,7 @@ namespace Evvovik.Exposure.Server
     [FenterixModule(ModuleName = "Evvovik.Exposure.Server", IncludeInRoles = "Server")]
     public class ServerExposureModule : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             CommonModuleHelper.OnPreInitialize(container);
             // Registered here so it can be resolved during post-initialization below.
@@ -19,7 +19,7 @@ namespace Evvovik.Exposure.Server
             container.Register<IViewboxRenderStrategy, ServerViewboxRenderStrategy>();
         }
 
-        public override void OnPostInitialization(QuaraRix container)
+        public override void OnPostInitialization(IFenterixContainer container)
         {
             try
             {

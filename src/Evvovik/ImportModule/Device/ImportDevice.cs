@@ -18,11 +18,11 @@ namespace Evvovik.ImportModule.Device
    /// </summary>
    public class ImportDevice : DeviceModelBase
    {
-      private readonly QuaraRix _container;
+      private readonly IFenterixContainer _container;
 
       private IFenterixEventAggregator _eventAggregator;
 
-      public ImportDevice(QuaraRix container, IFenterixEventAggregator eventAggregator)
+      public ImportDevice(IFenterixContainer container, IFenterixEventAggregator eventAggregator)
       {
          _container = container;
          _eventAggregator = eventAggregator;

@@ -60,7 +60,7 @@ namespace Evvovik.ImportModule.InternalWorkflow
         public InternalWorkflowHandler(IPatientManager patientManager, IPatientRegistrationManager patientRegistrationManager, IPatientListModel patientListModel,
             IFenterixEventAggregator eventAggregator, IUserManager userManager, ILoggerService loggerService,
             ILayoutManager layoutManager, IWorkflowManager workflowManager, IUserInputController userInputController,
-            QuaraRix container, IUIDispatcherContext dispatcherContext)
+            IFenterixContainer container, IUIDispatcherContext dispatcherContext)
         {
             _mediaItemsObservers = new List<IObserver<IEnumerable<IMediaImportItem>>>();
 

@@ -20,7 +20,7 @@ namespace Evvovik.Presentation.Diagnosis
         }
 
         /// <inheritdoc/>
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             // One integration instance so the event subscriptions made at startup exist once.
             container.RegisterSingletonInstance<DiagnosisUiIntegration>();
@@ -32,7 +32,7 @@ namespace Evvovik.Presentation.Diagnosis
         }
 
         /// <inheritdoc/>
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             // Subscriptions start at startup, after all modules have registered their types during
             // initialization.

@@ -45,7 +45,7 @@ namespace Evvovik.Presentation.Export
 
         #region IFenterixPresentationModule
 
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // IExportModel and IOutputOverviewWorkflowStepContext each get their own singleton
             // registration of ExportModel.
@@ -94,7 +94,7 @@ namespace Evvovik.Presentation.Export
             container.Resolve<RasterImageExportConfigViewModel>();
         }
 
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             var exportPluginsFactory = container.Resolve<IExportPluginsFactory>();
             // The names passed here are the keys under which these plugins are registered with the
@@ -116,14 +116,14 @@ namespace Evvovik.Presentation.Export
                 .AddCategory("EMailExportCategory", Resources.EMailExportHeading, 60, emailExportConfigModel.Content);
         }
 
-        public override void OnPostInitialization(QuaraRix container)
+        public override void OnPostInitialization(IFenterixContainer container)
         {
             // Resolving forces creation of the export model, which attaches its change listeners
             // in the constructor.
             container.Resolve<IExportModel>();
         }
 
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
         }
 

@@ -25,7 +25,7 @@ namespace Evvovik.Presentation.HomeScreen
         public override Uri ModuleResourceDictionaryUri => _moduleResourceUri;
 
         /// <inheritdoc />
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // Each contract is mapped to its implementation before initialization, so later
             // resolution of the home screen views and view models finds these types.

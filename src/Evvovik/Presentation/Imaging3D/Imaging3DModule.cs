@@ -38,7 +38,7 @@ namespace Evvovik.Presentation.Imaging3D
     {
         private readonly Uri _moduleResourceUri = new Uri("pack://application:,,,/Evvovik.Presentation.Imaging3DModule;component/Resources/ModuleResourceDictionary.xaml");
         private PresentationConfiguration _configuration;
-        private System.Action<QuaraRix> _startupImaging3DToolBar;
+        private System.Action<IFenterixContainer> _startupImaging3DToolBar;
 
         public Imaging3DModule(VelnoLin.Business.Model.Contracts.Configuration.IFenterixCategorizedConfiguration configuration)
         {
@@ -55,7 +55,7 @@ namespace Evvovik.Presentation.Imaging3D
             }
         }
 
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             //initialize business and modelbase
             container.Register<IImaging3DLayoutProviderFactory, Imaging3DLayoutProviderFactory>();
@@ -140,7 +140,7 @@ namespace Evvovik.Presentation.Imaging3D
 
         }
 
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             container.Resolve<IMediaSessionIconRegistrar>().RegisterIconForWorkspaceType("Examination3D", new Uri(@"pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/Icon3DExamination.png"));
 

@@ -30,7 +30,7 @@ namespace Evvovik.Presentation.MediaCompare
 		/// runtime.
 		/// </summary>
 		private readonly Uri	 _moduleResourceUri = new Uri("pack://application:,,,/Evvovik.Presentation.MediaCompareModule;component/Resources/ModuleResourceDictionary.xaml");
-		private Action<QuaraRix> _startupMediaCompareToolBar;
+		private Action<IFenterixContainer> _startupMediaCompareToolBar;
 
 		#endregion // Private fields
 
@@ -45,7 +45,7 @@ namespace Evvovik.Presentation.MediaCompare
 
 		#region OnInitialization
 
-		public override void OnInitialization(QuaraRix container)
+		public override void OnInitialization(IFenterixContainer container)
 		{
 			container.Register<IMediaCompareView, MediaCompareView>();
 			container.Register<IMediaCompareViewModel, MediaCompareViewModel>();
@@ -60,7 +60,7 @@ namespace Evvovik.Presentation.MediaCompare
 
 		#region OnStartUp
 
-		public override void OnStartUp(QuaraRix container)
+		public override void OnStartUp(IFenterixContainer container)
 		{
 			var mediaSessionIconRegistrar = container.Resolve<IMediaSessionIconRegistrar>();
 			// The "CompareDesk" key must match the workspace type used by media sessions, or the

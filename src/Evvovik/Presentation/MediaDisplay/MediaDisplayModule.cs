@@ -39,7 +39,7 @@ namespace Evvovik.Presentation.MediaDisplay
         // The icon of a tool whose resources name none.
         private const string BlankIcon = "pack://application:,,,/Fenterix;component/src/VelnoLin/Resources/Properties/Images/Blank.png";
         private readonly Uri _moduleResourceUri = new Uri("pack://application:,,,/Evvovik.Presentation.MediaDisplayModule;component/Resources/ModuleResourceDictionary.xaml");
-        private Action<QuaraRix> _startupLightDeskToolBar;
+        private Action<IFenterixContainer> _startupLightDeskToolBar;
 
         public override Uri ModuleResourceDictionaryUri
         {
@@ -53,7 +53,7 @@ namespace Evvovik.Presentation.MediaDisplay
         /// Registers services and layout templates before any widget is registered, so later phases
         /// can resolve them.
         /// </summary>
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             container.Register<IMediaDisplayer, MediaDisplayer>();
             // Named registration, so this adapter is picked by name rather than as the default for
@@ -84,7 +84,7 @@ namespace Evvovik.Presentation.MediaDisplay
         /// <summary>
         /// Registers the toolbar widgets for the light desk, then the toolbar itself.
         /// </summary>
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             #region Register Widget
 
@@ -133,7 +133,7 @@ namespace Evvovik.Presentation.MediaDisplay
         /// "Lightdesk" is the workspace type key in every registration below, so all of them must
         /// use the same string.
         /// </summary>
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             IMediaSessionIconRegistrar mediaSessionIconRegistrar = container.Resolve<IMediaSessionIconRegistrar>();
             mediaSessionIconRegistrar.RegisterIconForWorkspaceType("Lightdesk", new Uri("pack://application:,,,/Fenterix;component/Evvovik.Sidexis.Common.Resources/Resources/IconLightdesk.png", UriKind.Absolute));

@@ -9,9 +9,9 @@ namespace Evvovik.Presentation.MediaManagement
     /// </summary>
     public sealed class MediaManagementViewFactory : IMediaManagementViewFactory
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
 
-        public MediaManagementViewFactory(QuaraRix container)
+        public MediaManagementViewFactory(IFenterixContainer container)
         {
             _container = container;
         }

@@ -10,9 +10,9 @@ namespace Evvovik.Presentation.MediaManagement
     /// </summary>
     public sealed class MediaManagementViewModelFactory : IMediaManagementViewModelFactory
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
 
-        public MediaManagementViewModelFactory(QuaraRix container)
+        public MediaManagementViewModelFactory(IFenterixContainer container)
         {
             _container = container;
         }

@@ -16,7 +16,7 @@ namespace Evvovik.Presentation.MediaManagement
     /// </summary>
     public sealed class SessionGalleryViewModel : ViewModelBase<ISessionGalleryModel>, ISessionGalleryViewModel
     {
-        public SessionGalleryViewModel(RestoreSessionClientWorkflow restoreSessionClientWorkflow, QuaraRix container)
+        public SessionGalleryViewModel(RestoreSessionClientWorkflow restoreSessionClientWorkflow, IFenterixContainer container)
         {
             Container = container;
             RestoreSessionCommand = new FenterixUICommand(session => restoreSessionClientWorkflow.RestoreLastSession((MediaSessionSummary)session),
@@ -25,6 +25,6 @@ namespace Evvovik.Presentation.MediaManagement
 
         public IFenterixUICommand RestoreSessionCommand { get; }
 
-        public QuaraRix Container { get; }
+        public IFenterixContainer Container { get; }
     }
 }

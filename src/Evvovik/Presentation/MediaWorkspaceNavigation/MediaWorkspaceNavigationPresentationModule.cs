@@ -30,7 +30,7 @@ namespace Evvovik.Presentation.MediaWorkspaceNavigation
       get { return _moduleResourceUri; }
     }
 
-    public override void OnPreInitialization(QuaraRix container)
+    public override void OnPreInitialization(IFenterixContainer container)
     {
       // The view model is one shared instance, while each resolve of the view creates a new view
       // bound to it.

@@ -44,7 +44,7 @@ namespace Evvovik.Presentation.PatientManagement
         /// </summary>
         public override Uri ModuleResourceDictionaryUri => _moduleResourceUri;
 
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // Per-request roles give each resolve its own model or management instance; only the
             // facade below is shared.
@@ -76,7 +76,7 @@ namespace Evvovik.Presentation.PatientManagement
         /// View and view-model registrations; only the display model is shared, the rest are
         /// created per resolve.
         /// </summary>
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             container.Register<IPatientDisplayView, PatientDisplayView>();
             container.Register<IPatientDisplayViewModel, PatientDisplayViewModel>();
@@ -93,14 +93,14 @@ namespace Evvovik.Presentation.PatientManagement
             container.Register<MediaMovedHelper>();
         }
         
-        public override void OnPostInitialization(QuaraRix container)
+        public override void OnPostInitialization(IFenterixContainer container)
         {
             // Handles the "/p" command-line switch; registered after initialization because the
             // interpreter needs the patient management and display model already resolvable.
             container.Resolve<ICommandLineHandler>().RegisterCommand("/p", new CommandLineInterpreter(container.Resolve<IPatientManagement>(), container.Resolve<IPatientDisplayModel>()).Execute);
         }
 
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             // Resolves the singleton display model, so the command-line interpreter and the
             // patient management share this same instance.

@@ -40,7 +40,7 @@ namespace Evvovik.Presentation.Reporting
         /// Holds the toolbar startup action returned during initialization; it runs in OnStartUp,
         /// and it stays null if initialization never ran.
         /// </summary>
-        private Action<QuaraRix> _startupPrintMediaToolBar;
+        private Action<IFenterixContainer> _startupPrintMediaToolBar;
 
         #region Override
 
@@ -58,7 +58,7 @@ namespace Evvovik.Presentation.Reporting
         /// <param name="container">
         ///     The container.
         /// </param>
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // registor print services
             container.Register<IPrintMediaView, PrintMediaView>();
@@ -90,7 +90,7 @@ namespace Evvovik.Presentation.Reporting
         /// <param name="container">
         ///     The container.
         /// </param>
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
             // register print media toolbar
             _startupPrintMediaToolBar = container.RegisterToolbar<IToolbarView, PrintMediaToolbarVisibilityController, PrintMediaWidgetCollectPolicy>(ReportingResources.Label_ToolbarTitle);
@@ -127,7 +127,7 @@ namespace Evvovik.Presentation.Reporting
         /// <param name="container">
         ///     The container.
         /// </param>
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             // Runs the toolbar setup captured in OnInitialization; skipped when no action was
             // stored.

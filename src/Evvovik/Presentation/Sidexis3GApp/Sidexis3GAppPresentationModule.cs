@@ -56,7 +56,7 @@ namespace Evvovik.Presentation.Sidexis3GApp
         /// called during initialization phase
         /// </summary>
         /// <param name="container">The container for registration and resolve</param>
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // Kept in a field because OnInitialization and OnPatientChanged publish and subscribe
             // through it later.
@@ -99,7 +99,7 @@ namespace Evvovik.Presentation.Sidexis3GApp
             container.RegisterSingletonInstance<PresentationSettingsNotificationController>();
         }
 
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             // The result is discarded, and the resolve only serves to create the controller.
             container.Resolve<PresentationSettingsNotificationController>();
@@ -109,7 +109,7 @@ namespace Evvovik.Presentation.Sidexis3GApp
         /// called during initialization phase
         /// </summary>
         /// <param name="container">The container for registration and resolve</param>
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {            
             // Both interfaces point at the same implementation type, and one Sidexis3GAppViewModel
             // can serve both because it implements both.
@@ -156,7 +156,7 @@ namespace Evvovik.Presentation.Sidexis3GApp
         /// called during initialization phase
         /// </summary>
         /// <param name="container">The container for registration and resolve</param>
-        public override void OnPostInitialization(QuaraRix container)
+        public override void OnPostInitialization(IFenterixContainer container)
         {
             // Create Workspace Toparea
             var layoutManager = container.Resolve<ILayoutManager>();

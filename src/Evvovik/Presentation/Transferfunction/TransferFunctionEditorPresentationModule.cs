@@ -11,7 +11,7 @@ namespace Evvovik.Presentation.Transferfunction
     [FenterixModule(ModuleName = "Presentation.TransferFunctionEditor")]
     public class TransferFunctionEditorPresentationModule : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             container.Register<ITransferFunctionEditorViewModel, TransferFunctionEditorViewModel>();
             container.Register<ITransferFunctionEditorView, TransferFunctionEditorView>();

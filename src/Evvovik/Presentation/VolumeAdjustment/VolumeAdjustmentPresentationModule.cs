@@ -13,7 +13,7 @@ namespace Evvovik.Presentation.VolumeAdjustment
     [FenterixModule(ModuleName = "Presentation.VolumeAdjustment")]
     public class VolumeAdjustmentPresentationModule : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // One editor for all callers, as the transfer function editor: it keeps the one screen that is open.
             container.RegisterSingletonInstance<IPanoramaRegionEditorCapability, PanoramaRegionEditorCapability>();

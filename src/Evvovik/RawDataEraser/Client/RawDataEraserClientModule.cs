@@ -16,7 +16,7 @@ namespace Evvovik.RawDataEraser.Client
 	{
 		private ISection _generalSection;
 
-		public override void OnPreInitialization(QuaraRix container)
+		public override void OnPreInitialization(IFenterixContainer container)
 		{
 			// The section of the site management module's pages: the settings manager returns the one of that key.
 			_generalSection = container.Resolve<ISettingsManager>().CreateSection(
@@ -27,7 +27,7 @@ namespace Evvovik.RawDataEraser.Client
 				1);
 		}
 
-		public override void OnInitialization(QuaraRix container)
+		public override void OnInitialization(IFenterixContainer container)
 		{
 			container.RegisterSingletonInstance<IDeleteRawDataModel, DeleteRawDataModel>(
 				new FenterixInjectionConstructor(_generalSection, typeof(ILayoutManager)));
@@ -35,7 +35,7 @@ namespace Evvovik.RawDataEraser.Client
 			container.Register<IDeleteRawDataViewModel, DeleteRawDataViewModel>();
 		}
 
-		public override void OnStartUp(QuaraRix container)
+		public override void OnStartUp(IFenterixContainer container)
 		{
 			// Resolving the page's model adds it to the section.
 			container.Resolve<IDeleteRawDataModel>();

@@ -15,7 +15,7 @@ namespace Evvovik.RawDataEraser.ServiceImplementation
   [FenterixModule(ModuleName = "Evvovik.RawDataEraser.ServiceImplementation",IncludeInRoles = "Server")]
   public class Module : FenterixModuleBase
   {
-    public override void OnPreInitialization(VelnoLin.Tools.Extensions.Container.Contracts.QuaraRix container)
+    public override void OnPreInitialization(VelnoLin.Tools.Extensions.Container.Contracts.IFenterixContainer container)
     {
       // One logger facade is built here for every plug-in, all writing under the single logger
       // name given below.

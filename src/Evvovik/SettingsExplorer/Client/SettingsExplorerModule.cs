@@ -17,7 +17,7 @@ namespace Evvovik.SettingsExplorer.Client
             get { return _moduleResourceUri; }
         }
         
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // The controller is registered as a singleton, while the view and view model get a new
             // instance for each resolve.
@@ -28,7 +28,7 @@ namespace Evvovik.SettingsExplorer.Client
             container.Resolve<SettingsExplorerController>();
         }
 
-        public override void OnInitialization(QuaraRix container)
+        public override void OnInitialization(IFenterixContainer container)
         {
         }
     }

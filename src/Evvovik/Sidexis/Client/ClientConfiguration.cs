@@ -70,7 +70,7 @@ namespace Evvovik.Sidexis.Client
             _commandLine = commandLine;
         }
 
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             container.Fluent(c => c.RegisterSingletonInstance(Application.Current).SetRole<Application>());
             container.Fluent(c => c.RegisterType<CommandLineHandler>().SetRole<ICommandLineHandler>().SetRole<CommandLineHandler>().Singleton());
@@ -123,7 +123,7 @@ namespace Evvovik.Sidexis.Client
         /// The client's services of its server in its role (no WPF type among them): the server's services that no other
         /// configuration registers and the notification services.
         /// </summary>
-        public void ConfigureServerConnection(QuaraRix container)
+        public void ConfigureServerConnection(IFenterixContainer container)
         {
             // The server's patient data service, which the standalone server registers in-process, through its WCF proxy
             // (the server program hosts it under this name).
@@ -161,7 +161,7 @@ namespace Evvovik.Sidexis.Client
         /// <summary>
         /// The adapters through which the bootstrapper creates the regions that the shell's elements name.
         /// </summary>
-        public override void ConfigureRegionAdapterMappings(QuaraRix container, IFenterixRegionAdapterMappings mappings)
+        public override void ConfigureRegionAdapterMappings(IFenterixContainer container, IFenterixRegionAdapterMappings mappings)
         {
             mappings.RegisterMapping(typeof(DockHost), container.Resolve<IDockHostAdapter>().ToRegionAdapter());
             mappings.RegisterMapping(typeof(ContentControl), container.Resolve<FenterixContentControlRegionAdapter>().ToRegionAdapter());
@@ -173,7 +173,7 @@ namespace Evvovik.Sidexis.Client
         /// Before the plug-ins load (the API's client stubs load them as the modules initialize), the client takes the
         /// server's packages into its package folder, where V2's stub looks for them (as WELVEZA's start does).
         /// </summary>
-        public override void InitializeComponents(QuaraRix container)
+        public override void InitializeComponents(IFenterixContainer container)
         {
             container.Resolve<IClientPackageManager>().CheckServerForPackageUpdates();
         }
@@ -181,7 +181,7 @@ namespace Evvovik.Sidexis.Client
         /// <summary>
         /// The bootstrapper calls this after every module has initialized.
         /// </summary>
-        public override void InitializeModules(QuaraRix container)
+        public override void InitializeModules(IFenterixContainer container)
         {
             container.Resolve<CommandLineHandler>().Execute(_commandLine);
         }

@@ -17,7 +17,7 @@ namespace Evvovik.ToolsArea.Client {
             get { return _moduleResourceUri; }
         }
 
-        public override void OnPreInitialization(QuaraRix container) {
+        public override void OnPreInitialization(IFenterixContainer container) {
             // Registered under the interface and, below, as the concrete type;
             // RegisterSystemDefaultTools sits between the two calls.
             container.RegisterSingletonInstance<IToolsAreaController, ToolsAreaController>();
@@ -25,14 +25,14 @@ namespace Evvovik.ToolsArea.Client {
             container.RegisterSingletonInstance<ToolsAreaController>();
         }
 
-        private static void RegisterSystemDefaultTools(QuaraRix container)
+        private static void RegisterSystemDefaultTools(IFenterixContainer container)
         {
             var toolsAreaRepository = container.Resolve<IToolsAreaRegistrar>();
             // The exposure section is always present, even when no tool is registered for it.
             toolsAreaRepository.RegisterSection(new ToolSectionInfo(SystemToolsSections.ExposureToolsSectionKey, Resources.ToolSection_Exposure));
         }
 
-        public override void OnInitialization(QuaraRix container) {
+        public override void OnInitialization(IFenterixContainer container) {
             // Resolving forces construction, which registers the toolbar command; without it the
             // button never appears.
             container.Resolve<ToolsAreaController>(); //Delegates are created in the Constructor

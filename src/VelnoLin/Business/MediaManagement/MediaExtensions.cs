@@ -13,7 +13,7 @@ namespace VelnoLin.Business.MediaManagement
         /// always ByCategory. A null or unregistered name falls through to NotLoadable.
         /// </summary>
         public static MediaLoadableInfo IsMediaLoadable(
-            this QuaraRix container, 
+            this IFenterixContainer container, 
             MediaCategory mediaCategory, 
             string descriptorLogicalName)
         {

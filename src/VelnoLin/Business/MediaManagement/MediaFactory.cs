@@ -15,7 +15,7 @@ namespace VelnoLin.Business.MediaManagement
     {
         public MediaFactory(
             IMediaBaseDescriptorDataService mediaBaseDescriptorDataService,
-            QuaraRix container)
+            IFenterixContainer container)
         {
             _container = container;
             _mediaBaseDescriptorDataService = mediaBaseDescriptorDataService;
@@ -32,7 +32,7 @@ namespace VelnoLin.Business.MediaManagement
             return result;
         }
 
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly IMediaBaseDescriptorDataService _mediaBaseDescriptorDataService;
     }
 }

@@ -32,7 +32,7 @@ namespace VelnoLin.Business.MediaManagement
     {
         #region Member Variables
 
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly IPatientManager _patientManager;
         private readonly IMediaManagerCachingStrategy _cachingStrategy;
         private readonly IMediaBaseDataService _mediaBaseDataService;
@@ -49,7 +49,7 @@ namespace VelnoLin.Business.MediaManagement
         private readonly object _snapshotLock = new object();
         private readonly ResourceBasedLock _loadTreeRootLock;
 
-        private PriroNixEventSubscriptionManager _patientRelatedSubscriptions;
+        private WeakEventSubscriptionManager _patientRelatedSubscriptions;
         private bool _isDisposed;
         private readonly Services.Notifications.Contract.INotificationSendingManager _notificationSendingManager;
 
@@ -108,7 +108,7 @@ namespace VelnoLin.Business.MediaManagement
         }
 
         public MediaManager(
-            QuaraRix container,
+            IFenterixContainer container,
             IPatientManager patientManager,
             ILocker locker,
             IMediaManagerCachingStrategy cachingStrategy,
@@ -138,7 +138,7 @@ namespace VelnoLin.Business.MediaManagement
             _logger = loggerService.GetLogger(GetType());
             // Patient-related subscriptions are held weakly, so the aggregator alone does not keep
             // this manager alive.
-            _patientRelatedSubscriptions = new PriroNixEventSubscriptionManager(this, _eventAggregator);
+            _patientRelatedSubscriptions = new WeakEventSubscriptionManager(this, _eventAggregator);
 
             _mediaBaseDescriptorDataService = mediaBaseDescriptorDataService;
             _mediaLoadedProcessorFactory = mediaLoadedProcessorFactory;

@@ -26,14 +26,14 @@ namespace VelnoLin.Business.MediaManagement;
 
 public sealed class MediaSummaryGateway : IMediaSummaryGateway
 {
-    private readonly QuaraRix _container;
+    private readonly IFenterixContainer _container;
     private readonly IMediaBaseDescriptorManager _mediaBaseDescriptorManager;
     private readonly IMediaBaseDataService _mediaBaseDataService;
     private readonly IMediaQueryDataService _mediaQueryDataService;
     private readonly ILegacyPatientDataService _legacyPatientDataService;
     private readonly IOrderDataService _orderDataService;
 
-    public MediaSummaryGateway(QuaraRix container,
+    public MediaSummaryGateway(IFenterixContainer container,
         IMediaBaseDescriptorManager mediaBaseDescriptorManager,
         IMediaBaseDataService mediaBaseDataService,
         IMediaQueryDataService mediaQueryDataService,

@@ -14,10 +14,10 @@ namespace VelnoLin.Business.MediaManagement
     /// </summary>
     public sealed class StandaloneMediaFactory : IMediaFactory
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly IMediaBaseDescriptorDataService _mediaBaseDescriptorDataService;
 
-        public StandaloneMediaFactory(IMediaBaseDescriptorDataService mediaBaseDescriptorDataService, QuaraRix container) {
+        public StandaloneMediaFactory(IMediaBaseDescriptorDataService mediaBaseDescriptorDataService, IFenterixContainer container) {
             _container = container;
             _mediaBaseDescriptorDataService = mediaBaseDescriptorDataService;
         }

@@ -32,7 +32,7 @@ namespace VelnoLin.Business.PatientManagement
         private readonly IFenterixEventAggregator                _eventAggregator;
         private readonly ILocker                            _locker;
         private readonly IPatientClosable                   _patientClosable;
-        private readonly PriroNixEventSubscriptionManager    _subscriptions;
+        private readonly WeakEventSubscriptionManager    _subscriptions;
         private readonly WeakDelegateCollection             _wdc = new WeakDelegateCollection();
         private readonly AsyncLock                          _mutex = new AsyncLock();
 
@@ -53,7 +53,7 @@ namespace VelnoLin.Business.PatientManagement
             _patientClosable = patientClosable;
             _eventAggregator = eventAggregator;
 
-            _subscriptions = new PriroNixEventSubscriptionManager(this, _eventAggregator);
+            _subscriptions = new WeakEventSubscriptionManager(this, _eventAggregator);
             _subscriptions.Subscribe<DataIntegrityRefreshAdvisedEvent, RefreshAdvisedEventArgs>(OnRefreshAdvised, FenterixThreadOption.BackgroundThread);
         }
 

@@ -24,19 +24,19 @@ namespace VelnoLin.Business.UserManagement
 
         private static readonly UserDto[] DISABLED_USER_CACHE = new UserDto[0];
         private readonly object _lock = new object();
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly IRoleDataService _roleDataService;
         private readonly IUserDataService _userDataService;
 
         private ICachingHelper<Array> _cachingHelper;
 
-        private PriroNixEventSubscriptionManager _eventSubscriptions;
+        private WeakEventSubscriptionManager _eventSubscriptions;
 
         /// <summary>
         /// Constructs a new <see cref="UserManager"/>.
         /// </summary>
         public UserManager(
-            QuaraRix container,
+            IFenterixContainer container,
             IUserDataService userDataService,
             IRoleDataService roleDataService,
             IFenterixEventAggregator eventAggregator,
@@ -47,7 +47,7 @@ namespace VelnoLin.Business.UserManagement
             _roleDataService = roleDataService;
             _userDataService = userDataService;
             _cachingHelper = cachingHelper;
-            _eventSubscriptions = new PriroNixEventSubscriptionManager(this, eventAggregator);
+            _eventSubscriptions = new WeakEventSubscriptionManager(this, eventAggregator);
 
             // Start with caching disabled so no list is cached before the notification connection
             // state is known.

@@ -15,7 +15,7 @@ namespace VelnoLin.Presentation.Controls
     public class OpenFileControl : ContentControl, IOpenFileControl
     {
 
-        public static readonly DependencyProperty ContainerProperty = DependencyProperty.Register("Container", typeof (QuaraRix), typeof (OpenFileControl));
+        public static readonly DependencyProperty ContainerProperty = DependencyProperty.Register("Container", typeof (IFenterixContainer), typeof (OpenFileControl));
         public static readonly DependencyProperty DefaultExtProperty = DependencyProperty.Register("DefaultExt", typeof (string), typeof (OpenFileControl));
         public static readonly DependencyProperty FileNameProperty = DependencyProperty.Register("FileName", typeof (string), typeof (OpenFileControl));
         public static readonly DependencyProperty FilterProperty = DependencyProperty.Register("Filter", typeof (string), typeof (OpenFileControl));

@@ -26,7 +26,7 @@ namespace VelnoLin.Services.Host
         private readonly WcfHost _services;
         private readonly HubListener _notifications;
 
-        public ServerHosting(QuaraRix container)
+        public ServerHosting(IFenterixContainer container)
         {
             var configuration = ServiceConsumerConfiguration.GetInstance();
             Prefixes = new[]

@@ -33,7 +33,7 @@ namespace VelnoLin.Services.Host
 
         public ServerProgramConfiguration(params ModuleExecutionContext[] contexts) => _contexts = contexts;
 
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             // The stubs announce their endpoints to the discovery registrar, which nothing else registers.
             container.RegisterSingletonInstance<IDiscoveryServiceRegistrar, EndpointInfoRegistrar>();
@@ -51,7 +51,7 @@ namespace VelnoLin.Services.Host
             container.Register<VelnoLin.Common.PackageDeployment.IPackageService, VelnoLin.Common.PackageDeployment.PackageServiceFacade>();
         }
 
-        public override void InitializeComponents(QuaraRix container)
+        public override void InitializeComponents(IFenterixContainer container)
         {
             // The WCF services that the clients reach under these endpoint names; no stub or module registers their hosts.
             var hosts = container.Resolve<IServiceHostRegistrar>();
@@ -73,7 +73,7 @@ namespace VelnoLin.Services.Host
                 new ServiceMetadata<VelnoLin.Business.MediaManagement.Contracts.IMediaLoaderService>());
         }
 
-        public override void InitializeModules(QuaraRix container) =>
+        public override void InitializeModules(IFenterixContainer container) =>
             new BootstrapperOtherContextsApiConfiguration(_contexts).InitializeModules(container);
 
         /// <summary>

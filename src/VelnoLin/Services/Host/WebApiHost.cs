@@ -37,7 +37,7 @@ namespace VelnoLin.Services.Host
         /// <summary>
         /// The routes of the given controllers below the virtual path root, each controller built by the container.
         /// </summary>
-        public static HttpConfiguration CreateConfiguration(QuaraRix container, IEnumerable<Type> controllerTypes, string virtualPathRoot)
+        public static HttpConfiguration CreateConfiguration(IFenterixContainer container, IEnumerable<Type> controllerTypes, string virtualPathRoot)
         {
             var configuration = new HttpConfiguration(new HttpRouteCollection(virtualPathRoot));
             configuration.Services.Replace(typeof(IHttpControllerTypeResolver), new ControllerTypes(controllerTypes.Distinct().ToList()));
@@ -165,9 +165,9 @@ namespace VelnoLin.Services.Host
         /// </summary>
         private sealed class ContainerDependencyResolver : IDependencyResolver
         {
-            private readonly QuaraRix _container;
+            private readonly IFenterixContainer _container;
 
-            public ContainerDependencyResolver(QuaraRix container) => _container = container;
+            public ContainerDependencyResolver(IFenterixContainer container) => _container = container;
 
             public object GetService(Type serviceType) =>
                 _container.IsTypeRegistered(serviceType) || typeof(System.Web.Http.Controllers.IHttpController).IsAssignableFrom(serviceType) && !serviceType.IsAbstract

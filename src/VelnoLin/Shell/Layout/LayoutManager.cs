@@ -30,7 +30,7 @@ namespace VelnoLin.Shell.Layout
     public class LayoutManager : NotifyPropertyChangedBase, ILayoutManager
     {
         private readonly IFenterixEventAggregator _eventAggregator;
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly IHelpManager _helpManager;
         private readonly IViewRegistry _viewRegistry;
         private readonly IRegionMappingManager _regionMappingManager;
@@ -38,7 +38,7 @@ namespace VelnoLin.Shell.Layout
 
         public LayoutManager(
             IFenterixEventAggregator eventAggregator,
-            QuaraRix container,
+            IFenterixContainer container,
             IHelpManager helpManager,
             IViewRegistry viewRegistry,
             IRegionMappingManager regionMappingManager)

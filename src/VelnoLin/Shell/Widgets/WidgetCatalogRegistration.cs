@@ -13,11 +13,11 @@ namespace VelnoLin.Shell.Widgets
     /// </summary>
     public class WidgetCatalogRegistration : IWidgetCatalogRegistration
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly IWidgetCatalog _widgetCatalog;
 
         /// <summary/>
-        public WidgetCatalogRegistration(QuaraRix container, IWidgetCatalog widgetCatalog)
+        public WidgetCatalogRegistration(IFenterixContainer container, IWidgetCatalog widgetCatalog)
         {
             _container = container;
             _widgetCatalog = widgetCatalog;

@@ -10,7 +10,7 @@ public static class DiscoveryServiceContainerExtensions
     /// <summary>
     /// Registers a discovery service endpoint with the container.
     /// </summary>
-    public static void RegisterDiscoveryServiceEndpoint<T>(this QuaraRix container) where T : class, IEndpointInfoProvider
+    public static void RegisterDiscoveryServiceEndpoint<T>(this IFenterixContainer container) where T : class, IEndpointInfoProvider
     {
         container.Register<T>();
         // Resolving here requires IDiscoveryServiceRegistrar to be registered already; registering

@@ -16,7 +16,7 @@ namespace Evvovik.Api.AppServices.Common
     /// </summary>
     private static readonly object _cefLock = new object();
 
-    public override void OnPreInitialization(QuaraRix container)
+    public override void OnPreInitialization(IFenterixContainer container)
     {
       container.Fluent(containerConfiguration =>
       {
@@ -24,7 +24,7 @@ namespace Evvovik.Api.AppServices.Common
       });
     }
 
-    public override void OnStartUp(QuaraRix container)
+    public override void OnStartUp(IFenterixContainer container)
     {
       // Runs before the manager is resolved, so a debugging port can be applied before anything
       // else initializes Cef.
@@ -34,7 +34,7 @@ namespace Evvovik.Api.AppServices.Common
       container.Resolve<CommonNetworkDeviceManager>();
     }
 
-    private void EnableCefRemoteDebugging(QuaraRix container)
+    private void EnableCefRemoteDebugging(IFenterixContainer container)
     {
       lock (_cefLock)
       {

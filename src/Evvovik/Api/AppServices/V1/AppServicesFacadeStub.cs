@@ -21,7 +21,7 @@ namespace Evvovik.Api.AppServices.V1
         /// <summary>
         /// Called by the web api side once it's time to bootstrap your module
         /// </summary>
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             // Each controller is registered with the container per request and then handed to the
             // Web API host, so every HTTP request gets its own controller instance.
@@ -49,7 +49,7 @@ namespace Evvovik.Api.AppServices.V1
         /// <summary>
         /// Called by the web api side once it's time to initialize your module
         /// </summary>
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
         }
     }

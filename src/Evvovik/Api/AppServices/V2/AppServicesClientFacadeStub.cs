@@ -10,7 +10,7 @@ namespace Evvovik.Api.AppServices.V2
     [FenterixFacadeContext(ModuleExecutionContext.EvvovikUiClient)]
     internal class AppServicesClientFacadeStub : FenterixFacadeStub
     {
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             var config = ServiceConsumerConfiguration.GetInstance();
             var serviceBaseAddress = string.Format("{0}://{1}:{2}/{3}", config.AppServicesHttpTransport, config.Server, config.AppServicesPort, config.AppServicesUrlRoot);
@@ -20,7 +20,7 @@ namespace Evvovik.Api.AppServices.V2
             container.Fluent(c => c.RegisterType<ServiceFacade>());
         }
 
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
         }
     }

@@ -20,7 +20,7 @@ namespace Evvovik.Api.AppServices.V2
     [FenterixFacadeContext(ModuleExecutionContext.EvvovikUiApi)]
     internal class AppServicesServerFacadeStub : FenterixFacadeStub
     {
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             var webApiRegistrar = container.Resolve<IWebApiRegistrar>();
             // Any new controller added to this assembly is picked up here without extra
@@ -45,7 +45,7 @@ namespace Evvovik.Api.AppServices.V2
             container.Fluent(c => c.RegisterType<PrivateStore>());
         }
 
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
             // Resolving the eraser here creates it at startup rather than on first use.
             container.Resolve<TempDataEraser>();

@@ -9,7 +9,7 @@ namespace Evvovik.Api.AppServices.V3
     [FenterixFacadeContext(ModuleExecutionContext.Client)]
     internal class AppServicesClientFacadeStub : FenterixFacadeStub
     {
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             var serviceConsumerConfiguration = ServiceConsumerConfiguration.GetInstance();
             var serviceBaseAddress = $"{serviceConsumerConfiguration.AppServicesHttpTransport}://{serviceConsumerConfiguration.Server}:{serviceConsumerConfiguration.AppServicesPort}/{serviceConsumerConfiguration.AppServicesUrlRoot}";
@@ -21,7 +21,7 @@ namespace Evvovik.Api.AppServices.V3
             container.Fluent(c => c.RegisterType<ServiceFacade>());
         }
 
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
         }
     }

@@ -19,7 +19,7 @@ namespace Evvovik.Api.AppServices.V3
     [FenterixFacadeContext(ModuleExecutionContext.Server)]
     internal class AppServicesServerFacadeStub : FenterixFacadeStub
     {
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             var webApiRegistrar = container.Resolve<IWebApiRegistrar>();
             var webApiMetadata = container.Resolve<IWebApiMetadata>();
@@ -41,7 +41,7 @@ namespace Evvovik.Api.AppServices.V3
             container.Fluent(c => c.RegisterType<TempDataEraser>().Singleton());
         }
 
-        private static void RegisterApiControllers(QuaraRix container,
+        private static void RegisterApiControllers(IFenterixContainer container,
             IEnumerable<TypeInfo> apiControllers,
             IWebApiRegistrar webApiRegistrar)
         {
@@ -63,7 +63,7 @@ namespace Evvovik.Api.AppServices.V3
             }
         }
 
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
             // Resolving the singleton here creates the eraser at startup instead of on first use.
             container.Resolve<TempDataEraser>();

@@ -20,7 +20,7 @@ namespace Evvovik.Api.AppServices.V5 {
     /// </summary>
     [FenterixFacadeContext(VelnoLin.Tools.Extensions.Modularity.ModuleExecutionContext.ServerAction)]
     internal class AppServicesServerFacadeStub : FenterixFacadeStub {
-        public override void RegisterComponents(QuaraRix container) {
+        public override void RegisterComponents(IFenterixContainer container) {
             var webApiRegistrar = container.Resolve<IWebApiRegistrar>();
             container.Resolve<IWebApiMetadata>();
 
@@ -40,7 +40,7 @@ namespace Evvovik.Api.AppServices.V5 {
             container.Fluent(containerConfiguration => { containerConfiguration.RegisterType<TempDataEraser>().Singleton(); });
         }
 
-        private static void RegisterApiControllers(QuaraRix container, IEnumerable<TypeInfo> apiControllers, IWebApiRegistrar webApiRegistrar) {
+        private static void RegisterApiControllers(IFenterixContainer container, IEnumerable<TypeInfo> apiControllers, IWebApiRegistrar webApiRegistrar) {
             foreach (var apiController in apiControllers) {
                 // Each registration lambda captures this per-iteration copy, so every deferred
                 // callback sees its own controller type.
@@ -60,12 +60,12 @@ namespace Evvovik.Api.AppServices.V5 {
         /// <summary>
         /// Resolving these singletons here constructs them at startup instead of on first use.
         /// </summary>
-        public override void InitializeFacadeConsumers(QuaraRix container) {
+        public override void InitializeFacadeConsumers(IFenterixContainer container) {
             container.Resolve<TempDataEraser>();
             container.Resolve<EntitySynchronisationManager>();
         }
 
-        public override Task InitializeFacadeConsumersAsync(QuaraRix container, TaskScheduler taskScheduler) =>
+        public override Task InitializeFacadeConsumersAsync(IFenterixContainer container, TaskScheduler taskScheduler) =>
             Task.Run(() => {
                 // intentionally left blank
             });

@@ -8,7 +8,7 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
     ///</summary>
     public class MediaFrameHelper : IMediaFrameHelper
     {
-        private readonly VelnoLin.Tools.Extensions.Container.Contracts.QuaraRix _container;
+        private readonly VelnoLin.Tools.Extensions.Container.Contracts.IFenterixContainer _container;
         private IMediaFrameRasterImageModel _mediaFrame2DRasterImageModel;
         private IMediaFrameVol3DModel _mediaFrame3DModel;
         private IMediaFrameVolSliceModel _mediaFrame3DSliceModel;
@@ -16,7 +16,7 @@ namespace Evvovik.Business.MediaDisplay.MediaTemplate
         /// <summary>
         /// Initializes a new instance of the <see cref="MediaFrameHelper"/> class.
         /// </summary>
-        public MediaFrameHelper(VelnoLin.Tools.Extensions.Container.Contracts.QuaraRix container)
+        public MediaFrameHelper(VelnoLin.Tools.Extensions.Container.Contracts.IFenterixContainer container)
         {
             _container = container;
         }

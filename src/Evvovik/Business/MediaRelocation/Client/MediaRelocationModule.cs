@@ -23,7 +23,7 @@ namespace Evvovik.Business.MediaRelocation.Client
         /// <param name="container">
         /// The dependency injection container.
         /// </param>
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // Client implementations
             container.Register<IMediaRelocatorModel, MediaRelocatorModel>();

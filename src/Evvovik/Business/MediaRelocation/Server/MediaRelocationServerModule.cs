@@ -29,7 +29,7 @@ namespace Evvovik.Business.MediaRelocation.Server
         /// <param name="container">
         /// The dependency injection container.
         /// </param>
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // The share path is read once at startup and passed into the service; a later change
             // of the share is not picked up until the module is initialised again.

@@ -15,7 +15,7 @@ namespace Evvovik.Business.MediaRelocation.Standalone
     {
         #region Methods
 
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // Registered before initialization so later modules resolve this single shared
             // instance.

@@ -20,13 +20,13 @@ namespace Evvovik.Business.Slida.SidexisExecutionLogic
 
         private readonly IFenterixCategorizedConfiguration _configuration;
         private readonly TokenProcessingContext _context;
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly object _processing = new object();
         private SlidaBinaryFileProtocolProcessor _processor;
         private FileSystemWatcher _watcher;
 
         public SlidaInbox(IFenterixCategorizedConfiguration configuration, ITokenProcessingLogger logger, ITokenProcessingPatient patient,
-            ITokenProcessingMedia media, ITokenProcessingWorkflow workflow, ITokenProcessingOrder order, QuaraRix container)
+            ITokenProcessingMedia media, ITokenProcessingWorkflow workflow, ITokenProcessingOrder order, IFenterixContainer container)
         {
             _configuration = configuration;
             _container = container;

@@ -12,7 +12,7 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport.Contracts
     /// </summary>
     public interface IFileImportPlugin
     {
-        QuaraRix Container { set; }
+        IFenterixContainer Container { set; }
 
         string ImportMediaTypeName { get; }
 

@@ -17,9 +17,9 @@ namespace Evvovik.DirectoryMonitoring.InteractiveFileImport.Utils
     /// </summary>
     public class ImportModelDeviceModelAdapter : DeviceModelBase
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
 
-        public ImportModelDeviceModelAdapter(QuaraRix container)
+        public ImportModelDeviceModelAdapter(IFenterixContainer container)
         {
             _container = container;
             var eventAggregator = _container.Resolve<VelnoLin.Tools.Extensions.Events.Contracts.IFenterixEventAggregator>();

@@ -24,7 +24,7 @@ namespace Evvovik.Presentation.Export.ExportPluginSettings
 		/// <summary>
 		///     This is performed in at first
 		/// </summary>
-		public override void OnPreInitialization(QuaraRix container)
+		public override void OnPreInitialization(IFenterixContainer container)
 		{
 			// settings
 			var settingsManager = container.Resolve<ISettingsManager>();
@@ -41,7 +41,7 @@ namespace Evvovik.Presentation.Export.ExportPluginSettings
 			container.Teardown(settingsManager);
 		}
 
-		public override void OnInitialization(QuaraRix container)
+		public override void OnInitialization(IFenterixContainer container)
 		{
 			container.RegisterSingletonInstance<ExportPluginSettingsController>(
 				new FenterixInjectionConstructor(_outputSection,
@@ -49,7 +49,7 @@ namespace Evvovik.Presentation.Export.ExportPluginSettings
 					typeof(Export.Configuration.ExportPluginConfigurationProvider)));
 		}
 
-		public override void OnStartUp(QuaraRix container)
+		public override void OnStartUp(IFenterixContainer container)
 		{
 			// Resolving the singleton at startup runs its constructor, which registers the
 			// settings category.

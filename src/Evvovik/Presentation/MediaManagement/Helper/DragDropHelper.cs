@@ -33,7 +33,7 @@ namespace Evvovik.Presentation.MediaManagement.Helper
         public static readonly DependencyProperty ContainerProperty =
             DependencyProperty.RegisterAttached(
                 "Container",
-                typeof(QuaraRix),
+                typeof(IFenterixContainer),
                 typeof(DragDropHelper),
                 new PropertyMetadata(null));
 
@@ -96,9 +96,9 @@ namespace Evvovik.Presentation.MediaManagement.Helper
             obj.SetValue(IsDragSourceProperty, value);
         }
 
-        public static QuaraRix GetContainer(DependencyObject obj)
+        public static IFenterixContainer GetContainer(DependencyObject obj)
         {
-            return (QuaraRix)obj.GetValue(ContainerProperty);
+            return (IFenterixContainer)obj.GetValue(ContainerProperty);
         }
 
         public static DataTemplate GetDragTemplate(DependencyObject obj)
@@ -111,7 +111,7 @@ namespace Evvovik.Presentation.MediaManagement.Helper
             obj.SetValue(DragTemplateProperty, value);
         }
 
-        public static void SetContainer(DependencyObject obj, QuaraRix value)
+        public static void SetContainer(DependencyObject obj, IFenterixContainer value)
         {
             obj.SetValue(ContainerProperty, value);
         }

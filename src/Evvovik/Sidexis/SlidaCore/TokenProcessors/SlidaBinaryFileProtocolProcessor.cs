@@ -36,9 +36,9 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
         /// <param name="tokenProcessingContext">The token processing context.</param>
         /// <param name="stationName">Name of the station.</param>
         /// <param name="fileOpenMaxTries">Number of times BinaryFileAppender will try to open a file.(Open Timeout) [>= 1] </param>
-        /// <param name="container">An <see cref="QuaraRix"/> that can be used to resolve contracts.</param>
+        /// <param name="container">An <see cref="IFenterixContainer"/> that can be used to resolve contracts.</param>
         /// <exception cref="System.ArgumentException">stationName</exception>
-        public SlidaBinaryFileProtocolProcessor(TokenProcessingContext tokenProcessingContext, string stationName, int fileOpenMaxTries, QuaraRix container)
+        public SlidaBinaryFileProtocolProcessor(TokenProcessingContext tokenProcessingContext, string stationName, int fileOpenMaxTries, IFenterixContainer container)
         {
             if (string.IsNullOrWhiteSpace(stationName))
             {

@@ -34,7 +34,7 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
         /// assigned; the N processor alone takes services from the container instead of the
         /// context.
         /// </summary>
-        public SlidaTokenProcessor(TokenProcessingContext context, QuaraRix container)
+        public SlidaTokenProcessor(TokenProcessingContext context, IFenterixContainer container)
         {
             context.Assert();
             var init = context;

@@ -33,7 +33,7 @@ namespace VelnoLin.Business.MediaManagement.Filters
 
         #region IFenterixViewFilter
 
-        public virtual void Initialize(QuaraRix container)
+        public virtual void Initialize(IFenterixContainer container)
         {
         }
 

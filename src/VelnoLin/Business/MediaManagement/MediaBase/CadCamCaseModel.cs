@@ -27,7 +27,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
         private double uniformMeshScalingFactor;
         private Matrix3D transformation;
 
-        public CadCamCaseModel(QuaraRix container,
+        public CadCamCaseModel(IFenterixContainer container,
             ILocker locker,
             ILoggerService loggerService,
             ILoaderSaverLocator loaderSaverLocator,

@@ -21,7 +21,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
     public class CadCamModel : MediaBaseModel
     {
         public CadCamModel(
-            QuaraRix container,
+            IFenterixContainer container,
             ILocker locker,
             IOrderManager orderManagementFacade,
             IFindingDataService findingDataService,

@@ -78,7 +78,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
 
         #endregion
 
-        protected MediaBaseModel(QuaraRix container, ILocker locker, ILoggerService loggerService, ILoaderSaverLocator loaderSaverLocator,
+        protected MediaBaseModel(IFenterixContainer container, ILocker locker, ILoggerService loggerService, ILoaderSaverLocator loaderSaverLocator,
             IOrderManager orderManagementFacade, IMediaBaseDescriptorFactoryInternal mediaBaseDescriptorFactoryInternal,
             INamespaceRepository namespaceRepository, IRenderService renderService, IFindingDataService findingDataService)
         {

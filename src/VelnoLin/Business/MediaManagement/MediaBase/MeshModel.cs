@@ -31,7 +31,7 @@ public class MeshModel : MediaBaseModel, IMeshModel
     private Rect3D _extent;
     private bool _disposed;
 
-    public MeshModel(QuaraRix container, ILocker locker, IOrderManager orderManagementFacade,
+    public MeshModel(IFenterixContainer container, ILocker locker, IOrderManager orderManagementFacade,
                      IFindingDataService findingDataService, IMediaBaseDescriptorFactoryInternal mediaBaseDescriptorFactoryInternal,
                      INamespaceRepository namespaceRepository,
                      ILoaderSaverLocator loaderSaverLocator, ILoggerService loggerService, IRenderService renderService)

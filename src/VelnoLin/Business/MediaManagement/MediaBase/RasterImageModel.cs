@@ -36,7 +36,7 @@ public sealed class RasterImageModel : MediaBaseModel, IRasterImageModel, IRaste
 
 
     public RasterImageModel(
-        QuaraRix container,
+        IFenterixContainer container,
         ILocker locker,
         IOrderManager orderManagementFacade,
         IFindingDataService findingDataService,

@@ -36,7 +36,7 @@ public class ScanModel : MediaBaseModel, IScanModel
 
     /// <inheritdoc />
     public ScanModel(
-        QuaraRix container,
+        IFenterixContainer container,
         ILocker locker,
         IOrderManager orderManagementFacade,
         IFindingDataService findingDataService,

@@ -24,7 +24,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
         #region constructors
 
         /// <inheritdoc />
-        public SurfaceModel(QuaraRix container, ILocker locker, IOrderManager orderManagementFacade, IFindingDataService findingDataService, IMediaBaseDescriptorFactoryInternal mediaBaseDescriptorFactoryInternal, ILoaderSaverLocator loaderSaverLocator, INamespaceRepository namespaceRepository, ILoggerService loggerService, IRenderService renderService) : base(container, locker, loggerService, loaderSaverLocator, orderManagementFacade, mediaBaseDescriptorFactoryInternal, namespaceRepository, renderService, findingDataService)
+        public SurfaceModel(IFenterixContainer container, ILocker locker, IOrderManager orderManagementFacade, IFindingDataService findingDataService, IMediaBaseDescriptorFactoryInternal mediaBaseDescriptorFactoryInternal, ILoaderSaverLocator loaderSaverLocator, INamespaceRepository namespaceRepository, ILoggerService loggerService, IRenderService renderService) : base(container, locker, loggerService, loaderSaverLocator, orderManagementFacade, mediaBaseDescriptorFactoryInternal, namespaceRepository, renderService, findingDataService)
         {
             // Surfaces carry no acquisition info source, so it is cleared explicitly when the
             // model is built.

@@ -34,7 +34,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
 
         /// <inheritdoc />
         public TextureSequenceModel(
-            QuaraRix container,
+            IFenterixContainer container,
             ILocker locker,
             IOrderManager orderManagementFacade,
             IFindingDataService findingDataService,

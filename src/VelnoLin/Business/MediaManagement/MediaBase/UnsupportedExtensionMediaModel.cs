@@ -21,7 +21,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
         #region constructors
 
         /// <inheritdoc />
-        public UnsupportedExtensionMediaModel(QuaraRix container, ILocker locker, ILoggerService loggerService, ILoaderSaverLocator loaderSaverLocator, 
+        public UnsupportedExtensionMediaModel(IFenterixContainer container, ILocker locker, ILoggerService loggerService, ILoaderSaverLocator loaderSaverLocator, 
                                               IOrderManager orderManagementFacade, IMediaBaseDescriptorFactoryInternal mediaBaseDescriptorFactoryInternal, INamespaceRepository namespaceRepository, 
                                               IRenderService renderService, IFindingDataService findingDataService) 
             : base(container, locker, loggerService, loaderSaverLocator, orderManagementFacade, mediaBaseDescriptorFactoryInternal, namespaceRepository, renderService, findingDataService)

@@ -63,7 +63,7 @@ namespace VelnoLin.Business.MediaManagement.MediaBase
         #region Constructor
 
         public VolumeModel(
-            QuaraRix container,
+            IFenterixContainer container,
             ILocker locker,
             Func<IVolumeAlgorithms> createVolumeAlgorithms,
             IOrderManager orderManagementFacade,

@@ -23,7 +23,7 @@ using VelnoLin.Tools.Extensions.Memory;
 namespace VelnoLin.Business.MediaManagement.MediaFrame
 {
     /// <summary>
-    /// An instance of this type is instantiated by a <see cref="QuaraRix" /> and registered as singleton.
+    /// An instance of this type is instantiated by a <see cref="IFenterixContainer" /> and registered as singleton.
     /// 
     /// Determines the media frame type with respect to a media and a <see cref="VolumeProjectionType" />.
     /// See method <see cref="GetFrameType(Type,Nullable{VolumeProjectionType})" />.
@@ -35,7 +35,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         private SidexisPresentationConfiguration _cfg;
 
         #region Constructors and Member Variables
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly ILogger _logger;
 
         private readonly Dictionary<Type, FenterixWeakReference<IMediaFrameModel>> _mediaPrototypes;
@@ -456,7 +456,7 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame
         /// The performance level is applied once, when the factory is created. Later changes to the
         /// configuration object are not picked up by this factory.
         /// </summary>
-        public MediaFrameFactory(QuaraRix container)
+        public MediaFrameFactory(IFenterixContainer container)
         {
             _container = container;
             _logger = container.Resolve<ILoggerService>().GetLogger(GetType());

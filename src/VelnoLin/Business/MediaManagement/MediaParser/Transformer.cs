@@ -20,7 +20,7 @@ namespace VelnoLin.Business.MediaManagement.MediaParser
     {
         #region Constructor
         public Transformer(
-            QuaraRix container,
+            IFenterixContainer container,
             ILoggerService loggerService
             )
         {
@@ -127,7 +127,7 @@ namespace VelnoLin.Business.MediaManagement.MediaParser
         #endregion
 
         #region Fields
-        QuaraRix _container;
+        IFenterixContainer _container;
         ILogger _logger;
         #endregion
     }

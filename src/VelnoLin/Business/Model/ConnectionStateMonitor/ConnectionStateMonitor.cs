@@ -17,7 +17,7 @@ namespace VelnoLin.Business.Model.ConnectionStateMonitor
     {
         private readonly object _locker = new object();
         private readonly IFenterixEventAggregator _eventAggregator;
-        private readonly PriroNixEventSubscriptionManager _subscriptions;
+        private readonly WeakEventSubscriptionManager _subscriptions;
         private readonly IDictionary<ConnectionType, ConnectionState> _connectionStates = new Dictionary<ConnectionType, ConnectionState>();
         private readonly List<SynchronizationEntry> _synchronizationEntries = new List<SynchronizationEntry>();
         private DataIntegrityRefreshTriggerReason _requestedRefresh;
@@ -29,7 +29,7 @@ namespace VelnoLin.Business.Model.ConnectionStateMonitor
         public ConnectionStateMonitor(IFenterixEventAggregator eventAggregator)
         {
             _eventAggregator = eventAggregator;
-            _subscriptions = new PriroNixEventSubscriptionManager(this, eventAggregator);
+            _subscriptions = new WeakEventSubscriptionManager(this, eventAggregator);
         }
 
         /// <inheritdoc cref="IConnectionStateMonitor.Start" />

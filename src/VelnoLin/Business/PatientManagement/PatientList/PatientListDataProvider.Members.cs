@@ -24,7 +24,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
         private readonly object _internalDataAccessLocker = new object();
         private readonly IPatientCompactDataService _patientCompactDataService;
         private readonly IPatientModelFactory _modelFactory;
-        private readonly PriroNixEventSubscriptionManager _subscriptions;
+        private readonly WeakEventSubscriptionManager _subscriptions;
         private readonly LocaleInfo _localeInfo;
 
         private FilterInfo _filterInfo = DEFAULT_FILTER_INFO;
@@ -44,7 +44,7 @@ namespace VelnoLin.Business.PatientManagement.PatientList
         {
             _patientCompactDataService = patientCompactDataService;
             _modelFactory = modelFactory;
-            _subscriptions = new PriroNixEventSubscriptionManager(this, eventAggregator);
+            _subscriptions = new WeakEventSubscriptionManager(this, eventAggregator);
             var culture = CultureInfo.CurrentCulture;
             _localeInfo = new LocaleInfo
             {

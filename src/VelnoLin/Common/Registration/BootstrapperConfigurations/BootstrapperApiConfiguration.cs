@@ -28,7 +28,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         }
 
 
-        public override void InitializeModules(QuaraRix container)
+        public override void InitializeModules(IFenterixContainer container)
         {
             LoadFacadeStubs(container);
 
@@ -41,7 +41,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
                 facadeStub.InitializeFacadeConsumers(container);
         }
         
-        public override Task InitializeModulesAsync(QuaraRix container, TaskScheduler taskScheduler)
+        public override Task InitializeModulesAsync(IFenterixContainer container, TaskScheduler taskScheduler)
         {
             LoadFacadeStubs(container);
 
@@ -89,7 +89,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             }
         }
 
-        private void LoadFacadeStubs(QuaraRix container)
+        private void LoadFacadeStubs(IFenterixContainer container)
         {
             lock (_lockObject)
             {

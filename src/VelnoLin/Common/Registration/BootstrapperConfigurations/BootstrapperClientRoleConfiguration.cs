@@ -15,7 +15,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
     /// </summary>
     public class BootstrapperClientRoleConfiguration : FenterixBootstrapperConfigurationBase
     {
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             container.RegisterSingletonInstance<IMediaManagerCachingStrategy, MediaManagerClientCachingStrategy>();
 
@@ -32,7 +32,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         /// <summary>
         /// Under the receiving manager's client id (as WELVEZA's start does): until then the locker locks nothing.
         /// </summary>
-        public override void InitializeComponents(QuaraRix container)
+        public override void InitializeComponents(IFenterixContainer container)
         {
             container.Resolve<ILocker>().Initialize(container.Resolve<INotificationReceivingManager>().ClientId.ToString());
         }

@@ -138,9 +138,9 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         /// Configure the container.
         /// </summary>
         /// <param name="container"> The container (IoC) </param>
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
-            container.RegisterSingletonInstance<QuaraRix>(container);
+            container.RegisterSingletonInstance<IFenterixContainer>(container);
 
             // The factory lambda runs only when ILockManager is first resolved, so the lock
             // service, logger and both notification managers are looked up then, not while this
@@ -380,7 +380,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         /// <summary>
         /// Initialize the components.
         /// </summary>
-        public override void InitializeComponents(QuaraRix container)
+        public override void InitializeComponents(IFenterixContainer container)
         {
             // Resolving DebugManager here only forces the singleton to be created at startup,
             // together with its registrations. The returned reference is not needed.

@@ -26,7 +26,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations;
 /// </summary>
 public class BootstrapperEvvovikConfiguration : FenterixBootstrapperConfigurationBase
 {
-    public override void ConfigureContainer(QuaraRix container)
+    public override void ConfigureContainer(IFenterixContainer container)
     {
         // The class and its interface are both set as roles, so it can be resolved by either type.
         container.Fluent(c => 
@@ -56,7 +56,7 @@ public class BootstrapperEvvovikConfiguration : FenterixBootstrapperConfiguratio
         container.Register<RescueExport>();
     }
 
-    public override void InitializeComponents(QuaraRix container)
+    public override void InitializeComponents(IFenterixContainer container)
     {
         RegisterImporters(container);
         RegisterExporters(container);
@@ -93,7 +93,7 @@ public class BootstrapperEvvovikConfiguration : FenterixBootstrapperConfiguratio
         container.Register<DicomSingleFrameSaver>();
     }
 
-    private static void RegisterDecoders(QuaraRix container)
+    private static void RegisterDecoders(IFenterixContainer container)
     {
         container.RegisterMediaLoader<BitmapLoader>();
         container.RegisterMediaLoader<DicomSingleFrameLoader>();
@@ -101,14 +101,14 @@ public class BootstrapperEvvovikConfiguration : FenterixBootstrapperConfiguratio
         container.RegisterMediaLoader<EvvovikTiffLoader>();
     }
 
-    private static void RegisterEncoders(QuaraRix container)
+    private static void RegisterEncoders(IFenterixContainer container)
     {
         container.RegisterMediaSaver<BitmapSaver>();
         container.RegisterMediaSaver<DicomSingleFrameSaver>();
         container.RegisterMediaSaver<ObjSaver>();
     }
 
-    private static void RegisterImporters(QuaraRix container)
+    private static void RegisterImporters(IFenterixContainer container)
     {
         container.RegisterImporter<BitmapFileImporter>();
         container.RegisterImporter<EvvovikTiffFileImporter>();
@@ -136,7 +136,7 @@ public class BootstrapperEvvovikConfiguration : FenterixBootstrapperConfiguratio
     /// Registers an <see cref="IMediaDirectoryFileImporter"/> with the class' name.
     /// </summary>
     /// <param name="container">DI container to register to.</param>
-    public static void RegisterDirectoryImporter<TDecoder>(QuaraRix container) where TDecoder : IMediaDirectoryFileImporter
+    public static void RegisterDirectoryImporter<TDecoder>(IFenterixContainer container) where TDecoder : IMediaDirectoryFileImporter
     {
         // The key is the short type name without its namespace, so two importer classes with the
         // same name in different namespaces would get the same key.
@@ -145,7 +145,7 @@ public class BootstrapperEvvovikConfiguration : FenterixBootstrapperConfiguratio
         container.Register<IMediaDirectoryFileImporter, TDecoder>(typeName);
     }
 
-    private static void RegisterExporters(QuaraRix container)
+    private static void RegisterExporters(IFenterixContainer container)
     {
         container.RegisterExporter<BitmapFileExporter>();
         container.RegisterExporter<EvvovikTiffFileExporter>();

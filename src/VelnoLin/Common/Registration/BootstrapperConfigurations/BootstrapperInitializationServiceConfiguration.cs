@@ -12,8 +12,8 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         /// <summary>
         /// Initialize modules
         /// </summary>
-        /// <param name="container">QuaraRix</param>
-        public override void InitializeModules(QuaraRix container)
+        /// <param name="container">IFenterixContainer</param>
+        public override void InitializeModules(IFenterixContainer container)
         {
             if (container.IsTypeRegistered<ISiteManager>())
             {
@@ -31,7 +31,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         /// Shuts down the module initialization service.
         /// </summary>
         /// <param name="container">The container.</param>
-        public override void BeginStopNotificationAndEvents(QuaraRix container)
+        public override void BeginStopNotificationAndEvents(IFenterixContainer container)
         {
             // Resolves the same service that initialized the modules so that it can shut them
             // down.

@@ -14,7 +14,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 
         public ModuleExecutionContext[] Contexts { get; }
 
-        public override void InitializeModules(QuaraRix container)
+        public override void InitializeModules(IFenterixContainer container)
         {
             var program = container.Resolve<IExecutionContext>();
             foreach (var context in Contexts)

@@ -23,7 +23,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
     /// </summary>
     public class BootstrapperPresentationConfiguration : FenterixBootstrapperConfigurationBase
     {
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             container.RegisterSingletonInstance<IMediaFrameFactory, MediaFrameFactory>();
             // The frame factory resolves a new frame by the interface of its kind.
@@ -51,7 +51,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.RegisterSingletonInstance<IMediaFrameViewCapability, MediaFrameViewCapability>();
         }
 
-        public override void InitializeComponents(QuaraRix container)
+        public override void InitializeComponents(IFenterixContainer container)
         {
             container.Resolve<IRenderServiceRegistrar>().RegisterRendererFactory(container.Resolve<MediaFrameModelRendererFactory>());
             container.Resolve<IRenderServiceRegistrar>().RegisterRendererFactory(container.Resolve<MediaBaseModelRendererFactory>());

@@ -23,7 +23,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
     /// </summary>
     public class BootstrapperRestClientConfiguration : FenterixBootstrapperConfigurationBase
     {
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             container.RegisterSingletonInstance<IMediaFactory, ClientServerMediaFactory>();
             // The media share is a network share that the client reaches itself, as MediaShare.config beside it names it.

@@ -21,7 +21,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 {
     public class BootstrapperRestServerConfiguration : FenterixBootstrapperConfigurationBase, IFenterixServerBootstrapperConfiguration
     {
-        public override void InitializeComponents(QuaraRix container)
+        public override void InitializeComponents(IFenterixContainer container)
         {
             // Must run first, since the store resolved below may depend on components registered
             // here.
@@ -36,7 +36,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         /// <summary>
         /// Intentionally empty: this server adds no middleware to the OWIN pipeline.
         /// </summary>
-        public void Configure(IAppBuilder appBuilder, QuaraRix container)
+        public void Configure(IAppBuilder appBuilder, IFenterixContainer container)
         {}
     }
 }

@@ -19,7 +19,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
     /// </summary>
     public class BootstrapperServerRoleConfiguration : BootstrapperStandaloneServerConfiguration
     {
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             base.ConfigureContainer(container);
 

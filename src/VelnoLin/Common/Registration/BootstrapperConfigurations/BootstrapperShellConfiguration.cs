@@ -24,7 +24,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
     /// </summary>
     public class BootstrapperShellConfiguration : FenterixBootstrapperConfigurationBase
     {
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
 
             // Application.Current is read while registering, so the WPF application must already
@@ -84,7 +84,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             container.Register<OpenMediaViewModel>();
         }
 
-        public override void InitializeComponents(QuaraRix container)
+        public override void InitializeComponents(IFenterixContainer container)
         {
             base.InitializeComponents(container);
             // The preview cache starts only after base initialization has run.

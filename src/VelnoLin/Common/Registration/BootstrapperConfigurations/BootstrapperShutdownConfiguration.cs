@@ -11,7 +11,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         /// </summary>
         private readonly WeakList<ISupportShutdown> _shutdownSupporters = new WeakList<ISupportShutdown>();
 
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             // Every instance the container reports as created is checked here. Only
             // ISupportShutdown implementers are kept.
@@ -21,7 +21,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
             });
         }
 
-        public override void BeginStopNotificationAndEvents(QuaraRix container)
+        public override void BeginStopNotificationAndEvents(IFenterixContainer container)
         {
             // During shutdown notifications and event handling is cancelled,
             // In case that one service has to do some cleanup in other services.
@@ -31,7 +31,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         /// <summary>
         /// Resumes the same tracked supporters that the begin call paused.
         /// </summary>
-        public override void EndStopNotificationAndEvents(QuaraRix container)
+        public override void EndStopNotificationAndEvents(IFenterixContainer container)
         {
             // When container cleanup is finished, all service event handlings are reactivated
             // to not disturb container not shutting down.

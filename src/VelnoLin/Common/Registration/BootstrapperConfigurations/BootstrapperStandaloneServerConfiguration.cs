@@ -48,7 +48,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
     /// </summary>
     public class BootstrapperStandaloneServerConfiguration : FenterixBootstrapperConfigurationBase
     {
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             container.RegisterSingletonInstance<IMediaFactory, StandaloneMediaFactory>();
 
@@ -155,7 +155,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
         /// Builds the raw data eraser service at the start, as the server's host does, so that its schedule runs; once the
         /// components have defined the metadata namespaces that its plug-ins look up.
         /// </summary>
-        public override void InitializeModules(QuaraRix container)
+        public override void InitializeModules(IFenterixContainer container)
         {
             container.Resolve<Evvovik.RawDataEraser.ServiceContracts.IRawDataEraserService>();
         }

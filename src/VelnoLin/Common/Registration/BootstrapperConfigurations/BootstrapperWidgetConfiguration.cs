@@ -11,7 +11,7 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
 {
     public class BootstrapperWidgetConfiguration : FenterixBootstrapperConfigurationBase
     {
-        public override void ConfigureContainer(QuaraRix container)
+        public override void ConfigureContainer(IFenterixContainer container)
         {
             container.Register<IWidgetToolbarItemOrderArbiter, WidgetToolbarItemOrderArbiter>();
             // Only the order rule is a singleton; the arbiter and category rule are registered

@@ -9,34 +9,34 @@ namespace VelnoLin.Common.Registration.BootstrapperConfigurations
     /// </summary>
     public abstract class FenterixBootstrapperConfigurationBase : IFenterixBootstrapperConfiguration, IShutdownSupportingBootstrapper
     {
-        public virtual void ConfigureContainer(QuaraRix container)
+        public virtual void ConfigureContainer(IFenterixContainer container)
         {
         }
 
-        public virtual void InitializeComponents(QuaraRix container)
+        public virtual void InitializeComponents(IFenterixContainer container)
         {
         }
 
-        public virtual void InitializeModules(QuaraRix container)
+        public virtual void InitializeModules(IFenterixContainer container)
         {
         }
 
-        public virtual Task InitializeModulesAsync(QuaraRix container, TaskScheduler taskScheduler)
+        public virtual Task InitializeModulesAsync(IFenterixContainer container, TaskScheduler taskScheduler)
         {
             // Completes after an empty thread-pool work item so awaiting callers can continue; the
             // given scheduler is not used here.
             return Task.Run(() => { });
         }
 
-        public virtual void ConfigureRegionAdapterMappings(QuaraRix container, IFenterixRegionAdapterMappings mappings)
+        public virtual void ConfigureRegionAdapterMappings(IFenterixContainer container, IFenterixRegionAdapterMappings mappings)
         {
         }
 
-        public virtual void BeginStopNotificationAndEvents(QuaraRix container)
+        public virtual void BeginStopNotificationAndEvents(IFenterixContainer container)
         {
         }
 
-        public virtual void EndStopNotificationAndEvents(QuaraRix container)
+        public virtual void EndStopNotificationAndEvents(IFenterixContainer container)
         {
         }
     }

@@ -41,8 +41,8 @@ namespace VelnoLin.Common.Registration.Extensions
     public static class DataServicesContainerExtensions
     {
         /// Registers the Data Services to the container
-        public static QuaraRix RegisterDataServices(
-            this QuaraRix container)
+        public static IFenterixContainer RegisterDataServices(
+            this IFenterixContainer container)
         {
             // Register DataService Access Handler
             container.RegisterSingletonInstance<IUserDataService, UserDataService>();
@@ -61,8 +61,8 @@ namespace VelnoLin.Common.Registration.Extensions
         }
 
         /// Registers the Databases services clients to the container
-        public static QuaraRix RegisterDataServicesClients(
-            this QuaraRix container)
+        public static IFenterixContainer RegisterDataServicesClients(
+            this IFenterixContainer container)
         {
             // Register REST Client
             var dataServicesBaseAddress = new Uri(GetBaseUrl());
@@ -86,8 +86,8 @@ namespace VelnoLin.Common.Registration.Extensions
         }
 
         /// Registers the Databases services controllers to the container
-        public static QuaraRix RegisterDataServicesControllers(
-            this QuaraRix container)
+        public static IFenterixContainer RegisterDataServicesControllers(
+            this IFenterixContainer container)
         {
             // The registrar must already be in the container, or this resolve fails.
             var dataServicesRegistrar = container.Resolve<IDataServicesRegistrar>();
@@ -103,7 +103,7 @@ namespace VelnoLin.Common.Registration.Extensions
         }
 
         /// Registers the DataServices types to the container
-        public static QuaraRix RegisterDataServicesTypes(this QuaraRix container)
+        public static IFenterixContainer RegisterDataServicesTypes(this IFenterixContainer container)
         {
             // ProtobufSerializer is the ISerializer that RegisterDataServicesClients resolves. Its
             // content type becomes the Accept header of every client.
@@ -128,8 +128,8 @@ namespace VelnoLin.Common.Registration.Extensions
         }
 
         /// Registers the Data Service client to the container.
-        public static QuaraRix RegisterDataServiceClient<TClientInterface, TClientImplementation>(
-            this QuaraRix container,
+        public static IFenterixContainer RegisterDataServiceClient<TClientInterface, TClientImplementation>(
+            this IFenterixContainer container,
             Uri dataServicesBaseAddress,
             ISerializer serializer)
             where TClientImplementation : class, TClientInterface

@@ -7,7 +7,7 @@ namespace VelnoLin.Common.Registration.Extensions
     using Tools.Extensions.Container.Contracts;
 
     /// <summary>
-    /// Extensions to the <see cref="QuaraRix"/> for facilitating Database Management.
+    /// Extensions to the <see cref="IFenterixContainer"/> for facilitating Database Management.
     /// </summary>
     public static class DatabaseManagementContainerExtensions
     {
@@ -16,7 +16,7 @@ namespace VelnoLin.Common.Registration.Extensions
         /// </summary>
         /// <param name="container">The container to register Database Management Types into.</param>
         /// <returns>The same container this extension belongs to.</returns>
-        public static QuaraRix RegisterDatabaseManagementTypes(this QuaraRix container)
+        public static IFenterixContainer RegisterDatabaseManagementTypes(this IFenterixContainer container)
         {
             // container registrations that are strictly manual
             container.Fluent(configuration =>

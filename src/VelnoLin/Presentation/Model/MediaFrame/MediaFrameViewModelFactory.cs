@@ -15,11 +15,11 @@ namespace VelnoLin.Presentation.Model.MediaFrame
     public class MediaFrameViewModelFactory
         : IMediaFrameViewModelFactory, IMediaFrameViewModelInterceptor
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly ILogger _logger;
         private readonly List<Action<IMediaFrameViewModel>> _creationHooks;
 
-        public MediaFrameViewModelFactory(QuaraRix container, ILoggerService loggerService)
+        public MediaFrameViewModelFactory(IFenterixContainer container, ILoggerService loggerService)
         {
             _container = container;
             _logger = loggerService.GetLogger(GetType());

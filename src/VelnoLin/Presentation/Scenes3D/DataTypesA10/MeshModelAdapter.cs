@@ -24,7 +24,7 @@ namespace VelnoLin.Presentation.Scenes3D.DataTypesA10
         private ILogger _logger;
         private IMeshModel _data;
         private Mesh _internalData;
-        public MeshModelAdapter(QuaraRix container, IMediaManager mediaManager, ILoggerService loggerService,
+        public MeshModelAdapter(IFenterixContainer container, IMediaManager mediaManager, ILoggerService loggerService,
             IFenterixEventAggregator eventAggregator)
         {
             Assertion.NotNull(container, () => container);

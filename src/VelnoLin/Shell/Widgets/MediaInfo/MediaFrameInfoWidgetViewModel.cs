@@ -53,7 +53,7 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
         private readonly INotificationSendingManager _notificationSendingManager;
         private readonly List<IDisposable> _disposables = new List<IDisposable>();
         private readonly IMediaManager _mediaManager;
-        private readonly PriroNixEventSubscriptionManager _eventSubscriptions;
+        private readonly WeakEventSubscriptionManager _eventSubscriptions;
         private IExposureMeterInfo _exposureMeterInfo;
 
         #region Ctor
@@ -88,7 +88,7 @@ namespace VelnoLin.Shell.Widgets.MediaInfo
             _dialogService = dialogService;
             _notificationManager = notificationManager;
             _notificationSendingManager = notificationSendingManager;
-            _eventSubscriptions = new PriroNixEventSubscriptionManager(this, eventAggregator);
+            _eventSubscriptions = new WeakEventSubscriptionManager(this, eventAggregator);
 
             StaticAdditionalInfo = new ObservableCollection<object>();
             OptionalAdditionalInfo = new ObservableCollection<object>();

@@ -17,7 +17,7 @@ namespace VelnoLin.Tools.Extensions.Container
 	/// FenterixContainer acting as wrapper for <see cref="IUnityContainer"/>
 	/// Gain version independence and better adaptability in handling of the ioc-container
 	/// </summary>
-	public class FenterixContainer : QuaraRix, IDisposable
+	public class FenterixContainer : IFenterixContainer, IDisposable
 	{
 		private bool _isDisposed;
 		private readonly IUnityContainer _container;
@@ -413,8 +413,8 @@ namespace VelnoLin.Tools.Extensions.Container
 		/// Starts a new scope of the current container instance.
 		/// </summary>
 		/// <param name="configurations">FenterixContainer configurations relevant just for this scope</param>
-		/// <returns>Returns a <see cref="QuaraRix"/> instance, which is a controlled child of this instance</returns>
-		public QuaraRix BeginScope(params Action<IContainerConfiguration>[] configurations)
+		/// <returns>Returns a <see cref="IFenterixContainer"/> instance, which is a controlled child of this instance</returns>
+		public IFenterixContainer BeginScope(params Action<IContainerConfiguration>[] configurations)
 		{
 			return BeginScope(string.Empty, configurations);
 		}
@@ -424,8 +424,8 @@ namespace VelnoLin.Tools.Extensions.Container
 		/// </summary>
 		/// <param name="scopeIdentifier">Name identifiying the scope</param>
 		/// <param name="configurations">FenterixContainer configurations relevant just for this scope</param>
-		/// <returns>Returns a <see cref="QuaraRix"/> instance, which is a controlled child of this instance</returns>
-		public QuaraRix BeginScope(string scopeIdentifier, params Action<IContainerConfiguration>[] configurations)
+		/// <returns>Returns a <see cref="IFenterixContainer"/> instance, which is a controlled child of this instance</returns>
+		public IFenterixContainer BeginScope(string scopeIdentifier, params Action<IContainerConfiguration>[] configurations)
 		{
 			// The scope wraps a Unity child container in a new FenterixContainer, so it gets its own
 			// lock and its own interceptor. Handlers added through OnInstanceCreated or

@@ -6,14 +6,14 @@ namespace VelnoLin.Tools.Extensions.Container
 {
     public sealed class FenterixInjectionFactory : FenterixInjectionMember
     {
-        public FenterixInjectionFactory(Func<QuaraRix, object> factoryFunc)
+        public FenterixInjectionFactory(Func<IFenterixContainer, object> factoryFunc)
         {
             // Each call wraps Unity's container in a new FenterixContainer, so the factory only sees
             // the application's abstraction.
             InjectionMember = new InjectionFactory(container => factoryFunc(new FenterixContainer(container)));
         }
 
-        public FenterixInjectionFactory(Func<QuaraRix, Type, string, object> factoryFunc)
+        public FenterixInjectionFactory(Func<IFenterixContainer, Type, string, object> factoryFunc)
         {
             // Unity's requested type and registration name pass through unchanged.
             InjectionMember = new InjectionFactory((container, resultType, name) => factoryFunc(new FenterixContainer(container), resultType, name));

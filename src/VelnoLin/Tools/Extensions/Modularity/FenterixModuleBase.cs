@@ -17,7 +17,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
         /// </summary>
         public virtual Uri ModuleResourceDictionaryUri => null;
 
-        public void Initialize(FenterixModuleInfo moduleInfo, QuaraRix container)
+        public void Initialize(FenterixModuleInfo moduleInfo, IFenterixContainer container)
         {
             // The merge step touches WPF, so it is registered only for a module that has a resource dictionary.
             container.Resolve<IModuleInitializationService>().RegisterForStage(
@@ -33,19 +33,19 @@ namespace VelnoLin.Tools.Extensions.Modularity
                 OnStartUp);
         }
 
-        public virtual void OnPreInitialization(QuaraRix container)
+        public virtual void OnPreInitialization(IFenterixContainer container)
         {
         }
 
-        public virtual void OnInitialization(QuaraRix container)
+        public virtual void OnInitialization(IFenterixContainer container)
         {
         }
 
-        public virtual void OnPostInitialization(QuaraRix container)
+        public virtual void OnPostInitialization(IFenterixContainer container)
         {
         }
 
-        public virtual void OnStartUp(QuaraRix container)
+        public virtual void OnStartUp(IFenterixContainer container)
         {
         }
 

@@ -23,9 +23,9 @@ namespace VelnoLin.Tools.Extensions.Modularity
         private readonly ILoggerFacade _loggerFacade;
         private readonly IServiceLocator _serviceLocator;
         private readonly List<ModuleError> _moduleErrors;
-        private readonly QuaraRix _fenterixContainer;
+        private readonly IFenterixContainer _fenterixContainer;
 
-        public FenterixModuleInitializer(IServiceLocator serviceLocator, ILoggerFacade loggerFacade, QuaraRix fenterixContainer)
+        public FenterixModuleInitializer(IServiceLocator serviceLocator, ILoggerFacade loggerFacade, IFenterixContainer fenterixContainer)
         {
             Assertion.NotNull(serviceLocator, () => serviceLocator);
             Assertion.NotNull(loggerFacade, () => loggerFacade);

@@ -14,7 +14,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
 
         private TaskScheduler _scheduler;
 
-        public override void Initialize(QuaraRix container)
+        public override void Initialize(IFenterixContainer container)
         {
             Logger.Info("Initializing application modules...");
 
@@ -107,7 +107,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
             }, CancellationToken.None, TaskContinuationOptions.OnlyOnFaulted, _scheduler);
         }
 
-        internal void PreInitialize(ModuleCircularDependencyHandler mcdHandler, QuaraRix container)
+        internal void PreInitialize(ModuleCircularDependencyHandler mcdHandler, IFenterixContainer container)
         {
             foreach (var stage in mcdHandler.Stages)
             {
@@ -123,7 +123,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
             }
         }
 
-        internal void Initialize(ModuleCircularDependencyHandler mcdHandler, QuaraRix container)
+        internal void Initialize(ModuleCircularDependencyHandler mcdHandler, IFenterixContainer container)
         {
             foreach (var stage in mcdHandler.Stages)
             {
@@ -131,7 +131,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
             }
         }
 
-        internal void PostInitialize(ModuleCircularDependencyHandler mcdHandler, QuaraRix container)
+        internal void PostInitialize(ModuleCircularDependencyHandler mcdHandler, IFenterixContainer container)
         {
             foreach (var stage in mcdHandler.Stages)
             {
@@ -139,7 +139,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
             }
         }
 
-        internal void Startup(ModuleCircularDependencyHandler mcdHandler, QuaraRix container)
+        internal void Startup(ModuleCircularDependencyHandler mcdHandler, IFenterixContainer container)
         {
             foreach (var stage in mcdHandler.Stages)
             {
@@ -191,22 +191,22 @@ namespace VelnoLin.Tools.Extensions.Modularity
             action();
         }
 
-        private void PreInitialize(StageRegistration stage, QuaraRix container)
+        private void PreInitialize(StageRegistration stage, IFenterixContainer container)
         {
             Init(s => s.OnPreInitialization, "PreInitialization", container, stage);
         }
 
-        private void Initialize(StageRegistration stage, QuaraRix container)
+        private void Initialize(StageRegistration stage, IFenterixContainer container)
         {
             Init(s => s.OnInitialization, "Initialization", container, stage);
         }
 
-        private void PostInitialize(StageRegistration stage, QuaraRix container)
+        private void PostInitialize(StageRegistration stage, IFenterixContainer container)
         {
             Init(s => s.OnPostInitialization, "PostInitialization", container, stage);
         }
 
-        private void Startup(StageRegistration stage, QuaraRix container)
+        private void Startup(StageRegistration stage, IFenterixContainer container)
         {
             Init(s => s.OnStartUp, "StartUp", container, stage);
             // This is raised per module, once its StartUp callback has run without throwing.

@@ -41,7 +41,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
         /// <summary>
         /// A failing stage stops the initialization: the error is raised and thrown to the caller.
         /// </summary>
-        public virtual void Initialize(QuaraRix container)
+        public virtual void Initialize(IFenterixContainer container)
         {
             Logger.Info("Initializing application modules...");
 
@@ -75,7 +75,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
             RaiseInitializationReady();
         }
 
-        public void RegisterForStage(Type moduleType, string moduleName, int? loadOrder, bool isLegacy, IEnumerable<string> dependsOn, Action onMergeDictionaries = null, Action<QuaraRix> onPreInitialization = null, Action<QuaraRix> onInitialization = null, Action<QuaraRix> onPostInitialization = null, Action<QuaraRix> onStartUp = null, Action onShutdown = null)
+        public void RegisterForStage(Type moduleType, string moduleName, int? loadOrder, bool isLegacy, IEnumerable<string> dependsOn, Action onMergeDictionaries = null, Action<IFenterixContainer> onPreInitialization = null, Action<IFenterixContainer> onInitialization = null, Action<IFenterixContainer> onPostInitialization = null, Action<IFenterixContainer> onStartUp = null, Action onShutdown = null)
         {
             var registration = new StageRegistration(moduleType, moduleName, loadOrder, isLegacy, dependsOn)
             {
@@ -97,7 +97,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
         /// A registration that is no module of the catalog (e.g. a facade stub): named after its type, with no load
         /// order, so that it runs after the modules in each stage.
         /// </summary>
-        public void RegisterForStage(Type moduleType, Action onMergeDictionaries = null, Action<QuaraRix> onPreInitialization = null, Action<QuaraRix> onInitialization = null, Action<QuaraRix> onPostInitialization = null, Action<QuaraRix> onStartUp = null, Action onShutdown = null)
+        public void RegisterForStage(Type moduleType, Action onMergeDictionaries = null, Action<IFenterixContainer> onPreInitialization = null, Action<IFenterixContainer> onInitialization = null, Action<IFenterixContainer> onPostInitialization = null, Action<IFenterixContainer> onStartUp = null, Action onShutdown = null)
         {
             RegisterForStage(moduleType, moduleType.FullName, null, false, Enumerable.Empty<string>(), onMergeDictionaries, onPreInitialization, onInitialization, onPostInitialization, onStartUp, onShutdown);
         }
@@ -145,7 +145,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
         /// <summary>
         /// Runs one stage callback of a module; its failure is thrown as the module's initialization error.
         /// </summary>
-        protected void Init(Func<StageRegistration, Action<QuaraRix>> selectStage, string stageName, QuaraRix container, StageRegistration stage)
+        protected void Init(Func<StageRegistration, Action<IFenterixContainer>> selectStage, string stageName, IFenterixContainer container, StageRegistration stage)
         {
             var action = selectStage(stage);
             if (action == null)

@@ -29,7 +29,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
                 mcd.Check();
         }
 
-        internal void Initialize(QuaraRix container, TaskScheduler scheduler, ModuleBackgroundInitializationService initializationSvc)
+        internal void Initialize(IFenterixContainer container, TaskScheduler scheduler, ModuleBackgroundInitializationService initializationSvc)
         {
             // Splits the modules into batches of up to four, kept in list order. For example, 10
             // handlers give batches of 4, 4 and 2. An empty list gives no batches.
@@ -72,7 +72,7 @@ namespace VelnoLin.Tools.Extensions.Modularity
             return packages;
         }
 
-        private Task Initialize(QuaraRix container, ModuleCircularDependencyHandler mcdHandler, TaskScheduler scheduler, ModuleBackgroundInitializationService initializationSvc)
+        private Task Initialize(IFenterixContainer container, ModuleCircularDependencyHandler mcdHandler, TaskScheduler scheduler, ModuleBackgroundInitializationService initializationSvc)
         {
             Task task = null;
             // Legacy modules run every step in one task on the given scheduler, with no

@@ -31,13 +31,13 @@ namespace VelnoLin.Tools.Extensions.Modularity
 
         public Action OnMergeResourceDictionaries { get; set; }
 
-        public Action<QuaraRix> OnPreInitialization { get; set; }
+        public Action<IFenterixContainer> OnPreInitialization { get; set; }
 
-        public Action<QuaraRix> OnInitialization { get; set; }
+        public Action<IFenterixContainer> OnInitialization { get; set; }
 
-        public Action<QuaraRix> OnPostInitialization { get; set; }
+        public Action<IFenterixContainer> OnPostInitialization { get; set; }
 
-        public Action<QuaraRix> OnStartUp { get; set; }
+        public Action<IFenterixContainer> OnStartUp { get; set; }
 
         public Action OnShutdown { get; set; }
     }

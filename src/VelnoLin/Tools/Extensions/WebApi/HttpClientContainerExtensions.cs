@@ -38,7 +38,7 @@ namespace VelnoLin.Tools.Extensions.WebApi
         /// Registers one client for the interface, created on first use with its own HTTP client and the serializer of
         /// the configuration (the constructor of a client takes both).
         /// </summary>
-        public static QuaraRix RegisterHttpClient<TClientInterface, TClientImplementation>(this QuaraRix container,
+        public static IFenterixContainer RegisterHttpClient<TClientInterface, TClientImplementation>(this IFenterixContainer container,
             Action<HttpClientConfiguration> configure)
             where TClientImplementation : class, TClientInterface
         {

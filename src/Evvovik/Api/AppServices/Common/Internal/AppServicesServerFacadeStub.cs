@@ -15,7 +15,7 @@ namespace Evvovik.Api.AppServices.Common.Internal
     internal class AppServicesServerFacadeStub : FenterixFacadeStub
     {
         /// <inheritdoc />
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             var webApiRegistrar = container.Resolve<IWebApiRegistrar>();
 
@@ -33,7 +33,7 @@ namespace Evvovik.Api.AppServices.Common.Internal
             });
         }
 
-        private static void RegisterApiControllers(QuaraRix container, IEnumerable<TypeInfo> apiControllers, IWebApiRegistrar webApiRegistrar)
+        private static void RegisterApiControllers(IFenterixContainer container, IEnumerable<TypeInfo> apiControllers, IWebApiRegistrar webApiRegistrar)
         {
             foreach (var apiController in apiControllers)
             {
@@ -56,7 +56,7 @@ namespace Evvovik.Api.AppServices.Common.Internal
             }
         }
         
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
             // Resolving here builds the singleton early, so the media share folder is created at
             // start-up rather than on the first request.
@@ -64,7 +64,7 @@ namespace Evvovik.Api.AppServices.Common.Internal
         }
 
         /// <inheritdoc />
-        public override Task InitializeFacadeConsumersAsync(QuaraRix container, TaskScheduler taskScheduler)
+        public override Task InitializeFacadeConsumersAsync(IFenterixContainer container, TaskScheduler taskScheduler)
         {
             // Nothing needs asynchronous initialization; the task only satisfies the override.
             return Task.Run(() =>

@@ -53,7 +53,7 @@ namespace Evvovik.Api.Common.V1.Internal
             _probingRegistrar = probingRegistrar;
         }
 
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             container.RegisterSingletonInstance<IRuntimeRegistrar, RuntimeRegistrar>();
             container.Register<ILoggerFactory, LoggerFactory>();
@@ -106,7 +106,7 @@ namespace Evvovik.Api.Common.V1.Internal
             container.Resolve<ILegacyRemoteEventSource>();
         }
 
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
             var context = container.Resolve<IExecutionContext>();
             // The search recurses into subfolders and keeps only types declared in the scanned
@@ -128,7 +128,7 @@ namespace Evvovik.Api.Common.V1.Internal
             // Runs in three passes over all stubs: every stub registers, then every stub wires,
             // then every stub activates. Because of this order, a stub can resolve services that
             // any other stub registered, whatever the load order.
-            void WireUp(QuaraRix fenterixContainer)
+            void WireUp(IFenterixContainer fenterixContainer)
             {
                 foreach (var it in clientStubs)
                 {

@@ -39,7 +39,7 @@ namespace Evvovik.Api.Common.V1.Internal
             _probingRegistrar = probingRegistrar;
         }
 
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             container.Register<ILoggerFactory, LoggerFactory>();
             container.Register<ISettingsGateway, SettingsGateway>();
@@ -53,7 +53,7 @@ namespace Evvovik.Api.Common.V1.Internal
             );
         }
 
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
             var typesFound = TypeFinderHelper.FindReflectedTypes(new DirectoryInfo(Path.GetDirectoryName(GetType().Assembly.Location)), true, "*Module.dll",
                 typeof(IServerMigrationStub), AssemblyMatchMode.DeclaredTypesOnly);

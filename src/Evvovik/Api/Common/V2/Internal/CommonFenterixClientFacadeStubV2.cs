@@ -79,7 +79,7 @@ namespace Evvovik.Api.Common.V2.Internal
 
         #region Implementation of IFenterixFacadeStub
 
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             container.RegisterSingletonInstance<IRuntimeRegistrar, RuntimeRegistrar>();
 
@@ -181,7 +181,7 @@ namespace Evvovik.Api.Common.V2.Internal
             };
         }
 
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
             var execContext = container.Resolve<IExecutionContext>();
 
@@ -292,7 +292,7 @@ namespace Evvovik.Api.Common.V2.Internal
             }
         }
 
-        private static void StartComponents(QuaraRix container)
+        private static void StartComponents(IFenterixContainer container)
         {
             // These calls resolve the concrete types, not the interfaces. They depend on each
             // concrete type being registered as a role that maps to the shared instance.
@@ -320,7 +320,7 @@ namespace Evvovik.Api.Common.V2.Internal
 
         #region Implementation of IFenterixFacadeStub
 
-        public override void RegisterComponents(QuaraRix container)
+        public override void RegisterComponents(IFenterixContainer container)
         {
             container.Register<ILoggerFactory, LoggerFactory>();
             container.Register<ISettingsGateway, SettingsGateway>();
@@ -329,7 +329,7 @@ namespace Evvovik.Api.Common.V2.Internal
             container.Fluent(c => c.RegisterType<DomainModelQueryService>().SetRole<IDomainModelQueryService>());
         }
 
-        public override void InitializeFacadeConsumers(QuaraRix container)
+        public override void InitializeFacadeConsumers(IFenterixContainer container)
         {
             // The server looks for migration stubs only next to this assembly. The deployment
             // folder is not searched and the module filter is not applied.

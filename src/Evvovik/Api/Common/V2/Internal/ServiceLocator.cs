@@ -8,9 +8,9 @@ namespace Evvovik.Api.Common.V2.Internal
     /// </summary>
     internal class ServiceLocator : IServiceLocator
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
 
-        public ServiceLocator(QuaraRix container)
+        public ServiceLocator(IFenterixContainer container)
         {
             _container = container;
         }

@@ -28,12 +28,12 @@ namespace Evvovik.Sidexis.Business.Common.Export
 
     public class ExportPluginsFactory : IExportPluginsFactory
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private bool _hasStarted;
         private readonly List<ExportPluginRegistration> _registeredExportPlugins = new List<ExportPluginRegistration>();
         private readonly List<ExportPluginInfo> _resolvedExportPlugins = new List<ExportPluginInfo>();
 
-        public ExportPluginsFactory(QuaraRix container)
+        public ExportPluginsFactory(IFenterixContainer container)
         {
             _container = container;
         }

@@ -10,7 +10,7 @@ namespace Evvovik.Sidexis.Business.Common.Reporting
     /// </summary>
     public static class PrintActionRegistration
     {
-        public static void RegisterPrintAction<TPrintAction>(this QuaraRix container) where TPrintAction : IPrintAction
+        public static void RegisterPrintAction<TPrintAction>(this IFenterixContainer container) where TPrintAction : IPrintAction
         {
             container.Register<IPrintAction, TPrintAction>(typeof(TPrintAction).FullName);
             container.Register<IEnumerable<IPrintAction>, IPrintAction[]>();

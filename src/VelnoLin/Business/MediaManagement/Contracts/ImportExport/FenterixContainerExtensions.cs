@@ -9,13 +9,13 @@ namespace VelnoLin.Business.MediaManagement.Contracts.ImportExport
 	/// </summary>
 	public static class FenterixContainerExtensions
 	{
-		public static void RegisterImporter<TDecoder>(this QuaraRix container) where TDecoder : IMediaFileImporter
+		public static void RegisterImporter<TDecoder>(this IFenterixContainer container) where TDecoder : IMediaFileImporter
 		{
 			var decoderName = typeof(TDecoder).Name;
 			container.Register<IMediaFileImporter, TDecoder>(decoderName, []);
 		}
 
-		public static void RegisterExporter<TEncoder>(this QuaraRix container) where TEncoder : IMediaFileExporter
+		public static void RegisterExporter<TEncoder>(this IFenterixContainer container) where TEncoder : IMediaFileExporter
 		{
 			var encoderName = typeof(TEncoder).Name;
 			container.Register<IMediaFileExporter, TEncoder>(encoderName, []);

@@ -55,7 +55,7 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
             _userManager = userManager;
             _eventAggregator = eventAggregator;
             _hipaaConfigurationGateway = hipaaConfigurationGateway;
-            _eventSubscriptions = new PriroNixEventSubscriptionManager(this, eventAggregator);
+            _eventSubscriptions = new WeakEventSubscriptionManager(this, eventAggregator);
 
             // The viewport starts at 64 items until the view reports its real size.
             _viewportSize = 64;

@@ -53,7 +53,7 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
         private readonly IFenterixEventAggregator _eventAggregator;
         private readonly IUserManager _userManager;
         private readonly IHipaaConfigurationGateway _hipaaConfigurationGateway;
-        private readonly PriroNixEventSubscriptionManager _eventSubscriptions;
+        private readonly WeakEventSubscriptionManager _eventSubscriptions;
 
         private bool _needRefresh;
         private bool _isHidden;

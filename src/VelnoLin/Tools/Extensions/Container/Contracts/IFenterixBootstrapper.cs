@@ -12,7 +12,7 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts
         /// <summary>
         /// returns the container instance for usage in module configuration
         /// </summary>
-        QuaraRix Container { get; }
+        IFenterixContainer Container { get; }
 
         /// <summary>
         /// returns the logger instance for usage in module configuration

@@ -11,26 +11,26 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts
         /// Configures the container.
         /// </summary>
         /// <param name="container">The container.</param>
-        void ConfigureContainer(QuaraRix container);
+        void ConfigureContainer(IFenterixContainer container);
 
         /// <summary>
         /// called by the bootstrapper to initialize components.
         /// </summary>
         /// <param name="container">The container.</param>
-        void InitializeComponents(QuaraRix container);
+        void InitializeComponents(IFenterixContainer container);
 
         /// <summary>
         /// called by the bootstrapper to load modules.
         /// </summary>
         /// <param name="container">The container.</param>
-        void InitializeModules(QuaraRix container);
+        void InitializeModules(IFenterixContainer container);
 
         /// <summary>
         /// called by the bootstrapper to configure the ui layout
         /// </summary>
         /// <param name="container">The container.</param>
         /// <param name="mappings">Region adapter mappings to configure for use here.</param>
-        void ConfigureRegionAdapterMappings(QuaraRix container, IFenterixRegionAdapterMappings mappings);
+        void ConfigureRegionAdapterMappings(IFenterixContainer container, IFenterixRegionAdapterMappings mappings);
 
         /// <summary>
         /// Asynchronously prepares the workspace.
@@ -40,6 +40,6 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts
         /// <returns>
         /// A task bearing information about success or failure of the operation.
         /// </returns>
-        Task InitializeModulesAsync(QuaraRix container, TaskScheduler taskScheduler);
+        Task InitializeModulesAsync(IFenterixContainer container, TaskScheduler taskScheduler);
     }
 }

@@ -10,6 +10,6 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts
         /// <summary>
         /// Configures the bootstrapper to offer the web application.
         /// </summary>
-        void Configure(IAppBuilder appBuilder, QuaraRix container);
+        void Configure(IAppBuilder appBuilder, IFenterixContainer container);
     }
 }

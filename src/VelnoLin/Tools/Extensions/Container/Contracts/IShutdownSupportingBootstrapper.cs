@@ -9,8 +9,8 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts
         /// The container is passed so the bootstrapper can reach the components to notify. The
         /// Begin and End calls mirror the two phases in ISupportShutdown.
         /// </summary>
-        void BeginStopNotificationAndEvents(QuaraRix container);
+        void BeginStopNotificationAndEvents(IFenterixContainer container);
 
-        void EndStopNotificationAndEvents(QuaraRix container);
+        void EndStopNotificationAndEvents(IFenterixContainer container);
     }
 }

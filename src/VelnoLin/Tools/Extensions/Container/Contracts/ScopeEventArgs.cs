@@ -14,13 +14,13 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts
         /// <summary>
         /// The child scope the event refers to.
         /// </summary>
-        public QuaraRix ChildScope { get; private set; }
+        public IFenterixContainer ChildScope { get; private set; }
 
         #endregion Public properties 
 
         #region Internal members
 
-        internal ScopeEventArgs(string name, QuaraRix childScope)
+        internal ScopeEventArgs(string name, IFenterixContainer childScope)
         {
             Name = name;
 

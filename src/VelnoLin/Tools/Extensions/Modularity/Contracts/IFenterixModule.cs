@@ -20,14 +20,14 @@ namespace VelnoLin.Tools.Extensions.Modularity.Contracts
         /// <summary>
         /// The module info is supplied together with the container before any stage hook runs.
         /// </summary>
-        void Initialize(FenterixModuleInfo moduleInfo, QuaraRix container);
+        void Initialize(FenterixModuleInfo moduleInfo, IFenterixContainer container);
 
-        void OnPreInitialization(QuaraRix container);
+        void OnPreInitialization(IFenterixContainer container);
 
-        void OnInitialization(QuaraRix container);
+        void OnInitialization(IFenterixContainer container);
 
-        void OnPostInitialization(QuaraRix container);
+        void OnPostInitialization(IFenterixContainer container);
 
-        void OnStartUp(QuaraRix container);
+        void OnStartUp(IFenterixContainer container);
     }
 }

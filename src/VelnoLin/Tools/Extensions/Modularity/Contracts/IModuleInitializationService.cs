@@ -28,20 +28,20 @@ namespace VelnoLin.Tools.Extensions.Modularity.Contracts
         /// <summary>
         /// The container is passed in and forwarded to the stage callbacks.
         /// </summary>
-        void Initialize(QuaraRix container);
+        void Initialize(IFenterixContainer container);
 
         /// <summary>
         /// Each callback is optional, and a stage left null is simply not registered for the
         /// module. loadOrder may be null, and dependsOn lists module names that take part in
         /// ordering.
         /// </summary>
-        void RegisterForStage(Type moduleType, string moduleName, int? loadOrder, bool isLegacy, IEnumerable<string> dependsOn, Action onMergeDictionaries = null, Action<QuaraRix> onPreInitialization = null, Action<QuaraRix> onInitialization = null, Action<QuaraRix> onPostInitialization = null, Action<QuaraRix> onStartUp = null, Action onShutdown = null);
+        void RegisterForStage(Type moduleType, string moduleName, int? loadOrder, bool isLegacy, IEnumerable<string> dependsOn, Action onMergeDictionaries = null, Action<IFenterixContainer> onPreInitialization = null, Action<IFenterixContainer> onInitialization = null, Action<IFenterixContainer> onPostInitialization = null, Action<IFenterixContainer> onStartUp = null, Action onShutdown = null);
 
         /// <summary>
         /// Registers the stages of a part that is no module of the catalog (e.g. a facade stub), named after its type,
         /// with no load order and no dependencies.
         /// </summary>
-        void RegisterForStage(Type moduleType, Action onMergeDictionaries = null, Action<QuaraRix> onPreInitialization = null, Action<QuaraRix> onInitialization = null, Action<QuaraRix> onPostInitialization = null, Action<QuaraRix> onStartUp = null, Action onShutdown = null);
+        void RegisterForStage(Type moduleType, Action onMergeDictionaries = null, Action<IFenterixContainer> onPreInitialization = null, Action<IFenterixContainer> onInitialization = null, Action<IFenterixContainer> onPostInitialization = null, Action<IFenterixContainer> onStartUp = null, Action onShutdown = null);
 
         /// <summary>
         /// This drops module registrations. It does not unload modules that have already been

@@ -11,7 +11,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
         /// Registers the model type so the container can hand NetworkDeviceManager a
         /// Func&lt;string, NetworkDeviceModel&gt; factory keyed by device uid.
         /// </summary>
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             container.Register<NetworkDeviceModel>();
 
@@ -25,7 +25,7 @@ namespace Evvovik.Api.AppServices.V3.Internal.ClientModule
         /// Resolving at startup builds the singleton, whose constructor subscribes to device list
         /// notifications and starts the first sync.
         /// </summary>
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             // Create the device manager instance.
             container.Resolve<NetworkDeviceManager>();

@@ -12,7 +12,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
     ModuleName = "Evvovik.Api.AppServices.V5.Internal.ClientModule")]
     public class Module : FenterixModuleBase
     {
-        public override void OnPreInitialization(QuaraRix container)
+        public override void OnPreInitialization(IFenterixContainer container)
         {
             // The device model is registered without a lifetime setting, while the manager is
             // registered as a singleton.
@@ -24,7 +24,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
             });
         }
 
-        public override void OnStartUp(QuaraRix container)
+        public override void OnStartUp(IFenterixContainer container)
         {
             // Resolve the singleton instance as early as possible because it must always run
             container.Resolve<NetworkDeviceManager>();

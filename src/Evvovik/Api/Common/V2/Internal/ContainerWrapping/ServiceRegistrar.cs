@@ -11,10 +11,10 @@ namespace Evvovik.Api.Common.V2.Internal.ContainerWrapping
     /// </summary>
     internal class ServiceRegistrar : IServiceRegistrar
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly List<ContainerConfiguration> _containerConfigurations = new List<ContainerConfiguration>();
 
-        public ServiceRegistrar(QuaraRix container)
+        public ServiceRegistrar(IFenterixContainer container)
         {
             _container = container;
         }

@@ -17,7 +17,7 @@ namespace Evvovik.Api.Common.V2.Internal.ViewFilter
         private static readonly object SingletonCreationLock = new object();
         private static ViewFilterRegistrar _singleton;
 
-        private readonly QuaraRix _fenterixContainer;
+        private readonly IFenterixContainer _fenterixContainer;
         private readonly ILoggerService _loggerService;
         private readonly IControlFactory _controlFactory;
         private readonly List<FilterRegistrationInfo> _filterRegistrationInfo = new List<FilterRegistrationInfo>();
@@ -30,7 +30,7 @@ namespace Evvovik.Api.Common.V2.Internal.ViewFilter
         internal static WrappingViewFilterFactory GetViewFilterFactoryForDeserialization(string filterKey)
             => _singleton._viewFilterFactories.Single(it => it.Key == filterKey);
 
-        public ViewFilterRegistrar(QuaraRix fenterixContainer, ILoggerService loggerService, IControlFactory controlFactory)
+        public ViewFilterRegistrar(IFenterixContainer fenterixContainer, ILoggerService loggerService, IControlFactory controlFactory)
         {
             _fenterixContainer = fenterixContainer;
             _loggerService = loggerService;

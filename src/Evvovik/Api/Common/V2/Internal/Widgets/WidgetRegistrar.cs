@@ -17,11 +17,11 @@ namespace Evvovik.Api.Common.V2.Internal.Widgets
     /// </summary>
     internal class WidgetRegistrar : IWidgetRegistrar
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly ISidexisWidgetOrderRule _sidexisWidgetOrderRule;
         private readonly WidgetConfigurationPool _configurationPool;
 
-        public WidgetRegistrar(QuaraRix container, ISidexisWidgetOrderRule sidexisWidgetOrderRule, WidgetConfigurationPool configurationPool)
+        public WidgetRegistrar(IFenterixContainer container, ISidexisWidgetOrderRule sidexisWidgetOrderRule, WidgetConfigurationPool configurationPool)
         {
             _container = container;
             _sidexisWidgetOrderRule = sidexisWidgetOrderRule;

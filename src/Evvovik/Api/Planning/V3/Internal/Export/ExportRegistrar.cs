@@ -18,14 +18,14 @@ namespace Evvovik.Api.Planning.V3.Internal.Export
     internal class ExportRegistrar : IExportRegistrar
     {
         private readonly List<CustomExportConfiguration> _exportPlugins = new List<CustomExportConfiguration>();
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly IExportPluginsFactory _exportPluginsFactory;
         private readonly Func<WrappingImageExportProvider> _wrappingImageExportProviderFactory;
         private readonly IImageViewExportProviderRegistrar _imageViewExportProviderRegistrar;
 
         private bool _isImageExportRegistered;
 
-        public ExportRegistrar(QuaraRix container,
+        public ExportRegistrar(IFenterixContainer container,
                                IExportPluginsFactory exportPluginsFactory,
                                Func<WrappingImageExportProvider> wrappingImageExportProviderFactory,
                                IImageViewExportProviderRegistrar imageViewExportProviderRegistrar)

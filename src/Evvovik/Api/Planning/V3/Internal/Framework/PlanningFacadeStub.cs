@@ -38,7 +38,7 @@ namespace Evvovik.Api.Planning.V3.Internal.Framework
 
 
     #region Implementation of IFacadeConsumer
-    public override void RegisterComponents(QuaraRix container)
+    public override void RegisterComponents(IFenterixContainer container)
     {
       // PerRequest gives each resolve a new host. InitializeFacadeConsumers relies on this to keep
       // one host per client module.
@@ -171,7 +171,7 @@ namespace Evvovik.Api.Planning.V3.Internal.Framework
 
     }
 
-    public override void InitializeFacadeConsumers(QuaraRix container)
+    public override void InitializeFacadeConsumers(IFenterixContainer container)
     {
       // The search starts one level above this assembly's own folder, so modules in sibling
       // folders are found. The recursive flag also takes in their subfolders. Only files matching

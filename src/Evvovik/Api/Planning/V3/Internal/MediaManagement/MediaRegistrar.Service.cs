@@ -24,7 +24,7 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
     internal class MediaRegistrar : IMediaRegistrar
     {
 
-        private readonly QuaraRix               _container;
+        private readonly IFenterixContainer               _container;
         private readonly IMediaContext               _mediaContext;
         private readonly IMediaBaseDescriptorManager _mediaBaseDescriptorManager;
         private readonly List<Tuple
@@ -33,7 +33,7 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
 
 
 
-        public MediaRegistrar(QuaraRix container, IMediaContext mediaContext, IMediaBaseDescriptorManager mediaBaseDescriptorManager)
+        public MediaRegistrar(IFenterixContainer container, IMediaContext mediaContext, IMediaBaseDescriptorManager mediaBaseDescriptorManager)
         {
             _container                   = container;
             _mediaContext                = mediaContext;

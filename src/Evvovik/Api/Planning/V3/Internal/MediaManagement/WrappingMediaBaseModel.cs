@@ -23,7 +23,7 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
     {
         public WrappingMediaBaseModel
         (
-            QuaraRix container,
+            IFenterixContainer container,
             ILocker locker,
             ILoggerService loggerService,
             ILoaderSaverLocator loaderSaverLocator,

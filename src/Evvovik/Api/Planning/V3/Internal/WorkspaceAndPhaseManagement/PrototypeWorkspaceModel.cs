@@ -23,7 +23,7 @@ namespace Evvovik.Api.Planning.V3.Internal.WorkspaceAndPhaseManagement
     /// </remarks>
     internal class PrototypeWorkspaceModel : IMediaWorkspacePrototype, IWorkspaceScope
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly WorkspaceConfiguration _workspaceConfiguration;
         private readonly Func<IQueryService> _queryServiceFactory;
         private readonly Func<MemCostCalculator> _calcAddMemCostHelperFactory;
@@ -32,9 +32,9 @@ namespace Evvovik.Api.Planning.V3.Internal.WorkspaceAndPhaseManagement
         /// <summary>
         /// This is non-null exactly while WorkspaceInstance is set.
         /// </summary>
-        private QuaraRix _currentScope;
+        private IFenterixContainer _currentScope;
 
-        public PrototypeWorkspaceModel(QuaraRix container, Func<IQueryService> queryServiceFactory,
+        public PrototypeWorkspaceModel(IFenterixContainer container, Func<IQueryService> queryServiceFactory,
             Func<MemCostCalculator> calcAddMemCostHelperFactory,
             Func<IQueryServiceWithLegacyData> queryServiceFactoryWithLegacyData,
             WorkspaceConfiguration workspaceConfiguration)

@@ -18,13 +18,13 @@ namespace Evvovik.Api.Planning.V3.Internal.WorkspaceAndPhaseManagement
     /// </summary>
     internal class WorkspaceAndPhaseRegistrar : IWorkspaceAndPhaseRegistrar
     {
-        private readonly QuaraRix _container;
+        private readonly IFenterixContainer _container;
         private readonly IMediaWorkspaceManager _mediaWorkspaceManager;
         private readonly IOpenMediaRegistrar _openMediaRegistrar;
         private readonly IOrderHintBasedMediaWorkspaceSorterRegistrar _orderHintRegistrar;
         private readonly Func<IQueryService> _queryServiceFactory;
 
-        public WorkspaceAndPhaseRegistrar(QuaraRix container,
+        public WorkspaceAndPhaseRegistrar(IFenterixContainer container,
             IMediaWorkspaceManager mediaWorkspaceManager,
             IOpenMediaRegistrar openMediaRegistrar,
             IOrderHintBasedMediaWorkspaceSorterRegistrar orderHintRegistrar,

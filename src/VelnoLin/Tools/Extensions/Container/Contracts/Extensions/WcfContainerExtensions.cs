@@ -10,7 +10,7 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts.Extensions
   /// </summary>
   public static class WcfContainerExtensions
   {
-    public static void RegisterClientProxy<TService>(this QuaraRix container, string relativeServiceEndpoint, ServiceMetadata<TService> metadata = null) where TService : class
+    public static void RegisterClientProxy<TService>(this IFenterixContainer container, string relativeServiceEndpoint, ServiceMetadata<TService> metadata = null) where TService : class
     {
       // The endpoint is built once at registration time and captured by the factory, so every
       // resolution shares it.
@@ -23,7 +23,7 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts.Extensions
           .Singleton().SetRole<TService>());
     }
 
-    public static void RegisterStreamingClientProxy<TService>(this QuaraRix container, string relativeServiceEndpoint, ServiceMetadata<TService> metadata = null) where TService : class
+    public static void RegisterStreamingClientProxy<TService>(this IFenterixContainer container, string relativeServiceEndpoint, ServiceMetadata<TService> metadata = null) where TService : class
     {
       // The streaming factory yields a pair of endpoints, both passed on so the proxy gets a
       // streaming and a buffered channel.
@@ -34,7 +34,7 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts.Extensions
           .Singleton().SetRole<TService>());
     }
 
-    public static void RegisterHost<TContract, TService>(this QuaraRix container, string relativeAddress, ServiceMetadata<TContract> metadata = null) where TContract : class where TService : TContract
+    public static void RegisterHost<TContract, TService>(this IFenterixContainer container, string relativeAddress, ServiceMetadata<TContract> metadata = null) where TContract : class where TService : TContract
     {
       // The implementation must be registered before the host, because the host gets
       // container.Resolve as its instance factory.
@@ -43,7 +43,7 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts.Extensions
       container.Resolve<IServiceHostRegistrar>().RegisterHost<TContract>(container.Resolve<TContract>, relativeAddress, metadata ?? new ServiceMetadata<TContract>());
     }
 
-    public static void RegisterStreamingHost<TContract, TService>(this QuaraRix container, string relativeAddress, ServiceMetadata<TContract> metadata = null) where TContract : class where TService : TContract
+    public static void RegisterStreamingHost<TContract, TService>(this IFenterixContainer container, string relativeAddress, ServiceMetadata<TContract> metadata = null) where TContract : class where TService : TContract
     {
       container.RegisterSingletonInstance<TContract, TService>();
       container.Resolve<IServiceHostRegistrar>().RegisterStreamingHost(container.Resolve<TContract>, relativeAddress, metadata ?? new ServiceMetadata<TContract>());

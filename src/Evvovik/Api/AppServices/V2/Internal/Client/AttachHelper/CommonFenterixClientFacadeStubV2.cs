@@ -51,13 +51,13 @@ namespace Evvovik.Api.AppServices.V2.Internal.Client.AttachHelper
     }
 
     /// <inheritdoc />
-    public override void RegisterComponents(QuaraRix container)
+    public override void RegisterComponents(IFenterixContainer container)
     {
       // do nothing
     }
 
     /// <inheritdoc />
-    public override void InitializeFacadeConsumers(QuaraRix container)
+    public override void InitializeFacadeConsumers(IFenterixContainer container)
     {
       // Every computed-image attach request is routed through this stub once consumers are
       // initialised; registering components adds nothing, so this assignment is the only wiring.

@@ -7,7 +7,7 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts
     /// This is the container abstraction that modules use instead of the underlying DI library. It
     /// is disposable, and scopes created by BeginScope are containers themselves.
     /// </summary>
-    public interface QuaraRix : IDisposable
+    public interface IFenterixContainer : IDisposable
     {
         /// <summary>
         /// ScopeCreated and ScopeInitialized are separate events, so handlers can act on a scope
@@ -99,8 +99,8 @@ namespace VelnoLin.Tools.Extensions.Container.Contracts
         /// Each configuration delegate applies only to the new scope. The identifier overload lets
         /// a scope be named.
         /// </summary>
-        QuaraRix BeginScope(params Action<IContainerConfiguration>[] configurations);
-        QuaraRix BeginScope(string scopeIdentifier, params Action<IContainerConfiguration>[] configurations);
+        IFenterixContainer BeginScope(params Action<IContainerConfiguration>[] configurations);
+        IFenterixContainer BeginScope(string scopeIdentifier, params Action<IContainerConfiguration>[] configurations);
 
         /// <summary>
         /// These handlers are hooks that observe instance creation and destruction through the

@@ -17,13 +17,13 @@ namespace VelnoLin.Shell.Widgets.Extensions
     /// forwards to another overload, or registers both the model in the widget catalog and a named
     /// IWidgetViewFactory carrying prebuilt visualization info.
     /// </summary>
-    public static class QuaraRixExtensions
+    public static class FenterixContainerExtensions
     {
         /// <summary>
         /// Plain widget with a predefined category and a presentation size. The single category is
         /// forwarded as a one-element list.
         /// </summary>
-        public static void RegisterWidget<TWidget, TWidgetViewFactory>(this QuaraRix container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, WidgetPresentationSize widgetPresentationSize)
+        public static void RegisterWidget<TWidget, TWidgetViewFactory>(this IFenterixContainer container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, WidgetPresentationSize widgetPresentationSize)
             where TWidget : IWidgetModel
             where TWidgetViewFactory : IWidgetViewFactory
         {
@@ -34,7 +34,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// The visualization info is built from the category and size, then injected into
         /// TWidgetViewFactory through its constructor.
         /// </summary>
-        public static void RegisterWidget<TWidget, TWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, WidgetPresentationSize widgetPresentationSize)
+        public static void RegisterWidget<TWidget, TWidgetViewFactory>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, WidgetPresentationSize widgetPresentationSize)
             where TWidget : IWidgetModel
             where TWidgetViewFactory : IWidgetViewFactory
         {
@@ -52,7 +52,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
             });
         }
 
-        public static void RegisterWidget<TWidget, TWidgetViewFactory>(this QuaraRix container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, WidgetPresentationSize widgetPresentationSize)
+        public static void RegisterWidget<TWidget, TWidgetViewFactory>(this IFenterixContainer container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, WidgetPresentationSize widgetPresentationSize)
             where TWidget : IWidgetModel
             where TWidgetViewFactory : IWidgetViewFactory
         {
@@ -63,7 +63,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// User-defined category variant of the plain widget registration. The catalog sees
         /// Undefined as the category.
         /// </summary>
-        public static void RegisterWidget<TWidget, TWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, WidgetPresentationSize widgetPresentationSize)
+        public static void RegisterWidget<TWidget, TWidgetViewFactory>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, WidgetPresentationSize widgetPresentationSize)
             where TWidget : IWidgetModel
             where TWidgetViewFactory : IWidgetViewFactory
         {
@@ -83,7 +83,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// Command button without an icon brush, as the modules that name only the icon and the two tool tips
         /// register it.
         /// </summary>
-        public static void RegisterCommandWidget<TCommandWidget>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
         {
             RegisterCommandWidget<TCommandWidget>(container, registrationCategories, widgetCategory, icon, null, enabledToolTip, disabledToolTip, group);
@@ -93,13 +93,13 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// Command button that uses ButtonWidgetViewFactory for the model type. The group defaults
         /// to "DefaultGroup" when it is omitted.
         /// </summary>
-        public static void RegisterCommandWidget<TCommandWidget>(this QuaraRix container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget>(this IFenterixContainer container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
         {
             RegisterCommandWidget<TCommandWidget, ButtonWidgetViewFactory<TCommandWidget>>(container, registrationCategory.ToRegistrationCategories(), widgetCategory, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterCommandWidget<TCommandWidget>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
         {
             RegisterCommandWidget<TCommandWidget, ButtonWidgetViewFactory<TCommandWidget>>(container, registrationCategories, widgetCategory, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
@@ -109,25 +109,25 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// Same as the overload above, and also sets HighLightWhenDisabled on the visualization
         /// info.
         /// </summary>
-        public static void RegisterCommandWidget<TCommandWidget>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, bool highLightWhenDisabled, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, bool highLightWhenDisabled, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
         {
             RegisterCommandWidget<TCommandWidget, ButtonWidgetViewFactory<TCommandWidget>>(container, registrationCategories, widgetCategory, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, highLightWhenDisabled, group);
         }
 
-        public static void RegisterCommandWidget<TCommandWidget>(this QuaraRix container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget>(this IFenterixContainer container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
         {
             RegisterCommandWidget<TCommandWidget, ButtonWidgetViewFactory<TCommandWidget>>(container, registrationCategory.ToRegistrationCategories(), userDefinedCategoryName, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterCommandWidget<TCommandWidget>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
         {
             RegisterCommandWidget<TCommandWidget, ButtonWidgetViewFactory<TCommandWidget>>(container, registrationCategories, userDefinedCategoryName, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this IFenterixContainer container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
             where TCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -138,7 +138,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// Command widget with a caller-chosen view factory. The info comes from
         /// ICommandWidgetVisualizationInfoFactory.Create without a title. The widget's id is the given one, else its class name.
         /// </summary>
-        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup", string id = null)
+        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup", string id = null)
             where TCommandWidget : IWidgetModel
             where TCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -151,7 +151,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
             });
         }
 
-        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, bool highlightWhenDisabled, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, bool highlightWhenDisabled, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
             where TCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -168,7 +168,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
             });
         }
 
-        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this IFenterixContainer container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
             where TCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -178,7 +178,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// <summary>
         /// User-defined category variant for command widgets. The catalog category is Undefined.
         /// </summary>
-        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidget<TCommandWidget, TCommandWidgetViewFactory>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
             where TCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -191,31 +191,31 @@ namespace VelnoLin.Shell.Widgets.Extensions
             });
         }
 
-        public static void RegisterCommandWidgetWithTitle<TCommandWidget>(this QuaraRix container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidgetWithTitle<TCommandWidget>(this IFenterixContainer container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
         {
             RegisterCommandWidgetWithTitle<TCommandWidget, ButtonWidgetViewFactory<TCommandWidget>>(container, registrationCategory.ToRegistrationCategories(), widgetCategory, title, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterCommandWidgetWithTitle<TCommandWidget>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidgetWithTitle<TCommandWidget>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
         {
             RegisterCommandWidgetWithTitle<TCommandWidget, ButtonWidgetViewFactory<TCommandWidget>>(container, registrationCategories, widgetCategory, title, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterCommandWidgetWithTitle<TCommandWidget>(this QuaraRix container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidgetWithTitle<TCommandWidget>(this IFenterixContainer container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
         {
             RegisterCommandWidgetWithTitle<TCommandWidget, ButtonWidgetViewFactory<TCommandWidget>>(container, registrationCategory.ToRegistrationCategories(), userDefinedCategoryName, title, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterCommandWidgetWithTitle<TCommandWidget>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidgetWithTitle<TCommandWidget>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
         {
             RegisterCommandWidgetWithTitle<TCommandWidget, ButtonWidgetViewFactory<TCommandWidget>>(container, registrationCategories, userDefinedCategoryName, title, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterCommandWidgetWithTitle<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidgetWithTitle<TCommandWidget, TCommandWidgetViewFactory>(this IFenterixContainer container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
             where TCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -225,7 +225,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// <summary>
         /// Titled command widget. It uses CreateWithTitle; the rest follows the untitled path.
         /// </summary>
-        public static void RegisterCommandWidgetWithTitle<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidgetWithTitle<TCommandWidget, TCommandWidgetViewFactory>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
             where TCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -238,7 +238,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
             });
         }
 
-        public static void RegisterCommandWidgetWithTitle<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidgetWithTitle<TCommandWidget, TCommandWidgetViewFactory>(this IFenterixContainer container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
             where TCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -248,7 +248,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// <summary>
         /// Titled command widget with a user-defined category. The catalog category is Undefined.
         /// </summary>
-        public static void RegisterCommandWidgetWithTitle<TCommandWidget, TCommandWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterCommandWidgetWithTitle<TCommandWidget, TCommandWidgetViewFactory>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TCommandWidget : IWidgetModel
             where TCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -264,38 +264,38 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// <summary>
         /// Toggle button that uses ToggleButtonWidgetViewFactory for the model type by default.
         /// </summary>
-        public static void RegisterToggleCommandWidget<TToggleCommandWidget>(this QuaraRix container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterToggleCommandWidget<TToggleCommandWidget>(this IFenterixContainer container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TToggleCommandWidget : IWidgetModel
         {
             container.RegisterToggleCommandWidget<TToggleCommandWidget, ToggleButtonWidgetViewFactory<TToggleCommandWidget>>(registrationCategory.ToRegistrationCategories(), widgetCategory, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterToggleCommandWidget<TToggleCommandWidget>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterToggleCommandWidget<TToggleCommandWidget>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TToggleCommandWidget : IWidgetModel
         {
             container.RegisterToggleCommandWidget<TToggleCommandWidget, ToggleButtonWidgetViewFactory<TToggleCommandWidget>>(registrationCategories, widgetCategory, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterToggleCommandWidget<TToggleCommandWidget>(this QuaraRix container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterToggleCommandWidget<TToggleCommandWidget>(this IFenterixContainer container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TToggleCommandWidget : IWidgetModel
         {
             container.RegisterToggleCommandWidget<TToggleCommandWidget, ToggleButtonWidgetViewFactory<TToggleCommandWidget>>(registrationCategory.ToRegistrationCategories(), userDefinedCategoryName, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterToggleCommandWidget<TToggleCommandWidget>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterToggleCommandWidget<TToggleCommandWidget>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TToggleCommandWidget : IWidgetModel
         {
             container.RegisterToggleCommandWidget<TToggleCommandWidget, ToggleButtonWidgetViewFactory<TToggleCommandWidget>>(registrationCategories, userDefinedCategoryName, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterToggleCommandWidget<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(this QuaraRix container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterToggleCommandWidget<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(this IFenterixContainer container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TToggleCommandWidget : IWidgetModel
             where TToggleCommandWidgetViewFactory : IWidgetViewFactory
         {
             container.RegisterToggleCommandWidget<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(registrationCategory.ToRegistrationCategories(), widgetCategory, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
         }
 
-        public static void RegisterToggleCommandWidget<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterToggleCommandWidget<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TToggleCommandWidget : IWidgetModel
             where TToggleCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -311,7 +311,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
             });
         }
 
-        public static void RegisterToggleCommandWidget<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(this QuaraRix container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterToggleCommandWidget<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(this IFenterixContainer container, IRegistrationCategory registrationCategory, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TToggleCommandWidget : IWidgetModel
             where TToggleCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -321,7 +321,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// <summary>
         /// User-defined category toggle variant. The catalog category is Undefined.
         /// </summary>
-        public static void RegisterToggleCommandWidget<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterToggleCommandWidget<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, string userDefinedCategoryName, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TToggleCommandWidget : IWidgetModel
             where TToggleCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -338,7 +338,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// Titled toggle with the default toggle view factory. Only the single-category form is
         /// offered here.
         /// </summary>
-        public static void RegisterToggleCommandWidgetWithTitle<TToggleCommandWidget>(this QuaraRix container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterToggleCommandWidgetWithTitle<TToggleCommandWidget>(this IFenterixContainer container, IRegistrationCategory registrationCategory, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TToggleCommandWidget : IWidgetModel
         {
             container.RegisterToggleCommandWidgetWithTitle<TToggleCommandWidget, ToggleButtonWidgetViewFactory<TToggleCommandWidget>>(registrationCategory.ToRegistrationCategories(), widgetCategory, title, icon, iconBrushResourceName, enabledToolTip, disabledToolTip, group);
@@ -348,7 +348,7 @@ namespace VelnoLin.Shell.Widgets.Extensions
         /// Titled toggle with a caller-chosen view factory. It uses CreateWithTitle against the
         /// toggle model type.
         /// </summary>
-        public static void RegisterToggleCommandWidgetWithTitle<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(this QuaraRix container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
+        public static void RegisterToggleCommandWidgetWithTitle<TToggleCommandWidget, TToggleCommandWidgetViewFactory>(this IFenterixContainer container, IEnumerable<IRegistrationCategory> registrationCategories, WidgetCategories widgetCategory, string title, string icon, string iconBrushResourceName, string enabledToolTip, string disabledToolTip, string group = "DefaultGroup")
             where TToggleCommandWidget : IWidgetModel
             where TToggleCommandWidgetViewFactory : IWidgetViewFactory
         {
@@ -371,15 +371,15 @@ namespace VelnoLin.Shell.Widgets.Extensions
         {
             // Both services are resolved freshly on each call and torn down afterward, so no
             // registration keeps them between calls.
-            var widgetRegistration = ((QuaraRix)container).Resolve<IWidgetCatalogRegistration>();
-            var visualizationInfoFactory = ((QuaraRix)container).Resolve<TVisualizationInfoFactory>();
+            var widgetRegistration = ((IFenterixContainer)container).Resolve<IWidgetCatalogRegistration>();
+            var visualizationInfoFactory = ((IFenterixContainer)container).Resolve<TVisualizationInfoFactory>();
 
             // The callback does the real work. It builds the visualization info, adds the model
             // type to the catalog, and registers the view factory, in that order.
             registerAction(widgetRegistration, visualizationInfoFactory);
 
-            ((QuaraRix)container).Teardown(widgetRegistration);
-            ((QuaraRix)container).Teardown(visualizationInfoFactory);
+            ((IFenterixContainer)container).Teardown(widgetRegistration);
+            ((IFenterixContainer)container).Teardown(visualizationInfoFactory);
         }
 
         private static object[] GetInjectionValues<TInstance>(object visualizationInfo)

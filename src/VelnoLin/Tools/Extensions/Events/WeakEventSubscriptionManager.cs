@@ -9,7 +9,7 @@ namespace VelnoLin.Tools.Extensions.Events
     /// <summary>
     /// Subscription manager able to use WeakReferencing etc.
     /// </summary>
-    public sealed partial class PriroNixEventSubscriptionManager : IDisposable
+    public sealed partial class WeakEventSubscriptionManager : IDisposable
     {
         #region Members
 
@@ -43,7 +43,7 @@ namespace VelnoLin.Tools.Extensions.Events
         /// </summary>
         /// <param name="owner">Owning object of the subscription manager.</param>
         /// <param name="eventAggregator">Used subscription aggregator.</param>
-        public PriroNixEventSubscriptionManager(object owner, IFenterixEventAggregator eventAggregator)
+        public WeakEventSubscriptionManager(object owner, IFenterixEventAggregator eventAggregator)
         {
             // The map key is the event type, the handler and the selection Guid, so the same
             // handler may appear once per event type and per selection.

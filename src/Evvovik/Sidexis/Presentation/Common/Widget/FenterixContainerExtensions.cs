@@ -8,13 +8,13 @@ using VelnoLin.Tools.Extensions.Container.Contracts;
 
 namespace Evvovik.Sidexis.Presentation.Common.Widget
 {
-    public static class QuaraRixExtensions
+    public static class FenterixContainerExtensions
     {
         /// <summary>
         /// Registers a toolbar. On call returns an action to resolve toolbar controllers
         /// </summary>
-        public static Action<QuaraRix> RegisterToolbar<TToolBarView, TVisisbilityController, TCollectPolicy>(
-            this QuaraRix container, string toolbarName)
+        public static Action<IFenterixContainer> RegisterToolbar<TToolBarView, TVisisbilityController, TCollectPolicy>(
+            this IFenterixContainer container, string toolbarName)
             where TVisisbilityController : IToolbarVisibilityController
             where TCollectPolicy : IWidgetCollectPolicy
         {
@@ -27,7 +27,7 @@ namespace Evvovik.Sidexis.Presentation.Common.Widget
 
             // Resolution is deferred; the caller runs this action to create the singleton
             // controllers after registration.
-            var resolveToolbarControllers = new Action<QuaraRix>(c =>
+            var resolveToolbarControllers = new Action<IFenterixContainer>(c =>
             {
                 c.Resolve<IToolbarVisibilityController>(visibilityControllerName);
                 // The widget controller is registered under the visibility controller's name, so
