@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Linq;
+using Evvovik.Sidexis.Business.Common.Contracts.Import;
 using Evvovik.Sidexis.Client;
 using Mono.Cecil;
 using System.Threading;
@@ -156,6 +157,27 @@ namespace Fenterix.Tests
 
             Assert.Equal(new object[] { regions, regions, finding, finding }, sender.Sent.ToArray());
             Assert.Null(NotificationScope.Current);
+        }
+
+        /// <summary>
+        /// The notification service's binder takes the program's notifications with their arrays of Guids, but a
+        /// message whose type names another type of the framework is not read.
+        /// </summary>
+        [Fact]
+        public void StandaloneReceiverReadsNotificationsButNoOtherFrameworkType()
+        {
+            var receiver = new StandaloneNotificationReceiver();
+            var received = new BlockingCollection<object>();
+            receiver.RegisterFor<object>(received.Add);
+            var sender = new StandaloneNotificationSender(receiver);
+            var mediaGuid = Guid.NewGuid();
+
+            // As the media service facade sends it: the billing-relevant Guids as an array, whose type the message names.
+            sender.Inform(new AcquisitionFinishedNotification(new[] { mediaGuid }, new[] { mediaGuid }, Guid.Empty, "Station", false));
+            Assert.True(received.TryTake(out var notification, Wait));
+            Assert.Equal(new[] { mediaGuid }, Assert.IsType<AcquisitionFinishedNotification>(notification).BillingRelevantMediaInfos);
+
+            Assert.Throws<JsonSerializationException>(() => sender.Inform(new System.Text.StringBuilder("11")));
         }
 
         /// <summary>
