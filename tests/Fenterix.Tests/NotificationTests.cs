@@ -181,6 +181,27 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The old polling client's binder too: what the client pushes comes back from the notification service as
+        /// pushed, and of a message that names another framework type it reads nothing, only the notification after it.
+        /// </summary>
+        [Fact]
+        public void PollingClientReadsNotificationsButNoOtherFrameworkType()
+        {
+            var received = new BlockingCollection<object>();
+#pragma warning disable CS0618 // the old client, that the in-process API V1/V2 still offers
+            var client = new VelnoLin.Api.NotificationService.V1.Client.NotificationClient(new QueueingNotificationService());
+#pragma warning restore CS0618
+            client.RegisterFor<object>(received.Add);
+            var mediaGuid = Guid.NewGuid();
+
+            client.Inform(new System.Text.StringBuilder("11"));
+            client.Inform(new AcquisitionFinishedNotification(new[] { mediaGuid }, new[] { mediaGuid }, Guid.Empty, "Station", false));
+
+            Assert.True(received.TryTake(out var notification, Wait));
+            Assert.Equal(new[] { mediaGuid }, Assert.IsType<AcquisitionFinishedNotification>(notification).BillingRelevantMediaInfos);
+        }
+
+        /// <summary>
         /// The server's sender goes through the SignalR hub to every connected client, as JSON
         /// that names the notification's type.
         /// </summary>
@@ -232,6 +253,24 @@ namespace Fenterix.Tests
 
         private static void Publish(INotificationSendingManager sendingManager, PublishNotificationRequest request) =>
             sendingManager.PublishNotificationAsync(request).Wait();
+
+        /// <summary>
+        /// The notification service as the old client sees it: each pushed notification comes back once, as pushed.
+        /// </summary>
+        private sealed class QueueingNotificationService : VelnoLin.Api.NotificationService.V1.INotificationService
+        {
+            private readonly ConcurrentQueue<VelnoLin.Api.NotificationService.V1.NotificationInfo> _pushed = new ConcurrentQueue<VelnoLin.Api.NotificationService.V1.NotificationInfo>();
+
+            public VelnoLin.Api.NotificationService.V1.NotificationContainer GetNotifications(Guid clientId)
+            {
+                var notifications = new System.Collections.Generic.List<VelnoLin.Api.NotificationService.V1.NotificationInfo>();
+                while (_pushed.TryDequeue(out var notification))
+                    notifications.Add(notification);
+                return new VelnoLin.Api.NotificationService.V1.NotificationContainer { Notifications = notifications.ToArray() };
+            }
+
+            public void PushNotifications(VelnoLin.Api.NotificationService.V1.NotificationInfo notificationInfo) => _pushed.Enqueue(notificationInfo);
+        }
 
         private sealed class RecordingSender : VelnoLin.Services.NotificationService.Contracts.INotificationSender
         {
