@@ -39,9 +39,9 @@ namespace VelnoLin.Business.MediaManagement.CadCam
             set
             {
                 _meshesTransformation = value;
-                // Notification depends on the flag. Only SetCadCamRotation turns it on, and it
-                // suppresses its own assignment.
-                if (!_isInternalUpdateFlag)
+                // Only the assignment made inside SetCadCamRotation stays silent; every other
+                // assignment notifies.
+                if (_isInternalUpdateFlag)
                     return;
                 RaisePropertyChanged(nameof(MeshesTransformation));
             }
@@ -124,12 +124,11 @@ namespace VelnoLin.Business.MediaManagement.CadCam
 
         public void SetCadCamRotation(Matrix3D rotationMatrix)
         {
-            // Assignments made here never raise a change notification. The flag stays true
-            // afterwards, so later outside assignments do raise one. Until this method has run
-            // once, the flag is false and outside assignments stay silent too.
-            _isInternalUpdateFlag = false;
-            MeshesTransformation = rotationMatrix;
+            // The assignment made here raises no change notification; the flag is cleared
+            // afterwards, so outside assignments do raise one.
             _isInternalUpdateFlag = true;
+            MeshesTransformation = rotationMatrix;
+            _isInternalUpdateFlag = false;
         }
     }
 }
