@@ -168,15 +168,15 @@ namespace VelnoLin.Business.MediaManagement.MediaFrame.Base
          var m = viewTransformation.ToMatrix();
          m.Invert();
 
-         // This mutates the shared Roi in place; the clone below keeps a reference to that same
-         // region.
-         Roi.SetCurrentTransform(m);
+         // The transform is set on a copy of the region, so this point's region stays as it was.
+         var roi = Roi is BoxRoi boxRoi ? (RegionOfInterest)boxRoi.Clone() : ((SplineDefinedRoi)Roi).Clone();
+         roi.SetCurrentTransform(m);
 
          // do the mapping from world to Roi
          var clone = Clone() as FenterixFocusPoint;
          // World position is kept as is; only the ROI position is recomputed under the new
          // transform.
-         clone.Initialize(Position, Roi.WorldToRoi(Position), Roi);
+         clone.Initialize(Position, roi.WorldToRoi(Position), roi);
          return clone;
       }    
 
