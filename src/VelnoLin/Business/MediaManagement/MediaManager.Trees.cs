@@ -114,10 +114,10 @@ namespace VelnoLin.Business.MediaManagement
 
                 mediaBaseModels.Where(x => x is IRasterImageModel).ForEach(x => x.SharpenDescriptorIfPossible());
 
-                // The cache is locked separately from _lock before its models are removed.
+                // The cache is locked separately from _lock before the loaded models are added.
                 lock (_cachingStrategy)
                 {
-                    _cachingStrategy.RemoveModels(mediaBaseModels);
+                    mediaBaseModels.ForEach(x => _cachingStrategy.Add(x));
                 }
             }
 
