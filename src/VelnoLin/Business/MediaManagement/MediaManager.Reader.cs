@@ -159,9 +159,9 @@ namespace VelnoLin.Business.MediaManagement
         }
 
         /// <summary>
-        /// Reports whether any stored medium still needs loading. It returns false only when the
-        /// store holds no media. Each tree is checked against the descriptors already known for
-        /// this tenant.
+        /// Reports whether any stored medium still needs loading. It returns false when the store
+        /// holds no media, or when every tree exists and none of its descriptors needs loading.
+        /// Each tree is checked against the descriptors already known for this tenant.
         /// </summary>
         public async Task<bool> NeedsAnyLoadingAsync(Guid? taskToken = null)
         {
@@ -215,8 +215,8 @@ namespace VelnoLin.Business.MediaManagement
                 }
             }
 
-            // Once the input is not empty, every path through this method returns true.
-            return true;
+            // Every tree exists and none of its descriptors needs loading.
+            return false;
         }
 
         /// <summary>
