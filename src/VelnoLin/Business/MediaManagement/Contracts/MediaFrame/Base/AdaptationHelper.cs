@@ -82,8 +82,10 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
                         var factors = (mode == FrameAdaptMode.ShrinkToFitRoi) ? Tuple.Create(.5, .5, -.5, -.5) : Tuple.Create(0.0, 0.0, -1.0, -1.0);
                         var roiWidth = infoResult.Roi.Right - infoResult.Roi.Left;
                         var roiHeight = infoResult.Roi.Bottom - infoResult.Roi.Top;
-                        // A zero ROI height makes this ratio infinite or NaN; nothing here guards
-                        // against that.
+                        // An ROI without area (empty, or of zero width or height) has no aspect
+                        // ratio to shrink to, so the requested state is kept.
+                        if (!(roiWidth > 0 && roiHeight > 0))
+                            return infoRequestState;
                         var r0 = roiWidth / roiHeight;
                         // Crop
                         var croppedState = FrameState.Undefined;
@@ -122,6 +124,9 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
                     }
                 case FrameAdaptMode.ZoomToFitRoi:
                     {
+                        // An ROI without area gives no zoom to fit, so the requested state is kept.
+                        if (!(infoResult.Roi.Width > 0 && infoResult.Roi.Height > 0))
+                            return infoRequestState;
                         var z0 = CalculateZoomToShowEntireROIFixed(infoResult.Roi, infoResult.Resolution, infoResult.Size, infoResult.Radius);
                         return new FrameState(infoRequestState.Size, infoRequestState.Position, z0, new Vector(0, 0));
                     }
@@ -142,8 +147,9 @@ namespace VelnoLin.Business.MediaManagement.Contracts.MediaFrame.Base
                         if (double.IsNaN(r0)) r0 = 1.0;
                         var shrinkedSize = new Size(infoResult.Size.Height * r0, infoResult.Size.Height);
                         var zoomNew = infoRequestState.Zoom;
-                        // zoom so that it fits right bottom of the ROI as well
-                        if (mode == FrameAdaptMode.SetWidthToFitRoiARAndZoomToFitRoi)
+                        // zoom so that it fits right bottom of the ROI as well; an ROI without
+                        // area keeps the zoom
+                        if (mode == FrameAdaptMode.SetWidthToFitRoiARAndZoomToFitRoi && infoResult.Roi.Width > 0 && infoResult.Roi.Height > 0)
                             zoomNew = CalculateZoomToShowEntireROIFixed(infoResult.Roi, infoResult.Resolution, shrinkedSize, infoResult.Radius);
 
                         // Any extra size the requested state carries beyond the content size is
