@@ -112,6 +112,33 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The external metadata repository lists a target's key-value entries for the key-value system (as the planning
+        /// API's storage service lists its keys) and its namespace metadata for the SQL system, each from its own folder.
+        /// </summary>
+        [Fact]
+        public void TheExternalMetadataRepositoryListsEachSystemsFilesFromItsOwnFolder()
+        {
+            var guid = Guid.NewGuid();
+            _program.Container.Resolve<INamespaceRepository>().GetNamespaceFor(MediaBaseModelConstants.GenericMetadataNamespaceName)
+                .StoreMetadataFor(new MediaBaseMetadata { Name = "Bitewing" }, typeof(IMediaBaseModel), guid);
+            _program.Container.Resolve<IKeyValueStore>().Save(guid, "Planning", "notes", new MediaBaseMetadata { Name = "Plan" });
+
+            var repository = _program.Container.Resolve<IExternalMetadataRepository>();
+            string[] keyValue = new string[0], sql = new string[0];
+            // The repository's index follows the share's folder events.
+            for (var waited = 0; waited < 30 && (keyValue.Length == 0 || sql.Length == 0); waited++)
+            {
+                System.Threading.Thread.Sleep(waited == 0 ? 0 : 500);
+                keyValue = repository.FindSubPathsForTargets(new[] { guid }, MetadataSystem.KeyValueStore);
+                sql = repository.FindSubPathsForTargets(new[] { guid }, MetadataSystem.Sql);
+            }
+
+            Assert.Equal(Path.Combine("Metadata.KeyValueStore", guid.ToString("D").Substring(0, 4), guid.ToString("D"), "Planning", "notes"), Assert.Single(keyValue));
+            Assert.All(sql, path => Assert.StartsWith("Metadata" + Path.DirectorySeparatorChar, path));
+            Assert.NotEmpty(sql);
+        }
+
+        /// <summary>
         /// The viewset repository, as the V5 viewset routes (GET, PUT) and the viewset mutation service use it, keeps a
         /// viewset scan's layout in the viewset namespace, and an order's view box, which it attaches, reads and detaches.
         /// </summary>

@@ -110,11 +110,11 @@ namespace VelnoLin.Business.Model.ExternalMetaData
          string metadataRootPath;
          if (metadataSystem == MetadataSystem.KeyValueStore)
          {
-            metadataRootPath = "Metadata";
+            metadataRootPath = "Metadata.KeyValueStore";
          }
          else if (metadataSystem == MetadataSystem.Sql)
          {
-            metadataRootPath = "Metadata.KeyValueStore";
+            metadataRootPath = "Metadata";
          }
          else
          {
