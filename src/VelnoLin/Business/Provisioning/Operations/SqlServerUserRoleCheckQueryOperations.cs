@@ -48,7 +48,7 @@ namespace VelnoLin.Business.Provisioning.Operations
             }
 
             // return query result
-            return (CheckIfUserIsSysAdmin(databaseManagement, request));
+            return (CheckIfUserHasExpectedRole(databaseManagement, request));
         }
 
         /// <summary>
@@ -74,14 +74,12 @@ namespace VelnoLin.Business.Provisioning.Operations
         }
 
         /// <summary>
-        /// Check whether the specified user is a sysadmin.
+        /// Check whether the specified user has the expected role of the request.
         /// </summary>
-        /// <returns>True, if the specified user is a sysadmin, otherwise false</returns>
-        private static Boolean CheckIfUserIsSysAdmin(SqlServerDatabaseManagement databaseManagement, ISqlServerUserRoleCheck request)
+        /// <returns>True, if the specified user has the expected role, otherwise false</returns>
+        private static Boolean CheckIfUserHasExpectedRole(SqlServerDatabaseManagement databaseManagement, ISqlServerUserRoleCheck request)
         {
-            // The role tested is always sysadmin, whatever ExpectedSqlServerRole the request
-            // holds; that property only appears in error text.
-            var result = databaseManagement.DoesUserHaveSqlServerRole(request.MasterDatabaseDescriptor, request.UserName, SqlServerRoleDescriptor.SysAdmin, out String errorMessage);
+            var result = databaseManagement.DoesUserHaveSqlServerRole(request.MasterDatabaseDescriptor, request.UserName, request.ExpectedSqlServerRole, out String errorMessage);
 
             // check result
             if (!String.IsNullOrEmpty(errorMessage))

@@ -18,7 +18,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
         public string UserName { get; set; }
 
         /// <summary>
-        /// Logged, but not used to choose the role that the step checks.
+        /// Sql server role that the step checks the user for.
         /// </summary>
         public SqlServerRoleDescriptor ExpectedSqlServerRole { get; set; }
 

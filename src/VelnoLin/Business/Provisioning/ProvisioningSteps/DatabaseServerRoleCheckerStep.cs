@@ -43,7 +43,7 @@ namespace VelnoLin.Business.Provisioning.ProvisioningSteps
                     return new Response { Succeeded = true }.AppendInfo(request);
                 }
 
-                var result = sqlServerDatabaseManagement.DoesUserHaveSqlServerRole(databaseDescriptor, request.UserName, Infrastructure.DatabaseManagement.Contracts.SqlServerRoleDescriptor.SysAdmin, out errorMessage);
+                var result = sqlServerDatabaseManagement.DoesUserHaveSqlServerRole(databaseDescriptor, request.UserName, request.ExpectedSqlServerRole, out errorMessage);
 
                 // Null means the login was not found. False means it exists without the role; the
                 // step then fails with no error message.
