@@ -7,12 +7,16 @@ using VelnoLin.Business.Provisioning.JobEngine;
 using VelnoLin.Business.Provisioning.JobEngine.ActionSteps;
 using VelnoLin.Business.Provisioning.JobEngine.InfoProviders;
 using VelnoLin.Business.Provisioning.ProvisioningSteps;
+using VelnoLin.Business.Provisioning.StateData;
 using VelnoLin.Business.Provisioning.UnProvisioningSteps;
+using VelnoLin.Business.Provisioning.WizardEngine;
+using VelnoLin.Business.Provisioning.WizardEngine.Controller;
 using VelnoLin.Infrastructure.DatabaseManagement;
 using VelnoLin.Infrastructure.DatabaseManagement.Contracts;
 using VelnoLin.Services.ProvisioningService.Business;
 using VelnoLin.Services.Core;
 using VelnoLin.Services.ProvisioningService.Contracts;
+using VelnoLin.Tools.Extensions.Logging;
 using Xunit;
 using ProvisioningJobRepository = VelnoLin.Infrastructure.DatabaseManagement.ProvisioningJob.ProvisioningJobRepository;
 
@@ -21,6 +25,7 @@ namespace Fenterix.Tests
     /// <summary>
     /// The provisioning job engine (AsyncJobManager) running a job's action steps one after another. Its notices go to
     /// the wizard's interface thread through a WPF dispatcher; where no WPF application runs, as here, they are dropped.
+    /// And the wizard engine, under its controller, moving through a wizard's steps.
     /// </summary>
     public class ProvisioningEngineTests : IDisposable
     {
@@ -78,6 +83,51 @@ namespace Fenterix.Tests
             Assert.Null(ProvisioningJobRepository.TryLoadServerItems(store, out var loadError));
             Assert.True(loadError == string.Empty, loadError);
             Assert.Empty(notices);
+        }
+
+        private class PlainViewModel : IWizardStepViewModel
+        {
+            public IStateData GetStateData() => null;
+            public void SetStateData(IStateData stateData) { }
+            public void NotifyWhenWizardStepEntered(IUserResponse response) { }
+            public void NotifyWhenTransitionStepStarting(JobStepUIDescriptor stepDescriptor) { }
+            public void NotifyWhenTransitionStepDone(JobStepUIDescriptor stepDescriptor, IUserResponse response) { }
+        }
+
+        /// <summary>
+        /// The wizard's controller over the wizard engine; the steps follow the Initial step, which the engine starts
+        /// after. Nothing is shown.
+        /// </summary>
+        private static WizardStepController CreateWizard(Func<WizardStepRegistrar<WizardStepExecutionContext<string>>, WizardStepRegistrar<WizardStepExecutionContext<string>>> registerSteps)
+        {
+            var registrar = registerSteps(new WizardStepRegistrar<WizardStepExecutionContext<string>>()
+                .Register(WizardStepDescriptor.Initial.Key, WizardStepDescriptor.Initial.Name, _ => null, null, null, null));
+            return new WizardStepController(controller => new WizardEngine<string>(LoggerService.GetInstance().GetLogger(typeof(ProvisioningEngineTests)), null,
+                new WizardEngineConfiguration<WizardStepExecutionContext<string>>(registrar), null, "state", null, controller), null, _ => { }, _ => { });
+        }
+
+        /// <summary>
+        /// A wizard of two steps run by hand: each step, reached as the first, the next or by its key, is entered with
+        /// the view model it has just displayed.
+        /// </summary>
+        [Fact]
+        public async Task AWizardStepIsEnteredWithTheViewModelItDisplays()
+        {
+            var entered = new List<IWizardStepViewModel>();
+            Task<Response> Enter(WizardStepExecutionContext<string> context)
+            {
+                entered.Add(context.CurrentlyActiveWizardStepViewModel);
+                return Task.FromResult(new Response { Succeeded = true });
+            }
+            var (first, second) = (new PlainViewModel(), new PlainViewModel());
+            var wizard = CreateWizard(steps => steps
+                .Register("first", "First", _ => first, _ => null, (context, _, __) => Enter(context), null)
+                .Register("second", "Second", _ => second, _ => null, (context, _, __) => Enter(context), null));
+
+            Assert.True((await wizard.ExecuteManual()).Succeeded);
+            Assert.True((await wizard.ExecuteNextStep()).Succeeded);
+            Assert.True((await wizard.ExecuteStep("first")).Succeeded);
+            Assert.Equal(new IWizardStepViewModel[] { first, second, first }, entered);
         }
     }
 }

@@ -171,9 +171,6 @@ namespace VelnoLin.Business.Provisioning.WizardEngine
         /// </summary>
         public async Task<Response> ExecuteStep(string key)
         {
-            // This context is built before the new view is displayed, so it carries the previously
-            // displayed view model.
-            var executionContext = ProvideExecutionContext();
             var stepPrototype = _wizardStepRegistrar.Get(key);
 
             if (stepPrototype == null)
@@ -193,6 +190,9 @@ namespace VelnoLin.Business.Provisioning.WizardEngine
 
             DisplayStepVerbosed(viewModel, stepPrototype);
 
+            // The context is built after DisplayStep so that it carries the newly displayed view
+            // model.
+            var executionContext = ProvideExecutionContext();
             var stateDataFunc = stepPrototype.AcquireStateData(executionContext);
             // The previous descriptor is passed as the origin, and it is still current while
             // EnterStep runs.
@@ -247,7 +247,7 @@ namespace VelnoLin.Business.Provisioning.WizardEngine
         }
 
         /// <summary>
-        /// Like ExecuteStep, this enters a step without leaving the current one, but the context
+        /// Like ExecuteStep, this enters a step without leaving the current one, and the context
         /// used by AcquireStateData and EnterStep carries the new view model.
         /// </summary>
         public async Task<Response> ContinueExecutionWithStep(string key)
