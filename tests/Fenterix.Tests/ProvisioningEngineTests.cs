@@ -94,6 +94,12 @@ namespace Fenterix.Tests
             public void NotifyWhenTransitionStepDone(JobStepUIDescriptor stepDescriptor, IUserResponse response) { }
         }
 
+        private class ExecutableViewModel : PlainViewModel, IAsyncExecutable
+        {
+            public Response Result { get; } = new Response { Succeeded = true };
+            public Task<Response> ExecuteAsync() => Task.FromResult(Result);
+        }
+
         /// <summary>
         /// The wizard's controller over the wizard engine; the steps follow the Initial step, which the engine starts
         /// after. Nothing is shown.
@@ -128,6 +134,24 @@ namespace Fenterix.Tests
             Assert.True((await wizard.ExecuteNextStep()).Succeeded);
             Assert.True((await wizard.ExecuteStep("first")).Succeeded);
             Assert.Equal(new IWizardStepViewModel[] { first, second, first }, entered);
+        }
+
+        /// <summary>
+        /// An unattended run goes from step to step until one shows an executable view model, whose result ends the
+        /// run, the first step's included; a step that fails ends it with its failure.
+        /// </summary>
+        [Fact]
+        public async Task AnUnattendedRunEndsWithTheFirstExecutableViewModelOrTheFirstFailedStep()
+        {
+            WizardStepController Wizard(IWizardStepViewModel first, IWizardStepViewModel second, Response secondEntered) => CreateWizard(steps => steps
+                .Register("first", "First", _ => first, _ => null, null, null)
+                .Register("second", "Second", _ => second, _ => null, (context, _, __) => Task.FromResult(secondEntered), null));
+
+            var executable = new ExecutableViewModel();
+            Assert.Same(executable.Result, await Wizard(executable, new PlainViewModel(), new Response { Succeeded = true }).ExecuteUnattended());
+
+            var failed = new Response { Succeeded = false };
+            Assert.Same(failed, await Wizard(new PlainViewModel(), new ExecutableViewModel(), failed).ExecuteUnattended());
         }
     }
 }

@@ -55,13 +55,13 @@ namespace VelnoLin.Business.Provisioning.WizardEngine.Controller
             var stepResult = await _wizardEngine.ExecuteFirstStep();
             while (stepResult.Succeeded)
             {
-                stepResult = await ExecuteNextStep();
-                // The view model is set by DisplayStep during ExecuteNextStep, so it is checked
-                // only after the step ran.
+                // The view model is set by DisplayStep while a step runs, so it is checked only
+                // after the step succeeded, the first step included.
                 if (CurrentlyActiveViewmodel is IAsyncExecutable executableViewmodel)
                 {
                     return await executableViewmodel.ExecuteAsync();
                 }
+                stepResult = await ExecuteNextStep();
             }
 
             return stepResult;
