@@ -149,8 +149,6 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
             // database whose owner or users are changed below.
             await SetDefaultDatabaseForLoginAsync(masterDatabaseDescriptor, "master", loginName, cancellationToken).ConfigureAwait(false);
 
-            // The result is fully read into an array, so it can be enumerated twice below without
-            // querying again.
             var databases = await GetOwnedDatabasesOfLoginAsync(masterDatabaseDescriptor, loginName, cancellationToken);
 
             // Ownership of every owned database is handed to defaultDatabaseOwner before the user
@@ -162,10 +160,10 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
 
             var resultCode = LoginModificationResult.None;
 
-            // Only databases this login owned are scanned for mapped users, so users in other
-            // databases are not touched. resultCode reports UserMappingRemoved if at least one
+            // Every user database the connection can access is scanned for a mapped user, whether
+            // the login owned it or not. resultCode reports UserMappingRemoved if at least one
             // mapping was dropped.
-            foreach (var db in databases)
+            foreach (var db in await GetAccessibleUserDatabasesAsync(masterDatabaseDescriptor, cancellationToken).ConfigureAwait(false))
             {
                 var mappedName = await UserExistsAsync(masterDatabaseDescriptor, db, loginName, cancellationToken);
 
@@ -582,6 +580,29 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
                 // because the lazy iterator would fail after the reader is disposed.
                 return ReadRows(reader).ToArray();
             }
+        }
+
+        /// <summary>
+        /// Returns the names of the user databases (not master, tempdb, model or msdb) that the connection can access.
+        /// </summary>
+        /// <returns>Database names ordered by Database ID (asc).</returns>
+        private static async Task<IEnumerable<string>> GetAccessibleUserDatabasesAsync(
+            DatabaseDescriptor masterDatabaseDescriptor, CancellationToken cancellationToken
+            )
+        {
+            const string sql = "SELECT name FROM sys.databases WHERE database_id > 4 AND HAS_DBACCESS(name) = 1 ORDER BY database_id";
+
+            var names = new List<string>();
+
+            using (var reader = await ExecuteReaderAsync(masterDatabaseDescriptor, sql, cancellationToken).ConfigureAwait(false))
+            {
+                while (reader.Read())
+                {
+                    names.Add(reader.GetString(0));
+                }
+            }
+
+            return names;
         }
 
         /// <summary>

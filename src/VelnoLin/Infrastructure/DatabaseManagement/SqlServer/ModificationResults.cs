@@ -8,7 +8,7 @@ namespace VelnoLin.Infrastructure.DatabaseManagement.SqlServer
         None,
 
         /// <summary>
-        /// Users of databases that the login owned were mapped to it and were dropped too.
+        /// Users of databases that were mapped to the login were dropped too.
         /// </summary>
         UserMappingRemoved
     }
