@@ -78,6 +78,17 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// An order's quality check info that names no check type keeps its data result in the current format.
+        /// </summary>
+        [Fact]
+        public void AQualityCheckInfoWithoutACheckTypeKeepsItsDataResult()
+        {
+            var old = new Evvovik.Acquisition.Common.Order.R1.QualityCheckInfo { DataResult = new byte[] { 1, 2, 3 } };
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, Migrate.MigrateObject(old, new ListLogger()).DataResult);
+        }
+
+        /// <summary>
         /// A migrated device gets back the identifier its driver plug-in derives: serial number and plug-in guid.
         /// </summary>
         [Fact]

@@ -93,8 +93,8 @@ namespace Evvovik.EO2RawDataMigration
 		        t.QualityCheckType.MainType = (Evvovik.Acquisition.Common.DefinesCurrent.QualityCheckType.MainTypeEnum)old.QualityCheckType.MainType;
 		        t.QualityCheckType.SubType = (Evvovik.Acquisition.Common.DefinesCurrent.HARDWARE_SET_TYPE)old.QualityCheckType.SubType;
 		        t.QualityCheckType.Version = 2.0;
-		        t.DataResult = old.DataResult;
 	        }
+	        t.DataResult = old.DataResult;
 	        // The report is stored as a blob: it is deserialized to the old result type, converted
 	        // using the old check type (which may be null here), and serialized back in the
 	        // current format.
