@@ -66,7 +66,7 @@ namespace Evvovik.Api.AppServices.CommonClientModule.WebView
       _keyboardCommandDispatcher.RegisterKeyboardCommand(backKeyBinding);
       _keyboardCommandDispatcher.RegisterKeyboardCommand(enterKeyBinding);
 
-      // A static event; Dispose invokes it and then removes this handler.
+      // A static event shared by every browser control; Dispose removes this handler.
       EventDispatcher.RequestBrowserCloseEventHandler += OnRequestBrowserCloseEventHandler;
 
       InitializeComponent();
@@ -224,7 +224,7 @@ namespace Evvovik.Api.AppServices.CommonClientModule.WebView
       _logger.Debug("Disposing browser control - Dispose enter");
 
       // Make sure the cleanup method of the web app is triggered
-      EventDispatcher.RequestBrowserCloseEventHandler.Invoke(this, null); // -> TriggerCleanupMethod
+      OnRequestBrowserCloseEventHandler(this, null); // -> TriggerCleanupMethod
 
       _logger.Info("Disposing browser control - Deregister keyboard events");
       _keyboardCommandDispatcher.DeRegisterKeyboardCommand(copyPasteBinding);

@@ -50,8 +50,8 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule.WebView
             _keyboardCommandDispatcher.RegisterKeyboardCommand(backKeyBinding);
             _keyboardCommandDispatcher.RegisterKeyboardCommand(enterKeyBinding);
 
-            // Subscribes to the shared static event, so a close request from any browser control
-            // also triggers this page's cleanup.
+            // Subscribes to the shared static event, so a close request raised on it also
+            // triggers this page's cleanup.
             EventDispatcher.RequestBrowserCloseEventHandler += OnRequestBrowserCloseEventHandler;
 
             InitializeComponent();
@@ -197,9 +197,9 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule.WebView
         public void Dispose()
         {
             _logger.Debug("Disposing browser control - Dispose enter");
-            // Raises the shared event so every subscribed control, this one included, runs the
-            // page cleanup before the browser is disposed.
-            RequestBrowserCloseEventHandler?.Invoke(this, null);
+            // Runs this page's cleanup before the browser is disposed; the shared event is left to
+            // close requests meant for every browser control.
+            OnRequestBrowserCloseEventHandler(this, null);
 
             _logger.Info("Disposing browser control - Deregister keyboard events");
             _keyboardCommandDispatcher.DeRegisterKeyboardCommand(copyPasteBinding);
