@@ -63,10 +63,11 @@ namespace VelnoLin.Presentation.Model.Interaction
             {
                 if (e.Delta.TranslationX != 0.0f || e.Delta.TranslationY != 0.0f)
                 {
-                    // A drag across the full content height turns 180 degrees about the first axis
+                    // A drag across the full content height adds 180 degrees about the first axis
                     // and across the full width 360 degrees about the third, e.g. 50 px on a 400
-                    // px wide view gives 45 degrees.
-                    this.MyContext.Rotation = new Tools.Extensions.Rotation(90.0 * e.Delta.TranslationY / this.MyContext.ContentSize.Height * 2, 0, 180.0 * e.Delta.TranslationX / this.MyContext.ContentSize.Width * 2);
+                    // px wide view adds 45 degrees.
+                    var current = this.MyContext.Rotation;
+                    this.MyContext.Rotation = new Tools.Extensions.Rotation(current.U + 90.0 * e.Delta.TranslationY / this.MyContext.ContentSize.Height * 2, current.V, current.Z + 180.0 * e.Delta.TranslationX / this.MyContext.ContentSize.Width * 2);
                 }
             }
         }
