@@ -52,7 +52,7 @@ namespace VelnoLin.Presentation.Model.Interaction
             {
                 if (zoom != 1.0f)
                 {
-                    this.MyContext.SetBoundedZoom(zoom);
+                    this.MyContext.SetBoundedZoom(this.MyContext.Zoom * zoom);
                 }
                 if (e.Delta.TranslationX != 0.0f || e.Delta.TranslationY != 0.0f)
                 {
