@@ -93,9 +93,8 @@ namespace VelnoLin.Presentation.PatientManagement
     /// </returns>
     public IPatientListPresentationItem Create(IPatientListPresentationItem original)
     {
-      // The null-conditional guards only the model access; original.Index is still read
-      // unconditionally, so a null original throws a NullReferenceException here.
-      return new PatientListPresentationItem(Dispatcher, LoggerService, original?.PatientModel, original.Index);
+      // A null original gives an empty item that holds no place in the list (index -1).
+      return new PatientListPresentationItem(Dispatcher, LoggerService, original?.PatientModel, original?.Index ?? -1);
     }
   }
 }
