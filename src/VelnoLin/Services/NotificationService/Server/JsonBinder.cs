@@ -35,7 +35,7 @@ namespace VelnoLin.Services.NotificationService.Server
 
 		// Notifications are types of the application and its plug-ins; of the framework's types only value types, strings
 		// and the generic collections and arrays that hold them travel, so a message cannot name any other framework type.
-		private static bool IsAllowed(Type type)
+		internal static bool IsAllowed(Type type)
 		{
 			if (type == null) return false;
 			if (type.IsArray) return IsAllowed(type.GetElementType());
