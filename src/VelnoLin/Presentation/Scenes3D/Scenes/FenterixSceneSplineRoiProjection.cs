@@ -19,6 +19,8 @@ namespace VelnoLin.Presentation.Scenes3D.Scenes
     public FenterixSceneSplineRoiProjection(IMediaFrameSplineRoiFocusPoint context)
     {
       this._context = context;
+      // Patient and projection coordinates are the same here, so the plane is the X-Y plane at the origin.
+      this._projectionPlane = new OrientedPlane(new Point3D(0, 0, 0), new Vector3D(1, 0, 0), new Vector3D(0, 1, 0));
     }
 
     /// <summary>
