@@ -43,6 +43,8 @@ namespace Evvovik.Quatato.Visualization
 
             // The press itself adds no point; the first move with the button held adds it.
             CreateTransition<MouseEvent>(addFirstPointState, drawState, e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.Left, AddFirstPoint);
+            // A release before any move ends the drawing as in the draw state, with no point added.
+            CreateTransition<MouseEvent>(addFirstPointState, idleState, e => (e.Type == MouseEventType.MouseUp && e.Button == MouseButtonType.Left), Finish);
 
             // draw
             CreateTransition<MouseEvent>(drawState, drawState, e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.Left, AddNewPoint);
