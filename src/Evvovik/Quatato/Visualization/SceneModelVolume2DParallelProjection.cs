@@ -130,7 +130,8 @@ namespace Evvovik.Quatato.Visualization
 																		 bool cancelled;
 																		 lock (this)
 																		 {
-																			 cancelled = _cancelledComputation == _finishRunningComputation;
+																			 // A failed computation is dropped as a cancelled one is: its Result is not read and the image stays.
+																			 cancelled = _cancelledComputation == _finishRunningComputation || previousTask.IsFaulted;
 																			 if (!cancelled)
 																				 Resume(taskData, previousTask.Result);
 
