@@ -113,14 +113,14 @@ namespace Evvovik.Quatato.Visualization
 		{
 		  var touchEvent = (TouchEvent)e;
 
-		  // The check and add run outside the lock, unlike the list changes below.
-		  if (!_touchEventDict.ContainsKey(touchEvent.Id))
-		  {
-			_touchEventDict[touchEvent.Id] = new List<TouchEvent>();
-		  }
-
 		  lock (_touchEventDict)
 		  {
+			// The check and add run under the lock, as the drain enumerates the dictionary under it.
+			if (!_touchEventDict.ContainsKey(touchEvent.Id))
+			{
+			  _touchEventDict[touchEvent.Id] = new List<TouchEvent>();
+			}
+
 			// A move directly after a move of the same touch replaces it, so only the latest
 			// position is kept; down and up events are always kept.
 			if (touchEvent.Action == TouchEvent.TouchAction.Move)
