@@ -88,6 +88,7 @@ namespace VelnoLin.Presentation.Scenes3D.Annotations
 			_isDisposed = true;
 			
 			_densityControl?.Dispose();
+			_notifyPropertyChangedListener?.DetachAll();
 
 			_inputReference.MouseEnter -= OnInputReferenceOnMouseEnter;
 			_inputReference.MouseLeave -= OnInputReferenceOnMouseLeave;
