@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Evvovik.Business.PatientManagement;
+using Evvovik.Sidexis.Business.Common.Contracts.Exposure;
 using Evvovik.Sidexis.Business.Common.Contracts.Tools;
 using Evvovik.Sidexis.Business.Common.Contracts.Workflow;
 using ImpromptuInterface;
@@ -409,6 +410,31 @@ namespace Fenterix.Tests
             Assert.Equal((OrderState.InProgress, patient.Guid, patient.LastName, descriptor.LogicalName),
                 (stored.State, stored.Patient.Guid, stored.Patient.LastName, stored.OrderMediaType.LogicalName));
             Assert.Throws<FenterixInvalidOperationException>(() => _orderManager.SetOrderState(stored, OrderState.Scheduled));
+        }
+
+        /// <summary>
+        /// The exposure's new-order source, released (going back from the device's view): its order, once an exposure on it
+        /// started and finished, is kept as completed; an order only accepted is discarded.
+        /// </summary>
+        [Fact]
+        public async Task ReleasingTheNewOrderSourceKeepsAFinishedOrderAndDiscardsAnAcceptedOne()
+        {
+            var patient = await CreatePatientAsync("New-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            var descriptor = _descriptorManager.CreateMediaBaseDescriptorModel("IO.Bitewing-" + Guid.NewGuid().ToString("N"), MediaCategory.RasterImage,
+                MediaClassification.IntraoralXRayBitewing, true, true, null, null, null);
+            _descriptorManager.SaveMediaBaseDescriptorModel(descriptor);
+            IScheduledOrderSource NewSource() => (IScheduledOrderSource)Activator.CreateInstance(typeof(IScheduledOrderSource).Assembly.GetType("Evvovik.Exposure.Client.OrderSource.NewOrderSource"), _orderManager);
+
+            var finished = NewSource().AcceptOrder(patient, descriptor);
+            var order = finished.OrderModel.Guid;
+            finished.StartExposure().FinishExposure();
+            finished.ReleaseOrder();
+            var accepted = NewSource().AcceptOrder(patient, descriptor);
+            var discarded = accepted.OrderModel.Guid;
+            accepted.ReleaseOrder();
+
+            Assert.Equal(OrderState.Completed, _orderManager.GetOrderModel(order).State);
+            Assert.Throws<FenterixElementNotFoundException>(() => _orderManager.GetOrderModel(discarded));
         }
 
         /// <summary>

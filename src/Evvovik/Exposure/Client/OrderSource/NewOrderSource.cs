@@ -43,10 +43,16 @@ namespace Evvovik.Exposure.Client.OrderSource
             {
                 return this;
             }
-            // This order was created by this source, so releasing it discards it instead of
-            // leaving an empty scheduled order behind.
-            _orderManager.SetOrderState(OrderModel, OrderState.Scheduled);
-            _orderManager.TryDeleteOrder(OrderModel);
+            // This order was created by this source, so releasing it while it is still accepted
+            // discards it instead of leaving an empty scheduled order behind. An order that has
+            // started or finished (its state read from the stored order) holds exposure data and
+            // is kept; the source only lets go of it.
+            _orderManager.TryRefreshOrderInternal(OrderModel);
+            if (OrderModel.State == OrderState.Accepted)
+            {
+                _orderManager.SetOrderState(OrderModel, OrderState.Scheduled);
+                _orderManager.TryDeleteOrder(OrderModel);
+            }
             OrderModel = null;
             return this;
         }
