@@ -14,6 +14,7 @@ using Microsoft.Practices.Unity;
 using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Business.Model.Contracts.Events;
 using VelnoLin.Business.Model.Contracts.Locking;
+using VelnoLin.Business.Model.Contracts.MediaBaseDescriptor;
 using VelnoLin.Business.Model.Locking;
 using VelnoLin.Business.Model.MediaBaseDescriptor;
 using VelnoLin.Business.OrderManagement;
@@ -435,6 +436,28 @@ namespace Fenterix.Tests
 
             Assert.Equal(OrderState.Completed, _orderManager.GetOrderModel(order).State);
             Assert.Throws<FenterixElementNotFoundException>(() => _orderManager.GetOrderModel(discarded));
+        }
+
+        /// <summary>
+        /// An existing order taken up for exposure (the ambient order source) and released again is scheduled and claimed
+        /// by no station.
+        /// </summary>
+        [Fact]
+        public async Task AnAmbientOrderAcceptedAndReleasedIsScheduledForNoStation()
+        {
+            var patient = await CreatePatientAsync("Ambient-" + Guid.NewGuid().ToString("N").Substring(0, 8));
+            var descriptor = _descriptorManager.CreateMediaBaseDescriptorModel("IO.Bitewing-" + Guid.NewGuid().ToString("N"), MediaCategory.RasterImage,
+                MediaClassification.IntraoralXRayBitewing, true, true, null, null, null);
+            _descriptorManager.SaveMediaBaseDescriptorModel(descriptor);
+            var order = _orderManager.CreateOrderModel(patient, descriptor);
+            _orderManager.SaveOrder(order);
+            var source = (IScheduledOrderSource)Activator.CreateInstance(typeof(IScheduledOrderSource).Assembly.GetType("Evvovik.Exposure.Client.OrderSource.AmbientOrderSource"),
+                new ProgramsTests.Calls().ActLike<IMediaDescriptorNameResolver>(), _orderManager, order);
+
+            source.AcceptOrder(patient, descriptor).ReleaseOrder();
+
+            var stored = _orderManager.GetOrderModel(order.Guid);
+            Assert.Equal((OrderState.Scheduled, null), (stored.State, stored.RequestingStation));
         }
 
         /// <summary>

@@ -88,9 +88,11 @@ namespace Evvovik.Exposure.Client.OrderSource
             }
             // Clearing the requesting station hands the order back so any station can pick it up
             // again; the order is kept and returned to Scheduled, never deleted, because it
-            // existed before this source.
-            OrderModel.RequestingStation = null;
+            // existed before this source. The order is refreshed first, so the cleared station is
+            // saved on its current data.
             _orderManager.TryRefreshOrderInternal(OrderModel);
+            OrderModel.RequestingStation = null;
+            _orderManager.SaveOrder(OrderModel);
             _orderManager.SetOrderState(OrderModel, OrderState.Scheduled);
             return this;
         }
