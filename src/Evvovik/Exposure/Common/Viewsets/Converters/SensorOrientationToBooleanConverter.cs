@@ -54,10 +54,11 @@ namespace Evvovik.Exposure.Common.Viewsets.Converters
         /// </returns>
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
-            // An unchecked control writes Undefined back, not the previous orientation. A missing
-            // parameter also writes Undefined, whatever the control state is.
+            // An unchecked control writes nothing back, so the control unchecked when another of
+            // its group is checked leaves the newly chosen orientation in place. A missing
+            // parameter writes Undefined, whatever the control state is.
             return parameter != null
-                ? ((bool)value ? (SensorOrientation)parameter : SensorOrientation.Undefined)
+                ? ((bool)value ? (SensorOrientation)parameter : Binding.DoNothing)
                 : SensorOrientation.Undefined;
         }
     }
