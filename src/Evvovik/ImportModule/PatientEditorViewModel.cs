@@ -643,11 +643,12 @@ namespace Evvovik.ImportModule
             var control = obj as UserControl;
             var window = control != null ? Window.GetWindow(control) : null;
 
+            MemoryStream imageStream = null;
             var bitmapImage = PatientImage as BitmapSource;
             if (bitmapImage != null)
             {
-                // The returned stream is not used.
-                bitmapImage.ToPngStream();
+                // The chosen image is stored as PNG once the patient is saved.
+                imageStream = bitmapImage.ToPngStream();
             }
             else
             {
@@ -655,10 +656,14 @@ namespace Evvovik.ImportModule
                 PatientImage = DummyImage;
             }
 
-            // InternalCardId, Birthplace, InsuranceNumber, doctor and image are not passed into
-            // PatientInfo.
+            // InternalCardId, Birthplace, InsuranceNumber and doctor are not passed into
+            // PatientInfo: SavePatient reads them from this editor. The image is stored below.
             var patientInfo = new PatientInfo(FirstName?.Trim(), LastName?.Trim(), BirthDate, ExternalPatientId, null);
             _patientSelectionViewModel.SavePatient(patientInfo, window);
+            if (imageStream != null)
+            {
+                _patientManager.SavePatientImage(_patientSelectionViewModel.SelectedPatient.Guid, imageStream);
+            }
         }
 
         private string ValidateBirthDate()
