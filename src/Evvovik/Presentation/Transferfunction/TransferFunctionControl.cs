@@ -169,13 +169,13 @@ namespace Evvovik.Presentation.Transferfunction
                 SetVerticalItemPosition(container, container.VerticalRelativePosition);
             }
 
-            // The first and last polygon points are the bottom corners. They are removed before
-            // fresh ones are added so the corners do not pile up on each resize. This relies on
-            // Points[0] and the last point still being those corners.
+            // The old bottom corners are removed before fresh ones are added so the corners do not
+            // pile up on each resize. They are removed by value, as a control point placed above
+            // may now lie past the old right corner.
             if (_transferPolygonInitialized)
             {
-                _transferPolygon.Points.RemoveAt(0);
-                _transferPolygon.Points.RemoveAt(_transferPolygon.Points.Count - 1);
+                _transferPolygon.Points.Remove(_leftPoint);
+                _transferPolygon.Points.Remove(_rightPoint);
             }
             // The corners are inset by half the stroke thickness so the stroke stays inside the
             // control. For example, with thickness 2 and height 100, the corner Y is 99.
