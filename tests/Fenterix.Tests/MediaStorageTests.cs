@@ -3,6 +3,7 @@ using System.IO;
 using System.IO.Compression;
 using System.Linq;
 using Evvovik.MediaStorage;
+using Evvovik.MediaStorage.ExternalLegacyMetadata;
 using Evvovik.MediaStorage.Load;
 using Evvovik.MediaStorage.MediaService;
 using Mono.Cecil;
@@ -122,6 +123,22 @@ namespace Fenterix.Tests
             Assert.Equal("XG.Volume", System.Text.RegularExpressions.Regex.Replace("XG.Volume.3", pattern, string.Empty));
             // A Planning V3 plug-in's loader is registered under its media descriptor's whole name, its media's file type.
             Assert.Equal("CADCAM.CadCamCase.Cerec", System.Text.RegularExpressions.Regex.Replace("CADCAM.CadCamCase.Cerec", pattern, string.Empty));
+        }
+
+        /// <summary>
+        /// A legacy metadata property with a nested one comes back from the program's binary deep copy
+        /// (ObjectExtensions.DeepClone) with its key, value and nested property.
+        /// </summary>
+        [Fact]
+        public void ALegacyMetadataPropertyKeepsItsDataThroughABinaryCopy()
+        {
+            var property = new LegacyMetadataProperty("Tooth", "11");
+            property.PropProps.Add(new LegacyMetadataProperty("Side", "left"));
+
+            var copy = (LegacyMetadataProperty)ObjectExtensions.DeepClone(property);
+
+            Assert.Equal(("Tooth", "11"), (copy.Key, copy.Value));
+            Assert.Equal(("Side", "left"), (copy.PropProps.Single().Key, copy.PropProps.Single().Value));
         }
 
         private static IFenterixCategorizedConfiguration Configuration() =>

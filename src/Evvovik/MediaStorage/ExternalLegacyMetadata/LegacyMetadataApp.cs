@@ -149,8 +149,17 @@ namespace Evvovik.MediaStorage.ExternalLegacyMetadata
         public List<LegacyMetadataProperty> PropProps { get; set; }
 
         /// <summary>
-        /// Stores one entry named by Key, with no PropProps. A null Key makes AddValue throw, and
-        /// duplicate keys in one info object also throw.
+        /// Reads back what GetObjectData stored.
+        /// </summary>
+        protected LegacyMetadataProperty(SerializationInfo info, StreamingContext context)
+        {
+            Key = info.GetString(nameof(Key));
+            Value = info.GetString(nameof(Value));
+            PropProps = (List<LegacyMetadataProperty>)info.GetValue(nameof(PropProps), typeof(List<LegacyMetadataProperty>));
+        }
+
+        /// <summary>
+        /// Stores Key, Value and PropProps, each under its property name.
         /// </summary>
         public void GetObjectData(SerializationInfo info, StreamingContext context)
         {
@@ -158,7 +167,9 @@ namespace Evvovik.MediaStorage.ExternalLegacyMetadata
             {
                 throw new ArgumentNullException("LegacyMetadataProperty");
             }
-            info.AddValue(Key, Value);
+            info.AddValue(nameof(Key), Key);
+            info.AddValue(nameof(Value), Value);
+            info.AddValue(nameof(PropProps), PropProps);
         }
     }
 }
