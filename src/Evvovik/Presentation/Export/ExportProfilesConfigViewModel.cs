@@ -488,8 +488,8 @@ namespace Evvovik.Presentation.Export
         {
             get
             {
-                // Only ProfileName is validated; any other column clears the shared validation
-                // error, so the result depends on which column was queried last.
+                // Only ProfileName is validated, and only it sets or clears the shared validation
+                // error; any other column has no error and leaves it as it is.
                 if (columnName == "ProfileName")
                 {
                     if (string.IsNullOrEmpty(ProfileName))
@@ -500,11 +500,12 @@ namespace Evvovik.Presentation.Export
                         CommandManager.InvalidateRequerySuggested();
                         return Evvovik.Export.Resources.Properties.Resources.ProfileNameError;
                     }
+
+                    // No Errors
+                    Model.Content.ValidationError = string.Empty;
+                    CommandManager.InvalidateRequerySuggested();
                 }
 
-                // No Errors
-                Model.Content.ValidationError = string.Empty;
-                CommandManager.InvalidateRequerySuggested();
                 return string.Empty;
             }
         }
