@@ -70,7 +70,7 @@ namespace Evvovik.Presentation.Export.RasterImageExport
         }
 
         /// <summary>
-        /// With no saved default, the first File profile is used; First throws when none exists,
+        /// With no saved default, the first TwoD profile is used; First throws when none exists,
         /// and Single throws when the saved key matches no profile or more than one.
         /// </summary>
         private OutputProfile GetDefaultOutputProfile()
