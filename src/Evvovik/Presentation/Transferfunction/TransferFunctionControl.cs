@@ -110,18 +110,14 @@ namespace Evvovik.Presentation.Transferfunction
             element.SetValue(HorisontalRelativePositionProperty, value);
         }
 
-        /// <summary>
-        /// ControlPointColorProperty is registered as Color, so SetValue with a double here does
-        /// not match the registered type, and the cast in the getter does not match it either.
-        /// </summary>
-        public static void SetControlPointColor(UIElement element, double value)
+        public static void SetControlPointColor(UIElement element, Color value)
         {
             element.SetValue(ControlPointColorProperty, value);
         }
 
-        public static double GetControlPointColor(UIElement element)
+        public static Color GetControlPointColor(UIElement element)
         {
-            return (double)element.GetValue(ControlPointColorProperty);
+            return (Color)element.GetValue(ControlPointColorProperty);
         }
 
         #endregion Public methods
