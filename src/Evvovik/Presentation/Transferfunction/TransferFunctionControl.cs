@@ -276,9 +276,7 @@ namespace Evvovik.Presentation.Transferfunction
             y = Math.Min(y, ActualHeight - sticker.ActualHeight);
             y = Math.Max(y, 0);
             var x = position.X - sticker.ActualWidth / 2;
-            // The horizontal clamp subtracts ActualHeight from the width, so the two only agree
-            // when the container is square.
-            x = Math.Min(x, ActualWidth - sticker.ActualHeight);
+            x = Math.Min(x, ActualWidth - sticker.ActualWidth);
             x = Math.Max(x, 0);
 
             MoveSegment(sticker, x, y);
