@@ -70,15 +70,14 @@ namespace Evvovik.Sidexis.Presentation.Common.Reporting
                 _cachedPaginators.Add(templateReference, new FenterixWeakReference<ReportPaginator>(paginator));
             }
 
-            // This can throw ReportPageTooSmallException, and then the token is never called. The
-            // check uses the header, footer and DisableHeaderFooter values the document holds
-            // before the assignments below.
-            paginator.PageSize = layout.PageSize;
             var reportDocument = paginator.Source as ReportDocument;
             reportDocument.LayoutFormat = layout.PageOrientation;
             reportDocument.HeaderFooterData = headerFooterData;
             reportDocument.DataContext = reportData;
             reportDocument.DisableHeaderFooter = layout.DisableHeaderFooter;
+            // This can throw ReportPageTooSmallException, and then the token is never called. The
+            // check uses the DisableHeaderFooter value of this request, assigned above.
+            paginator.PageSize = layout.PageSize;
             // Callers with the same key share this paginator and document, so a later call changes
             // what an earlier result renders.
             token.OnSuccess(new ReportResult(paginator));
