@@ -3,24 +3,30 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.IO;
 using System.Linq;
+using System.Threading;
 using Evvovik.Business.HomeScreen;
 using Evvovik.Business.HomeScreen.Contracts;
 using Evvovik.Sidexis.Business.Common.Contracts.Export;
 using Evvovik.Presentation.Export.RasterImageExport;
 using Evvovik.Presentation.Export.RasterImageExport.Contracts;
 using Evvovik.Presentation.HomeScreen;
+using ImpromptuInterface;
 using Evvovik.Sidexis.Business.Common.Contracts.Configuration.Reminder;
 using VelnoLin.Api.NotificationService.V1;
 using VelnoLin.Business.MediaManagement.Contracts.ImportExport;
+using VelnoLin.Business.OrderManagement.Contracts;
+using VelnoLin.Tools.Extensions.Events;
+using VelnoLin.Tools.Order;
 using VelnoLin.Tools.Extensions.NotifyPropertyChanged;
 using VelnoLin.Tools.Extensions.Logging;
 using Xunit;
+using Calls = Fenterix.Tests.ProgramsTests.Calls;
 using ExportResources = Evvovik.Export.Resources.Properties.Resources;
 
 namespace Fenterix.Tests
 {
     /// <summary>
-    /// The view-model rules of the Evvovik screens that run without WPF: the home screen's reminder queue and
+    /// The view-model rules of the Evvovik screens that run without WPF: the home screen's reminder queue and order list, and
     /// the validation of the export folder.
     /// </summary>
     public class EvvovikPresentationTests
@@ -93,6 +99,44 @@ namespace Fenterix.Tests
                 handler = handler.Next;
             Assert.Contains(((Mono.Cecil.MethodReference)handler.Operand).Resolve().Body.Instructions,
                 i => i.Operand is Mono.Cecil.MethodReference m && m.Name == "RefreshOpenOrders");
+        }
+
+        /// <summary>Runs what is posted to it at once, as the UI thread would when the test waits for it.</summary>
+        private sealed class InlineContext : SynchronizationContext
+        {
+            public override void Post(SendOrPostCallback d, object state) => d(state);
+        }
+
+        [Fact]
+        public void AClosedHomeScreen_NoLongerListsTheOrdersWhenOneChanges_NorHearsOfReminders()
+        {
+            var orders = new Calls();
+            orders.Answers["GetOpenOrders"] = _ => new IOrderModel[0];
+            var registration = new Calls();
+            var notifications = new Calls();
+            notifications.Answers["RegisterFor"] = _ => registration.ActLike<IDisposable>();
+            var events = new FenterixEventAggregator();
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new InlineContext());
+            try
+            {
+                var screen = new HomeScreenViewModel(LoggerService.GetInstance(), events, orders.ActLike<IOrderManager>(), null, null,
+                    notifications.ActLike<INotificationClient>(), null, null, null, null, null, null);
+                void Changed() => events.GetEvent<OrderStateChangedEvent>().Publish(
+                    new OrderStateChangedEventData(Guid.NewGuid(), Guid.NewGuid(), null, OrderState.Scheduled, SelectiveEventTrigger.Manual));
+                Changed();
+                Assert.Contains(orders.Received, call => call.Name == "GetOpenOrders");
+
+                screen.Dispose();
+                orders.Received.Clear();
+                Changed();
+                Assert.Empty(orders.Received);
+                Assert.Contains(registration.Received, call => call.Name == "Dispose");
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+            }
         }
 
         /// <summary>The export of the raster images in progress: its folder and options, held in memory.</summary>

@@ -51,6 +51,9 @@ namespace Evvovik.Presentation.HomeScreen
 		private bool _disposed;
 		private IOrderViewModel _selectedOrder;
 		private DispatcherTimer _timer;
+		private IFenterixSubscriptionToken _orderStateChangedToken;
+		private IFenterixSubscriptionToken _orderToken;
+		private IDisposable _reminderUpdatedRegistration;
 
 		public HomeScreenViewModel(
 			ILoggerService loggerService,
@@ -81,14 +84,14 @@ namespace Evvovik.Presentation.HomeScreen
 
 			// Any order state change rebuilds the whole open order list on the UI thread, so view
 			// models are replaced rather than updated in place.
-			_eventAggregator.GetEvent<OrderStateChangedEvent>().Subscribe(order =>
+			_orderStateChangedToken = _eventAggregator.GetEvent<OrderStateChangedEvent>().Subscribe(order =>
 			{
 				RefreshOpenOrders();
 			}, FenterixThreadOption.UIThread, true);
 			// An order created or deleted (its X button) is told by OrderEvent alone, and changes the list too.
-			_eventAggregator.GetEvent<OrderEvent>().Subscribe(order => RefreshOpenOrders(), FenterixThreadOption.UIThread, true);
+			_orderToken = _eventAggregator.GetEvent<OrderEvent>().Subscribe(order => RefreshOpenOrders(), FenterixThreadOption.UIThread, true);
 
-			_notificationClient.RegisterFor<ReminderUpdatedNotification>(OnReminderUpdated);
+			_reminderUpdatedRegistration = _notificationClient.RegisterFor<ReminderUpdatedNotification>(OnReminderUpdated);
 
 			ReminderList = new ObservableCollection<IReminderViewModel>();
 			OpenOrders = new ObservableCollection<IOrderViewModel>();
@@ -183,6 +186,14 @@ namespace Evvovik.Presentation.HomeScreen
 				// Unhooking the handler stops the timer from keeping this view model alive.
 				_timer.Tick -= RefreshOrderDeltaTime;
 				_timer = null;
+			}
+
+			// The subscriptions hold this view model strongly, so they are removed on explicit disposal.
+			if (isDisposing)
+			{
+				_eventAggregator.GetEvent<OrderStateChangedEvent>().Unsubscribe(_orderStateChangedToken);
+				_eventAggregator.GetEvent<OrderEvent>().Unsubscribe(_orderToken);
+				_reminderUpdatedRegistration.Dispose();
 			}
 
 			base.Dispose(isDisposing);
