@@ -112,7 +112,13 @@ public abstract partial class AsyncSqlServerDatabaseManagement
             else
             {
                 // Only login with active sessions can't be deleted.
-                // If killing is not allowed, we don't care.
+                // If killing is not allowed, we don't care; a failure while the login has no
+                // active session has another cause and reaches the caller.
+                if (!(await DoGetActiveSessionsOfLoginAsync(masterDatabaseDescriptor, loginName, cancellationToken).ConfigureAwait(false)).Any())
+                {
+                    throw;
+                }
+
                 result = new()
                 {
                     LoginName = loginName,
