@@ -179,7 +179,7 @@ namespace Fenterix.Tests
         }
 
         [Fact]
-        public void XTokenForAnUnknownPatientCreatesNoOrderAndFailuresAreOnlyLogged()
+        public void XTokenForAnUnknownPatientCreatesNoOrderAndFailuresAreLoggedAndReported()
         {
             var practice = new Practice { PatientForX = Guid.Empty };
             var processor = new XTokenProcessor(practice.Context(Path.Combine(NewDirectory(), "slida.dat")));
@@ -191,7 +191,9 @@ namespace Fenterix.Tests
 
             practice.PatientForX = Practice.Patient;
             practice.FailOrder = true;
-            Assert.True(processor.Process(new[] { new XToken { OrderNumber = "9" } }).Single().Success);
+            var failed = processor.Process(new[] { new XToken { OrderNumber = "9" } }).Single();
+            Assert.False(failed.Success);
+            Assert.Equal("order system down", failed.Message);
             Assert.Equal("Slida XToken Parsing error: order system down", practice.Errors.Single());
         }
 

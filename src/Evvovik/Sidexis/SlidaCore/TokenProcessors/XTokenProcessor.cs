@@ -18,8 +18,8 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
         }
 
         /// <summary>
-        /// Any exception is logged and swallowed, so one bad token never stops the rest of the
-        /// batch.
+        /// Any exception is logged and passed on, so the base records the token as failed; one bad
+        /// token still never stops the rest of the batch.
         /// </summary>
         protected override void Process(XToken token)
         {
@@ -50,6 +50,7 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
             catch (Exception exception)
             {
                 _processingContext.Logger.LogError(string.Format("Slida XToken Parsing error: " + exception.Message));
+                throw;
             }
         }
     }
