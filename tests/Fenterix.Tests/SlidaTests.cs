@@ -11,6 +11,7 @@ using Evvovik.Sidexis.SlidaCore.Contracts.Exceptions;
 using Evvovik.Sidexis.SlidaCore.Contracts.ProcessingCommon;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenCommon;
 using Evvovik.Sidexis.SlidaCore.Contracts.TokenProcessingContracts;
+using Evvovik.Sidexis.SlidaCore.Contracts.TokenProducers;
 using Evvovik.Sidexis.SlidaCore.Contracts.Tokens;
 using Evvovik.Sidexis.SlidaCore.Serializer;
 using Evvovik.Sidexis.SlidaCore.TokenCommon;
@@ -195,6 +196,19 @@ namespace Fenterix.Tests
             Assert.False(failed.Success);
             Assert.Equal("order system down", failed.Message);
             Assert.Equal("Slida XToken Parsing error: order system down", practice.Errors.Single());
+
+            // In the mailbox batch, the failed X that an A of its patient auto-accepts becomes a defect entry.
+            var container = new FenterixContainer(new UnityContainer());
+            container.Fluent(c => c.RegisterSingletonInstance(LoggerService.GetInstance()).SetRole<ILoggerService>());
+            container.Fluent(c => c.RegisterSingletonInstance(ApiTests.Unused<IPatientDataService>()).SetRole<IPatientDataService>());
+            container.Fluent(c => c.RegisterSingletonInstance(ApiTests.Unused<IUserManager>()).SetRole<IUserManager>());
+            container.Fluent(c => c.RegisterSingletonInstance(ApiTests.Unused<INotificationSender>()).SetRole<INotificationSender>());
+            var context = practice.Context(practice.Mailbox);
+            var batch = new AxTokenBatchProcessor(context, new SlidaTokenProcessor(context, container));
+            var defects = new List<TokenEntry>();
+            batch.ProcessAandXTokens(new List<TokenEntry> { new TokenEntry(new AToken(), new byte[0], true), new TokenEntry(new XToken { OrderNumber = "9" }, new byte[0], true) },
+                new List<TokenEntry>(), defects, false, true);
+            Assert.Equal("Exception while trying to perform token action, Message='order system down'", ((DefectToken)defects.Single().Token).ErrorMessage);
         }
 
         /// <summary>

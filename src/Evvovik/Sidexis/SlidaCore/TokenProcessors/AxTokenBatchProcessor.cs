@@ -57,7 +57,12 @@ namespace Evvovik.Sidexis.SlidaCore.TokenProcessors
             {
                 try
                 {
-                    _slidaTokenProcessor.Process(new ISlidaToken[] { ourXTokens[0].Token });
+                    TokenProcessResult result = _slidaTokenProcessor.Process(new ISlidaToken[] { ourXTokens[0].Token }).FirstOrDefault();
+                    // The processor reports a failure as a result, not as an exception; it becomes a defect entry too.
+                    if (result != null && !result.Success)
+                    {
+                        unprocessableMailslotData.Add(new TokenEntry(new DefectToken(ourXTokens[0].Token, string.Format("Exception while trying to perform token action, Message='{0}'", result.Message)), ourXTokens[0].Data, false));
+                    }
                     _processingContext.Logger.LogInfo(string.Format("SLIDA IN: Token processed, token is: {0}", ourXTokens[0].Token));
                 }
                 catch (Exception ex)
