@@ -58,6 +58,20 @@ namespace Fenterix.Tests
         }
 
         [Fact]
+        public void ARefusedNestedReadLeavesTheOuterReadLockHeld()
+        {
+            using (var lockSlim = new ReaderWriterLockSlim())
+            {
+                lockSlim.Read(() =>
+                {
+                    Assert.Throws<LockRecursionException>(() => lockSlim.Read(() => { }));
+                    Assert.True(lockSlim.IsReadLockHeld);
+                });
+                Assert.False(lockSlim.IsReadLockHeld);
+            }
+        }
+
+        [Fact]
         public void WaitAndUnwrapExceptionThrowsTheTasksOwnException()
         {
             var faulted = Task.Run(new Action(() => throw new InvalidOperationException("lost")));

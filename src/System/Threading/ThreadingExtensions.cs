@@ -35,13 +35,12 @@ public static class ThreadingExtensions
     /// <returns></returns>
     public static T? Read<T>(this ReaderWriterLockSlim lockSlim, Func<T> function)
     {
+        // Taken before the try, so that when EnterReadLock throws (for example on recursion under
+        // the default no-recursion policy) no read lock is released that this call did not take.
+        lockSlim.EnterReadLock();
+
         try
         {
-            // If EnterReadLock throws (for example on recursion under the default no-recursion
-            // policy), the finally still calls ExitReadLock, which then throws because this thread
-            // holds no read lock.
-            lockSlim.EnterReadLock();
-
             // The result is computed while the read lock is held and returned after the finally
             // releases it, so it must not depend on the lock staying held.
             return function();
@@ -75,12 +74,11 @@ public static class ThreadingExtensions
     /// <returns></returns>
     public static T? Write<T>(this ReaderWriterLockSlim lockSlim, Func<T> function)
     {
+        // Taken before the try, as in Read, so a failed EnterWriteLock releases no write lock.
+        lockSlim.EnterWriteLock();
+
         try
         {
-            // If EnterWriteLock fails, the finally still calls ExitWriteLock, which throws because
-            // this thread never acquired the write lock.
-            lockSlim.EnterWriteLock();
-
             // Exceptions from the function propagate, but the write lock is always released first.
             return function();
         }
