@@ -1,14 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.Specialized;
 using System.ComponentModel;
 using System.Linq;
+using System.Threading.Tasks;
 using Evvovik.Quatato.Domain;
 using Evvovik.Quatato.Utilities;
 using VelnoLin.Business.MediaManagement.Contracts.MediaBase.MediaSummaryExtensions.MediaSummaryContainer.Types;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
+using VelnoLin.Business.PatientManagement.Contracts;
+using VelnoLin.Business.PatientManagement.Contracts.Notifications;
 using VelnoLin.Presentation.Controls.Contracts;
 using VelnoLin.Presentation.Controls.Contracts.OpenMedia;
 using VelnoLin.Presentation.Controls.OpenMedia;
+using VelnoLin.Presentation.PatientManagement;
 using VelnoLin.Tools.Extensions.Media;
 using VelnoLin.Tools.Extensions.Memory;
 using VelnoLin.Tools.Extensions.Mixins;
@@ -140,6 +145,55 @@ namespace Fenterix.Tests
             window.Update();
             Assert.Equal(0x7F445F87u, lut.Lut[1000]);
             Assert.Equal(0x66F8A800u, lut.Lut[60000]);
+        }
+
+        private sealed class Row : IDataListPresentationItem<string>
+        {
+            public int Index { get; set; }
+            public bool IsEmpty => false;
+            public void AttachData(string dataObject) { }
+            public void AttachDataAsync(Task<string> task) { }
+            public void Reset() { }
+        }
+
+        private sealed class RowFactory : IDataListPresentationItemFactory<Row>
+        {
+            public Row Create(int index) => new Row { Index = index };
+            public Row Create(object source) => new Row { Index = -1 };
+            public Row Create(Row original) => new Row { Index = original.Index };
+        }
+
+        private sealed class Names : IListDataProvider<string>
+        {
+            public List<string> Items { get; } = new List<string> { "Ann" };
+            public event PropertyChangedEventHandler PropertyChanged;
+            public event EventHandler<PatientCollectionChangedEventArgs> CollectionChanged;
+            public bool UsesPaging => false;
+            public int Count => Items.Count;
+            public string TryGetDataAt(int index) => Items[index];
+            public Task<string> TryGetDataAtAsync(int index) => Task.FromResult(Items[index]);
+            public Task InitializeAsync() => Task.CompletedTask;
+
+            public void Add(string name)
+            {
+                Items.Add(name);
+                CollectionChanged?.Invoke(this, new PatientCollectionChangedEventArgs(false, new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, name, Items.Count - 1)));
+            }
+        }
+
+        [Fact]
+        public async Task ThePatientListShowsAnAddedRowWhenItIsToldOfIt()
+        {
+            var names = new Names();
+            var list = new VirtualReadOnlyCollection<string, Row>(names, new RowFactory(), null);
+            await list.LoadCountAsync();
+            var shown = new List<int[]>();
+            // A bound list view reads the rows below Count when it is told of the change.
+            list.CollectionChanged += (sender, args) => shown.Add(list.Select(row => row.Index).ToArray());
+
+            names.Add("Bob");
+
+            Assert.Equal(new[] { 0, 1 }, shown.Single());
         }
     }
 }

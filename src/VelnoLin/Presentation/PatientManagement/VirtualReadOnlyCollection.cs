@@ -229,12 +229,12 @@ namespace VelnoLin.Presentation.PatientManagement
                 index++;
             }
 
+            // Count changes before CollectionChanged is raised, so handlers see the new rows
+            // within Count.
+            this.Count += newItems.Count;
+
             var notifyCollectionChangedEventArgs = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Add, items, newStartingIndex);
             this.CollectionChanged?.Invoke(this, notifyCollectionChangedEventArgs);
-
-            // Count changes only after CollectionChanged is raised, so handlers still see the
-            // previous count.
-            this.Count += newItems.Count;
         }
 
         /// <summary>
@@ -258,10 +258,10 @@ namespace VelnoLin.Presentation.PatientManagement
                 index++;
             }
 
+            this.Count -= oldItems.Count;
+
             var notifyCollectionChangedEventArgs = new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Remove, items, oldStartingIndex);
             this.CollectionChanged?.Invoke(this, notifyCollectionChangedEventArgs);
-
-            this.Count -= oldItems.Count;
         }
 
         private void HandleCollectionChanged(object sender, PatientCollectionChangedEventArgs eventArgs)
