@@ -58,6 +58,30 @@ namespace Fenterix.Tests
         }
 
         [Fact]
+        public async Task AJobThatWaitedForTheSlotIsWaitedForUntilItEnds()
+        {
+            // The first job's end and the start of the job that waited for it race, so a few rounds are run.
+            for (var round = 0; round < 50; round++)
+            {
+                using (var executor = new AsyncDelayedSingularExecutor())
+                {
+                    var firstEnds = new TaskCompletionSource<bool>();
+                    var secondRuns = new TaskCompletionSource<bool>(TaskCreationOptions.RunContinuationsAsynchronously);
+                    var secondEnds = new TaskCompletionSource<bool>();
+                    _ = executor.ExecuteAsync(token => firstEnds.Task);
+                    var second = executor.ExecuteAsync(token => { secondRuns.SetResult(true); return secondEnds.Task; });
+
+                    firstEnds.SetResult(true);
+                    await secondRuns.Task;
+                    Assert.False(executor.Wait(0));
+                    secondEnds.SetResult(true);
+                    await second;
+                    Assert.True(executor.Wait(0));
+                }
+            }
+        }
+
+        [Fact]
         public void ARefusedNestedReadLeavesTheOuterReadLockHeld()
         {
             using (var lockSlim = new ReaderWriterLockSlim())

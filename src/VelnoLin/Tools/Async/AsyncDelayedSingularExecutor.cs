@@ -188,11 +188,11 @@ public class AsyncDelayedSingularExecutor : IDisposable
 
             try
             {
-                // Releasing the slot comes before signalling the handle, so a waiter woken by Set
-                // can already allocate. If the executor was disposed meanwhile, either call throws
-                // and this is reported as cancellation.
-                singularCts.Dispose();
+                // Signalling the handle comes before releasing the slot, so a job waiting for the
+                // slot resets the handle only after this Set. If the executor was disposed
+                // meanwhile, either call throws and this is reported as cancellation.
                 _completedWaitHandle.Set();
+                singularCts.Dispose();
             }
             catch (ObjectDisposedException e)
             {
@@ -279,8 +279,8 @@ public class AsyncDelayedSingularExecutor : IDisposable
 
             try
             {
-                singularCts.Dispose();
                 _completedWaitHandle.Set();
+                singularCts.Dispose();
             }
             catch (ObjectDisposedException e)
             {
