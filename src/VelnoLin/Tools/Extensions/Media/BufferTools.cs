@@ -90,7 +90,8 @@ namespace VelnoLin.Tools.Extensions.Media
 
                 int index = y * ((RasterImageHeader)header).Stride;
 
-                ReverseLine(pixels, y, ((RasterImageHeader)header).Stride, bytesPerPixel, temp);
+                // Only the row's pixels are mirrored, not the stride padding after them.
+                ReverseLine(pixels, y, ((RasterImageHeader)header).Stride, bytesPerPixel, ((RasterImageHeader)header).PixelWidth * bytesPerPixel, temp);
 
                 // Each row is mirrored into the scratch row, then copied back over the original
                 // row.
@@ -98,15 +99,17 @@ namespace VelnoLin.Tools.Extensions.Media
             }
         }
 
-        private static void ReverseLine(object pixels, int y, int stride, int bytesPerPixel, object temp) {
+        private static void ReverseLine(object pixels, int y, int stride, int bytesPerPixel, int lineLength, object temp) {
             int index = y * stride;
             int tempIndex = 0;
-            // Pixel at offset 0 lands at stride minus bytesPerPixel; with stride 12 and 4 bytes
-            // per pixel, offsets 0, 4, 8 go to 8, 4, 0. Stride padding is mirrored too.
-            int maxTempIndex = stride - bytesPerPixel;
+            // Pixel at offset 0 lands at lineLength minus bytesPerPixel; with 3 pixels of 4 bytes,
+            // offsets 0, 4, 8 go to 8, 4, 0. The padding up to the stride is copied as it is.
+            int maxTempIndex = lineLength - bytesPerPixel;
+
+            Array.Copy((Array)pixels, index, (Array)temp, 0, stride);
 
             while (true) {
-                if (tempIndex >= stride) {
+                if (tempIndex >= lineLength) {
                     break;
                 }
 
