@@ -85,13 +85,13 @@ namespace VelnoLin.Tools.Extensions.Media
 
         private static void FlipHorizontal(object pixels, object header, object temp) {
             for (int y = 0; y < ((RasterImageHeader)header).PixelHeight; y++) {
-                // Whole bytes only: sub-byte formats give 0 here.
-                int bytesPerPixel = ((RasterImageHeader)header).Format.BitsPerPixel / 8;
+                // Counted in bits, so that formats of less than a byte per pixel step as well.
+                int bitsPerPixel = ((RasterImageHeader)header).Format.BitsPerPixel;
 
                 int index = y * ((RasterImageHeader)header).Stride;
 
                 // Only the row's pixels are mirrored, not the stride padding after them.
-                ReverseLine(pixels, y, ((RasterImageHeader)header).Stride, bytesPerPixel, ((RasterImageHeader)header).PixelWidth * bytesPerPixel, temp);
+                ReverseLine(pixels, y, ((RasterImageHeader)header).Stride, bitsPerPixel, ((RasterImageHeader)header).PixelWidth * bitsPerPixel, temp);
 
                 // Each row is mirrored into the scratch row, then copied back over the original
                 // row.
@@ -99,12 +99,13 @@ namespace VelnoLin.Tools.Extensions.Media
             }
         }
 
-        private static void ReverseLine(object pixels, int y, int stride, int bytesPerPixel, int lineLength, object temp) {
+        private static void ReverseLine(object pixels, int y, int stride, int bitsPerPixel, int lineLength, object temp) {
             int index = y * stride;
             int tempIndex = 0;
-            // Pixel at offset 0 lands at lineLength minus bytesPerPixel; with 3 pixels of 4 bytes,
-            // offsets 0, 4, 8 go to 8, 4, 0. The padding up to the stride is copied as it is.
-            int maxTempIndex = lineLength - bytesPerPixel;
+            // Offsets and lineLength count bits. Pixel at offset 0 lands at lineLength minus
+            // bitsPerPixel; with 3 pixels of 32 bits, offsets 0, 32, 64 go to 64, 32, 0. The
+            // padding up to the stride is copied as it is.
+            int maxTempIndex = lineLength - bitsPerPixel;
 
             Array.Copy((Array)pixels, index, (Array)temp, 0, stride);
 
@@ -113,9 +114,17 @@ namespace VelnoLin.Tools.Extensions.Media
                     break;
                 }
 
-                Array.Copy((Array)pixels, index + tempIndex, (Array)temp, maxTempIndex - tempIndex, bytesPerPixel);
+                if (bitsPerPixel % 8 == 0) {
+                    Array.Copy((Array)pixels, index + tempIndex / 8, (Array)temp, (maxTempIndex - tempIndex) / 8, bitsPerPixel / 8);
+                } else {
+                    // A pixel of 1, 2 or 4 bits moves within the bytes; the first pixel of a byte
+                    // sits in its highest bits.
+                    int target = maxTempIndex - tempIndex, mask = (1 << bitsPerPixel) - 1;
+                    int value = (((byte[])pixels)[index + tempIndex / 8] >> (8 - bitsPerPixel - tempIndex % 8)) & mask;
+                    ((byte[])temp)[target / 8] = (byte)((((byte[])temp)[target / 8] & ~(mask << (8 - bitsPerPixel - target % 8))) | (value << (8 - bitsPerPixel - target % 8)));
+                }
 
-                tempIndex += bytesPerPixel;
+                tempIndex += bitsPerPixel;
             }
         }
 
