@@ -647,7 +647,7 @@ namespace Evvovik.ImportModule
             var bitmapImage = PatientImage as BitmapSource;
             if (bitmapImage != null)
             {
-                // The chosen image is stored as PNG once the patient is saved.
+                // The chosen image is saved with the patient, as PNG.
                 imageStream = bitmapImage.ToPngStream();
             }
             else
@@ -657,13 +657,9 @@ namespace Evvovik.ImportModule
             }
 
             // InternalCardId, Birthplace, InsuranceNumber and doctor are not passed into
-            // PatientInfo: SavePatient reads them from this editor. The image is stored below.
+            // PatientInfo: SavePatient reads them from this editor.
             var patientInfo = new PatientInfo(FirstName?.Trim(), LastName?.Trim(), BirthDate, ExternalPatientId, null);
-            _patientSelectionViewModel.SavePatient(patientInfo, window);
-            if (imageStream != null)
-            {
-                _patientManager.SavePatientImage(_patientSelectionViewModel.SelectedPatient.Guid, imageStream);
-            }
+            _patientSelectionViewModel.SavePatient(patientInfo, window, imageStream);
         }
 
         private string ValidateBirthDate()

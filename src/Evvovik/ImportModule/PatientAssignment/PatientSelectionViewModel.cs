@@ -332,7 +332,7 @@ namespace Evvovik.ImportModule.PatientAssignment
         /// A set internal card id (the editor's) wins: the external id is then blanked. Empty ids
         /// are stored as null, not as empty strings.
         /// </summary>
-        internal void SavePatient(PatientInfo patientInfo, object obj)
+        internal void SavePatient(PatientInfo patientInfo, object obj, System.IO.MemoryStream patientImage)
         {
             string internalCardId = string.IsNullOrEmpty(PatientEditorViewModel.InternalCardId) ? null : PatientEditorViewModel.InternalCardId;
             //External patient Id may only be used if internal card Id is unset.
@@ -345,6 +345,11 @@ namespace Evvovik.ImportModule.PatientAssignment
             editModel.Gender.Set(PatientEditorViewModel.Sex);
             editModel.EntryDate.Set(DateTime.Now);
             editModel.BirthPlace.Set(PatientEditorViewModel.Birthplace);
+            // The image, if one was chosen, is stored by CreateOrUpdate once the patient has its Guid.
+            if (patientImage != null)
+            {
+                editModel.PatientImage.Set(patientImage);
+            }
             IPatientModel patient = _patientManager.CreateOrUpdate(editModel);
 
             // The patient is saved before it is selected and announced, so receivers of
