@@ -324,6 +324,7 @@ namespace Fenterix.Tests
 
             Assert.Empty(messages);
             Assert.Equal(lastName, (await _layer.PatientManager.TryGetPatientAsync(patient.Guid, false)).LastName);
+            Assert.Equal(lastName, patient.LastName);
             Assert.Equal(new[] { "DisableWorkflow", "EnableWorkflow" }, workflow.Received.Select(call => call.Name));
         }
 
@@ -346,6 +347,8 @@ namespace Fenterix.Tests
 
             Assert.EndsWith("] " + Evvovik.ImportModule.Resources.Properties.Resources.PatientWithSameDataAlreadyExists, Assert.Single(messages));
             Assert.Equal(tag + "B", (await _layer.PatientManager.TryGetPatientAsync(patient.Guid, false)).LastName);
+            // The selected patient shows the record as stored, not the refused edit.
+            Assert.Equal(tag + "B", patient.LastName);
         }
 
         /// <summary>

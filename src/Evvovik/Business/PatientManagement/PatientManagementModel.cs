@@ -69,6 +69,7 @@ namespace Evvovik.Business.PatientManagement
         private IPatientListPresentationItem _selectedPatientItem;
         private bool _isInEditState;
         private IPatientModel _editedPatient;
+        private IPatientModel _selectedPatientInEdit;
         private VelnoLin.Tools.Comparer<PatientDto> _editPatientComparer;
         private TimeoutRunner _patienUpdateRunner;
         private readonly IPatientClosable _patientClosable;
@@ -387,6 +388,7 @@ namespace Evvovik.Business.PatientManagement
                                                                             return;
                                                                         }
                                                                         SavePatientModel(EditPatient);
+                                                                        ((IPatientModelInternal)_selectedPatientInEdit).Patient = ((IPatientModelInternal)EditPatient).Patient;
                                                                         // If the edited patient is the one currently
                                                                         // registered, the manager's current model is updated
                                                                         // field by field instead of being replaced.
@@ -514,9 +516,11 @@ namespace Evvovik.Business.PatientManagement
         private void OnEditPatientCommand()
         {
             OpenPatientEditor();
-            EditPatient = SelectedPatient;
+            // The editor works on a copy of the selected model, so a cancelled or refused edit leaves the selected
+            // patient as stored; a save sets the saved record on the selected model.
+            _selectedPatientInEdit = SelectedPatient;
+            EditPatient = ((IPatientModelInternal)SelectedPatient).Clone();
             // The copy is taken before any edit, as the "old" value for PatientUpdatedEvent.
-            // EditPatient itself is the live selected model, so edits change it directly.
             _editedPatient = PatientData.FromPatientModel(SelectedPatient);
             // These fields are what decide a conflict at save time. A change to a field not listed
             // here by another station goes unnoticed.
