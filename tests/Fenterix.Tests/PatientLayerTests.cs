@@ -238,6 +238,8 @@ namespace Fenterix.Tests
             model.SearchFields = new[] { "ExternalPatientId" };
             Assert.Equal(4, changes);
             Assert.Equal(new[] { "Token" + tag }, Listed());
+            // No search text counts all of the doctor's patients.
+            Assert.Equal(3, search.GetAllPatientsCountForSearchQuery(null, null, doctor.Key));
         }
 
         private LegacyPatientDataService LegacyPatients()

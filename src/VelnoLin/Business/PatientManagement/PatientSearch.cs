@@ -327,7 +327,7 @@ namespace VelnoLin.Business.PatientManagement
             // Only text with exactly one comma is read as "last, first". For example, "Doe, John"
             // gives LastName "Doe%" and a FirstName pattern starting with "John". Any other comma
             // count falls through to the general OR search.
-            if (searchText.Contains(","))
+            if (searchText?.Contains(",") == true)
             {
                 var queryListSwitchCase = new AndQueryList();
                 var subSearchText = NormalizeSearchStringForDatabase(searchText).Split(',');
@@ -389,7 +389,7 @@ namespace VelnoLin.Business.PatientManagement
         private DateTime? IsValidDate(string? dateString)
         {
             if (DateTime.TryParse(
-                    dateString.Trim('%').TrimEnd('.'),
+                    dateString?.Trim('%').TrimEnd('.'),
                     _dateTimeFormatInfo,
                     DateTimeStyles.None,
                     out var date))
