@@ -1671,6 +1671,7 @@ namespace VelnoLin.Business.PatientManagement
                     HandlePatientModifiedNotification(patient);
                     break;
                 case Data.PatientManagement.Contracts.NotificationAction.Deleted:
+                    HandlePatientDeletedNotification(patient);
                     break;
                 case Data.PatientManagement.Contracts.NotificationAction.Restored:
                     break;
