@@ -369,9 +369,12 @@ namespace VelnoLin.Presentation.PatientManagement.PatientList.ViewModel
 
         public void Dispose()
         {
-            // Dispose blocks until no configure block is open and initialization has finished; if
-            // InitializeAsync never ran, the handle stays unset and this call never returns.
-            _ = _initializeCompleteWaitHandle.WaitOne();
+            // Dispose blocks while a configure block is open (InitializeAsync's too) until the last one
+            // closes; with none open, as before InitializeAsync ever ran, it does not wait.
+            if (IsConfiguring)
+            {
+                _ = _initializeCompleteWaitHandle.WaitOne();
+            }
             OnDispose();
             GC.SuppressFinalize(this);
         }
