@@ -52,7 +52,7 @@ public abstract partial class AsyncSqlServerDatabaseManagement
                 .AppendLine("ON rm.member_principal_id = m.principal_id")
                 .AppendLine("WHERE m.name = @UserName;")
                 .ToString(),
-                createModelDelegate: record => (SqlServerDatabaseRoleNames)record.GetValue(0),
+                createModelDelegate: record => ((string)record.GetValue(0)).AsRoleNames(),
                 cancellationToken: cancellationToken,
                 commandParameters: new SqlParameter
                 {

@@ -436,9 +436,10 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
             {
                 while (reader.Read())
                 {
-                    // Role names that do not parse into SqlServerDatabaseRoleNames are skipped, so
-                    // the list holds only enum-known roles, in principal_id order.
-                    if (Enum.TryParse(reader.GetString(0), out SqlServerDatabaseRoleNames val)) list.Add(val);
+                    // The SQL name (db_owner) is read without its underscore and case, as AsRoleNames
+                    // reads it; role names that do not parse into SqlServerDatabaseRoleNames are
+                    // skipped, so the list holds only enum-known roles, in principal_id order.
+                    if (Enum.TryParse(reader.GetString(0).Replace("_", string.Empty), true, out SqlServerDatabaseRoleNames val)) list.Add(val);
                 }
             }
 
