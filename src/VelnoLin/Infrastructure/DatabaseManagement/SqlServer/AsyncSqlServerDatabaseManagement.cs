@@ -289,11 +289,16 @@ exit_forcibly_drop_login_depedee_roles:
             catch (SqlException exc)
             {
                 // SQL error 15459 triggers a second forced drop run against the name "dbo" in the
-                // same database, 15138 is swallowed so the method returns normally, and any other
-                // SQL error is rethrown. On either handled number the role-count result keeps
-                // whatever was read before the failure, or stays null.
+                // same database. On 15138 (the user owns a schema) the user's schemas are handed to
+                // dbo and the drop is tried once more; a second failure propagates. Any other SQL
+                // error is rethrown. On either handled number the role-count result keeps whatever
+                // was read before the failure, or stays null.
                 if (exc.Number == 15459) await DropUserForcedAsync(masterDatabaseDescriptor, databaseName, "dbo", cancellationToken);
-                else if (exc.Number == 15138) { }
+                else if (exc.Number == 15138)
+                {
+                    await ResetDbSchemaOwnershipsAsync(masterDatabaseDescriptor, databaseName, cancellationToken, (await GetOwnedDbSchemasOfUserAsync(masterDatabaseDescriptor, databaseName, userName, cancellationToken).ConfigureAwait(false)).ToArray()).ConfigureAwait(false);
+                    await DropUserAsync(masterDatabaseDescriptor, databaseName, userName, cancellationToken).ConfigureAwait(false);
+                }
                 else throw;
             }
 
