@@ -369,7 +369,7 @@ CREATE USER [{escapedUserName}] FOR LOGIN [{escapedUserName}]
         {
             // Roles are added one at a time, in the order given, each in its own batch. An empty
             // array sends nothing.
-            foreach (var roleName in roleNames) await AddRoleAsync(masterDatabaseDescriptor, databaseName, userName, roleName.ToString(), cancellationToken);
+            foreach (var roleName in roleNames) await AddRoleAsync(masterDatabaseDescriptor, databaseName, userName, roleName.ToSqlServerRoleName(), cancellationToken);
 
             static string AddRoleCommandGenerator(string databaseName, string userName, string roleName) =>
                 $"USE [{databaseName.Replace("]", "]]")}]; exec sp_addrolemember @rolename=N'{roleName}', @membername=N'{userName.Replace("'", "''")}';";
