@@ -219,5 +219,26 @@ namespace Fenterix.Tests
                 Assert.Contains(((MethodReference)lambda.Operand).Resolve().Body.Instructions, i => (i.Operand as MethodReference)?.Name == "OrderStateHandler");
             }
         }
+
+        /// <summary>
+        /// A device page's request to go to the media workspace or the device selection (raised for all on the V5 client
+        /// module's static navigation events) is for the device whose acquisition context shows the page: a V5 network device
+        /// model without a context (one that the manager unregistered, or another device) neither acts on it nor stays
+        /// held by those events.
+        /// </summary>
+        [Fact]
+        public void ANetworkDeviceWithoutAnAcquisitionContextTakesNoPartInANavigationRequest()
+        {
+            var library = typeof(Evvovik.Api.AppServices.V5.Device.DeviceRegistrationExtensions).Assembly;
+            var asked = new List<string>();
+            var orders = TiltHeadTests.StandIn<IOrderManager>(call => { asked.Add(call.MethodName); return null; });
+            var device = Activator.CreateInstance(library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.NetworkDeviceModel", true),
+                LoggerService.GetInstance(), null, null, orders, null, null, null, null, null, null, "sensor", null);
+            var navigation = library.GetType("Evvovik.Api.AppServices.V5.Internal.ClientModule.Events.NavigationEvents", true);
+            foreach (var name in new[] { "RequestNavigationToMediaWorkspaceHandler", "RequestNavigationToDeviceSelectionHandler" })
+                ((EventHandler<Guid>)navigation.GetField(name, System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null))?.Invoke(this, Guid.NewGuid());
+            Assert.Empty(asked);
+            GC.KeepAlive(device);
+        }
     }
 }

@@ -109,17 +109,11 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
             // the device reports anything gets an empty list and a usable state.
             _supportedMedia = Enumerable.Empty<IMediaBaseDescriptorModel>();
             _currentState = new DeviceStateModel { State = DeviceState.Ready };
-
-            // These are static events, so the shared event source keeps this instance alive until
-            // the finalizer or an explicit unsubscribe removes the handlers.
-            NavigationEvents.RequestNavigationToMediaWorkspaceHandler += HandleRequestNavigationToMediaWorkspace;
-            NavigationEvents.RequestNavigationToDeviceSelectionHandler += HandleRequestNavigationToDeviceSelection;
         }
 
         /// <summary>
-        /// This only runs after the instance is unreachable. As long as the static subscriptions
-        /// hold it, that does not happen, so the handlers stay attached for the life of the
-        /// process.
+        /// This only runs after the instance is unreachable, which the static subscriptions
+        /// prevent only while an acquisition context holds them.
         /// </summary>
         ~NetworkDeviceModel()
         {
@@ -284,6 +278,11 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
             
             _currentHtmlController = new WebBrowserController(_loggerService, _keyboardCommandDispatcher, _eventAggregator);
 
+            // The device page's navigation requests come through these static events, so only the
+            // device whose context shows the page listens, until the context is disposed.
+            NavigationEvents.RequestNavigationToMediaWorkspaceHandler += HandleRequestNavigationToMediaWorkspace;
+            NavigationEvents.RequestNavigationToDeviceSelectionHandler += HandleRequestNavigationToDeviceSelection;
+
             _logger.Info(string.Format("A new acquisition context is created for order '{0}'. OrderState listener registered.", orderId));
             
             var orderStateChangedNotificationHandle =
@@ -314,6 +313,8 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
         private void AcquisitionContextDisposeHandler(Guid orderId, IFenterixSubscriptionToken orderStateChangedNotificationHandle)
         {
             _eventAggregator.GetEvent<OrderStateChangedEvent>().Unsubscribe(orderStateChangedNotificationHandle);
+            NavigationEvents.RequestNavigationToMediaWorkspaceHandler -= HandleRequestNavigationToMediaWorkspace;
+            NavigationEvents.RequestNavigationToDeviceSelectionHandler -= HandleRequestNavigationToDeviceSelection;
             _currentHtmlController.Dispose();
             _currentHtmlController = null;
 
@@ -357,8 +358,7 @@ namespace Evvovik.Api.AppServices.V5.Internal.ClientModule
         }
 
         /// <summary>
-        /// Static-event handler: it runs for every live instance, including ones without an
-        /// acquisition context, so each one may attempt the same navigation.
+        /// Static-event handler: it runs only while this instance has an acquisition context.
         /// </summary>
         public void HandleRequestNavigationToMediaWorkspace(object obj, Guid orderId)
         {
