@@ -101,12 +101,14 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
 
         protected override void DoSetPassword(CancellationToken cancellationToken = default)
         {
+            var servicesStopped = false;
             try
             {
                 Logger.Info("Setting the Sidexis4 service password");
 
                 // ensure that the sidexis services are stopped
                 StopServices(cancellationToken);
+                servicesStopped = true;
 
                 // Uses the admin config connection with the sa password entered in
                 // SatisfyRequirements. Services are already stopped at this point.
@@ -186,6 +188,7 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
                 // set password in the task scheduler profiles
                 ChangeWindowsScheduleTasksProfilePassword(Password, cancellationToken);
 
+                servicesStopped = false;
                 StartServices(cancellationToken);
 
                 // Only one inline warning is added; the case where both are remote has its own
@@ -208,6 +211,21 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
             catch (Exception)
             {
                 Logger.Debug("Failed to set the Sidexis4 service password!");
+
+                // A step that failed after the services were stopped must not leave them stopped. A
+                // failed start is only logged, so the original exception still picks the message.
+                if (servicesStopped)
+                {
+                    try
+                    {
+                        StartServices(cancellationToken);
+                    }
+                    catch (Exception e)
+                    {
+                        Logger.Error(e.ToLogString("Error occurred while starting the services again after the failed change!"));
+                    }
+                }
+
                 throw;
             }
         }
