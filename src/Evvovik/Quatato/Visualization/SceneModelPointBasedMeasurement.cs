@@ -389,11 +389,11 @@ namespace Evvovik.Quatato.Visualization
 
         private void Measurement_ControlPointRemovedEvent(object sender, System.EventArgs e)
         {
-            // Removal is ignored when no point model remains. Otherwise the last point
-            // model is dropped, whichever control point was removed.
+            // Removal is ignored when no point model remains. Otherwise the point model at the
+            // removed control point's index is dropped, as the models follow the points' order.
             if (PointList.Count > 0)
             {
-                var removeIndex = PointList.Count - 1;
+                var removeIndex = e is ControlPointEventArgs args ? args.AddedIndex : PointList.Count - 1;
                 PointList[removeIndex].Deactivate();
                 PointList[removeIndex].Dispose();
                 PointList.RemoveAt(removeIndex);
