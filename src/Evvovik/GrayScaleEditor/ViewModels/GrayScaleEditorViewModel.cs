@@ -243,11 +243,11 @@ namespace Evvovik.GrayScaleEditor.ViewModels
             _range = SetCutSection(volume.EffectiveGrayscaleAdjustment, _maximum);
             // This call reads the stored bone shift and also rewrites the volume's adjustment with
             // a fixed 1600. The returned value is assigned through the BoneValueShift setter,
-            // which only has an effect once PreviewImageRight exists. At this point in the
-            // constructor it is still null.
-            BoneValueShift = InitializeBoneShift(volume);
+            // which only has an effect once PreviewImageRight exists, so after the previews.
+            var boneShift = InitializeBoneShift(volume);
 
             CreatePreviewImages(_selectedFrames);
+            BoneValueShift = boneShift;
             AttachModel(Model);
         }
 
