@@ -558,12 +558,11 @@ namespace Evvovik.ImportModule
                 return;
             }
 
-            // Read outside the try block, so I/O errors from File.ReadAllBytes are not caught
-            // here.
-            byte[] bytes = File.ReadAllBytes(fileName);
-
             try
             {
+                // A file that is locked, gone or unreadable is logged like one that is no image.
+                byte[] bytes = File.ReadAllBytes(fileName);
+
                 using (var ms = new MemoryStream(bytes))
                 {
                     var image = ImageHelper.LoadFromRemoteStream(ms, CancellationToken.None);
