@@ -57,7 +57,7 @@ namespace Evvovik.Quatato.Visualization
             CreateTransition<MouseEvent>(moveState, moveState,
                                          e => e.Type == MouseEventType.MouseMove && e.Button == MouseButtonType.None && CanSetPointPosition(e.ToPoint()), SetPointPosition);
 
-            // A click inside the visible area fixes the trailing point; a click outside cancels
+            // A click inside the visible area fixes the trailing point; a click outside drops it
             // via Abort.
             CreateTransition<MouseEvent>(moveState, awaitMouseUpState,
                                          e => e.Type == MouseEventType.MouseDown && e.Button == MouseButtonType.Left && IsInClientArea(e.ToPoint()));
@@ -93,10 +93,12 @@ namespace Evvovik.Quatato.Visualization
         }
 
         /// <summary>
-        /// Ends placement the same way a normal finish does, but refreshes the scenes first.
+        /// Drops the trailing point that was never placed and ends placement the same way a normal
+        /// finish does, so the creator reports a cancel when the placed points cannot be finished.
         /// </summary>
         private void Abort()
         {
+            _pointCreator.RemoveLastControlPoint();
             UpdateScenesInTwoPhases();
             Finish(null);
         }
