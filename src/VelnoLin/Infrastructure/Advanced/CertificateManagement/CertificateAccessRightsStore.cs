@@ -35,11 +35,11 @@ namespace VelnoLin.Infrastructure.Advanced.CertificateManagement
             if (_store != null)
                 _store.Dispose();
 
-            if (_certificate != null) 
-                _certificate.Dispose();
-
             if (_certificateAccessRightsHandler != null)
                 _certificateAccessRightsHandler.Dispose();
+
+            if (_certificate != null) 
+                _certificate.Dispose();
 
             _store = null;
             _certificate = null;
