@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.ServiceModel;
 using System.Threading;
+using VelnoLin.Business.Model.Locking;
 using VelnoLin.Services.NotificationService.Standalone;
 using VelnoLin.Services.Notifications;
 using VelnoLin.Services.ReadWriteLockService;
@@ -10,6 +11,7 @@ using VelnoLin.Services.ReadWriteLockService.Contracts;
 using VelnoLin.Services.ReadWriteLockService.Contracts.Exceptions;
 using VelnoLin.Tools.Extensions.Logging;
 using Xunit;
+using BusinessLocking = VelnoLin.Business.Model.Contracts.Locking;
 
 namespace Fenterix.Tests
 {
@@ -98,6 +100,24 @@ namespace Fenterix.Tests
 
             var refused = Assert.Throws<FaultException<ClientIdInvalidFault>>(() => _lockService.AcquireLocks("unknown", new[] { new LockRequest(media, LockLevel.Read, LockType.Media) }));
             Assert.Equal("unknown", refused.Detail.InvalidClientId);
+        }
+
+        /// <summary>
+        /// The client's locker without an event aggregator, which it allows: its lock manager's registration and lock changes
+        /// go unpublished, and the lock is taken and released as with one, instead of the change's handler throwing.
+        /// </summary>
+        [Fact]
+        public void ALockerWithoutAnEventAggregatorTakesAndReleasesALock()
+        {
+            var locker = new Locker(LockClientParticipantsFactory.CreateLockManager(_lockService, LoggerService.GetInstance(), _notificationManager,
+                new NotificationReceivingManager(_receiver)), _lockService, LoggerService.GetInstance(), null);
+            var request = new BusinessLocking.LockRequest(Guid.NewGuid(), BusinessLocking.LockLevel.Write);
+
+            locker.Initialize("locker");
+            locker.AcquireLock(request);
+            Assert.Single(locker.GetHeldLocks(new[] { request.InstanceId }, BusinessLocking.LockOwnerScope.Mine));
+            locker.ReleaseLock(request);
+            Assert.Empty(locker.GetHeldLocks(new[] { request.InstanceId }, BusinessLocking.LockOwnerScope.Mine));
         }
 
         [Theory]

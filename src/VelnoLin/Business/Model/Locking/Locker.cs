@@ -73,8 +73,7 @@ namespace VelnoLin.Business.Model.Locking
             _eventAggregator = eventAggregator;
 
             // A weak handler is used so the lock manager's events do not keep this locker alive.
-            // The handler methods publish through the event aggregator, which is not null-checked
-            // there.
+            // The handler methods publish through the event aggregator when there is one.
             WeakEventHandler<Locker, EventArgs>.Create
             (
                 new EventHandler<EventArgs>(OnLocalLocksChanged),
@@ -566,7 +565,7 @@ namespace VelnoLin.Business.Model.Locking
         /// <param name="args">The arguments.</param>
         private void OnLocalLocksChanged(object sender, EventArgs args)
         {
-            _eventAggregator.GetEvent<LockInfosChangedEvent>().Publish(new LockInfosChangedEventArgs());
+            _eventAggregator?.GetEvent<LockInfosChangedEvent>().Publish(new LockInfosChangedEventArgs());
         }
 
         /// <summary>
@@ -581,7 +580,7 @@ namespace VelnoLin.Business.Model.Locking
             // events.
             ConnectionState newState = _lockManager.IsRegistered ? ConnectionState.Connected : ConnectionState.Disconnected;
 
-            _eventAggregator.GetEvent<ConnectionStateChangedEvent>().Publish(
+            _eventAggregator?.GetEvent<ConnectionStateChangedEvent>().Publish(
                 new ConnectionStateChangedEventArgument(ConnectionType.LockServer, newState, string.Empty));
         }
 
