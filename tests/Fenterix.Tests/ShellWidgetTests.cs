@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Threading;
 using Evvovik.Sidexis.Business.Common.Contracts;
@@ -9,6 +11,9 @@ using Mono.Cecil.Cil;
 using VelnoLin.Business.MediaManagement.Contracts.Interaction;
 using VelnoLin.Business.MediaManagement.Contracts.MediaSession;
 using VelnoLin.Business.MediaManagement.Interaction;
+using VelnoLin.Business.Model.AnatomicRegion;
+using VelnoLin.Business.Model.Contracts;
+using VelnoLin.Fundamentals.UI.Controls.Odontogram.Model;
 using VelnoLin.Shell.Contracts.Widgets;
 using VelnoLin.Shell.Widgets;
 using VelnoLin.Shell.Widgets.CommandWidgets;
@@ -356,6 +361,28 @@ namespace Fenterix.Tests
             var held = (FieldReference)frame.Single(m => m.Name.EndsWith("IInteractionHost.get_Interaction")).Body.Instructions.Single(i => i.OpCode == OpCodes.Ldfld).Operand;
             Assert.DoesNotContain(set, i => i.OpCode == OpCodes.Throw || (i.Operand as MethodReference)?.Name == nameof(IInteractionHost.CanHandleInteraction));
             Assert.Contains(set, i => i.OpCode == OpCodes.Stfld && ((FieldReference)i.Operand).Name == held.Name && i.Previous.OpCode == OpCodes.Ldarg_1);
+        }
+
+        /// <summary>
+        /// The region editor's tooth chart selection and the medium's regions, kept in step by OdontogramHelper: a chart
+        /// entry that no region backs puts a new one past the end of the regions, so its insert throws; the regions' next
+        /// change still reaches the chart, instead of the sync stopping in both directions for good. StartSync's weak event
+        /// manager is WPF's, which Mono lacks, so the helper's two handlers are attached here as it attaches them.
+        /// </summary>
+        [Fact]
+        public void TheToothChartSyncGoesOnAfterAChangeThatCouldNotBeMirrored()
+        {
+            var chart = new ObservableCollection<OdontogramAnatomicRegion> { new OdontogramAnatomicRegion(OdontogramAnatomicRegionName.Tooth11, "11") };
+            var regions = new ObservableCollection<IAnatomicRegion>();
+            var helper = new OdontogramHelper(chart, regions, new ToolsExtensionsTests.TestThreadDispatcher());
+            chart.CollectionChanged += (NotifyCollectionChangedEventHandler)Delegate.CreateDelegate(typeof(NotifyCollectionChangedEventHandler), helper, "OdontogramModelsCollectionChanged");
+            regions.CollectionChanged += (NotifyCollectionChangedEventHandler)Delegate.CreateDelegate(typeof(NotifyCollectionChangedEventHandler), helper, "AnatomicRegionsCollectionChanged");
+
+            Assert.Throws<ArgumentOutOfRangeException>(() => chart.Add(new OdontogramModel(AnatomicRegion.CreateFromString("12", true), OdontogramAnatomicRegionName.Tooth12, "12")));
+            var region = AnatomicRegion.CreateFromString("13", true);
+            regions.Add(region);
+
+            Assert.Same(region, Assert.IsType<OdontogramModel>(chart[0]).AnatomicRegion);
         }
     }
 }

@@ -91,58 +91,63 @@ namespace VelnoLin.Business.Model.AnatomicRegion
                         // handler before this one returns, the handler finds the flag set and does
                         // nothing, so the change is not mirrored back.
                         _isCollectionSynchronizing = true;
-                        switch (e.Action)
+                        try
                         {
-                            case NotifyCollectionChangedAction.Add:
-                                int addedItem = 0;
-                                while (addedItem < e.NewItems.Count)
-                                {
-                                    // Only concrete AnatomicRegion instances get a chart entry;
-                                    // other IAnatomicRegion implementations are skipped.
-                                    if (e.NewItems[addedItem] is AnatomicRegion item)
+                            switch (e.Action)
+                            {
+                                case NotifyCollectionChangedAction.Add:
+                                    int addedItem = 0;
+                                    while (addedItem < e.NewItems.Count)
                                     {
-                                        odontogramModels.Insert(e.NewStartingIndex, new OdontogramModel(item, (OdontogramAnatomicRegionName)item.LogicalName, item.LocalizedToothNumber));
-                                    }
+                                        // Only concrete AnatomicRegion instances get a chart entry;
+                                        // other IAnatomicRegion implementations are skipped.
+                                        if (e.NewItems[addedItem] is AnatomicRegion item)
+                                        {
+                                            odontogramModels.Insert(e.NewStartingIndex, new OdontogramModel(item, (OdontogramAnatomicRegionName)item.LogicalName, item.LocalizedToothNumber));
+                                        }
 
-                                    addedItem++;
-                                }
-                                break;
-                            case NotifyCollectionChangedAction.Remove:
-                                int removedItem = 0;
-                                while (removedItem < e.OldItems.Count)
-                                {
-                                    // Removed items sit in one contiguous block starting at
-                                    // OldStartingIndex. Removing at that same index OldItems.Count
-                                    // times takes out the whole block, because each removal shifts
-                                    // the next item down. The bounds check skips removals past the
-                                    // end of this list.
-                                    if (e.OldStartingIndex >= 0 && e.OldStartingIndex < odontogramModels.Count)
+                                        addedItem++;
+                                    }
+                                    break;
+                                case NotifyCollectionChangedAction.Remove:
+                                    int removedItem = 0;
+                                    while (removedItem < e.OldItems.Count)
                                     {
-                                        odontogramModels.RemoveAt(e.OldStartingIndex);
-                                    }
+                                        // Removed items sit in one contiguous block starting at
+                                        // OldStartingIndex. Removing at that same index OldItems.Count
+                                        // times takes out the whole block, because each removal shifts
+                                        // the next item down. The bounds check skips removals past the
+                                        // end of this list.
+                                        if (e.OldStartingIndex >= 0 && e.OldStartingIndex < odontogramModels.Count)
+                                        {
+                                            odontogramModels.RemoveAt(e.OldStartingIndex);
+                                        }
 
-                                    removedItem++;
-                                }
-                                break;
-                            // Replace and Move are deliberately not mirrored; only Add, Remove and
-                            // Reset reach the other list.
-                            case NotifyCollectionChangedAction.Replace:
-                            case NotifyCollectionChangedAction.Move:
-                                break;
-                            case NotifyCollectionChangedAction.Reset:
-                                // A reset rebuilds the chart list from scratch in the record
-                                // list's current order, rather than trying to apply a diff.
-                                odontogramModels.Clear();
-                                // As with Add, entries that are not AnatomicRegion get no chart
-                                // entry.
-                                foreach (var item in anatomicRegions.OfType<AnatomicRegion>())
-                                {
-                                    odontogramModels.Add(new OdontogramModel(item, (OdontogramAnatomicRegionName)item.LogicalName, item.LocalizedToothNumber));
-                                }
-                                break;
+                                        removedItem++;
+                                    }
+                                    break;
+                                // Replace and Move are deliberately not mirrored; only Add, Remove and
+                                // Reset reach the other list.
+                                case NotifyCollectionChangedAction.Replace:
+                                case NotifyCollectionChangedAction.Move:
+                                    break;
+                                case NotifyCollectionChangedAction.Reset:
+                                    // A reset rebuilds the chart list from scratch in the record
+                                    // list's current order, rather than trying to apply a diff.
+                                    odontogramModels.Clear();
+                                    // As with Add, entries that are not AnatomicRegion get no chart
+                                    // entry.
+                                    foreach (var item in anatomicRegions.OfType<AnatomicRegion>())
+                                    {
+                                        odontogramModels.Add(new OdontogramModel(item, (OdontogramAnatomicRegionName)item.LogicalName, item.LocalizedToothNumber));
+                                    }
+                                    break;
+                            }
                         }
-
-                        _isCollectionSynchronizing = false;
+                        finally
+                        {
+                            _isCollectionSynchronizing = false;
+                        }
                     }
                 }
             }
@@ -169,49 +174,54 @@ namespace VelnoLin.Business.Model.AnatomicRegion
                         // It stops the record-side event caused here from rebuilding or
                         // re-inserting into the chart list.
                         _isCollectionSynchronizing = true;
-                        switch (e.Action)
+                        try
                         {
-                            case NotifyCollectionChangedAction.Add:
-                                int addedItem = 0;
-                                while (addedItem < e.NewItems.Count)
-                                {
-                                    if (e.NewItems[addedItem] is OdontogramModel model)
+                            switch (e.Action)
+                            {
+                                case NotifyCollectionChangedAction.Add:
+                                    int addedItem = 0;
+                                    while (addedItem < e.NewItems.Count)
                                     {
-                                        anatomicRegions.Insert(e.NewStartingIndex, model.AnatomicRegion);
-                                    }
+                                        if (e.NewItems[addedItem] is OdontogramModel model)
+                                        {
+                                            anatomicRegions.Insert(e.NewStartingIndex, model.AnatomicRegion);
+                                        }
 
-                                    addedItem++;
-                                }
-                                break;
-                            case NotifyCollectionChangedAction.Remove:
-                                int removedItem = 0;
-                                while (removedItem < e.OldItems.Count)
-                                {
-                                    // Same block removal as on the chart side. Items shift down
-                                    // after each RemoveAt, so the index stays fixed.
-                                    if (e.OldStartingIndex >= 0 && e.OldStartingIndex < anatomicRegions.Count)
+                                        addedItem++;
+                                    }
+                                    break;
+                                case NotifyCollectionChangedAction.Remove:
+                                    int removedItem = 0;
+                                    while (removedItem < e.OldItems.Count)
                                     {
-                                        anatomicRegions.RemoveAt(e.OldStartingIndex);
-                                    }
+                                        // Same block removal as on the chart side. Items shift down
+                                        // after each RemoveAt, so the index stays fixed.
+                                        if (e.OldStartingIndex >= 0 && e.OldStartingIndex < anatomicRegions.Count)
+                                        {
+                                            anatomicRegions.RemoveAt(e.OldStartingIndex);
+                                        }
 
-                                    removedItem++;
-                                }
-                                break;
-                            case NotifyCollectionChangedAction.Replace:
-                            case NotifyCollectionChangedAction.Move:
-                                break;
-                            case NotifyCollectionChangedAction.Reset:
-                                // The record list is rebuilt from the chart list's wrapped
-                                // regions, in chart order.
-                                anatomicRegions.Clear();
-                                foreach (var item in odontogramModels.OfType<OdontogramModel>())
-                                {
-                                    anatomicRegions.Add(item.AnatomicRegion);
-                                }
-                                break;
+                                        removedItem++;
+                                    }
+                                    break;
+                                case NotifyCollectionChangedAction.Replace:
+                                case NotifyCollectionChangedAction.Move:
+                                    break;
+                                case NotifyCollectionChangedAction.Reset:
+                                    // The record list is rebuilt from the chart list's wrapped
+                                    // regions, in chart order.
+                                    anatomicRegions.Clear();
+                                    foreach (var item in odontogramModels.OfType<OdontogramModel>())
+                                    {
+                                        anatomicRegions.Add(item.AnatomicRegion);
+                                    }
+                                    break;
+                            }
                         }
-
-                        _isCollectionSynchronizing = false;
+                        finally
+                        {
+                            _isCollectionSynchronizing = false;
+                        }
                     }
                 }
             }
