@@ -107,19 +107,32 @@ namespace Fenterix.Tests
 
         private static void OnStaticEvent(object sender, EventArgs e) => _staticHandlerCalls++;
 
+        private sealed class EqualSubscriber : Subscriber
+        {
+            public override bool Equals(object obj) => obj is EqualSubscriber;
+
+            public override int GetHashCode() => 1;
+        }
+
         [Fact]
-        public void WeakEventCallsAStaticHandlerUntilItIsRemoved()
+        public void WeakEventCallsEachHandlerUntilItIsRemoved()
         {
             var weakEvent = new WeakEvent();
             EventHandler handler = OnStaticEvent;
+            // Two subscribers that are equal, with one hash code, are two handlers all the same.
+            var first = new EqualSubscriber();
+            var second = new EqualSubscriber();
 
             weakEvent.AddHandler(handler);
+            weakEvent.AddHandler((EventHandler)first.OnEvent);
+            weakEvent.AddHandler((EventHandler)second.OnEvent);
             weakEvent.RaiseEvent(this, EventArgs.Empty);
             weakEvent.RaiseEvent(this, EventArgs.Empty);
             weakEvent.RemoveHandler(handler);
+            weakEvent.RemoveHandler((EventHandler)first.OnEvent);
             weakEvent.RaiseEvent(this, EventArgs.Empty);
 
-            Assert.Equal(2, _staticHandlerCalls);
+            Assert.Equal((2, 2, 3), (_staticHandlerCalls, first.Calls, second.Calls));
         }
 
         [Fact]

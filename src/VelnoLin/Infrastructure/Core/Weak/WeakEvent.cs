@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 
 namespace VelnoLin.Infrastructure.Core.Weak
 {
@@ -25,8 +26,9 @@ namespace VelnoLin.Infrastructure.Core.Weak
             lock (periodicTable)
             {
                 // Only the target is held weakly. Adding the same method on the same target again
-                // is ignored, because both handlers give the same key.
-                var handlerInfo = new WeakEventInvocationInfo(eventHandler.Method, new WeakReference(eventHandler.Target), eventHandler.Target?.GetHashCode() ?? 0);
+                // is ignored, because both handlers give the same key. The target's identity hash
+                // is taken, so equal but distinct targets get keys of their own.
+                var handlerInfo = new WeakEventInvocationInfo(eventHandler.Method, new WeakReference(eventHandler.Target), RuntimeHelpers.GetHashCode(eventHandler.Target));
                 if (!_weakEventHandlerList.ContainsKey(handlerInfo.Key))
                 {
                     _weakEventHandlerList.Add(handlerInfo.Key, handlerInfo);
@@ -43,9 +45,9 @@ namespace VelnoLin.Infrastructure.Core.Weak
             var weakEventHandlerList = _weakEventHandlerList;
             lock (weakEventHandlerList)
             {
-                // Rebuilds the key AddHandler used from the method and target hash. Removing a
-                // handler that was never added changes nothing.
-                var handlerToRemove = WeakEventInvocationInfo.GenerateKey(eventHandler.Method, eventHandler.Target?.GetHashCode() ?? 0);
+                // Rebuilds the key AddHandler used from the method and target identity hash. Removing
+                // a handler that was never added changes nothing.
+                var handlerToRemove = WeakEventInvocationInfo.GenerateKey(eventHandler.Method, RuntimeHelpers.GetHashCode(eventHandler.Target));
                 _weakEventHandlerList.Remove(handlerToRemove);
             }
         }
