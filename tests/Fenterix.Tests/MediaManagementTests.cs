@@ -202,5 +202,28 @@ namespace Fenterix.Tests
             Assert.Equal(new IMediaSummary[] { image }, trees.Select(tree => tree.MediaSummary));
             Assert.Empty(trees.Single().Children);
         }
+
+        /// <summary>
+        /// A media workspace template file (TemplateParser) whose wrap panel names its series, as a single item does, and
+        /// the most items it shows: the template is read with the panel's limit, instead of the series id being read as
+        /// that limit and a series id that is no number making the whole file's parse fail.
+        /// </summary>
+        [Fact]
+        public void AWrapPanelOfATemplateKeepsItsLimitBesideItsSeriesId()
+        {
+            var path = System.IO.Path.GetTempFileName();
+            System.IO.File.WriteAllText(path, "<Templates><MediaWorkspaceTemplate name=\"t\"><DataSource><DataViews>" +
+                "<WrapPanelLayout x=\"0\" y=\"0\" width=\"1\" height=\"1\" seriesID=\"1.2.840.1\" max=\"4\"/></DataViews></DataSource></MediaWorkspaceTemplate></Templates>");
+            try
+            {
+                var templates = new VelnoLin.Business.MediaManagement.MediaParser.TemplateParser(LoggerService.GetInstance()).Parse(path);
+
+                Assert.Equal(4, templates?.MediaWorkspaceTemplates.Single().DataSource.Single().DataViews.WrapPanelLayouts.Single().Max);
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
     }
 }

@@ -512,9 +512,7 @@ namespace VelnoLin.Business.MediaManagement.MediaParser
                 {
                     wrapPanel.Height = Double.Parse(attribute.Value, CultureInfo.InvariantCulture);
                 }
-                // The seriesID attribute is parsed as an Int32 into Max here, whereas
-                // SingleItemLayout keeps seriesID as a string. A non-integer value throws.
-                attribute = (XmlAttribute)node.Attributes.GetNamedItem("seriesID");
+                attribute = (XmlAttribute)node.Attributes.GetNamedItem("max");
 
                 if (attribute != null)
                 {
