@@ -212,13 +212,14 @@ namespace Evvovik.Sidexis.PasswordTool.ViewModels
             {
                 Logger.Debug("Failed to set the Sidexis4 service password!");
 
-                // A step that failed after the services were stopped must not leave them stopped. A
-                // failed start is only logged, so the original exception still picks the message.
+                // A step that failed or was cancelled after the services were stopped must not leave
+                // them stopped, so the start takes no token: a cancelled one would skip every attempt.
+                // A failed start is only logged, so the original exception still picks the message.
                 if (servicesStopped)
                 {
                     try
                     {
-                        StartServices(cancellationToken);
+                        StartServices();
                     }
                     catch (Exception e)
                     {
