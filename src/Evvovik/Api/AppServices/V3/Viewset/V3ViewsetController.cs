@@ -120,17 +120,18 @@ namespace Evvovik.Api.AppServices.V3.Viewset
             var descriptorModel = _mediaBaseDescriptorManager.GetByLogicalName(viewsetInstanceCreationInfo.DescriptorLogicalName);
             var orderModel = _orderManager.GetOrderModel(viewsetInstanceCreationInfo.OrderId);
             var viewsetDto = viewsetInstanceCreationInfo.ToFenterixType();
-            // Every assert runs before the first save, so a rejected request leaves the order and
-            // the media store unchanged.
+            // Every assert but the usage check runs before the first save, so a request rejected
+            // by them leaves the order and the media store unchanged.
             AssertDescriptorIsViewset(descriptorModel);
             _viewsetMutationService.AssertStaticViewsetUpdatePreconditions(viewsetDto.ViewBoxes, currentPatient.Guid);
             AssertOrderStateInProgress(orderModel);
+            // This may save the order on its own, before the scan exists, so an order can end up
+            // switched to template mode even if a later step fails. The usage check below needs
+            // that save to find the order's media.
+            GuardOrderTypeDoTemplate(orderModel);
             // An order may back only one media item; a second create for the same order is refused
             // with 403.
             AssertOrderNotUsed(orderModel);
-            // This may save the order on its own, before the scan exists, so an order can end up
-            // switched to template mode even if a later step fails.
-            GuardOrderTypeDoTemplate(orderModel);
             var viewsetScan = CreateViewsetScanModel(descriptorModel, orderModel, currentPatient);
             // The order records the viewset descriptor as its media type, and it is saved again
             // here together with that change.

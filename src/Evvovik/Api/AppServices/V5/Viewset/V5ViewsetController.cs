@@ -106,8 +106,8 @@ namespace Evvovik.Api.AppServices.V5.Viewset {
             // The state check runs before the guard, so an order that is not in progress is never
             // saved with a changed scan mode.
             AssertOrderStateInProgress(orderModel);
-            AssertOrderNotUsed(orderModel);
             GuardOrderTypeDoTemplate(orderModel);
+            AssertOrderNotUsed(orderModel);
 
             // The new scan starts flagged as deleted, so an incomplete viewset stays hidden until
             // UpdateViewset and the save below fill it.
