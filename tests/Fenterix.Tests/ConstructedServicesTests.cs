@@ -139,6 +139,39 @@ namespace Fenterix.Tests
         }
 
         /// <summary>
+        /// The external metadata repository's index, told that the SQL system's folder (Metadata) was deleted, drops that
+        /// folder's entries only: the key-value system's folder, whose name begins with the same name, keeps its own.
+        /// </summary>
+        [Fact]
+        public void TheExternalMetadataIndexKeepsTheKeyValueFolderWhenTheMetadataFolderIsDeleted()
+        {
+            var share = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string Target(Guid guid)
+            {
+                var folder = Directory.CreateDirectory(Path.Combine(share, "Metadata.KeyValueStore", guid.ToString("D").Substring(0, 4), guid.ToString("D"))).FullName;
+                File.WriteAllText(Path.Combine(folder, "notes.xml"), "");
+                return folder;
+            }
+            var kept = Guid.NewGuid();
+            Target(kept);
+            Directory.CreateDirectory(Path.Combine(share, "Metadata"));
+            var events = new Dictionary<string, VelnoLin.Tools.Extensions.IO.DirectoryPayload>();
+            var repository = new VelnoLin.Business.Model.ExternalMetaData.ExternalMetadataRepository(TiltHeadTests.StandIn<VelnoLin.Tools.IMediaShare>(call => share),
+                TiltHeadTests.StandIn<VelnoLin.Tools.Extensions.IO.IDirectoryWatcher>(call => { events[call.MethodName] = (VelnoLin.Tools.Extensions.IO.DirectoryPayload)call.Args[0]; return null; }));
+
+            events["add_DirectoryDeleted"](Path.Combine(share, "Metadata"));
+            // The index applies its events in order: once a folder created after the deletion is listed, the deletion is done.
+            var created = Guid.NewGuid();
+            events["add_DirectoryCreated"](Target(created));
+            for (var waited = 0; waited < 50 && repository.FindSubPathsForTargets(new[] { created }, MetadataSystem.KeyValueStore).Length == 0; waited++)
+                System.Threading.Thread.Sleep(100);
+
+            Assert.Single(repository.FindSubPathsForTargets(new[] { created }, MetadataSystem.KeyValueStore));
+            Assert.Single(repository.FindSubPathsForTargets(new[] { kept }, MetadataSystem.KeyValueStore));
+            Directory.Delete(share, true);
+        }
+
+        /// <summary>
         /// The viewset repository, as the V5 viewset routes (GET, PUT) and the viewset mutation service use it, keeps a
         /// viewset scan's layout in the viewset namespace, and an order's view box, which it attaches, reads and detaches.
         /// </summary>

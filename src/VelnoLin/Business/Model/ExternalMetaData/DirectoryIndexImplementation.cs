@@ -61,8 +61,8 @@ namespace VelnoLin.Business.Model.ExternalMetaData
             if (!IsSubdirectoryOfRootPaths(fullDirectoryName))
                 return;
 
-            // Removes every indexed entry whose name starts with the deleted folder's name,
-            // ignoring case. This takes out the whole indexed subtree.
+            // Removes the deleted folder and every indexed entry below it, ignoring case. This takes
+            // out the whole indexed subtree, but not a sibling whose name merely starts the same.
             _indexedDirs.RemoveAll(chachedDir => IsSubdirectory(fullDirectoryName, chachedDir));
         }
 
@@ -91,11 +91,19 @@ namespace VelnoLin.Business.Model.ExternalMetaData
         }
 
         /// <summary>
-        /// This is a plain case-insensitive prefix check on the strings; no path parsing is done.
+        /// This is a case-insensitive prefix check on the strings that must end at a separator, so
+        /// C:\ab does not count as a child of C:\a; no other path parsing is done.
         /// </summary>
         private static bool IsSubdirectory(object parent, object child)
         {
-            return ((string) child).StartsWith((string) parent, StringComparison.InvariantCultureIgnoreCase);
+            var childPath = (string) child;
+            var trimmedParent = ((string) parent).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            if (!childPath.StartsWith(trimmedParent, StringComparison.InvariantCultureIgnoreCase))
+                return false;
+            if (childPath.Length == trimmedParent.Length)
+                return true;
+            var next = childPath[trimmedParent.Length];
+            return next == Path.DirectorySeparatorChar || next == Path.AltDirectorySeparatorChar;
         }
     }
 }
