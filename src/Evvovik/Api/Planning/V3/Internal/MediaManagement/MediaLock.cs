@@ -16,5 +16,6 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
 
         public IMediaBaseModel MediaBaseModel { get; private set; }
         public Action Unlock { get; private set; }
+        public int Holders { get; set; }
     }
 }

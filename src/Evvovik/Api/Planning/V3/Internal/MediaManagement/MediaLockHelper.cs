@@ -34,10 +34,10 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
         {
             lock (_lockedMediaModels)
             {
-                // Locking a model that is already locked returns its existing unlock action, so
-                // calling it releases the lock for every caller that received it.
+                // Locking a model that is already locked shares its existing lock: each caller gets
+                // its own release, and the lock goes only when the last of them releases it.
                 if (_lockedMediaModels.ContainsKey(mediaBaseModel.Guid))
-                    return _lockedMediaModels[mediaBaseModel.Guid].Unlock;
+                    return Hold(_lockedMediaModels[mediaBaseModel.Guid]);
 
                 var lockResult = TryLockMedia(mediaBaseModel);
                 if (!lockResult.Success)
@@ -61,13 +61,36 @@ namespace Evvovik.Api.Planning.V3.Internal.MediaManagement
                     }
                 };
 
-                _lockedMediaModels.Add(mediaBaseModel.Guid, new MediaLock(mediaBaseModel, unlock));
+                var mediaLock = new MediaLock(mediaBaseModel, unlock);
+                _lockedMediaModels.Add(mediaBaseModel.Guid, mediaLock);
                 _aggregatedMediaLocks.Add(lockResult);
 
                 MediaLocked?.Invoke(mediaBaseModel);
 
-                return unlock;
+                return Hold(mediaLock);
             }
+        }
+
+        /// <summary>
+        /// Counts one more holder of the lock. The returned release acts once; the last holder's
+        /// release unlocks.
+        /// </summary>
+        private Action Hold(MediaLock mediaLock)
+        {
+            mediaLock.Holders++;
+            var released = false;
+            return () =>
+            {
+                lock (_lockedMediaModels)
+                {
+                    if (released)
+                        return;
+
+                    released = true;
+                    if (--mediaLock.Holders == 0)
+                        mediaLock.Unlock();
+                }
+            };
         }
 
         /// <summary>
