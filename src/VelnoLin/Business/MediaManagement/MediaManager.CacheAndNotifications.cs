@@ -277,14 +277,19 @@ namespace VelnoLin.Business.MediaManagement
         /// <param name="onlyUnlocked"> If set to <c>true</c> only unlocked media will be removed from the cache. </param>
         public void ClearCache(bool onlyUnlocked = false)
         {
-            // Removing only unlocked media keeps media that hold a lock in the cache.
-            if (onlyUnlocked)
+            // The cache is cleared under the same lock as loading, so a tree is never removed
+            // halfway through being cached.
+            lock (_lock)
             {
-                _cachingStrategy.RemoveUnlocked();
-                return;
-            }
+                // Removing only unlocked media keeps media that hold a lock in the cache.
+                if (onlyUnlocked)
+                {
+                    _cachingStrategy.RemoveUnlocked();
+                    return;
+                }
 
-            _cachingStrategy.RemoveAll();
+                _cachingStrategy.RemoveAll();
+            }
         }
 
         /// <summary>
