@@ -47,9 +47,8 @@ namespace VelnoLin.Tools.Extensions.Media
             byte[] arr = new byte[size];
 
             IntPtr ptr = Marshal.AllocHGlobal(size);
-            // Passing true frees any old contents at the pointer first, yet the block is fresh
-            // from AllocHGlobal and uninitialized.
-            Marshal.StructureToPtr(msg, ptr, true);
+            // The block is fresh from AllocHGlobal and holds no old contents to free.
+            Marshal.StructureToPtr(msg, ptr, false);
             Marshal.Copy(ptr, arr, 0, size);
             // If the copy throws, this line is skipped and the unmanaged block leaks.
             Marshal.FreeHGlobal(ptr);
