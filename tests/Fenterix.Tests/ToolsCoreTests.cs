@@ -257,5 +257,13 @@ namespace Fenterix.Tests
             Assert.Throws<System.IO.InvalidDataException>(() => ClassicRegionCollection.Build(new[] { "11", "19" }));
             Assert.Equal("11", ClassicRegionCollection.SafeBuild(new[] { "11", "19" }).ToFdiCsv());
         }
+
+        [Fact]
+        public void ADoubleAndTheFloatOfTheSameValueAreAlmostEqual()
+        {
+            Assert.True(0.1.AlmostEqual(0.1f));
+            Assert.True(0.1f.AlmostEqual(0.1));
+            Assert.False(0.1.AlmostEqual(0.2f));
+        }
     }
 }

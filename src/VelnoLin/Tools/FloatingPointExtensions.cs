@@ -149,10 +149,9 @@ public static class FloatingPointExtensions
 	/// <returns> Returns true if the absolut difference is less or equal to <see cref="epsilon"/> </returns>
 	public static bool AlmostEqual(this double value, float toCompare)
 	{
-		// Widening the float is exact but keeps its rounding: 0.1f becomes 0.100000001490116,
-		// which is about 1.5e-9 away from the double 0.1. That is far beyond the relative 1e-15
-		// tolerance, so this returns false.
-		return AlmostEqual(value, (double)toCompare);
+		// The double is compared at float precision: widening the float would keep its rounding
+		// (0.1f is 0.100000001490116), far beyond the relative 1e-15 tolerance from the double 0.1.
+		return AlmostEqual((float)value, toCompare);
 	}
 
 	/// <summary>
@@ -163,7 +162,7 @@ public static class FloatingPointExtensions
 	/// <returns> Returns true if the absolut difference is less or equal to <see cref="epsilon"/> </returns>
 	public static bool AlmostEqual(this float value, double toCompare)
 	{
-		return AlmostEqual((double)value, toCompare);
+		return AlmostEqual(value, (float)toCompare);
 	}
 
 	/// <summary>
