@@ -9,6 +9,6 @@ namespace VelnoLin.Tools.Extensions
         /// </summary>
         /// <param name="timeSpan">The span to convert.</param>
         /// <returns>The span converted to a <see cref="string"/>.</returns>
-        public static string ToString(this TimeSpan timeSpan) => string.Format("{0:00}:{1:00}:{2:00}.{3:00}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds / 10);
+        public static string ToTimeString(this TimeSpan timeSpan) => string.Format("{0:00}:{1:00}:{2:00}.{3:00}", timeSpan.Hours, timeSpan.Minutes, timeSpan.Seconds, timeSpan.Milliseconds / 10);
     }
 }
