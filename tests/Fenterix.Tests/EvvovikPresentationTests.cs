@@ -139,6 +139,20 @@ namespace Fenterix.Tests
             }
         }
 
+        [Fact]
+        public void AnOrderRefreshTriggeredWhileTheRefreshRuns_RunsOnceMore()
+        {
+            var runs = new SemaphoreSlim(0);
+            OrderRefreshThrottleHelper throttle = null;
+            var count = 0;
+            using (throttle = new OrderRefreshThrottleHelper(() => { if (++count == 1) throttle.Trigger(); runs.Release(); }, TimeSpan.Zero))
+            {
+                throttle.Trigger();
+                Assert.True(runs.Wait(5000));
+                Assert.True(runs.Wait(2000), "the trigger during the refresh was lost");
+            }
+        }
+
         /// <summary>The export of the raster images in progress: its folder and options, held in memory.</summary>
         private sealed class RasterImageExport : IRasterImageExportModel
         {

@@ -35,13 +35,13 @@ namespace Evvovik.Presentation.HomeScreen
                         // Trigger sets a time.
                         if(DateTime.Now > _raiseTime)
                         {
-                            callback.Invoke();
                             lock (this)
                             {
-                                // A Trigger arriving while the callback runs is overwritten here
-                                // and does not raise a further callback.
+                                // Cleared before the callback runs, so a Trigger arriving while it
+                                // runs sets a new time and raises a further callback.
                                 _raiseTime = DateTime.MaxValue;
                             }
+                            callback.Invoke();
                         }
 
                         // Polling every 100 ms means the callback can fire up to about 100 ms
