@@ -624,9 +624,9 @@ namespace Evvovik.ImportModule
         private bool IsInternalCardIdAlreadyExisting()
         {
             var orQueryList = new OrQueryList();
-            // Matching looks for the entry within the card ID column (internal and external ids
-            // share it), so an entry that is a substring of an existing ID also counts as taken.
-            orQueryList.AddQueryEntry("CardId", $"%{InternalCardId}%", QueryOperator.Like);
+            // Matching looks for the entry in the card ID column (internal and external ids share
+            // it); only an existing ID equal to the entry counts as taken.
+            orQueryList.AddQueryEntry("CardId", InternalCardId, QueryOperator.Eq);
 
             int result = _patientManager.GetPatientCount(orQueryList);
             return (result > 0);
