@@ -21,6 +21,7 @@ namespace Evvovik.ImportModule.Configuration
     {
         private IFenterixCategorizedConfiguration _fenterixConfiguration;
         private ImportConfigurationView _importConfigurationViewRaw;
+        private ImportConfigurationViewModel _importConfigurationViewModel;
 
         public IContent Content { get; private set; }
 
@@ -33,6 +34,7 @@ namespace Evvovik.ImportModule.Configuration
 
             var section = settingsManager.GetSection("UiWorkspaceSelect_Exposure");
             var importViewModel = CreateImportConfigutationViewModel();
+            _importConfigurationViewModel = importViewModel;
             _importConfigurationViewRaw = CreateImportConfigurationView(importViewModel);
 
             // The settings host creates the page lazily. It also calls the save and reload
@@ -69,9 +71,10 @@ namespace Evvovik.ImportModule.Configuration
 
         private void LoadConfiguration()
         {
-            // Reloading replaces the object, and the view model always reads through the model, so
-            // it picks up the new instance.
+            // Reloading replaces the object, and the view model always reads through the model; it
+            // is told of the new instance, so the page shows the reloaded values.
             ConfigImportOptions = _fenterixConfiguration.LoadStationSpecificConfigurationFor<ImportConfiguration>(); 
+            _importConfigurationViewModel.RaiseOptionsChanged();
         }
 
         private void SaveConfiguration()

@@ -39,6 +39,16 @@ namespace Evvovik.ImportModule.Configuration
         }
 
         /// <summary>
+        /// Called by the model after it reloads the configuration, so the bound page shows the
+        /// reloaded options.
+        /// </summary>
+        public void RaiseOptionsChanged()
+        {
+            RaisePropertyChanged(() => ImportDuplicates);
+            RaisePropertyChanged(() => DeleteFiles);
+        }
+
+        /// <summary>
         /// There are no validation errors, so this is always empty.
         /// </summary>
         public string GlobalErrorString
