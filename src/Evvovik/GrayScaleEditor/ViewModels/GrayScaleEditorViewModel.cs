@@ -155,20 +155,19 @@ namespace Evvovik.GrayScaleEditor.ViewModels
         }
 
         /// <summary>
-        /// Item1 and Item2 are swapped here relative to their names, so this returns the upper
-        /// bound divided by _maximum.
+        /// The lower bound divided by _maximum.
         /// </summary>
         public double RelativeMinValue
         {
-            get { return _range?.Item2 / _maximum ?? 0.0; }
+            get { return _range?.Item1 / _maximum ?? 0.0; }
         }
 
         /// <summary>
-        /// This returns the lower bound divided by _maximum, the reverse of what the name suggests.
+        /// The upper bound divided by _maximum.
         /// </summary>
         public double RelativeMaxValue
         {
-            get { return _range?.Item1 / _maximum ?? 0.0; }
+            get { return _range?.Item2 / _maximum ?? 0.0; }
         }
 
         public double RelativeWidth
