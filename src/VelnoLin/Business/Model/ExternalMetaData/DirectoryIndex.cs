@@ -112,7 +112,7 @@ namespace VelnoLin.Business.Model.ExternalMetaData
             return _rootDirectories.Any(rootPath => IsSubdirectory(rootPath, fullDirectoryName));
         }
 
-        private static bool IsSubdirectory(string parent, string child)
+        internal static bool IsSubdirectory(string parent, string child)
         {
             // The prefix must end at a separator, so C:\ab does not count as a child of C:\a.
             var trimmedParent = parent.TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);

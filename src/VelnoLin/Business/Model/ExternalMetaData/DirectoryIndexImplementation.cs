@@ -96,14 +96,7 @@ namespace VelnoLin.Business.Model.ExternalMetaData
         /// </summary>
         private static bool IsSubdirectory(object parent, object child)
         {
-            var childPath = (string) child;
-            var trimmedParent = ((string) parent).TrimEnd(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
-            if (!childPath.StartsWith(trimmedParent, StringComparison.InvariantCultureIgnoreCase))
-                return false;
-            if (childPath.Length == trimmedParent.Length)
-                return true;
-            var next = childPath[trimmedParent.Length];
-            return next == Path.DirectorySeparatorChar || next == Path.AltDirectorySeparatorChar;
+            return DirectoryIndex.IsSubdirectory((string) parent, (string) child);
         }
     }
 }
